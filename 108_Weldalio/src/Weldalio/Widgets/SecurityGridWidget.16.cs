@@ -340,9 +340,7 @@ namespace Weldalio.Widgets
             // restored and the sort is reset instead of showing an empty page.
             if (value.total <= 0)
             {
-                // If securities is null, the lifted comparison is false, so a null list still
-                // reaches done_realy_data.
-                if (value.securities?.Count <= 0)
+                if ((value.securities?.Count ?? 0) <= 0)
                 {
                     // Sorted favourites go back to their natural order (zero field). Other blocks
                     // fall back to rise_percentage.

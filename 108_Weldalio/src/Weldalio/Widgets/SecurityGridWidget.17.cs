@@ -409,11 +409,17 @@ namespace Weldalio.Widgets
                             else
                             {
                                 // When no pooled column is left, the field is collected here,
-                                // though these lists are not read later in this method.
+                                // and the columns are then recreated.
                                 tmp_fields.Add(obj_field);
                                 tmp_ddtos.Add(ddtos);
                             }
                         }
+                    }
+                    if (tmp_fields.Count > 0)
+                    {
+                        DisableWencaiColumnList.Clear();
+                        is_head_modifed = false;
+                        re_create_colums(this.CurrentGridBoardType, column_array);
                     }
                 }
             }

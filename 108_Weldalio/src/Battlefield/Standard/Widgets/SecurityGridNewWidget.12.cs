@@ -264,7 +264,7 @@ namespace Battlefield.Standard.Widgets
             // An empty reply restores the plain header text of the sorted column and falls back to
             // a default sort. My favourites uses the zero field when it is not already sorted by
             // it; every other board sorts by rise percentage, descending.
-            if (srd.total <= 0 && srd.securities?.Count <= 0)
+            if (srd.total <= 0 && (srd.securities?.Count ?? 0) <= 0)
             {
                 if (_block.Equals(Blocks.my_favourite) && !sort_field.Equals(QuoteFields.zero))
                 {
@@ -334,8 +334,8 @@ namespace Battlefield.Standard.Widgets
                     if (Weldalio.Sdk.max_5_min_when_overlap_class.instance.contain_token(gs_open_inter_name))
                     {
                         string message = "持仓大于5个窗口后，读取本地数据过程中会短暂冻结界面显示 \r一秒内没有响应的请降低每日最高显示数量";
-                        // The warning is shown only when marshalling is needed, by passing it
-                        // through Invoke.
+                        // The warning is passed through Invoke when marshalling is needed, and
+                        // shown directly otherwise.
                         if (InvokeRequired)
                         {
                             Invoke(new Action(() =>
@@ -343,6 +343,10 @@ namespace Battlefield.Standard.Widgets
                                 Weldalio.Nano.TopMostMessageBox.Show(message, "质量检测");
                                 return;
                             }));
+                        }
+                        else
+                        {
+                            Weldalio.Nano.TopMostMessageBox.Show(message, "质量检测");
                         }
                     }
                 };
@@ -388,6 +392,10 @@ namespace Battlefield.Standard.Widgets
             string OverText = Weldalio.Sdk.ini_file.GetPrivateProfileString("Trend", security.ToString(), "", path);
             foreach (System.Data.DataRow row in data_table.Rows)
             {
+                if (data_table.Rows.IndexOf(row) >= list_radio.Count)
+                {
+                    continue;
+                }
                 // A row counts as overlaid when its column-1 text appears after position 0 of the
                 // saved text for the current security. The box list is indexed by data-table row,
                 // so its order must match the table rows.
@@ -730,12 +738,17 @@ namespace Battlefield.Standard.Widgets
                         }
                         else
                         {
-                            // Strategy columns with no parked column left are only collected into
-                            // field_list and column_defines here.
+                            // Strategy columns with no parked column left are collected into
+                            // field_list and column_defines, and the header is then rebuilt.
                             field_list.Add(field);
                             column_defines.Add(row);
                         }
                     }
+                }
+                if (field_list.Count > 0)
+                {
+                    DisableWencaiColumnList.Clear();
+                    ReloadedType(m_board_type, column_array, "reset");
                 }
             }
             catch (System.Exception ex)
