@@ -284,9 +284,9 @@ namespace Weldalio.Widgets
                                 this._local_securities = data.OrderBy(q => q.Value[QuoteFields.exerciseprice].ValueAsDouble())?.ToDictionary(q => q.Key, o => o.Value).Keys.ToList();
 
 
-                            done_realy_data(locals.GetRange(visible_begin, Math.Max(0, Math.Min(locals.Count - visible_begin, visible_row_count))));
+                            done_realy_data(this._local_securities.GetRange(visible_begin, Math.Max(0, Math.Min(this._local_securities.Count - visible_begin, visible_row_count))));
 
-                            SetScrollbarMaxvalue(locals.Count);
+                            SetScrollbarMaxvalue(this._local_securities.Count);
                         }
                         else if (is_option_second)
                         {

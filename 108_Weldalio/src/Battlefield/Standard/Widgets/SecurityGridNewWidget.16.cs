@@ -67,11 +67,11 @@ namespace Battlefield.Standard.Widgets
             List<Security> securities = china_hongkong_compare_data.instance.get_all_security_list(this.securities);
             securities.Add(new Security("USHI", "1A0001"));
 
-            var response = await NewProtocol.DataCenter.RequestRealtimeV2(securities, field_list);
-            // Any exception from parsing or from applying the data is swallowed, and the grid
-            // keeps its previous prices.
+            // Any exception from the request, from parsing or from applying the data is swallowed,
+            // and the grid keeps its previous prices.
             try
             {
+                var response = await NewProtocol.DataCenter.RequestRealtimeV2(securities, field_list);
                 var data = new RealtimeReplyData(response, field_list);
                 // Reset runs only after RealtimeReplyData has read the response. Moving it earlier
                 // would hand the parser a cleared response.
@@ -250,11 +250,10 @@ namespace Battlefield.Standard.Widgets
                             : local_data.OrderBy(q => q.Value[QuoteFields.exerciseprice].ValueAsDouble())
                                 ?.ToDictionary(q => q.Key, o => o.Value)
                                 .Keys.ToList();
-                        // Paging uses local_securities, the list captured before the reorder
-                        // above, so the new order in _local_securities applies only on later
-                        // calls.
-                        done_realy_data(local_securities.GetRange(visible_begin, System.Math.Max(0, System.Math.Min(local_securities.Count - visible_begin, visible_row_count))));
-                        set__scrollbar_maxvalue(local_securities.Count);
+                        // Paging uses _local_securities, the list produced by the reorder above,
+                        // so the new order applies on this call.
+                        done_realy_data(_local_securities.GetRange(visible_begin, System.Math.Max(0, System.Math.Min(_local_securities.Count - visible_begin, visible_row_count))));
+                        set__scrollbar_maxvalue(_local_securities.Count);
                         return;
                     }
                     if (is_option_second)
