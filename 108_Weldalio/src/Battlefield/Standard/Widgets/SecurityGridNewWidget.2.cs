@@ -534,7 +534,7 @@ namespace Battlefield.Standard.Widgets
                                 t.Tick += delegate
                                 {
                                     t.IsEnabled = false;
-                                    InvokeUI(() => ((DataGrid)data_grid).SelectedIndex = 0);
+                                    InvokeUI(() => data_grid1.SelectedIndex = 0);
                                 };
                             }
                             else
@@ -549,6 +549,7 @@ namespace Battlefield.Standard.Widgets
                         data_grid.UpdateLayout();
                         data_grid.UpdateDefaultStyle();
                         var row = this.data_grid.ItemContainerGenerator.ContainerFromIndex(new_item_index) as DataGridRow;
+                        var item_index = new_item_index;
                         if (row == null) return;
                         if (row.ActualHeight == 0)
                         {
@@ -556,7 +557,7 @@ namespace Battlefield.Standard.Widgets
                             t.Tick += delegate
                             {
                                 t.IsEnabled = false;
-                                InvokeUI(() => ((DataGrid)data_grid).SelectedIndex = new_item_index);
+                                InvokeUI(() => ((DataGrid)data_grid).SelectedIndex = item_index);
                             };
                         }
                         else
@@ -578,9 +579,8 @@ namespace Battlefield.Standard.Widgets
                             UpdataPopupList();
                             UnNeedSelectedChanged = false;
 
-                            // This indexes securities by SelectedIndex, so a selection is assumed
-                            // to exist.
-                            var index = find_security_index_in_lb(securities[data_grid.SelectedIndex]);
+                            // This indexes securities by the newly added item's index.
+                            var index = find_security_index_in_lb(securities[item_index]);
 
                             lb_search.SelectedIndex = index;
 
@@ -637,11 +637,13 @@ namespace Battlefield.Standard.Widgets
 
                                     // The BARS value is cut down to its first element before the
                                     // row is updated.
-                                    fields[QuoteFields.BARS] = ((int[])fields[QuoteFields.BARS])[0];
+                                    var bars = (int[])fields[QuoteFields.BARS];
+                                    fields[QuoteFields.BARS] = bars[0];
 
                                     //获取到表格的一行
                                     var row = ((System.Data.DataView)((DataGrid)this.data_grid).ItemsSource)[data_grid.SelectedIndex].Row as DataRow;
                                     UpdateTableRow(followcode, row, TwoBankSpecialFields, new_label_fields, false);
+                                    fields[QuoteFields.BARS] = bars;
                                 }
                                 // Subscriptions are renewed after the list changed.
                                 ReSubscribeRequest();
@@ -749,9 +751,9 @@ namespace Battlefield.Standard.Widgets
                     //行情个股窗口联动处理
                     if (has_Link)
                     {
-                        // The closing price is read before the index checks below, so it needs a
-                        // valid selection.
-                        var historyclosingprice = securities[((DataGrid)this.data_grid).SelectedIndex].HistoryClosingPrice;
+                        // The closing price is read only when the selection is a valid index.
+                        var selectedindex = ((DataGrid)this.data_grid).SelectedIndex;
+                        var historyclosingprice = (selectedindex >= 0 && selectedindex < securities.Count) ? securities[selectedindex].HistoryClosingPrice : default;
                         var parentwindow = Weldalio.Sdk.Helpers.get_nearest_logical_parent_with_type<Window>(this);
                         if (parentwindow is InstanceWindow)
                         {
@@ -928,10 +930,10 @@ namespace Battlefield.Standard.Widgets
                                                 SecurityWindowBlockmanager.HeaderBlock_Name = code_name_converts.get_future_main_block(securityId + "");
                                             }
 
-                                            if (SecurityWindowConditionsmanager.FindSecurityWindowConditions() != null)
+                                            if (block != null && SecurityWindowConditionsmanager.FindSecurityWindowConditions() != null)
                                             {
-                                                // This reads block, which is null when followcode
-                                                // had no together_block_id.
+                                                // This reads block, so it runs only when followcode
+                                                // had a together_block_id.
                                                 SecurityWindowConditionsmanager.DicConditionOrigin[Conditions.Id] = block.Id + "";
                                                 SecurityWindowConditionsmanager.DicConditionOrigin[Conditions.Name] = block.Name;
                                                 SecurityWindowConditionsmanager.DicConditionOrigin[Conditions.Code] = block.Code;
