@@ -97,8 +97,8 @@ namespace Battlefield.Standard.Widgets
 								}
 							}
 							// 字段不无效，或者不是无效块
-							if (!fd.Equals(QuoteFields.zero) || (fd as QuoteField).DisplayName != "无效字段" &&
-							    (fd as QuoteField).DisplayName != "N/A" || !string.IsNullOrEmpty(fd.DisplayName))
+							if (is_column2_in_def && (!fd.Equals(QuoteFields.zero) || (fd as QuoteField).DisplayName != "无效字段" &&
+							    (fd as QuoteField).DisplayName != "N/A" || !string.IsNullOrEmpty(fd.DisplayName)))
 							{
 								// 得到这个字段的属性
 								RelatedQuotationDefinition def = m_conrol_columns_defs[fd];
