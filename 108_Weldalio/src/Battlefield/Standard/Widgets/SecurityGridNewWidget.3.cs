@@ -374,28 +374,27 @@ namespace Battlefield.Standard.Widgets
 
         private void popup_news_window(string url)
         {
-            // The parent window of any earlier browser or notice image is hidden before a new
-            // window opens. Only the first parent found is cached in this.window.
+            // The parent window of any earlier browser or notice image is closed before a new
+            // window opens. The parent is looked up again on each call and cached in this.window.
+            // The notice image is taken out of its old window so the new window can show it.
             if (this.m_browser != null)
             {
-                if (this.window == null)
-                {
-                    this.window = WeldalioWindow.GetParentWindow(this.m_browser);
-                }
+                this.window = WeldalioWindow.GetParentWindow(this.m_browser);
                 if (this.window != null && this.window.IsVisible)
                 {
-                    this.window.Hide();
+                    this.window.Close();
                 }
             }
             if (this.ie6_image != null)
             {
-                if (this.window == null)
-                {
-                    this.window = WeldalioWindow.GetParentWindow(this.ie6_image);
-                }
+                this.window = WeldalioWindow.GetParentWindow(this.ie6_image);
                 if (this.window != null && this.window.IsVisible)
                 {
-                    this.window.Hide();
+                    this.window.Close();
+                }
+                if (this.window != null)
+                {
+                    this.window.Content = null;
                 }
             }
             var weldalioWindow = new WeldalioWindow(false, false) { Title = "问财选股" };
@@ -600,6 +599,7 @@ namespace Battlefield.Standard.Widgets
             // The menu is built once and cached. Later calls only reset its placement target.
             if (DropContextMenu != null)
             {
+                DropContextMenu.PlacementTarget = this.restore_combo;
                 return this.DropContextMenu;
             }
             this.DropContextMenu = new ContextMenu();
