@@ -506,18 +506,14 @@ namespace Weldalio.Widgets
                 }
             }
             // The futures main-contract lookup runs only once per flag reset, from the first
-            // security in the list. Exchange and index options return early, which also skips all
-            // the row clean-up and subscription below.
+            // security in the list. Exchange and index options skip the lookup.
             if (is_quamevik_for_option && !_isLocateQuamevikForOption)//期权和申购新股定位到对应的期货
             {
                 _isLocateQuamevikForOption = true;
-                if (_securities != null && _securities.Count != 0)
+                var first_security = _securities?.FirstOrDefault();//定位可选列表的第一个来找对应的期货
+                //跳过股指期权 2025-4-7 bug3548615
+                if (first_security != null && !first_security.Market.IsOneOf(Markets.SHANGFOption, Markets.SHENFOption, Markets.IndexOption))
                 {
-                    var first_security = (_securities as List<Security>)[0];//定位可选列表的第一个来找对应的期货
-                    if (first_security.Market.IsOneOf(Markets.SHANGFOption, Markets.SHENFOption, Markets.IndexOption))
-                    { //跳过股指期权 2025-4-7 bug3548615
-                        return;    
-                    }
                     // The contract kind is the code with its digits removed, so a code of letters
                     // followed by a month number matches the main contract of the same letters.
                     string kind = GetTypestr(first_security);

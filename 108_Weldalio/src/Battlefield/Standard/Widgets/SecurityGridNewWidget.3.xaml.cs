@@ -80,17 +80,18 @@ namespace Battlefield.Standard.Widgets {
                     _isLocateQuamevikForOption = true;
                     if (_securities != null && _securities.Count > 0) {
                         var sec = (_securities as List<Weldalio.Core.Security>)[0];
-                        // Option markets have no main-contract lookup, and the method returns
-                        // here.
-                        if (sec.Market.IsOneOf(Markets.SHANGFOption, Markets.SHENFOption, Markets.IndexOption)) return;
-                        var kind = GetTypestr(sec);
-                        List<Weldalio.Core.Security> result = await Weldalio.Sdk.MainContractClass.Getinstance().GetCacheMainContractSecutiry();
-                        // Main-contract symbols are the base symbol followed by "M" and the kind
-                        // string from GetTypestr.
-                        var mainCode = result.Find(x => x.Symbol == sec.Symbol + "M" + kind);
-                        if (!mainCode.IsBad) {
-                            var s2 = _securities.FirstOrDefault(x => x == sec);
-                            if (!s2.IsBad) data_grid.SelectedIndex = find_security_index(s2);
+                        // Option markets have no main-contract lookup, and the lookup is skipped
+                        // for them.
+                        if (!sec.Market.IsOneOf(Markets.SHANGFOption, Markets.SHENFOption, Markets.IndexOption)) {
+                            var kind = GetTypestr(sec);
+                            List<Weldalio.Core.Security> result = await Weldalio.Sdk.MainContractClass.Getinstance().GetCacheMainContractSecutiry();
+                            // Main-contract symbols are the base symbol followed by "M" and the
+                            // kind string from GetTypestr.
+                            var mainCode = result.Find(x => x.Symbol == sec.Symbol + "M" + kind);
+                            if (!mainCode.IsBad) {
+                                var s2 = _securities.FirstOrDefault(x => x == mainCode);
+                                if (s2 != null && !s2.IsBad) data_grid.SelectedIndex = find_security_index(s2);
+                            }
                         }
                     }
                 }
