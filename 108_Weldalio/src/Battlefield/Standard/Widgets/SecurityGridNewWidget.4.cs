@@ -193,7 +193,7 @@ namespace Battlefield.Standard.Widgets
                 if (IsClose)
                 {
                     Security security = this.get_selected_security();
-                    SecurityNameLabel selected_name_label = (data_grid.ItemContainerGenerator.ContainerFromIndex(data_grid.SelectedIndex) as DataGridRow).get_first_visual_child<SecurityNameLabel>();
+                    SecurityNameLabel selected_name_label = (data_grid.ItemContainerGenerator.ContainerFromIndex(data_grid.SelectedIndex) as DataGridRow)?.get_first_visual_child<SecurityNameLabel>();
                     // When the closed note wrote content for this security, number mark -1 is set
                     // for it.
                     if (ini_file.IsWriteContent(Weldalio.Sdk.Helpers.GetCurUserName(), security))
@@ -685,10 +685,9 @@ namespace Battlefield.Standard.Widgets
                 }
                 UpdateTableRow(sec, row, data_table.fields, QuotionFields, false);
 
-                // Returns before EndEdit when no extra field list exists; the row is left in edit
-                // mode.
-                if (iwencailist.Count == 0) return;//没有执行过问财的特殊查询
-                UpdateTableRow(sec, row, data_table.fields, iwencailist, false);
+                // The extra field list, from an iwencai query, is applied only when it exists.
+                if (iwencailist.Count != 0)
+                    UpdateTableRow(sec, row, data_table.fields, iwencailist, false);
             }
 
             row.EndEdit();
