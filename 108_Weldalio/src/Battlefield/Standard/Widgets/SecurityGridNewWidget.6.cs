@@ -56,9 +56,9 @@ namespace Battlefield.Standard.Widgets
             {
                 if (codes == null)
                     return;
-                // IndexOf returns -1 when code is default or not in the list. The range check
-                // below then skips the jump entirely, so callers that pass no code open nothing.
-                var index = codes.IndexOf(code);
+                // With no code given, the followed security is looked up. IndexOf returns -1
+                // when it is not in the list, and the range check below then skips the jump.
+                var index = codes.IndexOf(code ?? followcode);
                 var elf_cast_args = new KeyboardElfResultCastArgs();
                 if (codes != null && index < codes.Count && index >= 0)
                 {
@@ -104,8 +104,9 @@ namespace Battlefield.Standard.Widgets
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.Info(e.Message);
             }
 
         }
@@ -232,7 +233,7 @@ namespace Battlefield.Standard.Widgets
             if (this.sort_field is IwencaiField)
             {
                 //问财自己分页，这里把所有数据发送至个股页，个股页不需要在做排序请求
-                SortArgs sortArgs = new SortArgs(Math.Max(0, this.visible_begin - 100), selfStocks.Count, sort_order_type,
+                SortArgs sortArgs = new SortArgs(0, selfStocks.Count, sort_order_type,
                     sort_field);
 
                 var response = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(selfStocks, sortArgs);
