@@ -137,7 +137,7 @@ namespace Battlefield.Standard.Widgets
                             e.Handled = true;
                             return;
                         }
-                        else if (MainAndFollow.Item1 && !MainAndFollow.Item2)
+                        else if (MainAndFollow.Item1 && MainAndFollow.Item2)
                         {
 
                             // Paging up clamps at row zero. For example, with visible_begin 5 and
