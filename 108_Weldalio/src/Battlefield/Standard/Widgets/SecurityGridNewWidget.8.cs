@@ -81,7 +81,7 @@ namespace Battlefield.Standard.Widgets {
 			if (list_sh_xiaogongmu == null || list_sz_xiaogongmu.Count == 0)
 			{
 				// This first page covers offsets 0 to 9998 by sign. The second request, starting
-				// at 10000, picks up the rest. A block with more entries than these two pages hold
+				// at 9999, picks up the rest. A block with more entries than these two pages hold
 				// is truncated.
 				var sort_args = new SortArgs(0, 9999, SortOrder.Ascending, QuoteFields.sign);
 				var block1 = _block;
@@ -122,16 +122,16 @@ namespace Battlefield.Standard.Widgets {
 						}
 						if (sss.Length > 5)
 						{
-							// Each test checks the sixth character. A security with "2" there
+							// Each test checks the sixth character. A security with "\u0002" there
 							// lands in both the SZ list and the institutional list.
-							if (sss.Substring(5, 1) == "1" || "2" == sss.Substring(5, 1))
+							if (sss.Substring(5, 1) == "\u0001" || "\u0002" == sss.Substring(5, 1))
 							{
 								list_sz_xiaogongmu.Add(pair.Key);
 							}
 						}
                         if (sss.Length > 5)
                         {
-                            if ("2" == sss.Substring(5, 1))
+                            if ("\u0002" == sss.Substring(5, 1))
                             {
                                 list_jigouxiaogongmu.Add(pair.Key);
                             }
@@ -139,7 +139,7 @@ namespace Battlefield.Standard.Widgets {
                     }
 				}
 
-				sort_args = new SortArgs(10000, 9999, SortOrder.Ascending, QuoteFields.sign);
+				sort_args = new SortArgs(9999, 9999, SortOrder.Ascending, QuoteFields.sign);
 				reply_data = new SortedCollectionReplyData(await Weldalio.Core.DataCenterExtension.RequestSortedCollectionV2(Weldalio.Sdk.NewProtocol.DataCenter, block1.id, sort_args), sort_args);
 				if (reply_data.securities.Count != 0)
 				{
