@@ -25,6 +25,12 @@ namespace Battlefield.Standard.Widgets
 	{
         #region data
 
+		private bool chinaHongkongCompareHooked;
+		private bool selfStockChangedHooked;
+		private bool goodFutureCompareHooked;
+		private bool marketFutureCompareHooked;
+		private bool financeFutureCompareHooked;
+
 		/// <summary>
 		/// Set a list head type and table fields by a block id <para>
 		/// Note: Some blocks may lose frozon attribute in this method,please make sure frozon attribute set after call this method </para>
@@ -184,12 +190,15 @@ namespace Battlefield.Standard.Widgets
 			else if (id == Blocks.china_hongkong_compare)
 			{
 				m_board_type = board_type.A股令可转债比较;
-				// Each call subscribes another anonymous handler that is never removed. Calling
-				// this repeatedly for the same widget therefore triggers repeated requests.
-				china_hongkong_compare_data.instance.receive_data_changed += delegate
+				// The anonymous handler is subscribed once per widget and is never removed.
+				if (!chinaHongkongCompareHooked)
 				{
-					request_securites();
-				};
+					chinaHongkongCompareHooked = true;
+					china_hongkong_compare_data.instance.receive_data_changed += delegate
+					{
+						request_securites();
+					};
+				}
 			}
 			else if (id == Blocks.my_recent)
 			{
@@ -361,10 +370,10 @@ namespace Battlefield.Standard.Widgets
 			sort_field = QuoteFields.zero;
 			defaultFiled = QuoteFields.zero;
 			// A null Dragbehavor is used as the condition to hook favourite-change refresh and
-			// GridChanged. Each call that passes this check adds another anonymous handler, and
-			// that handler is never removed.
-			if (Dragbehavor == null)
+			// GridChanged. The handlers are added only once per widget, and are never removed.
+			if (Dragbehavor == null && !selfStockChangedHooked)
 			{
+				selfStockChangedHooked = true;
 				SelfStock.SelfStockChanged += delegate
 				{
 					// The favourites list is refetched only while the widget is visible and still
@@ -612,9 +621,12 @@ namespace Battlefield.Standard.Widgets
 		public void SetBoardType(board_type type)
 		{
 			m_board_type = type;
-            // Unlike CreateCloumns, this has no null check. It throws if the board type has no
-            // definitions.
+            // As in CreateCloumns, nothing more is set up if the board type has no definitions.
             var headDef1 = list_head_scheme_manager.instance.get_items_defs(m_board_type);
+			if (headDef1 == null)
+			{
+				return;
+			}
 			head_list = headDef1.ToArray();
             
             List<Field> fieldsList = new List<Field>();
@@ -645,6 +657,7 @@ namespace Battlefield.Standard.Widgets
             
 			if (m_board_type == board_type.自选名股_持续更新 || m_board_type == Weldalio.Sdk.board_type.合成恒生指数)
 			{
+				list_head_scheme_manager.instance.GridChanged -= bgy;
 				list_head_scheme_manager.instance.GridChanged += bgy;
 			}
 			if (m_board_type == Weldalio.Sdk.board_type.美股中韩等其他国家 || m_board_type == Weldalio.Sdk.board_type.美股中概股)
@@ -660,8 +673,9 @@ namespace Battlefield.Standard.Widgets
 				return it.FieldID.Equals(QuoteFields.position_increase_daily.FieldID);
 			}))
 			{
-				if (is_block_custom_sorting)
+				if (is_block_custom_sorting && !goodFutureCompareHooked)
 				{
+					goodFutureCompareHooked = true;
 					good_future_compare_data.instance.receive_data_changed += delegate
 					{
 						if (is_market_request)
@@ -671,8 +685,9 @@ namespace Battlefield.Standard.Widgets
 						request_securites();
 					};
 				}
-				if (is_market_custom_sorting)
+				if (is_market_custom_sorting && !marketFutureCompareHooked)
 				{
+					marketFutureCompareHooked = true;
 					market_future_compare_data.instance.receive_data_changed += delegate
 					{
 						if (is_market_request)
@@ -681,8 +696,9 @@ namespace Battlefield.Standard.Widgets
 						}
 					};
 				}
-				if (m_board_type == board_type.金融期货行情)
+				if (m_board_type == board_type.金融期货行情 && !financeFutureCompareHooked)
 				{
+					financeFutureCompareHooked = true;
 					finance_future_compare_data.instance.receive_data_changed += delegate
 					{
 						request_securites();
