@@ -72,8 +72,7 @@ namespace Battlefield.Standard.Widgets
             data_grid.MouseDoubleClick += ber;
             data_grid.MouseMove += on_datagrid_mouse_move;
 
-            ((ConsoleCommand)ConsoleCommands.get_security_args_command)
-                .command_binding.Executed += (sender, e) =>
+            ExecutedRoutedEventHandler get_security_args_handler = (sender, e) =>
                 {
                     // Acts only when this grid is visible and the caller has no valid security
                     // yet. In that case it fills in the selected row as the result.
@@ -99,6 +98,15 @@ namespace Battlefield.Standard.Widgets
                         args.source = this;
                     }
                 };
+            this.Loaded += (sender, e) =>
+            {
+                ((ConsoleCommand)ConsoleCommands.get_security_args_command).command_binding.Executed -= get_security_args_handler;
+                ((ConsoleCommand)ConsoleCommands.get_security_args_command).command_binding.Executed += get_security_args_handler;
+            };
+            this.Unloaded += (sender, e) =>
+            {
+                ((ConsoleCommand)ConsoleCommands.get_security_args_command).command_binding.Executed -= get_security_args_handler;
+            };
             //数据表格
             data_grid.PreviewMouseLeftButtonDown += (sender, e) =>
             {
