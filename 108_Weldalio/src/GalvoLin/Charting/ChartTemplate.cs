@@ -26,7 +26,7 @@ namespace GalvoLin.Charting
 
         /// <summary>
         /// Detaches the chart from its parent container so it can be hosted elsewhere; a Panel
-        /// parent loses all its children, not just the chart.
+        /// parent keeps its other children.
         /// </summary>
         public virtual void Separate()
         {
@@ -36,7 +36,7 @@ namespace GalvoLin.Charting
             }
             else if (Chart.Parent is Panel panel)
             {
-                panel.Children.Clear();
+                panel.Children.Remove(Chart);
             }
             else if (Chart.Parent is Decorator decorator)
             {
