@@ -17,11 +17,18 @@ namespace GalvoLin.Charting
 
 		public override SeriesReplyData Clone()
 		{
+			SeriesSortedReplyData<X, Y> data;
 			this.SyncRoot.EnterReadLock();
-			// The copy is taken under the read lock so it never sees a half-applied write; the new
-			// dictionary is independent of this one.
-			SeriesSortedReplyData<X, Y> data = new SeriesSortedReplyData<X, Y>(new SortedDictionary<X, Y>(Data));
-			this.SyncRoot.ExitReadLock();
+			try
+			{
+				// The copy is taken under the read lock so it never sees a half-applied write; the new
+				// dictionary is independent of this one.
+				data = new SeriesSortedReplyData<X, Y>(new SortedDictionary<X, Y>(Data));
+			}
+			finally
+			{
+				this.SyncRoot.ExitReadLock();
+			}
 			// CopyData runs after the lock is released.
 			return this.CopyData(data);
 		}
