@@ -550,9 +550,7 @@ namespace Module.BidAskBoard
             list_box.SetValue(ScrollViewer.VerticalScrollBarVisibilityProperty, ScrollBarVisibility.Disabled);
             //右键菜单
             ContextMenu BidAskContextMenu = CreateBidAskContextMenu();
-
-            // This menu is built and wired but not attached to list_box here, so CurrentListBox is
-            // only set if a caller assigns it.
+            list_box.ContextMenu = BidAskContextMenu;
             BidAskContextMenu.Opened += (sender, e) =>
             {
                 if (security.Market.Equals(Markets.ShangHaiGold))

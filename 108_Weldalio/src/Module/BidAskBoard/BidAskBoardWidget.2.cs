@@ -298,6 +298,7 @@ namespace Module.BidAskBoard
             list_box.SetValue(System.Windows.Controls.ScrollViewer.VerticalScrollBarVisibilityProperty,
                 System.Windows.Controls.ScrollBarVisibility.Disabled);//禁用垂直滚动条
             var cm = CreateBidAskContextMenu();
+            list_box.ContextMenu = cm;
             cm.Opened += (sender, e) =>
             {
                 var market = security.Market;
