@@ -184,6 +184,7 @@ namespace Module.BidAskBoard
                 if (queryField == null && queryValue.ToString().Equals("--"))
                 {
                     resultDic = null;
+                    return;
                 }
 
                 // Rows are matched by the text of their queryField value. The result is null when

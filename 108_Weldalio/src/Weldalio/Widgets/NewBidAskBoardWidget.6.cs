@@ -231,11 +231,11 @@ namespace Weldalio.Widgets
 			{
 				var data = reply.data;
 
-				// A null field together with the "--" value clears the result. The lookup below
-				// then runs with the null field.
+				// A null field together with the "--" value clears the result.
 				if (queryField == null && queryValue.ToString().Equals("--"))
 				{
 					resultDic = null;
+					return;
 				}
 
 				// The first row whose queryField value equals queryValue as text is taken. If
