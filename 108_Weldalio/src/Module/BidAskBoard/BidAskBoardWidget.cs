@@ -267,8 +267,8 @@ namespace Module.BidAskBoard
                 if (WeiTuoDetail_Widget == null)
                 {
                     WeiTuoDetail_Widget = ModuleHost.GetViewableModule(InternalKeys.WeiTuoDetail).CreateWidget();
-                    (WeiTuoDetail_Widget as ISecuritySettable).security = security;
                 }
+                (WeiTuoDetail_Widget as ISecuritySettable).security = security;
                 (WeiTuoDetail_Widget as IWeiTuoDetailSetJiHeable).StopBrand = StopBrandStr;
                 WeiTuoDetailWindow.Content = WeiTuoDetail_Widget;
                 WeiTuoDetailWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;

@@ -477,11 +477,11 @@ namespace Weldalio.Widgets
                 window.Focus();
                 if (BidAskBoardManager.Current.WeiTuoDetailWidget == null)
                 {
-                    // The detail widget is created once and reused, so its security is set only
-                    // when it is created. The stop-brand text is refreshed on every open.
+                    // The detail widget is created once and reused. Its security and the
+                    // stop-brand text are refreshed on every open.
                     BidAskBoardManager.Current.WeiTuoDetailWidget = ModuleHost.CreateWidget(WidgetKeys.WeiTuoDetail);
-                    (BidAskBoardManager.Current.WeiTuoDetailWidget as ISecuritySettable).Security = Security;
                 }
+                (BidAskBoardManager.Current.WeiTuoDetailWidget as ISecuritySettable).Security = Security;
                 (BidAskBoardManager.Current.WeiTuoDetailWidget as IWeiTuoDetailSetJiHeable).StopBrand = StopBrandStr;
                 window.Content = BidAskBoardManager.Current.WeiTuoDetailWidget;
 
