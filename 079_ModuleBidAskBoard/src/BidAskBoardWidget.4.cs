@@ -155,24 +155,25 @@ namespace Module.BidAskBoard
         #region 单双边显示左右两侧小按钮方法
         private Image InitRightImage(ImageType imageType)
         {
-            Image _img = new Image();
-            _img.Width = 14;
-            _img.Height = 68;
-            _img.Margin = new Thickness(0, 0, -2, 0);
+            Image _img;
             // Each image type maps to a themed drawing, and any other type gets the right arrow.
             switch (imageType)
             {
                 case ImageType.LowerLeft:
-                    return new ThemeDraingImage("DrawingGroup.LowerLeft");
+                    _img = new ThemeDraingImage("DrawingGroup.LowerLeft"); break;
                 case ImageType.LowerRight:
-                    return new ThemeDraingImage("DrawingGroup.LowerRight");
+                    _img = new ThemeDraingImage("DrawingGroup.LowerRight"); break;
                 case ImageType.UpperLeft:
-                    return new ThemeDraingImage("DrawingGroup.UpperLimitLeft");
+                    _img = new ThemeDraingImage("DrawingGroup.UpperLimitLeft"); break;
                 case ImageType.UpperRight:
-                    return new ThemeDraingImage("DrawingGroup.UpperLimitRight");
+                    _img = new ThemeDraingImage("DrawingGroup.UpperLimitRight"); break;
                 default:
-                    return new ThemeDraingImage("DrawingGroup.arrow.right");
+                    _img = new ThemeDraingImage("DrawingGroup.arrow.right"); break;
             }
+            _img.Width = 14;
+            _img.Height = 68;
+            _img.Margin = new Thickness(0, 0, -2, 0);
+            return _img;
         }
         private void MouseEnter(Image tempImage)
         {

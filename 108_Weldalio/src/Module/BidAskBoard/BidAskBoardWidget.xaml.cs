@@ -161,18 +161,19 @@ namespace Module.BidAskBoard
         }
         private Image InitRightImage(ImageType imageType)
         {
-            Image tempImage = new Image();
+            Image tempImage;
+            switch (imageType)
+            {
+                case ImageType.LowerLeft: tempImage = new ThemeDraingImage("DrawingGroup.LowerLeft"); break;
+                case ImageType.LowerRight: tempImage = new ThemeDraingImage("DrawingGroup.LowerRight"); break;
+                case ImageType.UpperLeft: tempImage = new ThemeDraingImage("DrawingGroup.UpperLimitLeft"); break;
+                case ImageType.UpperRight: tempImage = new ThemeDraingImage("DrawingGroup.UpperLimitRight"); break;
+                default: tempImage = new ThemeDraingImage("DrawingGroup.arrow.right"); break;
+            }
             tempImage.Width = 14;
             tempImage.Height = 68;
             tempImage.Margin = new Thickness(0, 0, -2, 0);
-            switch (imageType)
-            {
-                case ImageType.LowerLeft: return new ThemeDraingImage("DrawingGroup.LowerLeft");
-                case ImageType.LowerRight: return new ThemeDraingImage("DrawingGroup.LowerRight");
-                case ImageType.UpperLeft: return new ThemeDraingImage("DrawingGroup.UpperLimitLeft");
-                case ImageType.UpperRight: return new ThemeDraingImage("DrawingGroup.UpperLimitRight");
-                default: return new ThemeDraingImage("DrawingGroup.arrow.right");
-            }
+            return tempImage;
         }
         private void MouseEnter(Image tempImage)
         {
@@ -332,17 +333,17 @@ namespace Module.BidAskBoard
         {
             string UpperTransactionCount, LowerTransactionCount, current_SingleLetter_Price, SingleLetter_ClosingColume, SingleLetter_OutStanding_Shares;
             //解析五档盘口数据
-            FieldValue latest = FieldValue.bad_value; dic.TryGetValue(QuoteFields.latest, out latest);
-            FieldValue limtUpper = FieldValue.bad_value; dic.TryGetValue(QuoteFields.upperlim, out limtUpper);
-            FieldValue limtLower = FieldValue.bad_value; dic.TryGetValue(QuoteFields.lowerlim, out limtLower);
-            FieldValue ask_count_1 = FieldValue.bad_value; dic.TryGetValue(QuoteFields.ask_count_1, out ask_count_1);
-            FieldValue ask_price_1 = FieldValue.bad_value; dic.TryGetValue(QuoteFields.ask_price_1, out ask_price_1);
-            FieldValue bid_price_1 = FieldValue.bad_value; dic.TryGetValue(QuoteFields.bid_price_1, out bid_price_1);
-            FieldValue bid_count_1 = FieldValue.bad_value; dic.TryGetValue(QuoteFields.bid_count_1, out bid_count_1);
+            FieldValue latest; if (!dic.TryGetValue(QuoteFields.latest, out latest)) latest = FieldValue.bad_value;
+            FieldValue limtUpper; if (!dic.TryGetValue(QuoteFields.upperlim, out limtUpper)) limtUpper = FieldValue.bad_value;
+            FieldValue limtLower; if (!dic.TryGetValue(QuoteFields.lowerlim, out limtLower)) limtLower = FieldValue.bad_value;
+            FieldValue ask_count_1; if (!dic.TryGetValue(QuoteFields.ask_count_1, out ask_count_1)) ask_count_1 = FieldValue.bad_value;
+            FieldValue ask_price_1; if (!dic.TryGetValue(QuoteFields.ask_price_1, out ask_price_1)) ask_price_1 = FieldValue.bad_value;
+            FieldValue bid_price_1; if (!dic.TryGetValue(QuoteFields.bid_price_1, out bid_price_1)) bid_price_1 = FieldValue.bad_value;
+            FieldValue bid_count_1; if (!dic.TryGetValue(QuoteFields.bid_count_1, out bid_count_1)) bid_count_1 = FieldValue.bad_value;
 
-            FieldValue outstanding_shares = new FieldValue(0);
-            dic.TryGetValue(QuoteFields.outstanding_shares, out outstanding_shares);
-            FieldValue transaction_volume = FieldValue.bad_value; dic.TryGetValue(QuoteFields.transaction_volume, out transaction_volume);
+            FieldValue outstanding_shares;
+            if (!dic.TryGetValue(QuoteFields.outstanding_shares, out outstanding_shares)) outstanding_shares = new FieldValue(0);
+            FieldValue transaction_volume; if (!dic.TryGetValue(QuoteFields.transaction_volume, out transaction_volume)) transaction_volume = FieldValue.bad_value;
             // All three values (latest, upper limit and lower limit) are needed to judge a limit
             // state. If any is missing, the normal bid and ask panels are restored.
             if(!latest.Equals(FieldValue.bad_value)&&!limtUpper.Equals(FieldValue.bad_value)&&!limtLower.Equals(FieldValue.bad_value))
