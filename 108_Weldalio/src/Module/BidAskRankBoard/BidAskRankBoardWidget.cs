@@ -119,7 +119,7 @@ namespace Module.BidAskRankBoard
             get { return _IsDataFromSuperTradeCache; }
             set
             {
-                _IsDataFromSuperTradeCache = true;
+                _IsDataFromSuperTradeCache = value;
             }
         }
 
@@ -647,7 +647,8 @@ namespace Module.BidAskRankBoard
             {
                 if (!double.IsNaN(this.FirstCount))
                     TitilePanel.SetData(1, Math.Round(this.FirstCount / security.Market.Info.ShareCountPerUnit, 0).ToString("F0") + "手", BrushKeys.SecurityName, BrushKeys.Transparent);
-                TitilePanel.SetData(1, "--", BrushKeys.SecurityName, BrushKeys.Transparent);
+                else
+                    TitilePanel.SetData(1, "--", BrushKeys.SecurityName, BrushKeys.Transparent);
                 TitilePanel.SetData(2, "--", BrushKeys.SecurityName, BrushKeys.Transparent);
                 TitilePanel.SetData(3, "--", BrushKeys.SecurityName, BrushKeys.Transparent);
                 UpdateLatestPrice();
