@@ -154,6 +154,7 @@ namespace Module.BlockStockSetPanel
         {
             // 清理
             this.MainPanel.Children.Clear();
+            var owner = _ReleatedItem;
             foreach (var code_item in reply.data )
             {
                 BlockStockRightSubItem option_item = new BlockStockRightSubItem() { code_item = code_item };
@@ -164,8 +165,8 @@ namespace Module.BlockStockSetPanel
                     // rebuilt.
                     option_item.Visibility = Visibility.Hidden;
                     // Removes from the group held when the click happens, which may differ from
-                    // the group that built this row.
-                    _ReleatedItem.RemoveSecurity(new Security(option_item.code_item.market_str, option_item.code_item.code));
+                    // the group that built this row; with no group held, the building group is used.
+                    (_ReleatedItem ?? owner)?.RemoveSecurity(new Security(option_item.code_item.market_str, option_item.code_item.code));
                 };
                 this.MainPanel.Children.Add(option_item);
                 // Dock Top stacks rows in insertion order.
