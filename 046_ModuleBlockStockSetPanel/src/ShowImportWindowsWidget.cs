@@ -98,11 +98,11 @@ namespace Module.BlockStockSetPanel
 
         public static ViewableModule ParentModuleTwo { get; set; }
         /// <summary>
-        /// Set only by the installed-program path and read by the favourites limit check.
+        /// The incoming count, read by the favourites limit check.
         /// </summary>
         public int Count_b { get; set; }//考虑导入只导一个板块的情况
         /// <summary>
-        /// Set only by the local-file path and read by the custom-block limit checks.
+        /// The incoming count, read by the custom-block limit checks.
         /// </summary>
         public int Local_Count_b { get; set; }//记录从本地导入的证券个数
 
@@ -193,13 +193,13 @@ namespace Module.BlockStockSetPanel
                     txt.Text = filePath;
                 }
 
-                catch (Exception) { }
+                catch (Exception ex) { make_Tip(ex.Message).ShowDialog(); }
             };
             concel.Click += (sender, e) => { buttonForConcel(); };
             confirm.Click += (sender, e) => {
 
                 try { buttonForConfirm(); }//包含各种分支，先保存本地股票列表，文件地址
-                catch (Exception) { }
+                catch (Exception ex) { make_Tip(ex.Message).ShowDialog(); }
                 
 
 
@@ -485,7 +485,7 @@ namespace Module.BlockStockSetPanel
                 int sbCount = DataService.Current.Provider.selfstock.query().Count;
                 if (LocalCodeList != null)
                 {
-                    Local_Count_b = LocalCodeList.Count;
+                    Count_b = Local_Count_b = LocalCodeList.Count;
                     ShowTipWithBlock();
                     // If the size check fails, the method returns early and the window stays open
                     // so the user can adjust the selection.
@@ -561,7 +561,7 @@ namespace Module.BlockStockSetPanel
             // fail to resolve still count toward the limit.
             if (codeList.Count > 0)
             {
-                Count_b = codeList.Count;
+                Local_Count_b = Count_b = codeList.Count;
                 ShowTipWithBlock();
                 if (!IsCanAdd) { return; }
 
@@ -587,8 +587,7 @@ namespace Module.BlockStockSetPanel
             {
                 // The check allows import only when existing plus incoming stays within 600. For
                 // example, with 550 already held, importing 60 gives 60 - 50 = 10 > 0, which is
-                // refused, while 50 is allowed. This branch reads Count_b, which only the
-                // installed-program path sets.
+                // refused, while 50 is allowed.
                 if (Count_b - (600 - yCount) > 0)
                 {
                     make_Tip("自选股数量限600个品种，请删除一些后再进行导入").ShowDialog();
@@ -598,8 +597,7 @@ namespace Module.BlockStockSetPanel
             }//当IsFromToBlocklist为真时，表示为自定义板块，这里需要分为两种情况，1，如果为普通自定义板块，则不能超过300，且不能超过自选股600的限制，2，如果为自选股，则限制不能超过600
             else if (IsFromToBlocklist)
             {
-                // This branch reads Local_Count_b, which only the file path sets, and applies it
-                // to the target block's current size.
+                // This branch applies Local_Count_b to the target block's current size.
                 int zCount = BlockStockManager.current.GetBlockSecurities(block.id).Count;
                 if (Local_Count_b - (300 - zCount) > 0)
                 {
@@ -664,13 +662,14 @@ namespace Module.BlockStockSetPanel
         }
         private void creadDFCFItems(string pname, string uname, int count)
         {
-            // The background search calls this, so the grid is rebound through the dispatcher
-            // instead of being touched from the calling thread.
+            // The background search calls this, so the row is added and the grid is rebound
+            // through the dispatcher instead of being touched from the calling thread.
             pro = createProduct(pname, uname, count);
             DFCF_inputString = findPro.DFCF_InptString;
-            dateSource.Add(pro);
+            ProductsDate item = pro;
             Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() =>
                 {
+                    dateSource.Add(item);
                     SetSource();
                 }));
 
@@ -678,9 +677,9 @@ namespace Module.BlockStockSetPanel
         private void create_DZH_Item(string pname, string uname, int count)
         {
             ProductsDate pro = createProduct(pname, uname, count);
-            dateSource.Add(pro);
             Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
+                dateSource.Add(pro);
                 SetSource();
             }));
         }
@@ -700,7 +699,7 @@ namespace Module.BlockStockSetPanel
         {
 
             // This runs on the background task started when the panel becomes visible. Rows are
-            // queued into dateSource, and the binding is pushed to the UI thread.
+            // added to dateSource and bound on the UI thread.
             if (findPro.IsHaveDFCF)
             {
                 foreach (KeyValuePair<string, int> data in findPro.DFCF_UserAndCounts)
@@ -712,9 +711,10 @@ namespace Module.BlockStockSetPanel
             {
                 pro = createProduct(findPro.BRITEZA_ProductName, findPro.BRITEZA_Uname, findPro.TDXcodeList.Count);
                 BRITEZA_inputString = findPro.BRITEZA_InptSTring;
-                dateSource.Add(pro);
+                ProductsDate item = pro;
                 Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() =>
                     {
+                        dateSource.Add(item);
                         SetSource();
                     }));
 

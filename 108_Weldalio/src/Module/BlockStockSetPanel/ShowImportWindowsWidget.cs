@@ -134,8 +134,9 @@ namespace Module.BlockStockSetPanel
                     // chosen by any instance.
                     txt.Text = FilePath;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    make_Tip(ex.Message).ShowDialog();
                 }
             };
             concel.Click += async (sender, e) =>
@@ -146,10 +147,11 @@ namespace Module.BlockStockSetPanel
             {
                 try
                 {
-                    buttonForConfirm();
+                    await buttonForConfirm();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    make_Tip(ex.Message).ShowDialog();
                 }
             };
         }
@@ -275,9 +277,8 @@ namespace Module.BlockStockSetPanel
         }
         #region "选择路径事件"
         /// <summary>
-        /// The ".ini", ".sel" and ".ebk" branches replace LocalCodeList, while the ".blk" branch
-        /// appends to it. Every recognised file sets local mode, so the next confirm takes the
-        /// local path.
+        /// The ".ini", ".sel", ".ebk" and ".blk" branches each replace LocalCodeList. Every
+        /// recognised file sets local mode, so the next confirm takes the local path.
         /// </summary>
         void buttonForChooseDate()
         {
@@ -335,6 +336,7 @@ namespace Module.BlockStockSetPanel
                                 byte[] localFile = new byte[fs.Length];
                                 int length = fs.Read(localFile, 0, localFile.Length);
                                 MatchCollection match = Regex.Matches(Encoding.ASCII.GetString(localFile, 0, length), @"\w+");
+                                LocalCodeList = new List<string>();
 
                                 foreach (Match m1 in match)
                                 {
@@ -503,7 +505,7 @@ namespace Module.BlockStockSetPanel
         }
         #endregion
         #region "如果点击确定"
-        void buttonForConfirm()
+        async Task buttonForConfirm()
         {
             #region "本机导入如果点击确定"
             // The local flag is cleared before anything else. A second confirm without choosing a
@@ -513,8 +515,8 @@ namespace Module.BlockStockSetPanel
                 ISLocalMode = false;
                 if (LocalCodeList != null)
                 {
-                    Local_Count_b = LocalCodeList.Count;
-                    ShowTipWithBlock();
+                    Count_b = Local_Count_b = LocalCodeList.Count;
+                    await ShowTipWithBlock();
                     // If the import is refused, this returns before the other-client path and
                     // before the window is closed, so the dialog stays open.
                     if (IsCanAdd ==false)
@@ -590,8 +592,8 @@ namespace Module.BlockStockSetPanel
             // simply closes.
             if (codelist2.Count > 0)
             {
-                Count_b = codelist2.Count;
-                ShowTipWithBlock();
+                Local_Count_b = Count_b = codelist2.Count;
+                await ShowTipWithBlock();
                 if (IsCanAdd == false)
                 {
                     return;
@@ -603,7 +605,7 @@ namespace Module.BlockStockSetPanel
         }
         #endregion
         public bool IsCanAdd { get; set; }
-        private async void ShowTipWithBlock()
+        private async Task ShowTipWithBlock()
         {
             // IsCanAdd is reset to true before the query, so a refusal from an earlier import does
             // not carry over. It becomes false only after the query returns and a limit is
@@ -687,20 +689,21 @@ namespace Module.BlockStockSetPanel
         {
             pro = createProduct(pname, uname, count);
             DFCF_inputString = findPro.DFCF_InptString;
-            dateSource.Add(pro);
-            // Rows are added to dateSource on the background task, while ItemsSource is assigned
-            // through the dispatcher on the UI thread.
+            ProductsDate item = pro;
+            // The row is added to dateSource and ItemsSource is assigned through the dispatcher on
+            // the UI thread.
             Dispatcher.BeginInvoke(DispatcherPriority.Send, (Action)(() =>
             {
+                dateSource.Add(item);
                 SetSource();
             }));
         }
         private void create_DZH_Item(string pname, string uname, int count)
         {
             ProductsDate p = createProduct(pname, uname, count);
-            dateSource.Add(p);
             Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
             {
+                dateSource.Add(p);
                 SetSource();
             }));
         }
@@ -726,9 +729,10 @@ namespace Module.BlockStockSetPanel
             {
                 pro = createProduct(findPro.BRITEZA_ProductName, findPro.BRITEZA_Uname, findPro.TDXcodeList.Count);
                 BRITEZA_inputString = findPro.BRITEZA_InptSTring;
-                dateSource.Add(pro);
+                ProductsDate item = pro;
                 Dispatcher.BeginInvoke(DispatcherPriority.Send, (Action)(() =>
                 {
+                    dateSource.Add(item);
                     SetSource();
                 }));
             }
