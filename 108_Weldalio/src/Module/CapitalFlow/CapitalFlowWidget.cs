@@ -100,6 +100,7 @@ namespace Module.CapitalFlow
         private bool is_bar_show;
         private bool is_pie_show;
         private int bar_alignment_width = 25;
+        private double chart_height;
 
         ArcChart arc_chart = new ArcChart();
         bool is_level2 = NewProtocol.CurrentToken.AuthPassport.IsLevel2();
@@ -115,6 +116,7 @@ namespace Module.CapitalFlow
             actul_width = arc_chart.in_dock.ActualWidth;
             Panel.SetZIndex(arc_tip, 102);
             arc_chart.Height = 450;
+            chart_height = arc_chart.Height;
 
             arc_chart.VerticalAlignment = VerticalAlignment.Top;
             arc_chart.VerticalContentAlignment = VerticalAlignment.Top;
@@ -123,7 +125,10 @@ namespace Module.CapitalFlow
                 if (e.WidthChanged)
                 {
                     actul_width = arc_chart.in_dock.ActualWidth;
-                    repaint(_lastedData);
+                    lock (lock_obj)
+                    {
+                        repaint(_lastedData);
+                    }
                 }
             };
         }
@@ -141,7 +146,10 @@ namespace Module.CapitalFlow
                 _security = value;
 
                 // Among the index markets, only codes containing 883900 show the bars. Every other
-                // index hides both charts and shrinks to an 88 px header.
+                // index hides both charts and shrinks to an 88 px header; any other security gets
+                // the full height back.
+                this.Height = double.NaN;
+                arc_chart.Height = chart_height;
                 if (_security.Market.IsOneOf(new Market[] { Markets.JalsavanIndex, Markets.JalsavanTreeIndustry }))
                 {
                     if (_security.Code.ToString().Contains("883900"))
@@ -660,6 +668,7 @@ namespace Module.CapitalFlow
                 double center_x = Math.Sin((temp_cross / 360.0) * 2.0 * 3.14) * circle_alignment_width * 0.82;   //计算出来与圆心平分角度线与圆相交处的坐标
                 double center_y = Math.Cos((temp_cross / 360.0) * 2.0 * 3.14) * circle_alignment_width * 0.82;
                 center_x = circle_alignment_width + center_x;
+                txt.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
 
                 if (center_y < 0)
                 {
@@ -669,7 +678,6 @@ namespace Module.CapitalFlow
                 {
                     center_y = circle_alignment_width - center_y - (txt.DesiredSize.Height) / 2 - padding_top;
                 }
-                txt.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
 
                 Canvas.SetLeft(txt, center_x - txt.DesiredSize.Width / 2);
                 Canvas.SetTop(txt, center_y);
@@ -1337,6 +1345,7 @@ namespace Module.CapitalFlow
         public void SetArtCanvasHeight(double Height)
         {
             this.arc_chart.Height = Height;
+            chart_height = Height;
             this.arc_text_fontsize = 12;
             this.arc_Anlyses_fontsize = 12;
             this.arc_chart.header_fontsize = FontKeys.Smaller;
