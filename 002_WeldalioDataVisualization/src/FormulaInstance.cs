@@ -35,8 +35,7 @@ namespace Weldalio.DataVisualization
         };
         /// <summary>
         /// Keys are case-sensitive: "OPEN" and "open" are listed separately, and a form not listed,
-        /// such as "Open", is not found. Several keys end in a space and match only with that
-        /// space.
+        /// such as "Open", is not found.
         /// </summary>
         public static readonly Dictionary<string, uint> DicNameToId = new Dictionary<string, uint>() {
             { "时间", 1 },
@@ -68,11 +67,11 @@ namespace Weldalio.DataVisualization
             { "VOL", 13 },
             { "vol", 13 },
             { "VOLUME", 13 },
-            { "volume ", 13 },
+            { "volume", 13 },
             { "成交额", 19 },
             { "AMOUNT", 19 },
             { "TURNOVER", 19 },
-            { "turnover ", 19 },
+            { "turnover", 19 },
             { "MONEY", 19 },
             { "融资余额", 1384},
             { "fin_value", 1384},

@@ -56,5 +56,16 @@ namespace Weldalio.Tests.Charting
             Assert.Equal(2, fields.Count);
             Assert.Contains(fields, f => f.FieldID == 7);
         }
+
+        [Fact]
+        public void APythonScriptGettingAFieldByItsLowerCaseNameSubscribesItsId()
+        {
+            var handler = (CandlePythonFormulaDataHandler)System.Runtime.Serialization.FormatterServices
+                .GetUninitializedObject(typeof(CandlePythonFormulaDataHandler));
+            var fields = new List<Weldalio.Core.QuoteField>();
+            handler.PreProcessing("a = get(\"volume\", 0)\nb = get(\"turnover\", 0)\n", fields, false, "", "", false);
+
+            Assert.Equal(new uint[] { 13, 19 }, fields.ConvertAll(f => f.FieldID));
+        }
     }
 }
