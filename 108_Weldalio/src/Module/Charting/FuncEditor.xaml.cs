@@ -657,9 +657,9 @@ namespace Module.Charting
         }
 
         /// <summary>
-        /// Only system_Diy items are written to disk. IsUnSave is cleared for every type, so test
-        /// and system tags stop prompting even though nothing is written. An empty str_show_text
-        /// saves silently.
+        /// Only system_Diy items are written to disk, and their IsUnSave is cleared only after a
+        /// successful write. For other types it is always cleared, so test and system tags stop
+        /// prompting even though nothing is written. An empty str_show_text saves silently.
         /// </summary>
         private void SaveIndicator(TagButton tagButton, string str_show_text, bool IsShowPopup = false)
         {
@@ -670,7 +670,7 @@ namespace Module.Charting
             if (!dic_btn_to_expanderitem.TryGetValue(tagButton, out expanditem)) return; 
             if (!dic_btn_to_editor.TryGetValue(tagButton, out editor)) return;
             
-            if (tagButton.IsUnSave == true)
+            if (tagButton.IsUnSave == true && expanditem._type != WeldalioExpanderItemType.system_Diy)
             {
                 tagButton.IsUnSave = false;
             }
@@ -693,6 +693,7 @@ namespace Module.Charting
                             write.Dispose();
                         }
                     }
+                    tagButton.IsUnSave = false;
                     if (!string.IsNullOrEmpty(str_show_text))
                     {
                         this.show_error_tip(str_show_text, true);
@@ -757,8 +758,8 @@ namespace Module.Charting
 
                 WeldalioExpanderItem selected_item = null;
                 // When the running pack is the one open in the current tag, the unsaved editor
-                // text is used and saved after the run. When there is no tag entry, the script is
-                // read from its day-period file on disk.
+                // text is used and saved after the run. Otherwise the script is read from its
+                // day-period file on disk.
                 if (pack != null && CurSelectedEditor != null && dic_btn_to_expanderitem.TryGetValue(CurSelectedButton, out selected_item))
                 {
                     if (selected_item != null)
@@ -771,7 +772,7 @@ namespace Module.Charting
                         }
                     }
                 }
-                else
+                if (!is_need_save)
                 {
                     using (FileStream stream = new FileStream(Helpers.GetFormulaPythonFile(str_packname, true, Periods.day), FileMode.Open,
                    FileAccess.Read, FileShare.ReadWrite))
@@ -1060,14 +1061,19 @@ namespace Module.Charting
             list_tagbutton.Remove(tag1);
             panel_tag.Children.Remove(tag1);
 
-            // The editor is only hidden and dropped from list_editor; it stays a child of grid.
+            // The editor is hidden and dropped from list_editor; a script editor also leaves grid,
+            // while the shared TipEditor stays.
             TextEditor editor = null;
             if (dic_btn_to_editor.TryGetValue(tag1, out editor))
             {
                 editor.Visibility = System.Windows.Visibility.Collapsed;
                 list_editor.Remove(editor);
+                if (editor != TipEditor)
+                    grid.Children.Remove(editor);
                 editor = null;
             }
+            dic_btn_to_editor.Remove(tag1);
+            dic_btn_to_expanderitem.Remove(tag1);
             tag1 = null;
             // ignore_selection stops OnItemSelChange from clearing selection state during this
             // programmatic selection.
@@ -1357,7 +1363,7 @@ namespace Module.Charting
                         Directory.CreateDirectory(directory);
                     }
                   
-                    using (FileStream read = new FileStream(path, FileMode.Open))
+                    using (FileStream read = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
 
                         // Scripts are read with the system default encoding, while SaveIndicator

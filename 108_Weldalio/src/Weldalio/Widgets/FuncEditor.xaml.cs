@@ -828,13 +828,14 @@ namespace Weldalio.Widgets
                 return;
             }
 
-            if (tagButton.IsUnSave)
+            if (tagButton.IsUnSave && !ExpandItem.IsDiyPack)
             {
                 tagButton.IsUnSave = false;
 
             }
 
-            // Only DIY packs have a file. System packs are never written.
+            // Only DIY packs have a file, and their tag counts as saved once it is written.
+            // System packs are never written.
             if (ExpandItem.IsDiyPack)
             {
                 string pack_name = ExpandItem._pack_name;
@@ -871,6 +872,7 @@ namespace Weldalio.Widgets
                         }
 
                     }
+                    tagButton.IsUnSave = false;
                     ListBoxItem remove_list_item = null;
                     foreach (var s in diy_expander.DataPanel.Items)
                     {
@@ -1322,8 +1324,12 @@ namespace Weldalio.Widgets
 
                 editor_find.Visibility = Visibility.Collapsed;
                 list_editor.Remove(editor_find);
+                if (editor_find != TipEditor)
+                    grid.Children.Remove(editor_find);
                 editor_find = null;
             }
+            dic_btn_to_editor.Remove(tag1);
+            dic_btn_to_expanderitem.Remove(tag1);
 
             tag1 = null;
 
