@@ -592,6 +592,8 @@ namespace Weldalio.Widgets
                 {
                     this.gird.RowDefinitions[0].Height = new GridLength(50, GridUnitType.Star);
                     this.gird.RowDefinitions[1].Height =new GridLength(50, GridUnitType.Star);
+                    this.gird.ColumnDefinitions[0].Width = new GridLength(50, GridUnitType.Star);
+                    this.gird.ColumnDefinitions[1].Width = new GridLength(50, GridUnitType.Star);
                 }
 
 
