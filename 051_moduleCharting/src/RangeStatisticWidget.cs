@@ -499,10 +499,8 @@ namespace Module.Charting
                         }
                         else
                         {
-                            // This requestor is a local, so the
-                            // fenshi_industry_rate_data_requestor field stays null. A later
-                            // set_data call cannot cancel this request.
-                            Requestor fenshi_industry_rate_data_requestor = DataService.Current.Provider.SendRequest(
+                            // The requestor is kept so that a later set_data call cancels it.
+                            fenshi_industry_rate_data_requestor = DataService.Current.Provider.SendRequest(
                             new TrendRequestArgs(related_industry, "0", new Field[] { QuoteFields.latest }));
                             fenshi_industry_rate_data_requestor.DoneUI((Requestor _2, ReplyData trend_data2) =>
                             {

@@ -247,6 +247,7 @@ namespace Module.Charting
                 Security industry_market = Security.FromString(industy_info_array[2]);
                 var rsp2_v2 = await DataCenterExtension.RequestCandleV2(NewProtocol.DataCenter, industry_market, data.period, start_time, this.get_end_time_by_period(data.end_timer, data.period), new List<QuoteField> { QuoteFields.close }, data.right_opt);
                 var trend_data2 = await Task.Run<CandleReplyDataV2>(() => { return new CandleReplyDataV2(rsp2_v2, data.period); });//处理后数据显示
+                if (!ReferenceEquals(cache, data)) return;
 
                 handle_candle_industry_rate_data_requestor(trend_data2);
 
@@ -292,9 +293,11 @@ namespace Module.Charting
                 start_time = -start_time;
                 var rsp2_v2 = await DataCenterExtension.RequestCandleV2(NewProtocol.DataCenter, fz_data.code.releated_market_security, fz_data.period, start_time, this.get_end_time_by_period(fz_data.end_timer, fz_data.period), new List<QuoteField> { QuoteFields.close }, fz_data.right_opt);
                 var trend_data2 = await Task.Run<CandleReplyDataV2>(() => { return new CandleReplyDataV2(rsp2_v2, fz_data.period); });//处理后数据显示
+                if (!ReferenceEquals(cache, base_data)) return;
                 handle_candle_data_requestor(trend_data2);
                 //绘制行业涨幅
                 var rsp3_v2 = await DataCenterExtension.RequestIndustryNameV2(NewProtocol.DataCenter, new Security[] { fz_data.code });
+                if (!ReferenceEquals(cache, base_data)) return;
                 string industy_info = rsp3_v2.AsString();
                 // Not awaited: the industry row is filled later, possibly after the rest of the
                 // grid, and exceptions in that async void method are not observed here.
@@ -305,6 +308,7 @@ namespace Module.Charting
             // The reply is reset after RealtimeReplyData has been built from it, so it must not be
             // read again after this point.
             DataResponseV2Extension.Reset(rsp4);
+            if (!ReferenceEquals(cache, base_data)) return;
             handle_data_requestor(real_data);
             //设置tital数据
             bar.title_label.Content = fz_data.name + "  " + fz_data.code.Code.ToString() + "  个股K线区间统计";
@@ -350,9 +354,11 @@ namespace Module.Charting
         //获取换手率
         private async Task DoStockTrendOutstandingSharesData(Security code, bool is_has_security)
         {
+            var requested = cache;
             var rsp4 = await DataCenterExtension.RequestRealtimeV2(NewProtocol.DataCenter, code, new List<QuoteField> { QuoteFields.latest, QuoteFields.outstanding_shares });
             RealtimeReplyData real_data = new RealtimeReplyData(rsp4);
             DataResponseV2Extension.Reset(rsp4);
+            if (!ReferenceEquals(cache, requested)) return;
             foreach (KeyValuePair<Security, Dictionary<Field, FieldValue>> pair in real_data.data)
             {
                 if (pair.Value.TryGetValue(QuoteFields.outstanding_shares, out var value) && !value.IsBad && cache != null)
@@ -379,10 +385,12 @@ namespace Module.Charting
             }
             // Awaited first so turnover is placed before the comparison requests run.
             await DoStockTrendOutstandingSharesData(base_teend_data.code, is_has_security);
+            if (!ReferenceEquals(cache, base_data)) return;
             if (is_has_security)
             {
                 var rsp2_v2 = await DataCenterExtension.RequestTrendV2(NewProtocol.DataCenter, base_teend_data.code.releated_market_security, "0", new QuoteField[] { QuoteFields.latest });
                 var trend_data2 = await Task.Run<TrendReplyData>(() => { return new TrendReplyData(rsp2_v2); });//处理后数据显示
+                if (!ReferenceEquals(cache, base_data)) return;
 
                 var trend_data_data = trend_data2;
                 DateTime start_time = base_teend_data.start_timer;
@@ -413,6 +421,7 @@ namespace Module.Charting
 
                 //获取行业名称
                 var rsp3_v2 = await DataCenterExtension.RequestIndustryNameV2(NewProtocol.DataCenter, new Security[] { base_teend_data.code });
+                if (!ReferenceEquals(cache, base_data)) return;
 
                 string[] industy_info_array = rsp3_v2.AsString().Replace("\n", "").Split(',');
                 if (industy_info_array.Length > 2)
@@ -420,17 +429,16 @@ namespace Module.Charting
                     Security code = Security.FromString(industy_info_array[0]);
                     Security industry_market = Security.FromString(industy_info_array[2]);
 
-                    // A bad industry security shows "--" and returns at once, so the title, price
-                    // rows and contribution placeholder below are never set up in that case.
+                    // A bad industry security shows "--" and skips the industry trend request.
                     if (industry_market.IsBad)
                     {
                         main_grid.Children.Add(CreatePanel("行业对比:", "--", BrushKeys.DataMacro, 4, 1));
-                        return;
                     }
                     else
                     {
                         var rsp_v2_dustry = await DataCenterExtension.RequestTrendV2(NewProtocol.DataCenter, industry_market, "0", new QuoteField[] { QuoteFields.latest });
                         var trend_data_v2_dustry = await Task.Run<TrendReplyData>(() => { return new TrendReplyData(rsp_v2_dustry); });
+                        if (!ReferenceEquals(cache, base_data)) return;
 
                         start_time = base_teend_data.start_timer;
                         end_time = base_teend_data.end_timer;
@@ -466,6 +474,7 @@ namespace Module.Charting
                 else if (base_teend_data.code.releated_market_security.Equals(Weldalio.Core.releated_securites.sz_small_market)) section_field = Weldalio.Core.QuoteFields.zxb_contribution;
                 var rsp9 = await DataCenterExtension.RequestContributionV2(NewProtocol.DataCenter, base_teend_data.code.releated_market_security, QuoteFields.cyb_contribution.FieldID, "A", 0, 0, cycle_start_time, cycle_end_time, new Weldalio.Core.QuoteField[] { section_field, QuoteFields.rise_percentage, QuoteFields.security_name, QuoteFields.transaction_volume, QuoteFields.industry });
                 ContributionReplyData data = new ContributionReplyData(rsp9);
+                if (!ReferenceEquals(cache, base_data)) return;
                 foreach (Dictionary<Weldalio.Core.Field, FieldValue> record in data.data)
                 {
                     // The list is scanned for the row whose full code matches this stock; if none

@@ -59,7 +59,8 @@ namespace Weldalio.Widgets
         
         /// <summary>
         /// Clears the grid and rebuilds it for the given data. For stocks, the async branches add
-        /// cells after this method returns, so cells can arrive in any order.
+        /// cells after this method returns, so cells can arrive in any order; a branch stops once
+        /// a later call has replaced cache.
         /// </summary>
         public void set_data(base_statistic_data base_data)
         {
@@ -269,6 +270,7 @@ namespace Weldalio.Widgets
 				industry_code, data.period, count,
                 get_end_time_by_period(data.end_timer, data.period), new List<QuoteField>() { QuoteFields.close }, data.right_opt);
             var trend_data2 = await Task.Run(() => new CandleReplyDataV2(rsp2_v2, data.period));
+            if (!ReferenceEquals(cache, data)) return;
             handle_candle_industry_rate_data_requestor(trend_data2);
         }
 
@@ -296,10 +298,12 @@ namespace Weldalio.Widgets
 				    data.code.GetReleatedMarketSecurity(), data.period, count,
                     get_end_time_by_period(data.end_timer, data.period), new List<QuoteField>() { QuoteFields.close }, data.right_opt);
                 var trend_data2 = await Task.Run(() => new CandleReplyDataV2(rsp2_v2, data.period));
+                if (!ReferenceEquals(cache, base_data)) return;
                 handle_candle_data_requestor(trend_data2);
 
                 // Industry lookup runs only after the market comparison has been added.
                 var rsp_v2_dustry = await NewProtocol.DataCenter.RequestIndustryNameV2(new[] { data.code });
+                if (!ReferenceEquals(cache, base_data)) return;
                 var industry_info = rsp_v2_dustry.AsString();
                 handle_candle_industry_data_requestor(data, industry_info);
             }
@@ -349,14 +353,16 @@ namespace Weldalio.Widgets
 
         /// <summary>
         /// Adds the turnover cell from outstanding shares. The column is 1 when the contribution
-        /// cell occupies (6,0), and 0 otherwise. Exactly one 换手 cell is added on every path that
-        /// returns normally.
+        /// cell occupies (6,0), and 0 otherwise. Exactly one 换手 cell is added, unless a later
+        /// set_data has replaced cache meanwhile.
         /// </summary>
         async Task DoStockTrendOutstandingSharesData(Security code, bool is_has_security)
         {
+            var requested = cache;
             RealtimeReplyData rev = new RealtimeReplyData(
 				await NewProtocol.DataCenter.RequestRealtimeV2(
 					code, new List<QuoteField>() { QuoteFields.latest, QuoteFields.outstanding_shares}));
+            if (!ReferenceEquals(cache, requested)) return;
             
 			int mark = 0;
             if (is_has_security) mark = 1;
@@ -414,6 +420,7 @@ namespace Weldalio.Widgets
                 var rsp_v2 = await NewProtocol.DataCenter.RequestTrendV2(
 					data.code.GetReleatedMarketSecurity(), "0", new QuoteField[] { QuoteFields.latest });
                 var trend_data = await Task.Run(() => new TrendReplyData(rsp_v2));
+                if (!ReferenceEquals(cache, base_data)) return;
 
                 DateTime start = data.start_timer, end = data.end_timer;
                 double begin_value = double.NaN, end_value = double.NaN;
@@ -445,6 +452,7 @@ namespace Weldalio.Widgets
 
                 
                 var rsp_v2_dustry = await NewProtocol.DataCenter.RequestIndustryNameV2(new[] { data.code });
+                if (!ReferenceEquals(cache, base_data)) return;
                 var industy_info = rsp_v2_dustry.AsString();
 
                 // Same reply format as the candle path: the industry code sits in field 2 after
@@ -463,6 +471,7 @@ namespace Weldalio.Widgets
                     {
                         var rsp_v2_dustry_my = await NewProtocol.DataCenter.RequestTrendV2(industry_code, "0", new QuoteField[] { QuoteFields.latest });
                         var trend_data_my = await Task.Run(() => new TrendReplyData(rsp_v2_dustry_my));
+                        if (!ReferenceEquals(cache, base_data)) return;
 
                         DateTime start_my = data.start_timer, end_my = data.end_timer;
                         double begin_value_my = double.NaN, end_value_dustys = double.NaN;
@@ -517,6 +526,7 @@ namespace Weldalio.Widgets
                     QuoteFields.transaction_volume,
                     QuoteFields.industry,
                 });
+                if (!ReferenceEquals(cache, base_data)) return;
                 var rev_v2_client = rsp_v2_client;
                 // A bad reply still fills (6,0) with "--".
                 if (rev_v2_client.IsBad)
@@ -555,6 +565,7 @@ namespace Weldalio.Widgets
 
             // Awaited so the turnover cell is added before the price cells below.
             await DoStockTrendOutstandingSharesData(data.code, is_all_share_index);
+            if (!ReferenceEquals(cache, base_data)) return;
             bar.title_label.Content = data.name + "  " + data.code.Code.ToString() + "  个股分时区间统计";
             if (data.code.Market.IsOneOf(Markets.IndexFuture, Markets.ShangHaiFutures, Markets.DaLianFutures, Markets.ZhengZhouFutures, Markets.ForeignFutures))
             {
