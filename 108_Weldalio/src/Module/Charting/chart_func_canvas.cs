@@ -223,10 +223,10 @@ namespace Module.Charting
                 bool isHide = false;
                 if (last_label != null)
                 {
-                    // A label overlaps when it starts strictly inside the previous label's span.
+                    // A label overlaps when it starts at or inside the previous label's span.
                     // last_x stays at the first label of the stack, while last_right_x moves to
                     // each new stacked label's right edge.
-                    if (x < last_right_x && x > last_x)
+                    if (x < last_right_x && x >= last_x)
                     {
                         // hide_count is 1 after a stack's first label, so at most three labels are
                         // stacked. Later overlapping points are skipped without using up a pooled

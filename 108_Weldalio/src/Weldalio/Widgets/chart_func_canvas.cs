@@ -211,10 +211,10 @@ namespace Weldalio.Widgets
                     {
                         if (prelabel != null)
                         {
-                            // The point overlaps the current group when its x falls strictly
-                            // inside the span [min_x, max_x]. Each chained label extends the span
+                            // The point overlaps the current group when its x falls at or
+                            // inside the span [min_x, max_x). Each chained label extends the span
                             // by one label width.
-                            if (x < max_x && x > min_x)
+                            if (x < max_x && x >= min_x)
                             {
                                 // A group holds at most three labels. Further overlapping points
                                 // are dropped without using a label slot, and the span is not
