@@ -121,7 +121,8 @@ namespace Module.DiscoveryWidget
                 tag_dock_panel.AddElement(tag, item.Key - 1, 0);
             }
             tag_dock_panel.Margin = new Thickness(0, 10, 0, 0);
-            (tag_dock_panel.Children[0] as PageTag).IsChecked = true;
+            if (tag_dock_panel.Children.Count != 0)
+                (tag_dock_panel.Children[0] as PageTag).IsChecked = true;
             tabControl.Margin = new Thickness(0, 10, 0, 0);
             tabControl.SetBackgroundKey(BrushKeys.Transparent);
             tabControl.SelectedIndex = 0;
@@ -142,9 +143,9 @@ namespace Module.DiscoveryWidget
                 return;
             }
             WebAppItem item;
+            string url = tb_url.Text;
             try
             {
-                string url = tb_url.Text;
                 if (!url.StartsWith("http://") && !url.StartsWith("https://"))
                 {
                     url= ("http://" + url);
@@ -164,7 +165,7 @@ namespace Module.DiscoveryWidget
             item = new WebAppItem
             {
                 name = string.IsNullOrEmpty(tb_name.Text.Trim()) ? tb_url.Text : tb_name.Text,
-                Url = tb_url.Text,
+                Url = url,
                 thumbnail = WebIcon.DefaultBrowser,
                 apptype = -1
             };
@@ -276,9 +277,9 @@ namespace Module.DiscoveryWidget
             {
                 Button btn = sender as Button;
                 WebAppItem app = btn.Tag as WebAppItem;
-                // The button's caption is its state: "添加" means not yet added, and any other
-                // caption is treated as added and triggers a remove.
-                if (add.Content.ToString() == "添加")
+                // The button's caption is its state: "取消添加" means added and triggers a remove,
+                // and any other caption is treated as not yet added.
+                if (add.Content.ToString() != "取消添加")
                 {
                     // Only adding is capped; removing is always allowed.
                     if (WebAppsData.appList.Count >= this.max_count)

@@ -78,11 +78,10 @@ namespace Weldalio.Widgets
                     return;
                 }
 
+                // A missing scheme is filled in as http, for this check and for the stored Url.
+                string prifex = this.tb_url.Text;
                 try
                 {
-                    // A missing scheme is filled in as http only for this check; the stored Url
-                    // below is still the text exactly as typed.
-                    string prifex = this.tb_url.Text;
                     if (!prifex.StartsWith("http://") && !prifex.StartsWith("https://"))
                         prifex = "http://" + prifex;
 
@@ -114,7 +113,7 @@ namespace Weldalio.Widgets
                 var item = new WebAppItem()
                 {
                     name = string.IsNullOrEmpty(tb_name.Text.Trim()) ? tb_url.Text : tb_name.Text,
-                    Url = tb_url.Text,
+                    Url = prifex,
                     thumbnail = WebIcon.DefaultBrowser,
                     apptype = -1,
                 };
@@ -178,7 +177,8 @@ namespace Weldalio.Widgets
             }
 
             this.tag_dock_panel.Margin = new Thickness(0, 10, 0, 0);
-            (this.tag_dock_panel.Children[0] as PageTag).IsChecked = true;
+            if (this.tag_dock_panel.Children.Count != 0)
+                (this.tag_dock_panel.Children[0] as PageTag).IsChecked = true;
             tab_page.Margin = new Thickness(0, 10, 0, 0);
             tab_page.SetBackgroundKey(BrushKeys.Transparent);
             tab_page.SelectedIndex = 0;
