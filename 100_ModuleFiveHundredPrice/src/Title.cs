@@ -43,7 +43,7 @@ namespace Module.FiveHundredPrice
             {
                 IndexLab.Width = 40;
                 DetailLab.Width = 40;
-                double temp = (this.ActualWidth - 80) / 2;
+                double temp = System.Math.Max(0, (this.ActualWidth - 80) / 2);
                 PriceLab.Width = temp;
                 CountLab.Width = temp;
             };
