@@ -66,7 +66,7 @@ namespace Module.TransactionDetails
             this.maskLab.Width = 80;
             // Example: ActualWidth 300 gives 80 for the volume cell and (300 - 80) / 2 = 110 each
             // for time and price.
-            double w = (this.ActualWidth - 80) / 2;
+            double w = System.Math.Max(0, (this.ActualWidth - 80) / 2);
             this.timeLab.Width = w;
             this.priceLab.Width = w;
         }

@@ -40,13 +40,12 @@ namespace Module.FiveHundredPrice
             DetailLab.SetBorderBrushKey("Brush.GridLine");
             CountLab.SetForegroundKey("Brush.Macro");
             // Index and detail get a fixed 40 each and the rest is split in half. Example: width
-            // 300 gives 110 each. This assumes ActualWidth is at least 80, otherwise the computed
-            // width is negative.
+            // 300 gives 110 each; below 80 wide they get 0.
             this.SizeChanged += (sender, e) =>
             {
                 IndexLab.Width = 40;
                 DetailLab.Width = 40;
-                double temp = (this.ActualWidth - 80) / 2;
+                double temp = Math.Max(0, (this.ActualWidth - 80) / 2);
                 PriceLab.Width = temp;
                 CountLab.Width = temp;
             };

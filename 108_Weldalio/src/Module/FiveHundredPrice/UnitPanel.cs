@@ -93,7 +93,7 @@ namespace Module.FiveHundredPrice
             {
                 IndexLab.Width = 40;
                 DetailLab.Width = 40;
-                var tem1 = (this.ActualWidth - 80) / 2;
+                var tem1 = Math.Max(0, (this.ActualWidth - 80) / 2);
                 PriceLab.Width = tem1;
                 CountLab.Width = tem1;
             };
