@@ -255,9 +255,8 @@ namespace Module.MoneyMakingEffect
                 ContinuitySumData.Text = data.data.lbgs;
                 yestodayPercentCountData.Text = !string.IsNullOrEmpty(data.data.zrztgs) ? data.data.zrztgs : "--";
                 yestodayPercentCountLowerData.Text = !string.IsNullOrEmpty(data.data.zrdtgs) ? data.data.zrdtgs : "--";
-                // Calling ToString on a null jrfb throws, and the catch then leaves both rates as
-                // they were.
-                if (!string.IsNullOrEmpty(data.data.jrfb.ToString()) && data.data.jrfb.ToString() != ("--"))
+                // A null or empty jrfb shows "--" in place of a rate.
+                if (!string.IsNullOrEmpty(data.data.jrfb) && data.data.jrfb != ("--"))
                 {
                     // Rounds to four decimals before scaling, for example "0.723456" becomes
                     // 0.7235, then 72.35%.
@@ -268,7 +267,7 @@ namespace Module.MoneyMakingEffect
                     TodayUpperSuccessData.Text = "--";
                 }
 
-                if (!string.IsNullOrEmpty(data.data.zrfb.ToString()) && data.data.zrfb.ToString() != "--")
+                if (!string.IsNullOrEmpty(data.data.zrfb) && data.data.zrfb != "--")
                 {
                     YestodaySuccessData.Text = (Convert.ToDouble(Convert.ToDouble(data.data.zrfb).ToString("F4")) * 100).ToString("F2") + "%";
                 }
