@@ -99,9 +99,9 @@ namespace Module.NotificationCenter
             // This row sends Notify2Jiepan and listens for JiepanToNotify.
             if (type.Equals(NotificationType.REAL_TIME_ANALYSIS))
             {
-                // Static event: every REAL_TIME_ANALYSIS row built adds its own handler, and none
-                // is ever removed.
-                NotificationManager.NotifyUI += async (sender, e) =>
+                // Static event: each REAL_TIME_ANALYSIS row adds its handler while loaded and
+                // removes it when unloaded.
+                void OnNotifyUI(object sender, NotifyUiArgs e)
                 {
                     if (e.UiPath == "JiepanToNotify") //发现解盘状态改变，则消息窗口勾选也改变
                     {
@@ -112,6 +112,16 @@ namespace Module.NotificationCenter
                             PopuWindowCheck.IsChecked = e.IsChecked;//改变解盘值
                         }
                     }
+                }
+
+                Loaded += (sender, e) =>
+                {
+                    NotificationManager.NotifyUI -= OnNotifyUI;
+                    NotificationManager.NotifyUI += OnNotifyUI;
+                };
+                Unloaded += (sender, e) =>
+                {
+                    NotificationManager.NotifyUI -= OnNotifyUI;
                 };
             }
 
