@@ -263,10 +263,9 @@ namespace Module.PriceVolumeDistribution
         }
         public void security_request_data()
         {
+            // request_code_name requests the distribution once the name and previous close are
+            // set.
             this.request_code_name();
-            // Both calls are async void and run concurrently; neither waits for the other to
-            // finish.
-            this.request_price_distribution_data();
         }
 
         public async void request_price_distribution_data()//请求价量分布的数据,并填充之
@@ -415,6 +414,7 @@ namespace Module.PriceVolumeDistribution
                     dr[BIDDING_RATIO] = value1;
                 }
             }
+            _is_first_init = false;
         }
 
         public async void request_code_name()//请求量频对应的证券名称
@@ -425,6 +425,7 @@ namespace Module.PriceVolumeDistribution
             // If the security is absent, the title and previous close keep their old values.
             if (reply_data.data.ContainsKey(_security) == false)
             {
+                this.request_price_distribution_data();
                 return;
             }
             code_name = reply_data.data[_security][QuoteFields.security_name].ValueAsString();
@@ -438,6 +439,7 @@ namespace Module.PriceVolumeDistribution
                 reply_data.data[_security][QuoteFields.latest].TryValueAsDouble(out _lastest_price);
             }
             txt_title.Text = code_name + " " + _security.Code.ToString() + " 价量分布"; ;//在标题上显示股票代码以及名称
+            this.request_price_distribution_data();
         }
         private void init_page()
         {
