@@ -299,6 +299,7 @@ namespace Module.SecurityGrid
             // nothing.
             if (m_seperator.IsOpen==false)
                 {
+                AssociatedObject.Cursor = Cursors.Arrow;
                 return;
                 }
             object matched = null;
@@ -384,7 +385,7 @@ namespace Module.SecurityGrid
                                 is_can_change = false;
                                 }
                         }
-                    if (is_can_change && parent_module.sort_field == QuoteFields.zero)
+                    if (is_can_change && parent_module.sort_field == QuoteFields.zero && sort_type != SelfStockSortType.Change)
                         {
                         if (!(dragsecurity.IsBad) && !(hover_security.IsBad))
                             {

@@ -320,6 +320,7 @@ namespace Weldalio.Widgets
             // A closed marker means no valid target was shown, so nothing is moved.
             if ( !m_seperator.IsOpen  )
             {
+                AssociatedObject.Cursor = Cursors.Arrow;
                 return;
             }
             object data_index = null;//这个index是最后放置上去那个元素的索引
@@ -407,7 +408,7 @@ namespace Weldalio.Widgets
                     }
 
                     //Sort order is "SelfStock"
-                    if( is_can_change && parent_module.sort_field == QuoteFields.zero )
+                    if( is_can_change && parent_module.sort_field == QuoteFields.zero && sort_type != SelfStockSortType.CurrentSort )
                     {
                         if ( !Security.IsNullOrBad(dragsecurity) && !Security.IsNullOrBad(security) )
                         {
