@@ -515,7 +515,6 @@ namespace Module.SecurityGrid
                 await populate_grid_on_view_change(data_table, Fields, true, dataTable.Rows.Count, type_params: HandleFieldParams.get_parameter_by_weldalio_func(weldalio_func, is_main_follow_link, 1));        
 
             step_count = 0;
-            int countNoEffective = 0;
             not_insert_empty_data_before_populate = false;
             List<Security> _validtrants = new List<Security>();
             Dictionary<Security, Dictionary<Field, FieldValue>> cachedata = new Dictionary<Security, Dictionary<Field, FieldValue>>();
@@ -528,8 +527,8 @@ namespace Module.SecurityGrid
             {
                 cachedata = dic_result;
             }
-            // Counts rows ahead of mStockSecurity in enumeration order. If it is absent,
-            // step_count ends as the full count of rows.
+            // Counts the rows with effective data ahead of mStockSecurity in enumeration order. If
+            // it is absent, step_count ends as the full count of those rows.
             foreach (var item in cachedata)
             {
                 if ((Security)item.Key == mStockSecurity.Security)
@@ -538,11 +537,6 @@ namespace Module.SecurityGrid
                 }
                 step_count += 1;
             }
-            countNoEffective = (NoEffectiveSecurity != null && NoEffectiveSecurity.Count() > 0) ? NoEffectiveSecurity.Count() : 0;
-            // The loop counted only kept rows, yet the non-effective count is subtracted as well,
-            // so step_count can go negative when many rows lack data. Example: match at kept
-            // position 3 with 5 non-effective rows gives -2.
-            step_count -= countNoEffective;
         }
         public async Task SetScrollToSpecifyIndex(Security MainSelect, int viewrows, Func<Task<List<Security>>> GetSortArgs)
         {
@@ -566,8 +560,7 @@ namespace Module.SecurityGrid
 
             step_count = 0;
             not_insert_empty_data_before_populate = false;
-            // Same positional count as the double overload, over dic_result unfiltered and with no
-            // non-effective adjustment.
+            // Same positional count as the double overload, but over dic_result unfiltered.
             foreach (var item in dic_result)
             {                
                 if ((Security)item.Key == mStockSecurity.Security)
