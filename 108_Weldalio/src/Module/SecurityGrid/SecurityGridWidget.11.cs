@@ -128,7 +128,7 @@ namespace Module.SecurityGrid
                     // is sorted.
                     SortArgs temy_sort_args = new SortArgs(0, securities.Count, sort_order_type, sort_field);
                     IEnumerable<DataResponseV2> datas = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(securities, temy_sort_args);
-                    SortedCollectionReplyData data = new SortedCollectionReplyData(datas, sort_args);
+                    SortedCollectionReplyData data = new SortedCollectionReplyData(datas, temy_sort_args);
                     handle_multistock_request(data);
                 }
                 else if (_block == Blocks.china_hongkong_compare && sort_field.Equals(QuoteFields.AH_PREMIUM))
@@ -159,7 +159,7 @@ namespace Module.SecurityGrid
                         _local_securities = securitys;
                         SortArgs sort_args1 = new SortArgs(0, securitys.Count, sort_order_type, sort_field);
                         IEnumerable<DataResponseV2> datas = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(securitys, sort_args1);
-                        SortedCollectionReplyData data = new SortedCollectionReplyData(datas, sort_args);
+                        SortedCollectionReplyData data = new SortedCollectionReplyData(datas, sort_args1);
                         handle_multistock_request(data);
 
                     }
@@ -183,7 +183,7 @@ namespace Module.SecurityGrid
                         // portview_size rows.
                         SortArgs sort_args1 = new SortArgs(this.visible_begin, this.manager.portview_size, this.sort_order_type, temp_field);
                         IEnumerable<DataResponseV2> datas = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(securitys, sort_args1);
-                        SortedCollectionReplyData data = new SortedCollectionReplyData(datas, sort_args);
+                        SortedCollectionReplyData data = new SortedCollectionReplyData(datas, sort_args1);
                         handle_multistock_request(data);
                     }
                     else if (_block == Blocks.industry_type)
