@@ -296,7 +296,7 @@ namespace Module.SecurityGrid {
                     + (sort_order_type == SortOrder.Descending ? "↓" : "↑");
                 }
                 bratenor_header_sorting(field, sort_order_type, field.GetFieldDisplayName());
-                sort_field = clicked_column_header.Tag as Field;
+                sort_field = QuoteFields.JLR_NEW.Equals(clicked_column_header.Tag as Field) ? QuoteFields.zxjlr : clicked_column_header.Tag as Field;
                 // In statistics mode the sort is applied in place at the current position rather
                 // than jumping to the top, and the second part is re-anchored.
                 if (MainAndFollow != null && weldalio_func == weldalio_function.stock_all_statistics) {
