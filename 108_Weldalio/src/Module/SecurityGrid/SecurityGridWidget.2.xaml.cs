@@ -94,7 +94,7 @@ namespace Module.SecurityGrid {
 				var securities = fa;
 				var new_sort_arg = new SortArgs(0, securities.Count, this.sort_order_type, this.sort_field);
 				var response = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(securities, new_sort_arg);
-				var reply = new SortedCollectionReplyData(response, sort_arg);
+				var reply = new SortedCollectionReplyData(response, new_sort_arg);
 				this.handle_goto_security_list(reply.securities);
 			}
 			else if (this._block == Blocks.china_hongkong_compare && this.sort_field.Equals(QuoteFields.AH_PREMIUM)) {
@@ -119,7 +119,7 @@ namespace Module.SecurityGrid {
 				var securities = fa;
 				var sortarg = new SortArgs(0, securities.Count, sort_order_type, sort_field);
 				var response = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(securities, sortarg);
-				var reply = new SortedCollectionReplyData(response, sort_arg);
+				var reply = new SortedCollectionReplyData(response, sortarg);
 				this.handle_goto_security_list(reply.securities);
 			}
 			else if (this._block == Blocks.china_hongkong_compare && (int)this.sort_field.FieldID < 0) {
@@ -144,7 +144,7 @@ namespace Module.SecurityGrid {
 				// at visible_begin and taking portview_size rows.
 				var sortarg = new SortArgs(this.visible_begin, (short)this.manager.portview_size, this.sort_order_type, sort_field);
 				var response = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(securities, sortarg);
-				var reply = new SortedCollectionReplyData(response, sort_arg);
+				var reply = new SortedCollectionReplyData(response, sortarg);
 				this.handle_goto_security_list(reply.securities);
 			}
 
