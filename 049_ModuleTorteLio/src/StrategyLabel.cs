@@ -134,8 +134,8 @@ namespace Module.TorteLio
         }
 
         /// <summary>
-        /// Hides any window opened earlier by this label before opening a new one, so only its
-        /// latest backtest window is visible.
+        /// Closes any window opened earlier by this label before opening a new one, so only its
+        /// latest backtest window is open.
         /// </summary>
         void popup_news_window(string url)
         {
@@ -145,7 +145,7 @@ namespace Module.TorteLio
                 WeldalioWindow sg_parent = Helpers.get_nearest_parent_with_type<WeldalioWindow>(m_browser);
 
                 if (sg_parent != null && sg_parent.IsVisible)
-                    sg_parent.Hide();
+                    sg_parent.Close();
             }
 
             if (ie6_image != null)
@@ -153,7 +153,9 @@ namespace Module.TorteLio
                 WeldalioWindow sg_parent = Helpers.get_nearest_parent_with_type<WeldalioWindow>(ie6_image);
 
                 if (sg_parent != null && sg_parent.IsVisible)
-                    sg_parent.Hide();
+                    sg_parent.Close();
+                if (sg_parent != null)
+                    sg_parent.Content = null;
             }
 
             WeldalioWindow weldalio_window = new WeldalioWindow(false, false)

@@ -80,20 +80,22 @@ namespace Module.TorteLio
 
         void popup_news_window(string url)
         {
-            // Hide any window opened earlier from this panel before opening a new one. Each call
+            // Close any window opened earlier from this panel before opening a new one. Each call
             // replaces m_browser, so only the most recent browser window is tracked.
             if (m_browser != null)
             {
                 WeldalioWindow owner = m_browser.get_nearest_parent_with_type<WeldalioWindow>();
                 if (owner != null && owner.IsVisible)
-                    owner.Hide();
+                    owner.Close();
             }
 
             if (ie6_image != null)
             {
                 WeldalioWindow owner = ie6_image.get_nearest_parent_with_type<WeldalioWindow>();
                 if (owner != null && owner.IsVisible)
-                    owner.Hide();
+                    owner.Close();
+                if (owner != null)
+                    owner.Content = null;
             }
 
             WeldalioWindow window = new WeldalioWindow(false, false)

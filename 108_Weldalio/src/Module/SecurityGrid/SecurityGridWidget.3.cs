@@ -30,27 +30,28 @@ namespace Module.SecurityGrid {
 
         private void popup_news_window(string url)
         {
-            // The browser window and the IE6 image window share one cached window field; the first
-            // one found is reused, so the previous popup is hidden before a new one opens.
+            // The window holding the browser or the IE6 image is looked up on each call, so the
+            // previous popup is closed before a new one opens. The widget's window field keeps the
+            // grid's own window.
             if (m_browser != null)
             {
-                if (window == null)
-                    window = WeldalioWindow.GetParentWindow(m_browser);
+                var popup_window = WeldalioWindow.GetParentWindow(m_browser);
 
-                if (window != null && window.IsVisible)
+                if (popup_window != null && popup_window.IsVisible)
                 {
-                    window.Hide();
+                    popup_window.Close();
                 }
             }
 
             if (ie6_image != null)
             {
-                if (window == null)
-                    window = WeldalioWindow.GetParentWindow(ie6_image);
+                var popup_window = WeldalioWindow.GetParentWindow(ie6_image);
 
-                if (window != null && window.IsVisible)
+                if (popup_window != null)
                 {
-                    window.Hide();
+                    if (popup_window.IsVisible)
+                        popup_window.Close();
+                    popup_window.Content = null;
                 }
             }
 

@@ -111,8 +111,8 @@ namespace Weldalio.Widgets
         private Image ie6_image;
         private Button lookup;
         /// <summary>
-        /// Hides any window opened earlier by this label before creating a new one, so only one
-        /// report window stays visible at a time. Earlier windows are hidden, not closed.
+        /// Closes any window opened earlier by this label before creating a new one, so only one
+        /// report window stays open at a time.
         /// </summary>
         private void popup_news_window(string url)
         {
@@ -121,16 +121,18 @@ namespace Weldalio.Widgets
                 var w = WeldalioWindow.GetParentWindow(m_browser);
                 if (w != null && w.IsVisible)
                 {
-                    w.Hide();
+                    w.Close();
                 }
             }
 
             if (ie6_image != null)
             {
                 var w = WeldalioWindow.GetParentWindow(ie6_image);
-                if (w != null && w.IsVisible)
+                if (w != null)
                 {
-                    w.Hide();
+                    if (w.IsVisible)
+                        w.Close();
+                    w.Content = null;
                 }
             }
 
