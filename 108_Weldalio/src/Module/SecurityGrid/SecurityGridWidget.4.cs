@@ -48,11 +48,12 @@ namespace Module.SecurityGrid
                 {
                     // Items are built only while the menu is empty. After the first opening only
                     // the visibility updates below run.
-                    if (ContextMenu.Items.Count == 0)
+                    bool build_items = ContextMenu.Items.Count == 0;
                     {
                         if (!IsMiniApp)
                         {
-                            SupplyNormalContextMenu();
+                            if (build_items)
+                                SupplyNormalContextMenu();
                             // The share item exists only for non-futures grids, so it is touched
                             // only there. It shows for the favourites block and for user-created
                             // block groups.
@@ -71,7 +72,8 @@ namespace Module.SecurityGrid
                         }
                         else
                         {
-                            SupplyMiniAppContextMenu();
+                            if (build_items)
+                                SupplyMiniAppContextMenu();
                             if (!IsFuture)
                             {
                                 //板块股分享
@@ -120,7 +122,8 @@ namespace Module.SecurityGrid
                             UpOrDownVis = Visibility.Visible;
                     }
 
-                    this.set_down_item.Visibility = this.set_top_item.Visibility = UpOrDownVis;
+                    if (!IsMiniApp)
+                        this.set_down_item.Visibility = this.set_top_item.Visibility = UpOrDownVis;
                     // Mini-app menus never create StockDelMenu, hence the guard.
                     if (!IsMiniApp && StockDelMenu != null)
                         StockDelMenu.Visibility = this._block.isBlockStockId ? Visibility.Visible : Visibility.Collapsed;
