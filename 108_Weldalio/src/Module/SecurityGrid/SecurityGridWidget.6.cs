@@ -82,13 +82,12 @@ namespace Module.SecurityGrid
                         extrend_cell_popup.Placement = PlacementMode.Left;
                         // Activating the application window closes any open cell tip, so a stale
                         // tip cannot stay on screen.
-                        ConsoleCommands.app_window_active_command.command_binding.Executed += (sender, e) =>
+                        ConsoleCommands.app_window_active_command.command_binding.Executed += on_app_window_active;
+                        Unloaded += (s, a) => ConsoleCommands.app_window_active_command.command_binding.Executed -= on_app_window_active;
+                        Loaded += (s, a) =>
                         {
-                            if (extrend_cell_popup.IsOpen)
-                            {
-                                ExtrendPopupTimer.Stop();
-                                extrend_cell_popup.IsOpen = false;
-                            }
+                            ConsoleCommands.app_window_active_command.command_binding.Executed -= on_app_window_active;
+                            ConsoleCommands.app_window_active_command.command_binding.Executed += on_app_window_active;
                         };
                         ExtrendPopupTimer.Tick += (sender, e) =>
                         {
@@ -120,6 +119,14 @@ namespace Module.SecurityGrid
                 }
             }
             return false;
+        }
+        private void on_app_window_active(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (extrend_cell_popup.IsOpen)
+            {
+                ExtrendPopupTimer.Stop();
+                extrend_cell_popup.IsOpen = false;
+            }
         }
         private void SetWindowRect(string wid, string heig)
         {
@@ -385,7 +392,7 @@ namespace Module.SecurityGrid
             // instead of the partial data.
             if (is_reply_sorted_collection && local_securities != null && data.Count != local_securities.Count)
             {
-                handle_go_to_quotation_page(this.block, _local_securities);
+                handle_go_to_quotation_page(block, _local_securities);
                 return;
             }
             handle_go_to_quotation_page(block, data);
@@ -726,7 +733,7 @@ namespace Module.SecurityGrid
                             e.Handled = true;
                             return;
                         }
-                        else if (MainAndFollow.Item1 && !MainAndFollow.Item2)//滚动到底部
+                        else if (MainAndFollow.Item1 && MainAndFollow.Item2)//滚动到底部
                         {
                             // The Math.Max clamp keeps the scrollbar value at 0 or above when
                             // visible_begin is smaller than step_count.
