@@ -28,9 +28,10 @@ namespace Module.SecurityGrid {
                     if ((_sort_field).Equals(QuoteFields.zero)
                         && SelfStockManager.instance.sort_type == SelfStockSortType.序号排序) {
                         showcombo = true;
-                        // restore_combo is used here before the null check below, so it has to
-                        // exist whenever this branch is reached.
-                        restore_combo.Content = sort_setting;
+                        // restore_combo may not exist yet, so its content is set only when it does.
+                        if (restore_combo != null) {
+                            restore_combo.Content = sort_setting;
+                        }
                     }
                     if (restore_combo != null) {
                         restore_combo.Visibility = showcombo ? Visibility.Visible : Visibility.Collapsed;
@@ -313,7 +314,7 @@ namespace Module.SecurityGrid {
             if (string.IsNullOrEmpty(IwencaiParse)) {
                 return new List<Security>();
             }
-            var result = await Globals.HttpGetStringAsync(string.Format("http://stockquery.example/i/index/index/app/19/?num=600&query={0}&stock_suffix=number", IwencaiParse));
+            var result = await Globals.HttpGetStringAsync(string.Format("http://stockquery.example/i/index/index/app/19/?num=600&query={0}&stock_suffix=number", Uri.EscapeDataString(IwencaiParse)));
             try {
                 Newtonsoft.Json.Linq.JObject json = Newtonsoft.Json.Linq.JObject.Parse(result);
                 Newtonsoft.Json.Linq.JToken temp = json["result"];
@@ -426,11 +427,10 @@ namespace Module.SecurityGrid {
                         }
                     }
                 }
-                // Second page of the same sorted board, starting at 10000 with up to 9999 rows,
-                // taken after the first request of 9999 rows from 0. Row 9999 falls between the
-                // two pages and is never read, and a board with more than 19999 members is cut
-                // off.
-                args1 = new SortArgs(10000, 9999, SortOrder.Ascending, QuoteFields.sign);
+                // Second page of the same sorted board, starting at 9999 with up to 9999 rows,
+                // right after the first request of 9999 rows from 0. A board with more than
+                // 19998 members is cut off.
+                args1 = new SortArgs(9999, 9999, SortOrder.Ascending, QuoteFields.sign);
                 reply = await Weldalio.Core.DataCenterExtension.RequestSortedCollectionV2(NewProtocol.DataCenter, blk.id, args1);
                 replyData = new Weldalio.Core.SortedCollectionReplyData(reply, args1);
                 if (replyData.securities.Count != 0) {

@@ -386,9 +386,9 @@ namespace Weldalio.Widgets
             {
                 return new List<Security>();
             }
-            // The query text is appended as given, so the caller must pass it already URL-encoded.
-            // At most 600 results are requested.
-            string response = await Globals.HttpGetStringAsync("http://zx.stockquery.example/i/index/index/app/19/?num=600&query=" + IwencaiParse + "&stock_suffix=number");
+            // The query text is URL-encoded into the query string. At most 600 results are
+            // requested.
+            string response = await Globals.HttpGetStringAsync("http://zx.stockquery.example/i/index/index/app/19/?num=600&query=" + Uri.EscapeDataString(IwencaiParse) + "&stock_suffix=number");
             try
             {
                 Newtonsoft.Json.Linq.JObject jsonData = Newtonsoft.Json.Linq.JObject.Parse(response);
