@@ -26,8 +26,8 @@ namespace Module.SecurityGrid {
         private void DataGrid_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e) {
             DataGridTextColumn col = e.Column as DataGridTextColumn;
             foreach (var kk in DisableColums) {
-                var temp = DisableColums;
-                if (object.ReferenceEquals(temp, kk)) {
+                var temp = col;
+                if (object.ReferenceEquals(temp, kk.Value)) {
                     return;
                 }
             }
