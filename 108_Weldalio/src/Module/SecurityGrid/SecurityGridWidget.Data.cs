@@ -142,7 +142,7 @@ namespace Module.SecurityGrid
                     UpdateSecurityLabel?.Invoke(_local_securities.Count, _block);
                     if (weldalio_func == weldalio_function.RISE_STATISTICS)
                         GetRisePercentage(true);
-                    done_realy_data(_local_securities.GetRange(visible_begin, Math.Max(0, Math.Min(_local_securities.Count - visible_begin, count))));
+                    done_realy_data(_local_securities.GetRange(Math.Min(visible_begin, _local_securities.Count), Math.Max(0, Math.Min(_local_securities.Count - visible_begin, count))));
                     return;
                 }
                 var block_reply = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(block_securities, grid_sort_args);
@@ -220,7 +220,7 @@ namespace Module.SecurityGrid
                 {
                     // Local fields are paged here without a server request; the scroll range
                     // follows the full pool size.
-                    done_realy_data(pool.GetRange(visible_begin, Math.Max(0, Math.Min(pool.Count - visible_begin, count))));
+                    done_realy_data(pool.GetRange(Math.Min(visible_begin, pool.Count), Math.Max(0, Math.Min(pool.Count - visible_begin, count))));
                     set__scrollbar_maxvalue(pool.Count);
                     return;
                 }
@@ -323,7 +323,7 @@ namespace Module.SecurityGrid
                 }
                 if (candidates.Count == 0)
                 {
-                    var collection_args = new SortArgs(visible_begin, count, sort_order_type, sort_field);
+                    var collection_args = new SortArgs(0, visible_begin + count, sort_order_type, sort_field);
                     var collection_response = await NewProtocol.DataCenter.RequestSortedCollectionV2(_block.id, collection_args);
                     candidates = new SortedCollectionReplyData(collection_response, collection_args).securities;
                 }

@@ -105,13 +105,13 @@ namespace Weldalio.Widgets
                         list = await PositionManager.ToSecurities();
                     }
                     // An empty list, whether no branch matched or the chosen source had nothing,
-                    // falls back to the server-sorted collection for the block, starting at
-                    // visible_begin with visible_row_count rows.
+                    // falls back to the server-sorted collection for the block, from the top down
+                    // to the end of the visible page, so the page is cut from the whole ranking.
                     if (list.Count == 0)
                     {
                         // The server request excludes one-stop items and the long-option block.
-                        SortArgs request = new(visible_begin,
-                            visible_row_count,
+                        SortArgs request = new(0,
+                            visible_begin + visible_row_count,
                             sort_order_type,
                             sort_field,
                             ExcludeOption.EXCLUDE_ONE_STOP,

@@ -225,7 +225,7 @@ namespace Weldalio.Widgets
                         SetScrollbarMaxvalue(_local_securities.Count);
                         if (weldalio_func == weldalio_function.stock_rate)
                             GetRisePercentage(true);
-                        done_realy_data(_local_securities.GetRange(visible_begin, Math.Max(0, Math.Min(_local_securities.Count - visible_begin, visible_row_count))));
+                        done_realy_data(_local_securities.GetRange(Math.Min(visible_begin, _local_securities.Count), Math.Max(0, Math.Min(_local_securities.Count - visible_begin, visible_row_count))));
                         // The rows are shown first. Web data is fetched after that, and the early
                         // return prevents the tail from fetching it a second time.
                         await GetWebDataNoSort();
