@@ -158,7 +158,8 @@ namespace Module.SecurityGrid
                 {
                     this.m_board_type = Weldalio.Sdk.board_type.china_hongkong_compare;
                     // This list is requested again whenever the comparison data changes.
-                    china_hongkong_compare_data.instance.receive_data_changed += (sender, e) => { request_securites(); };
+                    china_hongkong_compare_data.instance.receive_data_changed -= on_china_hongkong_compare_changed;
+                    china_hongkong_compare_data.instance.receive_data_changed += on_china_hongkong_compare_changed;
                 }
                 else if (id == Blocks.my_recent)
                 {
@@ -317,6 +318,11 @@ namespace Module.SecurityGrid
             }
         }
 
+        private void on_china_hongkong_compare_changed(object sender, EventArgs e)
+        {
+            request_securites();
+        }
+
         /// <summary>
         /// Same setup as the favourites branch of set_list_head, but with a caller-chosen board
         /// type. This path also listens for scheme grid changes.
@@ -359,17 +365,19 @@ namespace Module.SecurityGrid
         }
 
         /// <summary>
-        /// Used both as the timer tick and as the scheme manager callback. Once columns exist,
-        /// later calls return at the first check, so the columns are built only once. After they
-        /// are built, the timer is stopped and the security list is requested again, because the
-        /// request list depends on the new fields.
+        /// Used both as the timer tick and as the scheme manager callback. Once columns exist and
+        /// the timer is not running, later calls return at the first check, so the columns are
+        /// built only once per board. While the layout is not available, the timer keeps retrying.
+        /// After they are built, the timer is stopped and the security list is requested again,
+        /// because the request list depends on the new fields.
         /// </summary>
         private void CreateColumns(object o, EventArgs e)
         {
-            if (this.data_grid.Columns.Count > 0)
+            if (this.data_grid.Columns.Count > 0 && (ColumnsCreateTimer == null || !ColumnsCreateTimer.IsEnabled))
             {
                 return;
             }
+            if (list_head_scheme_manager.instance.get_items_defs(m_board_type) == null) return;
             CreateCloumns();
             if (ColumnsCreateTimer != null)
                 ColumnsCreateTimer.Stop();
@@ -751,7 +759,7 @@ namespace Module.SecurityGrid
                         this.sort_column_header = null;
                     }
                 }
-                if (_block.Equals(Blocks.my_favourite) && !sort_field.Equals(QuoteFields.zero))
+                if (_block.Equals(Blocks.my_favourite))
                 {
                     update_header(QuoteFields.zero, SortOrder.Descendent);
                 }

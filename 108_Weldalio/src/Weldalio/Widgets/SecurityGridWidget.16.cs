@@ -342,9 +342,9 @@ namespace Weldalio.Widgets
             {
                 if ((value.securities?.Count ?? 0) <= 0)
                 {
-                    // Sorted favourites go back to their natural order (zero field). Other blocks
-                    // fall back to rise_percentage.
-                    if (_block.Equals(Blocks.my_favourite) && !sort_field.Equals(QuoteFields.zero))
+                    // Favourites go back to their natural order (zero field). Other blocks fall back
+                    // to rise_percentage.
+                    if (_block.Equals(Blocks.my_favourite))
                     {
                         if (sort_column_header != null && sort_column_header.Content is TextBlock)
                         {
