@@ -131,34 +131,6 @@ namespace Module.SecurityGrid
 
 			IsVisibleChanged += OnVisibleChanged;
 
-			ConsoleCommands.get_security_args_command.command_binding.Executed += (sender, e) =>
-			{
-				if (!IsVisible) { return; }
-				var results = e.Parameter as KeyboardElfResultCastArgs;
-				// This acts only when the keyboard result has no usable security. It then fills in
-				// the selected row. The row index is offset by visible_begin because the grid
-				// holds only the visible window of rows.
-				if (!results.new_security.IsBad)
-				{
-					return;
-				}
-
-				var index = data_grid.SelectedIndex;
-				if (securities is List<Security> list)
-				{
-					if (index < list.Count && index >= 0)
-					{
-						results.new_security = list[index];
-						results.block = _block;
-						results.index = index + visible_begin;
-						results.order = sort_order_type;
-						results.sort_id = sort_field;
-						results.link_security = _security;
-						results.from_type = where_from_type.SecurityGridWidget;
-					}
-				}
-			};
-
 			data_grid.ColumnHeaderDragDelta += (sender, e) =>
 			{
 				// Frozen columns are released for the whole drag so the header can move across the
@@ -320,7 +292,7 @@ namespace Module.SecurityGrid
 				var text_column = e.Column as DataGridTextColumn;
 				foreach (KeyValuePair<Field, DataGridColumn> entry in DisableColums)
 				{
-					if (Equals(DisableColums, entry))
+					if (Equals(entry.Value, text_column))
 					{
 						return;
 					}
@@ -486,6 +458,7 @@ namespace Module.SecurityGrid
 			if ((bool)e.NewValue)
 			{
 				Weldalio.Sdk.Warn.ResultTriggered += Do_ResultTriggered;
+				ConsoleCommands.get_security_args_command.command_binding.Executed += OnGetSecurityArgsExecuted;
 				handle_nofify_messages();
 				if (!followcode.IsBad)
 				{
@@ -529,9 +502,38 @@ namespace Module.SecurityGrid
 				cache.Clear();
 				SecurityGridReleaseResourceManager.Current.AddQue(this);
 				Weldalio.Sdk.Warn.ResultTriggered -= Do_ResultTriggered;
+				ConsoleCommands.get_security_args_command.command_binding.Executed -= OnGetSecurityArgsExecuted;
 			}
 
 			set_grid_focus();
+		}
+
+		private void OnGetSecurityArgsExecuted(object sender, ExecutedRoutedEventArgs e)
+		{
+			if (!IsVisible) { return; }
+			var results = e.Parameter as KeyboardElfResultCastArgs;
+			// This acts only when the keyboard result has no usable security. It then fills in
+			// the selected row. The row index is offset by visible_begin because the grid
+			// holds only the visible window of rows.
+			if (!results.new_security.IsBad)
+			{
+				return;
+			}
+
+			var index = data_grid.SelectedIndex;
+			if (securities is List<Security> list)
+			{
+				if (index < list.Count && index >= 0)
+				{
+					results.new_security = list[index];
+					results.block = _block;
+					results.index = index + visible_begin;
+					results.order = sort_order_type;
+					results.sort_id = sort_field;
+					results.link_security = _security;
+					results.from_type = where_from_type.SecurityGridWidget;
+				}
+			}
 		}
 
 		private void handle_nofify_messages()

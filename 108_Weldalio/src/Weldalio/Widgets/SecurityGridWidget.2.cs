@@ -139,6 +139,7 @@ namespace Weldalio.Widgets
 
         public Dictionary<Field, DataGridColumn> DisableColums = new Dictionary<Field, DataGridColumn>();
         public HashSet<DataGridColumn> DisableWencaiColumnList = new HashSet<DataGridColumn>();
+        private readonly System.Windows.Input.ExecutedRoutedEventHandler get_security_args_executed;
         private Field all_type_default_sort = QuoteFields.rise_percentage;
 
         private double Columnpadding { get; set; } = 8;
@@ -218,10 +219,11 @@ namespace Weldalio.Widgets
 
             IsVisibleChanged += OnVisibleChanged;
 
-            ConsoleCommands.get_security_args_command.command_binding.Executed += (sender, e) =>
+            get_security_args_executed = (sender, e) =>
             {
-                // Every instance handles this global command. Only a visible grid with no security
-                // already chosen in the args fills in the selected row.
+                // OnVisibleChanged attaches this to the global command while the grid is shown.
+                // Only a visible grid with no security already chosen in the args fills in the
+                // selected row.
                 if (IsVisible == false)
                 {
                     return;

@@ -346,6 +346,7 @@ namespace Weldalio.Widgets
             {
                 PositionManager.PositionChanged += OnPisitionOrSettingChanged;
                 PositionManager.IsEnableHighlightChanged += OnPisitionOrSettingChanged;
+                ConsoleCommands.get_security_args_command.command_binding.Executed += get_security_args_executed;
                 // Messages that arrived while hidden, such as a language switch, are replayed once
                 // the grid becomes visible.
                 handle_nofify_messages();
@@ -382,6 +383,7 @@ namespace Weldalio.Widgets
             {
                 PositionManager.PositionChanged -= OnPisitionOrSettingChanged;
                 PositionManager.IsEnableHighlightChanged -= OnPisitionOrSettingChanged;
+                ConsoleCommands.get_security_args_command.command_binding.Executed -= get_security_args_executed;
                 if (CurrentGridBoardType != null && !list_head_scheme_manager.instance.IsSelfStockBoardType(CurrentGridBoardType.HeadGroupUniqueID))
                 {
                     WindowHelpers.CloseSchemeHeadWindow(this);
