@@ -49,8 +49,7 @@ namespace Module.SecurityGrid
                             fieldName = fieldName.Substring(0, index1);
                         }
 
-                        fieldName = fieldName.Replace("(", "\\(");
-                        fieldName = fieldName.Replace(")", "\\)");
+                        fieldName = Regex.Escape(fieldName);
                         // Captures the text inside the brackets after the field name, so a header
                         // "X[old]" becomes "X[new]" below.
                         string regex = fieldName + @"\[(.+)\]";  //正则表达式，匹配时间块
@@ -163,10 +162,13 @@ namespace Module.SecurityGrid
                 {
                     foreach (Dictionary<Field, FieldValue> dic_fields in reply_data)
                     {
-                        // Each entry must carry full_code; any failure ends the rest of the batch
-                        // silently.
-                        Security sec = Security.FromString(dic_fields[QuoteFields.full_code].ValueAsString());
-                        update_local_field_single_security_data(sec, dic_fields, true);
+                        // Each entry must carry full_code; a failure skips only that entry.
+                        try
+                        {
+                            Security sec = Security.FromString(dic_fields[QuoteFields.full_code].ValueAsString());
+                            update_local_field_single_security_data(sec, dic_fields, true);
+                        }
+                        catch { }
                     }
                 }
                 catch { }
@@ -376,7 +378,7 @@ namespace Module.SecurityGrid
 
                 if (hk_tfield.Equals(QuoteFields.full_code))
                 {
-                    var code = replied_security.Code;
+                    var code = hk_security.Code;
                     var cell_data = new CellData(code.ToString(), BrushKeys.DataPlain, ImageType.Quote);
                     data_row[column_index] = cell_data;
                 }
@@ -403,7 +405,7 @@ namespace Module.SecurityGrid
                 double rate_value;
                 // The premium always goes to column 7, whatever field that header holds.
                 int china_field_index = 7;
-                var china_field = head_list[china_field_index];
+                var china_field = china_field_index < head_list.Length ? head_list[china_field_index] : null;
                 // The premium needs a parsable rate and both latest prices above zero; a latest
                 // cell that failed to parse leaves its price at 0, so the cell shows "--" instead.
                 if (exchanged_rate_value.TryValueAsDouble(out rate_value) && sh_latest > 0 && hk_latest > 0 && china_field_index < data_table.Columns.Count)
@@ -424,7 +426,7 @@ namespace Module.SecurityGrid
                     var cell_data = new CellData(diff_value.ToString("F2"), diff_brush, ImageType.Quote);
                     data_row[china_field_index] = cell_data;
                 }
-                else
+                else if (china_field_index < data_table.Columns.Count)
                 {
                     data_row[china_field_index] = new CellData("--", BrushKeys.DataPlain, ImageType.Quote);
                 }

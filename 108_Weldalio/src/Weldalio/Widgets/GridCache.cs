@@ -1411,7 +1411,7 @@ namespace Weldalio.Widgets
                             var source_field = FindSourceField<IwencaiField>(field);
                             if (source_field is not null)
                             {
-                                var pattern = $"{source_field.show_name.Replace("(", "\\(").Replace(")", "\\)")}\\[(.+)\\]";
+                                var pattern = $"{Regex.Escape(source_field.show_name)}\\[(.+)\\]";
                                 try
                                 {
                                     var match = Regex.Match(source_field.DisplayName, pattern);

@@ -532,10 +532,10 @@ namespace Weldalio.Widgets
                 double cLatest = DataPool.GetDoubleValue(cSecurity, QuoteFields.latest); //--表示大陆的最新价
                 double hLatest = DataPool.GetDoubleValue(hSecurity, QuoteFields.latest);
                 double exchangedRate;
-                // The premium rate always goes to column 7, and head_list[7] is read before any
-                // check, so the layout must have at least eight header entries.
+                // The premium rate always goes to column 7; a layout with fewer columns gets no
+                // premium cell.
                 var key = 7;
-                IDDtos def = head_list[key];
+                IDDtos def = key < head_list.Length ? head_list[key] : null;
                 if (exchanged_rate_value.TryValueAsDouble(out exchangedRate))
                 {
                     // Both latest prices must be positive, which also keeps the divisor away from
@@ -566,6 +566,7 @@ namespace Weldalio.Widgets
                 }
 
 
+                if (key < data_table.Columns.Count)
                 {
                     security_row[key] = new CellData("--", BrushKeys.DataUnchanged);
                 }
