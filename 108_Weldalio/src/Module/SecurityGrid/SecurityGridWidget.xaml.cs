@@ -50,8 +50,8 @@ namespace Module.SecurityGrid {
                     {
                         bool isIn = raido.IsMouseOver;
                         if (!isIn) return;
-                        // The flag is raised only while this handler runs. The Checked and
-                        // Unchecked handlers return early whenever it is false.
+                        // The flag is raised here and cleared by the Checked or Unchecked handler
+                        // that follows. Those handlers return early whenever it is false.
                         is_mouse_click_checked = true;
                         var se = data_grid.Items[list_radio.IndexOf(raido)] as DataRowView;
                         string info = NewProtocol.CurrentToken.Info.Account;
@@ -71,15 +71,16 @@ namespace Module.SecurityGrid {
                             Security sub_se = se.Row.ItemArray[0] as Security;
                             command_delegate_class.request_quotecast(new Security[] { security }, LinkHelpr.DefaultRelateBlock, 3, NodeParse.CastArgs(Blocks.local_securities, 3, 281, sub_se, sub_se));
                         }
-                        is_mouse_click_checked = false;
                     }
                     catch (Exception ee)
                     {
+                        is_mouse_click_checked = false;
                     }
                 };
                 raido.Checked += (s, o) =>
                 {
                     if (!is_mouse_click_checked) return;
+                    is_mouse_click_checked = false;
                     var se = data_grid.Items[list_radio.IndexOf(raido)] as DataRowView;
                     Security sub_se = se.Row.ItemArray[0] as Security;
                     string info = NewProtocol.CurrentToken.Info.Account;
@@ -96,6 +97,7 @@ namespace Module.SecurityGrid {
                 raido.Unchecked += (s, o) =>
                 {
                     if (!is_mouse_click_checked) return;
+                    is_mouse_click_checked = false;
                     var se = data_grid.Items[list_radio.IndexOf(raido)] as DataRowView;
                     Security sub_se = se.Row.ItemArray[0] as Security;
                     string info = NewProtocol.CurrentToken.Info.Account;
@@ -121,10 +123,11 @@ namespace Module.SecurityGrid {
             StringBuilder sb = new StringBuilder(1024);
             ini_file.GetPrivateProfileString("Trend", security.ToString(), "", sb, 1024, dir);
             var s = sb.ToString();
-            // Row n of data_table is matched to checkbox n, so list_radio must hold one checkbox
-            // per row in the same order.
+            // Each row is matched to the checkbox whose data context is that row.
             foreach (DataRow row in data_table.Rows)
             {
+                CheckBox radio = list_radio.FirstOrDefault(r => r.DataContext is DataRowView && (r.DataContext as DataRowView).Row == row);
+                if (radio == null) continue;
                 int index = s.IndexOf(row[1].ToString());
                 // Index greater than zero matches the comma-led layout written by the checkbox
                 // handlers.
@@ -134,14 +137,15 @@ namespace Module.SecurityGrid {
                     // programmatic change, so they rewrite the file entry and request the overlay
                     // again.
                     is_mouse_click_checked = true;
-                    list_radio[data_table.Rows.IndexOf(row)].IsChecked = true;
+                    radio.IsChecked = true;
                 }
                 else
                 {
                     is_mouse_click_checked = true;
-                    list_radio[data_table.Rows.IndexOf(row)].IsChecked = false;
+                    radio.IsChecked = false;
                 }//重置选中状态
             }
+            is_mouse_click_checked = false;
         }
         #endregion
         #region 配置修改列（策略助手，智能选股，条件选股）

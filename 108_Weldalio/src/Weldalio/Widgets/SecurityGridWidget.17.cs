@@ -57,10 +57,11 @@ namespace Weldalio.Widgets
                     if (!(column is CellData cell) || cell.field == null) continue;
                     if (cell.field.Equals(QuoteFields.security_name) && !Security.IsNullOrBad(cell.security))
                     {
-                        // The radio list is indexed by row position, so each radio maps to the
-                        // data row at the same index; the box is ticked only in trend view when
-                        // this row's security is among the chart's overlaid securities.
-                        radios[data_table.Rows.IndexOf(item)].IsChecked = Helpers.IsTrend && OverlapHandler.OverlappedSecurities.Any(o => o.Security == cell.security);
+                        // Each radio maps to the data row it shows; the box is ticked only in trend
+                        // view when this row's security is among the chart's overlaid securities.
+                        var radio = radios.FirstOrDefault(r => (r.DataContext as DataRowView)?.Row == item);
+                        if (radio != null)
+                            radio.IsChecked = Helpers.IsTrend && OverlapHandler.OverlappedSecurities.Any(o => o.Security == cell.security);
                         // Only the first security-name cell in a row drives its radio, so the
                         // remaining cells of that row are skipped.
                         break;
