@@ -115,8 +115,13 @@ namespace Module.SecurityGrid
                 // Assigning Text moves the caret, so the position is saved first and put back
                 // after the ToDBC pass.
                 int start = (e.Source as TextBox).SelectionStart;
-                (e.Source as TextBox).Text = (e.Source as TextBox).Text.ToDBC();
-                (e.Source as TextBox).SelectionStart = start;
+                string normalized = (e.Source as TextBox).Text.ToDBC();
+                if (normalized != (e.Source as TextBox).Text)
+                {
+                    (e.Source as TextBox).Text = normalized;
+                    (e.Source as TextBox).SelectionStart = start;
+                    return;
+                }
 
                 var value = (e.Source as TextBox).Text;
                 listBox.Items.Clear();
