@@ -52,8 +52,9 @@ namespace Module.SecurityGrid
         private head_scheme_selected_control scheme_selected;
 
         /// <summary>
-        /// These row counts are fixed in init_module and set where each section starts in
-        /// unSelected_grid. Later rebuilds reuse them.
+        /// These row counts are set in init_module and set where each section starts in
+        /// unSelected_grid. Later rebuilds reuse them, and the featured count grows when more
+        /// featured items arrive.
         /// </summary>
         private int hq_section_row_count = 2;
         private int cw_section_row_count = 2;
@@ -552,6 +553,7 @@ namespace Module.SecurityGrid
             unSelected_grid.ColumnDefinitions[0].Width = new GridLength(70);
 
             init_unselect_panel();
+            addSpecailTip();
             // The featured list is awaited before the rest of the layout is built. The constructor
             // returns at this await, so handler is attached before the selected panel exists.
             await init_special_unselect();
@@ -1123,6 +1125,12 @@ namespace Module.SecurityGrid
         private void set_specail_panel(RelatedQuotationDefinition[] ReplyArray)
         {
             var ReplySpecailList = ReplyArray;
+            int needed_rows = Math.Max(ReplySpecailList.Length / UnSelectedColumnCount + 1, 2);
+            while (special_section_row_count < needed_rows)
+            {
+                unSelected_grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(0) });
+                special_section_row_count++;
+            }
             var all_array = new_array == null ? _target.get_real_array() : new_array;
             
             int count = 0;
@@ -1184,6 +1192,7 @@ namespace Module.SecurityGrid
                 unSelected_grid.RowDefinitions[i].Height = (is_special_expand == true && i <= row) ? new GridLength(unselected_button_height) : new GridLength(0);
             }
 
+            SetSpecailStatus();
         }
         private ContextMenu CreatedefMenu()
         {
@@ -1757,7 +1766,7 @@ namespace Module.SecurityGrid
                         }
 
                         (scheme_bar.Children[index] as CustomCloseButton).IsChecked = true;
-                        m_bodertype = board_type.custom1;
+                        m_bodertype = all_scheme;
                         new_array = list_head_scheme_manager.instance.get_items_defs(all_scheme).ToArray();
                         is_modifyed = false;
                         reset_selected_panel();
