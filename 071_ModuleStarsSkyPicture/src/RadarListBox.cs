@@ -53,9 +53,12 @@ namespace Module.StarsSkyPicture
             //加载完成
             this.Loaded += (sender, e) =>
             {
-                // The animations are built on Loaded, not in the constructor; each further Loaded
-                // adds another pair of animations to the same storyboard.
-                AddStoaryBoard();
+                // The animations are built on the first Loaded, not in the constructor; a later
+                // Loaded starts the same storyboard again.
+                if (storyboard.Children.Count == 0)
+                    AddStoaryBoard();
+                else
+                    storyboard.Begin();
             };
             //检查可见性
             this.IsVisibleChanged += (sender, e) =>

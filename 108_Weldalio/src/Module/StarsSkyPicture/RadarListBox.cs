@@ -41,7 +41,14 @@ namespace Module.StarsSkyPicture
             // only after loading.
             this.Loaded += async (sender, e) => {
 
-                AddStoaryBoard();
+                if (storyboard.Children.Count == 0)
+                {
+                    AddStoaryBoard();
+                }
+                else
+                {
+                    storyboard.Begin();
+                }
             };
             this.IsVisibleChanged += async (sender, e) => {
                 if (this.IsVisible)
