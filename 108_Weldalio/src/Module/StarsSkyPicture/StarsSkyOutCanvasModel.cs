@@ -204,7 +204,7 @@ namespace Module.StarsSkyPicture
                 double top = inner_canvas.plot_bottom - inner_canvas.plot_area.Height * (sd.y_value - full_Data.y_min) / (full_Data.y_max - full_Data.y_min);
                 // Points outside the plot are collapsed instead of being drawn over the axes. The
                 // point must also sit at least 10 above plot_bottom.
-                if (left >= inner_canvas.plot_left && top + 10 <= inner_canvas.plot_bottom && top >= inner_canvas.plot_top)
+                if (left >= inner_canvas.plot_left && left <= inner_canvas.plot_left + inner_canvas.plot_area.Width && top + 10 <= inner_canvas.plot_bottom && top >= inner_canvas.plot_top)
                 {
                     if (list_textblock[i].IsVisible == false)
                     {
