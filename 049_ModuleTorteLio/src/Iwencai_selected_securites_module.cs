@@ -101,6 +101,7 @@ namespace Module.TorteLio
       Panel.SetZIndex(tip, 999);
       Grid.SetColumnSpan(tip, 2);
       updated_indicator_module();
+      updated_recommand_module();
       layout.Content = panel;
       layout.Loaded -= CreateWidgetContent;
     }
@@ -300,6 +301,8 @@ namespace Module.TorteLio
       {
         create_right_module();
       }
+      retry_timer.Stop();
+      retry_timer_count = 0;
       result_grid.set_securities(null, String.Empty);
       _ask.input_module.Text = string.Empty;
       trend_chart_group.StopDataFeed();
@@ -465,6 +468,10 @@ namespace Module.TorteLio
     /// </summary>
     private void updated_recommand_module()
     {
+      if (hot_panel == null)
+      {
+        return;
+      }
       foreach (recommand_item temp in recommands)
       {
         var temp_item = create_hot_subitem(temp);

@@ -117,6 +117,7 @@ namespace Module.TorteLio
             Grid.SetColumnSpan(tip, 2);
 
             updated_indicator_module();
+            updated_recommand_module();
             widgetLayout.Content = panel;
             // Detached only after building, so the content is created once.
             widgetLayout.Loaded -= CreateWidgetContent;
@@ -327,6 +328,8 @@ namespace Module.TorteLio
             {
                 create_right_module();
             }
+            retry_timer.Stop();
+            retry_timer_count = 0;
             result_grid.set_securitiesAsync(null, string.Empty);
             _ask.input_module.Text = string.Empty;
             this.trend_chart_group.StopDataFeed();
@@ -351,7 +354,15 @@ namespace Module.TorteLio
             _ask = new ask_module();
             _ask.reset_button.Click += (sender, e) =>
             {
-                reset_panel(sender,e);
+                isResetStating = true;
+                try
+                {
+                    reset_panel(sender,e);
+                }
+                finally
+                {
+                    isResetStating = false;
+                }
                 WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Mouse, BratenorUserInput.Left, BratenorBurying.Free, new string[] { "重置", "问句模式" });
             };
             _ask.request_button.Click += (sender, e) =>
@@ -493,6 +504,11 @@ namespace Module.TorteLio
 
         private void updated_recommand_module()
         {
+            // Returns until create_ask_mode has built the panel.
+            if (hot_panel == null)
+            {
+                return;
+            }
             foreach (var item in recommands)
             {
                 var label = create_hot_subitem(item);
@@ -547,7 +563,7 @@ namespace Module.TorteLio
 
         private async Task RequestHttpData(string request_msg)
         {
-            var str = await Globals.HttpGetStringAsync(string.Format("http://zx.10jqka.com.cn/i/index/index/app/19/?num=600&query={0}&stock_suffix=number", request_msg));
+            var str = await Globals.HttpGetStringAsync(string.Format("http://zx.10jqka.com.cn/i/index/index/app/19/?num=600&query={0}&stock_suffix=number", Uri.EscapeDataString(request_msg)));
             HandleSecuritiesFromWencaiAsync(str);
         }
         private async Task HandleSecuritiesFromWencaiAsync(string data)
@@ -620,6 +636,8 @@ namespace Module.TorteLio
             }
             catch (Exception)
             {
+                tip.show_deley_result();
+                retry_timer.Start();
             }
         }
 
