@@ -241,6 +241,7 @@ namespace Module.TorteLio
             {
                 // Only exceptions thrown while sending the request land here. Errors inside the
                 // reply callback are not caught by this block.
+                LodeingTipDoc.Visibility = Visibility.Collapsed;
                 NoResultTipDoc.Visibility = Visibility.Visible;
                 PoolWidget.Visibility = Visibility.Collapsed;
             }

@@ -319,6 +319,7 @@ namespace Module.TorteLio
             }
             catch
             {
+                this.LodeingTipDoc.Visibility = Visibility.Collapsed;
                 NoResultTipDoc.Visibility = Visibility.Visible;
                 PoolWidget.Visibility = Visibility.Collapsed;
             }
