@@ -40,7 +40,7 @@ namespace Module.TorteLio
         };
 
         /// <summary>
-        /// Inserted into the backtest URL exactly as stored, with no escaping applied here.
+        /// Escaped and inserted into the backtest URL as its query.
         /// </summary>
         public string IwencaiQuery = string.Empty;
 
@@ -86,7 +86,7 @@ namespace Module.TorteLio
                 // yields startDate=20190315 and endDate=20200315.
                 DateTime time_now = DateTime.Now;
                 DateTime time_befor = time_now.AddYears(-1);
-                string url = string.Format("http://www.Iwencai.com/regression/result-normal?qs=pc_~client~stock~backtest~all~xbclienthcjg&query={0}&daysForSaleStrategy=1,2,3,4,5,6,7,8,9,10&startDate={1}&endDate={2}&source=client", IwencaiQuery, time_befor.ToString("yyyyMMdd"), time_now.ToString("yyyyMMdd"));
+                string url = string.Format("http://www.Iwencai.com/regression/result-normal?qs=pc_~client~stock~backtest~all~xbclienthcjg&query={0}&daysForSaleStrategy=1,2,3,4,5,6,7,8,9,10&startDate={1}&endDate={2}&source=client", Uri.EscapeDataString(IwencaiQuery), time_befor.ToString("yyyyMMdd"), time_now.ToString("yyyyMMdd"));
                 popup_news_window(url);
             };
 
@@ -146,6 +146,7 @@ namespace Module.TorteLio
 
                 if (sg_parent != null && sg_parent.IsVisible)
                     sg_parent.Close();
+                m_browser.Dispose();
             }
 
             if (ie6_image != null)

@@ -68,7 +68,7 @@ namespace Module.TorteLio
                     DayBefor = now.AddYears(-1);
                     // The backtest range runs from the same calendar day one year back up to
                     // today, with both dates written as yyyyMMdd.
-                    string url = string.Format(@"http://www.Iwencai.com/regression/result-normal?qs=pc_~client~stock~backtest~all~xbclienthcjg&query={0}&daysForSaleStrategy=1,2,3,4,5,6,7,8,9,10&startDate={1}&endDate={2}&source=client", IwencaiQuery, DayBefor.ToString("yyyyMMdd"), now.ToString("yyyyMMdd"));
+                    string url = string.Format(@"http://www.Iwencai.com/regression/result-normal?qs=pc_~client~stock~backtest~all~xbclienthcjg&query={0}&daysForSaleStrategy=1,2,3,4,5,6,7,8,9,10&startDate={1}&endDate={2}&source=client", Uri.EscapeDataString(IwencaiQuery), DayBefor.ToString("yyyyMMdd"), now.ToString("yyyyMMdd"));
                     popup_news_window(url);
             };
             DockPanel.SetDock(title, Dock.Left);
@@ -111,22 +111,27 @@ namespace Module.TorteLio
         }
         private void popup_news_window(string url)
         {
-            // Any window left from an earlier popup is hidden first, so only the newest backtest
+            // Any window left from an earlier popup is closed first, so only the newest backtest
             // window stays on screen.
             if (m_browser != null)
             {
                 WeldalioWindow window = WeldalioWindow.GetParentWindow(m_browser);
                 if (window != null && window.IsVisible)
                 {
-                    window.Hide();
+                    window.Close();
                 }
+                m_browser.Dispose();
             }
             if (ie6_image != null)
             {
                 WeldalioWindow window = WeldalioWindow.GetParentWindow(ie6_image);
-                if (window != null && window.IsVisible)
+                if (window != null)
                 {
-                    window.Hide();
+                    window.Content = null;
+                    if (window.IsVisible)
+                    {
+                        window.Close();
+                    }
                 }
             }
             WeldalioWindow dialog = new WeldalioWindow(false, false) { Title = "问财选股" };

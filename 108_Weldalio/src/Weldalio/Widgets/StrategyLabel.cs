@@ -22,8 +22,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public string DefaultFomat = string.Empty;
         /// <summary>
-        /// Inserted unescaped as the query parameter of the report URL; characters such as &amp; or
-        /// # in it would change how the URL is split.
+        /// Escaped and inserted as the query parameter of the report URL.
         /// </summary>
         public string IwencaiQuery = string.Empty;
         private BusyBox wait;
@@ -63,7 +62,7 @@ namespace Weldalio.Widgets
                 // The {0}, {1} and {2} placeholders take the query, the start date and the end
                 // date, both dates as yyyyMMdd.
                 string url = "http://www.Iwencai.com/regression/result-normal?qs=pc_~client~stock~backtest~all~xbclienthcjg&query={0}&daysForSaleStrategy=1,2,3,4,5,6,7,8,9,10&startDate={1}&endDate={2}&source=client";
-                string url2 = string.Format(url, IwencaiQuery, startTime.ToString("yyyyMMdd"), endTime.ToString("yyyyMMdd"));
+                string url2 = string.Format(url, Uri.EscapeDataString(IwencaiQuery), startTime.ToString("yyyyMMdd"), endTime.ToString("yyyyMMdd"));
                 popup_news_window(url2);
             };
             // Title, value and spinner stack from the left in the order they were added. With
@@ -123,6 +122,7 @@ namespace Weldalio.Widgets
                 {
                     w.Close();
                 }
+                m_browser.Dispose();
             }
 
             if (ie6_image != null)
@@ -238,7 +238,7 @@ namespace Weldalio.Widgets
             DateTime endTime = DateTime.Now;
             DateTime startTime = endTime.AddYears(-1);
             string url = "http://www.Iwencai.com/regression/result-normal?qs=pc_~client~stock~backtest~all~xbclienthcjg&query={0}&daysForSaleStrategy=1,2,3,4,5,6,7,8,9,10&startDate={1}&endDate={2}&source=client";
-            string url2 = string.Format(url, IwencaiQuery, startTime.ToString("yyyyMMdd"), endTime.ToString("yyyyMMdd"));
+            string url2 = string.Format(url, Uri.EscapeDataString(IwencaiQuery), startTime.ToString("yyyyMMdd"), endTime.ToString("yyyyMMdd"));
             popup_news_window(url2);
         }
     }
