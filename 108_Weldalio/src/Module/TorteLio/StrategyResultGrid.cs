@@ -256,7 +256,11 @@ namespace Module.TorteLio
         private async Task HandleHttpRequest(string msg)
         {
 
-            string data = await Globals.HttpGetStringAsync(String.Format(@"http://zx.10jqka.com.cn/i/index/index/app/11/?q={0}", msg));
+            string data = await Globals.HttpGetStringAsync(String.Format(@"http://zx.10jqka.com.cn/i/index/index/app/11/?q={0}", Uri.EscapeDataString(msg ?? string.Empty)));
+            // A failed request gives null and clears the stored query, so the same query can be
+            // requested again.
+            if (data == null && selection_param == msg)
+                selection_param = string.Empty;
             HandleWencaiQuryResult(data);
         }
 
@@ -284,6 +288,9 @@ namespace Module.TorteLio
                 }
                 insert_index++;
             }
+            // Without a latest-price column, new columns are appended at the end.
+            if (insert_index == complement_defs.Count)
+                insert_index--;
             //第一步解析str
             try
             {
