@@ -24,6 +24,7 @@ namespace Module.TorteLio
     {
         // 大家都在搜的说明
         private DockPanel ask_tip_panel = new DockPanel();
+        private Requestor recommend_requestor;
 
         /// <summary>
         /// This constant is never read in this class; the fallback suggestion used when the server
@@ -88,14 +89,13 @@ namespace Module.TorteLio
             DockPanel.SetDock(tip3, Dock.Top);
             tip3.Visibility = System.Windows.Visibility.Hidden;
             // Suggestions are fetched the first time the control becomes visible and only while
-            // the panel is still empty; hiding and showing again does not refetch.
+            // the panel is still empty and no fetch is waiting for its reply; hiding and showing
+            // again does not refetch.
             IsVisibleChanged += (sender, e) =>
             {
                 if ((bool)e.NewValue)
                 {
-                    // A second show before the first reply arrives still sees an empty panel and
-                    // sends another request, which can add the suggestions twice.
-                    if (ask_tip_panel.Children.Count == 0)
+                    if (ask_tip_panel.Children.Count == 0 && (recommend_requestor == null || recommend_requestor._state != RequestState.Waiting))
                     {
                         DoRecommand();
                     }
@@ -119,7 +119,7 @@ namespace Module.TorteLio
         private void DoRecommand() 
         {
             http_RequestArgs req = new http_RequestArgs(@"http://sp.example/ads/api/get/adinfo/157");
-            Requestor requestor = DataService.Current.Provider.SendRequest(req);
+            Requestor requestor = recommend_requestor = DataService.Current.Provider.SendRequest(req);
             List<string> recommands = new List<string>();
             // The callback runs on the UI thread, so adding labels to the panel here is allowed.
             requestor.DoneUI((r, res) =>

@@ -30,6 +30,7 @@ namespace Module.TorteLio
         private Label tip3 = new Label() { HorizontalContentAlignment = HorizontalAlignment.Center };
         private System.Windows.Controls.Image image = new System.Windows.Controls.Image();
         private const string recommend = @"物联网,10日的均线大于60日的均线";
+        private bool recommend_loading;
         BitmapImage home, no_result;
 
         public StrategyTipmodule()
@@ -91,8 +92,11 @@ namespace Module.TorteLio
             {
                 // The fetch runs only while the panel is still empty, so recommendations load the
                 // first time the control becomes visible instead of at construction.
-                if ((bool)e.NewValue == true && ask_tip_panel.Children.Count == 0)
-                    DoRecommandAsync();
+                if ((bool)e.NewValue == true && ask_tip_panel.Children.Count == 0 && !recommend_loading)
+                {
+                    recommend_loading = true;
+                    DoRecommandAsync().ContinueWith(t => { recommend_loading = false; }, TaskScheduler.FromCurrentSynchronizationContext());
+                }
             };
 
             border.Child = main_panel;
