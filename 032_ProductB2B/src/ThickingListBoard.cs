@@ -276,14 +276,16 @@ namespace Product.B2B
         }
 
         /// <summary>
-        /// async void: exceptions from the request are not observed by callers, and replies to
-        /// overlapping calls may arrive out of order, so a late reply can overwrite a newer list.
+        /// async void: exceptions from the request are not observed by callers. Replies to
+        /// overlapping calls may arrive out of order, so a reply to an older query is dropped.
         /// </summary>
         public async void SetIwencaiQuery(string query_key)
         {
             // The query is upper-cased before sending, so "hk" and "HK" send the same request.
-            _IwencaiQuery = query_key.ToUpper();
+            string requested = _IwencaiQuery = query_key.ToUpper();
             var QueryReply = new CodeListReplyData(await NewProtocol.DataCenter.RequestQuerySecuritiesV2(_IwencaiQuery, ""));
+            if (requested != _IwencaiQuery)
+                return;
             fill_options_from_code_list_items(QueryReply, _IwencaiQuery);
         }
 

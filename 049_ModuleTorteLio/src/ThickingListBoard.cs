@@ -92,19 +92,20 @@ namespace Module.TorteLio
             {
                 return _TalvinorQuery;
             }
-            // Each assignment sends a request, and replies may arrive out of order, so an older
-            // reply can overwrite rows filled for a newer query.
+            // Each assignment sends a request; a reply to an older query is dropped, so it cannot
+            // overwrite rows filled for a newer one.
             set
             {
                 _TalvinorQuery = value;
-                // The value is appended without URL-encoding.
-                http_RequestArgs req = new http_RequestArgs(format + value);
+                http_RequestArgs req = new http_RequestArgs(format + Uri.EscapeDataString(value ?? string.Empty));
                 DataService.Current.Provider.SendRequest(req).DoneUI((r, res) =>
                 {
                     var query_data = res as http_ReplyData;
                     try
                     {
                         GC_Timer_Instance.GetInstance().AddNewRequest(r);
+                        if (value != _TalvinorQuery)
+                            return;
                         var json = JObject.Parse(query_data.data);
                         JToken result = json["result"];
                         int i = 0;

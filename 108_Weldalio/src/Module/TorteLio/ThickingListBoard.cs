@@ -126,7 +126,10 @@ namespace Module.TorteLio
         }
         private async Task Doquery(string url)
         {
+            string requested = _IwencaiQuery;
             string query = await Globals.HttpGetStringAsync(url);
+            if (requested != _IwencaiQuery)
+                return;
             try
             {
 				// An empty response returns early, leaving the previous suggestions and visibility
@@ -170,9 +173,9 @@ namespace Module.TorteLio
             set
             {
                 _IwencaiQuery = value;
-                string url = format + value;
+                string url = format + Uri.EscapeDataString(value ?? string.Empty);
                 // Not awaited: the setter returns at once, and the list updates when the response
-                // arrives. The value is appended to the address as given.
+                // arrives. The value is escaped before it is appended to the address.
                 Doquery(url);
             }
             get
