@@ -36,6 +36,7 @@ namespace Module.TorteLio
         Label grid_label = new Label() { Height = 25, Margin = new Thickness(2, 2, 0, 0), Padding = new Thickness(6, 0, 0, 0), FontSize = 14, VerticalContentAlignment = VerticalAlignment.Center};
         Button lookup = new Button() { Background = Brushes.Transparent,BorderThickness = new Thickness(0) };
         string selection_param = string.Empty;
+        int backtest_request;
         public selected_grid(ViewableModule module)
         {
             grid_label.SetBackgroundKey("Brush.Module");
@@ -87,6 +88,8 @@ namespace Module.TorteLio
                 WeldalioWindow owner = m_browser.get_nearest_parent_with_type<WeldalioWindow>();
                 if (owner != null && owner.IsVisible)
                     owner.Close();
+                m_browser.Dispose();
+                m_browser = null;
             }
 
             if (ie6_image != null)
@@ -173,6 +176,7 @@ namespace Module.TorteLio
         {
             (favourite_grid as ILocalSecuritiesSettable).local_securities = securities;
             this.securities = securities;
+            int request_id = ++backtest_request;
 
             // A null or empty list clears the header and sends no backtest request.
             if (securities == null || securities.Count <= 0)
@@ -188,15 +192,17 @@ namespace Module.TorteLio
                 DateTime year = now.AddMonths(-12);
                 // Backtest window runs from the same day twelve months back to today, both as
                 // yyyyMMdd, with a three-day holding period.
-                http_RequestArgs request = new http_RequestArgs("http://www.Iwencai.com/backtest/statisticyieldbacktestapi?query=" + msg + "&daysForSaleStrategy=3&startDate=" + year.ToString("yyyyMMdd") + "&endDate=" + now.ToString("yyyyMMdd"));
+                http_RequestArgs request = new http_RequestArgs("http://www.Iwencai.com/backtest/statisticyieldbacktestapi?query=" + Uri.EscapeDataString(msg ?? string.Empty) + "&daysForSaleStrategy=3&startDate=" + year.ToString("yyyyMMdd") + "&endDate=" + now.ToString("yyyyMMdd"));
                 DataService.Current.Provider.SendRequest(request).DoneUI((req, rpy) =>
                     {
                         http_ReplyData data = rpy as http_ReplyData;
                         // Any parse or lookup failure is swallowed here, leaving the header
-                        // unchanged.
+                        // unchanged. A reply to an earlier selection is dropped.
                         try
                         {
                             GC_Timer_Instance.GetInstance().AddNewRequest(req);
+                            if (request_id != backtest_request)
+                                return;
                             JObject jObj = JObject.Parse(data.data);
 
                             // Only the first entry of "data" is read. If either figure fails to
@@ -214,7 +220,7 @@ namespace Module.TorteLio
 
                                 // The "P" format multiplies by 100, so a winRate of 0.625 shows as
                                 // 62.50 % (the exact form depends on the current culture).
-                                string msg1 = string.Format("共选出{0}只股票。回测结果：近三个月，持股3天最大上涨概率{1},平均涨幅{2}", this.securities.Count, registrationrate.ToString("P"), earningsrate.ToString("p"));
+                                string msg1 = string.Format("共选出{0}只股票。回测结果：近十二个月，持股3天最大上涨概率{1},平均涨幅{2}", this.securities.Count, registrationrate.ToString("P"), earningsrate.ToString("p"));
                                 grid_label.Content = msg1;
                                 break;
                             }

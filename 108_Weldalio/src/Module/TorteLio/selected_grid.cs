@@ -29,6 +29,7 @@ namespace Module.TorteLio
 
 
         private string selection_param = string.Empty;
+        private int backtest_request;
         public selected_grid(ViewableModule module)
         {
             ContentControlExtension.SetBackgroundKey(grid_label, BrushKeys.Module);
@@ -66,14 +67,16 @@ namespace Module.TorteLio
         private void popup_news_window(string url)
         {
             // Only one popup is kept visible: any window that still holds the previous browser or
-            // hint image is hidden before a new one opens.
+            // hint image is closed before a new one opens.
             if (m_browser != null)
             {
                 WeldalioWindow win = WeldalioWindow.GetParentWindow(m_browser);
                 if (win != null && win.IsVisible)
                 {
-                    win.Hide();
+                    win.Close();
                 }
+                m_browser.Dispose();
+                m_browser = null;
             }
 
             if (ie6_image != null)
@@ -81,7 +84,7 @@ namespace Module.TorteLio
                 WeldalioWindow win = WeldalioWindow.GetParentWindow(ie6_image);
                 if (win != null && win.IsVisible)
                 {
-                    win.Hide();
+                    win.Close();
                 }
             }
             WeldalioWindow wnd = new WeldalioWindow(false, false) { Title = "问财选股" };
@@ -102,6 +105,11 @@ namespace Module.TorteLio
                         ie6_image.Source = bi;
                         ie6_image.Stretch = System.Windows.Media.Stretch.None;
                     }
+                    ContentControl owner = ie6_image.Parent as ContentControl;
+                    if (owner != null)
+                    {
+                        owner.Content = null;
+                    }
                     wnd.Content = ie6_image;
                     UserControlExtension.SetBackgroundKey(this, BrushKeys.Module);
                 }
@@ -113,7 +121,7 @@ namespace Module.TorteLio
             else
             {
                 // A new WebBrowser is made for each popup, and m_browser then points only at the
-                // newest, so only that one's window gets hidden next time.
+                // newest, so only that one's window gets closed next time.
                 m_browser = new WebBrowser();
                 wnd.Content = m_browser;
                 m_browser.Navigate(url);
@@ -159,10 +167,11 @@ namespace Module.TorteLio
         {
             (favourite_grid as ILocalSecuritiesSettable).local_securities = new_securities;
             securities = new_securities;
+            int request = ++backtest_request;
 
             // The label is reset to dashes first so stale odds from an earlier selection never
             // stay next to a new count.
-            grid_label.Content = string.Format("共选出{0}只股票。回测结果：近三个月，持股3天最大上涨概率--,平均涨幅--", securities == null ? 0 : securities.Count);
+            grid_label.Content = string.Format("共选出{0}只股票。回测结果：近十二个月，持股3天最大上涨概率--,平均涨幅--", securities == null ? 0 : securities.Count);
             // With no query text or no stocks there is nothing to backtest; selection_param is
             // still stored so the detail link matches the current state.
             if (string.IsNullOrEmpty(msg) || securities == null || securities.Count <= 0)
@@ -174,9 +183,13 @@ namespace Module.TorteLio
             DateTime dt = System.DateTime.Now;
             DateTime last = dt.AddMonths(-12);
 
-            // msg is appended to the query string without encoding, and holding for 3 days matches
+            // msg is escaped before it is appended to the query string, and holding for 3 days matches
             // the 3 in the detail URL.
-            string resultStr = await Globals.HttpGetStringAsync("http://www.Iwencai.com/backtest/statisticyieldbacktestapi?query=" + msg + "&daysForSaleStrategy=3&startDate=" + last.ToString("yyyyMMdd") + "&endDate=" + dt.ToString("yyyyMMdd"));
+            string resultStr = await Globals.HttpGetStringAsync("http://www.Iwencai.com/backtest/statisticyieldbacktestapi?query=" + Uri.EscapeDataString(msg) + "&daysForSaleStrategy=3&startDate=" + last.ToString("yyyyMMdd") + "&endDate=" + dt.ToString("yyyyMMdd"));
+            if (request != backtest_request)
+            {
+                return;
+            }
             try
             {
                 JObject jdata = JObject.Parse(resultStr);
@@ -196,7 +209,7 @@ namespace Module.TorteLio
                     }
                     // Both values are fractions formatted as percents, so a winRate of 0.625 shows
                     // as 62.50 %.
-                    string str3 = String.Format("共选出{0}只股票。回测结果：近三个月，持股3天最大上涨概率{1},平均涨幅{2}", securities.Count, winRatedb.ToString("P"), averageIncomedb.ToString("p"));
+                    string str3 = String.Format("共选出{0}只股票。回测结果：近十二个月，持股3天最大上涨概率{1},平均涨幅{2}", securities.Count, winRatedb.ToString("P"), averageIncomedb.ToString("p"));
                     grid_label.Content = str3;
                     break;
                 }
