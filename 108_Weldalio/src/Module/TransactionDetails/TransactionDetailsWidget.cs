@@ -385,8 +385,8 @@ namespace Module.TransactionDetails {
 
         /// <summary>
         /// Runs on the thread pool and checks CheckScrollvalue at the start, inside the backward
-        /// count, and again on the UI thread, so only the latest scroll position is drawn. Any
-        /// exception, including GetRange running past the end of valuelist, is swallowed and the
+        /// count, and again on the UI thread, so only the latest scroll position is drawn. The
+        /// range is limited to the rows valuelist holds. Any exception is swallowed and the
         /// screen is left unchanged.
         /// </summary>
         private void ScrollValueChangedHandler(int value) {
@@ -397,11 +397,12 @@ namespace Module.TransactionDetails {
                         return;
                     }
                     Weldalio.Widgets.CurTimeDetailData data = new Weldalio.Widgets.CurTimeDetailData();
-                    int startIndex = Math.Max(NewValue, 0);
+                    int listCount = cache.SpecialData.valuelist.Count;
+                    int startIndex = Math.Max(Math.Min(NewValue, listCount - ViewCount), 0);
 
 
                     //获得要显示一屏的数据
-                    var ViewDatalist = cache.SpecialData.valuelist.GetRange(startIndex, ViewCount);
+                    var ViewDatalist = cache.SpecialData.valuelist.GetRange(startIndex, Math.Min(ViewCount, listCount - startIndex));
                     data.CacheStartIndex = cache.SpecialData.CacheStartIndex;
                     data.CacheEndIndex = cache.SpecialData.CacheEndIndex;
                     data.CacheCount = cache.SpecialData.CacheCount;
@@ -560,7 +561,13 @@ namespace Module.TransactionDetails {
                 cache.on_cache_reply(reply_data, begin_time, endtime);
                 if (get_next_request_params() != null) {
                     set_next_request_params(null);
-                    Dispatcher.BeginInvoke(new Action(() => { SetCurTime(CurTime, Curprice, CurVolume, CurTimesCount); }));
+                    Dispatcher.BeginInvoke(new Action(() => {
+                        Weldalio.Widgets.InqueryInfo info = GetInqueryInfo();
+                        lock (_Sync) {
+                            CurTime = 0;
+                        }
+                        SetCurTime(info.CurTime, info.Curprice, info.CurVolume, info.CurTimesCount);
+                    }));
                 }
             });
         }
@@ -985,7 +992,15 @@ namespace Module.TransactionDetails {
                     if (IsBigTradeMode && cache.SpecialData.valuelist.Count > 0 ) {
                         if (MainTab.SelectedIndex == 0) {
                             T_Manger.maximum = cache.SpecialData.valuelist.Count; //调整自身的Maximum，以适应联动模式的数据源
+                            double oldValue = T_Manger.value;
                             T_Manger.value = cache.SpecialData.valuelist.Count;
+                            if (T_Manger.value == oldValue) {
+                                int value = (int)T_Manger.value;
+                                lock (_ScrollValue) {
+                                    NewValue = value;
+                                }
+                                ScrollValueChangedHandler(value);
+                            }
                         }
                         else if (MainTab.SelectedIndex == 1) {
                             lock (_Sync) {
