@@ -59,6 +59,15 @@ namespace Weldalio.Tests.Modules
         }
 
         [Fact]
+        public void AnOpenOrderWithNoPlacingTimeIsFoundAtAnyTime()
+        {
+            var model = Model(Order(100, 0), Order(300, 2));
+
+            Assert.True(model.RefreshTrading(new[] { new EntrustSimpleItem { WTAmount = 300, WTTime = DelegateSearchIndexConst.MatchAny } }));
+            Assert.Equal(new[] { (100L, 300L) }, Spans(model.Trading));
+        }
+
+        [Fact]
         public void AMarkWithoutAnExactOrderMarksEveryOrderOfItsVolumeMergingNeighbours()
         {
             var model = Model(Order(50, 0), Order(50, 1), Order(10, 2), Order(50, 60));

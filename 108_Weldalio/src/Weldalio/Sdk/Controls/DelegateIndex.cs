@@ -236,8 +236,8 @@ namespace Weldalio.Sdk.Controls
             if (!_volumes.TryGetValue(volume, out var entry))
                 return null;
 
-            // Accepted times run from `from` to from plus SearchWindow, both ends inclusive.
-            var time = from + SearchWindow;
+            // Accepted times run from `from` to from plus SearchWindow, both ends inclusive; MatchAny accepts any time.
+            var time = from == DelegateSearchIndexConst.MatchAny ? DateTime.MaxValue : from + SearchWindow;
             for (Segment node = entry.first; node != null; node = node.Next)
             {
                 int start = node.Start;
