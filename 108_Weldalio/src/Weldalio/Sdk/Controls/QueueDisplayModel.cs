@@ -126,7 +126,7 @@ namespace Weldalio.Sdk.Controls
             foreach (var item in entrustInfos)
             {
                 var res = EntrustInfoIdentifyExtension.FirstOrDefault(_index, item);
-                if (res is { } r)
+                if (res is { } r && r.Record != null)
                 {
                     trading.Add(new Range
                     {
@@ -284,6 +284,7 @@ namespace Weldalio.Sdk.Controls
                 // Assigned without notification. The MainForce and Total sets that follow raise
                 // the refresh. The model then owns Index and disposes it on its next reset or
                 // Dispose, so an Initializer should be applied to one model only.
+                model._index?.Dispose();
                 model._index = Index; // 设置委托索引
                 model.MainForce = Bigs; // 设置大单数据
                 model.Total = Total; // 设置总量
