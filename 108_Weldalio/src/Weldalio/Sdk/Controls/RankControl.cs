@@ -674,7 +674,7 @@ namespace Weldalio.Sdk.Controls
                     }
 
                     panle.UpdateBackground(BrushKeys.Blue3);
-                    startKeys.Add(panle, true);
+                    startKeys[panle] = true;
                     break;
                 }
             }
@@ -709,7 +709,10 @@ namespace Weldalio.Sdk.Controls
                 {
                     var i = FindClickMarkIndex(text);
                     //单击标记
-                    mark = VolumePanle.ConvertToHands(localyListData.Take(i).Sum(it => it.Volume), security.Market.Info.ShareCountPerUnit);
+                    if (i >= 0)
+                    {
+                        mark = VolumePanle.ConvertToHands(localyListData.Take(i).Sum(it => it.Volume), security.Market.Info.ShareCountPerUnit);
+                    }
                 }
                 // NaN means no match was found. It also stays NaN when MarkType is neither Input
                 // nor Click.
@@ -873,6 +876,7 @@ namespace Weldalio.Sdk.Controls
                 // detached above, so it is attached only once.
                 if (_pushJob == null || (Security.IsGood(security) && !security.Equals(LocalSecurity)))
                 {
+                    _pushJob?.Stop();
                     _pushJob = NewProtocol.DataCenter.SubscribeRealtimeV2(security, _fieldList);
                 }
                 _pushJob.Pushed += PushJob_Pushed;
@@ -929,10 +933,14 @@ namespace Weldalio.Sdk.Controls
             try
             {
                 IOrderLevel orders;
+                if (LocalSecurity != security)
+                {
+                    return null;
+                }
                 _listData = new List<IOrderLevelItem>();
                 // The reply is dropped when the security changed while awaiting, so an old
                 // security's queue never replaces the new one. _listData was emptied above, so
-                // every failure leaves an empty list.
+                // every other failure leaves an empty list.
                 if (result.IsBad || LocalSecurity != security || (orders = result.Data.OrderLevels.FirstOrDefault()) == null)
                 {
                     Dispatcher.Invoke(() =>
