@@ -64,11 +64,13 @@ namespace Weldalio.Sdk.Controls
             if (_viewModel != null)
             {
                 _viewModel.RefreshRequested -= _viewModel_RefreshRequested;
+                if (IsLoaded) _viewModel.PropertyChanged -= OnPropertyChanged;
             }
             _viewModel = viewModel;
             if (_viewModel != null)
             {
                 _viewModel.RefreshRequested += _viewModel_RefreshRequested;
+                if (IsLoaded) _viewModel.PropertyChanged += OnPropertyChanged;
             }
         }
 
