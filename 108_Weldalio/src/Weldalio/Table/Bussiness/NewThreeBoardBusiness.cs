@@ -61,11 +61,11 @@ namespace Weldalio.Table.Bussiness
             List<Security> list = new List<Security>();
               // Two requests sorted ascending and then descending by ZRZT, each limited to 100
               // rows, take matching rows from both ends of the ordering. Rows that appear in both
-              // are added twice.
+              // are added once.
               ISortQuoteParmeters request = DataAccessor.ParameterFactory.Sort.Create(Block,QuoteFields.ZRZT, SortOrder.ASCENDING, 0, 100);
             ISortMarketReplyData result =  await DataAccessor.RequestSortDataAsync(request); 
             // If either reply is empty, the base result is returned without filtering.
-            if(result==null|| result.securities?.Count==0)
+            if(result==null|| result.securities==null|| result.securities.Count==0)
             {
                 return listSecuritiesAndTotalCount;                
             }
@@ -75,14 +75,14 @@ namespace Weldalio.Table.Bussiness
             list.AddRange(result.securities.Where(sec => IsSignSecurity(sec, realtimeData, sign)));
             request =DataAccessor.ParameterFactory.Sort.Create(Block, QuoteFields.ZRZT, SortOrder.DESCENDING, 0, 100);
             result = await DataAccessor.RequestSortDataAsync(request); 
-            // Unlike the first check, this one has no null-conditional, so null securities throw
-            // here.
-            if(result==null|| result.securities.Count==0)
+            if(result==null|| result.securities==null|| result.securities.Count==0)
             {
                 return listSecuritiesAndTotalCount;
             }
             realtimeData = result.Data.FirstOrDefault().Value;
-            list.AddRange(result.securities.Where(sec => IsSignSecurity(sec, realtimeData, sign)));
+            list.AddRange(result.securities.Where(sec => IsSignSecurity(sec, realtimeData, sign) && !list.Contains(sec)).ToList());
+            listSecuritiesAndTotalCount.ListSecurities = list;
+            listSecuritiesAndTotalCount.TotalCount = list.Count;
             // When nothing matches, the table is shown empty rather than falling back to the base
             // list.
             if (list.Count == 0)
