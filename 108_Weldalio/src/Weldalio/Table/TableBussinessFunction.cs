@@ -208,10 +208,10 @@ namespace Weldalio.Table
             // An empty reply falls back to the selected securities, so the page still gets a list.
             if(result.ListSecurities.Count == 0)
             {
-                WeldalioRiseSecuritiesEvent(block, SelectedSecurities.ToList(), SelectedSecurities.First());
+                WeldalioRiseSecuritiesEvent(block, SelectedSecurities.ToList(), SelectedSecurities.FirstOrDefault());
                 return;
             }
-            WeldalioRiseSecuritiesEvent(block, result.ListSecurities, SelectedSecurities.First());
+            WeldalioRiseSecuritiesEvent(block, result.ListSecurities, SelectedSecurities.FirstOrDefault());
         }
 
         private static void WeldalioRiseSecuritiesEvent(Block block, List<Security> securities, Security currentSecurity)

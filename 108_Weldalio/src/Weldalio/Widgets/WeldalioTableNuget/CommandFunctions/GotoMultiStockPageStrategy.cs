@@ -104,11 +104,11 @@ namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions
             // An empty result falls back to the selection.
             if (list.ListSecurities.Count == 0)
             {
-                WeldalioRiseSecuritiesEvent(newBlock, parameters.SelectedSecurities.ToList(), parameters.SelectedSecurities.First());
+                WeldalioRiseSecuritiesEvent(newBlock, parameters.SelectedSecurities.ToList(), parameters.SelectedSecurities.FirstOrDefault());
             }
             else
             {
-                WeldalioRiseSecuritiesEvent(newBlock, list.ListSecurities, parameters.SelectedSecurities.First());
+                WeldalioRiseSecuritiesEvent(newBlock, list.ListSecurities, parameters.SelectedSecurities.FirstOrDefault());
             }
         }
 
