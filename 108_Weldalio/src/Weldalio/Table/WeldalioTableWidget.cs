@@ -51,8 +51,22 @@ namespace Weldalio.Table
             // Settings are read here and again whenever settings are applied, so later changes
             // reach the table.
             ModuleHost.SettingsApplied += OnApplied;
+            Loaded += OnAttached;
+            Unloaded += OnDetached;
 
             TableControl.SecuritiesChanged += OnSecuritiesChanged;
+        }
+
+        private void OnAttached(object o, EventArgs e)
+        {
+            ModuleHost.SettingsApplied -= OnApplied;
+            ModuleHost.SettingsApplied += OnApplied;
+            OnApplied();
+        }
+
+        private void OnDetached(object o, EventArgs e)
+        {
+            ModuleHost.SettingsApplied -= OnApplied;
         }
 
         private void OnLoaded(object o, EventArgs e)
