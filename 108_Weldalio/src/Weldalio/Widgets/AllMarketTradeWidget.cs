@@ -416,10 +416,10 @@ namespace Weldalio.Widgets
         if (last_column.Header is DataGridColumnHeader)
         {
           object sender_obj = (last_column.Header as DataGridColumnHeader).Content;
-          // The arrow is chosen from the column's old direction: none or descending shows ↑,
-          // ascending shows ↓. This matches the direction CustomSorting is about to set.
+          // The arrow is chosen from the last sorted path and direction: the same column sorted
+          // ascending shows ↓, anything else shows ↑. This matches the direction CustomSorting is about to set.
           string new_str = "↑";
-          if (last_column.SortDirection == ListSortDirection.Ascending)
+          if (last_column.SortMemberPath == lastSortMemberPath && lastSortDirection == ListSortDirection.Ascending)
           {
             new_str = "↓";
           }
@@ -588,7 +588,7 @@ namespace Weldalio.Widgets
     /// <summary>
     /// A full reload. It clears the grid, fetches large trades from both exchanges, applies the
     /// amount threshold and the market filter, then fills the grid on the dispatcher. Controls stay
-    /// disabled until the fill succeeds.
+    /// disabled until the fill finishes.
     /// </summary>
     public async Task Refresh_DataAsync()
     {
@@ -642,7 +642,7 @@ namespace Weldalio.Widgets
     /// <summary>
     /// Groups each stock's trades into four flow sums plus a detail list, keeps only stocks with at
     /// least one trade above the threshold, and then requests name, change and float value for
-    /// those stocks. Any exception stops the fill silently and leaves the controls disabled.
+    /// those stocks. Any exception stops the fill, shows a failure status and re-enables the controls.
     /// </summary>
     private async Task market_cash_replyAsync(Dictionary<string, List<Dictionary<uint, string>>> list_Data)
     {
@@ -791,6 +791,11 @@ namespace Weldalio.Widgets
       }
       catch (Exception e)
       {
+        this.Dispatcher.Invoke(new System.Action(() =>
+        {
+          tb_state.Text = "请求失败";
+          SetEnable(true);
+        }));
       }
     }
     /// <summary>
@@ -798,7 +803,15 @@ namespace Weldalio.Widgets
     /// </summary>
     private async void DoRequestAsync()
     {
-      Refresh_DataAsync();
+      try
+      {
+        await Refresh_DataAsync();
+      }
+      catch (Exception)
+      {
+        tb_state.Text = "请求失败";
+        SetEnable(true);
+      }
     }
     public override void MarketChanged(string market)
     {
