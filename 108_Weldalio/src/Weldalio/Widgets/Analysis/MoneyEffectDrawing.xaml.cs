@@ -67,6 +67,7 @@ namespace Weldalio.Widgets.Analysis
         public override InteractionCanvas InteractionCanvas => interaction;
 
         private DataPushJob push_job = null;
+        private int feed_generation = 0;
         private ReaderWriterLockSlim rwlocker = new ReaderWriterLockSlim();
         private double _USHApre_close = double.NaN;
         public double USHApre_close
@@ -200,6 +201,7 @@ namespace Weldalio.Widgets.Analysis
 
         public void StopFeed()
         {
+            feed_generation++;
             push_job?.Stop();
         }
 
@@ -281,6 +283,7 @@ namespace Weldalio.Widgets.Analysis
         /// </summary>
         public async Task StartFeed()
         {
+            var generation = ++feed_generation;
             datetime = await Strength.RequestTradeTime();
             string str_datetime = datetime.ToString("yyyyMMdd");
 
@@ -319,8 +322,9 @@ namespace Weldalio.Widgets.Analysis
                 list_money_effect_value = m;
             }
             Render(list_money_effect_value, datetime);
-            // Each call makes a new subscription and replaces push_job; StopFeed stops only the
-            // job held in push_job.
+            // Each call not overtaken by a later stop or start makes a new subscription and
+            // replaces push_job; StopFeed stops only the job held in push_job.
+            if (generation != feed_generation) return;
             push_job = Weldalio.Core.DataCenterExtension.SubscribeTrendV2(Weldalio.Sdk.NewProtocol.DataCenter, "trend_push", security, fields);
             push_job.Pushed += Push_job_Pushed;
         }
