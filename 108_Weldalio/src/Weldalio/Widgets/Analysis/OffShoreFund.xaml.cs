@@ -292,6 +292,11 @@ namespace Weldalio.Widgets.Analysis
         /// </summary>
         private void Render(Data data, DateTime tradeDay)
         {
+            if (!IsUiThread)
+            {
+                Application.Current.Dispatcher.Invoke(() => Render(data, tradeDay));
+                return;
+            }
             var openTime = tradeDay.AddHours(9).AddMinutes(10);
             var closeTime = tradeDay.AddHours(10).AddMinutes(30);
             var lunchOpenTime = tradeDay.AddHours(11).AddMinutes(30);
