@@ -164,15 +164,15 @@ namespace Weldalio.Widgets.Analysis.Piplines
 
         /// <summary>
         /// Keeps ExceptTime ordered by inserting before the first entry that starts at or after the
-        /// new one's end. The comparison uses DateTime only, so offset-only models all compare as
-        /// default.
+        /// new one's end. Models with a DateTime compare by it; offset-only models compare by their
+        /// day (IsLastDay) and their hour, minute and second offsets.
         /// </summary>
         public void AddExceptTime(Tuple<DiscreteTimeOffsetModel, DiscreteTimeOffsetModel> tuple)
         {
             var index = 0;
             foreach (var member in ExceptTime)
             {
-                if (tuple.Item2.DateTime <= member.Item1.DateTime)
+                if (IsAtOrBefore(tuple.Item2, member.Item1))
                 {
                     break;
                 }
@@ -182,20 +182,38 @@ namespace Weldalio.Widgets.Analysis.Piplines
         }
 
         /// <summary>
-        /// Ordered insert by DateTime; offset-only models compare equal, so a new one goes first.
+        /// Ordered insert by DateTime, or by day and offsets for offset-only models.
         /// </summary>
         public void AddTimeOffsetSplits(DiscreteTimeOffsetModel model)
         {
             var index = 0;
             foreach (var member in TimeOffsetSplits)
             {
-                if (model.DateTime <= member.DateTime)
+                if (IsAtOrBefore(model, member))
                 {
                     break;
                 }
                 index++;
             }
             TimeOffsetSplits.Insert(index, model);
+        }
+
+        private static bool IsAtOrBefore(DiscreteTimeOffsetModel a, DiscreteTimeOffsetModel b)
+        {
+            if (a.DateTime != default(DateTime) || b.DateTime != default(DateTime))
+            {
+                return a.DateTime <= b.DateTime;
+            }
+            return OffsetSeconds(a) <= OffsetSeconds(b);
+        }
+
+        /// <summary>
+        /// A model on the last trading day that does not roll over to the next day lies a day
+        /// before the others.
+        /// </summary>
+        private static double OffsetSeconds(DiscreteTimeOffsetModel m)
+        {
+            return (m.IsLastDay && !m.IsLastNextDay ? -86400 : 0) + m.Hours * 3600 + m.Minutes * 60 + m.Seconds;
         }
     }
 }
