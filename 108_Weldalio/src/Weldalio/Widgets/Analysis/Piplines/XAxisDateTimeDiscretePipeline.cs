@@ -119,11 +119,12 @@ namespace Weldalio.Widgets.Analysis.Piplines
             {
 
                 var axisX = this.AxisX;
-                // Does nothing and skips the next pipeline stage when no associated series
-                // supplies a date.
+                // When no associated series supplies a date, this step is skipped and the
+                // pipeline continues with the next step.
                 var seriesPack = Chart.GetOneAssociateSeries(axisX) as IDatetimeSettable;
                 if (seriesPack == null)
                 {
+                    await next(context);
                     return;
                 }
                 // Offsets are added to midnight of the series date.

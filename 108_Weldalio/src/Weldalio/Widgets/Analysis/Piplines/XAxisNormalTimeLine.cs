@@ -45,8 +45,12 @@ namespace Weldalio.Widgets.Analysis.Piplines
             {
                 var dateTimeAxis = AxisX;
                 // Without an associated series that carries a date there is nothing to anchor the
-                // offsets to, so the whole pipeline stops here and the next step is never called.
-                if (Chart.GetOneAssociateSeries(dateTimeAxis) is not IDatetimeSettable datetimeSettableSeries) return;
+                // offsets to, so this step is skipped and the pipeline continues with the next step.
+                if (Chart.GetOneAssociateSeries(dateTimeAxis) is not IDatetimeSettable datetimeSettableSeries)
+                {
+                    await next(context);
+                    return;
+                }
                 var date = datetimeSettableSeries.Datetime.Date;
                 var splitTimes = new List<DateTime>();
                 foreach (var timeOffset in TimeOffsetSplits)
