@@ -68,6 +68,7 @@ namespace Weldalio.Widgets.Analysis
         DataPushJob push_job;
         DataPushJob push_job2;
         DataPushJob push_job3;
+        int feed_generation;
 
         public WeightExpression()
         {
@@ -170,6 +171,7 @@ namespace Weldalio.Widgets.Analysis
 
         public void StopFeed()
         {
+            feed_generation++;
             push_job?.Stop();
             push_job2?.Stop();
             push_job3?.Stop();
@@ -259,6 +261,7 @@ namespace Weldalio.Widgets.Analysis
         }
         public async Task StartFeed()
         {
+            int generation = ++feed_generation;
             datetime = await Strength.RequestTradeTime();
             string str_datetime = datetime.ToString("yyyyMMdd");
             Dictionary<DateTime, double> list_hgt_time_value1 = new Dictionary<DateTime, double>();
@@ -332,8 +335,8 @@ namespace Weldalio.Widgets.Analysis
                         origin_datetime.Hour, origin_datetime.Minute, 0);
                     //计算涨跌幅
                     list_agt_time_value3[convert_datetime] = Math.Round((latest - hgt_agt_close) * 1.0 / hgt_agt_close * 100, 2);
-                    list_agt_time_value = list_agt_time_value3;
                 }
+                list_agt_time_value = list_agt_time_value3;
             }
 
             // History is drawn before the subscriptions start, so pushes update a chart that is
@@ -342,6 +345,8 @@ namespace Weldalio.Widgets.Analysis
 
             // The three subscriptions are recreated on every StartFeed. StopFeed must run first so
             // the earlier jobs stop pushing.
+            if (generation != feed_generation)
+                return;
             push_job = NewProtocol.DataCenter.SubscribeTrendV2("trend_push", security_hs300, fields);
             push_job2 = NewProtocol.DataCenter.SubscribeTrendV2("trend_push", security_zxp, fields);
             push_job3 = NewProtocol.DataCenter.SubscribeTrendV2("trend_push", security_Hs, fields);
@@ -436,7 +441,7 @@ namespace Weldalio.Widgets.Analysis
         {
             // The returned task is not awaited, so StartDataFeed returns before the history has
             // loaded.
-            StartFeed();
+            StartFeed().ContinueWith(t => Logger.Error(t.Exception.ToString()), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public override void StopDataFeed()
