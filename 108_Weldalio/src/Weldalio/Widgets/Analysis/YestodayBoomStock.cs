@@ -352,11 +352,12 @@ namespace Weldalio.Widgets.Analysis
                 this.list_sgt_time_value = list_sgt_time_value2;
             }
             Render(datetime);
+            StopDataFeed();
             // Both jobs share one handler, which tells the securities apart by FullCode.
             push_job = NewProtocol.DataCenter.SubscribeTrendV2("trend_push", security_boom, fields);
             push_job2 = NewProtocol.DataCenter.SubscribeTrendV2("trend_push", security_Hs, fields);
-            // Handlers are attached on every StartFeed call without being detached in
-            // StopDataFeed, so repeated starts add more subscriptions.
+            // Handlers are attached on every StartFeed call and detached in StopDataFeed, which
+            // runs above before the jobs are replaced.
             push_job.Pushed += Push_job_Pushed;
             push_job2.Pushed += Push_job_Pushed;
         }
@@ -454,14 +455,22 @@ namespace Weldalio.Widgets.Analysis
 
 		public override void StartDataFeed()
 		{
-			// Not awaited; exceptions from the requests are not observed here.
-			StartFeed();
+			// Not awaited; a failure from the requests is logged.
+			StartFeed().ContinueWith(t => Logger.Error(t.Exception.ToString()), TaskContinuationOptions.OnlyOnFaulted);
 		}
 
 		public override void StopDataFeed()
 		{
-			this.push_job?.Stop();
-			this.push_job2?.Stop();
+			if (this.push_job != null)
+			{
+				this.push_job.Pushed -= Push_job_Pushed;
+				this.push_job.Stop();
+			}
+			if (this.push_job2 != null)
+			{
+				this.push_job2.Pushed -= Push_job_Pushed;
+				this.push_job2.Stop();
+			}
 		}
 
 		/// <summary>
