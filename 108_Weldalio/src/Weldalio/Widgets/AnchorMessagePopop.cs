@@ -77,11 +77,11 @@ namespace Weldalio.Widgets
 					this.CertificatedTitle.Visibility = Visibility.Visible;
 					this.CertificatedTitle.Text = _Anchor.CertificatedTitle;
 				}
-				// When KeyTags is null the panel is not cleared, so the tags of the previous
-				// anchor stay visible.
+				// The panel is cleared first, so the tags of the previous anchor do not stay
+				// visible when KeyTags is null.
+				this.Wrap_Panel.Children.Clear();
 				if (_Anchor.KeyTags != null)
 				{
-					this.Wrap_Panel.Children.Clear();
 					// These replacements rewrite the anchor's own KeyTags in place. For example,
 					// ["a","b"] becomes a,b, and running it again leaves it unchanged. Brackets,
 					// line breaks and quotes are removed before splitting on commas.
@@ -108,12 +108,13 @@ namespace Weldalio.Widgets
 						{
 							break;
 						}
-						// Spaces are removed only from the first tag. Later tags keep a leading
+						// All spaces are removed from the first tag. Later tags are trimmed of the
 						// space left over from ", " separators.
 						if (i == 0)
 						{
 							array[i] = array[i].Replace(" ", "");
 						}
+						array[i] = array[i].Trim();
 						ContentControl contentControl = new Label
 						{
 							Content = array[i],
