@@ -47,11 +47,11 @@ namespace Weldalio.Widgets
             BidData.mainPanel.arc_panel.Visibility = Visibility.Visible;
 
             canvas.Children.Clear();
-            // Each rate is a share of Volume: 0 divided by 0 gives NaN and a zero Volume with
-            // nonzero parts gives Infinity.
-            double CancleRates = TicksVolume * 1.0 / Volume;
-            double QueueRates = QueueVolume * 1.0 / Volume;
-            double ActionRates = CancelVolume * 1.0 / Volume;
+            // Each rate is a share of Volume; a zero Volume gives zero shares, so nothing is
+            // drawn.
+            double CancleRates = Volume == 0 ? 0 : TicksVolume * 1.0 / Volume;
+            double QueueRates = Volume == 0 ? 0 : QueueVolume * 1.0 / Volume;
+            double ActionRates = Volume == 0 ? 0 : CancelVolume * 1.0 / Volume;
             //百分比0.4%就看不出来，这里采取预设大头法
             //大差异样本，分布不均的情况很难处理
   
