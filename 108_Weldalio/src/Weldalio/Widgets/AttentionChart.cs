@@ -67,6 +67,7 @@ namespace Weldalio.Widgets
 
         double last_current_value;
         double last_a_value;
+        int renderVersion;
 
         ReaderWriterLockSlim rwlocker;
 
@@ -189,10 +190,12 @@ namespace Weldalio.Widgets
         /// </summary>
         public async Task Render(string blockId)
         {
+            var version = ++renderVersion;
             var szATask = Process(true, "000001");
             var mainTask = Process(false, blockId);
 
             await Task.WhenAll(szATask, mainTask);
+            if (version != renderVersion) return;
             var mainLine = mainTask.Result;
             var aLine = szATask.Result;
 
@@ -544,7 +547,7 @@ namespace Weldalio.Widgets
         {
             if (GridQueue.Contains(grid))
             {
-                for (int i = 0; i < GridQueue.Count; i++)
+                for (int i = 0, n = GridQueue.Count; i < n; i++)
                 {
                     var item = GridQueue.Dequeue();
                     if (grid != item)

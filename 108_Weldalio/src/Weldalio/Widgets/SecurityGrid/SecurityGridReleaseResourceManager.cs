@@ -47,9 +47,8 @@ namespace Weldalio.Widgets.SecurityGrid
         {
             if (GridQueue.Contains(grid))
             {
-                // Count is read each pass, so after the match is removed the loop stops one short
-                // and the queue order can rotate; every other grid is requeued.
-                for (int i = 0; i < GridQueue.Count; i++)
+                // Every grid but the match is requeued in its order.
+                for (int i = 0, n = GridQueue.Count; i < n; i++)
                 {
                     SecurityGridWidget que_grid = GridQueue.Dequeue();
                     if (grid != que_grid)
