@@ -26,9 +26,9 @@ namespace Weldalio.Widgets
                     double stockPrice = stocklatestPrice * 100 /  ZGJG;
                     // Premium percent: bond 132 against value 120 gives 10.
                     double result = (bondlatestPrice - stockPrice) / stockPrice * 100;
-                    // Only NaN becomes bad_value; an infinite result is still wrapped and
+                    // NaN or an infinite result becomes bad_value; otherwise it is wrapped and
                     // returned.
-                    return double.IsNaN(result) ? FieldValue.bad_value : new FieldValue(result);
+                    return (double.IsNaN(result) || double.IsInfinity(result)) ? FieldValue.bad_value : new FieldValue(result);
                 }
                 catch (Exception exp)
                 {
