@@ -425,6 +425,8 @@ namespace Weldalio.Widgets
             int highIndex = 0;
             int lowIndex = 0;
             candle_point lastPoint = null;
+            double lastPointHigh = 0;
+            double lastPointLow = 0;
             foreach (candle_point pt in current_series_data.points)
             {
                 // A NaN close is skipped but still uses up an index, so the thinning step stays in
@@ -440,14 +442,16 @@ namespace Weldalio.Widgets
                     break;
                 }
                 // Skipped bars are merged into lastPoint, which widens its high and low. Because
-                // lastPoint is the data object itself, this changes the stored high and low of
-                // that first skipped point.
+                // lastPoint is the data object itself, its own high and low are saved first and
+                // put back once it has been drawn.
                 if (offset > 0 && index % offset != 0) //must say stick_width smaller than 1
                 {
                     index++;
                     if (lastPoint == null)
                     {
                         lastPoint = pt;
+                        lastPointHigh = pt.high;
+                        lastPointLow = pt.low;
                     }
                     else
                     {
@@ -460,14 +464,14 @@ namespace Weldalio.Widgets
                     if (highestPoint == null && high == pt.high)
                     {
                         highestPoint = pt;
-                        highIndex = index;
+                        highIndex = index - 1;
                         _is_max_time_has_draw = true;
                     }
 
                     if (lowestPoint == null && low == pt.low)
                     {
                         lowestPoint = pt;
-                        lowIndex = index;
+                        lowIndex = index - 1;
                         _is_min_time_has_draw = true;
                     }
 
@@ -482,6 +486,8 @@ namespace Weldalio.Widgets
                     {
                         CalculatePointToList(dc, index, lastPoint, current_series_data, offset_point, dx, dy,
                             ref _is_max_time_has_draw, high, ref _is_min_time_has_draw, low, is_diy_color);
+                        lastPoint.high = lastPointHigh;
+                        lastPoint.low = lastPointLow;
                         lastPoint = null;
                     }
 
@@ -489,6 +495,12 @@ namespace Weldalio.Widgets
                         ref _is_max_time_has_draw, high, ref _is_min_time_has_draw, low, is_diy_color);
                     index++;
                 }
+            }
+
+            if (lastPoint != null)
+            {
+                lastPoint.high = lastPointHigh;
+                lastPoint.low = lastPointLow;
             }
 
             if (highestPoint != null)
@@ -947,8 +959,7 @@ namespace Weldalio.Widgets
                 }
                 if (polyLinePointCollection.Count == 0)
                 {
-                    // The shared drawing context is closed here when there is nothing to draw.
-                    dc.Close();
+                    // Nothing is drawn when there is no pair of points to join.
                     return;
                 }
                 pathFigure.StartPoint = polyLinePointCollection[0];
@@ -974,7 +985,7 @@ namespace Weldalio.Widgets
 
         /// <summary>
         /// When high and low are both given, y is scaled linearly between them instead of through
-        /// the axis. If both have the same sign, low is set to 0 so the scale starts at zero; for
+        /// the axis. If both have the same sign, the bound nearer zero is set to 0 so the scale reaches zero; for
         /// example high 10 and low 2 give the range 0 to 10. The result is then clamped to the plot
         /// area.
         /// </summary>
@@ -995,7 +1006,14 @@ namespace Weldalio.Widgets
             {
                 if (high * low > 0)
                 {
-                    low = 0;
+                    if (high > 0)
+                    {
+                        low = 0;
+                    }
+                    else
+                    {
+                        high = 0;
+                    }
                 }
 
                 y = (1 - (ppt.value - low) / (high - low)) * height + offset_point.Y;
@@ -1601,6 +1619,11 @@ namespace Weldalio.Widgets
                 }
 
                 var xtemp = parent_canvas.axis_x.value_to_index(pt.date_time); //转变为坐标值
+                if (xtemp < 0)
+                {
+                    i++;
+                    continue;
+                }
 
 
                 double x = xtemp * (stick_width + stick_interval) + parent_canvas.default_margin_x + hw; //坐标是这个点数据在图上的位置
