@@ -58,6 +58,7 @@ namespace Weldalio.Widgets
             catch (Exception e)
             {
                 Logger.Info($"{"DoLevel2Request"}.{"on_reply"} error:{e.Message}", true);
+                OnIndexChanged?.Invoke(this, new IndexEventArgs());
             }
         }
 
