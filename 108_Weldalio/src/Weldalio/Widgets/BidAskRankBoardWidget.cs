@@ -115,6 +115,8 @@ namespace Weldalio.Widgets
             this.WidgetKey = WidgetKeys.BidAskRankBoard;
             this.SizeChanged += OnWidgetSizeChange;
             RefreshByMoney.OnRefresh += RefreshBidAskSigns;
+            this.Loaded += (s, e) => { RefreshByMoney.OnRefresh -= RefreshBidAskSigns; RefreshByMoney.OnRefresh += RefreshBidAskSigns; };
+            this.Unloaded += (s, e) => RefreshByMoney.OnRefresh -= RefreshBidAskSigns;
             TitilePanel.SetContentKey(0, "BidAskRankBorad.Buyyi", BrushKeys.Gray8);
             WeituoTitilePanel.SetContentKey(0, "BidAskRankBorad.WeiBuyQueue", BrushKeys.DataRise);
         }
@@ -610,7 +612,7 @@ namespace Weldalio.Widgets
                     v3 = totalcount / orders.TotalCount;
                     TitilePanel.SetData(4, v3.ToString("F1") + GetSecurityUnit("/笔"), BrushKeys.Cyan6);
                 }
-                TitilePanel.SetData(4, v3.ToString("F1") + GetSecurityUnit("/笔"), BrushKeys.Cyan6);
+                TitilePanel.SetData(4, orders.TotalCount == 0 ? "--" : v3.ToString("F1") + GetSecurityUnit("/笔"), BrushKeys.Cyan6);
                 TitilePanel.SetLabelWidth(4, double.NaN);
             }
             else if (FirstCount > 0)
