@@ -465,11 +465,11 @@ namespace Module.BigTradeHistory {
 					index = i;
 				}
 			}
-			// While a page-back request is in flight, an upward wheel turn is treated as downward
-			// so no second request is sent.
+			// While a page-back request is in flight, an upward wheel turn is ignored so no
+			// second request is sent.
 			if(dir == Key.Up && !IsKeyOrPageUp){
 				DoKeyUp(count,index);
-			} else {
+			} else if(dir == Key.Down) {
 				DoKeyDown(count,index);
 			}
 		}

@@ -794,7 +794,7 @@ namespace Module.BigTradeHistory
             {
                 DoKeyUp(wheelCount, true);
             }
-            else
+            else if (j == Key.PageDown)
             {
                 DoKeyDown(wheelCount, true);
             }

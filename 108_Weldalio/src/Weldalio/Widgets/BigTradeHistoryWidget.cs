@@ -1006,10 +1006,13 @@ namespace Weldalio.Widgets
                     index = i;
                 }
             }
-            // While an up-fetch is pending, an up-wheel falls through to the down branch.
-            if (key == Key.Up && !IsKeyOrPageUp)
+            // While an up-fetch is pending, an up-wheel is ignored.
+            if (key == Key.Up)
             {
-                await DoKeyUp(count, index);
+                if (!IsKeyOrPageUp)
+                {
+                    await DoKeyUp(count, index);
+                }
             }
             else
             {
@@ -1478,10 +1481,10 @@ namespace Weldalio.Widgets
                     PreBidCountUp = (int)bidCount;
                 }
             }
-            // The initial load asks for RowCount + 1 items. When the reply holds more than that,
+            // The initial load asks for RowCount + 1 items. When the reply holds at least that,
             // the extra first item only seeds PreBidCount, so the first shown row gets a real bid
             // delta instead of the full running total, and then it is removed.
-            if (action == KeyAction.None && replyCount > RequestCount)
+            if (action == KeyAction.None && replyCount >= RequestCount)
             {
                 PreBidCount = (int)bidCount;
                 reply.data.RemoveAt(0);
@@ -1615,8 +1618,8 @@ namespace Weldalio.Widgets
                             FieldValue xsdValue;
                             i.values.TryGetValue(QuoteFields.QZXCCBHL, out xsdValue);
                             int xsd = xsdValue.ValueAsInt32();
-                            bidsDelta = xsd - first_xsd;
-                            first_xsd = xsd;
+                            bidsDelta = xsd - last_xsd;
+                            last_xsd = xsd;
                         }
                         item.m_bidscount = Math.Abs(bidsDelta).ToString();
                         item.BidCount = totalCount;

@@ -559,7 +559,7 @@ namespace Weldalio.Widgets
 				{
 					DoKeyUp(num);
 				}
-				else
+				else if (key == Key.Down)
 				{
 					DoKeyDown(num);
 				}

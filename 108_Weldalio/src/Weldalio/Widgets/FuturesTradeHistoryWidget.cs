@@ -420,7 +420,7 @@ namespace Weldalio.Widgets
 			{
 				DoKeyUp(count);
 			}
-			else
+			else if (key == Key.Down)
 			{
 				DoKeyDown(count);
 			}

@@ -337,7 +337,7 @@ namespace Weldalio.Widgets
             {
                 DoKeyUp(offset);
             }
-            else
+            else if (key == (int)Key.Down)
             {
                 DoKeyDown(offset);
             }

@@ -625,7 +625,7 @@ namespace Weldalio.Widgets
 				{
 					DoKeyUp(count);
 				}
-				else
+				else if (key == Key.Down)
 				{
 					DoKeyDown(count);
 				}
