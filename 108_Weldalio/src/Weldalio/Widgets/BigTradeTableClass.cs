@@ -86,7 +86,9 @@ namespace Weldalio.Widgets {
                 if (superdata.OrderText.Length <= 0) {
                     var v3 = await NewProtocol.DataCenter.RequsetOrderDetailV3(security, superdata.OrderNumber);
                     var rsp = new OrderDetailReplyData(v3);
-                    InitOther(superdata.OrderText);
+                    if (!v3.IsBad) {
+                        InitOther(rsp.data);
+                    }
                 }
             });
         }
