@@ -400,7 +400,7 @@ namespace Weldalio.Widgets
         var values = keys[1].Split(',');
 
         var open = 0d;
-        var now = 0d;
+        var now = double.NaN;
 
         int val_idx = 0;
         foreach (var field in fields)
@@ -411,7 +411,8 @@ namespace Weldalio.Widgets
           }
           else if (field == "10")
           {
-            double.TryParse(values[val_idx], out now);
+            if (!double.TryParse(values[val_idx], out now))
+              now = double.NaN;
           }
 
           ++val_idx;
