@@ -667,6 +667,7 @@ namespace Module.BlockStockSetPanel
             listItemIds = GetAfterDragBlockIDList();
             ((IShortIds)parent_module).IsDragged = true;
             ((IShortIds)parent_module).Ids = listItemIds;
+            is_can_change = false;
 
           mouseUpDo();
         }

@@ -807,6 +807,7 @@ namespace Weldalio.Widgets
             }
             (parent_module as IShortIds).IsDragged = true;
             (parent_module as IShortIds).Ids = listItemIds;
+            Is_can_change = false;
             MouseUpDo();
         }
 
