@@ -385,12 +385,14 @@ namespace Module.BlockStockSetPanel
         ////得到搜索结果
         private void query_and_fill_options(string query_key)
         {
-            // Every text change sends its own request, and each reply rebuilds the whole list.
+            // Every text change sends its own request; only a reply for the current text
+            // rebuilds the list.
             DataService.Current.Provider.SendRequest(
                 new CodeListRequestArgs(query_key, string.Empty)).DoneUI((e, data) =>
                 {
 
-                    fill_options_from_code_list_items(data as CodeListReplyData, query_key);
+                    if (inputbox.Text == query_key)
+                        fill_options_from_code_list_items(data as CodeListReplyData, query_key);
 
                     GC_Timer_Instance.GetInstance().AddNewRequest(e);
 

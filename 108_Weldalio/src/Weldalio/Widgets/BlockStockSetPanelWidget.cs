@@ -429,6 +429,7 @@ namespace Weldalio.Widgets
             // The query is converted to simplified characters before it is sent to the search.
             string short_key = Theme.Languages.GetSimplifiedStr(query_key);
             var call = new CodeListReplyData((await NewProtocol.DataCenter.RequestQuerySecuritiesV2(short_key)));
+            if (_inputBox.Text != query_key) return;
 
             FillOptionsFromCodeListItems(call);
         }
