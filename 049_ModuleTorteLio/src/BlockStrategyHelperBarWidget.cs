@@ -47,6 +47,7 @@ namespace Module.TorteLio
         private ScrollViewer scrollview = new ScrollViewer() { VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
         private StackPanel StrategyPanel = new StackPanel();
         private DispatcherTimer temp_request_timer = new DispatcherTimer();
+        private EventHandler temp_request_handler;
         private string RecommandIwencaiQuery = "九转序列结构"; //形态选股推荐问财
         private Weldalio.Sdk.Controls.WeldalioTopTag PoolItem;
         private static Thickness strategy_thicknetss = new Thickness(10, 10, 10, 0);
@@ -463,7 +464,7 @@ namespace Module.TorteLio
                     if (item == ReCommandStragy)
                         item.button.Checked -= OnReCommandItemCheckMode;
                     else
-                        item.button.Checked -= OnItemChecked;
+                        item.button.Checked -= OnItemCheckMode;
                 }
             }
             StrategyPanel.Children.Clear();
@@ -682,7 +683,10 @@ namespace Module.TorteLio
 			temp_request_timer.Stop();
             temp_request_timer.Interval = new TimeSpan(0, 0, 1);
 			temp_request_timer.Start();
-			temp_request_timer.Tick += (sender, e)=>{
+			// Only the latest query's handler stays attached, so earlier queries do not run again.
+			if (temp_request_handler != null)
+				temp_request_timer.Tick -= temp_request_handler;
+			temp_request_handler = (sender, e)=>{
 				if(CheckingItem != null)
 				{
 					// The request already started for the auto-checked item is cancelled, so it
@@ -705,6 +709,7 @@ namespace Module.TorteLio
 				// The timer is stopped inside its own tick, so each schedule fires once.
 				temp_request_timer.Stop();
 			};
+			temp_request_timer.Tick += temp_request_handler;
 		}
         public void set_securities(StrategryResult result)
         {

@@ -56,6 +56,7 @@ namespace Weldalio.Widgets
         private StackPanel StrategyPanel = new StackPanel();
         private StrategyItem ReCommandStragy;
         private DispatcherTimer temp_request_timer = new DispatcherTimer();
+        private EventHandler temp_request_handler;
         #endregion
 
         public BlockStrategyHelperBarWidget(ViewableModule parent_module) : base(parent_module)
@@ -261,7 +262,10 @@ namespace Weldalio.Widgets
             }
             // Asks whether to save or drop the current edit before the new item replaces
             // ModifyingStrategy.
-            this.QuetionSave(this.ModifyingStrategy);
+            if (!this.QuetionSave(this.ModifyingStrategy))
+            {
+                return;
+            }
             var strategyItem = new StrategyItem(ParentModule)
             {
                 Height = strategy_height + 2,
@@ -332,8 +336,9 @@ namespace Weldalio.Widgets
                         // creates the new item and would change what the check sees; the query is
                         // only assigned when a new item was actually created.
                         var state = IsCanAddAddNewStrategy();
+                        var previous = this.ModifyingStrategy;
                         OnHandleNewStrategy(this, new EventArgs());
-                        if(state)
+                        if(state && this.ModifyingStrategy != null && this.ModifyingStrategy != previous)
                             this.ModifyingStrategy.IwencaiQuery = AddNewStrategy;
                         AddNewStrategy = string.Empty;
                     }
@@ -399,8 +404,9 @@ namespace Weldalio.Widgets
                         // Same order as the first-load path: check first, then create, then assign
                         // the pending query only if creation was allowed.
                         var state = IsCanAddAddNewStrategy();
+                        var previous = this.ModifyingStrategy;
                         OnHandleNewStrategy(this, new EventArgs());
-                        if (state)
+                        if (state && this.ModifyingStrategy != null && this.ModifyingStrategy != previous)
                             this.ModifyingStrategy.IwencaiQuery = AddNewStrategy;
                         AddNewStrategy = string.Empty;
 
@@ -526,7 +532,7 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        item.button.Checked -= this.OnItemChecked;
+                        item.button.Checked -= this.OnItemCheckMode;
                     }
                 }
             }
@@ -749,8 +755,18 @@ namespace Weldalio.Widgets
                 return;
             }
             isSaving = true;
-            await BlockStockManager.current.syncUpdate();
-            isSaving = false;
+            try
+            {
+                await BlockStockManager.current.syncUpdate();
+            }
+            catch (Exception ex)
+            {
+                Logger.Error($"策略板块左侧控件 {ex.Message} {ex.StackTrace}", true);
+            }
+            finally
+            {
+                isSaving = false;
+            }
         }
 
         public void set_query(string msg)
@@ -791,15 +807,18 @@ namespace Weldalio.Widgets
 
         /// <summary>
         /// Checks the item whose query matches msg about one second later, after the list has been
-        /// rebuilt. Each call adds another Tick handler that is never removed, so earlier queries
-        /// run again on later ticks.
+        /// rebuilt. Each call replaces the previous Tick handler, so only the latest query runs.
         /// </summary>
         private void delay_set_check(string msg)
         {
             this.temp_request_timer.Stop();
             this.temp_request_timer.Interval = new TimeSpan(0, 0, 1);
             this.temp_request_timer.Start();
-            temp_request_timer.Tick +=new EventHandler((sender, e) =>
+            if (this.temp_request_handler != null)
+            {
+                temp_request_timer.Tick -= this.temp_request_handler;
+            }
+            this.temp_request_handler = new EventHandler((sender, e) =>
             {
                 if(CheckingItem != null)
                 {
@@ -819,6 +838,7 @@ namespace Weldalio.Widgets
                 }
                 this.temp_request_timer.Stop();
             });
+            temp_request_timer.Tick += this.temp_request_handler;
         }
 
         public void set_securities(StrategryResult result)
