@@ -260,6 +260,7 @@ namespace Weldalio.Widgets
             // When the viewed security is the bond, the conversion price and premium come from its
             // own data. When it is the A-share, they come from the parent bond's data, so
             // ParentSecurity has to be the bond in that case.
+            this.Visibility = Visibility.Visible;
             if (Security.Market.IsOneofBonds())
             {
                 if (!ispush)
@@ -360,38 +361,42 @@ namespace Weldalio.Widgets
                 return;
             }
 
-            // Pushed fields are merged into the cached snapshot rather than replacing it, since a
-            // push carries only the fields that changed.
-            if (data.TryGetValue(Security, out var tempData) && tempData != null)
+            // Pushes arrive off the UI thread; the caches are merged on the UI thread, where
+            // StopDataFeed clears them.
+            this.Dispatcher.Invoke(() =>
             {
-                // The cache can be null when a push arrives before the first request reply, so it
-                // is created here.
-                ViewSecurityData = ViewSecurityData ?? new Dictionary<Field, object>();
-
-                foreach (var num in tempData)
+                // Pushed fields are merged into the cached snapshot rather than replacing it, since
+                // a push carries only the fields that changed.
+                if (data.TryGetValue(Security, out var tempData) && tempData != null)
                 {
-                    ViewSecurityData[num.Key] = num.Value;
+                    // The cache can be null when a push arrives before the first request reply, so
+                    // it is created here.
+                    ViewSecurityData = ViewSecurityData ?? new Dictionary<Field, object>();
+
+                    foreach (var num in tempData)
+                    {
+                        ViewSecurityData[num.Key] = num.Value;
+                    }
                 }
-            }
             
-            if (data.TryGetValue(ParentSecurity, out var tempData2) && tempData2 != null)
-            {
-                WidgetSecurityData = WidgetSecurityData ?? new Dictionary<Field, object>();
-
-                foreach (var num in tempData2)
+                if (data.TryGetValue(ParentSecurity, out var tempData2) && tempData2 != null)
                 {
-                    WidgetSecurityData[num.Key] = num.Value;
+                    WidgetSecurityData = WidgetSecurityData ?? new Dictionary<Field, object>();
+
+                    foreach (var num in tempData2)
+                    {
+                        WidgetSecurityData[num.Key] = num.Value;
+                    }
                 }
-            }
 
-            // Pushes can be partial, so the UI is redrawn only once both securities have a latest
-            // price and this one has a change percentage; earlier pushes are merged but not shown.
-            if (ViewSecurityData.ContainsKey(QuoteFields.latest) && WidgetSecurityData.ContainsKey(QuoteFields.latest) && ViewSecurityData.ContainsKey(QuoteFields.rise_percentage)) {
+                // Pushes can be partial, so the UI is redrawn only once both securities have a
+                // latest price and this one has a change percentage; earlier pushes are merged but
+                // not shown.
+                if (ViewSecurityData.ContainsKey(QuoteFields.latest) && WidgetSecurityData.ContainsKey(QuoteFields.latest) && ViewSecurityData.ContainsKey(QuoteFields.rise_percentage)) {
 
-                this.Dispatcher.Invoke(() => {
                     UpdateUI(true);
-                });
-            }
+                }
+            });
         }
 
 
