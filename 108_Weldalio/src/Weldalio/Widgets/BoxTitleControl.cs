@@ -18,14 +18,14 @@ namespace Weldalio.Widgets
     public class BoxTitleControl : DockPanel
     {
         /// <summary>
-        /// The getter returns the field, which the setter never updates, so it keeps its initial
-        /// empty value.
+        /// The getter returns the field, which the setter updates along with the displayed text.
         /// </summary>
         public string Title
         {
             get { return title; }
             set
             {
+                title = value;
                 tb.set_ui_text(value);
             }
         }
