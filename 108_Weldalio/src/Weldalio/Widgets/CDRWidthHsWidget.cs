@@ -310,11 +310,24 @@ namespace Weldalio.Widgets
             {
                 // The exchange rate is fetched first and stored in AhMember before the quotes are
                 // requested. This keeps the first premium from being computed with a rate of 0.
-                var rsp_v3 = await NewProtocol.DataCenter.RequestRealtimeV2(Szzs, SzFields, ""); // 还是先拿到汇率
-                RealtimeReplyData building_data = new RealtimeReplyData(rsp_v3, null);
-                // The response is reset once its data has been copied into building_data.
-                rsp_v3.Reset();
-                SZHandleReplied(building_data);
+                try
+                {
+                    var rsp_v3 = await NewProtocol.DataCenter.RequestRealtimeV2(Szzs, SzFields, ""); // 还是先拿到汇率
+                    RealtimeReplyData building_data = new RealtimeReplyData(rsp_v3, null);
+                    // The response is reset once its data has been copied into building_data.
+                    rsp_v3.Reset();
+                    SZHandleReplied(building_data);
+                }
+                catch (Exception error)
+                {
+                    StatisticApmCenter.Instance.GenerateWidgetApmInfo(
+                        new WidgetStatisticInfo()
+                        {
+                            WidgetName = nameof(CDRWidthHsWidget),
+                            Business = nameof(DoRequest),
+                        },
+                        error);
+                }
             }
         }
 
