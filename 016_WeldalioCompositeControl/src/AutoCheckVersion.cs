@@ -89,7 +89,7 @@ namespace Weldalio.CompositeControl
                                                 .Element("TargetVersion").Value;
                 info.IsUpdate = bool.Parse(isupdate);
                 info.ForceUpdate = bool.Parse(forceupdate);
-                info.UpdateSize = double.Parse(updatesize);
+                info.UpdateSize = double.Parse(updatesize, System.Globalization.CultureInfo.InvariantCulture);
                 info.ReplyFromUpdateServer = result;
                 return info;
             }
