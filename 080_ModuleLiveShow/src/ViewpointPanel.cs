@@ -232,7 +232,10 @@ namespace Module.LiveShow
     }
     private void AddNoMessagePanel()
     {
-      RecordListBox.Items.Add(NoMsgTextBox);
+      if (!RecordListBox.Items.Contains(NoMsgTextBox))
+      {
+        RecordListBox.Items.Add(NoMsgTextBox);
+      }
     }
     /// <summary>
     /// Appends only posts whose id is below the current oldest id. This drops duplicates when the

@@ -228,9 +228,11 @@ namespace Module.LiveShow
 
         private void AddNoMessagePanel()
         { 
-            // NoMsgTextBox is a single shared Label. A WPF element can have only one logical
-            // parent.
-            RecordListBox.Items.Add(NoMsgTextBox);
+            // NoMsgTextBox is a single shared Label, added at most once.
+            if (!RecordListBox.Items.Contains(NoMsgTextBox))
+            {
+                RecordListBox.Items.Add(NoMsgTextBox);
+            }
         }
         
         //向前一屏观点流中增加观点记录
