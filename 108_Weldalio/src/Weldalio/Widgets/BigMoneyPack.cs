@@ -301,7 +301,7 @@ namespace Weldalio.Widgets
                     #region   //设置 K 线图位置
                     // The auction-area flags and width are copied from the group's main series.
                     // This assumes the main series is a TrendAndMaPack; any other type makes this
-                    // line throw, and the catch below swallows it.
+                    // line throw, and the catch below shows the no-data state.
                     this.parent_canvas.has_jihe = (widgets.main_serise as TrendAndMaPack).parent_canvas.has_jihe;
                     this.parent_canvas.jihe_area = (widgets.main_serise as TrendAndMaPack).parent_canvas.jihe_area;
                     this.parent_canvas.has_kcb_jihe = (widgets.main_serise as TrendAndMaPack).parent_canvas.has_kcb_jihe;
@@ -480,7 +480,7 @@ namespace Weldalio.Widgets
                     int count = yestoday_result.Count;
                     for (int i = 0; i < count; i++)
                     {
-                        if (this.sell_series_data.points.Count - 1 > i && yestoday_result.Count - 1 > i)
+                        if (this.sell_series_data.points.Count > i && yestoday_result.Count > i)
                         {
                             if (!scale_list.Contains(this.sell_series_data.points[i].date_time))
                             {
@@ -519,8 +519,7 @@ namespace Weldalio.Widgets
                         }
                         kdj_item.d_value = yestoday_result[i];
                         // Add throws if two prior-day points rebase to the same time. The outer
-                        // catch then swallows that exception, which leaves kdj_dic partly filled
-                        // and the series not updated.
+                        // catch then clears kdj_dic and shows the no-data state.
                         this.kdj_dic.Add(this.sell_series_data.points[i].date_time, kdj_item);
                     }
 
@@ -618,7 +617,20 @@ namespace Weldalio.Widgets
             }
             catch (Exception)
             {
-
+                this.kdj_dic.Clear();
+                polyline_series_data empty_data = new polyline_series_data();
+                empty_data.points.Add(new polyline_point(double.NaN, DateTime.Now));
+                this.parent_canvas.BeginEditMode();
+                try
+                {
+                    buy_series.series_data = empty_data;
+                    sell_series.series_data = empty_data;
+                }
+                finally
+                {
+                    this.parent_canvas.EndEditMode();
+                }
+                UpdateTitleData(false);
             }
         }
         #endregion
@@ -715,14 +727,15 @@ namespace Weldalio.Widgets
 
                         // Today's value is read at the time of today's last plotted point, and the
                         // prior day's at the last dictionary key. If that time is not a key, the
-                        // indexer throws and the catch leaves the title unchanged.
+                        // last entry's today value is used instead.
                         List<polyline_point> points = (this.buy_series.series_data as polyline_series_data).points;
                         DateTime lastest_date_time = points[points.Count - 1].date_time;
+                        double lastest_k_value = this.kdj_dic.TryGetValue(lastest_date_time, out kdj_item_data lastest_item) ? lastest_item.k_value : today_value;
 
-                        string value1 = get_kdj_value(this.kdj_dic[lastest_date_time].k_value);
+                        string value1 = get_kdj_value(lastest_k_value);
                         string value2 = get_kdj_value(this.kdj_dic[last_key].d_value);
 
-                        summary_value bhl = get_bhl(this.kdj_dic[lastest_date_time].k_value, this.kdj_dic[last_key].d_value);
+                        summary_value bhl = get_bhl(lastest_k_value, this.kdj_dic[last_key].d_value);
 
                         if (this.list_series[0].is_show)
                         {
