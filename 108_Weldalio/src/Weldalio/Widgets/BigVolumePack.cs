@@ -96,11 +96,11 @@ namespace Weldalio.Widgets
                 }
             };
             // The field is always null at this point, so every instance takes the shared singleton
-            // and adds its own handler to it.
+            // and adds its own handler to it while its canvas is loaded.
             if (_bigTransactionThresholdSetting == null)
             {
                 _bigTransactionThresholdSetting = BigTransactionThresholdSetting.SingletonThresholdSetting;
-                _bigTransactionThresholdSetting.ThresholdValueChanged += () =>
+                Action on_threshold_changed = () =>
                 {
                     // A threshold change forces a full re-request, because the stored per-minute
                     // sums were filtered with the old threshold.
@@ -115,6 +115,13 @@ namespace Weldalio.Widgets
                         }
                     }
                 };
+                _bigTransactionThresholdSetting.ThresholdValueChanged += on_threshold_changed;
+                parent_canvas.Loaded += (sender, e) =>
+                {
+                    _bigTransactionThresholdSetting.ThresholdValueChanged -= on_threshold_changed;
+                    _bigTransactionThresholdSetting.ThresholdValueChanged += on_threshold_changed;
+                };
+                parent_canvas.Unloaded += (sender, e) => _bigTransactionThresholdSetting.ThresholdValueChanged -= on_threshold_changed;
             }
         }
 
@@ -452,7 +459,7 @@ namespace Weldalio.Widgets
                 ChartGroupWidget rt = Sdk.Helpers.get_nearest_parent_with_type<ChartGroupWidget>(this.parent_chart_navi);
                 // Uses the mouse x saved by summary_from_position, so the title follows the
                 // cursor's last bar after new data arrives.
-                double pre_ratio = (pre_mouse_x - parent_canvas.axis_y_area.Width) / parent_canvas.plot_area.Width;
+                double pre_ratio = (pre_mouse_x - parent_canvas.jihe_area.Width - parent_canvas.axis_y_area.Width) / parent_canvas.plot_area.Width;
                 if (rt.menu_is_show_cross_line)
                 {
                     return;
@@ -498,7 +505,7 @@ namespace Weldalio.Widgets
         public override List<KeyValuePair<string, summary_value>> summary_from_position(double mouse_x)
         {
             pre_mouse_x = mouse_x;
-            // Unlike UpdateTitleData, the width of the auction area is also subtracted here before
+            // As in UpdateTitleData, the width of the auction area is also subtracted here before
             // the ratio is taken.
             double current_ratio = (mouse_x - parent_canvas.jihe_area.Width - parent_canvas.axis_y_area.Width) / parent_canvas.plot_area.Width;
             DateTime current_time = parent_canvas.axis_x.ratio_to_value(current_ratio);
