@@ -12,7 +12,6 @@ using Weldalio.Context;
 using Weldalio.Indicator;
 using System.Threading.Tasks;
 using Weldalio.Context.Interface;
-using System.Threading;
 using Google.Protobuf.Collections;
 using System.Windows;
 using System.Windows.Media;
@@ -29,7 +28,6 @@ namespace Weldalio.DataVisualization
         private bool _isFirstRequest = true;
         private Period _cachedPeriodForPineScript = Periods.day;
         private bool _isMainIndicator = false;
-        private static int _nameCounter = 0;
         private Security _lastRefreshSecurity = Security.BadSecurity;
         private Dictionary<string, Dictionary<DateTime, line_with_base_info>> _pineScriptDataCache = 
             new Dictionary<string, Dictionary<DateTime, line_with_base_info>>();
@@ -583,11 +581,6 @@ namespace Weldalio.DataVisualization
             {
                 series.ListData.Remove(item);
             }
-        }
-
-        private static string GenerateUniqueName(string prefix = "Series")
-        {
-            return prefix + Interlocked.Increment(ref _nameCounter).ToString();
         }
 
         /// <summary>
