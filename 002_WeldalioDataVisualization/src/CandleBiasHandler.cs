@@ -70,10 +70,10 @@ namespace Weldalio.DataVisualization
             k_series_data.Points.Clear();
             d_series_data.Points.Clear();
             j_series_data.Points.Clear();
+            kdj_dic.Clear();
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
             {
-                kdj_dic.Clear();
                 return;
             }
             // Must run before CalcKdjData, which indexes kdj_dic by every shown candle time.
@@ -83,7 +83,6 @@ namespace Weldalio.DataVisualization
 
         private void InitPreData()
         {
-            kdj_dic.Clear();
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
             {

@@ -43,10 +43,10 @@ namespace Weldalio.DataVisualization
         public override void CalcPlotData(Security calSecurity, bool isPush = false)
         {
             cciSeriesData.Points.Clear();
+            kdj_dic.Clear();
             var ksds = _candleDataHandler.GetCandleSeriesData();
             if (ksds == null || ksds.points == null || ksds.points.Count == 0)
             {
-                kdj_dic.Clear();
                 return;
             }
             InitPreData();
@@ -112,7 +112,6 @@ namespace Weldalio.DataVisualization
         // 计算指标数据
         void InitPreData()
         {
-            kdj_dic.Clear();
             var ksds = _candleDataHandler.GetCandleSeriesData();
             if (ksds == null || ksds.points == null || ksds.points.Count == 0)
             {

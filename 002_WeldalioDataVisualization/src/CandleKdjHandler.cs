@@ -52,11 +52,11 @@ namespace Weldalio.DataVisualization
             k_series_data.Points.Clear();
             d_series_data.Points.Clear();
             j_series_data.Points.Clear();
+            kdj_dic.Clear();
 
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
             {
-                kdj_dic.Clear();
                 return;
             }
 
@@ -66,12 +66,12 @@ namespace Weldalio.DataVisualization
         }
 
         /// <summary>
-        /// Rebuilds kdj_dic from scratch. It fetches extra bars before the first visible candle so
-        /// the formula has history to work from, then keeps only the visible dates.
+        /// Refills kdj_dic, which CalcPlotData has just emptied. It fetches extra bars before the
+        /// first visible candle so the formula has history to work from, then keeps only the
+        /// visible dates.
         /// </summary>
         private void InitPreData()
         {
-            kdj_dic.Clear();
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
             {

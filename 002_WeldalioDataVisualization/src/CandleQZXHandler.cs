@@ -58,11 +58,11 @@ namespace Weldalio.DataVisualization
                 item.Points.Clear();
             }
             macd_series_data.points.Clear();
+            DataDic.Clear();
 
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
             {
-                DataDic.Clear();
                 return;
             }
 
@@ -75,8 +75,6 @@ namespace Weldalio.DataVisualization
         /// </summary>
         void InitPreData()
         {
-            DataDic.Clear();
-
             CandleLineDataSet candleDataSet = _candleDataHandler.GetCandleSeriesData();
             if (candleDataSet == null || candleDataSet.points == null || candleDataSet.points.Count == 0)
             {

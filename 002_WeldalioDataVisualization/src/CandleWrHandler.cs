@@ -63,11 +63,11 @@ namespace Weldalio.DataVisualization
         {
             wr1SeriesData.Points.Clear();
             wr2SeriesData.Points.Clear();
+            kdj_dic.Clear();
             var _k_candle_data = _candleDataHandler.GetCandleSeriesData();
 
             if (_k_candle_data == null || _k_candle_data.points == null || _k_candle_data.points.Count == 0)
             {
-                kdj_dic.Clear();
                 return;
             }
             // Must run before the loop below, which indexes the cache by every visible candle date
@@ -112,7 +112,6 @@ namespace Weldalio.DataVisualization
         /// </summary>
         private void InitPreData()
         {
-            kdj_dic.Clear();
             var _k_candle_data = _candleDataHandler.GetCandleSeriesData();
 
             if (_k_candle_data == null || _k_candle_data.points == null || _k_candle_data.points.Count == 0)

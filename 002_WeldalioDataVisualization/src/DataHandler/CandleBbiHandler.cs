@@ -38,10 +38,10 @@ namespace Weldalio.DataVisualization.DataHandler
         {
             bbiPolyLineData.Points.Clear();
             closePolyLineData.Points.Clear();
+            kdj_dic.Clear();
             var series_data = _candleDataHandler.GetCandleSeriesData();
             if (series_data is null || series_data.points is null || series_data.points.Count == 0)
             {
-                kdj_dic.Clear();
                 return;
             }
 
@@ -80,7 +80,6 @@ namespace Weldalio.DataVisualization.DataHandler
 
         private void InitPreData()
         {
-            kdj_dic.Clear();
             var series_data = _candleDataHandler.GetCandleSeriesData();
             if (series_data is null || series_data.points is null || series_data.points.Count == 0)
             {

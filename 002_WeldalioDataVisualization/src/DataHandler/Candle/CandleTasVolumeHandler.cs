@@ -58,11 +58,11 @@ namespace Weldalio.DataVisualization.DataHandler.Candle
                 data.Points.Clear();
             }
             macd_series_data.points.Clear();
+            DataDic.Clear();
 
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
             {
-                DataDic.Clear();
                 return;
             }
             // InitPreData must run before CalcMacdData, which reads DataDic for every candle date.
@@ -72,8 +72,6 @@ namespace Weldalio.DataVisualization.DataHandler.Candle
 
         private void InitPreData()
         {
-            DataDic.Clear();
-
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
             {
