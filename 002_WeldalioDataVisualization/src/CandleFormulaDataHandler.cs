@@ -933,9 +933,6 @@ namespace Weldalio.DataVisualization
                     _cachedSecurity = calSecurity;
                     _cachedPeriod = _candleDataHandler.KlinePeriod;
                     
-                    // IsFirst is cleared on the UI thread after plotting, so the first strategy
-                    // result is fully plotted.
-
                     if (cts.Token.IsCancellationRequested) return;
 
                     // Orders are placed against the current candle set. Without candles there is
@@ -1029,6 +1026,8 @@ namespace Weldalio.DataVisualization
                             PlotStrategy(returnData);
                         else
                             MergeStrategyData(returnData);
+                        // Cleared only after plotting, so the first strategy result is fully
+                        // plotted and later ones are merged.
                         IsFirst = false;
                     });
                 }
