@@ -34,11 +34,11 @@ namespace Weldalio.CompositeControl
             this.IsOpen = !this.IsOpen;
             //得到border左下角在屏幕的位置
             Point btnPoint = border.PointToScreen(new Point(0, 24));
+            //获得border所在的屏幕
+            Screen btnScreen = Screen.FromPoint(new System.Drawing.Point((int)btnPoint.X, (int)btnPoint.Y));
             // PointToScreen returns device pixels; dividing by the scale gives units comparable
             // with the popup layout. At 150% scale, a pixel x of 900 becomes 600.
             btnPoint = new Point(btnPoint.X / _fontSizeSelectDpiScale, btnPoint.Y / _fontSizeSelectDpiScale);//除以windows屏幕缩放比例
-            //获得border所在的屏幕
-            Screen btnScreen = Screen.FromPoint(new System.Drawing.Point((int)(btnPoint.X * _fontSizeSelectDpiScale), (int)(btnPoint.Y * _fontSizeSelectDpiScale)));
             //得到btn所在屏幕的宽度和高度
             double screenWidth = btnScreen.Bounds.Width / _fontSizeSelectDpiScale;
             // Screen bounds are in device pixels as well, so they are scaled the same way.

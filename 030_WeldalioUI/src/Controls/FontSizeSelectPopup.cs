@@ -38,10 +38,10 @@ namespace Weldalio.UI.Controls
 
             // 获取主边框基于屏幕左上角的坐标值
             var center = border.PointToScreen(new Point(0, 24));
+            // 获取当前屏幕
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)center.X, (int)center.Y));
             // 缩放
             center = new Point(center.X / _fontSizeSelectDpiScale, center.Y / _fontSizeSelectDpiScale);
-            // 获取当前屏幕
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)(center.X * _fontSizeSelectDpiScale), (int)(center.Y * _fontSizeSelectDpiScale)));
             // Screen bounds are in device pixels; dividing by the scale puts them in the same
             // units as center, e.g. 1920 at scale 1.5 gives 1280.
             double screenWidth = screen.Bounds.Width / _fontSizeSelectDpiScale;

@@ -31,9 +31,9 @@ namespace Weldalio.DataVisualization.Component
             // This is the point 24 units below the popup's origin, converted to screen coordinates
             // and then divided by the scale.
             var mPoint = this.PointToScreen(new Point(0, 24));
-            mPoint = new Point(mPoint.X / _dpiScale, mPoint.Y / _dpiScale);
             // The coordinates are truncated to int for the Forms API.
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)(mPoint.X * _dpiScale), (int)(mPoint.Y * _dpiScale)));
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)mPoint.X, (int)mPoint.Y));
+            mPoint = new Point(mPoint.X / _dpiScale, mPoint.Y / _dpiScale);
 
             // Screen size scaled by the same factor as mPoint, so the two can be compared.
             double OutSideWidth = screen.Bounds.Width / _dpiScale;

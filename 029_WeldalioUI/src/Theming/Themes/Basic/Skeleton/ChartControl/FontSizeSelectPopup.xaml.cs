@@ -28,9 +28,8 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             IsOpen = !IsOpen;
 
             Point point = border.PointToScreen(new Point(0, 24));
+            WinForms.Screen screen = WinForms.Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
             point = new Point(point.X / _fontSizeSelectDpiScale, point.Y / _fontSizeSelectDpiScale);
-
-            WinForms.Screen screen = WinForms.Screen.FromPoint(new System.Drawing.Point((int)(point.X * _fontSizeSelectDpiScale), (int)(point.Y * _fontSizeSelectDpiScale)));
 
             double screenWidth = screen.Bounds.Width / _fontSizeSelectDpiScale;
             double screenHeight = screen.Bounds.Height / _fontSizeSelectDpiScale;
