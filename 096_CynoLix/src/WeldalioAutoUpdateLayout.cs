@@ -917,6 +917,7 @@ namespace CynoLix
             try
             {
                 var configPath = Path.Combine(_userBinDir, "addon_installed.json");
+                var userInstallDir = Directory.GetParent(_userBinDir).FullName;
 
                 var config = new InstalledAddonsConfig();
                 if (File.Exists(configPath))
@@ -947,7 +948,7 @@ namespace CynoLix
                         localAddon.TargetFolder = addon.TargetFolder;
                         // InstallPath is recorded under the install root (userInstallDir), where
                         // the add-ons were installed.
-                        localAddon.InstallPath = Path.Combine(Directory.GetParent(_userBinDir).FullName, addon.TargetFolder);
+                        localAddon.InstallPath = Path.Combine(userInstallDir, addon.TargetFolder);
                         localAddon.DownloadUrl = addon.DownloadUrl;
                         localAddon.MD5 = addon.MD5;
                         localAddon.InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
@@ -960,7 +961,7 @@ namespace CynoLix
                             Name = addon.Name,
                             Version = addon.Version,
                             TargetFolder = addon.TargetFolder,
-                            InstallPath = Path.Combine(Directory.GetParent(_userBinDir).FullName, addon.TargetFolder),
+                            InstallPath = Path.Combine(userInstallDir, addon.TargetFolder),
                             DownloadUrl = addon.DownloadUrl,
                             MD5 = addon.MD5,
                             InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")
@@ -1534,6 +1535,7 @@ namespace CynoLix
             try
             {
                 var configPath = Path.Combine(_userBinDir, "addon_installed.json");
+                var userInstallDir = Directory.GetParent(_userBinDir).FullName;
                 var localConfig = new InstalledAddonsConfig();
 
                 if (File.Exists(configPath))
@@ -1556,7 +1558,7 @@ namespace CynoLix
                     localAddon.Version = config.Version;
                     localAddon.Name = config.Name;
                     localAddon.TargetFolder = config.TargetFolder;
-                    localAddon.InstallPath = Path.Combine(Directory.GetParent(_userBinDir).FullName, config.TargetFolder);
+                    localAddon.InstallPath = Path.Combine(userInstallDir, config.TargetFolder);
                     localAddon.DownloadUrl = config.DownloadUrl;
                     localAddon.MD5 = config.MD5;
                     localAddon.InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
@@ -1569,7 +1571,7 @@ namespace CynoLix
                         Name = config.Name,
                         Version = config.Version,
                         TargetFolder = config.TargetFolder,
-                        InstallPath = Path.Combine(Directory.GetParent(_userBinDir).FullName, config.TargetFolder),
+                        InstallPath = Path.Combine(userInstallDir, config.TargetFolder),
                         DownloadUrl = config.DownloadUrl,
                         MD5 = config.MD5,
                         InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")
