@@ -164,6 +164,33 @@ namespace Weldalio.Tests.Programs
 
         private static string Md5(byte[] bytes) => BitConverter.ToString(MD5.Create().ComputeHash(bytes)).Replace("-", "");
 
+        /// <summary>
+        /// The listener stands where the add-on configuration would point the download: it answers
+        /// each path under url with its package until it is closed.
+        /// </summary>
+        private static HttpListener Serve(Dictionary<string, byte[]> packages, out string url)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = await listener.GetContextAsync();
+                    var body = packages[context.Request.Url.AbsolutePath];
+                    context.Response.ContentLength64 = body.Length;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            });
+            return listener;
+        }
+
         [Fact]
         public async Task AddonsAreDownloadedCheckedAndSwappedIntoTheirFolders()
         {
@@ -176,25 +203,7 @@ namespace Weldalio.Tests.Programs
             var installDir = Path.Combine(_dir, "install");
             WriteFile("install/tool/old.txt", "old");
 
-            // The listener stands where the add-on configuration would point the download.
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            var serving = Task.Run(async () =>
-            {
-                while (listener.IsListening)
-                {
-                    var context = await listener.GetContextAsync();
-                    var body = packages[context.Request.Url.AbsolutePath];
-                    context.Response.ContentLength64 = body.Length;
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            });
+            var listener = Serve(packages, out var url);
 
             var tool = new AddonResource { Key = "tool", Name = "Tool", TargetFolder = "tool", DownloadUrl = url + "tool.zip", MD5 = Md5(packages["/tool.zip"]).ToLower() };
             var other = new AddonResource { Key = "other", Name = "Other", TargetFolder = "other", DownloadUrl = url + "other.zip", MD5 = Md5(packages["/tool.zip"]) };
@@ -228,20 +237,7 @@ namespace Weldalio.Tests.Programs
             var installDir = Path.Combine(_dir, "install");
             WriteFile("install/tool/tool.exe", "old");
 
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            var serving = Task.Run(async () =>
-            {
-                var context = await listener.GetContextAsync();
-                context.Response.ContentLength64 = package.Length;
-                context.Response.OutputStream.Write(package, 0, package.Length);
-                context.Response.Close();
-            });
+            var listener = Serve(new Dictionary<string, byte[]> { ["/tool.zip"] = package }, out var url);
 
             var layout = (PluginUpdateLayout)FormatterServices.GetUninitializedObject(typeof(PluginUpdateLayout));
             typeof(PluginUpdateLayout).GetField("_httpClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(layout, new System.Net.Http.HttpClient());
