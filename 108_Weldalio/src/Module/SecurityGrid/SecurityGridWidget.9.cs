@@ -26,8 +26,7 @@ namespace Module.SecurityGrid {
         private void DataGrid_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e) {
             DataGridTextColumn col = e.Column as DataGridTextColumn;
             foreach (var kk in DisableColums) {
-                var temp = col;
-                if (object.ReferenceEquals(temp, kk.Value)) {
+                if (object.ReferenceEquals(col, kk.Value)) {
                     return;
                 }
             }
