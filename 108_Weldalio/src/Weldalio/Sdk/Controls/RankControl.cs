@@ -933,15 +933,15 @@ namespace Weldalio.Sdk.Controls
             try
             {
                 IOrderLevel orders;
+                // The reply is dropped when the security changed while awaiting, so an old
+                // security's queue never replaces the new one.
                 if (LocalSecurity != security)
                 {
                     return null;
                 }
                 _listData = new List<IOrderLevelItem>();
-                // The reply is dropped when the security changed while awaiting, so an old
-                // security's queue never replaces the new one. _listData was emptied above, so
-                // every other failure leaves an empty list.
-                if (result.IsBad || LocalSecurity != security || (orders = result.Data.OrderLevels.FirstOrDefault()) == null)
+                // _listData was emptied above, so every other failure leaves an empty list.
+                if (result.IsBad || (orders = result.Data.OrderLevels.FirstOrDefault()) == null)
                 {
                     Dispatcher.Invoke(() =>
                     {
