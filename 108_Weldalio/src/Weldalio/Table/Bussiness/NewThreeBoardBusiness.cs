@@ -81,16 +81,11 @@ namespace Weldalio.Table.Bussiness
             }
             realtimeData = result.Data.FirstOrDefault().Value;
             list.AddRange(result.securities.Where(sec => IsSignSecurity(sec, realtimeData, sign) && !list.Contains(sec)).ToList());
-            listSecuritiesAndTotalCount.ListSecurities = list;
-            listSecuritiesAndTotalCount.TotalCount = list.Count;
             // When nothing matches, the table is shown empty rather than falling back to the base
             // list.
-            if (list.Count == 0)
-            {
-                listSecuritiesAndTotalCount.ListSecurities = new List<Security>();
-                listSecuritiesAndTotalCount.TotalCount = 0;
-            }
-            else if (list.Any() && !SortField.Equals(QuoteFields.zero))
+            listSecuritiesAndTotalCount.ListSecurities = list;
+            listSecuritiesAndTotalCount.TotalCount = list.Count;
+            if (list.Any() && !SortField.Equals(QuoteFields.zero))
             {
                 var param = new Weldalio.Core.SortArgs(0, list.Count, SortOrder, SortField);
                 var sorted = await SortHelper.SecuriteisSortedAsync(list, param, true);
