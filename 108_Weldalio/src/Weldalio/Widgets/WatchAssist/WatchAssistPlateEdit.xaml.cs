@@ -149,11 +149,12 @@ namespace Weldalio.Widgets.WatchAssist
             var result_list = await elf.QueryKey(query_key);
             //板块本地数据
             Dictionary<string, string> diyBlocks = new Dictionary<string, string>();
+            string upper_key = query_key.ToUpper();
             foreach (KeyValuePair<NewElfKeyBoard.DiyBlocksPool.NativeId, string> item in DiyBlocksPool.InitDiyBlocks())
             {
                 // A local block matches when its id or name contains the query text, or when the
                 // pinyin helper matches the query against the name.
-                if (item.Key.Blockid.ToUpper().IndexOf(query_key.ToUpper()) >= 0 || item.Value.ToUpper().IndexOf(query_key.ToUpper()) >= 0 || Helpers.SearchBlockNameByPinyin(query_key, item.Value))
+                if (item.Key.Blockid.ToUpper().IndexOf(upper_key) >= 0 || item.Value.ToUpper().IndexOf(upper_key) >= 0 || Helpers.SearchBlockNameByPinyin(query_key, item.Value))
                 {
                     diyBlocks.Add(item.Key.Nativeid, item.Value);
                 }
@@ -198,7 +199,7 @@ namespace Weldalio.Widgets.WatchAssist
                 // Only stock links whose key contains the query are considered. A row is added
                 // only when the key maps to a block in `dic` and that block id resolves to a
                 // non-empty name.
-                if (item.Key.ToUpper().IndexOf(query_key.ToUpper()) >= 0)
+                if (item.Key.ToUpper().IndexOf(upper_key) >= 0)
                 {
                     Security security = new Security("UFIH", item.Key);
                     dic.TryGetValue(security, out Block blok);
