@@ -218,7 +218,9 @@ namespace Weldalio.Widgets.WatchAssist
                 }
             }
             //隐藏网格和显示搜索框
-            if (diyBlocks.Count != 0 || result_list.Count != 0 || nums != 0)
+            // nums counts every row added from the three sources, so the list is shown when any
+            // row was added.
+            if (nums != 0)
             {
                 border.Visibility = System.Windows.Visibility.Visible;
                 ScreenTree.Visibility = Visibility.Collapsed;
