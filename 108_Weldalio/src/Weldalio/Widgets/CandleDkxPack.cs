@@ -262,16 +262,15 @@ namespace Weldalio.Widgets
                             min = Math.Min(min, df.d_value);
                             is_data_exist_in_main = true;
                         }
-
-                        // Until some visible bar has a value, max and min are pinned to -1. Once a
-                        // value is seen the flag stays set and this no longer runs.
-                        if (!is_data_exist_in_main)
-                        {
-                            max = -1;
-                            min = -1;
-                        }
                     }
                 }
+            }
+
+            // If no visible bar has a value, max and min are pinned to -1.
+            if (!is_data_exist_in_main)
+            {
+                max = -1;
+                min = -1;
             }
 
             return result;
