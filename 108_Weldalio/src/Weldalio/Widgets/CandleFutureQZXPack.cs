@@ -181,11 +181,11 @@ namespace Weldalio.Widgets
             int count = visible_count(true);
             DateTime current_time = Sdk.NewProtocol.DataCenter.ServerTimeV2;
             var contain_rt_time = false;
-            // series_data is created fresh at the top of this method, so this check reads its
-            // points before any are added in the loop below.
-            if (series_data.points.Count > 0)
+            // The last bar in sorted_time is the real-time bar when it falls on the current
+            // server date.
+            if (sorted_time.Count > 0)
             {
-                contain_rt_time = series_data.points[0].date_time == current_time;
+                contain_rt_time = sorted_time[sorted_time.Count - 1].Date == current_time.Date;
             }
             candle_volume_series.is_draw_vr_volume = Security.Market.IsOneOfShanghaiShenzhenStockA() ||
                 Security.Market.IsOneOf(Markets.ShenzhenStockA, Markets.ShenzhenStockB, Markets.ShanghaiIndex, Markets.ShenzhenIndex, Markets.JalsavanIndex, Markets.JalsavanTreeIndustry);
@@ -289,10 +289,10 @@ namespace Weldalio.Widgets
             List<double> vol_list = new List<double>();
             for (int i = 0; i < list_time.Count; i++)
             {
-                // Unlike ReCalculateDicData, this indexes dic and the QZXCJL field directly. Every
-                // time in list_time must be present with that field, or the lookup throws.
+                // Unlike ReCalculateDicData, this indexes dic directly. Every time in list_time
+                // must be present, or the lookup throws. A missing QZXCJL field counts as 0.
                 var value = dic[list_time[i]];
-                var volume = value[QuoteFields.QZXCJL].ValueAsDouble();
+                var volume = value.ContainsKey(QuoteFields.QZXCJL) ? value[QuoteFields.QZXCJL].ValueAsDouble() : 0;
                 vol_list.Add(volume);
             }
             var ma_vol = formulas.moving_average(vol_list, count);
@@ -478,7 +478,7 @@ namespace Weldalio.Widgets
                 return new summary_value("--", BrushKeys.DataUnchanged, SeriesMark.None, "", "", false);
             }
             int idx = the_mavol_volume.BinarySearch(compare_key, new mavol_data_compare());
-            if (idx >= the_mavol_volume.Count || idx == -1)
+            if (idx >= the_mavol_volume.Count || idx < 0)
             {
                 return new summary_value("--", BrushKeys.DataUnchanged, SeriesMark.None, "", "", false);
             }
@@ -531,7 +531,7 @@ namespace Weldalio.Widgets
             // returned without a rise/fall mark.
             compare_key = new MavolData(before_time, 0);
             idx = the_mavol_volume.BinarySearch(compare_key, new mavol_data_compare());
-            if (idx >= the_mavol_volume.Count || idx == -1)
+            if (idx >= the_mavol_volume.Count || idx < 0)
             {
                 return result;
             }
