@@ -399,7 +399,7 @@ namespace Weldalio.Widgets
                             double kdj1 = double.NaN;
                             if (!string.IsNullOrEmpty(key))
                             {
-                                kdj1 = Convert.ToDouble(key);
+                                kdj1 = Convert.ToDouble(key, CultureInfo.InvariantCulture);
                                 if (!double.IsNaN(kdj1))
                                     kdj_dic[date_time] = kdj1;
 
