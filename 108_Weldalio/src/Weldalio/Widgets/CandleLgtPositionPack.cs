@@ -400,11 +400,11 @@ namespace Weldalio.Widgets
                         {
                             if (single_share_name == "1")
                             {
-                                hold_shares = Convert.ToDouble(single_share_value);
+                                hold_shares = Convert.ToDouble(single_share_value, CultureInfo.InvariantCulture);
                             }
                             else if (single_share_name == "2")
                             {
-                                hold_shares_in_marketvalue = Convert.ToDouble(single_share_value);
+                                hold_shares_in_marketvalue = Convert.ToDouble(single_share_value, CultureInfo.InvariantCulture);
                             }
                         }
                     }
@@ -496,6 +496,11 @@ namespace Weldalio.Widgets
                 {
                     List<string> za_list = new List<string>();
                     var temp_area = obj.Value;
+                    if (double.IsNaN(temp_area))
+                    {
+                        parent_chart_Widget.FillTitleBarContent(null, GetType(), null);
+                        return;
+                    }
 
                     // The percentage is shown with two decimals, for example 3.456 becomes
                     // "3.46%".
