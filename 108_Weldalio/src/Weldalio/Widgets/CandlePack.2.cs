@@ -504,7 +504,7 @@ namespace Weldalio.Widgets
 						l = double.IsNaN(l) ? c : l;
 						o = double.IsNaN(o) ? c : o;
 
-						if (TradePointManager.instance.IsTradeEnable && trader_instance.instance.is_loging)
+						if (TradePointManager.instance.IsTradeEnable && trader_instance.instance.is_loging && !MainCandleSeries.ExtraTips.ContainsKey(dateTime))
 						{
 							var acts = TradePointManager.instance.GetHistoryPoints(Security, dateTime);
 							if (acts != null)
