@@ -129,6 +129,7 @@ namespace Weldalio.Widgets
                 // marker count.
                 if (y >= 22 && y <= 36 && inforMine.to_find_time(dt))
                 {
+                    e.Handled = true;
 
                     // The first click fetches details for the whole visible range and caches their
                     // URLs by date. Later clicks reuse the fill through to_find_url.
@@ -749,14 +750,13 @@ namespace Weldalio.Widgets
                     new_delete.Click += (sender, e) =>
                     {
                         CandlePack candle_pack = this;
-                        // Delete releases the colour slot and removes the matching series. The
-                        // series is matched by position in list_color_index, and only if its
-                        // security agrees.
+                        // Delete releases the colour slot and removes the series of the same
+                        // security.
                         if (candle_pack.list_over_lap.IndexOf(se) >= 0)
                         {
                             if (se.color_index >= 0 && se.color_index < 3)
                             {
-                                int index = list_color_index.IndexOf(se.color_index);
+                                int index = list_over_lap_candle.FindIndex(c => c != null && c._Security == se._se);
                                 list_color_index.Remove(se.color_index);
                                 if (index >= 0 && index < list_over_lap_candle.Count && se._se == list_over_lap_candle[index]._Security)
                                 {
@@ -773,13 +773,13 @@ namespace Weldalio.Widgets
                             se.color_index = -1;
                             e.Handled = true;
                         }
-                        // Checked before the removal below, so it reverts to Normal only if the
-                        // list was already empty.
+                        candle_pack.list_over_lap.Remove(se);
+                        // Checked after the removal, so it reverts to Normal once the last
+                        // overlay is gone.
                         if (candle_pack.list_over_lap.Count == 0)
                         {
                             candle_pack.ToDefaultAxis();
                         }
-                        candle_pack.list_over_lap.Remove(se);
                         candle_pack.save_cur_security_over_lap();
                         parent_chart_Widget.add_remove_over_lab_old();
                         candle_pack.DrawMainSeries();
