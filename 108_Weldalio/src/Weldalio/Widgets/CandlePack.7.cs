@@ -91,8 +91,8 @@ namespace Weldalio.Widgets
                 }
 
                 // first_valid_open stays -1 when every open is NaN, so such a series widens
-                // neither range. An open of exactly 0 passes this test and divides by zero.
-                if (first_valid_open >= 0)
+                // neither range. An open of exactly 0 also widens neither range.
+                if (first_valid_open > 0)
                 {
                     // Percent scale is the move relative to the series' first valid open: highest
                     // 12, open 10 gives (12 - 10) / 10 = 0.2, lowest 8 gives -0.2.
@@ -386,9 +386,9 @@ namespace Weldalio.Widgets
                     }
                     else if (this.parent_canvas.axis_y.show_type == AxisYType.Logarithm)
                     {
-                        // The log conversion is skipped when the min is negative, so the axis
+                        // The log conversion is skipped when the min is zero or negative, so the axis
                         // keeps the plain values in that case.
-                        if (!(original_axis_min < 0))
+                        if (original_axis_min > 0)
                         {
                             original_axis_min = Math.Log10(original_axis_min);
                             original_axis_max = Math.Log10(original_axis_max);
