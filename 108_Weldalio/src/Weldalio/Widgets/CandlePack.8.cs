@@ -184,7 +184,7 @@ namespace Weldalio.Widgets
                     {
                         info.is_zooming_kline = false;
                     }
-                    if (count == 1)
+                    if (request_count == 1)
                         return;
                     KXYDSeries.series_data = new kxyd_series_data();
                     parent_chart_navi.core_chart.canvas.mask.link_canvas.HidePoints();
