@@ -64,9 +64,8 @@ namespace Weldalio.Widgets
                 for (int i = 0; i < sorted_time.Count; i++)
                 {
                     DateTime datetime = sorted_time[i];
-                    // Times without quote data are skipped; a bar that lacks the position field
-                    // throws, and the empty catch leaves the cache partly filled.
-                    if (dic.ContainsKey(datetime))
+                    // Times without quote data, or whose bar lacks the position field, are skipped.
+                    if (dic.ContainsKey(datetime) && dic[datetime].ContainsKey(QuoteFields.position))
                     {
                         double position = dic[datetime][QuoteFields.position].ValueAsDouble();
 
