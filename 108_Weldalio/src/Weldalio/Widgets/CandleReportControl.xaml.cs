@@ -420,14 +420,14 @@ namespace Weldalio.Widgets
 
                     if (_fieldIndexDic.ContainsKey(QuoteFields.position_increase_daily) && theDayDateTime != null)//期货合约日增仓
                     {
-                        // The daily increase is this bar's position minus the position of the bar
-                        // before it in indexList. A missing position counts as 0. The value is
+                        // The daily increase is this bar's position minus the position of the
+                        // previous bar, the next entry in indexList. A missing position counts as 0. The value is
                         // appended at the end of the row, which is a dictionary keyed by field, so
                         // its place in the list does not matter.
                         var index = indexList.IndexOf(theDayDateTime.Value);
-                        if (index - 1 > 0)
+                        if (index > -1 && index + 1 < indexList.Count)
                         {
-                            DateTime lastday = indexList[index - 1];
+                            DateTime lastday = indexList[index + 1];
                             if (allData.ContainsKey(lastday) && !lastday.Equals(theDayDateTime.Value))
                             {
                                 Dictionary<Field, FieldValue> fieldValues = allData[lastday];
