@@ -15,7 +15,8 @@ namespace Weldalio.Sdk.Misc
         public static double dpi_scale => Weldalio.Util.OS.dpi_scale;
 
         /// <summary>
-        /// 0 before the open, 241 from the close on; the lunch break stays at minute 121.
+        /// 1 before the open (callers divide by it), 241 from the close on; the lunch break stays
+        /// at minute 121.
         /// </summary>
         public static int minutes
         {
@@ -23,7 +24,7 @@ namespace Weldalio.Sdk.Misc
             {
                 bool overRange = false;
                 var minute = TradeMinute(NewProtocol.DataCenter.ServerTimeV2, ref overRange);
-                return Math.Max(0, Math.Min(TradeDayMinutes, minute));
+                return Math.Max(1, Math.Min(TradeDayMinutes, minute));
             }
         }
 

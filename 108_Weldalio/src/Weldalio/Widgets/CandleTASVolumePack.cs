@@ -192,11 +192,10 @@ namespace Weldalio.Widgets
 			int count = this.visible_count(true);
 			DateTime local_time = Sdk.NewProtocol.DataCenter.ServerTimeV2.Date;
 			bool is_today = false;
-			// This check always sees an empty list, since the points are added only in the loop
-			// below, so is_today stays false and the volume estimate further down is never taken.
-			if (column_Series_Data.points.Count > 0)
+			// The newest bar decides whether the volume estimate further down can be taken.
+			if (sorted_time.Count > 0)
 			{
-				is_today = (column_Series_Data.points[0].date_time == local_time);
+				is_today = (sorted_time[sorted_time.Count - 1].Date == local_time);
 			}
 
 			this.candle_volume_series.is_draw_vr_volume = ( this.Security.Market.IsOneOfShanghaiShenzhenStockA() || 
@@ -248,7 +247,7 @@ namespace Weldalio.Widgets
 				{
 					// Scales the day's volume so far up to a whole session: 241 minutes over the
 					// minutes elapsed, e.g. 1,000,000 shares after 60 minutes gives about
-					// 4,016,667. A zero OS.minutes gives infinity, which then sets the axis range.
+					// 4,016,667.
 					double volume_estimate = kdj_dic[date_time].k_value * (241) / OS.minutes;
 					if (volume_estimate > max_value)
 					{

@@ -384,8 +384,7 @@ namespace Weldalio.Widgets
                     if (point2.date_time == d)
                     {
                         // Scales the partial volume by 241 over the minutes traded so far. For
-                        // example, 1000 after 60 minutes gives 1000*241/60 ≈ 4017. Zero minutes
-                        // would give infinity.
+                        // example, 1000 after 60 minutes gives 1000*241/60 ≈ 4017.
                         double num7 = point2.end_value * 241.0 / Weldalio.Sdk.Misc.OS.minutes;
                         Tuple<Point, Point> tuple2 = column_point_to_drawing_point_candle(new column_point(point2.begin_value, num7, point2.date_time, point2.open_price, point2.close_price, ""), topLeft, width, height);
                         Point item3 = tuple2.Item1;
