@@ -127,6 +127,7 @@ namespace Weldalio.Widgets
         {
             List<double> close = new List<double>();
             List<double> transaction_volume = new List<double>();
+            List<DateTime> kept_time = new List<DateTime>();
 
             for (int i = 0; i < sorted_time.Count; i++)
             {
@@ -143,6 +144,7 @@ namespace Weldalio.Widgets
                         double transaction_volumeValue = fieldValue[QuoteFields.transaction_volume].ValueAsDouble();
                         close.Add(closeValue);
                         transaction_volume.Add(transaction_volumeValue);
+                        kept_time.Add(time_stamp);
                     }
                 }
             }
@@ -153,11 +155,11 @@ namespace Weldalio.Widgets
             formulas.vr(close.ToArray(), transaction_volume.ToArray(), ret_pop, list_param[0]);
             kdj_dic.Clear();
 
-            // Result i is keyed by sorted_time[i]. This pairing holds only while no bar was
-            // skipped above; after a skip, later values land on earlier times.
+            // Result i is keyed by the time of the i-th collected bar, so skipped bars do not
+            // shift later values.
             for (int i = 0; i < close.Count; i++)
             {
-                DateTime time_stamp = sorted_time[i];
+                DateTime time_stamp = kept_time[i];
 
                 kdj_dic[time_stamp] = ret_pop[i];
             }
