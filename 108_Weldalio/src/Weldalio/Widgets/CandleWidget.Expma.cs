@@ -181,9 +181,14 @@ namespace Weldalio.Widgets
 
             // The eight arrays are filled in place, one per period in list_param; each array has
             // one slot per collected close, in time order.
+            int[] periods = new int[8];
+            for (int idx = 0; idx < 8 && idx < list_param.Count; idx++)
+            {
+                periods[idx] = list_param[idx];
+            }
             formulas.get_expma_data(list_close.ToArray(), list_ma_array[0], list_ma_array[1], list_ma_array[2], list_ma_array[3],
-                list_ma_array[4], list_ma_array[5], list_ma_array[6], list_ma_array[7], list_param[0], list_param[1],
-                list_param[2], list_param[3], list_param[4], list_param[5], list_param[6], list_param[7]);
+                list_ma_array[4], list_ma_array[5], list_ma_array[6], list_ma_array[7], periods[0], periods[1],
+                periods[2], periods[3], periods[4], periods[5], periods[6], periods[7]);
 
             // This loop walks every entry of sorted_time, but the average arrays only hold one
             // value per time that was found in dic. If some times are missing, index i runs ahead
@@ -349,10 +354,11 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        // With no entry for the previous bar only index 0 exists, so reading
-                        // item_before_value at a higher index throws, and the catch below drops
-                        // the whole title update.
-                        item_before_value.Add(0.0);
+                        // With no entry for the previous bar every slot holds zero.
+                        for (int idx = 0; idx < 8; idx++)
+                        {
+                            item_before_value.Add(0.0);
+                        }
                     }
 
                     List<summary_value> value = new List<summary_value>();
