@@ -517,7 +517,7 @@ namespace Weldalio.Widgets
         public override List<int> get_default_param()
         {
 
-            return new List<int> { 5, 10, 20, 30, 60, 0, 0, 0 };
+            return new List<int> { 5, 10, 20, 30 };
         }
 
         /// <summary>
