@@ -258,8 +258,9 @@ namespace Weldalio.Widgets
                     CacheCandleSeriesData(rsp2, CurPacksSecurity);
                     update_series_data(false, CurPacksSecurity);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.Error(ex.ToString());
                 }
 
                 candle_instance.get_instance().get_candle_info(m_group_manager_id).m_total_count = get_cache_count();
@@ -593,7 +594,9 @@ namespace Weldalio.Widgets
 
         public void DoCandleRequest(bool IsNeedKxydRequest = true, bool IsHandleFrontRequest = false, bool is_open_new_index = false)
         {
-            DoCandleRequest("0", 0, 0, IsNeedKxydRequest, IsHandleFrontRequest, is_open_new_index);
+            DoCandleRequest("0", 0, 0, IsNeedKxydRequest, IsHandleFrontRequest, is_open_new_index)
+                .ContinueWith(t => Logger.Error(t.Exception.ToString()),
+                    System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
         }
        
         public async System.Threading.Tasks.Task DoCandleRequest(string endtime, int count, int offset = 0, bool IsNeedKxydRequest = true, bool IsHandleFrontRequest = false, bool is_open_new_index = false)
