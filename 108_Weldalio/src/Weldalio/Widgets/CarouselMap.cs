@@ -101,6 +101,10 @@ namespace Weldalio.Widgets
                 _securities = value;
                 // A null list throws here, before any visibility change; ViewWidget must be set
                 // before Securities.
+                if (value.Count < 2)
+                {
+                    StopDataFeed();
+                }
                 if (value.Count <= 0)
                 {   /// 隐藏控件
                     (ViewWidget as UIElement).Visibility = System.Windows.Visibility.Collapsed;
