@@ -55,7 +55,9 @@ namespace Weldalio.Widgets
             // The belongs window header follows the selection whenever it can be edited, business
             // layout or not.
             if (BelongsWindow.Current.CanEidt()) 
-                SetBelongsHeader(false, SelectedSecurities);
+                SetBelongsHeader(false, SelectedSecurities).ContinueWith(
+                    t => Weldalio.Core.Protocols.Logger.Error(t.Exception.ToString()),
+                    TaskContinuationOptions.OnlyOnFaulted);
         }
         private static async Task SetBelongsHeader(bool isExpose, IReadOnlyCollection<Security> SelectedSecurities)
         {

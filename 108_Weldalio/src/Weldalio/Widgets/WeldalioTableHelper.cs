@@ -299,10 +299,11 @@ namespace Weldalio.Widgets
             // valid value.
             if (Security.IsNullOrBad(security)) return;
             Helpers._Security = security;
-            // SetBelongsHeader is not awaited, so the belongs window update runs in the background
-            // and any exception it throws is not seen here.
+            // The belongs window update runs in the background; an exception it throws is logged.
             if (BelongsWindow.Current.CanEidt())
-                SetBelongsHeader(false, security);
+                SetBelongsHeader(false, security).ContinueWith(
+                    t => Weldalio.Core.Protocols.Logger.Error(t.Exception.ToString()),
+                    TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
