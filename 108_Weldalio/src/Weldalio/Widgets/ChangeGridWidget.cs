@@ -144,7 +144,7 @@ namespace Weldalio.Widgets
 
         private Block SelectedBlock;
 
-        const string _requestPrefix = "http://dq.quotes.example/telsatix/pc_weldalio_ztjj/focus_limit_up/v1/change-table?";
+        const string _requestPrefix = "https://dq.quotes.example/telsatix/pc_weldalio_ztjj/focus_limit_up/v1/change-table?";
 
         private int _visibleCount;
 
@@ -536,7 +536,8 @@ namespace Weldalio.Widgets
                             continue;
                         }
 
-                        if (Securities[j].TryGetProperty(FieldToAnalyseName[field.FieldID], out JsonElement element) &&
+                        if (FieldToAnalyseName.TryGetValue(field.FieldID, out string analyseName) &&
+                            Securities[j].TryGetProperty(analyseName, out JsonElement element) &&
                             element.ValueKind != JsonValueKind.Null)
                         {
                             docResult[field] = element.ToString();

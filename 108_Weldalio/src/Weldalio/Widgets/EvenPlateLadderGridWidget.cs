@@ -48,7 +48,7 @@ namespace Weldalio.Widgets
         public static ConcurrentDictionary<Security, string> evenSecurityToName = new ConcurrentDictionary<Security, string>();
         static List<Security> evenSecurityList = new List<Security>();
         private static ICookieManager _cookieManager => WidgetPluginService.WeldalioContext.CookieManager;
-        private const string _requestPrefix = "http://quotes.example/telsatix/pc_weldalio_ztjj/focus_limit_up/v1/change-table?";
+        private const string _requestPrefix = "https://quotes.example/telsatix/pc_weldalio_ztjj/focus_limit_up/v1/change-table?";
         readonly static double _cellWidth = 100;
         readonly static double _cellHeight = 26;
         readonly static double _headerHeight = 24;
