@@ -496,6 +496,7 @@ namespace Weldalio.Widgets
             // length or in order. It is compared element by element at the same index. When no
             // menu has been built yet (cache null), nothing happens.
             List<Weldalio.Core.Period> period_list = Helpers.GetAllPeiods(true, true);
+            period_list.Remove(Periods.tick);
             if(All_perod_list!=null)
             {
                 if (period_list.Count != All_perod_list.Count)
