@@ -435,6 +435,10 @@ public class ChartContainer : UserControl, INewThemeColorChangedInterface, IDisp
                 UpdateViewStatus();
                 UpdateLegend();
             }
+            else
+            {
+                UpdateLegend();
+            }
         }
         finally
         {
