@@ -59,6 +59,24 @@ namespace Weldalio.Tests.Widgets
         }
 
         [Fact]
+        public void AfterClearHistoryIsRequestedAgain()
+        {
+            var manager = Manager(out _, "price");
+            var requests = new List<HistoryRequestEventArgs>();
+            manager.RequestHistoryData += (s, e) => requests.Add(e);
+            manager.PushData(100, new Dictionary<string, double> { ["price"] = 10 });
+            manager.NotifyNoMoreHistory();
+            manager.TryTriggerHistoryRequest(90);
+            Assert.Empty(requests);
+
+            manager.Clear();
+            manager.PushData(200, new Dictionary<string, double> { ["price"] = 20 });
+            manager.TryTriggerHistoryRequest(190);
+
+            Assert.Equal(200, Assert.Single(requests).DataMinX);
+        }
+
+        [Fact]
         public void ThinningKeepsBothEndsAndTheOriginalIndices()
         {
             var data = new ChartData { XValues = Enumerable.Range(0, 1000).Select(i => (double)i).ToList() };

@@ -75,6 +75,7 @@ namespace Weldalio.Widgets.ChartCore
             try
             {
                 _data = new ChartData();
+                _isRequestingHistory = false;
                 HasMoreHistory = true;
                 args = new DataChangedEventArgs(DataChangeType.Reset, 0);
             }
@@ -188,7 +189,11 @@ namespace Weldalio.Widgets.ChartCore
                     foreach (var s in _data.Series)
                     {
                         var newS = batch.Series.FirstOrDefault(x => x.Name == s.Name);
-                        if (newS != null) s.Values.AddRange(newS.Values);
+                        if (newS != null)
+                        {
+                            s.Values.AddRange(newS.Values.Take(addedCount));
+                            if (newS.Values.Count < addedCount) s.Values.AddRange(Enumerable.Repeat(double.NaN, addedCount - newS.Values.Count));
+                        }
                         else s.Values.AddRange(Enumerable.Repeat(double.NaN, addedCount));
                     }
                     // OriginalIndices is cleared on every structural change because its positions
@@ -212,7 +217,9 @@ namespace Weldalio.Widgets.ChartCore
         public void Prepend(ChartData historyData)
         {
 			// 标记历史数据请求结束
-			_isRequestingHistory = false;
+			_lock.EnterWriteLock();
+			try { _isRequestingHistory = false; }
+			finally { _lock.ExitWriteLock(); }
 			
             if (historyData == null || historyData.XValues.Count == 0) return;
             
@@ -405,21 +412,23 @@ namespace Weldalio.Widgets.ChartCore
         }
 
 		/// <summary>
-		/// Raises at most one history request until Prepend, SetData or UpdateData-on-empty clears
-		/// the flag. It is raised under the read lock, so a handler that calls Prepend
-		/// synchronously would try to take the write lock while holding the read lock.
+		/// Raises at most one history request until Prepend, Clear, SetData or UpdateData-on-empty
+		/// clears the flag. It is raised after the lock is released, so a handler may call Prepend
+		/// synchronously.
 		/// </summary>
 		public void TryTriggerHistoryRequest(double visibleMinX)
         {
-            _lock.EnterReadLock();
+            HistoryRequestEventArgs? req = null;
+            _lock.EnterWriteLock();
             try
             {
                 if (_isRequestingHistory || _data.XValues.Count == 0) return;
                 
                 _isRequestingHistory = true;
-                RequestHistoryData?.Invoke(this, new HistoryRequestEventArgs(_data.XValues[0], visibleMinX));
+                req = new HistoryRequestEventArgs(_data.XValues[0], visibleMinX);
             }
-            finally { _lock.ExitReadLock(); }
+            finally { _lock.ExitWriteLock(); }
+            if (req != null) RequestHistoryData?.Invoke(this, req);
         }
         
         /// <summary>
