@@ -149,9 +149,9 @@ namespace Weldalio.Widgets.ChartCore
 				? Theme.Pens.CreateFrozenPen(brush, thickness, DashStyles.Dash) 
 				: Theme.Pens.CreateFrozenPen(brush, thickness);
 
-			// The pen is assumed to be mutable here: DashStyle is assigned and then Freeze is
-			// called on it.
-			if (isDashed)
+			// The pen may already be frozen by the helper, so DashStyle is assigned only while it
+			// is still mutable, and then Freeze is called on it.
+			if (isDashed && !pen.IsFrozen)
 				pen.DashStyle = DashStyles.Dash;
 			pen.Freeze();
 
