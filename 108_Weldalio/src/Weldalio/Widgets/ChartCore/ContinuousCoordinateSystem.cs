@@ -74,9 +74,8 @@ namespace Weldalio.Widgets.ChartCore
 		}
 
 		/// <summary>
-		/// Binary search over X values, which must be sorted ascending. It returns the first index
-		/// whose value is at least the target, clamped to the last index; it is not necessarily the
-		/// nearest value. An empty list gives -1.
+		/// Binary search over X values, which must be sorted ascending. It returns the index whose
+		/// value is nearest the target, preferring the lower index on a tie. An empty list gives -1.
 		/// </summary>
 		private int FindClosest(double target)
 		{
@@ -90,9 +89,11 @@ namespace Weldalio.Widgets.ChartCore
 				if (_xValues[mid] < target) low = mid + 1;
 				else high = mid - 1;
 			}
-			// For example, X values [10, 20, 30] with target 14 give 1 (the value 20), and target
+			// For example, X values [10, 20, 30] with target 14 give 0 (the value 10), and target
 			// 35 gives 2.
-			return Math.Min(_xValues.Count - 1, Math.Max(0, low));
+			int idx = Math.Min(_xValues.Count - 1, Math.Max(0, low));
+			if (idx > 0 && target - _xValues[idx - 1] <= _xValues[idx] - target) idx--;
+			return idx;
 		}
 	}
 }
