@@ -55,11 +55,11 @@ internal static class TickHelper
         if (options.XAxis.DataType == XAxisDataType.DateTime && data.XValues.Count > 1)
         {
             // 根据图表宽度和时间范围智能计算刻度
-            var timeRange = data.XValues[(int)Math.Max(0, Math.Floor(context.XRange.Min))]; // 开始时间
-            // The end index is clamped to the last point. The start index uses Floor and is
-            // clamped at 0.
+            var timeRange = data.XValues[(int)Math.Min(data.XValues.Count - 1, Math.Max(0, Math.Floor(context.XRange.Min)))]; // 开始时间
+            // Both indices are clamped to the range from 0 to the last point. The start index
+            // uses Floor.
             var endRange =
-                data.XValues[(int)Math.Min(data.XValues.Count - 1, Math.Ceiling(context.XRange.Max))]; // 结束时间
+                data.XValues[(int)Math.Max(0, Math.Min(data.XValues.Count - 1, Math.Ceiling(context.XRange.Max)))]; // 结束时间
 
             // 智能计算合适的时间间隔
             var ticks = CalculateNiceTimeTicks(timeRange, endRange, context.ChartArea.Width);
