@@ -222,7 +222,8 @@ namespace Weldalio.Widgets.ChartCore
         public void Hide()
         {
             // Hide keeps the old visual, and the next Show clears it before drawing.
-            _tooltipHost!.Visibility = Visibility.Hidden;
+            if (_tooltipHost == null) return;
+            _tooltipHost.Visibility = Visibility.Hidden;
         }
         public void Dispose()
         {
