@@ -328,8 +328,8 @@ namespace Weldalio.Widgets.ChartCore
                 _isPanning = false;
                 _canvas.ReleaseMouseCapture();
 
-                // 恢复默认鼠标样式
-                _canvas.Cursor = Cursors.Arrow;
+                // 恢复平移鼠标样式
+                _canvas.Cursor = Cursors.Hand;
 
                 e.Handled = true;
             }
