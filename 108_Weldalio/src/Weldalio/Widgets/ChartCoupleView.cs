@@ -384,7 +384,7 @@ namespace Weldalio.Widgets
             // ChartGroup的Child为 [分时 分时图]
             if (ChartGroup.IsMouseOver)
             {
-                if (CompareManager.Instance.IsLinkageCrossLine)
+                if (IsLinkageCrossLine)
                 {
                     // Linkage is confirmed only for clicks inside the plot range.
                     var con = ChartGroup.Child.As<IChartGroupForMultiChart>().IsOutPlotRange();
