@@ -639,9 +639,10 @@ namespace Weldalio.Widgets
         private void FuturesDetailFilter_Click(object sender, RoutedEventArgs e)
         {
             _filterBigTransaction = FuturesDetailFilter.SingletonWindow;
-            // Assumes the trend chart returns data for selected_rect. A null result throws when
-            // its times are read.
+            // The trend chart may return no data for selected_rect. In that case no window opens.
             base_statistic_data data = (trend_list[0] as IStatisticConfigurable).get_start_statistic_data(ref this.selected_rect);
+            if (data == null)
+                return;
             _filterBigTransaction.ShowWindow(_security, data.start_timer, data.end_timer);
         }
 
