@@ -155,7 +155,7 @@ namespace Weldalio.Widgets
             {
                 if (tag.Content == null) continue;
                 var content_str = tag.Content.ToString();
-                if (tag == F10Tag)
+                if (tag == F10Tag && Security != null)
                 {
                     if (SecurityToBlock.instance.IsREITs(Security))
                     {
