@@ -509,6 +509,14 @@ namespace Weldalio.Widgets
                         if (DiagnosticTag != null) DiagnosticTag.Visibility = Visibility.Collapsed;
 
                     }
+                    else
+                    {
+                        // The tool button and the profile tab come back only where the current
+                        // view and the market show them.
+                        if (tool_button != null && _drawline_button.Visibility == Visibility.Visible && !Security.IsOtcFund()) tool_button.Visibility = Visibility.Visible;
+                        SetF10TagVisibility();
+                        if (DiagnosticTag != null) DiagnosticTag.Visibility = Visibility.Visible;
+                    }
                 }
             }
         }
