@@ -268,10 +268,10 @@ namespace Weldalio.Widgets
 
         private void statistic_notify_tick(ToolType type, graphic_behavior behaivior)
         {
-            // This acts on the candle chart's statistic, not a tick chart's.
+            // This acts on the tick chart's statistic.
             if (type == ToolType.interval_statistics && behaivior == graphic_behavior.remove)
             {
-                (candle_list[0] as IStatisticConfigurable).remove_statistic();
+                (tick_list[0] as IStatisticConfigurable).remove_statistic();
             }
         }
 
