@@ -109,11 +109,11 @@ namespace Weldalio.Widgets
                     tick_chart_group.page_name = chart_grid_name;
                 }
                 tick_list.Add(TickChartGroup);
-                // This handler walks trend_list, not tick_list, so moving over the tick chart
-                // clears the masks on the trend charts.
+                // This handler walks tick_list, so moving over the tick chart clears the masks on
+                // the other tick charts.
                 TickChartGroup.MouseMove += (sender, e) =>
                 {
-                    foreach (Widget wig in trend_list)
+                    foreach (Widget wig in tick_list)
                     {
                         if (sender != wig && wig.IsVisible)
                         {
