@@ -339,11 +339,9 @@ namespace Weldalio.Widgets
             _tick_navi.core_chart.canvas.axis_ya.set_lable_mode = LabelMode.normal;
             _tick_navi.is_summary_reporter = true;
             this.chart_which_has_summary_reporter = _tick_navi;
-            // Each call adds another handler to change_color_ui; it is never removed here.
-            command_delegate_class.change_color_ui += new change_color_ui(() =>
-            {
-                ChangeSecurityNameColor();
-            });
+            // Any earlier handler from this widget is removed first, so only one stays attached.
+            command_delegate_class.change_color_ui -= new change_color_ui(ChangeSecurityNameColor);
+            command_delegate_class.change_color_ui += new change_color_ui(ChangeSecurityNameColor);
 
 
         }
@@ -443,10 +441,8 @@ namespace Weldalio.Widgets
             _trend_navi.is_summary_reporter = true;
             chart_which_has_summary_reporter = _trend_navi;
 
-            command_delegate_class.change_color_ui += new change_color_ui(() =>
-            {
-                ChangeSecurityNameColor();
-            });
+            command_delegate_class.change_color_ui -= new change_color_ui(ChangeSecurityNameColor);
+            command_delegate_class.change_color_ui += new change_color_ui(ChangeSecurityNameColor);
 
             // Position and resting order requests are wired only when the special config is on,
             // the page or style qualifies, and this is a trend group outside the futures
