@@ -228,10 +228,8 @@ namespace Weldalio.Widgets
                     this.RestPopUpWindow();
                 }
             };
-            window.LocationChanged += delegate (object sender, EventArgs e)
-            {
-                this.main_window_location_changed(sender, e);
-            };
+            window.LocationChanged -= this.main_window_location_changed;
+            window.LocationChanged += this.main_window_location_changed;
             _history_window.Loaded += delegate (object sender, RoutedEventArgs e)
             {
                 _history_window.SetTitleContent(Languages.GetCurrentLanguageText(HistoryInfo));
@@ -568,6 +566,11 @@ namespace Weldalio.Widgets
                 QuoteFields.security_name,
                 QuoteFields.latest,
             };
+            // When the security is null or bad the method returns without sending anything.
+            if (Security.IsNullOrBad(_security))
+            {
+                return;
+            }
             // Limit prices and first-level quotes are needed only by the rising-and-falling view
             // for these A-share markets.
             if (this._security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk)
@@ -578,12 +581,6 @@ namespace Weldalio.Widgets
                 requestFields.Add(QuoteFields.ask_count_1);
                 requestFields.Add(QuoteFields.ask_price_1);
                 requestFields.Add(QuoteFields.bid_price_1);
-            }
-            // The extra limit and order-book fields are added before this check, but when the
-            // security is null or bad the method returns without sending anything.
-            if (Security.IsNullOrBad(_security))
-            {
-                return;
             }
             string stype = family == chart_family.trend ? "分时" : "k线";
             // Each call takes a new id, so only the newest request may reset the name to "--" when
@@ -611,7 +608,7 @@ namespace Weldalio.Widgets
             try
             {
                 // Any failure from here on, such as a missing field or a value that cannot be
-                // converted, is swallowed by the empty catch below, and the remaining steps are
+                // converted, is caught and logged below, and the remaining steps are
                 // skipped.
                 var code_name = reply.Data[_security][QuoteFields.security_name].ValueAsString();
                 security_name = code_name;
@@ -651,8 +648,10 @@ namespace Weldalio.Widgets
                     this.RecoverSetSecondLabel();
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                Logger.Debug(stype + " request_code_name " + ex.ToString());
+            }
         }
         private void reset_code_name()
         {
