@@ -139,7 +139,7 @@ namespace Weldalio.Widgets
                                 // Only these names count as main-chart overlays. They are compared
                                 // after TurnBtnContent, but the label shown on the button is what
                                 // gets stored.
-                                if (true_content == "MA" || true_content == "BOLL" || true_content == "EXPMA" || true_content == "牛熊线"
+                                if (true_content == "MA" || true_content == "BOLL" || true_content == "EXPMA" || true_content == "BBI"
                                     || true_content == "9zhuan" || true_content == "ENE" || true_content == "DKX" || true_content == "OBV" || true_content == "资金仓位" || true_content == "神奇五线谱")
                                 {
                                     list_main_content.Add(temp_content);
