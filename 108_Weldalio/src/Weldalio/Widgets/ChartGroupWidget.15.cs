@@ -296,6 +296,7 @@ namespace Weldalio.Widgets
 			if (currentsecurity.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk) == false) return;
 			var url = "Base/client/review/" + currentsecurity.Code.ToString() + ".xml";
 			var rsp = await DataCenterExtension.RequestInfoServerFileV2(NewProtocol.DataCenter, url);
+			if (this._trend_navi == null || _trend_navi.core_chart.BreakingNewsTag.cur_record != record) return;
 			var importantData = new ImportantData { security = currentsecurity, CodeName = codename };
 			init_important_btn(importantData.security, rsp,importantData.CodeName);
 
