@@ -284,12 +284,14 @@ namespace Weldalio.Widgets
                     value = releted_security_manager.get_releated_security(value);
                 }
 
-                // These two calls run before the equality check, so they also run when the same
-                // security is set again.
+                // These two calls also run when the same security is set again.
                 set_danmuku_state(value);
-                set_right_state();
                 if (_security == value)
                 {
+                    if (_security != null)
+                    {
+                        set_right_state();
+                    }
                     return;
                 }
 
@@ -308,6 +310,7 @@ namespace Weldalio.Widgets
                 // _security must be assigned before the state methods below, because they read
                 // Security or _security rather than value.
                 _security = value;
+                set_right_state();
                 set_mulity_trend_button_state();
 
                 ShowAuctionArea();
