@@ -125,7 +125,7 @@ namespace Weldalio.Widgets
                 chart_navi.series_pack.bind_setting_dialog();
 
                 chart_navi.core_chart.edit_button.Content = new WeldalioIcon("DrawingGroup.EditWrite");
-                DockPanel.SetDock(chart_navi.core_chart.set_button, Dock.Right);
+                DockPanel.SetDock(chart_navi.core_chart.edit_button, Dock.Right);
                 chart_navi.core_chart.edit_button.MouseLeftButtonDown += ShowFuncEditor;
 
                 chart_navi.core_chart.BottomIndexSetBtn.Content = new WeldalioIcon("DrawingGroup.DropDown");
@@ -626,8 +626,8 @@ namespace Weldalio.Widgets
 
             module_window.Closing += (sender2, e2) =>
             {
-                // Closing is always cancelled and the window is only hidden, so the same window
-                // instance stays reusable. Unsaved changes are checked before it is hidden.
+                // Closing is cancelled until the unsaved changes have been checked; then the window
+                // is hidden and allowed to close.
                 e2.Cancel = true;
                 if (module_window.IsVisible == false)
                     return;
@@ -639,6 +639,7 @@ namespace Weldalio.Widgets
                 this.module_window.HideLayer();
                 module_window.Hide();
                 panel_fm.Parent_window_Closed();
+                e2.Cancel = false;
             };
 
             WeldalioBratenor.Current.SendActionInPage(24968, BratenorInputDevice.LeftMouseBtn, bratenor_user_input: BratenorUserInput.Click, extra: new string[2]

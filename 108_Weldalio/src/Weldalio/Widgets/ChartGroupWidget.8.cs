@@ -466,7 +466,7 @@ namespace Weldalio.Widgets
 
                 //设置编辑按钮
                 chart_navi.core_chart.edit_button.Content = new WeldalioIcon("DrawingGroup.EditWrite");
-                DockPanel.SetDock(chart_navi.core_chart.set_button, Dock.Right);
+                DockPanel.SetDock(chart_navi.core_chart.edit_button, Dock.Right);
                 chart_navi.core_chart.edit_button.MouseLeftButtonDown += ShowFuncEditor;
                 // On candle groups the edit button shows only on hover, and never for the candle
                 // pack itself.
