@@ -27,7 +27,7 @@ namespace Weldalio.Widgets
 			{
 				foreach (ChartWidget chart_navi in chart_grid.Children)
 				{
-					if (chart_navi != null)
+					if (chart_navi != null && chart_navi.series_pack != null)
 					{
 						var togglebutton = get_togglebutton(chart_navi);
 						if (togglebutton != null)
@@ -76,7 +76,7 @@ namespace Weldalio.Widgets
 									// IsAutoHideRZRQ. This lets the branch above re-check it when
 									// one of the two securities is selected again.
 									var tempchecked = togglebutton.IsChecked;
-									if (tempchecked.Value)
+									if (tempchecked == true)
 									{
 										togglebutton.IsChecked = false;
 										IsAutoHideRZRQ = true;
@@ -173,8 +173,9 @@ namespace Weldalio.Widgets
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				System.Diagnostics.Trace.TraceError(ex.ToString());
 			}
 		}
 
