@@ -183,7 +183,7 @@ namespace Weldalio.Widgets
                     // handler needs an entry in that map.
                     br.PreviewMouseLeftButtonDown += (sender, e) =>
                     {
-                        if (dic_panel_to_bool[panel])
+                        if (dic_panel_to_bool.TryGetValue(panel, out bool is_row_unfold) && is_row_unfold)
                         {
                             for (int i = 1; i < panel.Children.Count - 1; i++)
                             {
@@ -379,7 +379,7 @@ namespace Weldalio.Widgets
                 {
                     is_first_load_main_title_bar = false;
                 }
-                for (int i = num_col; i < title_maintitle_panel.Children.Count; i++)
+                for (int i = num_col; i < panel.Children.Count; i++)
                 {
                     Border br1 = title_maintitle_panel.Children[num_row] as Border;
                     if (i < ((StackPanel)br1.Child).Children.Count)
