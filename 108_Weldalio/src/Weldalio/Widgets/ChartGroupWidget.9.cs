@@ -294,9 +294,11 @@ namespace Weldalio.Widgets
                 // back off.
                 if (get_cur_open_toggle_button_count_zhutu() > max_open_toggle_button_count_zhutu)
                 {
-                    // This reset is not wrapped in is_setting_btn_state, so the Unchecked handler
-                    // below runs for it.
+                    // This reset is wrapped in is_setting_btn_state, so the Unchecked handler
+                    // below does not run for it.
+                    is_setting_btn_state = true;
                     toggle_button.IsChecked = false;
+                    is_setting_btn_state = false;
 
                     // The limit tip only appears for a user action (hover or menu). Programmatic
                     // checks fail silently.
@@ -498,7 +500,7 @@ namespace Weldalio.Widgets
 
                 if (get_cur_open_toggle_button_count_zhutu() > max_open_toggle_button_count_zhutu)
                 {
-                    // Unlike the built-in variant, this rollback is guarded, so Unchecked does not
+                    // As in the built-in variant, this rollback is guarded, so Unchecked does not
                     // run and persist a false state.
                     is_setting_btn_state = true;
                     toggle_button.IsChecked = false;
@@ -723,16 +725,19 @@ namespace Weldalio.Widgets
             AdornerHelper.SetIsShowAdorner(obj, is_has);
         }
 
+        private readonly HashSet<IconToggleButton> adorner_click_attached_buttons = new HashSet<IconToggleButton>();
+
         /// <summary>
         /// Shows the new-feature badge until the user clicks the button once. The click stores "1"
-        /// under the pack's key so the badge never returns. Each visible event with no "1" stored
-        /// attaches another click handler.
+        /// under the pack's key so the badge never returns. The click handler is attached only
+        /// once per button.
         /// </summary>
         private void set_adorner(String series_pack_name, IconToggleButton toggle_button)
         {
             if (Weldalio.Sdk.personal_center.instance.GetValue("new_func_tip/" + series_pack_name.ToString()) != "1")
             {
                 set_has_adorner(toggle_button, true);
+                if (adorner_click_attached_buttons.Add(toggle_button))
                 toggle_button.Click += (s2, e2) =>
                 {
                     Weldalio.Sdk.personal_center.instance.SetValue("new_func_tip/" + series_pack_name.ToString(), "1", true);
@@ -852,7 +857,7 @@ namespace Weldalio.Widgets
             // loop.
             foreach (UIElement item in toggle_panel.Children.OfType<UIElement>().ToList())
             {
-                if ((item as ChartWidget)?.core_chart.Name == name)
+                if ((item as IconToggleButton)?.Name == name)
                 {
                     toggle_panel.Children.Remove(item);
                 }
