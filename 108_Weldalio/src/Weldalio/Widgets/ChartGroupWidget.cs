@@ -569,22 +569,27 @@ namespace Weldalio.Widgets
 
                 string close_value = string.Empty;
 
-                // The "数值" entry is replaced by the close value. If no "数值" key exists, index ends
-                // on the last item and that item is overwritten.
+                // The "数值" entry is replaced by a copy of the close value. If no "数值" key exists,
+                // nothing is replaced.
                 if (dic_try_get_value(this.summary_dictionary, "收盘", ref yValue))
                 {
                     //找到它的index
                     int index = -1;
+                    bool found = false;
                     foreach (var item in this.summary_dictionary)
                     {
                         index++;
                         if (item.Key == "数值")
+                        {
+                            found = true;
                             break;
+                        }
                     }
+                    if (!found) return;
 
                     // Any exception here is caught and ignored, so a failure leaves the floating
                     // window as it was.
-                    this.summary_dictionary[index] = new KeyValuePair<string, summary_value>("数值", yValue);
+                    this.summary_dictionary[index] = new KeyValuePair<string, summary_value>("数值", new summary_value(yValue.string_value, yValue.foreground_resource_key, yValue.show_mark, yValue.diy_color_str));
                     this.update_summary_box_UI();
                 }
             } 
