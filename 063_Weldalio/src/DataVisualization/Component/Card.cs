@@ -117,6 +117,7 @@ namespace Weldalio.DataVisualization.Component
         {
             var child = new UserControl { Width = 255, Height = 120 };
             string tttt = string.Empty;
+            string clashpath = repeatpath;
             var str_title = "提示";
             var root = new DockPanel { LastChildFill = false };
             var p = new DockPanel { LastChildFill = false };
@@ -126,7 +127,7 @@ namespace Weldalio.DataVisualization.Component
             // Suggests a name one above the highest numeric suffix. For example, if "ma2" and
             // "ma5" exist, "ma6" is suggested. When there is no suffix, MaxIndex returns 1 and
             // "ma1" is suggested. The box lowercases input and allows at most 14 characters.
-            tx_name.Text = MaxIndex(indexname) == 1 ? indexname + 1 : indexname + (MaxIndex(indexname) + 1);
+            tx_name.Text = MaxIndex(indexname) == 1 && !IsNameRepeat(indexname + 1, out tttt) ? indexname + 1 : indexname + (MaxIndex(indexname) + 1);
             p.AddChild(tb_tip, Dock.Top);
             p.AddChild(tx_name, Dock.Top);
             var btnp = new DockPanel { LastChildFill = false };
@@ -178,8 +179,8 @@ namespace Weldalio.DataVisualization.Component
                         tb_error.Text = "请输入指标名称";
                         return;
                     }
-                    // A name that clashes updates repeatpath to the folder that holds it, so the
-                    // rename that follows targets that folder.
+                    // A name that clashes updates repeatpath only; the rename that follows uses
+                    // the clash folder saved before the dialog opened.
                     if (IsNameRepeat(temp, out tttt))
                     {
                         if (!string.IsNullOrEmpty(tttt))
@@ -207,20 +208,21 @@ namespace Weldalio.DataVisualization.Component
             module_window.ShowInTaskbar = false;
             var result = module_window.ShowDialog();
             // The rename must succeed before the copy is tried; if either returns false, no
-            // success tip is shown, but res still becomes "卸载".
+            // success tip is shown and res stays "安装".
             if (result == true)
             {
                 try
                 {
-                    if (IndicatorFileManager.RenameFileHelper(repeatpath, CurIndexCard.index_name, tx_name.Text) && IndicatorFileManager.Copy(OriginPath, ItemPath, true))
+                    res = "安装";
+                    if (IndicatorFileManager.RenameFileHelper(clashpath, CurIndexCard.index_name, tx_name.Text) && IndicatorFileManager.Copy(OriginPath, ItemPath, true))
                     {
+                        res = "卸载";
                         if (setUpHappended != null)
                         {
                             setUpHappended(new SetStruct { IndexID = CurIndexCard.IndexId, intallType = IntallType.Install }, this, true);
                         }
                         TippBox.Show("", "安装" + CurIndexCard.index_name + "指标成功。", this.root, System.Windows.Controls.Primitives.PlacementMode.Center, 2);
                     }
-                    res = "卸载";
                 }
                 catch (Exception ex)
                 {
@@ -324,9 +326,8 @@ namespace Weldalio.DataVisualization.Component
         {
             get
             {
-                // The mapping is inverted on purpose: a card that is not installed shows "卸载" and
-                // an installed one shows "安装".
-                if (!CurIndexCard.isSetup)
+                // An installed card shows "卸载" and one that is not installed shows "安装".
+                if (CurIndexCard.isSetup)
                 {
                     return "卸载";
                 }

@@ -59,6 +59,7 @@ namespace Weldalio.Widgets.Charting.IndexManager
                 Height = 120
             };
             string tttt = string.Empty;
+            string clashpath = repeatpath;
             string str_title = "提示";
             var panel = new DockPanel { LastChildFill = false };
             var message = new DockPanel { LastChildFill = false };
@@ -66,7 +67,7 @@ namespace Weldalio.Widgets.Charting.IndexManager
             // Suggests indexname plus one more than the highest existing suffix. Example: with
             // "ma3" present it proposes "ma4". With no numbered files it proposes "ma1".
             // Lowercasing and the 14-char limit apply to typed input.
-            var tx_name = new TextBox { CharacterCasing = CharacterCasing.Lower, MaxLength = 14,Text=MaxIndex(indexname)==1? indexname+ 1.ToString(): indexname + (MaxIndex(indexname)+1).ToString() , Margin = new Thickness(0, 5, 0, 5) };
+            var tx_name = new TextBox { CharacterCasing = CharacterCasing.Lower, MaxLength = 14,Text=MaxIndex(indexname)==1 && !IsNameRepeat(indexname + 1.ToString(), out tttt)? indexname+ 1.ToString(): indexname + (MaxIndex(indexname)+1).ToString() , Margin = new Thickness(0, 5, 0, 5) };
             message.AddChild(label, Dock.Top);
             message.AddChild(tx_name, Dock.Top);
             var buttonPanel = new DockPanel { LastChildFill = false };
@@ -125,8 +126,8 @@ namespace Weldalio.Widgets.Charting.IndexManager
                 {
                     if (!string.IsNullOrEmpty(tttt))
                     {
-                        // repeatpath is a captured parameter, so this assignment changes what the
-                        // rename after the dialog uses.
+                        // repeatpath is a captured parameter. The rename after the dialog uses the
+                        // clash folder saved before the dialog opened.
                         repeatpath = tttt;
                     }
                     tb_error.Text = "已存在该指标";
@@ -158,15 +159,18 @@ namespace Weldalio.Widgets.Charting.IndexManager
                     // The rename runs first. The copy with overwrite only happens once the
                     // existing file has been moved aside, and the && skips the copy if the rename
                     // fails.
-                    if (IndexFileTools.RenameFileHelper(repeatpath, CurIndexCard.index_name, tx_name.Text)&& IndexFileTools.Copy(OriginPath, ItemPath, true))
+                    if (IndexFileTools.RenameFileHelper(clashpath, CurIndexCard.index_name, tx_name.Text)&& IndexFileTools.Copy(OriginPath, ItemPath, true))
                     {
+                        // Only set when both the rename and the copy succeeded.
+                        res = "卸载";
+                        IndexFileTools.XmlWriter(System.IO.Path.Combine(IndexFileTools.BaseDir, "users", Helpers.GetCurUserName()) + @"\UserIndexConfig.xml", CurIndexCard.IndexId, CurIndexCard.index_name, Helpers.GetCurUserName());
                          setUpHappended?.Invoke(new SetStruct() { IndexID = CurIndexCard.IndexId, intallType = IntallType.Install },this, true);
                         TippBox.Show("", "安装" + CurIndexCard.index_name + "指标成功。", root, System.Windows.Controls.Primitives.PlacementMode.Center, 2);
                     }
-                    // Set even when the rename or copy returned false without throwing. The config
-                    // entry is still written in that case, but no success tip or event is raised.
-                    res = "卸载";
-                    IndexFileTools.XmlWriter(System.IO.Path.Combine(IndexFileTools.BaseDir, "users", Helpers.GetCurUserName()) + @"\UserIndexConfig.xml", CurIndexCard.IndexId, CurIndexCard.index_name, Helpers.GetCurUserName());
+                    else
+                    {
+                        res = "安装";
+                    }
                 }
                 catch (Exception)
                 {
@@ -265,9 +269,8 @@ namespace Weldalio.Widgets.Charting.IndexManager
         {
             get
             {
-                // The label is inverted: a card that is not set up shows "卸载", and one that is set
-                // up shows "安装".
-                if (!CurIndexCard.isSetup)
+                // A card that is set up shows "卸载", and one that is not set up shows "安装".
+                if (CurIndexCard.isSetup)
                 {
                     return "卸载";
                 }
