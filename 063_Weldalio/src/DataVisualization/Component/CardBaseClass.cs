@@ -138,6 +138,13 @@ namespace Weldalio.DataVisualization.Component
             {
                 var bitmapsource = new BitmapImage(new Uri(Cardinfo.CoverImg));
                 image.Source = bitmapsource;
+            }
+            catch (Exception e)
+            {
+                StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo() { WidgetName = "CardBaseClass", Business = "CreateLeaveShowViewLayout" }, e);
+            }
+            try
+            {
                 imageIcon.Source= new BitmapImage(new Uri(System.IO.Path.Combine(IndicatorFileManager.BaseDir,"res","setup_flag.png")));
             }
             catch (Exception e)

@@ -173,13 +173,19 @@ namespace Weldalio.Widgets.Charting.IndexManager
 
         private void CreateLeaveShowViewLayout()
         {
-            // The cover and the flag are loaded in one try block, so a bad cover address also
-            // leaves the flag without an image. Errors are swallowed and the card is built without
-            // the picture.
+            // The cover and the flag are loaded in separate try blocks, so a bad cover address
+            // does not leave the flag without an image. Errors are swallowed and the card is built
+            // without the picture.
             try
             {
                 BitmapImage bitmapImage = new BitmapImage(new Uri(Cardinfo.CoverImg));
                 image.Source = bitmapImage;
+            }
+            catch (Exception)
+            {
+            }
+            try
+            {
                 imageIcon.Source = new BitmapImage(new Uri(Path.Combine(IndexFileTools.BaseDir, "res", "setup_flag.png")));
             }
             catch (Exception)
@@ -326,8 +332,9 @@ namespace Weldalio.Widgets.Charting.IndexManager
             };
             // Cardinfo.indexDesc is opened as a file path and decoded with the system's default
             // encoding.
-            StreamReader stdout = new StreamReader(Cardinfo.indexDesc, System.Text.Encoding.Default);
-            string result = stdout.ReadToEnd();
+            string result;
+            using (StreamReader stdout = new StreamReader(Cardinfo.indexDesc, System.Text.Encoding.Default))
+                result = stdout.ReadToEnd();
             desc.Text = Languages.GetCurrentLanguageText(result, false);
             desc.SetForegroundKey(BrushKeys.DataUnchanged);
             EnterShowView.AddChild(desc, Dock.Top);
