@@ -266,11 +266,13 @@ internal class IndexDetailWatchLayout : UserControl
             Canvas.SetLeft(DetailWatch, 0);
         }
 
-        // A single-card list only reaches the first branch, so rightIsOver is not set here.
+        // A single-card list only reaches the first branch. It clears rightIsOver, which an
+        // earlier visit to the last card may have set.
         if (Index == 0)
         {
             lastIndex.SetForegroundKey(BrushKeys.C2);
             leftIsOver = true;
+            rightIsOver = false;
         }
         else if (Index + 1 == card_list_info.Count)
         {

@@ -273,6 +273,7 @@ namespace Weldalio.Widgets.Charting.IndexManager
             {
                 lastIndex.SetForegroundKey(BrushKeys.C2);
                 leftIsOver = true;
+                rightIsOver = false;
                 return;
             }else if(Index + 1 == card_list_info.Count)
             {
