@@ -33,6 +33,8 @@ namespace Weldalio.Widgets.Charting
         private static readonly int CLOSE_LGT_MARKETCODE = 6;
 
         protected Analysis.Piplines.XAxisNormalTimeLine _netInflowAxisx;
+
+        private Window? _stateWindow;
         /// <summary>
         /// Order is significant: positions 0 to 3 are quota balance, net inflow, turnover and
         /// turnover change, and callers pass these positions as literals.
@@ -195,16 +197,18 @@ namespace Weldalio.Widgets.Charting
                 if (window != null)
                 {
                     window.StateChanged += OnStateChanged;
+                    _stateWindow = window;
                 }
             };
 
             Unloaded += (s, e) =>
             {
-                var window = Window.GetWindow(this);
+                var window = _stateWindow;
 
                 if (window != null)
                 {
                     window.StateChanged -= OnStateChanged;
+                    _stateWindow = null;
                 }
             };
 
