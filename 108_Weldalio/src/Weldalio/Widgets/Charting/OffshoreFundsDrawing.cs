@@ -148,7 +148,17 @@ namespace Weldalio.Widgets.Charting
             // Polls every 60000 ms. Elapsed runs on a thread-pool thread, which is why DoRequest
             // marshals its UI work through the Dispatcher.
             this.timer = new Timer(1000 * 60);
-            this.timer.Elapsed += async (sender, e) => await DoRequest(packs);
+            this.timer.Elapsed += async (sender, e) =>
+            {
+                try
+                {
+                    await DoRequest(packs);
+                }
+                catch (Exception)
+                {
+                    // 在应用层只抓取异常，防止退出程序
+                }
+            };
             this.timer.Start();
 
             // One request is made at once so the chart does not wait a full minute for its first
@@ -291,9 +301,9 @@ namespace Weldalio.Widgets.Charting
         /// <param name="arr"></param>
         private static void FindReason( XmlNode record, ref List<string> arr )
         {
-            // The "//tradetype" path searches from the document root, so the first tradetype in
-            // the whole file decides for every record.
-            if ( record.SelectSingleNode("//tradetype").InnerText == "1" )
+            // The "./tradetype" path is relative to the record, so each record is decided by its
+            // own tradetype.
+            if ( record.SelectSingleNode("./tradetype").InnerText == "1" )
                 return;
             //2、获取原因字符串
             string reason = record.SelectSingleNode("./reason").InnerText;
