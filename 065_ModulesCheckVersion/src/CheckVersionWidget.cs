@@ -320,10 +320,13 @@ namespace Modules.CheckVersion
                     }
                     fileStream.Write(bufferFile, 0, read);
                     NowLength += read;
-                    ProgressValue = MaxValue * NowLength / TotalLength;
-                    //调用委托，设置ProgressBar的Value属性
+                    if (TotalLength > 0)
+                    {
+                        ProgressValue = MaxValue * NowLength / TotalLength;
+                        //调用委托，设置ProgressBar的Value属性
 
-                    UpdateProgressBar.Dispatcher.BeginInvoke(new ProgressBarsetter(SetProgressBar), ProgressValue);
+                        UpdateProgressBar.Dispatcher.BeginInvoke(new ProgressBarsetter(SetProgressBar), ProgressValue);
+                    }
 
                     read = stream.Read(bufferFile, 0, bufferFile.Length);
                 }

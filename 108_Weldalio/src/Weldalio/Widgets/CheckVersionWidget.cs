@@ -299,8 +299,11 @@ namespace Weldalio.Widgets
                     }
                     filestream.Write(buffer, 0, bytesRead);
                     dowlen += bytesRead;
-                    progressValue = MaxValue * dowlen / ContentLength;
-                    UpdateProgressBar.Dispatcher.BeginInvoke(new ProgressBarsetter(SetProgressBar), progressValue);
+                    if (ContentLength > 0)
+                    {
+                        progressValue = MaxValue * dowlen / ContentLength;
+                        UpdateProgressBar.Dispatcher.BeginInvoke(new ProgressBarsetter(SetProgressBar), progressValue);
+                    }
                     bytesRead = stream.Read(buffer, 0, buffer.Length);
                 }
             }
@@ -593,10 +596,14 @@ namespace Weldalio.Widgets
 
                 VersionList.Add(LatestReleaseVersion);
                 MakeConnfig(UpdaterFilePath, LatestReleaseVersion, m_StanderReleaseUrl, m_ExperienceReleaseUrl, Win7m_StanderReleaseUrl, Win7m_ExperienceReleaseUrl, VersionList);
+                if (GetLatestReleaseInfo(UpdaterFilePath, "updater/install_version") != LatestReleaseVersion)
+                {
+                    throw new IOException("Updater config was not written.");
+                }
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 
