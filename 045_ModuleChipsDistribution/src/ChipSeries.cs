@@ -116,6 +116,7 @@ namespace Module.ChipsDistribution
             foreach (CCloudData cloud in series_data)
             {
                 double price = cloud.m_fPrice;
+                k++;
                 double y;
                 // Out-of-range levels are not drawn but still add to the cumulative total, so the
                 // percentile prices stay correct when the chart is zoomed.
@@ -202,7 +203,7 @@ namespace Module.ChipsDistribution
                     ctx.DrawLine(pen, new Point(0, (int)y + 0.5), new Point(Math.Ceiling(x) + 0.5, (int)y + 0.5));
                     last_y = y;
                 }
-                else if (k == series_data.Count - 1)
+                else if (k == series_data.Count)
                 {
                     ctx.DrawLine(pen, new Point(0, (int)y + 0.5), new Point((Math.Ceiling(x)), (int)y + 0.5));
                     last_y = y;
@@ -212,9 +213,6 @@ namespace Module.ChipsDistribution
                     ctx.DrawLine(pen, new Point(0, (int)y + 0.5), new Point(Math.Ceiling(x) + 0.5, (int)y + 0.5));
                     last_y = y;
                 }
-                // k counts only drawn levels because skipped levels hit continue first, so the
-                // last-level check compares against the full count.
-                k++;
             }
             ctx.Close();
         }

@@ -124,6 +124,7 @@ namespace Weldalio.Widgets
             foreach (CCloudData s in this.series_data)
             {
                 var price = s.m_fPrice;
+                count++;
 
                 double point_y;
                 if (ChangeAxisType.change_axis_type == AxisYType.Logarithm.ToString())
@@ -210,7 +211,7 @@ namespace Weldalio.Widgets
                     dc.DrawLine(p, new System.Windows.Point(0, (int)point_y + 0.5), new System.Windows.Point(Math.Ceiling(point_x) + 0.5, (int)point_y + 0.5));
                     prev_point_y = point_y;
                 }
-                else if (count == this.series_data.Count - 1)
+                else if (count == this.series_data.Count)
                 {
                     dc.DrawLine(p, new System.Windows.Point(0, (int)point_y + 0.5), new System.Windows.Point(Math.Ceiling(point_x), (int)point_y + 0.5));
                     prev_point_y = point_y;
@@ -221,7 +222,6 @@ namespace Weldalio.Widgets
                     prev_point_y = point_y;
                 }
                 lastRight = point_x;
-                count++;
             }
             dc.Close();
         }
