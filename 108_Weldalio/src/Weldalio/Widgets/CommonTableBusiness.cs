@@ -115,7 +115,7 @@ namespace Weldalio.Widgets
                 // The list is cut to the visible window only when it holds the whole set (count
                 // equals total). Server-paged results pass through unchanged. Example: 500 rows,
                 // total 500, begin 480, 40 rows gives GetRange(480, 20).
-                securities.ListSecurities = secList.Count > 0 && secList.Count == securities.TotalCount ? ListSecuritiesGetRange(secList, visibleBegin, Math.Max(0, Math.Min(secList.Count - visibleBegin, visibleRowCount))) : secList;
+                securities.ListSecurities = secList.Count > 0 && secList.Count == securities.TotalCount ? ListSecuritiesGetRange(secList, Math.Min(visibleBegin, secList.Count), visibleRowCount) : secList;
             }
             // This runs after every path. For the new-listing table types, it may replace both the
             // list and the total.
@@ -211,6 +211,8 @@ namespace Weldalio.Widgets
                 {
                     visibleBegin = Math.Max(0, visibleBegin - 100);
                     visibleRowCount = 200;
+                    args.begin = visibleBegin;
+                    args.count = visibleRowCount;
                 }
             }
             ListSecuritiesAndTotalCount securities = new();
@@ -246,6 +248,8 @@ namespace Weldalio.Widgets
                     else
                     {
                         replyData = listReply;//差一正常的data
+                        securities.ListSecurities = replyData.Securities.ToList();
+                        rspTotal = listReply.TotalCount;
                     }
                     // The cache is per instance and keyed by block id. Once a block has an entry,
                     // later industry or iwencai sorts for that block reuse it without a second
