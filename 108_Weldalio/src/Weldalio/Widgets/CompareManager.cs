@@ -187,7 +187,7 @@ namespace Weldalio.Widgets
         {
             if (prewidget == null)
             {
-                CurStockCompareWidget?.SetColumnAndRow(Rows, Columns);
+                CurStockCompareWidget?.SetColumnAndRow(Columns, Rows);
                 return;
             }
 
@@ -299,7 +299,7 @@ namespace Weldalio.Widgets
             {
                 var screen = System.Windows.Forms.Screen.FromHandle(new WindowInteropHelper(Application.Current.MainWindow).Handle);
                 TipsWindow.Left = screen.WorkingArea.Right / dpi_scale - TipsWindow.Width - 1;
-                TipsWindow.Top = screen.WorkingArea.Height / dpi_scale - TipsWindow.Height;
+                TipsWindow.Top = screen.WorkingArea.Bottom / dpi_scale - TipsWindow.Height;
             }
             else
             {
