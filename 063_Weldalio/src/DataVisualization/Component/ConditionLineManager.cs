@@ -531,7 +531,10 @@ namespace Weldalio.DataVisualization.Component
 
         private async System.Threading.Tasks.Task RequestData()
         {
+            Security requested = security;
             await RequestLatest();
+            // A security switched during the request is left to its own request.
+            if (!requested.Equals(security)) return;
             Subscribe();
         }
         HashSet<QuoteField> reqFields = new HashSet<QuoteField>() { QuoteFields.latest };
@@ -666,7 +669,7 @@ namespace Weldalio.DataVisualization.Component
             }
            
 
-            foreach (BusBaseLine tmpLine in _controler.BusLineList)
+            foreach (BusBaseLine tmpLine in Application.Current.Dispatcher.Invoke(() => _controler.BusLineList.ToList()))
             {
                 if (tmpLine is ConditionLine conditionLine)
                 {

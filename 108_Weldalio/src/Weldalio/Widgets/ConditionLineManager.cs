@@ -34,6 +34,7 @@ namespace Weldalio.Widgets
     public class ConditionLineManager : BusLineBaseManager
     {
         private List<DataPushJob> push_jobs = new List<DataPushJob>();
+        private int requestVersion = 0;
         public double lastest = 0;
 
         public override Weldalio.Core.Security security
@@ -48,6 +49,7 @@ namespace Weldalio.Widgets
                 // The old contract's push jobs are stopped before any early return, so an invalid
                 // or order-forbidden security is left with no subscription.
                 UnSubscribe(); //取消原合约的实时数据订阅
+                requestVersion++;
                 if (Security.IsNullOrBad(value) || FutureHelper.IsForbidQuamevikOrder(security, false))
                 {
                     return;
@@ -76,7 +78,12 @@ namespace Weldalio.Widgets
         /// </summary>
         private async void RequestData()
         {
+            int version = requestVersion;
             await RequestLatest();
+            if (version != requestVersion)
+            {
+                return;
+            }
             Subscribe();
         }
         private async Task RequestLatest()
@@ -219,7 +226,7 @@ namespace Weldalio.Widgets
             {
                 lastest = _latest;
             }
-            foreach (BusBaseLine line in quamevikPosMask.BusLineList)
+            foreach (BusBaseLine line in Application.Current.Dispatcher.Invoke(() => quamevikPosMask.BusLineList.ToList()))
             {
                 if (line is ConditionLine)
                 {
