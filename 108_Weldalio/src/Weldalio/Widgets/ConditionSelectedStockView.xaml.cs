@@ -18,18 +18,32 @@ namespace Weldalio.Widgets
         {
             InitializeComponent();
             this.DataContext = SmartStockPickVM.CurIntance;
-            // These handlers are attached to the shared view model and never detached, so each
-            // constructed view stays subscribed.
-            SmartStockPickVM.CurIntance.UnselectionIndustryEvent += (s, e) =>
+            // These handlers are attached to the shared view model while the view is loaded and
+            // detached when it is unloaded.
+            this.Loaded += (s, e) =>
             {
-                this.IndustryCmb.UnselectAll();
+                SmartStockPickVM.CurIntance.UnselectionIndustryEvent -= OnUnselectionIndustry;
+                SmartStockPickVM.CurIntance.UnselectionIndustryEvent += OnUnselectionIndustry;
+                SmartStockPickVM.CurIntance.UnselectionMarketEvent -= OnUnselectionMarket;
+                SmartStockPickVM.CurIntance.UnselectionMarketEvent += OnUnselectionMarket;
             };
-            SmartStockPickVM.CurIntance.UnselectionMarketEvent += (s, e) =>
+            this.Unloaded += (s, e) =>
             {
-                this.MarketCmb.UnselectAll();
+                SmartStockPickVM.CurIntance.UnselectionIndustryEvent -= OnUnselectionIndustry;
+                SmartStockPickVM.CurIntance.UnselectionMarketEvent -= OnUnselectionMarket;
             };
 
             InitTimer();
+        }
+
+        private void OnUnselectionIndustry(object s, EventArgs e)
+        {
+            this.IndustryCmb.UnselectAll();
+        }
+
+        private void OnUnselectionMarket(object s, EventArgs e)
+        {
+            this.MarketCmb.UnselectAll();
         }
 
         private void InitTimer()
