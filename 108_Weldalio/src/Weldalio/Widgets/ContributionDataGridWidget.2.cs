@@ -38,6 +38,7 @@ namespace Weldalio.Widgets
         private DataTable data_table = new DataTable();
         private TextBlock txt_content = new TextBlock();
         private List<Security> securities = new List<Security>();
+        private int request_seq = 0;
         public int sort_count = 8;
         public Security _security = Security.BadSecurity;
         protected WidgetGroup _cast_group = WidgetGroups.Standalone;
@@ -107,7 +108,7 @@ namespace Weldalio.Widgets
             next_page_button.Click += (sender, e) =>
             {
                 // Paging forward has no upper bound. A page past the end gets an empty reply, and
-                // the rows keep the earlier values.
+                // the rows are cleared.
                 sort_begin += 8;
                 do_request_security_and_fill_grid();
             };
@@ -354,6 +355,7 @@ namespace Weldalio.Widgets
 
         public async void do_request_security_and_fill_grid()
         {
+            int seq = ++request_seq;
             // Growth-board and small-board markets report contribution under their own fields, so
             // the value column reads whichever one the market uses.
             QuoteField request_filed = QuoteFields.contribution;
@@ -369,6 +371,8 @@ namespace Weldalio.Widgets
                 QuoteFields.section_rise_percentage,
                 QuoteFields.section_volume,
             });
+            if (seq != request_seq)
+                return;
             var data = new ContributionReplyData(result);
             List<Security> new_securities = new List<Security>();
             int i = 0;
@@ -428,8 +432,12 @@ namespace Weldalio.Widgets
                     }
                 }
             }
-            // Rows beyond the reply count keep values from the previous page, because only rows
-            // 0..i-1 are overwritten.
+            // Rows beyond the reply count are cleared, because only rows 0..i-1 are overwritten.
+            for (int j = i; j < data_table.Rows.Count; j++)
+            {
+                for (int k = 0; k < data_table.Columns.Count; k++)
+                    data_table.Rows[j][k] = DBNull.Value;
+            }
             securities = new_securities;
 
             if(securities.Count > 0)
@@ -438,6 +446,8 @@ namespace Weldalio.Widgets
                 {
                     QuoteFields.security_name,
                 });
+                if (seq != request_seq)
+                    return;
                 var data1 = new RealtimeReplyDataWithCache(result1);
                 foreach (var item in data1.Data)
                 {
@@ -452,6 +462,8 @@ namespace Weldalio.Widgets
                     }
                 }
                 var result2 = await NewProtocol.DataCenter.RequestIndustryNameV2(securities);
+                if (seq != request_seq)
+                    return;
                 // Each reply line is split on commas as code, industry, and so on. Lines with two
                 // or fewer fields are ignored, so a line with exactly code and industry is
                 // dropped.
