@@ -30,7 +30,7 @@ namespace Weldalio.Widgets
             var cell_data = value as CellData;
             if (cell_data == null)
             {
-                return System.Drawing.Brushes.Transparent;
+                return System.Windows.Media.Brushes.Transparent;
             }
             return Theme.Brushes[cell_data.foreground_key];
         }
@@ -229,7 +229,7 @@ namespace Weldalio.Widgets
             {
                 _sortField = enS.Field;
                 _sortOrder = "D";
-                head_txt.Text = e.PropertyName + (_sortOrder == "D" ? "↓" : "↑");
+                head_txt.Text = Theme.Languages.GetCurrentLanguageText(e.PropertyName, false, false) + (_sortOrder == "D" ? "↓" : "↑");
                 column_sort_head_text = head_txt;
             }
 
@@ -238,16 +238,16 @@ namespace Weldalio.Widgets
                 // If NoSort is null, no header responds to clicks.
                 if (NoSort != null && !NoSort.Contains(enS.Field))
                 {
-                    // Relies on column_sort_head_text and _sortField already being set by a
-                    // default sort column; without one, the first click fails here.
-                    string head_text = column_sort_head_text.Text;
+                    // column_sort_head_text and _sortField stay null until a default sort column
+                    // or an earlier click sets them.
+                    string head_text = column_sort_head_text?.Text ?? "";
                     head_text = head_text.Replace("↓", "");
                     head_text = head_text.Replace("↑", "");
                     // Clicking the column already sorted flips the direction; clicking any other
                     // column starts descending.
-                    _sortOrder = (enS.Field.FieldID.ToString().Equals(_sortField.FieldID.ToString())
+                    _sortOrder = (_sortField != null && enS.Field.FieldID.ToString().Equals(_sortField.FieldID.ToString())
                             ? (_sortOrder == "D" ? "A" : "D") : "D");
-                    column_sort_head_text.Text = head_text;
+                    if (column_sort_head_text != null) column_sort_head_text.Text = head_text;
                     column_sort_head_text = head_txt;
                     head_txt.Text = Theme.Languages.GetCurrentLanguageText(e.PropertyName, false, false) + (_sortOrder == "D" ? "↓" : "↑");
                     _sortField = enS.Field;
@@ -304,6 +304,7 @@ namespace Weldalio.Widgets
                 foreach (var item2 in row_datas)
                 {
                     var field_data = item2.Key;
+                    cell_data = null;
                     int data_index;
                     // A field missing from FieldIndex gets index 0 and writes to the first column.
                     FieldIndex.TryGetValue(field_data, out data_index);
@@ -340,8 +341,8 @@ namespace Weldalio.Widgets
                                 break;
                         }
                     }
-                    // cell_data holds over between fields, so a skipped default case writes the
-                    // previous cell value again.
+                    // cell_data is reset for each field, so a skipped default case clears the
+                    // cell.
                     row[data_index] = cell_data;
                 }
                 i++;
@@ -443,11 +444,13 @@ namespace Weldalio.Widgets
         }
         private void do_next_request_data(object sender, RoutedEventArgs e)
         {
+            if (_sortField == null) return;
             this.sort_begin += 8;
             RequsetDate?.Invoke(_sortField.FieldID, _sortOrder, sort_begin);
         }//DataGrid翻页下一页
         private void to_previous_request_data(object sender, RoutedEventArgs e)
         {
+            if (_sortField == null) return;
             // Steps back one page and stops at 0; the request is sent even when already on the
             // first page.
             if (sort_begin > 0)
