@@ -201,18 +201,20 @@ namespace Weldalio.Widgets.Danmaku.BarrageRules
                     }
                     else
                     {
+                        bool owned;
                         lock (_lock)
                         {
-                            _timers.Remove(timer);
+                            owned = _timers.Remove(timer);
+                            // The last timer to finish marks the trigger Complated; a timer already
+                            // cancelled by UnregisterBarrage leaves the status alone.
+                            if (owned && _timers.Count == 0)
+                            {
+                                Status = BarrageTriggerStatus.Complated;
+                            }
                         }
                         timer.Stop();
                         timer.Dispose(); // 释放Timer资源
                         Logger.Debug("本轮随机弹幕全送触发完成", true);
-                        // The last timer to finish marks the trigger Complated.
-                        if (_timers.Count == 0)
-                        {
-                            Status = BarrageTriggerStatus.Complated;
-                        }
                     }
                 };
                 timer.Start(); // 启动定时器
