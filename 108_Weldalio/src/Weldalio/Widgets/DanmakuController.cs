@@ -140,9 +140,10 @@ namespace Weldalio.Widgets {
 				if (this.popSetting.IsOpen) {
 					var p1 = Mouse.GetPosition(toggltbtn_text_format);
 					var p2 = Mouse.GetPosition(panel_pop);
-					// The empty branch keeps the popup open while the pointer is inside either the
-					// popup panel or the settings icon.
-					if ((p2.X >= 0 && p2.X < panel_pop.ActualWidth && p2.Y >= 0 && p2.Y < panel_pop.ActualHeight) || (p1.X < toggltbtn_text_format.ActualWidth && p1.Y < toggltbtn_text_format.ActualHeight && p1.X >= 0 && p1.X >= 0)) { }
+					// The empty branch keeps the popup open while the pointer is inside the popup
+					// panel, or in the settings icon's column from the popup's top down to the icon's
+					// bottom, which spans the gap between the two.
+					if ((p2.X >= 0 && p2.X < panel_pop.ActualWidth && p2.Y >= 0 && p2.Y < panel_pop.ActualHeight) || (p1.X < toggltbtn_text_format.ActualWidth && p1.Y < toggltbtn_text_format.ActualHeight && p1.X >= 0 && p2.Y >= 0)) { }
 					else {
 						popSetting.IsOpen = false;
 						image_btn_setting.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.C2);
@@ -193,7 +194,7 @@ namespace Weldalio.Widgets {
 #pragma warning disable 618
 				var p1 = Mouse.GetPosition(toggltbtn_text_format);
 				var p2 = Mouse.GetPosition(panel_pop);
-				if ((p2.X >= 0 && p2.X < panel_pop.ActualWidth && p2.Y >= 0 && p2.Y < panel_pop.ActualHeight) || (p1.X < toggltbtn_text_format.ActualWidth && p1.Y < toggltbtn_text_format.ActualHeight && p1.X >= 0 && p1.X >= 0)) { }
+				if ((p2.X >= 0 && p2.X < panel_pop.ActualWidth && p2.Y >= 0 && p2.Y < panel_pop.ActualHeight) || (p1.X < toggltbtn_text_format.ActualWidth && p1.Y < toggltbtn_text_format.ActualHeight && p1.X >= 0 && p2.Y >= 0)) { }
 				else {
 					image_btn_setting.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.C2);
 					popSetting.IsOpen = false;
@@ -203,7 +204,7 @@ namespace Weldalio.Widgets {
 #pragma warning disable 618
 				var p1 = Mouse.GetPosition(toggltbtn_text_format);
 				var p2 = Mouse.GetPosition(panel_pop);
-				if ((p2.X >= 0 && p2.X < panel_pop.ActualWidth && p2.Y >= 0 && p2.Y < panel_pop.ActualHeight) || (p1.X < toggltbtn_text_format.ActualWidth && p1.Y < toggltbtn_text_format.ActualHeight && p1.X >= 0 && p1.X >= 0)) { }
+				if ((p2.X >= 0 && p2.X < panel_pop.ActualWidth && p2.Y >= 0 && p2.Y < panel_pop.ActualHeight) || (p1.X < toggltbtn_text_format.ActualWidth && p1.Y < toggltbtn_text_format.ActualHeight && p1.X >= 0 && p2.Y >= 0)) { }
 				else {
 					image_btn_setting.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.C2);
 					popSetting.IsOpen = false;
@@ -298,6 +299,10 @@ namespace Weldalio.Widgets {
 		private void ShowPopWindow() {
 			// The template bar is its own borderless window that sits just above the input box. It
 			// is not focusable, so showing it does not take focus from the box.
+			if (m_pop_template_window != null) {
+				m_pop_template_window.Content = null;
+				m_pop_template_window.Close();
+			}
 			m_pop_template_window = new WeldalioWindow { WindowStyle = WindowStyle.None, AllowsTransparency = true, Focusable = false };
 			m_pop_template_window.Width = input_box.ActualWidth;
 			m_pop_template_window.Height = 46;
@@ -332,7 +337,7 @@ namespace Weldalio.Widgets {
 					StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo { WidgetName = nameof(DanmakuController), Business = nameof(ShowPopWindow) }, e);
 				}
 			}));
-			// Esc only hides the window. The instance is kept and shown again on the next focus.
+			// Esc only hides the window. The next ShowPopWindow closes it and shows a new one.
 			m_pop_template_window.EscCloseWindowEvent += (sender1, e1) => {
 				m_pop_template_window.Hide();
 			};
@@ -515,7 +520,9 @@ namespace Weldalio.Widgets {
 						panel_template.Children.Add(addBorder);
 					}
 				}
-				catch (Exception e) { }
+				catch (Exception e) {
+					StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo { WidgetName = nameof(DanmakuController), Business = nameof(ReloadTemplateItems) }, e);
+				}
 			}
 		}
 		public void AddControlMouseEnter(object sender, EventArgs e) {
