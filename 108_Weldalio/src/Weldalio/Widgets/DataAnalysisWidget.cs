@@ -208,7 +208,7 @@ namespace Weldalio.Widgets
             {
                 // Only charts whose components are a ChartAssembly are exported; others are
                 // skipped.
-                if (chart.Components is ChartAssembly ca)
+                if (chart?.Components is ChartAssembly ca)
                 {
                     charts.Add(ca);
                 }
