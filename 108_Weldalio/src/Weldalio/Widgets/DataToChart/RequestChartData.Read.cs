@@ -381,10 +381,10 @@ namespace Weldalio.Widgets.DataToChart
                 ChartRealData realDataItem = new ChartRealData();
                 realDataItem.Market = item.CodeObj.Market;
                 realDataItem.Code = item.CodeObj.Code;
-                // When no match is found, findVal.Key is null. TryGetValue then throws on the null
-                // key, and GetVolumeUnit would dereference it.
+                // When no match is found, findVal.Key is null, the name is left unset and the
+                // volume unit takes its default.
                 var findVal = _dicSecurityName.FirstOrDefault(iter => iter.Key.Market.OldIdOrNewMarket == item.CodeObj.Market && iter.Key.Code.ToString() == item.CodeObj.Code);
-                if (_dicSecurityName.TryGetValue(findVal.Key, out string name))
+                if (findVal.Key != null && _dicSecurityName.TryGetValue(findVal.Key, out string name))
                 {
                     realDataItem.Name = name;
                 }

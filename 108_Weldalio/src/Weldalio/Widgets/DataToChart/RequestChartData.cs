@@ -43,13 +43,13 @@ namespace Weldalio.Widgets.DataToChart
         }
 
         /// <summary>
-        /// Defaults to 100 shares per unit when the market carries no info, and otherwise uses the
-        /// market's share count per unit cast to int.
+        /// Defaults to 100 shares per unit when there is no security or its market carries no info,
+        /// and otherwise uses the market's share count per unit cast to int.
         /// </summary>
         private int GetVolumeUnit(Security security)
         {
             int volumeUnit = 100;
-            if (security.Market.Info != null)
+            if (security?.Market.Info != null)
             {
                 volumeUnit = (int)security.Market.Info.ShareCountPerUnit;
             }
