@@ -320,9 +320,9 @@ namespace Weldalio.Widgets
                     return child as SingleWebWidget;
                 }
             }
-            // When no tile has the item's id, a new unattached tile is returned instead of null.
-            // Removing it from the grid then does nothing.
-            return new SingleWebWidget(null);
+            // When no tile has the item's id, null is returned. Removing null from the grid does
+            // nothing.
+            return null;
         }
 
         private void initAddPop()
@@ -425,7 +425,7 @@ namespace Weldalio.Widgets
                     {
                         WebAppItem item = data as WebAppItem;
                         SingleWebWidget updating_widget = FindWidget(item);
-                        updating_widget.Refresh();//刷新默认
+                        updating_widget?.Refresh();//刷新默认
                         break;
                     }
                 case RefreshType.Banch:
