@@ -48,6 +48,7 @@ namespace Weldalio.Widgets
                         widgetFuturesBidAskBoard.CastGroup = WidgetGroups.InLayout;
                         (widgetFuturesBidAskBoard as IDiyWidget).IsDiyWidget = true;
                         (widgetFuturesBidAskBoard as ISetFields).SetFields(QuotationLayoutKeys.IndexFuture);
+                        (widgetFuturesBidAskBoard as IBidAskStyleSettable).IsClassicStyle = _isClassicStyle;
                     }
 
                     (widgetFuturesBidAskBoard as ISecuritySettable).Security = value;
@@ -189,13 +190,16 @@ namespace Weldalio.Widgets
             // leaves the style unchanged.
             if (!IsLoaded)
             {
-                Loaded += (sender, e) =>
+                RoutedEventHandler onLoaded = null;
+                onLoaded = (sender, e) =>
                 {
+                    Loaded -= onLoaded;
                     if (bool.TryParse(config, out bool flag))
                     {
                         IsClassicStyle = flag;
                     }
                 };
+                Loaded += onLoaded;
                 return;
             }
             if (bool.TryParse(config, out bool flag1))
