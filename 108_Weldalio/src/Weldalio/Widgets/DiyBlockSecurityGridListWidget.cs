@@ -387,7 +387,7 @@ namespace Weldalio.Widgets
             if (_isFirstLoad)
                 return;
             _isFirstLoad = true;
-            IsHorizontalForm = this.ActualWidth >= _transformWidth;
+            IsHorizontalForm = this.ActualWidth > _transformWidth;
         }
         private void OnBlockSelectionChanged(object sender, RoutedEventArgs e)
         {
@@ -678,6 +678,10 @@ namespace Weldalio.Widgets
                 return;
             }
             clickBtn.Content = block.name;
+            if (((Block)clickBtn.Tag).name == _lastSelectType)
+            {
+                _lastSelectType = block.name;
+            }
             clickBtn.Tag = block;
         }
         private void OnDeleteBlockMenuClick(object sender, RoutedEventArgs e)

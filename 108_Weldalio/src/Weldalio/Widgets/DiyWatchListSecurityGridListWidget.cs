@@ -437,7 +437,7 @@ namespace Weldalio.Widgets
                 return;
             _isFirstLoad = true;
             //用于播放时。wizard是默认水平形式，默认可能不是水平的widget
-            IsHorizontalForm = this.ActualWidth >= TransformWidth;
+            IsHorizontalForm = this.ActualWidth > TransformWidth;
         }
 
         private async void OnCustomSelectionChanged(object sender, RoutedEventArgs e)
