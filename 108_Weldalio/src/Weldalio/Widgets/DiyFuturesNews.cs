@@ -120,7 +120,7 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Config comes only from the FuturesNews widget; empty string when it has not been created
+        /// Config comes from the FuturesNews widget; the stored status when it has not been created
         /// yet.
         /// </summary>
         public string GetConfig()
@@ -129,7 +129,7 @@ namespace Weldalio.Widgets
             {
                 return (widgetFuturesNews as IDiyConfig).GetConfig();
             }
-            return string.Empty;
+            return _aiEventStatus;
         }
 
         public void SetConfig(string config)
