@@ -57,7 +57,7 @@ namespace Weldalio.Widgets.DiyHeatRectangleMap
             {
                 TreeMapItems.Add(new TreeMapItem
                 {
-                    Size = bgArea / sourceTotalStockValue * sourceValues[key],
+                    Size = bgArea / sourceTotalStockValue * Math.Abs(sourceValues[key]),
                     Id = key
                 });
             }
