@@ -48,6 +48,8 @@ namespace Weldalio.Widgets
         #region private method
         IntPtr _cefHwnd = IntPtr.Zero;
         private System.Windows.Window _window;
+        private bool _creatingCef;
+        private string _pendingUrl;
         /// <summary>
         /// Does nothing unless the security is a home futures contract with a non-empty code. The
         /// page URL takes the code and a theme name, in that order, as format arguments.
@@ -84,6 +86,13 @@ namespace Weldalio.Widgets
                             // calls reuse the stored handle and just navigate it.
                             if (_cefHwnd == IntPtr.Zero)
                             {
+                                if (_creatingCef)
+                                {
+                                    _pendingUrl = goUrl;
+                                    return;
+                                }
+                                _creatingCef = true;
+                                _pendingUrl = null;
                                 _window = new System.Windows.Window
                                 {
                                     WindowStyle = System.Windows.WindowStyle.None,
@@ -97,9 +106,17 @@ namespace Weldalio.Widgets
                                 var hwnd = new System.Windows.Interop.WindowInteropHelper(_window).EnsureHandle();
                                 // If creation fails the handle stays zero, so the next navigation
                                 // tries to create the window again.
-                                _cefHwnd = await IntelliTradeIPCManager.Instance.CreateCefWindow(hwnd, goUrl, 0, 0, ActualWidth, ActualHeight);
+                                try
+                                {
+                                    _cefHwnd = await IntelliTradeIPCManager.Instance.CreateCefWindow(hwnd, goUrl, 0, 0, ActualWidth, ActualHeight);
+                                }
+                                finally
+                                {
+                                    _creatingCef = false;
+                                }
                                 if (_cefHwnd == IntPtr.Zero)
                                 {
+                                    _window.Close();
                                     return;
                                 }
                                 var cefhwnd = new CefHwndHost(hwnd);
@@ -109,6 +126,11 @@ namespace Weldalio.Widgets
                                 WinApi.ShowWindow(_cefHwnd, 5);
                                 Child = cefhwnd;
                                 _window.Show();
+                                if (_pendingUrl != null)
+                                {
+                                    goUrl = _pendingUrl;
+                                    _pendingUrl = null;
+                                }
                             }
                             // Runs after creation as well, so the first navigation asks for the
                             // same URL twice.
