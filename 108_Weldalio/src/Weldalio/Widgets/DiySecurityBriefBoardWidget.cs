@@ -130,7 +130,7 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Only the futures-position widget is disposed here; the stock brief is not.
+        /// Disposes both inner widgets, whichever of them were created.
         /// </summary>
         public override void Dispose()
         {
@@ -138,6 +138,10 @@ namespace Weldalio.Widgets
             if (widgetFuturePosition is IDisposable disposable)
             {
                 disposable.Dispose();
+            }
+            if (widgetSecurityBriefBoard is IDisposable briefDisposable)
+            {
+                briefDisposable.Dispose();
             }
         }
     }
