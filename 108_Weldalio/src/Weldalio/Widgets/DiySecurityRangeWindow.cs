@@ -420,9 +420,8 @@ namespace Weldalio.Widgets
             {
                 //已添加的列表为空时，将全部主力加入
                 var allMian = FindAllRangeItem(_listRangeItem, r => r.Name=="全部主力");
-                // First throws if no candidate has that name, and if the candidate list is empty
-                // the iterator's first value is null, so null is added.
-                _observableAddedRangeItem.Add(allMian == null ? null : allMian.First());
+                // If no candidate has that name, a fresh default entry is added instead.
+                _observableAddedRangeItem.Add(allMian.FirstOrDefault() ?? new RangeItem() { Name = "全部主力", Type = RangeType.AllMain });
             }
             // Saves the right-hand list as it stands; ticking items without pressing Add changes
             // IsAdded but adds nothing here.
@@ -498,8 +497,7 @@ namespace Weldalio.Widgets
             // Selects every added candidate plus "全部主力", clears them all, then marks only "全部主力"
             // as added and ticked, so the left pane matches the single default entry.
             var addedRanges = FindAllRangeItem(_listRangeItem, r => r.IsAdded||r.Name=="全部主力");
-            // If the candidate list is empty the iterator yields one null, and setting a property
-            // on it throws.
+            // If the candidate list is empty the iterator yields nothing.
             foreach (var item in addedRanges)
             {
                 item.IsAdded = false;
@@ -530,10 +528,9 @@ namespace Weldalio.Widgets
         /// <returns></returns>
         private IEnumerable<RangeItem> FindAllRangeItem(List<RangeItem> rangeItems, Predicate<RangeItem> match)
         {
-            // An empty or null list yields a single null and does not stop, so the foreach below
-            // then throws on a null list; on an empty list callers get one null item.
+            // An empty or null list yields nothing.
             if (rangeItems == null || !rangeItems.Any())
-                yield return null;
+                yield break;
             foreach (var range in rangeItems)
             {
                 if (match(range))
