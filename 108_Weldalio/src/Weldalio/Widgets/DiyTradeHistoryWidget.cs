@@ -33,7 +33,16 @@ namespace Weldalio.Widgets
 
                 _security = value;
 
-                // This reads Market on the new value, so a null security would throw here.
+                if (_security == null)
+                {
+                    if (this.widgetFutureTradeHistory != null)
+                        this.widgetFutureTradeHistory.Visibility = Visibility.Collapsed;
+                    if (this.widgetTradeHistory != null)
+                        this.widgetTradeHistory.Visibility = Visibility.Collapsed;
+                    return;
+                }
+
+                // This reads Market on the new value, which is non-null here.
                 if (this._security.Market.IsFutureOrSpot() || this._security.Market.IsOption() || this._security.Market.IsDiyArbitrageMarket())
                 {
                     if (this.widgetFutureTradeHistory == null)
