@@ -474,7 +474,7 @@ namespace Weldalio.Widgets
                 ((IBlockSettable)widgetSecurityList).block = Blocks.my_favourite;
                 ((ILocalSecuritiesSettable)widgetSecurityList).local_securities = list;
 
-                ((ISecurityGrid)_futuresSecurityGrid).RequestBlockSecurities(Blocks.my_favourite);
+                ((ISecurityGrid)_stockSecurityGrid).RequestBlockSecurities(Blocks.my_favourite);
                 ShowTheWidgetInGridMain(_stockSecurityGrid);
             }
             else if (range == WatchListType.DiyArbitrage)
