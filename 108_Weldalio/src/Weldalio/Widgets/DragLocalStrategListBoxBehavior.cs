@@ -149,6 +149,11 @@ namespace Weldalio.Widgets
             // Any real move cancels a pending scroll chain; only ScrollUp or ScrollDown called
             // below re-arms it.
             KeepingDrag = false;
+            if (IsMouseDown && e.LeftButton != MouseButtonState.Pressed)
+            {
+                MSeperator.IsOpen = false;
+                mouse_left_button_up(sender, null);
+            }
             if (!IsMouseDown)
                 return;
             var mousePos = e.GetPosition(AssociatedObject);

@@ -47,6 +47,7 @@ namespace Weldalio.Widgets
         /// </summary>
         private bool KeepingDrag { get; set; } 
         private IDragMoveAble target_item;
+        private int scrollGeneration;
         
         /// <summary>
         /// The separator is a 3-pixel high label with top and bottom borders, shown as the thin
@@ -142,6 +143,11 @@ namespace Weldalio.Widgets
         private void mouse_move(object sender, MouseEventArgs e)
         {
             KeepingDrag = false;
+            if (IsMouseDown && e.LeftButton != MouseButtonState.Pressed)
+            {
+                MSeperator.IsOpen = false;
+                mouse_left_button_up(sender, null);
+            }
             if (!IsMouseDown)
             {
                 return;
@@ -323,8 +329,9 @@ namespace Weldalio.Widgets
                 return;
             }
             KeepingDrag = true;
+            int generation = ++scrollGeneration;
             await Task.Delay(20);
-            if (KeepingDrag && IsMouseDown)
+            if (KeepingDrag && IsMouseDown && generation == scrollGeneration)
             {
                 // Runs the next step at ApplicationIdle so scrolling yields to input and
                 // rendering.
