@@ -32,6 +32,7 @@ namespace Weldalio.Widgets
             popup = new Popup
             {
                 AllowsTransparency = true,
+                Placement = PlacementMode.Relative,
             };
             this.AssociatedObject.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(Mouse_left_button_down);
             this.AssociatedObject.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(Mouse_left_button_up);
