@@ -934,11 +934,11 @@ namespace Weldalio.Widgets
                                     pro.name = dic_id_to_name[i];
                                 }
                             }
-                            else if(name == "Width")
+                            else if(name == "Width" && pro != null)
                             {
                                 pro.lineWidth = System.Convert.ToInt32(attribute.Value);
                             }
-                            else if (name == "Color")
+                            else if (name == "Color" && pro != null)
                             {
                                 pro.objectColor = this.int_to_color(System.Convert.ToInt32(attribute.Value));
                             }
@@ -1003,6 +1003,8 @@ namespace Weldalio.Widgets
 
                 foreach (PropertiesGraphicsBase g in sh.Graphics)
                 {
+                    if (g == null)
+                        continue;
                     GraphicsBase base_g = g.CreateGraphics();
                     base_g.last_list_time_with_price = g.list_time_with_price;
                     graphicsList.Add(base_g);
