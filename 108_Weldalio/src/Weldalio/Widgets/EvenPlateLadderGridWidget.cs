@@ -792,7 +792,7 @@ namespace Weldalio.Widgets
         /// <param name="e"></param>
         private async void set_belongs_header(object sender, RoutedEventArgs e)
         {
-            if (_evenDataGrid.SelectedItems.Count >= 1)
+            if (_evenDataGrid.SelectedCells.Count >= 1)
             {
                 var security = GetSelectedSecurities().LastOrDefault();
                 if (security != null && !Security.IsNullOrBad(security))
@@ -872,9 +872,9 @@ namespace Weldalio.Widgets
             else if (Weldalio.Sdk.KeyExtension.IsOneOf(e.Key, Key.Enter, Key.F5))
             {
                 var selectedList = GetSelectedSecurities();
-                // First() throws on an empty selection, and the ?. only guards a null list, so
-                // Enter or F5 with no stock cell selected throws inside this async handler.
-                var security = selectedList?.First();
+                // An empty selection gives null, which IsNullOrBad rejects, so Enter or F5 with
+                // no stock cell selected does nothing.
+                var security = selectedList?.FirstOrDefault();
                 if (!Security.IsNullOrBad(security))
                 {
                     GoToQuotationPage();
@@ -1023,7 +1023,7 @@ namespace Weldalio.Widgets
                                                                                               extraData,
                                                                                               FieldValueColor.Value,
                                                                                               FieldColorKeyCoverter.ConvertStatus.Font))
-                                        { security = security };
+                                        { security = security, field = data.field, extra = data.extra, Lbl_StickyNote = data.Lbl_StickyNote };
                                     }
                                 }
                             }
