@@ -22,6 +22,7 @@ namespace Weldalio.Widgets.FavoriteBlockPage
 
         private readonly WidgetContainer _mainTab;
         private FavoriteStockWidget _targetRecentWidget;
+        private bool _dataFeedStarted;
         public RecentStockWidget(ViewableModule viewableModule)
         {
             _mainTab = new WidgetContainer();
@@ -34,10 +35,12 @@ namespace Weldalio.Widgets.FavoriteBlockPage
             _mainTab.add_tag_and_item("Product.Favorite", newWidget);
             _mainTab.HideHeader();
 
-            // Subscribes to the singleton scheme manager with no matching unsubscribe shown, so
-            // this widget stays referenced by it.
+            // Subscribes to the singleton scheme manager; the subscription is removed on unload
+            // and restored on load.
             list_head_scheme_manager.instance.SchemeChanged += OnSchemeChangeHander;
             Loaded += HideTabHeader;
+            Loaded += SubscribeScheme;
+            Unloaded += UnsubscribeScheme;
             Child = _mainTab;
         }
         private void OnSecurityInGridChanged(ICollection<Security> se)
@@ -57,6 +60,7 @@ namespace Weldalio.Widgets.FavoriteBlockPage
 
         public override void StartDataFeed()
         {
+            _dataFeedStarted = true;
             if (_targetRecentWidget != null)
             {
                 // Removing before adding keeps a repeated StartDataFeed from attaching the handler
@@ -68,6 +72,7 @@ namespace Weldalio.Widgets.FavoriteBlockPage
 
         public override void StopDataFeed()
         {
+            _dataFeedStarted = false;
 
             if (_targetRecentWidget != null)
             {
@@ -109,6 +114,27 @@ namespace Weldalio.Widgets.FavoriteBlockPage
             _mainTab.InnerTab.Items.Cast<TabItem>().ToList().ForEach(t => { t.Visibility = Visibility.Collapsed; });
             _mainTab.InnerTab.SetTabPanelVisible(Visibility.Collapsed);
         }
+        private void SubscribeScheme(object? obj, EventArgs e)
+        {
+            list_head_scheme_manager.instance.SchemeChanged -= OnSchemeChangeHander;
+            list_head_scheme_manager.instance.SchemeChanged += OnSchemeChangeHander;
+        }
+        private void UnsubscribeScheme(object? obj, EventArgs e)
+        {
+            list_head_scheme_manager.instance.SchemeChanged -= OnSchemeChangeHander;
+        }
+        private void SetTargetWidget(FavoriteStockWidget widget)
+        {
+            if (_targetRecentWidget != null)
+            {
+                _targetRecentWidget.SecurityInGridChanged -= OnSecurityInGridChanged;
+            }
+            _targetRecentWidget = widget;
+            if (_dataFeedStarted)
+            {
+                StartDataFeed();
+            }
+        }
         private void OnBarEventHander(object? sender, FavoriteEventArgs e)
         {
             if (e.type == FavoriteCommand.SelectChanged)
@@ -132,7 +158,7 @@ namespace Weldalio.Widgets.FavoriteBlockPage
                             }
                             tabItem.IsSelected = true;
                             tabwidget.BlockStockId = blockStock;
-                            _targetRecentWidget = tabwidget;
+                            SetTargetWidget(tabwidget);
                             return;
                         }
                     }
@@ -144,7 +170,7 @@ namespace Weldalio.Widgets.FavoriteBlockPage
                 {
                     _targetRecentWidget.EmptyData();
                 }
-                _targetRecentWidget = newWidget;
+                SetTargetWidget(newWidget);
                 _mainTab.add_tag_and_item("Common.MyFavourite", newWidget).IsSelected = true;
 
             }
