@@ -59,18 +59,18 @@ namespace Weldalio.Widgets
             headerMenu.Items.Add(item);
         }
 
-        private void OnNumberMarkSort(object sender, RoutedEventArgs e)
+        private async void OnNumberMarkSort(object sender, RoutedEventArgs e)
         {
             WeldalioBratenor.Current.SendActionNew(28940, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, "自选股", "齿轮设置", "数字标记排序");
-            // The returned task is not awaited, so the click handler returns before the reload
-            // finishes and errors from the reload are not observed here.
-            RefreshByMarkSortAsync(QuoteFields.NumberMarkSort);
+            // The returned task is awaited, so errors from the reload are observed and surface
+            // through the dispatcher.
+            await RefreshByMarkSortAsync(QuoteFields.NumberMarkSort);
         }
 
-        private void OnColorMarkSort(object sender, RoutedEventArgs e)
+        private async void OnColorMarkSort(object sender, RoutedEventArgs e)
         {
             WeldalioBratenor.Current.SendActionNew(28940, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, "自选股", "齿轮设置", "颜色标记排序");
-            RefreshByMarkSortAsync(QuoteFields.ColorMarkSort);
+            await RefreshByMarkSortAsync(QuoteFields.ColorMarkSort);
         }
 
         /// <summary>
