@@ -163,9 +163,9 @@ namespace Weldalio.Widgets
                     // The elapsed time is measured from the moment the previous security took
                     // focus, so _securityDateTime must be reset after every accepted change below.
                     SecurityStatistics.Enqueue(DateTime.Now - _securityDateTime, _lastSecurity);
-                    // This text is built from _security, not _lastSecurity, so its left side shows
-                    // whatever _security holds, not the code just left.
-                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush($"自选股列表切换代码{_security} -> {security}", this);
+                    // This text is built from _lastSecurity, so its left side shows the code just
+                    // left.
+                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush($"自选股列表切换代码{_lastSecurity} -> {security}", this);
                 }
                 // The time stamp and the last security are set together after the statistics
                 // entry, so the next change measures from this moment.
@@ -655,6 +655,7 @@ namespace Weldalio.Widgets
                 {
                     UserConfig.Current.del_recent_browser_security(security);
                 }
+                _tableViewModel.RestartDataFeed();
             }
             return true;
         }
