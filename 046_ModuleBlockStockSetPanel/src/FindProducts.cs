@@ -167,7 +167,7 @@ namespace Module.BlockStockSetPanel
                         DFCF_UserAndCounts.Add(DFCF_Uname, DFCF_SecurityCount);
                         DFCF_UserAndSecurityList.Add(DFCF_Uname, DFCF_InptString);
                         DFCF_SecurityCountList.Add(DFCF_SecurityCount);
-                        DFCF_UsersList.Add(DFCF_UsersDic);
+                        DFCF_UsersList.Add(new Dictionary<string, string>(DFCF_UsersDic));
                     }
 
                     // The pattern's "." does not cross line breaks, so each match stays within one
@@ -201,18 +201,22 @@ namespace Module.BlockStockSetPanel
                             }
                             DFCF_UsersDic.Add(DFCF_UID, DFCF_Uname);
 
-                            // The ini path is built from the UID parsed out of the log. If that
-                            // file is missing, File.Open throws and the exception leaves ShowDFCF.
+                            // The ini path is built from the UID parsed out of the log. A UID
+                            // without that file is skipped.
+                            if (!File.Exists(DFCFDefaultPath + @"\config\User\" + DFCF_UID + "\\StockwayStock.ini"))
+                            {
+                                continue;
+                            }
                             FileStream stream = File.Open(DFCFDefaultPath+@"\config\User\"+DFCF_UID+ "\\StockwayStock.ini", FileMode.Open, FileAccess.Read, FileShare.Read);
                             byte[] bytes = new byte[stream.Length];
                             int resultLength = stream.Read(bytes, 0, bytes.Length);
+                            DFCF_TempString = "";
                             foreach (Match m in Regex.Matches(Encoding.Unicode.GetString(bytes, 0, resultLength), @"自选股=.*"))
                             {
                                 var resultDFCF = m.Value.Substring(4);
                                 DFCF_TempString = resultDFCF;
                             }
-                            // An empty string makes findDFCF_Count set the count to 0. A null
-                            // would leave the count unchanged.
+                            // An empty string makes findDFCF_Count set the count to 0.
                             if (DFCF_TempString == null)
                             {
                                 DFCF_TempString = "";
@@ -238,10 +242,10 @@ namespace Module.BlockStockSetPanel
                             }
                             DFCF_UserAndSecurityList.Add(DFCF_Uname, DFCF_InptString);
                             // These two lists grow on every qualifying log entry, even for a user
-                            // already seen. Every element added to DFCF_UsersList is the same
-                            // DFCF_UsersDic instance.
+                            // already seen. Each element added to DFCF_UsersList is a copy of the
+                            // users known at that point.
                             DFCF_SecurityCountList.Add(DFCF_SecurityCount);
-                            DFCF_UsersList.Add(DFCF_UsersDic);//多用户时的累加
+                            DFCF_UsersList.Add(new Dictionary<string, string>(DFCF_UsersDic));//多用户时的累加
                             stream.Dispose();
                         }
                     }
@@ -263,8 +267,7 @@ namespace Module.BlockStockSetPanel
             {
                 return;
             }
-            // There is no break here, so the last folder in the list whose BritezaW.exe opens wins.
-            // IsHaveBRITEZAPath reflects only the last folder tried.
+            // The first folder in the list whose BritezaW.exe opens wins.
             foreach (var path in BRITEZA_PathList)
             {
                 try
@@ -274,6 +277,7 @@ namespace Module.BlockStockSetPanel
                     {
                         IsHaveBRITEZAPath = true;
                         BRITEZADefaultPath = path;
+                        break;
                     }
 
                 }
@@ -545,16 +549,31 @@ namespace Module.BlockStockSetPanel
 
         public void getProducts()
         {
+            // The clients are probed in this order. An exception escaping one probe is swallowed
+            // and does not skip the others. A failed BRITEZA or DZH probe marks that client as
+            // absent; DFCF keeps what it read.
             try
             {
-                // The clients are probed in this order. An exception escaping one probe skips the
-                // remaining probes and is swallowed.
                 ShowDFCF();
+            }
+            catch (Exception)
+            {
+            }
+            try
+            {
                 ShowBRITEZA();
+            }
+            catch (Exception)
+            {
+                IsHaveBRITEZA = false;
+            }
+            try
+            {
                 ShowDZH();
             }
             catch (Exception)
             {
+                IsHaveDZH = false;
             }
 
         }

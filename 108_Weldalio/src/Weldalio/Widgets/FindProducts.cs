@@ -165,7 +165,8 @@ namespace Weldalio.Widgets
                     DFCF_UID = "guest";
                     DFCF_Uname = "游客";
                     // Add throws when ShowDFCF runs twice on the same instance, since guest is
-                    // already a key; getProducts swallows that and skips the later clients.
+                    // already a key; getProducts swallows that, keeps what the first run read and
+                    // goes on with the other clients.
                     DFCF_UsersDic.Add(DFCF_UID, DFCF_Uname);
                     using (FileStream fsDFCF2 = new FileStream(DFCFDefaultPath + @"\config\User\guest\StockwayStock.ini", FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
@@ -185,7 +186,7 @@ namespace Weldalio.Widgets
                     DFCF_UserAndCounts.Add(DFCF_Uname, DFCF_SecurityCount);
                     DFCF_UserAndSecurityList.Add(DFCF_Uname, DFCF_InptString);
                     DFCF_SecurityCountList.Add(DFCF_SecurityCount);
-                    DFCF_UsersList.Add(DFCF_UsersDic);
+                    DFCF_UsersList.Add(new Dictionary<string, string>(DFCF_UsersDic));
                 }
                 foreach (Match matchUser in Regex.Matches(inputForDFCFsecuritylog, _pattern))
                 {
@@ -217,20 +218,23 @@ namespace Weldalio.Widgets
 
 
 
-                        // Opened outside any try here, so a missing watch list for a logged-in uid
-                        // throws out of ShowDFCF.
+                        // A logged-in uid without a watch list file is skipped.
+                        if (!File.Exists(DFCFDefaultPath + @"\config\User\" + DFCF_UID + @"\StockwayStock.ini"))
+                        {
+                            continue;
+                        }
                         FileStream fsDFCF2 = File.Open(
                             DFCFDefaultPath + @"\config\User\" + DFCF_UID + @"\StockwayStock.ini", FileMode.Open, FileAccess.Read, FileShare.Read);
                         byte[] bArray = new byte[fsDFCF2.Length];
                         int r = fsDFCF2.Read(bArray, 0, bArray.Length);
                         string s = Encoding.Unicode.GetString(bArray, 0, r);
+                        DFCF_TempString = "";
                         foreach (Match match1 in Regex.Matches(s, @"自选股=.*"))
                         {
                             string temp = match1.Value.Substring(4);
                             DFCF_TempString = temp;
                         }
-                        // DFCF_TempString carries over from the previous account when this file
-                        // has no watch list line.
+                        // DFCF_TempString stays empty when this file has no watch list line.
                         if (DFCF_TempString == null)
                         {
                             DFCF_TempString = "";
@@ -253,9 +257,8 @@ namespace Weldalio.Widgets
 
 
                         DFCF_SecurityCountList.Add(DFCF_SecurityCount);
-                        // The same dictionary instance is added every time, so all entries of
-                        // DFCF_UsersList show the final set of users.
-                        DFCF_UsersList.Add(DFCF_UsersDic);
+                        // Each entry of DFCF_UsersList is a copy of the users known at that point.
+                        DFCF_UsersList.Add(new Dictionary<string, string>(DFCF_UsersDic));
                         fsDFCF2.Dispose();
 
                     }
@@ -282,8 +285,7 @@ namespace Weldalio.Widgets
             {
                 return;
             }
-            // Unlike ShowDFCF, scanning does not stop at a hit, so the last folder holding
-            // BritezaW.exe wins and IsHaveBRITEZAPath reflects only the last folder tried.
+            // As in ShowDFCF, scanning stops at the first folder holding BritezaW.exe.
             foreach (string path in BRITEZA_PathList)
             {
                 try
@@ -294,6 +296,7 @@ namespace Weldalio.Widgets
                         {
                             IsHaveBRITEZAPath = true;
                             BRITEZADefaultPath = path;
+                            break;
 
                         }
                     }
@@ -569,18 +572,33 @@ namespace Weldalio.Widgets
         /// </summary>
         public void getProducts()
         {
-            // Probes the clients in order; an exception in one stops the rest silently.
+            // Probes the clients in order; an exception in one does not stop the others. A failed
+            // BRITEZA or DZH probe marks that client as absent; DFCF keeps what it read.
             try
             {
 
                 ShowDFCF();
-                ShowBRITEZA();
-                ShowDZH();
 
             }
             catch (Exception e)
             {
 
+            }
+            try
+            {
+                ShowBRITEZA();
+            }
+            catch (Exception e)
+            {
+                IsHaveBRITEZA = false;
+            }
+            try
+            {
+                ShowDZH();
+            }
+            catch (Exception e)
+            {
+                IsHaveDZH = false;
             }
 
         }
