@@ -238,11 +238,12 @@ namespace Weldalio.Widgets
             }
             DigestLabel.SetResourceReference(TextBlock.ForegroundProperty, BrushKeys.Gray8);
 
-            // Only the list is cleared, not StockPanel.Children, so setting new data appends to
-            // the tags already shown.
+            // Both the list and StockPanel.Children are cleared, so setting new data replaces the
+            // tags already shown.
             SercurityTagList.Clear();
-            // Stock must not be null or this loop throws.
-            foreach (var item in data.Stock)
+            StockPanel.Children.Clear();
+            // A null Stock is treated as an empty list.
+            foreach (var item in data.Stock ?? Enumerable.Empty<FlashNewsDataStock>())
             {
                 var tag = CreateSecurityTagPanel(item);
                 if (tag == null)
