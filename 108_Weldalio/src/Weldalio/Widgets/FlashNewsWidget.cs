@@ -122,9 +122,9 @@ namespace Weldalio.Widgets
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Logger.Error($"TimerTicker Error: " + ex.ToString(), true);
             }
         }
 
@@ -317,7 +317,11 @@ namespace Weldalio.Widgets
                     {
                         RecommendSecuritiesRisePercent[security] = new List<SecurityTag>();
                     }
-                    RecommendSecuritiesRisePercent[security].Add(securityTag);
+                    var tagList = RecommendSecuritiesRisePercent[security];
+                    lock (tagList)
+                    {
+                        tagList.Add(securityTag);
+                    }
                 }
             }
 
@@ -392,7 +396,12 @@ namespace Weldalio.Widgets
                         // after the map is cleared on a filter change or when the feed stops.
                         if (RecommendSecuritiesRisePercent.TryGetValue(security, out var list))
                         {
-                            foreach (var item in list)
+                            SecurityTag[] tags;
+                            lock (list)
+                            {
+                                tags = list.ToArray();
+                            }
+                            foreach (var item in tags)
                             {
                                 // Pushes arrive off the UI thread, so each tag is updated through
                                 // the Dispatcher.
