@@ -58,8 +58,7 @@ namespace Weldalio.Widgets
             if (tipsRes != null && tipsRes.ResultCollection != null)
             {
                 // At most five tips are kept. A response with 8 entries gives the first 5, and a
-                // null or empty response gives an empty collection, which leaves the dropdown
-                // unchanged.
+                // null or empty response gives an empty collection, which closes the dropdown.
                 if (tipsRes.ResultCollection.Count > 5)
                 {
                     var tipsStr = tipsRes.ResultCollection.Take(5).ToList();
@@ -351,6 +350,10 @@ namespace Weldalio.Widgets
                             WencaiTipsResultData.ResultCollection.Clear();
                             WencaiTipsResultData.ResultCollection.AddRange(result);
                             suggestionList.Visibility = Visibility.Visible;
+                        }
+                        else
+                        {
+                            suggestionList.Visibility = Visibility.Collapsed;
                         }
                     }
                     else
