@@ -217,6 +217,8 @@ namespace Weldalio.Widgets
 
                 if (find_index != -1)
                 {
+                    if (find_index < _selectionIndex) _selectionIndex--;
+                    else if (find_index == _selectionIndex) _selectionIndex = -1;
                     LiveShowCacheData.ListMyAnchor.RemoveAt(find_index);
                     LiveShowCacheData.ListMyAnchorCard.RemoveAt(find_index);
                     AnchorsListBox.Items.RemoveAt(find_index);
@@ -275,13 +277,14 @@ namespace Weldalio.Widgets
             Anchor my_anchor = new Anchor();
             // A new follow goes to position 0 in all three lists, which keeps their indexes
             // aligned.
+            if (_selectionIndex != -1) _selectionIndex++;
             LiveShowCacheData.ListMyAnchorCard.Insert(0, my_anchor_card);
             AnchorsListBox.Items.Insert(0, my_anchor_card);
             my_anchor.Fid = Fid;
             my_anchor_card.CurrentAnchor = my_anchor;
             LiveShowCacheData.ListMyAnchor.Insert(0, my_anchor);
-            // The topic request writes to index 0, which assumes this card is still first when the
-            // reply arrives.
+            // The topic request takes the card at index 0 when it starts, so later inserts do not
+            // change which card the reply updates.
             do_get_anchor_message_request(my_anchor, Fid);
             do_get_anchor_topic_request(0, Fid);
 
@@ -291,6 +294,8 @@ namespace Weldalio.Widgets
         {
             try
             {
+                AnchorCard card = LiveShowCacheData.ListMyAnchorCard[index];
+                Anchor anchor = LiveShowCacheData.ListMyAnchor[index];
                 string str_result = await Globals.HttpGetStringAsync(
                     LiveShowCacheData.get_user_detail_url + fid);
                 JsonElement root = LiveShowCacheData.IsHttpRequestSucessfull(str_result);
@@ -300,17 +305,17 @@ namespace Weldalio.Widgets
                 try
                 {
                     JsonElement Topic = (JsonElement)result.GetProperty("topic").GetProperty("title");
-                    LiveShowCacheData.ListMyAnchorCard[index].CurrentAnchor.CircleTopic = Topic.ToString();
+                    anchor.CircleTopic = Topic.ToString();
                 }
                 catch
                 {
-                    LiveShowCacheData.ListMyAnchorCard[index].CurrentAnchor.CircleTopic = result.GetProperty("topic").ToString();
+                    anchor.CircleTopic = result.GetProperty("topic").ToString();
                 }
                 Dispatcher.Invoke(() =>
                 {
                     // The anchor is assigned to the card again on the UI thread so the card picks
                     // up the new topic.
-                    LiveShowCacheData.ListMyAnchorCard[index].CurrentAnchor = LiveShowCacheData.ListMyAnchor[index];
+                    card.CurrentAnchor = anchor;
 
 
                 });
@@ -417,7 +422,19 @@ namespace Weldalio.Widgets
                 }
             }
             catch
-            { }
+            {
+                for (int i = LiveShowCacheData.ListMyAnchor.Count - 1; i >= 0; i--)
+                {
+                    if (string.IsNullOrEmpty(LiveShowCacheData.ListMyAnchor[i].Fid))
+                    {
+                        LiveShowCacheData.ListMyAnchor.RemoveAt(i);
+                        LiveShowCacheData.ListMyAnchorCard.RemoveAt(i);
+                        AnchorsListBox.Items.RemoveAt(i);
+                    }
+                }
+                ValidPanel.Visibility = LiveShowCacheData.ListMyAnchor.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+                MainScrollViewer.Visibility = LiveShowCacheData.ListMyAnchor.Count == 0 ? Visibility.Collapsed : Visibility.Visible;
+            }
 
         }
 
@@ -518,6 +535,7 @@ namespace Weldalio.Widgets
             Anchor my_anchor = new Anchor();
             // The card and list item are inserted before the anchor, but all three go to position
             // 0, so alignment holds once this method returns.
+            if (_selectionIndex != -1) _selectionIndex++;
             LiveShowCacheData.ListMyAnchorCard.Insert(0, my_anchor_card);
             AnchorsListBox.Items.Insert(0, my_anchor_card);
             LiveShowCacheData.ListMyAnchor.Insert(0, my_anchor);
