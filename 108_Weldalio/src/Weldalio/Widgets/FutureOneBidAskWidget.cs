@@ -650,9 +650,9 @@ namespace Weldalio.Widgets
                 // Any earlier push jobs are stopped first, so a security change does not leave two
                 // subscriptions feeding the labels.
                 StopDataFeed();
-                // The request is started without being awaited. Its field-list change happens
-                // before its first await, which is before SubscribQuotation runs below.
-                _ = RequestQuotation();
+                // The request is awaited, so its reply, including the previous settlement, is
+                // parsed before SubscribQuotation runs below.
+                await RequestQuotation();
             }
             catch (Exception)
             {
