@@ -254,9 +254,8 @@ namespace Weldalio.Widgets
                 ChartGroupWidget chart_group = this.parent_chart_navi.get_nearest_parent_with_type<ChartGroupWidget>();
 
                 // Mouse x is converted to a 0..1 fraction of the plot width after removing the
-                // y-axis strip; summary_from_position also subtracts the jihe area, so the two
-                // ratios differ when that area has width.
-                double ratio = (pre_mouse_x - parent_canvas.axis_y_area.Width) / parent_canvas.plot_area.Width;
+                // jihe area and the y-axis strip, matching summary_from_position.
+                double ratio = (pre_mouse_x - parent_canvas.jihe_area.Width - parent_canvas.axis_y_area.Width) / parent_canvas.plot_area.Width;
 
                 // While the cross line is shown inside the grid, the title is driven by the cursor
                 // path, so this refresh leaves it alone.

@@ -260,7 +260,7 @@ namespace Weldalio.Widgets
             {
                 ChartGroupWidget group_panel = Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi);
                 //数据行
-                var ratio_x = (pre_mouse_x - parent_canvas.axis_y_area.Width) / parent_canvas.plot_area.Width;
+                var ratio_x = (pre_mouse_x - parent_canvas.jihe_area.Width - parent_canvas.axis_y_area.Width) / parent_canvas.plot_area.Width;
                 // While the cross line is shown inside the grid, the cross-line handler owns the
                 // title, so nothing is written here.
                 if (group_panel.menu_is_show_cross_line && !group_panel.is_out_chart_grid())
@@ -374,7 +374,7 @@ namespace Weldalio.Widgets
         public override List<KeyValuePair<string, summary_value>> summary_from_position(double mouse_x)
         {
             pre_mouse_x = mouse_x;
-            // The x ratio subtracts the call-auction area width here, unlike UpdateTitleData. A
+            // The x ratio subtracts the call-auction area width, as UpdateTitleData does. A
             // mouse over that area can give a negative ratio.
             var ratio_x = (mouse_x - parent_canvas.jihe_area.Width - parent_canvas.axis_y_area.Width) / parent_canvas.plot_area.Width;
             var time = this.parent_canvas.axis_x.ratio_to_value(ratio_x);

@@ -260,7 +260,7 @@ namespace Weldalio.Widgets
             try
             {
                 ChartGroupWidget chartparent = Sdk.Helpers.get_nearest_parent_with_type<ChartGroupWidget>(this.parent_chart_navi);
-                double pos_ratio = (pre_mouse_x - this.parent_canvas.axis_y_area.Width) / this.parent_canvas.plot_area.Width;
+                double pos_ratio = (pre_mouse_x - this.parent_canvas.jihe_area.Width - this.parent_canvas.axis_y_area.Width) / this.parent_canvas.plot_area.Width;
                 // While the cross line is shown, this method leaves the title bar as it is.
                 if (chartparent.menu_is_show_cross_line)
                 {
