@@ -455,9 +455,8 @@ namespace Weldalio.Widgets {
                 return;
             }
 
-            // The reply is built with the fixed base field list, not the per-security list from
-            // GetRequestFields.
-            var reply = new GenericSubscribePushData((rsp_v2 as DataResponseV2), _reqFields);
+            // The reply is built with the per-security list from GetRequestFields.
+            var reply = new GenericSubscribePushData((rsp_v2 as DataResponseV2), GetRequestFields());
             Dispatcher.Invoke((Action)(() => {
                 UpdateData(reply.FindDataBySecurity(_security), true, _center_show_sort_field);
                 PushNotifyEvent?.Invoke();
@@ -627,7 +626,7 @@ namespace Weldalio.Widgets {
         private void show_price_background_change(string oldvalue, string newvalue) {
             if (oldvalue != newvalue && !string.IsNullOrEmpty(oldvalue)) {
                 var oldValue = double.NaN;
-                double.TryParse(oldvalue, out oldValue);
+                if (!double.TryParse(oldvalue, out oldValue)) return;
                 if (double.IsNaN(oldValue)) return;
 
                 var lbi = this.GetNearestParentWithType<ListBoxItem>();
