@@ -48,6 +48,8 @@ namespace Weldalio.Widgets.FutureSecurityList
         };
 
         private List<DataPushJob> _pushJobs = new();
+        private readonly Dictionary<DataPushJob, List<QuoteField>> _jobFields = new();
+        private int _subscriptionVersion;
 
         public event PropertyChangedEventHandler PropertyChanged;
         protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
@@ -350,6 +352,7 @@ namespace Weldalio.Widgets.FutureSecurityList
         {
             _pushJobs?.Stop();
             _pushJobs?.Clear();
+            _jobFields.Clear();
         }
 
         public void RefreshSubScriptioin()
@@ -369,15 +372,26 @@ namespace Weldalio.Widgets.FutureSecurityList
                 return;
             }
 
+            var version = ++_subscriptionVersion;
             _pushJobs?.Stop();
             _pushJobs?.Clear();
+            _jobFields.Clear();
 
-            // Subscribes with the shared _reqFields, not a copy, so the fields match those of the
-            // latest request.
-            var jobs = await DataCenterWrap.SubscribeRealtimeV2(Securities, _reqFields);
+            // Subscribes with a copy of the fields needed by all the given securities; each job
+            // keeps that copy for parsing its pushes.
+            GetRequestFields(Securities);
+            var fields = new List<QuoteField>(_reqFields);
+            var jobs = await DataCenterWrap.SubscribeRealtimeV2(Securities, fields);
+
+            if (version != _subscriptionVersion)
+            {
+                new List<DataPushJob>(jobs).Stop();
+                return;
+            }
 
             foreach (var job in jobs)
             {
+                _jobFields[job] = fields;
                 job.Pushed += OnPushed;
             }
 
@@ -407,9 +421,13 @@ namespace Weldalio.Widgets.FutureSecurityList
                 {
                     try
                     {
-                        // Parsed with _reqFields as it is when the dispatcher runs, which may
-                        // differ from the fields subscribed with.
-                        var createdPushData = new GenericSubscribePushData(response, _reqFields);
+                        // Parsed with the fields the job was subscribed with; pushes from jobs
+                        // no longer current are ignored.
+                        if (!_jobFields.TryGetValue(pushJob, out var fields))
+                        {
+                            return;
+                        }
+                        var createdPushData = new GenericSubscribePushData(response, fields);
                         foreach (var security in createdPushData.GetSecurities())
                         {
                             if (Security2VMDic.TryGetValue(security, out var itemVM))
