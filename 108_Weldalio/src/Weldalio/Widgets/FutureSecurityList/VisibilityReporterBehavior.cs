@@ -8,7 +8,7 @@ using Weldalio.Sdk;
 namespace Weldalio.Widgets.FutureSecurityList
 {
     /// <summary>
-    /// Reports the first and last fully visible row indices of the attached ListBox to
+    /// Reports the first and last visible row indices of the attached ListBox to
     /// ReportIndicesCommand as an int[2], recomputed after scrolling or viewport resizing.
     /// </summary>
     public class VisibilityReporterBehavior : Behavior<ListBox>
@@ -41,6 +41,10 @@ namespace Weldalio.Widgets.FutureSecurityList
             if (_scrollViewer != null)
             {
                 _scrollViewer.ScrollChanged -= ScrollViewer_ScrollChanged;
+            }
+            if (_filterOperation != null && _filterOperation.Status == System.Windows.Threading.DispatcherOperationStatus.Pending)
+            {
+                _filterOperation.Abort();
             }
             base.OnDetaching();
         }
@@ -125,8 +129,9 @@ namespace Weldalio.Widgets.FutureSecurityList
             double firstExact = offset / itemHeight;
             double lastExact = (offset + viewportH) / itemHeight;
 
-            // The 0.1 row tolerance counts a row as visible when at most a tenth of it is scrolled
-            // off, so rounding noise does not shift the range.
+            // The 0.1 row tolerance counts a row at either end as visible once more than a tenth of
+            // it shows, so a partly shown row is still loaded and rounding noise does not shift the
+            // range.
             int firstVisible = Math.Max(0, (int)Math.Floor(firstExact + 0.1));
             // Example: offset 110, viewport 275, row 55 gives first 2 and last 6; the end is
             // clamped to the last item.
