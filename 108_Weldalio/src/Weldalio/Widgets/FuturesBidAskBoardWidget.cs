@@ -133,6 +133,7 @@ namespace Weldalio.Widgets
                 if (_security == value)
                     return;
                 _security = value;
+                _isChangedCode = true;
                 // Hiding the panel does not stop the call below. StartDataFeed checks IsVisible
                 // itself, so a collapsed panel stops its old feed and requests nothing new.
                 if (!_security.Market.ShouldHiddenFiveQuotation())
@@ -169,17 +170,17 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// The height available is split into ten rows, one per level on each side of a five-level
-        /// board. For example, 300 px gives rows of 30 px.
+        /// The height available is split evenly among the rows on both sides. For example, a
+        /// five-level board of 300 px gives rows of 30 px.
         /// </summary>
         private void FuturesBidAskBoardWidget_SizeChanged(Object sender, SizeChangedEventArgs e)
         {
             //  将盘口的成交价成交量撑开铺满五档高度
             var size = ((FuturesBidAskBoardWidget)sender).RenderSize;
-            var height = size.Height / 10;
+            var height = size.Height / (_bidStackPanel.Children.Count + _askStackPanel.Children.Count);
 
             // Below 20 px per row the rows keep their own height instead of being squeezed.
-            if (height < DEFAULT_HEIGHT) return;
+            if (height < DEFAULT_HEIGHT) height = double.NaN;
             foreach (var item in _bidStackPanel.Children)
             {
                 if (item is StackPanel element)
@@ -536,10 +537,9 @@ namespace Weldalio.Widgets
                     }
                 }           
             }
-            // This counter is passed by value, so CalculateBidAskDiff's increments never come back
-            // here. UpdateBidAskBoardDiff receives zero.
+            // CalculateBidAskDiff counts the rows it could not match into this counter.
             int count_find_failed = 0;
-            CalculateBidAskDiff(data, count_find_failed);
+            CalculateBidAskDiff(data, ref count_find_failed);
             UpdateBidAskBoardDiff(data, count_find_failed);
             _lastCachedFieldsMap = data;
         }
@@ -548,7 +548,7 @@ namespace Weldalio.Widgets
         /// volume. A row is left out of the map when the price is new, the volume is unchanged, or
         /// either field is missing. A NaN entry is stored when volume or price is zero or less.
         /// </summary>
-        public void CalculateBidAskDiff(Dictionary<Field, object> data, int count_find_failed)
+        public void CalculateBidAskDiff(Dictionary<Field, object> data, ref int count_find_failed)
         {
             int count = _bidStackPanel.Children.Count;
             for (int i = 0; i < count; i++)
