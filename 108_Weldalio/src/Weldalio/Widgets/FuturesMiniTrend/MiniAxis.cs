@@ -98,7 +98,6 @@ namespace Weldalio.Widgets.FuturesMiniTrend
         {
             double totalRange = 0;
             double targetRange = 0;
-            int i = 0;
             foreach (var range in ranges)
             {
                 double min = range.min;
@@ -107,12 +106,11 @@ namespace Weldalio.Widgets.FuturesMiniTrend
                 {
                     targetRange = value - min + totalRange;
                 }
-                else if (i == ranges.Count - 1 && value > max)
+                else if (value > max)
                 {
                     targetRange = max - min + totalRange;
                 }
                 totalRange += max - min;
-                i++;
             }
             // Zero total span, including no ranges, gives 0.5 so the value sits mid-axis.
             return totalRange != 0 ? targetRange / totalRange : 0.5;
