@@ -297,6 +297,15 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 			if (IsVisible && IsSubscribe)
 			{
 				DataPushJob dataPushJob = await DataCenterWrap.SubscribeTrendV2("trend_push", tempSecurity, GetSubscribeFields());
+				// A load for a security that is no longer shown drops its job and leaves the
+				// current feed alone.
+				if (!_security.Equals(tempSecurity))
+				{
+					dataPushJob.Stop();
+					return;
+				}
+				PushJobs?.Stop();
+				PushJobs?.Clear();
 				dataPushJob.Pushed += PushJobr_Pushed;
 				PushJobs?.Add(dataPushJob);
 			}
@@ -381,6 +390,7 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 					return;
 				}
 				dateTime = _trendReplyDataCache.data[_trendReplyDataCache.data.Count - 1].date_time;
+				num = WeldalioHelper.DateTimeToLocalUnixTimeStamp(dateTime);
 			}
 			bool flag = true;
 			// A push for an existing minute overwrites the fields of that minute. Otherwise a new
