@@ -70,6 +70,7 @@ namespace Weldalio.Widgets
                 // A bad or null security removes the plotter and redraws, which clears the line.
                 if (this._security.IsNullOrBad())
                 {
+                    StopDataFeed();
                     this.drawCanvas.MainSeriesVisual.RemovePlotter(this.polyLineDataPlotter);
                     DrawPloyLine();
                     return;
@@ -378,14 +379,15 @@ namespace Weldalio.Widgets
             }
 
 
-            // This indexer assumes the realtime reply held the chosen field; a missing key throws
-            // here.
-            this.grid_base_line = this.PreRealtimeCache[(this.Security.Market.IsFutureOrSpot() || this.Security.Market.IsOption() ? Core.QuoteFields.pre_settlement : Core.QuoteFields.prev_close)].ValueAsDouble();
+            // The realtime reply may lack the chosen field; a missing key leaves no cached value.
+            this.PreRealtimeCache.TryGetValue((this.Security.Market.IsFutureOrSpot() || this.Security.Market.IsOption() ? Core.QuoteFields.pre_settlement : Core.QuoteFields.prev_close), out var baseValue);
+            this.grid_base_line = baseValue.ValueAsDouble();
             if ((this.Security.Market.IsFutureOrSpot() || this.Security.Market.IsOption()))
             {
                 if (double.IsNaN(this.grid_base_line))
                 {
-                    this.grid_base_line = this.PreRealtimeCache[Core.QuoteFields.prev_close].ValueAsDouble();
+                    this.PreRealtimeCache.TryGetValue(Core.QuoteFields.prev_close, out var closeValue);
+                    this.grid_base_line = closeValue.ValueAsDouble();
                 }
             }
 
@@ -416,6 +418,7 @@ namespace Weldalio.Widgets
             var max = double.MinValue;
             var min = double.MaxValue;
 
+            this.pre_transaction_volume = 0;
             foreach (var item in trendReplyDataCache.data)
             {
                 var latest = double.NaN;
@@ -447,8 +450,7 @@ namespace Weldalio.Widgets
                 transaction_volume = fv.ValueAsDouble();
 
                 // Volume per bucket is the cumulative value minus the previous bucket's, e.g. 1500
-                // after 1200 gives 300; the first bucket is measured against whatever
-                // pre_transaction_volume holds from before.
+                // after 1200 gives 300; the first bucket is measured against zero.
                 var item_data = new float_item_data()
                 {
                     date_time = item.date_time,
