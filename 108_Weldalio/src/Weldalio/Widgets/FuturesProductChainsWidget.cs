@@ -214,7 +214,7 @@ namespace Weldalio.Widgets
                     _chainBase = new EngeryChemical4();
                     _canvasData = IndustryChain.EngeryChemicalFull;
                 }
-                else if (IndustryChain.IsProduceChain(IndustryChain.EngeryChemical5, securityCode))
+                else if (IndustryChain.IsProduceChain(IndustryChain.EngeryChemical4, securityCode))
                 {
                     _chainBase = new EngeryChemical3();
                     _canvasData = IndustryChain.EngeryChemicalFull;
@@ -706,12 +706,12 @@ namespace Weldalio.Widgets
             // Borders already on the canvas are collected before redrawing and removed only after
             // the new ones are added. The canvas therefore never shows an empty diagram in
             // between, and each update leaves only one set of nodes.
-            var lastBorder = GetLastCanvasElementData();
             if (_canvasData != null && _chainBase != null)
             {
                 List<Security> securityList = IndustryChain.GetSecurities(_canvasData);
 
                 var dataResponse = await GetCurrentDataAsync(securityList);
+                var lastBorder = GetLastCanvasElementData();
                 // The chain class draws the nodes from the fetched quotes; the selected security
                 // is passed along with them.
                 _chainBase?.UpdateData(_canvas, dataResponse, securityList, this._security);
