@@ -122,6 +122,19 @@ namespace Weldalio.Widgets
                 };
 
                 Sdk.FuturePro.SmallWindowPopupManager.Instance.ParentWindow = (Window)ParentWindow;
+
+                Sdk.FuturePro.SmallWindowPopupManager.Instance.PopupClosed -= OnPopupClosed;
+                Sdk.FuturePro.SmallWindowPopupManager.Instance.PopupClosed += OnPopupClosed;
+                if (IsFuturesSmallWindowMiniSimple && bool.TryParse(Sdk.FuturePro.SmallWindowConfig.Instance.GetValue(Sdk.FuturePro.ConfigureKeys.Scolling, "true"), out var resume) && resume)
+                {
+                    StartWheelTimer();
+                }
+            };
+
+            Unloaded += (sender, e) =>
+            {
+                Sdk.FuturePro.SmallWindowPopupManager.Instance.PopupClosed -= OnPopupClosed;
+                StopWheelTimer();
             };
 
             wheelTimer = new System.Timers.Timer();
@@ -138,11 +151,13 @@ namespace Weldalio.Widgets
                     on_preview_mouse_wheel(null, previewEvent);
                 }));
             };
-            Sdk.FuturePro.SmallWindowPopupManager.Instance.PopupClosed += () =>
-            {
-                // Clearing the last cell lets the next hover over the same cell reopen the popup.
-                _preDataGridCell = null;
-            };
+            Sdk.FuturePro.SmallWindowPopupManager.Instance.PopupClosed += OnPopupClosed;
+        }
+
+        private void OnPopupClosed()
+        {
+            // Clearing the last cell lets the next hover over the same cell reopen the popup.
+            _preDataGridCell = null;
         }
 
        
@@ -278,7 +293,7 @@ namespace Weldalio.Widgets
             }
             catch (Exception)
             {
-
+                Sdk.FuturePro.SmallWindowPopupManager.Instance.ClosePopup();
             }
         }
 
