@@ -44,8 +44,19 @@ namespace Weldalio.Widgets
             base.data_grid.MouseMove += OnDataGridMouseMove;
             // Without this reset, hovering the same cell after the popup closed would still look
             // like the cell that already has it open.
-            SmallWindowPopupManager.Instance.PopupClosed += () => this._preDataGridCell = null;
+            SmallWindowPopupManager.Instance.PopupClosed += OnPopupClosed;
+            data_grid.Loaded += (s, e) =>
+            {
+                SmallWindowPopupManager.Instance.PopupClosed -= OnPopupClosed;
+                SmallWindowPopupManager.Instance.PopupClosed += OnPopupClosed;
+            };
+            data_grid.Unloaded += (s, e) => SmallWindowPopupManager.Instance.PopupClosed -= OnPopupClosed;
 
+        }
+
+        private void OnPopupClosed()
+        {
+            _preDataGridCell = null;
         }
 
         public async override Task on_key_down(bool is_up_or_down, KeyEventArgs e)
