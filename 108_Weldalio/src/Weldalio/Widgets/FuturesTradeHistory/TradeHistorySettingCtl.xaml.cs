@@ -145,6 +145,7 @@ namespace Weldalio.Widgets.FuturesTradeHistory
             // The origin is cleared on every release so a later release without a fresh press can
             // never compare against a stale position.
             _selectedFieldOriginIndex = -1;
+            _selectedField = null;
         }
         /// <summary>
         /// 列表的拖动填充
