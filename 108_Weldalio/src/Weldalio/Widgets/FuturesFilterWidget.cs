@@ -89,7 +89,15 @@ namespace Weldalio.Widgets
             root.Children.Add(_data_grid);
             Child = root;
 
-            BigTransactionThresholdSetting.SingletonThresholdSetting.ThresholdValueChanged += () => Dispatcher.Invoke(FillRows);
+            // The singleton holds the handler only while the widget is loaded, so a closed widget
+            // can be collected; the rows are refilled on load for a change made in between.
+            Loaded += (sender, e) =>
+            {
+                BigTransactionThresholdSetting.SingletonThresholdSetting.ThresholdValueChanged -= OnThresholdValueChanged;
+                BigTransactionThresholdSetting.SingletonThresholdSetting.ThresholdValueChanged += OnThresholdValueChanged;
+                FillRows();
+            };
+            Unloaded += (sender, e) => BigTransactionThresholdSetting.SingletonThresholdSetting.ThresholdValueChanged -= OnThresholdValueChanged;
             ShowRange();
         }
 
@@ -198,6 +206,8 @@ namespace Weldalio.Widgets
             _trades = trades;
             FillRows();
         }
+
+        private void OnThresholdValueChanged() => Dispatcher.Invoke(FillRows);
 
         /// <summary>
         /// A trade is big when its volume reaches the threshold; a trade with no volume is dropped.

@@ -139,6 +139,7 @@ namespace Weldalio.Widgets
 			this.SizeChanged += FuturesTradeHistoryWidget_SizeChanged;
 			this.Loaded += FuturesTradeHistoryWidget_Loaded;
 			_bigTransactionThresholdSetting.ThresholdValueChanged += BigTransactionThresholdSetting_ThresholdValueChanged;
+			this.Unloaded += (s, e) => _bigTransactionThresholdSetting.ThresholdValueChanged -= BigTransactionThresholdSetting_ThresholdValueChanged;
             Tipborder.SetBackgroundKey(BrushKeys.T2);
 			TipBlock.SetForegroundKey(BrushKeys.C2);
 			Tipborder.Child = TipBlock;
@@ -163,6 +164,8 @@ namespace Weldalio.Widgets
 
 		private void FuturesTradeHistoryWidget_Loaded(object sender, RoutedEventArgs e)
 		{
+			_bigTransactionThresholdSetting.ThresholdValueChanged -= BigTransactionThresholdSetting_ThresholdValueChanged;
+			_bigTransactionThresholdSetting.ThresholdValueChanged += BigTransactionThresholdSetting_ThresholdValueChanged;
 			HandleColumnVisiblility();
 		}
 
@@ -218,7 +221,7 @@ namespace Weldalio.Widgets
 						// The fallback average is 5 when the trade count is not positive.
 						// Otherwise this is integer division: a volume of 1000 over 300 trades
 						// gives 3.
-						if (count <= 0 && volume > count)
+						if (count <= 0)
 						{
 							yestertodayAverageTransactionCount = 5;
 						}
@@ -233,6 +236,10 @@ namespace Weldalio.Widgets
 					// request.
 					_previousTransactionVolumeCache.Remove(requestSecurity);
 					_previousTransactionVolumeCache.Add(requestSecurity, yestertodayAverageTransactionCount);
+					if (requestSecurity != _security)
+					{
+						return;
+					}
 
 					_bigTransactionThresholdSetting.SetYestertodayAverageTransactionCount(yestertodayAverageTransactionCount);
 					_bigTransactionThresholdSetting.LoadUserSelectedConfig();
@@ -375,7 +382,10 @@ namespace Weldalio.Widgets
 
 			if (e.Key == Key.PageUp)
 			{
-				DoKeyUp(_data_grid.Items.Count);
+				if (!IsKeyOrPageUp)
+				{
+					DoKeyUp(_data_grid.Items.Count);
+				}
 				e.Handled = true;
 			}
 			else if (e.Key == Key.PageDown)

@@ -294,7 +294,10 @@ namespace Weldalio.Widgets
             }
             if (e.Key == Key.PageUp)
             {
-                DoKeyUp(_data_grid.Items.Count);
+                if (!IsKeyOrPageUp)
+                {
+                    DoKeyUp(_data_grid.Items.Count);
+                }
                 e.Handled = true;
             }
             else
