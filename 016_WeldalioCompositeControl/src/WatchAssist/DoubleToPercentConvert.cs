@@ -32,8 +32,13 @@ namespace Weldalio.CompositeControl.WatchAssist
             var text = value.ToString();
             if (!string.IsNullOrEmpty(text) && text.IndexOf('%') > 0)
             {
-                // Divides by 100 so "5.23%" returns 0.0523, the inverse of Convert.
-                return double.Parse(text.TrimEnd('%')) / 100d;
+                // Divides by 100 so "5.23%" returns 0.0523, the inverse of Convert; text that does
+                // not parse gives no value.
+                if (double.TryParse(text.TrimEnd('%'), out double parsed))
+                {
+                    return parsed / 100d;
+                }
+                return System.Windows.DependencyProperty.UnsetValue;
             }
             return value;
         }

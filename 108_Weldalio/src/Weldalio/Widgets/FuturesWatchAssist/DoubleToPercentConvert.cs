@@ -22,7 +22,11 @@ namespace Weldalio.Widgets.FuturesWatchAssist
             // 0.0125; other text is returned as it came.
             if (!String.IsNullOrEmpty(value.ToString()) && value.ToString().IndexOf('%') > i)
             {
-                return double.Parse(value.ToString().TrimEnd('%')) / 100;
+                if (double.TryParse(value.ToString().TrimEnd('%'), out var parsed))
+                {
+                    return parsed / 100;
+                }
+                return System.Windows.DependencyProperty.UnsetValue;
             }
             return value;
         }
