@@ -109,7 +109,14 @@ namespace Weldalio.CompositeControl.WatchAssist
                 InitNightSecurity()
             };
 
-            await Task.WhenAll(taskArray);
+            try
+            {
+                await Task.WhenAll(taskArray);
+            }
+            catch (System.Exception e)
+            {
+                LogHelper.Quote.LogError($"Init WatchAssistFilterCache error：{e}");
+            }
         }
 
         private async Task InitNightSecurity()

@@ -163,7 +163,17 @@ public class FuturesWatchAssistFilterCache
         };
 
         // Completes only when every request is done. Nothing in this class waits on it.
-        await Task.WhenAll(taskList);
+        try
+        {
+            await Task.WhenAll(taskList);
+        }
+        catch (Exception)
+        {
+            foreach (var task in taskList.Where(t => t.IsFaulted))
+            {
+                LogHelper.Quote.LogError($"Init FuturesWatchAssistFilterCache error：{task.Exception?.GetBaseException()}");
+            }
+        }
     }
 
     /// <summary>
