@@ -877,6 +877,7 @@ namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
                     // "5" matches MINHANDVALUE, so a rejected entry falls back to the same floor
                     // as the lot-size spinner.
                     textBox.Text = "5";
+                    textBox.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                 }
             }
         }
