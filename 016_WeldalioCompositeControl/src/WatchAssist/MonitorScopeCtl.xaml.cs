@@ -60,7 +60,11 @@ namespace Weldalio.CompositeControl.WatchAssist
                 {
                     // The first head object is kept and only its fields are copied, so the
                     // subscription made on the first call stays attached and is not added twice.
+                    // It is detached while the state is copied, so the previous group's children
+                    // are not set.
+                    HeadCBItem.ItemCheckedEvent -= Child_ItemCheckedEvent;
                     HeadCBItem.IsChecked = item.IsChecked;
+                    HeadCBItem.ItemCheckedEvent += Child_ItemCheckedEvent;
                     HeadCBItem.Name = item.Name;
                     HeadCBItem.Content = item.Content;
                     HeadCBItem.Children = item.Children;
@@ -68,7 +72,11 @@ namespace Weldalio.CompositeControl.WatchAssist
                 if (item.Children != null)
                 {
                     // Children are replaced only when the node has some; a node without children
-                    // keeps the previous list on screen.
+                    // keeps the previous list on screen. The previous children are detached first.
+                    foreach (var oldItem in CheckBoxItems)
+                    {
+                        oldItem.ItemCheckedEvent -= Child_ItemCheckedEvent;
+                    }
                     CheckBoxItems.Clear();
                     foreach (var cbItem in item.Children)
                     {

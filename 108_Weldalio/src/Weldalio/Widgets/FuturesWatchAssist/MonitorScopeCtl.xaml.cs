@@ -53,15 +53,21 @@ namespace Weldalio.Widgets.FuturesWatchAssist
                 }
                 else
                 {
+                    HeadCBItem.ItemCheckedEvent -= Child_ItemCheckedEvent;
                     HeadCBItem.IsChecked = model.IsChecked;
+                    HeadCBItem.ItemCheckedEvent += Child_ItemCheckedEvent;
                     HeadCBItem.Name = model.Name;
                     HeadCBItem.Content = model.Content;
                     HeadCBItem.Children = model.Children;
                 }
                 if (model.Children != null)
                 {
-                    // Clears the list before refilling it, but handlers added by earlier calls
-                    // stay attached to the earlier children.
+                    // Clears the list before refilling it, after detaching the handlers added by
+                    // earlier calls from the earlier children.
+                    foreach (var oldChild in HomeFuturesItems)
+                    {
+                        oldChild.ItemCheckedEvent -= Child_ItemCheckedEvent;
+                    }
                     HomeFuturesItems.Clear();
                     foreach (var child in model.Children)
                     {
