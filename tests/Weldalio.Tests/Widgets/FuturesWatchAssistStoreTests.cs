@@ -81,5 +81,15 @@ namespace Weldalio.Tests.Widgets
             store.RemoveBlockValue(5);
             Assert.Equal(new[] { 9, 7 }, store.GetBlockValue());
         }
+
+        [Fact]
+        public void AnotherAccountSignedInLaterKeepsItsOwnBlocks()
+        {
+            NewProtocol.CurrentToken = new Token { Info = new Session { Account = account } };
+            FuturesWatchAssistManager.Instance.SaveBlockValue(new[] { 3 }.ToList());
+
+            NewProtocol.CurrentToken = new Token { Info = new Session { Account = account + "b" } };
+            Assert.Empty(FuturesWatchAssistManager.Instance.GetBlockValue());
+        }
     }
 }

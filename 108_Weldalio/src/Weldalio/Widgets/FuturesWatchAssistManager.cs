@@ -24,26 +24,27 @@ namespace Weldalio.Widgets
         private static string                          _setSpyParameterPath  = string.Empty;
         private static string                          _setSelfBlock         = string.Empty;
         private static string                          directory             = string.Empty;
+        private static string                          _account;
         public event ChangeFuturesWatchAssistSettingDelegate ChangeFuturesWatchAssistSettingEvent;
 
         public static FuturesWatchAssistManager Instance
         {
             get
             {
-                if (_instance == null)
+                string currentAccount = NewProtocol.CurrentToken?.Info.Account;
+                if (_instance == null || (currentAccount != null && currentAccount != _account))
                 {
                     lock (_lockHelper)
                     {
-                        if (_instance == null)
+                        if (_instance == null || (currentAccount != null && currentAccount != _account))
                         {
                             // The instance is set up fully (paths, default files, merge with
                             // defaults) before it is published to _instance. Another thread
                             // passing the outer null check therefore never sees a half-initialised
                             // manager.
-                            var instance = new FuturesWatchAssistManager();
-                            // All paths are built from the account of the token current at first
-                            // access and stay fixed for the process. Another account signing in
-                            // later would still read and write the first account's folder.
+                            var instance = _instance ?? new FuturesWatchAssistManager();
+                            // All paths are built from the account of the current token and are
+                            // rebuilt on the same instance when another account signs in.
                             string account = NewProtocol.CurrentToken.Info.Account;
                             // Three files share one folder: the check-box tree, the alert
                             // thresholds and the custom group id list. The folder path is stored
@@ -57,6 +58,11 @@ namespace Weldalio.Widgets
                             // _setFilePath and expects it to exist.
                             instance.CreateNewFileIfNotExist();
                             instance.CheckIfAddNewNode();
+                            if (instance._rootModel != null)
+                            {
+                                instance.CheckFile();
+                            }
+                            _account = account;
                             _instance = instance;
                         }
                     }
