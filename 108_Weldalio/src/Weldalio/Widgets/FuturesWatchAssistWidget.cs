@@ -105,6 +105,7 @@ namespace Weldalio.Widgets
         private Border _border = new Border();
 
         private readonly AsyncLock _syncUp = new AsyncLock();
+        private readonly AsyncLock _syncSubscribe = new AsyncLock();
         private WatchPanel _preWatchPanel = null;
         private int _cacheCount = 1000;
         private bool _ifFinishRequest = true;
@@ -228,8 +229,8 @@ namespace Weldalio.Widgets
 
         private void OnMarketChanged(MarketChangedArg arg)
         {
-            // Every non-empty market change re-subscribes all markets.
-            if (!String.IsNullOrEmpty(arg.MarketString))
+            // Every non-empty market change re-subscribes all markets while monitoring runs.
+            if (_ifStart && !String.IsNullOrEmpty(arg.MarketString))
             {
                 DoAllSubscribe();
             }
@@ -712,37 +713,48 @@ namespace Weldalio.Widgets
                     _ifFinishRequest = false;
                 }
 
-                if (_allDataList.Count > 0)
+                try
                 {
-                    SetEndTimeStamp();
-                    // The end stamps come from SetEndTimeStamp, so the request asks only for
-                    // events older than the oldest cached ones.
-                    var result = await _dataManage.DoAllRequest(string.Empty, _firstEndStamp, string.Empty, _firstDelayedEndStamp);// _firstStartStamp 这个timestamp不起作用
-                    var needList = await GetNeedItemDataList(result.Datas, _watchRange);
-                    if (needList.Count > 0)
+                    if (_allDataList.Count > 0)
                     {
-                        AddNeedDataToList(false, needList);
-                        if (needList.Count >= count)
+                        SetEndTimeStamp();
+                        // The end stamps come from SetEndTimeStamp, so the request asks only for
+                        // events older than the oldest cached ones.
+                        var result = await _dataManage.DoAllRequest(string.Empty, _firstEndStamp, string.Empty, _firstDelayedEndStamp);// _firstStartStamp 这个timestamp不起作用
+                        var needList = await GetNeedItemDataList(result.Datas, _watchRange);
+                        if (needList.Count > 0)
                         {
-                            // The older rows are inserted at the front. The view is then placed so
-                            // the previously first row sits near the top, moved by the step size.
-                            FirstIndex = needList.Count - 1 - count;
-                        }
-                        else
-                        {
-                            FirstIndex = currentIndex;
+                            AddNeedDataToList(false, needList);
+                            if (needList.Count >= count)
+                            {
+                                // The older rows are inserted at the front. The view is then placed so
+                                // the previously first row sits near the top, moved by the step size.
+                                FirstIndex = needList.Count - count;
+                            }
+                            else
+                            {
+                                FirstIndex = currentIndex;
+                            }
                         }
                     }
+                    else
+                    {
+                        // With nothing cached yet, this is a plain first load of the newest events.
+                        var result = await _dataManage.DoAllRequest(string.Empty, string.Empty);
+                        var needList = await GetNeedItemDataList(result.Datas, _watchRange);
+                        AddNeedDataToList(true, needList);
+                        FillDataToTable();
+                    }
                 }
-                else
+                catch (Exception e)
                 {
-                    // With nothing cached yet, this is a plain first load of the newest events.
-                    await _dataManage.DoAllRequest(string.Empty, string.Empty);
-                    FillDataToTable();
+                    LogHelper.Quote.LogError($"{nameof(FuturesWatchAssistWidget)} DoKeyUpError:{e}");
                 }
-                // The flag is reset only on this path. If the request throws, later up presses at
-                // the top do nothing.
-                _ifFinishRequest = true;
+                finally
+                {
+                    // The flag is reset on every path, so later up presses at the top still work.
+                    _ifFinishRequest = true;
+                }
                 _panelesList[0].SetFocus();
             }
             else
@@ -1028,8 +1040,9 @@ namespace Weldalio.Widgets
             var result = await _dataManage.DoAllRequest(string.Empty, string.Empty);
 
             var needList = await GetNeedItemDataList(result.Datas, _watchRange);
-            // The history is appended after any rows already cached. It is not merged or
-            // de-duplicated against pushed rows.
+            // The history replaces any rows already cached, so a restart does not list events
+            // twice.
+            _allDataList.Clear();
             AddNeedDataToList(true, needList);
             FillDataToTable();
             await DoAllSubscribe();
@@ -1051,19 +1064,22 @@ namespace Weldalio.Widgets
 
         private async Task DoAllSubscribe()
         {
-            // The old jobs are cancelled first, so calling this again never leaves duplicate
-            // handlers on the same markets.
-            CancleAllRequestAndSubscriptor();
-            if (IsVisible)// 推送执行在OnAssistLoaded 执行前，this.IsVisible还未true
+            using (await _syncSubscribe.LockAsync())
             {
-                // One push job is made for each market of the whole range, whatever the selected
-                // range. The range is applied later, when the data is filtered.
-                var results = _dataManage.GetMarkets(WatchRange.All);
-                foreach (var market in results)
+                // Calls run one at a time and the old jobs are cancelled first, so calling this
+                // again never leaves duplicate handlers on the same markets.
+                CancleAllRequestAndSubscriptor();
+                if (IsVisible)// 推送执行在OnAssistLoaded 执行前，this.IsVisible还未true
                 {
-                    var pushJob = await DataCenterWrap.SubscribeFuturesWatchAssistEventsV3(market);
-                    pushJob.Pushed += PushJob_Pushed;
-                    _pushJobs.Add(pushJob);
+                    // One push job is made for each market of the whole range, whatever the selected
+                    // range. The range is applied later, when the data is filtered.
+                    var results = _dataManage.GetMarkets(WatchRange.All);
+                    foreach (var market in results)
+                    {
+                        var pushJob = await DataCenterWrap.SubscribeFuturesWatchAssistEventsV3(market);
+                        pushJob.Pushed += PushJob_Pushed;
+                        _pushJobs.Add(pushJob);
+                    }
                 }
             }
         }
@@ -1131,6 +1147,9 @@ namespace Weldalio.Widgets
 
         public override void Dispose()
         {
+            var ownerWindow = this.GetOwnerWindow();
+            if (ownerWindow != null)
+                ConsoleCommands.keyboard_elf_result_cast.GetCommandBinding(ownerWindow).Executed -= OnKeyBoardElfResultExecuted;
             base.Dispose();
             // Unsubscribe matches the constructor's subscription, so a disposed widget no longer
             // gets market changes.
