@@ -53,9 +53,9 @@ namespace Module.Charting
             // share the width of the first leg.
             double delta_x = pt2.X - pt1.X;
             double point3_x = drawline_instance.get_instance().make_point_fix_line(pt2.X + delta_x);
-            // Point 3 steps back from point 1 by 0.618 of the first leg's height. Example:
-            // pt1.Y=100, pt2.Y=200 gives point3_y = 100 - 100*0.618 = 38.2.
-            double point3_y = pt1.Y - (pt2.Y - pt1.Y) * 0.618;
+            // Point 3 steps back from point 2 by 0.618 of the first leg's height. Example:
+            // pt1.Y=100, pt2.Y=200 gives point3_y = 200 - 100*0.618 = 138.2.
+            double point3_y = pt2.Y - (pt2.Y - pt1.Y) * 0.618;
             this.point3 = new Point(point3_x, point3_y);
 
             double point4_x = drawline_instance.get_instance().make_point_fix_line(point3_x + delta_x);
@@ -237,9 +237,11 @@ namespace Module.Charting
         {
             // Create a line geometry representing this line
             RectangleGeometry rgRect = new RectangleGeometry(rectangle);
-            // Only the first leg (point1 to point2) is tested against the rectangle; the legs to
-            // point 3 and point 4 are not.
-            LineGeometry line = new LineGeometry(point1, point2);
+            // All three legs are tested against the rectangle.
+            GeometryGroup line = new GeometryGroup();
+            line.Children.Add(new LineGeometry(point1, point2));
+            line.Children.Add(new LineGeometry(point2, point3));
+            line.Children.Add(new LineGeometry(point3, point4));
             PathGeometry linePath = line.GetWidenedPathGeometry(new Pen(System.Windows.Media.Brushes.Black, LineHitTestWidth));
 
             // See if these two geometries intersect.
@@ -302,7 +304,7 @@ namespace Module.Charting
             {
                 double delta_x = point2.X - point1.X;
                 double point3_x = drawline_instance.get_instance().make_point_fix_line(point2.X + delta_x);
-                // This formula differs from the constructor: it goes back from point2, not point1.
+                // As in the constructor, this goes back from point2.
                 // Example: point1.Y=100, point2.Y=200 gives 200 - 61.8 = 138.2.
                 double point3_y = point2.Y - (point2.Y - point1.Y) * 0.618;
                 this.point3 = new Point(point3_x, point3_y);

@@ -64,9 +64,9 @@ namespace Weldalio.Widgets
             
             //点3
             double x3 = drawline_instance.get_instance().make_point_fix_line(pt2.X + y1);
-            // Point 3 retraces from point 1, against the first leg, by 0.618 of that leg. With
-            // pt1.Y=100 and pt2.Y=200, y3 = 100 - 61.8 = 38.2.
-            double y3 = pt1.Y - (pt2.Y - pt1.Y) * 0.618;
+            // Point 3 retraces from point 2, against the first leg, by 0.618 of that leg. With
+            // pt1.Y=100 and pt2.Y=200, y3 = 200 - 61.8 = 138.2.
+            double y3 = pt2.Y - (pt2.Y - pt1.Y) * 0.618;
             point3 = new Point(x3, y3);
 
             //点4
@@ -235,9 +235,12 @@ namespace Weldalio.Widgets
         public override bool IntersectsWith(Rect rectangle)
         {
             RectangleGeometry rectangleGeometry = new RectangleGeometry(rectangle);
-            // Only the first segment (point1 to point2) is tested against the rectangle. Segments
-            // 2 and 3 do not count toward rubber-band selection.
-            LineGeometry lineGeometry = new LineGeometry(this.point1, this.point2);
+            // All three segments are tested against the rectangle, so any of them counts toward
+            // rubber-band selection.
+            GeometryGroup lineGeometry = new GeometryGroup();
+            lineGeometry.Children.Add(new LineGeometry(this.point1, this.point2));
+            lineGeometry.Children.Add(new LineGeometry(this.point2, this.point3));
+            lineGeometry.Children.Add(new LineGeometry(this.point3, this.point4));
 
             PathGeometry areaGeometry = lineGeometry.GetWidenedPathGeometry(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth));
             PathGeometry combinedGeometry = Geometry.Combine(rectangleGeometry, areaGeometry, GeometryCombineMode.Intersect, null);
