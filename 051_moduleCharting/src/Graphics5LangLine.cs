@@ -24,8 +24,8 @@ namespace Module.Charting
         /// <summary>
         /// Builds points 3–6 from the first two. The X step f1 is repeated, and each X is snapped
         /// after adding. Example ignoring snapping: pt1=(0,100), pt2=(10,50) give f1=10,
-        /// p3=100+50*0.618=130.9, p4=-50*1.618+50=-30.9, p5=130.9+161.8*0.236≈169.08,
-        /// p6=-161.8*0.618-30.9≈-130.9, at X 20, 30, 40, 50.
+        /// p3=50+50*0.618=80.9, p4=-50*1.618+50=-30.9, p5=-30.9+111.8*0.236≈-4.52,
+        /// p6=-111.8*0.618-30.9≈-100.0, at X 20, 30, 40, 50.
         /// </summary>
         public Graphics5LangLine(Point pt1, Point pt2, double lineWidth, Color objectColor, int fuquan_state, int version, bool auto_resize = false) : base()
         {
@@ -37,7 +37,7 @@ namespace Module.Charting
 
             double f1 = pt2.X - pt1.X;
             double t3 = drawline_instance.get_instance().make_point_fix_line(pt2.X + f1);
-            double p3 = pt1.Y - (pt2.Y - pt1.Y) * 0.618;
+            double p3 = pt2.Y - (pt2.Y - pt1.Y) * 0.618;
             point3 = new Point(t3, p3);
 
 
@@ -46,7 +46,7 @@ namespace Module.Charting
             point4 = new Point(t4, p4);
 
             double t5 = drawline_instance.get_instance().make_point_fix_line(t4 + f1);
-            double p5 = p3 - (p4 - p3) * 0.236;
+            double p5 = p4 - (p4 - p3) * 0.236;
             point5 = new Point(t5, p5);
 
             double t6 = drawline_instance.get_instance().make_point_fix_line(t5 + f1);
@@ -209,12 +209,17 @@ namespace Module.Charting
         }
 
         /// <summary>
-        /// Rubber-band selection tests only the segment from point1 to point2.
+        /// Rubber-band selection tests all five segments.
         /// </summary>
         public override bool IntersectsWith(Rect rectangle)
         {
             RectangleGeometry rectGeometry = new RectangleGeometry(rectangle);
-            LineGeometry line = new LineGeometry(this.point1, this.point2);
+            GeometryGroup line = new GeometryGroup();
+            line.Children.Add(new LineGeometry(this.point1, this.point2));
+            line.Children.Add(new LineGeometry(this.point2, this.point3));
+            line.Children.Add(new LineGeometry(this.point3, this.point4));
+            line.Children.Add(new LineGeometry(this.point4, this.point5));
+            line.Children.Add(new LineGeometry(this.point5, this.point6));
             PathGeometry widenedPathGeometry = line.GetWidenedPathGeometry(new Pen(Brushes.Black, LineHitTestWidth));
             return (!Geometry.Combine(rectGeometry, widenedPathGeometry, GeometryCombineMode.Intersect, null).IsEmpty());
         }

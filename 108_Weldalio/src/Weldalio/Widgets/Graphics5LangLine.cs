@@ -64,9 +64,9 @@ namespace Weldalio.Widgets
 
             //点3
             double x3 = drawline_instance.get_instance().make_point_fix_line(pt2.X + point3_to_4_x);
-            // Same retrace as the three-wave line. With pt1.Y=100 and pt2.Y=200, y3 = 38.2 and y4
-            // = 361.8.
-            double y3 = pt1.Y - (pt2.Y - pt1.Y) * 0.618;
+            // Point 3 retraces from point 2 by 0.618 of the first leg. With pt1.Y=100 and
+            // pt2.Y=200, y3 = 138.2 and y4 = 361.8.
+            double y3 = pt2.Y - (pt2.Y - pt1.Y) * 0.618;
             point3 = new Point(x3, y3);
 
             //点4
@@ -76,14 +76,14 @@ namespace Weldalio.Widgets
 
             //点5
             double x5 = drawline_instance.get_instance().make_point_fix_line(x4 + point3_to_4_x);
-            // Point 5 steps back from y3, not from y4, by 0.236 of the 3-to-4 leg. With the
-            // numbers above, that leg is 323.6, so y5 = 38.2 - 76.37 ≈ -38.2.
-            double y5 = y3 - (y4 - y3) * 0.236;
+            // Point 5 steps back from y4 by 0.236 of the 3-to-4 leg. With the
+            // numbers above, that leg is 223.6, so y5 = 361.8 - 52.77 ≈ 309.0.
+            double y5 = y4 - (y4 - y3) * 0.236;
             point5 = new Point(x5, y5);
 
             //点6
             double x6 = drawline_instance.get_instance().make_point_fix_line(x5 + point3_to_4_x);
-            // Point 6 extends from y4 by 0.618 of the 3-to-4 leg: y6 = 361.8 + 199.98 ≈ 561.8. The
+            // Point 6 extends from y4 by 0.618 of the 3-to-4 leg: y6 = 361.8 + 138.18 ≈ 500.0. The
             // resize path instead builds on y5.
             double y6 = (y4 - y3) * 0.618 + y4;
             point6 = new Point(x6, y6);
@@ -266,9 +266,13 @@ namespace Weldalio.Widgets
         public override bool IntersectsWith(Rect rectangle)
         {
             RectangleGeometry rectangleGeometry = new RectangleGeometry(rectangle);
-            // Only segment 1-2 takes part in the rectangle test. The other four segments are
-            // ignored for area selection.
-            LineGeometry lineGeometry = new LineGeometry(this.point1, this.point2);
+            // All five segments take part in the rectangle test.
+            GeometryGroup lineGeometry = new GeometryGroup();
+            lineGeometry.Children.Add(new LineGeometry(this.point1, this.point2));
+            lineGeometry.Children.Add(new LineGeometry(this.point2, this.point3));
+            lineGeometry.Children.Add(new LineGeometry(this.point3, this.point4));
+            lineGeometry.Children.Add(new LineGeometry(this.point4, this.point5));
+            lineGeometry.Children.Add(new LineGeometry(this.point5, this.point6));
 
             PathGeometry areaGeometry = lineGeometry.GetWidenedPathGeometry(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth));
             PathGeometry combinedGeometry = Geometry.Combine(rectangleGeometry, areaGeometry, GeometryCombineMode.Intersect, null);
@@ -343,8 +347,8 @@ namespace Weldalio.Widgets
 
                 //点5
                 double x5 = drawline_instance.get_instance().make_point_fix_line(x4 + y1);
-                // Here point 5 steps back from y4, whereas the constructor steps back from y3.
-                // With the numbers above, y5 = 300 - 38.18 = 261.82.
+                // As in the constructor, point 5 steps back from y4. With the numbers above, y5 =
+                // 300 - 38.18 = 261.82.
                 double y5 = y4 - (y4 - y3) * 0.236;
                 this.point5 = new Point(x5, y5);
 
