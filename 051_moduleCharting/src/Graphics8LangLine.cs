@@ -28,9 +28,9 @@ namespace Module.Charting
             //点3
             double df = pt2.X - pt1.X;
             double pt3_x = drawline_instance.get_instance().make_point_fix_line(pt2.X + df);
-            // Point3 swings back past point1 by 0.618 of the first leg. For example, pt1=(0,100)
-            // and pt2=(10,50) give pt3_y = 100 - (-50)*0.618 = 130.9.
-            double pt3_y = pt1.Y - (pt2.Y - pt1.Y) * 0.618;
+            // Point3 swings back from point2 by 0.618 of the first leg. For example, pt1=(0,100)
+            // and pt2=(10,50) give pt3_y = 50 - (-50)*0.618 = 80.9.
+            double pt3_y = pt2.Y - (pt2.Y - pt1.Y) * 0.618;
             this.point3 = new Point(pt3_x, pt3_y);
             //点4
             double pt4_x = drawline_instance.get_instance().make_point_fix_line(pt3_x + df);
@@ -40,7 +40,7 @@ namespace Module.Charting
             this.point4 = new Point(pt4_x, pt4_y);
             //点5
             double pt5_x = drawline_instance.get_instance().make_point_fix_line(pt4_x + df);
-            double pt5_y = pt3_y - (pt4_y - pt3_y) * 0.236;
+            double pt5_y = pt4_y - (pt4_y - pt3_y) * 0.236;
             this.point5 = new Point(pt5_x, pt5_y);
             //点6
             double pt6_x = drawline_instance.get_instance().make_point_fix_line(pt5_x + df);
@@ -258,9 +258,17 @@ namespace Module.Charting
         {
             var rectGeometry = new System.Windows.Media.RectangleGeometry(rectangle);
 
-            var line_geometry = new System.Windows.Media.LineGeometry(this.point1, this.point2);
-            // The line is widened by the hit-test pen width so that it has an area to intersect
-            // with the rectangle. Only the point1 to point2 segment is used here.
+            var line_geometry = new System.Windows.Media.GeometryGroup();
+            line_geometry.Children.Add(new System.Windows.Media.LineGeometry(this.point1, this.point2));
+            line_geometry.Children.Add(new System.Windows.Media.LineGeometry(this.point2, this.point3));
+            line_geometry.Children.Add(new System.Windows.Media.LineGeometry(this.point3, this.point4));
+            line_geometry.Children.Add(new System.Windows.Media.LineGeometry(this.point4, this.point5));
+            line_geometry.Children.Add(new System.Windows.Media.LineGeometry(this.point5, this.point6));
+            line_geometry.Children.Add(new System.Windows.Media.LineGeometry(this.point6, this.point7));
+            line_geometry.Children.Add(new System.Windows.Media.LineGeometry(this.point7, this.point8));
+            line_geometry.Children.Add(new System.Windows.Media.LineGeometry(this.point8, this.point9));
+            // The eight segments are widened by the hit-test pen width so that they have an area
+            // to intersect with the rectangle.
             System.Windows.Media.PathGeometry lineGeometry = line_geometry.GetWidenedPathGeometry(new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, LineHitTestWidth));
             System.Windows.Media.Geometry result = System.Windows.Media.Geometry.Combine(rectGeometry, lineGeometry, System.Windows.Media.GeometryCombineMode.Intersect, null);
 

@@ -67,9 +67,9 @@ namespace Weldalio.Widgets
             // Each later X is built from the previous snapped X, so any adjustment by
             // make_point_fix_line carries forward into all later vertices.
             var new_x2_1 = drawline_instance.get_instance().make_point_fix_line(pt2.X + x_step);
-            // Point 3 goes back from point 1 by 0.618 of the first leg's height, e.g. Y1 = 200, Y2
-            // = 100 gives 200 - (-100 * 0.618) = 261.8.
-            var new_y2_1 = pt1.Y - (pt2.Y - pt1.Y) * 0.618;
+            // Point 3 goes back from point 2 by 0.618 of the first leg's height, e.g. Y1 = 200, Y2
+            // = 100 gives 100 - (-100 * 0.618) = 161.8.
+            var new_y2_1 = pt2.Y - (pt2.Y - pt1.Y) * 0.618;
             this.point3 = new Point(new_x2_1, new_y2_1);
 
             var new_x = drawline_instance.get_instance().make_point_fix_line(new_x2_1 + x_step);
@@ -81,7 +81,7 @@ namespace Weldalio.Widgets
             var new_x1_2 = drawline_instance.get_instance().make_point_fix_line(new_x + x_step);
             // Point 5 uses the leg from point 3 to point 4, so points 3 and 4 must be computed
             // first.
-            var new_y2_2 = new_y2_1 - (new_y - new_y2_1)*0.236;
+            var new_y2_2 = new_y - (new_y - new_y2_1)*0.236;
             this.point5 = new Point(new_x1_2, new_y2_2);
 
             var new_x2_2 = drawline_instance.get_instance().make_point_fix_line(new_x1_2 + x_step);
@@ -300,9 +300,16 @@ namespace Weldalio.Widgets
         public override bool IntersectsWith(Rect rectangle)
         {
             RectangleGeometry myRectangleGeometry = new RectangleGeometry(rectangle);
-            // Only the first segment, point1 to point2, is tested against the rectangle; the other
-            // seven segments do not count here.
-            LineGeometry myLineGeometry = new LineGeometry(point1, point2);
+            // All eight segments, point1 to point9, are tested against the rectangle.
+            GeometryGroup myLineGeometry = new GeometryGroup();
+            myLineGeometry.Children.Add(new LineGeometry(point1, point2));
+            myLineGeometry.Children.Add(new LineGeometry(point2, point3));
+            myLineGeometry.Children.Add(new LineGeometry(point3, point4));
+            myLineGeometry.Children.Add(new LineGeometry(point4, point5));
+            myLineGeometry.Children.Add(new LineGeometry(point5, point6));
+            myLineGeometry.Children.Add(new LineGeometry(point6, point7));
+            myLineGeometry.Children.Add(new LineGeometry(point7, point8));
+            myLineGeometry.Children.Add(new LineGeometry(point8, point9));
             PathGeometry widenPathGeometry = myLineGeometry.GetWidenedPathGeometry(UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth, null));
 
             return !(Geometry.Combine(myRectangleGeometry, widenPathGeometry,
@@ -372,8 +379,7 @@ namespace Weldalio.Widgets
                 // every later vertex.
                 double x_step = point2.X - point1.X;
                 double new_x = drawline_instance.get_instance().make_point_fix_line(point2.X + x_step);
-                // Point 3 is measured from point 2 here, not from point 1 as in the two-point
-                // constructor, so the same two points give a different shape after a drag.
+                // Point 3 is measured from point 2, as in the two-point constructor.
                 var new_y = point2.Y - (point2.Y - point1.Y) * 0.618;
                 this.point3 = new Point(new_x, new_y);
 
