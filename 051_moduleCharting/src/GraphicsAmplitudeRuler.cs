@@ -257,8 +257,12 @@ namespace Module.Charting
         {
             // Create a line geometry representing this line
             RectangleGeometry rgRect = new RectangleGeometry(rectangle);
-            // Tests the diagonal from start to end, not the drawn levels.
-            LineGeometry line = new LineGeometry(lineStart, lineEnd);
+            // Tests the two levels and the middle line that are drawn.
+            GeometryGroup line = new GeometryGroup();
+            line.Children.Add(new LineGeometry(lineStart, new Point(lineEnd.X, lineStart.Y)));
+            line.Children.Add(new LineGeometry(new Point(lineStart.X, lineEnd.Y), lineEnd));
+            line.Children.Add(new LineGeometry(new Point((lineStart.X + lineEnd.X) / 2.0, lineStart.Y),
+                new Point((lineStart.X + lineEnd.X) / 2.0, lineEnd.Y)));
             PathGeometry linePath = line.GetWidenedPathGeometry(new Pen(Brushes.Black, LineHitTestWidth));
 
             // See if these two geometries intersect.

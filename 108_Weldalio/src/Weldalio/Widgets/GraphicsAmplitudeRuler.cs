@@ -254,9 +254,12 @@ namespace Weldalio.Widgets
         public override bool IntersectsWith(Rect rectangle)
         {
             RectangleGeometry myRectangleGeometry = new RectangleGeometry(rectangle);
-            // Tests only the diagonal from start to end, not the two horizontal lines or the
-            // vertical line that are drawn.
-            LineGeometry myLineGeometry = new LineGeometry(lineStart, lineEnd);
+            // Tests the two horizontal lines and the vertical line that are drawn.
+            GeometryGroup myLineGeometry = new GeometryGroup { FillRule = FillRule.Nonzero };
+            myLineGeometry.Children.Add(new LineGeometry(lineStart, new Point(lineEnd.X, lineStart.Y)));
+            myLineGeometry.Children.Add(new LineGeometry(new Point(lineStart.X, lineEnd.Y), lineEnd));
+            myLineGeometry.Children.Add(new LineGeometry(new Point((lineStart.X + lineEnd.X) / 2, lineStart.Y),
+                new Point((lineStart.X + lineEnd.X) / 2, lineEnd.Y)));
             PathGeometry widenPathGeometry = myLineGeometry.GetWidenedPathGeometry(UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth, null));
 
             return !(Geometry.Combine(myRectangleGeometry, widenPathGeometry,
