@@ -175,9 +175,7 @@ namespace Module.Charting {
 			var cc = drawline_instance.get_instance().get_cur_main_chart().canvas;
 			if (pt_left.Y == pt_right.Y) {
 				pt_left.X = cc.axis_y_area.Width + cc.jihe_area.Width;
-				// In the horizontal case the right end is offset from pt.X, not from the left
-				// edge.
-				pt_right.X = pt.X + cc.plot_area.Width;
+				pt_right.X = pt_left.X + cc.plot_area.Width;
 				pt_left.Y = pt.Y;
 				pt_right.Y = pt.Y;
 				return;

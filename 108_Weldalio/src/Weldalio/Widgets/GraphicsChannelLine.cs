@@ -326,7 +326,7 @@ namespace Weldalio.Widgets
       if (pt_left.Y == pt_right.Y)
       {
         pt_left.X = parent_canvas.axis_y_area.Width + parent_canvas.jihe_area.Width;
-        pt_right.X = pt.X + parent_canvas.plot_area.Width;
+        pt_right.X = pt_left.X + parent_canvas.plot_area.Width;
         pt_left.Y = pt.Y;
         pt_right.Y = pt.Y;
         return;
