@@ -145,9 +145,9 @@ namespace Weldalio.Widgets
 
                 }
 
+                return;
             }
-            // On the first pass this still runs with the -1 points, and the -1 checks below then
-            // skip both lines.
+            // Only placed lines reach this point, so they are drawn into the caller's context.
             draw_line(drawingContext);
             
         }
