@@ -288,8 +288,7 @@ namespace Module.Charting
         }
 
         /// <summary>
-        /// Hits any of the horizontal lines within LineHitTestWidth. The 2.618 extension line is
-        /// not part of this test, so clicks on it do not select the tool.
+        /// Hits any of the horizontal lines within LineHitTestWidth.
         /// </summary>
         public override bool Contains(Point point, bool show_tip = false)
         {
@@ -330,6 +329,9 @@ namespace Module.Charting
             Point start_1191_point = new Point(rect_plot_area.Left, this.point_1191.Y);
             Point end_1191_point = new Point(rect_plot_area.Right, this.point_1191.Y);
 
+            Point start_2618_point = new Point(rect_plot_area.Left, this.point_2618.Y);
+            Point end_2618_point = new Point(rect_plot_area.Right, this.point_2618.Y);
+
 
 
 
@@ -345,6 +347,7 @@ namespace Module.Charting
             LineGeometry lineGeometry_1500 = new LineGeometry(start_1500_point, end_1500_point);
             LineGeometry lineGeometry_1382 = new LineGeometry(start_1382_point, end_1382_point);
             LineGeometry lineGeometry_1191 = new LineGeometry(start_1191_point, end_1191_point);
+            LineGeometry lineGeometry_2618 = new LineGeometry(start_2618_point, end_2618_point);
 
 
 
@@ -360,10 +363,11 @@ namespace Module.Charting
             bool _1500_bool = lineGeometry_1500.StrokeContains(new Pen(System.Windows.Media.Brushes.Black, this.LineHitTestWidth), point);
             bool _1382_bool = lineGeometry_1382.StrokeContains(new Pen(System.Windows.Media.Brushes.Black, this.LineHitTestWidth), point);
             bool _1191_bool = lineGeometry_1191.StrokeContains(new Pen(System.Windows.Media.Brushes.Black, this.LineHitTestWidth), point);
+            bool _2618_bool = lineGeometry_2618.StrokeContains(new Pen(System.Windows.Media.Brushes.Black, this.LineHitTestWidth), point);
 
 
             return base_bool || _1_bool || _0618_bool || _0500_bool || _0382_bool || _0191_bool || _1618_bool || _1500_bool ||
-                _1382_bool || _1191_bool;
+                _1382_bool || _1191_bool || _2618_bool;
 
 
         }

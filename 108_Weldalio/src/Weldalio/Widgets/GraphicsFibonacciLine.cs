@@ -398,6 +398,9 @@ namespace Weldalio.Widgets
             var v90 = new Point(m_PlotBounds.Left, this.point_1191.Y);
             var v91 = new Point(m_PlotBounds.Right, this.point_1191.Y);
 
+            var va0 = new Point(m_PlotBounds.Left, this.point_2618.Y);
+            var va1 = new Point(m_PlotBounds.Right, this.point_2618.Y);
+
 
             LineGeometry l0 = new LineGeometry(v00, v01);
             LineGeometry l1 = new LineGeometry(v10, v11);
@@ -411,6 +414,7 @@ namespace Weldalio.Widgets
             LineGeometry l7 = new LineGeometry(v70, v71);
             LineGeometry l8 = new LineGeometry(v80, v81);
             LineGeometry l9 = new LineGeometry(v90, v91);
+            LineGeometry la = new LineGeometry(va0, va1);
             
 
             bool b_l0 = l0.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point);
@@ -425,12 +429,13 @@ namespace Weldalio.Widgets
             bool b_l7 = l7.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point);
             bool b_l8 = l8.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point);
             bool b_l9 = l9.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point);
+            bool b_la = la.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point);
 
 
             // Any single level line counts as a hit on the whole object.
             return b_l0 || b_l1 || b_l2 || b_l3
                 || b_l4 || b_l5 || b_l6 || b_l7
-                || b_l8 || b_l9;
+                || b_l8 || b_l9 || b_la;
 
         }
 
