@@ -185,6 +185,7 @@ namespace Weldalio.Widgets
                 {
                     TippBox.Show("Common.TipBox.NoHJFGX", drawline_instance.get_instance().get_cur_main_chart().canvas, PlacementMode.Center);
                 }
+                return;
             }
             draw_line(drawingContext);
         }
