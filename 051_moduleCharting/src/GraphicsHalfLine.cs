@@ -184,7 +184,7 @@ namespace Module.Charting
             //获取线段起始位置, 延长先到边界.
             get_segline_start_end_point(v_A, v_B, ref v_left, ref v_right);
 
-            LineGeometry l1 = new LineGeometry(v_left, v_right);
+            LineGeometry l1 = (lineEnd.X < lineStart.X) ? new LineGeometry(lineStart, v_left) : new LineGeometry(lineStart, v_right);
             return l1.StrokeContains(
                 new Pen(Brushes.Black, LineHitTestWidth), point);
         }

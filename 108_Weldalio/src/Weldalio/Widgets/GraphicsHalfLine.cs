@@ -209,7 +209,7 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Tests the whole clipped line between both plot borders, on either side of lineStart,
+        /// Tests the drawn ray, from lineStart to the clipped end on the side of lineEnd,
         /// widened to LineHitTestWidth.
         /// </summary>
         public override bool Contains(Point point, bool show_tip = false)
@@ -226,7 +226,9 @@ namespace Weldalio.Widgets
 
             get_segline_start_end_point(pt_start, pt_end, ref pt_left, ref pt_right);
 
-            LineGeometry lg = new LineGeometry(pt_left, pt_right);
+            LineGeometry lg = (this.lineEnd.X < this.lineStart.X)
+                ? new LineGeometry(this.lineStart, pt_left)
+                : new LineGeometry(this.lineStart, pt_right);
 
             return lg.StrokeContains(pen, point);
         }
