@@ -239,12 +239,12 @@ namespace Module.Charting
             double bbb = Math.Abs(left_pt.Y - right_pt.Y) / Math.Abs(left_pt.X - right_pt.X);
             ChartCanvas chart_canvas = drawline_instance.get_instance().get_cur_main_chart().canvas;
             
-            // A horizontal reference gives a horizontal line at pt.Y. The right end is pt.X plus
-            // the plot width, so it is not measured from the left edge the way the first line is.
+            // A horizontal reference gives a horizontal line at pt.Y, spanning the plot from the
+            // left edge the way the first line does.
             if (left_pt.Y == right_pt.Y)
             {
                 pt_left.X = chart_canvas.axis_y_area.Width + chart_canvas.jihe_area.Width;
-                pt_right.X = pt.X + chart_canvas.plot_area.Width;
+                pt_right.X = pt_left.X + chart_canvas.plot_area.Width;
                 pt_left.Y = pt.Y;
                 pt_right.Y = pt.Y;
                 return;

@@ -219,7 +219,7 @@ namespace Weldalio.Widgets
             if (pt_left.Y == pt_right.Y)
             {
                 pt_left.X = canvas.axis_y_area.Width + canvas.jihe_area.Width;
-                pt_right.X = pt.X + canvas.plot_area.Width;
+                pt_right.X = pt_left.X + canvas.plot_area.Width;
                 pt_left.Y = pt.Y;
                 pt_right.Y = pt.Y;
                 return;
