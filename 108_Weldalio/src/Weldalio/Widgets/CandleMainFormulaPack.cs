@@ -274,17 +274,18 @@ namespace Weldalio.Widgets
                                     }
 
                                     SeriesMark mark = SeriesMark.INVALID;
-                                    // The mark compares the displayed, possibly scaled, value with
-                                    // the raw previous-bar value. It stays INVALID when there is
+                                    // The mark compares the raw current value with the raw
+                                    // previous-bar value. It stays INVALID when there is
                                     // no previous bar or the two values are equal.
                                     if (item_value.TryGetValue(select_before_date, out before_temp_item))
                                     {
                                         double before_last_value = before_temp_item.ListData[line_no];
-                                        if (now_last_value > before_last_value)
+                                        double now_raw_value = now_temp_item.ListData[line_no];
+                                        if (now_raw_value > before_last_value)
                                         {
                                             mark = SeriesMark.UP;
                                         }
-                                        else if (now_last_value < before_last_value)
+                                        else if (now_raw_value < before_last_value)
                                         {
                                             mark = SeriesMark.DOWN;
                                         }
@@ -773,11 +774,9 @@ namespace Weldalio.Widgets
 
                             }
                         }
-                        // first_row_value is added once per loop pass, so the outer list can hold
-                        // the same row more than once.
-                        kdj_value_list.Add(first_row_value);
-
                     }
+                    // All visible lines of this pack go into one row, added once.
+                    kdj_value_list.Add(first_row_value);
                     // The chart receives the built rows only on this path. The exceptions caught
                     // below leave the title bar unchanged.
                     this.parent_chart_Widget.FillMainFormulaTitleBarContent(kdj_value_list);
