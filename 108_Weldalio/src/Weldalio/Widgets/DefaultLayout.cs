@@ -808,9 +808,9 @@ namespace Weldalio.Widgets
 			{
 				return "";
 			}
-			// Amount is units times shares per unit times price; under 10000 a fixed "<1万" text is
-			// shown rather than a number.
-			double num = item.Volume * (long)Security.Market.Info.ShareCountPerUnit * FieldValueExtension.ValueAsDouble(item.m_price);
+			// Amount is the share count times price; under 10000 a fixed "<1万" text is shown rather
+			// than a number.
+			double num = (double)item.Count * FieldValueExtension.ValueAsDouble(item.m_price);
 			if (!(num >= 10000.0))
 			{
 				return Theme.Languages.GetCurrentLanguageText("<1万");
@@ -1571,20 +1571,29 @@ namespace Weldalio.Widgets
 						pre_close = extraDataAsDouble;
 					}
 					CancelReplyUIOperation();
+					DateTime requestTime = _CurTime;
 					Task.Factory.StartNew(async delegate
 					{
 						DoDetailTradeSubScribe();
-						TradeHistoryReplyData reply = await TrendDetailsDataCache.instance.RequestData(_security, CurTime);
-						ClearBigList();
-						DoHistoryData(reply, KeyAction.None);
-						((DispatcherObject)this).Dispatcher.BeginInvoke((Action)delegate
+						TradeHistoryReplyData reply = await TrendDetailsDataCache.instance.RequestData(_security, requestTime);
+						lock (_sync)
 						{
-							UnNotifyCurTime = true;
-							DoReplyDataUI(KeyAction.None);
-							SelectedCurTime();
-							UnNotifyCurTime = false;
-							CompleteReplyUIOperation();
-						});
+							// A reply for a day that is no longer current is dropped.
+							if (_CurTime.Date != requestTime.Date)
+							{
+								return;
+							}
+							ClearBigList();
+							DoHistoryData(reply, KeyAction.None);
+							_ReplyUIOperation = ((DispatcherObject)this).Dispatcher.BeginInvoke((Action)delegate
+							{
+								UnNotifyCurTime = true;
+								DoReplyDataUI(KeyAction.None);
+								SelectedCurTime();
+								UnNotifyCurTime = false;
+								CompleteReplyUIOperation();
+							});
+						}
 					});
 				}
 				else
