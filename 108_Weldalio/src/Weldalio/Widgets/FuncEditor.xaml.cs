@@ -187,7 +187,7 @@ namespace Weldalio.Widgets
                             if (item.IsDeleted)
                             {
                                 list_remove_name.Add(item._pack_name);
-                                show_error_tip("IndexManager.DeleteFail", false);
+                                show_error_tip("IndexManager.DeleteSuccess", false);
                             }
                             WeldalioBratenor.Current.SendActionRightNow(25100, PageNames.QuotationPage, BratenorInputDevice.None, BratenorUserInput.None, BratenorBurying.None, "indexstore", "edit", "my", item._show_name, "remove");
 
@@ -724,6 +724,18 @@ namespace Weldalio.Widgets
             DeleteFile(pack_name, true, false, false, false);
         }
 
+        /// <summary>
+        /// Like RemoveOldFile, but keeps the file at keep_path, so a save can clear the other
+        /// files only after the new one is written.
+        /// </summary>
+        void RemoveOtherOldFiles(String pack_name, String keep_path)
+        {
+            foreach (bool is_main in new[] { true, false })
+                foreach (bool txt in new[] { true, false })
+                    if (!String.Equals(Helpers.GetFormulaPythonPath(pack_name, true, false, is_main, txt), keep_path, StringComparison.OrdinalIgnoreCase))
+                        DeleteFile(pack_name, true, false, is_main, txt);
+        }
+
         void DeleteFile(String pack_name, bool is_candle, bool is_system, bool is_mainpack, bool save_txt)
         {
             String path = Helpers.GetFormulaPythonPath(pack_name, true, is_system, is_mainpack, save_txt);
@@ -840,8 +852,6 @@ namespace Weldalio.Widgets
             {
                 string pack_name = ExpandItem._pack_name;
 
-                RemoveOldFile(pack_name);
-
                 String show_name = ExpandItem._show_name;
 
                 WeldalioBratenor.Current.SendActionRightNow(25100, PageNames.QuotationPage, BratenorInputDevice.None, BratenorUserInput.None, BratenorBurying.None, "indexstore", "edit", "my", pack_name, "draftsave");
@@ -872,6 +882,7 @@ namespace Weldalio.Widgets
                         }
 
                     }
+                    RemoveOtherOldFiles(pack_name, path);
                     tagButton.IsUnSave = false;
                     ListBoxItem remove_list_item = null;
                     foreach (var s in diy_expander.DataPanel.Items)
@@ -1015,7 +1026,7 @@ namespace Weldalio.Widgets
 
         public void UpdatePanelTag(List<string> list)
         {
-            for (int i = 0; i < list_tagbutton.Count; i++)
+            for (int i = list_tagbutton.Count - 1; i >= 0; i--)
             {
                 TagButton tag_button_remove = null;
                 // Closing happens without a prompt because IsUnSave is cleared first.
@@ -1217,9 +1228,6 @@ namespace Weldalio.Widgets
                 return;
             }
 
-            if (expandItem.IsFromIndexMarket && CurSelectedEditor != null)
-                CurSelectedEditor.IsReadOnly = true;
-
             // Market packs are matched by show name against the user's config file. Such packs
             // open read-only and are never saved.
             List<String> indexmarketOwn = IndexFileTools.MarketIndexCollection(System.IO.Path.Combine(IndexFileTools.BaseDir, "users", Helpers.GetCurUserName(), "UserIndexConfig.xml"));
@@ -1254,6 +1262,8 @@ namespace Weldalio.Widgets
 
             dic_btn_to_expanderitem[button_new] = expandItem;
             CurSelectedEditor = new_editor;
+            if (expandItem.IsFromIndexMarket && CurSelectedEditor != null)
+                CurSelectedEditor.IsReadOnly = true;
             LoadEditorContent(packname, showName, new_editor, expandItem, expandItem.IsTxt);
 
             dic_btn_to_editor[button_new] = new_editor;
@@ -2066,9 +2076,11 @@ namespace Weldalio.Widgets
 
 
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            Logger.Error("Python 指标重命名失败！" + ex.ToString(), true);
+                            BanTip("保存失败！", WeldalioWindow.GetParentWindow(this));
+                            return;
                         }
                     }
 
@@ -2082,11 +2094,12 @@ namespace Weldalio.Widgets
                 new_ite.IsTxt = is_txt;
                 if (is_add)
                 {
+                    int tab_count = list_tagbutton.Count;
                     OpenNewTag(new_name, new_name, new_ite, is_add);
                     // With eight tabs already open, OpenNewTag added no tab, so CurSelectedButton
                     // is still the old tab. The item overload is used instead, and it writes the
                     // template text to the new file.
-                    if (list_tagbutton.Count >= 8)
+                    if (tab_count >= 8)
                         SaveIndicator(new_ite, "添加成功", true);
                     else
                         SaveIndicator(CurSelectedButton, "添加成功", true);
