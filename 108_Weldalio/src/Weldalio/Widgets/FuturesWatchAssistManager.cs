@@ -38,10 +38,11 @@ namespace Weldalio.Widgets
                     {
                         if (_instance == null || (currentAccount != null && currentAccount != _account))
                         {
-                            // The instance is set up fully (paths, default files, merge with
-                            // defaults) before it is published to _instance. Another thread
-                            // passing the outer null check therefore never sees a half-initialised
-                            // manager.
+                            // On first use the instance is set up fully (paths, default files,
+                            // merge with defaults) before it is published to _instance, so another
+                            // thread passing the outer null check never sees a half-initialised
+                            // manager. On an account switch the paths of the published instance
+                            // are rewritten in place.
                             var instance = _instance ?? new FuturesWatchAssistManager();
                             // All paths are built from the account of the current token and are
                             // rebuilt on the same instance when another account signs in.
