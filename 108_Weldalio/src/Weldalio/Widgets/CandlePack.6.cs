@@ -758,7 +758,7 @@ namespace Weldalio.Widgets
                             {
                                 int index = list_over_lap_candle.FindIndex(c => c != null && c._Security == se._se);
                                 list_color_index.Remove(se.color_index);
-                                if (index >= 0 && index < list_over_lap_candle.Count && se._se == list_over_lap_candle[index]._Security)
+                                if (index >= 0)
                                 {
                                     if (parent_canvas != null)
                                     {
