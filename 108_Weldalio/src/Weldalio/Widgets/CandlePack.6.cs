@@ -166,8 +166,6 @@ namespace Weldalio.Widgets
                             Weldalio.Common.web_windows_show.trend_informine_instance.show_window(cn, url, 900, 620);
                         }
                     }
-
-                    e.Handled = true;
                 }
             }
         }
