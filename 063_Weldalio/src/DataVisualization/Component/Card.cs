@@ -117,7 +117,6 @@ namespace Weldalio.DataVisualization.Component
         {
             var child = new UserControl { Width = 255, Height = 120 };
             string tttt = string.Empty;
-            string clashpath = repeatpath;
             var str_title = "提示";
             var root = new DockPanel { LastChildFill = false };
             var p = new DockPanel { LastChildFill = false };
@@ -179,14 +178,10 @@ namespace Weldalio.DataVisualization.Component
                         tb_error.Text = "请输入指标名称";
                         return;
                     }
-                    // A name that clashes updates repeatpath only; the rename that follows uses
-                    // the clash folder saved before the dialog opened.
+                    // A name that clashes is refused; the rename that follows uses the clash
+                    // folder passed in.
                     if (IsNameRepeat(temp, out tttt))
                     {
-                        if (!string.IsNullOrEmpty(tttt))
-                        {
-                            repeatpath = tttt;
-                        }
                         tb_error.Text = "已存在该指标";
                         return;
                     }
@@ -214,7 +209,7 @@ namespace Weldalio.DataVisualization.Component
                 try
                 {
                     res = "安装";
-                    if (IndicatorFileManager.RenameFileHelper(clashpath, CurIndexCard.index_name, tx_name.Text) && IndicatorFileManager.Copy(OriginPath, ItemPath, true))
+                    if (IndicatorFileManager.RenameFileHelper(repeatpath, CurIndexCard.index_name, tx_name.Text) && IndicatorFileManager.Copy(OriginPath, ItemPath, true))
                     {
                         res = "卸载";
                         if (setUpHappended != null)
