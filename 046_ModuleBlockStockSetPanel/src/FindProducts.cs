@@ -210,16 +210,12 @@ namespace Module.BlockStockSetPanel
                             FileStream stream = File.Open(DFCFDefaultPath+@"\config\User\"+DFCF_UID+ "\\StockwayStock.ini", FileMode.Open, FileAccess.Read, FileShare.Read);
                             byte[] bytes = new byte[stream.Length];
                             int resultLength = stream.Read(bytes, 0, bytes.Length);
+                            // An empty string makes findDFCF_Count set the count to 0.
                             DFCF_TempString = "";
                             foreach (Match m in Regex.Matches(Encoding.Unicode.GetString(bytes, 0, resultLength), @"自选股=.*"))
                             {
                                 var resultDFCF = m.Value.Substring(4);
                                 DFCF_TempString = resultDFCF;
-                            }
-                            // An empty string makes findDFCF_Count set the count to 0.
-                            if (DFCF_TempString == null)
-                            {
-                                DFCF_TempString = "";
                             }
                             DFCF_InptString = DFCF_TempString;
                             findDFCF_Count(DFCF_InptString);//东方财富代码计数
