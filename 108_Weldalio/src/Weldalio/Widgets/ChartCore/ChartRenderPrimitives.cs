@@ -149,10 +149,6 @@ namespace Weldalio.Widgets.ChartCore
 				? Theme.Pens.CreateFrozenPen(brush, thickness, DashStyles.Dash) 
 				: Theme.Pens.CreateFrozenPen(brush, thickness);
 
-			// The pen may already be frozen by the helper, so DashStyle is assigned only while it
-			// is still mutable, and then Freeze is called on it.
-			if (isDashed && !pen.IsFrozen)
-				pen.DashStyle = DashStyles.Dash;
 			pen.Freeze();
 
 			for (int i = 0; i < points.Count; i++)
