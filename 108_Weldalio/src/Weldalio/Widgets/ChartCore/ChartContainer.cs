@@ -433,12 +433,8 @@ public class ChartContainer : UserControl, INewThemeColorChangedInterface, IDisp
                 // The right-edge flag is taken from the range just drawn, so the next Append
                 // decides auto-scroll from what is on screen.
                 UpdateViewStatus();
-                UpdateLegend();
             }
-            else
-            {
-                UpdateLegend();
-            }
+            UpdateLegend();
         }
         finally
         {
