@@ -574,18 +574,8 @@ namespace Weldalio.Widgets
                 if (dic_try_get_value(this.summary_dictionary, "收盘", ref yValue))
                 {
                     //找到它的index
-                    int index = -1;
-                    bool found = false;
-                    foreach (var item in this.summary_dictionary)
-                    {
-                        index++;
-                        if (item.Key == "数值")
-                        {
-                            found = true;
-                            break;
-                        }
-                    }
-                    if (!found) return;
+                    int index = this.summary_dictionary.FindIndex(item => item.Key == "数值");
+                    if (index < 0) return;
 
                     // Any exception here is caught and ignored, so a failure leaves the floating
                     // window as it was.
