@@ -355,10 +355,7 @@ namespace Weldalio.Widgets
                     else
                     {
                         // With no entry for the previous bar every slot holds zero.
-                        for (int idx = 0; idx < 8; idx++)
-                        {
-                            item_before_value.Add(0.0);
-                        }
+                        item_before_value = new expma_item_data().list_expma_item_value;
                     }
 
                     List<summary_value> value = new List<summary_value>();
