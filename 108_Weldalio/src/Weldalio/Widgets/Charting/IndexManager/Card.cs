@@ -59,7 +59,6 @@ namespace Weldalio.Widgets.Charting.IndexManager
                 Height = 120
             };
             string tttt = string.Empty;
-            string clashpath = repeatpath;
             string str_title = "提示";
             var panel = new DockPanel { LastChildFill = false };
             var message = new DockPanel { LastChildFill = false };
@@ -124,12 +123,6 @@ namespace Weldalio.Widgets.Charting.IndexManager
                 }
                 if (IsNameRepeat(name, out tttt) == true)
                 {
-                    if (!string.IsNullOrEmpty(tttt))
-                    {
-                        // repeatpath is a captured parameter. The rename after the dialog uses the
-                        // clash folder saved before the dialog opened.
-                        repeatpath = tttt;
-                    }
                     tb_error.Text = "已存在该指标";
                     return;
                 }
@@ -159,7 +152,7 @@ namespace Weldalio.Widgets.Charting.IndexManager
                     // The rename runs first. The copy with overwrite only happens once the
                     // existing file has been moved aside, and the && skips the copy if the rename
                     // fails.
-                    if (IndexFileTools.RenameFileHelper(clashpath, CurIndexCard.index_name, tx_name.Text)&& IndexFileTools.Copy(OriginPath, ItemPath, true))
+                    if (IndexFileTools.RenameFileHelper(repeatpath, CurIndexCard.index_name, tx_name.Text)&& IndexFileTools.Copy(OriginPath, ItemPath, true))
                     {
                         // Only set when both the rename and the copy succeeded.
                         res = "卸载";
