@@ -295,7 +295,6 @@ namespace Weldalio.Widgets
 
             data_table.BeginLoadData();
             int i = 0;
-            CellData cell_data=null;
             foreach (var item in _widgetDatas.Keys)
             {
                 var row = data_table.Rows[i];
@@ -304,7 +303,7 @@ namespace Weldalio.Widgets
                 foreach (var item2 in row_datas)
                 {
                     var field_data = item2.Key;
-                    cell_data = null;
+                    CellData cell_data = null;
                     int data_index;
                     // A field missing from FieldIndex gets index 0 and writes to the first column.
                     FieldIndex.TryGetValue(field_data, out data_index);
