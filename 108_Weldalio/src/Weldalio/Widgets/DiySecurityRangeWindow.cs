@@ -528,8 +528,8 @@ namespace Weldalio.Widgets
         /// <returns></returns>
         private IEnumerable<RangeItem> FindAllRangeItem(List<RangeItem> rangeItems, Predicate<RangeItem> match)
         {
-            // An empty or null list yields nothing.
-            if (rangeItems == null || !rangeItems.Any())
+            // A null list yields nothing.
+            if (rangeItems == null)
                 yield break;
             foreach (var range in rangeItems)
             {
