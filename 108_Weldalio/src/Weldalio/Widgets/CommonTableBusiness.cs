@@ -239,17 +239,13 @@ namespace Weldalio.Widgets
                                                        //导致二次请求的时候可能会使用不正确的secs作为基数导致返回0的问题
                                                        //因此采取的方式是请求最大区间的数据，防止这个问题
                     var listReply = await SortHelper.BlockSortedAsync(Block.id, args);
-                    // If the first reply had rows, only the total from the second request is
-                    // taken. If it had none, the second reply replaces it entirely.
-                    if (replyData.Securities.Count > 0)
-                    {
-                        rspTotal = listReply.TotalCount; //证券的总数可能子啊滚动过程中发生变化，所以每次应该取最新的
-                    }
-                    else
+                    // The total is always taken from the second request. If the first reply had
+                    // no rows, the second reply replaces it entirely.
+                    rspTotal = listReply.TotalCount; //证券的总数可能子啊滚动过程中发生变化，所以每次应该取最新的
+                    if (replyData.Securities.Count == 0)
                     {
                         replyData = listReply;//差一正常的data
                         securities.ListSecurities = replyData.Securities.ToList();
-                        rspTotal = listReply.TotalCount;
                     }
                     // The cache is per instance and keyed by block id. Once a block has an entry,
                     // later industry or iwencai sorts for that block reuse it without a second
