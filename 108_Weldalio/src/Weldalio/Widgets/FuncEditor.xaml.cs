@@ -1262,8 +1262,6 @@ namespace Weldalio.Widgets
 
             dic_btn_to_expanderitem[button_new] = expandItem;
             CurSelectedEditor = new_editor;
-            if (expandItem.IsFromIndexMarket && CurSelectedEditor != null)
-                CurSelectedEditor.IsReadOnly = true;
             LoadEditorContent(packname, showName, new_editor, expandItem, expandItem.IsTxt);
 
             dic_btn_to_editor[button_new] = new_editor;
