@@ -713,22 +713,12 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// This clears every file that may exist for the pack: main or sub, .py or .txt. The save
-        /// that follows then leaves exactly one file, even when the attribute or format changed.
+        /// This clears every file that may exist for the pack: main or sub, .py or .txt, except the
+        /// one at keep_path. A save then leaves exactly one file, even when the attribute or format
+        /// changed; a save that passes the path it just wrote clears the others only after that
+        /// file is written.
         /// </summary>
-        void RemoveOldFile(String pack_name)
-        {
-            DeleteFile(pack_name, true, false, true, true);
-            DeleteFile(pack_name, true, false, true, false);
-            DeleteFile(pack_name, true, false, false, true);
-            DeleteFile(pack_name, true, false, false, false);
-        }
-
-        /// <summary>
-        /// Like RemoveOldFile, but keeps the file at keep_path, so a save can clear the other
-        /// files only after the new one is written.
-        /// </summary>
-        void RemoveOtherOldFiles(String pack_name, String keep_path)
+        void RemoveOldFile(String pack_name, String keep_path = null)
         {
             foreach (bool is_main in new[] { true, false })
                 foreach (bool txt in new[] { true, false })
@@ -882,7 +872,7 @@ namespace Weldalio.Widgets
                         }
 
                     }
-                    RemoveOtherOldFiles(pack_name, path);
+                    RemoveOldFile(pack_name, path);
                     tagButton.IsUnSave = false;
                     ListBoxItem remove_list_item = null;
                     foreach (var s in diy_expander.DataPanel.Items)
