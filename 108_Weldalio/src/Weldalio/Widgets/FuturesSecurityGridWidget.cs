@@ -151,7 +151,6 @@ namespace Weldalio.Widgets
                     on_preview_mouse_wheel(null, previewEvent);
                 }));
             };
-            Sdk.FuturePro.SmallWindowPopupManager.Instance.PopupClosed += OnPopupClosed;
         }
 
         private void OnPopupClosed()
