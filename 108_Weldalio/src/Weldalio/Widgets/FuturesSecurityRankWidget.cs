@@ -44,7 +44,6 @@ namespace Weldalio.Widgets
             base.data_grid.MouseMove += OnDataGridMouseMove;
             // Without this reset, hovering the same cell after the popup closed would still look
             // like the cell that already has it open.
-            SmallWindowPopupManager.Instance.PopupClosed += OnPopupClosed;
             data_grid.Loaded += (s, e) =>
             {
                 SmallWindowPopupManager.Instance.PopupClosed -= OnPopupClosed;
