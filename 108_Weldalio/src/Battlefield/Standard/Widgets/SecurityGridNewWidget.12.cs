@@ -392,7 +392,8 @@ namespace Battlefield.Standard.Widgets
             string OverText = Weldalio.Sdk.ini_file.GetPrivateProfileString("Trend", security.ToString(), "", path);
             foreach (System.Data.DataRow row in data_table.Rows)
             {
-                if (data_table.Rows.IndexOf(row) >= list_radio.Count)
+                int row_index = data_table.Rows.IndexOf(row);
+                if (row_index >= list_radio.Count)
                 {
                     continue;
                 }
@@ -404,12 +405,12 @@ namespace Battlefield.Standard.Widgets
                     // The flag is set before each IsChecked change so that the resulting Checked
                     // or Unchecked event can tell a code-driven change apart.
                     is_mouse_click_checked = true;
-                    list_radio[data_table.Rows.IndexOf(row)].IsChecked = true;
+                    list_radio[row_index].IsChecked = true;
                 }
                 else
                 {
                     is_mouse_click_checked = true;
-                    list_radio[data_table.Rows.IndexOf(row)].IsChecked = false;
+                    list_radio[row_index].IsChecked = false;
                 }
             }
         }
