@@ -292,6 +292,8 @@ namespace Weldalio.Widgets.Analysis
         /// </summary>
         private void Render(Data data, DateTime tradeDay)
         {
+            // Timer callbacks run on a thread-pool thread, so the axis, series and label updates
+            // are marshalled to the dispatcher unless already on the thread that built the control.
             if (!IsUiThread)
             {
                 Application.Current.Dispatcher.Invoke(() => Render(data, tradeDay));
@@ -328,51 +330,25 @@ namespace Weldalio.Widgets.Analysis
                     };
             axisX.Ratios = Tools.GetAverageRatiosWithZero(timeList.Count - 1);
 
-            // Timer callbacks run on a thread-pool thread, so series and label updates are
-            // marshalled to the dispatcher unless already on the thread that built the control.
-            if (IsUiThread)
+            lineSeries.VisualData = data.hgt.ToFormatVisualData();
+            lineSeries2.VisualData = data.sgt.ToFormatVisualData();
+            chartCanvas.Replot();
+            // The latest value per series becomes the label default, and SetDefaultData shows
+            // it when no point is under the cursor; if no value is found the previous default
+            // is kept.
+            if (Tools.TryGetAxisFormattableValueFromData(axisX, data.hgt, out double var))
             {
-                lineSeries.VisualData = data.hgt.ToFormatVisualData();
-                lineSeries2.VisualData = data.sgt.ToFormatVisualData();
-                chartCanvas.Replot();
-                // The latest value per series becomes the label default, and SetDefaultData shows
-                // it when no point is under the cursor; if no value is found the previous default
-                // is kept.
-                if (Tools.TryGetAxisFormattableValueFromData(axisX, data.hgt, out double var))
-                {
-                    hgt_label.DefaultData = $"{var.ToString("G4")}{OffShoreFund.Unit}";
-                }
-
-                if (Tools.TryGetAxisFormattableValueFromData(axisX, data.sgt, out double var2))
-                {
-                    sgt_label.DefaultData = $"{var2.ToString("G4")}{OffShoreFund.Unit}";
-                }
-
-                //更新展示数据
-                hgt_label.SetDefaultData();
-                sgt_label.SetDefaultData();
+                hgt_label.DefaultData = $"{var.ToString("G4")}{OffShoreFund.Unit}";
             }
-            else
+
+            if (Tools.TryGetAxisFormattableValueFromData(axisX, data.sgt, out double var2))
             {
-                Application.Current.Dispatcher.Invoke(() =>
-                {
-                    lineSeries.VisualData = data.hgt.ToFormatVisualData();
-                    lineSeries2.VisualData = data.sgt.ToFormatVisualData();
-                    chartCanvas.Replot();
-                    if (Tools.TryGetAxisFormattableValueFromData(axisX, data.hgt, out double var))
-                    {
-                        hgt_label.DefaultData = $"{var.ToString("G4")}{OffShoreFund.Unit}";
-                    }
-
-                    if (Tools.TryGetAxisFormattableValueFromData(axisX, data.sgt, out double var2))
-                    {
-                        sgt_label.DefaultData = $"{var2.ToString("G4")}{OffShoreFund.Unit}";
-                    }
-                    //更新展示数据
-                    hgt_label.SetDefaultData();
-                    sgt_label.SetDefaultData();
-                });
+                sgt_label.DefaultData = $"{var2.ToString("G4")}{OffShoreFund.Unit}";
             }
+
+            //更新展示数据
+            hgt_label.SetDefaultData();
+            sgt_label.SetDefaultData();
         }
 
         /// <summary>
