@@ -612,7 +612,6 @@ namespace Weldalio.Widgets
                     v3 = totalcount / orders.TotalCount;
                     TitilePanel.SetData(4, v3.ToString("F1") + GetSecurityUnit("/笔"), BrushKeys.Cyan6);
                 }
-                TitilePanel.SetData(4, orders.TotalCount == 0 ? "--" : v3.ToString("F1") + GetSecurityUnit("/笔"), BrushKeys.Cyan6);
                 TitilePanel.SetLabelWidth(4, double.NaN);
             }
             else if (FirstCount > 0)
