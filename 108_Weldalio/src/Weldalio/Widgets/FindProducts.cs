@@ -228,16 +228,12 @@ namespace Weldalio.Widgets
                         byte[] bArray = new byte[fsDFCF2.Length];
                         int r = fsDFCF2.Read(bArray, 0, bArray.Length);
                         string s = Encoding.Unicode.GetString(bArray, 0, r);
+                        // DFCF_TempString stays empty when this file has no watch list line.
                         DFCF_TempString = "";
                         foreach (Match match1 in Regex.Matches(s, @"自选股=.*"))
                         {
                             string temp = match1.Value.Substring(4);
                             DFCF_TempString = temp;
-                        }
-                        // DFCF_TempString stays empty when this file has no watch list line.
-                        if (DFCF_TempString == null)
-                        {
-                            DFCF_TempString = "";
                         }
                         DFCF_InptString = DFCF_TempString;
                         findDFCF_Count(DFCF_InptString);
