@@ -350,6 +350,7 @@ namespace Weldalio.Widgets.FutureSecurityList
 
         public void UnSubScriptioin()
         {
+            ++_subscriptionVersion;
             _pushJobs?.Stop();
             _pushJobs?.Clear();
             _jobFields.Clear();
