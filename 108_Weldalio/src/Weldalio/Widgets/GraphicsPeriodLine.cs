@@ -264,10 +264,27 @@ namespace Weldalio.Widgets
         /// <returns>true if the interior of the figure intersects the interior of the specified rectangle; otherwise, false.</returns>
         public override bool IntersectsWith(Rect rectangle)
         {
-            // Tests only the segment from lineStart to lineEnd, not the full-height vertical
-            // lines.
+            // Tests the full-height base line and every repeat, using the same clamped spacing
+            // and plot bounds as Draw.
             RectangleGeometry rg = new RectangleGeometry(rectangle);
-            PathGeometry pg = new LineGeometry(lineStart, lineEnd).GetWidenedPathGeometry(Weldalio.UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth));
+            Rect plot_Rect = drawline_instance.get_instance().get_cur_main_chart().canvas.plot_area;
+            GeometryGroup gg = new GeometryGroup();
+            gg.Children.Add(new LineGeometry(new Point(lineStart.X, plot_Rect.Top), new Point(lineStart.X, plot_Rect.Bottom)));
+            double w = lineEnd.X - lineStart.X;
+            double abs_min_width = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.stick_width;
+            if (abs_min_width < 1)
+            {
+                abs_min_width = 1;
+            }
+            if (System.Math.Abs(w) < System.Math.Abs(abs_min_width))
+            {
+                w = w > 0 ? abs_min_width : -abs_min_width;
+            }
+            for (double x = lineStart.X + w; x <= plot_Rect.Right && x >= plot_Rect.Left; x += w)
+            {
+                gg.Children.Add(new LineGeometry(new Point(x, plot_Rect.Top), new Point(x, plot_Rect.Bottom)));
+            }
+            PathGeometry pg = gg.GetWidenedPathGeometry(Weldalio.UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth));
             CombinedGeometry a = new CombinedGeometry(GeometryCombineMode.Intersect, rg, pg);
 
             return !a.IsEmpty(); // if it is not Empty() they must overlap
