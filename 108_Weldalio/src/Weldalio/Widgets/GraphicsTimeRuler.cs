@@ -128,12 +128,12 @@ namespace Weldalio.Widgets
 
             }
             // Rounds by adding 0.5 and then truncating toward zero. Example: dis 95 with
-            // point_width 10 gives 10 + 1 = 11. Dis -95 gives -9 + 1 = -8, shown as 8.
-            int index_count = (int)(dis / point_width + 0.5) + 1;
+            // point_width 10 gives 10 + 1 = 11. Dis -95 gives the same 11.
+            int index_count = (int)(Math.Abs(dis) / point_width + 0.5) + 1;
             FormattedText _tempText = Weldalio.UI.Theme.Fonts.MakeFormattedText(Math.Abs(index_count).ToString(), Factory.CreateFrozenSolidColorBrush(this.ObjectColor), Constants.LabelFontSize);
-            // The label sits 18 above lineStart.Y near the midpoint. That places it above the
-            // horizontal line as long as the two Y values match.
-            Point pt_ = new Point((lineStart.X + lineEnd.X) / 2 - 5, lineStart.Y - 18);
+            // The label sits 18 above lineEnd.Y near the midpoint. That places it above the
+            // horizontal line.
+            Point pt_ = new Point((lineStart.X + lineEnd.X) / 2 - 5, lineEnd.Y - 18);
 
             drawingContext.DrawText(_tempText, pt_);
 
@@ -146,9 +146,8 @@ namespace Weldalio.Widgets
             {
                 return false;
             }
-            // Tests the straight segment between the handles. It matches the drawn horizontal only
-            // while both Y values are equal.
-            LineGeometry g1 = new LineGeometry(lineStart, lineEnd);
+            // Tests the horizontal at lineEnd.Y as drawn, between the handle X values.
+            LineGeometry g1 = new LineGeometry(new Point(lineStart.X, lineEnd.Y), new Point(lineEnd.X, lineEnd.Y));
             ChartCanvas mainCanvas = drawline_instance.get_instance().get_cur_main_chart().canvas;
             Rect rect = mainCanvas.plot_area;
             Point PtStart = new Point(lineStart.X, rect.Top);
