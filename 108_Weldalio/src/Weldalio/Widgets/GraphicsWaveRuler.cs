@@ -63,15 +63,16 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Shifts all three points left by offset together so the shape keeps its form as the chart
-        /// scrolls; Y is untouched.
+        /// Shifts the points left by offset together so the shape keeps its form as the chart
+        /// scrolls; Y is untouched and a (-1, -1) third point is kept as it is.
         /// </summary>
         public override void MoveLineWhenPush(double offset)
         {
             //还在内部拖动的在这里处理
             _first_point.X -= offset;
             _second_point.X -= offset;
-            _third_point.X -= offset;
+            if (!(_third_point.X == -1 && _third_point.Y == -1))
+                _third_point.X -= offset;
         }
   
         public override void Draw(DrawingContext drawingContext)
@@ -190,8 +191,9 @@ namespace Weldalio.Widgets
             }
             var pathGeometry1 = new LineGeometry(first_point, second_point);
             var pathGeometry2 = new LineGeometry(second_point, third_point);
+            bool hasSecondLeg = !(third_point.X == -1 && third_point.Y == -1);
             return pathGeometry1.StrokeContains(UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point)
-                || pathGeometry2.StrokeContains(UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point);
+                || (hasSecondLeg && pathGeometry2.StrokeContains(UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point));
         }
         //选中与未选中的控制点数目
         public override int HandleCount
@@ -306,8 +308,11 @@ namespace Weldalio.Widgets
             this._first_point.Y += deltaY;
             this._second_point.X += deltaX;
             this._second_point.Y += deltaY;
-            this._third_point.X += deltaX;
-            this._third_point.Y += deltaY;
+            if (!(this._third_point.X == -1 && this._third_point.Y == -1))
+            {
+                this._third_point.X += deltaX;
+                this._third_point.Y += deltaY;
+            }
 
             // Each completed move marks the lines as changed and saves the current security and
             // period's lines to XML, so a move writes to disk every call.
