@@ -108,6 +108,7 @@ namespace Weldalio.Widgets
         private List<string> BuyCountList = new();
         private List<string> SellPriceList = new();
         private List<string> SellCountList = new();
+        private readonly object _listsLock = new();
         private bool IsMrPushed;
         private bool IsMcPushed;
         private bool IsRequested;
@@ -260,7 +261,13 @@ namespace Weldalio.Widgets
                 _ = Task.Run(async () =>
                 {
                     HKSeatsPresenter b = new(this.Security, TradingType.Buy, PrevClose);
-                    ObservableCollection<HKSeatsItemViewModel> viewModels = b.ConvertToViewModels(value, BuyPriceList, BuyCountList);
+                    List<string> prices, counts;
+                    lock (_listsLock)
+                    {
+                        prices = BuyPriceList.ToList();
+                        counts = BuyCountList.ToList();
+                    }
+                    ObservableCollection<HKSeatsItemViewModel> viewModels = b.ConvertToViewModels(value, prices, counts);
 
                     if (currentSequence != _hkMRSequence)
                     {
@@ -268,6 +275,7 @@ namespace Weldalio.Widgets
                     }
                     await Dispatcher.InvokeAsync(() =>
                     {
+                        if (currentSequence != Interlocked.Read(ref _hkMRSequence)) { return; }
                         LeftBox.ItemsSource = viewModels;
                         if (IsRequested.Equals(true)) { IsMrPushed = true; }
                     });
@@ -288,7 +296,13 @@ namespace Weldalio.Widgets
                 _ = Task.Run(async () =>
                 {
                     HKSeatsPresenter b = new(this.Security, TradingType.Sell, PrevClose);
-                    ObservableCollection<HKSeatsItemViewModel> viewModels = b.ConvertToViewModels(value, SellPriceList, SellCountList);
+                    List<string> prices, counts;
+                    lock (_listsLock)
+                    {
+                        prices = SellPriceList.ToList();
+                        counts = SellCountList.ToList();
+                    }
+                    ObservableCollection<HKSeatsItemViewModel> viewModels = b.ConvertToViewModels(value, prices, counts);
 
                     if (currentSequence != _hkMCSequence)
                     {
@@ -296,6 +310,7 @@ namespace Weldalio.Widgets
                     }
                     await Dispatcher.InvokeAsync(() =>
                     {
+                        if (currentSequence != Interlocked.Read(ref _hkMCSequence)) { return; }
                         RightBox.ItemsSource = viewModels;
                         if (IsRequested.Equals(true)) { IsMcPushed = true; }
                     });
@@ -375,10 +390,13 @@ namespace Weldalio.Widgets
                 quote_data_xw.Remove(QuoteFields.full_code);
                 IsRequested = true;
 
-                GotListByDic(quote_data_xw, req_BuyCounts, BuyCountList);
-                GotListByDic(quote_data_xw, req_BuyPrices, BuyPriceList);
-                GotListByDic(quote_data_xw, req_SellCounts, SellCountList);
-                GotListByDic(quote_data_xw, req_SellPrices, SellPriceList);
+                lock (_listsLock)
+                {
+                    GotListByDic(quote_data_xw, req_BuyCounts, BuyCountList);
+                    GotListByDic(quote_data_xw, req_BuyPrices, BuyPriceList);
+                    GotListByDic(quote_data_xw, req_SellCounts, SellCountList);
+                    GotListByDic(quote_data_xw, req_SellPrices, SellPriceList);
+                }
 
                 Dictionary<Field, object?> maiRuDic = HkManger.GetMaiRuDic(quote_data_xw.ToDictionary(p => (Field)p.Key, p => p.Value));
                 Dictionary<Field, object?> maiChuDic = HkManger.GetMaiChuDic(quote_data_xw.ToDictionary(p => (Field)p.Key, p => p.Value));
@@ -409,10 +427,13 @@ namespace Weldalio.Widgets
 
         private void GotListColllectionByDic(IDictionary<QuoteField, object?> dict)
         {
-            GotListByDic(dict, req_BuyCounts, BuyCountList);
-            GotListByDic(dict, req_BuyPrices, BuyPriceList);
-            GotListByDic(dict, req_SellCounts, SellCountList);
-            GotListByDic(dict, req_SellPrices, SellPriceList);
+            lock (_listsLock)
+            {
+                GotListByDic(dict, req_BuyCounts, BuyCountList);
+                GotListByDic(dict, req_BuyPrices, BuyPriceList);
+                GotListByDic(dict, req_SellCounts, SellCountList);
+                GotListByDic(dict, req_SellPrices, SellPriceList);
+            }
         }
 
         /// <summary>
