@@ -951,7 +951,7 @@ namespace Weldalio.Widgets
                 this.DelayMarket.set_ui_text(Helpers.GetSpecialResourceKey("BidAskBoard.DelayUSMarketText"));
             }
             //港股
-            else if (this.Security.Market.IsOneOf(Markets.HongkongIndex, Markets.USKI, Markets.UZKI))
+            else if (this.Security.Market.ParentMarket == Markets.HongkongIndex || this.Security.Market.ParentMarket == Markets.USKI || this.Security.Market.ParentMarket == Markets.UZKI)
             {
                 this.DelayMarket.set_ui_text(Helpers.GetSpecialResourceKey("BidAskBoard.DelayHKMarketText"));
             }
@@ -1325,7 +1325,7 @@ namespace Weldalio.Widgets
                     var stopbrand = data[QuoteFields.stop_brand].ValueAsString();
                     // Pushes that repeat the last status string are dropped. pre_findata starts
                     // empty, so the first non-empty value always passes.
-                    if (this.pre_findata.Equals(stopbrand)) { return; }
+                    if (string.Equals(this.pre_findata, stopbrand)) { return; }
                     this.pre_findata = stopbrand;
                     // The status block and reason are only touched through the dispatcher. Any
                     // extra UI work added to this handler must also go inside this call.
@@ -1349,7 +1349,8 @@ namespace Weldalio.Widgets
                             }
                             else
                             {
-                                this.StatuBlock.Text = GetText(stopbrand);
+                                this.reason = null;
+                                UpdateStatuBlock(GetText(stopbrand));
                             }
                         }
                     }));
