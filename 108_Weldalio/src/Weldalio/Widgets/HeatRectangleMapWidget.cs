@@ -82,6 +82,7 @@ namespace Weldalio.Widgets
         private RowDefinition _securityListRowDefinition = new RowDefinition() { Height = new GridLength(0) };
         private double _rectangleHeightRatio = 1;
         private bool _isFirstLoaded = true;
+        private bool _isDisposed = false;
         private const int CONTENTTOBORDER = 16;
         // The framework casts securities through ISecuritySettable.Security.
         Security ISecuritySettable.Security { get => security; set => security = value; }
@@ -321,6 +322,10 @@ namespace Weldalio.Widgets
             await InitBlockSecurityMemberRiseFall();
             await InitVolumeData(securityList);
             await InitCapitalData(securityList);
+            if (_isDisposed)
+            {
+                return;
+            }
             // The size is applied again after the awaits, because the widget may have been laid
             // out or resized while the data was loading. The first call, made before the awaits,
             // only used the width and height passed in.
@@ -427,6 +432,7 @@ namespace Weldalio.Widgets
                 var temp = DrawRectangle(item);
                 rectangleList.Add(temp);
             }
+            _needHide = treeMapList.All(i => double.IsNaN(i.DisplayValue));
             // Old tiles are removed only after all the new ones are built. The tooltip is added
             // back last so it sits inside the canvas with the new tiles.
             _canvas.Children.Clear();
@@ -460,7 +466,7 @@ namespace Weldalio.Widgets
                         List<Security>? data = await IndustrySecurityClass.Getinstance().GetKindIndexSecurity(id);
                         ((ISecurityGrid)_securityGridWidget).OutSetLocalSecurities(data);
                         ChartLinkageRangeParam chartLinkagePara = parentContainer.ChartLinkagePara;
-                        LinkageManager.GetInstance().NotifySecurityLinkage(chartLinkagePara, security);
+                        LinkageManager.GetInstance().NotifySecurityLinkage(chartLinkagePara, parentContainer.SelectedSecurity);
                     }
                 }
             }
@@ -622,11 +628,11 @@ namespace Weldalio.Widgets
             {
                 JsonObject data = JsonHelper.GetJObjectByString(result);
                 var code = data["errorcode"];
-                // A non-zero error code is logged, but the "result" array is still read
-                // afterwards.
+                // A non-zero error code is logged, and the "result" array is not read.
                 if (code.ToString() != "0")
                 {
                     LogHelper.Quote.LogError($"Request UrlCapital error,code：{code},msg：{data["errormsg"]}");
+                    return _dicKindCapital;
                 }
                 var resultData = data["result"].AsArray();
                 foreach (var item in resultData)
@@ -682,9 +688,9 @@ namespace Weldalio.Widgets
             valueTextBlock.SetForegroundKey(BrushKeys.C1);
             if (double.IsNaN(mapItem.DisplayValue))
             {
-                // This flag is written for every tile, so after DrawHeatRectangle's loop it holds
-                // the value from the last item drawn. It decides whether any tiles or the tooltip
-                // are added to the canvas.
+                // This flag is written for every tile, and after DrawHeatRectangle's loop it is set
+                // from all the items drawn. It decides whether any tiles or the tooltip are added
+                // to the canvas.
                 _needHide = true;
                 valueTextBlock.Text = "--";
             }
@@ -960,6 +966,7 @@ namespace Weldalio.Widgets
         {
             // The timer handler is removed before disposal, so an Elapsed event that is already
             // queued cannot start a reload on a disposed widget.
+            _isDisposed = true;
             _timerRefresh.Elapsed -= TimerRefresh_Elapsed;
             _timerRefresh.Dispose();
             _securityGridWidget?.Dispose();
@@ -1044,8 +1051,9 @@ namespace Weldalio.Widgets
             {
                 // When the combo handler is attached, changing the index raises SelectionChanged,
                 // which sets the sort method and reloads the data. Before the first InitControl
-                // finishes, the handler is not attached yet, so only the combo changes.
+                // finishes, the handler is not attached yet, so the sort method is set here too.
                 _comboxSort.SelectedIndex = sort;
+                _sortMethod = _comboxSort.SelectedIndex;
             }
             if (double.TryParse(_array[2], out double rectangleHeight))
             {
