@@ -83,6 +83,7 @@ public class HkWidthHsWidget : Widget, ISecuritySettable, IWeekEventFont
 		// nothing stale behind for the click, hover or push handlers.
 		set
 		{
+			StopDataFeed();
 			Init();
 			_security = value;
 			// Hong Kong headers look for an A-share partner and A-share headers look for an
@@ -204,6 +205,15 @@ public class HkWidthHsWidget : Widget, ISecuritySettable, IWeekEventFont
 		// Pair-mapping data can arrive after Security was set. This handler re-evaluates
 		// visibility and reloads once the mapping knows the pair.
 		china_hongkong_compare_data.instance.receive_data_changed += Instance_receive_data_changed;
+		((FrameworkElement)this).Loaded += delegate
+		{
+			china_hongkong_compare_data.instance.receive_data_changed -= Instance_receive_data_changed;
+			china_hongkong_compare_data.instance.receive_data_changed += Instance_receive_data_changed;
+		};
+		((FrameworkElement)this).Unloaded += delegate
+		{
+			china_hongkong_compare_data.instance.receive_data_changed -= Instance_receive_data_changed;
+		};
 		base.Padding = new Thickness(0.0, 1.0, 0.0, 1.0);
 		base.Visibility = Visibility.Collapsed;
 	}
@@ -232,6 +242,11 @@ public class HkWidthHsWidget : Widget, ISecuritySettable, IWeekEventFont
 	{
 		if (china_hongkong_compare_data.instance.IsLinkedSecurity(Security))
 		{
+			if (Weldalio.Core.Security.IsNullOrBad(LinkedSec))
+			{
+				Security = Security;
+				return;
+			}
 			base.Visibility = Visibility.Visible;
 			DoRequestAsync();
 		}
