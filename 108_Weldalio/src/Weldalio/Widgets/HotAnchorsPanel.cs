@@ -355,9 +355,9 @@ namespace Weldalio.Widgets
                 // in the topic request.
                 int index = LiveShowCacheData.ListHotAnchor.IndexOf(anchor);
                 var json1 = LiveShowCacheData.IsHttpRequestSucessfull(str_reply);
-                // A reply without "result" still reassigns the card, so it shows whatever fields
-                // were set before.
-                if (json1.TryGetProperty("result", out JsonElement result))
+                // A failed reply or one without "result" still reassigns the card, so it shows
+                // whatever fields were set before.
+                if (json1.ValueKind == JsonValueKind.Object && json1.TryGetProperty("result", out JsonElement result))
                 {
                     foreach (var item in result.EnumerateObject())
                     {
