@@ -203,9 +203,9 @@ namespace Weldalio.Widgets
                         return symbol + wanCount.ToString("F0") + FieldTextConverter.GetWan();
                     }
 
-                    // Below 10000 the raw quotient is shown with no unit and no rounding; for
-                    // example 5000 gives "0.5".
-                    return symbol + wanCount;
+                    // Below 10000 the raw amount is shown with no unit and no rounding; for
+                    // example 5000 gives "5000".
+                    return symbol + Math.Abs(intConvert);
                 }
                 else if (cellData.value.Equals("--"))
                 {
