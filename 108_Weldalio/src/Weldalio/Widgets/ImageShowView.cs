@@ -80,11 +80,11 @@ namespace Weldalio.Widgets
         public int cur_max_count
         {
             get { return _cur_max_count; }
-            // Each assignment inserts up to value new items from the next unloaded address; items
+            // Each assignment fills the canvas up to value items from the next unloaded address; items
             // added by earlier resizes stay on the canvas.
             set {
                 _cur_max_count = value;
-                for (int i=0;i<_cur_max_count;i++)
+                for (int i=canvas.Children.Count;i<_cur_max_count;i++)
                 {
                     var obj =  ObjectGenerator();
                     if(obj==null)
@@ -188,7 +188,7 @@ namespace Weldalio.Widgets
             SizeChanged += new SizeChangedEventHandler((o, e) =>
             {
                 var width = e.NewSize.Width;
-                canvas.Width = width - arrow_left.Width * 2;
+                canvas.Width = Math.Max(0, width - arrow_left.Width * 2);
                 canvas.Height = e.NewSize.Height;
                 // Whole items only: a 1000 wide control leaves a 924 wide canvas after two 38 wide
                 // arrows, and 924 / 360 gives 2 slots.
@@ -203,6 +203,7 @@ namespace Weldalio.Widgets
             {
                 // Items pushed by the left arrow are reused before new ones are generated, so each
                 // address is loaded at most once.
+                if (canvas.Children.Count == 0) return;
                 var factory_obj = factory.Pop(); { arrow_left.Visibility = System.Windows.Visibility.Visible; }
 
                 if (factory_obj == null)
@@ -231,15 +232,14 @@ namespace Weldalio.Widgets
                 //从原始的集合第一个对象先存在Recovery factory里
                 recovery.Push(old);
 
-                //将原始的集合第一个对象的left进行更新
-                Canvas.SetLeft(canvas.Children[0], 5);
+                //将剩余对象的left左移一格
+                for (int i = 0; i < canvas.Children.Count; i++)
+                    Canvas.SetLeft(canvas.Children[i], i * ImageWidth + 10 * i + 5);
 
                 //将另一个从factory里取出来的对象插入到原始的集合最后部分
                 canvas.Children.Add((factory_obj as UIElement));
-                // The newly shown item is placed in the second slot, one image width plus the 10
-                // gap in from the 5 margin (360 + 10 + 5 = 375); positions assume at most two
-                // visible items.
-                Canvas.SetLeft((factory_obj as UIElement), ImageWidth + 10 + 5);
+                // The newly shown item is placed in the last slot.
+                Canvas.SetLeft((factory_obj as UIElement), (canvas.Children.Count - 1) * ImageWidth + 10 * (canvas.Children.Count - 1) + 5);
                 // The usage event is sent only when this scroll reaches the last image.
                 if (cur_index >= IamgeList.Count)
                 {
@@ -263,18 +263,19 @@ namespace Weldalio.Widgets
                     return;
                 }
 
-                //原始的集合第2个对象
-                var old = canvas.Children[1];
+                //原始的集合最后一个对象
+                var old = canvas.Children[canvas.Children.Count - 1];
 
 
-                //将原始的集合第2个对象移除掉
-                canvas.Children.RemoveAt(1);
+                //将原始的集合最后一个对象移除掉
+                canvas.Children.RemoveAt(canvas.Children.Count - 1);
 
-                //将原始的集合第2个对象先存在factory里
+                //将原始的集合最后一个对象先存在factory里
                 factory.Push(old);
 
-                //将原始的集合第一个对象的left进行更新
-                Canvas.SetLeft(canvas.Children[0], ImageWidth + 10 + 5);
+                //将剩余对象的left右移一格
+                for (int i = 0; i < canvas.Children.Count; i++)
+                    Canvas.SetLeft(canvas.Children[i], (i + 1) * ImageWidth + 10 * (i + 1) + 5);
 
                 //将从recovery里取出来的对象插入到集合最前部分
                 canvas.Children.Insert(0,recovery_obj as UIElement);
