@@ -206,8 +206,20 @@ namespace Weldalio.Widgets
                 }
             }
             _isDataReload = true;
-            RequestData();
+            RequestDataLogged("ImpliedVolatilityChartWidget.PeriodMenu_SelectionChanged");
             e.Handled = true;
+        }
+
+        private async void RequestDataLogged(string source)
+        {
+            try
+            {
+                await RequestData();
+            }
+            catch (Exception ex)
+            {
+                APMLogger.AddTradeExceptionAndLocal(ex, source, ex.ToString());
+            }
         }
 
         private void InitComboBoxItem()
@@ -387,7 +399,7 @@ namespace Weldalio.Widgets
                         -HISTORYDATAAPPLYCOUNT, lastTime, addFields).ConfigureAwait(true);
                 }
 
-                if (indicatorsData != null && curSecurity.Equals(security))
+                if (indicatorsData != null && curSecurity.Equals(security) && period.Equals(_period))
                 {
                     var chartData = OpsDataConverter.ConvertToChartData(
                         indicatorsData, QuoteFields.date_time);
@@ -500,7 +512,7 @@ namespace Weldalio.Widgets
             // Stopping first restarts the timer's minute interval, so the immediate request is not
             // followed straight away by a tick.
             StopDataFeed();
-            RequestData();
+            RequestDataLogged("ImpliedVolatilityChartWidget.StartDataFeed");
             if (!_refreshTimer.Enabled)
             {
                 _refreshTimer.Start();
