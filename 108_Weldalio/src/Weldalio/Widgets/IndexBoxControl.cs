@@ -205,10 +205,11 @@ namespace Weldalio.Widgets {
 
     /// <summary>
     /// false collapses the left column and divider to zero width and swaps the right caption to the
-    /// trend text. true does not restore the caption.
+    /// trend text. true restores the secondary-indicator caption.
     /// </summary>
     public void SetLeftVisibility(bool flag) {
       if (flag) {
+        text_melvinex.set_ui_text(futudesc);
         grid.ColumnDefinitions[0].Width = new GridLength(382, GridUnitType.Star);
         grid.ColumnDefinitions[1].Width = new GridLength(1, GridUnitType.Pixel);
         LeftPanel.Visibility = Visibility.Visible;
