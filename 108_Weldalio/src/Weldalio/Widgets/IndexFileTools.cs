@@ -355,8 +355,7 @@ namespace Weldalio.Widgets
                     // keeping its extension.
                     if (Path.GetFileNameWithoutExtension(item).Equals(indexname))
                     {
-                        ReanameFile(item, Path.Combine(ItemPath, naem + Path.GetExtension(item)));
-                        return true;
+                        return ReanameFile(item, Path.Combine(ItemPath, naem + Path.GetExtension(item))) == ErrorType.Normal;
                     }
                 }
             }
