@@ -294,7 +294,6 @@ namespace Weldalio.Widgets
             {
                 return;
             }
-            PushCount = 0;
             foreach (var item in pushdata.data)
             {
                 if (SaveaDataToDir(item, action))
@@ -303,7 +302,8 @@ namespace Weldalio.Widgets
                 }
             }
             // Cached rows always grow, but the view is refreshed at most once every half second.
-            // Pushes inside that time are cached but not painted until the next refresh.
+            // Pushes inside that time are cached and counted but not painted until the next
+            // refresh, which then takes all rows added since the last one.
             if ((DateTime.Now - PrePushTickCount).TotalSeconds <= 0.5)
             {
                 return;
@@ -311,9 +311,10 @@ namespace Weldalio.Widgets
             PrePushTickCount = DateTime.Now;
             Dispatcher.Invoke(new Action(() =>
             {
-                ShowPushData(true);
+                ShowPushData();
 
             }));
+            PushCount = 0;
         }
 
         /// <summary>
@@ -325,7 +326,7 @@ namespace Weldalio.Widgets
             var DataListCount = GetBigDataListCount();
             int index = DataListCount - RowCount;
             // The view follows new trades if forced, if the cache is small, or if it was showing
-            // the newest rows before this push; otherwise the hint is shown.
+            // the newest rows before the pushes counted in PushCount; otherwise the hint is shown.
             if (RightNow || index <= PushCount || FirstIndex == (index - PushCount))
             {
                 FirstIndex = GetBigDataListCount() - RowCount;
@@ -696,6 +697,7 @@ namespace Weldalio.Widgets
             lock (_sync)
             {
                 BigDataList.Clear();
+                PushCount = 0;
                 ShowDataToView(0, BigDataList);
             }
         }
