@@ -655,7 +655,7 @@ namespace Weldalio.Widgets
                     }
                 }
 
-                // First throws when the indicator is not in the sub-chart list. The empty catch
+                // First throws when the indicator is in neither chart list. The empty catch
                 // then skips the reload and save, and the relabel below still runs.
                 try
                 {
@@ -663,7 +663,10 @@ namespace Weldalio.Widgets
                     {
                         return it.PackName == card.CurIndexCard.index_name;
                     });
-                    list_melvinex_name.Remove(list.First());
+                    if (list.Any())
+                        list_melvinex_name.Remove(list.First());
+                    else
+                        list_zhutu_name.Remove(list_zhutu_name.First((it) => it.PackName == card.CurIndexCard.index_name));
                     ReloadAll();
                     this.SaveIndicator(true);
                 }
