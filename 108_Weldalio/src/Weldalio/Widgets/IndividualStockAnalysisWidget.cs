@@ -87,6 +87,8 @@ namespace Weldalio.Widgets
         /// True shows the limit-up reason, false the highlights; the two tag handlers set it.
         /// </summary>
         bool isShowReason = true;
+        // Only the response of the most recently started request may update the view.
+        private int _requestVersion;
 
         public IndividualStockAnalysisWidget(ViewableModule parent_module) : base(parent_module)
         {
@@ -236,6 +238,7 @@ namespace Weldalio.Widgets
         private async Task Request()
         {
             string requestStr = string.Empty;
+            int requestVersion = System.Threading.Interlocked.Increment(ref _requestVersion);
             // No stock selected: nothing to request and the placeholder stays.
             if (Security == null)
             {
@@ -269,6 +272,8 @@ namespace Weldalio.Widgets
                 requestStr = _highLightsRequestPrefix + string.Format("market={0}&code={1}&indexCode={2}.{3}", Security.Market.OldIdOrNewMarket, Security.Code,  Security.Code, marketKey);
             }
             var responseText = await Weldalio.Sdk.WeldalioContextHelper.DataAccessor.DataProviders.HttpProvider.HttpGetStringAsync(requestStr, cookie, new Dictionary<string, string>() { {"Referer", "PC_Weldalio_FocusLimitUp_IndividualStockAnalysisWidget"} });
+            // A newer request has started since this one; its result is no longer wanted.
+            if (requestVersion != System.Threading.Volatile.Read(ref _requestVersion)) return;
             // Empty response leaves the placeholder showing.
             if (string.IsNullOrEmpty(responseText)) return;
             try
@@ -469,7 +474,7 @@ namespace Weldalio.Widgets
                             JsonElement region_data, region;
                             // A region without a first entry leaves an empty value rather than
                             // "--".
-                            if (data.TryGetProperty("region", out region_data) && region_data.TryGetProperty("data", out region) && region.ValueKind != JsonValueKind.Null)
+                            if (data.TryGetProperty("region", out region_data) && region_data.ValueKind != JsonValueKind.Null && region_data.TryGetProperty("data", out region) && region.ValueKind != JsonValueKind.Null)
                             {
                                 var buffer = new StringBuilder();
                                 var jsonArray = System.Text.Json.JsonSerializer.Deserialize<List<JsonElement>>(region.ToString());
