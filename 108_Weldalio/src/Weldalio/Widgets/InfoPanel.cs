@@ -227,7 +227,7 @@ namespace Weldalio.Widgets
                                             today_record_.UpdateLayout();
                                             SetRecordHighLight(today_record_);
                                             //滚动到今日的新闻(其他地方先不要调用滚动函数)
-                                            if (isfirst)
+                                            if (isfirst && this.IsLoaded)
                                             {
                                                 loaction(today_record_, true);
                                                 isfirst = false;
