@@ -303,7 +303,7 @@ namespace Weldalio.Widgets
             try
             {
                 //唤起截图功能 
-                PrireFen.CaptureImage.CaptureImageTool imaTool = new PrireFen.CaptureImage.CaptureImageTool();
+                using PrireFen.CaptureImage.CaptureImageTool imaTool = new PrireFen.CaptureImage.CaptureImageTool();
                 if (imaTool.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     JtcachePath = imaTool.SavePath;
@@ -373,6 +373,7 @@ namespace Weldalio.Widgets
                                 // Clearing the paragraph first keeps it to a single image.
                                 ImagePargraph.Inlines.Clear();
                                 ImagePargraph.Inlines.Add(bi);
+                                (ImagePargraph.Parent as FlowDocument)?.Blocks.Remove(ImagePargraph);
                                 TalkRichTextBox.Document.Blocks.Add(ImagePargraph);
                                 
                             }
@@ -463,7 +464,9 @@ namespace Weldalio.Widgets
                                 {
                                     Child = imgBorder//把边框嵌入容器中
                                 };
+                                ImagePargraph.Inlines.Clear();
                                 ImagePargraph.Inlines.Add(bi);
+                                (ImagePargraph.Parent as FlowDocument)?.Blocks.Remove(ImagePargraph);
                                 TalkRichTextBox.Document.Blocks.Add(ImagePargraph);
                             }
                         }
@@ -523,9 +526,8 @@ namespace Weldalio.Widgets
                 .Append("\r\n" + "[object HTMLInputElement]" + "\r\n")
                 .Append("-----------------------------91811647521344--");
             byte[] boundaryBytes = Encoding.UTF8.GetBytes(trailer.ToString());
-            FileStream fileStream = null;
             long length = 0;
-            fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+            using FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
             // 大小限制，网站限制2M，由于hevo图片上传入接口进行的，这里作为一个通用方法，还是进行接口级别的限制
             if (fileStream.Length > 2097152)
             {
@@ -537,7 +539,7 @@ namespace Weldalio.Widgets
             //计算POST所需要写入的长度               
             length = fileFormdataBytes.Length + fileStream.Length + boundaryBytes.Length;
             request.ContentLength = length;
-            Stream requestStream = request.GetRequestStream();
+            using Stream requestStream = request.GetRequestStream();
 
             // 先写form表单头文件
             requestStream.Write(fileFormdataBytes, 0, fileFormdataBytes.Length);
@@ -553,13 +555,13 @@ namespace Weldalio.Widgets
             }
             // 最后尾部
             requestStream.Write(boundaryBytes, 0, boundaryBytes.Length);
-            WebResponse response = request.GetResponse();
-            Stream s = response.GetResponseStream();
+            using WebResponse response = request.GetResponse();
+            using Stream s = response.GetResponseStream();
             string StrDate = "";
             string strValue = "";
             // On .NET 5, Encoding.Default is UTF-8. Reading by lines rebuilds the text with "\r\n"
             // endings, so a non-empty reply is never "".
-            StreamReader Reader = new StreamReader(s, Encoding.Default);
+            using StreamReader Reader = new StreamReader(s, Encoding.Default);
             while ((StrDate = Reader.ReadLine()) != null)
             {
                 strValue += StrDate + "\r\n";
@@ -743,7 +745,16 @@ namespace Weldalio.Widgets
            
             // HttpGetStringAsync is awaited outside the try, so a failure there is not turned into
             // the warning below.
-            string str_reply = await Globals.HttpGetStringAsync(commit_url, false);
+            string str_reply;
+            is_wait_for_response = false;
+            try
+            {
+                str_reply = await Globals.HttpGetStringAsync(commit_url, false);
+            }
+            finally
+            {
+                is_wait_for_response = true;
+            }
             try
             {
                 if (str_reply.Length > 0)
