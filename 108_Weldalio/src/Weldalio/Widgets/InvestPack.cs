@@ -122,10 +122,10 @@ namespace Weldalio.Widgets
             }
 
             // 14 is the length of the callback prefix "zhangfustats([", so a missing prefix gives
-            // 13. The start_indext < 13 check rejects exactly that case.
+            // 13. The start_indext < 14 check rejects exactly that case.
             var start_indext = html_from_url.IndexOf("zhangfustats([") + 14;
             var end_indext = html_from_url.IndexOf("])");
-            if (end_indext < 0 || start_indext < 13 || ((end_indext - start_indext) <= 0))
+            if (end_indext < 0 || start_indext < 14 || ((end_indext - start_indext) <= 0))
             {
                 is_thread_finish = true;
                 return;
