@@ -200,7 +200,8 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Only unchecks made with the mouse over the button are pushed. When Tab_Checked clears a
+        /// Only unchecks made with the mouse over the button, or with the button keyboard-focused,
+        /// are pushed. When Tab_Checked clears a
         /// conflicting button in code, this skips it, and Tab_Checked pushes the group once after
         /// all its unchecks.
         /// </summary>
@@ -208,7 +209,7 @@ namespace Weldalio.Widgets
         {
             var button = sender as ToggleButton;
             var item = button.Tag as RuleGroupItemData;
-            if (button.IsMouseOver)
+            if (button.IsMouseOver || button.IsKeyboardFocused)
             {
                 PushLabelName(item.GroupData);
             }
@@ -506,7 +507,7 @@ namespace Weldalio.Widgets
                 // The JSON is Base64-encoded, so it travels as one form field.
                 var b64Encoded = Convert.ToBase64String(Encoding.UTF8.GetBytes(rawValue));
 
-                using var post_content = new StringContent($"userid={NewProtocol.CurrentToken.UserId}&reqtype=upload&value={b64Encoded}");
+                using var post_content = new StringContent($"userid={NewProtocol.CurrentToken.UserId}&reqtype=upload&value={Uri.EscapeDataString(b64Encoded)}");
                 post_content.Headers.ContentType = System.Net.Http.Headers.MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded");
                 using var response = await c.PostAsyncWithLog($@"{CloudBaseUri}/label", post_content);
                 using var document = JsonDocument.Parse(await response.Content.ReadAsStringAsync());
