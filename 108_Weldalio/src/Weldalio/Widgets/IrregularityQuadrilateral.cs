@@ -180,8 +180,9 @@ namespace Weldalio.Widgets
                         // 剩余的  ｜1｜2｜
                         if (repair_length - lastlen - repair_length * perc <= border)
                         {
-                            lastlen += border;
-                            return border;
+                            double width = repair_length - lastlen - border;
+                            lastlen += width;
+                            return width;
                         }
                         else
                         {
@@ -220,13 +221,14 @@ namespace Weldalio.Widgets
                     return border;
                 }
                 // With any count other than three, the first segment that would leave border or
-                // less for the rest gives that border away. Every later segment is then held to
-                // the minimum width.
+                // less for the rest gives that border away, unless it is the last segment. Every
+                // later segment is then held to the minimum width.
                 if (repair_length - repair_length * perc <= border)
                 {
                     flag = true;
-                    lastlen += (repair_length - border);
-                    return repair_length - border;
+                    double width = repair_length - lastlen - (i < Percents.Count - 1 ? border : 0);
+                    lastlen += width;
+                    return width;
                 }
                 else
                 {
