@@ -125,7 +125,7 @@ namespace Weldalio.Widgets
         {
             if(values != null && values.Count() == 5)
             {
-                if(!string.IsNullOrEmpty(values[2].ToString()))
+                if(!string.IsNullOrEmpty(values[2]?.ToString()))
                 {
                     var values1 = values[3] as List<SmartStockConditionGrandChild>;
                     // If the bound value is not a List of SmartStockConditionGrandChild, nothing
@@ -172,7 +172,7 @@ namespace Weldalio.Widgets
             }
             else if (values != null && values.Count() == 4)
             {
-                if (!string.IsNullOrEmpty(values[1].ToString()))
+                if (!string.IsNullOrEmpty(values[1]?.ToString()))
                 {
                     var values1 = values[2] as List<SmartStockConditionGrandChild>;
                     if (values1 != null)
