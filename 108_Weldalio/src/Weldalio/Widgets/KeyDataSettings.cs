@@ -240,9 +240,10 @@ namespace Weldalio.Widgets
                         {
                             (HasCheckedArea?.GridView as CheckBoxPanel).AddFiledBorder(field);
 
-                            // A field moved back and forth ends up in both AddFields and
-                            // DeleteFields; nothing here cancels the earlier entry.
-                            AddFields.Add(field);
+                            // A field that is still pending deletion is taken off DeleteFields
+                            // instead of being logged as an addition.
+                            if (!DeleteFields.Remove(field))
+                                AddFields.Add(field);
                         }
                     }
                     break;
