@@ -304,7 +304,7 @@ namespace Weldalio.Widgets
             {
                 var choices = ImageData.OperateStyleArray;
 
-                currentOperateStyle = choices.ElementAt(globalRandom.Next(choices.Count - 1)).Value.Text;
+                currentOperateStyle = choices.ElementAt(globalRandom.Next(choices.Count)).Value.Text;
             }
 
             JsonElement json = await JsonHelper.GetWebJsonResult(Singleton<HttpClientCore>.GetInstance().MakeClient(new Uri(BaseUri)), $@"{BaseUri}/igroup/strategy/getrecommend/?idea={currentOperateStyle}");
@@ -531,8 +531,9 @@ namespace Weldalio.Widgets
         /// </summary>
         private void DoSubScribe(List<Security> securities)
         {
-            if (!this.IsVisible)
+            if (!IsUi)
             {
+                Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() => DoSubScribe(securities)));
                 return;
             }
             RealtimePushSecuritiesJobs.Stop();
@@ -1529,6 +1530,7 @@ namespace Weldalio.Widgets
 
             // 把今日机会的，今日机会的涨跌幅也请求了吧
             int index = 0;
+            IndexRisePercent.Clear();
 
             foreach (var item in data.PureChance)
             {
@@ -1596,7 +1598,7 @@ namespace Weldalio.Widgets
             // strategies. One shared index walks GeneralList, so no general strategy is used twice
             // across these groups.
             List<RecommendBlockData> wordChance = TodayChanceList.Value
-                                                           .AsParallel()
+                                                           .AsParallel().AsOrdered()
                                                            .Where(it => it.Type == "jrjh")
                                                            .Select(it => MakePureChanceRecommendBlock(StrategyType.TodayChance, it))
                                                            .ToList()
@@ -1606,7 +1608,7 @@ namespace Weldalio.Widgets
             dd.Chance = wordChance.Take(todayChanceNum).ToList();
 
             var zczWordChance = TodayChanceList.Value
-                                               .AsParallel()
+                                               .AsParallel().AsOrdered()
                                                .Where(it => it.Type == "zcxjh")
                                                .Select(it => MakePureChanceRecommendBlock(StrategyType.ZCXChance, it))
                                                .ToList()
@@ -1681,7 +1683,7 @@ namespace Weldalio.Widgets
 
             // 形态选股
             var shapes = ShapeList.Value
-                                               .AsParallel()
+                                               .AsParallel().AsOrdered()
                                                .Select(it => new RecommendBlockData
                                                {
                                                    BlockName = it.Name,
@@ -1716,7 +1718,7 @@ namespace Weldalio.Widgets
                 generals = GeneralList.Value
                                   .Skip(index)
                                   .Take(15)
-                                  .AsParallel()
+                                  .AsParallel().AsOrdered()
                                   .Select(it => ChangeToBlock(it, StrategyType.Clk))
                                   .ToList()
                                   ;
@@ -1836,7 +1838,7 @@ namespace Weldalio.Widgets
             int latest_index = 0;
 
             // latest_index ends at the position of the latest-price column. If there is no such
-            // column, it equals defs.Count.
+            // column, it is moved to the last column below, so the fields are appended.
             foreach (IDDtos def in defs)
             {
                 if (def.RealID == QuoteFields.latest.FieldID)
@@ -1845,6 +1847,11 @@ namespace Weldalio.Widgets
                 }
 
                 latest_index++;
+            }
+
+            if (latest_index == defs.Count)
+            {
+                latest_index = defs.Count - 1;
             }
 
             try
