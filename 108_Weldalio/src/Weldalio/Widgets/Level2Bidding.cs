@@ -411,7 +411,23 @@ namespace Weldalio.Widgets
                 return;
             }
             IsDoubleClick = true;
-            OtherDataRequestAsync();
+            OtherDataRequestAsync().ContinueWith(t =>
+            {
+                _ = t.Exception;
+                base.Dispatcher.Invoke(() =>
+                {
+                    if (IsDoubleClick)
+                    {
+                        foreach (TrackPanle track in BidData.mainPanel.TrackWrapPanle.Children)
+                        {
+                            track.ClearData();
+                        }
+                        BidData.mainPanel.CatchReqException();
+                    }
+                    OtherLab.Text = "";
+                    IsDoubleClick = false;
+                });
+            }, TaskContinuationOptions.OnlyOnFaulted);
             BidData.ShowTrackWindow(widget, OffestPoint, Data, (int)DataSec.Market.Info.ShareCountPerUnit);
         }
 
