@@ -168,9 +168,9 @@ namespace Weldalio.Widgets {
         void ListConfigChanged(ListSettingEvent argEvent) {
             if (IsVisible) {
                 var val = 0.00D;
-                // The text is "--" before any data arrives. The parse then fails and the current
+                // The content is empty before any data arrives. The parse then fails and the current
                 // color is kept.
-                if (RisePercentageLab.Content.ToString().TrimEnd('%').TryValueAsDouble(out val)) {
+                if (Convert.ToString(RisePercentageLab.Content).TrimEnd('%').TryValueAsDouble(out val)) {
                     Dictionary<Field, Object> dic = new Dictionary<Field, Object> {
                                 { QuoteFields.rise_percentage, val }
                             };
@@ -196,6 +196,7 @@ namespace Weldalio.Widgets {
             // press (key code 27), so it follows the same exit path as the keyboard.
             quit_label.PreviewMouseLeftButtonDown += (sender, e) => {
                 WinApi.keybd_event((Byte)27, 0, 0, 0);
+                WinApi.keybd_event((Byte)27, 0, 2, 0);
             };
 
             stackpanel.Children.Add(quit_label);
