@@ -76,6 +76,7 @@ namespace Weldalio.Widgets.LineUp
         private MutilConditionFilter _mutilFilterViewModel;
         private Field _currentField;
         private List<Security> _sourceSecurities;
+        private int _requestVersion;
         public HeaderFilterManager(IGridSummaryRowData gridSummaryRowData, ISecuritiesGridToHeader securitiesGridToHeader, IGridManagerFunc gridManagerFunc)
         {
             _securitiesGridToHeader = securitiesGridToHeader;
@@ -261,9 +262,9 @@ namespace Weldalio.Widgets.LineUp
                 _gridMarketFilterWindow.Height = 204;
                 _gridMarketFilterWindow.Closed += _gridMarketFilterWindow_Closed;
             }
-            // Counts are recomputed from the unfiltered list each time the popup opens; throws if
-            // no list has been loaded yet.
-            _gridCodeFilterView.Init(GetMarketsAmount(_sourceSecurities), _sourceSecurities.Count);
+            // Counts are recomputed from the unfiltered list each time the popup opens; they are
+            // zero if no list has been loaded yet.
+            _gridCodeFilterView.Init(GetMarketsAmount(_sourceSecurities), _sourceSecurities?.Count ?? 0);
             _gridMarketFilterWindow.PlacementTarget =btn;
             _gridMarketFilterWindow.IsOpen = true;
         }
@@ -314,7 +315,12 @@ namespace Weldalio.Widgets.LineUp
 
             // The grid is cleared only after the reply arrives, so it keeps its rows while
             // waiting.
+            var version = ++_requestVersion;
             var result = await Singleton<WenCaiHttpQuery>.GetInstance().GetQueryReplyAsync(iwencaiQuery, MAXSECURITYNUM, true);
+            if (version != _requestVersion)
+            {
+                return;
+            }
             _securitiesGridToHeader.ClearSecuritesGrid();
             HandleSecuritiesFromWencai(result);
             UpdateSecurityList();
