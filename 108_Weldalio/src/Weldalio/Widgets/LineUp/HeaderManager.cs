@@ -226,9 +226,9 @@ namespace Weldalio.Widgets.LineUp
 
             if (SummaryRowIsVisable)
             {
-                // Assumes a full_code summary header has been created; the histogram field stays
-                // null otherwise.
-                _gridHeaderHistogram.Replot();
+                // The histogram field stays null until a full_code summary header has been
+                // created.
+                _gridHeaderHistogram?.Replot();
                 RequestSummaryInstance.RequestAllColumnValue(SecurityList);
             }
         }
@@ -407,7 +407,7 @@ namespace Weldalio.Widgets.LineUp
         {
             if (IsVisable)
             {
-                _gridHeaderHistogram.Replot();
+                _gridHeaderHistogram?.Replot();
 
                 RequestSummaryInstance.RequestAllColumnValue(_curSecurityList);
             }
