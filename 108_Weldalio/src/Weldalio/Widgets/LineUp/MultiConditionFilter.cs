@@ -115,7 +115,7 @@ namespace Weldalio.Widgets.LineUp
                 // With no buckets a flat line is drawn just above the baseline (y = -2). Its four
                 // points make UpdataFilterCondition store the condition even though there is no
                 // histogram.
-                if (chartData.BucketValues == null)
+                if (chartData.BucketValues == null || chartData.BucketValues.Count == 0)
                 {
                     filterData.Points.Add(new Point(0, -2));
                     filterData.Points.Add(new Point(10, -2));
@@ -131,9 +131,10 @@ namespace Weldalio.Widgets.LineUp
                 // gives 20 px per bucket.
                 double dis = (PointWidth - 20.0) / chartData.BucketValues.Count;
 
-                // Scales the tallest bucket to PointHeight. If every bucket is 0 this divides by
-                // zero, and Max() throws when the list is empty.
-                double MastY = PointHeight / chartData.BucketValues.Max();
+                // Scales the tallest bucket to PointHeight. If every bucket is 0 the outline
+                // stays flat on the baseline.
+                double maxBucket = chartData.BucketValues.Max();
+                double MastY = maxBucket != 0 ? PointHeight / maxBucket : 0;
 
                 // Points start and end on the baseline, so the outline closes into a filled shape.
                 filterData.Points.Add(new Point(0, 0));
