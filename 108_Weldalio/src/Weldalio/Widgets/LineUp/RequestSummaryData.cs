@@ -267,10 +267,10 @@ namespace Weldalio.Widgets.LineUp
 
             if (_peakFields.Count > 0)
             {
-                // _peakFields is passed by reference and never cleared here, so peak fields are
-                // re-requested on every timer tick. Only the list builder reads it, and it does so
-                // before awaiting.
-                RequestColumnSummaryData(Securities, _peakFields, true);
+                // _peakFields is copied and never cleared here, so peak fields are re-requested
+                // on every timer tick. The background list builder reads only the copy, so later
+                // changes to _peakFields do not affect it.
+                RequestColumnSummaryData(Securities, new List<uint>(_peakFields), true);
             }
         }
         
