@@ -430,6 +430,8 @@ namespace Weldalio.Widgets
             {
                 foreach (var it in sec_list)
                 {
+                    if (securities1.Count >= 3)
+                        break;
                     foreach (var itm in it)
                     {
                         var rspv2 = new CodeListReplyData(await Sdk.NewProtocol.DataCenter.RequestQuerySecuritiesV2(itm));
@@ -440,10 +442,9 @@ namespace Weldalio.Widgets
                             var info = rspv2.data.FirstOrDefault();
                             securities1.Add(new Security(info.market_str, info.code));
                         }
-                        // This break leaves only the inner loop. The outer loop still runs, but
-                        // the next source adds at most one more security before the count is
-                        // checked again. This check needs a matching test on the outer loop for
-                        // the three-security limit to hold.
+                        // This break leaves only the inner loop. The matching test at the top of
+                        // the outer loop then stops the remaining sources, so the three-security
+                        // limit holds.
                         if (securities1.Count == 3)
                             break;
 
