@@ -285,17 +285,27 @@ namespace Weldalio.Widgets
             var image = new Image();
             try
             {
-                WebResponse imgres = WebRequest.Create(url).GetResponse();//从网络地址加载图像  
-                Stream rs = imgres.GetResponseStream();
-                using (System.Drawing.Image img = System.Drawing.Image.FromStream(rs))  //在内存里把流转化成Bitmap对像：  
-                using (System.Drawing.Bitmap objBitmap = new System.Drawing.Bitmap(img))
+                using (WebResponse imgres = WebRequest.Create(url).GetResponse())//从网络地址加载图像  
+                using (Stream rs = imgres.GetResponseStream())
                 {
-                    ImageSource imageSource = (ImageSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(objBitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());   //将Image转化为WPF图片
-                    image.Source = imageSource;
-                    image.Stretch = Stretch.Uniform;
+                    using (System.Drawing.Image img = System.Drawing.Image.FromStream(rs))  //在内存里把流转化成Bitmap对像：  
+                    using (System.Drawing.Bitmap objBitmap = new System.Drawing.Bitmap(img))
+                    {
+                        IntPtr hBitmap = objBitmap.GetHbitmap();
+                        try
+                        {
+                            ImageSource imageSource = (ImageSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());   //将Image转化为WPF图片
+                            image.Source = imageSource;
+                            image.Stretch = Stretch.Uniform;
+                        }
+                        finally
+                        {
+                            Weldalio.UI.Theming.WinApi.DeleteObject(hBitmap);
+                        }
+                    }
+                    rs.Close();//关闭流  
+                    imgres.Close();//关闭网络  
                 }
-                rs.Close();//关闭流  
-                imgres.Close();//关闭网络  
             }
             catch (Exception)
             {
@@ -327,7 +337,10 @@ namespace Weldalio.Widgets
                         code = code.Replace("<", "");
                     }
                     content = content.Replace(item.ToString(), code);
-                    ImgAndCodeList.Add(code);
+                    if (code.Length > 0)
+                    {
+                        ImgAndCodeList.Add(code);
+                    }
                 }
             }
             return content;
@@ -378,7 +391,10 @@ namespace Weldalio.Widgets
                         code = ss[0].ToString();
                     }
                     content = content.Replace(item.ToString(), code);
-                    ImgAndCodeList.Add(code);
+                    if (code.Length > 0)
+                    {
+                        ImgAndCodeList.Add(code);
+                    }
                 }
             }
             return content;
@@ -424,25 +440,13 @@ namespace Weldalio.Widgets
                 location++;
                 foreach (var item in ImgAndCodeList)
                 {
-                    var code_item = item;
                     if (a.Contains(item))
                     {
                         flag = true;
-                        if (item.Contains("[") && item.Contains("]"))
-                        {
-                            code_item = item.Replace("[", "\\[");
-                            code_item = code_item.Replace("]", "\\]");
-                            if (item.Contains("(") && item.Contains(")"))
-                            {
-                                code_item = code_item.Replace("(", "\\(");
-                                code_item = code_item.Replace(")", "\\)");
-                            }
-                        }
 
-                        // The token ends the buffer, so b[0] is the text just before it. Only [ ]
-                        // and ( ) are escaped, parentheses only inside bracketed tokens, e.g.
-                        // "[飞吻(右)]" becomes "\[飞吻\(右\)\]" so Regex.Split treats it literally.
-                        b = System.Text.RegularExpressions.Regex.Split(a, code_item);
+                        // The token ends the buffer, so b[0] is the text just before it. The whole
+                        // token is escaped, e.g. "[飞吻(右)]", so Regex.Split treats it literally.
+                        b = System.Text.RegularExpressions.Regex.Split(a, System.Text.RegularExpressions.Regex.Escape(item));
 
                         Run r_c = new Run();
                         r_c.Text = b[0];
@@ -530,7 +534,7 @@ namespace Weldalio.Widgets
             }
             foreach (var item in ExpressionManger.PandaExpressionDic)
             {
-                if (text.Contains(item.Key))
+                if (text.Contains(item.Key) && !ExpressionManger.NormalExpressionDic.ContainsKey(item.Key))
                 {
                     string a = ("<img title=src" + item.Key + " />");
                     text = text.Replace(item.Key, a);
