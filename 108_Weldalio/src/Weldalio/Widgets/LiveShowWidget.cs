@@ -24,6 +24,7 @@ namespace Weldalio.Widgets
         private int _FollowedPanelSelectIndex = -1;
         private int _HotPanelSelectIndex = -1;
         private bool _ReturnFollowed = false;
+        private ExecutedRoutedEventHandler _KeyboardElfResultHandler;
 
         private FollowedAnchorsPanel _FollowedAnchorsPanel = new FollowedAnchorsPanel();
         private HotAnchorsPanel _HotAnchorsPanel = new HotAnchorsPanel();
@@ -62,10 +63,20 @@ namespace Weldalio.Widgets
 
             // A keyboard-search result sets the widget's security; the Security setter ignores bad
             // values and repeats of the current one.
-            Sdk.ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += delegate (object sender, ExecutedRoutedEventArgs e)
+            _KeyboardElfResultHandler = delegate (object sender, ExecutedRoutedEventArgs e)
             {
                 Core.Security sec = (e.Parameter as Sdk.KeyboardElfResultCastArgs).new_security;
                 Security = sec;
+            };
+            Sdk.ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += _KeyboardElfResultHandler;
+            Loaded += delegate (object sender, RoutedEventArgs e)
+            {
+                Sdk.ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed -= _KeyboardElfResultHandler;
+                Sdk.ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += _KeyboardElfResultHandler;
+            };
+            Unloaded += delegate (object sender, RoutedEventArgs e)
+            {
+                Sdk.ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed -= _KeyboardElfResultHandler;
             };
 
             this.IsVisibleChanged += delegate (object sender, DependencyPropertyChangedEventArgs e)
