@@ -36,11 +36,17 @@ namespace Weldalio.Widgets
 		{
 			SecurityGridWidget = CreateStrategyGrid();
 			NoStrategyContent = CreateNoStrategyContent();
-			// Subscriptions to the singleton are never removed, so the singleton keeps this widget
-			// alive for the process lifetime.
+			// Subscriptions to the singleton are removed on Unloaded and restored on Loaded.
 			LocalStrategyEvent.Instanse.SelectedBlockChanged += Instanse_StrategyGridBlockChanged;
 			LocalStrategyEvent.Instanse.BlockSecuritiesChanged += Instanse_BlockSecuritiesChanged;
 			Loaded += LocalStrategyGridWidget_Loaded;
+			Unloaded += LocalStrategyGridWidget_Unloaded;
+		}
+
+		private void LocalStrategyGridWidget_Unloaded(object sender, RoutedEventArgs e)
+		{
+			LocalStrategyEvent.Instanse.SelectedBlockChanged -= Instanse_StrategyGridBlockChanged;
+			LocalStrategyEvent.Instanse.BlockSecuritiesChanged -= Instanse_BlockSecuritiesChanged;
 		}
 
 		private void Instanse_BlockSecuritiesChanged(Guid blockId)
@@ -54,9 +60,13 @@ namespace Weldalio.Widgets
 
 		private void LocalStrategyGridWidget_Loaded(object sender, RoutedEventArgs e)
 		{
-			// Only when no block is selected: picks the first block after Guid.Empty. Setting
+			// When no block is selected: picks the first block after Guid.Empty. Setting
 			// CurrentBlockId is expected to raise SelectedBlockChanged, which switches the child;
 			// with no block left the hint content is shown directly.
+			LocalStrategyEvent.Instanse.SelectedBlockChanged -= Instanse_StrategyGridBlockChanged;
+			LocalStrategyEvent.Instanse.BlockSecuritiesChanged -= Instanse_BlockSecuritiesChanged;
+			LocalStrategyEvent.Instanse.SelectedBlockChanged += Instanse_StrategyGridBlockChanged;
+			LocalStrategyEvent.Instanse.BlockSecuritiesChanged += Instanse_BlockSecuritiesChanged;
 			if (BlockId == LocalStrategyManager.EmptyId)
 			{
 				Guid newBlockId = (LocalStrategyManager.Instanse as IStrategyBlockSetable).GetNextBlock(Guid.Empty);
@@ -68,6 +78,10 @@ namespace Weldalio.Widgets
 				{
 					Child = NoStrategyContent;
 				}
+			}
+			else
+			{
+				SetActiveBlock();
 			}
 		}
 
