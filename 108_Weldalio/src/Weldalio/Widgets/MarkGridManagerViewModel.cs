@@ -47,7 +47,7 @@ namespace Weldalio.Widgets
                 ColumnHeaderKey = ResourceProvider.GetColumnHeader("MarkManagerment.ColorMark"),
                 HeaderWidth = 64,
                 ColumnName = ColumnProvider.FixPathIconConstColumn,
-                BindName = "ColorIconColumn ",
+                BindName = "ColorIconColumn",
             };
             _iconConstColumnCreate = new IconConstColumnCreate
             {
