@@ -79,9 +79,6 @@ namespace Weldalio.Widgets
                     fs1.Close();
                     cbSciTechStocks.IsChecked = true;
                 }
-                // Only Checked was detached; Unchecked stays wired throughout.
-                cbST.Checked += MarketChanged;
-                cbSciTechStocks.Checked += MarketChanged;
                 MarketChanged(null, null);
             }
             catch (Exception e)
@@ -93,6 +90,12 @@ namespace Weldalio.Widgets
                     Message = iniFileName + "读取异常",
                 }, e);
                 Logger.Info($"{"LimitUpAnalyse-MarketSelectControl-"}{nameof(SetBtnCheckStateByFile)}-{e}", manualReport: true);
+            }
+            finally
+            {
+                // Only Checked was detached; Unchecked stays wired throughout.
+                cbST.Checked += MarketChanged;
+                cbSciTechStocks.Checked += MarketChanged;
             }
         }
 
