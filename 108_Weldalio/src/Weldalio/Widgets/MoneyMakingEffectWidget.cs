@@ -298,8 +298,21 @@ namespace Weldalio.Widgets
                  new Security("USZI", new Code("399001"))
             };
 
-            RealtimeReplyData updateData = new RealtimeReplyData(
-               await NewProtocol.DataCenter.RequestRealtimeV2(securitys, fields));
+            RealtimeReplyData updateData;
+            try
+            {
+                updateData = new RealtimeReplyData(
+                   await NewProtocol.DataCenter.RequestRealtimeV2(securitys, fields));
+            }
+            catch (Exception ex)
+            {
+                StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo()
+                {
+                    WidgetName = "MoneyMakingEffectWidget",
+                    Business = "GetLimitUpperCount"
+                }, ex);
+                return;
+            }
             if(updateData!=null&& updateData.data.Count > 0)
             {
                 double rise = 0;
