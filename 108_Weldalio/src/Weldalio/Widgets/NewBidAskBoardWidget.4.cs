@@ -453,9 +453,9 @@ namespace Weldalio.Widgets
                                 {
                                     await Dispatcher.BeginInvoke(new Action(() =>
                                     {
-                                        HorizonAsk.HorizonMode = HorizonStatusExtensions.HorizonMode.Limit;
-                                        HorizonAsk.Visibility = Visibility.Collapsed;
-                                        HorizonTurnoverrateAsk.Visibility = Visibility.Collapsed;
+                                        HorizonBid.HorizonMode = HorizonStatusExtensions.HorizonMode.Limit;
+                                        HorizonBid.Visibility = Visibility.Collapsed;
+                                        HorizonTurnoverrateBid.Visibility = Visibility.Collapsed;
                                     }));
                                 }
                                 is_in_trade = false;
