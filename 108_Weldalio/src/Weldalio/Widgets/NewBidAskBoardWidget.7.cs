@@ -193,7 +193,9 @@ public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInt
         }
         else if (data.ContainsKey(QuoteFields.stop_brand))
         {
-            data[QuoteFields.stop_brand] = response.find_data_by_security_and_field(this.Security, QuoteFields.stop_brand);
+            var value = data[QuoteFields.stop_brand].ValueAsString();
+            if (value.Length >= 2) value = value.Substring(0, 2);
+            base.Dispatcher.Invoke(new Action(() => StopBrandStr = value));
         }
     }
 
