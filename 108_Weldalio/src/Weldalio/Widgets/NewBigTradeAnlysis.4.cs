@@ -498,6 +498,7 @@ namespace Weldalio.Widgets
             double last_indx = -1;
             int last_volclass = -1;
             double last_datetime = -1;
+            double last_price = -1;
             trade_on_upper_limit = 0;
             trade_on_lowwer_limit = 0;
             big_trade_on_upper_limit = 0;
@@ -521,6 +522,7 @@ namespace Weldalio.Widgets
                         last_indx = index_new;
                         last_volclass = volclass;
                         last_datetime = datetime;
+                        last_price = BuyPrice;
                         list_temp.Add(new data_struct(BuyPrice, vol, volclass, datetime));
                         // newest_datetime only ever grows; it sets the right end of the slider.
                         if (datetime > newest_datetime)
@@ -536,6 +538,10 @@ namespace Weldalio.Widgets
                         {
                             trade_on_lowwer_limit += vol_new;
 
+                        }
+                        if (dic_index_to_price_volume.Count == 1)
+                        {
+                            list_all_trade_data.Add(new per_trade_data_struct(last_money, BuyPrice, last_vol, last_volclass, last_datetime, list_temp));
                         }
                     }
                     else
@@ -563,7 +569,7 @@ namespace Weldalio.Widgets
                         {
                             // Closing a trade stores the totals gathered so far together with the
                             // tick list, then a new list starts with the current tick.
-                            list_all_trade_data.Add(new per_trade_data_struct(last_money, BuyPrice, last_vol, last_volclass, last_datetime, list_temp));
+                            list_all_trade_data.Add(new per_trade_data_struct(last_money, last_price, last_vol, last_volclass, last_datetime, list_temp));
                             last_money = vol_new;
                             last_vol = vol;
                             list_temp = new List<data_struct>();
@@ -581,6 +587,7 @@ namespace Weldalio.Widgets
                         last_indx = index_new;
                         last_volclass = volclass;
                         last_datetime = datetime;
+                        last_price = BuyPrice;
 
                         if (datetime > newest_datetime)
                         {
@@ -593,14 +600,6 @@ namespace Weldalio.Widgets
                         {
                             // 添加最后一个
                             list_all_trade_data.Add(new per_trade_data_struct(last_money, BuyPrice, last_vol, last_volclass, last_datetime, list_temp));
-                            if (BuyPrice == _uplimit_price)
-                            {
-                                trade_on_upper_limit += vol_new;
-                            }
-                            else if (BuyPrice == _lowerlimit_price)
-                            {
-                                trade_on_lowwer_limit += vol_new;
-                            }
                         }
                     }
 
