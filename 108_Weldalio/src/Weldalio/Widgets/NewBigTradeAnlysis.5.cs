@@ -101,9 +101,9 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        // The flushed order takes real_price of the current item, which already
-                        // belongs to the next run, not the last price of the run being closed.
-                        dic_price_volume_money.Add(new per_trade_data_struct(temp_money, real_price, temp_vol, temp_type, temp_date, list_money));
+                        // The flushed order takes the price of the last item of the run being
+                        // closed, not real_price of the current item, which belongs to the next run.
+                        dic_price_volume_money.Add(new per_trade_data_struct(temp_money, list_money[list_money.Count - 1].price, temp_vol, temp_type, temp_date, list_money));
                         temp_money = money;
                         temp_vol = vol;
                         list_money = new List<data_struct>();
@@ -178,8 +178,8 @@ namespace Weldalio.Widgets
                 {
                     if (time.Hour < slider.right_value.Hour || (time.Hour == slider.right_value.Hour && time.Minute <= slider.right_value.Minute))
                     {
-                        // The band bounds overlap at 100,000, 300,000 and 1,000,000, so an order
-                        // of exactly one of those amounts is counted in two bands. volclass 1
+                        // Each band includes its upper bound (100,000, 300,000 and 1,000,000), so
+                        // an order is counted in exactly one band. volclass 1
                         // subtracts (sell) and every other value adds (buy).
                         if (dic_item.money <= 100000)
                         {
@@ -195,7 +195,7 @@ namespace Weldalio.Widgets
                                 total_0_10 += dic_item.money;
                             }
                         }
-                        if (dic_item.money >= 100000 && dic_item.money <= 300000)
+                        if (dic_item.money > 100000 && dic_item.money <= 300000)
                         {
                             if (dic_item.volclass == 1)
                             {
@@ -206,7 +206,7 @@ namespace Weldalio.Widgets
                                 total_10_30 += dic_item.money;
                             }
                         }
-                        if (dic_item.money >= 300000 && dic_item.money <= 1000000)
+                        if (dic_item.money > 300000 && dic_item.money <= 1000000)
                         {
                             if (dic_item.volclass == 1)
                             {
@@ -217,7 +217,7 @@ namespace Weldalio.Widgets
                                 total_30_100 += dic_item.money;
                             }
                         }
-                        if (dic_item.money >= 1000000)
+                        if (dic_item.money > 1000000)
                         {
                             if (dic_item.volclass == 1)
                             {
@@ -782,19 +782,23 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// async void: each keystroke starts its own request, and replies fill the list in the
-        /// order they arrive, so a slower earlier reply can overwrite a newer one.
+        /// async void: each keystroke starts its own request; a reply whose query no longer
+        /// matches the text box is dropped, so a slower earlier reply cannot overwrite a newer one.
         /// </summary>
         private async void query_and_fill_options(string query_key)
         {
             CodeListReplyData reply = new CodeListReplyData(await DataCenter.RequestQuerySecuritiesV2(query_key.GetSimplifiedStr(),"",null));
+            if (main_textbox.Text != query_key)
+            {
+                return;
+            }
             fill_options_from_code_list_items(reply, query_key);
         }
         private void btn_cal_click()
         {
             // Raising Button.ClickEvent directly runs the calculate button's click handlers as if
             // it had been clicked.
-            MouseButtonEventArgs raise_cal_btn_args = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left) { RoutedEvent = Button.ClickEvent };
+            RoutedEventArgs raise_cal_btn_args = new RoutedEventArgs(Button.ClickEvent);
             btn_cal.RaiseEvent(raise_cal_btn_args);
         }
         private void fill_options_from_code_list_items(CodeListReplyData reply, string query_key)
