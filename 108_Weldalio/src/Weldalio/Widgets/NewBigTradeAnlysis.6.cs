@@ -276,7 +276,7 @@ namespace Weldalio.Widgets
                             run.Text = str_utf8text;
                             try
                             {
-                                if(str_url.IndexOf("http://") >= 0)
+                                if(str_url.IndexOf("http://") >= 0 || str_url.IndexOf("https://") >= 0)
                                     hyper_link.NavigateUri = new Uri(str_url);
                                 else
                                     hyper_link.NavigateUri = new Uri("http://" + str_url);
@@ -665,8 +665,6 @@ namespace Weldalio.Widgets
             last_security = security;
 
             last_datetime = picker.SelectedDate.Value;
-            last_limit_start = limit_start;
-            last_limit_end = limit_end;
             m_timer.Stop();
             m_timer.Start();
             m_timer_time_out.Start();
@@ -717,6 +715,8 @@ namespace Weldalio.Widgets
             {
                 Sdk.Apm.StatisticApmCenter.Instance.GenerateWidgetApmInfo(new Sdk.Apm.WidgetStatisticInfo() { WidgetName = "NewBigTradeAnlysis", Business = "NewBigTradeAnlysis" }, ex);
             }
+            last_limit_start = limit_start;
+            last_limit_end = limit_end;
             StartDoRequest();
         }
 
