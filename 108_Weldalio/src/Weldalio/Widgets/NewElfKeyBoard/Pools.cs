@@ -407,6 +407,7 @@ namespace Weldalio.Widgets.NewElfKeyBoard
         {
             Dictionary<string, List<string>> dictionary = new Dictionary<string, List<string>>();
             Dictionary<Security, Security> result_dictionary = new Dictionary<Security, Security>();
+            Dictionary<Security, string> key_market = new Dictionary<Security, string>();
             foreach(var item in list)
             {
                 // Each value is "market:code"; a value with no colon uses the whole string as both
@@ -421,22 +422,24 @@ namespace Weldalio.Widgets.NewElfKeyBoard
                 dictionary[marketId].Add(Code);
                 // Placeholder target holds only the code until the real security is looked up
                 // below.
-                result_dictionary[new Security(keymarket.ToString(), item.Key.ToString())] = new Security("null", Code);
+                var result_key = new Security(keymarket.ToString(), item.Key.ToString());
+                result_dictionary[result_key] = new Security("null", Code);
+                key_market[result_key] = marketId;
             }
-            List<Security> item_list = new List<Security>();
+            Dictionary<string, List<Security>> item_list = new Dictionary<string, List<Security>>();
             foreach(var item in dictionary.Keys)
             {
                 if (dictionary[item].Count > 0)
                 {
                     // Market ids must parse as UInt16 or Convert throws.
-                    item_list.AddRange(await SecuritiesExtention.GetSecuritiesByParentMarketID(Convert.ToUInt16(item), dictionary[item], ""));
+                    item_list[item] = (await SecuritiesExtention.GetSecuritiesByParentMarketID(Convert.ToUInt16(item), dictionary[item], "")).ToList();
                 }
             }
-            // Replaces each placeholder with the first looked-up security whose code matches, or
-            // null if none matches; codes shared across markets take the first hit.
+            // Replaces each placeholder with the first security looked up in its own market whose
+            // code matches, or null if none matches.
             for(int i=0;i<result_dictionary.Count;i++)
             {
-                var letlist = item_list.FirstOrDefault(it => it.Code.ToString().Equals(result_dictionary.Values.ElementAt(i).Code.ToString()));
+                var letlist = item_list[key_market[result_dictionary.Keys.ElementAt(i)]].FirstOrDefault(it => it.Code.ToString().Equals(result_dictionary.Values.ElementAt(i).Code.ToString()));
                 result_dictionary[result_dictionary.Keys.ElementAt(i)] = letlist;
             }
             return result_dictionary;
