@@ -27,8 +27,8 @@ namespace Weldalio.Widgets.NewElfKeyBoard.StockPool
                 DisPlayNames = PoolDisplayType
             };
             var strdata = string.Empty;
-            // The key is placed in the query string without escaping.
-            strdata = await Globals.HttpGetStringAsync($"http://ai.search.example/transfer/index/index?app=18&q={key}&source=2");            
+            // The key is escaped before it is placed in the query string.
+            strdata = await Globals.HttpGetStringAsync($"http://ai.search.example/transfer/index/index?app=18&q={Uri.EscapeDataString(key)}&source=2");            
             try
             {
                 if (string.IsNullOrEmpty(strdata))
