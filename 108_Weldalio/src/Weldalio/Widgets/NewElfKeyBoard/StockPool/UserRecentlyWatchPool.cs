@@ -50,7 +50,7 @@ namespace Weldalio.Widgets.NewElfKeyBoard.StockPool
             Sdk.DataModel model = XmlManagerObject.Instance.userconfig.dataModelCollection.UserHistory?.FirstOrDefault((it) => it.Code == dataModel.Code && it.Market == dataModel.Market);
             if (model == null)
             {
-                // Below the cap new entries go at the end; at the cap the last entry is dropped
+                // Below the cap new entries go at the end; at the cap the oldest entry by SearchTime is dropped
                 // and the new one goes first, so list order is not by time. Queries sort by
                 // SearchTime instead.
                 if (XmlManagerObject.Instance.userconfig.dataModelCollection.UserHistory.Count < MaxCountLimmit)
@@ -59,8 +59,8 @@ namespace Weldalio.Widgets.NewElfKeyBoard.StockPool
                 }
                 else
                 {
-                    var last = XmlManagerObject.Instance.userconfig.dataModelCollection.UserHistory.Last();
-                    XmlManagerObject.Instance.userconfig.dataModelCollection.UserHistory.Remove(last);
+                    var oldest = XmlManagerObject.Instance.userconfig.dataModelCollection.UserHistory.OrderBy((it) => it.SearchTime).First();
+                    XmlManagerObject.Instance.userconfig.dataModelCollection.UserHistory.Remove(oldest);
                     XmlManagerObject.Instance.userconfig.dataModelCollection.UserHistory.Insert(0, dataModel);
                 }
             }
