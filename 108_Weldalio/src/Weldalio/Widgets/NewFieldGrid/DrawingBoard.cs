@@ -24,7 +24,8 @@ namespace Weldalio.Widgets.NewFieldGrid
     class DrawingBoard : Panel, INewThemeColorChangedInterface,IDrawingBoardSettable
     {
         #region 依赖属性
-        public static DependencyProperty GridCellFontSizeKeyProperty;
+        public static DependencyProperty GridCellFontSizeKeyProperty =
+            DependencyProperty.Register("GridCellFontSizeKey", typeof(string), typeof(DrawingBoard), new PropertyMetadata(null));
         #endregion
 
         #region 属性
