@@ -30,6 +30,7 @@ namespace Weldalio.Widgets.NewFieldGrid
             }
             if(items.All(item => item.value == null))
             {
+                using (var context = RenderOpen()) { };
                 return;
             }
             var context1 = RenderOpen();
