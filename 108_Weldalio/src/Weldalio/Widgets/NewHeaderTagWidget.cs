@@ -49,6 +49,8 @@ namespace Weldalio.Widgets
         private Widget CYBLabWidget;
         private Widget KCBLabWidget;
         private Widget SHLabWidget;
+        private Widget SHBondLabWidget;
+        private Widget SZBondLabWidget;
         private Widget BJLabWidget;
         private Widget SZLabWidget;
         private Widget KCB_CZC_OldLabWidget;
@@ -414,25 +416,24 @@ namespace Weldalio.Widgets
             {
                 if (SHBPopUp == null)
                 {
-                    SHBPopUp = CreateKorCPopUp("BidAskBoard.SHBOND", ref this.SHLabWidget);
+                    SHBPopUp = CreateKorCPopUp("BidAskBoard.SHBOND", ref this.SHBondLabWidget);
                 }
 
-                if ((SHLabWidget as Context.ISecuritySettable).Security != Security)
+                if ((SHBondLabWidget as Context.ISecuritySettable).Security != Security)
                 {
-                    (SHLabWidget as Context.ISecuritySettable).Security = Security;
+                    (SHBondLabWidget as Context.ISecuritySettable).Security = Security;
                 }
                 ShowPopup(SHLab, SHBPopUp, PlacementMode.Bottom);
             }
             else
             {
-                // Bond securities and the exchange-only fallback share SHBPopUp. Whichever is
-                // built first is reused for the other case afterwards.
-                if (SHBPopUp == null)
+                // The exchange-only fallback has its own popup, built once and reused afterwards.
+                if (SHEPopUp == null)
                 {
                     DockPanel panel = null;
-                    SHBPopUp = CreatePopUp("BidAskBoard.SHStockExchange", ref panel);
+                    SHEPopUp = CreatePopUp("BidAskBoard.SHStockExchange", ref panel);
                 }
-                ShowPopup(SHLab, SHBPopUp, PlacementMode.Bottom);
+                ShowPopup(SHLab, SHEPopUp, PlacementMode.Bottom);
             }
             WeldalioBratenor.Current.SendActionNew(25261, WeldalioBratenor.NoneKey, WeldalioBratenor.MouseHover, new string[] { "个股", "盘口.沪市" });
         }
@@ -498,18 +499,17 @@ namespace Weldalio.Widgets
             }
             else if (Security.Market.IsOneOf(Markets.ShenzhenBond))
             {
-                // Shenzhen bonds share SZAPopUp with A-shares, so the first one built, stock or
-                // bond, is shown for both.
-                if (SZAPopUp == null)
+                // Shenzhen bonds have their own popup and brief widget, separate from A-shares.
+                if (SZBondPopUp == null)
                 {
-                    SZAPopUp = CreateKorCPopUp("BidAskBoard.SZBOND", ref this.SZLabWidget);
+                    SZBondPopUp = CreateKorCPopUp("BidAskBoard.SZBOND", ref this.SZBondLabWidget);
                 }
 
-                if ((SZLabWidget as Context.ISecuritySettable).Security != Security)
+                if ((SZBondLabWidget as Context.ISecuritySettable).Security != Security)
                 {
-                    (SZLabWidget as Context.ISecuritySettable).Security = Security;
+                    (SZBondLabWidget as Context.ISecuritySettable).Security = Security;
                 }
-                ShowPopup(SZLab, SZAPopUp, PlacementMode.Bottom);
+                ShowPopup(SZLab, SZBondPopUp, PlacementMode.Bottom);
             }
             else
             {
@@ -819,12 +819,22 @@ namespace Weldalio.Widgets
             get;
             set;
         }
+        private BlurryUserControl SHEPopUp
+        {
+            get;
+            set;
+        }
         private BlurryUserControl SHBPopUp
         {
             get;
             set;
         }
         private BlurryUserControl SZAPopUp
+        {
+            get;
+            set;
+        }
+        private BlurryUserControl SZBondPopUp
         {
             get;
             set;
@@ -1229,13 +1239,14 @@ namespace Weldalio.Widgets
 
         private async void UpdateMoneyLabAsync()
         {
-            // Only the fund and bond branch sets MoneyLab.Visibility. Once it collapses the label,
-            // the other branches change its content but never make it visible again.
+            // The fund and bond branch may collapse MoneyLab; the other currency branches make it
+            // visible again.
             if (Security.Market.IsOneOf(Markets.ShenzhenStockA, Markets.ShanghaiStockA, Markets.ShanghaiRisk, Markets.QuitArrange, Markets.StockOff,
                                         Markets.ShenzhenStockB, Markets.ShanghaiStockB, Markets.ShenzhenCDR, Markets.ShanghaiCDR, Markets.USTM))
             {
                 MoneyLab.Content = new WeldalioIconConst("DrawingGroup.CNY");
                 MoneyLab.set_text_tooltip("BidAskBoard.CNYMoney");
+                MoneyLab.Visibility = Visibility.Visible;
             }
             else if (Security.Market.IsOneOf(Markets.ShanghaiFund, Markets.ShenzhenFund, Markets.ShanghaiBond, Markets.ShenzhenBond, Markets.USTD))
             {
@@ -1254,11 +1265,13 @@ namespace Weldalio.Widgets
             {
                 MoneyLab.Content = new WeldalioIconConst("DrawingGroup.USD");
                 MoneyLab.set_text_tooltip("BidAskBoard.USDMoney");
+                MoneyLab.Visibility = Visibility.Visible;
             }
             else if (Security.Market.IsOneOfHongkong())
             {
                 MoneyLab.Content = new WeldalioIconConst("DrawingGroup.HKD");
                 MoneyLab.set_text_tooltip("BidAskBoard.HKDMoney");
+                MoneyLab.Visibility = Visibility.Visible;
             }
 
             // Parent market ids 184 and 200 are checked against the delay list under id 168, so
