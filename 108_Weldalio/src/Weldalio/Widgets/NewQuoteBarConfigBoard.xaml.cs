@@ -583,6 +583,10 @@ namespace Weldalio.Widgets
                 }
                 var reply = new CodeListReplyData(
                     await DataCenter.RequestQuerySecuritiesV2(Languages.GetSimplifiedStr(text)));
+                if (text != inputText.Text || isShowTip)
+                {
+                    return;
+                }
                 FillListBox(reply);
             }
             else
