@@ -157,7 +157,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                 int index = 0;
                 foreach (var sec in _dataProvider.DisplayedDataOrder)
                 {
-                    if (sec.Equals(security))
+                    if (sec != null && sec.Equals(security))
                     {
                         double top = headerHeight + Math.Round(_dataProvider.RowHeight * index);
                         dc.DrawRectangle(_selectedBrush, null, new Rect(DrawingArea.Left, top, DrawingArea.Width, borderLineSpace));
