@@ -257,9 +257,9 @@ namespace Weldalio.Widgets.NewSecurityGrid
                         // see maintained list
                         if (field.FieldID == QuoteFields.latest.FieldID)
                         {
-                            // Adds a handler every time the latest price updates;
-                            // ClearBindingEvent removes it only once per cell when the list
-                            // changes.
+                            // Keeps exactly one handler per cell; ClearBindingEvent removes it
+                            // when the list changes.
+                            _backgroundTimerEvent -= cellData.SecurityPaintGirdWidget_BackgroundTimerEvent;
                             _backgroundTimerEvent += cellData.SecurityPaintGirdWidget_BackgroundTimerEvent;
                         }
                         //format and color conversion
@@ -504,7 +504,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                 {
                     var repliedSecurity = (Security)itemRec[QuoteFields.full_code];
                     this.UpdateSecurityDataCache(repliedSecurity, itemRec);
-                    updated = this.UpdateGridCellData(repliedSecurity, itemRec);
+                    updated |= this.UpdateGridCellData(repliedSecurity, itemRec);
                 }
 
                 if (updated)
