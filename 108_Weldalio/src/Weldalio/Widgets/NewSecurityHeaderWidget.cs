@@ -219,25 +219,25 @@ namespace Weldalio.Widgets
                 }
 
             };
-            NewProtocol.SelfStock.SelfStockChanged += (object sender, SelfStockChangedEventArgs e) =>
-            {
-                // The tip is shown only when the watchlist membership of this security actually
-                // changed, which avoids repeated tips for unrelated watchlist edits.
-                if (Security.IsNullOrBad(_security) == false)
-                {
-                    var new_state = NewProtocol.SelfStock.Contains(_security);
-                    if (new_state == IsSelfStockState)
-                        return;
+        }
 
-                    IsSelfStockState = new_state;
-                    if (IsVisible && !this.IsShiledFunction(ShieldFunctionType.ShieldAddSelfBar))
-                    {
-                        var text_key = IsSelfStockState ? "Common.TipBox.AddedFavorite" : "Common.TipBox.DeletedFavorite";
-                        _addSelfPickStockMildTip = TipControlExtension.ShowDefaultTip(BtnSelfCode, DirectionType.Top, TipIconType.HighlightCheck, text_key);
-                    }
+        private void SelfStock_SelfStockChanged(object sender, SelfStockChangedEventArgs e)
+        {
+            // The tip is shown only when the watchlist membership of this security actually
+            // changed, which avoids repeated tips for unrelated watchlist edits.
+            if (Security.IsNullOrBad(_security) == false)
+            {
+                var new_state = NewProtocol.SelfStock.Contains(_security);
+                if (new_state == IsSelfStockState)
+                    return;
+
+                IsSelfStockState = new_state;
+                if (IsVisible && !this.IsShiledFunction(ShieldFunctionType.ShieldAddSelfBar))
+                {
+                    var text_key = IsSelfStockState ? "Common.TipBox.AddedFavorite" : "Common.TipBox.DeletedFavorite";
+                    _addSelfPickStockMildTip = TipControlExtension.ShowDefaultTip(BtnSelfCode, DirectionType.Top, TipIconType.HighlightCheck, text_key);
                 }
-            };
-            PositionManager.PositionChanged += OnPositionChanged;
+            }
         }
 
         private List<QuoteField> StaticListFields = new List<QuoteField>() { QuoteFields.security_name, QuoteFields.full_code, QuoteFields.latest, QuoteFields.prev_close, QuoteFields.sign, QuoteFields.stop_brand };
@@ -268,11 +268,22 @@ namespace Weldalio.Widgets
         public override void SubscribeWhenVisible()
         {
             AggregatorInstance.EventAggregator.Subscribe<ListSettingEvent>(ListConfigChanged);
+            NewProtocol.SelfStock.SelfStockChanged -= SelfStock_SelfStockChanged;
+            NewProtocol.SelfStock.SelfStockChanged += SelfStock_SelfStockChanged;
+            PositionManager.PositionChanged -= OnPositionChanged;
+            PositionManager.PositionChanged += OnPositionChanged;
+            if (Security.IsNullOrBad(_security) == false)
+            {
+                IsSelfStockState = NewProtocol.SelfStock.Contains(_security);
+            }
+            UpdateNote();
         }
 
         public override void UnSubscribeWhenDisvisible()
         {
             AggregatorInstance.EventAggregator.Unsubscribe<ListSettingEvent>(ListConfigChanged);
+            NewProtocol.SelfStock.SelfStockChanged -= SelfStock_SelfStockChanged;
+            PositionManager.PositionChanged -= OnPositionChanged;
         }
 
         private void ListConfigChanged(ListSettingEvent argEvent)
@@ -947,8 +958,7 @@ namespace Weldalio.Widgets
                 #region 盘中闪黄闪红
                 // The underline for limit-up or limit-down needs the limit prices, so a second
                 // realtime request is made for upperlim and lowerlim. If that reply has no data
-                // for the security, the whole update stops and the price, change and status are
-                // not redrawn for this call.
+                // for the security, no underline is drawn for this call.
                 if(this.IsShiledFunction(ShieldFunctionType.ShieldFontBlink)==false &&
                 (Security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA,Markets.ShanghaiRisk, Markets.StockOff, Markets.QuitArrange)))
                 {
@@ -965,7 +975,7 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        return;
+                        IsLimitUpOrLimitDown = false;
                     }
                 }
                 else
@@ -1056,10 +1066,9 @@ namespace Weldalio.Widgets
                         }
                     }
                 }
-                else if (this.Security.Market.IsOneOf(Markets.USTM))
+                else if (this.Security.Market.IsOneOf(Markets.USTM) && dic.ContainsKey(QuoteFields.TPBZ))
                 {
-                    // This branch indexes TPBZ directly, with no ContainsKey check. DoRequest only
-                    // adds TPBZ to the requested fields for this market.
+                    // DoRequest only adds TPBZ to the requested fields for this market.
                     string tpbzStr = dic[QuoteFields.TPBZ].ValueAsString();
                     text = Helpers.GetTPBZText(tpbzStr).GetCurrentLanguageText();
                 }
