@@ -388,8 +388,8 @@ namespace Weldalio.Widgets {
         /// </summary>
         void ConfigBoardSaveButton(IEnumerable<QuoteBarDataModel> model) {
             var modelList = model.ToList();
-            // This is the manager's own list, not a copy. The end checks below reread its Count
-            // after every add or remove.
+            // quoteBars returns a new list on each read, so adding or removing a bar leaves this
+            // list and its Count unchanged.
             var oldQuoteBars = quoteBarManager.quoteBars;
 
             bool newListEnd = false;
@@ -655,7 +655,7 @@ namespace Weldalio.Widgets {
         /// and updates the text on the UI thread.
         /// </summary>
         void _timer_elapsed(object sender, EventArgs e) {
-            if (AdsTextBlock.Visibility == Visibility.Visible) {
+            if (this.Dispatcher.Invoke(() => AdsTextBlock.Visibility) == Visibility.Visible) {
                 if (m_ad_info_arrary == null || m_ad_info_arrary.Count <= 0 || m_ad_info_arrary[0] == null) {
                     return;
                 }
