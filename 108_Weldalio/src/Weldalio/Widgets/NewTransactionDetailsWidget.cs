@@ -26,6 +26,7 @@ namespace Weldalio.Widgets
         private DispatcherOperation UpdateUIChangedDispatcherOperation;
         private DispatcherOperation UpdateUIPushChangedDispatcherOperation;
         object checkpush = new object();
+        int pendingPushCount = 0;
         Security _security = Security.BadSecurity;
         bool isDetailRequesting;
         double preClose = double.NaN;
@@ -78,17 +79,27 @@ namespace Weldalio.Widgets
                 }
             };
 
-            // Same coalescing as above for pushes. The count passed to a dropped notification is
-            // lost, and only the first queued count is applied.
+            // Same coalescing as above for pushes. Counts from coalesced notifications are
+            // summed and applied together.
             cache.UpdateUIPushChanged += (count) =>
             {
+                lock (checkpush)
+                {
+                    this.pendingPushCount += count;
+                }
                 if (this.UpdateUIPushChangedDispatcherOperation == null)
                 {
                     this.UpdateUIPushChangedDispatcherOperation = this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         try
                         {
-                            this.UpdatePushValueUI(count);
+                            int total;
+                            lock (checkpush)
+                            {
+                                total = this.pendingPushCount;
+                                this.pendingPushCount = 0;
+                            }
+                            this.UpdatePushValueUI(total);
                         }
                         catch (Exception)
                         {
@@ -313,6 +324,7 @@ namespace Weldalio.Widgets
             }
             set
             {
+                _curtime = value;
                 // Setting the time loads the previous close for that date from SuperTradeCache. A
                 // NaN result keeps the current preClose.
                 var value2 = SuperTradeCache.instance.GetData(this._security, value.ToString("yyyyMMdd"), QuoteFields.prev_close);
@@ -392,7 +404,16 @@ namespace Weldalio.Widgets
                 if (get_next_request_params() != null)
                 {
                     set_next_request_params(null);
-                    this.Dispatcher.Invoke(() => SetCurTime(CurTime, Curprice, CurVolume, CurTimesCount));
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        long time;
+                        lock (_Sync)
+                        {
+                            time = CurTime;
+                            CurTime = 0;
+                        }
+                        SetCurTime(time, Curprice, CurVolume, CurTimesCount);
+                    });
                 }
             });
         }
