@@ -27,11 +27,12 @@ namespace Weldalio.Widgets
             {
                 // The handler is attached only when a main window exists at construction time, so
                 // a widget built earlier never hooks the close event.
+                mainWindow.Closed -= Window_Closed;
                 mainWindow.Closed += Window_Closed;
             }
         }
 
-        private void Window_Closed(object sender, EventArgs e)
+        private static void Window_Closed(object sender, EventArgs e)
         {
             // Disposes the shared status board on main-window close, so no widget may use
             // StatusBoardInstance after this point.
