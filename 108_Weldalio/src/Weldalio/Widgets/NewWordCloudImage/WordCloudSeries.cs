@@ -120,6 +120,7 @@ namespace Weldalio.Widgets.NewWordCloudImage
                         {
                             break;
                         }
+                        font.Dispose();
                         max -= step;
                     } while (max > 0);
                     // 绘制文字
@@ -131,7 +132,11 @@ namespace Weldalio.Widgets.NewWordCloudImage
                     // is irrelevant to what the user sees.
                     var color = Theme.SolidColorBrushes[BrushKeys.Transparent].Color;
 
-                    graphics.DrawString(items[i].Tag, font, new SolidBrush(System.Drawing.Color.FromArgb(color.R, color.G, color.B)), possibleAreaLocation.X, possibleAreaLocation.Y, stringFormat);
+                    using (var gdiBrush = new SolidBrush(System.Drawing.Color.FromArgb(color.R, color.G, color.B)))
+                    {
+                        graphics.DrawString(items[i].Tag, font, gdiBrush, possibleAreaLocation.X, possibleAreaLocation.Y, stringFormat);
+                    }
+                    font.Dispose();
 
                     context.DrawText(text, new System.Windows.Point(possibleAreaLocation.X, possibleAreaLocation.Y));
                     // The occupancy table is refreshed from the tag's top-left onward so the next
