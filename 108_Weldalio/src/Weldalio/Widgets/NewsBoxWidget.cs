@@ -73,7 +73,7 @@ namespace Weldalio.Widgets
             // ResizeNewBox would overwrite their config with the market table.
             if (IsHkNewsBoxs)
             {
-                await UpdateNews(Security.BadSecurity, false);
+                await UpdateNews(_security, false);
             }
             else
             {
@@ -96,7 +96,14 @@ namespace Weldalio.Widgets
                 }
                 if (!Security.IsNullOrBad(_security))
                 {
-                    ResizeNewBox();
+                    if (IsHkNewsBoxs)
+                    {
+                        _ = UpdateNews(_security, false);
+                    }
+                    else
+                    {
+                        ResizeNewBox();
+                    }
                 }
             }
         }
@@ -197,6 +204,10 @@ namespace Weldalio.Widgets
                 {
                     containerGrid.Children.Remove(containers[1]);
                 }
+                else if (containers.Count == 2 && !containerGrid.Children.Contains(containers[1]))
+                {
+                    containerGrid.Children.Add(containers[1]);
+                }
                 // The loop stops at the shorter of the config list and the container list.
                 // Resetting the offset, the request flag and the last request time makes the next
                 // load start from the first page for the new configuration.
@@ -261,7 +272,7 @@ namespace Weldalio.Widgets
             }
             // Option and OTC fund securities need their main-market stock names loaded before the
             // news request.
-            if (security.Market.IsOption() || _security.IsOtcFund())
+            if (security.Market.IsOption() || security.IsOtcFund())
             {
                 await StockNameRequestManager.instance.RequestStockName(
                     StockNameRequestManager.instance.GetMainMarket(security));
@@ -362,6 +373,10 @@ namespace Weldalio.Widgets
             }
 
             var reqData = await RequestNewsDataAsync(Security, container.configItem.type, NewsRequestType.More, reqOffset);
+            if (reqData == null || reqData.listData == null)
+            {
+                return;
+            }
 
             if (string.IsNullOrEmpty(reqData.offset))
             {
@@ -676,13 +691,13 @@ namespace Weldalio.Widgets
         };
         static readonly List<InfoType> commonInfoTypes = new List<InfoType>() { InfoType.NewsCN, InfoType.ResearchReportCN, InfoType.AnnouncementCN, InfoType.HkNews, InfoType.HkAnnouncement, InfoType.HkResearchReport, InfoType.HkEvent };
         /// <summary>
-        /// When a deferred request is pending on a visible, loaded panel, the layout is rebuilt.
-        /// Otherwise the current security is reloaded without waiting, and UpdateNews still checks
-        /// visibility itself.
+        /// When a deferred request is pending on a visible, loaded panel, the layout is rebuilt,
+        /// except for boxes set up through SetInfoTypes. Otherwise the current security is
+        /// reloaded without waiting, and UpdateNews still checks visibility itself.
         /// </summary>
         public override void StartDataFeed()
         {
-            if (IsVisible && IsLoaded && isNeedRequest)
+            if (IsVisible && IsLoaded && isNeedRequest && !IsHkNewsBoxs)
             {
                 ResizeNewBox();
             }
