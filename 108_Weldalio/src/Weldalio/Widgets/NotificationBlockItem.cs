@@ -27,7 +27,7 @@ namespace Weldalio.Widgets
 
         /// <summary>
         /// Setting this also loads the type icon. An Img entry is drawn from a drawing key. Any
-        /// other entry is used as a relative file path, and only if that file exists. If there is
+        /// other entry is used as a file path, and only if that file exists. If there is
         /// no entry or the file is missing, the icon stays empty. The margin is applied in every
         /// case.
         /// </summary>
@@ -46,7 +46,7 @@ namespace Weldalio.Widgets
                     }
                     else if(System.IO.File.Exists(notificationTypeItem.IconValue))
                     {
-                        TypeImg.Source=new System.Windows.Media.Imaging.BitmapImage(new Uri(notificationTypeItem.IconValue, System.UriKind.Relative));
+                        TypeImg.Source=new System.Windows.Media.Imaging.BitmapImage(new Uri(System.IO.Path.GetFullPath(notificationTypeItem.IconValue), System.UriKind.Absolute));
                     }
                 }
                 this.TypeImg.Margin = new Thickness(0, 5, 5, 0);
