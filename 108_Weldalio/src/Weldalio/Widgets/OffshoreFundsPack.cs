@@ -131,13 +131,13 @@ namespace Weldalio.Widgets
                         if (str_date.Length == 8)
                         {
 
-                            // ParseExact throws on a malformed date. The catch below swallows
+                            // ParseExact throws on a malformed date. The catch below logs
                             // that, so no timer is started and the chart stays empty until the
                             // next StartDataFeed.
                             DateTime dateTime = DateTime.ParseExact(str_date, "yyyyMMdd", System.Globalization.CultureInfo.CurrentCulture);
                             str_trade_date = dateTime.ToString("yyyyMMdd");
                             request_trade_date = DateTime.Today;
-                            // Returning here skips the empty catch path. If the reply has no
+                            // Returning here skips the catch path. If the reply has no
                             // result marker, the method ends without requesting data or starting a
                             // timer.
                             request_data(str_trade_date);
@@ -145,9 +145,9 @@ namespace Weldalio.Widgets
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    Logger.Info(ex.Message + " - " + ex.StackTrace, true);
                 }
             }
             else
@@ -175,6 +175,7 @@ namespace Weldalio.Widgets
             }
             catch (Exception e)
             {
+                Logger.Info(e.Message + " - " + e.StackTrace, true);
                 return;
             }
         }
@@ -239,6 +240,8 @@ namespace Weldalio.Widgets
             double data_hgt_avg_min = 0;
             // Both lists and series are replaced only when the payload mentions "sgt". Otherwise
             // the previous points are kept, and the axes are still reset below.
+            lock (lock_obj)
+            {
             if (!string.IsNullOrEmpty(str_data) && str_data.IndexOf("sgt") >= 0)
             {
                 trend_series_data = new polyline_series_data();
@@ -314,6 +317,15 @@ namespace Weldalio.Widgets
                 }
 
             }
+            else
+            {
+                foreach (var point in trend_series_data.points.Concat(fall_series_data.points))
+                {
+                    data_hgt_avg_max = Math.Max(data_hgt_avg_max, point.value);
+                    data_hgt_avg_min = Math.Min(data_hgt_avg_min, point.value);
+                }
+            }
+            }
       
             // The axis spans two sessions today: 09:10 to 11:30 and 13:00 to 15:00.
             var str_date = DateTime.Today.ToString("yyyyMMdd");
@@ -364,10 +376,13 @@ namespace Weldalio.Widgets
             // its last curves.
             if (!parent_chart_navi.IsVisible)
             {
+                lock (lock_obj)
+                {
                 trend_series_data.points.Clear();
                 fall_series_data.points.Clear();
                 list_hgt_time_value.Clear();
                 list_sgt_time_value.Clear();
+                }
             }
 
         }
