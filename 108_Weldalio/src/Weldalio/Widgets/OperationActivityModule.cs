@@ -178,9 +178,10 @@ namespace Weldalio.Widgets
             set
             {
                 // Null or bad securities are ignored, so the last good security stays on the
-                // builder; _security itself is never assigned.
+                // builder and in _security.
                 if (Security.IsNullOrBad(value))
                     return;
+                _security = value;
                 superTrans.security = value;
             }
         }
