@@ -269,10 +269,17 @@ namespace Weldalio.Widgets
             PushStop();
             //订阅行情
             List<QuoteField> quoteFields = new List<QuoteField> { QuoteFields.latest };
-            foreach (var job in await DataCenterWrap.SubscribeRealtimeV2(_optionSecurityList, quoteFields))
+            try
             {
-                job.Pushed += OnDataPushed;
-                _pushJobList.Add(job);
+                foreach (var job in await DataCenterWrap.SubscribeRealtimeV2(_optionSecurityList, quoteFields))
+                {
+                    job.Pushed += OnDataPushed;
+                    _pushJobList.Add(job);
+                }
+            }
+            catch (Exception ex)
+            {
+                APMLogger.AddQuoteExceptionAndLocal(ex, nameof(OptionCalculateCtl) + ".DoSubscribe");
             }
         }
 
