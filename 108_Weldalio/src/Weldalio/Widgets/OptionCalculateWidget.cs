@@ -27,6 +27,8 @@ public class OptionCalculateWidget : Widget, IOptionStrategySecuritiesSettable, 
 
 	private List<Security> _securities = new List<Security>();
 
+	private int _fetchVersion;
+
 	public OptionStrategy CurOptionStrategy
 	{
 		get
@@ -86,12 +88,17 @@ public class OptionCalculateWidget : Widget, IOptionStrategySecuritiesSettable, 
 	{
 		// Legs are fetched only for a strategy security or a one-leg strategy; otherwise the
 		// current SelectModelList is passed through unchanged.
+		int version = ++_fetchVersion;
 		if (_security.Market == Markets.OptionStrategy || CurOptionStrategy.LegCount == 1)
 		{
-			SelectModelList = await OptionCommon.GetOptionStrategyModelsAsync(_security, CurOptionStrategy);
+			List<OptionStrategySelectModel> models = await OptionCommon.GetOptionStrategyModelsAsync(_security, CurOptionStrategy);
+			if (version != _fetchVersion)
+			{
+				return;
+			}
+			SelectModelList = models;
 		}
-		// Runs after the await, so a slow fetch can apply results for a security replaced in the
-		// meantime.
+		// Runs after the await; a fetch superseded by a later call returns before reaching here.
 		_optionCalculateCtl.ChangeOptionStrategy(CurOptionStrategy, SelectModelList);
 	}
 
