@@ -331,7 +331,7 @@ namespace Weldalio.Widgets
             // width is then shared out equally. At ActualWidth 402, 400 / 125 gives 3 cells of 133
             // pixels each.
             int visibleNumber = (int)(leftWidth / DOCKPANELWIDTH);
-            int dockPanelWidth = (int)(leftWidth / visibleNumber);
+            int dockPanelWidth = (int)(leftWidth / Math.Max(visibleNumber, 1));
             foreach (var item in ItemsCollection)
             {
                 item.SetDockPanelWidth(dockPanelWidth);
@@ -438,6 +438,11 @@ namespace Weldalio.Widgets
         /// </summary>
         private async void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.InvokeAsync(() => Timer_Elapsed(sender, e));
+                return;
+            }
             Dictionary<Field, string> replyInfo = new Dictionary<Field, string>();//推送数据
             // Snapshots the security list before the awaits. If the selection changes while a
             // request is in flight, the stale reply is dropped rather than written over the new
@@ -459,8 +464,8 @@ namespace Weldalio.Widgets
             UpdateSecurityDataCache(replyData.data);
             OptionStrategySecurityHelper.CaculateListGroupSecurityData(SelectModelList, operates, _commonCalFields, replyData.data, ref data);
             HandleRealTimeData(data, replyInfo, false, out raiseFallBrushKey);
-            // The Timers.Timer fires on a pool thread, so item updates must be marshalled to the
-            // dispatcher. Invoke blocks this handler until the update has run.
+            // The Timers.Timer fires on a pool thread, so the handler re-runs itself on the
+            // dispatcher. Invoke here therefore runs the update inline.
             Dispatcher.Invoke(() =>
             {
                 if (!_securities.SequenceEqual(tempList))
@@ -610,9 +615,9 @@ namespace Weldalio.Widgets
         {
             foreach (var item in ItemsCollection)
             {
-                if (item.Text == itemName)
+                if (item.Text == Theme.Languages.GetCurrentLanguageText(itemName, false))
                 {
-                    if(item.Text =="剩余时间")
+                    if(itemName =="剩余时间")
                     {
                         item.Number = text + "天";
                     }
