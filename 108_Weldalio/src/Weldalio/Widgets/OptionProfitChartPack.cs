@@ -401,17 +401,17 @@ namespace Weldalio.Widgets
                 // changes and strategy changes therefore collapse into a single fetch and redraw.
                 // Only the latest call gets past the delay.
                 _cancellationToken.Cancel();
-                _cancellationToken = new CancellationTokenSource();
+                var tokenSource = new CancellationTokenSource();
+                _cancellationToken = tokenSource;
                 try
                 {
-                    await Task.Delay(300, _cancellationToken.Token);
+                    await Task.Delay(300, tokenSource.Token);
                 }
                 catch (OperationCanceledException)
                 {
-                    // This checks the field, which by now may hold a newer source. A call that was
-                    // cancelled returns only if the newest source is also cancelled. Otherwise it
-                    // carries on.
-                    if (_cancellationToken.IsCancellationRequested)
+                    // This checks the source created by this call, so a call that was cancelled
+                    // returns.
+                    if (tokenSource.IsCancellationRequested)
                     {
                         return;
                     }
@@ -735,13 +735,13 @@ namespace Weldalio.Widgets
                 else
                 {
                     var varietyCode = new Code_F(await FutureHelper.GetQuamevikOrderCode(model.OptionSecurity)).GetVarietyCode();
+                    varietyInfo = null;
                     if (VarietyManager.VarietyInfos.ContainsKey(varietyCode))
                     {
                         varietyInfo = VarietyManager.VarietyInfos[varietyCode];
                     }
 
-                    // varietyInfo is carried over between iterations. A later leg whose variety is
-                    // not found can still pass here with the previous leg's info.
+                    // A leg whose variety is not found stops here.
                     if (varietyInfo == null)
                     {
                         return false;
@@ -879,8 +879,8 @@ namespace Weldalio.Widgets
                         double stockProfit = GetTargetSecurityProfit(model, futurePrice, priceStep, tradeCount);
                         profit += stockProfit;
                     }
+                    i++;
                 }
-                i++;
             }
             
             return profit;
@@ -905,10 +905,8 @@ namespace Weldalio.Widgets
                 }
                 else
                 {
-                    // The price move times (sample step / own step) times step profit converts the
-                    // distance into money. With a mixed LCM, this multiplies by the ratio of the
-                    // sampling step to the leg's own tick.
-                    retProfit = (futurePrice - model.ExecutePrice) * (priceStep / model.PriceStep) * model.StepProfit - model.Rolty;
+                    // The price move times step profit converts the distance into money.
+                    retProfit = (futurePrice - model.ExecutePrice) * model.StepProfit - model.Rolty;
                 }
             }
             else if (model.IsBuy && !model.IsCall)
@@ -916,7 +914,7 @@ namespace Weldalio.Widgets
                 //买入看跌  一定是一条向下的曲线，收取权利金
                 if (futurePrice <= model.ExecutePrice)
                 {
-                    retProfit = (model.ExecutePrice - futurePrice) * (priceStep / model.PriceStep) * model.StepProfit - model.Rolty;
+                    retProfit = (model.ExecutePrice - futurePrice) * model.StepProfit - model.Rolty;
                 }
                 else
                 {
@@ -932,7 +930,7 @@ namespace Weldalio.Widgets
                 }
                 else
                 {
-                    retProfit = model.Rolty - (futurePrice - model.ExecutePrice) * (priceStep / model.PriceStep) * model.StepProfit;
+                    retProfit = model.Rolty - (futurePrice - model.ExecutePrice) * model.StepProfit;
                 }
 
             }
@@ -941,7 +939,7 @@ namespace Weldalio.Widgets
                 //卖出看跌一定是一条向上的曲线，需要交出权利金
                 if (futurePrice <= model.ExecutePrice)
                 {
-                    retProfit = model.Rolty - (model.ExecutePrice - futurePrice) * (priceStep / model.PriceStep) * model.StepProfit;
+                    retProfit = model.Rolty - (model.ExecutePrice - futurePrice) * model.StepProfit;
                 }
                 else
                 {
@@ -971,7 +969,7 @@ namespace Weldalio.Widgets
             SecurityDictionary.TryGetValue(QuoteFields.latest, out var latest))
             {
                 var lastPrice = latest.ValueAsDouble();
-                return (futurePrice - lastPrice) * (priceStep / model.PriceStep) * model.StepProfit * tradeCount;
+                return (futurePrice - lastPrice) * model.StepProfit * tradeCount;
             }
             return 0;
         }
@@ -1001,13 +999,12 @@ namespace Weldalio.Widgets
         /// <param name="data"></param>
         private void FindAllBalancePoints(Dictionary<double, double> data)
         {
-            // Only interior points and the last point are tested. Index 0 is skipped, so a zero
-            // exactly at the left edge is not reported.
+            // Every point is tested against the next one, and the last point is tested on its own.
             _balancePriceList.Clear();
             List<double> xList = new List<double>(data.Keys);
             xList.Sort();
             // 遍历 xList 寻找盈亏平衡点
-            for (int i = 1; i < xList.Count - 1; i++)
+            for (int i = 0; i < xList.Count - 1; i++)
             {
                 double currentX = xList[i];
                 double currentY = data[currentX];
