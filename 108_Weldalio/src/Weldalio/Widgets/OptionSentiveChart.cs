@@ -154,6 +154,8 @@ namespace Weldalio.Widgets
                 tarReps.Reset();
                 _targetSecurityFieldDic = tarSecurityreply.data;
                 UpdateModelFileld(optionSecurityreply.data, tarSecurityreply.data);
+                _senstiveDataCache.Clear();
+                _impliedVolatilityCache.Clear();
 
                 #region 一些计算
                 //X轴最大，最小值
@@ -262,6 +264,7 @@ namespace Weldalio.Widgets
                 }
                 );
                 //现价
+                _keyPointDic.Remove("现价");
                 foreach (var security in tempTarSecList)
                 {
                     // If any underlying has no quote, the method returns before the chart is
@@ -336,8 +339,8 @@ namespace Weldalio.Widgets
         private double GetOptionSenstiveFieldValue(double movePrice)
         {
             // Each leg's greek is collected in SelectModelList order, so the list lines up with
-            // the operators adapted from the strategy. A leg without a latest underlying price is
-            // skipped.
+            // the operators adapted from the strategy. A leg without a latest underlying price
+            // contributes NaN.
             List<object> securityFields = new List<object>();
             foreach (var model in this.SelectModelList)
             {
@@ -350,8 +353,10 @@ namespace Weldalio.Widgets
                         double targetSenstiveValue = CalcOptSenseField(model, movePrice, targetPrice);
 
                         securityFields.Add(targetSenstiveValue);
+                        continue;
                     }
                 }
+                securityFields.Add(double.NaN);
             }
             List<string> operates = CurOptionStrategy.GetOperates();
             List<string> targetOperates = OptionStrategySecurityHelper.GetAdapteOperates(SelectModelList, operates);
