@@ -58,7 +58,21 @@ namespace Weldalio.Widgets
 
         public override SeriesReplyData BadReplyData => this.MakeBadReplyData<MultiReplyData<DateTime>>();
 
-        public DateTime Datetime { get; set; }
+        private DateTime _datetime;
+
+        public DateTime Datetime
+        {
+            get { return _datetime; }
+            set
+            {
+                if (_datetime != value)
+                {
+                    _datetime = value;
+                    // A new date makes all cached previous-close and trend data stale.
+                    ClearPackCache();
+                }
+            }
+        }
 
         public List<OptionStrategySelectModel> SelectModelList
         {
@@ -199,9 +213,8 @@ namespace Weldalio.Widgets
             var pendingRequestSecList = new List<Security>();
             foreach (var sec in _securities)
             {
-                // Legs already cached are not fetched again. The cache is emptied only when
-                // SelectModelList is replaced, so changing Datetime alone keeps the old trend
-                // values.
+                // Legs already cached are not fetched again. The cache is emptied when
+                // SelectModelList is replaced or Datetime changes.
                 if (!_securityCacheDic.ContainsKey(sec))
                 {
                     pendingRequestSecList.Add(sec);
@@ -259,8 +272,8 @@ namespace Weldalio.Widgets
                 foreach (var sec in _securities)
                 {
                     // A leg with no value at this time is left out rather than set to zero. The
-                    // combined value at that time is then built from fewer legs than the operates
-                    // describe.
+                    // value list is then shorter than the operates, and the combined value at that
+                    // time is NaN.
                     if (_securityCacheDic.TryGetValue(sec, out var secCacheDic) &&
                         secCacheDic.TryGetValue(plotTime, out var latestValue))
                     {
