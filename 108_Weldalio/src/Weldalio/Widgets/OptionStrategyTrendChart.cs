@@ -425,7 +425,7 @@ namespace Weldalio.Widgets
 
                 // The legs share one time axis, so their trading hours must match. If they differ,
                 // the request is abandoned before any axis setup.
-                for (int i = 1; i < _securityList.Count - 1; i++)
+                for (int i = 1; i < _securityList.Count; i++)
                 {
                     var otherTrades = await TradeTimeServer.GetTradeTimeFromQuote(_securityList[i]);
                     if (!TradeTimeCollectionIsEqual(trades, otherTrades)) { return; }
@@ -696,7 +696,15 @@ namespace Weldalio.Widgets
                 // to NaN instead of requesting data.
                 if (selectModelList.Count == 0)
                 {
-                    _trendPack.DataCache.Data.Clear();
+                    _trendPack.DataCache.SyncRoot.EnterWriteLock();
+                    try
+                    {
+                        _trendPack.DataCache.Data.Clear();
+                    }
+                    finally
+                    {
+                        _trendPack.DataCache.SyncRoot.ExitWriteLock();
+                    }
                     ChartVisual.ClearMainContent();
 
                     (ChartTemplate as OptionStrategyTrendTemplate).SetLatestValue(double.NaN);
