@@ -100,7 +100,7 @@ public class OptionStrategyTrendChartWidget : Widget, ISecuritySettable, IOption
         {
             // Legs are reloaded only for an option-strategy security or a single-leg strategy.
             // Otherwise the existing list is kept, but the chart is still refreshed with it.
-            if ((this._security != null && this._security.Market == Markets.OptionStrategy) || CurOptionStrategy.LegCount == 1)
+            if ((this._security != null && this._security.Market == Markets.OptionStrategy) || CurOptionStrategy?.LegCount == 1)
             {
                 SelectModelList = await OptionCommon.GetOptionStrategyModelsAsync(_security, CurOptionStrategy);
             }
@@ -131,7 +131,7 @@ public class OptionStrategyTrendChartWidget : Widget, ISecuritySettable, IOption
         }
     }
 
-    List<OptionStrategySelectModel> _selectModelList;
+    List<OptionStrategySelectModel> _selectModelList = new List<OptionStrategySelectModel>();
     public List<OptionStrategySelectModel> SelectModelList
     {
         get
