@@ -158,6 +158,7 @@ namespace Weldalio.Widgets
             catch (Exception ex)
             {
                 APMLogger.AddQuoteExceptionAndLocal(ex, "OptionStrategyTrendPack.DoRequest");
+                _dataCache = this.BadReplyData as MultiReplyData<DateTime>;
             }
             return _dataCache;
         }
@@ -173,9 +174,9 @@ namespace Weldalio.Widgets
             foreach (var dataResponse in await Task.WhenAll(tasks))
             {
                 var trendReplyData = new TrendReplyData(dataResponse);
-                // A leg with no trend data ends the whole loop, so legs after it in the reply are
-                // not cached for this request.
-                if (trendReplyData.data == null) return;
+                // A leg with no trend data is skipped, so the other legs in the reply are still
+                // cached for this request.
+                if (trendReplyData.data == null) continue;
 
                 string code = trendReplyData.data_ex[QuoteFields.full_code].ValueAsString();
                 // Replies can arrive in any order, so each one is matched back to its leg by
@@ -326,11 +327,15 @@ namespace Weldalio.Widgets
                         }
                         else
                         {
-                            // A minute entry that has no latest value adds nothing, which shortens
-                            // the argument list for that minute.
+                            // A minute entry that has no latest value adds NaN, so the argument
+                            // list keeps one slot per leg in leg order.
                             if (dataDic!=null&&dataDic.TryGetValue(QuoteFields.latest, out var obj))
                             {
                                 args.Add(obj.ValueAsDouble());
+                            }
+                            else
+                            {
+                                args.Add(double.NaN);
                             }
                         }
                     }
