@@ -105,8 +105,8 @@ namespace Weldalio.Widgets
 
             this._securityTb.MouseEnter += SecurityTb_MouseEnter;
             this._securityTb.MouseLeave += SecurityTb_MouseLeave;
-            // The constructor only unsubscribes; it does not add a RiseAndFallMode handler.
-            Jalsavan.Sdk.AppService.ConfigAccessor.Unsubscribe<ChartShowConfig, int>(s => s.RiseAndFallMode, this.RiseTypeChanged);
+            // The constructor adds a RiseAndFallMode handler; Dispose removes it.
+            Jalsavan.Sdk.AppService.ConfigAccessor.Subscribe<ChartShowConfig, int>(s => s.RiseAndFallMode, this.RiseTypeChanged);
         }
 
         #endregion
@@ -159,7 +159,11 @@ namespace Weldalio.Widgets
 
         private void RiseTypeChanged()
         {
-            this.StartDataFeed();
+            // A hidden strip keeps its feed stopped; it is started again when shown.
+            if (this.IsVisible)
+            {
+                this.StartDataFeed();
+            }
         }
 
         #region Event
