@@ -235,7 +235,7 @@ namespace Weldalio.Widgets
             {
                 // The help text is kept 30 pixels narrower than the panel, so wrapped text fits
                 // inside the border and the scroll viewer.
-                m_help_text.Width = e.NewSize.Width - 30;
+                m_help_text.Width = Math.Max(0, e.NewSize.Width - 30);
             };
             update_ui_timer.Tick += new EventHandler((sender, e) =>
             {
@@ -631,7 +631,8 @@ namespace Weldalio.Widgets
         }
         /// <summary>
         /// First resets every label and ellipse to palette index 15, then reapplies the 4 and 6
-        /// colours for offshore_funds. Any exception thrown while reapplying colours is dropped.
+        /// colours for offshore_funds, or the fixed red and green counts for strength and invest.
+        /// Any exception thrown while reapplying colours is dropped.
         /// </summary>
         public void HandleThemeColorChanged()
         {
@@ -663,6 +664,11 @@ namespace Weldalio.Widgets
                     down_text_left.SetForegroundKey(IndexedPalette.IndexToBrushKey(6));
                     m_text_down.SetForegroundKey(IndexedPalette.IndexToBrushKey(6));
                     down_text_right.SetForegroundKey(IndexedPalette.IndexToBrushKey(6));
+                }
+                else if (m_type == panmian_type.strength || m_type == panmian_type.invest)
+                {
+                    m_text_up.Foreground = Brushes.Red;
+                    m_text_down.Foreground = Brushes.Green;
                 }
             }
             catch (Exception){}
