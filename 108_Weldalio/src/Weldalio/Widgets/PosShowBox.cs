@@ -86,16 +86,16 @@ namespace Weldalio.Widgets
             {
                 // Width follows the sum of the visible labels plus 2 for the 1-pixel border on
                 // each side; a collapsed simulated-trading tag adds nothing.
-                Width = label1.ActualWidth + label2.ActualWidth + (labelMoNi.IsVisible ? labelMoNi.ActualWidth : 0) + 2;
+                Width = label1.ActualWidth + label2.ActualWidth + (labelMoNi.Visibility == Visibility.Visible ? labelMoNi.ActualWidth : 0) + 2;
             };
 
             label2.SizeChanged += (sender, e) =>
             {
-                Width = label1.ActualWidth + label2.ActualWidth + (labelMoNi.IsVisible ? labelMoNi.ActualWidth : 0) + 2;
+                Width = label1.ActualWidth + label2.ActualWidth + (labelMoNi.Visibility == Visibility.Visible ? labelMoNi.ActualWidth : 0) + 2;
             };
             labelMoNi.SizeChanged += (sender, e) =>
             {
-                Width = label1.ActualWidth + label2.ActualWidth + (labelMoNi.IsVisible ? labelMoNi.ActualWidth : 0) + 2;
+                Width = label1.ActualWidth + label2.ActualWidth + (labelMoNi.Visibility == Visibility.Visible ? labelMoNi.ActualWidth : 0) + 2;
             };
 
         }
