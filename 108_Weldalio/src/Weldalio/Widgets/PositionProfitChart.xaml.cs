@@ -325,8 +325,9 @@ namespace Weldalio.Widgets
         public override void Dispose()
         {
             // The bus subscription is static, so it is removed here; the broker-change handler
-            // added in the constructor is not removed in this method.
+            // added in the constructor is removed here as well.
             DistributedEventBus.Instance.Unsubscribe<MarketChangedArg>(PositionProfitChart_OnMarketChanged);
+            AppService.GetService<ITradeCallerService>().OnBankBrokerChanged -= Main_OnBankBrokerChanged;
             base.Dispose();
         }
         #region 实现接口
