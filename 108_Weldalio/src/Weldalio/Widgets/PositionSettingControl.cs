@@ -247,8 +247,8 @@ namespace Weldalio.Widgets
         private bool IsConfigChanged()
         {
             // Built in the same comma-joined ID form that SavePositionItem writes, so an unchanged
-            // selection compares equal to the stored string character for character; a different
-            // order counts as a change.
+            // selection compares equal to the stored IDs that SetDefaultShowItemsCollection keeps,
+            // in their stored order; a different order counts as a change.
             string currentPositions = string.Join(",", _dragSettingCtl.SelectItems.Select(dr => dr.ID)).TrimEnd(',');
 
             string posNames = string.Empty;
@@ -264,7 +264,8 @@ namespace Weldalio.Widgets
             // who has not moved anything is not asked to save.
             if (!string.IsNullOrEmpty(posNames))
             {
-                return currentPositions != posNames;
+                string storedStr = string.Join(",", posNames.Split(',').Where(s => { uint id; return uint.TryParse(s, out id) && _allItemsDic.ContainsKey(id); }).Select(s => uint.Parse(s).ToString()));
+                return currentPositions != storedStr;
             }
             else
             {
