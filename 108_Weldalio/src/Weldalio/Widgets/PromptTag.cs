@@ -311,8 +311,8 @@ namespace Weldalio.Widgets
         {
             push_jobs?.Stop();
             push_jobs.Clear();
-            // No subscription is made while the control is not visible.
-            if (this.IsVisible == false)
+            // No subscription is made while the control is not active.
+            if (this.is_show == false)
             {
                 return;
             }
@@ -350,6 +350,7 @@ namespace Weldalio.Widgets
             }
             catch (Exception e)
             {
+                Weldalio.Util.LogHelper.Quote.LogError(e.ToString());
             }
         }
 
