@@ -8,11 +8,12 @@ namespace Weldalio.Widgets
     public partial class QueueDetail : UserControl
     {
         /// <summary>
-        /// The constructor does not call InitializeComponent, so the named XAML elements are never
+        /// The constructor calls InitializeComponent, so the named XAML elements are
         /// created here.
         /// </summary>
         public QueueDetail()
         {
+            InitializeComponent();
         }
     }
 }
