@@ -115,6 +115,7 @@ namespace Weldalio.Widgets
                     {
                         stars_grid.Width = ActualWidth;
                         stars_grid.Height = ActualHeight;
+                        if (starsstoryboard.Children.Count == 0)
                         for (int i = 0; i < 100; i++)
                         {
                             // Upper bounds are exclusive. Diameters run 0 to 5, rows 0 to 18 and
@@ -160,7 +161,8 @@ namespace Weldalio.Widgets
                         SkyYun.RenderTransform = tgf;
 
                         SkyYun.SetResourceReference(Shape.FillProperty, "Brush.StarsYun");
-                        stars_grid.Children.Add(SkyYun);
+                        if (SkyYun.Parent == null)
+                            stars_grid.Children.Add(SkyYun);
                         // The cloud covers columns 11 to 17 and rows 10 to 15 of the star grid.
                         SetColumn(SkyYun, 11);
                         SetRow(SkyYun, 10);
@@ -276,6 +278,7 @@ namespace Weldalio.Widgets
             gld1.Duration = new Duration(TimeSpan.FromSeconds(3.5));
 
 
+            storyboard.Children.Clear();
             storyboard.Children.Add(gld1);
             // Only the column animation starts here. starsstoryboard begins only from the
             // visibility handler.
