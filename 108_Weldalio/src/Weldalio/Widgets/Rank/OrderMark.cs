@@ -110,7 +110,7 @@ namespace Weldalio.Widgets.Rank
         {
             // Subscribers see the key first; Space is then always swallowed, whatever they set.
             this.PreviewKeyDown?.Invoke(this, e);
-            e.Handled = e.Key == Key.Space;
+            e.Handled = e.Handled || e.Key == Key.Space;
         }
 
         /// <summary>
@@ -390,13 +390,16 @@ namespace Weldalio.Widgets.Rank
         public override bool SyncInput(string input, bool triggerEvent = true)
         {
             // External input only fills the minimum box, with its own event suppressed; one
-            // TextChanged is then raised for the range as a whole.
+            // TextChanged is then raised for the range as a whole when triggerEvent is true.
             if (!this._min.SyncInput(input, triggerEvent: false))
             {
                 return false;
             }
 
-            this.MarkTextBox_TextChanged(this, EventArgs.Empty);
+            if (triggerEvent)
+            {
+                this.MarkTextBox_TextChanged(this, EventArgs.Empty);
+            }
 
             return true;
         }
