@@ -52,6 +52,8 @@ namespace Weldalio.Widgets {
                 // 50-pixel text takes a 62-pixel cell.
                 if (double.IsNaN(width))
                     width = text.Width + 12;
+                if (xoffset + width >= rect.Width)
+                    continue;
                 
                 // Text wraps 4 pixels inside the cell, so a 62-pixel cell allows 58 pixels of
                 // text.
