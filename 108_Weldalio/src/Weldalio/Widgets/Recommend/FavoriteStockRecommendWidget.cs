@@ -518,8 +518,9 @@ namespace Weldalio.Widgets.Recommend
         {
             if (IsVisible)
             {
-                // Bad or null securities are filtered out before subscribing. Each call appends
-                // new jobs to push_jobs, so only PushStop releases them.
+                // Bad or null securities are filtered out before subscribing. Each call first
+                // stops the previous jobs, then stores the new ones in push_jobs.
+                PushStop();
                 var jobs = DataCenterExtension.SubscribeRealtimeV2(NewProtocol.DataCenter, securities.Where(item => !Security.IsNullOrBad(item)), req_fields);
                 foreach (DataPushJob j in jobs)
                 {
