@@ -251,8 +251,7 @@ namespace Weldalio.Widgets.Recommend
                 {
                     // Clear runs before the new code is stored so stale name, reason and
                     // percentages from the previous stock never show against the new one. The
-                    // year-to-date cell is not cleared here and keeps its text until the next
-                    // update carries that field.
+                    // year-to-date cell is cleared as well.
                     Clear();
                     _Code = value;
                     isSelfStock = NewProtocol.SelfStock.Contains(_Code);
@@ -274,6 +273,7 @@ namespace Weldalio.Widgets.Recommend
             RisePercentage.Text = string.Empty;
             FiveDaysRisePercentage.Text = string.Empty;
             TwentyDaysRisePercentage.Text = string.Empty;
+            NCZJRisePercentage.Text = string.Empty;
         }
 
     }
