@@ -210,7 +210,7 @@ namespace Weldalio.Widgets
                 if (string.IsNullOrEmpty(reply)) { return; }
 
                 SmartStockMarketWebModel market = null;
-                if (JsonHelper.DeserializeObject(reply, ref market) && market != null)
+                if (JsonHelper.DeserializeObject(reply, ref market) && market != null && !sspViewModel.MarketCollection.Any())
                 {
                     sspViewModel.MarketDatas = market;
                     // A null Data or List adds nothing instead of throwing.
