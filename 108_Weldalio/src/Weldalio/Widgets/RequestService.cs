@@ -49,6 +49,7 @@ namespace Weldalio.Widgets
         private ConcurrentDictionary<Security, Dictionary<Field, object>> _dicPushCache = new ConcurrentDictionary<Security, Dictionary<Field, object>>();
         private ConcurrentDictionary<Field, int> _dicPushFields = new ConcurrentDictionary<Field, int>();
         private SemaphoreSlim _semaphorePush = new SemaphoreSlim(1, 1);
+        private readonly object _dataPoolLock = new object();
         private readonly string _telsatixInvalidFlag = "invalid";
         public Action<WeldalioTableEventArgs> WeldalioTableEventChanged;
 
@@ -177,8 +178,8 @@ namespace Weldalio.Widgets
                 {
                     StructRequest request = new StructRequest();
                     // The handler receives the internal RequestId, not the caller's requestId.
-                    // Each handler compares this value against a copy of itself, so its staleness
-                    // check never returns early.
+                    // Each handler compares this value against RequestId once its reply arrives,
+                    // so a superseded reply is dropped.
                     request.requestID = RequestId;
                     request.securities = securities;
                     request.fieldRequest = field;
@@ -323,6 +324,7 @@ namespace Weldalio.Widgets
             }
             catch (Exception error)
             {
+                Logger.Error("RequestQuoteRealtime Error " + error.ToString(), true);
             }
         }
 
@@ -424,16 +426,20 @@ namespace Weldalio.Widgets
             }
             try
             {
-                PackageData();
+                lock (_dataPoolLock)
+                {
+                    PackageData();
+                }
             }
             catch (Exception error)
             {
+                Logger.Error("CombineData Error " + error.ToString(), true);
             }
         }
 
         /// <summary>
         /// Rewrites the column caption from "name[old]" to "name[timestamp]" when the reply carries
-        /// a newer timestamp. For example, "PE[0901]" becomes "PE[0902]". Brackets in show_name are
+        /// a newer timestamp. For example, "PE[0901]" becomes "PE[0902]". show_name is
         /// escaped so that the name matches literally inside the pattern.
         /// </summary>
         private void UpdateWencaiFieldDate(Field field, IEnumerable<Field> iWencaiList)
@@ -450,9 +456,7 @@ namespace Weldalio.Widgets
                     if (!string.IsNullOrEmpty(timestamp))
                     {
                         var visiableName = wcField.show_name;
-                        visiableName = visiableName.Replace("(", "\\(");
-                        visiableName = visiableName.Replace(")", "\\)");
-                        var pattern = visiableName + "\\[(.+)\\]";
+                        var pattern = Regex.Escape(visiableName) + "\\[(.+)\\]";
                         try
                         {
                             var match = Regex.Match(wcField.DisplayName, pattern);
@@ -627,10 +631,15 @@ namespace Weldalio.Widgets
                     try
                     {
                         // 复制处理到处理列表
-                        var tempDicPushCache = new Dictionary<Security, Dictionary<Field, object>>(_dicPushCache);
-                        _dicPushCache.Clear();
-                        var tempDicPushFields = _dicPushFields.Keys.ToList();
-                        _dicPushFields.Clear();
+                        Dictionary<Security, Dictionary<Field, object>> tempDicPushCache;
+                        List<Field> tempDicPushFields;
+                        lock (_dataPoolLock)
+                        {
+                            tempDicPushCache = new Dictionary<Security, Dictionary<Field, object>>(_dicPushCache);
+                            _dicPushCache.Clear();
+                            tempDicPushFields = _dicPushFields.Keys.ToList();
+                            _dicPushFields.Clear();
+                        }
 
                         WeldalioTableEventChanged?.Invoke(new WeldalioTableEventArgs() { MessageType = WeldalioTableEventMessageType.UpdatePushData, Args1 = tempDicPushCache, Args2 = tempDicPushFields });
                     }
@@ -696,6 +705,10 @@ namespace Weldalio.Widgets
 
             //获取结果
             var reply = await requestTask;
+            if (requestId >= 0 && requestId != CurRequestId)
+            {
+                return;
+            }
             //处理结果为失败或者空结果
             if (reply.Data == null)
             {
@@ -766,9 +779,9 @@ namespace Weldalio.Widgets
 
                 // Fields that got no reply are stored for the retry timer. TimeTryCount is reset
                 // to 1 so that retries start on the very next tick using only those fields.
+                SetReTryFields(securities, realReply.notReplyedFields, iWencaiList);
                 if (realReply.notReplyedFields.Count > 0)
                 {
-                    SetReTryFields(securities, realReply.notReplyedFields, iWencaiList);
                     TimeTryCount = 1;
                 }
 
@@ -785,6 +798,7 @@ namespace Weldalio.Widgets
             }
             catch (Exception error)
             {
+                Logger.Error("RequestIwencaiRealtime Error " + error.ToString(), true);
             }
         }
 
@@ -820,11 +834,10 @@ namespace Weldalio.Widgets
             int currentRequestID = structRequest.requestID;
             //请求数据
             var belongIndustryResponse = await NewProtocol.DataCenter.RequestBelongIndustryNameV2(structRequest.securities, "");
-            // currentRequestID is copied from the same struct it is compared against, so this
-            // check never returns.
+            // A newer request raises RequestId, so this check drops a superseded reply.
             try
             {
-                if (currentRequestID >= 0 && currentRequestID != structRequest.requestID)
+                if (currentRequestID >= 0 && currentRequestID != RequestId)
                 {
                     return;
                 }
@@ -870,7 +883,7 @@ namespace Weldalio.Widgets
                 var securities = NewUndirectedGraph.Instance.Query(structRequest.securities);
                 var belongIndustryResponse = await NewProtocol.DataCenter.RequestBelongIndustryNameV2(securities, "");
                 //准备数据
-                if (currentRequestID >= 0 && currentRequestID != structRequest.requestID)
+                if (currentRequestID >= 0 && currentRequestID != RequestId)
                 {
                     return;
                 }
@@ -905,7 +918,7 @@ namespace Weldalio.Widgets
             int currentRequestID = structRequest.requestID;
             //请求数据
             var statsCalcResponse = await NewProtocol.DataCenter.RequestStatscalcRealtimeV3(structRequest.securities, new Field[] { structRequest.fieldRequest });
-            if (currentRequestID >= 0 && currentRequestID != structRequest.requestID)
+            if (currentRequestID >= 0 && currentRequestID != RequestId)
             {
                 return;
             }
@@ -929,6 +942,7 @@ namespace Weldalio.Widgets
             }
             catch (Exception error)
             {
+                Logger.Error("RequestRealtimeStatsCalcV3 Error " + error.ToString(), true);
             }
         }
         #endregion
