@@ -54,7 +54,7 @@ namespace Weldalio.Widgets
             {
                 orientionLab.Width = 60;
                 priceLab.Width = 60;
-                double width = (ActualWidth - 120) / 4;
+                double width = System.Math.Max(0, (ActualWidth - 120) / 4);
                 buyLab.Width = width;
                 sellLab.Width = width;
                 moneyLab.Width = width;
