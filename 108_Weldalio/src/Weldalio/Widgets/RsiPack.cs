@@ -382,16 +382,16 @@ namespace Weldalio.Widgets
                 }
             }
 
-            // No valid slow value yet: all three series get the first line's data, the same
-            // fallback the bad-data branch uses, and the title still refreshes.
+            // No valid slow value yet: each series gets its own line's data without rescaling,
+            // and the title still refreshes.
             if (rsi_list.Count <= 0)
             {
                 parent_canvas.BeginEditMode();
                 try
                 {
                     this.rsi6_series.series_data = rsi6_series_data;
-                    this.rsi12_series.series_data = rsi6_series_data;
-                    this.rsi24_series.series_data = rsi6_series_data;
+                    this.rsi12_series.series_data = rsi12_series_data;
+                    this.rsi24_series.series_data = rsi24_series_data;
 
                     this.bid_series.series_data = new acuction_series_data();
 
