@@ -166,8 +166,8 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// async void with an empty catch: a failed request leaves the list as partly filled and
-        /// reports nothing.
+        /// async void: a failed request leaves the list as partly filled and the error is
+        /// logged.
         /// </summary>
         public override async void StartDataFeed()
         {
@@ -179,8 +179,9 @@ namespace Weldalio.Widgets
             {
                 await this.do_request();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(ex.ToString());
             }
         }
 
@@ -205,6 +206,7 @@ namespace Weldalio.Widgets
                     column.SortDirection = null;
                 }
                 this.last_column = null;
+                this.lastSortMemberPath = null;
             }
         }
 
@@ -242,7 +244,7 @@ namespace Weldalio.Widgets
             Security s = datalist.FirstOrDefault((it) => it.Code.ToString().Equals(_security.Code.ToString()));
             if (Security.IsNullOrBad(s))
             {
-                return;
+                s = null;
             }
             String comparedName = "自选股";
             bool hasCompared = list_data.Any((it) => it.name.ToString().Equals(comparedName));
@@ -365,9 +367,14 @@ namespace Weldalio.Widgets
             {
                 // The rise percentage is the only quote field requested, so
                 // handle_realtime_request reads only that field.
+                Security this_security = this._security;
                 var data2 = await NewProtocol.DataCenter.RequestRealtimeV2(stocskList, req_field, "");
                 RealtimeReplyData realtimeReplyData = new RealtimeReplyData(data2, req_field);
                 DataResponseExtension.Reset(data2);
+                if (this_security != _security)
+                {
+                    return;
+                }
                 this.handle_realtime_request(realtimeReplyData, datalist);
             }
             else
@@ -382,10 +389,15 @@ namespace Weldalio.Widgets
         /// </summary>
         private async Task do_request()
         {
+            Security this_security = this._security;
             // 清空原有内容，防止出现延时多次响应
             this.list_data.Clear();
             //泛板块信息 Query
             List<Security> list = await NewProtocol.SelfStock.Query();
+            if (this_security != _security)
+            {
+                return;
+            }
             if (list.Any((Security it) => it.Code.ToString().Equals(_security.Code.ToString())))
             {
                 this.list_data.Insert(0, new BlockTable()
@@ -415,7 +427,6 @@ namespace Weldalio.Widgets
                 }
             }
 
-            Security this_security = this._security;
             DataResponseV2 data = await NewProtocol.DataCenter.RequestSecurityBlockNamesV2(_security);
             // The request above is awaited, so the security may have changed meanwhile; a reply
             // for an earlier security is dropped here so it cannot fill the list for the new one.
