@@ -306,7 +306,7 @@ namespace Weldalio.Widgets
                         //tag判断属性是否相同
                         var kvFirst = this._column_index.FirstOrDefault(pair => _field.FieldID == ((pair.Value.Header as DataGridColumnHeader).Tag as Field).FieldID);
                         //前面判断此类属性id是否相同成功 即column使用该属性 循环中赋值到表格中
-                        var col_index = kvFirst.Key;
+                        var col_index = kvFirst.Value != null ? kvFirst.Key : -1;
                         m_conrol_columns_defs.TryGetValue(_field, out var column_def);
                         if (col_index >= 0 && column_def != null && col_index < data_row.Table.Columns.Count)
                         {
