@@ -47,6 +47,9 @@ namespace Weldalio.Widgets
 				if (IsVisible) {
 					cache.StopData();
 					PushStop();
+					// Favourites can hold the same security twice. De-duplicating here keeps the
+					// listeners, the label, the request and the grid free of repeats.
+					if (_block == Weldalio.DataModel.Business.Blocks.my_favourite && _securities != null) _securities = _securities.Distinct().ToList();
 
 					if (securities_changed != null) {
 						securities_changed(_securities, total_count);
@@ -83,9 +86,6 @@ namespace Weldalio.Widgets
 					if (IsHasCheckTable == false && this.weldalio_func == weldalio_function.WELDALIO_FUNCTION_GET_SPECIAL_QUANTIZATION) {
 						GetRisePercentage(true);
 					}
-					// Favourites can hold the same security twice. De-duplicating here keeps both
-					// the request and the grid free of repeats.
-					if (_block == Weldalio.DataModel.Business.Blocks.my_favourite) _securities = _securities.Distinct().ToList();
 					if (is_first_requset && is_first_requset_selected_first)
 					{
 						data_grid.SelectedIndex = 0;
@@ -315,7 +315,7 @@ namespace Weldalio.Widgets
 			}
 			catch (Exception ex)
 			{
-
+				StatisticApmCenter.Instance.GenerateWidgetApmInfo(new() { WidgetName = nameof(SecurityGridWidget), Business = nameof(ResquestSecurityByMarket) }, ex);
 			}
 		}
 		#endregion
