@@ -172,7 +172,7 @@ namespace Weldalio.Widgets
                                 // For the AI-similarity block, the overlap flag drives the row's
                                 // radio button. is_mouse_click_checked is cleared first so the
                                 // change is not treated as a user click.
-                                if (filed.FieldID == QuoteFields.AISimiliartyIsOverlap.FieldID&&RadioList.Count>Index)
+                                if (filed.FieldID == QuoteFields.AISimiliartyIsOverlap.FieldID&&RadioList.Count>i)
                                 {
                                     if (h.value == "True")
                                     {
