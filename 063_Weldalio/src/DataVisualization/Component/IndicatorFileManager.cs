@@ -188,7 +188,7 @@ namespace Weldalio.DataVisualization.Component
 
         /// <summary>
         /// Renames only the first file whose name without extension equals indexname, keeping its
-        /// extension. Returns true once a match is found, whatever the rename result.
+        /// extension. Returns true only when that rename succeeds.
         /// </summary>
         public static bool RenameFileHelper(string ItemPath, string indexname, string naem)
         {
@@ -200,8 +200,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     if (Path.GetFileNameWithoutExtension(item).Equals(indexname))
                     {
-                        ReanameFile(item, Path.Combine(ItemPath, naem + Path.GetExtension(item)));
-                        return true;
+                        return ReanameFile(item, Path.Combine(ItemPath, naem + Path.GetExtension(item))) == Widgets.ErrorType.Normal;
                     }
                 }
             }
