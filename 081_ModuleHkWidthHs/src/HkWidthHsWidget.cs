@@ -203,6 +203,15 @@ namespace Module.HkWidthHs {
 
 			// The link list may arrive after the security is set, so it is re-checked here.
 			china_hongkong_compare_data.instance.receive_data_changed += Instance_receive_data_changed;
+			// The shared list would otherwise keep a closed widget alive, so the handler is
+			// released on Unloaded and attached again on Loaded.
+			Loaded += (sender, e) => {
+				china_hongkong_compare_data.instance.receive_data_changed -= Instance_receive_data_changed;
+				china_hongkong_compare_data.instance.receive_data_changed += Instance_receive_data_changed;
+			};
+			Unloaded += (sender, e) => {
+				china_hongkong_compare_data.instance.receive_data_changed -= Instance_receive_data_changed;
+			};
 			Padding = new Thickness(0, 1, 0, 1);
 			// Starts hidden until a linked security is confirmed.
 			Visibility = Visibility.Collapsed;
