@@ -452,7 +452,7 @@ namespace Module.TradeHistory
             {
                 DoKeyUp(count);
             }
-            else
+            else if (key == 0x22)
             {
                 DoKeyDown(count);
             }

@@ -318,7 +318,7 @@ namespace Module.TradeHistory
             {               
                 DoKeyUp(count);               
             }
-            else
+            else if (delta == 8 + 3 * 6)
             {
                 DoKeyDown(count);
             }
