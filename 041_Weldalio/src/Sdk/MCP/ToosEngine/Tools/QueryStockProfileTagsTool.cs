@@ -292,7 +292,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 data["mostProfitableBusiness"] = mostProfitableBusiness;
             }
 
-            JToken regionData = highlights["region"]?["data"];
+            JToken regionData = (highlights["region"] as JObject)?["data"];
             string province = GetFirstObjectString(regionData, "province");
             string city = GetFirstObjectString(regionData, "city");
             // Joins province and city with a full-width comma, skipping empty parts; e.g. only a
