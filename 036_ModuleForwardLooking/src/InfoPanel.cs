@@ -178,10 +178,10 @@ namespace Module.ForwardLooking
                                                             var today_record2 = RecordList.ElementAt(today_index);
                                                             today_record2.UpdateLayout();
                                                              SetRecordHighLight(today_record2);
-                                                            // With isfirst already false nothing scrolls. The
-                                                            // else branch repeats the same test, so it never
-                                                            // runs.
-                                                            if (isfirst)
+                                                            // With isfirst already false nothing scrolls. A
+                                                            // panel not yet loaded leaves the scroll to the
+                                                            // latest day's Loaded handler.
+                                                            if (isfirst && this.IsLoaded)
                                                             {
                                                                 loaction(today_record2,true);
                                                                    isfirst = false;
@@ -202,7 +202,7 @@ namespace Module.ForwardLooking
                                                         int last_index = li_key.IndexOf(last_key);
                                                         var last_record = RecordList.ElementAt(last_index);
                                                         last_record.UpdateLayout();
-                                                        if (isfirst)
+                                                        if (isfirst && this.IsLoaded)
                                                         {
                                                                     loaction(last_record,false);
                                                                     isfirst = false;

@@ -166,7 +166,7 @@ namespace Weldalio.Widgets
                                                 today_record_.UpdateLayout();
                                                 SetRecordHighLight(today_record_);
                                                 //滚动到今日的新闻(其他地方先不要调用滚动函数)
-                                                if (isfirst)
+                                                if (isfirst && this.IsLoaded)
                                                 {
                                                     loaction(today_record_, true);
                                                     isfirst = false;
@@ -186,7 +186,7 @@ namespace Weldalio.Widgets
                                                 int index_last = list.IndexOf(last);
                                                 InfoRecord last_record_ = RecordList.ElementAt(index_last);
                                                 last_record_.UpdateLayout();
-                                                if (isfirst)
+                                                if (isfirst && this.IsLoaded)
                                                 {
                                                     //滚动到最近的一天的新闻
                                                     loaction(last_record_, false);
@@ -246,7 +246,7 @@ namespace Weldalio.Widgets
                                             int index_last = list.IndexOf(last);
                                             InfoRecord last_record_ = RecordList.ElementAt(index_last);
                                             last_record_.UpdateLayout();
-                                            if (isfirst)
+                                            if (isfirst && this.IsLoaded)
                                             {
                                                 //滚动到最近的一天的新闻
                                                 loaction(last_record_, false);
