@@ -1434,7 +1434,7 @@ namespace Weldalio.Widgets
             //插入列表
             int latest_index = 0;
             // latest_index ends at the position of the latest-price column. The new columns are
-            // inserted after it in reply order.
+            // inserted after it in reply order; without that column they are appended.
             foreach (var def in defs)
             {
                 if (def.RealID == (long)QuoteFields.latest.FieldID)
@@ -1443,6 +1443,10 @@ namespace Weldalio.Widgets
                     break;
                 }
                 latest_index++;
+            }
+            if (latest_index == defs.Count)
+            {
+                latest_index = defs.Count - 1;
             }
             //查详情问财列信息数据
             if (replyDefs != null && replyDefs.Count > 0)
