@@ -337,9 +337,9 @@ namespace Weldalio.Widgets.LineUp
                 Tag = curField
             };
 
-            // The header keys are crossed: editMenuItem shows the create chart text, chartMenuItem
-            // the edit header text and switchMenuItem the switch header text. Only switchMenuItem
-            // has a handler.
+            // The texts do not follow the names: editMenuItem shows the create chart text,
+            // switchMenuItem the edit header text and chartMenuItem the switch header text. Only
+            // switchMenuItem, the edit header item, has a handler.
             editMenuItem.set_header_text("GridHeader.CreateChart");
             switchMenuItem.set_header_text("SecurityGrid.EditHeader");
             chartMenuItem.set_header_text("SecurityGrid.SwitchHeader");
