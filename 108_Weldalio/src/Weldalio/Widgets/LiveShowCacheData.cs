@@ -366,7 +366,10 @@ namespace Weldalio.Widgets
                         code = ss[0].ToString();
                     }
                     content = content.Replace(item.ToString(), code);
-                    ImgAndCodeList.Add(code);
+                    if (code.Length > 0)
+                    {
+                        ImgAndCodeList.Add(code);
+                    }
                 }
             }
             return content;
@@ -419,7 +422,10 @@ namespace Weldalio.Widgets
                     code = code.Replace("<", "");
                 }
                 content = content.Replace(item.ToString(), code);
-                ImgAndCodeList.Add(code);
+                if (code.Length > 0)
+                {
+                    ImgAndCodeList.Add(code);
+                }
 
             }
             return content;
