@@ -303,13 +303,18 @@ namespace Module.LiveShow
             {
                 // This downloads synchronously on the calling thread and blocks until the response
                 // arrives.
-                Stream mystream = System.Net.WebRequest.Create(url).GetResponse().GetResponseStream();
-                System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(mystream));
-                // Converts the GDI+ bitmap to a WPF ImageSource through an HBITMAP handle.
-                System.Windows.Media.ImageSource bf = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                img.Source = bf;
-                img.Stretch = System.Windows.Media.Stretch.Uniform;
-                mystream.Dispose();
+                using (System.Net.WebResponse response = System.Net.WebRequest.Create(url).GetResponse())
+                using (Stream mystream = response.GetResponseStream())
+                {
+                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(mystream));
+                    // Converts the GDI+ bitmap to a WPF ImageSource through an HBITMAP handle,
+                    // which is deleted once the copy is made.
+                    IntPtr hBitmap = bmp.GetHbitmap();
+                    System.Windows.Media.ImageSource bf = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                    Weldalio.UI.Theming.WinApi.DeleteObject(hBitmap);
+                    img.Source = bf;
+                    img.Stretch = System.Windows.Media.Stretch.Uniform;
+                }
             }
             catch (Exception)
             {
@@ -344,7 +349,10 @@ namespace Module.LiveShow
                     }
                     //将标签替换为标签内除<>之间的文本
                     content = content.Replace(im.ToString(), my);
-                    ImgAndCodeList.Add(my);
+                    if (my.Length > 0)
+                    {
+                        ImgAndCodeList.Add(my);
+                    }
                 }
             }
             return content;
@@ -372,7 +380,10 @@ namespace Module.LiveShow
                         my = getun[0].ToString();
                     }
                     content = content.Replace(im.ToString(), my);
-                    ImgAndCodeList.Add(my);
+                    if (my.Length > 0)
+                    {
+                        ImgAndCodeList.Add(my);
+                    }
                 }
             }
             return content;
@@ -400,7 +411,10 @@ namespace Module.LiveShow
                         my = getun[0].ToString();
                     }
                     content = content.Replace(im.ToString(), my);
-                    ImgAndCodeList.Add(my);
+                    if (my.Length > 0)
+                    {
+                        ImgAndCodeList.Add(my);
+                    }
                 }
             }
             return content;
@@ -429,7 +443,10 @@ namespace Module.LiveShow
                 content = content.Replace(im.ToString(), my);
                 // The link text is kept so ReplaceExpression can make it clickable; entries with a
                 // dot are opened as web addresses there.
-                ImgAndCodeList.Add(my);
+                if (my.Length > 0)
+                {
+                    ImgAndCodeList.Add(my);
+                }
             }
             return content;
         }
@@ -462,19 +479,9 @@ namespace Module.LiveShow
                     if (string_list.Contains(item))
                     {
                         index = true;
-                        // Regex.Split treats the entry as a pattern, so the square brackets of
-                        // emoji names must be escaped or they would become a character class.
-                        // Parentheses are escaped only for bracketed entries, as in "[飞吻(右)]".
-                        if (item.Contains("[") && item.Contains("]"))
-                        {
-                            item2 = item.Replace("[", "\\[");
-                            item2 = item2.Replace("]", "\\]");
-                            if (item.Contains("(") && item.Contains(")"))
-                            {
-                                item2 = item2.Replace("(", "\\(");
-                                item2 = item2.Replace(")", "\\)");
-                            }
-                        }
+                        // Regex.Split treats the entry as a pattern, so the whole entry is
+                        // escaped, as in "[飞吻(右)]" or a web address holding "?".
+                        item2 = Regex.Escape(item);
                         // TempStr[0] is the text before the entry. Because the check runs after
                         // every character, the entry always ends the gathered text, so nothing
                         // useful follows it in the split.
@@ -552,8 +559,7 @@ namespace Module.LiveShow
         /// <summary>
         /// Changes each known emoji name in plain text into an &lt;img&gt; tag that MatchRegexImg
         /// can later turn back into the bracketed name. The two dictionaries share some keys, such
-        /// as "[委屈]", so a name found in the normal set is wrapped first and may then be wrapped
-        /// again by the panda loop.
+        /// as "[委屈]"; a name found in the normal set is wrapped by the normal loop only.
         /// </summary>
         public static string AddXmlExpression(string text)
         {
@@ -567,7 +573,7 @@ namespace Module.LiveShow
             }
             foreach (var item in ExpressionManger.PandaExpressionDic)
             {
-                if (text.Contains(item.Key))
+                if (text.Contains(item.Key) && !ExpressionManger.NormalExpressionDic.ContainsKey(item.Key))
                 {
                     var elementXml = "<img title=src" + item.Key + " />";
                     text = text.Replace(item.Key, elementXml);
