@@ -73,12 +73,20 @@ namespace Module.LiveShow
             _LiveInRoomPanel.Visibility = System.Windows.Visibility.Collapsed;
             HotItem.Content = _HotAnchorsPanel;
             // A security chosen in the keyboard elf is pushed into this widget; the setter ignores
-            // bad or unchanged values.
-            ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += (sender, e) =>
+            // bad or unchanged values. The handler leaves the shared binding on Unloaded and
+            // returns on Loaded.
+            System.Windows.Input.ExecutedRoutedEventHandler on_elf_result = (sender, e) =>
             {
                 Security security = (e.Parameter as KeyboardElfResultCastArgs).new_security;
                 this.security = security;
             };
+            ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += on_elf_result;
+            this.Loaded += (sender, e) =>
+            {
+                ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed -= on_elf_result;
+                ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += on_elf_result;
+            };
+            this.Unloaded += (sender, e) => ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed -= on_elf_result;
             //当得到证券CODE后才触发订阅名称
             this.IsVisibleChanged += (sender, e) =>
             {
