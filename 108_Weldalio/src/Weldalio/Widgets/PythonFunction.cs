@@ -517,7 +517,7 @@ namespace Weldalio.Widgets
                                     nIndex += ("SetColor(").Length;
                                     int nIndex2 = strTrim.LastIndexOf(");");
 
-                                    string[] arry_param = strTrim.Substring(nIndex, nIndex2 - nIndex).Split(',');
+                                    string[] arry_param = nIndex2 >= nIndex ? strTrim.Substring(nIndex, nIndex2 - nIndex).Split(',') : new string[0];
                                     if (arry_param.Length > 5)
                                     {
                                         LineInfo info = new LineInfo() { LineName = arry_param[0], ColorSechm = arry_param[1], Color = arry_param[2], Type = arry_param[3],
@@ -1185,7 +1185,7 @@ namespace Weldalio.Widgets
             if(name_to_indextoval==null)
                 name_to_indextoval = new Dictionary<string, Dictionary<int, double>>();
 
-            name_to_indextoval.TryGetValue(formula_name, out Dictionary<int, double> index_to_val);
+            name_to_indextoval.TryGetValue(param_name, out Dictionary<int, double> index_to_val);
             if (index_to_val == null)
                 index_to_val = new Dictionary<int, double>();
 
@@ -1753,6 +1753,7 @@ namespace Weldalio.Widgets
                     {
                         emaVal = Convert.ToDouble(M) / Convert.ToDouble(N) * (Convert.ToDouble(list[k]) - close) + close;
                     }
+                    close = emaVal;
                 }
                 DicStepToValue[sStepKey] = emaVal;
                 return emaVal;
