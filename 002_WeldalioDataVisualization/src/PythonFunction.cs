@@ -492,7 +492,7 @@ namespace Weldalio.DataVisualization
                         {
                             index = index + 9;
                             int end = str2.LastIndexOf(");");
-                            string[] color = str2.Substring(index, end - index).Split(',');
+                            string[] color = end >= index ? str2.Substring(index, end - index).Split(',') : new string[0];
                             //设置颜色可能有参数色、ConvertRGB色、英文色 这三种
                             if (color.Length > 5)
                             {

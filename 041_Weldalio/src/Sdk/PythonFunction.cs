@@ -322,7 +322,7 @@ namespace Weldalio.Sdk
                             {
                                 index += 9;
                                 int last_index = val.LastIndexOf(");");
-                                string new_val = val.Substring(index, last_index - index);
+                                string new_val = last_index >= index ? val.Substring(index, last_index - index) : "";
                                 String[] list_temp = new_val.Split(',');
                                 if (list_temp.Length > 5)
                                 {
