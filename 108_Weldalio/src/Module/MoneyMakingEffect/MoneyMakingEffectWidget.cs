@@ -389,7 +389,15 @@ namespace Module.MoneyMakingEffect
             };
             // The rise and fall limit counts of both index securities are summed to give one
             // market-wide figure.
-            var reply = new RealtimeReplyData(await NewProtocol.DataCenter.RequestRealtimeV2(quoteList, fields));
+            RealtimeReplyData reply;
+            try
+            {
+                reply = new RealtimeReplyData(await NewProtocol.DataCenter.RequestRealtimeV2(quoteList, fields));
+            }
+            catch (Exception e)
+            {
+                return;
+            }
             if (reply != null && reply.data.Count > 0)
             {
                 double risecout = 0, fallcout = 0;
