@@ -459,7 +459,9 @@ namespace Battlefield.Standard.Widgets
             {
                 if (data.ContainsKey(QuoteFields.stop_brand))
                 {
-                    data[QuoteFields.stop_brand] = reply.find_data_by_security_and_field(this.security, QuoteFields.stop_brand);
+                    var value = data[QuoteFields.stop_brand].ValueAsString();
+                    if (value.Length >= 2) value = value.Substring(0, 2);
+                    base.Dispatcher.Invoke((Action)(() => StopBrandStr = value));
                 }
             }
         }
