@@ -449,6 +449,10 @@ namespace Module.TransactionDetails
                         {
                             trade_on_lowwer_limit += value;
                         }
+                        if (dic_index_to_price_volume.Count == 1)
+                        {
+                            list_all_trade_data.Add(new per_trade_data_struct(sum, price, sum_vol, last_type, last_time, list_data));
+                        }
                     }
                     else
                     {
@@ -477,7 +481,7 @@ namespace Module.TransactionDetails
                             // The closed run is stored with the running sum and volume and the
                             // last run's type and time. Then the accumulators restart from this
                             // record.
-                            list_all_trade_data.Add(new per_trade_data_struct(sum, price, sum_vol, last_type, last_time, list_data));
+                            list_all_trade_data.Add(new per_trade_data_struct(sum, list_data[list_data.Count - 1].price, sum_vol, last_type, last_time, list_data));
                             sum = value;
                             sum_vol = each_vol;
                             list_data = new List<data_struct>();
@@ -504,15 +508,6 @@ namespace Module.TransactionDetails
                         if (count == dic_index_to_price_volume.Count - 1)
                         {
                             list_all_trade_data.Add(new per_trade_data_struct(sum, price, sum_vol, last_type, last_time, list_data));
-                            if (price == _uplimit_price)
-                            {
-                                trade_on_upper_limit += value;
-
-                            }
-                            else if (price == _lowerlimit_price)
-                            {
-                                trade_on_lowwer_limit += value;
-                            }
                         }
                     }
                     count++;

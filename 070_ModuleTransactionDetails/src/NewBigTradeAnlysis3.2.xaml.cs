@@ -428,6 +428,8 @@ namespace Module.TransactionDetails
                             trade_on_upper_limit += cur_total_money;
                         else if (cur_price == _lowerlimit_price)
                             trade_on_lowwer_limit += cur_total_money;
+                        if (dic_index_to_price_volume.Count == 1)
+                            list_all_trade_data.Add(new per_trade_data_struct(price_multip_volume, cur_price, volume, last_volclass, last_volclass_start_time, list_per_trade_detail));
                     }
                     else
                     {
@@ -451,7 +453,7 @@ namespace Module.TransactionDetails
                             // money, volume, class and start time.
                             list_all_trade_data.Add(
                                 new per_trade_data_struct(price_multip_volume,
-                                                          cur_price,
+                                                          list_per_trade_detail[list_per_trade_detail.Count - 1].price,
                                                           volume,
                                                           last_volclass,
                                                           last_volclass_start_time,
@@ -486,10 +488,6 @@ namespace Module.TransactionDetails
                                     last_volclass,
                                     last_volclass_start_time,
                                     list_per_trade_detail));
-                            if (cur_price == _uplimit_price)
-                                trade_on_upper_limit += cur_total_money;
-                            else if (cur_price == _lowerlimit_price)
-                                trade_on_lowwer_limit += cur_total_money;
                         }
                     }
 
