@@ -114,10 +114,9 @@ namespace Module.TransactionDetails
                     }
                     else
                     {
-                        // The order is closed with the current entry's price, not the price of the
-                        // order being closed. After that, key_money and key_vol restart from the
-                        // entry that broke the run.
-                        list_pushdata.Add(new per_trade_data_struct(key_money, per_price, key_vol, key_buysell, key_time, list_money));
+                        // The order is closed with the price of its own last entry. After that,
+                        // key_money and key_vol restart from the entry that broke the run.
+                        list_pushdata.Add(new per_trade_data_struct(key_money, list_money[list_money.Count - 1].price, key_vol, key_buysell, key_time, list_money));
                         key_money = per_money;
                         key_vol = per_vol;
                         list_money = new List<data_struct>();

@@ -100,7 +100,7 @@ namespace Module.TransactionDetails
                     }
                     else
                     {
-                        list_per_trade.Add(new per_trade_data_struct(money, tmp_price, vol, default_class, default_time, big_list));
+                        list_per_trade.Add(new per_trade_data_struct(money, big_list[big_list.Count - 1].price, vol, default_class, default_time, big_list));
                         money = tmp_money;
                         vol = tmp_vol;
                         big_list = new List<data_struct>();
