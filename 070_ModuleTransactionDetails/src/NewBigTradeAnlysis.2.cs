@@ -121,7 +121,7 @@ namespace Module.TransactionDetails
                         total_0_10 = total_0_10 + each.money;
                     }
                 }
-                if ((each.money >= 100000) && (each.money <= 300000))
+                if ((each.money > 100000) && (each.money <= 300000))
                 {
                     if (each.volclass == 1)
                     {
@@ -132,7 +132,7 @@ namespace Module.TransactionDetails
                         total_10_30 = total_10_30 + each.money;
                     }
                 }
-                if ((each.money >= 300000) && (each.money <= 1000000))
+                if ((each.money > 300000) && (each.money <= 1000000))
                 {
                     if (each.volclass == 1)
                     {
@@ -143,7 +143,7 @@ namespace Module.TransactionDetails
                         total_30_100 = total_30_100 + each.money;
                     }
                 }
-                if (each.money >= 1000000)
+                if (each.money > 1000000)
                 {
                     if (each.volclass == 1)
                     {

@@ -180,8 +180,8 @@ namespace Module.TransactionDetails
                         {
                             if (time.Hour < slider.right_value.Hour || (time.Hour == slider.right_value.Hour && time.Minute <= slider.right_value.Minute))
                             {
-                                // The band edges overlap. An order of exactly 100000, 300000 or
-                                // 1000000 is counted in two adjacent bands. In each band, volclass
+                                // Each band includes its upper edge (100000, 300000 and 1000000),
+                                // so an order is counted in one band only. In each band, volclass
                                 // 1 (sell) subtracts and anything else adds, so a band total is
                                 // net buying.
                                 if (item.money <= 100000)
@@ -195,7 +195,7 @@ namespace Module.TransactionDetails
                                         total_0_10 += item.money;
                                     }
                                 }
-                                if (item.money >= 100000 && item.money <= 300000)
+                                if (item.money > 100000 && item.money <= 300000)
                                 {
                                     if (item.volclass == 1)
                                     {
@@ -206,7 +206,7 @@ namespace Module.TransactionDetails
                                         total_10_30 += item.money;
                                     }
                                 }
-                                if (item.money >= 300000 && item.money <= 1000000)
+                                if (item.money > 300000 && item.money <= 1000000)
                                 {
                                     if (item.volclass == 1)
                                     {
@@ -217,7 +217,7 @@ namespace Module.TransactionDetails
                                         total_30_100 += item.money;
                                     }
                                 }
-                                if (item.money >= 1000000)
+                                if (item.money > 1000000)
                                 {
                                     if (item.volclass == 1)
                                     {

@@ -88,8 +88,8 @@ namespace Module.TransactionDetails
                 // With a window of 10:00 to 10:05, a print at 10:05:59 is kept.
                 if ((time.Hour > slider.left_value.Hour || (time.Hour == slider.left_value.Hour && time.Minute >= slider.left_value.Minute)) && (time.Hour < slider.right_value.Hour || (time.Hour == slider.right_value.Hour && time.Minute <= slider.right_value.Minute)))
                 {
-                    // The size buckets share their edges. A trade of exactly 100000, 300000 or
-                    // 1000000 adds to two buckets at once. volclass 1 counts as selling and is
+                    // Each size bucket includes its upper edge (100000, 300000 and 1000000), so a
+                    // trade adds to one bucket only. volclass 1 counts as selling and is
                     // subtracted; every other value is added as buying.
                     if (val.money <= 100000)
                     {
@@ -99,21 +99,21 @@ namespace Module.TransactionDetails
                         else
                             total_0_10 += val.money;
                     }
-                    if (val.money >= 100000 && val.money <= 300000)
+                    if (val.money > 100000 && val.money <= 300000)
                     {
                         if (val.volclass == 1)
                             total_10_30 -= val.money;
                         else
                             total_10_30 += val.money;
                     }
-                    if (val.money >= 300000 && val.money <= 1000000)
+                    if (val.money > 300000 && val.money <= 1000000)
                     {
                         if (val.volclass == 1)
                             total_30_100 -= val.money;
                         else
                             total_30_100 += val.money;
                     }
-                    if (val.money >= 1000000)
+                    if (val.money > 1000000)
                     {
                         if (val.volclass == 1)
                             total_100 -= val.money;

@@ -200,7 +200,7 @@ namespace Module.TransactionDetails
                     }
                 }
 
-                if (cmp.money >= 100000 && cmp.money <= 300000)
+                if (cmp.money > 100000 && cmp.money <= 300000)
                 {
                     if (cmp.volclass == 1)
                     {
@@ -212,7 +212,7 @@ namespace Module.TransactionDetails
                     }
                 }
 
-                if (cmp.money >= 300000 && cmp.money <= 1000000)
+                if (cmp.money > 300000 && cmp.money <= 1000000)
                 {
                     if (cmp.volclass == 1)
                     {
@@ -224,7 +224,7 @@ namespace Module.TransactionDetails
                     }
                 }
 
-                if (cmp.money >= 1000000)
+                if (cmp.money > 1000000)
                 {
                     if (cmp.volclass == 1)
                     {
