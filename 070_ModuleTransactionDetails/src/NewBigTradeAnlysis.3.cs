@@ -803,12 +803,13 @@ namespace Module.TransactionDetails
         private void query_and_fill_options(string query_key)
         {
 
-            // Each text change sends a new request. A reply is applied whenever it arrives, and
-            // the requestor is cancelled after its first reply or failure.
+            // Each text change sends a new request. A reply is applied only while the box still
+            // holds its text, and the requestor is cancelled after its first reply or failure.
             DataService.Current.Provider.SendRequest(new CodeListRequestArgs(query_key, ""))
                 .DoneUI((Requestor e, ReplyData data) =>
                 {
-                    fill_options_from_code_list_items(data as CodeListReplyData, query_key);
+                    if (this.main_textbox.Text == query_key)
+                        fill_options_from_code_list_items(data as CodeListReplyData, query_key);
                     e.Cancel();
                 })
                 .FailUI((Requestor e, FailData data) =>

@@ -805,11 +805,13 @@ namespace Module.TransactionDetails
         void query_and_fill_options(String query_key)
         {
 
-            // Each request cancels its requestor after the reply arrives. On failure, the pop-up
-            // content is replaced by no_resule_label.
+            // Each request cancels its requestor after the reply arrives; a reply for text the box
+            // no longer holds is not shown. On failure, the pop-up content is replaced by
+            // no_resule_label.
             DataService.Current.Provider.SendRequest(new CodeListRequestArgs(query_key, "")).DoneUI((Requestor e, ReplyData data) =>
             {
-                this.fill_options_from_code_list_items(data as CodeListReplyData, query_key);
+                if (main_textbox.Text == query_key)
+                    this.fill_options_from_code_list_items(data as CodeListReplyData, query_key);
                 e.Cancel();
             }).FailUI((Requestor e, FailData data) =>
             {
