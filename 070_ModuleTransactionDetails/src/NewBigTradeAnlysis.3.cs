@@ -824,10 +824,9 @@ namespace Module.TransactionDetails
 
         private void btn_cal_click()
         {
-            // A mouse event is raised with ButtonBase.ClickEvent to trigger btn_cal's click
+            // A click event is raised with ButtonBase.ClickEvent to trigger btn_cal's click
             // handlers from code.
-            MouseButtonEventArgs  e = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left);
-            e.RoutedEvent = System.Windows.Controls.Primitives.ButtonBase.ClickEvent;
+            RoutedEventArgs e = new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent);
             this.btn_cal.RaiseEvent(e);
         }
 

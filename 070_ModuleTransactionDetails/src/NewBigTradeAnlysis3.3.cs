@@ -827,7 +827,7 @@ namespace Module.TransactionDetails
         /// </summary>
         void btn_cal_click()
         {
-            MouseButtonEventArgs e = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left) { RoutedEvent = Button.ClickEvent };
+            RoutedEventArgs e = new RoutedEventArgs(Button.ClickEvent);
             btn_cal.RaiseEvent(e);
         }
         /// <summary>
