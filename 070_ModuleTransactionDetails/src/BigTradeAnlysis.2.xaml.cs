@@ -330,8 +330,7 @@ namespace Module.TransactionDetails
         }
         private void btn_cal_click()
         {
-            MouseButtonEventArgs btn_event_args = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left);
-            btn_event_args.RoutedEvent = Button.ClickEvent;
+            RoutedEventArgs btn_event_args = new RoutedEventArgs(Button.ClickEvent);
             this.btn_cal.RaiseEvent(btn_event_args);
         }
         /// <summary>

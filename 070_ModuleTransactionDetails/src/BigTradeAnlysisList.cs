@@ -1483,10 +1483,7 @@ namespace Module.TransactionDetails
         /// </summary>
         private void btn_cal_click()
         {
-            var click_args = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
-            {
-                RoutedEvent = ButtonBase.ClickEvent
-            };
+            var click_args = new RoutedEventArgs(ButtonBase.ClickEvent);
             btn_cal.RaiseEvent(click_args);
         }
 
