@@ -489,7 +489,7 @@ namespace Module.TransactionDetails
                                 run.Text = str_utf8text;
                                 try
                                 {
-                                    if (str_url.IndexOf("http://") >= 0)
+                                    if (str_url.IndexOf("http://") >= 0 || str_url.IndexOf("https://") >= 0)
                                         hyper_link.NavigateUri = new Uri(str_url);
                                     else
                                         hyper_link.NavigateUri = new Uri("http://" + str_url);
