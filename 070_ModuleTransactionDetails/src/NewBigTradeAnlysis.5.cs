@@ -349,14 +349,12 @@ namespace Module.TransactionDetails
                     }
                 }
             }
-            // This marks the start of a new request: it records the parameters used by the repeat
-            // check, resets the newest trade time and restarts the delay timer.
+            // This marks the start of a new request: it records the security and date used by the
+            // repeat check, resets the newest trade time and restarts the delay timer.
             this.newest_datetime = -1;
             is_delay_request = true;
             this.last_security = this.security;
             last_datetime = this.picker.SelectedDate.Value;
-            last_limit_start = limit_start;
-            last_limit_end = limit_end;
             m_timer.Stop();
             m_timer.Start();
             m_timer_time_out.Start();
@@ -422,6 +420,8 @@ namespace Module.TransactionDetails
             catch (System.Exception)
             {
             }
+            last_limit_start = limit_start;
+            last_limit_end = limit_end;
             // The window runs 09:25 to 15:00 on the chosen date, so the 09:25 start includes the
             // opening call auction.
             DateTime old = this.picker.SelectedDate.Value;

@@ -337,8 +337,6 @@ namespace Module.TransactionDetails
             is_delay_request = true;
             this.last_security = this.security;
             this.last_datetime = this.picker.SelectedDate.Value;
-            this.last_limit_start = this.limit_start;
-            this.last_limit_end = this.limit_end;
 
             m_timer.Stop();
             m_timer.Start();
@@ -409,6 +407,8 @@ namespace Module.TransactionDetails
                 }
             }
             catch (Exception) { }
+            this.last_limit_start = this.limit_start;
+            this.last_limit_end = this.limit_end;
 
             DateTime tss = this.picker.SelectedDate.Value;
             this.end_time = new DateTime(tss.Year, tss.Month, tss.Day, 15, 0, 0);

@@ -1179,14 +1179,12 @@ namespace Module.TransactionDetails
 					}
 				}
 
-				// The parameters are stored here so the next click can be compared against them
-				// within the 10 s window.
+				// The security and date are stored here so the next click can be compared against
+				// them within the 10 s window.
 				newest_datetime = -1;
 				is_delay_request = true;
 				last_security = security;
 				last_datetime = picker.SelectedDate.Value;
-				last_limit_start = limit_start;
-				last_limit_end = limit_end;
 
 
 				// m_timer opens the 10 s repeat window. m_timer_time_out calls
@@ -1255,6 +1253,8 @@ namespace Module.TransactionDetails
 				{
 
 				}
+				last_limit_start = limit_start;
+				last_limit_end = limit_end;
 				var sec_date = picker.SelectedDate.Value;
 				// The window runs from 9:25, which includes the opening call auction, to the 15:00
 				// close on the chosen date.
