@@ -73,6 +73,7 @@ namespace Weldalio.Core
             if (DicNamesToKeyValues != null && DicNamesToKeyValues.TryGetValue(section_name, out sub_dictionary))
             {
                 var utilityDic = new Dictionary<string, List<string>>();
+                var key_parent = new Dictionary<Security, string>();
                 foreach (var kv in sub_dictionary)
                 {
                     // Each value is "parentMarketId:code"; a value without a colon uses the whole
@@ -91,25 +92,27 @@ namespace Weldalio.Core
 
                     // Placeholder value holding only the code until the real security is looked up
                     // below.
-                    result_dictionary[new Security(keymarket.ToString(), kv.Key.ToString())] = new Security("SPECIAL", code);
+                    var result_key = new Security(keymarket.ToString(), kv.Key.ToString());
+                    result_dictionary[result_key] = new Security("SPECIAL", code);
+                    key_parent[result_key] = parent_mid;
                 }
 
-                List<Security> item_list = new List<Security>();
+                var item_list = new Dictionary<string, List<Security>>();
                 foreach (var item in utilityDic.Keys)
                 {
                     if (utilityDic[item].Count > 0)
                     {
                         // The parent id must fit an unsigned 16-bit number, or Convert throws and
                         // the whole section fails.
-                        item_list.AddRange(await SecuritiesExtention.GetSecuritiesByParentMarketID(Convert.ToUInt16(item), utilityDic[item], ""));
+                        item_list[item] = await SecuritiesExtention.GetSecuritiesByParentMarketID(Convert.ToUInt16(item), utilityDic[item], "");
                     }
                 }
 
-                // Replaces each placeholder with the first fetched security of the same code,
-                // regardless of market.
+                // Replaces each placeholder with the first security fetched for its own parent
+                // market with the same code.
                 for (int i = 0; i < result_dictionary.Count; i++)
                 {
-                    var item = item_list.FirstOrDefault(it => it.Code.ToString().Equals(result_dictionary.Values.ElementAt(i).Code.ToString()));
+                    var item = item_list[key_parent[result_dictionary.Keys.ElementAt(i)]].FirstOrDefault(it => it.Code.ToString().Equals(result_dictionary.Values.ElementAt(i).Code.ToString()));
 
                     result_dictionary[result_dictionary.Keys.ElementAt(i)] = item;
                 }
