@@ -30,10 +30,11 @@ namespace Weldalio.Plugins
                 RenderOpen().Close();
                 return;
             }
-            // When every value is null the previous drawing is left in place rather than cleared.
-            // This differs from the empty-list branch.
+            // When every value is null the previous drawing is cleared, as in the empty-list
+            // branch.
             if (items.All(item=>item.value == null))
             {
+                RenderOpen().Close();
                 return;
             }
             var dc = RenderOpen();
