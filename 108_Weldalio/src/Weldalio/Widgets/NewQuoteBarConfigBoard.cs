@@ -196,6 +196,10 @@ namespace Weldalio.Widgets
                 return;
             }
             var reply = new CodeListReplyData(await NewProtocol.DataCenter.RequestQuerySecuritiesV2(Languages.GetSimplifiedStr(text)));
+            if (text != inputText.Text)
+            {
+                return;
+            }
             searchResultListBox.Items.Clear();
             foreach (var item in reply.data)
             {
