@@ -186,7 +186,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     // Subtracts 12 px for the vertical bar only when there are more rows than fit
                     // and the bar is enabled. Example: ActualWidth 800 with the bar shown gives a
                     // drawing width of 788.
-                    double width = _dataProvider.TotalCount < _dataProvider.RowCount || !VerticalScrollbarIsVisible ? 0 : 12;
+                    double width = _dataProvider.TotalCount <= _dataProvider.RowCount || !VerticalScrollbarIsVisible ? 0 : 12;
                     return ActualWidth - width;
                 }
                 else
@@ -387,9 +387,10 @@ namespace Weldalio.Widgets.NewSecurityGrid
                             // one automatic selection. The continuation runs off the UI thread.
                             _selectionCancellationToken.Cancel();
                             _selectionCancellationToken = new CancellationTokenSource();
+                            CancellationToken selectionToken = _selectionCancellationToken.Token;
                             Task.Delay(300).ContinueWith(task =>
                             {
-                                if (_selectionCancellationToken.IsCancellationRequested)
+                                if (selectionToken.IsCancellationRequested)
                                     return;
 
                                 AutoSelectedOnlyOnce = false;
@@ -906,10 +907,8 @@ namespace Weldalio.Widgets.NewSecurityGrid
                 }
                 if (isNeedReplot)
                 {
-                    // Only cell flash backgrounds change, so background and grid lines are not
-                    // redrawn.
-                    _isNeedReDrawBackground = false;
-                    _isNeedReDrawGridLine = false;
+                    // Only cell flash backgrounds change; background and grid lines are redrawn
+                    // only when already flagged.
                     ReplotDataGrid(true);
                 }
             }
@@ -1507,8 +1506,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                         {
                             if (list.Where(dr => dr.id == (long)Weldalio.Core.QuoteFields.rise_percentage_byPreClose.FieldID || dr.id == (long)Weldalio.Core.QuoteFields.rise_amount_byPreClose.FieldID).Count() > 0)
                             {
-                                // The bound is Count - 1, so the last column is never rewritten.
-                                for (int i = 0; i < list.Count - 1; i++)
+                                for (int i = 0; i < list.Count; i++)
                                 {
                                     if (list[i].id == (long)Weldalio.Core.QuoteFields.rise_percentage_byPreClose.FieldID)
                                     {
@@ -1524,7 +1522,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                             }
                             else if (list.Where(dr => dr.id == (long)Weldalio.Core.QuoteFields.rise_percentage_byOpen.FieldID || dr.id == (long)Weldalio.Core.QuoteFields.rise_amount_byOpen.FieldID).Count() > 0)
                             {
-                                for (int i = 0; i < list.Count - 1; i++)
+                                for (int i = 0; i < list.Count; i++)
                                 {
                                     if (list[i].id == (long)Weldalio.Core.QuoteFields.rise_percentage_byOpen.FieldID)
                                     {
@@ -1544,7 +1542,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                         {
                             if (list.Where(dr => dr.id == (long)Weldalio.Core.QuoteFields.futures_rise_percentage.FieldID || dr.id == (long)Weldalio.Core.QuoteFields.futures_rise_amount.FieldID).Count() > 0)
                             {
-                                for (int i = 0; i < list.Count - 1; i++)
+                                for (int i = 0; i < list.Count; i++)
                                 {
                                     if (list[i].id == (long)Weldalio.Core.QuoteFields.futures_rise_percentage.FieldID)
                                     {
@@ -1560,7 +1558,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                             }
                             else if (list.Where(dr => dr.id == (long)Weldalio.Core.QuoteFields.rise_percentage_byOpen.FieldID || dr.id == (long)Weldalio.Core.QuoteFields.rise_amount_byOpen.FieldID).Count() > 0)
                             {
-                                for (int i = 0; i < list.Count - 1; i++)
+                                for (int i = 0; i < list.Count; i++)
                                 {
                                     if (list[i].id == (long)Weldalio.Core.QuoteFields.rise_percentage_byOpen.FieldID)
                                     {
@@ -1580,7 +1578,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                         {
                             if (list.Where(dr => dr.id == (long)Weldalio.Core.QuoteFields.futures_rise_percentage.FieldID || dr.id == (long)Weldalio.Core.QuoteFields.futures_rise_amount.FieldID).Count() > 0)
                             {
-                                for (int i = 0; i < list.Count - 1; i++)
+                                for (int i = 0; i < list.Count; i++)
                                 {
                                     if (list[i].id == (long)Weldalio.Core.QuoteFields.futures_rise_percentage.FieldID)
                                     {
@@ -1596,7 +1594,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                             }
                             else if (list.Where(dr => dr.id == (long)Weldalio.Core.QuoteFields.rise_percentage_byPreClose.FieldID || dr.id == (long)Weldalio.Core.QuoteFields.rise_amount_byPreClose.FieldID).Count() > 0)
                             {
-                                for (int i = 0; i < list.Count - 1; i++)
+                                for (int i = 0; i < list.Count; i++)
                                 {
                                     if (list[i].id == (long)Weldalio.Core.QuoteFields.rise_percentage_byPreClose.FieldID)
                                     {
@@ -1965,6 +1963,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                 _dataProvider.ColumnBelongFixed.Clear();
                 int orderPos = 0;
                 int count = 0;
+                int visibleCount = _dataProvider.HeaderOrderedColumns.Count(f => !_dataProvider.HiddenHeaderColumns.Contains(f.FieldID));
                 foreach (Field itemField in _dataProvider.HeaderOrderedColumns)
                 {
                     CellDataModel cellData = new CellDataModel(itemField, null)
@@ -1975,8 +1974,8 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     if (!_dataProvider.HiddenHeaderColumns.Contains(itemField.FieldID))
                     {
                         // Frozen from the left means the first N visible columns; otherwise the
-                        // last N, counted against all definitions, hidden ones included.
-                        if ((_dataProvider.IsFrozenFromLeft && count < _dataProvider.FrozenColumnCount) || (!_dataProvider.IsFrozenFromLeft && count >= _dataProvider.ColumnDefinitions.Count - _dataProvider.FrozenColumnCount))
+                        // last N visible columns.
+                        if ((_dataProvider.IsFrozenFromLeft && count < _dataProvider.FrozenColumnCount) || (!_dataProvider.IsFrozenFromLeft && count >= visibleCount - _dataProvider.FrozenColumnCount))
                         {
                             _dataProvider.ColumnBelongFixed.Add(itemField.FieldID, true);
                             _dataGridPanel.FixedWidth += _dataProvider.ColumnDefinitions[itemField].width;
@@ -2091,11 +2090,12 @@ namespace Weldalio.Widgets.NewSecurityGrid
             double availableWidth = _dataGridPanel.ActualWidth;
             double totalWidth = 0;
             List<Field> orderedColumns = new List<Field>(_dataProvider.HeaderOrderedColumns);
+            int frozenCount = Math.Min(FrozenColumnCount, orderedColumns.Count);
             // For right-frozen grids the frozen tail is moved to the front, so the loops below can
             // treat the first FrozenColumnCount entries as frozen.
             if (!IsFrozenFromLeft)
             {
-                for (int i = orderedColumns.Count - FrozenColumnCount; i < orderedColumns.Count; i++)
+                for (int i = orderedColumns.Count - frozenCount; i < orderedColumns.Count; i++)
                 {
                     Field frozenField = orderedColumns[i];
                     orderedColumns.Remove(frozenField);
@@ -2104,7 +2104,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
             }
 
             // frozen columns
-            for (int i = 0; i < FrozenColumnCount; i++)
+            for (int i = 0; i < frozenCount; i++)
             {
                 Field frozenField = orderedColumns[i];
                 if (!_dataProvider.HiddenHeaderColumns.Contains(frozenField.FieldID))
@@ -2424,13 +2424,14 @@ namespace Weldalio.Widgets.NewSecurityGrid
             _dataGridPanel.TotalWidth = 0;
             _dataGridPanel.FixedWidth = 0;
             int count = 0;
+            int visibleCount = _dataProvider.HeaderOrderedColumns.Count(f => !_dataProvider.HiddenHeaderColumns.Contains(f.FieldID));
             foreach (Field itemField in _dataProvider.HeaderOrderedColumns)
             {
                 if (!_dataProvider.HiddenHeaderColumns.Contains(itemField.FieldID))
                 {
                     // Same frozen rule as DragGridColumn; the total width counts only visible
                     // columns.
-                    if ((_dataProvider.IsFrozenFromLeft && count < _dataProvider.FrozenColumnCount) || (!_dataProvider.IsFrozenFromLeft && count >= _dataProvider.ColumnDefinitions.Count - _dataProvider.FrozenColumnCount))
+                    if ((_dataProvider.IsFrozenFromLeft && count < _dataProvider.FrozenColumnCount) || (!_dataProvider.IsFrozenFromLeft && count >= visibleCount - _dataProvider.FrozenColumnCount))
                     {
                         _dataGridPanel.FixedWidth += _dataProvider.ColumnDefinitions[itemField].width;
                         _dataProvider.ColumnBelongFixed[itemField.FieldID] = true;
