@@ -3801,7 +3801,7 @@ namespace Weldalio.DataVisualization
 		/// 12 px is set aside for the vertical bar unless every row fits or the bar is hidden; with
 		/// no actual width the last known width is used.
 		/// </summary>
-		private double _drawingWidth => ActualWidth > 0 ? ActualWidth - ((this._dataProvider.TotalCount < this._dataProvider.RowCount || !VerticalScrollbarIsVisible) ? 0 : 12) : _dataGridPanel.PreActualWidth;
+		private double _drawingWidth => ActualWidth > 0 ? ActualWidth - ((this._dataProvider.TotalCount <= this._dataProvider.RowCount || !VerticalScrollbarIsVisible) ? 0 : 12) : _dataGridPanel.PreActualWidth;
 
 		private double _drawingHeight => ActualHeight > 0 ? ActualHeight - ((IsFloatHorizontalScrollbar || !HorizontalScrollbarIsVisible) ? 0 : 12) : _dataGridPanel.PreActualHeight;
 
