@@ -393,6 +393,7 @@ namespace Module.TransactionDetails {
                 return _curtime;
             }
             set {
+                _curtime = value;
                 double preclose;
                 // Takes the previous close for the given day from the day cache. A NaN result
                 // keeps the current value.

@@ -464,14 +464,15 @@ namespace Module.TransactionDetails {
         }
 
         /// <summary>
-        /// The setter only refreshes preClose from SuperTradeCache for that date; a NaN result
-        /// keeps the previous value.
+        /// The setter stores the time and refreshes preClose from SuperTradeCache for that date;
+        /// a NaN result keeps the previous value.
         /// </summary>
         DateTime ITradeInterface.CurTime {
             get {
                 return _curtime;
             }
             set {
+                _curtime = value;
                 double preclose  = SuperTradeCache.instance.GetData(_security, value.ToString("yyyyMMdd"), QuoteFields.prev_close);
                 if (!double.IsNaN(preclose)) {
                     this.preClose = preclose;
