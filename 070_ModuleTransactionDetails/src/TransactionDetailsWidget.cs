@@ -515,7 +515,12 @@ namespace Module.TransactionDetails {
             if(get_next_request_params() != null) {
                 set_next_request_params(null);
                 Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => {
-                    SetCurTime(CurTime, Curprice, CurVolume, CurTimesCount);
+                    int time;
+                    lock (_Sync) {
+                        time = CurTime;
+                        CurTime = 0;
+                    }
+                    SetCurTime(time, Curprice, CurVolume, CurTimesCount);
                 }));
             }
         }
