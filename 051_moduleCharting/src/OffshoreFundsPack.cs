@@ -155,7 +155,7 @@ namespace Module.Charting
                         {
                             // 11 is the length of the searched prefix "result":[" and 8 is the
                             // length of a yyyyMMdd date. If fewer than 8 characters follow,
-                            // Substring throws and the empty catch below swallows it.
+                            // Substring throws and the catch below logs it.
                             string date = temp_result.Substring(index + 11, 8);
                             if (date.Length == 8)
                             {
@@ -168,8 +168,9 @@ namespace Module.Charting
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Weldalio.Core.Protocols.Logger.Info(ex.Message + " - " + ex.StackTrace, true);
                     }
                 });
             }
@@ -204,12 +205,13 @@ namespace Module.Charting
             try
             {
                 // The push payload is read dynamically, so an unexpected shape throws here and
-                // that tick is dropped silently.
+                // that tick is dropped and logged.
                 str_data = ((dynamic)data).request_ReplyData.data;
                 deal_data();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Weldalio.Core.Protocols.Logger.Info(ex.Message + " - " + ex.StackTrace, true);
             }
         }
 
@@ -245,8 +247,8 @@ namespace Module.Charting
             double max_value = 0;
             double min_value = 0;
 
-            // The "sgt" check only gates parsing. Without it, the old series objects are kept, but
-            // the axes are still reset below with a 0..0 range.
+            // The "sgt" check only gates parsing. Without it, the old series objects are kept, and
+            // the axes are reset below to their range.
             if (!string.IsNullOrEmpty(str_data) && str_data.IndexOf("sgt") >= 0)
             {
                 // New containers are built rather than cleared, because the series may still hold
@@ -304,6 +306,14 @@ namespace Module.Charting
                 }
                 catch (Exception)
                 {
+                }
+            }
+            else
+            {
+                foreach (var point in trend_series_data.points.Concat(fall_series_data.points))
+                {
+                    max_value = Math.Max(max_value, point.value);
+                    min_value = Math.Min(min_value, point.value);
                 }
             }
 
