@@ -652,7 +652,7 @@ namespace Product.B2B
         /// </summary>
         void _timer_elapsed(object sender, EventArgs e)
         {
-            if (m_ads_txt.Visibility == Visibility.Visible)
+            if (Dispatcher.Invoke(() => m_ads_txt.Visibility) == Visibility.Visible)
             {
                 if (null == m_ad_info_arrary || m_ad_info_arrary.Count <= 0
                     || null == m_ad_info_arrary[0])

@@ -794,7 +794,7 @@ namespace Product.Voyager {
         private void _timer_elapsed(Object sender, EventArgs e)
         {
             // 如果最小化运营位窗口不需要切换
-            if (m_ads_txt.Visibility == Visibility.Visible)
+            if (Dispatcher.Invoke(() => m_ads_txt.Visibility) == Visibility.Visible)
             {
                 if (m_ad_info_arrary != null && m_ad_info_arrary.Count > 0 && m_ad_info_arrary[0] != null)
                 {
