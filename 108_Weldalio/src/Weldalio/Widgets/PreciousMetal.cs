@@ -19,8 +19,8 @@ namespace Weldalio.Widgets
         };
 
         /// <summary>
-        /// Sits two margins above the group box, so with MarginTop 10 and a box height of 25 the
-        /// boxes at 30 and 65 leave a 10-unit gap between the first box's bottom and the group box.
+        /// Two margins above the group box's top, in the next column: Top 30 when the group box is
+        /// at 50.
         /// </summary>
         private static readonly FuturesChain ChainEntity2 = new FuturesChain("au9999")
         {
@@ -29,8 +29,8 @@ namespace Weldalio.Widgets
         };
 
         /// <summary>
-        /// Mirrors the upper box: one box height plus two margins below the group box's top, giving
-        /// Top 95 when the group box is at 50.
+        /// One box height plus two margins below the group box's top, in the same column as the
+        /// upper box: Top 95 when the group box is at 50.
         /// </summary>
         private static readonly FuturesChain ChainEntity3 = new FuturesChain("ag9999")
         {
