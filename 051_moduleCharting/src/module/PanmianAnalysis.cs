@@ -202,8 +202,8 @@ namespace module
 			this.SizeChanged += (sender, e) =>
 			{
 				// The 30-pixel offset leaves room for the border and margins. A panel narrower
-				// than 30 pixels gives a negative Width, which WPF rejects.
-				this.m_help_text.Width = e.NewSize.Width - 30;
+				// than 30 pixels gives the help text no width.
+				this.m_help_text.Width = Math.Max(0, e.NewSize.Width - 30);
 			};
 			update_ui_timer.Tick += (sender, e) =>
 			{
@@ -328,13 +328,11 @@ namespace module
 		}
 		/// <summary>
 		/// Reapplies palette brushes after a theme change. Everything is first reset to index 15,
-		/// then offshore_funds gets indices 4 and 6 again for its two series.
+		/// then offshore_funds gets indices 4 and 6 again for its two series, and strength and
+		/// invest get their fixed red and green counts again.
 		/// </summary>
 		public void HandleColorProfileChanged(object sender, EventArgs e)
 		{
-			// This also overwrites the fixed red, green and orange brushes that the strength and
-			// invest views set directly on their value texts and dots, and the local ellipses in
-			// those views are never refreshed here.
 			this.white_text_left.SetForegroundKey(Weldalio.Sdk.Controls.IndexedPalette.IndexToBrushKey(15));
 			this.m_text_white.SetForegroundKey(Weldalio.Sdk.Controls.IndexedPalette.IndexToBrushKey(15));
 			this.white_text_right.SetForegroundKey(Weldalio.Sdk.Controls.IndexedPalette.IndexToBrushKey(15));
@@ -360,6 +358,11 @@ namespace module
 				this.down_text_left.SetForegroundKey(Weldalio.Sdk.Controls.IndexedPalette.IndexToBrushKey(6));
 				this.m_text_down.SetForegroundKey(Weldalio.Sdk.Controls.IndexedPalette.IndexToBrushKey(6));
 				this.down_text_right.SetForegroundKey(Weldalio.Sdk.Controls.IndexedPalette.IndexToBrushKey(6));
+			}
+			else if (m_type == panmian_type.strength || m_type == panmian_type.invest)
+			{
+				this.m_text_up.Foreground = Brushes.Red;
+				this.m_text_down.Foreground = Brushes.Green;
 			}
 		}
 		/// <summary>
