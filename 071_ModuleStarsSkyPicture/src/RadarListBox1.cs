@@ -88,6 +88,7 @@ namespace Module.StarsSkyPicture
                         stars_grid.Width = this.ActualWidth;
                         stars_grid.Height = this.ActualHeight;
                         //加载星星
+                        if (starsstoryboard.Children.Count == 0)
                         for (var i = 0; i < 100; i++)
                         {
                             var r = random.Next(0, 2);
@@ -122,7 +123,8 @@ namespace Module.StarsSkyPicture
                         transformGroup.Children.Add(transform4);
                         SkyYun.RenderTransform = transformGroup;
                         SkyYun.SetResourceReference(Ellipse.FillProperty, "Brush.StarsYun");
-                        stars_grid.Children.Add(SkyYun);
+                        if (SkyYun.Parent == null)
+                            stars_grid.Children.Add(SkyYun);
                         // The galaxy band spans columns 11–17 and rows 10–15 of the star grid.
                         Grid.SetColumn(SkyYun, 11);
                         Grid.SetRow(SkyYun, 10);
@@ -248,6 +250,7 @@ namespace Module.StarsSkyPicture
             ani.To = new GridLength(ActualWidth, GridUnitType.Pixel);
             ani.Duration = new Duration(TimeSpan.FromSeconds(3.5));
 
+            storyboard.Children.Clear();
             storyboard.Children.Add(ani);
 
             storyboard.Begin();
