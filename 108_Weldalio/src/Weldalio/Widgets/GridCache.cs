@@ -407,7 +407,7 @@ namespace Weldalio.Widgets
                 await NewProtocol.DataCenter.RequestBelongIndustryNameV2(structRequest.securities);
             try
             {
-                if (structRequest.requestID != CurrentRequestId)
+                if (RequestId != CurrentRequestId)
                     return;
 
                 var replyData = new RealtimeReplyData(resp);
@@ -449,7 +449,7 @@ namespace Weldalio.Widgets
                 var securities = NewUndirectedGraph.Instance.Query(structRequest.securities);
                 var resp = await NewProtocol.DataCenter.RequestBelongIndustryNameV2(securities);
 
-                if (CurrentRequestId != structRequest.requestID)
+                if (CurrentRequestId != RequestId)
                     return;
                 var replyData = new RealtimeReplyData(resp);
                 resp.Reset();
@@ -792,7 +792,7 @@ namespace Weldalio.Widgets
             var req_fields = new[] { structRequest.fieldRequest };
             var response =
                 await NewProtocol.DataCenter.RequestStatscalcRealtimeV3(structRequest.securities, req_fields);
-            if (currentRequestID != structRequest.requestID) return;
+            if (currentRequestID != RequestId) return;
             try
             {
                 var replyData = new RealtimeReplyDataV3(response);
