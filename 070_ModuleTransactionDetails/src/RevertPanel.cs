@@ -100,7 +100,7 @@ namespace Module.TransactionDetails
                 // Direction and price are fixed at 60 each; buy, sell and amount each get a
                 // quarter of what remains, leaving time the last quarter. Example: 520 wide gives
                 // (520 - 120) / 4 = 100.
-                double w = (this.ActualWidth - 120) / 4;
+                double w = Math.Max(0, (this.ActualWidth - 120) / 4);
                 this.buyLab.Width = w;
                 this.sellLab.Width = w;
                 this.moneyLab.Width = w;

@@ -86,7 +86,7 @@ namespace Module.TransactionDetails
                 priceLab.Width = 60;
                 // Same split as RevertPanel: 120 fixed for direction and price, the rest divided
                 // into four equal columns.
-                double w = (this.ActualWidth - 120) / 4;
+                double w = System.Math.Max(0, (this.ActualWidth - 120) / 4);
                 buyLab.Width = w;
                 sellLab.Width = w;
                 moneyLab.Width = w;
