@@ -280,13 +280,13 @@ namespace Module.Charting
                     }
                 }
                 // Every value of the third line is NaN, which happens while there are not yet
-                // enough closes for the longest period. All three lines then share the first
-                // line's data and the axis range is left as it was.
+                // enough closes for the longest period. Each line then gets its own data and the
+                // axis range is left as it was.
                 if (tmp.Count <= 0)
                 {
                     rsi6_series.series_data = rsi1_series_data;
-                    rsi12_series.series_data = rsi1_series_data;
-                    rsi24_series.series_data = rsi1_series_data;
+                    rsi12_series.series_data = rsi2_series_data;
+                    rsi24_series.series_data = rsi3_series_data;
                     bid_series.series_data = new acuction_series_data();
                     UpdateTitleData();
                     return;
