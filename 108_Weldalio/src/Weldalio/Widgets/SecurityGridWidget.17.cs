@@ -584,7 +584,11 @@ namespace Weldalio.Widgets
             CurrentGridBoardType = GridIdentity.CreateGridIdentity(Weldalio.Sdk.GridBoardTypes.GLOBAL_QUOTE_LIST, string.Empty);
             // Uses the saved scheme for the global list when there is one, and otherwise the
             // system default for A-share columns.
-            var items_default = list_head_scheme_manager.instance.GetItemsDefs(CurrentGridBoardType.BoardType.ToString()) ?? list_head_scheme_manager.instance.GetItemsSystemDefs(GridBoardTypes.A_COLUMN);
+            var items_default = list_head_scheme_manager.instance.GetItemsDefs(CurrentGridBoardType.BoardType.ToString());
+            if (items_default == null || items_default.Count == 0)
+            {
+                items_default = list_head_scheme_manager.instance.GetItemsSystemDefs(GridBoardTypes.A_COLUMN) ?? new List<IDDtos>();
+            }
             head_list = items_default.ToArray();
             List<Field> fields = new List<Field>{ };
             foreach (var column in head_list)
