@@ -1180,8 +1180,6 @@ namespace Weldalio.Widgets
                 is_delay_request = true;
                 last_security = security;
                 last_datetime = picker.SelectedDate.Value;
-                last_limit_start = limit_start;
-                last_limit_end = limit_end;
                 // m_timer is restarted, so the 10 second repeat window counts from this request.
                 m_timer.Stop();
                 m_timer.Start();
@@ -1241,6 +1239,8 @@ namespace Weldalio.Widgets
                         Business = "NewBigTradeAnlysis"
                     }, e2);
                 }
+                last_limit_start = limit_start;
+                last_limit_end = limit_end;
                 StartDoRequest();
             };
         }
