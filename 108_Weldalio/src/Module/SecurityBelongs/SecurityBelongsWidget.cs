@@ -144,8 +144,8 @@ namespace Module.SecurityBelongs{
 		}
 
 		/// <summary>
-		/// Exceptions are swallowed, so a failed request can leave the list cleared or only partly
-		/// filled.
+		/// A failed request can leave the list cleared or only partly filled; the error is
+		/// logged.
 		/// </summary>
 		public override async void StartDataFeed() {
 			if (_security.IsBad)
@@ -153,7 +153,7 @@ namespace Module.SecurityBelongs{
 			try {
 				await do_request();
 			} catch (Exception ex) {
-
+				Logger.Error(ex.ToString());
 			}
 		}
 		/// <summary>
@@ -174,6 +174,7 @@ namespace Module.SecurityBelongs{
 						column.SortDirection = default(ListSortDirection?);
 					}
 					last_column=null;
+					lastSortMemberPath=null;
 				}
 		}
 		//测试
@@ -348,9 +349,13 @@ namespace Module.SecurityBelongs{
 			// With nothing to quote, the rows are still sorted and shown, and every change column
 			// stays at its default.
 			if(list.Count!=0){
+				Security this_security=_security;
 				var replies=await NewProtocol.DataCenter.RequestRealtimeV2(list,req_field);	
 				var data=new RealtimeReplyData(new Weldalio.Core.RealtimeReplyData(replies,req_field));
 				replies.Reset();
+				// A reply for an earlier security is dropped.
+				if(this_security!=_security)
+					return;
 				handle_realtime_request(data,datalist);
 			}else{
 				DefaultSorting(datalist);
@@ -362,12 +367,18 @@ namespace Module.SecurityBelongs{
 		/// rows are then added after it.
 		/// </summary>
 		async Task do_request() {
+			Security this_security=_security;
 			list_data.Clear();
 			List<Security> sec=await SelfStock.Query();
+			// A run for an earlier security stops after each await, so it adds no rows.
+			if(this_security!=_security)
+				return;
 			if(sec.Any(it=>it.Code.ToString().Equals(_security.Code.ToString())))
 				list_data.Insert(0, new BlockTable {name="自选股",Category=(Category)0,num=sec.Count ,increase="--"});
 			//将包含板块代码
 			var data1 = (await NewProtocol.DataCenter.RequestSecurityBlockNamesV2(_security)).AsString();
+			if(this_security!=_security)
+				return;
 			await handle_block_request(data1);
 		}
 		private void InitGrid() {
