@@ -63,6 +63,8 @@ namespace Weldalio.Widgets
         private List<QuoteField> _commonCalFields = new List<QuoteField> { QuoteFields.time_value, QuoteFields.inner_value };
         private List<DataPushJob> _pushobs = new List<DataPushJob>();
         private Weldalio.Core.Security _security;
+
+        private int _fetchVersion;
         private Dictionary<Weldalio.Core.Security, Dictionary<Field, object>> _dataCache = new Dictionary<Weldalio.Core.Security, Dictionary<Field, object>>();
         System.Timers.Timer _timer = new System.Timers.Timer();
         /// <summary>
@@ -139,9 +141,15 @@ namespace Weldalio.Widgets
                 {
                     // Legs are reloaded only for a strategy security or a one-leg strategy.
                     // Otherwise the SelectModelList set by the host is kept.
+                    int version = ++_fetchVersion;
                     if (_security.Market == Markets.OptionStrategy || CurOptionStrategy?.LegCount == 1)
                     {
-                        SelectModelList = await OptionCommon.GetOptionStrategyModelsAsync(_security, CurOptionStrategy);
+                        var models = await OptionCommon.GetOptionStrategyModelsAsync(_security, CurOptionStrategy);
+                        if (version != _fetchVersion)
+                        {
+                            return;
+                        }
+                        SelectModelList = models;
                         // On one particular tab, a single-leg selection is flipped to the sell
                         // side so the chart shows the seller's profit.
                         if (this.Parent is TabItem tabItem)

@@ -33,6 +33,8 @@ namespace Weldalio.Widgets
         /// </summary>
         private Security _security;
 
+        private int _fetchVersion;
+
         public override bool isLogicSealMember { get; set; } = true;
 
         /// <summary>
@@ -82,11 +84,17 @@ namespace Weldalio.Widgets
                 // Legs are rebuilt from the security only for a strategy-market security or a
                 // single-leg strategy; otherwise the list set earlier through
                 // ChangeSelectedModelList is kept.
+                int version = ++_fetchVersion;
                 if ((_security != null && _security.Market == Markets.OptionStrategy) || CurOptionStrategy.LegCount == 1)
                 {
-                    // Async void: exceptions are not observable by callers, and a later selection
-                    // change can finish first and be overwritten by an earlier one.
-                    SelectModelList = await OptionCommon.GetOptionStrategyModelsAsync(_security, CurOptionStrategy);
+                    // Async void: exceptions are not observable by callers. A fetch superseded by
+                    // a later selection change returns without applying its legs.
+                    var models = await OptionCommon.GetOptionStrategyModelsAsync(_security, CurOptionStrategy);
+                    if (version != _fetchVersion)
+                    {
+                        return;
+                    }
+                    SelectModelList = models;
                 }
                 (chartpack as OptionSentiveChart).ChangeOptionStrategy(CurOptionStrategy, SelectModelList);
             }

@@ -100,9 +100,15 @@ public class OptionStrategyTrendChartWidget : Widget, ISecuritySettable, IOption
         {
             // Legs are reloaded only for an option-strategy security or a single-leg strategy.
             // Otherwise the existing list is kept, but the chart is still refreshed with it.
+            int version = ++_fetchVersion;
             if ((this._security != null && this._security.Market == Markets.OptionStrategy) || CurOptionStrategy?.LegCount == 1)
             {
-                SelectModelList = await OptionCommon.GetOptionStrategyModelsAsync(_security, CurOptionStrategy);
+                var models = await OptionCommon.GetOptionStrategyModelsAsync(_security, CurOptionStrategy);
+                if (version != _fetchVersion)
+                {
+                    return;
+                }
+                SelectModelList = models;
             }
 
             (chartpack as OptionStrategyTrendChart).ChangeOptionStrategy(CurOptionStrategy, SelectModelList);
@@ -111,6 +117,7 @@ public class OptionStrategyTrendChartWidget : Widget, ISecuritySettable, IOption
     #endregion
     private Widget _strategyTrendChart;
     private Security _security;
+    private int _fetchVersion;
 
     #region IOptionStrategySecuritiesSettable Members
 
