@@ -475,13 +475,12 @@ namespace Module.LiveShow
                 // same text; the first one found is used and the loop breaks.
                 foreach (var item in ImgAndCodeList)
                 {
-                    string item2 = item;
                     if (string_list.Contains(item))
                     {
                         index = true;
                         // Regex.Split treats the entry as a pattern, so the whole entry is
                         // escaped, as in "[飞吻(右)]" or a web address holding "?".
-                        item2 = Regex.Escape(item);
+                        string item2 = Regex.Escape(item);
                         // TempStr[0] is the text before the entry. Because the check runs after
                         // every character, the entry always ends the gathered text, so nothing
                         // useful follows it in the split.
