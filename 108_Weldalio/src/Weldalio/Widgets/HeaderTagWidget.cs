@@ -951,7 +951,7 @@ namespace Weldalio.Widgets
                 this.DelayMarket.set_ui_text(Helpers.GetSpecialResourceKey("BidAskBoard.DelayUSMarketText"));
             }
             //港股
-            else if (this.Security.Market.ParentMarket == Markets.HongkongIndex || this.Security.Market.ParentMarket == Markets.USKI || this.Security.Market.ParentMarket == Markets.UZKI)
+            else if (this.Security.Market.ParentMarket.IsOneOf(Markets.HongkongIndex, Markets.USKI, Markets.UZKI))
             {
                 this.DelayMarket.set_ui_text(Helpers.GetSpecialResourceKey("BidAskBoard.DelayHKMarketText"));
             }
