@@ -688,15 +688,10 @@ namespace Weldalio.Widgets
             valueTextBlock.SetForegroundKey(BrushKeys.C1);
             if (double.IsNaN(mapItem.DisplayValue))
             {
-                // This flag is written for every tile, and after DrawHeatRectangle's loop it is set
-                // from all the items drawn. It decides whether any tiles or the tooltip are added
-                // to the canvas.
-                _needHide = true;
                 valueTextBlock.Text = "--";
             }
             else
             {
-                _needHide = false;
                 valueTextBlock.Text = mapItem.DisplayValue.ToString("P2");
             }
             dockPanel.Children.Add(textBlock);
