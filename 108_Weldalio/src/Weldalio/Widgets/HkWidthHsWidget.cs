@@ -79,8 +79,9 @@ public class HkWidthHsWidget : Widget, ISecuritySettable, IWeekEventFont
 		{
 			return _security;
 		}
-		// Init clears LinkedSec and the linked list first, so a security with no A/H pair leaves
-		// nothing stale behind for the click, hover or push handlers.
+		// The old pushes are stopped and Init clears LinkedSec and the linked list first, so a
+		// security with no A/H pair leaves nothing stale behind for the click, hover or push
+		// handlers.
 		set
 		{
 			StopDataFeed();
