@@ -278,7 +278,7 @@ namespace Module.SecurityBelongs{
 		}
 		/// <summary>
 		/// Reply keys are matched to rows by the IndexCode string. A bad value shows "--".
-		/// double.Parse throws on a non-numeric string, and StartDataFeed swallows that exception.
+		/// double.Parse throws on a non-numeric string, and StartDataFeed logs that exception.
 		/// </summary>
 		void handle_realtime_request(ReplyData data2,List<BlockTable> datalist){
 			var data = data2 as RealtimeReplyData;
