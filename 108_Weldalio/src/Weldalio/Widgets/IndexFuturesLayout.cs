@@ -320,14 +320,13 @@ namespace Weldalio.Widgets
         /// <summary>
         /// 是否显示提示信息
         /// </summary>
-        /// <param name="RightNow"></param>
-        private void ShowPushData(bool RightNow = false)
+        private void ShowPushData()
         {
             var DataListCount = GetBigDataListCount();
             int index = DataListCount - RowCount;
-            // The view follows new trades if forced, if the cache is small, or if it was showing
-            // the newest rows before the pushes counted in PushCount; otherwise the hint is shown.
-            if (RightNow || index <= PushCount || FirstIndex == (index - PushCount))
+            // The view follows new trades if the cache is small, or if it was showing the newest
+            // rows before the pushes counted in PushCount; otherwise the hint is shown.
+            if (index <= PushCount || FirstIndex == (index - PushCount))
             {
                 FirstIndex = GetBigDataListCount() - RowCount;
             }
