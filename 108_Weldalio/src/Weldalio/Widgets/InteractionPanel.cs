@@ -743,8 +743,8 @@ namespace Weldalio.Widgets
                 }
              }
            
-            // HttpGetStringAsync is awaited outside the try, so a failure there is not turned into
-            // the warning below.
+            // HttpGetStringAsync is awaited outside the try below, so a failure there is not turned
+            // into its warning. No other message is sent until it returns.
             string str_reply;
             is_wait_for_response = false;
             try
