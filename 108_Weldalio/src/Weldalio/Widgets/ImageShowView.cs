@@ -201,9 +201,9 @@ namespace Weldalio.Widgets
             //向右箭头
             arrow_right.PreviewMouseLeftButtonDown+=new MouseButtonEventHandler((o, e) => 
             {
+                if (canvas.Children.Count == 0) return;
                 // Items pushed by the left arrow are reused before new ones are generated, so each
                 // address is loaded at most once.
-                if (canvas.Children.Count == 0) return;
                 var factory_obj = factory.Pop(); { arrow_left.Visibility = System.Windows.Visibility.Visible; }
 
                 if (factory_obj == null)
