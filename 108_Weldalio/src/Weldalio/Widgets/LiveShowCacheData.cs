@@ -287,24 +287,14 @@ namespace Weldalio.Widgets
             {
                 using (WebResponse imgres = WebRequest.Create(url).GetResponse())//从网络地址加载图像  
                 using (Stream rs = imgres.GetResponseStream())
+                using (System.Drawing.Image img = System.Drawing.Image.FromStream(rs))  //在内存里把流转化成Bitmap对像：  
+                using (System.Drawing.Bitmap objBitmap = new System.Drawing.Bitmap(img))
                 {
-                    using (System.Drawing.Image img = System.Drawing.Image.FromStream(rs))  //在内存里把流转化成Bitmap对像：  
-                    using (System.Drawing.Bitmap objBitmap = new System.Drawing.Bitmap(img))
-                    {
-                        IntPtr hBitmap = objBitmap.GetHbitmap();
-                        try
-                        {
-                            ImageSource imageSource = (ImageSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());   //将Image转化为WPF图片
-                            image.Source = imageSource;
-                            image.Stretch = Stretch.Uniform;
-                        }
-                        finally
-                        {
-                            Weldalio.UI.Theming.WinApi.DeleteObject(hBitmap);
-                        }
-                    }
-                    rs.Close();//关闭流  
-                    imgres.Close();//关闭网络  
+                    IntPtr hBitmap = objBitmap.GetHbitmap();
+                    ImageSource imageSource = (ImageSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());   //将Image转化为WPF图片
+                    Weldalio.UI.Theming.WinApi.DeleteObject(hBitmap);
+                    image.Source = imageSource;
+                    image.Stretch = Stretch.Uniform;
                 }
             }
             catch (Exception)
