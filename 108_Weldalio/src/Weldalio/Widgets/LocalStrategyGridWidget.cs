@@ -60,13 +60,14 @@ namespace Weldalio.Widgets
 
 		private void LocalStrategyGridWidget_Loaded(object sender, RoutedEventArgs e)
 		{
-			// When no block is selected: picks the first block after Guid.Empty. Setting
-			// CurrentBlockId is expected to raise SelectedBlockChanged, which switches the child;
-			// with no block left the hint content is shown directly.
 			LocalStrategyEvent.Instanse.SelectedBlockChanged -= Instanse_StrategyGridBlockChanged;
 			LocalStrategyEvent.Instanse.BlockSecuritiesChanged -= Instanse_BlockSecuritiesChanged;
 			LocalStrategyEvent.Instanse.SelectedBlockChanged += Instanse_StrategyGridBlockChanged;
 			LocalStrategyEvent.Instanse.BlockSecuritiesChanged += Instanse_BlockSecuritiesChanged;
+			// When no block is selected: picks the first block after Guid.Empty. Setting
+			// CurrentBlockId is expected to raise SelectedBlockChanged, which switches the child;
+			// with no block left the hint content is shown directly. A block already selected is
+			// shown at once.
 			if (BlockId == LocalStrategyManager.EmptyId)
 			{
 				Guid newBlockId = (LocalStrategyManager.Instanse as IStrategyBlockSetable).GetNextBlock(Guid.Empty);
