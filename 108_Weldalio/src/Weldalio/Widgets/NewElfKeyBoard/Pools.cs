@@ -432,7 +432,7 @@ namespace Weldalio.Widgets.NewElfKeyBoard
                 if (dictionary[item].Count > 0)
                 {
                     // Market ids must parse as UInt16 or Convert throws.
-                    item_list[item] = (await SecuritiesExtention.GetSecuritiesByParentMarketID(Convert.ToUInt16(item), dictionary[item], "")).ToList();
+                    item_list[item] = await SecuritiesExtention.GetSecuritiesByParentMarketID(Convert.ToUInt16(item), dictionary[item], "");
                 }
             }
             // Replaces each placeholder with the first security looked up in its own market whose
