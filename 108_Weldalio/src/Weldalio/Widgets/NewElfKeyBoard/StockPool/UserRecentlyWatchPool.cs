@@ -50,7 +50,7 @@ namespace Weldalio.Widgets.NewElfKeyBoard.StockPool
             Sdk.DataModel model = XmlManagerObject.Instance.userconfig.dataModelCollection.UserHistory?.FirstOrDefault((it) => it.Code == dataModel.Code && it.Market == dataModel.Market);
             if (model == null)
             {
-                // Below the cap new entries go at the end; at the cap the oldest entry by SearchTime is dropped
+                // Below the cap new entries go at the end; at the cap the oldest entry is dropped
                 // and the new one goes first, so list order is not by time. Queries sort by
                 // SearchTime instead.
                 if (XmlManagerObject.Instance.userconfig.dataModelCollection.UserHistory.Count < MaxCountLimmit)
