@@ -268,9 +268,7 @@ namespace Weldalio.Widgets
         public override void SubscribeWhenVisible()
         {
             AggregatorInstance.EventAggregator.Subscribe<ListSettingEvent>(ListConfigChanged);
-            NewProtocol.SelfStock.SelfStockChanged -= SelfStock_SelfStockChanged;
             NewProtocol.SelfStock.SelfStockChanged += SelfStock_SelfStockChanged;
-            PositionManager.PositionChanged -= OnPositionChanged;
             PositionManager.PositionChanged += OnPositionChanged;
             if (Security.IsNullOrBad(_security) == false)
             {
