@@ -401,20 +401,15 @@ namespace Weldalio.Widgets
                 // changes and strategy changes therefore collapse into a single fetch and redraw.
                 // Only the latest call gets past the delay.
                 _cancellationToken.Cancel();
-                var tokenSource = new CancellationTokenSource();
-                _cancellationToken = tokenSource;
+                _cancellationToken = new CancellationTokenSource();
                 try
                 {
-                    await Task.Delay(300, tokenSource.Token);
+                    await Task.Delay(300, _cancellationToken.Token);
                 }
                 catch (OperationCanceledException)
                 {
-                    // This checks the source created by this call, so a call that was cancelled
-                    // returns.
-                    if (tokenSource.IsCancellationRequested)
-                    {
-                        return;
-                    }
+                    // A call cancelled by a later one returns here.
+                    return;
                 }
 
                 // Without both option and underlying quotes, or with a strategy but no selected
