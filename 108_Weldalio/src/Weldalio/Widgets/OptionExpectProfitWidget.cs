@@ -446,6 +446,8 @@ namespace Weldalio.Widgets
         /// </summary>
         private async void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
+            // The Timers.Timer fires on a pool thread, so the handler re-runs itself on the
+            // dispatcher, where the awaits below also resume.
             if (!Dispatcher.CheckAccess())
             {
                 Dispatcher.InvokeAsync(() => Timer_Elapsed(sender, e));
@@ -458,8 +460,8 @@ namespace Weldalio.Widgets
             List<Security> tempList = new List<Security>(_securities);
             await HandleOptionArgData(replyInfo);
             var calResponse = await DataCenterWrap.RequestRealtimeV2(_securities, _commonCalFields);
-            // Checked once after the network round trip and again on the UI thread, because the
-            // list can change between those two points.
+            // Checked once after the network round trip. The rest runs on the UI thread without
+            // an await, so the list cannot change before the update below.
             if (!_securities.SequenceEqual(tempList))
                 return;
             var replyData = new RealtimeReplyData(calResponse, _commonCalFields);
@@ -472,14 +474,7 @@ namespace Weldalio.Widgets
             UpdateSecurityDataCache(replyData.data);
             OptionStrategySecurityHelper.CaculateListGroupSecurityData(SelectModelList, operates, _commonCalFields, replyData.data, ref data);
             HandleRealTimeData(data, replyInfo, false, out raiseFallBrushKey);
-            // The Timers.Timer fires on a pool thread, so the handler re-runs itself on the
-            // dispatcher. Invoke here therefore runs the update inline.
-            Dispatcher.Invoke(() =>
-            {
-                if (!_securities.SequenceEqual(tempList))
-                    return;
-                UpdateItem(replyInfo, raiseFallBrushKey);
-            });
+            UpdateItem(replyInfo, raiseFallBrushKey);
         }
 
         private void QuotationPushed(DataPushJob push_job, DataResponse rsp_v2)
