@@ -63,7 +63,6 @@ namespace Weldalio.Widgets
         private List<QuoteField> _commonCalFields = new List<QuoteField> { QuoteFields.time_value, QuoteFields.inner_value };
         private List<DataPushJob> _pushobs = new List<DataPushJob>();
         private Weldalio.Core.Security _security;
-
         private int _fetchVersion;
         private Dictionary<Weldalio.Core.Security, Dictionary<Field, object>> _dataCache = new Dictionary<Weldalio.Core.Security, Dictionary<Field, object>>();
         System.Timers.Timer _timer = new System.Timers.Timer();
