@@ -386,7 +386,7 @@ namespace Weldalio.Widgets
                 }
                 // The column baseline stays at 0 unless some difference goes negative. Then the
                 // axis bottom drops to the lowest difference so negative columns fit.
-                double dif_min = array_dif_count_list.Count == 0 || array_dif_count_list.Min() > 0 ? 0 : array_dif_count_list.Min();
+                double dif_min = array_dif_count_list.Min() > 0 ? 0 : array_dif_count_list.Min();
                 // The top of the range follows only the two count lines, not the difference
                 // columns.
                 double dif_max = Math.Max(array_bid.Max(), array_ask.Max());
