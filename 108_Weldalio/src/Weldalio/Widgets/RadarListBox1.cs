@@ -273,7 +273,7 @@ namespace Weldalio.Widgets
             Storyboard.SetTarget(gld1, c2);
             Storyboard.SetTargetProperty(gld1, new PropertyPath("Width"));
             gld1.From = new GridLength(0, GridUnitType.Pixel);
-            // The target width is captured once, at load time. Later resizes do not change it.
+            // The target width is captured at each load. Later resizes do not change it.
             gld1.To = new GridLength(ActualWidth, GridUnitType.Pixel);
             gld1.Duration = new Duration(TimeSpan.FromSeconds(3.5));
 
