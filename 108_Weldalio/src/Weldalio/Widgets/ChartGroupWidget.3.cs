@@ -175,7 +175,7 @@ namespace Weldalio.Widgets
 			}
 			catch (Exception ex)
 			{
-				System.Diagnostics.Trace.TraceError(ex.ToString());
+				Weldalio.Core.Protocols.Logger.Error(ex.ToString());
 			}
 		}
 
