@@ -161,19 +161,7 @@ namespace Weldalio.Widgets
             {
                 return true;
             }
-            // The spacing clamp is duplicated from Draw. Without it, a zero spacing would never
-            // leave the plot and the loop would not end.
-            double w = lineEnd.X - lineStart.X;
-            double candle_stick_width = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.stick_width;
-            double abs_min_width = candle_stick_width;
-            if (abs_min_width < 1)
-            {
-                abs_min_width = 1;
-            }
-            if (System.Math.Abs(w) < System.Math.Abs(abs_min_width))
-            {
-                w = w > 0 ? abs_min_width : -abs_min_width;
-            }
+            double w = RepeatSpacing();
             double x = lineStart.X;
             while (true)
             {
@@ -192,6 +180,25 @@ namespace Weldalio.Widgets
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// The spacing between repeats, clamped as in Draw. Without the clamp, a zero spacing
+        /// would never leave the plot and the loops over repeats would not end.
+        /// </summary>
+        private double RepeatSpacing()
+        {
+            double w = lineEnd.X - lineStart.X;
+            double abs_min_width = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.stick_width;
+            if (abs_min_width < 1)
+            {
+                abs_min_width = 1;
+            }
+            if (System.Math.Abs(w) < System.Math.Abs(abs_min_width))
+            {
+                w = w > 0 ? abs_min_width : -abs_min_width;
+            }
+            return w;
         }
 
         public override PropertiesGraphicsBase CreateSerializedObject()
@@ -270,16 +277,7 @@ namespace Weldalio.Widgets
             Rect plot_Rect = drawline_instance.get_instance().get_cur_main_chart().canvas.plot_area;
             GeometryGroup gg = new GeometryGroup();
             gg.Children.Add(new LineGeometry(new Point(lineStart.X, plot_Rect.Top), new Point(lineStart.X, plot_Rect.Bottom)));
-            double w = lineEnd.X - lineStart.X;
-            double abs_min_width = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.stick_width;
-            if (abs_min_width < 1)
-            {
-                abs_min_width = 1;
-            }
-            if (System.Math.Abs(w) < System.Math.Abs(abs_min_width))
-            {
-                w = w > 0 ? abs_min_width : -abs_min_width;
-            }
+            double w = RepeatSpacing();
             for (double x = lineStart.X + w; x <= plot_Rect.Right && x >= plot_Rect.Left; x += w)
             {
                 gg.Children.Add(new LineGeometry(new Point(x, plot_Rect.Top), new Point(x, plot_Rect.Bottom)));
