@@ -32,6 +32,10 @@ namespace Weldalio.Widgets
         /// </summary>
         public double ImageHeight { get { return ImageWidth / 1.5; } set { } }
         /// <summary>
+        /// Left of slot i: a 5 margin, then one image width and a 10 gap per slot before it.
+        /// </summary>
+        private double SlotLeft(int i) => i * ImageWidth + 10 * i + 5;
+        /// <summary>
         /// 画布最大Item数量
         /// </summary>
         int _cur_max_count;
@@ -94,7 +98,7 @@ namespace Weldalio.Widgets
                    canvas.Children.Insert(i,obj); 
                     // Items sit 5 from the left edge with a 10 gap: item i starts at 370 * i + 5,
                     // so 5, 375, 745.
-                    Canvas.SetLeft(obj, i*ImageWidth+10*i+5);
+                    Canvas.SetLeft(obj, SlotLeft(i));
                     Canvas.SetTop(obj, 0);
                 }
 
@@ -234,12 +238,12 @@ namespace Weldalio.Widgets
 
                 //将剩余对象的left左移一格
                 for (int i = 0; i < canvas.Children.Count; i++)
-                    Canvas.SetLeft(canvas.Children[i], i * ImageWidth + 10 * i + 5);
+                    Canvas.SetLeft(canvas.Children[i], SlotLeft(i));
 
                 //将另一个从factory里取出来的对象插入到原始的集合最后部分
                 canvas.Children.Add((factory_obj as UIElement));
                 // The newly shown item is placed in the last slot.
-                Canvas.SetLeft((factory_obj as UIElement), (canvas.Children.Count - 1) * ImageWidth + 10 * (canvas.Children.Count - 1) + 5);
+                Canvas.SetLeft((factory_obj as UIElement), SlotLeft(canvas.Children.Count - 1));
                 // The usage event is sent only when this scroll reaches the last image.
                 if (cur_index >= IamgeList.Count)
                 {
@@ -275,7 +279,7 @@ namespace Weldalio.Widgets
 
                 //将剩余对象的left右移一格
                 for (int i = 0; i < canvas.Children.Count; i++)
-                    Canvas.SetLeft(canvas.Children[i], (i + 1) * ImageWidth + 10 * (i + 1) + 5);
+                    Canvas.SetLeft(canvas.Children[i], SlotLeft(i + 1));
 
                 //将从recovery里取出来的对象插入到集合最前部分
                 canvas.Children.Insert(0,recovery_obj as UIElement);
