@@ -201,9 +201,8 @@ namespace Weldalio.Widgets
 
         /// <summary>
         /// Only unchecks made with the mouse over the button, or with the button keyboard-focused,
-        /// are pushed. When Tab_Checked clears a
-        /// conflicting button in code, this skips it, and Tab_Checked pushes the group once after
-        /// all its unchecks.
+        /// are pushed. When Tab_Checked clears a conflicting button in code, this skips it, and
+        /// Tab_Checked pushes the group once after all its unchecks.
         /// </summary>
         private void Tab_Unchecked(object sender, RoutedEventArgs e)
         {
