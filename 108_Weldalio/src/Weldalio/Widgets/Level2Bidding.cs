@@ -414,19 +414,7 @@ namespace Weldalio.Widgets
             OtherDataRequestAsync().ContinueWith(t =>
             {
                 _ = t.Exception;
-                base.Dispatcher.Invoke(() =>
-                {
-                    if (IsDoubleClick)
-                    {
-                        foreach (TrackPanle track in BidData.mainPanel.TrackWrapPanle.Children)
-                        {
-                            track.ClearData();
-                        }
-                        BidData.mainPanel.CatchReqException();
-                    }
-                    OtherLab.Text = "";
-                    IsDoubleClick = false;
-                });
+                base.Dispatcher.Invoke(ClearAfterFailedRequest);
             }, TaskContinuationOptions.OnlyOnFaulted);
             BidData.ShowTrackWindow(widget, OffestPoint, Data, (int)DataSec.Market.Info.ShareCountPerUnit);
         }
@@ -560,23 +548,30 @@ namespace Weldalio.Widgets
             }
             catch (Exception ex)
             {
-                // The request failed or the reply was malformed, so the tracking panels are
-                // emptied instead of keeping data from an earlier order.
-                if (IsDoubleClick)
-                {
-                    foreach (TrackPanle track in BidData.mainPanel.TrackWrapPanle.Children)
-                    {
-                        track.ClearData();
-                    }
-                    BidData.mainPanel.CatchReqException();
-                    IsDoubleClick = false;
-                }
-                OtherLab.Text = "";
+                ClearAfterFailedRequest();
             }
             finally
             {
                 IsDoubleClick = false;
             }
+        }
+
+        /// <summary>
+        /// The request failed or the reply was malformed, so the tracking panels are emptied
+        /// instead of keeping data from an earlier order.
+        /// </summary>
+        private void ClearAfterFailedRequest()
+        {
+            if (IsDoubleClick)
+            {
+                foreach (TrackPanle track in BidData.mainPanel.TrackWrapPanle.Children)
+                {
+                    track.ClearData();
+                }
+                BidData.mainPanel.CatchReqException();
+            }
+            OtherLab.Text = "";
+            IsDoubleClick = false;
         }
 
         private void InitRemarks()
