@@ -25,14 +25,8 @@ namespace Weldalio.Plugins
             // Hit areas are rebuilt on every replot so tooltips never point at stale positions.
             _toolTipRects.Clear();
             _toolTipsList.Clear();
-            if (items == null || items.Count == 0 || double.IsNaN(width) || width <= 0)
-            {
-                RenderOpen().Close();
-                return;
-            }
-            // When every value is null the previous drawing is cleared, as in the empty-list
-            // branch.
-            if (items.All(item=>item.value == null))
+            // An empty list, no width, or every value null clears the previous drawing.
+            if (items == null || items.Count == 0 || double.IsNaN(width) || width <= 0 || items.All(item=>item.value == null))
             {
                 RenderOpen().Close();
                 return;

@@ -23,12 +23,7 @@ namespace Weldalio.Widgets.NewFieldGrid
         }
         public void Replot(List<DrawingBoardItem> items, int col, double width, double height, string fontkey)
         {
-            if (items == null || items.Count == 0 || double.IsNaN(width) || width <= 0)
-            {
-                using (var context = RenderOpen()) { };
-                return;
-            }
-            if(items.All(item => item.value == null))
+            if (items == null || items.Count == 0 || double.IsNaN(width) || width <= 0 || items.All(item => item.value == null))
             {
                 using (var context = RenderOpen()) { };
                 return;
