@@ -534,7 +534,7 @@ namespace Weldalio.Widgets
                     }
                     if (i % cout == 0)
                     {
-                        double pofit = GetOptionStrategyProfit(min + (LCM * i), LCM);
+                        double pofit = GetOptionStrategyProfit(min + (LCM * i));
                         var futurePrice = Math.Round(min + (LCM * i), maxDigit);
                         dataDic[futurePrice] = pofit;
                     }
@@ -542,7 +542,7 @@ namespace Weldalio.Widgets
                     // exactly at the right edge even when cout skipped it.
                     if (min + (LCM * i) < max && min + (LCM * (i + 1)) >= max)
                     {
-                        double dataValue = GetOptionStrategyProfit(max, LCM);
+                        double dataValue = GetOptionStrategyProfit(max);
                         dataDic[max] = dataValue;
                         break;
                     }
@@ -572,7 +572,7 @@ namespace Weldalio.Widgets
                 foreach (var kv in _executePriceList)
                 {
                     _keyPointDic[$"行权价{index}"] = kv;
-                    double profit = GetOptionStrategyProfit(kv, LCM);
+                    double profit = GetOptionStrategyProfit(kv);
                     dataDic[kv] = profit;
                     optionMarkDataDic[kv] = profit;
                     index++;
@@ -586,7 +586,7 @@ namespace Weldalio.Widgets
                     if(!double.IsNaN(latest) && latest >= min && latest <= max)
                     {
                         _keyPointDic[$"现价"] = latest;
-                        double profit = GetOptionStrategyProfit(latest, LCM);
+                        double profit = GetOptionStrategyProfit(latest);
                         dataDic[latest] = profit;
                         optionMarkDataDic[latest] = profit;
                     }
@@ -841,9 +841,8 @@ namespace Weldalio.Widgets
         /// 计算组合期权策略的盈亏
         /// </summary>
         /// <param name="futurePrice">标的价格</param>
-        /// <param name="priceStep">最小价格变动单位</param>
         /// <returns></returns>
-        private double GetOptionStrategyProfit(double futurePrice, double priceStep)
+        private double GetOptionStrategyProfit(double futurePrice)
         {
             if (CurOptionStrategy == null)
             {
@@ -857,7 +856,7 @@ namespace Weldalio.Widgets
                 int tradeCount = CurOptionStrategy.GetStrategyLegTradeCount(i);
                 // Each leg's profit is scaled by the absolute trade count of its leg index. The
                 // direction comes from IsBuy in GetOptionProfit, not from the sign of the count.
-                double optionProfit = GetOptionProfit(model, futurePrice, priceStep) * Math.Abs(tradeCount);
+                double optionProfit = GetOptionProfit(model, futurePrice) * Math.Abs(tradeCount);
                 profit += optionProfit;
                 i++;
             }
@@ -871,7 +870,7 @@ namespace Weldalio.Widgets
                     if(i < SelectModelList.Count)
                     {
                         var model = SelectModelList[i];
-                        double stockProfit = GetTargetSecurityProfit(model, futurePrice, priceStep, tradeCount);
+                        double stockProfit = GetTargetSecurityProfit(model, futurePrice, tradeCount);
                         profit += stockProfit;
                     }
                     i++;
@@ -886,9 +885,8 @@ namespace Weldalio.Widgets
         /// </summary>
         /// <param name="model">期权策略数据模型</param>
         /// <param name="futurePrice">标的价格</param>
-        /// <param name="priceStep">最小价格变动单位</param>
         /// <returns></returns>
-        private double GetOptionProfit(OptionStrategySelectModel model, double futurePrice, double priceStep)
+        private double GetOptionProfit(OptionStrategySelectModel model, double futurePrice)
         {
             double retProfit = 0.0;
             if (model.IsBuy && model.IsCall)
@@ -951,9 +949,8 @@ namespace Weldalio.Widgets
         /// </summary>
         /// <param name="model">期权策略数据模型</param>
         /// <param name="futurePrice">标的价格</param>
-        /// <param name="priceStep">最小价格变动单位</param>
         /// <returns></returns>
-        private double GetTargetSecurityProfit(OptionStrategySelectModel model, double futurePrice, double priceStep, int tradeCount)
+        private double GetTargetSecurityProfit(OptionStrategySelectModel model, double futurePrice, int tradeCount)
         {
             // Stock P&L is measured against the underlying's current latest price, so it is zero
             // at the current price and is signed by tradeCount.
