@@ -271,7 +271,7 @@ namespace Weldalio.Widgets
                 Market? old_market = null;
                 if (is_uk_market)
                     old_market = Markets.UKQBYG;
-                if (old_market.IsBad)
+                if (old_market == null || old_market.IsBad)
                 {
                     return;
                 }
