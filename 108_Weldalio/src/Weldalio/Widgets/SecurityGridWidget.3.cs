@@ -656,7 +656,7 @@ namespace Weldalio.Widgets
         {
             var key_value = _column_index.FirstOrDefault(item =>
             {
-                return (item.Value.Header as DataGridColumnHeader).Tag is Field field && field.Equals(updateField);
+                return (item.Value.Header as DataGridColumnHeader)?.Tag is Field field && field.Equals(updateField);
             });
             // Only template columns have a custom header, so only those get their alignment
             // checked; string values align left and all others align right.
