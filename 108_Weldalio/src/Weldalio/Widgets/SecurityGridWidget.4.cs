@@ -123,7 +123,7 @@ namespace Weldalio.Widgets
 							}
 							else
 							{
-								SortedResult sortData = await SortHelper.SecuriteisSortedAsync(this.Securities,
+								SortedResult sortData = await SortHelper.SecuriteisSortedAsync(block_securities,
 									new SortArgs(0, 0, this.sort_order_type, this.sort_field), false);
 								handle_dealLocation(keyboard_elf_args, sortData);
 							}
@@ -151,7 +151,7 @@ namespace Weldalio.Widgets
 				else
 				{
 					List<Security> list2 =
-						(await SortHelper.SecuriteisSortedAsync(this.Securities,
+						(await SortHelper.SecuriteisSortedAsync(list,
 							new SortArgs(0, 0, this.sort_order_type, this.sort_field), false)).Securities as List<Security>;
 					if (list2 != null)
 					{
@@ -460,7 +460,7 @@ namespace Weldalio.Widgets
 			frameworkElementFactory.SetValue(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Right);
 			if (!string.IsNullOrEmpty(this.FixedFontSizeKey))
 			{
-				frameworkElementFactory.SetValue(TextBlock.FontSizeProperty, this.FixedFontSizeKey);
+				frameworkElementFactory.SetResourceReference(TextBlock.FontSizeProperty, this.FixedFontSizeKey);
 			}
 			dataTemplate.VisualTree = frameworkElementFactory;
 			dataGridTemplateColumn.CellTemplate = dataTemplate;
