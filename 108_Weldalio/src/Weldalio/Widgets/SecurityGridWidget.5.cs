@@ -615,7 +615,7 @@ namespace Weldalio.Widgets
 
                     head_text.Text = field.GetFieldDisplayName();
                     sort_order_type = SortOrder.Desc;
-                    (clicked_column_header.Content as TextBlock).Text = (head_field.GetFieldDisplayName().Contains("股票分类标记") ? string.Empty : head_field.GetFieldDisplayName()) +
+                    (clicked_column_header.Content as TextBlock).Text = (field.GetFieldDisplayName().Contains("股票分类标记") ? string.Empty : field.GetFieldDisplayName()) +
                                                                         (sort_order_type == SortOrder.Desc ? "↓" : "↑");
                     head_text.Text = Languages.GetCurrentLanguageText(head_text.Text);
                     sort_field = head_field;
