@@ -154,8 +154,9 @@ namespace Weldalio.Widgets
 
                 if (_synCronousFavoriteHeader != null)
                 {
-                    _synCronousFavoriteHeader.Items.Add(menuItem);
-                    menuItem.Click += OnSynChronousFavoriteScheme;
+                    var synItem = new MenuItem {Tag = schemeInfo.Key, Header = schemeInfo.Value};
+                    _synCronousFavoriteHeader.Items.Add(synItem);
+                    synItem.Click += OnSynChronousFavoriteScheme;
                 }
 
                 if (_switchFavoriteHeader != null)
@@ -224,8 +225,10 @@ namespace Weldalio.Widgets
                         // A default scheme is not edited in place. It is added through NewProtocol.GroupHeader
                         // as a new scheme, loses its default flag, and the board points at its ID.
                         // This runs off the UI thread.
+                        var currentIds = get_real_array().ToList();
                         Task.Run(async () =>
                         {
+                            scheme.IDDtos = currentIds;
                             var defaultSchemeId = list_head_scheme_manager.instance.favorite_type;
                             // This is read before AddScheme, while the scheme is still default. If
                             // the favourite type was this scheme, it is marked in use again
@@ -233,7 +236,7 @@ namespace Weldalio.Widgets
                             var isNeedReset = defaultSchemeId == scheme.ID;
                             await NewProtocol.GroupHeader.AddScheme(scheme);
                             scheme.IsDefault = false;
-                            CurrentGridBoardType.HeadGroupUniqueID = scheme.ID;
+                            Dispatcher.Invoke(() => CurrentGridBoardType.HeadGroupUniqueID = scheme.ID);
                             if (isNeedReset)
                             {
                                 list_head_scheme_manager.instance.SetInUsed(scheme.ID, false);
@@ -269,7 +272,7 @@ namespace Weldalio.Widgets
                 else
                 {
                     // No scheme is created for the New board type or when there is no board type.
-                    if (CurrentGridBoardType != null && CurrentGridBoardType.BoardType != GridBoardTypes.New)
+                    if (CurrentGridBoardType?.BoardType != null && CurrentGridBoardType.BoardType != GridBoardTypes.New)
                     {
                         // The "-1" here prepares the scheme so that newer versions can
                         // automatically add new fields to older header schemes.
