@@ -367,10 +367,11 @@ namespace Weldalio.Widgets
                 }
                 else if (this.MainAndFollow.Item1 && this.MainAndFollow.Item2)
                 {
-                    // With both flags set, the method steps forward one page. It then falls
-                    // through to the normal top-of-list reset and request below.
+                    // With both flags set, the method steps forward one page. It then returns
+                    // without scrolling to the top or making a new request.
                     await SetScrollToSpecifyIndex(this.visible_begin, visible_row_count, new SortArgs(visible_begin - 1, 0, this.sort_order_type, this.sort_field));
                     this.SetScrollIndexByValue(this.visible_begin + visible_row_count);
+                    return;
                 }
                 else
                 {
