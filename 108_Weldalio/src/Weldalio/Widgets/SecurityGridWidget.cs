@@ -92,10 +92,9 @@ namespace Weldalio.Widgets
         {
             if (Logger.EnableDebugLog)
             {
-                // Start is only called when the stopwatch is already running, so a stopped
-                // stopwatch stays stopped and both reads below return the same value, logging a
-                // cost of 0ms.
-                if (BenchMarkManager.Current.PerformanceStopwatch.IsRunning)
+                // Start is only called when the stopwatch is not running, so a stopped
+                // stopwatch is started before the first read and the cost below is measured.
+                if (!BenchMarkManager.Current.PerformanceStopwatch.IsRunning)
                 {
                     BenchMarkManager.Current.PerformanceStopwatch.Start();
                 }
