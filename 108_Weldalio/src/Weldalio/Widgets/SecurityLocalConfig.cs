@@ -153,7 +153,7 @@ namespace Weldalio.Widgets
                 xmlDoc.Load(this.XmlPath);
 
                 // 每次查找一支股票进行删除
-                XmlNode? xmlNode = xmlDoc.SelectSingleNode(@"//Security[@code='" + security.Code + @"']");
+                XmlNode? xmlNode = xmlDoc.SelectSingleNode(@"//Security[@market='" + security.Market.ToString() + @"' and @code='" + security.Code + @"']");
                 if (xmlNode != null)
                 {
                     xmlNode.ParentNode!.RemoveChild(xmlNode);
