@@ -505,6 +505,7 @@ namespace Weldalio.Widgets
             {
                 source = jalsavan_zs;
             }
+            if (query != this.query) return;
             var datas = GetResult(query, source);
 
             if (datas.Count == 0)
