@@ -522,10 +522,10 @@ namespace Weldalio.Widgets
                 //先从默认文件寻找相应的配置参数
                 if (this is CandleMaPack)
                 {
-                    // The built-in default file is copied into the user folder, then loading
-                    // restarts as a first load so the group list and the selected group come from
-                    // the copied file. The return stops the hard-coded defaults below from
-                    // overwriting what was just loaded.
+                    // The built-in default file is copied into the user folder. Once the copy
+                    // exists, loading restarts as a first load so the group list and the selected
+                    // group come from the copied file. The return stops the hard-coded defaults
+                    // below from overwriting what was just loaded.
                     var ini_path3 = AppDomain.CurrentDomain.BaseDirectory + @"modules\document\default_param\" + @"WELDALIO_" + pack_name.ToString() + @".ini";
                     if (File.Exists(ini_path3))
                     {
@@ -537,8 +537,11 @@ namespace Weldalio.Widgets
                         {
                         }
 
-                        load_param(true);
-                        return;
+                        if (File.Exists(ini_path))
+                        {
+                            load_param(true);
+                            return;
+                        }
                     }
                 }
 
@@ -579,6 +582,7 @@ namespace Weldalio.Widgets
                     }
                     catch (Exception)
                     {
+                        index++;
                         continue;
                     }
                 }
@@ -613,6 +617,11 @@ namespace Weldalio.Widgets
             {
                 ini_path = ini_path + @"candle\";
                 save_path = save_path + @"candle\";
+            }
+            else if (this is TickBasePack)
+            {
+                ini_path = ini_path + @"tick\";
+                save_path = save_path + @"tick\";
             }
             else
             {
@@ -797,6 +806,10 @@ namespace Weldalio.Widgets
             {
                 ini_path = ini_path + @"candle\";
             }
+            else if (this is TickBasePack)
+            {
+                ini_path = ini_path + @"tick\";
+            }
             else
             {
                 ini_path = ini_path + @"trend\";
@@ -841,6 +854,11 @@ namespace Weldalio.Widgets
             {
                 ini_path = ini_path + @"candle\";
                 save_path = save_path + @"candle\";
+            }
+            else if (this is TickBasePack)
+            {
+                ini_path = ini_path + @"tick\";
+                save_path = save_path + @"tick\";
             }
             else
             {
@@ -1379,6 +1397,11 @@ namespace Weldalio.Widgets
                             ini_path = ini_path + @"candle\";
                             save_path = save_path + @"candle\";
                         }
+                        else if (_this is TickBasePack)
+                        {
+                            ini_path = ini_path + @"tick\";
+                            save_path = save_path + @"tick\";
+                        }
                         else
                         {
                             ini_path = ini_path + @"trend\";
@@ -1409,8 +1432,8 @@ namespace Weldalio.Widgets
                                         int index_dir_char = one.LastIndexOf(@"\");
                                         string filewithname = one.Substring(index_dir_char + 1);
 
-                                        save_path = save_path + filewithname;
-                                        UsersDirectoryManager.instance.uploadfiles += save_path;
+                                        var file_save_path = save_path + filewithname;
+                                        UsersDirectoryManager.instance.uploadfiles += file_save_path;
                                     }
 
                                 }
@@ -1632,6 +1655,10 @@ namespace Weldalio.Widgets
                     if (this is CandleBasePack)
                     {
                         ini_path = ini_path + @"candle\";
+                    }
+                    else if (this is TickBasePack)
+                    {
+                        ini_path = ini_path + @"tick\";
                     }
                     else
                     {
@@ -2986,7 +3013,7 @@ namespace Weldalio.Widgets
                                     parent_chart_navi.Cursor = Cursors.Arrow;
                                     if (!WhiteListType.Any(it => it == this.parent_chart_Widget.chart_style_type))
                                     {
-                                         drawline_instance.get_instance().get_cur_page_DrawingCanvas().Cursor = Cursors.ScrollWE;
+                                         drawline_instance.get_instance().get_cur_page_DrawingCanvas().Cursor = Cursors.Arrow;
                                     }
                                     parent_chart_navi.core_chart.Cursor = Cursors.Arrow;
                                 }
@@ -3014,7 +3041,7 @@ namespace Weldalio.Widgets
                                     parent_chart_navi.Cursor = Cursors.Arrow;
                                     if (!WhiteListType.Any(it => it == this.parent_chart_Widget.chart_style_type))
                                     {
-                                         drawline_instance.get_instance().get_cur_page_DrawingCanvas().Cursor = Cursors.ScrollWE;
+                                         drawline_instance.get_instance().get_cur_page_DrawingCanvas().Cursor = Cursors.Arrow;
                                     }
                                     parent_chart_navi.core_chart.Cursor = Cursors.Arrow;
                                     has_enter_time_rect = false;
@@ -3075,14 +3102,16 @@ namespace Weldalio.Widgets
                                     ChartGroupWidget chart_group = Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi);
                                     if (chart_group != null)
                                     {
-                                        // One bar of scroll needs at least 5 pixels of movement.
+                                        // One bar of scroll needs at least 5 pixels of movement,
+                                        // or 10 when a bar plus its gap is wider than 20 pixels.
                                         // Dragging left (negative delta) moves forward. Example: a
-                                        // 23-pixel drag to the left moves 4 bars, or 2 bars when a
-                                        // bar plus its gap is wider than 20 pixels.
+                                        // 23-pixel drag to the left moves 4 bars, or 2 bars with
+                                        // such wide bars.
                                         if (((int)(-xdelta / 5)) == 0) return;
                                         candle_info ci = candle_instance.get_instance().get_candle_info(m_group_manager_id);
                                         if (ci.point_width + ci.interval_width > 20)
                                         {
+                                            if (((int)(-xdelta / 10)) == 0) return;
                                             chart_group.drag_chart_group((int)(-(xdelta) / 10));
                                         }
                                         else
