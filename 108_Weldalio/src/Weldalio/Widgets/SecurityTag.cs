@@ -71,8 +71,9 @@ namespace Weldalio.Widgets
             set
             {
                 _height = value;
-                this.SecurityName.FontSize = Fonts.Smaller;
-                this.Value.FontSize = Fonts.Smaller;
+                base.Height = value;
+                this.SecurityName.SetFontSizeKey(FontKeys.Smaller);
+                this.Value.SetFontSizeKey(FontKeys.Smaller);
             }
         }
 
@@ -193,6 +194,9 @@ namespace Weldalio.Widgets
        private async void Dorefresh(Security sec)
         {
             var response =  await NewProtocol.DataCenter.RequestRealTimeV2WithCache(new List<Security> { sec }, requestFields);
+
+            if (sec != Security)
+                return;
             
             var secData = new RealtimeReplyDataWithCache(response , requestFields);
             
