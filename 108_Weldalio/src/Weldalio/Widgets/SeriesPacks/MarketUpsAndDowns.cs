@@ -111,10 +111,11 @@ namespace Weldalio.Widgets.SeriesPacks
                     Message = "解析失败",
                 }, ex);
                 Logger.Info($"{ex} value error", true);
+                return data;
             }
 
-            // Reached after a parse exception too, so the reply is marked successful with whatever
-            // Data held before the failure.
+            // Reached only when parsing succeeded, so the reply is marked successful with the
+            // parsed Data.
             data.Success = true;
             return data;
         }
