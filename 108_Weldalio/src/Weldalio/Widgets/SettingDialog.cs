@@ -693,6 +693,7 @@ namespace Weldalio.Widgets
                 // so those lists can hold fewer entries than list_series.
                 if (series.name == "顶背离" || series.name == "解读")
                 {
+                    ++i2;
                     continue;
                 }
                 else if (series.name == "MADKX")
@@ -711,6 +712,7 @@ namespace Weldalio.Widgets
                         panel.Visibility = Visibility.Hidden;
                     Grid.SetColumnSpan(panel, 2);
                     panel.Width = 150;
+                    ++i2;
                     continue;
                 }
                 else if (series.name == "虚拟成交额")//只有个股才显示虚拟成交额 虚拟成交额来自成交金额
@@ -723,6 +725,7 @@ namespace Weldalio.Widgets
                         panel.Visibility = Visibility.Hidden;
                     Grid.SetColumnSpan(panel, 2);
                     panel.Width = 150;
+                    ++i2;
                     continue;
                 }
 
