@@ -192,8 +192,8 @@ namespace Weldalio.Widgets
             {
                 buttonForConcel();
             };
-            // Any exception during confirm is swallowed, so a failed import leaves the window open
-            // without any message.
+            // Any exception during confirm is shown to the user in a tip, and a failed import
+            // leaves the window open.
             confirm.Click += (sender, e) =>
             {
                 try
@@ -201,8 +201,9 @@ namespace Weldalio.Widgets
                     buttonForConfirm();
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    make_Tip(ex.Message).ShowDialog();
                 }
             };
 
@@ -353,6 +354,7 @@ namespace Weldalio.Widgets
                             byte[] bytes = new byte[fileStream.Length];
                             int length = fileStream.Read(bytes, 0, bytes.Length);
                             string utf8_result = Encoding.ASCII.GetString(bytes, 0, length);
+                            this.LocalCodeList = new List<string>();
                             foreach (Match m in Regex.Matches(utf8_result, @"\w+"))
                             {
                                 // Words of three characters or fewer are dropped here, before the
@@ -360,10 +362,8 @@ namespace Weldalio.Widgets
                                 // calls from running past a short word.
                                 if (m.Value.Length > 3)
                                 {
-                                    // LocalCodeList is never cleared before this, so choosing a
-                                    // second .blk file appends to the codes from the first, and
-                                    // the prefix trimming below runs again over the earlier,
-                                    // already trimmed entries.
+                                    // LocalCodeList starts empty for each .blk file, so the
+                                    // prefix trimming below runs only over this file's codes.
                                     this.LocalCodeList.Add(m.Value);
                                 }
 
@@ -545,7 +545,7 @@ namespace Weldalio.Widgets
                     // LocalCodeList is created non-null and never set to null here, so this branch
                     // always runs in local mode, even for files handled by the extension
                     // transformer that leave it empty.
-                    Local_Count_b = LocalCodeList.Count;
+                    Count_b = Local_Count_b = LocalCodeList.Count;
                     // ShowTipWithBlock is async void and awaits a query, so it returns at that
                     // await with IsCanAdd still true; the check below does not wait for the
                     // capacity result, and the warning dialog can show after the import has
@@ -561,7 +561,7 @@ namespace Weldalio.Widgets
 
                 if (ToImportSecurities != null && ToImportSecurities.Any())
                 {
-                    Local_Count_b = ToImportSecurities.Count;
+                    Count_b = Local_Count_b = ToImportSecurities.Count;
                     ShowTipWithBlock();
                     if (!IsCanAdd)
                     {
@@ -660,7 +660,7 @@ namespace Weldalio.Widgets
             if (sellist.Count > 0)
             {
 
-                Count_b = sellist.Count;
+                Local_Count_b = Count_b = sellist.Count;
                 ShowTipWithBlock();
                 if (!IsCanAdd)
                 {
@@ -731,8 +731,8 @@ namespace Weldalio.Widgets
             {
 
                 int count_real = BlockStockManager.current.GetBlockSecurities(block.id).Count();
-                // Custom block capacity is checked against Local_Count_b, the local-file count,
-                // not against Count_b from the product table. The favourite block is excluded here
+                // Custom block capacity is checked against Local_Count_b, which each caller sets to
+                // the incoming count along with Count_b. The favourite block is excluded here
                 // and checked against the favourites limit below.
                 if (Local_Count_b - (BlockStock.MaxCount - count_real) > 0 && block.id != Blocks.my_favourite.id)
                 {
@@ -792,11 +792,11 @@ namespace Weldalio.Widgets
         {
             pro = createProduct(pname, uname, count);  //大富产品
             this.DFCF_inputString = findPro.DFCF_InptString;//大富产品获取输入信息
-            // dateSource is an ObservableCollection changed from the worker thread here; only the
-            // assignment of ItemsSource is sent to the UI thread.
-            dateSource.Add(pro);
+            // dateSource is an ObservableCollection; both the change and the assignment of
+            // ItemsSource are sent to the UI thread.
             this.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
             {
+                dateSource.Add(pro);
                 SetSource();
             }));
 
@@ -805,8 +805,7 @@ namespace Weldalio.Widgets
         void create_DZH_Item(string pname, string uname, int count)
         {
             ProductsDate pro = createProduct(pname, uname, count);
-            dateSource.Add(pro);
-            this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => { SetSource(); }));
+            this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => { dateSource.Add(pro); SetSource(); }));
 
         }
 
@@ -833,9 +832,9 @@ namespace Weldalio.Widgets
                 // before using it.
                 pro = createProduct(findPro.BRITEZA_ProductName, findPro.BRITEZA_Uname, findPro.TDXcodeList.Count);
                 this.BRITEZA_inputString = findPro.BRITEZA_InptSTring;//通达信获取输入信息
-                dateSource.Add(pro);
                 this.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
                     {
+                        dateSource.Add(pro);
                         SetSource();
                     }));
             }
