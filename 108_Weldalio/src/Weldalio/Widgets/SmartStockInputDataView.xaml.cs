@@ -318,9 +318,21 @@ namespace Weldalio.Widgets
             var contentText = SearchBox.ContentText;
             var checkContent = string.IsNullOrEmpty(contentText) ? SmartStockPickVM.CurIntance.SearchContent : $"{SmartStockPickVM.CurIntance.SearchContent}{contentText}";
             SearchSecurityProhibit(false);
-            // Only a Normal result allows saving; any other result fails the check.
-            bool result = (await context.GetInterface<IContentSecurityChecker>()?.CheckTextAsync(SecurityAppId.SmartStockPick, checkContent)) == SecurityCheckResult.Normal;
-            SearchSecurityProhibit(true);
+            bool result = false;
+            try
+            {
+                // Only a Normal result allows saving; any other result fails the check.
+                var checker = context.GetInterface<IContentSecurityChecker>();
+                result = checker != null && (await checker.CheckTextAsync(SecurityAppId.SmartStockPick, checkContent)) == SecurityCheckResult.Normal;
+            }
+            catch (Exception ex)
+            {
+                apmCenter?.GenerateWidgetApmInfo("Iwencai_selected_securites_Widget", "SearchContentSecurity", "内容安全检查", ex);
+            }
+            finally
+            {
+                SearchSecurityProhibit(true);
+            }
             return result;
         }
 
