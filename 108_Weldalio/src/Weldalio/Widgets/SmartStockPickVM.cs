@@ -936,10 +936,11 @@ namespace Weldalio.Widgets
                     child.MaxValue = 100;
                 }
 
-                // The initial selection spans 10% to 90% of the maximum. Example: Remark "0~200"
-                // gives StartValue 20 and EndValue 180. The default 0 to 100 gives 10 and 90.
-                child.StartValue = child.MaxValue * 0.1;
-                child.EndValue = child.MaxValue * 0.9;
+                // The initial selection spans 10% to 90% of the range above the minimum. Example:
+                // Remark "0~200" gives StartValue 20 and EndValue 180. The default 0 to 100 gives
+                // 10 and 90.
+                child.StartValue = child.MinValue + (child.MaxValue - child.MinValue) * 0.1;
+                child.EndValue = child.MinValue + (child.MaxValue - child.MinValue) * 0.9;
             }
         }
 
@@ -1056,7 +1057,7 @@ namespace Weldalio.Widgets
         public static string EnsureTrailingDelimiter(string input)
         {
             // 处理空或空白字符串
-            if (string.IsNullOrEmpty(input))
+            if (string.IsNullOrWhiteSpace(input))
                 return input ?? string.Empty;
 
             // 去除末尾空白后检查
@@ -1296,7 +1297,7 @@ namespace Weldalio.Widgets
                             def.index = indexValue;
                         }
                         def.unit = unit.ToString();
-                        def.tracesource_flag = tracesource_flag.ToString() == "true";
+                        def.tracesource_flag = tracesource_flag.ValueKind == JsonValueKind.True || tracesource_flag.ToString() == "true";
                         def.type = type.ToString();
                         IDDtos dtos = new IDDtos(fieldName, 0, FieldValueColor.COLOR_INDEX_VALUE2, FieldValueFormat.DEFAULT, 100);
                         dtos.IWenCaiData = IDDtosExtensions.ToIWenCaiData(def);
@@ -1324,7 +1325,7 @@ namespace Weldalio.Widgets
         /// <returns></returns>
         async Task<List<IDDtos>> RequestTelsatixHeaderAsync(string msg, int blockId)
         {
-            var responseContent = await Globals.HttpGetStringAsync("https://apigate.example/d/platform/headerlist/new/v1/query?query=" + msg);
+            var responseContent = await Globals.HttpGetStringAsync("https://apigate.example/d/platform/headerlist/new/v1/query?query=" + Uri.EscapeDataString(msg));
             var defInfo = JsonHelper.DeserializeObjectByString<ApiResponse<FinancialData>>(responseContent);
             // A null reply, a non-zero status or missing data yields no columns, and the cache is
             // left untouched.
@@ -1462,8 +1463,9 @@ namespace Weldalio.Widgets
             }
             ColumnArray = defs.ToArray();
             var currentStrategyItem = SmartStockPickVM.CurIntance.SmartStockStrategyList.FirstOrDefault(p => p.IsChecked);
-            // The resulting column list becomes the default scheme of the checked strategy block.
-            if (currentStrategyItem != null)
+            // On the strategy page, the resulting column list becomes the default scheme of the
+            // checked strategy block.
+            if (currentStrategyItem != null && CurPageIsMyStrategy)
                 Table.TableServiceProvider.Instance.HeadSchemeService.SetDefaultBlockItems(currentStrategyItem.BlockId, ColumnArray.ToList());
 
             if (CurPageIsMyStrategy)
@@ -1582,7 +1584,7 @@ namespace Weldalio.Widgets
                                     SelectionInfoModel selectionInfo = new SelectionInfoModel()
                                     {
                                         Marking = child.Value,
-                                        Content = $"{child.Label}{child.StartValue.ToString()}{item.Unit}~{child.EndValue.ToString()}{child.Unit}"
+                                        Content = $"{child.Label}{child.StartValue.ToString()}{child.Unit}~{child.EndValue.ToString()}{child.Unit}"
                                     };
                                     selectionInfo.Content = EnsureTrailingDelimiter(selectionInfo.Content);
                                     UpdateSelectedEvent?.Invoke(selectionInfo, new EventArgs());
@@ -1617,10 +1619,16 @@ namespace Weldalio.Widgets
                 {
                     await RecommendUpdater.UpdateDisplayHints(this, n);
                 }, i);
-                tasks.Add(task);
+                tasks.Add(task.Unwrap());
             }
-            await Task.WhenAll(tasks);
-            Interlocked.Exchange(ref _updateLock, 0);
+            try
+            {
+                await Task.WhenAll(tasks);
+            }
+            finally
+            {
+                Interlocked.Exchange(ref _updateLock, 0);
+            }
         }
 
         /// <summary>
@@ -1686,6 +1694,7 @@ namespace Weldalio.Widgets
         {
             // A manual or timer refresh always forces a reload. On the strategy page, the checked
             // block's stored securities are synced to the new result afterwards.
+            using var releaser = await _threadAsyncLock.LockAsync();
             await RequestSecuritesAsync(msg.ToString(), true);
             if (CurPageIsMyStrategy)
             {
@@ -1914,7 +1923,7 @@ namespace Weldalio.Widgets
                 HandleSecuritiesFromWencaiAsync(strReply, force);
                 UpdateTime = DateTime.Now;
             }
-            System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(new Action(() =>
+            Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 // The loading indicator is stopped here only for an empty reply. Otherwise it is
                 // left to the handlers of the securities events.
