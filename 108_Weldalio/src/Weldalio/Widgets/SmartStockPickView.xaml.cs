@@ -63,6 +63,7 @@ namespace Weldalio.Widgets
                     SmartStockPickVM.CurIntance.UpdateConditionInfo();
                     _initConditionPage = true;
                 }
+                WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(bratenorTag, null);
             }
             else if (tabControl.SelectedIndex == 1)
             {
@@ -99,8 +100,8 @@ namespace Weldalio.Widgets
                     SmartStockPickVM.CurIntance.StrategyChanged(string.Empty);
                 }
                 _initStrategyPage = true;
-                // The tab-switch user action is pushed only on the strategy tab; switching to
-                // condition screening builds its tag but never pushes it.
+                // The tab-switch user action is pushed on both tabs; here it follows the
+                // strategy page setup.
                 WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(bratenorTag, null);
             }
         }
