@@ -55,6 +55,13 @@ namespace Weldalio.Tests.Widgets
             }, false, Sorted);
             Assert.Equal(0, comparer.Compare(A, B));
             Assert.Equal(0, comparer.Compare(A, C));
+
+            var dashes = new SpecialCalcFieldcomparer(new Dictionary<Security, Dictionary<Field, object>>
+            {
+                { A, new Dictionary<Field, object> { { Sorted, "--" } } },
+                { B, new Dictionary<Field, object> { { Sorted, "--" } } },
+            }, false, Sorted);
+            Assert.Equal(0, dashes.Compare(A, B));
         }
 
         [Fact]

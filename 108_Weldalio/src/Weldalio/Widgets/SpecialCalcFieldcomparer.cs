@@ -45,7 +45,7 @@ namespace Weldalio.Widgets
                     // directions.
                     if(xx.ValueAsString() == "--")
                     {
-                        return 1;
+                        return yy.ValueAsString() == "--" ? 0 : 1;
                     }
 
                     if (yy.ValueAsString() == "--")
