@@ -44,12 +44,12 @@ namespace Weldalio.Widgets.StarSkyChart
         private void Reload()
         {
             colorBarGrid.Children.Clear();
+            colorBarGrid.ColumnDefinitions.Clear();
             // Runs from -1 to Count+1, so one uncoloured cell sits on each side of the coloured
             // ones; the left blank gives the Min label room.
             for (int i = -1; i <= _colors.Count + 1; i++)
             {
-                // Columns are added on every reload and never removed, so repeated reloads keep
-                // widening the grid's column set.
+                // Columns are rebuilt on every reload after the old ones are cleared.
                 this.colorBarGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(70) });
                 Rectangle item = new Rectangle() { Opacity = 0.7 };
                 if (i>=0 && i<_colors.Count)
