@@ -62,6 +62,7 @@ namespace Weldalio.Tests.Widgets
             Assert.Equal(2, ColorBarManager.BinaryWile(edges, 0, 4, 5));
             Assert.Equal(4, ColorBarManager.BinaryWile(edges, 0, 4, 99));
             Assert.Equal(3, ColorBarManager.BinaryWile(new List<double> { 1, 1, 1, 1 }, 0, 3, 1));
+            Assert.Equal(1, ColorBarManager.BinaryWile(new List<double> { 2, 4, 4, 4, 10 }, 0, 4, 4));
         }
 
         [Fact]

@@ -305,7 +305,7 @@ namespace Weldalio.Widgets.StarSkyChart
 
                 if (mid == 0)
                 {
-                    return mid;
+                    return array[0] >= key ? 0 : 1;
                 }
 
                 if (array[mid] >= key && array[mid - 1] < key)
@@ -316,7 +316,7 @@ namespace Weldalio.Widgets.StarSkyChart
                 {
                     low = mid + 1;
                 }
-                else if (array[mid - 1] > key)
+                else if (array[mid - 1] >= key)
                 {
                     high = mid - 1;
                 }
