@@ -74,6 +74,8 @@ public partial class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockS
 
 	private ushort retry_timer_count;
 
+	private string retry_name;
+
 	private full_security_data fullData;
 
 	private Grid leftGird;
@@ -755,7 +757,7 @@ public partial class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockS
 		operationTextBlock.Text = string.Format(operationText, myComboxBtn.Content.ToString());
 		// Only the own-stock entry reloads securities here; the dynamic-selection entry only
 		// changes the caption.
-		if (myComboxBtn.Content.ToString() == "自选股")
+		if (myComboxBtn.Content.ToString() == Languages.GetCurrentLanguageText("自选股"))
 		{
 			Securities = await SelfStock.Query();
 		}
@@ -834,7 +836,7 @@ public partial class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockS
 		this.retry_timer_count = num;
 		if (num <= 8)
 		{
-			this.request_securitesAsync();
+			this.request_securitesAsync(this.retry_name);
 			return;
 		}
 		this.retry_timer.Stop();
@@ -849,6 +851,7 @@ public partial class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockS
 	public async Task request_securitesAsync(string name = "策略板块")
 	{
 		this.CancelRequest();
+		this.retry_name = name;
 		if (this.retry_timer == null)
 		{
 			this.retry_timer = new DispatcherTimer
@@ -915,6 +918,8 @@ public partial class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockS
 		}
 		catch (Exception)
 		{
+			this.retry_timer_count = 0;
+			this.Securities = new List<Security>();
 		}
 	}
 
@@ -1303,7 +1308,7 @@ public partial class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockS
 				securityList.LastOrDefault()
 			};
 			List<string> topList = await GetSecurityName(top);
-			securityStr = topList[0] + "、" + topList[1] + "......" + topList.LastOrDefault();
+			securityStr = (topList.Count == 3) ? (topList[0] + "、" + topList[1] + "......" + topList.LastOrDefault()) : string.Join("、", topList);
 		}
 		else
 		{
