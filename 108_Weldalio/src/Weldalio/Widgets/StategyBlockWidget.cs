@@ -145,7 +145,7 @@ namespace Weldalio.Widgets
             if (ischeck)
             {
                 ischeck = false;
-                var item = SmartStockPickVM.CurIntance.SmartStockStrategyList.FirstOrDefault(p => p.IsChecked == true);
+                var item = SmartStockPickVM.CurIntance.SmartStockStrategyList?.FirstOrDefault(p => p.IsChecked == true);
                 if (item != null)
                 {
                     // A newly built, unsaved strategy is unchecked and is not restored as checked.
@@ -235,7 +235,7 @@ namespace Weldalio.Widgets
         {
             if(String.IsNullOrEmpty(key) == false)
             {
-                tb.SetResourceReference(TextBlock.TextProperty , key);
+                tb.SetResourceReference(ContentControl.ContentProperty , key);
                 return true;
             }
             else
