@@ -280,9 +280,9 @@ namespace Weldalio.Widgets
 
                 _SelectedIndex = value;
 
-                // ElementAt throws when the index is past the end, so an Index at or beyond
-                // Securities.Count ends up in an exception rather than a skip.
-                if (Securities?.ElementAt(_SelectedIndex) != null)
+                // ElementAtOrDefault gives null when the index is past the end, so an Index at or
+                // beyond Securities.Count skips the cell update.
+                if (Securities?.ElementAtOrDefault(_SelectedIndex) != null)
                 {
 
                     // Slot i sits at row i / _Column and column i % _Column. In 3×3, slot 5 goes
