@@ -95,6 +95,7 @@ namespace Weldalio.Widgets
                 return;
             }
             ((IStrategyBlockSetable)LocalStrategyManager.Instanse).RenameBlock(BlockID, newname);
+            RefreshData();
         }
         //删除策略
         private void DeleteStrategyBlock()
