@@ -258,9 +258,9 @@ namespace Weldalio.Widgets
                    }
                    // Selects the item first so RefreshSelectState does not end editing straight
                    // away.
-                   if(Parent is ListBox listBox)
+                   if(Parent is ListBoxItem listBoxItem)
                    {
-                       listBox.SelectedItem = this;
+                       listBoxItem.IsSelected = true;
                    }
                    EditControl.Focus();
                    EditControl.SelectAll();
