@@ -22,6 +22,7 @@ namespace Weldalio.Widgets
     {
         private Timer timer = new Timer();
         private bool EnableRecommendClock = false;
+        private DateTime lastRecommendHour = DateTime.MinValue;
 
         /// <summary>
         /// Seeded from the current second, so only 60 different seed sequences are possible.
@@ -61,6 +62,13 @@ namespace Weldalio.Widgets
             // Offset in seconds within the hour, 0 to 299, so the refresh falls in the first five
             // minutes. Example: 125 fires at mm:ss = 02:05 of every hour.
             int randomTime = randon.Next(0, 5 * 60);
+            // An hour whose chosen second has already passed when the panel is built gets no
+            // refresh.
+            DateTime built = DateTime.Now;
+            if (built.Minute * 60 + built.Second >= randomTime)
+            {
+                lastRecommendHour = new DateTime(built.Year, built.Month, built.Day, built.Hour, 0, 0);
+            }
             // The handler runs on a timer thread, so all label and data work is marshalled to the
             // UI dispatcher.
             timer.Elapsed += (object sender, ElapsedEventArgs e) =>
@@ -68,13 +76,15 @@ namespace Weldalio.Widgets
 
                 Dispatcher.BeginInvoke(new Action(async () =>
                 {
-                    label.Content = DateTime.Now.ToString("HH:mm:ss");
+                    var now = DateTime.Now;
+                    label.Content = now.ToString("HH:mm:ss");
+                    var hourStamp = new DateTime(now.Year, now.Month, now.Day, now.Hour, 0, 0);
 
                     // Minute*60+Second gives the second of the hour, 0 to 3599. The refresh fires
-                    // only when this equals randomTime exactly, so a skipped tick misses that
-                    // hour.
-                    if (EnableRecommendClock && DateTime.Now.Minute * 60 + DateTime.Now.Second == randomTime)
+                    // once per hour, on the first tick at or after randomTime.
+                    if (EnableRecommendClock && now.Minute * 60 + now.Second >= randomTime && hourStamp != lastRecommendHour)
                     {
+                        lastRecommendHour = hourStamp;
                         if (SelfStockRecommendMng.Instance.IsOpen)
                         {
                             await SelfStockRecommendMng.Instance.DoUpadate();
