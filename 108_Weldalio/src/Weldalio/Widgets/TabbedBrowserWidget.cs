@@ -44,6 +44,7 @@ namespace Weldalio.Widgets
                 AddActionInPage();
                 return;
             }
+            UpdateTimeDic();
             WeldalioBratenor.Current.SendActionInPage(24853, BratenorInputDevice.Others, BratenorUserInput.Unknown,
                 BratenorBurying.None, "个股.资讯_入口");
         }
