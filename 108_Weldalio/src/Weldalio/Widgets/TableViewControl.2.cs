@@ -104,6 +104,7 @@ namespace Weldalio.Widgets
             {
                 _brief_list_box.SelectedIndex = 0;
                 set__scrollbar_value(0);
+                UpdateCurrentList();
             };
             _brief_list_box.MouseDoubleClick += (sender, e) =>
             {
@@ -169,6 +170,7 @@ namespace Weldalio.Widgets
         public void ScrollToTop()
         {
             set__scrollbar_value(0);
+            UpdateCurrentList();
         }
 
         private void on_preview_mouse_wheel(object sender, MouseWheelEventArgs e)
