@@ -160,6 +160,7 @@ namespace Weldalio.Widgets.Templates
 
         public override void AddHeader(string key, SeriesDataLabel headerItem)
         {
+            RemoveHeader(key);
             // Every header after the first gets a left margin of Interval to space it from the one
             // before.
             if (Labels.Count >= 1)
