@@ -191,7 +191,7 @@ namespace Weldalio.Widgets.Templates
 
             // A description panel and its toggle button are added only when Description is
             // non-empty.
-            UIElement desc = null;
+            desc = null;
             if (!String.IsNullOrEmpty(Description))
             {
                 Label descButton = new Label();
