@@ -113,7 +113,10 @@ namespace Weldalio.Widgets
 				data_grid.MouseDoubleClick += async (sender, e) => {
 					// SelectedItem is cast with "as"; a double-click with no row selected leaves
 					// this null.
-					string code = (data_grid.SelectedItem as BigTradeTableClass).code;
+					var selected = data_grid.SelectedItem as BigTradeTableClass;
+					if (selected == null)
+						return;
+					string code = selected.code;
 					List<string> lists = new List<string>();
 					lists.Add(code);
 					// The code is resolved through a fuzzy lookup, and the first result is taken
@@ -152,15 +155,15 @@ namespace Weldalio.Widgets
 			this.Unloaded += (sender, e) => {
 				m_tip_timer.Stop();
 			};
-			// Each tick stops the timer after starting a download. The timer only runs again if
+			// Each tick stops the timer before starting a download. The timer only runs again if
 			// download() restarts it while is_on_timer is set.
 			m_tip_timer.Tick += (sender, e) => {
 				this.list_Sec.Clear();
 				this.list_grid_data.Clear();
 				this.tb_box.Clear();
+				m_tip_timer.Stop();
 				Thread thread = new Thread(download);
 				thread.Start();
-				m_tip_timer.Stop();
 			};
 			this.check_zm.Checked += (sender, e) => {
 				this.zm = true;
@@ -405,8 +408,8 @@ namespace Weldalio.Widgets
 			string tempPath = Path.GetDirectoryName(path) + @"\temp";
 			Directory.CreateDirectory(tempPath);  //创建临时文件目录 
 			string tempFile = tempPath + @"\" + Path.GetFileName(path) + ".temp"; //临时文件
-			// A leftover temp file is deleted first, because the stream below opens in Append mode
-			// and would otherwise add to old bytes. If the delete fails, the error is ignored.
+			// A leftover temp file is deleted first. If the delete fails, the error is ignored,
+			// and the stream below opens in Create mode, so old bytes are not kept.
 			if (File.Exists(tempFile)) {
 				try
 				{
@@ -418,11 +421,13 @@ namespace Weldalio.Widgets
 				}
 			}
 
+			FileStream fs = null;
+			HttpWebResponse result = null;
 			try
 			{
-				FileStream fs = new FileStream(tempFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+				fs = new FileStream(tempFile, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
 
-				HttpWebResponse result = (WebRequest.Create(url) as HttpWebRequest).GetResponse() as HttpWebResponse;
+				result = (WebRequest.Create(url) as HttpWebRequest).GetResponse() as HttpWebResponse;
 				Stream stream = result.GetResponseStream();
 				byte[] bArr = new byte[1024];
 				int size = stream.Read(bArr, 0, bArr.Length);
@@ -443,6 +448,13 @@ namespace Weldalio.Widgets
 			catch (Exception ex)
 			{
 				return false;
+			}
+			finally
+			{
+				if (fs != null)
+					fs.Close();
+				if (result != null)
+					result.Close();
 			}
 		}
 		private string CreateHuaCodeSharedContent()
@@ -615,7 +627,7 @@ namespace Weldalio.Widgets
 			}
 			catch (Exception ideleteexception)
 			{
-
+				throw;
 			}
 			foreach (var item in dic_result)
 			{
@@ -630,7 +642,7 @@ namespace Weldalio.Widgets
 					if (item1.Value >=0)
 						count++;
 					else
-						count1--;
+						count1++;
 				}
 				string show_text ="";
 				// The net total is shown in 万 with no decimals, so 35,000,000 prints as 3500.
@@ -692,7 +704,8 @@ namespace Weldalio.Widgets
 
 		private void Picker_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
 		{
-		    this.str_date = this.picker.SelectedDate.Value.ToString("yyyyMMdd");
+		    if (this.picker.SelectedDate.HasValue)
+		        this.str_date = this.picker.SelectedDate.Value.ToString("yyyyMMdd");
 		}
 
 		private void OnLimitMoneyChanged(object s1, TextChangedEventArgs e1)
