@@ -20,6 +20,7 @@ namespace Weldalio.Widgets
         private System.Windows.Controls.ListBox list = new System.Windows.Controls.ListBox();
         public System.Windows.Documents.Run ReleatedRun = new System.Windows.Documents.Run();
         private string _IwencaiQuery = String.Empty;
+        private string _latestQueryUrl = null;
 
 
 
@@ -160,6 +161,10 @@ namespace Weldalio.Widgets
         {
 
             var responseContent = await Globals.HttpGetStringAsync(url, false);
+            if (url != _latestQueryUrl)
+            {
+                return;
+            }
             try
             {
                 if (responseContent == null || string.IsNullOrEmpty(responseContent))
@@ -211,9 +216,10 @@ namespace Weldalio.Widgets
             get { return _IwencaiQuery; }
             set {
                 _IwencaiQuery = value;
-                var url = format + value;
-                // Not awaited: each assignment starts a request, and replies may land out of order
-                // and overwrite newer rows.
+                var url = format + Uri.EscapeDataString(value ?? String.Empty);
+                _latestQueryUrl = url;
+                // Not awaited: each assignment starts a request, and replies for text that has
+                // since changed are dropped.
                 Doquery(url);
             }
         }
