@@ -66,13 +66,13 @@ namespace Weldalio.Widgets
 
         public void OnBlockFocusChanged(IReadOnlyCollection<Block> blocks)
         {
-            // Records a block click. The label is always the concept one, whatever the current
-            // board.
+            // Records a block click. The label depends on whether the current block is the
+            // concept index board.
             WeldalioBratenor.Current.SendActionNew(29911,
                 WeldalioBratenor.NoneKey,
                 WeldalioBratenor.LeftButtonDown,
                  "A股板块",
-                "概念细分"
+                Block == Blocks.gn_index_bk ? "概念细分" : "行业细分"
                 );
 
             BlockFocusChanged?.Invoke(blocks);
