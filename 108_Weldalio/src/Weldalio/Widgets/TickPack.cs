@@ -56,11 +56,11 @@ namespace Weldalio.Widgets
 
             if (is_show)
             {
-                parent_canvas.add_series(ma_series, false);
+                parent_canvas.add_series(maSeries, false);
             }
             else
             {
-                parent_canvas.remove_series(ma_series);
+                parent_canvas.remove_series(maSeries);
             }
             is_need_ma_line = is_show;
         }
@@ -250,7 +250,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public override async void RequestLeftData(int offset)
         {
-            if (tick_series_cache_dic.Any())
+            if (tick_series_cache_dic != null && tick_series_cache_dic.Any())
             {
                 await DoTickRequest(GetFirstTimeStamp(), _additional_request_count, true, offset);
                 // The left-scroll flag is reset only after the request has finished.
