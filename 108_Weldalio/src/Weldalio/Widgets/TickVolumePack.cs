@@ -80,8 +80,8 @@ namespace Weldalio.Widgets
 
         public override void GetSeriesData()
         {
-            // Any failure while rebuilding is swallowed, leaving the panel as last plotted. A tick
-            // missing the volume or latest field throws here.
+            // Any failure while rebuilding is written to debug output and otherwise swallowed. A
+            // tick missing the volume or latest field is read as NaN.
             try
             {
                 GroupGather group_gather;
@@ -131,9 +131,10 @@ namespace Weldalio.Widgets
                         }
                         series.Add(date);
                         Dictionary<Field, FieldValue> fields = data[date];
-                        // Both fields are indexed directly, with no check that they exist.
-                        double volume = fields[QuoteFields.latest_transaction_volume].ValueAsDouble();
-                        double price = fields[QuoteFields.latest].ValueAsDouble();
+                        // A missing field is read as NaN.
+                        FieldValue volume_value, price_value;
+                        double volume = fields.TryGetValue(QuoteFields.latest_transaction_volume, out volume_value) ? volume_value.ValueAsDouble() : double.NaN;
+                        double price = fields.TryGetValue(QuoteFields.latest, out price_value) ? price_value.ValueAsDouble() : double.NaN;
                         if (Double.IsNaN(volume) || volume == double.MinValue) volume = last_volume;
                         // Each column also carries the latest price, for whatever the column
                         // series does with it.
@@ -158,6 +159,7 @@ namespace Weldalio.Widgets
             }
             catch (System.Exception ex)
             {
+                System.Diagnostics.Debug.WriteLine(ex);
             }
         }
 		
