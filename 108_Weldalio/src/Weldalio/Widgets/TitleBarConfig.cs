@@ -96,15 +96,16 @@ namespace Weldalio.Widgets
         private List<List<TextBlock>> ListOfLabel = new List<List<TextBlock>>();
 
         /// <summary>
-        /// Fills by QuoteField. The index i only advances for entries whose field is present in the
-        /// reply, so a missing field shifts later values onto earlier labels; any exception inside
-        /// an entry is swallowed and i is not advanced for it either.
+        /// Fills by QuoteField. The index i counts every config entry, so labels stay aligned even
+        /// when a field is absent from the reply; any exception inside an entry is swallowed and i
+        /// still advances for it.
         /// </summary>
         private void FillTopBarByFieldDataReply(Dictionary<QuoteField, FieldValue> FieldDataReply)
         {
-            int i = 0;
+            int i = -1;
             foreach (FieldConfig config in _FieldConfigList)
             {
+                ++i;
                 try
                 {
                     if (config.Field == null)
@@ -143,7 +144,6 @@ namespace Weldalio.Widgets
                             ListOfLabel[i][1].Text = Languages.GetCurrentLanguageText(fv.ToString().Trim());
                         }
                     }
-                    ++i;
                 }
                 catch (Exception e) { }
             }
