@@ -31,6 +31,7 @@ namespace Weldalio.Widgets
 
 		private Cursor toolCursor; 
 		public Point last_point = new Point();
+		private bool is_second_point_by_click = false;
 		public move_over_min_limit_state is_move_over_min_limit = move_over_min_limit_state.none;
 
 		//accessors
@@ -63,6 +64,14 @@ namespace Weldalio.Widgets
 			// Three-point tools stay in drawing mode after the first release. Only a real drag
 			// moves them on to the third-point stage; a click without a drag leaves the state
 			// unchanged.
+			// After such a click, the release of the second press keeps the drawing going so the
+			// third press can place the last point.
+			if (this.is_second_point_by_click &&
+				DrawingCanvas_instance.get_instance()._drawline_state == drawline_state.add_drawling_third_point)
+			{
+				this.is_second_point_by_click = false;
+				return;
+			}
 			if ((this is ToolParallelLine && DrawingCanvas_instance.get_instance()._drawline_state == drawline_state.add_drawline) || 
 				(this is ToolChannelLine && DrawingCanvas_instance.get_instance()._drawline_state == drawline_state.add_drawline) || 
 				(this is ToolWaveRuler && DrawingCanvas_instance.get_instance()._drawline_state == drawline_state.add_drawline))
@@ -70,6 +79,10 @@ namespace Weldalio.Widgets
 				if (this.is_move_over_min_limit == move_over_min_limit_state.has_over_min_limit)
 				{
 					DrawingCanvas_instance.get_instance()._drawline_state = drawline_state.add_drawling_third_point;
+				}
+				else
+				{
+					this.is_second_point_by_click = true;
 				}
 				
 				return;
@@ -86,6 +99,7 @@ namespace Weldalio.Widgets
 			drawingCanvas.ReleaseMouseCapture();
 			DrawingCanvas_instance.get_instance()._drawline_state = drawline_state.none;
 			this.is_move_over_min_limit = move_over_min_limit_state.none;
+			this.is_second_point_by_click = false;
 		}
 		//-------------------------------------------------------------------------
 
