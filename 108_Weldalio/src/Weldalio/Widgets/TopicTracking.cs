@@ -113,6 +113,8 @@ namespace Weldalio.Widgets
         private async void Render(string blockId)
         {
             rwLocker.EnterUpgradeableReadLock();
+            try
+            {
             
             List < ThisNewsItem > items =await DoRequest(blockId);
             List<ThisNewsItem> tracking = await DealWithData(items);
@@ -149,6 +151,20 @@ namespace Weldalio.Widgets
             DoSubScribe(securities);
             rwLocker.ExitUpgradeableReadLock();
             Wrapper.Show();
+            }
+            catch (Exception)
+            {
+                // Release whatever this call still holds so later renders and push handlers are
+                // not blocked.
+                if (rwLocker.IsWriteLockHeld)
+                {
+                    rwLocker.ExitWriteLock();
+                }
+                if (rwLocker.IsUpgradeableReadLockHeld)
+                {
+                    rwLocker.ExitUpgradeableReadLock();
+                }
+            }
         }
 
         async Task RequestSecurities(List<Core.Security> securities)
