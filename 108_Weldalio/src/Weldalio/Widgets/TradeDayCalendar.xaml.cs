@@ -169,6 +169,10 @@ namespace Weldalio.Widgets
                 });
             }
 
+            // Stored before the selected date is set, so the selection and click handlers work
+            // against the new list from here on.
+            DateTimes = nowDateTimes;
+
             // The default day is re-applied on first entry, on an empty previous list, or once the
             // clock crosses RefreshTime when the last selection was made at or before it.
             if (((previousDateTimes == null || previousDateTimes.Count <= 0) || (DateSelect <= RefreshTime && CurrentTime > RefreshTime)) || isFirstEnter)
@@ -183,10 +187,6 @@ namespace Weldalio.Widgets
                     TradeDatePicker.DisplayDateStart = startDateTime;
                 });
             }
-
-            // Stored after the picker is updated, so the click handlers work against the new list
-            // from here on.
-            DateTimes = nowDateTimes;
         }
     }
 }
