@@ -300,12 +300,12 @@ namespace Weldalio.Widgets
                         {
                             var query_data2 = querydata.GetRange(new_index, count);
                             cache_info.valuelist = query_data2;
+                            cache_info.Start = start_index - new_index;
+                            cache_info.End = match_id - new_index;
                             while (new_index - 1 >= 0 && (querydata[new_index].Item1 == querydata[--new_index].Item1))
                             {
                                 cache_info.CurIndex++;
                             }
-                            cache_info.Start = Math.Max(0, count - (match_id - start_index + 1));
-                            cache_info.End = (count - 1);
                         }
                         Helpers.IsDown = false;
                     }
@@ -462,9 +462,9 @@ namespace Weldalio.Widgets
                 int findpos = _data.FindIndex(selector => { return selector.Item1 > t; });
                 if (findpos < 0)
                 {
-                    // When no trade is later than time, findpos becomes the last index, and the
-                    // slice excludes that last trade.
-                    findpos = _data.Count - 1;
+                    // When no trade is later than time, findpos becomes the count, and the
+                    // slice includes that last trade.
+                    findpos = _data.Count;
                 }
                 int begin = Math.Max(findpos - count, 0);
                 int range = Math.Min(findpos - begin, count);
