@@ -30,6 +30,10 @@ namespace Weldalio.Widgets.TradeDetails
         /// 成交跟踪窗口
         /// </summary>
         static WeldalioWindow _trackWin;
+        /// <summary>
+        /// 当前窗口显示的证券
+        /// </summary>
+        static Security _traceSecurity;
 
         /// <summary>
         /// 打开成交跟踪窗口
@@ -45,9 +49,9 @@ namespace Weldalio.Widgets.TradeDetails
             // window untouched.
             if (!ISUSHAHT(security) && !ISUSZA(security))
                 return;
-            // A fresh data model is built per call, but the Loaded and Closed handlers capture the
-            // first call's Data and security, so they only describe the order that created the
-            // window.
+            // A fresh data model is built per call, but the Loaded handler captures the first
+            // call's Data and security, so it only describes the order that created the window;
+            // the Closed handler reads the security of the latest call.
             BidDataInterface Data = new BidDataInterface();//track DATA
             //取委托明细的实时单子
             var r = new OrderDetailReplyData(await DataCenterExtension.RequsetOrderDetailV3(NewProtocol.DataCenter, security, orderNumber));
@@ -60,6 +64,7 @@ namespace Weldalio.Widgets.TradeDetails
             await InitOther(r.data, Data, security);
             // The window, its content and the title block are static and shared: one tracking
             // pop-up exists at a time, and a second call reuses it and only refreshes its title.
+            _traceSecurity = security;
             if (_trackWin == null)
             {
                 _trackWin = new WeldalioWindow(true, false);
@@ -100,10 +105,11 @@ namespace Weldalio.Widgets.TradeDetails
                 {
                     _trackWin.Content = null;
                     _trackWin = null;
-                    if (ISUSHAHT(security))
+                    _titleText = new TextBlock();
+                    if (ISUSHAHT(_traceSecurity))
                     {
                         _traceWindowContent.InitLayout();
-                    }else if (ISUSZA(security))
+                    }else if (ISUSZA(_traceSecurity))
                     {
                         _traceWindowContent.table_show.Clear();
                     }
