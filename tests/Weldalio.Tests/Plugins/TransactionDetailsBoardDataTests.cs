@@ -55,5 +55,14 @@ namespace Weldalio.Tests.Plugins
             Assert.Equal(6, cache.Count);
             Assert.Equal(new[] { 9.6, 9.7, 9.8 }, cache.OnGetByPos(0, 2).valuelist.Select(v => v.Item2.LastPrice));
         }
+
+        [Fact]
+        public void TradesByTimeAtTheNewestTradeIncludeIt()
+        {
+            var cache = new TradeDetailCache { security = Stock };
+            cache.on_cache_reply(Reply(Stock, (10, 9.8, 1), (11, 9.9, 1), (12, 10.0, 2)), -3, 0, 0);
+
+            Assert.Equal(new[] { 9.9, 10.0 }, cache.OnGetByTime(Open.AddSeconds(12), 2).valuelist.Select(v => v.Item2.LastPrice));
+        }
     }
 }

@@ -313,6 +313,7 @@ namespace Weldalio.Widgets.TradeDetails
                 resultData.valuelist = all;
                 resultData.Start = toF - start;
                 resultData.End = resultData.Start + (originF - toF);
+                resultData.CurIndex = start - FindLowerBound(start, _data[start].Item1) + 1;
                 SpecialData.valuelist.Clear(); //底层关联直接清空
             }
             else
@@ -532,11 +533,11 @@ namespace Weldalio.Widgets.TradeDetails
 
 
                 // Index of the first trade later than the target; when none exists it falls back
-                // to the last index, which leaves that entry out of the slice.
+                // to the cache count, so the slice runs through the newest entry.
                 int index = _data.FindIndex(item => item.Item1 > target);
                 if (index < 0)
                 {
-                    index = _data.Count - 1;
+                    index = _data.Count;
                 }
 
                 int start = Math.Max(index - count, 0);
