@@ -163,13 +163,13 @@ namespace Weldalio.Widgets.TradeDetails
             var result = targetTime;
 
             var session = time_zone_market_info_service.instance.GetSession(security);
-            // When no session is cached, today's time info is fetched and saved. The retry then
-            // reads GetTradeDate instead of GetSession.
+            // When no session is cached, today's time info is fetched and saved. The session is
+            // then read again.
             if (string.IsNullOrEmpty(session))
             {
                 var resp = await NewProtocol.DataCenter.RequestTodayTimeInfoV2(security, "", null);
                 time_zone_market_info_service.instance.SaveData(security, resp.AsString());
-                session = time_zone_market_info_service.instance.GetTradeDate(security);
+                session = time_zone_market_info_service.instance.GetSession(security);
             }
             if (string.IsNullOrEmpty(session))
             {
