@@ -47,7 +47,7 @@ namespace Weldalio.Widgets.TradeDetails
             RowHeight = height / Row;
             // A column needs the minimum width plus the gap between columns, e.g. width 530 with
             // minimum 260 gives 2 columns of 260 each.
-            Col = Math.Max(1, (int)((width + ROW_MARGIN) / (_rowMinWidth )));
+            Col = Math.Max(1, (int)((width + ROW_MARGIN) / (_rowMinWidth + ROW_MARGIN)));
             RowWidth = (width - ((Col - 1) * ROW_MARGIN)) / Col;
             Count = Col * Row;
 
