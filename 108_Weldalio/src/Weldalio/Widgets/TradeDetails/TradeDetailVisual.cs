@@ -250,7 +250,7 @@ namespace Weldalio.Widgets.TradeDetails
                 var index = col * RowCount + row;
                 // A click below the last record, or in an unfilled part of the last column, clears
                 // the selection.
-                if (index >= 0 && index < Count)
+                if (row >= 0 && row < RowCount && index >= 0 && index < Count)
                 {
                     IsSelected = true;
                     // Takes keyboard focus so arrow and page keys reach OnKeyDown.
