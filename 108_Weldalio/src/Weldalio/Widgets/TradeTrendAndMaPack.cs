@@ -272,8 +272,8 @@ namespace Weldalio.Widgets
             if (this.is_history_trend)
             {
                 // For a past day a single daily candle is fetched. It supplies the open and the
-                // previous close for that date.
-                List<QuoteField> fields = new List<QuoteField>() { QuoteFields.full_code, QuoteFields.date_time, QuoteFields.latest, QuoteFields.transaction_volume, QuoteFields.transaction_amount, QuoteFields.prev_close, QuoteFields.security_name, QuoteFields.high, QuoteFields.low, QuoteFields.open };
+                // previous close or settlement for that date.
+                List<QuoteField> fields = new List<QuoteField>() { QuoteFields.full_code, QuoteFields.date_time, QuoteFields.latest, QuoteFields.transaction_volume, QuoteFields.transaction_amount, QuoteFields.prev_close, QuoteFields.pre_settlement, QuoteFields.security_name, QuoteFields.high, QuoteFields.low, QuoteFields.open };
 
                 CandleReplyDataV2 pre_replied = new CandleReplyDataV2(
                         await Weldalio.Sdk.NewProtocol.DataCenter.RequestCandleV2(_security, Periods.day, 1, _history_trend_date.ToString("yyyyMMdd"), fields, this.right_opt),
@@ -304,7 +304,8 @@ namespace Weldalio.Widgets
         /// <summary>
         /// Searches the candle rows for the history date and takes the base from it. Futures and
         /// spot use the previous settlement; everything else uses the previous close. If no row
-        /// matches, the minute request is never made, and any exception is swallowed.
+        /// matches, the minute request is never made; an exception is logged and the minute data is
+        /// still requested.
         /// </summary>
         private void on_pre_candle_replied(CandleReplyDataV2 pre_replied)
         {
@@ -336,7 +337,11 @@ namespace Weldalio.Widgets
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception e)
+            {
+                Logger.Error(e.Message, true);
+                do_other_request();
+            }
         }
 
         /// <summary>
@@ -368,8 +373,7 @@ namespace Weldalio.Widgets
 
         /// <summary>
         /// Appends pushed minutes to the group cache. A NaN or zero price, or a time not after the
-        /// last cached time, stops the whole batch with return rather than skipping one item. Items
-        /// after it are dropped too.
+        /// last cached time, skips only that item. The rest of the batch is still added.
         /// </summary>
         public void cache_realtime_PushData(TradeHistoryReplyData reply)
         {
@@ -383,7 +387,7 @@ namespace Weldalio.Widgets
 
                         if (double.IsNaN(lastest_price_m1) || lastest_price_m1 == 0)
                         {
-                            return;
+                            continue;
                         }
 
                         if (lastest_price_m1 > trend_max)
@@ -406,7 +410,7 @@ namespace Weldalio.Widgets
 
                             if (datetime_trend_m1 <= lastItem.date_time)
                             {
-                                return;
+                                continue;
                             }
                         }
 
@@ -666,8 +670,8 @@ namespace Weldalio.Widgets
 
         /// <summary>
         /// Resets hover data and extremes, starts the hover timer and clears multi-day state
-        /// (unless is_need_save_cache is set), then reloads from pre_request. A missing group
-        /// widget makes the family check throw.
+        /// (unless is_need_save_cache is set), then reloads from pre_request. The family check is
+        /// skipped while no group widget is found.
         /// </summary>
         public override void StartDataFeed()
         {
@@ -685,7 +689,7 @@ namespace Weldalio.Widgets
                 p_chart_Widget = this.parent_chart_navi.get_nearest_parent_with_type<ChartGroupWidget>();
             }
 
-            if (this.p_chart_Widget.family == Weldalio.Sdk.chart_family.Basic)
+            if (this.p_chart_Widget != null && this.p_chart_Widget.family == Weldalio.Sdk.chart_family.Basic)
             {
                 is_first_load_cur_pack = true;
             }
