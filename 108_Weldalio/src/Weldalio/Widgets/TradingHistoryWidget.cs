@@ -1116,8 +1116,13 @@ namespace Weldalio.Widgets
 			{
 				list_field = TradeFieldsKCB;
 			}
-			DataResponseV2 rsp_v2 = await NewProtocol.DataCenter.RequestTradeHistoryV2(_security, 0, RequestCount + 10, list_field);
+			Weldalio.Core.Security request_security = _security;
+			DataResponseV2 rsp_v2 = await NewProtocol.DataCenter.RequestTradeHistoryV2(request_security, 0, RequestCount + 10, list_field);
 			TradeHistoryReplyData dat = await Task.Run(() => new TradeHistoryReplyData(rsp_v2));
+			if (request_security != _security)
+			{
+				return;
+			}
 			// The running totals are reset because each trade's count is taken as a difference
 			// from the previous cumulative total.
 			PreBidCount = 0;
@@ -1509,7 +1514,7 @@ namespace Weldalio.Widgets
 				if (IsDataFromSuperTradeCache)
 				{
 					ClearBigList();
-					CurTime = default(DateTime);
+					_CurTime = default(DateTime);
 				}
 				RequestAllStart();
 			}
@@ -1737,7 +1742,12 @@ namespace Weldalio.Widgets
 		{
 			// Replay pushes are stored only when their first item is on the replayed day, and they
 			// are not drawn until the next repaint.
-			SubScribeId = SuperTradeCache.instance.SubScribeDetailTrade(_security, TradeFields, delegate(Weldalio.Core.Security code, TradeHistoryReplyData data)
+			List<Weldalio.Core.QuoteField> list_field = TradeFields;
+			if (SecurityToBlock.instance.IsCYB_KCB(_security))
+			{
+				list_field = TradeFieldsKCB;
+			}
+			SubScribeId = SuperTradeCache.instance.SubScribeDetailTrade(_security, list_field, delegate(Weldalio.Core.Security code, TradeHistoryReplyData data)
 			{
 				if (code.Equals(Security))
 				{
