@@ -270,9 +270,9 @@ namespace Weldalio.Widgets
                     }
                     else if (_security.Market.IsChinaFutures() && !_security.Market.Equals(Markets.CommodityIndex) || _security.Market.IsOneofBonds() || _security.Market.IsOption())
                     {
-                        // A NaN volume counts as 0 here, so the running sum gets no NaN from this
-                        // term.
-                        sum_transaction_volume = !double.IsNaN(sum_transaction_volume) ? sum_transaction_volume : 0;
+                        // A NaN volume reuses the previous total, so the running sum gets no NaN
+                        // and no false increase from this term.
+                        sum_transaction_volume = !double.IsNaN(sum_transaction_volume) ? sum_transaction_volume : last_sum_of_oscillator;
                         var y_close = parent_canvas.axis_y.base_value;  //昨结算价
                         var last_y_close = latest > 0 ? latest : y_close;
                         sum_amount_of_oscillator += (sum_transaction_volume - last_sum_of_oscillator) * last_y_close;
