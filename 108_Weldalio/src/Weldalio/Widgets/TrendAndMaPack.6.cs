@@ -324,9 +324,8 @@ namespace Weldalio.Widgets
 
                     if (m_group_manager_id > 0 && _is_main_serise_in_group == true)
                     {
-                        // Both sides of this test check prev_close, so pre_settlement alone never
-                        // enters this branch.
-                        if (replyData.data_ex.ContainsKey(QuoteFields.prev_close) || replyData.data_ex.ContainsKey(QuoteFields.prev_close) == true)
+                        // Either a previous close or a previous settlement enters this branch.
+                        if (replyData.data_ex.ContainsKey(QuoteFields.prev_close) || replyData.data_ex.ContainsKey(QuoteFields.pre_settlement) == true)
                         {
                             FieldValue prev_close_1;
                             double prev_close = 0.0;
@@ -393,7 +392,7 @@ namespace Weldalio.Widgets
                     }
                     mulity_replied_count++;
                     //合约改变，重新请求mulity
-                    if (data.data.Count == 0)
+                    if (data == null || data.data.Count == 0)
                     {
                         return;
                     }
@@ -427,7 +426,7 @@ namespace Weldalio.Widgets
                         {
                             seucrity_to_mulity_trend_dic[Security].Add(item_date_, data);
                         }
-                        if (data.data_ex.ContainsKey(QuoteFields.prev_close) || data.data_ex.ContainsKey(QuoteFields.prev_close) == true)
+                        if (data.data_ex.ContainsKey(QuoteFields.prev_close) || data.data_ex.ContainsKey(QuoteFields.pre_settlement) == true)
                         {
                             FieldValue prev_close_1;
                             double prev_close = 0.0;
