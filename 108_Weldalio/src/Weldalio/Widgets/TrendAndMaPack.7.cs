@@ -102,7 +102,7 @@ namespace Weldalio.Widgets
             return string.Empty;
         }
 
-        private void deal_mulity_trend_by_type()
+        private async void deal_mulity_trend_by_type()
         {
             try
             {
@@ -128,7 +128,7 @@ namespace Weldalio.Widgets
                     }
                     mulity_trend_date = str_date;
 
-                    request_per_day_data_for_mulity_trend();
+                    await request_per_day_data_for_mulity_trend();
                     return;
                 }
 
@@ -192,8 +192,9 @@ namespace Weldalio.Widgets
                     return;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Weldalio.Core.Protocols.Logger.Error(ex.ToString(), true);
             }
         }
         private async Task request_per_day_data_for_mulity_trend()
@@ -257,8 +258,8 @@ namespace Weldalio.Widgets
                         // previous close as the reference price.
                         if (_security.Market.IsFutureOrSpot()||_security.Market.IsOption())
                         {
-                            reply.data_ex.TryGetValue(QuoteFields.pre_settlement, out var fv_pre_settlement);
-                            pre_close = fv_pre_settlement.ValueAsDouble();
+                            if (reply.data_ex.TryGetValue(QuoteFields.pre_settlement, out var fv_pre_settlement))
+                                pre_close = fv_pre_settlement.ValueAsDouble();
 
                         }
                         parent_canvas.axis_y.base_value = pre_close;
