@@ -90,7 +90,7 @@ namespace Weldalio.Widgets
                         break;
                     }
                 }
-                double max_y_range = parent_canvas.axis_ya.ranges[0].max;
+                double max_y_range = (parent_canvas.axis_ya != null && parent_canvas.axis_ya.ranges.Count > 0) ? parent_canvas.axis_ya.ranges[0].max : 0;
                 // Relative distance from the base, e.g. base 10.00 and price 10.80 give 0.08, an
                 // 8% half-range.
                 double max_temp3 = max_temp2 / base_date_matching_value;
