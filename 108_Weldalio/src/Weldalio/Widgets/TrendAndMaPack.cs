@@ -292,7 +292,7 @@ namespace Weldalio.Widgets
                 {
                     // When the cached table is still null, the pushed table replaces it whole and
                     // this push's items are not added row by row. A null cache object throws here
-                    // and the exception is swallowed by the outer catch.
+                    // and the outer catch logs the exception.
                     if (group_bid_data_cache_dic.Table == null)
                     {
                         group_bid_data_cache_dic.ReplaceDataTable(reply.table);
@@ -391,8 +391,9 @@ namespace Weldalio.Widgets
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.Error($"竞价推送缓存更新异常 {ex}", true);
                 }
             }
         }
@@ -545,8 +546,9 @@ namespace Weldalio.Widgets
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.Error($"分时推送缓存更新异常 {ex}", true);
                 }
             }
         }
