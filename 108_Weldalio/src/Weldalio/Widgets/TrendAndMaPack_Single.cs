@@ -462,11 +462,11 @@ namespace Weldalio.Widgets
                 }
             }
 
-            if (!isPush)
+            if (!isPush && !double.IsNaN(lead_price) && Double.MinValue != lead_price)
             {
                 // The lead field is read as a ratio scaled by 10000. For non-push replies it is
                 // applied to the axis base value. Example: 50 with base 20 gives (0.005 + 1) × 20
-                // = 20.1. No NaN check is made on this path.
+                // = 20.1. A missing value falls through to the fallback below.
                 return (lead_price / 10000 + 1) * parent_canvas.axis_y.base_value;
             }
 
@@ -476,7 +476,7 @@ namespace Weldalio.Widgets
             }
             else
             {
-                // Without a lead value, the push path holds the last ma value, or NaN when the ma
+                // Without a lead value, the last ma value is held, or NaN when the ma
                 // series is empty.
                 lead_line_price = ma_series_data.points.Count > 0 ? ma_series_data.points[ma_series_data.points.Count - 1].value : lead_line_price;
             }
