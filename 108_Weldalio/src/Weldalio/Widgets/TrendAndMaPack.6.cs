@@ -265,6 +265,8 @@ namespace Weldalio.Widgets
             }
             // Day "0" is cached only once. Later calls keep the first entry even if
             // group_trend_data_cache_dic has changed since.
+            if (mulity_trend_data_cache_dic == null)
+                mulity_trend_data_cache_dic = new Dictionary<string, TrendReplyData>();
             if (!mulity_trend_data_cache_dic.Keys.Contains("0"))
             {
                 mulity_trend_data_cache_dic.Add("0", group_trend_data_cache_dic);

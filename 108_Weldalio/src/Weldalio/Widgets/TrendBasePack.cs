@@ -141,6 +141,8 @@ namespace Weldalio.Widgets
         {           
             group_trend_pre_request_cache_dic = null;
             group_trend_data_cache_dic = null;
+            mulity_trend_data_cache_dic = null;
+            mulity_trend_over_lap_data_cache_dic = null;
             group_bid_data_cache_dic = null;
             cache_kcb_vol_data = null;
 
