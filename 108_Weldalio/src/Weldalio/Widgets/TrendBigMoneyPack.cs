@@ -165,11 +165,13 @@ namespace Weldalio.Widgets {
                 parent_canvas.add_series(co_series, false);
                 list_series.Add(co_series);
 
-                // A double click deletes today's cache file for this security. The next non-push
-                // load then starts again from 9:30 instead of merging with the old cache. Delete
-                // failures, such as a locked file, are ignored.
+                // A double click deletes today's cache file for this security and clears the
+                // in-memory series. The next load then starts again from 9:30 instead of merging
+                // with the old cache. Delete failures, such as a locked file, are ignored.
                 parent_canvas.MouseLeftButtonDown += (sender,e) => {
                     if (e.ClickCount > 1) {
+                        DicTimeToDiff = new SerializableDictionary<DateTime, int>();
+                        last_time = new DateTime();
                         string file_path = AppDomain.CurrentDomain.BaseDirectory + "users\\public\\TransDetail\\" + DateTime.Today.Date.ToString("yyyyMMdd") + "\\" + Security + ".dat";
                         if (System.IO.File.Exists(file_path)) {
                             try {
@@ -529,7 +531,7 @@ namespace Weldalio.Widgets {
 
                     // An incremental fetch starts 3 minutes before the last cached minute. Those
                     // overlapping minutes are replaced, not added twice, by the merge below.
-                    if (is_push || last_time != new DateTime()) {
+                    if (last_time != new DateTime()) {
                         begintime = last_time.AddMinutes(-3);
                     }
                     TransactionDetailReplyData rsp2 = null;
