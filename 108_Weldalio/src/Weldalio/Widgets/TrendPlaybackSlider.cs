@@ -110,10 +110,9 @@ namespace Weldalio.Widgets
                 // SizeChanged handler fills them in later.
                 if (Sp.Width > 0)
                 {
-                    var dx = GetCurDxByTime(value);
+                    var dx = GetCurDxByTime(SliderValue);
                     Canvas.SetLeft(SliderEllipse, dx);
-                    var valueTotalDX = GetCurDxByTime(SliderValue);
-                    SpLeft.Width = valueTotalDX;
+                    SpLeft.Width = dx;
                 }
             }
         }
