@@ -98,6 +98,7 @@ namespace Weldalio.Widgets
             // The request is awaited, so a newer block may have been set meanwhile; results for a
             // stale block id are dropped so they don't overwrite the current list.
             if (blockId != RecommendBlockData.BlockId) return;
+            dk_content.Children.Clear();
             foreach (var item in items)
             {
                 dk_content.AddChild(MakeUrlItem(item), Dock.Top);
