@@ -71,10 +71,10 @@ namespace Weldalio.Widgets{
       
 
         /// <summary>
-        /// This dictionary is static, so every widget instance showing the same security reads and
-        /// writes one shared statistic.
+        /// This dictionary belongs to each widget instance, so every widget keeps its own statistic
+        /// for the security it shows.
         /// </summary>
-        private static Dictionary<Security,HuanShouStatistic> _huanShouStatisticDic = new Dictionary<Security, HuanShouStatistic>();
+        private Dictionary<Security,HuanShouStatistic> _huanShouStatisticDic = new Dictionary<Security, HuanShouStatistic>();
         private List<DataPushJob> _historyPushJobs = new List<DataPushJob>();
 
         /// <summary>
@@ -118,6 +118,7 @@ namespace Weldalio.Widgets{
                 if (value == _security)
                     return;
                 _security = value;
+                StopDataFeed();
                 Visibility = (_security.Market.IsForeignExchange()) ? Visibility.Hidden : Visibility.Visible;
                 if (IsVisible) {
                     RequestTransactionHistoryData();
@@ -131,7 +132,10 @@ namespace Weldalio.Widgets{
         /// only one subscription feeds the counts.
         /// </summary>
         private async void RequestTransactionHistoryData() {
-            var response = await Sdk.NewProtocol.DataCenter.RequestTradeHistoryV2(_security, 0, 0, _tradeFields);
+            var requestedSecurity = _security;
+            var response = await Sdk.NewProtocol.DataCenter.RequestTradeHistoryV2(requestedSecurity, 0, 0, _tradeFields);
+            if (requestedSecurity != _security)
+                return;
             TradeHistoryReplyData tradeHistoryReplyData = new TradeHistoryReplyData((DataResponseV2)response);
             UpdateTradeHistoryData(tradeHistoryReplyData);
             _historyPushJobs?.Stop();
