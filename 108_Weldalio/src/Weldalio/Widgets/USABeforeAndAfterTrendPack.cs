@@ -138,6 +138,7 @@ namespace Weldalio.Widgets
             }
             //请求数据
             await DoRequest();
+            DoAllSubcribe();
 
         }
         /// <summary>
@@ -230,7 +231,7 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        newValue = latest.field_values[QuoteFields.latest].ValueAsDouble();
+                        newValue = latest.field_values[QuoteFields.UsaBeforePrice].ValueAsDouble();
                     }
                     latest.field_values[QuoteFields.latest] = new FieldValue(newValue);
                     TrendReplyDataItem trendData = new TrendReplyDataItem(time, latest.field_values);
@@ -456,9 +457,9 @@ namespace Weldalio.Widgets
                 CachePreRealtimeData(realTimePerInfo);
             }
 
-            // Throws when the cache is still null, which happens if this is not the group's main
+            // Skipped when the cache is still null, which happens if this is not the group's main
             // series and no earlier request filled it.
-            if (group_trend_pre_request_cache_dic.Any())
+            if (group_trend_pre_request_cache_dic != null && group_trend_pre_request_cache_dic.Any())
             {
                 var fieldsValue = group_trend_pre_request_cache_dic;
                 UpdateTopBar(fieldsValue);
