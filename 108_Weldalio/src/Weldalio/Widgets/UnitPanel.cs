@@ -107,7 +107,7 @@ namespace Weldalio.Widgets
             this.border.Child = signLabel;
             signPanel.AddChild(border, Dock.Right);//小红框，小绿框
             // IsBuy is always false here because the constructor runs before any initializer can
-            // set it, so the sell icon is always chosen.
+            // set it, so the sell icon is chosen first and setting IsBuy updates it.
             if (IsBuy)
             {
                 signPanel.IconResource = "DrawingGroup.BuyFlag";//买入图标
@@ -179,7 +179,17 @@ namespace Weldalio.Widgets
             }
         }
 
-        public bool IsBuy { get; set; }
+        private bool _IsBuy;
+
+        public bool IsBuy
+        {
+            get { return _IsBuy; }
+            set
+            {
+                _IsBuy = value;
+                signPanel.IconResource = value ? "DrawingGroup.BuyFlag" : "DrawingGroup.SellFlag";
+            }
+        }
 
         public void SetValue(double price, double volume, string BrushKey, uint CodeDecimal, uint shareCountPerUnit)
         {
