@@ -85,6 +85,10 @@ namespace Weldalio.Widgets
                 {
                     m_reqeuset_timer.Stop();
                 }
+                else
+                {
+                    m_reqeuset_timer.Start();
+                }
             };
 
 		}
@@ -314,6 +318,8 @@ namespace Weldalio.Widgets
                         content_temp = content_temp.Replace("↓", "");
                         (last_column.Header as DataGridColumnHeader).Content = content_temp;
                     }
+                    if (last_column != e.Column)
+                        last_column.SortDirection = null;
                 }
                 last_column = e.Column;
                 //设置DataGrid的列头样式
@@ -917,6 +923,8 @@ namespace Weldalio.Widgets
                     {
                         list_data.Add(item);
                     }
+                    if (lastSortMemberPath != null)
+                        UpdateBySorting(lastSortMemberPath, lastSortDirection);
 
                     last_time = DateTime.Now.ToString("HH:mm:ss");
                     // This shows the full 30 seconds, matching timer_value, which is reset to 30
@@ -928,6 +936,7 @@ namespace Weldalio.Widgets
             }
             catch (Exception)
             {
+                m_reqeuset_timer.Start();
             }
         }
     }
