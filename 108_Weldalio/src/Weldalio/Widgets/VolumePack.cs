@@ -271,10 +271,14 @@ namespace Weldalio.Widgets
                         double currenttransaction_volume = item.field_values[QuoteFields.transaction_volume].ValueAsDouble();
                         double volume = currenttransaction_volume - last_volume;
 
-                        last_volume = currenttransaction_volume;
+                        if (double.IsNaN(currenttransaction_volume) == false)
+                        {
+                            last_volume = currenttransaction_volume;
+                        }
                         double close_price = item.field_values[QuoteFields.latest].ValueAsDouble();
-                        // When the previous cumulative value was NaN, the bar falls back to the
-                        // current cumulative value, which last_volume now holds.
+                        // A minute without volume leaves last_volume at the last known total, so
+                        // the next bar is only the increase since then. A NaN difference with a
+                        // known current value falls back to that value.
                         if (double.IsNaN(currenttransaction_volume) == false && double.IsNaN(volume))
                         {
                             volume = last_volume;
@@ -452,9 +456,12 @@ namespace Weldalio.Widgets
                 {
                     return;
                 }
-                // This is a direct unboxing cast, so a non-double or DBNull cell throws. The
-                // caller's catch then ends the whole update.
-                double reserve_cope = (double)row[latestVolumeDataColumn];
+                // A non-double or DBNull cell counts as zero.
+                double reserve_cope = 0;
+                if (row[latestVolumeDataColumn] is Double)
+                {
+                    reserve_cope = (double)row[latestVolumeDataColumn];
+                }
 
                 DataColumn bid_match_volume_column = DataResponseV2.QuoteFieldToDataColumn(bid_replied.Table, QuoteFields.bid_count_2);
                 double bid_match_volume = 0;
