@@ -318,8 +318,8 @@ namespace Weldalio.Widgets
                     return;
                 }
 
-                double max_num = volumesRatio.Max();
-                double min_num = volumesRatio.Min();
+                double max_num = check_list_nan.Max();
+                double min_num = check_list_nan.Min();
                 // The y range spans exactly the data's minimum to maximum.
                 ratio_series.parent_canvas.axis_y.set_single_range(min_num, max_num);
                 ratio_series.dateBrushDic = dateBrushDic;
