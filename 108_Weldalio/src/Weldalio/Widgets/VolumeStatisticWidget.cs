@@ -1175,7 +1175,8 @@ namespace Weldalio.Widgets
         private void Row_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
 
-            // The feed is stopped before navigating, including when the method returns early.
+            // The feed is stopped before navigating; it is restarted where the method returns
+            // without navigating.
             this.StopDataFeed();
 
             FrameworkElement high_priceVolumeDistribution = ModuleHost.Product.MainWidget.FindWidgetLayoutByName(PageNames.PriceVolumeDistribution);
@@ -1189,6 +1190,7 @@ namespace Weldalio.Widgets
             // Hong Kong securities only open the page for holders of Level-2 authorisation.
             if (Helpers._Security.Market.IsOneOfHongkong() && !protocols.CurrentToken.AuthPassport.IsHongkongLevel2())
             {
+                this.StartDataFeed();
                 e.Handled = true;
                 return;
             }
@@ -1204,7 +1206,10 @@ namespace Weldalio.Widgets
             }
             // Does not navigate again when the distribution page is already on top.
             if (ModuleHost.Product.MainWidget.PageStack[ModuleHost.Product.MainWidget.PageStack.Count - 1] == high_priceVolumeDistribution)
+            {
+                this.StartDataFeed();
                 return;
+            }
             BratenorData.add_cur_to_module_op("goto_page", BratenorInputDevice.mouse, BratenorUserInput.button);
             ModuleHost.Product.MainWidget.GotoPage(PageNames.PriceVolumeDistribution, args);
             ConsoleCommands.keyboard_elf_result_cast.command.Execute(args, Application.Current.MainWindow);
