@@ -181,9 +181,13 @@ namespace Weldalio.Widgets.WatchAssist
                                 {
                                     if (WatchAssistWidget.newStockSecurity.Count == 0)
                                     {
-                                        foreach (Core.Security security in await WenCaiHttpQuery.GetInstance().GetNewStocks(1))
+                                        var newStocks = await WenCaiHttpQuery.GetInstance().GetNewStocks(1);
+                                        if (WatchAssistWidget.newStockSecurity.Count == 0)
                                         {
-                                            WatchAssistWidget.newStockSecurity.Add(security);
+                                            foreach (Core.Security security in newStocks)
+                                            {
+                                                WatchAssistWidget.newStockSecurity.Add(security);
+                                            }
                                         }
                                     }
                                 }
@@ -292,6 +296,7 @@ namespace Weldalio.Widgets.WatchAssist
                     });
                     window.SetTitleContentByKey("WatchAssist.PlateEdit");
                     window.ShowDialog();
+                    window.Content = null;
                 });
                 // Only the in-memory list and the summary text are updated here. Ticking the same
                 // block twice adds it twice. Unticking removes only the first entry with that id.
