@@ -32,11 +32,10 @@ namespace Weldalio.Widgets.WatchAssist
                     Header = Languages.GetCurrentLanguageText(item.Name, false),
                     Content = new WatchAssistConfigContentItem(item)
                 };
-                // SelectedIndex is set before any item is added, so on the first pass the tab
-                // control is still empty when the index is applied.
-                this.WatchAssist.SelectedIndex = index;
                 this.WatchAssist.Items.Add(stockWarnTabItem);
             }
+            // SelectedIndex is set after all items are added, so the requested tab exists.
+            this.WatchAssist.SelectedIndex = index;
         }
 
         private void RestoreHandle(object sender, RoutedEventArgs e)
@@ -53,7 +52,7 @@ namespace Weldalio.Widgets.WatchAssist
                 StockWarnTabItem stockWarnTabItem = new StockWarnTabItem
                 {
                     Tag = item.Identity,
-                    Header = item.Name,
+                    Header = Languages.GetCurrentLanguageText(item.Name, false),
                     Content = new WatchAssistConfigContentItem(item)
                 };
                 this.WatchAssist.Items.Add(stockWarnTabItem);
