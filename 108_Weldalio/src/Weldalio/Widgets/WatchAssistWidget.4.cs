@@ -58,10 +58,9 @@ public partial class WatchAssistWidget : Widget, ISecuritySettable, ISummaryRank
 									isHadUp = item.Number >= targetItem.ControlsTitle[1].WatchAssistControls[0].Value;
 									// Prices of 10000 or more are checked against the configured
 									// amount times 10000, and lower prices against the raw
-									// configured value. The lower branch reads ControlsTitle[0]
-									// even for these boards, while the volume check above reads
-									// ControlsTitle[1].
-									if (isHadUp || (!(item.Price >= 10000) ? item.Price >= targetItem.ControlsTitle[0].WatchAssistControls[1].Value : item.Price >= (targetItem.ControlsTitle[1].WatchAssistControls[1].Value * 10000)))
+									// configured value. Both branches read ControlsTitle[1] for
+									// these boards, as the volume check above does.
+									if (isHadUp || (!(item.Price >= 10000) ? item.Price >= targetItem.ControlsTitle[1].WatchAssistControls[1].Value : item.Price >= (targetItem.ControlsTitle[1].WatchAssistControls[1].Value * 10000)))
 									{
 										return item;
 									}
