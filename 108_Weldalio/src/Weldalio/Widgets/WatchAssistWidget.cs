@@ -87,9 +87,9 @@ namespace Weldalio.Widgets
 		{
 			// 获取被选中单元格所在行
 			List<Security> entityList = new List<Security>();
-			// Only one security is returned, and it goes through the same full-list check as
-			// adding.
-			entityList.Add(get_selecurity());
+			// Only one security is returned; adding to a block needs no watchlist count check.
+			int index = GetIndex();
+			entityList.Add(index < 0 ? Security.BadSecurity : new Security(_panelesList[index].FullCode));
 			return entityList;
 		}
 
