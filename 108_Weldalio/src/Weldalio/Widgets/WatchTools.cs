@@ -2,6 +2,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Core;
 
@@ -52,7 +53,8 @@ namespace Weldalio.Widgets
 
             Content = sp;
 
-            (ConsoleCommands.keyboard_elf_result_cast as ConsoleCommand).command_binding.Executed +=
+            var binding = (ConsoleCommands.keyboard_elf_result_cast as ConsoleCommand).command_binding;
+            ExecutedRoutedEventHandler on_cast =
             (sender, e) =>
              {
                  var args = e.Parameter as KeyboardElfResultCastArgs;
@@ -62,6 +64,9 @@ namespace Weldalio.Widgets
                      (m_chart as ISecuritySettable).Security = security;
                  }
              };
+            binding.Executed += on_cast;
+            Loaded += (s, e) => { binding.Executed -= on_cast; binding.Executed += on_cast; };
+            Unloaded += (s, e) => binding.Executed -= on_cast;
         }
     }
 }
