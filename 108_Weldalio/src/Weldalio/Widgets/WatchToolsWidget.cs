@@ -136,6 +136,7 @@ namespace Weldalio.Widgets
                 // Tag list is rebuilt each time so lookups never hit tags from items already
                 // removed.
                 SecurityTagList.Clear(); //9-30 : 针对第一次处理数据时，回调函数，调用 SetData 时，找不到 SecurityTagList 集合中的任意一个pair；故，每次请求都刷新 SecurityTagList
+                RecommendSecuritiesRisePercent.Clear();
 
                 list_ListBoxItem.Clear();
                 var content = reply_data.data;
@@ -203,6 +204,7 @@ namespace Weldalio.Widgets
                 // Any failure, including malformed JSON, is logged and reported; the list may stay
                 // half built until the next reply.
                 Core.Protocols.Logger.Info("异常数据", true);
+                old_reply = null;
                 Sdk.Apm.StatisticApmCenter.Instance.GenerateWidgetApmInfo(new Sdk.Apm.WidgetStatisticInfo
                 {
                     WidgetName = nameof(WatchToolsWidget),
@@ -548,8 +550,7 @@ namespace Weldalio.Widgets
         List<DockPanel> dockpanellist = new List<DockPanel>();
         List<Weldalio.Core.Protocols.DataPushJob> RealtimePushSecuritiesJobs = new List<Weldalio.Core.Protocols.DataPushJob>();
         /// <summary>
-        /// Maps each security to all tags showing it; entries are added but never cleared here, so
-        /// lists grow across replies.
+        /// Maps each security to all tags showing it; cleared and rebuilt for each changed reply.
         /// </summary>
         ConcurrentDictionary<Weldalio.Core.Security, List<SecurityTag>> RecommendSecuritiesRisePercent = new ConcurrentDictionary<Weldalio.Core.Security, List<SecurityTag>>();
         List<SecurityTag> SecurityTagList = new List<SecurityTag>();
