@@ -804,6 +804,8 @@ namespace Weldalio.Widgets
 
             CodeName = PreViewDic[QuoteFields.security_name].ValueAsString();
             caches.StartRequestAsync(isCheckNew);
+            if (CuoHeCheckgBox.IsChecked.Value)
+                DoPrice1RequestAsync();
             // Stop then Start resets the 2-second tick to begin from this request.
             RequestTimer.Stop();
             RequestTimer.Start();
@@ -861,15 +863,18 @@ namespace Weldalio.Widgets
                 }
                 try
                 {
-                    bidprice1 = data_dictionary[QuoteFields.bid_price_1].ValueAsDouble();
-                    askprice1 = data_dictionary[QuoteFields.ask_price_1].ValueAsDouble();
+                    // A push may lack one of the two prices, so each is read only when present.
+                    if (data_dictionary.ContainsKey(QuoteFields.bid_price_1))
+                        bidprice1 = data_dictionary[QuoteFields.bid_price_1].ValueAsDouble();
+                    if (data_dictionary.ContainsKey(QuoteFields.ask_price_1))
+                        askprice1 = data_dictionary[QuoteFields.ask_price_1].ValueAsDouble();
                     Dispatcher.Invoke(() => {
                         ShowOrderDataToView(FirstOrderIndex, CurrentMode);
                     });
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    Logger.Warning("****一档价格推送解析失败****" + ex.Message);
                 }
             }
         }
