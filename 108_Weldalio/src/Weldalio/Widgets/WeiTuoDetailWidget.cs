@@ -304,7 +304,7 @@ namespace Weldalio.Widgets
             {
                 // The left pane takes half the width after 30 pixels of margins; the right pane
                 // fills the rest.
-                leftborder.Width = (this.ActualWidth - 30) / 2;
+                leftborder.Width = Math.Max(0, (this.ActualWidth - 30) / 2);
             };
         }
 
