@@ -35,8 +35,8 @@ namespace Weldalio.Widgets.WeldalioTable
         }
 
         /// <summary>
-        /// Extra is replaced only when the lookup returns a field; with an empty list it keeps its
-        /// previous value, and DrawText reads Extra.ShowText without a null check.
+        /// Extra is replaced when the lookup returns a field and cleared when the list is empty, in
+        /// which case DrawText draws the main text alone.
         /// </summary>
         public override void ResetCellData(Field field, Dictionary<Field, object> fieldsData, IDDtos def)
         {
@@ -63,6 +63,10 @@ namespace Weldalio.Widgets.WeldalioTable
                 Extra = new CellDataBase(FieldTextConverter.Convert(Security, first, fieldsData, FieldValueFormat.Normal), BrushKeys.Gray9);
                 Extra.Field = first;
             }
+            else
+            {
+                Extra = null;
+            }
             this.Field = field;
         }
 
@@ -79,6 +83,13 @@ namespace Weldalio.Widgets.WeldalioTable
             // Clamped to zero because the column width can be negative while a column is being
             // resized.
             dxFormattedText.MaxTextWidth = Math.Max(0, IDDtos.WeldalioWidth);
+            if (Extra == null)
+            {
+                dc.DrawText(dxFormattedText,
+                        new Point(posX + IDDtos.WeldalioWidth - textWidth - 8 - 1,
+                        posY));
+                return;
+            }
 
             var tempformattedText = ChartHelpers.GetFormattedText(
                 Theme.Languages.GetCurrentLanguageText("(" + Extra.ShowText + ")"),
