@@ -91,6 +91,11 @@ namespace Weldalio.Widgets.WeldalioTable
                 DrawTag(dc, posX, posY, true, Security.IsLgt(), IsEnterLgt, ref LgtRect, ref tagMaxWidth);
                 DrawTag(dc, posX, posY, false, Security.IsRzrq(), IsEnterRzrq, ref RzrqRect, ref tagMaxWidth);
             }
+            else
+            {
+                LgtRect = new Rect(0, 0, 0, 0);
+                RzrqRect = new Rect(0, 0, 0, 0);
+            }
         }
 
         /// <summary>
@@ -108,10 +113,11 @@ namespace Weldalio.Widgets.WeldalioTable
                     groundBrush, Theme.Fonts[FontKeys.Smaller]);
                 ft.SetFontWeight(FontWeights.Bold);
 
-                // The tag is skipped once the remaining width cannot hold it; tagRect then keeps
-                // its last bounds.
+                // The tag is skipped once the remaining width cannot hold it; tagRect is then
+                // zeroed.
                 if (ft.Width > maxWidth)//移除，宽度不足
                 {
+                    tagRect = new Rect(0, 0, 0, 0);
                     return;
                 }
 
