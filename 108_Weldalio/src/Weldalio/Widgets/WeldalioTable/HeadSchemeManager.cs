@@ -60,6 +60,7 @@ namespace Weldalio.Widgets.WeldalioTable
                             // This is read before AddScheme, which can change data.ID, so the
                             // check compares against the old id.
                             var isNeedReset = favoriteType == data.ID;
+                            data.IDDtos = listIDDtos;
                             await GroupHeader.AddScheme(data);
                             data.IsDefault = false;
                             currentGridBoardType.HeadGroupUniqueID = data.ID;
