@@ -134,6 +134,8 @@ namespace Weldalio.Widgets.WeldalioTable
             }
 
             var field = TableFieldHelper.GetFieldFromIDDtos(header);
+            // The field name goes through the language lookup before the sort mark is appended.
+            valueForDisplay = Theme.Languages.GetCurrentLanguageText(valueForDisplay);
             // The sort mark is appended only to the header whose field equals the current sort
             // field.
             if (field.Equals(sortField))
@@ -141,8 +143,7 @@ namespace Weldalio.Widgets.WeldalioTable
                 valueForDisplay += symbol;
             }
 
-            // The text with the sort mark appended goes through the language lookup as a whole.
-            var formattedText = ChartHelpers.GetFormattedText(Theme.Languages.GetCurrentLanguageText(valueForDisplay), Theme.Brushes[BrushKeys.C2], Theme.Fonts.Smaller);
+            var formattedText = ChartHelpers.GetFormattedText(valueForDisplay, Theme.Brushes[BrushKeys.C2], Theme.Fonts.Smaller);
             formattedText.Trimming = TextTrimming.CharacterEllipsis;
             // Capping the height at one line makes long names end in an ellipsis instead of
             // wrapping.
