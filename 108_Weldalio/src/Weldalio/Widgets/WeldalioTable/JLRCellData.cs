@@ -40,6 +40,7 @@ namespace Weldalio.Widgets.WeldalioTable
             var text = FieldTextConverter.Convert(Security, field, fieldsData, def.Format);
             var b = FieldColorKeyCoverter.Convert(Security, field, fieldsData, def.Color, FieldColorKeyCoverter.ConvertStatus.Text);
             ForegroundKey = b;
+            ImageKey.Clear();
             // Only a two-part text carries a source; any other text is shown as is and clears
             // SourceInfo.
             string[] temps = text.Split('|');
@@ -65,15 +66,15 @@ namespace Weldalio.Widgets.WeldalioTable
                     else
                     {
                         absValue = Math.Abs(valueInt / 10000);
-                        string res = absValue > 1 ? sign + absValue.ToString("F0") + FieldTextConverter.GetWan() : sign + absValue.ToString();
+                        string res = absValue > 1 ? sign + absValue.ToString("F0") + FieldTextConverter.GetWan() : sign + Math.Abs(valueInt).ToString();
                         ShowText = res;
                     }
                 }
                 string key;
                 if (_dictionaryJRLImgIndexToKey.TryGetValue(temps[1], out key))
                 {
-                    // ImageKey is appended and never cleared here, so repeated resets can add more
-                    // keys; only the first key is drawn.
+                    // ImageKey is cleared at the start of each reset, so it holds at most this
+                    // key; only the first key is drawn.
                     ImageKey.Add(key);
                 }
                 this.SourceInfo = new SourceInfo() { security = this.Security, Url = GetSourceUrl(this.Security) };
