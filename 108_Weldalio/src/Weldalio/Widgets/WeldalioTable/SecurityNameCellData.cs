@@ -102,6 +102,8 @@ public class SecurityNameCellData : Weldalio.Widgets.WeldalioTable.CellDataBase
         // The usable width starts 2 px under the column width. Each marker drawn from the right
         // takes 16 px of it: a 10-14 px image plus a gap.
         double cellWidth = IDDtos.WeldalioWidth - 2;
+        // WarnRect is set again below only where the bell is drawn.
+        WarnRect = default(Rect);
         //这里有可能是空指针
         var mark = WidgetPluginService.MarkManager?.GetNumberMarkInfo(Security);
         if (mark != null)
@@ -142,7 +144,7 @@ public class SecurityNameCellData : Weldalio.Widgets.WeldalioTable.CellDataBase
         //咚咚在右边
         if (WarnController.Instance.SecurityList.Contains(Security) || WarnController.Instance.CloudWarnResultIsNotReadSecurities.Contains(Security) || WarnController.Instance.CloudWarnAddSecurities.Contains(Security))
         {
-            // The bell needs more than 16 px. If it does not fit, WarnRect keeps its last value.
+            // The bell needs more than 16 px. If it does not fit, WarnRect stays empty.
             if (cellWidth > 16)
             {
                 // The bell is centred vertically in the row. With RowHeight 24 it sits at posY + 4
