@@ -118,7 +118,7 @@ namespace Weldalio.Widgets.WeldalioTable
                                     if (iDto.TelsaTixData.TimeStamp != metaDatum.Timestamp)
                                     {
                                         iDto.TelsaTixData.TimeStamp = metaDatum.Timestamp;
-                                        iDto.TelsaTixData.DisplayName = $"{telsatixField.ShowName}[{telsatixField.Timestamp}]";
+                                        iDto.TelsaTixData.DisplayName = $"{telsatixField.ShowName}[{metaDatum.Timestamp}]";
                                         updateField.Add(telsatixField);
                                     }
                                 }
