@@ -687,7 +687,7 @@ public class WeldalioTableView : DockPanel, ITableViewInterface, IDisposable
             if (!IsMouseCaptured)
                 CaptureMouse();
 
-            if (EnableDragRow && SelectRowIndex >= securities.Count && SelectRowIndex < 0)
+            if (EnableDragRow && SelectRowIndex < securities.Count && SelectRowIndex >= 0)
             {
                 Security security = securities.ElementAtOrDefault(SelectRowIndex);
                 if (Security.IsNullOrBad(security))
@@ -695,6 +695,7 @@ public class WeldalioTableView : DockPanel, ITableViewInterface, IDisposable
                     _dragingType = EnumDragingType.None;
                     return;
                 }
+                _dragingType = EnumDragingType.DragingRow;
                 object obj = DataPool.GetValue(security, QuoteFields.security_name); 
                 string name = $"{curSelectIndex} {security.Code} {obj}";
                 if (curSelectIndex < 0)
@@ -825,13 +826,16 @@ public class WeldalioTableView : DockPanel, ITableViewInterface, IDisposable
                     // Each field is queued only once. The timer is restarted only when the first
                     // entry arrives, so moving over more cells does not keep pushing the check
                     // back.
-                    bool isAdded = _listPopupCell.TryAddWithoutDuplicates(kvPair);
-                    if (isAdded)
+                    lock (_lockObject)
                     {
-                        if (_listPopupCell.Count == 1) 
+                        bool isAdded = _listPopupCell.TryAddWithoutDuplicates(kvPair);
+                        if (isAdded)
                         {
-                            _timerPopup.Stop();
-                            _timerPopup.Start(); 
+                            if (_listPopupCell.Count == 1) 
+                            {
+                                _timerPopup.Stop();
+                                _timerPopup.Start(); 
+                            }
                         }
                     }
                 } 
@@ -907,7 +911,12 @@ public class WeldalioTableView : DockPanel, ITableViewInterface, IDisposable
             mousePoint = Mouse.GetPosition(this);
         });
         List<KeyValuePair<uint, CellDataBase>> newListPopupCell = new List<KeyValuePair<uint, CellDataBase>>();
-        foreach (var entry in _listPopupCell.ToList())
+        List<KeyValuePair<uint, CellDataBase>> snapshot;
+        lock (_lockObject)
+        {
+            snapshot = _listPopupCell.ToList();
+        }
+        foreach (var entry in snapshot)
         {
             if (entry.Value is FullCodeCellData fullCodeItem)
             {
@@ -916,7 +925,7 @@ public class WeldalioTableView : DockPanel, ITableViewInterface, IDisposable
                 if (!popupFlag)
                 {
                     var fieldId = entry.Key;
-                    DrawTableColumnData(fieldId, false);
+                    Dispatcher.Invoke(() => DrawTableColumnData(fieldId, true));
                 }
                 else
                 {
@@ -925,9 +934,15 @@ public class WeldalioTableView : DockPanel, ITableViewInterface, IDisposable
             }
         }
 
-        _listPopupCell = newListPopupCell;
+        int remaining;
+        lock (_lockObject)
+        {
+            newListPopupCell.AddRange(_listPopupCell.Skip(snapshot.Count));
+            _listPopupCell = newListPopupCell;
+            remaining = _listPopupCell.Count;
+        }
 
-        if (_listPopupCell.Count > 0)
+        if (remaining > 0)
         {
             _timerPopup.Start();
         }
@@ -1376,10 +1391,13 @@ public class WeldalioTableView : DockPanel, ITableViewInterface, IDisposable
             {
                 return;
             }
-            // The pushed keys are copied, then the dictionary is cleared. Fields pushed after this
-            // copy wait for the next call.
+            // The pushed keys are copied, then only those keys are removed. Fields pushed after
+            // this copy wait for the next call.
             var fieldList = _tableMediator.ConcurrentPushDic.Keys.ToList();
-            _tableMediator.ConcurrentPushDic.Clear();
+            foreach (var key in fieldList)
+            {
+                _tableMediator.ConcurrentPushDic.TryRemove(key, out _);
+            }
             if (fieldList.Count == 0)
             {
                 return;
