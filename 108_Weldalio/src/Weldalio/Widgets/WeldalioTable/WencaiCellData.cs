@@ -110,7 +110,7 @@ public class WencaiCellData : CellDataBase
             case ColumnAlignment.Center:
                 // DrawRect is worked out again from the alignment, because base.DrawText does not
                 // give back where it placed the text.
-                DrawRect = new Rect(Math.Max(posX, (posX + formattedText.MaxTextWidth - textWidth) / 2), posY + 2, formattedText.Width, 15);
+                DrawRect = new Rect(Math.Max(posX, posX + (formattedText.MaxTextWidth - textWidth) / 2), posY + 2, formattedText.Width, 15);
                 break;
             case ColumnAlignment.Right:
                 DrawRect = new Rect(Math.Max(posX, posX + formattedText.MaxTextWidth - textWidth), posY + 2, formattedText.Width, 15);
