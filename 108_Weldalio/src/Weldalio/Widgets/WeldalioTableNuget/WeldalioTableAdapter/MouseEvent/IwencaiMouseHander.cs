@@ -90,7 +90,7 @@ namespace Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent
             string ucSkin = TableServiceProvider.Instance.ColorKeyConvert.GetWebTheme();
             // The market goes into the URL by its old numeric ID, not its current identifier.
             string market = security.Market.Info.OldID.ToString();
-            return string.Format("http://trace.quotes.example/trace/stock/index/code/{0}/indexname/{1}/timestamp/{2}/market/{3}/skinname/{4}/", security.Code, indexName, timestamp, market, ucSkin);
+            return string.Format("http://trace.quotes.example/trace/stock/index/code/{0}/indexname/{1}/timestamp/{2}/market/{3}/skinname/{4}/", security.Code, Uri.EscapeDataString(indexName ?? string.Empty), timestamp, market, ucSkin);
         }
     }
 }
