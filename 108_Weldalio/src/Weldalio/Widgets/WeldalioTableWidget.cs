@@ -358,7 +358,7 @@ namespace Weldalio.Widgets
             _delayRequestTimer.Stop();
             // The request is made without fetching securities and while keeping the pool, so a
             // pause in horizontal scrolling only lays out and fetches the newly visible columns.
-            StartRequestAsync(requestSecurities: false, clearDataPool: false, reLayout: true, drawFrozenColumn: false);
+            Dispatcher.Invoke(() => StartRequestAsync(requestSecurities: false, clearDataPool: false, reLayout: true, drawFrozenColumn: false));
         }
 
 
@@ -633,6 +633,7 @@ namespace Weldalio.Widgets
                 // selected.
                 if (SelectedSecurities.Count == 0)
                 {
+                    IsMouseWheeling = false;
                     return;
                 }
 
@@ -1073,12 +1074,12 @@ namespace Weldalio.Widgets
                 };
             }
 
-            int requestId = TableData.GetNextRequestID();
+            int requestId = -1;
             // A partial refresh gets the id -1. PlotTableData skips the stale-response check for
             // negative ids.
-            if (!requestSecurities || !requestData)
+            if (requestSecurities && requestData)
             {
-                requestId = -1;
+                requestId = TableData.GetNextRequestID();
             }
 
             await RefreshTable(requestId, requestSecurities, requestData, reLayout, drawFrozenColumn, clearDataPool);
@@ -1683,11 +1684,19 @@ namespace Weldalio.Widgets
         {
             if (disposing)
             {
+                ModuleHost.SettingsApplied -= OnApplied;
+                _delayRequestTimer.Stop();
+                _delayRequestTimer.Dispose();
+                ScheduledTimer?.Stop();
+                ScheduledTimer?.Dispose();
+
                 _timerPush.Stop();
+                _timerPush.Dispose();
                 // The timers are set to null after stopping, so any later timer call fails.
                 _timerPush = null;
 
                 _timerWarn.Stop();
+                _timerWarn.Dispose();
                 _timerWarn = null;
             }
         }
@@ -1855,9 +1864,26 @@ namespace Weldalio.Widgets
             //设置关注代码
             CastSecurityChange(args.new_security);
 
-            // The list is ordered by code before the search, so the target's index refers to this
-            // code order.
-            listSecurities = listSecurities.OrderBy(i => i.Code.ToString()).ToList();
+            if (args.extra_params != null && args.extra_params.ContainsKey("CustomBlock"))
+            {
+                isfavorite = true;
+            }
+
+            // Except for favourites, custom blocks and the sector-index boards, a jump switches
+            // the sort to full code, descending.
+            bool switchToCodeSort = !isfavorite
+                && args.block != Blocks.jalsavan_hs_bk
+                && !args.block.Equals(Blocks.gn_index_bk)
+                && !Block.Equals(Blocks.dp_fx_bk)
+                && !Block.Equals(Blocks.hy_index_bk)
+                && !Block.Equals(Blocks.dy_index_bk);
+
+            // When the sort is switched to code, the list is ordered by code before the search, so
+            // the target's index refers to this code order. Otherwise the given order is kept.
+            if (switchToCodeSort)
+            {
+                listSecurities = listSecurities.OrderBy(i => i.Code.ToString()).ToList();
+            }
 
             //找到目标代码
             int findIndex = listSecurities.FindIndex(it => it.Code.Equals(args.new_security.Code));
@@ -1867,19 +1893,7 @@ namespace Weldalio.Widgets
                 return;
             }
 
-            if (args.extra_params != null && args.extra_params.ContainsKey("CustomBlock"))
-            {
-                isfavorite = true;
-            }
-
-            // Except for favourites, custom blocks and the sector-index boards, a jump switches
-            // the sort to full code, descending.
-            if (!isfavorite
-                && args.block != Blocks.jalsavan_hs_bk
-                && !args.block.Equals(Blocks.gn_index_bk)
-                && !Block.Equals(Blocks.dp_fx_bk)
-                && !Block.Equals(Blocks.hy_index_bk)
-                && !Block.Equals(Blocks.dy_index_bk))
+            if (switchToCodeSort)
             {
                 Bussiness.SortOrder = SortOrder.desc;
                 Bussiness.SortField = QuoteFields.full_code;
