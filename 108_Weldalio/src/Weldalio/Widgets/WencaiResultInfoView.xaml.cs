@@ -169,9 +169,10 @@ namespace Weldalio.Widgets
                 Margin = new Thickness(0, 0, 0, 2)
             };
 
-            // This keeps the row's chips in step with the source collection. The handler stays
-            // attached for as long as the collection lives.
-            source.CollectionChanged += (sender, e) =>
+            // This keeps the row's chips in step with the source collection. The handler is
+            // attached while the panel is loaded, and the chips are rebuilt from the collection
+            // each time it is attached.
+            NotifyCollectionChangedEventHandler onChanged = (sender, e) =>
             {
                 //如果在UI线程跳过线程切换
                 this.Dispatcher.Invoke(() =>
@@ -249,6 +250,15 @@ namespace Weldalio.Widgets
                 }
                 );
             };
+            wrapPanel.Loaded += (s, e) =>
+            {
+                source.CollectionChanged -= onChanged;
+                source.CollectionChanged += onChanged;
+                onChanged(source, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                if (source.Count > 0)
+                    onChanged(source, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, source.ToList()));
+            };
+            wrapPanel.Unloaded += (s, e) => source.CollectionChanged -= onChanged;
             // Tag records whether this panel belongs to the history row.
             wrapPanel.Tag = isHistrory;
             Grid.SetColumn(wrapPanel, iCol);
@@ -415,13 +425,20 @@ namespace Weldalio.Widgets
                 3);
 
             //关闭事件
-            Application.Current.MainWindow.Closed += (s, e) =>
+            var mainWindow = Application.Current.MainWindow;
+            EventHandler onMainWindowClosed = (s, e) =>
             {
                 // History is saved on main window close only while this view is loaded. Once the
                 // view is unloaded, its Unloaded handler has already saved it.
                 if (this.IsLoaded)
                     (this.DataContext as SmartStockPickVM).SaveHistoryConfig();
             };
+            this.Loaded += (s, e) =>
+            {
+                mainWindow.Closed -= onMainWindowClosed;
+                mainWindow.Closed += onMainWindowClosed;
+            };
+            this.Unloaded += (s, e) => mainWindow.Closed -= onMainWindowClosed;
 
             this.gridinfoView.Loaded += async (s, e) =>
             {
