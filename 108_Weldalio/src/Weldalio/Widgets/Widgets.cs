@@ -259,7 +259,7 @@ namespace Weldalio.Widgets
                  if (oldForeground == BrushKeys.DataFall)
                      gradientStop1.Color = Theme.SolidColorBrushes[BrushKeys.Green2].Color;
                  else
-                     gradientStop1.Color = Theme.SolidColorBrushes[BrushKeys.Red1].Color;
+                     gradientStop1.Color = Theme.SolidColorBrushes[BrushKeys.Red2].Color;
                  ForegroundChanged?.Invoke(linearGradientBrush.Clone());
              });
 
