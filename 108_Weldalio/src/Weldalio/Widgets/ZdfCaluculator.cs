@@ -25,6 +25,7 @@ namespace Weldalio.Widgets
         bool isFirst = true;
         bool isHasCreateTable = false;
         bool isHasCheckTable = false;
+        bool isActionFailed = false;
 
         public ZdfCaluculator(List<Security> securities,RecommendBlockData block,TimeSpan span)
         {
@@ -120,32 +121,36 @@ namespace Weldalio.Widgets
             if (string.IsNullOrEmpty(str_reply))
                 return;
             // On the first reply, an unknown index is created; otherwise its code list is replaced
-            // with "change". Both flags are then set so this runs once.
+            // with "change". Both flags are then set, unless that request failed, so this runs
+            // until it succeeds once.
             if (!isHasCheckTable)
             {
                 if (str_reply.Contains("ud-index not found"))
                 { 
                     await ActionSecuritiesToCustomTable("create");
-                    isHasCheckTable = true;
+                    isHasCheckTable = !isActionFailed;
                 }
                 else
                 {
                     await ActionSecuritiesToCustomTable("change");
                 }
                
-                isHasCheckTable = true;
-                isHasCreateTable = true;
+                if (!isActionFailed)
+                {
+                    isHasCheckTable = true;
+                    isHasCreateTable = true;
+                }
 
             }
             // The reply's first line holds field ids and the second line holds values at the same
-            // positions. Field 6 is the previous close and field 10 is the latest price. A value
-            // that fails to parse is left as 0.
+            // positions. Field 6 is the previous close and field 10 is the latest price. A previous
+            // close that fails to parse is left as 0; a missing or unparsable latest price is NaN.
             var arr = str_reply.Split('\n');
             if (arr.Length > 1)
             {
                 var args = arr[0].Split(',');
                 var reply = arr[1].Split(',');
-                double preclose = 0, latest = 0;
+                double preclose = 0, latest = double.NaN;
                 var index = 0;
                 foreach (var arg in args)
                 {
@@ -155,7 +160,8 @@ namespace Weldalio.Widgets
                     }
                     else if (arg == "10")
                     {
-                        double.TryParse(reply[index], out latest);
+                        if (!double.TryParse(reply[index], out latest))
+                            latest = double.NaN;
                     }
                     index++;
                 }
@@ -164,13 +170,14 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Builds the codes grouped by market as "market(code1,code2);market2(...)". Errors are
-        /// swallowed, so a failed request leaves the block's Zdf unchanged.
+        /// Builds the codes grouped by market as "market(code1,code2);market2(...)". A failed
+        /// request sets isActionFailed and leaves the block's Zdf unchanged.
         /// </summary>
         async Task ActionSecuritiesToCustomTable(string Action)
         {
             try
             {
+                isActionFailed = false;
                 var userID = Weldalio.Sdk.NewProtocol.CurrentToken.Info.UserID;
                 var hex_id = ID;
                 var JalsavanMarketCache = new Dictionary<string, List<string>>();
@@ -198,7 +205,11 @@ namespace Weldalio.Widgets
                     JalsavanSecuritySet += $"{it.Key}({chunk})";
                 }
                 var str_reply = await Globals.HttpGetStringAsync(string.Format(CreateUrl, userID, hex_id,JalsavanSecuritySet, Action), false);
-                
+                if (str_reply == null)
+                {
+                    isActionFailed = true;
+                    return;
+                }
                 if (!isHasCreateTable)
                 {
                     isHasCreateTable = true;
@@ -208,7 +219,7 @@ namespace Weldalio.Widgets
             }
             catch (Exception)
             {
-               
+                isActionFailed = true;
             }
         }
 
