@@ -58,11 +58,12 @@ namespace Weldalio.Widgets
             };
             input_module.GotFocus += (sender, e) =>
             {
-                // Clears only the placeholder; the foreground stays C2, so typed text keeps the
-                // placeholder color until something resets the key.
+                // Clears only the placeholder and drops the C2 foreground key, so typed text
+                // shows in the normal color.
                 if (input_module.Text == "输入你的选股问句" && input_module.Foreground == Theme.Brushes[Weldalio.UI.BrushKeys.C2])
                 {
                     input_module.Text = string.Empty;
+                    input_module.ClearValue(Control.ForegroundProperty);
                 }
             };
             DockPanel dockPanel2 = create_control_bar();
@@ -121,6 +122,7 @@ namespace Weldalio.Widgets
             if (input_module.Text == "输入你的选股问句" && input_module.Foreground == Theme.Brushes[Weldalio.UI.BrushKeys.C2])
             {
                 input_module.Text = string.Empty;
+                input_module.ClearValue(Control.ForegroundProperty);
             }
         }
 
