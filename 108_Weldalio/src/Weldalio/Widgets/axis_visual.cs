@@ -74,6 +74,10 @@ namespace Weldalio.Widgets
                                 parent_canvas.sup_visual.YAxisStr = parent_canvas.sup_visual.YAxisStr + "(" + yUnit + ")";
                             }                            
                         }
+                        else
+                        {
+                            parent_canvas.sup_visual.YAxisStr = this.StripUnit(parent_canvas.sup_visual.YAxisStr);
+                        }
                        
                     }
                     this.MatchBigAmount(ref yvalue, yUnit);
@@ -100,6 +104,10 @@ namespace Weldalio.Widgets
                             {
                                 parent_canvas.sup_visual.XAxisStr = parent_canvas.sup_visual.XAxisStr + "(" + xUnit + ")";
                             }
+                        }
+                        else
+                        {
+                            parent_canvas.sup_visual.XAxisStr = this.StripUnit(parent_canvas.sup_visual.XAxisStr);
                         }
                     }
                     this.MatchBigAmount(ref xvalue, xUnit);
@@ -135,6 +143,21 @@ namespace Weldalio.Widgets
                 return "万";
             }
             return string.Empty;
+        }
+
+        /// <summary>
+        /// Removes a trailing unit suffix such as "(万)" from an axis title, if present.
+        /// </summary>
+        private string StripUnit(string title)
+        {
+            foreach (var u in new[] { "万亿", "亿", "万" })
+            {
+                if (title.EndsWith("(" + u + ")"))
+                {
+                    return title.Substring(0, title.Length - u.Length - 2);
+                }
+            }
+            return title;
         }
 
         /// <summary>
