@@ -31,7 +31,7 @@ namespace Weldalio.Widgets
             }
             else if (this.type_id == bigtrade_color_type.blue)
             {
-                return System.Drawing.Brushes.LightBlue;
+                return System.Windows.Media.Brushes.LightBlue;
             }
             else if (this.type_id == bigtrade_color_type.rise)
             {
