@@ -150,6 +150,11 @@ namespace Weldalio.Widgets
         {
             var reply_data = data;
 
+            if (currentsecurity != _security)
+            {
+                return;
+            }
+
             init_Q_data(reply_data);
 
             Dispatcher.Invoke(() =>
@@ -198,6 +203,11 @@ namespace Weldalio.Widgets
         #region 龙虎榜
         private void Handle_bang(InfoServerFileReplyData reply_data, Security currentsecurity)
         {
+            if (currentsecurity != _security)
+            {
+                return;
+            }
+
             init_bang_data(reply_data);
 
             Dispatcher.Invoke(() =>
@@ -223,6 +233,11 @@ namespace Weldalio.Widgets
         #region 涨停揭秘
         private void Handle_zhang(InfoServerFileReplyData reply_data, Security currentsecurity)
         {
+            if (currentsecurity != _security)
+            {
+                return;
+            }
+
             init_zhang_data(reply_data);
 
             Dispatcher.Invoke(() =>
@@ -259,10 +274,10 @@ namespace Weldalio.Widgets
             if (cache_count > 0 && cache_count <= 60 && candle_period == Periods.day && currentsecurity == _security && currentsecurity.Market.IsOneOfShanghaiShenzhenStockA())
             {
                 // When the quote was missing or bad, double_issue_price stays NaN and the label
-                // shows its ToString.
-                issue_price = double_issue_price.ToString("F2");
-                // The issue-price entry is appended without checking for an existing one, so each
-                // qualifying call adds another.
+                // keeps the "--" placeholder.
+                issue_price = double.IsNaN(double_issue_price) ? "--" : double_issue_price.ToString("F2");
+                // Any earlier issue-price entry is replaced, so only one label is drawn.
+                canvas_data_list.RemoveAll((rep1) => { return rep1.time == DateTime.MaxValue; });
                 canvas_data_list.Add(new canvas_data(DateTime.MaxValue, 0, btntype.FXJ, ""));
 
                 Dispatcher.Invoke(() =>
@@ -290,6 +305,11 @@ namespace Weldalio.Widgets
         #region 财报
         private void handle_cai(InfoServerFileReplyData reply_data, Security currentsecurity)
         {
+            if (currentsecurity != _security)
+            {
+                return;
+            }
+
             init_cai_data(reply_data);
 
             Dispatcher.Invoke(() =>
