@@ -357,7 +357,7 @@ namespace Weldalio.Widgets
                 kdj_item_data value = null;
                 if (kdj_dic.TryGetValue(key, out value))
                 {
-                    var volume = make_volume_unit(key, select_before_date, kdj_dic);
+                    var volume = kdj_dic.ContainsKey(select_before_date) ? make_volume_unit(key, select_before_date, kdj_dic) : null;
                     List<string> RightContinueString = new List<string>();
                     if (volume != null)
                     {
