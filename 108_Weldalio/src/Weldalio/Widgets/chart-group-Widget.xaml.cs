@@ -240,7 +240,10 @@ namespace Weldalio.Widgets
         {
             List<IconToggleButton> to_remove = new List<IconToggleButton>();
             string displayName = "";
-            system_variable_instance.instance.key_to_display_name.TryGetValue(key, out displayName);
+            if (!system_variable_instance.instance.key_to_display_name.TryGetValue(key, out displayName))
+            {
+                displayName = key;
+            }
             if (displayName == "融资融券")
             {
                 displayName = "RZRQ";
@@ -907,26 +910,38 @@ namespace Weldalio.Widgets
             set
             {
                 _IsEnableDoubleClick = value;
-                // Each time true is assigned, another handler is added and none are removed, so
-                // repeated assignments make one double-click run HandleDoubleClick several times.
+                // Handlers are detached first and attached again only when true is assigned, so
+                // each chart holds at most one double-click handler.
+                if (_trend_navi != null)
+                {
+                    _trend_navi.MouseDoubleClick -= OnTrendDoubleClick;
+                }
+                if (_candle_navi != null)
+                {
+                    _candle_navi.MouseDoubleClick -= OnCandleDoubleClick;
+                }
                 if (value)
                 {
                     if (_trend_navi != null)
                     {
-                        _trend_navi.MouseDoubleClick += delegate (object sender, MouseButtonEventArgs e)
-                        {
-                            HandleDoubleClick(true);
-                        };
+                        _trend_navi.MouseDoubleClick += OnTrendDoubleClick;
                     }
                     if (_candle_navi != null)
                     {
-                        _candle_navi.MouseDoubleClick += delegate (object sender, MouseButtonEventArgs e)
-                        {
-                            HandleDoubleClick(false);
-                        };
+                        _candle_navi.MouseDoubleClick += OnCandleDoubleClick;
                     }
                 }
             }
+        }
+
+        private void OnTrendDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            HandleDoubleClick(true);
+        }
+
+        private void OnCandleDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            HandleDoubleClick(false);
         }
 
         private void HandleDoubleClick(bool IsTrend)
