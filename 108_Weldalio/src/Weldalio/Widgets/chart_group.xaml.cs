@@ -98,19 +98,14 @@ namespace Weldalio.Widgets
             #region 均线
             if (family == chart_family.kChart)
             {
-                // averige_item and hide_averige_item are fields, not new instances, so every call
-                // to this method adds another Click handler to the same items.
+                // averige_item and hide_averige_item are fields, not new instances, so each call
+                // removes the Click handler before adding it again to keep exactly one.
                 AddMenuItemToContextMenu(averige_item, false, false);
-                averige_item.Click += (sender, e) =>
-                {
-                    menu_is_show_ma_line = true;
-                };
+                averige_item.Click -= OnAverigeItemClick;
+                averige_item.Click += OnAverigeItemClick;
                 AddMenuItemToContextMenu(hide_averige_item, false, false);
-                hide_averige_item.Click += (sender, e) =>
-                {
-                    menu_is_show_ma_line = false;
-                    WeldalioBratenor.Current.SendActionExactPage(24909, PageNames.QuotationPage, BratenorInputDevice.Mouse, 0, 0, "隐藏均线", "右键");
-                };
+                hide_averige_item.Click -= OnHideAverigeItemClick;
+                hide_averige_item.Click += OnHideAverigeItemClick;
             }
             // item_average_setting and item_kxyd are always created, even when they are not added
             // to the menu, so other members can touch the fields without a null check.
@@ -401,6 +396,11 @@ namespace Weldalio.Widgets
             item_sticky_note.Click += (sender, e) =>
             {
                 if (security.IsBad) return;
+                // Only one note window per security may be open. The check runs before the window
+                // and widget are created. Any entry in ShowedWeldalioWindows whose Tag is not a
+                // Security throws on this cast.
+                if (Helpers.ShowedWeldalioWindows.Any(q => (Security)(q.Tag) == this.security))
+                    return;
                 WeldalioWindow note_window = new WeldalioWindow(need_detect_focus: true);
                 if (CurProductType != ProductTypes.Futures)
                     note_window.SetResourceReference(HeaderedItemsControl.HeaderProperty, "Charting.MyNotes");
@@ -412,11 +412,6 @@ namespace Weldalio.Widgets
                 note_window.EnableEscapeQuit();
                 note_window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 var stickyNote = ModuleHost.CreateWidget(WidgetKeys.StickyNotes);
-                // Only one note window per security may be open. The check runs after the window
-                // and widget are created, and returning here leaves both unused. Any entry in
-                // ShowedWeldalioWindows whose Tag is not a Security throws on this cast.
-                if (Helpers.ShowedWeldalioWindows.Any(q => (Security)(q.Tag) == this.security))
-                    return;
                 stickyNote.Tag = this.security;
                 // The widget is registered before Show, and it is removed again in Closing, so the
                 // duplicate check above covers the whole time the window is open.
@@ -539,6 +534,17 @@ namespace Weldalio.Widgets
                     #endregion
                 }
             }
+        }
+
+        private void OnAverigeItemClick(object sender, RoutedEventArgs e)
+        {
+            menu_is_show_ma_line = true;
+        }
+
+        private void OnHideAverigeItemClick(object sender, RoutedEventArgs e)
+        {
+            menu_is_show_ma_line = false;
+            WeldalioBratenor.Current.SendActionExactPage(24909, PageNames.QuotationPage, BratenorInputDevice.Mouse, 0, 0, "隐藏均线", "右键");
         }
         #endregion
     }
