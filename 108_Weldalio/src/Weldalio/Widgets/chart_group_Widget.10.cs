@@ -118,7 +118,8 @@ namespace Weldalio.Widgets
                     return;
                 if (_trend_navi.core_chart.LimitUpTag == null && chart_style_type != ChartGroupType.charting_quotation)
                     _trend_navi.core_chart.LimitUpTag = new PromptTag(" 涨停分析");
-                _trend_navi.core_chart.LimitUpTag.is_show = value;
+                if (_trend_navi.core_chart.LimitUpTag != null)
+                    _trend_navi.core_chart.LimitUpTag.is_show = value;
             }
         }
         public bool is_show_limitlow_analysis
@@ -134,7 +135,8 @@ namespace Weldalio.Widgets
                     return;
                 if (_trend_navi.core_chart.LimitLowTag == null && chart_style_type != ChartGroupType.charting_quotation)
                     _trend_navi.core_chart.LimitLowTag = new PromptTag(" 跌停分析");
-                _trend_navi.core_chart.LimitLowTag.is_show = value;
+                if (_trend_navi.core_chart.LimitLowTag != null)
+                    _trend_navi.core_chart.LimitLowTag.is_show = value;
             }
         }
         /// <summary>
@@ -377,11 +379,8 @@ namespace Weldalio.Widgets
 
             _history_window.Content = history_dock_panel;
             _history_window.Resources = Resources;
-            IsVisibleChanged += (object sender, DependencyPropertyChangedEventArgs e) =>
-            {
-                if (!IsVisible && _history_window.IsVisible)
-                    _history_window.Hide();
-            };
+            IsVisibleChanged -= hide_history_on_invisible;
+            IsVisibleChanged += hide_history_on_invisible;
 
             _history_window.StateChanged += (object sender, EventArgs e) =>
                 {
@@ -390,10 +389,8 @@ namespace Weldalio.Widgets
                         RestPopUpWindow();
                     }
                 };
-            main_window.LocationChanged += (object sender, EventArgs e) =>
-                {
-                    main_window_location_changed(sender, e);
-                };
+            main_window.LocationChanged -= main_window_location_changed;
+            main_window.LocationChanged += main_window_location_changed;
             _history_window.Loaded += (object sender, RoutedEventArgs e) =>
             {
                 _history_window.SetTitleContent(HistoryInfo);
@@ -404,6 +401,12 @@ namespace Weldalio.Widgets
                 };
             };
 
+        }
+
+        private void hide_history_on_invisible(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (!IsVisible && _history_window != null && _history_window.IsVisible)
+                _history_window.Hide();
         }
 
         private void main_window_location_changed(object sender, EventArgs e)
