@@ -327,7 +327,7 @@ namespace Weldalio.Widgets
                 double begin_x = rect.TopLeft.X;
                 double end_x = rect.TopRight.X;
                 var w = end_x - begin_x;
-                if (_trend_cache.data.Count <= 0)
+                if (_trend_cache == null || _trend_cache.data.Count <= 0)
                 {
                     rect = Rect.Empty;
                     return null;
@@ -538,7 +538,7 @@ namespace Weldalio.Widgets
             // The key list comes from the same sorted dictionary, so position i is the i-th bar in
             // date order.
             List<DateTime> datetimes = cache_data.Keys.ToList();
-            // count is taken from the indexes as passed, before the clamping below changes them.
+            // count is set again from the indexes once the clamping below has changed them.
             var result = new stock_candle_statisticdata()
             {
                 type = statistic_type.candle,
@@ -567,6 +567,7 @@ namespace Weldalio.Widgets
             {
                 endindex = datetimes.Count - 1;
             }
+            result.count = endindex - Startindex + 1;
             for (int i = Startindex; i <= endindex; i++)
             {
                 if (i < datetimes.Count)
