@@ -654,9 +654,9 @@ namespace Weldalio.Widgets
       this.security_name_lab.Content = security_name.Trim();
       ContentControlExtension.SetForegroundKey(this.security_name_lab, security_font_color);//设置证券字体的颜色
 
-      // Each call appends three TextBlocks to title_ma_panel. Only the leading ones are filled
+      // title_ma_panel is topped up to three TextBlocks. Only the leading ones are filled
       // below, and the rest are cleared.
-      for (int i = 0; i < 3; i++)         //指标抬头的更新
+      for (int i = title_ma_panel.Children.Count; i < 3; i++)         //指标抬头的更新
       {
         TextBlock this_block = new TextBlock();
         TextBlockExtension.SetFontSizeKey(this_block, FontKeys.Smallest);
@@ -775,7 +775,8 @@ namespace Weldalio.Widgets
               break;
             }
           }
-          summary_dictionary[i] = new KeyValuePair<string, summary_value>("数值", candle_close);
+          if (summary_dictionary[i].Key == "数值")
+            summary_dictionary[i] = new KeyValuePair<string, summary_value>("数值", candle_close);
           update_summary_box_UI();
         }
       }
