@@ -978,13 +978,19 @@ namespace Weldalio.Widgets
 				return _currenttype;
 			}
 		}
+		private ExecutedRoutedEventHandler _focus_cast_handler;
 		public void app_set_focus_cast_command()
 		{
+			if (_focus_cast_handler != null)
+			{
+				ConsoleCommands.app_set_foucs_command.command_binding.Executed -= _focus_cast_handler;
+				_focus_cast_handler = null;
+			}
 			if (is_can_be_foucs)
 			{
-				// Each true assignment adds another handler to the shared command, and none is
-				// removed here.
-				ConsoleCommands.app_set_foucs_command.command_binding.Executed += delegate(object sender, ExecutedRoutedEventArgs e)
+				// The previous handler is removed above, so at most one stays attached to the
+				// shared command.
+				_focus_cast_handler = delegate(object sender, ExecutedRoutedEventArgs e)
 					{
 						if (e.Parameter.ToString() == "search_function")
 						{
@@ -1002,6 +1008,7 @@ namespace Weldalio.Widgets
 							}
 						}
 					};
+				ConsoleCommands.app_set_foucs_command.command_binding.Executed += _focus_cast_handler;
 			}
 		}
 
