@@ -733,6 +733,8 @@ namespace Weldalio.Widgets
             // Every chart in the grid receives the new adjustment options.
             foreach (ChartWidget cr in chart_grid.Children)
             {
+                if (cr.core_chart.titleConfig != null)
+                    cr.core_chart.titleConfig.FieldConfigList.RemoveAll(f => f.FieldName == "is_volume_fuquan");
                 // The "volume adjusted" title field is added only to volume charts, and only when
                 // volume exclusion is on outside the full-clipped mode.
                 if ((cr.series_pack is candle_volume_pack) && right_Opt.IsVolumeExclude && right_Opt.Status != RightStatus.FullClipped)
