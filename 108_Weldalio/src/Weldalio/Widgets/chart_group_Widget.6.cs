@@ -116,7 +116,9 @@ namespace Weldalio.Widgets
 
                 DanmakuInstance.instance.is_danmaku_open = false;
                 DanmakuInstance.instance.hide_danmaku(true);
-                danmaku_widget.Height = 0;
+                if(danmaku_widget != null) {
+                    danmaku_widget.Height = 0;
+                }
 
                 // 记录弹幕是否打开了
                 Weldalio.Sdk.personal_center.instance.SetValue("danmaku/is_open", "FALSE");
@@ -131,6 +133,13 @@ namespace Weldalio.Widgets
                 if ((bool)e.NewValue) {
                     if (DanmakuInstance.instance.is_user_open_danmaku)
                     {
+                        if (danmmaku_button.IsChecked == true) {
+                            DanmakuInstance.instance.show_danmaku(true);
+                            if (danmaku_widget != null) {
+                                danmaku_widget.Visibility = System.Windows.Visibility.Visible;
+                                danmaku_widget.Height = 40;
+                            }
+                        }
                         ShowDanmuContent();
                         DanmakuInstance.instance.is_danmaku_open = true;
                     }
@@ -320,12 +329,12 @@ namespace Weldalio.Widgets
                         string fuquan_state = RightManager.instance.get_key_value("fuquan_state");
                         RightArgs rightArgs = RightManager.instance.GetRight(fuquan_state);
                         foreach (ChartWidget item in chart_grid.Children) {
-                            bool bEqual = item.series_pack.right_opt.Equals(rightArgs);
+                            bool bEqual = item.series_pack.right_opt.Status == rightArgs.Status && item.series_pack.right_opt.IsVolumeExclude == rightArgs.IsVolumeExclude;
                             item.series_pack.right_opt = rightArgs;
                             if (item.IsVisible && item.series_pack is CandlePack) {
                                 // Visible candle charts request new data only when their stored
-                                // args already equal the persisted ones.
-                                if (bEqual)                          
+                                // args differ from the persisted ones.
+                                if (!bEqual)                          
                                     (item.series_pack as CandlePack).request_fuquan_data();
                             }
                         }
@@ -492,7 +501,7 @@ namespace Weldalio.Widgets
                 chart_navi.core_chart.edit_button.Width = 16;
                 chart_navi.core_chart.edit_button.Height = 16;
                 chart_navi.core_chart.edit_button.Content = new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.EditWrite");
-                DockPanel.SetDock(chart_navi.core_chart.set_button, Dock.Right);
+                DockPanel.SetDock(chart_navi.core_chart.edit_button, Dock.Right);
                 chart_navi.core_chart.edit_button.MouseLeftButtonDown += ShowFuncEditor;
 
                 //下拉框
