@@ -102,13 +102,13 @@ namespace Weldalio.Widgets
             // Whichever main chart is added last becomes the group's summary reporter. When both
             // trend and candle packs are added, the later key in the set wins.
             chart_which_has_summary_reporter = _trend_navi;
-            // This subscribes to a static event with no matching unsubscribe here. Each call adds
-            // another handler that keeps this widget reachable and refreshes the security name
-            // color on every theme change.
-            Weldalio.Sdk.command_delegate_class.change_color_ui += delegate()
-            {
-                ChangeSecurityNameColor();
-            };
+            // This subscribes to a static event while the widget is loaded. One handler refreshes
+            // the security name color on every theme change and is removed when the widget unloads.
+            OnColorUiLoaded(this, null);
+            this.Loaded -= OnColorUiLoaded;
+            this.Loaded += OnColorUiLoaded;
+            this.Unloaded -= OnColorUiUnloaded;
+            this.Unloaded += OnColorUiUnloaded;
 
             // The position and resting-order request is tied to axis and size changes only for an
             // index product on the index-future page in the stock family. It repeats whenever the
@@ -121,6 +121,22 @@ namespace Weldalio.Widgets
                     RequestPositionAndResting();
                 };
             }
+        }
+
+        private void OnChangeColorUi()
+        {
+            ChangeSecurityNameColor();
+        }
+
+        private void OnColorUiLoaded(object sender, RoutedEventArgs e)
+        {
+            Weldalio.Sdk.command_delegate_class.change_color_ui -= OnChangeColorUi;
+            Weldalio.Sdk.command_delegate_class.change_color_ui += OnChangeColorUi;
+        }
+
+        private void OnColorUiUnloaded(object sender, RoutedEventArgs e)
+        {
+            Weldalio.Sdk.command_delegate_class.change_color_ui -= OnChangeColorUi;
         }
 
         public void AddTradeTrendAndMaPack(GroupGather gather)
