@@ -30,23 +30,31 @@ namespace Weldalio.Widgets
         /// 设置停靠dock_grid.
         /// </summary>
         private System.Windows.Controls.Grid _dock_grid;
+        private KeyEventHandler _dock_grid_key_down;
+        private MouseEventHandler _dock_grid_mouse_move;
         public System.Windows.Controls.Grid dock_grid
         {
             get { return _dock_grid; }
             set
             {
+                if (_dock_grid != null)
+                {
+                    _dock_grid.PreviewKeyDown -= _dock_grid_key_down;
+                    _dock_grid.MouseMove -= _dock_grid_mouse_move;
+                }
                 // The summary box gets the same grid so it can size and place itself against it.
                 summary_box._dock_grid = value;
                 _dock_grid = value;
                 // These handlers act only while the summary box is movable and under the mouse, so
                 // keys and drags reach the box instead of the charts. Each assignment adds
-                // handlers to the new grid and none are removed from the old one.
-                value.PreviewKeyDown += (sender, e) =>
+                // handlers to the new grid after removing them from the old one.
+                _dock_grid_key_down = (sender, e) =>
                 {
                     if (this.is_can_move_float && this.summary_box.IsMouseOver)
                         this.on_key_down(sender, e);
                 };
-                value.MouseMove += (sender, e) =>
+                value.PreviewKeyDown += _dock_grid_key_down;
+                _dock_grid_mouse_move = (sender, e) =>
                 {
                     if (!this.is_can_move_float || !this.summary_box.IsMouseOver)
                         return;
@@ -59,6 +67,7 @@ namespace Weldalio.Widgets
                             child.isChartMouseOver();
                     }
                 };
+                value.MouseMove += _dock_grid_mouse_move;
             }
         }
 
