@@ -520,7 +520,7 @@ namespace Weldalio.Widgets {
                     e.Handled = true;
                     
 
-                    if (_event_move_cross != null) {
+                    if (_event_move_cross != null && _candle_navi != null) {
                         // The period comes from _candle_navi's pack, whichever chart the mouse was
                         // over.
                         _event_move_cross(get_pre_datetime(key_down_result_move_next_datetime), key_down_result_move_next_datetime, _candle_navi.series_pack.candle_period, false);
