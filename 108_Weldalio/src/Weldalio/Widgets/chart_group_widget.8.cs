@@ -386,9 +386,9 @@ namespace Weldalio.Widgets
         public void remove_chart(string name)
         {
             chart_grid.Children.Remove(find_chart(name));
-            foreach (UIElement element in toggle_panel.Children)
+            foreach (UIElement element in toggle_panel.Children.Cast<UIElement>().ToList())
             {
-                if (((element as ChartWidget).core_chart as core_chart_widget).Name == name)
+                if ((element as IconToggleButton)?.Name == name)
                 {
                     toggle_panel.Children.Remove(element);
                 }
