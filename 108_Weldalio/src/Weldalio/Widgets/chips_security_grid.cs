@@ -90,12 +90,11 @@ namespace Weldalio.Widgets
             main_grid.Children.Add(create_panel("ChipsDistribution.EndMoney", double.IsNaN(data_control.Close) ? "--" : formulas.Winner(data_control.Close, decimals).ToString("P2"), BrushKeys.C2, 1, 0));
             main_grid.Children.Add(create_panel("ChipsDistribution.CursorMoney", double.IsNaN(data_control.cursor_close) ? "--" : formulas.Winner(data_control.cursor_close, decimals).ToString("P2"), BrushKeys.C2, 2, 0));
             main_grid.Children.Add(create_panel("ChipsDistribution.AverageCost", double.IsNaN(canvas.averige_price) ? "--" : canvas.averige_price.ToString("F2"), BrushKeys.C2, 3, 0));
-            // The cost range is interpolated without NaN checks. After a clear it reads "NaN--NaN"
-            // followed by the unit text.
-            main_grid.Children.Add(create_panel("ChipsDistribution.90Cost", $"{canvas.cost_5_price}--{canvas.cost_95_price}{currentLanguageText}", BrushKeys.C2, 4, 0));
+            // A NaN bound, as set when the data is cleared, shows "--" instead of the cost range.
+            main_grid.Children.Add(create_panel("ChipsDistribution.90Cost", (double.IsNaN(canvas.cost_5_price) || double.IsNaN(canvas.cost_95_price)) ? "--" : $"{canvas.cost_5_price}--{canvas.cost_95_price}{currentLanguageText}", BrushKeys.C2, 4, 0));
             // P2 formats a ratio as a percent, so 0.1234 shows as "12.34%".
             main_grid.Children.Add(create_panel("ChipsDistribution.90Focus", canvas.focust_90_percent.ToString("P2"), BrushKeys.C2, 5, 0));
-            main_grid.Children.Add(create_panel("ChipsDistribution.70Cost", $"{canvas.cost_15_price}--{canvas.cost_85_price}{currentLanguageText}", BrushKeys.C2, 6, 0));
+            main_grid.Children.Add(create_panel("ChipsDistribution.70Cost", (double.IsNaN(canvas.cost_15_price) || double.IsNaN(canvas.cost_85_price)) ? "--" : $"{canvas.cost_15_price}--{canvas.cost_85_price}{currentLanguageText}", BrushKeys.C2, 6, 0));
             main_grid.Children.Add(create_panel("ChipsDistribution.70Focus", canvas.focust_70_percent.ToString("P2"), BrushKeys.C2, 7, 0));
         }
 
