@@ -987,9 +987,9 @@ namespace Weldalio.Widgets
 
         private void SethqExpandStatus()
         {
-            // The expand and collapse icons appear only with more than 8 buttons. With 8 or fewer,
-            // the two always-visible rows hold them all.
-            if (hq_buttons_count <= 8)
+            // The expand and collapse icons appear only when the buttons overflow the two
+            // always-visible rows. Otherwise those rows hold them all.
+            if (hq_buttons_count <= UnSelectedColumnCount * 2)
             {
                 HqExpandImage.Visibility = System.Windows.Visibility.Collapsed;
                 HqCollapseImage.Visibility = System.Windows.Visibility.Collapsed;
@@ -1257,10 +1257,9 @@ namespace Weldalio.Widgets
                         }
                         (scheme_bar.Children[index] as ClosableButton).IsChecked = true;
 
-                        // m_bodertype is set to user_type_40 while the definitions are loaded from
-                        // default_select. These differ whenever the favorite is not the first
-                        // scheme.
-                        m_bodertype = board_type.user_type_40;
+                        // m_bodertype is set to default_select, the scheme whose definitions are
+                        // loaded.
+                        m_bodertype = default_select;
                         new_array = list_head_scheme_manager.instance.get_items_defs(default_select).ToArray();
                         is_modifyed = false;
                         reset_selected_panel();
