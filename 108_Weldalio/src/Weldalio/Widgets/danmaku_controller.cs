@@ -170,7 +170,7 @@ namespace Weldalio.Widgets {
                     var mp1 = Mouse.GetPosition(panel_pop);
                     if (mp1.X >= 0 && mp1.X < panel_pop.ActualWidth && mp1.Y >= 0 && mp1.Y < panel_pop.ActualHeight) {
                         return;
-                    } else if (mp.X < toggltbtn_text_format.ActualWidth && mp.Y < toggltbtn_text_format.ActualHeight && mp.X >= 0 && mp.X >= 0) {
+                    } else if (mp.X < toggltbtn_text_format.ActualWidth && mp.Y < toggltbtn_text_format.ActualHeight && mp.X >= 0 && mp.Y >= 0) {
                         return;
                     }
                     popSetting.IsOpen = false;
@@ -221,7 +221,7 @@ namespace Weldalio.Widgets {
                 var mp1 = Mouse.GetPosition(panel_pop);
                 if (mp1.X >= 0 && mp1.X < panel_pop.ActualWidth && mp1.Y >= 0 && mp1.Y < panel_pop.ActualHeight) {
                     return;
-                } else if (mp.X < toggltbtn_text_format.ActualWidth && mp.Y < toggltbtn_text_format.ActualHeight && mp.X >= 0 && mp.X >= 0) {
+                } else if (mp.X < toggltbtn_text_format.ActualWidth && mp.Y < toggltbtn_text_format.ActualHeight && mp.X >= 0 && mp.Y >= 0) {
                     return;
                 }
                 image_btn_setting.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.C2);
@@ -233,7 +233,7 @@ namespace Weldalio.Widgets {
                 var mp1 = Mouse.GetPosition(panel_pop);
                 if (mp1.X >= 0 && mp1.X < panel_pop.ActualWidth && mp1.Y >= 0 && mp1.Y < panel_pop.ActualHeight) {
                     return;
-                } else if (mp.X < toggltbtn_text_format.ActualWidth && mp.Y < toggltbtn_text_format.ActualHeight && mp.X >= 0 && mp.X >= 0) {
+                } else if (mp.X < toggltbtn_text_format.ActualWidth && mp.Y < toggltbtn_text_format.ActualHeight && mp.X >= 0 && mp.Y >= 0) {
                     return;
                 }
                 image_btn_setting.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.C2);
@@ -242,7 +242,10 @@ namespace Weldalio.Widgets {
             button_send.Click += delegate (object sender, RoutedEventArgs e) {
                 if (NewProtocol.UserName == "test_user01" && input_box.Text.IndexOf("rate") >= 0) {
                     string s = input_box.Text.Replace("rate", "");
-                    DanmakuInstance.instance.damaku_rate = Convert.ToInt32(s);
+                    int rate;
+                    if (int.TryParse(s, out rate)) {
+                        DanmakuInstance.instance.damaku_rate = rate;
+                    }
                 }
                 on_click_send_button();
             };
@@ -321,6 +324,10 @@ namespace Weldalio.Widgets {
         }
 
         private void ShowPopWindow() {
+            if (m_pop_template_window != null) {
+                m_pop_template_window.Close();
+                m_pop_template_window.Content = null;
+            }
             m_pop_template_window = new WeldalioWindow(false, false) {
                 WindowStyle = WindowStyle.None,
                 AllowsTransparency = true,
