@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 
 using Weldalio.Sdk;
@@ -35,7 +36,9 @@ namespace Weldalio.Widgets {
             double time=0;
             // Each record needs at least four fields: price, volume, volume class and time; any
             // extra fields are ignored.
-            if (arr.Length >= 4  && double.TryParse(arr[0], out price) && double.TryParse(arr[1], out vol) &&  double.TryParse(arr[2], out volclass_dou) && double.TryParse(arr[3], out time)) {
+            var st = NumberStyles.Float | NumberStyles.AllowThousands;
+            var ci = CultureInfo.InvariantCulture;
+            if (arr.Length >= 4  && double.TryParse(arr[0], st, ci, out price) && double.TryParse(arr[1], st, ci, out vol) &&  double.TryParse(arr[2], st, ci, out volclass_dou) && double.TryParse(arr[3], st, ci, out time)) {
                 return new data_struct(price, vol, volclass_dou,time);
             }
             return null;
@@ -43,7 +46,7 @@ namespace Weldalio.Widgets {
         public string ToHuaCodeString() {
             // Only the price is rounded to two decimals, so a round trip can lose precision in the
             // price.
-            return string.Join(",", new string[] { this.price.ToString("F2"), this.vol.ToString(), this.volclass.ToString() ,this.time.ToString()});
+            return string.Join(",", new string[] { this.price.ToString("F2", CultureInfo.InvariantCulture), this.vol.ToString(CultureInfo.InvariantCulture), this.volclass.ToString(CultureInfo.InvariantCulture) ,this.time.ToString(CultureInfo.InvariantCulture)});
         }
     }
     internal class every_trade_struct {
