@@ -382,7 +382,7 @@ namespace Weldalio.Widgets
                 // Each point is mapped back to a day. The first point found for a day is recorded
                 // in mulity_show_day_index and later ones are marked for removal. Extra points on
                 // the final day are kept, so intraday times are still labelled on the last day.
-                int index = (int)(this_time * scales.Count);
+                int index = (int)Math.Round(this_time * scales.Count, MidpointRounding.AwayFromZero);
                 var day = scales[index].ToString("yyyyMMdd");
                 if (day_count.Count == 0)
                 {
@@ -596,7 +596,8 @@ namespace Weldalio.Widgets
                 {
                     if (count == special_time.Count - 1)
                     {
-                        need_del.Add(time);
+                        if (count < 2)
+                            need_del.Add(time);
                         count++;
                         continue;
                     }
@@ -1362,7 +1363,7 @@ namespace Weldalio.Widgets
                 {
                     ratio = date;
 
-                    if (show_last || (count != (ratios.Count - 1)))
+                    if (show_last || (ratios.IndexOf(date) != (ratios.Count - 1)))
                     {
                         // follow_minute skips the label at ratio 0 and any label reading 09:15. It
                         // also skips a label that starts less than 30 px after the previous drawn
@@ -1509,9 +1510,9 @@ namespace Weldalio.Widgets
                     // Label x follows the candle layout. For example, with stick width 5 and
                     // interval 2, bar 10 sits at Left + 3 + 70 + 2.5.
                     double x = 3 + (count++) * (m_stick_width + m_stick_interval) + relative_rect.Left + m_stick_width / 2;
-                    // A label within 50 px of the last drawn label is dropped. The label at the
-                    // left edge itself is always drawn.
-                    if (x > relative_rect.Left && x - last_pos < 50)
+                    // A label within 50 px of the last drawn label is dropped. The first label
+                    // is always drawn.
+                    if (last_pos > 0 && x - last_pos < 50)
                     {
                         continue;
                     }
