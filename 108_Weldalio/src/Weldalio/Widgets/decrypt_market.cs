@@ -149,19 +149,7 @@ namespace Weldalio.Widgets
                     });
             };
 
-            NotificationManager.NotifyUI += (object sender, NotifyUiArgs e) =>
-            {
-                if (e.UiPath == "Notify2Jiepan")
-                {
-                    // Only assigning on an actual difference avoids raising Checked/Unchecked
-                    // again, which would rebroadcast the same value.
-                    if (check_box.IsChecked.Value != e.IsChecked)
-                    {
-                        check_box.IsChecked = e.IsChecked;
-
-                    }
-                }
-            };
+            NotificationManager.NotifyUI += new NotifyUiRelay(check_box).OnNotifyUI;
 
             text_more.Text = "查看详情>>";
             Weldalio.UI.Controls.TextBlockExtension.SetFontSizeKey(text_more, Weldalio.UI.FontKeys.Smaller);
@@ -322,6 +310,36 @@ namespace Weldalio.Widgets
         private void Slot_MouseLeave(object sender, MouseEventArgs e)
         {
             hide_timer.Start();
+        }
+
+        private sealed class NotifyUiRelay
+        {
+            private readonly WeakReference<CheckBox> m_check_box;
+
+            public NotifyUiRelay(CheckBox check_box)
+            {
+                m_check_box = new WeakReference<CheckBox>(check_box);
+            }
+
+            public void OnNotifyUI(object sender, NotifyUiArgs e)
+            {
+                CheckBox check_box;
+                if (!m_check_box.TryGetTarget(out check_box))
+                {
+                    NotificationManager.NotifyUI -= OnNotifyUI;
+                    return;
+                }
+                if (e.UiPath == "Notify2Jiepan")
+                {
+                    // Only assigning on an actual difference avoids raising Checked/Unchecked
+                    // again, which would rebroadcast the same value.
+                    if (check_box.IsChecked.Value != e.IsChecked)
+                    {
+                        check_box.IsChecked = e.IsChecked;
+
+                    }
+                }
+            }
         }
     }
 }
