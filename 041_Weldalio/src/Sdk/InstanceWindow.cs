@@ -55,7 +55,7 @@ namespace Weldalio.Sdk
         {
             if (Logger.EnableDebugLog)
             {
-                if (BenchMarkManager.Current.PerformanceStopwatch.IsRunning)
+                if (!BenchMarkManager.Current.PerformanceStopwatch.IsRunning)
                 {
                     BenchMarkManager.Current.PerformanceStopwatch.Start();
                 }

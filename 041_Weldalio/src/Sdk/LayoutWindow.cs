@@ -224,9 +224,8 @@ namespace Weldalio.Sdk
         {
             if (LogHelper.Quote.EnableDebugLog)
             {
-                // Start is only called when the stopwatch is already running, so a stopped
-                // stopwatch stays stopped and the measured cost reads 0.
-                if (BenchMarkManager.Current.PerformanceStopwatch.IsRunning)
+                // A stopped stopwatch is started before the first read, so the cost is measured.
+                if (!BenchMarkManager.Current.PerformanceStopwatch.IsRunning)
                 {
                     BenchMarkManager.Current.PerformanceStopwatch.Start();
                 }
