@@ -344,8 +344,8 @@ namespace Weldalio.Widgets
                             if (dic.Count > 0)
                             {
                                 SetScrollbarMaxvalue(securites.Count);
-                                int start = Math.Max(0, Math.Min(visible_begin, securites.Count - 1));
-                                done_realy_data(dic.Keys.ToList().GetRange(visible_begin, Math.Min(securites.Count - start, visible_row_count)));
+                                int start = Math.Max(0, Math.Min(visible_begin, dic.Count - 1));
+                                done_realy_data(dic.Keys.ToList().GetRange(start, Math.Max(0, Math.Min(dic.Count - start, visible_row_count))));
                                 return;
                             }
                         }
@@ -771,6 +771,7 @@ namespace Weldalio.Widgets
                             if (reply_data.Securities.Count <= 0)
                             {
                                 reply_data = realreply_data;
+                                total = realreply_data.TotalCount;
                             }
                             else
                             {
