@@ -414,8 +414,11 @@ namespace Module.Charting
                         catch (Exception)
                         {
                         }
-                        load_param(true);
-                        return;
+                        if (File.Exists(value))
+                        {
+                            load_param(true);
+                            return;
+                        }
                     }
                 }
                 // With no file, defaults are applied up to the shorter of the series list and the
