@@ -2539,6 +2539,10 @@ namespace Module.Charting
                                     candle_info candle_info = candle_instance.get_instance().get_candle_info(m_group_manager_id);
                                     if ((candle_info.point_width + candle_info.interval_width) > 20)
                                     {
+                                        if ((int)(-move_size / 10) == 0)
+                                        {
+                                            return;
+                                        }
                                         parent_chart_group.drag_chart_group((int)(-move_size / 10));
                                     }
                                     else
