@@ -452,13 +452,11 @@ namespace Module.Charting
                                 series.is_show = false;
                             }
                         }
-                        // The index moves on only when the brush lookup succeeds, so a failing
-                        // color key makes the next series reuse the same default slot.
                         temp++;
                     }
                     catch (Exception)
                     {
-
+                        temp++;
                     }
                 }
             }
