@@ -152,13 +152,14 @@ namespace Weldalio.Sdk
                     var removeList = new List<Security>();
                     foreach (var security in securities)
                     {
-                        // Matching uses only the code, so the same code under a different market
-                        // is removed too; only the first match per input is removed.
+                        // Matching uses the market and the code; only the first match per input
+                        // is removed.
                         var code = security.Code?.ToString();
+                        var market = security.Market?.ToString();
                         XmlNode node = null;
                         foreach (XmlNode candidate in LocalDocument.SelectNodes("//Security"))
                         {
-                            if (candidate.Attributes?["code"]?.Value == code)
+                            if (candidate.Attributes?["market"]?.Value == market && candidate.Attributes?["code"]?.Value == code)
                             {
                                 node = candidate;
                                 break;
