@@ -103,7 +103,7 @@ namespace Weldalio.Widgets.SeriesPacks
                     return reply;
                 }
                 // Newest Shanghai date, checked below for a Shenzhen counterpart.
-                var time_list = items.Keys.ToList().Max();
+                var time_list = items.Keys.ToList().DefaultIfEmpty().Max();
                 var mylist = new List<DateTime>();
                 foreach (var m in new Weldalio.Core.CandleReplyDataV2(re, Weldalio.Core.Periods.day).data)
                 {
