@@ -127,7 +127,7 @@ namespace Weldalio.Widgets.SeriesPacks
                     return reply;
                 }
                 // Latest Shanghai date, used below to decide whether the newest point is complete.
-                var time_list = items.Keys.ToList().Max();
+                var time_list = items.Keys.ToList().DefaultIfEmpty().Max();
                 var mylist = new List<DateTime>();
                 foreach (var m in new Weldalio.Core.CandleReplyDataV2(re, Weldalio.Core.Periods.day).data)
                 {
