@@ -285,15 +285,15 @@ namespace Weldalio.NanoApps.LegacyPages
                 Focusable = true;
                 Focus();
             }
-            // Hiding the page closes the current tab's stay, and showing it logs an entry event
-            // instead. Showing the page does not restart the tab timer, which happens only on load
-            // or when a mapped tab is selected.
+            // Hiding the page closes the current tab's stay; showing it restarts the tab timer and
+            // logs an entry event.
             if (!IsVisible)
             {
                 AddActionInPage();
             }
             else
             {
+                UpdateTimeDic();
                 WeldalioBratenor.Current.SendActionInPage(
                     24853,
                     default(BratenorInputDevice),
