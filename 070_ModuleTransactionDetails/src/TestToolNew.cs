@@ -299,15 +299,15 @@ namespace Module.TransactionDetails
 
             m_tip_timer.Tick += (sender, e) =>
             {
-                // Clears the old results on the UI thread before the worker starts. The timer then
-                // stops, and download() restarts it when the pass ends. The 15 s interval is
+                // Clears the old results and stops the timer on the UI thread before the worker
+                // starts, and download() restarts it when the pass ends. The 15 s interval is
                 // therefore counted from the end of a pass, not from its start.
                 list_Sec.Clear();
                 list_grid_data.Clear();
                 tb_box.Clear();
+                m_tip_timer.Stop();
                 Thread th = new Thread(download);
                 th.Start();
-                m_tip_timer.Stop();
             };
 
             check_zm.Checked += (sender, e) =>
