@@ -207,7 +207,8 @@ namespace Module.TransactionDetails
             picker.SelectedDateChanged += (sender, e) =>
             {
                 // yyyyMMdd is the form joined into the sz_/sh_ file names in anylsis_all_code.
-                str_date = picker.SelectedDate.Value.ToString("yyyyMMdd");
+                if (picker.SelectedDate.HasValue)
+                    str_date = picker.SelectedDate.Value.ToString("yyyyMMdd");
             };
             // The handler is attached first, so setting the date here also fills str_date.
             picker.SelectedDate = DateTime.Today;
