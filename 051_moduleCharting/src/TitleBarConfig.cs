@@ -75,11 +75,11 @@ namespace Module.Charting
         //将cell里面点转化成为上方的两个toplabel
         void FillTopBarByFieldDataReply(Dictionary<QuoteField, FieldValue> FieldDataReply)
         {
-            // i counts only configs whose Field is non-null. It matches ListOfLabel positions only
-            // if every config has a Field, or the null ones come last.
-            int i = 0;
+            // i counts every config, so it matches the ListOfLabel positions.
+            int i = -1;
             foreach (FieldConfig fc in _FieldConfigList)
             {
+                i++;
                 if (fc.Field != null)
                 {
                     FieldValue v;
@@ -108,7 +108,6 @@ namespace Module.Charting
                             ListOfLabel[i][1].Text = v.ToString().Trim();
                         }
                     }
-                    i++;
                 }
             }
         }
@@ -118,7 +117,7 @@ namespace Module.Charting
         {
 
             // Starts at -1 and increments before the null check, so i always matches the config
-            // position, unlike FillTopBarByFieldDataReply.
+            // position.
             int i = -1;
             foreach (FieldConfig fc in _FieldConfigList)
             {
