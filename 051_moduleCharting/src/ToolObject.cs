@@ -36,10 +36,12 @@ namespace Module.Charting
         }
         public Point last_point;
         public move_over_min_limit_state is_move_over_min_limit;
+        private bool is_second_point_by_click = false;
         /// <summary>
         /// Parallel, channel and wave-ruler tools need a third point. Their first release switches
-        /// to third-point placement only after a drag past the threshold. They return before
-        /// releasing capture, so the next moves keep reaching this tool.
+        /// to third-point placement only after a drag past the threshold; after a plain click, the
+        /// release of the second click leaves the third-point placement running. They return
+        /// before releasing capture, so the next moves keep reaching this tool.
         /// </summary>
         public override void OnMouseUp(DrawingCanvas drawingCanvas, MouseButtonEventArgs e)
         {
@@ -48,6 +50,11 @@ namespace Module.Charting
                 // normalize sizes for all objects
                 drawingCanvas[drawingCanvas.Count - 1].Normalize();
             }
+            if (is_second_point_by_click && DrawingCanvas_instance.get_instance()._drawline_state == drawline_state.add_drawling_third_point)
+            {
+                is_second_point_by_click = false;
+                return;
+            }
             if (this is ToolParallelLine && DrawingCanvas_instance.get_instance()._drawline_state == drawline_state.add_drawline
                 || this is ToolChannelLine && DrawingCanvas_instance.get_instance()._drawline_state == drawline_state.add_drawline
                 || this is ToolWaveRuler && DrawingCanvas_instance.get_instance()._drawline_state == drawline_state.add_drawline)
@@ -55,6 +62,10 @@ namespace Module.Charting
                 if (is_move_over_min_limit == move_over_min_limit_state.has_over_min_limit)
                 {
                     DrawingCanvas_instance.get_instance()._drawline_state = drawline_state.add_drawling_third_point;
+                }
+                else
+                {
+                    is_second_point_by_click = true;
                 }
                 return;
             }
@@ -68,6 +79,7 @@ namespace Module.Charting
             drawingCanvas.ReleaseMouseCapture();
             DrawingCanvas_instance.get_instance()._drawline_state = drawline_state.none;
             is_move_over_min_limit = move_over_min_limit_state.none;
+            is_second_point_by_click = false;
         }
         public override void OnMouseMove(DrawingCanvas drawingCanvas, MouseEventArgs e)
         {
