@@ -301,14 +301,13 @@ namespace Module.TransactionDetails
                             List<Tuple<int, Dictionary<Field, FieldValue>>> nowlist = querydata.GetRange(start, count);
 
                             ret.valuelist = nowlist;
+                            ret.Start = beginIndex - start;
+                            ret.End = endIndex - start;
 
                             while ((start - 1) >= 0 && querydata[start].Item1 == querydata[--start].Item1)
                             {
                                 ret.CurIndex++;
                             }
-
-                            ret.Start = Math.Max(0, count - (endIndex-beginIndex + 1));
-                            ret.End = count-1;
                         }
                         
                         Helpers.IsDown = false;
