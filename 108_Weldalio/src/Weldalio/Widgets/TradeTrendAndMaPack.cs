@@ -2085,8 +2085,9 @@ namespace Weldalio.Widgets
                     return;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.Error(e.Message, true);
             }
         }
 
