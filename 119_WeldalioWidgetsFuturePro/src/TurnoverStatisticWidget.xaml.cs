@@ -198,10 +198,9 @@ namespace Weldalio.Widgets.FuturePro
         #endregion
 
         /// <summary>
-        /// Static, so there is one statistic per security across all instances of this widget,
-        /// while total_transaction belongs to each instance.
+        /// One statistic per security for this widget instance, like total_transaction.
         /// </summary>
-        private static Dictionary<Security, HuanShouStatistic> _huanShouStatisticDic = new Dictionary<Security, HuanShouStatistic>();
+        private Dictionary<Security, HuanShouStatistic> _huanShouStatisticDic = new Dictionary<Security, HuanShouStatistic>();
 
         /// <summary>
         /// Drops the current security's entry so the next trade starts a fresh statistic.
