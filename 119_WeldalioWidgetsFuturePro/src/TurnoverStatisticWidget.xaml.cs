@@ -159,6 +159,7 @@ namespace Weldalio.Widgets.FuturePro
                 // Setting the same security again does not re-request data.
                 if (value == _security) return;
                 _security = value;
+                StopDataFeed();
                 // Hiding the widget for foreign-exchange markets also makes IsVisible false, so no
                 // data is requested for them.
                 if (_security.Market.IsForeignExchange())
