@@ -183,7 +183,10 @@ namespace Weldalio.Widgets.FuturePro
         /// </summary>
         private async void RequestTransactionHistoryData()
         {
-           TradeHistoryReplyData tradeHistoryReplyData = new TradeHistoryReplyData(await Weldalio.Sdk.NewProtocol.DataCenter.RequestTradeHistoryV2(_security, 0, 0, _tradeFields));
+           var requestedSecurity = _security;
+           TradeHistoryReplyData tradeHistoryReplyData = new TradeHistoryReplyData(await Weldalio.Sdk.NewProtocol.DataCenter.RequestTradeHistoryV2(requestedSecurity, 0, 0, _tradeFields));
+           if (requestedSecurity != _security)
+               return;
           
             UpdateTradeHistoryData(tradeHistoryReplyData);
             _historyPushJobs?.Stop();
