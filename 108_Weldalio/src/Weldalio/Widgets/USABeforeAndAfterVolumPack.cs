@@ -148,6 +148,7 @@ namespace Weldalio.Widgets
                         }
                     }
 
+                    volumeSeriesData.points.Clear();
                     foreach (TrendReplyDataItem item in DataClean(trendData.data))
                     {
 
