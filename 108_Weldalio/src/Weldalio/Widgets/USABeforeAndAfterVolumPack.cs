@@ -157,11 +157,14 @@ namespace Weldalio.Widgets
                         // and 300 when the baseline is zero.
                         double volume = currenttransaction_volume - lastVolume;
 
-                        lastVolume = currenttransaction_volume;
+                        if (double.IsNaN(currenttransaction_volume) == false)
+                        {
+                            lastVolume = currenttransaction_volume;
+                        }
                         double close_price = item.field_values[QuoteFields.latest].ValueAsDouble();
-                        // When the previous cumulative value was NaN, the difference is NaN too.
-                        // The bar then uses the current cumulative value, which is what lastVolume
-                        // holds after the assignment above.
+                        // A minute without volume leaves lastVolume at the last known total, so
+                        // the next bar is only the increase since then. A NaN difference with a
+                        // known current value falls back to that value.
                         if (double.IsNaN(currenttransaction_volume) == false && double.IsNaN(volume))
                         {
                             volume = lastVolume;
