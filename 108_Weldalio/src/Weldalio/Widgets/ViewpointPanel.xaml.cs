@@ -442,8 +442,19 @@ namespace Weldalio.Widgets
         {
             string text = LiveShowCacheData.view_point_url + fid;
             // The first page is requested from pid 0 with 15 posts.
-            string reply = await Globals.HttpGetStringAsync(text + "&pid=0&sort=up&pagesize=15", false);
-            this.DoGetViewPoint(reply);
+            try
+            {
+                string reply = await Globals.HttpGetStringAsync(text + "&pid=0&sort=up&pagesize=15", false);
+                this.DoGetViewPoint(reply);
+            }
+            catch (Exception ex)
+            {
+                StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo
+                {
+                    WidgetName = "ViewpointPanel",
+                    Business = "GetViewPointByFid"
+                }, ex);
+            }
         }
 
         private async void GetiWenCaiData()
@@ -561,7 +572,7 @@ namespace Weldalio.Widgets
                 };
                 this.TeamImageList.Add(border);
                 System.Windows.Controls.Image image = new System.Windows.Controls.Image();
-                image = LiveShowCacheData.get_Fill_image(array[i]);
+                image = LiveShowCacheData.get_Fill_image(i < array.Length ? array[i] : string.Empty);
                 border.Child = image;
                 this.MultiTeamPanel.Children.Add(border);
             }
