@@ -381,6 +381,8 @@ namespace Module.TransactionDetails.Tools {
                         curCol=curCol.Replace("↓", "");
                         (last_column.Header as System.Windows.Controls.Primitives.DataGridColumnHeader).Content = curCol;
                     }
+                    if (last_column != e.Column)
+                        last_column.SortDirection = null;
                 }
            
                 last_column = e.Column;
