@@ -191,7 +191,8 @@ namespace Module.TransactionDetails.Tools {
                 }
                         this.Dispatcher.Invoke(() => {
                             // The USHA batch replaces the list and the other batch appends to it.
-                            // Only the second batch records the time and restarts the countdown.
+                            // Only the second batch reapplies the chosen sort, records the time and
+                            // restarts the countdown.
                             if (is_usha) {
                                 list_data.Clear();
                             }
@@ -199,6 +200,8 @@ namespace Module.TransactionDetails.Tools {
                                 list_data.Add(o);
                             }
                             if (!is_usha) {
+                                if (lastSortMemberPath != null)
+                                    UpdateBySorting(lastSortMemberPath, lastSortDirection);
                                 last_time = DateTime.Now.ToString("HH:mm:ss");
                                 tb_state.Text = "请求结束，最后请求时间:" + DateTime.Now.ToString("HH:mm:ss") + "。 （距离下次刷新还剩30s）";
                                 m_reqeuset_timer.Start();
