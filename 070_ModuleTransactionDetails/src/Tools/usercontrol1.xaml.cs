@@ -209,6 +209,7 @@ namespace Module.TransactionDetails.Tools {
                         }, System.Windows.Threading.DispatcherPriority.Send);
                     });
                 } catch (Exception ) {
+                    m_reqeuset_timer.Start();
                 }
             };
 
