@@ -190,9 +190,12 @@ namespace Weldalio.Plugins.WatchAssist
                                     if (WatchAssistMTPlugin.newStockSecurity.Count == 0)
                                     {
                                         var securities = await Singleton<WenCaiHttpQuery>.GetInstance().GetNewStocks(1);
-                                        foreach (Security security in securities)
+                                        if (WatchAssistMTPlugin.newStockSecurity.Count == 0)
                                         {
-                                            WatchAssistMTPlugin.newStockSecurity.Add(security);
+                                            foreach (Security security in securities)
+                                            {
+                                                WatchAssistMTPlugin.newStockSecurity.Add(security);
+                                            }
                                         }
                                     }
                                 }
