@@ -309,6 +309,7 @@ namespace Weldalio.Plugins.WatchAssist
                      };
                      weldalioWindow.SetTitleContentByKey("WatchAssist.PlateEdit");
                      btn.ShowDialog();
+                     btn.Content = null;
                  };
                 // The handler changes only the in-memory list and the summary text. When state is
                 // true the entry is appended without a check for an existing BlockId. Otherwise
