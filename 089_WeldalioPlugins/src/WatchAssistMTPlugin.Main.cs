@@ -454,7 +454,7 @@ namespace Weldalio.Plugins
                             var growth = SecurityToBlock.instance.IsKCBSecurity(item.Security) || SecurityToBlock.instance.IsCYBSecurity(item.Security);
                             var title = target.ControlsTitle[growth ? 1 : 0];
                             bool passes = item.Number >= title.WatchAssistControls[0].Value
-                                || (item.Price >= 10000 ? item.Price >= title.WatchAssistControls[1].Value * 10000 : item.Price >= target.ControlsTitle[0].WatchAssistControls[1].Value);
+                                || (item.Price >= 10000 ? item.Price >= title.WatchAssistControls[1].Value * 10000 : item.Price >= title.WatchAssistControls[1].Value);
                             return passes ? item : null;
                         }
                     }
