@@ -990,8 +990,8 @@ namespace Weldalio.Widgets
         }
         private void Price1PushJob_Pushed(Weldalio.Core.Protocols.DataPushJob push_job, Weldalio.Core.Protocols.DataResponse data_response)
         {
-            // Pushes for other securities are ignored. Values missing from the record throw inside
-            // the try and are dropped, leaving the previous prices in place.
+            // Pushes for other securities are ignored. A value missing from the record throws
+            // inside the try; the failure is logged and the rows are redrawn with the prices read.
             if ((data_response as Weldalio.Core.Protocols.DataResponseV2).AsPushChanged().ContainsKey(this.Security))
             {
                 var _record = new Weldalio.Api.Quotes.GenericSubscribePushData(data_response as Weldalio.Core.Protocols.DataResponseV2).find_data_by_security(this.Security);
@@ -1008,9 +1008,13 @@ namespace Weldalio.Widgets
                         ShowOrderDataToView(FirstOrderIndex, CurrentMode);
                     });
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    Weldalio.Core.Protocols.Logger.Warning("****一档价格推送解析失败****" + ex.Message);
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        ShowOrderDataToView(FirstOrderIndex, CurrentMode);
+                    });
                 }
             }
         }
