@@ -259,7 +259,7 @@ namespace Weldalio.Widgets
             {
                 // 30 is the sum of the horizontal margins of both borders (10+5+5+10). The left
                 // side gets half of what remains.
-                leftborder.Width = (ActualWidth - 30) / 2;
+                leftborder.Width = Math.Max(0, (ActualWidth - 30) / 2);
             };
 
             MouseDown += OnMouseDoubleClick;
