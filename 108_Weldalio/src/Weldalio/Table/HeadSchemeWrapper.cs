@@ -110,9 +110,9 @@ namespace Weldalio.Table
                 var schemeToUpdate = list_head_scheme_manager.instance.GetSchemeById(currentGridBoardType?.HeadGroupUniqueID);
                 if (schemeToUpdate != null)
                 {
-                    // A default scheme is first saved through GroupHeader.AddScheme and then
-                    // marked non-default, so the identity is repointed to the resulting ID;
-                    // listIDDtos is not applied on this path.
+                    // A default scheme takes the new column list, is saved through
+                    // GroupHeader.AddScheme and then marked non-default, so the identity is
+                    // repointed to the resulting ID.
                     if (schemeToUpdate.IsDefault)
                     {
                         Task.Run(async () =>
@@ -121,6 +121,7 @@ namespace Weldalio.Table
                             // Read before AddScheme runs, so the comparison uses the ID the
                             // default scheme had before the copy.
                             var isNeedReset = oldID == schemeToUpdate.ID;
+                            schemeToUpdate.IDDtos = listIDDtos.ToList();
                             await NewProtocol.GroupHeader.AddScheme(schemeToUpdate);
                             schemeToUpdate.IsDefault = false;
                             currentGridBoardType.HeadGroupUniqueID = schemeToUpdate.ID;
