@@ -107,8 +107,8 @@ namespace Weldalio.Table
                         absValue = Math.Abs(valueThenYuan / 10000d);
                         // Amounts above ten thousand are shown in units of ten thousand with no
                         // decimals, for example -56000 gives "-6" plus the ten-thousand suffix.
-                        // Smaller amounts show in ten-thousand units unrounded, with no suffix.
-                        string newTextWan = absValue > 1 ? signText + absValue.ToString("F0") + TableServiceProvider.Instance.TextConvert.GetWan() : signText + absValue.ToString();
+                        // Smaller amounts show in yuan as they are, with no suffix.
+                        string newTextWan = absValue > 1 ? signText + absValue.ToString("F0") + TableServiceProvider.Instance.TextConvert.GetWan() : signText + Math.Abs(valueThenYuan).ToString();
                         this.ShowText = newTextWan;
                     }
                 }
