@@ -140,7 +140,7 @@ internal class UpdateRequestDataStrategy : IWeldalioTableEventStrategy
                         if (idDtos.TelsaTixData.TimeStamp != wcMetaData.Timestamp)
                         {
                             idDtos.TelsaTixData.TimeStamp = wcMetaData.Timestamp;
-                            idDtos.TelsaTixData.DisplayName = telsatixField.ShowName + "[" + telsatixField.Timestamp + "]";
+                            idDtos.TelsaTixData.DisplayName = telsatixField.ShowName + "[" + wcMetaData.Timestamp + "]";
                             updateFieldValue.Add(telsatixField);
                         }
                     }
