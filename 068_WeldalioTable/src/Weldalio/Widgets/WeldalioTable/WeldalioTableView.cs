@@ -1037,13 +1037,16 @@ namespace Weldalio.Widgets.WeldalioTable
                         var newItem = new KeyValuePair<uint, CellDataBase>((uint)fieldId, item);
                         // The 200 ms popup timer starts only for the first pending cell. Later
                         // entries ride on the same tick.
-                        if (!_listPopupCell.Contains(newItem))
+                        lock (_lockObject)
                         {
-                            this._listPopupCell.Add(newItem);
-                            if (this._listPopupCell.Count == 1)
+                            if (!_listPopupCell.Contains(newItem))
                             {
-                                this._timerPopup.Stop();
-                                this._timerPopup.Start();
+                                this._listPopupCell.Add(newItem);
+                                if (this._listPopupCell.Count == 1)
+                                {
+                                    this._timerPopup.Stop();
+                                    this._timerPopup.Start();
+                                }
                             }
                         }
                     }
@@ -1123,8 +1126,14 @@ namespace Weldalio.Widgets.WeldalioTable
             }));
 
             List<KeyValuePair<uint, CellDataBase>> tempList = new List<KeyValuePair<uint, CellDataBase>>();
-            // It iterates over a copy because the UI thread may add cells while this runs.
-            foreach (var item in this._listPopupCell.ToList())
+            List<KeyValuePair<uint, CellDataBase>> snapshot;
+            // It iterates over a copy, taken under the lock, because the UI thread may add cells
+            // while this runs.
+            lock (_lockObject)
+            {
+                snapshot = this._listPopupCell.ToList();
+            }
+            foreach (var item in snapshot)
             {
                 if (item.Value is FullCodeCellData)
                 {
@@ -1140,8 +1149,15 @@ namespace Weldalio.Widgets.WeldalioTable
                     }
                 }
             }
-            this._listPopupCell = tempList;
-            if (this._listPopupCell.Count > 0)
+            int remaining;
+            // Cells the UI thread added after the copy are kept.
+            lock (_lockObject)
+            {
+                tempList.AddRange(this._listPopupCell.Skip(snapshot.Count));
+                this._listPopupCell = tempList;
+                remaining = this._listPopupCell.Count;
+            }
+            if (remaining > 0)
             {
                 this._timerPopup.Start();
             }
