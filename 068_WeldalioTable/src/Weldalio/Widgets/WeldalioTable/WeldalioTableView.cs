@@ -1112,8 +1112,9 @@ namespace Weldalio.Widgets.WeldalioTable
         #region TimeIntervel
 
         /// <summary>
-        /// This runs on a timer thread. The mouse position is read through the dispatcher, and
-        /// cells still under edit are kept and the timer restarted.
+        /// This runs on a timer thread. The mouse position is read and cells the pointer has left
+        /// are redrawn through the dispatcher; cells still under edit are kept and the timer
+        /// restarted.
         /// </summary>
         private void TimerPopup_Elapsed(object sender, ElapsedEventArgs e)
         {
@@ -1141,7 +1142,7 @@ namespace Weldalio.Widgets.WeldalioTable
                     if (!isInEdit)
                     {
                         var fieldID = item.Key;
-                        DrawTableColumnData(fieldID, false);
+                        this.Dispatcher.Invoke(new Action(() => DrawTableColumnData(fieldID, true)));
                     }
                     else
                     {
