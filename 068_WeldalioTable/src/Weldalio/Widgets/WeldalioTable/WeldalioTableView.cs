@@ -1730,10 +1730,13 @@ namespace Weldalio.Widgets.WeldalioTable
             {
                 if (!this.IsVisible)
                     return;
-                // The keys are taken and then cleared. Pushes that arrive between the two steps
-                // are dropped.
+                // The keys are taken and then only those keys are removed. Fields pushed after
+                // this copy wait for the next call.
                 var list = this._tableMediator.ConcurrentPushDic.Keys.ToList();
-                this._tableMediator.ConcurrentPushDic.Clear();
+                foreach (var key in list)
+                {
+                    this._tableMediator.ConcurrentPushDic.TryRemove(key, out _);
+                }
                 if (list.Count == 0) return;
 
                 foreach (var item in list)
