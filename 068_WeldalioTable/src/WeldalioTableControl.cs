@@ -479,9 +479,10 @@ namespace Weldalio.Table
         public void HandleDelayRequestTimerElapsed(object sender, EventArgs e)
         {
             // One-shot: the timer is stopped before the delayed request so it fires once per burst
-            // of horizontal scrolling.
+            // of horizontal scrolling. The timer fires on a pool thread, so the request, which
+            // reads the control's size and visibility, starts on the UI thread.
             _delayRequestTimer.Stop();//临时状态保持一次数据请求
-            StartRequestAsync(requestSecurities: false, clearDataPool: false, drawFrozenColumn: false);
+            Dispatcher.Invoke(() => StartRequestAsync(requestSecurities: false, clearDataPool: false, drawFrozenColumn: false));
         }
 
         private void SetAllTimers(bool isStart)
