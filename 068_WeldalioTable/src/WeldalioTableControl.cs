@@ -1098,11 +1098,10 @@ namespace Weldalio.Table
                 SetAllTimers(false);
             if (_isFirstCollection)
                 _isFirstCollection = false;
-            var requestId = TableData.GetNextRequestID();
             // Partial refreshes get request id -1, which PlotTableData treats as "always draw";
-            // only full requests carry an id that later replies are matched against.
-            if (!requestSecurities || !requestData)
-                requestId = -1;
+            // only full requests take the next id, which later replies are matched against, so a
+            // partial refresh leaves a pending full reply current.
+            var requestId = requestSecurities && requestData ? TableData.GetNextRequestID() : -1;
             await RefreshTable(requestId, requestSecurities, requestData, reLayout, drawFrozenColumn, clearDataPool);
         }
 
