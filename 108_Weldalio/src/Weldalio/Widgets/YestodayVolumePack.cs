@@ -191,9 +191,9 @@ namespace Weldalio.Widgets
                     // One daily candle series is requested. When it holds more than one row, the
                     // first row's date is taken as the previous trading day and its trend is
                     // fetched. Otherwise yesterday is cleared and today is redrawn alone.
-                    var kline_data = new CandleReplyDataV2(await NewProtocol.DataCenter.RequestCandleV2(gg.main_serise.Security, Periods.day, Convert.ToInt64(1), "0", new List<QuoteField> { QuoteFields.date_time, QuoteFields.open }, new RightArgs { Status = RightStatus.None }), Periods.day, null);
                     try
                     {
+                        var kline_data = new CandleReplyDataV2(await NewProtocol.DataCenter.RequestCandleV2(gg.main_serise.Security, Periods.day, Convert.ToInt64(1), "0", new List<QuoteField> { QuoteFields.date_time, QuoteFields.open }, new RightArgs { Status = RightStatus.None }), Periods.day, null);
                         //查询昨天的数据
                         if (kline_data.data.Count > 1)
                         {
@@ -447,11 +447,10 @@ namespace Weldalio.Widgets
                             if (i < today_result.Count)
                                 item.k_value = today_result[i];
                             item.d_value = double.NaN;
-                            // point_data holds every accepted today point, so it is at least as
-                            // long as today_result in the single-day branch. In the multi-day
-                            // branch it also holds zero points for other days, so index i may not
-                            // match today_result[i] there.
-                            kdj_dic.Add(point_data.points[i].date_time, item);
+                            // point_data holds every accepted today point. In the multi-day
+                            // branch it also holds zero points for earlier days before them, so
+                            // today's points are the last today_result.Count entries.
+                            kdj_dic.Add(point_data.points[point_data.points.Count - today_result.Count + i].date_time, item);
                         }
                     }
                     else
