@@ -216,8 +216,8 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// This is async void, so callers cannot await it and any exception after the awaits is
-        /// swallowed by the catch. The data is rebuilt from scratch and then today is redrawn,
+        /// This is async void, so callers cannot await it; any exception, the requests' included,
+        /// is swallowed by the catch. The data is rebuilt from scratch and then today is redrawn,
         /// which realigns yesterday's dates.
         /// </summary>
         private async void request_yestoday_data(string data_time)
@@ -227,10 +227,10 @@ namespace Weldalio.Widgets
             {
                 if (gg.main_serise == null)
                     return;
-                var rsp_v2 = await NewProtocol.DataCenter.RequestTrendV2(gg.main_serise.Security, data_time, new QuoteField[] { QuoteFields.transaction_volume, QuoteFields.transaction_amount });// 请求数据
-                var data = await Task.Run(() => new TrendReplyData(rsp_v2));
                 try
                 {
+                    var rsp_v2 = await NewProtocol.DataCenter.RequestTrendV2(gg.main_serise.Security, data_time, new QuoteField[] { QuoteFields.transaction_volume, QuoteFields.transaction_amount });// 请求数据
+                    var data = await Task.Run(() => new TrendReplyData(rsp_v2));
                     yestoday_result.Clear();
                     yestoday_series_data.points.Clear();
                     foreach (TrendReplyDataItem item in data.data)
