@@ -207,11 +207,11 @@ namespace Weldalio.Widgets
 
                     // This asks for one daily candle and uses its date as the prior day to compare
                     // against. The date string is passed to RequestTrendV2 unchanged.
-                    CandleReplyDataV2 rscd = new CandleReplyDataV2(
-                        await DataCenterExtension.RequestCandleV2(NewProtocol.DataCenter, widgets.main_serise.Security,
-                        Periods.day, 1, "0", new List<QuoteField>() { QuoteFields.date_time,QuoteFields.open }, new RightArgs() { Status = default }), Periods.day, null);
                     try
                     {
+                        CandleReplyDataV2 rscd = new CandleReplyDataV2(
+                            await DataCenterExtension.RequestCandleV2(NewProtocol.DataCenter, widgets.main_serise.Security,
+                            Periods.day, 1, "0", new List<QuoteField>() { QuoteFields.date_time,QuoteFields.open }, new RightArgs() { Status = default }), Periods.day, null);
                         CandleReplyDataV2 data = rscd;
                         if (data.data.Count > 0)
                         {
@@ -243,13 +243,13 @@ namespace Weldalio.Widgets
                     return;
                 }
 
-                var rsp_v2 = await DataCenterExtension.RequestTrendV2(NewProtocol.DataCenter, gather.main_serise.Security, data_time, new List<QuoteField>() {
-            QuoteFields.BIGBUYMONEY1, QuoteFields.BIGBUYMONEY2, QuoteFields.P_BIGBUYMONEY1, QuoteFields.P_BIGBUYMONEY2 });
-
-                TrendReplyData data = await Task.Run(() => { return new TrendReplyData(rsp_v2); });
-
                 try
                 {
+                    var rsp_v2 = await DataCenterExtension.RequestTrendV2(NewProtocol.DataCenter, gather.main_serise.Security, data_time, new List<QuoteField>() {
+            QuoteFields.BIGBUYMONEY1, QuoteFields.BIGBUYMONEY2, QuoteFields.P_BIGBUYMONEY1, QuoteFields.P_BIGBUYMONEY2 });
+
+                    TrendReplyData data = await Task.Run(() => { return new TrendReplyData(rsp_v2); });
+
                     // The prior-day list and its points are cleared together so that their indexes
                     // stay parallel. Later code indexes both with the same i.
                     yestoday_result.Clear();
