@@ -364,7 +364,7 @@ namespace Weldalio.Widgets
 
 
       // On the first check the table is created if the service reports it missing, and updated
-      // otherwise. The flag is set even when the upload fails, so the upload is tried only once.
+      // otherwise. The flag is set once the upload succeeds, so a failed upload is tried again.
       if (!stock.IsHasCheckTable)
       {
         var success = false;
@@ -380,7 +380,7 @@ namespace Weldalio.Widgets
         }
         
 
-        stock.IsHasCheckTable = true;
+        stock.IsHasCheckTable = success;
 
         if (success)
         {
