@@ -194,7 +194,10 @@ namespace Weldalio.Widgets
             Handle_Q(rsp2, currentsecurity);
 
             var str = await Globals.HttpGetStringAsync(q_URL + currentsecurity.Code.ToString() + ".txt");
-            Handle_http(str);
+            if (currentsecurity == _security)
+            {
+                Handle_http(str);
+            }
 
         }
 
