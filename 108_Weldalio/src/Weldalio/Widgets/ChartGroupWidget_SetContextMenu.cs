@@ -118,25 +118,16 @@ namespace Weldalio.Widgets
             if (chart_style_type != ChartGroupType.ByWeek)
             {
                 // The moving-average show and hide items are shared fields, and their Click
-                // handlers are attached here. The handlers add up if this method runs more than
-                // once on the same items.
+                // handlers are attached here. Each handler is detached before it is attached, so
+                // a rebuilt menu keeps exactly one on each item.
                 if (family == chart_family.candle && !_security.IsOtcFund())
                 {
                     AddMenuItemToContextMenu(averige_item, false, false, false);
-                    averige_item.Click += delegate (Object sender, RoutedEventArgs e)
-                    {
-                        // Only the flag is set here. Acting on menu_is_show_ma_line is left to
-                        // code that reads it.
-                        menu_is_show_ma_line = true;
-                    };
+                    averige_item.Click -= OnAverigeItemClick;
+                    averige_item.Click += OnAverigeItemClick;
                     AddMenuItemToContextMenu(hide_averige_item, false, false, false);
-                    hide_averige_item.Click += delegate (Object sender, RoutedEventArgs e)
-                    {
-                        menu_is_show_ma_line = false;
-
-                        WeldalioBratenor.Current.SendActionExactPage(24909, PageNames.QuotationPage, BratenorInputDevice.Click, new BratenorUserInput(), new BratenorBurying(),
-                            "隐藏均线", "右键");
-                    };
+                    hide_averige_item.Click -= OnHideAverigeItemClick;
+                    hide_averige_item.Click += OnHideAverigeItemClick;
                 }
 
                 // The settings item is always created so the field is never null, but it is added
@@ -758,6 +749,21 @@ namespace Weldalio.Widgets
                 }
             };
 
+        }
+
+        private void OnAverigeItemClick(Object sender, RoutedEventArgs e)
+        {
+            // Only the flag is set here. Acting on menu_is_show_ma_line is left to code that
+            // reads it.
+            menu_is_show_ma_line = true;
+        }
+
+        private void OnHideAverigeItemClick(Object sender, RoutedEventArgs e)
+        {
+            menu_is_show_ma_line = false;
+
+            WeldalioBratenor.Current.SendActionExactPage(24909, PageNames.QuotationPage, BratenorInputDevice.Click, new BratenorUserInput(), new BratenorBurying(),
+                "隐藏均线", "右键");
         }
     }
 }
