@@ -546,8 +546,10 @@ namespace Weldalio.Widgets
                     item_note.SetResourceReference(HeaderedItemsControl.HeaderProperty, Helpers.GetSpecialResourceKey("Charting.MyNotes"));
                     item_note.Click += delegate (Object sender, RoutedEventArgs e)
                     {
-                        // A missing or bad security opens no note window.
-                        if (Security.IsNullOrBad())
+                        // A missing or bad security opens no note window, and neither does one
+                        // whose note window is already open. Open windows are found by the
+                        // Security stored in the Tag of their widget.
+                        if (Security.IsNullOrBad() || Helpers.ShowedWeldalioWindows.Any(q => q.Tag as Security == Security))
                         {
                             return;
                         }
@@ -559,17 +561,7 @@ namespace Weldalio.Widgets
                         note_window.Height = 360;
                         note_window.EnableEscapeQuit();
                         note_window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                        // The note widget is created before the duplicate check. If the check
-                        // below returns, the widget and window are dropped without being shown.
                         Widget stickyNote = ModuleHost.CreateWidget(WidgetKeys.StickyNotes);
-
-
-                        // At most one note window per security. Open windows are found by the
-                        // Security stored in the Tag of their widget.
-                        if (Helpers.ShowedWeldalioWindows.Any(q => q.Tag as Security == Security))
-                        {
-                            return;
-                        }
                         stickyNote.Tag = Security;
 
                         Helpers.ShowedWeldalioWindows.Add(stickyNote);
