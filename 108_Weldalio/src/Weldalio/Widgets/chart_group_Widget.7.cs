@@ -353,7 +353,7 @@ namespace Weldalio.Widgets {
                 chart_navi.core_chart.edit_button.Width = 16;
                 chart_navi.core_chart.edit_button.Height = 16;
                 chart_navi.core_chart.edit_button.Content = new WeldalioIcon("DrawingGroup.EditWrite");
-                DockPanel.SetDock(chart_navi.core_chart.set_button, Dock.Right);
+                DockPanel.SetDock(chart_navi.core_chart.edit_button, Dock.Right);
                 chart_navi.core_chart.edit_button.MouseLeftButtonDown += ShowFuncEditor;
                 // On candle formula panes the edit button shows only while hovering; the base
                 // CandlePack never shows it.
