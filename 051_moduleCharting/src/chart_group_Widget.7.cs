@@ -314,12 +314,24 @@ namespace Module.Charting
             // is kept pointing at it.
             _trend_navi.is_summary_reporter = true;
             chart_which_has_summary_reporter = this._trend_navi;
-            // Recolour the security name whenever the colour UI command fires.
-            command_delegate_class.change_color_ui += () =>
-                {
+            // Recolour the security name whenever the colour UI command fires while the widget is
+            // loaded. One handler is held, and it is removed when the widget unloads.
+            OnColorUiLoaded(this, null);
+            this.Loaded -= OnColorUiLoaded;
+            this.Loaded += OnColorUiLoaded;
+            this.Unloaded -= OnColorUiUnloaded;
+            this.Unloaded += OnColorUiUnloaded;
+        }
 
-                    ChangeSecurityNameColor();
-                };
+        private void OnColorUiLoaded(object sender, RoutedEventArgs e)
+        {
+            command_delegate_class.change_color_ui -= ChangeSecurityNameColor;
+            command_delegate_class.change_color_ui += ChangeSecurityNameColor;
+        }
+
+        private void OnColorUiUnloaded(object sender, RoutedEventArgs e)
+        {
+            command_delegate_class.change_color_ui -= ChangeSecurityNameColor;
         }
 
         /// <summary>
