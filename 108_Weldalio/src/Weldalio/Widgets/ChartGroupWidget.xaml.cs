@@ -58,18 +58,26 @@ namespace Weldalio.Widgets {
         public Grid dock_grid {
             get { return _dock_grid; }
             set {
+                if (_dock_grid != null) {
+                    _dock_grid.PreviewKeyDown -= dock_grid_PreviewKeyDown;
+                    _dock_grid.MouseMove -= dock_grid_MouseMove;
+                }
                 summary_box._dock_grid = value;
                 
                 _dock_grid = value;
-                value.PreviewKeyDown += (object sender, KeyEventArgs e) => {
-                    if (is_can_move_float && summary_box.IsMouseOver)
-                        on_key_down(sender, e);
-                };
-                value.MouseMove += (object sender, MouseEventArgs e) => {
-                    if (is_can_move_float && summary_box.IsMouseOver)
-                        on_mouse_move(sender, e);
-                };
+                value.PreviewKeyDown += dock_grid_PreviewKeyDown;
+                value.MouseMove += dock_grid_MouseMove;
             }
+        }
+
+        void dock_grid_PreviewKeyDown(object sender, KeyEventArgs e) {
+            if (is_can_move_float && summary_box.IsMouseOver)
+                on_key_down(sender, e);
+        }
+
+        void dock_grid_MouseMove(object sender, MouseEventArgs e) {
+            if (is_can_move_float && summary_box.IsMouseOver)
+                on_mouse_move(sender, e);
         }
 
 
