@@ -76,37 +76,45 @@ namespace Module.Charting
 			}
 			set
 			{
+				if (this._dock_grid != null)
+				{
+					this._dock_grid.PreviewKeyDown -= this.dock_grid_PreviewKeyDown;
+					this._dock_grid.MouseMove -= this.dock_grid_MouseMove;
+				}
 				// The summary box receives the same grid reference before this group stores it, so
 				// both stay in step.
 				this.summary_box._dock_grid = value;
 				this._dock_grid = value;
-				// These handlers are attached every time the setter runs, and the old grid's
-				// handlers are never removed. Assign dock_grid once, with a non-null grid, because
-				// value is dereferenced without a check.
-				value.PreviewKeyDown += (sender, e) =>
+				// The handlers move from the old grid to the new one. The grid must not be null,
+				// because value is dereferenced without a check.
+				value.PreviewKeyDown += this.dock_grid_PreviewKeyDown;
+				value.MouseMove += this.dock_grid_MouseMove;
+			}
+		}
+
+		private void dock_grid_PreviewKeyDown(object sender, KeyEventArgs e)
+		{
+			// Keys and mouse moves over the floating box are forwarded only in movable
+			// mode, so the box does not swallow zoom keys or cursor tracking while it sits
+			// over the chart.
+			if (this.is_can_move_float && this.summary_box.IsMouseOver)
+			{
+				this.on_key_down(sender, e);
+			}
+		}
+
+		private void dock_grid_MouseMove(object sender, MouseEventArgs e)
+		{
+			if (this.is_can_move_float && this.summary_box.IsMouseOver)
+			{
+				this.on_mouse_move(sender, e);
+				foreach (ChartWidget chart in this.chart_grid.Children)
 				{
-					// Keys and mouse moves over the floating box are forwarded only in movable
-					// mode, so the box does not swallow zoom keys or cursor tracking while it sits
-					// over the chart.
-					if (this.is_can_move_float && this.summary_box.IsMouseOver)
+					if (chart.IsVisible)
 					{
-						this.on_key_down(sender, e);
+						extention.isChartMouseOver(chart);
 					}
-				};
-				value.MouseMove += (sender, e) =>
-				{
-					if (this.is_can_move_float && this.summary_box.IsMouseOver)
-					{
-						this.on_mouse_move(sender, e);
-						foreach (ChartWidget chart in this.chart_grid.Children)
-						{
-							if (chart.IsVisible)
-							{
-								extention.isChartMouseOver(chart);
-							}
-						}
-					}
-				};
+				}
 			}
 		}
 
