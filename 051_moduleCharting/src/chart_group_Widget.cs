@@ -400,7 +400,7 @@ namespace Module.Charting
                     // Marked handled even when no chart was under the mouse. The event carries the
                     // candle period of _candle_navi.
                     e.Handled = true;
-                    if (this._event_move_cross != null)
+                    if (this._event_move_cross != null && this._candle_navi != null)
                         this._event_move_cross(get_pre_datetime(move_time), move_time, this._candle_navi.series_pack.candle_period, false);
                 }
             }
