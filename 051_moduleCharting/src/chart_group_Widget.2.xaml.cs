@@ -842,7 +842,7 @@ namespace Module.Charting
 
             foreach (UIElement toggle in toggle_panel.Children)
             {
-                if ((toggle as ChartWidget).core_chart.Name == name)
+                if ((toggle as IconToggleButton)?.Name == name)
                 {
                     UIElement del_toggle = toggle;
                     toggle_panel.Children.Remove(del_toggle);
