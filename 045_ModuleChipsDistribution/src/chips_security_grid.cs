@@ -108,11 +108,11 @@ namespace Module.ChipsDistribution
             main_grid.Children.Add(create_panel("ChipsDistribution.EndMoney", double.IsNaN(data_control.Close) ? "--" : formulas.Winner(data_control.Close, decimal_places).ToString("P2"), "Brush.Text", 1, 0));
             main_grid.Children.Add(create_panel("ChipsDistribution.CursorMoney", double.IsNaN(data_control.cursor_close) ? "--" : formulas.Winner(data_control.cursor_close, decimal_places).ToString("P2"), "Brush.Text", 2, 0));
             main_grid.Children.Add(create_panel("ChipsDistribution.AverageCost", double.IsNaN(canvas.averige_price) ? "--" : canvas.averige_price.ToString("F2"), "Brush.Text", 3, 0));
-            // The bounds print unformatted and show NaN if the data has not reached that
-            // percentile.
-            main_grid.Children.Add(create_panel("ChipsDistribution.90Cost", string.Format("{0}--{1}元之间", canvas.cost_5_price, canvas.cost_95_price), "Brush.Text", 4, 0));
+            // The bounds print unformatted. A NaN bound, as set when the data is cleared, shows
+            // "--" instead of the range.
+            main_grid.Children.Add(create_panel("ChipsDistribution.90Cost", double.IsNaN(canvas.cost_5_price) || double.IsNaN(canvas.cost_95_price) ? "--" : string.Format("{0}--{1}元之间", canvas.cost_5_price, canvas.cost_95_price), "Brush.Text", 4, 0));
             main_grid.Children.Add(create_panel("ChipsDistribution.90Focus", canvas.focust_90_percent.ToString("P2"), "Brush.Text", 5, 0));
-            main_grid.Children.Add(create_panel("ChipsDistribution.70Cost", string.Format("{0}--{1}元之间", canvas.cost_15_price, canvas.cost_85_price), "Brush.Text", 6, 0));
+            main_grid.Children.Add(create_panel("ChipsDistribution.70Cost", double.IsNaN(canvas.cost_15_price) || double.IsNaN(canvas.cost_85_price) ? "--" : string.Format("{0}--{1}元之间", canvas.cost_15_price, canvas.cost_85_price), "Brush.Text", 6, 0));
             main_grid.Children.Add(create_panel("ChipsDistribution.70Focus", canvas.focust_70_percent.ToString("P2"), "Brush.Text", 7, 0));
         }
 

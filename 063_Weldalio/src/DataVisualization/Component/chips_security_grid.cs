@@ -147,10 +147,10 @@ namespace Weldalio.DataVisualization.Component
             main_grid.Children.Add(create_panel("ChipsDistribution.CursorMoney", double.IsNaN(data_control.cursor_close) ? "--" : formulas.Winner(data_control.cursor_close, Market).ToString("P2"), BrushKeys.C2, 2, 0));
             main_grid.Children.Add(create_panel("ChipsDistribution.AverageCost", double.IsNaN(canvas.averige_price) ? "--" : canvas.averige_price.ToString("F2"), BrushKeys.C2,3,0));
             // The cost range bounds are formatted with their default ToString, unlike the average
-            // cost which uses F2.
-            main_grid.Children.Add(create_panel("ChipsDistribution.90Cost", string.Format("{0}--{1}元之间" ,canvas.cost_5_price , canvas.cost_95_price), BrushKeys.C2,4,0));
+            // cost which uses F2. A NaN bound, as set when the data is cleared, shows "--".
+            main_grid.Children.Add(create_panel("ChipsDistribution.90Cost", double.IsNaN(canvas.cost_5_price) || double.IsNaN(canvas.cost_95_price) ? "--" : string.Format("{0}--{1}元之间" ,canvas.cost_5_price , canvas.cost_95_price), BrushKeys.C2,4,0));
             main_grid.Children.Add(create_panel("ChipsDistribution.90Focus", canvas.focust_90_percent.ToString("P2"), BrushKeys.C2,5,0));
-            main_grid.Children.Add(create_panel("ChipsDistribution.70Cost", string.Format("{0}--{1}元之间" ,canvas.cost_15_price , canvas.cost_85_price), BrushKeys.C2,6,0));
+            main_grid.Children.Add(create_panel("ChipsDistribution.70Cost", double.IsNaN(canvas.cost_15_price) || double.IsNaN(canvas.cost_85_price) ? "--" : string.Format("{0}--{1}元之间" ,canvas.cost_15_price , canvas.cost_85_price), BrushKeys.C2,6,0));
             main_grid.Children.Add(create_panel("ChipsDistribution.70Focus", canvas.focust_70_percent.ToString("P2"), BrushKeys.C2,7,0));
         }
         #endregion
