@@ -1028,7 +1028,7 @@ namespace Module.SecurityGrid
         }
         void SethqExpandStatus()
         {
-            if (this.hq_buttons_count <= 8)
+            if (this.hq_buttons_count <= UnSelectedColumnCount * 2)
             {
                 this.HqExpandImage.Visibility = Visibility.Collapsed;
                 this.HqCollapseImage.Visibility = Visibility.Collapsed;

@@ -1507,9 +1507,9 @@ namespace Module.SecurityGrid
 
         private void SethqExpandStatus()
         {
-            // The expand toggle appears only when a section has more than 8 candidate buttons.
-            // With 8 or fewer, both icons are hidden.
-            if (hq_buttons_count <= 8)
+            // The expand toggle appears only when the candidate buttons overflow the two
+            // always-visible rows. Otherwise both icons are hidden.
+            if (hq_buttons_count <= UnSelectedColumnCount * 2)
             {
                 HqExpandImage.Visibility = Visibility.Collapsed;
                 HqCollapseImage.Visibility = Visibility.Collapsed;
