@@ -1230,7 +1230,7 @@ namespace Module.SecurityGrid
                         if (id >= scheme_bar.Children.Count) return;
                         CustomCloseButton custom_button = scheme_bar.Children[id] as CustomCloseButton;
                         custom_button.IsChecked = true;
-                        m_bodertype = board_type.CAPITAL_FLOW;
+                        m_bodertype = current_type;
                         new_array = list_head_scheme_manager.instance.get_items_defs(current_type).ToArray();
                         is_modifyed = false;
                         reset_selected_panel();
