@@ -110,13 +110,15 @@ namespace Weldalio.Widgets {
             double time = 0;
             // The field order is money, price, volume, volume class (integer) and time; a
             // non-integer class such as "1.0" makes the parse return null.
-            if (arr.Length >= 5 && double.TryParse(arr[0], out money) && double.TryParse(arr[1], out price) && double.TryParse(arr[2], out vol) && int.TryParse(arr[3], out volclass) && double.TryParse(arr[4], out time)) {
+            var st = NumberStyles.Float | NumberStyles.AllowThousands;
+            var ci = CultureInfo.InvariantCulture;
+            if (arr.Length >= 5 && double.TryParse(arr[0], st, ci, out money) && double.TryParse(arr[1], st, ci, out price) && double.TryParse(arr[2], st, ci, out vol) && int.TryParse(arr[3], NumberStyles.Integer, ci, out volclass) && double.TryParse(arr[4], st, ci, out time)) {
                 return new per_trade_data_struct(money, price, vol, volclass, time,0,0);
             }
             return null;
         }
         public string ToHuaCodeString() {
-            return string.Join(",", new string[] { this.money.ToString(), this.price.ToString("F2"), this.vol.ToString(), this.volclass.ToString(), this.time.ToString() });
+            return string.Join(",", new string[] { this.money.ToString(CultureInfo.InvariantCulture), this.price.ToString("F2", CultureInfo.InvariantCulture), this.vol.ToString(CultureInfo.InvariantCulture), this.volclass.ToString(CultureInfo.InvariantCulture), this.time.ToString(CultureInfo.InvariantCulture) });
         }
     }
 }
