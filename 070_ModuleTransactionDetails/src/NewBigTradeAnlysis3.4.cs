@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -235,18 +236,20 @@ namespace Module.TransactionDetails
                 string[] parts = value.Split(',');
                 double pr, vo, volc;
                 double trade_time = 0;
+                var st = NumberStyles.Float | NumberStyles.AllowThousands;
+                var ci = CultureInfo.InvariantCulture;
                 if (parts.Length >= 4 &&
-                    double.TryParse(parts[0], out pr) &&
-                    double.TryParse(parts[1], out vo) &&
-                    double.TryParse(parts[2], out volc) &&
-                    double.TryParse(parts[3], out trade_time))
+                    double.TryParse(parts[0], st, ci, out pr) &&
+                    double.TryParse(parts[1], st, ci, out vo) &&
+                    double.TryParse(parts[2], st, ci, out volc) &&
+                    double.TryParse(parts[3], st, ci, out trade_time))
                     return new data_struct(pr, vo, volc, trade_time);
                 return null;
             }
 
             public string ToHuaCodeString()
             {
-                return string.Join(",", new string[] { price.ToString("F2"), vol.ToString(), volclass.ToString(), time.ToString() });
+                return string.Join(",", new string[] { price.ToString("F2", CultureInfo.InvariantCulture), vol.ToString(CultureInfo.InvariantCulture), volclass.ToString(CultureInfo.InvariantCulture), time.ToString(CultureInfo.InvariantCulture) });
             }
         }
 
@@ -278,19 +281,21 @@ namespace Module.TransactionDetails
                 string[] parts = value.Split(',');
                 double mo, pr, vo, volc;
                 double trade_time = 0;
+                var st = NumberStyles.Float | NumberStyles.AllowThousands;
+                var ci = CultureInfo.InvariantCulture;
                 if (parts.Length >= 5 &&
-                    double.TryParse(parts[0], out mo) &&
-                    double.TryParse(parts[1], out pr) &&
-                    double.TryParse(parts[2], out vo) &&
-                    double.TryParse(parts[3], out volc) &&
-                    double.TryParse(parts[4], out trade_time))
+                    double.TryParse(parts[0], st, ci, out mo) &&
+                    double.TryParse(parts[1], st, ci, out pr) &&
+                    double.TryParse(parts[2], st, ci, out vo) &&
+                    double.TryParse(parts[3], st, ci, out volc) &&
+                    double.TryParse(parts[4], st, ci, out trade_time))
                     return new per_trade_data_struct(mo, pr, vo, volc, trade_time, data_struct.FromHuaCodeStringList(data_struct_value));
                 return null;
             }
 
             public string ToHuaCodeString()
             {
-                return string.Join(",", new string[] { money.ToString(), price.ToString("F2"), vol.ToString(), volclass.ToString(), time.ToString() });
+                return string.Join(",", new string[] { money.ToString(CultureInfo.InvariantCulture), price.ToString("F2", CultureInfo.InvariantCulture), vol.ToString(CultureInfo.InvariantCulture), volclass.ToString(CultureInfo.InvariantCulture), time.ToString(CultureInfo.InvariantCulture) });
             }
         }
 
