@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -86,11 +87,13 @@ namespace Weldalio.Widgets
                 double price, vol, vol_type, time = 0;
                 // Any field that fails to parse, or fewer than four fields, gives null rather than
                 // a partial record, so callers must check for null.
+                var st = NumberStyles.Float | NumberStyles.AllowThousands;
+                var ci = CultureInfo.InvariantCulture;
                 if (element_strings.Length >= 4 &&
-                    double.TryParse(element_strings[0], out price) &&
-                    double.TryParse(element_strings[1], out vol) &&
-                    double.TryParse(element_strings[2], out vol_type) &&
-                    double.TryParse(element_strings[3], out time)
+                    double.TryParse(element_strings[0], st, ci, out price) &&
+                    double.TryParse(element_strings[1], st, ci, out vol) &&
+                    double.TryParse(element_strings[2], st, ci, out vol_type) &&
+                    double.TryParse(element_strings[3], st, ci, out time)
                     )
                 {
                     return new data_struct(price, vol, vol_type, time);
@@ -103,7 +106,7 @@ namespace Weldalio.Widgets
                 // Price is written with two decimals and the other fields at full precision, so a
                 // write-then-read round trip can change the price, for example 10.005 read back as
                 // 10 or 10.01 depending on rounding.
-                return String.Join(",", price.ToString("F2"), vol.ToString(), volclass.ToString(), time.ToString());
+                return String.Join(",", price.ToString("F2", CultureInfo.InvariantCulture), vol.ToString(CultureInfo.InvariantCulture), volclass.ToString(CultureInfo.InvariantCulture), time.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -135,11 +138,13 @@ namespace Weldalio.Widgets
                 double money, price, vol, vol_type, time = 0;
                 // Needs at least five comma fields in the order money, price, vol, volclass, time;
                 // extra fields are ignored.
-                if (element_strings.Length >= 5 && double.TryParse(element_strings[0], out money) &&
-                    double.TryParse(element_strings[1], out price) &&
-                    double.TryParse(element_strings[2], out vol) &&
-                    double.TryParse(element_strings[3], out vol_type) &&
-                    double.TryParse(element_strings[4], out time)
+                var st = NumberStyles.Float | NumberStyles.AllowThousands;
+                var ci = CultureInfo.InvariantCulture;
+                if (element_strings.Length >= 5 && double.TryParse(element_strings[0], st, ci, out money) &&
+                    double.TryParse(element_strings[1], st, ci, out price) &&
+                    double.TryParse(element_strings[2], st, ci, out vol) &&
+                    double.TryParse(element_strings[3], st, ci, out vol_type) &&
+                    double.TryParse(element_strings[4], st, ci, out time)
                     )
                 {
                     return new per_trade_data_struct(money, price, vol, vol_type, time, data_struct.FromHuaCodeStringList(data_struct_value));
@@ -153,7 +158,7 @@ namespace Weldalio.Widgets
             {
                 // Only the five scalar fields are written; list_money is not included and has to
                 // be written separately, as the second argument of FromHuaCodeString expects.
-                return String.Join(",", money.ToString(), price.ToString("F2"), vol.ToString(), volclass.ToString(), time.ToString());
+                return String.Join(",", money.ToString(CultureInfo.InvariantCulture), price.ToString("F2", CultureInfo.InvariantCulture), vol.ToString(CultureInfo.InvariantCulture), volclass.ToString(CultureInfo.InvariantCulture), time.ToString(CultureInfo.InvariantCulture));
             }
         }
 
