@@ -463,7 +463,7 @@ namespace Weldalio.Widgets
 
             foreach (double this_time in delete_list_copy)
             {
-                var starting_index_of_this_time_ratio = (int)(this_time * scales.Count);
+                var starting_index_of_this_time_ratio = (int)Math.Round(this_time * scales.Count, MidpointRounding.AwayFromZero);
                 if (starting_index_of_this_time_ratio > last_index_of_first_item && delete_list.Contains(this_time))
                     delete_list.Remove(this_time);
             }
