@@ -34,6 +34,25 @@ namespace Weldalio.Tests.Widgets
         }
 
         [Fact]
+        public void A_record_reads_back_its_numbers_under_a_comma_decimal_culture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var record = data_struct.FromHuaCodeString(new data_struct(10.5, 300.5, 2, 93001).ToHuaCodeString());
+
+                Assert.Equal(10.5, record.price);
+                Assert.Equal(300.5, record.vol);
+                Assert.Equal(93001, record.time);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void A_trade_takes_the_order_number_of_its_side()
         {
             Assert.Equal(7, new per_trade_data_struct(1000, 10, 100, 2, 93001, 7, 9).OrderNumber);
