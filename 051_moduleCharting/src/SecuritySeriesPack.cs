@@ -1256,8 +1256,7 @@ namespace Module.Charting
                                         Weldalio.Sdk.ini_file.WritePrivateProfileString("config", "select_group", sel_name, ele);
                                         int dir_index = ele.LastIndexOf("\\");
                                         string filename = ele.Substring(dir_index + 1);
-                                        server_dir += filename;
-                                        UsersDirectoryManager.instance.uploadfiles += server_dir;
+                                        UsersDirectoryManager.instance.uploadfiles += server_dir + filename;
                                     }
                                 }
                                 catch (Exception)
