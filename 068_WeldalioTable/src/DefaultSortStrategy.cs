@@ -55,6 +55,8 @@ namespace Weldalio.Table
                     else
                     {
                         replyData = tableSortedResult;
+                        securities.ListSecurities = replyData.Securities.ToList();
+                        rspTotal = tableSortedResult.TotalCount;
                     }
                     _blockId2SecsMapCache.Value[block.id] = rspTotal;
                 }
