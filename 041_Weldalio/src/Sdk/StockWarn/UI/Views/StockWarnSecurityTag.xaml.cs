@@ -295,6 +295,9 @@ namespace Weldalio.Sdk.StockWarn.UI.Views
         private async void Dorefresh(Security sec)
         {
             RealtimeReplyDataWithCache response = new(await NewProtocol.DataCenter.RequestRealTimeV2WithCache((IEnumerable<Security>)(new List<Security> { sec }), (IEnumerable<QuoteField>)requestFields), requestFields);
+            // A reply that arrives after the security changed is dropped.
+            if (sec != security)
+                return;
             // A null or empty reply still renders, with an empty dictionary, so the placeholder,
             // property and cache fallbacks show. A non-empty reply without this security leaves
             // the display unchanged.
