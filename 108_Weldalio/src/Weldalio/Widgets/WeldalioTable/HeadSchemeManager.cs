@@ -99,9 +99,10 @@ namespace Weldalio.Widgets.WeldalioTable
                     list_head_scheme_manager.instance.save();
                     return;
                 }
-                else if (currentGridBoardType != null && currentGridBoardType.BoardType != GridBoardTypes.SelfStockPool)
+                else if (currentGridBoardType?.BoardType != null && currentGridBoardType.BoardType != GridBoardTypes.SelfStockPool)
                 {
-                    // A missing scheme is created only for boards other than SelfStockPool.
+                    // A missing scheme is created only for boards with a board type other than
+                    // SelfStockPool.
                     SchemeDto scheme = SchemeDto.CreateNewSchemeDto(currentGridBoardType?.BoardType.ToString(), string.Empty, "-1", "user", listIDDtos);
                     list_head_scheme_manager.instance.AddScheme(scheme, currentGridBoardType.BoardType.Value);
                 }
