@@ -596,10 +596,10 @@ namespace Module.Charting
                 Grid.SetColumn(th_panel, 0);
 
                 // These two series keep their name row and checkbox but get no width box or
-                // colour, and index is not advanced. The next series therefore reuses this grid
-                // row, and list_right_box and list_right_color are shorter than list_check_box.
+                // colour, so list_right_box and list_right_color are shorter than list_check_box.
                 if(pair.name == "顶背离" || pair.name == "解读")
                 {
+                    index++;
                     continue;
                 }
 
