@@ -967,7 +967,7 @@ namespace Module.TransactionDetails
                     if (vm.Value >= 0)
                         buy_count++;
                     else
-                        sell_count--;
+                        sell_count++;
                 }
                 string show_text = "";
                 show_text = code;
