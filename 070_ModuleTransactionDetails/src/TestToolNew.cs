@@ -950,10 +950,8 @@ namespace Module.TransactionDetails
             }
             catch (Exception)
             {
-                
+                throw;
             }
-            // The catch above ends parsing at the first bad line. Codes gathered before it are
-            // still printed.
             foreach (var pp in dc)
             {               
                 string code = pp.Key;
