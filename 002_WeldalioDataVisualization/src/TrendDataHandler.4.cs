@@ -590,7 +590,7 @@ namespace Weldalio.DataVisualization
                             }
                             else if (((calSecurity.Market.IsChinaFutures() && !calSecurity.Market.Equals(Markets.CommodityIndex)) || calSecurity.Market.IsOneOf(Markets.ShanghaiBond, Markets.ShenzhenBond) || calSecurity.Market.IsOption()))
                             {
-                                sum_transaction_volume = double.IsNaN(sum_transaction_volume) ? 0 : sum_transaction_volume;
+                                sum_transaction_volume = double.IsNaN(sum_transaction_volume) ? lastAverageVolume : sum_transaction_volume;
                                 var tempInteger = preClose;
                                 var tempVol = latestPrice > 0 ? latestPrice : tempInteger;
                                 sumAveragePriceOneShareVolume += (sum_transaction_volume - lastAverageVolume) * tempVol;
