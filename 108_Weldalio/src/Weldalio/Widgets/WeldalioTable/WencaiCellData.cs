@@ -177,6 +177,6 @@ public class WencaiCellData : CellDataBase
         string key = ThemeHelpers.GetWebTheme();
         string market = security.Market.Info.OldID.ToString();
 
-        return string.Format("http://trace.example/trace/stock/index/code/{0}/indexname/{1}/timestamp/{2}/market/{3}/skinname/{4}/", security.Code, indexName, timestamp, market, key);
+        return string.Format("http://trace.example/trace/stock/index/code/{0}/indexname/{1}/timestamp/{2}/market/{3}/skinname/{4}/", security.Code, Uri.EscapeDataString(indexName ?? string.Empty), timestamp, market, key);
     }
 }
