@@ -300,6 +300,7 @@ namespace Module.Charting
                         {
                             yestoday_series_data.points.RemoveAt(i);  //不存在的日期的数据删掉
                             yestoday_result.RemoveAt(i);
+                            i--;
                         }
                     }
                     // The re-dating is repeated after the removals. Then kdj_dic is built, keyed
