@@ -62,6 +62,7 @@ namespace Module.StarsSkyPicture
                         // The unit is chosen once from the absolute midpoint of the range, for
                         // example 25000 for 0–50000, and every label then uses it.
                         yUnit = GetUnit(Math.Abs((axis_data.y_range.max - axis_data.y_range.min) / 2 + axis_data.y_range.min));
+                        if (yUnit.Length == 0) parent_canvas.sup_visual.YAxisStr = StripUnit(parent_canvas.sup_visual.YAxisStr);
                         if (yUnit.Length != 0)
                         {
                             // Text from the last '(' onward is replaced, so repeated plots swap
@@ -90,6 +91,7 @@ namespace Module.StarsSkyPicture
                     if (i == 0)
                     {
                         xUnit = GetUnit(Math.Abs((axis_data.x_range.max - axis_data.x_range.min) / 2 + axis_data.x_range.min));
+                        if (xUnit.Length == 0) parent_canvas.sup_visual.XAxisStr = StripUnit(parent_canvas.sup_visual.XAxisStr);
                         if (xUnit.Length != 0)
                         {
                             int lastIndex = parent_canvas.sup_visual.XAxisStr.LastIndexOf('(');
@@ -139,6 +141,21 @@ namespace Module.StarsSkyPicture
             {
                 return string.Empty;
             }
+        }
+
+        /// <summary>
+        /// Removes a trailing unit suffix such as "(万)" from an axis title, if present.
+        /// </summary>
+        private string StripUnit(string title)
+        {
+            foreach (var u in new[] { "\u4e07\u4ebf", "\u4ebf", "\u4e07" })
+            {
+                if (title.EndsWith("(" + u + ")"))
+                {
+                    return title.Substring(0, title.Length - u.Length - 2);
+                }
+            }
+            return title;
         }
 
         /// <summary>
