@@ -873,27 +873,39 @@ namespace Module.Charting
             set
             {
                 _IsEnableDoubleClick = value;
-                // Handlers are attached only when value is true and only to charts that exist at
-                // that time. Setting false does not detach them.
+                // Handlers are detached first and attached again only when value is true, and only
+                // to charts that exist at that time, so each chart holds at most one.
+                if (_trend_navi != null)
+                {
+                    _trend_navi.MouseDoubleClick -= OnTrendDoubleClick;
+                }
+                if (_candle_navi != null)
+                {
+                    _candle_navi.MouseDoubleClick -= OnCandleDoubleClick;
+                }
                 if (value)
                 {
                     if (_trend_navi != null)
                     {
-                        _trend_navi.MouseDoubleClick += (sender, e) =>
-                        {
-                            HandleDoubleClick(true);
-                        };
+                        _trend_navi.MouseDoubleClick += OnTrendDoubleClick;
                     }
 
                     if (_candle_navi != null)
                     {
-                        _candle_navi.MouseDoubleClick += (sender, e) =>
-                        {
-                            HandleDoubleClick(false);
-                        };
+                        _candle_navi.MouseDoubleClick += OnCandleDoubleClick;
                     }
                 }
             }
+        }
+
+        private void OnTrendDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            HandleDoubleClick(true);
+        }
+
+        private void OnCandleDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            HandleDoubleClick(false);
         }
 
         /// <summary>
