@@ -74,7 +74,7 @@ namespace Weldalio.Widgets
         private base_statistic_data get_stock_candle_statistic_data(SortedDictionary<DateTime, Dictionary<Field, FieldValue>> cache_data, int Startindex, int endindex)
         {
             List<DateTime> masters = cache_data.Keys.ToList();
-            // count is taken from the indexes as passed, before the clamping below adjusts them.
+            // count is set again from the indexes once the clamping below has adjusted them.
             stock_candle_statisticdata data = new stock_candle_statisticdata
             {
                 type = statistic_type.candle_stock,
@@ -109,6 +109,7 @@ namespace Weldalio.Widgets
             {
                 endindex = masters.Count - 1;
             }
+            data.count = endindex + 1 - Startindex;
 
 
             for (int i = Startindex; i <= endindex; i++)
@@ -302,6 +303,7 @@ namespace Weldalio.Widgets
             {
                 endindex = masters.Count - 1;
             }
+            data.count = endindex + 1 - Startindex;
 
 
             for (int i = Startindex; i <= endindex; i++)
