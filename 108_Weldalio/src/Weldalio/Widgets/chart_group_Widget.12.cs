@@ -38,8 +38,7 @@ namespace Weldalio.Widgets
 			// Indices refer to this key list, which is in ascending time order because the source
 			// is a SortedDictionary.
 			var key_list = cache_data.Keys.ToList();
-			// Count is taken from the indices as passed, before clamping, so it can exceed the
-			// candles actually visited.
+			// Count is set again from the indices once they have been clamped below.
 			var index_candle_statistic_data = new Weldalio.Sdk.ModuleModel.index_candle_statisticdata { type = statistic_type.index_candle, count = endindex - Startindex + 1, code = security, name = this.security_name };
 			double total_volume = 0;
 			// Money starts as NaN and turns numeric only when some candle reports an amount. A
@@ -60,6 +59,7 @@ namespace Weldalio.Widgets
 			// real data. It is checked only after the empty case has returned.
 			if (key_list.Count > 0 && endindex >= key_list.Count)
 				endindex = key_list.Count - 1;
+			index_candle_statistic_data.count = endindex - Startindex + 1;
 
 			for (int i = Startindex; i <= endindex; i++)
 			{
