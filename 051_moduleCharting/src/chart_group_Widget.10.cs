@@ -363,8 +363,7 @@ namespace Module.Charting
       // Keys of the SortedDictionary come out in date order, so list positions match the chart's
       // candle indexes.
       List<DateTime> listdate = cache_data.Keys.ToList();
-      // count is taken from the raw indexes before any clamping below, so it can exceed the
-      // candles actually summed.
+      // count is set again from the indexes once the clamping below has changed them.
       var result = new stock_candle_statisticdata() { type = statistic_type.stock_candle, count = endindex - Startindex + 1, code = this.security, name = this.security_name };
       Double volume = 0, money = 0, Startprice = 0, Endprice = double.NaN;
       double risecount = 0;
@@ -382,6 +381,7 @@ namespace Module.Charting
       {
         endindex = listdate.Count - 1;
       }
+      result.count = endindex - Startindex + 1;
       for (var i = Startindex; i <= endindex; ++i)
       {
         if (i < listdate.Count)
@@ -503,6 +503,7 @@ namespace Module.Charting
       {
         endindex = listdate.Count - 1;
       }
+      result.count = endindex - Startindex + 1;
       for (var i = Startindex; i <= endindex; ++i)
       {
         if (i < listdate.Count)
