@@ -400,9 +400,9 @@ namespace Module.Charting
             string colorKey = Helpers.GetSelfStockBrushColorKey(security);
             this.security_name_lab.Content = this.security_name.Trim();
             this.security_name_lab.SetForegroundKey(colorKey);
-            // Three TextBlocks are added on every call, so the panel grows with each update. Only
-            // the first entries are filled and the rest are blanked below.
-            for (int i = 0; i < 3; i++)
+            // title_ma_panel is topped up to three TextBlocks. Only the first entries are filled
+            // and the rest are blanked below.
+            for (int i = title_ma_panel.Children.Count; i < 3; i++)
             {
                 TextBlock widget = new TextBlock();
                 widget.SetFontSizeKey("FontSize.Smallest");
