@@ -505,17 +505,16 @@ namespace Module.Charting
                     foreach (KeyValuePair<string, summary_value> iter in summary_dictionary)
                     {
                         index++;
-                        // Only the index of the first key equal to "数值" is used; with no such key
-                        // the loop ends on the last entry, so that entry is overwritten instead.
+                        // Only the index of the first key equal to "数值" is used.
                         if (iter.Key == "数值")
                         {
                             break;
                         }
                     }
-                    // The reference value is replaced by the close value. An empty summary never
-                    // reaches this line, because the close lookup must succeed first, so index is
-                    // at least 0 here.
-                    summary_dictionary[index] = new KeyValuePair<string, summary_value>("数值", value);
+                    // The reference value is replaced by the close value. With no "数值" key the
+                    // loop ends on the last entry, which is left as it is.
+                    if (summary_dictionary[index].Key == "数值")
+                        summary_dictionary[index] = new KeyValuePair<string, summary_value>("数值", value);
                     update_summary_box_UI();
                 }
             }
