@@ -614,6 +614,8 @@ namespace Module.Charting
         {
             foreach (ChartWidget chart in chart_grid.Children)
             {
+                if (chart.core_chart.titleConfig != null)
+                    chart.core_chart.titleConfig.FieldConfigList.RemoveAll(f => f.FieldName == "is_volume_fuquan");
                 var candle_pack = chart.series_pack as candle_volume_pack;
                 // The "volume adjusted" title field is added only for candle-volume charts when
                 // volume adjustment is on and prices are adjusted.
