@@ -214,13 +214,8 @@ namespace Weldalio.Widgets
             // The pop-up shares this widget's resources so that its content resolves the same
             // styles.
             _history_window.Resources = this.Resources;
-            this.IsVisibleChanged += delegate (object sender, DependencyPropertyChangedEventArgs e)
-            {
-                if (!this.IsVisible && this._history_window.IsVisible)
-                {
-                    this._history_window.Hide();
-                }
-            };
+            this.IsVisibleChanged -= this.hide_history_on_invisible;
+            this.IsVisibleChanged += this.hide_history_on_invisible;
             _history_window.StateChanged += delegate (object sender, EventArgs e)
             {
                 if ((sender as WeldalioWindow).WindowState == WindowState.Normal)
@@ -243,6 +238,13 @@ namespace Weldalio.Widgets
                     e2.Handled = true;
                 };
             };
+        }
+        private void hide_history_on_invisible(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (!this.IsVisible && this._history_window.IsVisible)
+            {
+                this._history_window.Hide();
+            }
         }
         private void main_window_location_changed(object sender, EventArgs e)
         {
