@@ -124,24 +124,15 @@ namespace Module.Charting
 
 			if (family == chart_family.Candle)
 			{
-				// averige_item and hide_averige_item are fields, not locals. Their Click handlers
-				// are added here and their headers are set again on every menu open, in the second
-				// ContextMenuOpening handler.
+				// averige_item and hide_averige_item are fields, not locals. Each Click handler is
+				// detached before it is attached here, so a rebuilt menu keeps exactly one, and their
+				// headers are set again on every menu open, in the second ContextMenuOpening handler.
 				AddMenuItemToContextMenu(averige_item, false, false);
-				averige_item.Click += (sender, e) =>
-				{
-					// menu_is_show_ma_line drives which of the two MA items is shown and whether
-					// the MA settings item is enabled when the menu next opens.
-					menu_is_show_ma_line = true;
-					Bratenor.Current.SendAction(_security.market.ToString(), _security.code.ToString(), "K线图.显示均线", Bratenor.input_mode_type.mouse_right_button, "");
-				};
+				averige_item.Click -= OnAverigeItemClick;
+				averige_item.Click += OnAverigeItemClick;
 				AddMenuItemToContextMenu(hide_averige_item, false, false);
-				hide_averige_item.Click += (sender, e) =>
-				{
-					menu_is_show_ma_line = false;
-					Bratenor.Current.SendAction(_security.market.ToString(), _security.code.ToString(), "K线图.隐藏均线", Bratenor.input_mode_type.mouse_right_button, "");
-                    WeldalioBratenor.Current.SendActionExtraPage(PageNames.QuotationPage, BratenorInputDevice.MouseRightButton, BratenorUserInput.HodeMaLine, BratenorBurying.Yes, "隐藏均线", "右键");
-				};
+				hide_averige_item.Click -= OnHideAverigeItemClick;
+				hide_averige_item.Click += OnHideAverigeItemClick;
 			}
 
 			var item_average_setting = new MenuItem();
@@ -687,6 +678,21 @@ namespace Module.Charting
 					}
 				}
 			};
+		}
+
+		private void OnAverigeItemClick(object sender, RoutedEventArgs e)
+		{
+			// menu_is_show_ma_line drives which of the two MA items is shown and whether the MA
+			// settings item is enabled when the menu next opens.
+			menu_is_show_ma_line = true;
+			Bratenor.Current.SendAction(_security.market.ToString(), _security.code.ToString(), "K线图.显示均线", Bratenor.input_mode_type.mouse_right_button, "");
+		}
+
+		private void OnHideAverigeItemClick(object sender, RoutedEventArgs e)
+		{
+			menu_is_show_ma_line = false;
+			Bratenor.Current.SendAction(_security.market.ToString(), _security.code.ToString(), "K线图.隐藏均线", Bratenor.input_mode_type.mouse_right_button, "");
+			WeldalioBratenor.Current.SendActionExtraPage(PageNames.QuotationPage, BratenorInputDevice.MouseRightButton, BratenorUserInput.HodeMaLine, BratenorBurying.Yes, "隐藏均线", "右键");
 		}
 	}
 }
