@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -99,11 +100,13 @@ namespace Module.TransactionDetails
                 double time = 0;
                 // All four fields must parse, or the whole entry becomes null. Fields beyond the
                 // fourth are ignored.
+                var st = NumberStyles.Float | NumberStyles.AllowThousands;
+                var ci = CultureInfo.InvariantCulture;
                 if (values.Length >= 4 &&
-                    double.TryParse(values[0], out price) &&
-                    double.TryParse(values[1], out vol) &&
-                    double.TryParse(values[2], out volclass)&&
-                    double.TryParse(values[3],out time)
+                    double.TryParse(values[0], st, ci, out price) &&
+                    double.TryParse(values[1], st, ci, out vol) &&
+                    double.TryParse(values[2], st, ci, out volclass)&&
+                    double.TryParse(values[3], st, ci, out time)
                     )
                 {
                     return new data_struct(price, vol, volclass, time);
@@ -114,14 +117,13 @@ namespace Module.TransactionDetails
 
             public string ToHuaCodeString()
             {
-                // Price is written with two decimals and the other fields with the current
-                // culture's default format. So parsing may not round-trip under a culture with a
-                // comma decimal separator, since comma is also the field separator.
+                // Price is written with two decimals and the other fields in the invariant
+                // culture's default format, so a comma inside a field never splits it.
                 return string.Join(",", new string[] {
-                    this.price.ToString("F2"),
-                    this.vol.ToString(),
-                    this.volclass.ToString(),
-                    this.time.ToString()
+                    this.price.ToString("F2", CultureInfo.InvariantCulture),
+                    this.vol.ToString(CultureInfo.InvariantCulture),
+                    this.volclass.ToString(CultureInfo.InvariantCulture),
+                    this.time.ToString(CultureInfo.InvariantCulture)
                 });
             }
         }
@@ -156,12 +158,14 @@ namespace Module.TransactionDetails
                 double money, price, vol, volclass,time=0;
                 // Five comma fields are needed, with money first. The detail list comes from a
                 // separate '|'-joined string.
+                var st = NumberStyles.Float | NumberStyles.AllowThousands;
+                var ci = CultureInfo.InvariantCulture;
                 if (values.Length >= 5 &&
-                    double.TryParse(values[0], out money) &&
-                    double.TryParse(values[1], out price) &&
-                    double.TryParse(values[2], out vol) &&
-                    double.TryParse(values[3], out volclass)&&
-                    double.TryParse(values[4],out time)
+                    double.TryParse(values[0], st, ci, out money) &&
+                    double.TryParse(values[1], st, ci, out price) &&
+                    double.TryParse(values[2], st, ci, out vol) &&
+                    double.TryParse(values[3], st, ci, out volclass)&&
+                    double.TryParse(values[4], st, ci, out time)
                     )
                 {
                     return new per_trade_data_struct(money, price, vol, volclass,time, NewBigTradeAnlysis.data_struct.FromHuaCodeStringList(data_struct_value));
@@ -174,11 +178,11 @@ namespace Module.TransactionDetails
             {
                 // The list_money entries are not written here. Only the five scalar fields are.
                 return string.Join(",", new string[] {
-                    this.money.ToString(),
-                    this.price.ToString("F2"),
-                    this.vol.ToString(),
-                    this.volclass.ToString(),
-                    this.time.ToString()
+                    this.money.ToString(CultureInfo.InvariantCulture),
+                    this.price.ToString("F2", CultureInfo.InvariantCulture),
+                    this.vol.ToString(CultureInfo.InvariantCulture),
+                    this.volclass.ToString(CultureInfo.InvariantCulture),
+                    this.time.ToString(CultureInfo.InvariantCulture)
                 });
             }
         }
