@@ -269,11 +269,13 @@ namespace Module.TransactionDetails
 
                 double price, vol, volclass;
                 double time = 0;
+                var st = NumberStyles.Float | NumberStyles.AllowThousands;
+                var ci = CultureInfo.InvariantCulture;
                 if (etms.Length >= 4
-                    && double.TryParse(etms[0], out price)
-                    && double.TryParse(etms[1], out vol)
-                    && double.TryParse(etms[2], out volclass)
-                    && double.TryParse(etms[3], out time))
+                    && double.TryParse(etms[0], st, ci, out price)
+                    && double.TryParse(etms[1], st, ci, out vol)
+                    && double.TryParse(etms[2], st, ci, out volclass)
+                    && double.TryParse(etms[3], st, ci, out time))
                 {
                     
                     return new data_struct(price, vol, volclass, time);
@@ -286,9 +288,9 @@ namespace Module.TransactionDetails
 
             public string ToHuaCodeString()
             {
-                // Price is written with two decimals and the other fields in the current culture's
+                // Price is written with two decimals and the other fields in the invariant culture's
                 // default format, so a round trip can round the price.
-                return string.Join(",", new string[] { price.ToString("F2"), vol.ToString(), volclass.ToString(), time.ToString() });
+                return string.Join(",", new string[] { price.ToString("F2", CultureInfo.InvariantCulture), vol.ToString(CultureInfo.InvariantCulture), volclass.ToString(CultureInfo.InvariantCulture), time.ToString(CultureInfo.InvariantCulture) });
             }
         }
 
@@ -324,12 +326,14 @@ namespace Module.TransactionDetails
                 string[] etms = value.Split(',');
                 double price, vol, volclass, money;
                 double time = 0;
+                var st = NumberStyles.Float | NumberStyles.AllowThousands;
+                var ci = CultureInfo.InvariantCulture;
                 if (etms.Length >= 5
-                    && double.TryParse(etms[0], out money)
-                    && double.TryParse(etms[1], out price)
-                    && double.TryParse(etms[2], out vol)
-                    && double.TryParse(etms[3], out volclass)
-                    && double.TryParse(etms[4], out time))
+                    && double.TryParse(etms[0], st, ci, out money)
+                    && double.TryParse(etms[1], st, ci, out price)
+                    && double.TryParse(etms[2], st, ci, out vol)
+                    && double.TryParse(etms[3], st, ci, out volclass)
+                    && double.TryParse(etms[4], st, ci, out time))
                 {
                     return new per_trade_data_struct(money, price, vol, volclass, time, data_struct.FromHuaCodeStringList(data_struct_value));
                 }
@@ -342,7 +346,7 @@ namespace Module.TransactionDetails
             public string ToHuaCodeString()
             {
                 return string.Join(",", new string[] {
-                        money.ToString(),price.ToString("F2"), vol.ToString(), volclass.ToString(),time.ToString() });
+                        money.ToString(CultureInfo.InvariantCulture),price.ToString("F2", CultureInfo.InvariantCulture), vol.ToString(CultureInfo.InvariantCulture), volclass.ToString(CultureInfo.InvariantCulture),time.ToString(CultureInfo.InvariantCulture) });
             }
         };
 
