@@ -513,13 +513,13 @@ namespace Module.Charting
                     var rights = RightManager.instance.GetRight(fuquan_state);
                     foreach (ChartWidget chart in chart_grid.Children)
                     {
-                        // Data is requested again only when the saved setting equals the chart's
-                        // current one; charts whose setting changed just take the new value.
-                        var isevern = chart.series_pack.right_opt.Equals(rights);
+                        // Data is requested again only when the saved setting differs from the
+                        // chart's current one; charts whose setting is unchanged keep their data.
+                        var isevern = chart.series_pack.right_opt.Status == rights.Status && chart.series_pack.right_opt.IsVolumeExclude == rights.IsVolumeExclude;
                         chart.series_pack.right_opt = rights;
                         if (chart.IsVisible == true && chart.series_pack is CandlePack)
                         {
-                            if (isevern)
+                            if (!isevern)
                             {
                                 ((CandlePack)chart.series_pack).request_fuquan_data();
                             }
