@@ -588,9 +588,9 @@ namespace Module.Charting
             scales.Sort();
             foreach (var item in scales)
             {
-                // Turns a ratio back into a scale index; ratios are index over count, so this
-                // gives the same index apart from rounding.
-                int index = (int)(item * this.scales.Count);
+                // Turns a ratio back into a scale index; ratios are index over count, so rounding
+                // gives the same index despite floating-point error.
+                int index = (int)Math.Round(item * this.scales.Count, MidpointRounding.AwayFromZero);
                 string d = this.scales[index].ToString("yyyyMMdd");
                 if (days_str.Count == 0)
                 {
