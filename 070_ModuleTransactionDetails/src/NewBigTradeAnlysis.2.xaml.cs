@@ -449,10 +449,6 @@ namespace Module.TransactionDetails
                         {
                             trade_on_lowwer_limit += value;
                         }
-                        if (dic_index_to_price_volume.Count == 1)
-                        {
-                            list_all_trade_data.Add(new per_trade_data_struct(sum, price, sum_vol, last_type, last_time, list_data));
-                        }
                     }
                     else
                     {
@@ -504,11 +500,11 @@ namespace Module.TransactionDetails
                         {
                             newest_datetime = (long)cur_time;
                         }
-                        //最后一条数据
-                        if (count == dic_index_to_price_volume.Count - 1)
-                        {
-                            list_all_trade_data.Add(new per_trade_data_struct(sum, price, sum_vol, last_type, last_time, list_data));
-                        }
+                    }
+                    //最后一条数据
+                    if (count == dic_index_to_price_volume.Count - 1)
+                    {
+                        list_all_trade_data.Add(new per_trade_data_struct(sum, price, sum_vol, last_type, last_time, list_data));
                     }
                     count++;
                 }

@@ -428,8 +428,6 @@ namespace Module.TransactionDetails
                             trade_on_upper_limit += cur_total_money;
                         else if (cur_price == _lowerlimit_price)
                             trade_on_lowwer_limit += cur_total_money;
-                        if (dic_index_to_price_volume.Count == 1)
-                            list_all_trade_data.Add(new per_trade_data_struct(price_multip_volume, cur_price, volume, last_volclass, last_volclass_start_time, list_per_trade_detail));
                     }
                     else
                     {
@@ -476,19 +474,19 @@ namespace Module.TransactionDetails
                         last_volclass_start_time = cur_cur_time;
                         if (cur_cur_time > newest_datetime)
                             newest_datetime = (long)cur_cur_time;
-                        // On the final entry the open group is closed, since no later break will
-                        // close it.
-                        if (count == dic_index_to_price_volume.Count - 1)
-                        {
-                            list_all_trade_data.Add(
-                                new per_trade_data_struct(
-                                    price_multip_volume,
-                                    cur_price,
-                                    volume,
-                                    last_volclass,
-                                    last_volclass_start_time,
-                                    list_per_trade_detail));
-                        }
+                    }
+                    // On the final entry the open group is closed, since no later break will
+                    // close it.
+                    if (count == dic_index_to_price_volume.Count - 1)
+                    {
+                        list_all_trade_data.Add(
+                            new per_trade_data_struct(
+                                price_multip_volume,
+                                cur_price,
+                                volume,
+                                last_volclass,
+                                last_volclass_start_time,
+                                list_per_trade_detail));
                     }
 
 
