@@ -288,10 +288,6 @@ namespace Module.Charting
                         if (!double.IsNaN(item.value))
                         {
                             trend_series_data.points.Add(new polyline_point(item.value, item._time));
-                            // The range starts at 0 on both ends, so the y axis always includes
-                            // zero. With values from -3.2 to 12.7, the axis runs from -4 to 13.
-                            max_value = Math.Max(max_value, item.value);
-                            min_value = Math.Min(min_value, item.value);
                         }
                     }
                     foreach (var item in list_sgt_time_value)
@@ -299,8 +295,6 @@ namespace Module.Charting
                         if (!double.IsNaN(item.value))
                         {
                             fall_series_data.points.Add(new polyline_point(item.value, item._time));
-                            max_value = Math.Max(max_value, item.value);
-                            min_value = Math.Min(min_value, item.value);
                         }
                     }
                 }
@@ -308,13 +302,12 @@ namespace Module.Charting
                 {
                 }
             }
-            else
+            // The range starts at 0 on both ends, so the y axis always includes zero. With values
+            // from -3.2 to 12.7, the axis runs from -4 to 13.
+            foreach (var point in trend_series_data.points.Concat(fall_series_data.points))
             {
-                foreach (var point in trend_series_data.points.Concat(fall_series_data.points))
-                {
-                    max_value = Math.Max(max_value, point.value);
-                    min_value = Math.Min(min_value, point.value);
-                }
+                max_value = Math.Max(max_value, point.value);
+                min_value = Math.Min(min_value, point.value);
             }
 
             string str_today_date = DateTime.Today.ToString("yyyyMMdd");
