@@ -116,7 +116,6 @@ namespace Weldalio.DataVisualization.Component
         public void OpenZhuFuDialog(string indexname, SetUpHappended setUpHappended, string repeatpath, out string res)
         {
             var child = new UserControl { Width = 255, Height = 120 };
-            string tttt = string.Empty;
             var str_title = "提示";
             var root = new DockPanel { LastChildFill = false };
             var p = new DockPanel { LastChildFill = false };
@@ -126,7 +125,7 @@ namespace Weldalio.DataVisualization.Component
             // Suggests a name one above the highest numeric suffix. For example, if "ma2" and
             // "ma5" exist, "ma6" is suggested. When there is no suffix, MaxIndex returns 1 and
             // "ma1" is suggested. The box lowercases input and allows at most 14 characters.
-            tx_name.Text = MaxIndex(indexname) == 1 && !IsNameRepeat(indexname + 1, out tttt) ? indexname + 1 : indexname + (MaxIndex(indexname) + 1);
+            tx_name.Text = MaxIndex(indexname) == 1 && !IsNameRepeat(indexname + 1, out _) ? indexname + 1 : indexname + (MaxIndex(indexname) + 1);
             p.AddChild(tb_tip, Dock.Top);
             p.AddChild(tx_name, Dock.Top);
             var btnp = new DockPanel { LastChildFill = false };
@@ -180,7 +179,7 @@ namespace Weldalio.DataVisualization.Component
                     }
                     // A name that clashes is refused; the rename that follows uses the clash
                     // folder passed in.
-                    if (IsNameRepeat(temp, out tttt))
+                    if (IsNameRepeat(temp, out _))
                     {
                         tb_error.Text = "已存在该指标";
                         return;
