@@ -203,11 +203,12 @@ namespace Module.BlockStockSetPanel
 
                             // The ini path is built from the UID parsed out of the log. A UID
                             // without that file is skipped.
-                            if (!File.Exists(DFCFDefaultPath + @"\config\User\" + DFCF_UID + "\\StockwayStock.ini"))
+                            string iniPath = DFCFDefaultPath+@"\config\User\"+DFCF_UID+ "\\StockwayStock.ini";
+                            if (!File.Exists(iniPath))
                             {
                                 continue;
                             }
-                            FileStream stream = File.Open(DFCFDefaultPath+@"\config\User\"+DFCF_UID+ "\\StockwayStock.ini", FileMode.Open, FileAccess.Read, FileShare.Read);
+                            FileStream stream = File.Open(iniPath, FileMode.Open, FileAccess.Read, FileShare.Read);
                             byte[] bytes = new byte[stream.Length];
                             int resultLength = stream.Read(bytes, 0, bytes.Length);
                             // An empty string makes findDFCF_Count set the count to 0.
