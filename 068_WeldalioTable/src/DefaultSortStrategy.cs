@@ -48,15 +48,11 @@ namespace Weldalio.Table
                     TableSortedResult tableSortedResult = await requestService.RequestInterface.BlockSortedAsync(block.id, new SortArgs(visibleBegin, sortCount, SortOrder.Descending, field1) { ExcludeBlock = sortArgs.ExcludeBlock, ExcludeCodes = sortArgs.ExcludeCodes });
                     // When the first reply has rows, they are kept and only the total is borrowed.
                     // When it has none, the whole rise-percentage reply takes its place.
-                    if (replyData.Securities.Count > 0)
-                    {
-                        rspTotal = tableSortedResult.TotalCount;
-                    }
-                    else
+                    rspTotal = tableSortedResult.TotalCount;
+                    if (replyData.Securities.Count <= 0)
                     {
                         replyData = tableSortedResult;
                         securities.ListSecurities = replyData.Securities.ToList();
-                        rspTotal = tableSortedResult.TotalCount;
                     }
                     _blockId2SecsMapCache.Value[block.id] = rspTotal;
                 }
