@@ -452,12 +452,11 @@ namespace Module.Charting
                                 series.is_show = false;
                             }
                         }
-                        temp++;
                     }
                     catch (Exception)
                     {
-                        temp++;
                     }
+                    temp++;
                 }
             }
         }
