@@ -149,8 +149,6 @@ namespace Weldalio.Widgets.ChartCore
 				? Theme.Pens.CreateFrozenPen(brush, thickness, DashStyles.Dash) 
 				: Theme.Pens.CreateFrozenPen(brush, thickness);
 
-			pen.Freeze();
-
 			for (int i = 0; i < points.Count; i++)
 			{
 				if (pointIndices == null || pointIndices.Contains(i))
