@@ -48,7 +48,7 @@ namespace Weldalio.Widgets.FutureSecurityList
         };
 
         private List<DataPushJob> _pushJobs = new();
-        private readonly Dictionary<DataPushJob, List<QuoteField>> _jobFields = new();
+        private List<QuoteField> _pushFields;
         private int _subscriptionVersion;
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -353,7 +353,6 @@ namespace Weldalio.Widgets.FutureSecurityList
             ++_subscriptionVersion;
             _pushJobs?.Stop();
             _pushJobs?.Clear();
-            _jobFields.Clear();
         }
 
         public void RefreshSubScriptioin()
@@ -376,10 +375,9 @@ namespace Weldalio.Widgets.FutureSecurityList
             var version = ++_subscriptionVersion;
             _pushJobs?.Stop();
             _pushJobs?.Clear();
-            _jobFields.Clear();
 
-            // Subscribes with a copy of the fields needed by all the given securities; each job
-            // keeps that copy for parsing its pushes.
+            // Subscribes with a copy of the fields needed by all the given securities; the pushes
+            // of these jobs are parsed with that copy.
             GetRequestFields(Securities);
             var fields = new List<QuoteField>(_reqFields);
             var jobs = await DataCenterWrap.SubscribeRealtimeV2(Securities, fields);
@@ -390,9 +388,9 @@ namespace Weldalio.Widgets.FutureSecurityList
                 return;
             }
 
+            _pushFields = fields;
             foreach (var job in jobs)
             {
-                _jobFields[job] = fields;
                 job.Pushed += OnPushed;
             }
 
@@ -424,11 +422,11 @@ namespace Weldalio.Widgets.FutureSecurityList
                     {
                         // Parsed with the fields the job was subscribed with; pushes from jobs
                         // no longer current are ignored.
-                        if (!_jobFields.TryGetValue(pushJob, out var fields))
+                        if (!_pushJobs.Contains(pushJob))
                         {
                             return;
                         }
-                        var createdPushData = new GenericSubscribePushData(response, fields);
+                        var createdPushData = new GenericSubscribePushData(response, _pushFields);
                         foreach (var security in createdPushData.GetSecurities())
                         {
                             if (Security2VMDic.TryGetValue(security, out var itemVM))
