@@ -138,13 +138,7 @@ namespace Weldalio.Widgets {
 			m_mouse_leave_timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
 			m_mouse_leave_timer.Tick += (sender, args) => {
 				if (this.popSetting.IsOpen) {
-					var p1 = Mouse.GetPosition(toggltbtn_text_format);
-					var p2 = Mouse.GetPosition(panel_pop);
-					// The empty branch keeps the popup open while the pointer is inside the popup
-					// panel, or in the settings icon's column from the popup's top down to the icon's
-					// bottom, which spans the gap between the two.
-					if ((p2.X >= 0 && p2.X < panel_pop.ActualWidth && p2.Y >= 0 && p2.Y < panel_pop.ActualHeight) || (p1.X < toggltbtn_text_format.ActualWidth && p1.Y < toggltbtn_text_format.ActualHeight && p1.X >= 0 && p2.Y >= 0)) { }
-					else {
+					if (!IsPointerOverPopupOrIcon()) {
 						popSetting.IsOpen = false;
 						image_btn_setting.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.C2);
 						m_mouse_leave_timer.Stop();
@@ -192,20 +186,14 @@ namespace Weldalio.Widgets {
 			this.popSetting.Focusable = false; //很关键的
 			toggltbtn_text_format.MouseLeave += (sender, args) => {
 #pragma warning disable 618
-				var p1 = Mouse.GetPosition(toggltbtn_text_format);
-				var p2 = Mouse.GetPosition(panel_pop);
-				if ((p2.X >= 0 && p2.X < panel_pop.ActualWidth && p2.Y >= 0 && p2.Y < panel_pop.ActualHeight) || (p1.X < toggltbtn_text_format.ActualWidth && p1.Y < toggltbtn_text_format.ActualHeight && p1.X >= 0 && p2.Y >= 0)) { }
-				else {
+				if (!IsPointerOverPopupOrIcon()) {
 					image_btn_setting.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.C2);
 					popSetting.IsOpen = false;
 				}
 			};
 			popSetting.MouseLeave += (sender, args) => {
 #pragma warning disable 618
-				var p1 = Mouse.GetPosition(toggltbtn_text_format);
-				var p2 = Mouse.GetPosition(panel_pop);
-				if ((p2.X >= 0 && p2.X < panel_pop.ActualWidth && p2.Y >= 0 && p2.Y < panel_pop.ActualHeight) || (p1.X < toggltbtn_text_format.ActualWidth && p1.Y < toggltbtn_text_format.ActualHeight && p1.X >= 0 && p2.Y >= 0)) { }
-				else {
+				if (!IsPointerOverPopupOrIcon()) {
 					image_btn_setting.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.C2);
 					popSetting.IsOpen = false;
 				}
@@ -295,6 +283,13 @@ namespace Weldalio.Widgets {
             InitAdBarrageRules(new AiTopBottomBarrageTrigger());
             InitAdBarrageRules(new MainStrengthCodeBarrageTrigger());
             DoSubscribeAdOperationInfo();
+		}
+		// True while the pointer is inside the popup panel, or in the settings icon's column from
+		// the popup's top down to the icon's bottom, which spans the gap between the two.
+		private bool IsPointerOverPopupOrIcon() {
+			var p1 = Mouse.GetPosition(toggltbtn_text_format);
+			var p2 = Mouse.GetPosition(panel_pop);
+			return (p2.X >= 0 && p2.X < panel_pop.ActualWidth && p2.Y >= 0 && p2.Y < panel_pop.ActualHeight) || (p1.X < toggltbtn_text_format.ActualWidth && p1.Y < toggltbtn_text_format.ActualHeight && p1.X >= 0 && p2.Y >= 0);
 		}
 		private void ShowPopWindow() {
 			// The template bar is its own borderless window that sits just above the input box. It
