@@ -41,12 +41,7 @@ namespace Weldalio.Widgets
                 baseIsFuturesSmallWindowMiniSimple = value;
                 if (IsFuturesSmallWindowMiniSimple)
                 {
-                    // Auto-scroll starts only when the saved scroll setting parses as true; an
-                    // unparsable value leaves it off.
-                    if (bool.TryParse(Sdk.FuturePro.SmallWindowConfig.Instance.GetValue(Sdk.FuturePro.ConfigureKeys.Scolling, "true"), out var bchecked) && bchecked)
-                    {
-                        StartWheelTimer();
-                    }
+                    StartWheelTimerIfScolling();
                 }
                 else
                 {
@@ -125,9 +120,9 @@ namespace Weldalio.Widgets
 
                 Sdk.FuturePro.SmallWindowPopupManager.Instance.PopupClosed -= OnPopupClosed;
                 Sdk.FuturePro.SmallWindowPopupManager.Instance.PopupClosed += OnPopupClosed;
-                if (IsFuturesSmallWindowMiniSimple && bool.TryParse(Sdk.FuturePro.SmallWindowConfig.Instance.GetValue(Sdk.FuturePro.ConfigureKeys.Scolling, "true"), out var resume) && resume)
+                if (IsFuturesSmallWindowMiniSimple)
                 {
-                    StartWheelTimer();
+                    StartWheelTimerIfScolling();
                 }
             };
 
@@ -481,6 +476,17 @@ namespace Weldalio.Widgets
             }
         }
 
+        /// <summary>
+        /// Auto-scroll starts only when the saved scroll setting parses as true; an unparsable
+        /// value leaves it off.
+        /// </summary>
+        void StartWheelTimerIfScolling()
+        {
+            if (bool.TryParse(Sdk.FuturePro.SmallWindowConfig.Instance.GetValue(Sdk.FuturePro.ConfigureKeys.Scolling, "true"), out var bchecked) && bchecked)
+            {
+                StartWheelTimer();
+            }
+        }
         void StartWheelTimer()
         {
             // The speed is in seconds, for example 2 gives a 2000 ms interval. A value that does
