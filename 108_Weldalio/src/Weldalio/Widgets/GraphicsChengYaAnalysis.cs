@@ -80,22 +80,14 @@ namespace Weldalio.Widgets
                 // Draw is async void, so the caller's drawing context may already be closed when
                 // this resumes; the fetched lines are therefore rendered into a fresh context from
                 // RenderOpen below.
-                WencaiRealtimeReplyData reply;
                 try
                 {
-                    reply = new WencaiRealtimeReplyData(await NewProtocol.DataCenter.RequestWencaiRealtime(new List<Security>() {drawline_instance.get_instance()._Widget.Security},fields));
-                }
-                catch (Exception)
-                {
-                    TippBox.Show("Common.TipBox.NoCYFXX", drawline_instance.get_instance().get_cur_main_chart().canvas, PlacementMode.Center, 1);
-                    return;
-                }
-                if (reply.data.Count == 0) {
-                    TippBox.Show("Common.TipBox.NoCYFXX", drawline_instance.get_instance().get_cur_main_chart().canvas, PlacementMode.Center, 1);
-                    return;
-                }
-                try
-                {
+                    // A failed request ends in the same "no data" tip from the catch below.
+                    var reply = new WencaiRealtimeReplyData(await NewProtocol.DataCenter.RequestWencaiRealtime(new List<Security>() {drawline_instance.get_instance()._Widget.Security},fields));
+                    if (reply.data.Count == 0) {
+                        TippBox.Show("Common.TipBox.NoCYFXX", drawline_instance.get_instance().get_cur_main_chart().canvas, PlacementMode.Center, 1);
+                        return;
+                    }
                     // The indexer throws when the security is missing from the reply, and the
                     // catch below turns that into the same "no data" tip.
                     var infos = reply.data[drawline_instance.get_instance()._Widget.Security];
