@@ -109,25 +109,17 @@ namespace Weldalio.Widgets
                 var fields = new List<IwencaiField> { IwencaiField.from_ui_text("黄金分割线上基点"), IwencaiField.from_ui_text("黄金分割线下基点") };
                 // The request carries only the widget's current security, so the reply is looked
                 // up by that same security below.
-                WencaiRealtimeReplyData wencai_results;
                 try
                 {
-                    wencai_results = new WencaiRealtimeReplyData(await Weldalio.Sdk.NewProtocol.DataCenter.RequestWencaiRealtime(new List<Security> { drawline_instance.get_instance()._Widget.Security }, fields), null);
-                }
-                catch (Exception)
-                {
-                    TippBox.Show("Common.TipBox.NoHJFGX", drawline_instance.get_instance().get_cur_main_chart().canvas, PlacementMode.Center);
-                    return;
-                }
-                // An empty reply shows the "no golden section" tip and returns without drawing
-                // anything, not even the sentinel points.
-                if (wencai_results.data.Count == 0)
-                {
-                    TippBox.Show("Common.TipBox.NoHJFGX", drawline_instance.get_instance().get_cur_main_chart().canvas, PlacementMode.Center);
-                    return;
-                }
-                try
-                {
+                    // A failed request ends in the same tip from the catch below.
+                    var wencai_results = new WencaiRealtimeReplyData(await Weldalio.Sdk.NewProtocol.DataCenter.RequestWencaiRealtime(new List<Security> { drawline_instance.get_instance()._Widget.Security }, fields), null);
+                    // An empty reply shows the "no golden section" tip and returns without drawing
+                    // anything, not even the sentinel points.
+                    if (wencai_results.data.Count == 0)
+                    {
+                        TippBox.Show("Common.TipBox.NoHJFGX", drawline_instance.get_instance().get_cur_main_chart().canvas, PlacementMode.Center);
+                        return;
+                    }
                     // The dictionary indexer throws when the security is missing from the reply;
                     // the catch below turns that into the same tip.
                     var wencai_result = wencai_results.data[drawline_instance.get_instance()._Widget.Security];
