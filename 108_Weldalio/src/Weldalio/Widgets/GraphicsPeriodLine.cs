@@ -84,20 +84,7 @@ namespace Weldalio.Widgets
             Point ft_pt = new Point(VerticalLineStart.X + 2, 10);
             drawingContext.DrawText(ft, ft_pt);
 
-            double candle_stick_width = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.stick_width ;
-            double w = lineEnd.X - lineStart.X;
-            // The spacing must be at least one stick width, and never less than 1 px. A narrower
-            // |w| is raised to that minimum with its sign kept. When w is zero it becomes
-            // negative, so repeats go left. This keeps the loop below advancing.
-            double abs_min_width = candle_stick_width;
-            if (abs_min_width < 1)
-            {
-                abs_min_width = 1;
-            }
-            if (System.Math.Abs(w) < System.Math.Abs(abs_min_width))
-            {
-                w = w > 0 ? abs_min_width : -abs_min_width;
-            }
+            double w = RepeatSpacing();
             double x = lineStart.X;
             //判断是否在分时图
             bool Ispage_fenshiGraph_visible = drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
@@ -126,7 +113,7 @@ namespace Weldalio.Widgets
                 // The loop ends at the first X outside plot_Rect.
                 x = x + w;
 
-                if (System.Math.Abs(w) < abs_min_width || x > plot_Rect.Right || x < plot_Rect.Left)
+                if (x > plot_Rect.Right || x < plot_Rect.Left)
                 {
                     break;
                 }
@@ -183,8 +170,10 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// The spacing between repeats, clamped as in Draw. Without the clamp, a zero spacing
-        /// would never leave the plot and the loops over repeats would not end.
+        /// The spacing between repeats. It must be at least one stick width, and never less than
+        /// 1 px. A narrower |w| is raised to that minimum with its sign kept. When w is zero it
+        /// becomes negative, so repeats go left. Without the clamp, a zero spacing would never
+        /// leave the plot and the loops over repeats would not end.
         /// </summary>
         private double RepeatSpacing()
         {
