@@ -63,6 +63,11 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
+        /// (-1, -1) as the third point means only the first leg exists.
+        /// </summary>
+        private bool HasThirdPoint => !(_third_point.X == -1 && _third_point.Y == -1);
+
+        /// <summary>
         /// Shifts the points left by offset together so the shape keeps its form as the chart
         /// scrolls; Y is untouched and a (-1, -1) third point is kept as it is.
         /// </summary>
@@ -71,7 +76,7 @@ namespace Weldalio.Widgets
             //还在内部拖动的在这里处理
             _first_point.X -= offset;
             _second_point.X -= offset;
-            if (!(_third_point.X == -1 && _third_point.Y == -1))
+            if (HasThirdPoint)
                 _third_point.X -= offset;
         }
   
@@ -98,7 +103,7 @@ namespace Weldalio.Widgets
             // (-1, -1) as the third point means only the first leg exists, so only the two end
             // prices are labelled and no projection is drawn. The check runs after both price
             // labels are drawn so they still show.
-            if (third_point.X == -1 && third_point.Y == -1)
+            if (!HasThirdPoint)
             {
                 base.Draw(drawingContext);
                 return;
@@ -191,9 +196,8 @@ namespace Weldalio.Widgets
             }
             var pathGeometry1 = new LineGeometry(first_point, second_point);
             var pathGeometry2 = new LineGeometry(second_point, third_point);
-            bool hasSecondLeg = !(third_point.X == -1 && third_point.Y == -1);
             return pathGeometry1.StrokeContains(UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point)
-                || (hasSecondLeg && pathGeometry2.StrokeContains(UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point));
+                || (HasThirdPoint && pathGeometry2.StrokeContains(UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point));
         }
         //选中与未选中的控制点数目
         public override int HandleCount
@@ -308,7 +312,7 @@ namespace Weldalio.Widgets
             this._first_point.Y += deltaY;
             this._second_point.X += deltaX;
             this._second_point.Y += deltaY;
-            if (!(this._third_point.X == -1 && this._third_point.Y == -1))
+            if (HasThirdPoint)
             {
                 this._third_point.X += deltaX;
                 this._third_point.Y += deltaY;
