@@ -498,7 +498,6 @@ namespace Weldalio.Widgets
             double last_indx = -1;
             int last_volclass = -1;
             double last_datetime = -1;
-            double last_price = -1;
             trade_on_upper_limit = 0;
             trade_on_lowwer_limit = 0;
             big_trade_on_upper_limit = 0;
@@ -522,7 +521,6 @@ namespace Weldalio.Widgets
                         last_indx = index_new;
                         last_volclass = volclass;
                         last_datetime = datetime;
-                        last_price = BuyPrice;
                         list_temp.Add(new data_struct(BuyPrice, vol, volclass, datetime));
                         // newest_datetime only ever grows; it sets the right end of the slider.
                         if (datetime > newest_datetime)
@@ -569,7 +567,7 @@ namespace Weldalio.Widgets
                         {
                             // Closing a trade stores the totals gathered so far together with the
                             // tick list, then a new list starts with the current tick.
-                            list_all_trade_data.Add(new per_trade_data_struct(last_money, last_price, last_vol, last_volclass, last_datetime, list_temp));
+                            list_all_trade_data.Add(new per_trade_data_struct(last_money, list_temp[list_temp.Count - 1].price, last_vol, last_volclass, last_datetime, list_temp));
                             last_money = vol_new;
                             last_vol = vol;
                             list_temp = new List<data_struct>();
@@ -587,7 +585,6 @@ namespace Weldalio.Widgets
                         last_indx = index_new;
                         last_volclass = volclass;
                         last_datetime = datetime;
-                        last_price = BuyPrice;
 
                         if (datetime > newest_datetime)
                         {
