@@ -537,10 +537,6 @@ namespace Weldalio.Widgets
                             trade_on_lowwer_limit += vol_new;
 
                         }
-                        if (dic_index_to_price_volume.Count == 1)
-                        {
-                            list_all_trade_data.Add(new per_trade_data_struct(last_money, BuyPrice, last_vol, last_volclass, last_datetime, list_temp));
-                        }
                     }
                     else
                     {
@@ -590,14 +586,14 @@ namespace Weldalio.Widgets
                         {
                             newest_datetime = (long)datetime;
                         }
+                    }
 
-                        // The final tick has no successor to close its trade, so the running trade
-                        // is stored here.
-                        if (index == dic_index_to_price_volume.Count - 1)
-                        {
-                            // 添加最后一个
-                            list_all_trade_data.Add(new per_trade_data_struct(last_money, BuyPrice, last_vol, last_volclass, last_datetime, list_temp));
-                        }
+                    // The final tick has no successor to close its trade, so the running trade
+                    // is stored here.
+                    if (index == dic_index_to_price_volume.Count - 1)
+                    {
+                        // 添加最后一个
+                        list_all_trade_data.Add(new per_trade_data_struct(last_money, BuyPrice, last_vol, last_volclass, last_datetime, list_temp));
                     }
 
                     index++;
