@@ -96,14 +96,7 @@ namespace Weldalio.Widgets
                 }
                 if (!Security.IsNullOrBad(_security))
                 {
-                    if (IsHkNewsBoxs)
-                    {
-                        _ = UpdateNews(_security, false);
-                    }
-                    else
-                    {
-                        ResizeNewBox();
-                    }
+                    ResizeNewBox();
                 }
             }
         }
@@ -145,6 +138,13 @@ namespace Weldalio.Widgets
 
         private void ResizeNewBox()
         {
+            // Boxes set up through SetInfoTypes keep their own containers and only reload; the
+            // rebuild below would overwrite their config with the market table.
+            if (IsHkNewsBoxs)
+            {
+                _ = UpdateNews(_security, false);
+                return;
+            }
             // A resize still waiting on the dispatcher is dropped, so a burst of size or security
             // changes ends in a single rebuild and one request.
             if (ResizeOperation != null && ResizeOperation.Status == DispatcherOperationStatus.Pending)
@@ -691,13 +691,13 @@ namespace Weldalio.Widgets
         };
         static readonly List<InfoType> commonInfoTypes = new List<InfoType>() { InfoType.NewsCN, InfoType.ResearchReportCN, InfoType.AnnouncementCN, InfoType.HkNews, InfoType.HkAnnouncement, InfoType.HkResearchReport, InfoType.HkEvent };
         /// <summary>
-        /// When a deferred request is pending on a visible, loaded panel, the layout is rebuilt,
-        /// except for boxes set up through SetInfoTypes. Otherwise the current security is
+        /// When a deferred request is pending on a visible, loaded panel, the layout is rebuilt
+        /// (boxes set up through SetInfoTypes only reload). Otherwise the current security is
         /// reloaded without waiting, and UpdateNews still checks visibility itself.
         /// </summary>
         public override void StartDataFeed()
         {
-            if (IsVisible && IsLoaded && isNeedRequest && !IsHkNewsBoxs)
+            if (IsVisible && IsLoaded && isNeedRequest)
             {
                 ResizeNewBox();
             }
