@@ -196,23 +196,29 @@ namespace Weldalio.Widgets
         #region 设置指标属性
 
 
+        /// <summary>
+        /// Sub-folder of index_setting that holds this pack's parameter files: candle, tick or
+        /// trend.
+        /// </summary>
+        private string index_setting_folder()
+        {
+            if (this is CandleBasePack)
+            {
+                return @"candle\";
+            }
+            if (this is TickBasePack)
+            {
+                return @"tick\";
+            }
+            return @"trend\";
+        }
+
         public virtual void load_param(bool is_first_load = false, bool IsFromSettingDialog = false, bool is_label_check = false)
         {
 
             string account_path = NewProtocol.CurrentToken.Info.Account;
             string ini_path = AppDomain.CurrentDomain.BaseDirectory + @"users\" + account_path + @"\index_setting\";
-            if (this is CandleBasePack)
-            {
-                ini_path = ini_path + @"candle\";
-            }
-            else if (this is TickBasePack)
-            {
-                ini_path = ini_path + @"tick\";
-            }
-            else
-            {
-                ini_path = ini_path + @"trend\";
-            }
+            ini_path = ini_path + this.index_setting_folder();
 
             if (!Directory.Exists(ini_path))
             {
@@ -613,21 +619,9 @@ namespace Weldalio.Widgets
             string ini_path = AppDomain.CurrentDomain.BaseDirectory + @"users\" + account_path + @"\index_setting\";
             string save_path = "index_setting\\";
 
-            if (this is CandleBasePack)
-            {
-                ini_path = ini_path + @"candle\";
-                save_path = save_path + @"candle\";
-            }
-            else if (this is TickBasePack)
-            {
-                ini_path = ini_path + @"tick\";
-                save_path = save_path + @"tick\";
-            }
-            else
-            {
-                ini_path = ini_path + @"trend\";
-                save_path = save_path + @"trend\";
-            }
+            string setting_folder = this.index_setting_folder();
+            ini_path = ini_path + setting_folder;
+            save_path = save_path + setting_folder;
 
 
             if (!Directory.Exists(ini_path))
@@ -802,19 +796,7 @@ namespace Weldalio.Widgets
 
             string account_path = NewProtocol.CurrentToken.Info.Account;
             string ini_path = AppDomain.CurrentDomain.BaseDirectory + @"users\" + account_path + @"\index_setting\";
-            if (this is CandleBasePack)
-            {
-                ini_path = ini_path + @"candle\";
-            }
-            else if (this is TickBasePack)
-            {
-                ini_path = ini_path + @"tick\";
-            }
-            else
-            {
-                ini_path = ini_path + @"trend\";
-
-            }
+            ini_path = ini_path + this.index_setting_folder();
 
             if (!Directory.Exists(ini_path))
             {
@@ -850,21 +832,9 @@ namespace Weldalio.Widgets
             string account_path = NewProtocol.CurrentToken.Info.Account;
             string ini_path = AppDomain.CurrentDomain.BaseDirectory + @"users\" + account_path + @"\index_setting\";
             string save_path = "index_setting\\";
-            if (this is CandleBasePack)
-            {
-                ini_path = ini_path + @"candle\";
-                save_path = save_path + @"candle\";
-            }
-            else if (this is TickBasePack)
-            {
-                ini_path = ini_path + @"tick\";
-                save_path = save_path + @"tick\";
-            }
-            else
-            {
-                ini_path = ini_path + @"trend\";
-                save_path = save_path + @"trend\";
-            }
+            string setting_folder = this.index_setting_folder();
+            ini_path = ini_path + setting_folder;
+            save_path = save_path + setting_folder;
 
             if (!Directory.Exists(ini_path))
             {
@@ -1392,21 +1362,9 @@ namespace Weldalio.Widgets
 
                         string save_path = "index_setting\\";
 
-                        if (_this is CandleBasePack)
-                        {
-                            ini_path = ini_path + @"candle\";
-                            save_path = save_path + @"candle\";
-                        }
-                        else if (_this is TickBasePack)
-                        {
-                            ini_path = ini_path + @"tick\";
-                            save_path = save_path + @"tick\";
-                        }
-                        else
-                        {
-                            ini_path = ini_path + @"trend\";
-                            save_path = save_path + @"trend\";
-                        }
+                        string setting_folder = _this.index_setting_folder();
+                        ini_path = ini_path + setting_folder;
+                        save_path = save_path + setting_folder;
 
                         if (!Directory.Exists(ini_path))
                         {
@@ -1652,18 +1610,7 @@ namespace Weldalio.Widgets
                     string account_path = NewProtocol.CurrentToken.Info.Account;
                     string ini_path = AppDomain.CurrentDomain.BaseDirectory + @"users\" + account_path + @"\index_setting\";
 
-                    if (this is CandleBasePack)
-                    {
-                        ini_path = ini_path + @"candle\";
-                    }
-                    else if (this is TickBasePack)
-                    {
-                        ini_path = ini_path + @"tick\";
-                    }
-                    else
-                    {
-                        ini_path = ini_path + @"trend\";
-                    }
+                    ini_path = ini_path + this.index_setting_folder();
 
                     if (!Directory.Exists(ini_path))
                     {
