@@ -25,7 +25,6 @@ namespace Weldalio.Widgets
         bool isFirst = true;
         bool isHasCreateTable = false;
         bool isHasCheckTable = false;
-        bool isActionFailed = false;
 
         public ZdfCaluculator(List<Security> securities,RecommendBlockData block,TimeSpan span)
         {
@@ -125,17 +124,17 @@ namespace Weldalio.Widgets
             // until it succeeds once.
             if (!isHasCheckTable)
             {
+                bool success;
                 if (str_reply.Contains("ud-index not found"))
                 { 
-                    await ActionSecuritiesToCustomTable("create");
-                    isHasCheckTable = !isActionFailed;
+                    success = await ActionSecuritiesToCustomTable("create");
                 }
                 else
                 {
-                    await ActionSecuritiesToCustomTable("change");
+                    success = await ActionSecuritiesToCustomTable("change");
                 }
                
-                if (!isActionFailed)
+                if (success)
                 {
                     isHasCheckTable = true;
                     isHasCreateTable = true;
@@ -171,13 +170,12 @@ namespace Weldalio.Widgets
 
         /// <summary>
         /// Builds the codes grouped by market as "market(code1,code2);market2(...)". A failed
-        /// request sets isActionFailed and leaves the block's Zdf unchanged.
+        /// request returns false and leaves the block's Zdf unchanged.
         /// </summary>
-        async Task ActionSecuritiesToCustomTable(string Action)
+        async Task<bool> ActionSecuritiesToCustomTable(string Action)
         {
             try
             {
-                isActionFailed = false;
                 var userID = Weldalio.Sdk.NewProtocol.CurrentToken.Info.UserID;
                 var hex_id = ID;
                 var JalsavanMarketCache = new Dictionary<string, List<string>>();
@@ -207,8 +205,7 @@ namespace Weldalio.Widgets
                 var str_reply = await Globals.HttpGetStringAsync(string.Format(CreateUrl, userID, hex_id,JalsavanSecuritySet, Action), false);
                 if (str_reply == null)
                 {
-                    isActionFailed = true;
-                    return;
+                    return false;
                 }
                 if (!isHasCreateTable)
                 {
@@ -216,10 +213,11 @@ namespace Weldalio.Widgets
                 }
                 // Refreshes the percentage right after the table change. The call is not awaited.
                 GetRisePercentageAsync(false);
+                return true;
             }
             catch (Exception)
             {
-                isActionFailed = true;
+                return false;
             }
         }
 
