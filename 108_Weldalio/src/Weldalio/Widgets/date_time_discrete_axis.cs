@@ -1351,7 +1351,6 @@ namespace Weldalio.Widgets
             }
             else if (family == chart_family.follow_minute)
             {
-                int count = 0;
                 ratios = CaculateTimesText(relative_rect);
 
                 if (is_mulity_trend)
@@ -1413,7 +1412,6 @@ namespace Weldalio.Widgets
                                 }
                                 dc.DrawText(text, p);
                             }
-                            count++;
                         }
                     }
                 }
