@@ -296,8 +296,6 @@ namespace Weldalio.Widgets
                         if (!double.IsNaN(time_value.value))
                         {
                             trend_series_data.points.Add(new polyline_point(time_value.value, time_value._time));
-                            data_hgt_avg_max = Math.Max(data_hgt_avg_max, time_value.value);
-                            data_hgt_avg_min = Math.Min(data_hgt_avg_min, time_value.value);
                         }
                     }
 
@@ -306,8 +304,6 @@ namespace Weldalio.Widgets
                         if (!double.IsNaN(time_value.value))
                         {
                             fall_series_data.points.Add(new polyline_point(time_value.value, time_value._time));
-                            data_hgt_avg_max = Math.Max(data_hgt_avg_max, time_value.value);
-                            data_hgt_avg_min = Math.Min(data_hgt_avg_min, time_value.value);
                         }
                     }
                 }
@@ -317,13 +313,10 @@ namespace Weldalio.Widgets
                 }
 
             }
-            else
+            foreach (var point in trend_series_data.points.Concat(fall_series_data.points))
             {
-                foreach (var point in trend_series_data.points.Concat(fall_series_data.points))
-                {
-                    data_hgt_avg_max = Math.Max(data_hgt_avg_max, point.value);
-                    data_hgt_avg_min = Math.Min(data_hgt_avg_min, point.value);
-                }
+                data_hgt_avg_max = Math.Max(data_hgt_avg_max, point.value);
+                data_hgt_avg_min = Math.Min(data_hgt_avg_min, point.value);
             }
             }
       
