@@ -766,16 +766,12 @@ namespace Weldalio.Widgets
                             args.sort_by = QuoteFields.rise_percentage;
                             args.order = SortOrder.Descending;
                             var realreply_data = await SortHelper.BlockSortedAsync(_block.id, args);
-                            // When the first reply had no rows, the fallback reply is shown
-                            // instead. Otherwise only its total is taken.
+                            // The fallback reply's total is always taken; when the first reply
+                            // had no rows, the fallback reply is shown instead.
+                            total = realreply_data.TotalCount;
                             if (reply_data.Securities.Count <= 0)
                             {
                                 reply_data = realreply_data;
-                                total = realreply_data.TotalCount;
-                            }
-                            else
-                            {
-                                total = realreply_data.TotalCount;
                             }
                             _blockId2SecsMapCache.Value[_block.id] = total;
                         }
