@@ -1836,7 +1836,7 @@ namespace Weldalio.Widgets
         /// <summary>
         /// Same as get_x_time_from_point but without the right padding. When the axis cannot
         /// resolve the time (year 1), it steps distance - 1 candles from first_time in the cached
-        /// candle dates, clamping at index 0.
+        /// candle dates, clamped to the cached dates.
         /// </summary>
         public System.DateTime get_x_time_from_point_ex(double pt_x, bool is_left_point, int distance, System.DateTime first_time)
         {
@@ -1895,10 +1895,11 @@ namespace Weldalio.Widgets
                                 if (all_date_list.Count > 1)
                                 {
                                     // BinarySearch returns a negative complement when first_time
-                                    // is absent. The clamp below maps any result at or below 0 to
-                                    // the first date.
+                                    // is absent; it is turned back into the insertion position.
+                                    // The result is then clamped to the cached date range.
                                     int index = all_date_list.BinarySearch(first_time, new Sdk.Misc.formulas.date_compare());
-                                    return all_date_list[((index + distance - 1 > 0) ? index + distance - 1 : 0)];
+                                    if (index < 0) index = ~index;
+                                    return all_date_list[Math.Min((index + distance - 1 > 0) ? index + distance - 1 : 0, all_date_list.Count - 1)];
                                 }
                             }
                         }
@@ -2735,7 +2736,7 @@ namespace Weldalio.Widgets
                     text_zhicheng.VerticalAlignment = System.Windows.VerticalAlignment.Center;
                     text_zhicheng.SetBackgroundKey(BrushKeys.F4);
                     Border text_zhicheng_border = new Border() { Child = text_zhicheng, Width = 158, Height = 40 };
-                    text_yali_border.SetBackgroundKey(BrushKeys.F4);
+                    text_zhicheng_border.SetBackgroundKey(BrushKeys.F4);
                     text_zhicheng_border.Margin = new Thickness(0, 2, 0, 2);
                     panel_button.Children.Add(text_zhicheng_border);
                     text_yali_border.MouseLeftButtonDown += (object sender, MouseButtonEventArgs e) =>
