@@ -107,6 +107,7 @@ namespace Weldalio.Widgets
                 }
                 BitmapImage bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();
+                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
                 bitmapImage.StreamSource = manifestResourceStream;
                 bitmapImage.EndInit();
                 manifestResourceStream.Dispose();
@@ -374,6 +375,7 @@ namespace Weldalio.Widgets
                 }
                 BitmapImage bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();
+                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
                 bitmapImage.StreamSource = manifestResourceStream;
                 bitmapImage.EndInit();
                 manifestResourceStream.Dispose();
