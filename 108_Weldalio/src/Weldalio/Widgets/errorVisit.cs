@@ -50,6 +50,11 @@ namespace Weldalio.Widgets
         public void del_field_column(Field field)
         {
             _fields.Remove(field);
+            var key = field.GetBindingKey();
+            if (Columns.Contains(key) && !_fields.Any(f => f.GetBindingKey() == key))
+            {
+                Columns.Remove(key);
+            }
         }
 
         public ICollection<Field> Fields
