@@ -64,6 +64,7 @@ namespace Weldalio.Widgets
             {
                 // Closes the previous popup before the field is replaced, so an older popup never
                 // stays open with no reference left to close it.
+                line_tip_timer.Stop();
                 pop.IsOpen = false;
                 listbox = new ListBox() { MaxHeight = 150 };
                 foreach (var t in list_show_text)
