@@ -37,9 +37,10 @@ namespace Weldalio.Widgets
         public override void plot(visual_data data)
         {
             grid_data grid_plot_data = data as grid_data;
+            DrawingContext gridline_context = null;
             try
             {
-                var gridline_context = this.RenderOpen();
+                gridline_context = this.RenderOpen();
 
                 double x_dis = this.parent_canvas.plot_width / (grid_plot_data.grid_line_count + 1);
                 double y_dis = this.parent_canvas.plot_height / (grid_plot_data.grid_line_count + 1);
@@ -57,11 +58,15 @@ namespace Weldalio.Widgets
                         new Point(this.parent_canvas.plot_right, y_pos));
                     gridline_context.DrawLine(this.dashed_pen, new Point(x_pos, 0), new Point(x_pos, this.parent_canvas.plot_bottom));
                 }
-                gridline_context.Close();
             }
             catch (Exception)
             {
 
+            }
+            finally
+            {
+                if (gridline_context != null)
+                    gridline_context.Close();
             }
         }
     }
