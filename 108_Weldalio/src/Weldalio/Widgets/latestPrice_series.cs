@@ -118,7 +118,10 @@ namespace Weldalio.Widgets
                 return;
             }
             if (series_data == null || series_data.is_empty)
+            {
+                RenderOpen().Close();
                 return;
+            }
             
             var dc = RenderOpen();
             // In tick layout the right edge moves further right by xTickRightOffsete.
