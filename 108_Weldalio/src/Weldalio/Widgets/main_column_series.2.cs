@@ -56,6 +56,10 @@ namespace Weldalio.Widgets
         public override int move_mouse_offset(int offset, bool is_mouse_over, DateTime date_time)
         {
             // The crosshair follows r1 of the canvas's main series, not the data passed to plot.
+            if (!(parent_canvas.main_series.series_data is main_column_series_data))
+            {
+                return 0;
+            }
             var points = (parent_canvas.main_series.series_data as main_column_series_data).points;
             var main_series = parent_canvas.main_series;
 
@@ -254,6 +258,10 @@ namespace Weldalio.Widgets
             foreach (main_column_point point in points)
             {
                 date_to_value_points.Add(new date_to_value_point(point.date_time, point.r2_value));
+            }
+            if (date_to_value_points.Count == 0)
+            {
+                return new Point(0, 0);
             }
             // Searches by dates only; the r2 values stored here are not used, and the returned
             // point and value come from r1.
