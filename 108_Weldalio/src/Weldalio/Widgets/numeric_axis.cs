@@ -524,7 +524,7 @@ namespace Weldalio.Widgets
             else if (format_string.StartsWith("F"))
             {
                 double _scale = scale / unit_scale;
-                if (_scale >= 100000)
+                if (System.Math.Abs(_scale) >= 100000)
                 {
                     return _scale.ToString("F0");
                 }
