@@ -232,6 +232,7 @@ namespace Weldalio.Widgets
             // with all values together.
             StopDataFeed();
 
+            var request_security = _security;
             var tasks = new List<Task<Dictionary<string, string>>>
             {
                 RequestInfo(),
@@ -239,6 +240,10 @@ namespace Weldalio.Widgets
             };
 
             var arrays = await Task.WhenAll(tasks);
+            if (request_security != _security)
+            {
+                return;
+            }
             var dic = new Dictionary<string, string>();
             foreach (var array in arrays)
             {
