@@ -56,7 +56,7 @@ namespace Weldalio.Widgets
             // parsing an empty string.
             if (the_data.m_value == "" && the_data.m_brush == null && the_data.m_max_transaction == 0)
             {
-                return 0;
+                return 0.0;
             }
 
             // Width is value / max scaled to the panel; e.g. panel 200, value 30, max 120 gives
