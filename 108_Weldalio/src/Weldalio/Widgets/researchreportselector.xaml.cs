@@ -48,6 +48,7 @@ namespace Weldalio.Widgets
         private List<QuoteField> request_fileds = new List<QuoteField>() { QuoteFields.date_time, 
             QuoteFields.trade_time, QuoteFields.latest, QuoteFields.volclass, QuoteFields.transaction_volume, QuoteFields.latest_transaction_volume };
         private List<Security> unRequsetList = new List<Security>();
+        private readonly object unRequsetLock = new object();
         private List<QuoteField> request_name = new List<QuoteField>() { QuoteFields.security_name };
 
         private void Button_Click(object sender, RoutedEventArgs e)
@@ -111,6 +112,8 @@ namespace Weldalio.Widgets
             {
                 foreach (var c in list_data)
                 {
+                  try
+                  {
                     // Only the first item is checked for a "head" property. If it has one,
                     // continue skips it as a header instead of a report.
                     if (c.Equals(list_data[0]))
@@ -198,7 +201,7 @@ namespace Weldalio.Widgets
 
                         // The url must contain at least two "/digits" segments. The first is
                         // replaced by the publish date as yyyyMMdd and the second by news_id.
-                        // Fewer segments throw, and the outer catch ends this security.
+                        // Fewer segments throw, and the catch skips this report.
                         dic.Add(rlist[0], date1);
                         dic.Add(rlist[1], news_id);
                         string strOpt = string.Empty;
@@ -267,6 +270,10 @@ namespace Weldalio.Widgets
                             }
                         }
                     }
+                  }
+                  catch (Exception)
+                  {
+                  }
                 }
 
             }
@@ -331,7 +338,9 @@ namespace Weldalio.Widgets
             count = 0;
             // Securities that fail again during this retry are appended to the same list. count
             // starts at 0 here.
-            foreach (var sec in unRequsetList)
+            List<Security> retryList;
+            lock (unRequsetLock) retryList = unRequsetList.ToList();
+            foreach (var sec in retryList)
             {
                 await StartDiffAsync(sec);
                 Thread.Sleep(100);
@@ -359,7 +368,7 @@ namespace Weldalio.Widgets
             if (protocol == null || protocol.data==null || protocol.data.Count == 0)
             {
 
-                unRequsetList.Add(sec);
+                lock (unRequsetLock) unRequsetList.Add(sec);
                 Dispatcher.Invoke(new Action(() =>
                 {
                     this.tbState.Text = sec.Code.ToString() + ", 未返回";
@@ -403,7 +412,7 @@ namespace Weldalio.Widgets
                     DateTime time = Sdk.Misc.converter.to_datetime((long)transactionTime);
 
 
-                    // The first trade seen for an ID records its time and starts that time's
+                    // The first trade seen for an ID records its time and adds to that time's
                     // amount. Later trades with the same ID add to the amount stored under their
                     // own trade time.
                     if (DicIdToMachineTime.TryGetValue(QZXCJL, out DateTime time2))
@@ -417,7 +426,8 @@ namespace Weldalio.Widgets
                     else
                     {
                         DicIdToMachineTime[QZXCJL] = time;
-                        DicTimeToAmount[time] = (int)(lots * price);
+                        DicTimeToAmount.TryGetValue(time, out double prev);
+                        DicTimeToAmount[time] = prev + (int)(lots * price);
                     }
 
                     if (DicIdToMachineTime1.TryGetValue(QZXCCBHL, out DateTime time3))
@@ -430,7 +440,8 @@ namespace Weldalio.Widgets
                     else
                     {
                         DicIdToMachineTime1[QZXCCBHL] = time;
-                        DicTimeToAmount1[time] = (int)(lots * price);
+                        DicTimeToAmount1.TryGetValue(time, out double prev);
+                        DicTimeToAmount1[time] = prev + (int)(lots * price);
                     }
 
                 }
@@ -489,6 +500,7 @@ namespace Weldalio.Widgets
             // Names are fetched only when at least one listed security is missing from the cache.
             // A full cache skips the request.
             var bNameCacheEmpty = false;
+            lock (DicName)
             foreach (var security in reply_data.securities)
             {
                 if (!this.DicName.ContainsKey(security))
@@ -507,7 +519,7 @@ namespace Weldalio.Widgets
                     var sec = sd.Key;
                     var name = sd.Value[QuoteFields.security_name].ToString();
 
-                    this.DicName[sec] = name;
+                    lock (DicName) this.DicName[sec] = name;
                 }
             }
 
@@ -639,7 +651,8 @@ namespace Weldalio.Widgets
                     }
 
                     //新老合并
-                    this.DicName.TryGetValue(security, out string rstr);
+                    string rstr;
+                    lock (DicName) this.DicName.TryGetValue(security, out rstr);
 
                     int pp=0;  //比较 条目总数
                     int bb = 0;   //变化个数
@@ -658,7 +671,7 @@ namespace Weldalio.Widgets
                             // the smallest carried-over value.
                             if (maxtmp > totaltmp)
                             {
-                                outputstring = DateTime.Now.ToString("HH:ss") + "   " + rstr + "   " + security.Code.ToString();
+                                outputstring = DateTime.Now.ToString("HH:mm") + "   " + rstr + "   " + security.Code.ToString();
                             }
 
 
@@ -676,7 +689,7 @@ namespace Weldalio.Widgets
 
                             if (maxtmp > totaltmp)
                             {
-                                outputstring = DateTime.Now.ToString("HH:ss") + "   " + rstr + "   " + security.Code.ToString();
+                                outputstring = DateTime.Now.ToString("HH:mm") + "   " + rstr + "   " + security.Code.ToString();
                             }
 
                         }
@@ -688,7 +701,7 @@ namespace Weldalio.Widgets
                     // data is not saved.
                     if (bb / pp > 0)
                     {
-                        string outputstring1 = DateTime.Now.ToString("HH:ss") + "   " + rstr + "   " + security.Code.ToString();
+                        string outputstring1 = DateTime.Now.ToString("HH:mm") + "   " + rstr + "   " + security.Code.ToString();
                         Dispatcher.Invoke(new Action(() =>
                         {
 
@@ -825,6 +838,7 @@ namespace Weldalio.Widgets
             var reply_data = new SortedCollectionReplyData(protocol1, sortArgs);
 
             var bNameCacheEmpty = false;
+            lock (DicName)
             foreach (var security in reply_data.securities)
             {
                 if (!this.DicName.ContainsKey(security))
@@ -843,7 +857,7 @@ namespace Weldalio.Widgets
                     var sec = sd.Key;
                     var name = sd.Value[QuoteFields.security_name].ToString();
 
-                    this.DicName[sec] = name;
+                    lock (DicName) this.DicName[sec] = name;
                 }
             }
 
@@ -901,7 +915,7 @@ namespace Weldalio.Widgets
             {
 
                 // The K-line paths add failures to the same list, but nothing here retries them.
-                unRequsetList.Add(sec);
+                lock (unRequsetLock) unRequsetList.Add(sec);
                 Dispatcher.Invoke(new Action(() =>
                 {
                     tbState.Text = sec.Code.ToString() + ", 未返回";
@@ -957,7 +971,7 @@ namespace Weldalio.Widgets
             if (reply == null || reply.data == null || reply.data.Count == 0)
             {
 
-                unRequsetList.Add(sec);
+                lock (unRequsetLock) unRequsetList.Add(sec);
                 Dispatcher.Invoke(new Action(() =>
                 {
                     tbState.Text = sec.Code.ToString() + ", 未返回";
@@ -1008,8 +1022,9 @@ namespace Weldalio.Widgets
                             Dispatcher.Invoke(new Action(() =>
                             {
 
-                                DicName.TryGetValue(sec, out string rstr);
-                                var input = time.ToString("HH:ss") + "   " + rstr + "   " + sec.Code.ToString();
+                                string rstr;
+                                lock (DicName) DicName.TryGetValue(sec, out rstr);
+                                var input = time.ToString("HH:mm") + "   " + rstr + "   " + sec.Code.ToString();
 
                                 ComboBoxItem cb = new ComboBoxItem() { Content = input };
 
