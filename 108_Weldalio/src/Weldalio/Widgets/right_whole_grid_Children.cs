@@ -296,12 +296,13 @@ namespace Weldalio.Widgets
                 }
             }
 
-            // Setting this to false raises Unchecked, which runs the unchecked branch of
-            // SetUpIndex_Checked and sends its own "tickoff", so one click on "All" records two
-            // actions.
+            // Setting this to false raises Unchecked when the box was not already unchecked, which
+            // runs the unchecked branch of SetUpIndex_Checked and sends its own "tickoff".
+            bool raisesUnchecked = setUpIndex.IsChecked != false;
             setUpIndex.IsChecked = false;
 
-            WeldalioBratenor.Current.SendActionRightNow(25073, PageNames.QuotationPage, 0, 0, 0, "indexstore", "all", "tickoff");
+            if (!raisesUnchecked)
+                WeldalioBratenor.Current.SendActionRightNow(25073, PageNames.QuotationPage, 0, 0, 0, "indexstore", "all", "tickoff");
 
         }
         #endregion
