@@ -174,7 +174,7 @@ namespace Weldalio.Widgets
             (this.favourite_grid as ILocalSecuritiesSettable).local_securities = new_securities;
             this.securities = new_securities;
             // A null list is shown as 0 stocks.
-            string title_v = $"共选出{this.securities?.Count ?? 0}只股票。回测结果：近三个月，持股3天最大上涨概率--,平均涨幅--";
+            string title_v = $"共选出{this.securities?.Count ?? 0}只股票。回测结果：近十二个月，持股3天最大上涨概率--,平均涨幅--";
             this.grid_label.Content = Languages.GetCurrentLanguageText(title_v);
             // 这里须请求回测数据
             if (!string.IsNullOrEmpty(msg) && this.securities != null && this.securities.Count > 0)
@@ -183,9 +183,9 @@ namespace Weldalio.Widgets
                 this.selection_param = msg;
                 DateTime endTime = DateTime.Now;
                 DateTime startTime = endTime.AddMonths(-12);
-                // msg is concatenated unescaped. daysForSaleStrategy=3 asks for the 3-day holding
+                // msg is escaped before concatenation. daysForSaleStrategy=3 asks for the 3-day holding
                 // figures that the label describes.
-                string url = "http://www.Iwencai.com/backtest/statisticyieldbacktestapi?query=" + msg + "&daysForSaleStrategy=3&startDate=" + startTime.ToString("yyyyMMdd")+"&endDate="+endTime.ToString("yyyyMMdd");
+                string url = "http://www.Iwencai.com/backtest/statisticyieldbacktestapi?query=" + Uri.EscapeDataString(msg) + "&daysForSaleStrategy=3&startDate=" + startTime.ToString("yyyyMMdd")+"&endDate="+endTime.ToString("yyyyMMdd");
                 string result = await Globals.HttpGetStringAsync(url);
                 try 
                 {
@@ -224,7 +224,7 @@ namespace Weldalio.Widgets
                             }
                             // Both values are fractions formatted with "P", e.g. winRate 0.62 and
                             // averageIncome 0.015 display as 62.00% and 1.50%.
-                            string newtitle = $"共选出{this.securities.Count}只股票。回测结果：近三个月，持股3天最大上涨概率{spow.ToString("P")},平均涨幅{spwl.ToString("p")}";
+                            string newtitle = $"共选出{this.securities.Count}只股票。回测结果：近十二个月，持股3天最大上涨概率{spow.ToString("P")},平均涨幅{spwl.ToString("p")}";
                             this.grid_label.Content = Languages.GetCurrentLanguageText(newtitle);
                             break;
                         }
