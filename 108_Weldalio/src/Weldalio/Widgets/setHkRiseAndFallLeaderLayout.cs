@@ -191,6 +191,7 @@ namespace Weldalio.Widgets
             {
                 // The security is captured per card, so listeners receive the industry of the card
                 // that was checked.
+                checkIndex = dataList.IndexOf(item);
                 ThirdIndustryChanged?.Invoke(item.security);
             };
             rect.Content = SetSingleRectContent(item);
@@ -224,12 +225,12 @@ namespace Weldalio.Widgets
                 Label leftLab = new Label() { BorderThickness = new Thickness(1), Content = "细分行业" };
                 center.AddChild(leftLab, Dock.Left);
                 // A total of zero or less, including a missing total, is shown as "--".
-                TextBlock rightLab = new TextBlock() { Text = $"成分股{(item.Allcount <= 0 ? "--" : item.Allcount)}只" }.SetForegroundKey(BrushKeys.C2);
+                TextBlock rightLab = new TextBlock() { Text = $"成分股{(item.Allcount <= 0 ? "--" : item.Allcount.ToString())}只" }.SetForegroundKey(BrushKeys.C2);
                 center.AddChild(rightLab, Dock.Right);
             }
             else
             {
-                TextBlock rightLab = new TextBlock() { Text = $"共有成分股{(item.Allcount <= 0 ? "--" : item.Allcount)}只" }.SetForegroundKey(BrushKeys.C2);
+                TextBlock rightLab = new TextBlock() { Text = $"共有成分股{(item.Allcount <= 0 ? "--" : item.Allcount.ToString())}只" }.SetForegroundKey(BrushKeys.C2);
                 center.AddChild(rightLab, Dock.Left);
             }
             return center;
