@@ -51,6 +51,7 @@ namespace Weldalio.Widgets
         private int block_id = -1;
 
         bool hasRequested = false;
+        private readonly System.Threading.SemaphoreSlim fetch_lock = new System.Threading.SemaphoreSlim(1, 1);
 
         List<industryOrConceptInfo> res_list = new List<industryOrConceptInfo>();
         public int Cur_Should_Show_Small_Count { get; set; }
@@ -70,6 +71,7 @@ namespace Weldalio.Widgets
 
         async Task handleResponse()
         {
+            await fetch_lock.WaitAsync();
             try
             {
                 if (sub_timer != null)
@@ -92,6 +94,7 @@ namespace Weldalio.Widgets
                 {
                     sub_timer.Start();
                 }
+                fetch_lock.Release();
             }
         }
         void handleResponseHelper(List<industryOrConceptInfo> resp_list)
@@ -370,11 +373,11 @@ namespace Weldalio.Widgets
         async Task<List<industryOrConceptInfo>> do_request(int block_id)
         {
             List<industryOrConceptInfo> industry = new List<industryOrConceptInfo>();
+            // rankSahre is rebuilt on every fetch, so name lookups reflect only the latest
+            // reply.
+            var rank_map = new Dictionary<string, Security>();
             try
             {
-                // rankSahre is rebuilt on every fetch, so name lookups reflect only the latest
-                // reply.
-                rankSahre.Clear();
                 var resp = await NewProtocol.DataCenter.RequestSortedCollectionV2(block_id,new SortArgs(0,Cur_Should_Show_Whole_Count,SortOrder.desc,QuoteFields.rise_percentage));
                 var res = new Weldalio.Core.RealtimeReplyData(resp).data;
                 if (res.Count <= 0)
@@ -443,7 +446,7 @@ namespace Weldalio.Widgets
                                 {
                                     // Keyed by name, so two members with the same name keep only
                                     // the later one.
-                                    rankSahre[Convert.ToString(xs[key][QuoteFields.security_name])]=key;
+                                    rank_map[Convert.ToString(xs[key][QuoteFields.security_name])]=key;
                                     object dic_val = Double.NaN;
                                     if (xs[key].TryGetValue(QuoteFields.rise_percentage, out dic_val))
                                     {
@@ -496,6 +499,10 @@ namespace Weldalio.Widgets
             catch (Exception)
             {
                 return industry;
+            }
+            finally
+            {
+                rankSahre = rank_map;
             }
         }
         public override void StartDataFeed()
