@@ -238,9 +238,9 @@ namespace Weldalio.Widgets
             }
             if (data.y_range.min < 0 && data.y_range.max > 0)
             {
-                // Only this case ignores plot_top, measuring the fraction max / (max - min) from
-                // the canvas top.
-                top_percent = (parent_canvas.plot_height) * (data.y_range.max / (data.y_range.max - data.y_range.min));
+                // This case measures the fraction max / (max - min) of plot_height down from
+                // plot_top.
+                top_percent = parent_canvas.plot_top + (parent_canvas.plot_height) * (data.y_range.max / (data.y_range.max - data.y_range.min));
             }
             return new Point(left_percent, top_percent);
         }
