@@ -98,7 +98,7 @@ namespace Weldalio.Widgets
 
         }
         /// <summary>
-        /// tip2's text is set here but the label stays collapsed. Only tip3 is made visible, and it
+        /// tip2's text is set here and the label is made visible. tip3 stays collapsed, and it
         /// has no content set in this class.
         /// </summary>
         public void show_indicator_result()
@@ -107,8 +107,8 @@ namespace Weldalio.Widgets
             this.image.Source = no_result;
             this.tip.Content = "暂无相关选股结果，请重新输入条件。";
             tip2.Content = "你可以试着删除几个已选指标，或者替换已选指标。";
-            tip2.Visibility = Visibility.Collapsed;
-            tip3.Visibility = Visibility.Visible;
+            tip2.Visibility = Visibility.Visible;
+            tip3.Visibility = Visibility.Collapsed;
         }
         public void show_deley_result()
         {
