@@ -135,6 +135,7 @@ namespace Weldalio.Widgets
                 }
 
                 bitmapImage.BeginInit();
+                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
                 bitmapImage.StreamSource = manifestResourceStream;
                 bitmapImage.EndInit();
                 manifestResourceStream.Dispose();
