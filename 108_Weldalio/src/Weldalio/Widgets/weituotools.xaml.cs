@@ -41,6 +41,7 @@ namespace Weldalio.Widgets
         List<string> alread = new List<string>();
         List<DateTime> list_already_time = new List<DateTime>();
         int already_count;
+        bool time_out_hooked;
         public WeiTuoTools()
         {
             InitializeComponent();
@@ -77,11 +78,12 @@ namespace Weldalio.Widgets
                             string s = (MyStreamReader.ReadToEnd());
                             if (string.IsNullOrEmpty(s)) return;
                             // Each CRLF-separated line must hold at least two characters: a
-                            // two-letter market prefix followed by the code. A shorter line makes
-                            // Substring throw. A trailing line break leaves an empty last entry.
+                            // two-letter market prefix followed by the code. A shorter line is
+                            // skipped. A trailing line break leaves an empty last entry.
                             s = s.Replace("\r\n", "@");
                             foreach (string a in s.Split('@'))
                             {
+                                if (a.Length < 2) continue;
                                 string market = a.Substring(0, 2);
                                 string code = a.Substring(2);
                                 // Any prefix other than the Shanghai one is filed under USZD.
@@ -183,14 +185,18 @@ namespace Weldalio.Widgets
             m_timer_time_out.Interval = 60 * 1;
             m_timer_time_out.Stop();
             m_timer_time_out.Start();
-            m_timer_time_out.Elapsed += delegate
+            if (!time_out_hooked)
             {
-                m_timer_time_out.Stop();
-                this.Dispatcher.Invoke(new Action(() =>
+                time_out_hooked = true;
+                m_timer_time_out.Elapsed += delegate
                 {
-                    this.request_all_code_nextAsync1(req_count);
-                }));
-            };
+                    m_timer_time_out.Stop();
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        this.request_all_code_nextAsync1(req_count);
+                    }));
+                };
+            }
         }
 
         public async Task request_all_code_nextAsync1(int req_count)
@@ -217,7 +223,18 @@ namespace Weldalio.Widgets
                                     {
                                         if (!alread.Contains(it + d.Key.ToString("HH:mm:ss")))
                                         {
-                                            lb.Items.Add(new ListBoxItem { Content = d.Key.ToString("HH:mm:ss") + "\t" + it.Code });
+                                            ListBoxItem n = new ListBoxItem { Content = d.Key.ToString("HH:mm:ss") + "\t" + it.Code };
+                                            n.MouseDoubleClick += delegate (object sender, MouseButtonEventArgs e)
+                                            {
+                                                KeyboardElfResultCastArgs item = new KeyboardElfResultCastArgs
+                                                {
+                                                    new_security = it,
+                                                    from_type = where_from_type.auto_chect_turnover_rate_for_security
+                                                };
+                                                ModuleHost.Product.MainWidget.GotoPage(PageNames.QuotationPage, null);
+                                                ConsoleCommands.keyboard_elf_result_cast.command.Execute(item, Application.Current.MainWindow);
+                                            };
+                                            lb.Items.Add(n);
                                             alread.Add(it + d.Key.ToString("HH:mm:ss"));
                                             continue;
                                         }
@@ -313,6 +330,7 @@ namespace Weldalio.Widgets
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
+            cur_index = 0;
             req_firstAsync(100);
         }
 
@@ -343,6 +361,7 @@ namespace Weldalio.Widgets
                             s = s.Replace("\r\n", "@");
                             foreach (string a in s.Split('@'))
                             {
+                                if (a.Length < 2) continue;
                                 string market = a.Substring(0, 2);
                                 string code = a.Substring(2);
                                 if (market == MainMarkets.Shanghai)
@@ -389,10 +408,11 @@ namespace Weldalio.Widgets
         {
             try
             {
-                // Buy and sell levels and the minute totals are shared by all scanned securities,
-                // and the lock guards them.
+                // Buy and sell levels are shared by all scanned securities, the minute totals
+                // start afresh for each reply, and the lock guards them.
                 lock (_sync)
                 {
+                    dic_time_to_money.Clear();
                     foreach (Dictionary<Field, FieldValue> fieldValues in data)
                     {
                         int volclass = fieldValues[QuoteFields.volclass].ValueAsInt32();
@@ -456,9 +476,10 @@ namespace Weldalio.Widgets
                         else
                         {
                             dic_time_to_money[newtime] = bid.Money;
+                            cur_money = bid.Money;
                         }
-                        // cur_money stays 0 when an order opens a new minute bucket, so only a
-                        // second or later order in that minute can pass 9,000,000.
+                        // cur_money is the minute's running total, including the order that
+                        // opens a new minute bucket.
                         if (cur_money > 9000000)
                         {
                             this.Dispatcher.Invoke(new Action(() =>
@@ -530,6 +551,7 @@ namespace Weldalio.Widgets
                             s = s.Replace("\r\n", "@");
                             foreach (string a in s.Split('@'))
                             {
+                                if (a.Length < 2) continue;
                                 string market = a.Substring(0, 2);
                                 string code = a.Substring(2);
                                 // Entries whose code is shorter than two characters are skipped
@@ -687,6 +709,7 @@ namespace Weldalio.Widgets
                             s = s.Replace("\r\n", "@");
                             foreach (string a in s.Split('@'))
                             {
+                                if (a.Length < 2) continue;
                                 string market = a.Substring(0, 2);
                                 string code = a.Substring(2);
                                 if (market == MainMarkets.Shanghai)
@@ -730,7 +753,7 @@ namespace Weldalio.Widgets
         private void on_replied_latest(CandleReplyDataV2 replied)
         {
             var data_ = replied;
-            // An empty reply returns before cur_index moves on, so the DMI scan stops at this
+            // An empty reply lists nothing, and cur_index still moves on to the next
             // security.
             if (data_.data != null && data_.data.Count > 0)
             {
@@ -789,10 +812,6 @@ namespace Weldalio.Widgets
                     }
                 }
 
-            }
-            else
-            {
-                return;
             }
 
             cur_index++;
