@@ -175,19 +175,25 @@ namespace Weldalio.Widgets
         /// </summary>
         public async Task RefreshRankText()
         {
-            var response = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(new List<Security>() { _security }, new List<QuoteField>() { QuoteFields.security_name });
+            var security = _security;
+            var response = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(new List<Security>() { security }, new List<QuoteField>() { QuoteFields.security_name });
             var result = new RealtimeReplyDataWithCache(response);
             if ((result.Data?.Values)?.FirstOrDefault() is { } securityDatas && securityDatas.TryGetValue(QuoteFields.security_name, out var securityName))
             {
                 string textTitle = Theme.Languages.GetCurrentLanguageText($"{securityName} 在“沪深京A股”的人气排名:");
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    TitleTextBlock.Text = textTitle;
+                    if (Equals(security, _security))
+                        TitleTextBlock.Text = textTitle;
                 }));
             }
-            var info = await RequestCurrentSecurity(_security);
+            var info = await RequestCurrentSecurity(security);
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
+                if (!Equals(security, _security))
+                {
+                    return;
+                }
                 if (info == null)
                 {
                     UpdateDynamicText(-1, -1, -1);
