@@ -144,7 +144,7 @@ namespace Module.PriceVolumeDistribution
 
         private void _timer_elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            request_lastest_price();
+            Dispatcher.BeginInvoke(new Action(request_lastest_price));
         }
 
         public void request_lastest_price()
@@ -159,10 +159,10 @@ namespace Module.PriceVolumeDistribution
             RealtimeRequestArgs realtime_args = new RealtimeRequestArgs(new List<Security> { _security }, new List<Field> { QuoteField.latest });
 
             _lastest_price_requestor = DataService.Current.Provider.SendRequest(realtime_args);
-            // The timer fires on a thread-pool thread, and this callback uses RequestReplied
-            // rather than DoneUI. The latest price is stored first, and the distribution request
+            // The timer tick is marshalled to the UI thread, and this callback uses DoneUI.
+            // The latest price is stored first, and the distribution request
             // is chained after it so the row highlight uses the fresh price.
-            _lastest_price_requestor.RequestReplied((_, data) =>
+            _lastest_price_requestor.DoneUI((_, data) =>
             {
                 var realtime_data = data as RealtimeReplyData;
 
@@ -579,6 +579,8 @@ namespace Module.PriceVolumeDistribution
                     row[BIDDING_RATIO] = ratio;
                 }
             }
+
+            _is_first_init = false;
 
             txt_title.Text = code_name + " " + _security.code.ToString() + " 价量分布";
         }
