@@ -194,8 +194,8 @@ namespace WelmeVan
                 _loadingMildTip = null;
             }
 
-            // A null icon key is passed, so this tip is created without an icon key.
-            _loadingMildTip = CreateMildTip(sender as Button, "用于表示加载中操作信息提示", null,
+            // The loading icon key is passed, so this tip shows the loading icon.
+            _loadingMildTip = CreateMildTip(sender as Button, "用于表示加载中操作信息提示", "DrawingGroup.LoadingTip",
                 new CornerRadius(2), new Thickness(0), (0, 0));
             _loadingMildTip.OpenTip();
         }
