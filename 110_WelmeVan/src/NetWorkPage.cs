@@ -573,9 +573,9 @@ namespace WelmeVan
             DataRowView rowView = PackageGrid.SelectedItem as DataRowView;
 
             int Index = -1;
-            // Empty filler rows hold "" in Index, which fails to parse and leaves 0, not -1, so
-            // they map to the first package.
-            int.TryParse(rowView["Index"].ToString(), out Index);
+            // Empty filler rows hold "" in Index, which fails to parse and is treated as -1, so
+            // they show nothing.
+            if (!int.TryParse(rowView["Index"].ToString(), out Index)) Index = -1;
             if (Index == -1 || Index == CurrentSelectedIndex)
             {
                 return;
@@ -634,12 +634,12 @@ namespace WelmeVan
                 row.BeginEdit();
                 if (isResponseV1)
                 {
-                    // The "hh" pattern is 12-hour, so morning and afternoon times look alike.
-                    row[vvvv] = FromGarvitiaTime(time).ToString("yyyy\\/MM\\/dd\\/hh:mm:ss");
+                    // The "HH" pattern is 24-hour, so morning and afternoon times stay distinct.
+                    row[vvvv] = FromGarvitiaTime(time).ToString("yyyy\\/MM\\/dd\\/HH:mm:ss");
                 }
                 else
                 {
-                    row[vvvv] = (WeldalioHelper.UnixTimeStampToDateTime(time).ToString("yyyy\\/MM\\/dd\\/hh:mm:ss"));
+                    row[vvvv] = (WeldalioHelper.UnixTimeStampToDateTime(time).ToString("yyyy\\/MM\\/dd\\/HH:mm:ss"));
                 }
                 row.EndEdit();
             }
@@ -1060,20 +1060,23 @@ namespace WelmeVan
 
                 bool GoToBottom = (int)L_Manger.value == (int)L_Manger.maximum;
                 L_Manger.maximum = IsFilterCombox ? FilterPackages.Count : Packages.Count;
-                if (GoToBottom)
+                this.Dispatcher.BeginInvoke((Action)(() =>
                 {
-                    if (FirstIndex == L_Manger.maximum)
+                    if (GoToBottom)
                     {
-                        FirstIndex = (int)L_Manger.maximum;
+                        if (FirstIndex == L_Manger.maximum)
+                        {
+                            FirstIndex = (int)L_Manger.maximum;
+                        }
+                        L_Manger.value = L_Manger.maximum;
                     }
-                    L_Manger.value = L_Manger.maximum;
-                }
-                else
-                {
-                    // When not following the end, reassigning the start clamps it and redraws the
-                    // page so the new reply status appears.
-                    FirstIndex = (int)L_Manger.maximum;
-                }
+                    else
+                    {
+                        // When not following the end, reassigning the start clamps it and redraws the
+                        // page so the new reply status appears.
+                        FirstIndex = (int)L_Manger.value;
+                    }
+                }));
             }
         }
 
@@ -1213,7 +1216,7 @@ namespace WelmeVan
             }
             DataRowView rowView = PackageGrid.SelectedItem as DataRowView;
             int Index = -1;
-            int.TryParse(rowView["Index"].ToString(), out Index);
+            if (!int.TryParse(rowView["Index"].ToString(), out Index)) Index = -1;
             if (Index == -1)
             {
                 return;
@@ -1232,10 +1235,10 @@ namespace WelmeVan
                     string requestFile = pack.Request.RequestString.Substring(0, Math.Min(pack.Request.RequestString.Length - 1, 20)) + ".rq";
                     string responseFile = pack.Request.RequestString.Substring(0, Math.Min(pack.Request.RequestString.Length - 1, 20)) + ".rs";
 
-                    // The files are always written as name1.rq and name1.rs, so each export
-                    // overwrites the last in the same folder.
-                    string requestFileName = System.IO.Path.Combine(dialog.SelectedPath, "name1.rq");
-                    string responseFileName = System.IO.Path.Combine(dialog.SelectedPath, "name1.rs");
+                    // The files are named after the start of the request string, less the
+                    // characters a file name cannot hold.
+                    string requestFileName = System.IO.Path.Combine(dialog.SelectedPath, string.Concat(requestFile.Split(System.IO.Path.GetInvalidFileNameChars())));
+                    string responseFileName = System.IO.Path.Combine(dialog.SelectedPath, string.Concat(responseFile.Split(System.IO.Path.GetInvalidFileNameChars())));
 
                     using (var requestFileStream = new FileStream(requestFileName, FileMode.Create))
                     {
@@ -1303,16 +1306,15 @@ namespace WelmeVan
                 }
                 else
                 {
-                    // requestFile is still empty here, so picking a .rs file loads only the reply.
-                    requestFile = requestFile.Replace(".rs", ".rq");
+                    // The paired request file is found by swapping the extension of the chosen reply.
+                    requestFile = openFileDialog.FileName.Replace(".rs", ".rq");
                     responseFile = openFileDialog.FileName;
                 }
 
                 var pack = new NetworkPackage();
                 DataRequestV2 requset = null;
-                if (!string.IsNullOrEmpty(requestFile))
+                if (!string.IsNullOrEmpty(requestFile) && File.Exists(requestFile))
                 {
-                    // FileMode.Open throws if the paired file is missing.
                     using (var requestFileStream = new FileStream(requestFile, FileMode.Open))
                     {
                         using (StreamReader reader = new StreamReader(requestFileStream, Encoding.Default))
@@ -1324,7 +1326,7 @@ namespace WelmeVan
                     }
                 }
 
-                if (!string.IsNullOrEmpty(responseFile))
+                if (!string.IsNullOrEmpty(responseFile) && File.Exists(responseFile))
                 {
                     var rawPack = new BinaryPack();
                     rawPack.ImportBytes(File.ReadAllBytes(responseFile));
