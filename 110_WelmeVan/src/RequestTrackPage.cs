@@ -230,6 +230,17 @@ namespace WelmeVan
             // Capture is switched off when the page loads. The StopCatch setter unsubscribes, so
             // no responses are recorded until the user presses the button that then reads "开启".
             Loaded += (sender, e) => { StopCatch = true; };
+            // Capture also ends when the window holding the page closes, so the page is not kept
+            // alive by the data center.
+            Loaded += (sender, e) =>
+            {
+                var window = Window.GetWindow(this);
+                if (window != null)
+                {
+                    window.Closed -= Window_Closed;
+                    window.Closed += Window_Closed;
+                }
+            };
             IsVisibleChanged += (sender, e) => { if ((bool)e.NewValue) LoadPackages(); };
         }
 
@@ -275,10 +286,7 @@ namespace WelmeVan
                 // The scroll bar is moved to the end after each rebuild, so the view jumps to the
                 // newest filtered packages.
                 L_Manger.maximum = FilterPackages.Count;
-                if (FirstIndex == L_Manger.maximum)
-                {
-                    FirstIndex = (int)L_Manger.maximum;
-                }
+                FirstIndex = (int)L_Manger.maximum;
                 L_Manger.value = L_Manger.maximum;
             }
         }
@@ -650,6 +658,11 @@ namespace WelmeVan
             DataCenter.Current.Responsed -= this.HandleResponsed;
         }
 
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            Stop();
+        }
+
         private bool IsFilterPackage(NetworkPackage pack)
         {
             // While the page is hidden, nothing passes the filter. Packages still collects every
@@ -908,10 +921,9 @@ namespace WelmeVan
                 }
                 else
                 {
-                    // When the view was not at the bottom, FirstIndex is set to the new maximum.
-                    // The setter clamps that to the last full page, so the rows are redrawn at the
-                    // bottom while the scroll bar value stays where it was.
-                    FirstIndex = (int)L_Manger.maximum;
+                    // When the view was not at the bottom, the rows are redrawn from the current
+                    // scroll bar value, so the displayed page stays where the user scrolled it.
+                    FirstIndex = (int)L_Manger.value;
                 }
             }
         }
