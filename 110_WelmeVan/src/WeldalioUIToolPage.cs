@@ -330,6 +330,10 @@ namespace WelmeVan
             {
                 item.ColorBlock.Text = "=>" + GetSpecilLinkBrushKey(item.BrushKey);
                 item.ColorBlock.ToolTip = item.ColorBlock.Text;
+                if (LinkBrushesDic.TryGetValue(item.BrushKey, out var linkbrushkey))
+                {
+                    item.LinkBrushKey = linkbrushkey ?? "";
+                }
             }
 
 
@@ -556,7 +560,7 @@ namespace WelmeVan
                     // an old theme.
                     if (brusharray != null && $"{this.OriginalBrush}" != $"{brusharray}")
                     {
-                        this.OriginalBrush = brush.Clone();
+                        this.OriginalBrush = brusharray.Clone();
                     }
                 }
             }
