@@ -121,7 +121,7 @@ namespace Module.SecurityGrid
                             continue;
                         }
 
-                        DataColumnIndexs[field] = index;
+                        DataColumnIndexs[field] = table.Columns.Count;
                         // head_list must hold at least as many entries as value, or this throws.
                         ColumnDefinitions[field] = GridReleatedWidget.head_list[index - 1];
 
@@ -362,7 +362,8 @@ namespace Module.SecurityGrid
                 var del_list = _ui_dispather_operations.Where((item) => item.Status != DispatcherOperationStatus.Completed).ToList();
                 _ui_dispather_operations.Clear();
                 _ui_dispather_operations = del_list;
-                _ui_dispather_operations.Add(operation);
+                if (operation != null)
+                    _ui_dispather_operations.Add(operation);
             }
         }
 
@@ -431,9 +432,10 @@ namespace Module.SecurityGrid
         {
             lock (_asyn)
             {
+                DataRow target_row = null;
                 try
                 {
-                    var target_row = table.Rows.Find(replied_security);
+                    target_row = table.Rows.Find(replied_security);
                     if (target_row == null)
                         target_row = table.Rows.Add(new object[] { replied_security });
 
@@ -519,6 +521,7 @@ namespace Module.SecurityGrid
                 }
                 catch (Exception)
                 {
+                    target_row?.CancelEdit();
                 }
             }
         }
