@@ -149,6 +149,7 @@ namespace Module.SecurityGrid
                         AssociatedObject.SelectedItem = find_row.DataContext;
                         _mouse_down = true;
                         isDragging = true;
+                        is_can_change = false;
                     }
                 }
             }
