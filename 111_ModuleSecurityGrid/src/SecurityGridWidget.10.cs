@@ -389,21 +389,29 @@ namespace Module.SecurityGrid
         }
         private void handle_block_name(Requestor req, ReplyData data2)
         {
+            List<Security> mm = null;
             try
             {
                 RealtimeRequestArgs req1 = req.request_args as RealtimeRequestArgs;
-                var mm = req1.user_data as List<Security>;
+                mm = req1.user_data as List<Security>;
                 // user_data is cleared so the request no longer holds the list.
                 req1.user_data = null;
                 var d = data2 as RealtimeReplyData;
-                // If the name is absent from the reply, the lookup throws, the catch swallows it,
-                // and no event is raised.
+                // If the name is absent from the reply, the lookup throws and the event is raised
+                // under the block's own name instead.
                 string block_name = d.data[_security][QuoteField.security_name].ValueAs<string>();
                 WeldalioRiseSecuritiesEvent(new Block(_block.id, block_name), mm, followcode);
-                req?.Cancel();
             }
             catch (Exception)
             {
+                if (mm != null)
+                {
+                    WeldalioRiseSecuritiesEvent(_block, mm, followcode);
+                }
+            }
+            finally
+            {
+                req?.Cancel();
             }
         }
 
