@@ -698,11 +698,11 @@ namespace Module.SecurityGrid
 						continue;
 					}
 					Field field_arg = field;
-					if (num2 <= dataRow.Table.Columns.Count)
+					if (num2 < dataRow.Table.Columns.Count)
 					{
 						CellData cellData = new CellData(FieldTextConverter.Convert(replied_security, field_arg, fields_data, relatedQuotationDefinition2.m_format), FieldColorKeyCoverter.Convert(replied_security, field_arg, fields_data, relatedQuotationDefinition2.m_color), ImageType.IMAGE_ID);
 						dataRow[num2] = cellData;
-						if (this._block.Equals(Blocks.ai_similiarty_type) && field_arg.id.Equals(QuoteField.AISimiliartyIsOverlap.id) && this.list_radio.Count > this.index)
+						if (this._block.Equals(Blocks.ai_similiarty_type) && field_arg.id.Equals(QuoteField.AISimiliartyIsOverlap.id) && this.list_radio.Count > num)
 						{
 							if (cellData.value == "True")
 							{
