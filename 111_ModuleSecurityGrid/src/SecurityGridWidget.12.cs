@@ -147,13 +147,20 @@ namespace Module.SecurityGrid
                         // only rows after them.
                         if (se.market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockA, Markets.ShenzhenStockB, Markets.ShanghaiRisk))
                         {
-                            var hk_se = china_hongkong_compare_data.instance.get_hk_security(se);
-                            Dictionary<Field, FieldValue> hk_dict;
-                            // A mainland security whose Hong Kong counterpart is missing from this
-                            // reply keeps its old cells, but it is still counted as a filled row.
-                            if (reply_data.TryGetValue(hk_se, out hk_dict))
+                            try
                             {
-                                update_single_security_data_related(se, kvp.Value, hk_se, hk_dict, exchanged_rate_value);
+                                var hk_se = china_hongkong_compare_data.instance.get_hk_security(se);
+                                Dictionary<Field, FieldValue> hk_dict;
+                                // A mainland security whose Hong Kong counterpart is missing from this
+                                // reply keeps its old cells, but it is still counted as a filled row.
+                                if (reply_data.TryGetValue(hk_se, out hk_dict))
+                                {
+                                    update_single_security_data_related(se, kvp.Value, hk_se, hk_dict, exchanged_rate_value);
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                System.Diagnostics.Debug.WriteLine(ex);
                             }
                             count++;
                         }
@@ -172,7 +179,10 @@ namespace Module.SecurityGrid
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Debug.WriteLine(ex);
+                }
             }
         }
 
