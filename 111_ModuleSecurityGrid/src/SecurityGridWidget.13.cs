@@ -211,7 +211,7 @@ namespace Module.SecurityGrid
         /// </summary>
         public weldalio_function weldalio_func
         {
-            get { return weldalio_func; }
+            get { return _weldalio_func; }
             set
             {
                 if (value == weldalio_function.hanyi_setting_select_mk)
@@ -337,7 +337,7 @@ namespace Module.SecurityGrid
                        e.Row.MouseEnter += (sender1, e1) => { e.Row.SetBackgroundKey("DataGridRow.MouseOver.Background"); };
                     };
                 }
-                weldalio_func = value;
+                _weldalio_func = value;
             }
         }
 
@@ -629,7 +629,7 @@ namespace Module.SecurityGrid
                     this.AiSimilartyCollapsedEvent(0);
                 }
 
-                (((select_req.request_args as Weldalio.Sdk.Quotes.BlockServerRequestReleatedBlockIdArgs).User_data) as ILocalSecuritiesSettable).local_securities = reqList_same;
+                (((select_req.request_args as Weldalio.Sdk.Quotes.BlockServerRequestReleatedBlockIdArgs).User_data) as ILocalSecuritiesSettable).local_securities = reqList_same.ToList();
             }
             if (reqList_same.Count == 0)
             {
