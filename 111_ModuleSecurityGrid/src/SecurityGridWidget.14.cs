@@ -21,6 +21,8 @@ namespace Module.SecurityGrid
 {
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable, ISecurityCastable, IBlockSettable, ISecuritySettable, ISpecialTemp, ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable, IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISecuritySearchConfig, ISetStockPoolDataSettable, IShanghaiFuturesGettabe
     {
+        private bool compare_data_subscribed;
+
         #region IBlockSettable Members
         public void set_list_head(Block id)
         {
@@ -140,9 +142,12 @@ namespace Module.SecurityGrid
             else if (id == Blocks.china_hongkong_compare)
             {
                 this.m_board_type = board_type.conmpare_data;
-                // This subscription is added on every call for this block and is never removed
-                // here.
-                china_hongkong_compare_data.instance.receive_data_changed += delegate { request_securites(); };
+                // This subscription is added once per widget and is never removed here.
+                if (!compare_data_subscribed)
+                {
+                    compare_data_subscribed = true;
+                    china_hongkong_compare_data.instance.receive_data_changed += delegate { request_securites(); };
+                }
             }
             else if (id == Blocks.my_recent)
             {
@@ -556,8 +561,9 @@ namespace Module.SecurityGrid
         {
             this.m_board_type = type;
             List<RelatedQuotationDefinition> items = list_head_scheme_manager.instance.get_items_defs(m_board_type);
-            // Unlike CreateCloumns there is no null check here, so a board type with no
-            // definitions throws.
+            // As in CreateCloumns, a board type with no definitions yet leaves the fields as they
+            // are.
+            if (items == null) return;
             head_list = items.ToArray();
             List<Field> fs = new List<Field>();
             foreach (RelatedQuotationDefinition d in head_list)
@@ -572,9 +578,10 @@ namespace Module.SecurityGrid
                     fs.Add(IwencaiField.from_ui_text(d.name, d.itext));
             }
             this.fields = fs;
-            // Each call adds a GridChanged handler again for these board types.
+            // Only one GridChanged handler is kept for these board types.
             if (m_board_type == board_type.storage_mechanism || m_board_type == board_type.jijin_jinzhi)
             {
+                list_head_scheme_manager.instance.GridChanged -= fb;
                 list_head_scheme_manager.instance.GridChanged += fb;
             }
             // Compare-data subscriptions are added only when a daily position-increase column is
@@ -584,27 +591,19 @@ namespace Module.SecurityGrid
             {
                 if(is_block_custom_sorting)
                 {
-                    Weldalio.Sdk.good_future_compare_data.instance.receive_data_changed += delegate(object sender, stocklist_changed_args e)
-                    {
-                        if (is_market_request) return;
-                        request_securites();
-                    };
+                    Weldalio.Sdk.good_future_compare_data.instance.receive_data_changed -= on_block_compare_data_changed;
+                    Weldalio.Sdk.good_future_compare_data.instance.receive_data_changed += on_block_compare_data_changed;
                 }
                 if (is_market_custom_sorting)
                 {
-                    Weldalio.Sdk.market_future_compare_data.instance.receive_data_changed += delegate(object sender, stocklist_changed_args e)
-                    {
-                        if (!is_market_request) return;
-                        request_securites();
-                    };
+                    Weldalio.Sdk.market_future_compare_data.instance.receive_data_changed -= on_market_compare_data_changed;
+                    Weldalio.Sdk.market_future_compare_data.instance.receive_data_changed += on_market_compare_data_changed;
                 }
 
                 if (m_board_type == board_type.finance_futures)
                 {
-                    Weldalio.Sdk.finance_future_compare_data.instance.receive_data_changed += delegate(object sender, stocklist_changed_args e)
-                    {
-                        request_securites();
-                    };
+                    Weldalio.Sdk.finance_future_compare_data.instance.receive_data_changed -= on_finance_compare_data_changed;
+                    Weldalio.Sdk.finance_future_compare_data.instance.receive_data_changed += on_finance_compare_data_changed;
                 }
             }
             if (m_board_type == board_type.golbal_stock_exchang||m_board_type==board_type.finance_futures||m_board_type==board_type.golbal_shangping
@@ -625,6 +624,23 @@ namespace Module.SecurityGrid
 
 
         #endregion
+
+        private void on_block_compare_data_changed(object sender, stocklist_changed_args e)
+        {
+            if (is_market_request) return;
+            request_securites();
+        }
+
+        private void on_market_compare_data_changed(object sender, stocklist_changed_args e)
+        {
+            if (!is_market_request) return;
+            request_securites();
+        }
+
+        private void on_finance_compare_data_changed(object sender, stocklist_changed_args e)
+        {
+            request_securites();
+        }
 
         #region IFunctionSettable Members
         /// <summary>
