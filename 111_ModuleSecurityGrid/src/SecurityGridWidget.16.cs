@@ -78,7 +78,7 @@ namespace Module.SecurityGrid
                 // When a local list is shown and the reply's count differs from it, the page opens
                 // on the local list rather than the sorted reply, and the requestor is left as it
                 // is.
-                this.handle_go_to_quotation_page(this.block, this._local_securities);
+                this.handle_go_to_quotation_page(block, this._local_securities);
 
                 return;
             }
