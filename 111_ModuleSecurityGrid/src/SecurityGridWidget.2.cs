@@ -190,9 +190,9 @@ namespace Module.SecurityGrid
                 // dragged.
                 if (_column_disply_index.TryGetValue(e.Column.DisplayIndex, out column))
                 {
-                    var field = (column.Header as DataGridColumnHeader).Tag as Field;
+                    var field = (column.Header as DataGridColumnHeader)?.Tag as Field;
                     //第一列排序不允许修改
-                    if (field.id == 0 && field.DisplayName.Equals("排序"))
+                    if (field != null && field.id == 0 && field.DisplayName.Equals("排序"))
                     {
                         RevertColumns();
                         return;
@@ -211,7 +211,7 @@ namespace Module.SecurityGrid
             this.IsVisibleChanged += on_is_visible_changed;
             // The keyboard search result takes the selected row only when it has not already
             // resolved a security itself (IsBad), and only while this grid is visible.
-            ConsoleCommands.get_security_args_command.command_binding.Executed += (sender, e) =>
+            ExecutedRoutedEventHandler security_args_handler = (sender, e) =>
              {
                  if (!this.IsVisible)
                      return;
@@ -236,6 +236,13 @@ namespace Module.SecurityGrid
                  }
                  #endregion
              };
+            ConsoleCommands.get_security_args_command.command_binding.Executed += security_args_handler;
+            this.Unloaded += (sender, e) => { ConsoleCommands.get_security_args_command.command_binding.Executed -= security_args_handler; };
+            this.Loaded += (sender, e) =>
+            {
+                ConsoleCommands.get_security_args_command.command_binding.Executed -= security_args_handler;
+                ConsoleCommands.get_security_args_command.command_binding.Executed += security_args_handler;
+            };
             // Frozen columns would stop the drag from crossing the frozen boundary, so freezing is
             // dropped for the whole drag; on_mouse_up runs after the drag completes.
             data_grid.ColumnHeaderDragDelta += (sender, e) => { data_grid.FrozenColumnCount = 0; };
