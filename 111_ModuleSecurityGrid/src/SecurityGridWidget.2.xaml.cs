@@ -159,7 +159,7 @@ namespace Module.SecurityGrid
 						// Slices the same way as the favourites branch. If CheckSort returns a
 						// shorter list than sss, the remaining count can drop, and the clamp keeps
 						// it at least 0.
-						done_realy_data(_local_securities.GetRange(this.visible_begin, Math.Max(0, Math.Min(_local_securities.Count - this.visible_begin, visible_row_count))));
+						done_realy_data(_local_securities.GetRange(Math.Min(this.visible_begin, _local_securities.Count), Math.Max(0, Math.Min(_local_securities.Count - this.visible_begin, visible_row_count))));
                         return;
                     }
 					var by = new SortedSecurityListRequestArgs(sss, prepare_args);
