@@ -485,7 +485,7 @@ namespace Module.SecurityGrid
             if (first_name == "")
             {
                 securityName = get_selected_security_name();
-                if (securityName == "")
+                if (securityName == "" && !is_futures_stock_link)
                 {
                     return;
                 }
