@@ -103,10 +103,13 @@ namespace Module.SecurityGrid
             }
             else
             {
-                Loaded += (sender1, e1) =>
+                RoutedEventHandler on_loaded = null;
+                on_loaded = (sender1, e1) =>
                 {
+                    Loaded -= on_loaded;
                     do_hotpage_init();
                 };
+                Loaded += on_loaded;
             }
         }
 
