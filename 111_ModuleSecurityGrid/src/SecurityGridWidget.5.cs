@@ -201,15 +201,15 @@ namespace Module.SecurityGrid
 
         /// <summary>
         /// Shows the stock-picking page in a new window, first hiding the window that holds a
-        /// browser or tip image from an earlier call. The window field is reused, so only the first
-        /// host found is ever hidden.
+        /// browser or tip image from an earlier call. The window field is refreshed whenever the
+        /// browser or tip image has moved to another host, so the latest host is hidden.
         /// </summary>
         private void popup_news_window(string url)
         {
 
             if (m_browser != null)
             {
-                if (window == null)
+                if (window == null || window.Content != m_browser)
                 {
                     window = m_browser.get_nearest_parent_with_type<WeldalioWindow>();
                 }
@@ -220,7 +220,7 @@ namespace Module.SecurityGrid
             }
             if (ie6_image != null)
             {
-                if (window == null)
+                if (window == null || window.Content != ie6_image)
                 {
                     window = ie6_image.get_nearest_parent_with_type<WeldalioWindow>();
                 }
@@ -246,6 +246,11 @@ namespace Module.SecurityGrid
                         ie6_image.Width = 329;
                         ie6_image.Source = bitmap;
                         ie6_image.Stretch = Stretch.None;
+                    }
+                    var old_host = ie6_image.Parent as ContentControl;
+                    if (old_host != null)
+                    {
+                        old_host.Content = null;
                     }
                     news_window.Content = ie6_image;
                 }
@@ -654,7 +659,7 @@ namespace Module.SecurityGrid
                         set_scrollbar_value(0);
                         is_first_requset = true;
                         WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Mouse, BratenorUserInput.Left, BratenorBurying.No, new string[]{
-                            header.Content.ToString(), null, new_order.ToString()
+                            (header.Content as TextBlock).Text, null, new_order.ToString()
                         });
                     };
                     column_header.PreviewMouseDoubleClick += ((sender, e) =>
@@ -662,7 +667,7 @@ namespace Module.SecurityGrid
                         var header = sender as DataGridColumnHeader;
                         list_head_scheme_manager.instance.CreateListHeadScheme(Header_menu, header);
                         WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Mouse, BratenorUserInput.Left, BratenorBurying.No, new string[]{
-                            header.Content.ToString(),"双击修改"
+                            (header.Content as TextBlock).Text,"双击修改"
                         });
                     });
 
