@@ -101,7 +101,7 @@ namespace Module.SecurityGrid
             }
             else if (_block == Blocks.china_hongkong_compare && sort_field.Equals(QuoteField.AH_PREMIUM))
             {
-                if (_local_securities == null)
+                if (_local_securities != null)
                 {
                     var count = _local_securities.Count;
                     return;
@@ -675,8 +675,8 @@ namespace Module.SecurityGrid
                             if(total_count - (visible_begin + 2 * count) <= step_count)
                             {
                                 var test_step_count = total_count - visible_begin - 2 * count;
-                                SetScrollIndexByValue(visible_begin + count);
                                 set_scrollbar_value(visible_begin + test_step_count);
+                                SetScrollIndexByValue(visible_begin + count);
                             }
                             else
                             {
@@ -721,7 +721,7 @@ namespace Module.SecurityGrid
                     if (_sort_field.Equals(QuoteField.zero) && SelfStockManager.instance.sort_type == SelfStockSortType.DEFAULT)
                     {
                         visable = true;
-                        restore_combo.Content = sort_setting;
+                        if (restore_combo != null) restore_combo.Content = sort_setting;
                     }
                     if (restore_combo != null)
                     {
