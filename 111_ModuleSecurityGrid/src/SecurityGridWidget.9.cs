@@ -179,6 +179,12 @@ namespace Module.SecurityGrid
                         GetRisePercentage(true);
 
                     }
+                    if ((_local_securities.Count - visible_begin) <= 0)
+                    {
+                        this.securities = new List<Security>();
+                        empty_security_grid();
+                        return;
+                    }
                     done_realy_data(_local_securities.GetRange(visible_begin, Math.Max(0, Math.Min(_local_securities.Count - visible_begin, row_size))));
 
                     return;
@@ -264,7 +270,7 @@ namespace Module.SecurityGrid
                     // come last in both ascending and descending order.
                     foreach (var item in NoEffectiveSecurity.Keys)
                     {
-                        if (_local_securities.Any(q => q.ToString() != item.ToString()))
+                        if (!_local_securities.Any(q => q.ToString() == item.ToString()))
                         {
                             _local_securities.Add(item);
                         }
@@ -282,6 +288,13 @@ namespace Module.SecurityGrid
                 // request is made.
                 if (grid_sort_args.sort_by.IsLocal()) //本地排序
                 {
+                    if ((securities.Count - visible_begin) <= 0)
+                    {
+                        this.set__scrollbar_maxvalue(securities.Count);
+                        this.securities = new List<Security>();
+                        empty_security_grid();
+                        return;
+                    }
                     this.done_realy_data(securities.GetRange(visible_begin, Math.Max(0, Math.Min(securities.Count - visible_begin, row_size))));
                     this.set__scrollbar_maxvalue(securities.Count);
                     return;
