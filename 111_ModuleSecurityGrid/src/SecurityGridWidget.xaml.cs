@@ -496,9 +496,8 @@ namespace Module.SecurityGrid
                {
                    var sel_securities = get_selected_securities();
                    List<SendToSecurityItem> sllist = new List<SendToSecurityItem>();
-                   // The condition is always true, so the news page is opened even when nothing is
-                   // selected.
-                   if (sel_securities.Count >=0)
+                   // The news page is opened only when at least one security is selected.
+                   if (sel_securities.Count >0)
                    {
                        foreach (var item in sel_securities)
                        {
@@ -571,6 +570,11 @@ namespace Module.SecurityGrid
             {
                 return;
             }
+
+            if (Helpers.ShowedWeldalioWindows.Any(q => (Security)q.Tag == get_selected_security()))
+            {
+                return;
+            }
             
 
 
@@ -582,13 +586,8 @@ namespace Module.SecurityGrid
             note_window.Width = 500;
             note_window.Height = 360;
             note_window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            // The note widget is created before the duplicate check, so it is thrown away when a
-            // window for this security is already open.
+            // The note widget is created only after the duplicate check has passed.
             Widget stickyNote = ModuleHost.GetViewableModule(InternalKeys.StickyNotes).CreateWidget();
-            if (Helpers.ShowedWeldalioWindows.Any(q => (Security)q.Tag == get_selected_security()))
-            {
-                return;
-            }
             
 
             stickyNote.Tag = get_selected_security();
@@ -620,7 +619,7 @@ namespace Module.SecurityGrid
                 {
 
 
-                if (((stickyNote.Content as WidgetLayout).Content as ICloseWindow).GetIsTip())
+                if (((stickyNote.Content as WidgetLayout)?.Content as ICloseWindow)?.GetIsTip() == true)
                 {
                     if (Helpers.TipIsClose("该日记暂未保存，是否保存？")==true)
                     {
