@@ -130,8 +130,13 @@ namespace Module.SecurityGrid {
             {
                 int int_index = (e.Source as TextBox).SelectionStart;
                 //将其输入转化为半角
-                (e.Source as TextBox).Text = SBC_DBC.ToDBC((e.Source as TextBox).Text);
-                (e.Source as TextBox).SelectionStart = int_index;
+                string dbc_text = SBC_DBC.ToDBC((e.Source as TextBox).Text);
+                if (dbc_text != (e.Source as TextBox).Text)
+                {
+                    (e.Source as TextBox).Text = dbc_text;
+                    (e.Source as TextBox).SelectionStart = int_index;
+                    return;
+                }
                 string text = (e.Source as TextBox).Text;
                 listBox.Items.Clear();
                 // An empty box shows the placeholder and the history. Any text hides the
@@ -564,8 +569,11 @@ namespace Module.SecurityGrid {
                 if (!string.IsNullOrEmpty(search_input_box.Text.ToString()))
                 {
                 }
-                search_input_box.Focus();
-                search_input_box.SelectionStart = search_input_box.Text.Length;
+                if (!search_input_box.IsFocused)
+                {
+                    search_input_box.Focus();
+                    search_input_box.SelectionStart = search_input_box.Text.Length;
+                }
             }
             else if (e.Key.IsArrow() && listBox.Items.Count >= 2)
             {
