@@ -28,12 +28,12 @@ namespace Infrastructure.Http.Extensions
                 .ReadAsStringAsync()
                 .ConfigureAwait(false);
 
-            if (content == null)
+            if (string.IsNullOrEmpty(content))
             {
                 throw new HttpReturnNullOrEmptyException("接口返回内容为空", null);
             }
 
-            // An empty string passes the null check above, so empty replies are not caught there.
+            // Null and empty replies are caught by the check above.
             return JsonConvert.DeserializeObject<TResponse>(content);
         }
     }
