@@ -95,9 +95,9 @@ namespace Infrastructure.Http
         /// <returns></returns>
         public Task<TResponse> PostJson<TQuery, TBody, TResponse>(TQuery query, TBody body, string url)
         {
-            // The body is serialised with Newtonsoft defaults, and StringContent is built without
-            // an explicit media type.
-            return Post<TQuery, TBody, TResponse>(query, body, url, req => new StringContent(JsonConvert.SerializeObject(req)));
+            // The body is serialised with Newtonsoft defaults, and StringContent is built as UTF-8
+            // with the application/json media type.
+            return Post<TQuery, TBody, TResponse>(query, body, url, req => new StringContent(JsonConvert.SerializeObject(req), System.Text.Encoding.UTF8, "application/json"));
         }
     }
 }
