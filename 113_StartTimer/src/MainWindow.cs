@@ -61,7 +61,7 @@ namespace StartTimer
         long last_mill = 0;
         public struct COPYDATASTRUCT_C
         {
-            public uint dwData; //unsigned long
+            public UIntPtr dwData; //ULONG_PTR
             public uint cbData; //DWORD
             public IntPtr lpData; //LPVOID
         }
@@ -124,7 +124,7 @@ namespace StartTimer
                         // lParam points to the sender's structure, read with the field order
                         // dwData, cbData, lpData.
                         COPYDATASTRUCT_C* pCD = (COPYDATASTRUCT_C*)(lParam.ToPointer());
-                        cd.dwData = pCD->dwData;
+                        cd.dwData = (uint)pCD->dwData.ToUInt64();
                         cd.cbData = pCD->cbData;
                         cd.pre_lpData = pCD->lpData;
                         if(cd.cbData < 0)
