@@ -99,8 +99,8 @@ namespace Flight.Company
             this.CounterList[1].ApiInfos = new List<ApiInfo> {
                 new ApiInfo{ ApiID = 1, ApiName = Category_Paraments.GaldaTia.sopt_63Name, TradeIP=Category_Paraments.GaldaTia.sopt_63_GaldaTiaMobileTradeIP, QuoteIP=Category_Paraments.GaldaTia.sopt_63_GaldaTiaMobileQuoteIP },
                 new ApiInfo{ ApiID = 2, ApiName = Category_Paraments.GaldaTia.sopt_65Name, TradeIP=Category_Paraments.GaldaTia.sopt_65_GaldaTiaMobileTradeIP, QuoteIP=Category_Paraments.GaldaTia.sopt_65_GaldaTiaMobileQuoteIP },
-                new ApiInfo{ ApiID = 3, ApiName = Category_Paraments.GaldaTia.ctp_py_StarLinkName, TradeIP=Category_Paraments.GaldaTia.sopt_6534_GaldaTiaMobileTradeIP, QuoteIP=Category_Paraments.GaldaTia.sopt_6534_GaldaTiaMobileQuoteIP },
-                new ApiInfo{ ApiID = 4, ApiName = Category_Paraments.GaldaTia.sopt_6534Name, TradeIP=Category_Paraments.GaldaTia.sopt_6515_yst_GaldaTiaMobileTradeIP, QuoteIP=Category_Paraments.GaldaTia.sopt_6515_yst_GaldaTiaMobileQuoteIP }
+                new ApiInfo{ ApiID = 3, ApiName = Category_Paraments.GaldaTia.sopt_6534Name, TradeIP=Category_Paraments.GaldaTia.sopt_6534_GaldaTiaMobileTradeIP, QuoteIP=Category_Paraments.GaldaTia.sopt_6534_GaldaTiaMobileQuoteIP },
+                new ApiInfo{ ApiID = 4, ApiName = Category_Paraments.GaldaTia.sopt_6515_ystName, TradeIP=Category_Paraments.GaldaTia.sopt_6515_yst_GaldaTiaMobileTradeIP, QuoteIP=Category_Paraments.GaldaTia.sopt_6515_yst_GaldaTiaMobileQuoteIP }
             };
             // The AppleDashi counter uses its own name and address constants, such as
             // ctp_py_StarLink_AppleDashiName, rather than the PC ones.
