@@ -305,7 +305,7 @@ namespace Flight.Company
 
             this.CounterList[0].ApiInfos.Add(new ApiInfo()
             {
-                ApiID = 11,
+                ApiID = 16,
                 ApiName = LoginStr.Instance.API_SH(),
                 TradeIP = LoginStr.Instance.Counter_1_API_DAZHI_FG_IP_Trade(),
                 QuoteIP = LoginStr.Instance.Counter_1_API_DAZHI_FG_IP_MarketData()
