@@ -69,7 +69,7 @@ namespace Flight.Company
             // of the instance. That entry reuses the shared quote address.
             if (Util.InnerUser.IsInner())
             {
-                CounterList[0].ApiInfos.Add(new ApiInfo() { ApiID = 1, ApiName = LangResource.MoNiQh, TradeIP = LangResource.MonIQhTradeAddress, QuoteIP = LangResource.MoniTsQuoteAddress });
+                CounterList[0].ApiInfos.Add(new ApiInfo() { ApiID = 2, ApiName = LangResource.MoNiQh, TradeIP = LangResource.MonIQhTradeAddress, QuoteIP = LangResource.MoniTsQuoteAddress });
             }
         }
     }
