@@ -126,9 +126,9 @@ namespace Flight.Company
             CounterList[1].ApiInfos = new List<ApiInfo>();
 
             //CTP交易服务器
-            CounterList[1].ApiInfos.Add(new ApiInfo() { ApiID = 1, ApiName = "行情服务器", TradeIP = "远帆投资_CTP交易服务器", QuoteIP = "远帆投资_CTP交易服务器行情" });
+            CounterList[1].ApiInfos.Add(new ApiInfo() { ApiID = 1, ApiName = "交易服务器", TradeIP = "远帆投资_CTP交易服务器", QuoteIP = "远帆投资_CTP交易服务器行情" });
             // ApiID restarts at 1 in each line, so an ApiID is unique only within its own counter.
-            CounterList[1].ApiInfos.Add(new ApiInfo() { ApiID = 2, ApiName = "交易服务器", TradeIP = "远帆投资_CTP行情服务器", QuoteIP = "远帆投资_CTP行情服务器行情" });
+            CounterList[1].ApiInfos.Add(new ApiInfo() { ApiID = 2, ApiName = "行情服务器", TradeIP = "远帆投资_CTP行情服务器", QuoteIP = "远帆投资_CTP行情服务器行情" });
             #endregion
         }
     }
