@@ -308,9 +308,12 @@ namespace Flight.TradeCore.Simulation
                     if (string.IsNullOrEmpty(json["exchange_id"]))
                     {
                         var fourSymbol = json["instrument_id"].GetSymbol(Exchange_F.FableOther);
-                        if(_contractDict.TryGetValue(fourSymbol, out var contractInfo))
+                        lock (_contractDict)
                         {
-                            json["exchange_id"] = contractInfo.Exchange.ToString();
+                            if(_contractDict.TryGetValue(fourSymbol, out var contractInfo))
+                            {
+                                json["exchange_id"] = contractInfo.Exchange.ToString();
+                            }
                         }
                     }
 
@@ -395,9 +398,9 @@ namespace Flight.TradeCore.Simulation
                         Logger.LogInfo($"模拟交易委托回报Symbol：{order.Symbol}，Price：{order.Price}，Quantity：{order.Quantity}，Filled：{order.Filled}，Offset：{order.Offset}，OrderID：{order.OrderID}，OrderSide：{order.OrderSide}，OrderTime：{order.OrderTime}，OrderType：{order.OrderType}，Status：{order.Status}");
                     }
 
-                    // Filled and canceled updates are not forwarded, so listeners see only live or
-                    // error states.
-                    if (OnOrderChanged != null && order.Status != OrderStatus.Filled && order.Status != OrderStatus.Canceled)
+                    // Every order update is forwarded, so listeners see live, final and error
+                    // states.
+                    if (OnOrderChanged != null)
                     {
                         OnOrderChanged(order);
                     }
@@ -504,14 +507,17 @@ namespace Flight.TradeCore.Simulation
             }
 
             //1.读取合约缓存数据
-            if (string.IsNullOrWhiteSpace(arg.Symbol) && _contractDict.Count > 0)
+            lock (_contractDict)
             {
-                return new ResultInfo<List<ContractInfo>>(0, "OK", _contractDict.Values.ToList());
-            }
+                if (string.IsNullOrWhiteSpace(arg.Symbol) && _contractDict.Count > 0)
+                {
+                    return new ResultInfo<List<ContractInfo>>(0, "OK", _contractDict.Values.ToList());
+                }
 
-            if (!string.IsNullOrWhiteSpace(arg.Symbol) && _contractDict.TryGetValue(arg.Symbol, out var info))
-            {
-                return new ResultInfo<List<ContractInfo>>(0, "OK", new List<ContractInfo>() {info});
+                if (!string.IsNullOrWhiteSpace(arg.Symbol) && _contractDict.TryGetValue(arg.Symbol, out var info))
+                {
+                    return new ResultInfo<List<ContractInfo>>(0, "OK", new List<ContractInfo>() {info});
+                }
             }
 
             int requestID = Interlocked.Increment(ref _requestID);
@@ -532,6 +538,7 @@ namespace Flight.TradeCore.Simulation
             // The first contract seen for each symbol wins, and later duplicates are ignored.
             // Margin ratios are taken from the contract rows here because GetContractMargin only
             // reads this cache.
+            lock (_contractDict)
             foreach (var contract in result.Data)
             {
                 if (!_contractDict.ContainsKey(contract.Symbol))
@@ -617,6 +624,7 @@ namespace Flight.TradeCore.Simulation
                 return resultInfo;
             }
 
+            lock (_contractDict)
             foreach (var pos in resultInfo.Data)
             {
                 if (_contractDict.TryGetValue(pos.Symbol, out var contract))
@@ -730,13 +738,16 @@ namespace Flight.TradeCore.Simulation
                 return new ResultInfo<List<ContractMargin>>(1, "连接已断开", null);
             }
 
-            if (string.IsNullOrWhiteSpace(arg.Symbol) && _marginDict.Count > 0)
+            lock (_contractDict)
             {
-                return new ResultInfo<List<ContractMargin>>(0, "OK",_marginDict.Values.ToList());
-            }
-            if (!string.IsNullOrWhiteSpace(arg.Symbol) && _marginDict.TryGetValue(arg.Symbol, out var info))
-            {
-                return new ResultInfo<List<ContractMargin>>(0, "OK", new List<ContractMargin>() { info });
+                if (string.IsNullOrWhiteSpace(arg.Symbol) && _marginDict.Count > 0)
+                {
+                    return new ResultInfo<List<ContractMargin>>(0, "OK",_marginDict.Values.ToList());
+                }
+                if (!string.IsNullOrWhiteSpace(arg.Symbol) && _marginDict.TryGetValue(arg.Symbol, out var info))
+                {
+                    return new ResultInfo<List<ContractMargin>>(0, "OK", new List<ContractMargin>() { info });
+                }
             }
 
             // Margins come only from the contract cache, so they are not found until contracts
