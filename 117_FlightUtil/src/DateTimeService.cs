@@ -98,11 +98,23 @@ namespace Flight.Util
         {
             // 3600 / interval ticks is one hour; with interval = 2 that is 1800 ticks, after which
             // the clock is resynced from the web instead of advanced.
-            if (times >= 3600 / interval)
+            bool resync;
+            lock (objLock)
+            {
+                resync = times >= 3600 / interval;
+                if (resync)
+                {
+                    times = 0;
+                }
+                else
+                {
+                    times++;
+                }
+            }
+            if (resync)
             {
                 SetServerTime();
-                times = 0;
-                // Returns before times++ so the count restarts at 0 right after a resync.
+                // The count restarts at 0 before the resync, so overlapping ticks do not start another.
                 return;
             }
             else
@@ -114,8 +126,6 @@ namespace Flight.Util
                     _serviceTime = _serviceTime.AddSeconds(interval);
                 }
             }
-
-            times++;
         }
 
         /// <summary>
