@@ -143,12 +143,15 @@ namespace Flight.Util
             #region check from cache
 
             Dictionary<int, List<int>> yearDic;
-            // This read is outside the lock, so it can race a writer adding another month to the
-            // same dictionary.
-            if (_tradeDays.TryGetValue(dateTime.Year, out yearDic))
+            // This read is taken under the lock, so it does not race a writer adding another month
+            // to the same dictionary.
+            lock (objLock)
             {
-                if (yearDic.ContainsKey(dateTime.Month))
-                    return yearDic[dateTime.Month];
+                if (_tradeDays.TryGetValue(dateTime.Year, out yearDic))
+                {
+                    if (yearDic.ContainsKey(dateTime.Month))
+                        return yearDic[dateTime.Month];
+                }
             }
 
             #endregion
