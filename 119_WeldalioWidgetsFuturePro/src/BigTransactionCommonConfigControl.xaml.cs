@@ -42,7 +42,7 @@ namespace Weldalio.Widgets.FuturePro
             }
             if (dic.Count > 0)
             {
-                return System.Linq.Enumerable.First(dic);
+                return System.Linq.Enumerable.First(dic).Value;
             }
             return null;
         }
