@@ -266,11 +266,14 @@ namespace Weldalio.Widgets.FuturePro
 
             scrollViewer.ScrollChanged += async (sender, e) =>
             {
-                // Every scroll change turns auto-scroll off and re-arms the 120 s timer that turns
-                // it back on.
-                IsAutoScroll = false;
-                timerAutoScroll.Start();
-                timerAutoScroll.IsEnabled = true;
+                // A change of offset away from the top turns auto-scroll off and re-arms the 120 s
+                // timer that turns it back on.
+                if (e.VerticalChange != 0 && scrollViewer.VerticalOffset > 0)
+                {
+                    IsAutoScroll = false;
+                    timerAutoScroll.Start();
+                    timerAutoScroll.IsEnabled = true;
+                }
 
                 if (scrollViewer.VerticalOffset == 0)
                 {
