@@ -303,11 +303,14 @@ namespace Weldalio.Widgets.FuturePro
                     // Option and OTC fund codes come from an asynchronous cache lookup. The text
                     // is set when the lookup completes, and the market is checked again at that
                     // point.
+                    var lookup_security = security;
                     Dispatcher.BeginInvoke(new Action(async () =>
                     {
-                        if (security.Market.IsOption() || security.IsOtcFund())
+                        if (lookup_security.Market.IsOption() || lookup_security.IsOtcFund())
                         {
-                            security_code.Text = await StockNameCache.instance.AsyncGetOptionCodeByKey(security);
+                            var code = await StockNameCache.instance.AsyncGetOptionCodeByKey(lookup_security);
+                            if (lookup_security == _security)
+                                security_code.Text = code;
                         }
 
                     }));
