@@ -3923,7 +3923,7 @@ internal partial class Module1
             {
               // If the doubling allocation fails, a smaller fixed growth is tried instead. If that
               // also fails, the outer catch leaves the list as it was and -1 is returned.
-              IntPtr grown = Marshal.ReAllocHGlobal(new IntPtr((void*) begin), new IntPtr((int) (*__pexit_list_size * 4U + 8U)));
+              IntPtr grown = Marshal.ReAllocHGlobal(new IntPtr((void*) begin), new IntPtr((int) (*__pexit_list_size * 4U + 16U)));
               end = (delegate*<void>*) ((nint) grown.ToPointer() - (nint) begin + (nint) end);
               begin = (delegate*<void>*) grown.ToPointer();
               *__pexit_list_size = *__pexit_list_size + 4U;
