@@ -35,10 +35,10 @@ public class CurrentQuoteFieldCache
     /// <param name="dataCenter"></param>
     /// <param name="marketList"></param>
     /// <param name="expireTime"></param>
-    public Task<bool> InitQuoteFieldAsync(DataCenter dataCenter, List<Market> marketList, QuoteField field, DateTime? expireTime = null)
+    public async Task<bool> InitQuoteFieldAsync(DataCenter dataCenter, List<Market> marketList, QuoteField field, DateTime? expireTime = null)
     {
         // Each market loads on its own. A failure is logged and does not stop the other markets.
-        Parallel.ForEach(marketList, async market =>
+        await Task.WhenAll(marketList.Select(async market =>
         {
             try
             {
@@ -64,8 +64,8 @@ public class CurrentQuoteFieldCache
             {
                 Logger.Error($"初始化缓存失败！Market:{market.ToString()},Fild:{field.FieldID}{NewLine}{ex.Message}{ex.StackTrace}", true);
             }
-        });
-        return Task.FromResult(true);
+        }));
+        return true;
     }
 
     public async Task<Dictionary<Security, FieldValue>> GetQuoteFieldAsync(DataCenter dataCenter,
@@ -100,7 +100,7 @@ public class CurrentQuoteFieldCache
                     p.AsListDictionary().ForEach(q =>
                     {
                         var fullcode = q[QuoteFields.full_code].value.ToString().TrimZeroEnd();
-                        var securityName = q[QuoteFields.security_name].value.ToString().TrimZeroEnd();
+                        var securityName = q[field].value.ToString().TrimZeroEnd();
                         upDataDic.Add(new Security(fullcode), new FieldValue(securityName));
                         dic.Add(new Security(fullcode), new FieldValue(securityName));
                     });
