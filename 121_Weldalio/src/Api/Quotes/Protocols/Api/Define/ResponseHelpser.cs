@@ -32,7 +32,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Define
                 if(data.Pack is GmsBinaryPack pack)
                 {
                     // A zero status in a GMS pack still reaches the generic message below.
-                    if (pack.SourcePack.Head.StatusCode != 0)
+                    if (pack.SourcePack?.Head != null && pack.SourcePack.Head.StatusCode != 0)
                     {
                         PrintPackErrorMessage(pack, title, serializer);
                         return;
