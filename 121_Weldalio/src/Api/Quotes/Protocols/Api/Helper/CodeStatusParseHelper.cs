@@ -88,11 +88,11 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Helper
             var serverDataSubscription = subscribeOperation.CreateInstance() as ICodeParameters;
 
             
-            // Nothing is ever added to this set, so the returned subscription always holds an
-            // empty security list.
+            // This set holds the securities the returned subscription reports as subscribed.
             HashSet<Security> serverSideSecurities = new HashSet<Security>();
             // 获得所有订阅对象的客户端期望Securities
             var newSecurities = CommonParseHelper.GetSecuritiesToSubscribe(pushJobs, false).ToSubscribeSecurities;
+            serverSideSecurities.UnionWith(newSecurities);
 
             // 获得需要发送订阅（增量订阅和退订）
             var securityChangeInfo    = CommonParseHelper.GetSecuritiesChangedInfo(serverSubscribe, newSecurities);
