@@ -144,6 +144,7 @@ internal static class RealtimeParseHelper
                 QuoteFields.Change5DayPercentage,
                 QuoteFields.Change10DayPercentage,
                 QuoteFields.Change20DayPercentage,
+                QuoteFields.Change60DayPercentage,
                 QuoteFields.Change120DayPercentage,
                 QuoteFields.Change250DayPercentage,
                 QuoteFields.NCZJ,
