@@ -54,15 +54,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request
                 {
                     isShowMax = true;
                 }
-            }
-            if (isShowMax)
-            {
-                Logger.Error("SlidingWindowLimiter:" + _name + " Rate limit exceeded");
-                return default(T);
-            }
+                if (isShowMax)
+                {
+                    Logger.Error("SlidingWindowLimiter:" + _name + " Rate limit exceeded");
+                    return default(T);
+                }
 
-            lock (_lock)
-            {
                 _lastCalls.Enqueue(now);
                 // Caps the queue length. If maxQueueSize is below maxCallsPerSecond, the count
                 // never reaches the rate limit.
