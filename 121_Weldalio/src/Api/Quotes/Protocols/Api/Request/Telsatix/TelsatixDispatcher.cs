@@ -72,8 +72,13 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Telsatix
         }
         public async Task<IResponseMessage> GetDataAsyncWithCookie(IDataCenter dataCenter, ITelsatixRequestModel data, CookieContainer cookie)
         {
-            UpdateCookie(cookie);
-            return await GetDataAsync(GetHttpClient(), data);
+            HttpClient client;
+            lock (_lock)
+            {
+                UpdateCookie(cookie);
+                client = _httpClient;
+            }
+            return await GetDataAsync(client, data);
         }
 
         #endregion
@@ -107,9 +112,10 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Telsatix
                     return;
                 }
 
-                // Disposing here can break a request still in flight on the old client that was
-                // handed out earlier by GetHttpClient.
-                _httpClient?.Dispose();
+                // The old client is disposed only after its timeout has passed, so a request still
+                // in flight on it, handed out earlier by GetHttpClient, can finish.
+                var oldClient = _httpClient;
+                _ = Task.Delay(oldClient?.Timeout ?? TimeSpan.Zero).ContinueWith(_ => oldClient?.Dispose());
                 CreateHttpClient();
                 _httpClientHandler.CookieContainer = cookie;
                 Logger.Info("cookie has been updated, httpClient has been recreated.", true);
@@ -170,13 +176,11 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Telsatix
                             responseMessage.Body.DataResponses.Add(new WeldalioHttpResponseMessage { ResponseString = responseString });
 
                             elk.RequestStr = requestBody;
-                            responseMessage.Header.Infos.Add(elk);
                             return responseMessage;
                         }
                         else
                         {
                             elk.RequestStr = requestBody;
-                            responseMessage.Header.Infos.Add(elk);
                             return responseMessage;
                         }
                     }
