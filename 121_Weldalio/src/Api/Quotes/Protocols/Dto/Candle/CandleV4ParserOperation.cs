@@ -38,9 +38,13 @@ class CandleV4ParserOperation : ICandleParser
                 return;
             }
 
-            var dataElement = jsonDocument.RootElement.GetProperty(ResponseDefinition.Data);
-            // Both the data and quote_data nodes must exist, or GetProperty throws.
-            var quoteElement = dataElement.GetProperty(ResponseDefinition.QuoteData);
+            // Both the data and quote_data nodes must exist, or there is no data to parse.
+            if (!jsonDocument.RootElement.TryGetProperty(ResponseDefinition.Data, out var dataElement)
+                || dataElement.ValueKind != JsonValueKind.Object
+                || !dataElement.TryGetProperty(ResponseDefinition.QuoteData, out var quoteElement))
+            {
+                return;
+            }
 
             if (quoteElement.ValueKind != JsonValueKind.Array)
             {
