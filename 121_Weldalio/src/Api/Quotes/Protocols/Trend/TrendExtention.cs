@@ -78,11 +78,9 @@ public static class TrendExtention
                         IList<ITrendQuotePamameters> divparamters = distrator.GetRequestParameters(requestDatas);
                         foreach (var param in divparamters)
                         {
-                            // GetDataAsync gets the whole divparamters list rather than param, so
-                            // the same data is fetched and parsed once for each entry in
-                            // divparamters; with three split packets, each reply is parsed three
-                            // times into result.
-                            foreach (var dto in await distrator.GetDataAsync(dataCenter, divparamters))
+                            // GetDataAsync gets only the current packet, so each split packet is
+                            // fetched and parsed into result once.
+                            foreach (var dto in await distrator.GetDataAsync(dataCenter, new List<ITrendQuotePamameters> { param }))
                             {
                                 // Parse takes result by ref, so each parser may create the reply
                                 // on the first packet and merge later packets into it; result
