@@ -49,7 +49,8 @@ public class AllRankOrderReplyDataV2 : ReplyData
         }
         catch (Exception)
         {
-            // do nothing here
+            // pass conversion failures on to the caller
+            throw;
         }
     }
 }
