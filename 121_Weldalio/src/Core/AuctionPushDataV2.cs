@@ -47,6 +47,7 @@ public class AuctionPushDataV2
         // unit part
         var listd = rsp_v2.GetDataSetToDictionaryList();
         table = rsp_v2.AsMergedSingleDataTable();
+        data = new List<AuctionPushDataItemV2>();
         if (listd.Count == 0)
             return;
 
