@@ -322,7 +322,7 @@ namespace Weldalio.Core
                     }
                 }
 
-                return false;
+                return true;
             }
         }
 
@@ -1693,8 +1693,16 @@ namespace Weldalio.Core
 
             head.m_ulClientIP = (UInt32)client_ip;
             // UserId must be a decimal string that fits in UInt64, which is set by EnableC8.
-            // Otherwise Convert throws here, inside an async void method.
-            head.m_uUserID = Convert.ToUInt64(UserId);
+            // Otherwise the error is logged and no packet is sent.
+            try
+            {
+                head.m_uUserID = Convert.ToUInt64(UserId);
+            }
+            catch (Exception e)
+            {
+                Logger.Error("MakePackAndSend:" + e.Message);
+                return;
+            }
 
             String extra = String.Empty;
             extra += "OS=" + major + "&";
@@ -1745,7 +1753,14 @@ namespace Weldalio.Core
                 xPosition++;
             }
 
-            await Current.PushC8Bratenor(bytBuffer);
+            try
+            {
+                await Current.PushC8Bratenor(bytBuffer);
+            }
+            catch (Exception e)
+            {
+                Logger.Error("MakePackAndSend:" + e.Message + " " + e.StackTrace);
+            }
         }
 
         #region ELK
