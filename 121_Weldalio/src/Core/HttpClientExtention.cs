@@ -278,6 +278,7 @@ namespace Weldalio.Core
                     // caller's dictionary is left untouched.
                     headers = headers != null ? new(headers, StringComparer.InvariantCultureIgnoreCase) : new(comparer: StringComparer.InvariantCultureIgnoreCase);
                     headers["Host"] = uri.Host;
+                    headers["Connection"] = "close";
                     var pack1 = new HttpRequestPack()
                     {
                         HttpVersion = "HTTP/1.1",
@@ -292,16 +293,17 @@ namespace Weldalio.Core
 
                         using (var ms = new MemoryStream())
                         {
-                            // Reading stops as soon as DataAvailable is false, so a reply that
-                            // arrives in several network packets may be cut short. The segment
+                            // Reading goes on until the server closes the connection, so a reply
+                            // that arrives in several network packets is read whole. The segment
                             // size only sets the chunk length of each read.
+                            int len;
                             do
                             {
                                 var buffer = new byte[responseSegementSize];
-                                var len = await stream.ReadAsync(buffer, 0, responseSegementSize);
+                                len = await stream.ReadAsync(buffer, 0, responseSegementSize);
                                 await ms.WriteAsync(buffer, 0, len);
                             }
-                            while (stream.DataAvailable);
+                            while (len > 0);
                             ms.Seek(0, SeekOrigin.Begin);
                             var result = HttpContentResolve.ResolveHttpResponse(ms);
                             // A non-success reply parsed from TCP is dropped and
@@ -343,6 +345,7 @@ namespace Weldalio.Core
             if (manager.IsTcp)
             {
                 headers["Host"] = uri.Host;
+                headers["Connection"] = "close";
                 // Content-Length is set from the body length, for example a 12-byte body sends
                 // "Content-Length: 12", and the body is written straight after the header bytes.
                 headers["Content-Length"] = requestBody.Length.ToString();
@@ -364,13 +367,14 @@ namespace Weldalio.Core
 
                         using (var ms = new MemoryStream())
                         {
+                            int len;
                             do
                             {
                                 var buffer = new byte[responseSegementSize];
-                                var len = await stream.ReadAsync(buffer, 0, responseSegementSize);
+                                len = await stream.ReadAsync(buffer, 0, responseSegementSize);
                                 await ms.WriteAsync(buffer, 0, len);
                             }
-                            while (stream.DataAvailable);
+                            while (len > 0);
 
                             ms.Seek(0, SeekOrigin.Begin);
                             var result = HttpContentResolve.ResolveHttpResponse(ms);
