@@ -94,15 +94,14 @@ namespace Weldalio.Core
 
                 string url_real = string.Empty;
                 // The longer pattern is checked first so it is not handled by the shorter one. For
-                // a date of 20240105 both give "06/20240105"; the second pattern also drops the
-                // slash that follows.
+                // a date of 20240105 both give "06/20240105".
                 if (treeNode.Url.Contains("%6/%3/%2"))
                 {
                     url_real = treeNode.Url.Replace("%6/%3/%2", "06/" + date.ToString("yyyyMMdd"));
                 }
                 else if (treeNode.Url.Contains("%6/%3"))
                 {
-                    url_real = treeNode.Url.Replace("%6/%3/", "06/" + date.ToString("yyyyMMdd"));
+                    url_real = treeNode.Url.Replace("%6/%3", "06/" + date.ToString("yyyyMMdd"));
                 }
 
                 // If neither pattern matches, url_real stays empty and the guid substitution has
