@@ -16,8 +16,8 @@ namespace Weldalio.Core.Internals
             // The resource name is the assembly's simple name plus the sub path, e.g.
             // "Weldalio.Core.Data.RequestTypeV2Data.xml".
             string resource_name = assembly.FullName.Split(',')[0] + "." + sub_path;
-            Stream stream = assembly.GetManifestResourceStream(resource_name);
-            StreamReader reader = new StreamReader(stream);
+            using Stream stream = assembly.GetManifestResourceStream(resource_name);
+            using StreamReader reader = new StreamReader(stream);
             return reader.ReadToEnd();
         }
     }
