@@ -169,6 +169,7 @@ namespace Weldalio.Core
             field.IwcId = IwcId;
             field.option = option;
             field.Scheme = Scheme;
+            field.type = type;
             return field;
         }
 
@@ -258,10 +259,13 @@ namespace Weldalio.Core
         {
             // A server id already in use is replaced by a freshly generated one, so callers must
             // use the returned value.
-            if (exist(id))
-                return CreateId();
-            AddId(id);
-            return id;
+            lock (_sync)
+            {
+                if (exist(id))
+                    return CreateId();
+                AddId(id);
+                return id;
+            }
         }
 
         public static void AddId(int id)
