@@ -55,8 +55,9 @@ namespace Weldalio.Core
         /// <returns></returns>
         public async Task Init()
         {
-            // Each section adds to GraphContainerKV; it is never cleared, so repeated Init calls
-            // append the same links again.
+            // Each section adds to GraphContainerKV; it is reset first, so repeated Init calls
+            // rebuild the links rather than append them again.
+            GraphContainerKV = new Dictionary<Security, List<Security>>();
             await SetDataContent("stock_16_Z_A", Markets.ShanghaiBond);
             await SetDataContent("stock_32_Z_A", Markets.ShenzhenBond);
             await SetDataContent("stock_144_Z_A", Markets.USTD);
