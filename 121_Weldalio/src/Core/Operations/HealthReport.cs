@@ -123,7 +123,7 @@ namespace Weldalio.Core.Operations
             //获取md5
             string stack_trace_md5_string = GetExceptionMd5String(exception);
             //查询是否发送过
-            if (HasBeenSentStackTracesMd5s.Contains(stack_trace_md5_string))
+            if (IsMd5Sent(stack_trace_md5_string))
             {
                 return true;
             }
@@ -131,6 +131,20 @@ namespace Weldalio.Core.Operations
         }
         static System.Net.Mail.SmtpClient smtp_client { get; } = new System.Net.Mail.SmtpClient("smtp.reports.example");
         static HashSet<string> HasBeenSentStackTracesMd5s { get; } = new HashSet<string>();
+        private static bool IsMd5Sent(string md5)
+        {
+            lock (HasBeenSentStackTracesMd5s)
+            {
+                return HasBeenSentStackTracesMd5s.Contains(md5);
+            }
+        }
+        private static void MarkMd5Sent(string md5)
+        {
+            lock (HasBeenSentStackTracesMd5s)
+            {
+                HasBeenSentStackTracesMd5s.Add(md5);
+            }
+        }
         /// <summary>
         /// A message+stack hash that was already sent returns early with nothing sent. Every
         /// failure is logged and swallowed, so this method never throws to the caller.
@@ -150,10 +164,10 @@ namespace Weldalio.Core.Operations
                 }
                 string_for_md5 += exception.StackTrace;
                 string stack_trace_md5_string = CaculateMD5(string_for_md5);
-                string repordId = "ReportId:" + CaculateMD5(exception.StackTrace + "Time:" + DateTime.Now);
+                string repordId = "ReportId:" + CaculateMD5(exception.StackTrace + "Time:" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
 
                 //查询是否发送过
-                if (HasBeenSentStackTracesMd5s.Contains(stack_trace_md5_string))
+                if (IsMd5Sent(stack_trace_md5_string))
                 {
                     Logger.Info("重复bugreport", true);
                     return;
@@ -200,7 +214,7 @@ namespace Weldalio.Core.Operations
                 var task = smtp_client.SendMailAsync(myMessage);
                 // The hash is recorded as soon as sending starts, so a send that later fails or
                 // times out still blocks any retry for that exception.
-                HasBeenSentStackTracesMd5s.Add(stack_trace_md5_string);
+                MarkMd5Sent(stack_trace_md5_string);
                 // Waits up to the SMTP timeout and then returns, even if the send has not
                 // finished.
                 await Task.WhenAny(task, Task.Delay(smtp_client.Timeout));
@@ -231,7 +245,7 @@ namespace Weldalio.Core.Operations
                 string repordId = "ReportId:" + CaculateMD5(exception.StackTrace + "Time:" + DateTime.Now);
 
                 //查询是否发送过
-                if (HasBeenSentStackTracesMd5s.Contains(stack_trace_md5_string_StackTraces))
+                if (IsMd5Sent(stack_trace_md5_string_StackTraces))
                 {
                     Logger.Info("重复bugreport", true);
                     return;
@@ -276,7 +290,7 @@ namespace Weldalio.Core.Operations
                      {
                          await response.Content.ReadAsByteArrayAsync();
                      }
-                     HasBeenSentStackTracesMd5s.Add(stack_trace_md5_string_StackTraces);  
+                     MarkMd5Sent(stack_trace_md5_string_StackTraces);  
                      return;
                  }
                
