@@ -182,13 +182,14 @@ namespace Weldalio.Core.Protocols
 					}
 					else
 					{
-						DataTable data_table = AsOriginalDataSet().Tables[0];
+						DataSet data_set = AsOriginalDataSet();
+						DataTable data_table = data_set != null && data_set.Tables.Count > 0 ? data_set.Tables[0] : null;
 						Security = GetTableSecurity(data_table);
 					}
 					if (Security.IsNullOrBad(Security))
 					{
 						FieldValue fv = FieldValue.bad_value;
-						GetExtraDic().TryGetValue(QuoteFields.full_code,out fv);
+						GetExtraDic()?.TryGetValue(QuoteFields.full_code,out fv);
 						if (fv.TryValueAsString(out string full_code_value))
 						{
 							Security = new Security(full_code_value);
@@ -445,7 +446,7 @@ namespace Weldalio.Core.Protocols
 
 			if (!rowVal.TryGetValue(key, out FieldValue value)) return (false, 0);
 
-			int? index = (int?)indexs[key];
+			int? index = (int?)indexs[value];
 			if (!index.HasValue)
 			{
 				indexs.Add(value, resultNumber);
@@ -468,7 +469,7 @@ namespace Weldalio.Core.Protocols
 
 			if (openTime.exist)
 			{
-				return code.index;
+				return openTime.index;
 			}
 
 			return rowNumber;
@@ -573,7 +574,7 @@ namespace Weldalio.Core.Protocols
 					}
 					else
 					{
-						merged_data_table.Merge(table);
+						merged_data_table.Merge(table.Clone());
 
 						int r = 0;
 
@@ -761,6 +762,10 @@ namespace Weldalio.Core.Protocols
 
 		private Security GetTableSecurity(DataTable data_table)
         {
+			if (data_table == null || data_table.Rows.Count == 0)
+			{
+				return Security.BadSecurity;
+			}
 			int code_index = data_table.Columns.IndexOf("Field_5");
 			DataRow row = data_table.Rows[0];
 			Security security = Security.BadSecurity;
