@@ -30,6 +30,10 @@ namespace Weldalio.Core.Protocols
             get
             {
                 RequestTypeV3Info value;
+                if (this.PackLayout == null)
+                {
+                    return new DataPushKey();
+                }
                 // Methods that have a ParamKey entry build the key as "method_market" plus an
                 // optional money suffix. All other methods fall through and take the market from
                 // the first row of the first table.
@@ -350,8 +354,7 @@ namespace Weldalio.Core.Protocols
         public IEnumerable<DataSet> AsDataSets()
         {
             // The HqFile list is filled only while it is empty, and ListFieldId shares it.
-            // Whichever of the two runs first decides the long conversion, so a push parsed first
-            // through ListFieldId keeps AsResponse.
+            // Both pick the long conversion from the push flag, so either may fill it first.
             if (this.hq_files.Count == 0)
             {
                 // Push packs use a different long conversion, so the push flag must be known
@@ -382,9 +385,8 @@ namespace Weldalio.Core.Protocols
                 {
                     foreach (int offset in this.PackLayout.DataSegOffsets)
                     {
-                        // Parsed with AsResponse whatever the push flag; field IDs do not depend
-                        // on it.
-                        HqFile hqf = new HqFile(this.PackLayout.FullPack.FullBytes, offset, HxLongConversion.AsResponse, true);// 目前看que名ID获取不需要搞推送标记
+                        // Parsed with the same conversion as AsDataSets, since the list is shared.
+                        HqFile hqf = new HqFile(this.PackLayout.FullPack.FullBytes, offset, this.IsPushResponse ? HxLongConversion.AsPush : HxLongConversion.AsResponse, true);
                         this.hq_files.Add(hqf);
                     }
                 }
