@@ -580,11 +580,14 @@ namespace Weldalio.Core.Protocols
         internal string GetSubscriptionStatusSnapshot()
         {
             string summary = string.Empty;
-            foreach (var ins in ActivePushJobs)
+            lock (ActivePushJobLock)
             {
-                var str = string.Join(",\n", ins.Value.Select(push_job => push_job.Subscription.SubscriptionString));
-                var row = "Instance : " + ins.Key + "\n{\n" + str + "\n}\n";
-                summary += row;
+                foreach (var ins in ActivePushJobs)
+                {
+                    var str = string.Join(",\n", ins.Value.Select(push_job => push_job.Subscription.SubscriptionString));
+                    var row = "Instance : " + ins.Key + "\n{\n" + str + "\n}\n";
+                    summary += row;
+                }
             }
             return summary;
         }
@@ -698,24 +701,30 @@ namespace Weldalio.Core.Protocols
         {
             // The list keeps the latest 50 entries: after the 51st enqueue the oldest is dropped,
             // while TimeOutRequestCount keeps counting all of them.
-            TimeOutRequestStrings.Enqueue(request.RequestString + $" time:{DateTime.Now.ToLongTimeString()}");
-            TimeOutRequestCount++;
-            if (TimeOutRequestStrings.Count() > 50)
+            Interlocked.Increment(ref TimeOutRequestCount);
+            lock (TimeOutRequestStrings)
             {
-                TimeOutRequestStrings.Dequeue();
+                TimeOutRequestStrings.Enqueue(request.RequestString + $" time:{DateTime.Now.ToLongTimeString()}");
+                if (TimeOutRequestStrings.Count() > 50)
+                {
+                    TimeOutRequestStrings.Dequeue();
+                }
             }
         }
 
         private void AddBadResponseString(DataRequestT request, bool RecordCount = true)
         {
-            BadResponseRequesStrings.Enqueue(request.RequestString + $" time:{DateTime.Now.ToLongTimeString()}");
             if (RecordCount)
             {
-                BadResponseRequestCount++;
+                Interlocked.Increment(ref BadResponseRequestCount);
             }
-            if (BadResponseRequesStrings.Count() > 50)
+            lock (BadResponseRequesStrings)
             {
-                BadResponseRequesStrings.Dequeue();
+                BadResponseRequesStrings.Enqueue(request.RequestString + $" time:{DateTime.Now.ToLongTimeString()}");
+                if (BadResponseRequesStrings.Count() > 50)
+                {
+                    BadResponseRequesStrings.Dequeue();
+                }
             }
 
         }
@@ -1018,7 +1027,7 @@ namespace Weldalio.Core.Protocols
         protected void AddActiveRequest(DataRequest request)
         {
             ActiveRequests.TryAdd(request.InstanceID, request);
-            SendRequestTotalCount++;
+            Interlocked.Increment(ref SendRequestTotalCount);
             Interlocked.Increment(ref _traceStatisticPackTotalCount);
         }
 
