@@ -42,11 +42,10 @@ namespace Weldalio.Core.Protocols
 
             parameter_directory[InstanceID] = instance_str;
 
-            // This filter drops any pair whose text contains "instid=", which includes a value
-            // containing that text as well as the id itself.
-            var kvs = from kv in parameter_directory.Select(x => x.Key + "=" + x.Value)
-                      where !kv.Contains(InstanceID + "=")
-                      select kv;
+            // This filter drops only the id pair itself, which is already on the first line.
+            var kvs = from kv in parameter_directory
+                      where kv.Key != InstanceID
+                      select kv.Key + "=" + kv.Value;
             var string_kvs = string.Join("\n", kvs);
             var source_string = method_text + "\n" + string_kvs;
             return source_string;
