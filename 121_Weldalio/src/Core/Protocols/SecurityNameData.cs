@@ -17,7 +17,7 @@ namespace Weldalio.Core.Protocols
         public string upper_name { get; internal set; } = string.Empty;
         public string upper_code { get; internal set; } = string.Empty;
         /// <summary>
-        /// Set by SearchMatcher and never reset, so it stays true after any earlier exact match.
+        /// Set by SearchMatcher each time the item matches a search, true only for an exact match.
         /// </summary>
         public bool is_full_match = false;
         public Weldalio.Core.Security security = Core.Security.BadSecurity;
@@ -75,9 +75,9 @@ namespace Weldalio.Core.Protocols
         }
 
         /// <summary>
-        /// Filtering and sorting are deferred: they run when the result is enumerated, so
-        /// _SearchSpan measures almost nothing. The filter reads _LastSearchedKeyword at
-        /// enumeration time, so a later Search call changes earlier results.
+        /// Filtering and sorting run at the return, after _SearchSpan is taken, so
+        /// _SearchSpan measures almost nothing. The result is built before returning,
+        /// so a later Search call does not change earlier results.
         /// </summary>
         public IEnumerable<SecurityNameDataItem> Search(string keyword, int max_count)
         {
@@ -90,7 +90,7 @@ namespace Weldalio.Core.Protocols
             var end_time = System.DateTime.Now;
             _SearchSpan = end_time - begin_time;
 
-            return intersect_data.Take(max_count);
+            return intersect_data.Take(max_count).ToList();
         }
 
         // 筛选器 
@@ -104,8 +104,7 @@ namespace Weldalio.Core.Protocols
                 || data_item.upper_name.Contains(key))
             {
                 // An exact match on the code, the pinyin or the name marks the item.
-                if (data_item.upper_code == key || data_item.name_pinyin == key || data_item.upper_name == key)
-                    data_item.is_full_match = true;
+                data_item.is_full_match = (data_item.upper_code == key || data_item.name_pinyin == key || data_item.upper_name == key);
                 return true;
             }
             return false;
