@@ -134,12 +134,13 @@ namespace Weldalio.Core.Protocols.Slot
         public override void Reset()
         {
             // Nulling the field lets PushKey parse again if the object is reused; the cached push
-            // key is not cleared here.
+            // key is cleared here as well.
             if (_jSonDocument != null)
             {
                 _jSonDocument.Dispose();
                 _jSonDocument = null;
             }
+            _pushKey = null;
 
         }
 
