@@ -113,7 +113,14 @@ namespace Weldalio.Core.Protocols.Slot.GMS
             {
                 if (data != null)
                 {
-                    ProcessPushData(data);
+                    try
+                    {
+                        ProcessPushData(data);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error("ProcessPushData : " + ex.Message);
+                    }
                 }
             }
         }
