@@ -31,6 +31,10 @@ namespace Weldalio.Core.Protocols
         /// The count is at most 1. The receiving side releases it to wake SpeedAsync.
         /// </summary>
         private SemaphoreSlim ResponsedEvent { get;} = new SemaphoreSlim(0,1);
+
+        private readonly object ResultLock = new object();
+
+        private bool Finished;
         
         private SpeedResult CurrentResult { get; }
 
@@ -134,6 +138,8 @@ namespace Weldalio.Core.Protocols
             {
                 // Clearing first lets a reused session start clean.
                 CurrentResult.Clear();
+                lock (ResultLock) { Finished = false; }
+                while (ResponsedEvent.Wait(0)) { }
 
                 if (EndPoint is null)
                 {
@@ -161,9 +167,7 @@ namespace Weldalio.Core.Protocols
                     }
                     else
                     {
-                        // Puts the count back after a successful wait. A second reply would then
-                        // throw SemaphoreFullException.
-                        ResponsedEvent.Release();
+                        // The successful wait has taken the count, leaving room for the next release.
                     }
                     return CurrentResult;
                 }
@@ -178,6 +182,7 @@ namespace Weldalio.Core.Protocols
             finally
             {
                 // Runs on every path. If the endpoint is null, PackClient may still be null here.
+                lock (ResultLock) { Finished = true; }
                 PackClient.ForceDisconnect();
             }
             return null;
@@ -192,11 +197,18 @@ namespace Weldalio.Core.Protocols
                 var result_string = WeldalioHelper.GbkEncoding.GetString(received_pack.FullBytes, received_pack.BodyStartIndex, received_pack.BodyLength).Replace("\0", "\r\n");
                 var result_map = WeldalioHelper.ParseKeyValueString(result_string, false, new char[] { '\r', '\n' });
                 
-                // Stamped before SetResult so the logged interval is available right away.
-                CurrentResult.AfterSendDateTime = DateTime.Now;
-                CurrentResult.SetResult(result_map);
+                lock (ResultLock)
+                {
+                    if (Finished)
+                    {
+                        return;
+                    }
+                    // Stamped before SetResult so the logged interval is available right away.
+                    CurrentResult.AfterSendDateTime = DateTime.Now;
+                    CurrentResult.SetResult(result_map);
 
-                ResponsedEvent.Release(); // 通知发送线程已经响应
+                    ResponsedEvent.Release(); // 通知发送线程已经响应
+                }
 
                 Logger.Prompt($"【{CurrentResult.EndPoint.ToString()}】行情站点测速: IsSuccess:{CurrentResult.IsSuccess},耗时:{CurrentResult.TotalMilliseconds}ms,Performance:{CurrentResult.Performance}");
             }
