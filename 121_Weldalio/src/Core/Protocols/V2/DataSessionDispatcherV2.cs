@@ -61,8 +61,8 @@ namespace Weldalio.Core.Protocols.V2
                         // 將傳入的市場代碼轉換為內部支援的市場格式
                         requestParams.TryGetValue("market", out string market_string);
                         // A request of this kind without a "market" parameter leaves market_string
-                        // null, and Market.Parse receives that null.
-                        Market cMarket = Market.Parse(market_string);
+                        // null, and the empty market is parsed in its place.
+                        Market cMarket = Market.Parse(market_string ?? string.Empty);
                         Market parent_market = cMarket.ParentMarket;
                         // The first pass matches on the parent market, so a sub-market request
                         // goes to any session serving its parent.
@@ -70,7 +70,7 @@ namespace Weldalio.Core.Protocols.V2
                                     .Where((kv) => kv.Value.CurrentServerGroup.SupportedMarkets.Contains(parent_market))
                                     .Select((kv) => kv.Value);
 
-                        if (!availableSessions.Any())
+                        if (market_string != null && !availableSessions.Any())
                         {
                             //如果區域母市場不存在 則看看是否是有效市場
                             if (market_string.Length == 2)
