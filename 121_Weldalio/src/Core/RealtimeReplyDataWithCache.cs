@@ -48,8 +48,12 @@ namespace Weldalio.Core
                             var code = quoteData.GetProperty("code").ToString();
                             var market = quoteData.GetProperty("market").ToString();
                             // The match uses the market's ParentOldId plus the code. With no
-                            // match, security is null and the Data[security] line below throws.
+                            // match, the quote is skipped.
                             Security security = securities.FirstOrDefault(se => { return se.Market.ParentOldId.ToString().Equals(market) && se.Code.ToString().Equals(code); });
+                            if (security == null)
+                            {
+                                continue;
+                            }
 
                             var values = ParseJsonToDictionary(quoteData.GetProperty("data_fields"), quoteData.GetProperty("value"));
                             values[QuoteFields.full_code] = security;
