@@ -79,10 +79,11 @@ namespace Weldalio.Core
                         }
                     }
                 }
-                // Unmatched rows are dropped. A matched row replaces the "--" placeholder row
-                // completely, so fields missing from the reply lose their dash.
+                // Unmatched rows are dropped. A matched row's values overwrite the "--"
+                // placeholders, so fields missing from the reply keep their dash.
                 if (!Security.IsNullOrBad(se))
-                    data[se] = o;
+                    foreach (var kv in o)
+                        data[se][kv.Key] = kv.Value;
                 ++r;
             }
         }
