@@ -211,7 +211,7 @@ namespace Weldalio.Core
 				.Select(row => new Security(row["Field_5"] as string)).ToList();
 			var extraDic = rsp_v2.GetExtraDic();
 
-			if (extraDic.ContainsKey(QuoteFields.total_count) == true)
+			if (extraDic != null && extraDic.ContainsKey(QuoteFields.total_count) == true)
 			{
 				total = extraDic[QuoteFields.total_count].ValueAsInt32();
 			}
