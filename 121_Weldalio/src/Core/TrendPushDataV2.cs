@@ -48,9 +48,8 @@ namespace Weldalio.Core
             int prevQueryTIme = -28800;
             bool day_light = false;
 
-            // extra is dereferenced without a null check, so the response must carry an extra
-            // dictionary.
-            if (extra.ContainsKey(QuoteFields.full_code) == true)
+            // extra may be absent; the defaults above are then kept.
+            if (extra != null && extra.ContainsKey(QuoteFields.full_code) == true)
 			{
 				FullCode = new Security(extra[QuoteFields.full_code].ValueAsString());
 				prevQueryTIme = PublicDictionary.instance.get_time_zone(FullCode);
@@ -72,7 +71,7 @@ namespace Weldalio.Core
                         // The caller's convertTimeArg is mutated per row; zone and daylight are
                         // set only when full_code is present.
                         convertTimeArg.TimeStamp = (int)field2Value[QuoteFields.date_time].value ;
-						if (extra.ContainsKey(QuoteFields.full_code) == true)
+						if (extra != null && extra.ContainsKey(QuoteFields.full_code) == true)
 						{
 							convertTimeArg.TimeZone = prevQueryTIme;
 							convertTimeArg.IsDayLight = day_light;
