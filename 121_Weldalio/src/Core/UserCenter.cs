@@ -59,18 +59,27 @@ namespace Weldalio.Core
             var full_selfstocks = fullSelfStocksList.Distinct();
 
             var success = await WatchListDataSource.UploadWatchListsAsync(userId, cookie, new_setlstocks_stamp.Version, full_selfstocks);
-            return true;
+            return success;
         }
 
         public static async Task<bool> MoveSelfStockAsync(string userId, string cookie, IEnumerable<Security> toBeMoved, Security PositionSecurity, bool insertAfter = true)
         {
             var new_setlstocks_stamp = await WatchListDataSource.QuerySelfStockStampAsync(userId, cookie, 0);   //Query the newest version
             var full_selfstocks = new_setlstocks_stamp.Securities;
-            full_selfstocks.RemoveAll(s => toBeMoved.Contains(s));
-            full_selfstocks.InsertRange(full_selfstocks.IndexOf(PositionSecurity), toBeMoved);
+            full_selfstocks.RemoveAll(s => !Equals(s, PositionSecurity) && toBeMoved.Contains(s));
+            var index = full_selfstocks.IndexOf(PositionSecurity);
+            if (toBeMoved.Contains(PositionSecurity))
+            {
+                full_selfstocks.RemoveAt(index);
+            }
+            else if (insertAfter)
+            {
+                index++;
+            }
+            full_selfstocks.InsertRange(index, toBeMoved);
 
             var success = await WatchListDataSource.UploadWatchListsAsync(userId, cookie, new_setlstocks_stamp.Version, full_selfstocks);
-            return true;
+            return success;
         }
 
         public static async Task<bool> MoveSelfStockToBeginAsync(string userId, string cookie, IEnumerable<Security> to_be_moved)
@@ -81,7 +90,7 @@ namespace Weldalio.Core
             full_selfstocks.InsertRange(0, to_be_moved);
 
             var success = await WatchListDataSource.UploadWatchListsAsync(userId, cookie, new_setlstocks_stamp.Version, full_selfstocks);
-            return true;
+            return success;
         }
 
         public static async Task<bool> MoveSelfStockToEndAsync(string userId, string cookie, IEnumerable<Security> to_be_moved)
@@ -92,7 +101,7 @@ namespace Weldalio.Core
             full_selfstocks.AddRange(to_be_moved);
 
             var success = await WatchListDataSource.UploadWatchListsAsync(userId, cookie, new_setlstocks_stamp.Version, full_selfstocks);
-            return true;
+            return success;
         }
 
         public static async Task<bool> RemoveSelfStockAsync(string userId, string cookie, IEnumerable<Security> to_be_removed_selfstocks)
@@ -107,7 +116,7 @@ namespace Weldalio.Core
             }
 
             var success = await WatchListDataSource.UploadWatchListsAsync(userId, cookie, new_setlstocks_stamp.Version, fullSelfStocksList);
-            return true;
+            return success;
         }
 
 
@@ -116,7 +125,7 @@ namespace Weldalio.Core
             var new_setlstocks_stamp = await WatchListDataSource.QuerySelfStockStampAsync(userId, cookie, 0);   //Query the newest version
 
             var success = await WatchListDataSource.UploadWatchListsAsync(userId, cookie, new_setlstocks_stamp.Version, null);
-            return true;
+            return success;
         }
 
         public static async Task<Tuple<string/*userName*/, string/*password*/>> RegisterNewGuestUserAsync()
