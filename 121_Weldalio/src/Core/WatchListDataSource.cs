@@ -62,7 +62,7 @@ namespace Weldalio.Core
             try
             {
                 string uri = "http://ugc.stockdata.example/optdata/selfstock/open/api/v1/modify";
-                var queryParameters = new Dictionary<string, string>
+                var headers = new Dictionary<string, string>
                 {
                     { "userid", userId }
                 };
@@ -80,7 +80,7 @@ namespace Weldalio.Core
                         { "version", currentVersion },
                         { "num", num.ToString() }
                     });
-                using var responseBody = await Globals.HttpPostStringAsync(uri, content, cookie);
+                using var responseBody = await Globals.HttpPostStringAsync(uri, content, cookie, headers);
                 if (responseBody?.IsSuccessStatusCode ?? false)
                 {
                     string str  = await responseBody.Content.ReadAsStringAsync();
@@ -291,7 +291,7 @@ namespace Weldalio.Core
                 {
                     HttpClientLogExtension.HttpHandler?.OnRequestError(
                         url,
-                        nodeRet.Attributes["code"].Value,
+                        nodeRet?.Attributes?["code"]?.Value ?? "1031",
                         "QuerySelfStockStampAsync",
                         "");
                 }
