@@ -150,7 +150,7 @@ namespace Weldalio.Core
                 }
 
                 var ifields = new List<IwencaiField>();
-                var badData = !ParseFromString(bytes, (Market)requestInfo.market, ifields);
+                var badData = !ParseFromString(bytes, requestInfo == null ? null : (Market)requestInfo.market, ifields);
                 if (badData) return;
 
                 var q = data_response_v3.Request;
@@ -225,7 +225,7 @@ namespace Weldalio.Core
                 }
             }
             
-            var codevalues = root.Element("codevalue")?.Elements().ToList();
+            var codevalues = root.Element("codevalue")?.Elements().ToList() ?? new List<XElement>();
             foreach (var codevalue in codevalues)
             {
                 var seq = 0;
