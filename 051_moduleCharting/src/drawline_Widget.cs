@@ -2064,9 +2064,10 @@ namespace Module.Charting
                                 if (tem_dic_alltime.Count > 1)
                                 {
                                     int index_temx = tem_dic_alltime.BinarySearch(first_time, new date_compare());
-                                    // A BinarySearch miss gives a negative index. Any result at or
-                                    // below zero falls back to the first bar.
-                                    return tem_dic_alltime[((index_temx + distance - 1) > 0) ? (index_temx + distance - 1) : 0];
+                                    // A BinarySearch miss gives the complement of the insertion
+                                    // position; the result is clamped to the cached bars.
+                                    if (index_temx < 0) index_temx = ~index_temx;
+                                    return tem_dic_alltime[Math.Min(((index_temx + distance - 1) > 0) ? (index_temx + distance - 1) : 0, tem_dic_alltime.Count - 1)];
                                 }
                             }
                         }
