@@ -96,9 +96,9 @@ namespace Weldalio.DataVisualization.Component
             Stream iconStream1 = Assembly.GetExecutingAssembly().GetManifestResourceStream(img_path);
             if (iconStream1 == null)
                 return image;
-            // EndInit decodes the stream before it is disposed. This only holds when the default
-            // OnDemand cache option is not set.
+            // OnLoad makes EndInit decode the stream before it is disposed.
             bitmap.BeginInit();
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
             bitmap.StreamSource = iconStream1;
             bitmap.EndInit();
             iconStream1.Dispose();
