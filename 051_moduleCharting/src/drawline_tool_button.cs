@@ -41,6 +41,7 @@ namespace Module.Charting
             }
             var src4 = new System.Windows.Media.Imaging.BitmapImage();
             src4.BeginInit();
+            src4.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
             src4.StreamSource = a4;
             src4.EndInit();
             a4.Dispose();
@@ -276,6 +277,7 @@ namespace Module.Charting
             }
             var src4 = new System.Windows.Media.Imaging.BitmapImage();
             src4.BeginInit();
+            src4.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
             src4.StreamSource = a4;
             src4.EndInit();
             a4.Dispose();
