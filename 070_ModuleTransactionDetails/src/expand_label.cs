@@ -40,6 +40,7 @@ namespace Module.TransactionDetails
             // contents of list_show_text.
             right_expand.MouseEnter += (sender, e) =>
             {
+                line_tip_timer.Stop();
                 pop.IsOpen = false;
                 listbox = new ListBox();
                 listbox.MaxHeight = 150;
