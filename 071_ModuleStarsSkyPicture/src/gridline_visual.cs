@@ -41,9 +41,10 @@ namespace Module.StarsSkyPicture
         {
             grid_data grid_test = data as grid_data;
 
+            DrawingContext dc = null;
             try
             {
-                DrawingContext dc = RenderOpen();
+                dc = RenderOpen();
                 double grid_width = parent_canvas.plot_width / (grid_test.grid_line_count + 1);
                 double grid_height = parent_canvas.plot_height / (grid_test.grid_line_count + 1);
 
@@ -64,10 +65,14 @@ namespace Module.StarsSkyPicture
                     dc.DrawLine(dashed_pen, new Point(x_pos, 0), new Point(x_pos, parent_canvas.plot_bottom));
 
                 }
-                dc.Close();
             }
             catch (Exception)
             { }
+            finally
+            {
+                if (dc != null)
+                    dc.Close();
+            }
         }
     }
 }
