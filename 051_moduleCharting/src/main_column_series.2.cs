@@ -54,11 +54,15 @@ namespace Module.Charting
             };
         }
         /// <summary>
-        /// The crosshair follows the main series' r1 values. The main series data is assumed to be
-        /// main_column_series_data; the cast yields null otherwise.
+        /// The crosshair follows the main series' r1 values; main series data other than
+        /// main_column_series_data gives 0.
         /// </summary>
         public override int move_mouse_offset(int offset, bool is_mouse_over, DateTime date_time)
         {
+            if (!(parent_canvas.main_series.series_data is main_column_series_data))
+            {
+                return 0;
+            }
             List<main_column_point> input_point = (parent_canvas.main_series.series_data as main_column_series_data).points;
             List<date_to_value_point> convert_points = new List<date_to_value_point>();
             foreach (main_column_point element in input_point)
@@ -298,6 +302,10 @@ namespace Module.Charting
                 convert_points.Add(new date_to_value_point(element.date_time, element.r2_value));
 
 
+            }
+            if (convert_points.Count == 0)
+            {
+                return new Point(0, 0);
             }
             // old_index is the index that TimeIndexSearch finds for date_time.
             int old_index = this.TimeIndexSearch(convert_points, 0, convert_points.Count - 1, date_time);
