@@ -49,7 +49,7 @@ namespace Module.PriceVolumeDistribution
             }
             if (v.m_value == "" && v.m_brush == null && v.m_max_transaction == 0)
             {
-                return 0;
+                return 0.0;
             }
             if (m_width_id == 0)//设置成交量总宽度
             {
