@@ -29,7 +29,7 @@ namespace Module.PriceVolumeDistribution
             // Only an item with empty value, null brush and zero maximum counts as blank; other
             // items still divide by m_max_transaction.
             if (tmp.m_value == "" && (object)tmp.m_brush == null && tmp.m_max_transaction == 0)
-                return 0;
+                return 0.0;
             if (m_width_id == 0)
                 return max_panel_width * System.Convert.ToDouble(tmp.m_value) / tmp.m_max_transaction;
             if (m_width_id == 1)
