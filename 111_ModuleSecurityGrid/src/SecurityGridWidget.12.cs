@@ -269,7 +269,7 @@ namespace Module.SecurityGrid
                     CellData cd = new CellData(replied_security.code.ToString(), DataService.Current.Provider.selfstock.contains(replied_security) ? "Brush.TextHighlight" : "Brush.SecurityName");
                     dr[column_index] = cd;
                 }
-                else if (column_index <= dr.Table.Columns.Count)
+                else if (column_index < dr.Table.Columns.Count)
                 {
                     CellData cd = new CellData(FieldTextConverter.Convert(replied_security, field, fields_data, d.m_format), FieldColorKeyCoverter.Convert(replied_security, field, fields_data, d.m_color));
                     if (field.Equals(QuoteField.latest))
@@ -314,7 +314,7 @@ namespace Module.SecurityGrid
                     CellData cd = new CellData(replied_security.code.ToString(), "Brush.Plain");
                     dr[column_index] = cd;
                 }
-                else if (column_index <= dr.Table.Columns.Count)
+                else if (column_index < dr.Table.Columns.Count)
                 {
                     CellData cd = new CellData(FieldTextConverter.Convert(hk_security, field, hk_fields_data, d.m_format), FieldColorKeyCoverter.Convert(hk_security, field, hk_fields_data, d.m_color));
                     if (field.Equals(QuoteField.latest))
