@@ -233,10 +233,10 @@ namespace Module.SecurityGrid
                 }
 
                 // If a collection reply has a different number of securities than the local list,
-                // the page opens with the local list and this.block rather than the sorted reply.
+                // the page opens with the local list rather than the sorted reply.
                 if (reply is SortedCollectionReplyData && local_securities != null && (reply as SortedCollectionReplyData).securities.Count != local_securities.Count)
                 {
-                    handle_go_to_quotation_page(this.block, _local_securities);
+                    handle_go_to_quotation_page(block, _local_securities);
                     return;
                 }
                 handle_go_to_quotation_page(block, reply.securities);
