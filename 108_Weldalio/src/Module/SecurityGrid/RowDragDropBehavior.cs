@@ -149,6 +149,7 @@ namespace Module.SecurityGrid
                         _mouse_down = true;
                         //set this to ready for drag
                         this.isDragging = true;
+                        is_can_change = false;
                         }
                     }
                 }

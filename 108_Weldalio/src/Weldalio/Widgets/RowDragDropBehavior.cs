@@ -186,6 +186,7 @@ namespace Weldalio.Widgets
                             AssociatedObject.SelectedItem = find_row.DataContext;
                             _mouse_down = true;
                             isDragging = true;
+                            is_can_change = false;
                         }
 
                     }
