@@ -911,7 +911,8 @@ namespace Weldalio.Widgets
                 _ui_dispather_operations.Clear();
                 _ui_dispather_operations = rem_list;
 
-                _ui_dispather_operations.Add(operation);
+                if (operation != null)
+                    _ui_dispather_operations.Add(operation);
             }
         }
 
