@@ -585,7 +585,7 @@ namespace Weldalio.Widgets {
             if (reqList_same.Count > 0) {
 
                 AiSimilartyCollapsedEvent?.Invoke(0);
-                ((securitySettable as ILocalSecuritiesSettable)).local_securities = reqList_same;
+                ((securitySettable as ILocalSecuritiesSettable)).local_securities = reqList_same.ToList();
             }
             if (reqList_same.Count == 0) {
                 AiSimilartyCollapsedEvent?.Invoke(1);
