@@ -461,7 +461,7 @@ namespace Weldalio.Widgets
                     {
                         foreach (var item in NoEffectiveSecurity.Keys)
                         {
-                            if (_local_securities.Any(q => q.ToString() != item.ToString()))
+                            if (!_local_securities.Any(q => q.ToString() == item.ToString()))
                                 _local_securities.Add(item);
                         }
 
