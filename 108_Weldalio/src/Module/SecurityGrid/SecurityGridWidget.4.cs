@@ -419,6 +419,9 @@ namespace Module.SecurityGrid
         {
             if (get_selected_security().IsBad)
                 return;
+            // Only one note window per security: if one is already open, nothing is built.
+            if (Helpers.ShowedWeldalioWindows.Any(q => { return (Security)q.Tag == get_selected_security(); }))
+                return;
             WeldalioWindow note_window = new WeldalioWindow(true, false);
             note_window.EnableEscapeQuit();
             note_window.Owner = Application.Current.MainWindow;
@@ -427,12 +430,6 @@ namespace Module.SecurityGrid
             note_window.Height = 360;
             note_window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             Widget stickyNote = ModuleHost.GetViewableModule(InternalKeys.StickyNotes).CreateWidget();
-
-            // The duplicate check compares each open note widget's Tag with the selected security.
-            // A match returns before the new window is shown, so the window and widget built above
-            // are dropped.
-            if (Helpers.ShowedWeldalioWindows.Any(q => { return (Security)q.Tag == get_selected_security(); }))
-                return;
             stickyNote.Tag = get_selected_security();
             // The widget is registered here. The Closing handler below removes it, and that
             // removal is what allows the same security to open again.
@@ -457,7 +454,7 @@ namespace Module.SecurityGrid
                 // prompt is skipped. Any other Tag, including null, falls through to the check.
                 if (note_window.Tag == null || (string)note_window.Tag != "IsConfirm")
                 {
-                    if (((stickyNote.Content as WidgetLayout).Content as ICloseWindow).GetIsTip())
+                    if (((stickyNote.Content as WidgetLayout)?.Content as ICloseWindow)?.GetIsTip() == true)
                     {
 
 
