@@ -17,7 +17,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Define
 
 		internal static void PrintResponseError(this DataResponseSlot data, string title, ISerializer serializer = null)
 		{
-			if (data?.Pack is GmsBinaryPack pack && pack.SourcePack.Head.StatusCode != 0)
+			if (data?.Pack is GmsBinaryPack pack && pack.SourcePack?.Head != null && pack.SourcePack.Head.StatusCode != 0)
 			{
 				PrintPackErrorMessage(pack, title, serializer);
 			}
