@@ -69,7 +69,7 @@ namespace Snapshots
                  QuoteFields.FiftyTwoWeeksHighest, QuoteFields.FiftyTwoWeeksLowest,QuoteFields.amplitude
              } },
              { ResponseLookupKeys.KeyEleven,new List<QuoteField>(){
-                 QuoteFields.Change5DayPercentage, QuoteFields.Change10DayPercentage, QuoteFields.Change20DayPercentage, QuoteFields.Change120DayPercentage
+                 QuoteFields.Change5DayPercentage, QuoteFields.Change10DayPercentage, QuoteFields.Change20DayPercentage, QuoteFields.Change60DayPercentage, QuoteFields.Change120DayPercentage
                  ,QuoteFields.Change250DayPercentage,QuoteFields.NCZJ,QuoteFields.BLOCK_ACCER
              } }
          };
