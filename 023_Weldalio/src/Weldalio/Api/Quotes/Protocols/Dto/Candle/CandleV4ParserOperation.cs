@@ -45,9 +45,13 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Candle
                         ResponseHelpser.PrintPackErrorMessage(gmsBinaryPack);
                         return;
                     }
-                    // GetProperty throws if the data or quote-data member is missing, so an OK
-                    // reply must carry both.
-                    var root = doc.RootElement.GetProperty(ResponseDefinition.Data).GetProperty(ResponseDefinition.QuoteData);
+                    // An OK reply without the data or quote-data member carries no series.
+                    if (!doc.RootElement.TryGetProperty(ResponseDefinition.Data, out var dataElement)
+                        || dataElement.ValueKind != JsonValueKind.Object
+                        || !dataElement.TryGetProperty(ResponseDefinition.QuoteData, out var root))
+                    {
+                        return;
+                    }
                     if (root.ValueKind == JsonValueKind.Array)
                     {
                         foreach (var item in root.EnumerateArray())
