@@ -94,8 +94,12 @@ namespace Snapshots
         /// </summary>
         public async Task<IResponseMessage> GetDataAsyncWithCookie(IDataCenter dataCenter, ITelsatixRequestModel data, CookieContainer cookie)
         {
-            SetCookieContainer(cookie);
-            var httpClient = HttpClient;
+            HttpClient httpClient;
+            lock (_locker)
+            {
+                SetCookieContainer(cookie);
+                httpClient = _httpClient;
+            }
             var response = await RequestDataAsync(httpClient, data);
             return response;
         }
@@ -124,7 +128,10 @@ namespace Snapshots
                 }
                 else if (!ReferenceEquals(_httpClientHandler.CookieContainer, cookieContainer))
                 {
-                    _httpClient?.Dispose();
+                    // The old client is disposed only after its timeout has passed, so a request
+                    // still in flight on it can finish.
+                    var oldClient = _httpClient;
+                    _ = Task.Delay(oldClient?.Timeout ?? TimeSpan.Zero).ContinueWith(_ => oldClient?.Dispose());
 
                     CreateClient();
                     // The container must be set before the new client sends anything, for the same
@@ -183,11 +190,9 @@ namespace Snapshots
                     responseMessage.Body.DataResponses.Add(new WeldalioHttpResponseMessage { ResponseString = str });
 
                     httpStatisticTraceInfo.RequestStr = jsonData;
-                    responseMessage.Header.Infos.Add(httpStatisticTraceInfo);
                     return responseMessage;
                 }
                 httpStatisticTraceInfo.RequestStr = jsonData;
-                responseMessage.Header.Infos.Add(httpStatisticTraceInfo);
                 return responseMessage;
             }
             catch (TimeoutException timeout)
