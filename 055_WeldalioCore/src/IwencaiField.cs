@@ -184,6 +184,7 @@ namespace Weldalio.Core
             field.IwcId = this.IwcId;
             field.option = this.option;
             field.Scheme = this.Scheme;
+            field.type = this.type;
             return field;
         }
 

@@ -105,6 +105,7 @@ namespace Weldalio.Sdk {
             r.IwcId = this.IwcId;
             r.option = this.option;
             r.Scheme = this.Scheme;
+            r.type = this.type;
             return r;
         }
 
