@@ -37,13 +37,13 @@ namespace Weldalio.Core
         }
         public static int CreateId(int id)
         {
-            // The check and the add are separate locked calls, so two threads can both claim the
-            // same id between them.
-            if(exist(id)){
-                return CreateId();
+            lock (_sync) {
+                if(exist(id)){
+                    return CreateId();
+                }
+                AddId(id);
+                return id;
             }
-            AddId(id);
-            return id;
         }
         public static void AddId(int id){
             lock (_sync) {

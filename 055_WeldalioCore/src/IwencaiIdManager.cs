@@ -44,14 +44,15 @@ namespace Weldalio.Core
 
         public static int CreateId(int id)
         {
-            // The check and the add are two separate locks, so concurrent callers can both
-            // register the same id.
-            if (exist(id))
+            lock (s_evtLock)
             {
-                return CreateId();
+                if (exist(id))
+                {
+                    return CreateId();
+                }
+                AddId(id);
+                return id;
             }
-            AddId(id);
-            return id;
         }
 
         public static void AddId(int id)

@@ -36,14 +36,16 @@ namespace Weldalio.Sdk {
 
         /// <summary>
         /// Keeps a preferred id if it is free, otherwise falls back to a generated one. The check
-        /// and the add take the lock separately, so two callers can both claim the same id.
+        /// and the add run under one lock, so two callers cannot both claim the same id.
         /// </summary>
         public static int CreateId(int id) {
-            if (exist(id)) {
-                return CreateId();
+            lock (_sync) {
+                if (exist(id)) {
+                    return CreateId();
+                }
+                AddId(id);
+                return id;
             }
-            AddId(id);
-            return id;
         }
 
         public static void AddId(int id) {
