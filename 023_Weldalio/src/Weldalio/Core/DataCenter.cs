@@ -1553,7 +1553,7 @@ namespace Weldalio.Core
                         i++;
                     }
                 }
-                return false;
+                return true;
             }
         }
 
@@ -2138,8 +2138,17 @@ namespace Weldalio.Core
             }
             header.ClientIp = (uint)localIp;
             // Convert.ToUInt64 throws unless userId is a decimal number. This path is reached only
-            // after EnableC8 has set isEnableC8, so userId holds the value passed there.
-            header.LoginId = Convert.ToUInt64(this.userId);
+            // after EnableC8 has set isEnableC8, so userId holds the value passed there. Otherwise
+            // the error is logged and no packet is sent.
+            try
+            {
+                header.LoginId = Convert.ToUInt64(this.userId);
+            }
+            catch (Exception e)
+            {
+                Protocols.Logger.Error(e.Message, true);
+                return;
+            }
 
             string jsonTail = StringTable.Text64();
             jsonTail = jsonTail + StringTable.CachedString883() + emAMajor + StringTable.GetString461();
@@ -2183,7 +2192,14 @@ namespace Weldalio.Core
                 index++;
             }
 
-            await DataCenterExtension.PushC8Bratenor(Current, buffer);
+            try
+            {
+                await DataCenterExtension.PushC8Bratenor(Current, buffer);
+            }
+            catch (Exception e)
+            {
+                Protocols.Logger.Error(e.Message + e.StackTrace, true);
+            }
         }
         #endregion
 
