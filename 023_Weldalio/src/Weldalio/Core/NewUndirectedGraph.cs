@@ -11,6 +11,8 @@ namespace Weldalio.Core
     {
         public async Task Init()
         {
+            // Reset first, so a repeated Init rebuilds the links rather than appends them again.
+            GraphContainerKV = new Dictionary<Security, List<Security>>();
             var quote_yq = GraphContainerKV;
             await Init(App.Text.StringTable.CachedString932(), Markets.ShanghaiBond);
             await Init(App.Text.StringTable.CachedString933(), Markets.ShenzhenBond);
