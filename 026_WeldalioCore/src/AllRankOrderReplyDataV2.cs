@@ -42,6 +42,7 @@ namespace Weldalio.Core {
 					list.Add(res99);
 				}
 			} catch(Exception) {
+				throw;
 			}
 		}
 	}

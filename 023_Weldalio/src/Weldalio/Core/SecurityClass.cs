@@ -183,6 +183,7 @@ namespace Weldalio.Core
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
