@@ -116,7 +116,14 @@ namespace Weldalio.Core.Protocols.Slot.GMS
             {
                 if (item != null)
                 {
-                    HandlePushPack(item);
+                    try
+                    {
+                        HandlePushPack(item);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error("HandlePushPack : " + ex.Message, true);
+                    }
                 }
             }
         }
