@@ -50,7 +50,7 @@ namespace Weldalio.Core
 					{"num", selfStockCount.ToString() }
 				};
 				var content = new FormUrlEncodedContent(formdata);
-				using (HttpResponseMessage responseBody = await Globals.HttpPostStringAsync(requestedUrl, content, cookie))
+				using (HttpResponseMessage responseBody = await Globals.HttpPostStringAsync(requestedUrl, content, cookie, headers))
 				{
 					if (responseBody != null && responseBody.IsSuccessStatusCode)
 					{
@@ -225,7 +225,7 @@ namespace Weldalio.Core
 				}
 				else
 				{
-					HttpClientLogExtension.HttpHandler?.OnRequestError(url, retNode.Attributes["code"].Value, "QuerySelfStockStampAsync", "");
+					HttpClientLogExtension.HttpHandler?.OnRequestError(url, retNode?.Attributes["code"]?.Value ?? "1031", "QuerySelfStockStampAsync", "");
 				}
 			}
 			catch (Exception ex)
