@@ -92,6 +92,14 @@ namespace Weldalio.Tests.Quotes
         }
 
         [Fact]
+        public void SegmentsOfOneReplyMergeRowsOfTheSameCode()
+        {
+            var reply = Reply(3, File(1, Row("USZA000001", 1000, 10)), File(1, Row("USZA000001", 1000, 10)));
+
+            Assert.Single(reply.GetListDictionary());
+        }
+
+        [Fact]
         public void BadRepliesLeaveTheCandleDataAlone()
         {
             var parser = Create<ICandleParser>("App.Parsing.CandleParserV2");
