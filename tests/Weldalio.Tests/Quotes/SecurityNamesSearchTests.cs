@@ -28,6 +28,7 @@ namespace Weldalio.Tests.Quotes
                 Assert.Empty(names.Search("CONFIGVER", 10).ToList());
                 var byCode = Assert.Single(names.Search("600036", 10).ToList());
                 Assert.True(byCode.is_full_match);
+                Assert.False(Assert.Single(names.Search("60003", 10).ToList()).is_full_match);
                 Assert.Equal("600036", byCode.security.Code.ToString());
                 Assert.Single(names.Search("6000", 1));   // at most the count asked for
             }
