@@ -156,7 +156,7 @@ public partial class ControlDisplayTip : UserControl
             _loadingMildTip.CloseTip();
             _loadingMildTip = null;
         }
-        _loadingMildTip = CreatMildTip(sender as Button, "用于表示加载中操作信息提示", null, new CornerRadius(2), new Thickness(1), new(0, 0), null, DirectionType.Down, 5, true);
+        _loadingMildTip = CreatMildTip(sender as Button, "用于表示加载中操作信息提示", "DrawingGroup.LoadingTip", new CornerRadius(2), new Thickness(1), new(0, 0), null, DirectionType.Down, 5, true);
         _loadingMildTip.OpenTip();
     }
 
