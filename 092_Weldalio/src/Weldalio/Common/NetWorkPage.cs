@@ -539,9 +539,8 @@ namespace Weldalio.Common
                 return;
             var dataRowView = PackageGrid.SelectedItem as DataRowView;
             var index = -1;
-            // Blank rows carry an empty Index, TryParse fails and index ends up 0 rather than -1,
-            // so only the equality with CurrentSelectedIndex stops a repeat.
-            int.TryParse(dataRowView["Index"].ToString(), out index);
+            // Blank rows carry an empty Index, which fails to parse and is treated as -1.
+            if (!int.TryParse(dataRowView["Index"].ToString(), out index)) index = -1;
             // Reselecting the same package does not rebuild the detail view.
             if (index == -1 || index == CurrentSelectedIndex)
                 return;
@@ -775,22 +774,22 @@ namespace Weldalio.Common
 
                 var goToBottom = (int)L_Manger.value == (int)L_Manger.maximum;
                 L_Manger.maximum = IsFilterCombox ? FilterPackages.Count : Packages.Count;
-                // This handler sets FirstIndex directly under the lock without the dispatcher,
-                // unlike the request and push handlers.
-                if (goToBottom)
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (FirstIndex == L_Manger.maximum)
+                    if (goToBottom)
                     {
-                        FirstIndex = (int)L_Manger.maximum;
+                        if (FirstIndex == L_Manger.maximum)
+                        {
+                            FirstIndex = (int)L_Manger.maximum;
+                        }
+                        L_Manger.value = L_Manger.maximum;
                     }
-                    L_Manger.value = L_Manger.maximum;
-                }
-                else
-                {
-                    // Outside follow mode the window is still moved, and the FirstIndex setter
-                    // clamps it to the last full page.
-                    FirstIndex = (int)L_Manger.maximum;
-                }
+                    else
+                    {
+                        // Outside follow mode the page is redrawn where the scroll bar stands.
+                        FirstIndex = (int)L_Manger.value;
+                    }
+                }));
             }
         }
 
@@ -912,7 +911,7 @@ namespace Weldalio.Common
                 return;
             var dataRowView = PackageGrid.SelectedItem as DataRowView;
             var index = -1;
-            int.TryParse(dataRowView["Index"].ToString(), out index);
+            if (!int.TryParse(dataRowView["Index"].ToString(), out index)) index = -1;
             if (index == -1)
                 return;
             CurrentSelectedIndex = index;
@@ -993,8 +992,7 @@ namespace Weldalio.Common
                         }
                     }
                 }
-                // The response file is read without an existence check.
-                if (!string.IsNullOrEmpty(responseFilePath))
+                if (!string.IsNullOrEmpty(responseFilePath) && File.Exists(responseFilePath))
                 {
                     var pack = new BinaryPack();
                     pack.ImportBytes(File.ReadAllBytes(responseFilePath));
