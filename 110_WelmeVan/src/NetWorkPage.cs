@@ -325,12 +325,9 @@ namespace WelmeVan
                     IsFilterCombox = true;
                     L_Manger.maximum = FilterPackages.Count;
                 }
-                // Reassigning FirstIndex forces a clamp and redraw when it already sits at the new
-                // end.
-                if (FirstIndex == L_Manger.maximum)
-                {
-                    FirstIndex = (int)L_Manger.maximum;
-                }
+                // Reassigning FirstIndex clamps and redraws the rows, also when the scroll value
+                // does not change.
+                FirstIndex = (int)L_Manger.maximum;
                 // Jumps the scroll bar to the end so the newest matching packages show after a
                 // filter change.
                 L_Manger.value = L_Manger.maximum;

@@ -351,10 +351,7 @@ namespace Weldalio.Common
                 }
                 // Setting FirstIndex redraws the view, so this assignment forces a refresh when
                 // the scroll value will not change.
-                if (FirstIndex == L_Manger.maximum)
-                {
-                    FirstIndex = (int)L_Manger.maximum;
-                }
+                FirstIndex = (int)L_Manger.maximum;
                 // Jumps to the newest packages after every change of filter.
                 L_Manger.value = L_Manger.maximum;
             }
