@@ -293,6 +293,7 @@ namespace Weldalio.Common
             {
                 item.ColorBlock.Text = "=>" + GetSpecilLinkBrushKey(item.BrushKey);
                 item.ColorBlock.ToolTip = item.ColorBlock.Text;
+                item.LinkBrushKey = "Brush." + GetSpecilLinkBrushKey(item.BrushKey);
             }
             
         }
@@ -605,11 +606,11 @@ namespace Weldalio.Common
                 if (target != null)
                 {
                     SolidColorBrush ScInResourceDic = target.ResourceDictionary[BrushKey] as SolidColorBrush;
-                    // Takes a new snapshot from the live brush when the registered scheme's brush
-                    // differs from the stored one.
+                    // Takes a new snapshot from the registered scheme's brush when it differs from
+                    // the stored one.
                     if (ScInResourceDic != null && string.Format("{0}", OriginalBrush) != string.Format("{0}", ScInResourceDic))
                     {
-                        OriginalBrush = sc?.Clone();
+                        OriginalBrush = ScInResourceDic.Clone();
                         
                     }
                 }
