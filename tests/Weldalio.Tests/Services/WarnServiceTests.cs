@@ -102,6 +102,8 @@ namespace Weldalio.Tests.Services
 
             _server.Reply = r => (200, "{\"status_code\":0,\"data\":\"ok\"}");
             await Assert.ThrowsAsync<HttpReturnNullOrEmptyException>(() => _ugd.StockWarnService.AddOrUpdate(update));
+            _server.Reply = r => (200, "");
+            await Assert.ThrowsAsync<HttpReturnNullOrEmptyException>(() => _ugd.StockWarnService.AddOrUpdate(update));
 
             _server.Reply = r => (200, "{\"status_code\":7}");
             var failed = await Assert.ThrowsAsync<HttpReturnFailedException>(() => _ugd.PushService.SetFrequencyAsync(new WarnPushFrequencySetDto { UserId = "u1", Frequency = 1 }));
