@@ -180,17 +180,20 @@ public class TradeDate
     }
 
     /// <summary>
-    /// Cache keyed by year, then month, holding the trading day-of-month numbers. Writes are
-    /// guarded by objLock; the lookup above takes no lock.
+    /// Cache keyed by year, then month, holding the trading day-of-month numbers. Reads and
+    /// writes are guarded by objLock.
     /// </summary>
     private static Dictionary<int,  Dictionary<int, List<int>>> _tradeDays = new Dictionary<int, Dictionary<int,  List<int>>>();
     private static readonly object objLock = new object();
     protected static async Task<List<int>> GetTradeDate(DateTime dateTime)
     {
-        if(_tradeDays.TryGetValue(dateTime.Year, out Dictionary<int, List<int>>? dictionary) && dictionary != null 
-            && dictionary.ContainsKey(dateTime.Month))
+        lock(objLock)
         {
-            return dictionary[dateTime.Month];
+            if(_tradeDays.TryGetValue(dateTime.Year, out Dictionary<int, List<int>>? dictionary) && dictionary != null 
+                && dictionary.ContainsKey(dateTime.Month))
+            {
+                return dictionary[dateTime.Month];
+            }
         }
         try
         {
