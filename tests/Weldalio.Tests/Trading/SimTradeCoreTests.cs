@@ -69,7 +69,7 @@ namespace Weldalio.Tests.Trading
         }
 
         [Fact]
-        public void Order_and_fill_rows_reach_the_listeners_except_finished_orders()
+        public void Order_and_fill_rows_reach_the_listeners()
         {
             var orders = new List<OrderInfo>();
             var trades = new List<TradeInfo>();
@@ -83,12 +83,13 @@ namespace Weldalio.Tests.Trading
             Rsp(35, Row("'exchange_id':'SHFE','instrument_id':'rb2601','offset_flag':'OffsetFlagType_CloseToday','direction':'ActionType_SELL'," +
                         "'price':'3205.5','volume':'2','trade_time':'2025-06-03 09:01:03','close_profit':'110','commission':'1.28','order_sys_id':'77','trade_id':'78'"));
 
-            Assert.Equal(2, orders.Count);
+            Assert.Equal(4, orders.Count);
             Assert.Equal(OrderStatus.Submitted, orders[0].Status);
             Assert.Equal("SR601", orders[0].Symbol);
             Assert.Equal(new DateTime(2025, 6, 3, 9, 1, 2), orders[0].OrderTime);
             Assert.Equal(OrderStatus.Error, orders[1].Status);
             Assert.Equal("资金不足", orders[1].Note);
+            Assert.Equal((OrderStatus.Filled, OrderStatus.Canceled), (orders[2].Status, orders[3].Status));
             var trade = Assert.Single(trades);
             Assert.Equal((OrderSide.Short, Offset.CloseToday, 3205.5, 2), (trade.OrderSide, trade.Offset, trade.Price, trade.Volume));
             Assert.Equal((110d, 1.28, "77", "78"), (trade.CloseProfit, trade.Fee, trade.OrderID, trade.ConfirmID));
