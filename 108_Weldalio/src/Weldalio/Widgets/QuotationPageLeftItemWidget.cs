@@ -754,10 +754,12 @@ namespace Weldalio.Widgets
                     // below is set first and then replaced when the lookup finishes.
                     if (Security.Market.IsOption()||Security.IsOtcFund())
                     {
+                        var lookup_security = Security;
                         Dispatcher.BeginInvoke((Action)(async () =>
                         {
-                            full_code = await StockNameCache.instance.AsyncGetOptionCodeByKey(Security);
-                            this.security_code.Text = full_code;
+                            full_code = await StockNameCache.instance.AsyncGetOptionCodeByKey(lookup_security);
+                            if (lookup_security == _security)
+                                this.security_code.Text = full_code;
                         }));
                     }
                     else {
