@@ -176,6 +176,7 @@ namespace Weldalio.Widgets.FutureSecurityList
 
             if (dic.ContainsKey(QuoteFields.full_code))
             {
+                var codeSecurity = Security;
                 string code;
                 if (MarketTypeExtension.IsOption(Security.Market) || SecurityExtension.IsOtcFund(Security))
                 {
@@ -189,7 +190,8 @@ namespace Weldalio.Widgets.FutureSecurityList
                 {
                     code = FieldTextConverter.Convert(Security, QuoteFields.full_code, Security.Code.ToString(), FieldValueFormat.Default, dic);
                 }
-                Code = code;
+                if (codeSecurity == Security)
+                    Code = code;
             }
             
             if (dic.ContainsKey(QuoteFields.original_code))
