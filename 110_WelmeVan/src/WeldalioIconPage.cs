@@ -110,7 +110,7 @@ namespace WelmeVan
             CenterPanel.ItemHeight = 50;
 
             //初始化Wrap面板
-            MoudleSvgPanel.ItemHeight = 80;
+            MoudleSvgPanel.ItemWidth = 80;
             MoudleSvgPanel.ItemHeight = 64;
 
             //初始化Wrap面板
