@@ -246,8 +246,10 @@ namespace Weldalio.Widgets.FuturePro
 
             // Accumulation and control updates are queued together to the widget's dispatcher, so
             // each push is counted and drawn on the UI thread.
+            var pushedSecurity = _security;
             Dispatcher.BeginInvoke(new Action(() =>
             {
+                if (pushedSecurity != _security) return;
                 foreach (TradeHistroyDataItem item in data.data)
                 {
                     CalculateHuanShouStatistic(item);
@@ -348,30 +350,30 @@ namespace Weldalio.Widgets.FuturePro
                     _duoKaiTextBlock.Text = (huanShou.DuoKaiCount / total_transaction * 100).ToString("F1") + "%";
                     // The main bar covers the count minus its segment. With ActualWidth 500,
                     // maxValue 200, count 100 and segment 40: main = 70 * 60 / 200 = 21 px, and
-                    // segment = 40 / 100 * 21 = 8.4 px.
+                    // segment = 70 * 40 / 200 = 14 px.
                     _duoKaiRectangle.Width = ActualWidth / 5 * 0.7 * ((huanShou.DuoKaiCount - huanShou.DuoKaiYellowCount) / maxValue);
-                    _duoKaiYellowRectangle.Width = huanShou.DuoKaiYellowCount / huanShou.DuoKaiCount * _duoKaiRectangle.Width;
+                    _duoKaiYellowRectangle.Width = ActualWidth / 5 * 0.7 * (huanShou.DuoKaiYellowCount / maxValue);
                     
                 }
                 if (!double.IsNaN(huanShou.KongKaiCount))
                 {
                     _kongKaiTextBlock.Text = (huanShou.KongKaiCount / total_transaction * 100).ToString("F1") + "%";
                     _kongKaiRectangle.Width = ActualWidth / 5 * 0.7 * ((huanShou.KongKaiCount - huanShou.KongKaiYellowCount) / maxValue);
-                    _kongKaiYellowRectangle.Width = huanShou.KongKaiYellowCount / huanShou.KongKaiCount * _kongKaiRectangle.Width;
+                    _kongKaiYellowRectangle.Width = ActualWidth / 5 * 0.7 * (huanShou.KongKaiYellowCount / maxValue);
                     
                 }
                 if (!double.IsNaN(huanShou.KongPingCount)) 
                 {
                     _kongPingTextBlock.Text = (huanShou.KongPingCount / total_transaction * 100).ToString("F1") + "%";
                     _kongPingRectangle.Width = ActualWidth / 5 * 0.7 * ((huanShou.KongPingCount - huanShou.KongPingYellowCount) / maxValue);
-                    _kongPingYellowRectangle.Width = huanShou.KongPingYellowCount / huanShou.KongPingCount * _kongPingRectangle.Width;
+                    _kongPingYellowRectangle.Width = ActualWidth / 5 * 0.7 * (huanShou.KongPingYellowCount / maxValue);
                     
                 }
                 if (!double.IsNaN(huanShou.DuoPingCount))
                 {
                     _duoPingTextBlock.Text = (huanShou.DuoPingCount / total_transaction * 100).ToString("F1") + "%";
                     _duoPingRectangle.Width = ActualWidth / 5 * 0.7 * ((huanShou.DuoPingCount - huanShou.DuoPingYellowCount) / maxValue);
-                    _duoPingYellowRectangle.Width = huanShou.DuoPingYellowCount / huanShou.DuoPingCount * _duoPingRectangle.Width;
+                    _duoPingYellowRectangle.Width = ActualWidth / 5 * 0.7 * (huanShou.DuoPingYellowCount / maxValue);
                     
                 }
             }
