@@ -283,28 +283,27 @@ namespace Weldalio.Widgets{
 
                 if (!double.IsNaN(_currentHuanShouStatistic.DuoKaiCount)) {
                     _duoKaiTextBlock.Text = (_currentHuanShouStatistic.DuoKaiCount / total_transaction * 100).ToString("F1") + "%";
-                    // The solid bar covers only count minus yellow, and the yellow bar is the
-                    // yellow fraction of that solid width. Example: DuoKai 40, yellow 10, max 50
-                    // gives a solid width of 35 * 30 / 50 = 21 and a yellow width of 10 / 40 * 21
-                    // = 5.25.
+                    // The solid bar covers only count minus yellow, and the yellow bar the yellow
+                    // count on the same scale. Example: DuoKai 40, yellow 10, max 50 gives a solid
+                    // width of 35 * 30 / 50 = 21 and a yellow width of 35 * 10 / 50 = 7.
                     _duoKaiRectangle.Width = (RECTANGLEMAXWIDTH  * ((_currentHuanShouStatistic.DuoKaiCount - _currentHuanShouStatistic.DuoKaiYellowCount) / allCountMaxValue));
-                    _duoKaiYellowRectangle.Width = _currentHuanShouStatistic.DuoKaiYellowCount / _currentHuanShouStatistic.DuoKaiCount * _duoKaiRectangle.Width;
+                    _duoKaiYellowRectangle.Width = (RECTANGLEMAXWIDTH * (_currentHuanShouStatistic.DuoKaiYellowCount / allCountMaxValue));
                 }
                 if (!double.IsNaN(_currentHuanShouStatistic.KongKaiCount)) {
                     _kongKaiTextBlock.Text = (_currentHuanShouStatistic.KongKaiCount / total_transaction * 100).ToString("F1") + "%";
                     _kongKaiRectangle.Width = (RECTANGLEMAXWIDTH * ((_currentHuanShouStatistic.KongKaiCount - _currentHuanShouStatistic.KongKaiYellowCount) / allCountMaxValue));
-                    _kongKaiYellowRectangle.Width = _currentHuanShouStatistic.KongKaiYellowCount / _currentHuanShouStatistic.KongKaiCount * _kongKaiRectangle.Width;
+                    _kongKaiYellowRectangle.Width = (RECTANGLEMAXWIDTH * (_currentHuanShouStatistic.KongKaiYellowCount / allCountMaxValue));
                 }
 
                 if (!double.IsNaN(_currentHuanShouStatistic.KongPingCount)) {
                     _kongPingTextBlock.Text = (_currentHuanShouStatistic.KongPingCount / total_transaction * 100).ToString("F1") + "%";
                     _kongPingRectangle.Width = (RECTANGLEMAXWIDTH  * ((_currentHuanShouStatistic.KongPingCount - _currentHuanShouStatistic.KongPingYellowCount) / allCountMaxValue));
-                    _kongPingYellowRectangle.Width = _currentHuanShouStatistic.KongPingYellowCount / _currentHuanShouStatistic.KongPingCount * _kongPingRectangle.Width;
+                    _kongPingYellowRectangle.Width = (RECTANGLEMAXWIDTH * (_currentHuanShouStatistic.KongPingYellowCount / allCountMaxValue));
                 }
                 if (!double.IsNaN(_currentHuanShouStatistic.DuoPingCount)) {
                     _duoPingTextBlock.Text = (_currentHuanShouStatistic.DuoPingCount / total_transaction * 100).ToString("F1") + "%";
                     _duoPingRectangle.Width = (RECTANGLEMAXWIDTH  * ((_currentHuanShouStatistic.DuoPingCount - _currentHuanShouStatistic.DuoPingYellowCount) / allCountMaxValue));
-                    _duoPingYellowRectangle.Width = _currentHuanShouStatistic.DuoPingYellowCount / _currentHuanShouStatistic.DuoPingCount * _duoPingRectangle.Width;
+                    _duoPingYellowRectangle.Width = (RECTANGLEMAXWIDTH * (_currentHuanShouStatistic.DuoPingYellowCount / allCountMaxValue));
                 }
             }
             
