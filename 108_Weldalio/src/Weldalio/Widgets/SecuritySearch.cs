@@ -589,12 +589,15 @@ namespace Weldalio.Widgets
         private void search_preview_key_down(object sender, KeyEventArgs e)
         {
             // Letter or digit keys, including those routed through the IME, redirect focus to the
-            // input box so typing works even while the list is focused. The caret moves to the end
-            // so new characters are appended.
+            // input box so typing works even while the list is focused. The caret then moves to the
+            // end so new characters are appended; in the focused box it stays where it is.
             if (e.Key.IsLetter() || e.Key.IsNumber() || e.Key.IsNumPad() || e.ImeProcessedKey.IsLetter() || e.ImeProcessedKey.IsNumber() || e.ImeProcessedKey.IsNumPad())
             {
-                search_input_box.Focus();
-                search_input_box.SelectionStart = search_input_box.Text.Length;
+                if (!search_input_box.IsFocused)
+                {
+                    search_input_box.Focus();
+                    search_input_box.SelectionStart = search_input_box.Text.Length;
+                }
             }
             else if (e.Key.IsArrow() && listBox.Items.Count >= 2)
             {
