@@ -189,7 +189,10 @@ namespace Weldalio.Widgets{
         /// </summary>
         private void HanldeSubscribeData(TradeHistoryReplyData data)
         {
+            var pushedSecurity = _security;
             Dispatcher.BeginInvoke(new Action(() => {
+                if (pushedSecurity != _security)
+                    return;
                 foreach (var item in data.data) {
                     CalculateHuanShouStatistic(item);
                 }
