@@ -504,6 +504,7 @@ namespace Weldalio.Widgets {
                 }
             }
             if (dic.ContainsKey(QuoteFields.full_code)) {
+                var codeSecurity = _security;
                 string code = string.Empty;
                 if (_security.Market.IsOption() || _security.IsOtcFund()) {
                     code = await CodeDBManager.AsyncGetOptionCodeByKey(security, true);
@@ -512,6 +513,8 @@ namespace Weldalio.Widgets {
                 } else {
                     code = FieldTextConverter.Convert(_security, QuoteFields.full_code, _security.Code.ToString(), FieldValueFormat.Normal,dic);
                 }
+                // The rest of dic belongs to a security the tile no longer shows.
+                if (codeSecurity != _security) return;
                 _securityCode.Text = code;
                 _securityCode.ToolTip = code;//详见任务OPT-34340
             }
