@@ -878,19 +878,15 @@ namespace Module.Charting
                 if (_trend_navi != null)
                 {
                     _trend_navi.MouseDoubleClick -= OnTrendDoubleClick;
+                    if (value)
+                    {
+                        _trend_navi.MouseDoubleClick += OnTrendDoubleClick;
+                    }
                 }
                 if (_candle_navi != null)
                 {
                     _candle_navi.MouseDoubleClick -= OnCandleDoubleClick;
-                }
-                if (value)
-                {
-                    if (_trend_navi != null)
-                    {
-                        _trend_navi.MouseDoubleClick += OnTrendDoubleClick;
-                    }
-
-                    if (_candle_navi != null)
+                    if (value)
                     {
                         _candle_navi.MouseDoubleClick += OnCandleDoubleClick;
                     }
