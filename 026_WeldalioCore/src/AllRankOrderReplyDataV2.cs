@@ -29,8 +29,8 @@ namespace Weldalio.Core {
 					conversion = HxLongConversion.AsPush;
 				}
 				List<StockOrderData> r11999s = data_response.AsStockOrderDataList();
-				// Records are appended in reply order. Any exception is swallowed, so list can end
-				// up partly filled, and ErrorCode is never set here.
+				// Records are appended in reply order. Any exception passes on to the caller, and
+				// ErrorCode is never set here.
 				foreach(StockOrderData order_data in r11999s) {
 					RankOrder_ReplyDataV2 res99 = new RankOrder_ReplyDataV2((uint)order_data.info.m_lTime,
 						order_data.info.m_hxPrice.ToDouble(conversion), order_data.info.m_hxCount.ToDouble(conversion),
