@@ -349,10 +349,7 @@ namespace Module.LiveShow
                     }
                     //将标签替换为标签内除<>之间的文本
                     content = content.Replace(im.ToString(), my);
-                    if (my.Length > 0)
-                    {
-                        ImgAndCodeList.Add(my);
-                    }
+                    ImgAndCodeList.Add(my);
                 }
             }
             return content;
@@ -380,10 +377,7 @@ namespace Module.LiveShow
                         my = getun[0].ToString();
                     }
                     content = content.Replace(im.ToString(), my);
-                    if (my.Length > 0)
-                    {
-                        ImgAndCodeList.Add(my);
-                    }
+                    ImgAndCodeList.Add(my);
                 }
             }
             return content;
@@ -411,10 +405,7 @@ namespace Module.LiveShow
                         my = getun[0].ToString();
                     }
                     content = content.Replace(im.ToString(), my);
-                    if (my.Length > 0)
-                    {
-                        ImgAndCodeList.Add(my);
-                    }
+                    ImgAndCodeList.Add(my);
                 }
             }
             return content;
@@ -443,10 +434,7 @@ namespace Module.LiveShow
                 content = content.Replace(im.ToString(), my);
                 // The link text is kept so ReplaceExpression can make it clickable; entries with a
                 // dot are opened as web addresses there.
-                if (my.Length > 0)
-                {
-                    ImgAndCodeList.Add(my);
-                }
+                ImgAndCodeList.Add(my);
             }
             return content;
         }
@@ -475,7 +463,8 @@ namespace Module.LiveShow
                 // same text; the first one found is used and the loop breaks.
                 foreach (var item in ImgAndCodeList)
                 {
-                    if (string_list.Contains(item))
+                    // An empty entry, left by a tag with no text, is in every string and is skipped.
+                    if (item.Length > 0 && string_list.Contains(item))
                     {
                         index = true;
                         // Regex.Split treats the entry as a pattern, so the whole entry is
