@@ -327,10 +327,7 @@ namespace Weldalio.Widgets
                         code = code.Replace("<", "");
                     }
                     content = content.Replace(item.ToString(), code);
-                    if (code.Length > 0)
-                    {
-                        ImgAndCodeList.Add(code);
-                    }
+                    ImgAndCodeList.Add(code);
                 }
             }
             return content;
@@ -356,10 +353,7 @@ namespace Weldalio.Widgets
                         code = ss[0].ToString();
                     }
                     content = content.Replace(item.ToString(), code);
-                    if (code.Length > 0)
-                    {
-                        ImgAndCodeList.Add(code);
-                    }
+                    ImgAndCodeList.Add(code);
                 }
             }
             return content;
@@ -384,10 +378,7 @@ namespace Weldalio.Widgets
                         code = ss[0].ToString();
                     }
                     content = content.Replace(item.ToString(), code);
-                    if (code.Length > 0)
-                    {
-                        ImgAndCodeList.Add(code);
-                    }
+                    ImgAndCodeList.Add(code);
                 }
             }
             return content;
@@ -412,10 +403,7 @@ namespace Weldalio.Widgets
                     code = code.Replace("<", "");
                 }
                 content = content.Replace(item.ToString(), code);
-                if (code.Length > 0)
-                {
-                    ImgAndCodeList.Add(code);
-                }
+                ImgAndCodeList.Add(code);
 
             }
             return content;
@@ -436,7 +424,8 @@ namespace Weldalio.Widgets
                 location++;
                 foreach (var item in ImgAndCodeList)
                 {
-                    if (a.Contains(item))
+                    // An empty token, left by a tag with no usable text, matches nothing.
+                    if (item.Length > 0 && a.Contains(item))
                     {
                         flag = true;
 
