@@ -545,7 +545,7 @@ namespace Weldalio.Widgets
                     // LocalCodeList is created non-null and never set to null here, so this branch
                     // always runs in local mode, even for files handled by the extension
                     // transformer that leave it empty.
-                    Count_b = Local_Count_b = LocalCodeList.Count;
+                    Count_b = LocalCodeList.Count;
                     // ShowTipWithBlock is async void and awaits a query, so it returns at that
                     // await with IsCanAdd still true; the check below does not wait for the
                     // capacity result, and the warning dialog can show after the import has
@@ -561,7 +561,7 @@ namespace Weldalio.Widgets
 
                 if (ToImportSecurities != null && ToImportSecurities.Any())
                 {
-                    Count_b = Local_Count_b = ToImportSecurities.Count;
+                    Count_b = ToImportSecurities.Count;
                     ShowTipWithBlock();
                     if (!IsCanAdd)
                     {
@@ -660,7 +660,7 @@ namespace Weldalio.Widgets
             if (sellist.Count > 0)
             {
 
-                Local_Count_b = Count_b = sellist.Count;
+                Count_b = sellist.Count;
                 ShowTipWithBlock();
                 if (!IsCanAdd)
                 {
@@ -698,7 +698,6 @@ namespace Weldalio.Widgets
         public bool IsFromToBlocklist { get; set; }
         public bool IsCanAdd { get; set; }
         public int Count_b { get; set; }
-        public int Local_Count_b { get; set; }
 
 
         async void ShowTipWithBlock()//判断是否为自选股和板块 来控制产品是否可以添加
@@ -731,10 +730,10 @@ namespace Weldalio.Widgets
             {
 
                 int count_real = BlockStockManager.current.GetBlockSecurities(block.id).Count();
-                // Custom block capacity is checked against Local_Count_b, which each caller sets to
-                // the incoming count along with Count_b. The favourite block is excluded here
-                // and checked against the favourites limit below.
-                if (Local_Count_b - (BlockStock.MaxCount - count_real) > 0 && block.id != Blocks.my_favourite.id)
+                // Custom block capacity is checked against Count_b, the incoming count that each
+                // caller sets. The favourite block is excluded here and checked against the
+                // favourites limit below.
+                if (Count_b - (BlockStock.MaxCount - count_real) > 0 && block.id != Blocks.my_favourite.id)
                 {
 
                     make_Tip($"自定义板块数量限{BlockStock.MaxCount}个品种，请删除一些后再进行导入。").ShowDialog();
@@ -744,7 +743,7 @@ namespace Weldalio.Widgets
                 }
                 // A block target that is the favourite block itself uses the favourites limit
                 // instead of the custom block limit.
-                if ((Local_Count_b - (NewProtocol.SelfStock.GetMaxCount - secList.Count)) > 0 && block.Equals(Blocks.my_favourite))
+                if ((Count_b - (NewProtocol.SelfStock.GetMaxCount - secList.Count)) > 0 && block.Equals(Blocks.my_favourite))
                 {
                     make_Tip($"自选股数量限{NewProtocol.SelfStock.GetMaxCount}个品种，请删除一些后再进行导入").ShowDialog();
                     IsCanAdd = false;
