@@ -82,21 +82,15 @@ namespace Weldalio.Widgets
             Height = 16;
             Width = 180;
 
-            label1.SizeChanged += (sender, e) =>
-            {
-                // Width follows the sum of the visible labels plus 2 for the 1-pixel border on
-                // each side; a collapsed simulated-trading tag adds nothing.
-                Width = label1.ActualWidth + label2.ActualWidth + (labelMoNi.Visibility == Visibility.Visible ? labelMoNi.ActualWidth : 0) + 2;
-            };
-
-            label2.SizeChanged += (sender, e) =>
+            // Width follows the sum of the visible labels plus 2 for the 1-pixel border on each
+            // side; a collapsed simulated-trading tag adds nothing.
+            SizeChangedEventHandler fitWidth = (sender, e) =>
             {
                 Width = label1.ActualWidth + label2.ActualWidth + (labelMoNi.Visibility == Visibility.Visible ? labelMoNi.ActualWidth : 0) + 2;
             };
-            labelMoNi.SizeChanged += (sender, e) =>
-            {
-                Width = label1.ActualWidth + label2.ActualWidth + (labelMoNi.Visibility == Visibility.Visible ? labelMoNi.ActualWidth : 0) + 2;
-            };
+            label1.SizeChanged += fitWidth;
+            label2.SizeChanged += fitWidth;
+            labelMoNi.SizeChanged += fitWidth;
 
         }
 
