@@ -615,9 +615,10 @@ namespace Weldalio.Widgets
         /// </summary>
         private void UpdateOtherItem(string itemName, string text)
         {
+            string itemText = Theme.Languages.GetCurrentLanguageText(itemName, false);
             foreach (var item in ItemsCollection)
             {
-                if (item.Text == Theme.Languages.GetCurrentLanguageText(itemName, false))
+                if (item.Text == itemText)
                 {
                     if(itemName =="剩余时间")
                     {
