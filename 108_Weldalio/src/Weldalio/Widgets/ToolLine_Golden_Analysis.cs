@@ -33,27 +33,18 @@ namespace Weldalio.Widgets
             fields.Add(IwencaiField.from_ui_text("黄金分割线上基点"));
             fields.Add(IwencaiField.from_ui_text("黄金分割线下基点"));
             List<Security> codes = new List<Security>() { drawline_instance.get_instance()._Widget.Security };
-            WencaiRealtimeReplyData reply;
             try
             {
-                reply = new WencaiRealtimeReplyData(await DataCenterExtension.RequestWencaiRealtime(Weldalio.Sdk.NewProtocol.DataCenter, codes, fields), null);
-            }
-            catch (Exception)
-            {
-                TippBox.Show("Common.TipBox.NoHJFGX",
-                    drawline_instance.get_instance().get_cur_main_chart().canvas, PlacementMode.Center, 1);
-                return;
-            }
-            // An empty reply means the service returned no row, so the tip is shown and nothing is
-            // drawn.
-            if (reply.data.Count == 0)
-            {
-                TippBox.Show("Common.TipBox.NoHJFGX",
-                    drawline_instance.get_instance().get_cur_main_chart().canvas, PlacementMode.Center, 1);
-                return;
-            }
-            try
-            {
+                // A failed request lands in the catch below, which shows the tip.
+                var reply = new WencaiRealtimeReplyData(await DataCenterExtension.RequestWencaiRealtime(Weldalio.Sdk.NewProtocol.DataCenter, codes, fields), null);
+                // An empty reply means the service returned no row, so the tip is shown and nothing
+                // is drawn.
+                if (reply.data.Count == 0)
+                {
+                    TippBox.Show("Common.TipBox.NoHJFGX",
+                        drawline_instance.get_instance().get_cur_main_chart().canvas, PlacementMode.Center, 1);
+                    return;
+                }
                 // Indexed by the current security; a missing key throws and lands in the catch
                 // below, which shows the same tip.
                 Dictionary<Field, FieldValue> ret = reply.data[drawline_instance.get_instance()._Widget.Security];
