@@ -123,20 +123,15 @@ namespace Weldalio.Widgets
             }
         }
 
-        private void OnChangeColorUi()
-        {
-            ChangeSecurityNameColor();
-        }
-
         private void OnColorUiLoaded(object sender, RoutedEventArgs e)
         {
-            Weldalio.Sdk.command_delegate_class.change_color_ui -= OnChangeColorUi;
-            Weldalio.Sdk.command_delegate_class.change_color_ui += OnChangeColorUi;
+            Weldalio.Sdk.command_delegate_class.change_color_ui -= ChangeSecurityNameColor;
+            Weldalio.Sdk.command_delegate_class.change_color_ui += ChangeSecurityNameColor;
         }
 
         private void OnColorUiUnloaded(object sender, RoutedEventArgs e)
         {
-            Weldalio.Sdk.command_delegate_class.change_color_ui -= OnChangeColorUi;
+            Weldalio.Sdk.command_delegate_class.change_color_ui -= ChangeSecurityNameColor;
         }
 
         public void AddTradeTrendAndMaPack(GroupGather gather)
