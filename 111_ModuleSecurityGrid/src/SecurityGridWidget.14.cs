@@ -21,8 +21,6 @@ namespace Module.SecurityGrid
 {
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable, ISecurityCastable, IBlockSettable, ISecuritySettable, ISpecialTemp, ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable, IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISecuritySearchConfig, ISetStockPoolDataSettable, IShanghaiFuturesGettabe
     {
-        private bool compare_data_subscribed;
-
         #region IBlockSettable Members
         public void set_list_head(Block id)
         {
@@ -143,11 +141,8 @@ namespace Module.SecurityGrid
             {
                 this.m_board_type = board_type.conmpare_data;
                 // This subscription is added once per widget and is never removed here.
-                if (!compare_data_subscribed)
-                {
-                    compare_data_subscribed = true;
-                    china_hongkong_compare_data.instance.receive_data_changed += delegate { request_securites(); };
-                }
+                china_hongkong_compare_data.instance.receive_data_changed -= on_compare_data_changed;
+                china_hongkong_compare_data.instance.receive_data_changed += on_compare_data_changed;
             }
             else if (id == Blocks.my_recent)
             {
@@ -602,8 +597,8 @@ namespace Module.SecurityGrid
 
                 if (m_board_type == board_type.finance_futures)
                 {
-                    Weldalio.Sdk.finance_future_compare_data.instance.receive_data_changed -= on_finance_compare_data_changed;
-                    Weldalio.Sdk.finance_future_compare_data.instance.receive_data_changed += on_finance_compare_data_changed;
+                    Weldalio.Sdk.finance_future_compare_data.instance.receive_data_changed -= on_compare_data_changed;
+                    Weldalio.Sdk.finance_future_compare_data.instance.receive_data_changed += on_compare_data_changed;
                 }
             }
             if (m_board_type == board_type.golbal_stock_exchang||m_board_type==board_type.finance_futures||m_board_type==board_type.golbal_shangping
@@ -637,7 +632,7 @@ namespace Module.SecurityGrid
             request_securites();
         }
 
-        private void on_finance_compare_data_changed(object sender, stocklist_changed_args e)
+        private void on_compare_data_changed(object sender, stocklist_changed_args e)
         {
             request_securites();
         }
