@@ -38,9 +38,7 @@ namespace Weldalio.Widgets
         /// walk the minutes in order.
         /// </summary>
         SortedDictionary<DateTime, List<Security>> dic_result = new SortedDictionary<DateTime, List<Security>>();
-        List<string> alread = new List<string>();
         List<DateTime> list_already_time = new List<DateTime>();
-        int already_count;
         bool time_out_hooked;
         public WeiTuoTools()
         {
@@ -219,26 +217,6 @@ namespace Weldalio.Widgets
                             {
                                 if (d.Key.Date == DateTime.Today)
                                 {
-                                    if (already_count > 0)
-                                    {
-                                        if (!alread.Contains(it + d.Key.ToString("HH:mm:ss")))
-                                        {
-                                            ListBoxItem n = new ListBoxItem { Content = d.Key.ToString("HH:mm:ss") + "\t" + it.Code };
-                                            n.MouseDoubleClick += delegate (object sender, MouseButtonEventArgs e)
-                                            {
-                                                KeyboardElfResultCastArgs item = new KeyboardElfResultCastArgs
-                                                {
-                                                    new_security = it,
-                                                    from_type = where_from_type.auto_chect_turnover_rate_for_security
-                                                };
-                                                ModuleHost.Product.MainWidget.GotoPage(PageNames.QuotationPage, null);
-                                                ConsoleCommands.keyboard_elf_result_cast.command.Execute(item, Application.Current.MainWindow);
-                                            };
-                                            lb.Items.Add(n);
-                                            alread.Add(it + d.Key.ToString("HH:mm:ss"));
-                                            continue;
-                                        }
-                                    }
                                     ListBoxItem l = new ListBoxItem { Content = d.Key.ToString("HH:mm:ss") + "\t" + it.Code };
                                     l.MouseDoubleClick += delegate (object sender, MouseButtonEventArgs e)
                                     {
@@ -251,11 +229,9 @@ namespace Weldalio.Widgets
                                         ConsoleCommands.keyboard_elf_result_cast.command.Execute(item, Application.Current.MainWindow);
                                     };
                                     lb.Items.Add(l);
-                                    alread.Add(it + d.Key.ToString("HH:mm:ss"));
                                 }
                             }
                         }
-                        already_count++;
                     }), System.Windows.Threading.DispatcherPriority.Send);
 
                     return;
