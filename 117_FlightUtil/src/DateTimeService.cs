@@ -104,27 +104,20 @@ namespace Flight.Util
                 resync = times >= 3600 / interval;
                 if (resync)
                 {
+                    // The count restarts at 0 before the resync, so overlapping ticks do not start another.
                     times = 0;
                 }
                 else
                 {
                     times++;
+                    // Locked against SetServerTime so a resync from the resume task is not
+                    // overwritten by a stale increment.
+                    _serviceTime = _serviceTime.AddSeconds(interval);
                 }
             }
             if (resync)
             {
                 SetServerTime();
-                // The count restarts at 0 before the resync, so overlapping ticks do not start another.
-                return;
-            }
-            else
-            {
-                lock (objLock)
-                {
-                    // Locked against SetServerTime so a resync from the resume task is not
-                    // overwritten by a stale increment.
-                    _serviceTime = _serviceTime.AddSeconds(interval);
-                }
             }
         }
 
