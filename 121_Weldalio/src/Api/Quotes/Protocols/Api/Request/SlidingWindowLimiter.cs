@@ -46,15 +46,10 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request
                 }
             }
 
-            bool isShowMax = false;
             lock (_lock)
             {
                 // 检查队列是否已满
                 if (_lastCalls.Count >= _maxCallsPerSecond)
-                {
-                    isShowMax = true;
-                }
-                if (isShowMax)
                 {
                     Logger.Error("SlidingWindowLimiter:" + _name + " Rate limit exceeded");
                     return default(T);
