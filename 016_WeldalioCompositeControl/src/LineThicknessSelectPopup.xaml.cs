@@ -34,10 +34,10 @@ namespace Weldalio.CompositeControl
             this.IsOpen = !this.IsOpen;
             //得到border左下角在屏幕的位置
             Point btnPoint = border.PointToScreen(new Point(0, 24));
-            // Converts device pixels to scaled units; at 200% scale, a pixel y of 800 becomes 400.
-            btnPoint = new Point(btnPoint.X / _lineThicknessSelectDpiScale, btnPoint.Y / _lineThicknessSelectDpiScale);//除以windows屏幕缩放比例
             //获得border所在的屏幕
             Screen btnScreen = Screen.FromPoint(new System.Drawing.Point((int)btnPoint.X, (int)btnPoint.Y));
+            // Converts device pixels to scaled units; at 200% scale, a pixel y of 800 becomes 400.
+            btnPoint = new Point(btnPoint.X / _lineThicknessSelectDpiScale, btnPoint.Y / _lineThicknessSelectDpiScale);//除以windows屏幕缩放比例
             //得到btn所在屏幕的宽度和高度
             double screenWidth = btnScreen.Bounds.Width / _lineThicknessSelectDpiScale;
             // Screen bounds are device pixels, so they are divided by the same scale.
