@@ -219,11 +219,13 @@ namespace Weldalio.CompositeControl
         }
 
         /// <summary>
-        /// Responses are not ordered. A slower reply for an older query can overwrite a newer list.
+        /// Responses are not ordered. A reply whose query no longer matches the text box is
+        /// dropped, so an older reply cannot overwrite a newer list.
         /// </summary>
         private async void query_and_fill_options(string query_key)
         {
             var reply = new CodeListReplyData(await DataCenterWrap.RequestQuerySecuritiesV2(query_key));
+            if (MainTextbox.Text != query_key) return;
             fill_options_from_code_list_items(reply);
         }
 
@@ -323,9 +325,6 @@ namespace Weldalio.CompositeControl
         //添加时一次性全部传入用户想要预警的code的快照信息
         public void InitAddDialogData(RealtimeReplyData replay, Security sec)
         {
-            // Every label is reset to valid before any early return. This means a security with
-            // missing fields leaves old thresholds that count as valid.
-            init_Dictionary_controls();
             // Each required field must be present, or the method returns before touching the
             // displayed price. The current security then stays as it was.
             if (!replay.data.ContainsKey(sec)) return;// 该code非预警品种需要直接返回。
@@ -338,6 +337,9 @@ namespace Weldalio.CompositeControl
             if (!vs_dict_src.ContainsKey(QuoteFields.low)) return;
             if (!vs_dict_src.ContainsKey(QuoteFields.BLOCK_ACCER)) return;
             if (!vs_dict_src.ContainsKey(QuoteFields.open)) return;
+            // Every label is reset to valid only once all required fields are present, so a
+            // rejected security leaves the validation state as it was.
+            init_Dictionary_controls();
 
             string codeName = string.Empty;
             double lastPrice = 0;  // 最新价
@@ -1120,9 +1122,9 @@ namespace Weldalio.CompositeControl
 
         private void SetAvaliableText()
         {
-            // Counts every checked row, including the auction and report rows, because all of them
-            // live in the same dictionary.
-            var count = this._addWarnCheckBox.Count(r => r.Value.IsChecked.Value);
+            // Counts every checked row except the auction row, which is only persisted as a flag
+            // and never saved as an alert.
+            var count = this._addWarnCheckBox.Count(r => r.Key != CondType.CollectionBidding && r.Value.IsChecked.Value);
 
             if (AppService.GetService<IWarnManagerService>().IsOverCountLimit(count))
             {
