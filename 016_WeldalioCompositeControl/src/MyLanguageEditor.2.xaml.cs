@@ -77,7 +77,7 @@ namespace Weldalio.CompositeControl
 
             contextMenu.Items.Add(new MenuItem { Header = "粘贴", Command = ApplicationCommands.Paste, InputGestureText = "Ctrl+V" });
             contextMenu.Items.Add(new Separator());
-            contextMenu.Items.Add(new MenuItem { Header = "撤销", Command = ApplicationCommands.Redo, InputGestureText = "Ctrl+Y" });
+            contextMenu.Items.Add(new MenuItem { Header = "撤销", Command = ApplicationCommands.Undo, InputGestureText = "Ctrl+Z" });
             _currentFormulaEditor.ContextMenu = contextMenu;
 
             #endregion
@@ -313,6 +313,10 @@ namespace Weldalio.CompositeControl
                     var isSystemGroup = IndicatorConfig.IsSystemIndicator(indicatorModel.IndicatorType);
                     if (!vm.IsDraft&& !isSystemGroup)
                     {
+                        if (customGroupIndexDic.TryGetValue(indicatorModel.Category, out var trackedIndex))
+                        {
+                            index = Math.Min(trackedIndex, groupVm.ChildItems.Count);
+                        }
                         //保证已添加到TAB中的收藏指标优先在左树状结构内展示
                         if (!vm.IsAddedToChart)
                         {
@@ -411,7 +415,7 @@ namespace Weldalio.CompositeControl
                                 {
                                     // Items absent from the saved order also get -1 and move ahead
                                     // of the saved ones.
-                                    List<LeftTreeViewItemViewModel> list = groupVm.ChildItems.OrderBy((v) => oldOrderList.IndexOf(v.IndicatorName))
+                                    List<LeftTreeViewItemViewModel> list = groupVm.ChildItems.OrderBy((v) => oldOrderList.IndexOf(v.IndicatorId))
                                         .ToList();
 
                                     groupVm.ChildItems.Clear();
