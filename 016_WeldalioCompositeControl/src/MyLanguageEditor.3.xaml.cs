@@ -69,12 +69,13 @@ namespace Weldalio.CompositeControl
                     // For an indicator that cannot be found in the cloud, it is synced to the
                     // cloud first, because only cloud indicators can be published.
                     vm.IsCloudSync = (long)IndicatorCloudEnum.IsCloudSyncEnum.Cloud;
+                    var sourceCodeHasChanged = vm.SourceCodeHasChanged;
                     if (!await SaveCurrentIndicatorAsync(vm))
                     {
                         // When the sync fails, the target goes back to Local and the change flag
-                        // is cleared, so the indicator stays a plain local one.
+                        // keeps its earlier value, so the indicator stays a plain local one.
                         vm.IsCloudSync = (long)IndicatorCloudEnum.IsCloudSyncEnum.Local;
-                        vm.SourceCodeHasChanged = false;
+                        vm.SourceCodeHasChanged = sourceCodeHasChanged;
                         MessageTipWindowShow.GlobalTipShow("保存失败", TipIconKeys.Fail);
                         return;
                     }
@@ -676,7 +677,7 @@ namespace Weldalio.CompositeControl
                     }
                 }
                 if (nextVM == null)
-                    nextVM = _leftBottomRootVM.ChildItems[1].ChildItems[0];
+                    nextVM = _leftBottomRootVM.ChildItems[1].ChildItems.FirstOrDefault();
                 if (nextVM != null)
                     await OpenNewDragTabItemAsync(nextVM);
             }
