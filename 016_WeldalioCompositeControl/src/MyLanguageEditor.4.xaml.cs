@@ -842,7 +842,7 @@ namespace Weldalio.CompositeControl
                             // in the bottom tree and then scrolled into view there.
                             int bottomListIndicatorIndex = categoryItem.ChildItems.Count - 1;
                             categoryItem.ChildItems.Move(originalIndex, bottomListIndicatorIndex);
-                            BringCurrentIndicatorToView(categoryItem, bottomListIndicatorIndex);
+                            BringCurrentIndicatorToView(categoryItem.ChildItems[bottomListIndicatorIndex], bottomListIndicatorIndex);
 
                             break;
                         }
