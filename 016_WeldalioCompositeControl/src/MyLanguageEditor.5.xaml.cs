@@ -36,6 +36,8 @@ namespace Weldalio.CompositeControl;
             {
                 this.Dispatcher.InvokeAsync(async () =>
                 {
+                    try
+                    {
                     if (string.IsNullOrEmpty(msgBody))
                     {
                         return;
@@ -120,6 +122,11 @@ namespace Weldalio.CompositeControl;
                             }
                         }
                     }
+                    }
+                    catch (Exception ex)
+                    {
+                        APMLogger.AddQuoteExceptionAndLocal(ex, "HandleIndicatorSquareInstallChangeEvent.HandleIndicatorSquareInstallChangeEvent");
+                    }
                 });
             }
             catch (Exception e)
@@ -137,6 +144,8 @@ namespace Weldalio.CompositeControl;
             {
                 this.Dispatcher.InvokeAsync(async () =>
                 {
+                    try
+                    {
                     if (string.IsNullOrEmpty(indicatorCustomData))
                     {
                         return;
@@ -214,6 +223,11 @@ namespace Weldalio.CompositeControl;
                         }
 
                     }
+                    }
+                    catch (Exception e)
+                    {
+                        APMLogger.AddQuoteExceptionAndLocal(e, "MylanguageEditor.HandleIndicatorPushEvent");
+                    }
                 });
             }
             catch (Exception ex)
@@ -288,7 +302,7 @@ namespace Weldalio.CompositeControl;
             string sourceCode = indicatorVM.SourceCode.Replace("\r\n", "\n");
 
             string nativeDataObj = JsonSerializer.Serialize(
-                $"{{\"sourceData\":\"{sourceCode}\", \"paramData\":\"{modelStr}\", \"sourceId\":\"{indicatorVM.IndicatorId}\", \"sourceCodeLang\":\"mlang\"}}");
+                JsonSerializer.Serialize(new { sourceData = sourceCode, paramData = modelStr, sourceId = indicatorVM.IndicatorId, sourceCodeLang = "mlang" }));
             string script = $"setNativeData('{nativeDataObj}')";
             browser.ExecuteScriptAsync(script);
         }
