@@ -90,7 +90,7 @@ public partial class MyLanguageEditor : Border, IFuncEditor, IStyleConnector
         string contentStr = vm.SourceCode;
         if (indicatorModel.SourceCodeEncrypt && !string.IsNullOrEmpty(NewProtocol.CurrentToken.UserId))
         {
-            contentStr = CryptoUtil.Cryptography.DesEncryptBase64(NewProtocol.CurrentToken.UserId, indicatorModel.SourceCode);
+            contentStr = CryptoUtil.Cryptography.DesEncryptBase64(NewProtocol.CurrentToken.UserId, vm.SourceCode);
         }
         bool containsTrade = false;
         indicatorModel.IsBacktesting = IndicatorHelper.IsPreParseContains(contentStr, paramJson, "IsContainsTradeFunction", ref containsTrade);
