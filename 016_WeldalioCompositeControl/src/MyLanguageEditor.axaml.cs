@@ -654,7 +654,7 @@ namespace Weldalio.CompositeControl
                 }
             }
         }
-        private void GroupReName_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private async void GroupReName_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (sender is MenuItem menuItem && menuItem.DataContext is LeftTreeViewItemViewModel viewModel && viewModel != null)
             {
@@ -678,11 +678,11 @@ namespace Weldalio.CompositeControl
                             }
                         }
                     });
-                    Parallel.ForEach(modifiedIndicatorModels, async indicatorModel =>
+                    foreach (IndicatorModel indicatorModel in modifiedIndicatorModels)
                     {
                         IndicatorCommonResponseModel indicatorCommonResponseModel = await IndicatorFileHelper.TrySaveCustomIndicatorModelAsync(indicatorModel, false);
                         await AfterSaveIndicatorAsync(indicatorModel, indicatorCommonResponseModel, false);
-                    });
+                    }
                     if (IndicatorConfig.Instance.IndicatorTempCategorySet.Contains(oldName))
                     {
                         IndicatorConfig.Instance.IndicatorTempCategorySet.Remove(oldName);
