@@ -517,6 +517,7 @@ namespace Weldalio.CompositeControl
                 if (_currentFormulaEditor.Text.Trim() == IndicatorFileHelper.DefaultSource)
                 {
                     _currentFormulaEditor.Text = string.Empty;
+                    index = 0;
                 }
 
                 // A caret at 0 is treated as no position, so the text is appended at the end. For
@@ -550,13 +551,14 @@ namespace Weldalio.CompositeControl
                     return;
                 }
                 // The position is the one recorded at the last mouse-up, not the current
-                // selection. If the default template was just cleared, a non-zero index lies
-                // beyond the text, and the resulting exception is only logged.
+                // selection. If the default template is cleared, the text is inserted at the
+                // start.
                 var index = _lastMouseUpSelectionIndex;
 
                 if (_currentFormulaEditor.Text.Trim() == IndicatorFileHelper.DefaultSource)
                 {
                     _currentFormulaEditor.Text = string.Empty;
+                    index = 0;
                 }
 
                 _currentFormulaEditor.Text = _currentFormulaEditor.Text.Insert(index, colorStr);
@@ -577,12 +579,13 @@ namespace Weldalio.CompositeControl
                     return;
                 }
                 // Uses the caret position taken before any clearing. If the default source is
-                // cleared, a non-zero index is out of range and ends in the logged exception.
+                // cleared, the text is inserted at the start.
                 var index = _currentFormulaEditor.SelectionStart;
 
                 if (_currentFormulaEditor.Text.Trim() == IndicatorFileHelper.DefaultSource)
                 {
                     _currentFormulaEditor.Text = string.Empty;
+                    index = 0;
                 }
 
                 _currentFormulaEditor.Text = _currentFormulaEditor.Text.Insert(index, iconStr);
