@@ -71,6 +71,10 @@ namespace Weldalio.CompositeControl.NewsWindow
             catch (Exception ex)
             {
                 APMLogger.AddQuoteExceptionAndLocal(ex, "ShowWebDialogue.NewsWindowClass", "url:" + url);
+                if (_webWindow != null && !_webWindow.IsVisible)
+                {
+                    WebWindow_Closed(_webWindow, EventArgs.Empty);
+                }
             }
         }
         private void WebWindow_Loaded(object sender, RoutedEventArgs e)
