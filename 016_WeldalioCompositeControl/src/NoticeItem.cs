@@ -360,6 +360,7 @@ namespace Weldalio.CompositeControl
                 }
                 tip_lab.SetBackgroundKey(BrushKeys.DataUnchanged);
                 tip_lab.Visibility = Visibility.Collapsed;
+                tip_lab.Tag = true;
             };
         }
         /// <summary>
@@ -374,6 +375,7 @@ namespace Weldalio.CompositeControl
 
             lab_comment.SetUIText(Warn.WarnTypeMap[data.warn_type]);
             lab_vaule.Content = data.value;
+            lab_uint.Visibility = Visibility.Visible;
             if (data.warn_type == WarnType.ZDJ || data.warn_type == WarnType.GJXD)
             {
                 lab_uint.Content = Warn.StrYuan;
@@ -401,8 +403,8 @@ namespace Weldalio.CompositeControl
         /// Switches to edit mode first, then fetches the latest and previous-close prices that the
         /// LostFocus checks compare against. Until the reply arrives those prices keep their
         /// previous values, which start at 0. If the security is invalid, no reply data comes back,
-        /// or the request throws, editing continues without fresh prices. On the first two of those
-        /// paths e.Handled is not set.
+        /// or the request throws, editing continues without fresh prices. e.Handled is set before
+        /// the request starts.
         /// </summary>
         private async void Modifybtn_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
@@ -420,6 +422,7 @@ namespace Weldalio.CompositeControl
             Point style_block_zuobiao = style_block.TranslatePoint(new Point(0, 0), main_grid);
             tip_lab.Margin = new Thickness(style_block_zuobiao.X, 0, 0, 0);
             Warn.IsMode = false;
+            e.Handled = true;
             try
             {
                 if (data.seccurity.IsNullOrBad())
@@ -433,7 +436,6 @@ namespace Weldalio.CompositeControl
                 HandleRealTime(reply_data);
             }
             catch { }
-            e.Handled = true;
 
         }
         /// <summary>
@@ -747,6 +749,9 @@ namespace Weldalio.CompositeControl
                     else
                     {
                         txt.Text = "";
+                        tip_lab.Content = Warn.GetWarnTypeTipText(WarnType.ErrorNull);
+                        tip_lab.SetForegroundKey(BrushKeys.DataRise);
+                        tip_lab.Tag = false;
                     }
                 };
             }
@@ -776,6 +781,9 @@ namespace Weldalio.CompositeControl
                     else
                     {
                         txt.Text = "";
+                        tip_lab.Content = Warn.GetWarnTypeTipText(WarnType.ErrorNull);
+                        tip_lab.SetForegroundKey(BrushKeys.DataRise);
+                        tip_lab.Tag = false;
                     }
                 };
             }
@@ -807,6 +815,9 @@ namespace Weldalio.CompositeControl
                     else
                     {
                         txt.Text = "";
+                        tip_lab.Content = Warn.GetWarnTypeTipText(WarnType.ErrorNull);
+                        tip_lab.SetForegroundKey(BrushKeys.DataRise);
+                        tip_lab.Tag = false;
                     }
                 };
             }
@@ -875,6 +886,12 @@ namespace Weldalio.CompositeControl
                 }
 
             }
+            else
+            {
+                tip_lab.Content = Warn.GetWarnTypeTipText(WarnType.ErrorNull);
+                tip_lab.SetForegroundKey(BrushKeys.DataRise);
+                tip_lab.Tag = false;
+            }
             // Run last so that an empty box always ends with the empty-value error, whatever the
             // branch above did.
             tip_lab.Visibility = Visibility.Visible;
@@ -910,6 +927,12 @@ namespace Weldalio.CompositeControl
                     tip_lab.SetForegroundKey(BrushKeys.DataFieldValue);
                     tip_lab.Tag = true;
                 }
+            }
+            else
+            {
+                tip_lab.Content = Warn.GetWarnTypeTipText(WarnType.ErrorNull);
+                tip_lab.SetForegroundKey(BrushKeys.DataRise);
+                tip_lab.Tag = false;
             }
             tip_lab.Visibility = Visibility.Visible;
             if (txt.Text == "")
