@@ -113,8 +113,8 @@ namespace Weldalio.CompositeControl
                         var tmp = Max;
                         this.Text = tmp.ToString();
                         d = Max;
-                        // Decimal mode returns early here; it clamps the text but never calls
-                        // TextChangedEventHandler.
+                        // Decimal mode returns early here; the TextChanged raised by setting Text
+                        // reports the clamped value to TextChangedEventHandler.
                         return;
 
                     }
@@ -125,6 +125,10 @@ namespace Weldalio.CompositeControl
                         var tmp = Min;
                         this.Text = tmp.ToString();
                         d = Min;
+                    }
+                    if (TextChangedEventHandler != null)
+                    {
+                        TextChangedEventHandler(d);
                     }
                 }
                 return;
