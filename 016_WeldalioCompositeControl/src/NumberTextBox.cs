@@ -110,24 +110,24 @@ namespace Weldalio.CompositeControl
 	            if (value > MaxValue || value < MinValue)
 	            {
 	                // 重置新值到正常计算的最新值
-	                currentValue = _lastValue;
-	                // Writing Text here re-enters this handler with a value already in range, so
-	                // the nested call raises ValueChanged a second time with the same value.
-	                Text = _lastValue.ToString();
+	                currentValue = Math.Max(MinValue, Math.Min(MaxValue, _lastValue));
+	                // Writing Text here re-enters this handler with a value already in range, and
+	                // the nested call raises ValueChanged for it.
+	                Text = currentValue.ToString();
 	                SelectionStart = Text.Length;
+	                return;
 	            }
-	            // Fires for every parsed change, including a rejected value after it has been
-	            // replaced by the last accepted one.
+	            // Fires for every parsed change that is in range.
 	            ValueChanged?.Invoke(currentValue);
 	        }
 	        else if (!Nullable)
 	        {
 	            currentValue = MinValue;
 	            // Setting Text re-enters this handler, which then parses MinValue and raises
-	            // ValueChanged again from the nested call.
+	            // ValueChanged from the nested call.
 	            Text = MinValue.ToString();
 	            this.SelectAll();
-	            ValueChanged?.Invoke(currentValue);
+	            return;
 	        }
 	        
 	        // Runs only after any rewrite of Text, so the buttons reflect the value that stays in
