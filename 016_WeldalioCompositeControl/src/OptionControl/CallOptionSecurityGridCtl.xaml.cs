@@ -397,7 +397,7 @@ public partial class CallOptionSecurityGridCtl : UserControl
 
         if (DataBoardType == OptionDataBoardType.Normal)
         {
-            (widget as ISecurityOptionInterface).IsGridSecurityTradeEnable = _isOptionStartegyGroupEnable;
+            (widget as ISecurityOptionInterface).IsGridSecurityTradeEnable = _isGridSecurityTradeEnable;
             (widget as IOptionStrategyGroupable).IsOptionStrategyGroupEnable = _isOptionStartegyGroupEnable;
             (widget as IOptionStrategyGroupable).SecurityGroupDic = GetOptionStrategySecuritiesDic();
         }
@@ -479,7 +479,7 @@ public partial class CallOptionSecurityGridCtl : UserControl
     {
         _callSecurityData = securityData;
         List<Security> optionList = securityData.Keys.ToList();
-        _badSecurityIndex = emptyIndex;
+        _badSecurityIndex = IsNeedAddEmpty ? emptyIndex : -1;
         if (emptyIndex < optionList.Count)
         {
             _nearestSecurity = optionList[emptyIndex];
@@ -823,8 +823,19 @@ public partial class CallOptionSecurityGridCtl : UserControl
             // Any previous job is stopped first so only one push job is active.
             PushStop();
             var pushJob = await DataCenterWrap.SubscribeRealtimeV2(FutureSecurity, _subScribeFields);
+            // A job added by another call during the wait is stopped so only this one stays.
+            foreach (var oldJob in _pushJobs)
+            {
+                oldJob.Pushed -= DoSubScribeReply;
+            }
+            _pushJobs.Stop();
+            _pushJobs.Clear();
             pushJob.Pushed += DoSubScribeReply;
             _pushJobs.Add(pushJob);
+            if (!IsVisible)
+            {
+                PushStop();
+            }
         }
     }
 
