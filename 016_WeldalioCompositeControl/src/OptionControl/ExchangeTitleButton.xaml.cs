@@ -16,8 +16,8 @@ namespace Weldalio.CompositeControl.OptionControl
     public partial class ExchangeTitleButton : UserControl
     {
         /// <summary>
-        /// Created lazily on the first click and then reused, so it keeps its own copy of
-        /// AllOptionList as it was at that first click.
+        /// Created lazily on the first click and then reused; it is given AllOptionList again
+        /// each time the option list is re-initialised.
         /// </summary>
         private ExchangeTitlePopup _exchangeTitlePopup;
         public List<OptionInfo> AllOptionList = new List<OptionInfo>();
@@ -40,8 +40,8 @@ namespace Weldalio.CompositeControl.OptionControl
             // Counts matched kinds across all markets, so with no saved selection only the very
             // first match overall is selected.
             int index = 0;
-            // The list is rebuilt on every call; an already created popup keeps the items it was
-            // given earlier.
+            // The list is rebuilt on every call; an already created popup is given the new items
+            // at the end.
             AllOptionList.Clear();
             foreach (var market in marketsDic)
             {
@@ -113,6 +113,7 @@ namespace Weldalio.CompositeControl.OptionControl
                 AllOptionList.Add(optionInfo);
             }
             // Does nothing until the popup has been opened once.
+            _exchangeTitlePopup?.InitOptionItemSource(AllOptionList);
             _exchangeTitlePopup?.SetOptionSelectedItem(selectedOptionName);
         }
 
