@@ -158,23 +158,16 @@ namespace Weldalio.CompositeControl.OptionControl
         }
 
         /// <summary>
-        /// The indexes come from the sort control and must match AllOptionCollection, since both
-        /// lists hold the same order.
+        /// The indexes come from the sort control and refer to the full saved market order.
         /// </summary>
         private void MartketSortCtl_MarketSortedChangedEvent(int oldIndex, int newIndex)//弹框内部拖拽排序
         {
-            UpdateMarketSortOfPopup(oldIndex, newIndex);
-            var listKey = new List<string>();
-            foreach (var item in AllOptionCollection)
-            {
-                if (item != null && item.MarketName != null)
-                {
-                    listKey.Add(item.MarketName);
-                }
-
-            }
-            // Saving the new order also triggers SetDefaultMarketSortList through the
-            // subscription, which reorders to the same order.
+            var listKey = new List<string>(AppService.ConfigAccessor.GetProperty((OptionMarketConfigModel s) => s.MarketSortList));
+            var movedKey = listKey[oldIndex];
+            listKey.RemoveAt(oldIndex);
+            listKey.Insert(newIndex, movedKey);
+            // Saving the new order triggers SetDefaultMarketSortList through the
+            // subscription, which reorders the popup to the same order.
             AppService.ConfigAccessor.SetProperty((OptionMarketConfigModel s) => s.MarketSortList, listKey);
         }
 
@@ -222,6 +215,12 @@ namespace Weldalio.CompositeControl.OptionControl
         public void Dispose()
         {
             AppService.ConfigAccessor.Unsubscribe((OptionMarketConfigModel s) => s.MarketSortList, SetDefaultMarketSortList);
+            if (_marketSortWindow != null)
+            {
+                _marketSortWindow.Closing -= _marketSortWindow_Closing;
+                _marketSortWindow.Close();
+                _marketSortWindow = null;
+            }
         }
         #endregion
     }
