@@ -155,7 +155,7 @@ namespace Weldalio.CompositeControl.OptionControl
             {
                 // Removes the old blank first so that the indexes of the real rows line up with
                 // emptyIndex.
-                if (_badSecurityIndex >= 0 && _badSecurityIndex < ExerciseList.Count)
+                if (_badSecurityIndex >= 0 && _badSecurityIndex < ExerciseList.Count && ExerciseList[_badSecurityIndex] == string.Empty)
                 {
                     ExerciseList.RemoveAt(_badSecurityIndex);
                 }
