@@ -131,6 +131,7 @@ namespace Weldalio.CompositeControl.OptionControl
             // feeding DoSubScribeReply.
             this.PushStop();
             var pushJob = await Jalsavan.Sdk.DataCenterWrap.SubscribeRealtimeV2(this.FutureSecurity, _subScribeFields);
+            this.PushStop();
             pushJob.Pushed += DoSubScribeReply;
             _pushJobs.Add(pushJob);
         }
