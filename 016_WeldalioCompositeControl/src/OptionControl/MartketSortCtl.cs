@@ -189,6 +189,15 @@ namespace Weldalio.CompositeControl.OptionControl
                     }
                 }
             }
+            else
+            {
+                this.MainGrid.ReleaseMouseCapture();
+                if (this._selectedRow != null)
+                {
+                    this._selectedRow.IsSelected = false;
+                    this._selectedRow = null;
+                }
+            }
         }
         /// <summary>
         /// 更新排序后的index
