@@ -704,7 +704,7 @@ namespace Weldalio.CompositeControl.OptionControl
             }
 
             // When the call bar is hidden, the new grid gets the same offset the fitting case uses
-            // (panel width minus content width, less 1), so it lines up with the existing call
+            // (content width minus panel width), so it lines up with the existing call
             // grids.
             if (LeftScrollManager.m_visible == Visibility.Visible)
             {
@@ -713,7 +713,7 @@ namespace Weldalio.CompositeControl.OptionControl
             else
             {
                 optionSecurityGridCtl.SetHorizontalScrollBarValue(
-                    (int)(_preLeftPanelActualWidth - _leftGridWidth - 1));
+                    (int)(_leftGridWidth - _preLeftPanelActualWidth));
             }
 
             // Groups are ordered by days to expiry: a new grid goes before the first group with
@@ -807,12 +807,9 @@ namespace Weldalio.CompositeControl.OptionControl
                 {
                     PutCtls.Insert(i, optionSecurityGridCtl);
                     RightPanel.Children.Insert(i, optionSecurityGridCtl);
-                    // Equal day counts are recorded once. A second group with the same days is
-                    // therefore placed after the existing one.
-                    if (!LeftDaysList.Contains(leftDays))
-                    {
-                        LeftDaysList.Insert(i, leftDays);
-                    }
+                    // Day counts are recorded once per group. A second group with the same days is
+                    // placed after the existing one.
+                    LeftDaysList.Insert(i, leftDays);
 
                     return optionSecurityGridCtl;
                 }
@@ -820,10 +817,7 @@ namespace Weldalio.CompositeControl.OptionControl
 
             PutCtls.Add(optionSecurityGridCtl);
             RightPanel.Children.Add(optionSecurityGridCtl);
-            if (!LeftDaysList.Contains(leftDays))
-            {
-                LeftDaysList.Add(leftDays);
-            }
+            LeftDaysList.Add(leftDays);
 
             return optionSecurityGridCtl;
         }
