@@ -233,6 +233,7 @@ namespace Weldalio.CompositeControl.OptionControl
         //期权合约行权方向
         public static readonly ConcurrentDictionary<Security, bool> OptionSecuritiesCallPutDic = new ConcurrentDictionary<Security, bool>();
         private static bool _isInitializedIndexOption = false;
+        private static readonly System.Threading.SemaphoreSlim _indexOptionLock = new System.Threading.SemaphoreSlim(1, 1);
         /// <summary>
         /// The static constructor runs once before first use, so the serial option switch is fixed
         /// for the process lifetime. When the operation config marks it unavailable, the serial
@@ -318,8 +319,8 @@ namespace Weldalio.CompositeControl.OptionControl
         public static string GetNoneDataTip(bool isSerialOption)
         {
             var strMark = isSerialOption ? SerialText : string.Empty;
-            // With a non-serial request this still appends empty parentheses.
-            return NoneDataTip + "(" + strMark + ")";
+            // The serial mark is shown in parentheses; a non-serial request gets the bare tip.
+            return string.IsNullOrEmpty(strMark) ? NoneDataTip : NoneDataTip + "(" + strMark + ")";
         }
 
         /// <summary>
@@ -717,15 +718,21 @@ namespace Weldalio.CompositeControl.OptionControl
         /// <returns></returns>
         public static async Task GetIndexOptionSecuritiesAsync()
         {
-            // The flag is set before the awaits, so a concurrent caller returns early and may see
-            // the tables only partly filled. If a request throws, the flag stays set and the load
-            // is not retried.
+            // The flag is set only after a complete load under the lock, so a concurrent caller
+            // waits for the tables to be filled. If a request throws, the flag stays unset and the
+            // load is retried on the next call.
             if (_isInitializedIndexOption)
             {
                 return;
             }
 
-            _isInitializedIndexOption = true;
+            await _indexOptionLock.WaitAsync();
+            try
+            {
+            if (_isInitializedIndexOption)
+            {
+                return;
+            }
 
             List<KeyValuePair<string, string>> listPair = new List<KeyValuePair<string, string>>();
             foreach (var marketpart in StocklinkMarketDic[Markets.ShanghaiIndex])
@@ -757,6 +764,10 @@ namespace Weldalio.CompositeControl.OptionControl
                             if (IndexOptionSecurityCodeDic.ContainsKey(pair.Key))
                             {
                                 securitiesDic.Add(security, IndexOptionSecurityCodeDic[pair.Key]);
+                            }
+                            if (!Security.IsGood(key))
+                            {
+                                continue;
                             }
                             // The check-then-add on the shared list is not atomic; TryAdd in the
                             // else branch does nothing if another caller added the key first.
@@ -813,6 +824,12 @@ namespace Weldalio.CompositeControl.OptionControl
                         }
                     }
                 }
+            }
+            _isInitializedIndexOption = true;
+            }
+            finally
+            {
+                _indexOptionLock.Release();
             }
         }
         /// <summary>
@@ -1299,10 +1316,10 @@ namespace Weldalio.CompositeControl.OptionControl
             //基础合约对应行权价列表
             if (OptionCommon.TargetSecurityExePriceListDic.TryGetValue(security, out var exePriceList))
             {
-                // Prices are sorted as strings, so "1000" sorts before "950". The step is the
+                // Prices are sorted by numeric value, so "950" sorts before "1000". The step is the
                 // smallest gap between neighbours in that order, and pairs with an "A" price are
                 // skipped.
-                var orderExePriceList = exePriceList.OrderBy(x => x).ToList();
+                var orderExePriceList = exePriceList.OrderBy(x => OptionCommon.GetExercisePrice(x, out bool _)).ToList();
                 for (int i = 0; i < orderExePriceList.Count - 1; i++)
                 {
                     if (i != orderExePriceList.Count - 1)
@@ -1398,7 +1415,7 @@ namespace Weldalio.CompositeControl.OptionControl
                                 var exePrice = await OptionCommon.GetSecurityExecutePrice(sec);
                                 var targetSecurity = await OptionCommon.GetTargetSecurityAsync(sec);
                                 var isAppendA = false;
-                                if (OptionCommon.OptionExePriceDicAppendADic.ContainsKey(security) && OptionCommon.OptionExePriceDicAppendADic[security].EndsWith("A"))
+                                if (OptionCommon.OptionExePriceDicAppendADic.ContainsKey(sec) && OptionCommon.OptionExePriceDicAppendADic[sec].EndsWith("A"))
                                 {
                                     isAppendA = true;
                                 }
