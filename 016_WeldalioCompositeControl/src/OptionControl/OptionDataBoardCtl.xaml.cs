@@ -3540,7 +3540,7 @@ namespace Weldalio.CompositeControl.OptionControl
                             if (int.TryParse(model.DisplayText, out int month))
                             {
                                 key = OptionCommon.GetSecuirtyKey(setSecurity, month.ToString(),
-                                    model.ExtraText == OptionCommon.SerialEn);
+                                    model.ExtraText == OptionCommon.SerialText);
                             }
 
                             break;
@@ -3559,7 +3559,7 @@ namespace Weldalio.CompositeControl.OptionControl
                             if (int.TryParse(model.DisplayText, out int month))
                             {
                                 key = OptionCommon.GetSecuirtyKey(model.Security, month.ToString(),
-                                    model.ExtraText == OptionCommon.SerialEn);
+                                    model.ExtraText == OptionCommon.SerialText);
                             }
 
                             break;
@@ -3701,7 +3701,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     tipGrid.Visibility = Visibility.Collapsed;
 
                     var row = contentGrid.RowDefinitions.Count;
-                    var column = contentGrid.RowDefinitions.Count;
+                    var column = contentGrid.ColumnDefinitions.Count;
                     contentGrid.AddChild(tipGrid, 0, column, 0, row);
                     Panel.SetZIndex(tipGrid, int.MaxValue);
                 }
