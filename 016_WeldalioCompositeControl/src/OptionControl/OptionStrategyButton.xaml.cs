@@ -148,9 +148,9 @@ namespace Weldalio.CompositeControl.OptionControl
                     // it can draw outside the button; the max ZIndex keeps it above siblings.
                     tipGrid = new HornTipContainer(panel, 135, new Thickness(20, 0, 0, 0));
                     tipGrid.Visibility = Visibility.Collapsed;
-                    int column = contianer.RowDefinitions.Count;
+                    int column = contianer.ColumnDefinitions.Count;
                     int row = contianer.RowDefinitions.Count;
-                    contianer.AddChild(tipGrid, 0, row, 0, column);
+                    contianer.AddChild(tipGrid, 0, column, 0, row);
 
                     Panel.SetZIndex(tipGrid, int.MaxValue);
                 }
@@ -191,11 +191,12 @@ namespace Weldalio.CompositeControl.OptionControl
 
         protected virtual void Dispose(bool disposing)
         {
-            // Only the popup is released; the tip added to the window grid stays there.
+            // The popup is released and the tip is removed from the window grid.
             if (_strategyPopup != null)
             {
                 _strategyPopup.Dispose();
             }
+            (tipGrid?.Parent as Panel)?.Children.Remove(tipGrid);
         }
 
     }
