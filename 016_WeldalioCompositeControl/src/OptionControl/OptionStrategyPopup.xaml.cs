@@ -230,11 +230,17 @@ namespace Weldalio.CompositeControl.OptionControl
             if (_popup is not null)
             {
                 // Screen Y of the tip's bottom if it were aligned with the row's top; at or past
-                // the work-area height it would run off the screen.
-                double y = _popup.PlacementTarget.PointToScreen(new Point(0, 0)).Y +
+                // the work area's bottom edge it would run off the screen.
+                Point targetTop = _popup.PlacementTarget.PointToScreen(new Point(0, 0));
+                PresentationSource? source = PresentationSource.FromVisual(_popup.PlacementTarget);
+                if (source?.CompositionTarget != null)
+                {
+                    targetTop = source.CompositionTarget.TransformFromDevice.Transform(targetTop);
+                }
+                double y = targetTop.Y +
                                 _popup.Child.RenderSize.Height;
 
-                double screenHeight = SystemParameters.WorkArea.Height;
+                double screenHeight = SystemParameters.WorkArea.Bottom;
 
                 // 折叠状态区分屏幕上下浮动
                 if (y >= screenHeight)
@@ -283,7 +289,8 @@ namespace Weldalio.CompositeControl.OptionControl
 
         protected virtual void Dispose(bool disposing)
         {
-            // Cancels nothing; a pending delayed show can still fire after Dispose.
+            // Cancels a pending delayed show before releasing the token source.
+            _cancellationToken.Cancel();
             _cancellationToken.Dispose();
         }
     }
