@@ -453,10 +453,14 @@ namespace Weldalio.CompositeControl.OptionControl
                             {
                                 // Clicking an ask cell means buy and clicking a bid cell means
                                 // sell. tempModel is shared across cells, so a cell whose flag or
-                                // strike cannot be read is tested with the previous cell's values.
+                                // strike cannot be read is skipped.
                                 tempModel.IsBuy = keyValue.Key.Field.FieldID != QuoteFields.bid_price_1.FieldID ? true : false;
                                 tempModel.IsCall = isCall.Value;
                                 tempModel.ExecutePrice = strikePrice.Value;
+                            }
+                            else
+                            {
+                                continue;
                             }
                             //检查是否满足条件
                             bool isDeleteAndSure = false;
