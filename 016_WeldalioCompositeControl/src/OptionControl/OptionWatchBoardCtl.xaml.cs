@@ -304,9 +304,9 @@ namespace Weldalio.CompositeControl.OptionControl
                         }
                     }
                 }
+                // Cleared only by the call that set it, once its paging loop has ended.
+                _isRequestHistoryData = false;
             }
-            // Runs on every exit from the block, including when the loop was skipped.
-            _isRequestHistoryData = false;
         }
 
         private async Task<bool> OnRequestForward(int count,bool isUpdateDataGrid)
