@@ -42,7 +42,7 @@ namespace Weldalio.CompositeControl.OptionControl
                 {
                     _diyPriceStep = value;
                     NumberInputTb.Text = value.ToString();
-                    SureBtn.IsEnabled = true;
+                    NumberInputTb_TextChanged(NumberInputTb, null);
                 }
             }
         }
@@ -66,7 +66,7 @@ namespace Weldalio.CompositeControl.OptionControl
                 bool hasSelect = false;
                 foreach (var item in NumberList)
                 {
-                    if (item.DisplayText == value)
+                    if (item.DisplayText == value || (value == "默认价差" && item.DisplayText.EndsWith("(默认)")))
                     {
                         item.IsSelected = true;
                         // Choosing a list entry clears the free value to -1, and DiyPriceStep
@@ -182,8 +182,8 @@ namespace Weldalio.CompositeControl.OptionControl
         }
 
         /// <summary>
-        /// Enablement here checks only for non-empty text, so a pre-filled value can be confirmed
-        /// without passing the multiple test.
+        /// Enablement here repeats the input check, so a pre-filled value must still pass the
+        /// multiple test.
         /// </summary>
         private void Popup_Opened(object sender, EventArgs e)
         {
@@ -193,7 +193,7 @@ namespace Weldalio.CompositeControl.OptionControl
             }
             else
             {
-                SureBtn.IsEnabled = true;
+                NumberInputTb_TextChanged(NumberInputTb, null);
             }
         }
 
