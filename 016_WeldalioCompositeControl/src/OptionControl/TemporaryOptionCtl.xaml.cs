@@ -253,14 +253,14 @@ namespace Weldalio.CompositeControl.OptionControl
                     if (this._cancellationToken.IsCancellationRequested == false)
                     {
                         await this.FillGridsDataAsync();
-                        // The continuation runs on a pool thread, so visibility changes are
-                        // marshalled back to the UI dispatcher.
+                        // The continuation runs on the UI synchronization context, so the
+                        // dispatcher call below runs the visibility change inline.
                         this.Dispatcher.Invoke(() =>
                         {
                             this.SetGridVisibility(false, false);  // 加载完后，设置表格是否可见
                         });
                     }
-                }, this._cancellationToken.Token);
+                }, this._cancellationToken.Token, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
             }
         }
 
@@ -877,6 +877,7 @@ namespace Weldalio.CompositeControl.OptionControl
             this._varityFutureSecurityDic.Clear();
             this._fieldDic.Clear();
             this._loadedKeys.Clear();
+            this.GetTemporaryOptionKinds();
             await this.UpdateDataAsync(false);
         }
 
