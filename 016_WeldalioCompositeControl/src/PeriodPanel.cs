@@ -295,7 +295,7 @@ namespace Weldalio.CompositeControl
                     // for the dropdown tag and the more-period tag. For example, with fixed
                     // buttons taking 84 and a panel 300 wide, tabs are shown while 84 + 53·n + 106
                     // < 300, so two fit, and from the third on they collapse.
-                    if (showTag == false && visibleWidth + 53 * 2 >= this.ActualWidth)
+                    if (showTag == false && visibleWidth + 53 + 53 * 2 >= this.ActualWidth)
                     {
                         // Once one tab overflows, showTag stays true, so every later tab collapses
                         // too even if it is narrower. The visible tabs are always a prefix of the
@@ -406,10 +406,9 @@ namespace Weldalio.CompositeControl
         {
             #region 注销所有事件，后面再添加
             // Handlers are removed before clearing, so rebuilding does not fire selection changes
-            // and repeated rebuilds do not stack duplicate handlers. The one exception is
-            // _cmbPeriodTag.PreviewMouseDown, which is added again on every rebuild without being
-            // removed.
+            // and repeated rebuilds do not stack duplicate handlers.
             _cmbPeriod.SelectionChanged -= _cmbPeriod_SelectionChanged;
+            _cmbPeriodTag.PreviewMouseDown -= CmbPeriodTag_PreviewMouseDown;
             _morePeriodTag.Click -= MorePeriodTag_Click;
             _btnDiy.Click -= BtnDiy_Click;
             _btnOk.Click -= BtnOk_Click;
