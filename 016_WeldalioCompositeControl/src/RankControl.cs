@@ -117,9 +117,14 @@ namespace Weldalio.CompositeControl
 			// 12.3 becomes "12.30".
 			string result = await HttpHelper.HttpGetStringAsync(string.Format("{0}/ordersque?market=33&code={1}&price={2}", Url, security.Code.ToString(), price.ToString("F2")));
 			ListData.Clear();
-			// An empty response leaves ListData empty and the cells as they were.
+			// An empty response leaves ListData empty and clears the cells.
 			if (string.IsNullOrEmpty(result))
 			{
+				Dispatcher.Invoke(() =>
+				{
+					_Manger.maximum = ListData.Count;
+					UpdateValue(0);
+				});
 				return;
 			}
 
