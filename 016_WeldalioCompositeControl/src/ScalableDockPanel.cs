@@ -52,6 +52,7 @@ namespace Weldalio.CompositeControl
         private ContextMenu index_menu = new ContextMenu();
         private ContextMenu main_menu = new ContextMenu();
         private List<MenuItem> menuitems = new List<MenuItem>();
+        private List<MenuItem> main_menuitems = new List<MenuItem>();
         public Button IndexManagerBtn = new Button
         {
             Margin = new Thickness(2, 0, 2, 0),
@@ -174,10 +175,9 @@ namespace Weldalio.CompositeControl
                 {
                     is_index_btn_faned_out = true;
                     MenuItem menu_item;
-                    // Menu items are pooled across both passes and across resizes, indexed by
-                    // current_menu_index. An item keeps the click handler it was created with, so
-                    // after a resize a pooled item created by CreateMenuItemIndex can end up in
-                    // main_menu, and the reverse.
+                    // Sub-chart menu items are pooled across resizes, indexed by
+                    // current_menu_index. Main-chart items have their own pool, so each item
+                    // keeps the click handler of the menu it was created for.
                     if (current_menu_index < menuitems.Count)
                     {
                         menu_item = menuitems[current_menu_index];
@@ -257,6 +257,7 @@ namespace Weldalio.CompositeControl
             var can_width = this.ActualWidth - fixed_width - widths - 27;
             IconToggleButton first_maingraphtoggle = null;
             var ismorefanout = false;
+            int current_main_menu_index = 0;
             foreach (var item in list_toggle_btn)
             {
                 if (item.Visibility != Visibility.Visible)
@@ -293,20 +294,20 @@ namespace Weldalio.CompositeControl
                 {
                     ismorefanout = true;
                     MenuItem menu_item;
-                    if (current_menu_index < menuitems.Count)
+                    if (current_main_menu_index < main_menuitems.Count)
                     {
-                        menu_item = menuitems[current_menu_index];
+                        menu_item = main_menuitems[current_main_menu_index];
                     }
                     else
                     {
                         menu_item = CreateMenuItemMain();
-                        menuitems.Add(menu_item);
+                        main_menuitems.Add(menu_item);
                     }
                     menu_item.Header = item.Text;
                     dic_name_to_btn[item.Text] = item;
                     main_menu.Items.Add(menu_item);
                     toggle_btn_main_faned_out = true;
-                    current_menu_index++;
+                    current_main_menu_index++;
                 }
             }
 
