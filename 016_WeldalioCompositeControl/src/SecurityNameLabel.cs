@@ -478,7 +478,7 @@ namespace Weldalio.CompositeControl
                     }
                     // Titles are cut to their first 4 characters, so "abcdef" shows as "abcd".
                     // Shorter titles are shown whole.
-                    if (t_cellData.Lbl_StickyNote.Title.Length >= 4)
+                    if (t_cellData.Lbl_StickyNote.Title != null && t_cellData.Lbl_StickyNote.Title.Length >= 4)
                     {
                         t_securitylabel.lbl_Note.Content = t_cellData.Lbl_StickyNote?.Title.Substring(0, 4);
                         t_securitylabel.txt_Note.Margin = new Thickness(0,0,0,0);
