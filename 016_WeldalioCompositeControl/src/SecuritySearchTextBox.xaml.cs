@@ -247,7 +247,7 @@ namespace Weldalio.CompositeControl
             // to the end so a selected name is not left partly highlighted.
             if (!this.IsVisible || _isChangingBySelf)
             {
-                if ((_waterMarkTxt.IsKeyboardFocused) && _waterMarkTxt.IsVisible)
+                if ((_waterMarkTxt.IsKeyboardFocusWithin) && _waterMarkTxt.IsVisible)
                 {
                     _waterMarkTxt.TxtMain.SelectionStart = _waterMarkTxt.Text.Length;
                 }
@@ -265,11 +265,18 @@ namespace Weldalio.CompositeControl
                 return;
             }
             //通过搜索返回的搜索结果在匹配程度高的情况下，进行默认选中。
-            await RequestCodesAsync(_waterMarkTxt.Text);
-            _searchResult.MaxHeight = 200;
-            if (_searchResult.MainListBox.Items.Count > 0)
+            try
             {
-                _layoutPopup.IsOpen = true;
+                await RequestCodesAsync(_waterMarkTxt.Text);
+                _searchResult.MaxHeight = 200;
+                if (_searchResult.MainListBox.Items.Count > 0)
+                {
+                    _layoutPopup.IsOpen = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                APMLogger.AddQuoteExceptionAndLocal(ex, "TxtMain_TextChanged.OptionTargetSecuritySearch");
             }
         }
 
@@ -327,9 +334,8 @@ namespace Weldalio.CompositeControl
                 _lastUpdateTime = nowTime;
                 if (resultIn)
                 {
-                    // After a successful reload, the unfiltered list is returned, not only the
-                    // home-class contracts.
-                    result = QuerySupport.ContractInfosFromQuotes;
+                    // After a successful reload, only the home-class contracts are returned.
+                    result = QuerySupport.ContractInfosFromQuotes?.FindAll(x => x.ProductClass == ProductClass.Home);
                 }
                 else
                 {
@@ -347,6 +353,8 @@ namespace Weldalio.CompositeControl
         private async Task RequestCodesAsync(string text)
         {
             var matchResult = await GetMatchResult(text);
+            if (text != _waterMarkTxt.Text)
+                return;
             _searchResult.SetResult(matchResult, text);
             if (_searchResult.MainListBox.SelectedItem != null)
             {
