@@ -88,9 +88,9 @@ namespace Weldalio.CompositeControl
             },(Path)shape);
 
             Separator_title.SetBackgroundKey(BrushKeys.F1);
-            // Measures seven wide characters in the Smaller font to cap the title width, so long
+            // Measures seven wide characters in the Bigger font to cap the title width, so long
             // titles stop at about seven characters.
-            FormattedText GetSize = Sdk.Helpers.MakeFormattedText("国国国国国国国", Brushes.White, Theme.Fonts[FontKeys.Smaller]);
+            FormattedText GetSize = Sdk.Helpers.MakeFormattedText("国国国国国国国", Brushes.White, Theme.Fonts[FontKeys.Bigger]);
             Title = new ShowTipTextBlock
             {
                 VerticalAlignment = VerticalAlignment.Center,
