@@ -419,6 +419,10 @@ namespace Weldalio.CompositeControl
         private async void query_and_fill_options(string query_key)
         {
             var scanCodes = await NewProtocol.DataCenter.RequestQuerySecuritiesV2(query_key);
+            if (query_key != main_textbox.Text)
+            {
+                return;
+            }
             CodeListReplyData replyData = new CodeListReplyData(scanCodes);
             fill_options_from_code_list_items(replyData, query_key);
         }
@@ -607,9 +611,9 @@ namespace Weldalio.CompositeControl
                             ClosePrice = pre_settlement;
                             prev_close = pre_settlement;
                         }
-                        else if (RiseType.ShowRiseType == RiseType.RiseFallModeType.FirstOpen)//开盘计算
+                        else if (RiseType.ShowRiseType == RiseType.RiseFallModeType.FirstOpen && td.ContainsKey(QuoteFields.open))//开盘计算
                         {
-                            // Read without a ContainsKey check. The open field is requested in
+                            // Read only when present. The open field is requested in
                             // list_fields, but it is not among the fields verified above.
                             var open = td[QuoteFields.open].ValueAsDouble();
                             if (!double.IsNaN(open))
