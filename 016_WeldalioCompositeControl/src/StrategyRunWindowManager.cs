@@ -416,9 +416,9 @@ namespace Weldalio.CompositeControl
     {
       try
       {
-        // The cap is checked before the id lookup. With 5 windows open, even reopening an existing
-        // id is refused.
-        if (_strategyWindowMap.Count >= _maxStrategyWindows) //判断：最多5个窗口
+        // The cap applies only to new ids. With 5 windows open, reopening an existing id is still
+        // allowed.
+        if (_strategyWindowMap.Count >= _maxStrategyWindows && !_strategyWindowMap.ContainsKey(id)) //判断：最多5个窗口
         {
           TippBox.Show("", $"最多可同时执行{_maxStrategyWindows}条策略", System.Windows.Application.Current.MainWindow);
           return;
