@@ -92,11 +92,11 @@ namespace Weldalio.CompositeControl
 			double num2 = (double)(count + 1) * (WINDOW_Height + WINDOW_MARGIN);
 			base.Height = num2;
 			base.Width = WINDOW_Width;
-			double width = SystemParameters.WorkArea.Width;
+			double width = SystemParameters.WorkArea.Right;
 			base.Left = width - WINDOW_Width;
 			// Pins the bottom edge to the bottom of the work area and the right edge to its right
 			// side; BorderMain is top-aligned, so this notice fills the top slot of that span.
-			base.Top = SystemParameters.WorkArea.Height - base.Height;
+			base.Top = SystemParameters.WorkArea.Bottom - base.Height;
 			InitMain(account, title, message, tipType);
 		}
 
