@@ -56,8 +56,8 @@ namespace Weldalio.CompositeControl
                 // Text that does not parse leaves the value at zero, so it is never corrected here
                 // and is read as 0 by the TimeSpan getter.
                 int.TryParse(e.NewValue.ToString(), out tempHour);
-                // Only exactly 24 is clamped to 23; 25 or more stays as typed.
-                if (tempHour == 24)
+                // 24 or more is clamped to 23.
+                if (tempHour >= 24)
                 {
                     SetValue(HourProperty, "23");
                 }
@@ -96,8 +96,8 @@ namespace Weldalio.CompositeControl
                 else if (tempMinute == 60)
                 {
                     // A minute of 60 normally carries into the hour, for example 05:60 becomes
-                    // 06:00; the hour branch then turns a carried 24 into 23.
-                    if (hour == 24)
+                    // 06:00; at hour 23 the minute stays at 59 instead.
+                    if (hour >= 23)
                     {
                         SetValue(MinuteProperty, "59");
                     }
@@ -119,16 +119,19 @@ namespace Weldalio.CompositeControl
                 int tempSecond;
                 int.TryParse(e.NewValue.ToString(), out tempSecond);
 
+                int minute, hour;
+                int.TryParse(Minute, out minute);
+                int.TryParse(Hour, out hour);
+
                 if (tempSecond <= -1)
                 {
-                    // int.Parse is used here instead of TryParse, so an empty or non-numeric
-                    // Minute or Hour throws instead of reading as zero.
-                    if (int.Parse(Minute) > 0 || int.Parse(Hour) > 0)
+                    // An empty or non-numeric Minute or Hour reads as zero.
+                    if (minute > 0 || hour > 0)
                     {
                         SetValue(SecondProperty, "59");
                         // The decremented minute may become -1, which re-enters the minute branch
                         // and borrows from the hour, for example 01:00:-1 becomes 00:59:59.
-                        SetValue(MinuteProperty, (int.Parse(Minute) - 1).ToString());
+                        SetValue(MinuteProperty, (minute - 1).ToString());
                     }
                     else
                     {
@@ -138,7 +141,7 @@ namespace Weldalio.CompositeControl
                 else if (tempSecond == 60)
                 {
                     SetValue(SecondProperty, "00");
-                    SetValue(MinuteProperty, (int.Parse(Minute) + 1).ToString());
+                    SetValue(MinuteProperty, (minute + 1).ToString());
                 }
 
                 if (tempSecond >= 10)
