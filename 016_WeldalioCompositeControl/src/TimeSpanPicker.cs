@@ -119,8 +119,7 @@ namespace Weldalio.CompositeControl
             {
                 int tempHour;
                 int.TryParse(e.NewValue.ToString(), out tempHour);
-                // Any hour of 24 or more is clamped to 23, so a minute carry from 23:60 ends at
-                // 23:00.
+                // Any hour of 24 or more is clamped to 23.
                 if (tempHour >= 24)
                 {
                     SetValue(HourProperty, "23");
@@ -151,7 +150,7 @@ namespace Weldalio.CompositeControl
                 }
                 else if (tempMinute == 60)
                 {
-                    if (hour == 24)
+                    if (hour == 23)
                     {
                         SetValue(MinuteProperty, "59");
                     }
@@ -167,13 +166,16 @@ namespace Weldalio.CompositeControl
                 int tempSecond;
                 int.TryParse(e.NewValue.ToString(), out tempSecond);
 
+                int minute, hour;
+                int.TryParse(Minute, out minute);
+                int.TryParse(Hour, out hour);
                 if (tempSecond <= -1)
                 {
-                    // int.Parse throws on an empty or non-numeric Minute or Hour.
-                    if (int.Parse(Minute) > 0 || int.Parse(Hour) > 0)
+                    // An empty or non-numeric Minute or Hour counts as zero.
+                    if (minute > 0 || hour > 0)
                     {
                         SetValue(SecondProperty, "59");
-                        SetValue(MinuteProperty, (int.Parse(Minute) - 1).ToString());
+                        SetValue(MinuteProperty, (minute - 1).ToString());
                     }
                     else
                     {
@@ -183,14 +185,13 @@ namespace Weldalio.CompositeControl
                 else if (tempSecond == 60)
                 {
                     SetValue(SecondProperty, "00");
-                    SetValue(MinuteProperty, (int.Parse(Minute) + 1).ToString());
+                    SetValue(MinuteProperty, (minute + 1).ToString());
                 }
             }
 
-            // This runs for every property change, including IsReadOnly and style changes. While
-            // the stored value is zero, the event fires every time, even when the time has not
-            // changed.
-            if (lastTimeSpan == TimeSpan.Zero || TimeSpan != lastTimeSpan)
+            // This runs for every property change, including IsReadOnly and style changes. The
+            // event fires only when the time differs from the value last reported.
+            if (TimeSpan != lastTimeSpan)
             {
                 lastTimeSpan = TimeSpan;
 
