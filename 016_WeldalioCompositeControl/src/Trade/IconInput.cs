@@ -80,6 +80,10 @@ namespace Weldalio.CompositeControl.Trade
             //初始分割线
             Separator separator = new Separator();
             separator.Height = 1;
+            if (header != null)
+            {
+                grid.AddChildFLight(header, Dock.Left);
+            }
             // The tail is docked right before the input is added. Since the input is the last
             // child, it fills the remaining width.
             if (tail != null)
