@@ -60,8 +60,17 @@ namespace Weldalio.CompositeControl
             this.Items.Add(weituoguanli);
             InitAccountMenuItems(TradeAccountManger.instance.GetTradeAccountList());
 
-            // Account entries are rebuilt whenever the account manager reports a changed list.
-            TradeAccountManger.instance.AccountInfosChanged += Instance_AccountInfosChanged;
+            // Account entries are rebuilt on opening and whenever the account manager reports a
+            // changed list while the menu is open.
+            this.Opened += delegate(object sender, RoutedEventArgs e)
+            {
+                TradeAccountManger.instance.AccountInfosChanged += Instance_AccountInfosChanged;
+                Instance_AccountInfosChanged(TradeAccountManger.instance.GetTradeAccountList());
+            };
+            this.Closed += delegate(object sender, RoutedEventArgs e)
+            {
+                TradeAccountManger.instance.AccountInfosChanged -= Instance_AccountInfosChanged;
+            };
             
 
         }
