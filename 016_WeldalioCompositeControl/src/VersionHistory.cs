@@ -118,6 +118,7 @@ namespace Weldalio.CompositeControl
             DockPanel.SetDock(text, Dock.Right);
             
             update_tip.Source = Theme.Drawings["DrawingGroup.UpdateTip"];
+            image = update_tip;
             // The theme handler is hooked only when a detail button is made.
             this.Loaded += OnThemeColorLoaded;
 
@@ -135,6 +136,7 @@ namespace Weldalio.CompositeControl
                     d.Brush = brush;
                 }
                 drawing_image.Drawing = drawing;
+                update_tip.Source = drawing_image;
             };
             dock.MouseLeave += (sender, e) =>
             {
