@@ -154,6 +154,7 @@ namespace Weldalio.CompositeControl
         public static long ResultCount = 0;
         public static ResultMessageBox TipBox = new ResultMessageBox();
         public static bool IsMode = false;
+        private static bool _warnLoadFailed = false;
 
         /// <summary>
         /// Nothing in this class locks on this object.
@@ -400,6 +401,7 @@ namespace Weldalio.CompositeControl
         
         public static void UpdateWarnDataListToJson()
         {
+            if (_warnLoadFailed) return;
             string json = JsonHelper.SerializeObjectByModel(new WarnJson(Warn.AddWarnDataList));
             WarnManager.instance.WriteJson(json);
         }
@@ -412,6 +414,7 @@ namespace Weldalio.CompositeControl
         /// </summary>
         public static async void UpdateJsonToWarnDataList()
         {
+            _warnLoadFailed = false;
             WarnSeccurityList.Clear();
             string json = WarnManager.instance.ReadJson();
             AddWarnDataList.Clear();
@@ -466,7 +469,7 @@ namespace Weldalio.CompositeControl
                 ResultTriggered?.Invoke(null, new AlertEventArgs(Security.BadSecurity, ImageType.Able)); 
                 StartDataFeed();
             }
-            catch (Exception) { }
+            catch (Exception) { _warnLoadFailed = true; }
         }     
         public static void UpdateJsonToWarnResultDataList()
         {
