@@ -95,14 +95,14 @@ namespace Weldalio.CompositeControl
         /// </summary>
         private static void HandleLocalWarnTriggered(WarnDataModel data)
         {
-            // When minimized, ForbiddenWarn must parse as a boolean, or the method returns and no
-            // sound plays. If it parses as true, the record window is skipped but the sound still
+            // When minimized, a ForbiddenWarn value that does not parse is treated as false. If it
+            // parses as true, the record window is skipped but the sound still
             // plays.
             if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
             {
                 //判断是否禁止预警
                 var configureValue = SmallWindowConfig.Instance.GetValue(ConfigureKeys.ForbiddenWarn);
-                if (bool.TryParse(configureValue, out var result))
+                if (bool.TryParse(configureValue, out var result) || !result)
                 {
                     if (!result)
                     {
@@ -136,8 +136,7 @@ namespace Weldalio.CompositeControl
                 }
             }
 
-            // Sound does not depend on the record window and is reached on every path except the
-            // unparsable-setting return.
+            // Sound does not depend on the record window and is reached on every path.
             if (data.WarnModedic[WarnMode.Sound])
             {
                 WarnHelper.PlaySound();
