@@ -46,6 +46,7 @@ namespace Weldalio.CompositeControl.WatchAssist.Controls
                 // its initial state.
                 if (this._listbox != null)
                 {
+                    this.IsFinded = false;
                     foreach (var tmp in this._listbox.Items)
                     {
                         var item = tmp as QueryResultListBoxItem;
