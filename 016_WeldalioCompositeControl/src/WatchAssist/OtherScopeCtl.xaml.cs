@@ -18,8 +18,7 @@ namespace Weldalio.CompositeControl.WatchAssist
         public event Action<CheckBoxItemModel> ItemCheckedEventHandler;
         public event Action<string> ItemClickEventHandler;
         /// <summary>
-        /// Unlike the monitor panel, items are appended and never cleared, so calling InitItemsData
-        /// again adds the children a second time and subscribes them twice.
+        /// Each InitItemsData call that finds a node replaces the items and their subscriptions.
         /// </summary>
         public ObservableCollection<CheckBoxItemModel> OtherScopeRangeItems { get; set; } = new ObservableCollection<CheckBoxItemModel>();
         public CheckBoxItemModel HeadCBItem { get; set; }
@@ -48,6 +47,11 @@ namespace Weldalio.CompositeControl.WatchAssist
             CheckBoxItemModel item = WatchAssistManager.Instance.GetTargetNode(key, watchRange);
             if (item != null)
             {
+                foreach (var oldItem in OtherScopeRangeItems)
+                {
+                    oldItem.ItemCheckedEvent -= Child_ItemCheckedEvent;
+                }
+                OtherScopeRangeItems.Clear();
                 HeadCBItem = item;
                 if (item.Children != null)
                 {
