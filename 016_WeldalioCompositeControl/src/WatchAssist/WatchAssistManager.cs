@@ -28,15 +28,18 @@ namespace Weldalio.CompositeControl.WatchAssist
             {
                 if (_instance == null)
                 {
-                    // Unlike the cache singleton there is no second null check inside the lock, so
-                    // two threads may each build an instance.
+                    // Checked again inside the lock so only one instance is ever built.
                     lock (_lockHelper)
                     {
-                        _instance = new WatchAssistManager();
-                        // Merges saved check states into the current default trees before first
-                        // use.
-                        _instance.CheckIfAddNewNode(WatchRange.FuturesWatch);
-                        _instance.CheckIfAddNewNode(WatchRange.OptionWatch);
+                        if (_instance == null)
+                        {
+                            var instance = new WatchAssistManager();
+                            // Merges saved check states into the current default trees before first
+                            // use.
+                            instance.CheckIfAddNewNode(WatchRange.FuturesWatch);
+                            instance.CheckIfAddNewNode(WatchRange.OptionWatch);
+                            _instance = instance;
+                        }
                     }
                 }
                 return _instance;
@@ -141,12 +144,12 @@ namespace Weldalio.CompositeControl.WatchAssist
                     nodeModel = ConfigAccessor.Get<FuturesCheckBoxItemModel>();
                 }
 
-                // Missing tree: write defaults and read again; this recurses once more if the
-                // rebuilt tree still cannot be read.
+                // Missing tree: write defaults and read again once; if the rebuilt tree still
+                // cannot be read, an empty dictionary is returned.
                 if (nodeModel == null)
                 {
                     this.RebuildNewConfigurationFile(watchRange);
-                    return this.GetAllCheckValue(watchRange);
+                    nodeModel = IsOptionStore(watchRange) ? (CheckBoxItemModel)ConfigAccessor.Get<OptionCheckBoxItemModel>() : ConfigAccessor.Get<FuturesCheckBoxItemModel>();
                 }
 
                 this.GetChildrenNode(nodeModel, ref dicNode);
