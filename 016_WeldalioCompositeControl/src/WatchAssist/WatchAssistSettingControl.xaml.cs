@@ -814,9 +814,8 @@ namespace Weldalio.CompositeControl.WatchAssist
         {
             if(watchRange == WatchRange.Futures)
             {
-                // Setting IsSelected raises SelectionChanged, which switches the visible page and,
-                // for futures and option, _watchRange. Values not handled here, such as All,
-                // change nothing.
+                // Setting IsSelected raises SelectionChanged, which switches the visible page and
+                // _watchRange. Values not handled here, such as All, change nothing.
                 FuturesItem.IsSelected = true;
             }
             else if(watchRange == WatchRange.Option)
@@ -852,11 +851,12 @@ namespace Weldalio.CompositeControl.WatchAssist
             }
             else
             {
-                // _watchRange keeps the value of the page shown before, so reset and the block
-                // dialog still act on that range.
+                // _watchRange is set to Mixture, so panels are placed in the "other" page's border
+                // and reset rebuilds neither the futures nor the option settings.
                 OtherPage.Visibility = Visibility.Visible;
                 FuturesPage.Visibility = Visibility.Collapsed;
                 OptionPage.Visibility = Visibility.Collapsed;
+                _watchRange = WatchRange.Mixture;
             }
         }
     }
