@@ -618,6 +618,7 @@ namespace Weldalio.CompositeControl.WatchAssistParameterModel
                     // The reset value is the fixed text "5" for every box this handler is attached
                     // to, whether it holds a hand count or a multiple.
                     textbox.Text = "5";
+                    textbox.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                 }
             }
         }
