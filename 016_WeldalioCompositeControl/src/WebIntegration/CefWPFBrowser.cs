@@ -368,7 +368,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                     {
                         if (UseHwnd)
                         {
-                            LogHelper.Quote.LogInfo($"Application_ApplicationExit webBrowser==null:{(webBrowser.CefWebBrowserHwnd == null).ToString()} IsBrowserInitialized{webBrowser.CefWebBrowserHwnd.IsBrowserInitialized.ToString()}");
+                            LogHelper.Quote.LogInfo($"Application_ApplicationExit webBrowser==null:{(webBrowser.CefWebBrowserHwnd == null).ToString()} IsBrowserInitialized{webBrowser.CefWebBrowserHwnd?.IsBrowserInitialized.ToString()}");
                             if (webBrowser.CefWebBrowserHwnd != null && webBrowser.CefWebBrowserHwnd.IsBrowserInitialized)
                             {
                                 webBrowser.CefWebBrowserHwnd.GetBrowser().CloseBrowser(true);
@@ -377,7 +377,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                         }
                         else
                         {
-                            LogHelper.Quote.LogInfo($"Application_ApplicationExit webBrowser==null:{(webBrowser.CefWebBrowser == null).ToString()} IsBrowserInitialized{webBrowser.CefWebBrowser.IsBrowserInitialized.ToString()}");
+                            LogHelper.Quote.LogInfo($"Application_ApplicationExit webBrowser==null:{(webBrowser.CefWebBrowser == null).ToString()} IsBrowserInitialized{webBrowser.CefWebBrowser?.IsBrowserInitialized.ToString()}");
                             if (webBrowser.CefWebBrowser != null && webBrowser.CefWebBrowser.IsBrowserInitialized)
                             {
                                 webBrowser.CefWebBrowser.GetBrowser().CloseBrowser(true);
@@ -692,9 +692,9 @@ namespace Weldalio.CompositeControl.WebIntegration
                 {
                     if (!String.IsNullOrEmpty(cookie))
                     {
-                        var strs = cookie.Split('=');
+                        var strs = cookie.Split(new[] { '=' }, 2);
                         string key = strs[0].Trim();
-                        string value = strs[1];
+                        string value = strs.Length > 1 ? strs[1] : string.Empty;
                         await cookieManager.SetCookieAsync("http://portal.example", new CefSharp.Cookie()
                         {
                             Domain = ".portal.example",
@@ -1000,7 +1000,7 @@ namespace Weldalio.CompositeControl.WebIntegration
         }
         public void loadHtml(string html)
         {
-            url = html;
+            url = "data:text/html;base64," + Convert.ToBase64String(Encoding.UTF8.GetBytes(html));
 
             if (UseHwnd)
             {
