@@ -113,9 +113,8 @@ namespace Weldalio.CompositeControl.WebIntegration
                             LayoutWindowManager.GetProductWidget(null).GotoPage(PageNames.IwencaiPage);
                             //存在可能 已经加载了 i问财页面
                             ConsoleCommands.active_sub_page_tabitem.ExecuteCommand(new sub_page_path_args("i问财", "", PageNames.IwencaiPage), LayoutWindowManager.PrimaryWindow);
-                            // The keyword is appended to the query string as given, without
-                            // encoding.
-                            ConsoleCommands.Iwencai_url_change_cast.ExecuteCommand("http://www.Iwencai.com/stockpick/search?typed=0&preParams=&ts=1&f=1&qs=client_new_sousuo&selfsectsn=&querytype=&searchfilter=&tid=stockpick&w=" + keyword, Application.Current.MainWindow);
+                            // The keyword is encoded and appended to the query string.
+                            ConsoleCommands.Iwencai_url_change_cast.ExecuteCommand("http://www.Iwencai.com/stockpick/search?typed=0&preParams=&ts=1&f=1&qs=client_new_sousuo&selfsectsn=&querytype=&searchfilter=&tid=stockpick&w=" + Uri.EscapeDataString(keyword), Application.Current.MainWindow);
                         });
                     }
                 }
@@ -143,17 +142,25 @@ namespace Weldalio.CompositeControl.WebIntegration
                     return null;
                 }
                 var webRequest = System.Net.WebRequest.Create(uri);
-                var response = webRequest.GetResponse();
-                Stream stream = response.GetResponseStream();
-                IntPtr ip = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(stream)).GetHbitmap();
-                ImageSource imageSource = Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                image.Source = imageSource;
-                image.Stretch = Stretch.Uniform;
-                stream.Close();
-                response.Close();
-                // GetHbitmap makes a GDI handle that the GC does not free, so it is deleted once
-                // the BitmapSource holds the pixels.
-                WinApi.DeleteObject(ip);
+                using (var response = webRequest.GetResponse())
+                using (Stream stream = response.GetResponseStream())
+                using (System.Drawing.Image gdiImage = System.Drawing.Image.FromStream(stream))
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(gdiImage))
+                {
+                    IntPtr ip = bitmap.GetHbitmap();
+                    try
+                    {
+                        ImageSource imageSource = Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        image.Source = imageSource;
+                        image.Stretch = Stretch.Uniform;
+                    }
+                    finally
+                    {
+                        // GetHbitmap makes a GDI handle that the GC does not free, so it is deleted once
+                        // the BitmapSource holds the pixels.
+                        WinApi.DeleteObject(ip);
+                    }
+                }
             }
             catch (Exception err)
             {
