@@ -82,7 +82,7 @@ namespace Weldalio.CompositeControl.WebIntegration
             {
                 if (cefparams == 6 && NewProtocol.CurrentToken.AuthPassport.IsUSARealtimeVip())
                 {
-                    Application.Current.Dispatcher.BeginInvoke(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         try
                         {
