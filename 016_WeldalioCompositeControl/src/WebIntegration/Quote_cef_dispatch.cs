@@ -511,8 +511,14 @@ namespace Weldalio.CompositeControl.WebIntegration
                     await success_callback.ExecuteAsync();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                LogHelper.Quote.LogError($"syncStockList: {ex.Message}");
+                IJavascriptCallback error_callback = cefWebCenter.instance.GetCallbackProperty(dic, "error");
+                if (error_callback != null && !error_callback.IsDisposed)
+                {
+                    await error_callback.ExecuteAsync(ex.Message);
+                }
             }
         }
 
@@ -1902,7 +1908,7 @@ namespace Weldalio.CompositeControl.WebIntegration
 
         /// <summary>
         /// Fetches trend rows for a security on "date" and fills data_ex with prev_close and
-        /// pre_settlement. An empty date reads them from realtime. Any other date reads them from
+        /// pre_settlement. An empty date or "0" (today) reads them from realtime. Any other date reads them from
         /// the original-price daily candle of that date.
         /// </summary>
         async internal Task<TrendReplyData> BatchRequestTrend(Security security, string date, IEnumerable<QuoteField> fields)
@@ -1915,7 +1921,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                 return new TrendReplyData(rsp_v2);
             });
 
-            if (string.IsNullOrEmpty(date))
+            if (string.IsNullOrEmpty(date) || date == "0")
             {
                 var rsp_v3 = await DataCenterWrap.RequestRealtimeV2(security, new QuoteField[] { QuoteFields.prev_close, QuoteFields.pre_settlement });
                 var realtime_data = new RealtimeReplyData(rsp_v3);
