@@ -53,7 +53,7 @@ namespace Weldalio.CompositeControl.WebIntegration {
 		}
 		
 		public bool OnCertificateError(IWebBrowser browserControl, IBrowser browser, CefErrorCode errorCode, String requestUrl, ISslInfo sslInfo, IRequestCallback callback) {
-			return true;
+			return false;
 		}
 		
 		public void OnDocumentAvailableInMainFrame(IWebBrowser chromiumWebBrowser, IBrowser browser) {
