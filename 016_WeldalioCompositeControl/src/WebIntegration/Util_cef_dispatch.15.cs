@@ -199,45 +199,47 @@ namespace Weldalio.CompositeControl.WebIntegration
             K_LINE_KEEPER_TYPE keep_type = jsonObj.GetProperty("need_keep").GetBoolean()?K_LINE_KEEPER_TYPE.LAST_SELECTED_BLOCK: K_LINE_KEEPER_TYPE.NOT_KEEP;
             int vitality_default_period = jsonObj.GetProperty("vitality_default_period").GetInt32() != null ? jsonObj.GetProperty("vitality_default_period").GetInt32() : 0;
 
-            // The chain stores only the first non-zero or present setting, in this order:
+            // Each non-zero or present setting is stored independently, in this order:
             // default_period, zs, bd, melvinex, ma, boll, keeper, vitality. For example,
-            // default_period 3 together with ma [5,10] saves only k_period_type_default.
+            // default_period 3 together with ma [5,10] saves both k_period_type_default and k_cross_ma.
             if (default_period != 0)
             {
                 ParameterBag.set_user_level("k_period_type_default",  default_period);
-            }else if (zs_default_period != 0)
+            }
+            if (zs_default_period != 0)
             {
                 // The zs period arrives as a double and is stored as an int after truncation, so
                 // 2.7 is stored as 2.
                 ParameterBag.set_user_level("zs_default_interval_index",  (int)zs_default_period);
             }
-            else if (bd_default_period != 0)
+            if (bd_default_period != 0)
             {
                 ParameterBag.set_user_level("bd_default_interval_index",  bd_default_period);
             }
-            else if (bd_melvinex_default_period != 0)
+            if (bd_melvinex_default_period != 0)
             {
                 ParameterBag.set_user_level("melvinex_default_interval_index",  bd_melvinex_default_period);
             }
-            else if (ma != null)
+            if (ma != null)
             {
                 ParameterBag.set_user_level("k_cross_ma",  ma);
             }
-            else if (boll != null)
+            if (boll != null)
             {
                 ParameterBag.set_user_level("k_cross_boll",  boll);
             }
-            else if (keep_type != K_LINE_KEEPER_TYPE.NOT_KEEP)
+            if (keep_type != K_LINE_KEEPER_TYPE.NOT_KEEP)
             {
                 ParameterBag.set_user_level("k_keeper_type",  keep_type);
-            }else if (vitality_default_period != 0)
+            }
+            if (vitality_default_period != 0)
             {
                 // The vitality period goes through set_user_args, unlike the other branches, which
                 // use set_user_level.
                 ParameterBag.set_user_args("k_sandboxmode_default", vitality_default_period);
             }
 
-            // Whichever branch ran, the user-level settings are saved and then logged.
+            // Whichever settings were stored, the user-level settings are saved and then logged.
             ParameterBag.save_user_setting();
             HZLog.Logger.D(ParameterBag.current.ToString());
         }
