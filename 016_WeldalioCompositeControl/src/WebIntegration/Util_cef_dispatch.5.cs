@@ -40,6 +40,11 @@ public partial class Util_cef_dispatch : base_cef_dispatch
                     if (_weldalioWindow == null)
                     {
                         _weldalioWindow = new WeldalioWindow();
+                        _weldalioWindow.Closing += WeldalioWindow_Closing;
+                    }
+                    else
+                    {
+                        _cefBrowser?.CefDisposed();
                     }
                     _cefBrowser = new(new DispatchType[] { DispatchType.WeldalioCef, DispatchType.Quote, DispatchType.Util, DispatchType.external }) { Url = url, Background = Brushes.White };
                     _weldalioWindow.EnableEscapeQuit();
@@ -47,7 +52,6 @@ public partial class Util_cef_dispatch : base_cef_dispatch
                     _weldalioWindow.Height = 700;
                     _weldalioWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     _weldalioWindow.Owner = m_CefWinformBrowser.GetNearestLogicalParentWithType<WeldalioWindow>();
-                    _weldalioWindow.Closing += WeldalioWindow_Closing;
 
                     if (CefWPFBrowser.UseHwnd)
                     {
@@ -217,7 +221,7 @@ public partial class Util_cef_dispatch : base_cef_dispatch
         if (!new_Block.IsBad)
         {
             List<object> cefparams = cefWebCenter.instance.GetArrayProperty(dic, "cefparams");
-            if (cefparams.Count <= 2)
+            if (cefparams.Count < 2)
             {
                 if (errorCallback != null && !errorCallback.IsDisposed)
                 {
@@ -261,7 +265,7 @@ public partial class Util_cef_dispatch : base_cef_dispatch
         //最后根据id, 决定是否提交的空板块
         if (!new_Block.IsBad)
         {
-            BlockStockManager.current.AddIwencaiBlock(lpszConditon, new_Block.id, lpszConditon);
+            BlockStockManager.current.AddIwencaiBlock(strName, new_Block.id, lpszConditon);
             return new_Block.id;
         }
         return 0;
