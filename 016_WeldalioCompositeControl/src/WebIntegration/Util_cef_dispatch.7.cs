@@ -105,7 +105,14 @@ namespace Weldalio.CompositeControl.WebIntegration
                             {
                                 // The marker file only has to exist; its contents are never
                                 // written. Dispose releases the handle that File.Create opened.
-                                File.Create(path).Dispose();
+                                try
+                                {
+                                    File.Create(path).Dispose();
+                                }
+                                catch (Exception ex)
+                                {
+                                    APMLogger.AddQuoteExceptionAndLocal(ex, "Util_cef_dispatch.ReLoginAndShowSmsLogin", "");
+                                }
                             }
                             ConsoleEvent.InvokeChangeAccout();
                         }
