@@ -79,7 +79,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                 {
                     using (var stream = new MemoryStream(byteArray))
                     {
-                        System.Drawing.Image image = System.Drawing.Image.FromStream(stream);
+                        using System.Drawing.Image image = System.Drawing.Image.FromStream(stream);
 
                         IJavascriptCallback successCallback = cefWebCenter.get_instance().GetCallbackProperty(param, "success");
 
@@ -94,7 +94,6 @@ namespace Weldalio.CompositeControl.WebIntegration
                         Weldalio.Util.LogHelper.Quote.LogInfo(saveimagePath);
 
 
-                        image.Dispose();
 
 
                         await successCallback.ExecuteAsync(new[] { saveimagePath });
@@ -102,9 +101,11 @@ namespace Weldalio.CompositeControl.WebIntegration
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
-
+                IJavascriptCallback errorCallback = cefWebCenter.get_instance().GetCallbackProperty(param, "error");
+                if (errorCallback != null && !errorCallback.IsDisposed)
+                    await errorCallback.ExecuteAsync(ex.Message);
             }
         }
         public void viewImage(dynamic param)
@@ -119,8 +120,10 @@ namespace Weldalio.CompositeControl.WebIntegration
                 Application.Current.Dispatcher?.BeginInvoke(new Action(() =>
                 {
                     
-                    System.Drawing.Image image = System.Drawing.Image.FromFile(path);
-                    System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(image);
+                    System.Drawing.Image image;
+                    try { image = System.Drawing.Image.FromFile(path); }
+                    catch (Exception ex) { Weldalio.Util.LogHelper.Quote.LogInfo(ex.Message); return; }
+                    using System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(image);
 
                     System.Windows.Controls.Image wpfImage = new System.Windows.Controls.Image();
                     IntPtr hBitmap = bitmap.GetHbitmap();
@@ -321,7 +324,8 @@ namespace Weldalio.CompositeControl.WebIntegration
                 }
                 catch (Exception ex)
                 {
-                    await content.Error.ExecuteAsync(ex.Message);
+                    if (content.Error != null && !content.Error.IsDisposed)
+                        await content.Error.ExecuteAsync(ex.Message);
                 }
             }
         }
@@ -500,8 +504,8 @@ namespace Weldalio.CompositeControl.WebIntegration
                         WeldalioWindow w = WeldalioWindow.GetParentWindow(m_CefWinformBrowser);
                         if (w != null && w.IsVisible )
                         {
-                            w.Width = (int)_d["width"] + 2;
-                            w.Height = (int)_d["height"] + 2;
+                            w.Width = Convert.ToInt32(_d["width"]) + 2;
+                            w.Height = Convert.ToInt32(_d["height"]) + 2;
 
                             var current_screen = System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position);
                             int window_x = current_screen.WorkingArea.X;
