@@ -192,10 +192,24 @@ namespace Weldalio.CompositeControl.WebIntegration
             {
                 if (File.Exists(cefparams))
                 {
-                    if (default_writer == null)
+                    StreamReader reader;
+                    try
                     {
-                        default_writer = new StreamReader(cefparams);
+                        reader = new StreamReader(cefparams);
                     }
+                    catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                    {
+                        if (callback is not null && !callback.IsDisposed)
+                        {
+                            await callback.ExecuteAsync(0);
+                        }
+                        return;
+                    }
+                    if (default_writer != null)
+                    {
+                        default_writer.Close();
+                    }
+                    default_writer = reader;
                     if (callback is not null && !callback.IsDisposed)
                     {
                         await callback.ExecuteAsync(1);
