@@ -42,11 +42,12 @@ namespace Weldalio.CompositeControl.WebIntegration
                         file.Close();
                     }
 
-                    if (default_writer == null)
+                    if (default_writer != null)
                     {
-                        default_writer = new StreamWriter(cefparams, false);
-
+                        default_writer.Close();
+                        default_writer = null;
                     }
+                    default_writer = new StreamWriter(cefparams, false);
                     if (callback != null && !callback.IsDisposed) await callback.ExecuteAsync(1);
 
                 }
@@ -79,8 +80,9 @@ namespace Weldalio.CompositeControl.WebIntegration
                 {
                     default_writer.Write(cefparams);
                     default_writer.Flush();
+                    if (callback != null && !callback.IsDisposed) await callback.ExecuteAsync(1);
                 }
-                if (callback != null && !callback.IsDisposed) await callback.ExecuteAsync(1);
+                else if (callback != null && !callback.IsDisposed) await callback.ExecuteAsync(0);
             }
         }
 
