@@ -51,9 +51,9 @@ namespace Weldalio.CompositeControl
                 ExplorerHelper.OpenHttp(url);
             };
             tip1.SetBackgroundKey(BrushKeys.L2);
-            // TextWrapping is an inherited TextBlock property, so setting it on the Label reaches
-            // the TextBlock that shows the multi-line tip text.
-            tip1.SetResourceReference(TextBlock.TextWrappingProperty, TextWrapping.Wrap);
+            // TextWrapping is not inherited, so the multi-line tip text is shown in a TextBlock
+            // that wraps it itself.
+            tip1.Content = new TextBlock() { Text = (string)tip1.Content, TextWrapping = TextWrapping.Wrap };
             tip1.SetFontSizeKey(FontKeys.Smaller);
             // All three children dock to Top, so they stack in the order they were added: tip1,
             // then button, then tip2.
