@@ -180,11 +180,11 @@ public static partial class APMImport
                           { "userAccount", userAccount == null ? "" : userAccount }
                      };
           var data2     = data.ToJsonString();
-          var utf8Array = Encoding.UTF8.GetBytes(data2);
+          var utf8Array = Encoding.UTF8.GetBytes(data2 + "\0");
           // The buffer is pinned only for the duration of the call. The native side must not keep
           // the pointer, because it is freed right after.
           var pDynamic  = GCHandle.Alloc(utf8Array, GCHandleType.Pinned);
-          // The byte array has no trailing zero, so the pointer does not reach the native side as
+          // The byte array ends with a trailing zero, so the pointer reaches the native side as
           // a zero-terminated string.
           ApmInit(pDynamic.AddrOfPinnedObject());
           pDynamic.Free();
@@ -226,21 +226,21 @@ public static partial class APMImport
           // These four fields are encoded as GB2312, not UTF-8, despite the variable names. On
           // .NET 6 this encoding is available only once a code pages encoding provider is
           // registered.
-          var utf8BussinessArray = Encoding.GetEncoding("GB2312").GetBytes(bussiness);
+          var utf8BussinessArray = Encoding.GetEncoding("GB2312").GetBytes(bussiness + "\0");
           // Each buffer is pinned so the garbage collector cannot move it while the native call
           // reads it.
           var pBussiness         = GCHandle.Alloc(utf8BussinessArray, GCHandleType.Pinned);
           var pBussinessPtr      = pBussiness.AddrOfPinnedObject();
 
-          var utf8SubnameArray = Encoding.GetEncoding("GB2312").GetBytes(subname);
+          var utf8SubnameArray = Encoding.GetEncoding("GB2312").GetBytes(subname + "\0");
           var pSubname         = GCHandle.Alloc(utf8SubnameArray, GCHandleType.Pinned);
           var pSubnamePtr      = pSubname.AddrOfPinnedObject();
 
-          var utf8DataArray = Encoding.GetEncoding("GB2312").GetBytes(data);
+          var utf8DataArray = Encoding.GetEncoding("GB2312").GetBytes(data + "\0");
           var pDynamic      = GCHandle.Alloc(utf8DataArray, GCHandleType.Pinned);
           var pDynamicPtr   = pDynamic.AddrOfPinnedObject();
 
-          var utf8ExtDataArray = Encoding.GetEncoding("GB2312").GetBytes(extData);
+          var utf8ExtDataArray = Encoding.GetEncoding("GB2312").GetBytes(extData + "\0");
           var pExtDynamic      = GCHandle.Alloc(utf8ExtDataArray, GCHandleType.Pinned);
           var pExtDynamicPtr   = pExtDynamic.AddrOfPinnedObject();
 
