@@ -90,8 +90,8 @@ public static class DateTimeService
     private static async Task SetServerTime()
     {
         var serverTime = await GetNetDateTime();
-        // A failed request returns DateTime.Now, which sets the offset to about zero rather than
-        // keeping the previous one.
+        // A malformed response returns DateTime.Now, which sets the offset to about zero; a failed
+        // request returns ServerTime, which keeps the previous offset.
         ClientServerTimeSpan = DateTime.Now - serverTime;
         LogHelper.Trade.LogInfo($"--GetServerTime:{serverTime}");
     }
@@ -108,7 +108,7 @@ public static class DateTimeService
             if (temp == null || !long.TryParse(temp["data"]?.ToString(), out long timeStamp))
             {
                 LogHelper.Quote.LogError($"{nameof(DateTimeService)}.{nameof(GetNetDateTime)} resonse error:{res}");
-                return DateTime.Now;
+                return res == null ? ServerTime : DateTime.Now;
             }
             // The epoch base is set to 08:00 on 1970-01-01, so a timestamp of 0 gives 08:00 on
             // that day. Adding seconds to it yields server wall-clock time directly.
@@ -124,7 +124,7 @@ public static class DateTimeService
         catch (Exception ex)
         {
             LogHelper.Quote.LogError($"{nameof(DateTimeService)}.{nameof(GetNetDateTime)}:获取网络时间出现异常,异常信息:" + ex.Message);
-            return DateTime.Now;
+            return ServerTime;
         }
         finally
         {
