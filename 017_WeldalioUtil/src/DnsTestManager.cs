@@ -119,7 +119,7 @@ namespace Weldalio.Util
                     if (root != null)
                     {
                         XmlAttribute xmlAttribute = root.Attributes["timestamp"];
-                        _FuturesDNSTimestamp = xmlAttribute.Value;
+                        _FuturesDNSTimestamp = xmlAttribute?.Value ?? String.Empty;
                     }
                     XmlNodeList dnsNodes = _dnsDoc.SelectNodes("/hosts/host");
                     if (dnsNodes != null)
