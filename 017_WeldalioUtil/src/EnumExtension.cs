@@ -21,7 +21,7 @@ public static class EnumExtension
         // 获取枚举字段上的DescriptionAttribute属性
         string enumString = enumValue.ToString();
         // GetField of ToString() returns null for combined flag values or undefined numbers.
-        object[] objs = enumValue.GetType().GetField(enumString).GetCustomAttributes(typeof(DescriptionAttribute), false);
+        object[] objs = enumValue.GetType().GetField(enumString)?.GetCustomAttributes(typeof(DescriptionAttribute), false) ?? Array.Empty<object>();
         if (objs.Length == 0)
         {
             return enumString;
