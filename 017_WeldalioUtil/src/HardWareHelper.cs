@@ -194,11 +194,12 @@ public class HardWareHelper
             }
             NetworkInterface[] nicArr = CurrentNetworkInterfaces;
             string mac = string.Empty; ;
-            // Only the first interface in the list is used, whatever its type.
+            // The first interface in the list that has a hardware address is used, whatever its type.
             for (int i = 0; i < nicArr.Length; i++)
             {
                 mac = nicArr[i].GetPhysicalAddress().ToString();
-                break;
+                if (mac.Length > 0)
+                    break;
             }
             List<string> parts = new List<string>();
             // Splits the hex string into two-character pairs joined by dashes.
