@@ -23,9 +23,9 @@ namespace Weldalio.Util
             var ptr = Marshal.AllocHGlobal(size);
             try
             {
-                // Passing true calls DestroyStructure on the fresh AllocHGlobal block, which holds
+                // Passing false skips DestroyStructure, since the fresh AllocHGlobal block holds
                 // no earlier structure to release.
-                Marshal.StructureToPtr(structure, ptr, true);
+                Marshal.StructureToPtr(structure, ptr, false);
                 Marshal.Copy(ptr, buffer, 0, size);
             }
             finally
@@ -107,10 +107,12 @@ namespace Weldalio.Util
         public static IntPtr GetMemeryAddress(object o)
         {
             // Pinning throws for objects that are not blittable. Each call adds a new handle, and
-            // a second pin of the same object can share an address and overwrite the earlier
-            // entry.
+            // a second pin of the same object can share an address, in which case the earlier
+            // handle is freed and replaced.
             GCHandle handle = GCHandle.Alloc(o, GCHandleType.Pinned);
             IntPtr intptr = handle.AddrOfPinnedObject();
+            if (bup.ContainsKey(intptr))
+                bup[intptr].Free();
             bup[intptr] = handle;
             return intptr;
         }
