@@ -168,7 +168,15 @@ internal static class HttpClientFactory
             NoDelay = true
         };
         
-        await socket.ConnectAsync(ipAddress, context.DnsEndPoint.Port, cancellationToken);
+        try
+        {
+            await socket.ConnectAsync(ipAddress, context.DnsEndPoint.Port, cancellationToken);
+        }
+        catch
+        {
+            socket.Dispose();
+            throw;
+        }
         // The stream owns the socket, so disposing the connection closes it.
         return new NetworkStream(socket, ownsSocket: true);
     }
