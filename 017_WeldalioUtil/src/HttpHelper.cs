@@ -358,7 +358,7 @@ namespace Weldalio.Util
             Uri uriHost = new Uri(url);
             if (_httpsFailedHosts.ContainsKey(uriHost.Host))
             {
-                url = url.Replace("https", "http");
+                url = url.StartsWith("https://", StringComparison.OrdinalIgnoreCase) ? "http://" + url.Substring("https://".Length) : url;
                 LogHelper.Quote.LogError("begin http request: " + url);
                 APMBussinessLog.HttpsToHttp(uriHost.Host, url);
             }
@@ -530,7 +530,7 @@ namespace Weldalio.Util
             string contentType = "application/x-www-form-urlencoded", int timeout = HttpHelper.TIMEOUT, 
             Encoding encoding = null, string cookie = null, Dictionary<string, string> headers = null)
         {
-            return HttpPostStringAsync(url, data, contentType, timeout, encoding, cookie, headers)
+            return Task.Run(() => HttpPostStringAsync(url, data, contentType, timeout, encoding, cookie, headers))
                 .GetAwaiter().GetResult();
         }
 
