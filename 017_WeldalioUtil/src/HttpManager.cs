@@ -23,6 +23,8 @@ namespace Weldalio.Util
                 {
                     lock (lockhelper)
                     {
+                        if (_httpReplaceConfig != null)
+                            return _httpReplaceConfig;
                         var httpReplacePath = GetHttpReplacePath();
                         if (File.Exists(httpReplacePath))
                         {
