@@ -211,7 +211,14 @@ namespace Weldalio.Util.IPC
                     // Writes a full MTU-sized node each time, so bytes past HEADER_SIZE +
                     // bodyLength hold leftovers from the previous fragment. The receiver reads
                     // only BodyLength bytes.
-                    buffer.Write(sendBuf, 0, dataRequest.TimeOut);
+                    while (buffer.Write(sendBuf, 0, dataRequest.TimeOut) == 0)
+                    {
+                        // Nothing sent yet: drop the whole message. Once fragments are out, the
+                        // rest must follow so the reader does not join different messages.
+                        if (i == 0)
+                            throw new TimeoutException($"ipc write timeout RequestID:{dataRequest.RequestID} DstID:{dstPid}");
+                        LogHelper.Quote.LogWarn($"ipc write timeout, retrying fragment {i} RequestID:{dataRequest.RequestID} DstID:{dstPid}");
+                    }
                     // Advancing by perSize rather than bodyLength is enough, because only the last
                     // fragment is shorter and nothing follows it.
                     copyOffset += perSize;
@@ -262,7 +269,9 @@ namespace Weldalio.Util.IPC
                                     RemoveActiveRequest(request);
                                     request.Status.Response = dataResponse;
                                     dataResponse.Request = request;
-                                    request.ResponsedEvent.Release();
+                                    // The waiter may have timed out and disposed the event already.
+                                    try { request.ResponsedEvent.Release(); }
+                                    catch (ObjectDisposedException) { }
                                     continue;
                                 }
                             }
