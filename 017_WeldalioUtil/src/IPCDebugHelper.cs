@@ -120,6 +120,7 @@ namespace Weldalio.Util
             {
                 _cts?.Cancel();
                 _isShowing = false;
+                Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
             };
             
             _debugWindow.Show();
