@@ -13,6 +13,8 @@ namespace Weldalio.Util
 
         static object objLock_iPEndPointList=new object();
 
+        static int activePingRuns = 0;
+
         public static List<IPEndPointWithPingTime> IPEndPointWithPingTimeList
         {
             get
@@ -51,10 +53,16 @@ namespace Weldalio.Util
         {
             // Results reach the list through this handler, which is taken off again once every
             // ping has finished.
-            PingSingleHandler += PingIPEndPoint_PingReplyHandler;
+            lock (objLock_iPEndPointList)
+            {
+                if (activePingRuns++ == 0) PingSingleHandler += PingIPEndPoint_PingReplyHandler;
+            }
             await PingIPEndPointList(iPEndPoints);
 
-            PingSingleHandler -= PingIPEndPoint_PingReplyHandler;
+            lock (objLock_iPEndPointList)
+            {
+                if (--activePingRuns == 0) PingSingleHandler -= PingIPEndPoint_PingReplyHandler;
+            }
         }
 
         private static void PingIPEndPoint_PingReplyHandler(IPEndPointWithPingTime obj)
@@ -103,6 +111,10 @@ namespace Weldalio.Util
             catch (Exception exp)
             {
                 time = PingTimeout;
+            }
+            finally
+            {
+                p1.Dispose();
             }
             PingSingleHandler?.Invoke(new IPEndPointWithPingTime { IPEndPoint = ipEnd, PingTime = time});
         }
