@@ -24,7 +24,7 @@ namespace Weldalio.Util
         public static bool IsCapsLockStatus
         {
             // The low-order bit of the key state reports whether the Caps Lock toggle is on.
-            get { return (GetKeyState(0x14) == 1); }
+            get { return ((GetKeyState(0x14) & 1) == 1); }
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Weldalio.Util
                 return 0;
             }
             // Both values are millisecond tick counts since system start.
-            return System.Environment.TickCount - (long)vLastInputInfo.dwTime;
+            return unchecked((uint)System.Environment.TickCount - vLastInputInfo.dwTime);
         }
 
     }
