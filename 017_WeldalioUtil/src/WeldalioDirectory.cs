@@ -48,24 +48,30 @@ namespace Weldalio.Util {
         /// <param name="targetDir"></param>
         /// <returns></returns>
         public static bool CopyDirectory( string sourceDir, string targetDir ) {
+            try {
+                if ( !Directory.Exists( targetDir ) ) {
+                    Directory.CreateDirectory( targetDir );
+                }
 
-            if ( !Directory.Exists( targetDir ) ) {
-                Directory.CreateDirectory( targetDir );
+                foreach ( var file in Directory.GetFiles( sourceDir ) ) {
+                    FileInfo fileInfo = new FileInfo( file );
+                    string destFileName = Path.Combine( targetDir, fileInfo.Name );
+                    File.Copy( file, destFileName );
+                }
+
+                foreach ( var subDir in Directory.GetDirectories( sourceDir ) ) {
+                    DirectoryInfo dirInfo = new DirectoryInfo( subDir );
+                    string targetSubDir = Path.Combine( targetDir, dirInfo.Name );
+                    if ( !CopyDirectory( subDir, targetSubDir ) ) {
+                        return false;
+                    }
+                }
+
+                return true;
+            } catch ( Exception ex ) {
+                ToolSet.Current.PerformanceMonitor?.OnBusinessException( "WeldalioDirectory", "CopyDirectory", sourceDir + ":Copy Directory Error!", ex );
             }
-
-            foreach ( var file in Directory.GetFiles( sourceDir ) ) {
-                FileInfo fileInfo = new FileInfo( file );
-                string destFileName = Path.Combine( targetDir, fileInfo.Name );
-                File.Copy( file, destFileName );
-            }
-
-            foreach ( var subDir in Directory.GetDirectories( sourceDir ) ) {
-                DirectoryInfo dirInfo = new DirectoryInfo( subDir );
-                string targetSubDir = Path.Combine( targetDir, dirInfo.Name );
-                CopyDirectory( subDir, targetSubDir );
-            }
-
-            return true;
+            return false;
         }
 
     }
