@@ -73,12 +73,14 @@ namespace Weldalio.Util {
             return false;
         }
 
-        public static void WriteAllText( string configFile, string content ) {
+        public static bool WriteAllText( string configFile, string content ) {
             try {
                 System.IO.File.WriteAllText( configFile, content );
+                return true;
             } catch ( Exception ex ) {
                 ToolSet.Current.PerformanceMonitor.OnBusinessException( "WeldalioFileHelper", "WriteAllText", string.Empty, ex );
             }
+            return false;
         }
 
         /// <summary>
@@ -118,7 +120,7 @@ namespace Weldalio.Util {
             }
             return s;
         }
-        public static void SaveFile( string date_path, string Message ) {
+        public static bool SaveFile( string date_path, string Message ) {
 
             string path = Path.GetDirectoryName( date_path );
             if ( !string.IsNullOrEmpty( path ) && !Directory.Exists( path ) ) {
@@ -130,9 +132,11 @@ namespace Weldalio.Util {
                         sw.Write( Message ?? "" );
                     }
                 }
+                return true;
             } catch ( Exception ex ) {
                 ToolSet.Current.Logger?.Error( "Save File Content. " + ex.ToString() );
             }
+            return false;
 
         }
 
