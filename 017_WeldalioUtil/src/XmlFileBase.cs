@@ -27,7 +27,8 @@ namespace Weldalio.Util
         /// <param name="value">配置值</param>
         public virtual bool SetValue(string configuration, string value)
         {
-            // A false result means the stored value already matched, so the file was not saved.
+            // A false result means the file was not saved, because the stored value already
+            // matched or because saving failed.
             try
             {
                 CreateXml();
@@ -53,10 +54,11 @@ namespace Weldalio.Util
             }
             catch (Exception ee)
             {
-                // Any failure is treated as a corrupt file. The file is deleted and rebuilt with
-                // an empty root, which discards every stored setting.
+                // A loaded document without a root is treated as a corrupt file. The file is
+                // deleted and rebuilt with an empty root, which discards every stored setting.
                 DeleteConfigFile();
                 LogHelper.Quote.LogWarn("filePath异常：" + ee.ToString());
+                return false;
             }
             return true;
         }
@@ -152,8 +154,15 @@ namespace Weldalio.Util
                     xmlDoc.Load(FilePath);
                 }
             }
+            catch (XmlException ee)
+            {
+                // The file content could not be parsed. The document is kept so the caller
+                // finds the missing root and rebuilds the file.
+                LogHelper.Quote.LogWarn("filePath异常：" + ee.ToString());
+            }
             catch (Exception ee)
             {
+                xmlDoc = null;
                 LogHelper.Quote.LogWarn("filePath异常：" + ee.ToString());
             }
         }
@@ -163,6 +172,8 @@ namespace Weldalio.Util
         /// </summary>
         private void DeleteConfigFile()
         {
+            if (xmlDoc == null || xmlDoc.SelectSingleNode(RootNode) != null)
+                return;
             try
             {
                 xmlDoc.RemoveAll();
