@@ -160,12 +160,12 @@ namespace Weldalio.DataModel.Business
         /// their spelling and spacing must not be changed. The "Length" value of 14 is the same
         /// number shown as "(14)" in the display name, and the two must be edited together.
         /// </summary>
-        public static IndicatorField RSI14 { get; } = DataApiFieldPool.Instance.GetOrCreateIndicatorField("4294967268", "{\"trade_class\":\"intraday\",\"time_period\":\"day_1\",\"tech_param\":[{\"param\":\"Length\",\"value\":14},{\"param\":\"indicator_component\",\"value\":\"RSI\"}", "RSI (14)", FieldDataType.String, TradeClass.Generic, 0);
+        public static IndicatorField RSI14 { get; } = DataApiFieldPool.Instance.GetOrCreateIndicatorField("4294967268", "{\"trade_class\":\"intraday\",\"time_period\":\"day_1\",\"tech_param\":[{\"param\":\"Length\",\"value\":14},{\"param\":\"indicator_component\",\"value\":\"RSI\"}]}", "RSI (14)", FieldDataType.String, TradeClass.Generic, 0);
         /// <summary>
         /// The period of 10 in tech_param is repeated in the display name "Mom (10)". Change both
         /// together so the header matches the data.
         /// </summary>
-        public static IndicatorField Mom10 { get; } = DataApiFieldPool.Instance.GetOrCreateIndicatorField("4294967272", "{\"trade_class\":\"intraday\",\"time_period\":\"day_1\",\"tech_param\":[{\"param\":\"Length\",\"value\":10},{\"param\":\"indicator_component\",\"value\":\"MOM\"}", "Mom (10)", FieldDataType.String, TradeClass.Generic, 0);
+        public static IndicatorField Mom10 { get; } = DataApiFieldPool.Instance.GetOrCreateIndicatorField("4294967272", "{\"trade_class\":\"intraday\",\"time_period\":\"day_1\",\"tech_param\":[{\"param\":\"Length\",\"value\":10},{\"param\":\"indicator_component\",\"value\":\"MOM\"}]}", "Mom (10)", FieldDataType.String, TradeClass.Generic, 0);
         /// <summary>
         /// AO takes no Length entry. Its tech_param holds only the indicator_component selector.
         /// </summary>
