@@ -226,7 +226,7 @@ namespace module
 
                 // With a one-digit binary string, the list is empty after this removal, and Last()
                 // throws; SetStateByResult catches that and shows "--" for both.
-                binary_tohex.Remove(binary_tohex.Last());
+                binary_tohex.RemoveAt(binary_tohex.Count - 1);
 
                 VT = binary_tohex.Last();
             }
