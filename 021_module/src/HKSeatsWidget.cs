@@ -21,8 +21,8 @@ namespace module {
         #region "UI control Big Variable"
         public  ListBox LeftBox=new ListBox();
         public   ListBox RightBox=new ListBox();
-        public static DockPanel LeftDock=new DockPanel(){LastChildFill = false};
-        public static DockPanel RightDock=new DockPanel(){LastChildFill = false};
+        public DockPanel LeftDock=new DockPanel(){LastChildFill = false};
+        public DockPanel RightDock=new DockPanel(){LastChildFill = false};
         #endregion
 
         #region "Variables"
@@ -283,14 +283,18 @@ namespace module {
             get {
                 return _security;
             }
-            // The value is always stored, but nothing is reloaded for a bad security or while the
-            // widget is hidden. Only this path clears the previous close, so a new stock fetches
-            // its own.
+            // The value is always stored, but nothing is reloaded for a bad security, and while the
+            // widget is hidden only a running subscription is moved to it. Only this path clears the
+            // previous close, so a new stock fetches its own.
             set {
                 _security=value;
                 if(_security.IsBad) return; 
-                if(!IsVisible)return;
                IsGotPrevClose=false;
+                if(!IsVisible)
+                {
+                    if(brief_subscriptor != null) brief_subscriptor=do_subscription();
+                    return;
+                }
                GotPrevClose();
                Init();
                brief_subscriptor=do_subscription();
@@ -320,13 +324,15 @@ namespace module {
                 Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate {
                         lock(push_mr)
                         {
-                            // A list with nothing in it leaves the old rows showing. The return
-                            // leaves the delegate, so IsMrPushed is not set either.
-                            if(IsListNullOrEmpty(value))return;
+                            // A list with nothing in it leaves the old rows showing. IsMrPushed is
+                            // still set below.
+                            if(!IsListNullOrEmpty(value))
+                            {
                                 // Setting the source to null first makes the ListBox rebuild even
                                 // when the same source would be returned.
                                 LeftBox.ItemsSource=null;
                                 LeftBox.ItemsSource=new HKSeatsPresenter(security,TradingType.Buy,PrevClose).GetListItemSource(value,IndexList,BuyPriceList,BuyCountList);
+                            }
                         }
                         // Further push rebuilds are allowed only after the first request reply has
                         // set IsRequested.
@@ -345,9 +351,11 @@ namespace module {
                 Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate {
                         lock(push_mc)
                         {
-                            if(IsListNullOrEmpty(value))return;
+                            if(!IsListNullOrEmpty(value))
+                            {
                                 RightBox.ItemsSource=null;
                                 RightBox.ItemsSource=new HKSeatsPresenter(security,TradingType.Sell,PrevClose).GetListItemSource(value,IndexList,SellPriceList,SellCountList);
+                            }
                         }
                         if(IsRequested.Equals(true)) IsMcPushed=true;
                 }));
