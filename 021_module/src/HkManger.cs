@@ -70,8 +70,8 @@ namespace module
         {
             get
             {
-                // Parsed once and never reset, so later changes to the cache or file are not seen
-                // after the first successful parse.
+                // Parsed once and reset by WriteDataInLocal, so a new download is seen on the
+                // next read.
                 if (_jtoken == null)
                 {
                     _jtoken = JObject.Parse(AllHKData);
@@ -279,6 +279,7 @@ namespace module
                 }
 
                 _allData = string.Empty;
+                _jtoken = null;
                 string recordStr = data;
                 string hkPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users\\config\\hkdata.ini");
                 File.WriteAllText(hkPath, recordStr);
