@@ -70,7 +70,7 @@ namespace module
             if (e.Action.Equals(NotifyCollectionChangedAction.Add))
             {
                 ObservableCollection<int> obj = sender as ObservableCollection<int>;
-                // When a marker position directly follows the previous one, it is dropped from
+                // When a marker position directly follows the previous one, the previous one is dropped from
                 // hk_index_dic. This runs during recording, before SetPosationList reads the
                 // dictionary.
                 int number = (int)(e.NewItems.SyncRoot as object[])[0];
@@ -78,7 +78,7 @@ namespace module
                 {
                     if ((obj[obj.Count() - 2] + 1).Equals(number))
                     {
-                        hk_index_dic.Remove(number);
+                        hk_index_dic.Remove(obj[obj.Count() - 2]);
                     }
                 }
             }
@@ -111,7 +111,7 @@ namespace module
         private void SetPosationList(Dictionary<int, string> dic)
         {
             string temEx = string.Empty;
-            foreach (var item in dic.Values)
+            foreach (var item in dic.OrderBy(p => p.Key).Select(p => p.Value))
             {
                 temEx = item;
                 if (temEx.Contains("+") || temEx.Contains("-"))
