@@ -57,7 +57,7 @@ namespace Weldalio.Infrastructure.HttpClients.DNSResolver
                 }
 
                 // 将IP转发的请求替换真实的域名
-                request.Headers.Host = request.RequestUri.Host;
+                request.Headers.Host = request.RequestUri.Authority;
 
                 // 把域名替换为IP的请求
                 request.RequestUri = new Uri(dstIPUrl);
