@@ -2,6 +2,7 @@ using Weldalio.Infrastructure.HttpClients.DNSResolver;
 using Microsoft.Extensions.DependencyInjection;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Threading;
 
 namespace Weldalio.Infrastructure.HttpClients
 {
@@ -36,9 +37,10 @@ namespace Weldalio.Infrastructure.HttpClients
 
                 if (option.Handler != null)
                 {
-                    // The lambda returns the same handler instance every time, so every handler
-                    // rotation for this name reuses one HttpClientHandler.
+                    // The lambda returns the same handler instance every time, so the chain for
+                    // this name is kept for the app's lifetime and never disposes that handler.
                     httpClientBuilder.ConfigurePrimaryHttpMessageHandler(() => option.Handler);
+                    httpClientBuilder.SetHandlerLifetime(Timeout.InfiniteTimeSpan);
                 }
 
                 // Added to every client, so all requests go through address rewriting before
