@@ -13,7 +13,7 @@ namespace App.Dispatchers
 
         public void Info(string content)
         {
-            Logger.Error(content);
+            Logger.Info(content);
         }
 
         public void Warning(string content)
