@@ -677,7 +677,7 @@ namespace App.Dispatchers
                 data.Security = Security.FromString(Market.Parse(smarket), scode);
                 foreach (var node in element.EnumerateObject())
                 {
-                    if (node.Name == ResponseLookupKeys.KeyTwelve || node.Name == GmsJsonDefine.StockCode || node.Name == GmsJsonDefine.StockMarketNode)
+                    if (node.Name == ResponseLookupKeys.KeyNine || node.Name == GmsJsonDefine.StockCode || node.Name == GmsJsonDefine.StockMarketNode)
                         continue;
                     data[node.Name] = node.Value.ToScalarValue();
                 }
