@@ -39,6 +39,7 @@ namespace App.Dispatchers
         public ITimeRangeBuilder FromEarliest()
         {
             _beginTime = 0;
+            _beginTimeKind = TimeValueKind.Unknown;
             return this;
         }
         public ITimeRangeBuilder From(long timeStamp)
