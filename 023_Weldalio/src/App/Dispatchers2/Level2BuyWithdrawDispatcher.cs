@@ -11,6 +11,7 @@ using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Core.Protocols;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Weldalio.DataModel.Business;
@@ -43,8 +44,7 @@ namespace App.Dispatchers2
         public string Name { get; set; } = UiStrings.Text03;
 
         /// <summary>
-        /// Unlike the other handlers, this one reads TimeRange and Fields without null checks, so
-        /// both must be set.
+        /// A missing TimeRange is read as begin and end 0, and a missing Fields as an empty list.
         /// </summary>
         public async Task<IResponseMessage> GetDataAsync(IDataCenter dataCenter, ITickQuoteParameter parameter)
         {
@@ -57,12 +57,14 @@ namespace App.Dispatchers2
 
             var security = parameter.Securities.First();
 
+            var beginTime = parameter.TimeRange?.BeginTime ?? 0;
+            var endTime = parameter.TimeRange?.EndTime ?? 0;
             // True only when begin and end are both 0, e.g. 0 and 0; 0 and 5 gives false.
-            var isZeroTimeRange = parameter.TimeRange.BeginTime == parameter.TimeRange.EndTime && parameter.TimeRange.EndTime == 0;
+            var isZeroTimeRange = beginTime == endTime && endTime == 0;
             // The begin time is sent as its absolute value, so -30 and 30 send the same text "30";
             // the end time is sent unchanged.
-            var dataResponse = await center.RequestLevel2OneByeOneV2(221, security, parameter.Fields.ToList(), isZeroTimeRange,
-                Math.Abs(parameter.TimeRange.BeginTime).ToString(), parameter.TimeRange.EndTime.ToString(), StringTable.Text64(), null);
+            var dataResponse = await center.RequestLevel2OneByeOneV2(221, security, parameter.Fields?.ToList() ?? new List<QuoteField>(), isZeroTimeRange,
+                Math.Abs(beginTime).ToString(), endTime.ToString(), StringTable.Text64(), null);
             var responseItem = new SecurityResponse(security, dataResponse);
             response.Body.DataResponses.Add(responseItem);
             return response;
