@@ -67,7 +67,7 @@ namespace App.Parsing
                     var dics = new Dictionary<Field, object>();
                     // The loop stops at whichever is shorter, the index list or the row's values,
                     // so a short row leaves the later fields out of its dictionary.
-                    for (int i = 0; i < indexIds.Count && i < mataData.Data?.Count; i++)
+                    for (int i = 0; i < indexIds?.Count && i < mataData.Data?.Count; i++)
                     {
                         var field = Weldalio.Core.Data.DataModelConstants.GetDataApiFieldByIndexId(indexIds[i]);
                         //坏的时候不赋值， 为null
