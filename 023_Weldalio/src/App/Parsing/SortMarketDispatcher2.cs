@@ -108,9 +108,9 @@ namespace App.Parsing
                 else
                 {
                     Logger.Error("BlockID、LinkCode、SecurityCode cannot be null or bad.", true);
-                    // When a model has no usable selector the method returns at once, so the later
-                    // models are never queried and only the messages created so far come back.
-                    return responseMessages;
+                    // When a model has no usable selector its message stays empty and the method
+                    // moves on to the next model.
+                    continue;
                 }
                 var param = GetDataAccessor().ParameterFactory.TelsatixBuilders.CreateSpecificParameters(specificCodeSelectors, specificIndexeses);
                 param.PageInfo = specificPageInfo;
