@@ -81,8 +81,8 @@ namespace DataProtocolHandlers
             string callid = DataCenterExtension.MakeKeyValue(Constants.RequestCallIDDataCenter, string.Format(StringTable.GetString689(), this.channel, this.timestamp, this.deadline));
             res.Add(callid);
 
-            // Min depth is sent only when negative, so zero and positive values are omitted.
-            if (this.minDepth < 0)
+            // Min depth is sent only when positive, so zero and negative values are omitted.
+            if (this.minDepth > 0)
             {
                 string minDepthParam = DataCenterExtension.MakeKeyValue(StringTable.GetString706(), string.Format(StringTable.GetString653(), this.minDepth));
                 res.Add(minDepthParam);
