@@ -39,11 +39,11 @@ namespace DataProtocolHandlers
             }
             string head = InstanceIdKey + StringTable.GetString462() + instanceId;
             parameters[InstanceIdKey] = instanceId;
-            // The id pair is always written first by hand, so any pair whose text contains the id
-            // key and separator is filtered out to avoid writing it twice.
+            // The id pair is always written first by hand, so the pair whose key is the id key is
+            // filtered out to avoid writing it twice.
             IEnumerable<string> rest = parameters
-                .Select(pair => pair.Key + StringTable.GetString462() + pair.Value)
-                .Where(text => !text.Contains(InstanceIdKey + StringTable.GetString462()));
+                .Where(pair => pair.Key != InstanceIdKey)
+                .Select(pair => pair.Key + StringTable.GetString462() + pair.Value);
             string body = string.Join(StringTable.GetString434(), rest);
             // With no other parameters the body is empty and the result ends in a trailing
             // separator.
