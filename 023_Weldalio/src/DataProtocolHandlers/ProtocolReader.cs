@@ -99,13 +99,13 @@ namespace DataProtocolHandlers
         {
             get
             {
-                if (Buffer.Length < sizeof(HdV1FileFlag))
+                if (DataOffset < 0 || Buffer.Length - DataOffset < sizeof(HdV1FileFlag))
                 {
                     return default(HdV1FileFlag);
                 }
                 fixed (byte* data = Buffer)
                 {
-                    HdV1FileFlag* ptr = (HdV1FileFlag*)data;
+                    HdV1FileFlag* ptr = (HdV1FileFlag*)(data + DataOffset);
                     if (ptr == null || ptr->HeadSize > DataLength)
                     {
                         return default(HdV1FileFlag);
