@@ -47,9 +47,8 @@ namespace DataProtocolHandlers
                     if (typeInfo.ServerTag == "M")
                     {
                         //查询是否有与主站相关的服务器端，如果没有则多级查询
-                        param.TryGetValue("marketid", out var marketId);
-                        // marketId is null when the request string has no "marketid", so the
-                        // Length checks below need it present.
+                        if (!param.TryGetValue("marketid", out var marketId))
+                            return defSession;
                         var myMarket = Market.Parse(marketId);
                         var parentMarket = myMarket.ParentMarket;
 
