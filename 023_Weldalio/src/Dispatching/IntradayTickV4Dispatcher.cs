@@ -72,8 +72,8 @@ namespace Dispatching
                         Fields = dataModel.Fields
                     });
                 }
-                // One subscription is added per server key, but each carries the full V4 security
-                // list, not only the group's members.
+                // One subscription is added per server key, each carrying only the group's
+                // members.
                 var group = from a in division.Securities
                             group a by SubscriptionUtils.ResolveSharedKey(a.Market, StringTable.Text162());
 
@@ -81,7 +81,7 @@ namespace Dispatching
                 {
                     table.RequstModels.Add(new IntradaySubscription()
                     {
-                        Securities = division.Securities,
+                        Securities = gr.ToList(),
                         ServerTag = gr.Key,
                         Fields = dataModel.Fields
                     });
