@@ -64,7 +64,7 @@ namespace Dispatching
             // contains the security passes.
             if (subscribe is ISecuritiesHolder holderSub)
             {
-                return holderSub.Securities.Contains(security);
+                return holderSub.Securities != null && holderSub.Securities.Contains(security);
             }
             return true;
         }
