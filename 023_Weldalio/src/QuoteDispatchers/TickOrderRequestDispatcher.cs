@@ -43,9 +43,12 @@ namespace QuoteDispatchers
             }
 
             var security = parameter.Securities.First();
+            // A missing time range falls back to zero times.
+            var beginTime = parameter.TimeRange?.BeginTime ?? 0;
+            var endTime = parameter.TimeRange?.EndTime ?? 0;
             // Zero for both begin and end marks a persistent request, as in the sell-withdrawal
             // dispatcher.
-            var isPersistentRequest = parameter.TimeRange.BeginTime == parameter.TimeRange.EndTime && parameter.TimeRange.EndTime == 0;
+            var isPersistentRequest = beginTime == endTime && endTime == 0;
 
             // The begin time is sent as its absolute value, so a negative begin reads as the same
             // positive count.
@@ -53,8 +56,8 @@ namespace QuoteDispatchers
                 security,
                 parameter.Fields.ToList(),
                 isPersistentRequest,
-                Math.Abs(parameter.TimeRange.BeginTime).ToString(),
-                parameter.TimeRange.EndTime.ToString(),
+                Math.Abs(beginTime).ToString(),
+                endTime.ToString(),
                 StringTable.Text64());
 
             var queryResult = new SecurityResponse(security, response);
