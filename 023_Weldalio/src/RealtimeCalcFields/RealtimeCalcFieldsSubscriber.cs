@@ -59,10 +59,12 @@ namespace RealtimeCalcFields
         private async void timer_Elapsed(object sender, ElapsedEventArgs e) {
             // Skips a tick while the previous one is still awaiting fetches. The async handler
             // returns at its first await, so the timer can fire again before the work finishes.
-            if (_doing) {
-                return;
+            lock (_sync) {
+                if (_doing) {
+                    return;
+                }
+                _doing = true;
             }
-            _doing = true;
             try {
                 var dataPushJobs = GetSubscribeToServer();
                 if (dataPushJobs == null || dataPushJobs.Count == 0) {
@@ -130,11 +132,13 @@ namespace RealtimeCalcFields
                 Logger.Error(ex.Message + StringTable.Text44() + ex.StackTrace, true);
             }
             finally {
-                _doing = false;
                 // The count goes up even when the tick returns early or throws, so the odd/even
                 // alternation in FetchRealtimeReplyAsync depends on every timer tick, not only
                 // successful ones.
-                ++_doCount;
+                lock (_sync) {
+                    ++_doCount;
+                    _doing = false;
+                }
             }
         }
 
