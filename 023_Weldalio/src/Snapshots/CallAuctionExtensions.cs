@@ -51,7 +51,7 @@ namespace Snapshots
                 var requestParameters = ((IDivideParamters<ICallAuctionParameters>)dispatcher).GetRequestParameters(parameterList);
                 foreach (var requestParameter in requestParameters)
                 {
-                    var messages = await dispatcher.GetDataAsync(dataCenter, requestParameters);
+                    var messages = await dispatcher.GetDataAsync(dataCenter, new List<ICallAuctionParameters> { requestParameter });
                     foreach (var message in messages)
                     {
                         // The parser receives result by ref, so replies from every route and every
