@@ -74,12 +74,13 @@ namespace Snapshots{
 
             var symbolParams = subscribe as ICodeParameters;
 
-            // This set is never filled here, so the returned subscription carries an empty
-            // security set.
+            // This set is filled with the added securities below, and the returned subscription
+            // carries it.
             var securitiesToSubscribe = new HashSet<Security>();
 
             var unionTupple = SubscriptionUtils.CollectSecurities(addedItems, false);
             var addedSecurities = unionTupple.SupportedSecurities;
+            securitiesToSubscribe.UnionWith(addedSecurities);
 
             // This splits new securities from those dropped since the continued subscription; each
             // group gets its own method key below.
