@@ -394,7 +394,7 @@ internal static class SnapshotLoader
         {
             if (int.TryParse(value, out var i))
                 return i;
-            return Int32.Parse(value);
+            return value;
         }
 
         // Values of any other declared type are returned as the original string.
