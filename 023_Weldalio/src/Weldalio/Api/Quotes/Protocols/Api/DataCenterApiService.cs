@@ -196,17 +196,17 @@ namespace Weldalio.Api.Quotes.Protocols.Api
 
                 this.ApiConvertDic[ApiUidDefine.SubscribeRealtimePreMarket] = new ApiDictionary(RealtimeExtention.PreMarketRealtimeSubscribeDistractors);
 
-                this.ApiConvertDic[ApiUidDefine.SubscribePreMarketTick] = new ApiDictionary(TickExtention.IntradayTickSubscribeDistractors);
+                this.ApiConvertDic[ApiUidDefine.SubscribePreMarketTick] = new ApiDictionary(TickExtention.PreMarketTickSubscribeDistractors);
 
                 this.ApiConvertDic[ApiUidDefine.SubscribePostMarketTick] = new ApiDictionary(TickExtention.PostMarketTickSubscribeDistractors);
 
-                this.ApiConvertDic[ApiUidDefine.SubscribeIntradayTick] = new ApiDictionary(TickExtention.PreMarketTickSubscribeDistractors);
+                this.ApiConvertDic[ApiUidDefine.SubscribeIntradayTick] = new ApiDictionary(TickExtention.IntradayTickSubscribeDistractors);
 
-                this.ApiConvertDic[ApiUidDefine.SubscribePreMarketTrend] = new ApiDictionary(TrendExtention.IntradayTrendSubscribeDistractors);
+                this.ApiConvertDic[ApiUidDefine.SubscribePreMarketTrend] = new ApiDictionary(TrendExtention.PreMarketTrendSubscribeDistractors);
 
                 this.ApiConvertDic[ApiUidDefine.SubscribePostMarketTrend] = new ApiDictionary(TrendExtention.PostMarketTrendSubscribeDistractors);
 
-                this.ApiConvertDic[ApiUidDefine.SubscribeIntradayTrend] = new ApiDictionary(TrendExtention.PreMarketTrendSubscribeDistractors);
+                this.ApiConvertDic[ApiUidDefine.SubscribeIntradayTrend] = new ApiDictionary(TrendExtention.IntradayTrendSubscribeDistractors);
             }
             catch (Exception ex)
             {
