@@ -553,10 +553,8 @@ namespace Weldalio.Api.Quotes.Protocols.Api
                 #region 协议字典
                 _dispatcherMap[ApiGuids.IntradayRealtime] = new DispatcherDictionary(RealtimeExtention.GetIntradayDispatchers());
                 _dispatcherMap[ApiGuids.SubscribeStockPersonalMessage] = new DispatcherDictionary(PersonalSubscribeExtention.Dispatchers);
-                _dispatcherMap[ApiGuids.PreMarketRealtime] = new DispatcherDictionary(RealtimeExtention.GetPostMarketDispatchers());
-                // This key is filled from GetPreMarketDispatchers while the pre-market key above
-                // takes the post-market list; the two realtime entries depend on this pairing.
-                _dispatcherMap[ApiGuids.PostMarkeRealtimet] = new DispatcherDictionary(RealtimeExtention.GetPreMarketDispatchers());
+                _dispatcherMap[ApiGuids.PreMarketRealtime] = new DispatcherDictionary(RealtimeExtention.GetPreMarketDispatchers());
+                _dispatcherMap[ApiGuids.PostMarkeRealtimet] = new DispatcherDictionary(RealtimeExtention.GetPostMarketDispatchers());
 
                 _dispatcherMap[ApiGuids.IntradayCandle] = new DispatcherDictionary(CandleExtention.RequestDispatchers);
                 _dispatcherMap[ApiGuids.IntradyCandleIndicator] = new DispatcherDictionary(CandleExtention.IndicatorDispatchers);
