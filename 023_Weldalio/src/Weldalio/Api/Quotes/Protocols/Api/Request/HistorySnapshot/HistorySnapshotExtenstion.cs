@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -454,9 +455,9 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.HistorySnapshot
             switch (metaIndex.ValueType)
             {
                 case "BIG_DECIMAL":
-                    // TryParse uses the current culture, so decimal separators follow the server
-                    // locale. Text that cannot be parsed becomes NaN instead of throwing.
-                    if (double.TryParse(value, out double doubleValue))
+                    // TryParse uses the invariant culture, so the decimal separator is always a
+                    // dot. Text that cannot be parsed becomes NaN instead of throwing.
+                    if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double doubleValue))
                     {
                         return doubleValue;
                     }
@@ -466,9 +467,14 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.HistorySnapshot
                     {
                         return intValue;
                     }
-                    // This runs only after TryParse has failed, so it always throws:
+                    // Values outside the int range are returned as long.
+                    if (long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long longValue))
+                    {
+                        return longValue;
+                    }
+                    // This runs only after both TryParse calls have failed, so it always throws:
                     // FormatException for non-numeric text, OverflowException for values outside
-                    // the int range.
+                    // the long range.
                     return int.Parse(value);
                 default:
                     // 默认返回字符串
