@@ -46,8 +46,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Sort
                 dataApiResponseMessage.DataApiResponse.ErrorCode == D.BussinessResponseCode.OK)
             {
                 var dataApiResponse = dataApiResponseMessage.DataApiResponse;
-                // Null when the reply lists no indexes; the loop below then dereferences it, so a
-                // reply with rows must carry its index list.
+                // Null when the reply lists no indexes; rows then carry no fields.
                 var specificIndexId = dataApiResponse.Data.Indexes?.Select(item => item.IndexId).ToList();
                 var securityDatas = dataApiResponse.Data.Data;
 
@@ -75,7 +74,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Sort
                     // Values map to indexes by position. The row length and index count may
                     // differ, and only the shorter overlap is read; a null row data list stops the
                     // loop at once.
-                    for (var i = 0; i < indexId.Count && i < responsedata.Data?.Count; i++)
+                    for (var i = 0; i < indexId?.Count && i < responsedata.Data?.Count; i++)
                     {
                         var rtfield = Core.Data.DataModelConstants.GetDataApiFieldByIndexId(indexId[i]);
                         if (rtfield == null || rtfield.IsBad)
