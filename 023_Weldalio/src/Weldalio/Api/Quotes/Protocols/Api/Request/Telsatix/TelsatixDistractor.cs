@@ -33,7 +33,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Telsatix
         {
             using var httpClient = new HttpClient();
             // A request that runs past 3 seconds is cancelled by HttpClient and ends in the
-            // general catch below.
+            // timeout catch below.
             httpClient.Timeout = TimeSpan.FromSeconds(3); //等待响应最长时间为3秒 
 
             return await GetDataAsync(httpClient, data);
@@ -83,8 +83,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Telsatix
             //统一由接口服务返回url
             var url = DataCenterApiService.CurrentService.GetBusinessUrl(ApiBusinessType.Telsatix);
             var response = new ResponseMessage();
-            // The same trace object is added here and again on each result path, so it appears
-            // more than once in Infos.
+            // The trace object is added once here and filled in on each result path.
             response.Header.Infos.Add(elk);
 
             try
@@ -121,20 +120,18 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Telsatix
                             ResponseString = rspJson
                         });
                         elk.RequestStr = requestBody;
-                        response.Header.Infos.Add(elk);
 
                         return response;
                     }
                     else
                     {
                         elk.RequestStr = requestBody;
-                        response.Header.Infos.Add(elk);
                         return response;
                     }
 
                 }
             }
-            catch (TimeoutException ex)
+            catch (Exception ex) when (ex is TimeoutException || ex is TaskCanceledException)
             {
                 // A timeout is recorded as 408.
                 elk.Url = url;
@@ -144,8 +141,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Telsatix
             }
             catch (Exception ex)
             {
-                // Every other failure, including the HttpClient timeout cancellation, is recorded
-                // as 404.
+                // Every other failure is recorded as 404.
                 elk.Url = url;
                 elk.StatusCode = HttpStatusCode.NotFound;
                 Logger.Error($"telsatix url error: {ex.Message}:{ex.StackTrace}", true);
