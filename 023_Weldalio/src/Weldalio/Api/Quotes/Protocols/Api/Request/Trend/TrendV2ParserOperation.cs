@@ -43,7 +43,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend
             }
             else
             {
-                security = response.requestSecurity;
+                security = requestSecurity;
             }
             
             var convert = ConvertTimeArgBuilder.ToUTC(ConvertTimeArgBuilder.From(new ConvertTimeArg(), security));
