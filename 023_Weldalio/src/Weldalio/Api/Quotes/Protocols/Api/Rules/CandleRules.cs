@@ -169,7 +169,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Rules
 
         private static string GetObjectKey(Security security, string shareKey)
         {
-            return string.Format("{0}:{1}:shareKey", security.Market.Info.OldID, security.Code);
+            return string.Format("{0}:{1}:{2}", security.Market.Info.OldID, security.Code, shareKey);
         }
 
         internal static DataSubscription ChangeSubscribeToServer(IDataSession dataSession, Subscribe.ISubscribeOperation subscribeOperation, List<DataPushJob> pushJobs, DataSubscription changedSubscription, DataSubscription serverSubscribe)
