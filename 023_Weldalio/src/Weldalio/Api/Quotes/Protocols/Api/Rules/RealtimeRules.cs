@@ -179,7 +179,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Rules
 
                         if (securityModel is IFieldsHolder fieldsHolder && fieldsHolder.Fields != null)
                         {
-                            if (fieldsHolder.Fields.Contains(QuoteFields.bid_price_1))
+                            if (fieldsHolder.Fields.Contains(QuoteFields.bid_price_1) || fieldsHolder.Fields.Contains(QuoteFields.ask_price_1))
                             {
                                 needOrderBookSecurities.UnionWith(securityModel.Securities);
                             }
