@@ -129,7 +129,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
                         var arrLen = dataProperty.GetArrayLength();
                         // Rows are read from last to first, so for a security that appears more
                         // than once, the last row in the array is the one kept.
-                        for (int i = arrLen - 1; i > 0; i--)
+                        for (int i = arrLen - 1; i >= 0; i--)
                         {
                             var rowData = dataProperty[i];
                             var dataClass = rowData.GetDataClass();
