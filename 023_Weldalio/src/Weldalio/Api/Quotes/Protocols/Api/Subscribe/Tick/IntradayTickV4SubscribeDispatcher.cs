@@ -66,7 +66,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick
                 {
                     table.RequstModels.Add(new TickIntradaySubscribeParametersV4()
                     {
-                        Securities = securityParams.SupportedSecurities,
+                        Securities = hostGroup.ToList(),
                         ServerTag = hostGroup.Key,
                         Fields = dataModel.Fields
                     });
