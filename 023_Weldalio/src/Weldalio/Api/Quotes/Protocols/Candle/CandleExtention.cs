@@ -67,11 +67,10 @@ namespace Weldalio.Api.Quotes.Protocols.Candle {
             }
             // If any request faults, WhenAll throws here, and nothing is parsed.
             await Task.WhenAll(tasks).ConfigureAwait(false);
-            // Every task has already finished after WhenAll, so each await inside this lambda
-            // completes synchronously. That is why replyData is filled before the method returns,
-            // even though ForEach does not await the lambda.
-            tasks.ForEach(async task => {
-                var messages = await task;
+            // Every task has already finished after WhenAll, so reading each result inside this
+            // lambda does not block. That is why replyData is filled before the method returns.
+            tasks.ForEach(task => {
+                var messages = task.Result;
                 foreach (var message in messages) {
                     message.ForEach(response => {
                         // The parser receives the caller's original parameters, not the subset the
@@ -116,10 +115,10 @@ namespace Weldalio.Api.Quotes.Protocols.Candle {
                 }
             }
             await Task.WhenAll(tasks).ConfigureAwait(false);
-            // This follows the same rule as the candle path. The tasks are complete, so the awaits
-            // and ref updates finish before replyData is returned.
-            tasks.ForEach(async task => {
-                var messages = await task;
+            // This follows the same rule as the candle path. The tasks are complete, so the result
+            // reads and ref updates finish before replyData is returned.
+            tasks.ForEach(task => {
+                var messages = task.Result;
                 foreach (var message in messages) {
                     message.ForEach(response => {
                         parsers[task]?.Parse(response, ref replyData);
