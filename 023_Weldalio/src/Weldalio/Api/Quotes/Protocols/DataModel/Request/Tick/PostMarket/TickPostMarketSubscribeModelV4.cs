@@ -35,7 +35,7 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.Request.Tick.PostMarket
 		/// <summary>
 		/// 交易类型
 		/// </summary>
-		public string TradeClass => TradeClassDefinition.PreMarket;
+		public string TradeClass => TradeClassDefinition.PostMarket;
 
 		/// <summary>
 		/// 服务主名称
@@ -50,6 +50,6 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.Request.Tick.PostMarket
 		/// <summary>
 		/// 订阅的操作
 		/// </summary>
-		public ISubscribeOperation SubscribeOperation => new PreMarketSubscribeTickV4Operation();
+		public ISubscribeOperation SubscribeOperation => new PostMarketSubscribeTickV4Operation();
 	}
 }
