@@ -58,9 +58,10 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Candle
                         {
                             // Each array item is tried in turn; the first non-null result wins and
                             // the rest are ignored.
-                            data = CommonParseHelper.ParseTimeTableV4Data<ICandleReplyData>(item, CreateReplyInstance);
-                            if (data != null)
+                            var parsed = CommonParseHelper.ParseTimeTableV4Data<ICandleReplyData>(item, CreateReplyInstance);
+                            if (parsed != null)
                             {
+                                data = parsed;
                                 return;
                             }
                         }
