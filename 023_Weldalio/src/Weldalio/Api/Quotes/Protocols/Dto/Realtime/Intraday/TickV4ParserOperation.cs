@@ -76,10 +76,8 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Tick
                     return;
                 }
 
-                // GetProperty throws KeyNotFoundException when the data node is absent; only an
-                // explicit null is logged.
-                var datareponse = doc.RootElement.GetProperty(ResponseDefinition.Data);
-                if (datareponse.ValueKind == JsonValueKind.Null)
+                // An absent data node and an explicit null are both logged.
+                if (!doc.RootElement.TryGetProperty(ResponseDefinition.Data, out var datareponse) || datareponse.ValueKind == JsonValueKind.Null)
                 {
                     Logger.Error("TickV4ParserOperation.Parse Error! the pack is less the data node!", true);
                     return;
@@ -90,11 +88,12 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Tick
                     // array.
                     foreach (var info in quoteData.EnumerateArray())
                     {
-                        // data is assigned on each try, so when nothing parses it ends up null
-                        // rather than keeping its input.
-                        data = CommonParseHelper.ParseTimeTableV4Data(info, CreateReplyData);
-                        if (data != null)
+                        // data is assigned only when an entry parses, so otherwise it keeps its
+                        // input.
+                        var parsed = CommonParseHelper.ParseTimeTableV4Data(info, CreateReplyData);
+                        if (parsed != null)
                         {
+                            data = parsed;
                             break;
                         }
                     }
