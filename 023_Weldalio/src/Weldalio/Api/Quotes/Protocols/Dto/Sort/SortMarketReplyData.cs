@@ -75,12 +75,11 @@ public class SortMarketReplyData : ISortMarketReplyData
     /// </summary>
     private object GetValue(Security security, Field field)
     {
-        // A bad reply or a field that is not a QuoteField yields NaN rather than null, so
-        // GetDoubleValue returns NaN and GetStringValue gets the string form of NaN rather than an
-        // empty string.
+        // A bad reply or a field that is not a QuoteField yields null, so GetDoubleValue returns
+        // NaN and GetStringValue returns an empty string.
         if (IsBad || field is not QuoteField qf)
         {
-            return double.NaN;
+            return null;
         }
 
         // Intraday fields use the fixed Intraday key; any other trade class is keyed by its own
