@@ -38,10 +38,9 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Sort
                     return;
                 }
 
-                // GetProperty throws when the data node is absent; only an explicit null is
-                // logged.
-                var datareponse = doc.RootElement.GetProperty(ResponseDefinition.Data);
-                if (datareponse.ValueKind == JsonValueKind.Null)
+                // A missing or explicitly null data node is logged.
+                if (!doc.RootElement.TryGetProperty(ResponseDefinition.Data, out var datareponse)
+                    || datareponse.ValueKind == JsonValueKind.Null)
                 {
                     Logger.Error("SortV4ParserOperation.Parse Error! the pack is less the data node!", true);
                     return;
