@@ -41,9 +41,9 @@ namespace Weldalio.Api.Quotes.Protocols.Realtime
 
         internal static List<IDataDispatcher> GetIntradayDispatchers() => mintradayDisp;
 
-        internal static List<IDataDispatcher> GetPostMarketDispatchers() => premarketDisp;
+        internal static List<IDataDispatcher> GetPostMarketDispatchers() => aftmarketDisp;
 
-        internal static List<IDataDispatcher> GetPreMarketDispatchers() => aftmarketDisp;
+        internal static List<IDataDispatcher> GetPreMarketDispatchers() => premarketDisp;
 
         internal static List<IDataDispatcher> GetSubscribeDispatchers() => gwDisp;
 
