@@ -63,7 +63,7 @@ namespace Weldalio.Api.Quotes.Protocols.Trend
                 foreach (var item in parameters)
                 {
 
-                    var replyDatas = await distrator.GetDataAsync(dataCenter, parameters);
+                    var replyDatas = await distrator.GetDataAsync(dataCenter, new List<ICallAuctionParameters> { item });
 
                     foreach (var replyData in replyDatas)
                     {
