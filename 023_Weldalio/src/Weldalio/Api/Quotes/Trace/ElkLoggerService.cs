@@ -26,10 +26,10 @@ namespace Weldalio.Api.Quotes.Trace
             try
             {
                 string timeFmt = DateTime.Now.ToString(StringTable.GetString729());
-                // JSON is built by string concatenation. message, subName and userId are inserted
-                // raw, so quotes in them will break the document.
+                // JSON is built by string concatenation. message, subName and userId are escaped
+                // as JSON string content before they are inserted.
                 string json = string.Format(StringTable.GetString730(), timeFmt, Guid.NewGuid(), moduleName) + StringTable.GetString731() + codeResult + StringTable.GetString732() + HealthReport.GetExeVersion()
-                    + StringTable.GetString733() + message + StringTable.GetString734() + JsonConvert.SerializeObject(outPut) + StringTable.GetString735() + subName + StringTable.GetString736() + userId + StringTable.GetString737();
+                    + StringTable.GetString733() + EscapeJson(message) + StringTable.GetString734() + JsonConvert.SerializeObject(outPut) + StringTable.GetString735() + EscapeJson(subName) + StringTable.GetString736() + EscapeJson(userId) + StringTable.GetString737();
                 var baseUrl = StringTable.GetString738();
 
                 using (var client = new HttpClient { BaseAddress = new Uri(baseUrl) })
@@ -60,6 +60,12 @@ namespace Weldalio.Api.Quotes.Trace
             {
                 Logger.Info(StringTable.GetString741() + ex.Message, true);
             }
+        }
+
+        private static string EscapeJson(string value)
+        {
+            string quoted = JsonConvert.ToString(value);
+            return quoted.Substring(1, quoted.Length - 2);
         }
     }
 }
