@@ -72,27 +72,31 @@ namespace Weldalio.Api.Quotes.Verification
             byte[] rawBytes;
             // Reads the file fully into memory first so the bytes loaded below are the bytes read
             // here. Loading does not reopen the file after verification.
-            using (var fs = new FileStream(fullPath, FileMode.Open, FileAccess.Read, FileShare.Read))
+            try
             {
-                rawBytes = new byte[fs.Length];
-                int total = 0;
-                while (total < rawBytes.Length)
+                using (var fs = new FileStream(fullPath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
-                    int n = fs.Read(rawBytes, total, rawBytes.Length - total);
-                    if (n <= 0) break;
-                    total += n;
+                    rawBytes = new byte[fs.Length];
+                    int total = 0;
+                    while (total < rawBytes.Length)
+                    {
+                        int n = fs.Read(rawBytes, total, rawBytes.Length - total);
+                        if (n <= 0) break;
+                        total += n;
+                    }
+                    // A short read means the file shrank while being read, so it is refused.
+                    if (total < rawBytes.Length)
+                    {
+                        failReason = StringTable.Text28() + fullPath;
+                        return false;
+                    }
+                    // Verification runs on the file path while the stream is still open, so the
+                    // file cannot be replaced between reading the bytes and the check.
+                    if (!AuthenticodeVerifier.Verify(fullPath, out failReason)) return false;
                 }
-                // A short read means the file shrank while being read, so it is refused.
-                if (total < rawBytes.Length)
-                {
-                    failReason = StringTable.Text28() + fullPath;
-                    return false;
-                }
+                assembly = Assembly.Load(rawBytes);
             }
-            // Verification runs on the file path while the load uses the buffered bytes. The two
-            // are not bound together by hash.
-            if (!AuthenticodeVerifier.Verify(fullPath, out failReason)) return false;
-            assembly = Assembly.Load(rawBytes);
+            catch (System.Exception ex) { failReason = ex.GetType().Name + StringTable.Text23() + ex.Message; return false; }
             // Baseline failure does not fail the load; it is only traced.
             RegisterBaseline(fullPath, out var baselineFail);
             if (!string.IsNullOrEmpty(baselineFail))
@@ -192,9 +196,10 @@ namespace Weldalio.Api.Quotes.Verification
         {
             // Copies the keys at this moment; later registrations do not appear in the returned
             // array.
-            var keys = new string[_baseline.Count];
+            var snapshot = _baseline.Keys;
+            var keys = new string[snapshot.Count];
             int i = 0;
-            foreach (var k in _baseline.Keys) keys[i++] = k;
+            foreach (var k in snapshot) keys[i++] = k;
             return keys;
         }
 
