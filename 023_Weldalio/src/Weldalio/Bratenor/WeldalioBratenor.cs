@@ -143,13 +143,17 @@ namespace Weldalio.Bratenor
         {
             // Each cached model is replayed with isLazy false, so it is formatted and sent now
             // instead of being added back to the cache being walked.
-            for (int index = 0; index < BratenorData.CachedData.Count; ++index)
+            lock (WeldalioBratenorLock)
             {
-                this.SendStatus(false, BratenorData.CachedData[index].BratenorBurying, BratenorData.CachedData[index].Path);
+                for (int index = 0; index < BratenorData.CachedData.Count; ++index)
+                {
+                    var cached = BratenorData.CachedData[index];
+                    Concrete(cached.BratenorKeyInput, cached.BratenorMouseInput, cached.BratenorBurying, false, false, cached.KeyValuePair, cached.Path);
+                }
+                // Clearing after the loop drops every cached entry; the lock keeps new entries
+                // from being added while the loop runs.
+                BratenorData.CachedData.Clear();
             }
-            // Clearing after the loop drops every cached entry, including any that were added
-            // while the loop ran.
-            BratenorData.CachedData.Clear();
         }
         /// <summary>
         /// 以防万一，这个属性直接使用
