@@ -429,6 +429,7 @@ namespace Weldalio.Core
                 // returned for the caller to inspect, and the caller owns and must dispose it.
                 if (response.StatusCode == HttpStatusCode.NotFound)
                 {
+                    response.Dispose();
                     return null;
                 }
 
