@@ -23,7 +23,7 @@ namespace Weldalio.Core
                     return Double.NaN;
                 if (IsDouble(o1))
                 {
-                    double preClose = 0;
+                    double preClose = double.NaN;
                     object o2 = Protocols.DataPool.GetValue(security, QuoteFields.prev_close);
                     object o3 = Protocols.DataPool.GetValue(security, QuoteFields.pre_settlement);
                     if (IsDouble(o2))
