@@ -25,9 +25,9 @@ namespace Weldalio.Core {
 				}
 				double lastprice = 0;
 				var last = DataPool.GetDoubleValue (security, QuoteFields.pre_settlement);
-				// pre_settlement wins whenever it is not NaN. A zero settlement is not replaced by
-				// prev close and ends in NaN.
-				if (!double.IsNaN (last)) {
+				// pre_settlement wins whenever it is neither NaN nor zero; otherwise
+				// prev close is used.
+				if (!double.IsNaN (last) && last != 0) {
 					lastprice = last;
 				} else {
 					lastprice = DataPool.GetDoubleValue (security, QuoteFields.prev_close);
