@@ -27,9 +27,9 @@ namespace Weldalio.Core {
 				}
 				double lastprice = 0;
 				var last = DataPool.GetDoubleValue (security, QuoteFields.pre_settlement);
-				// Pre-settlement wins whenever it is not NaN. A zero settlement is not replaced by
-				// prev close and ends in NaN.
-				if (!double.IsNaN (last)) {
+				// Pre-settlement wins whenever it is neither NaN nor zero. Otherwise prev close
+				// is used as the base.
+				if (!double.IsNaN (last) && last != 0) {
 					lastprice = last;
 				} else {
 					lastprice = DataPool.GetDoubleValue (security, QuoteFields.prev_close);
