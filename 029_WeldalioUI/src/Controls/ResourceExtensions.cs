@@ -265,7 +265,15 @@ namespace Weldalio.UI.Controls
             grid.AddChild(element, column, 0);
         }
 
-        public static void AddChild(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)
+        public static void AddChild(this Grid grid, UIElement element, int column, int row)
+        {
+            grid.AddChild(element, column, 1, row);
+        }
+
+        /// <summary>
+        /// With more than a column and a row, the spans follow their place: column, column span, row, row span.
+        /// </summary>
+        public static void AddChild(this Grid grid, UIElement element, int column, int column_span, int row = 0, int row_span = 1)
         {
             Grid.SetColumn(element, column);
             Grid.SetRow(element, row);
@@ -318,11 +326,11 @@ namespace Weldalio.UI.Controls
         public static ColumnDefinition ColumnAt(this Grid grid, int column) => grid.ColumnDefinitions[column];
 
         /// <summary>
-        /// The name the trading controls add their grid children by; the same as AddChild.
+        /// The name the trading controls add their grid children by: column, row, then the column and row spans.
         /// </summary>
         public static void AddChildFLight(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)
         {
-            grid.AddChild(element, column, row, column_span, row_span);
+            grid.AddChild(element, column, column_span, row, row_span);
         }
 
         public static void SetBackgroundKey(this Grid grid, string background_key)

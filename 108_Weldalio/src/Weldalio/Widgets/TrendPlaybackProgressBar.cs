@@ -650,7 +650,7 @@ namespace Weldalio.Widgets
 			this.SetBackgroundKey(BrushKeys.F3);
 			Slider.SetBackgroundKey(BrushKeys.F3);
 
-			sliderGird.AddChild(Slider, 0, 0, 3);
+			sliderGird.AddChild(Slider, 0, 3, 0);
 			sliderGird.AddChild(TimeTbk, 0, 1);
 			TimeTbk.SetForegroundKey(BrushKeys.Gray8);
 
