@@ -561,7 +561,6 @@ namespace Weldalio.CompositeControl
         /// <param name="sec"></param>
         private void InitAddDialogData(RealtimeReplyData replay, Security sec)
         {
-            init_Dictionary_controls();
 
 
             if (!replay.data.ContainsKey(sec))
@@ -575,6 +574,7 @@ namespace Weldalio.CompositeControl
             {
                 return;
             }
+            init_Dictionary_controls();
             string instrument_name = string.Empty;
             double last_price = 0;
             double prev_close = 0;
