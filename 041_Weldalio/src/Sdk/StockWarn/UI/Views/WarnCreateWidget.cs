@@ -668,6 +668,7 @@ namespace Weldalio.Sdk.StockWarn.UI.Views
             try
             {
                 var hits = await SearchSecuritiesAsync(query);
+                if (_searchBox.Text != query) return;
                 FillOptions(hits);
             }
             catch (Exception ex)
