@@ -1320,6 +1320,7 @@ namespace Weldalio.Sdk.StockWarn
         {
 
             Weldalio.Core.CodeListReplyData response = new Weldalio.Core.CodeListReplyData(await NewProtocol.DataCenter.RequestQuerySecuritiesV2(Languages.GetSimplifiedStr(query_key), ""));
+            if (this.topPanelSearchTextBox.Text != query_key) return;
             this.FillOptionsFromCodeListItems(response);
         }
 
