@@ -50,6 +50,12 @@ namespace Weldalio.Sdk.NewsWindow
             catch (Exception e)
             {
                 APMLogger.AddQuoteExceptionAndLocal(e, "ShowWebDialogue.NewsWindowClass", "url:" + url);
+                if (_webWindow != null && !_webWindow.IsVisible)
+                {
+                    _cefWinform?.CefDisposed();
+                    _cefWinform = null;
+                    _webWindow = null;
+                }
             }
         }
 
