@@ -49,6 +49,8 @@ namespace Weldalio.CompositeControl.OptionControl
         /// </summary>
         private bool _isOptionStartegyGroupEnable = false;
 
+        private bool _isGridSecurityTradeEnable;
+
         /// <summary>
         /// 标题栏各列缓存数据
         /// </summary>
@@ -299,6 +301,7 @@ namespace Weldalio.CompositeControl.OptionControl
             IsSerialOption = isSerialOption;
             _isDiy = isDiy;
             _isOptionStartegyGroupEnable = isSecurityTrade;
+            _isGridSecurityTradeEnable = isSecurityTrade;
         }
 
         /// <summary>
@@ -389,7 +392,7 @@ namespace Weldalio.CompositeControl.OptionControl
             }
             if (this.DataBoardType == OptionDataBoardType.Day)
             {
-                (securityGrid as ISecurityOptionInterface).IsGridSecurityTradeEnable = _isOptionStartegyGroupEnable;
+                (securityGrid as ISecurityOptionInterface).IsGridSecurityTradeEnable = _isGridSecurityTradeEnable;
                 (securityGrid as IOptionStrategyGroupable).IsOptionStrategyGroupEnable = _isOptionStartegyGroupEnable;
                 (securityGrid as IOptionStrategyGroupable).SecurityGroupDic = GetOptionStrategySecuritiesDic();
             }
