@@ -417,7 +417,7 @@ namespace Weldalio.CompositeControl.OptionControl
         {
             _putSecurityData = securityData;
             List<Security> securityList = securityData.Keys.ToList();
-            _badSecurityIndex = emptyIndex;
+            _badSecurityIndex = IsNeedAddEmpty ? emptyIndex : -1;
             // emptyIndex is the row where the blank price-level row goes; when it is at or past
             // the end, the price sits beyond every strike and the last contract counts as nearest.
             if (emptyIndex < securityList.Count)
