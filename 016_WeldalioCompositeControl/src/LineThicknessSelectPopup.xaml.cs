@@ -45,7 +45,7 @@ namespace Weldalio.CompositeControl
             //计算展示线条列表的三角形横坐标
             double horizontalOffsetAdjust = 50 + HorizontalOffset;
             //三角形正好在border中间
-            double horizontalSJX = horizontalOffsetAdjust - btnScreen.Bounds.Left - (screenWidth - btnPoint.X);
+            double horizontalSJX = horizontalOffsetAdjust - btnScreen.Bounds.Left / _lineThicknessSelectDpiScale - (screenWidth - btnPoint.X);
 
             // Clamped so the pointer never sits left of its base position between x 20 and 30.
             if (horizontalSJX < 0)
@@ -53,7 +53,7 @@ namespace Weldalio.CompositeControl
                 horizontalSJX = 0;
             }
             //如果border下方到屏幕底部的高度小于该popup的高度 即需要三角形在下侧
-            if ((screenheight - (btnPoint.Y - btnScreen.Bounds.Top)) < 243)
+            if ((screenheight - (btnPoint.Y - btnScreen.Bounds.Top / _lineThicknessSelectDpiScale)) < 243)
             {
                 PathFigure figure = new PathFigure();
                 figure.StartPoint = new Point(5, 5);
