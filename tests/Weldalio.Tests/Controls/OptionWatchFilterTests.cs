@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Weldalio.CompositeControl.OptionControl;
+using Weldalio.Core;
 using Xunit;
 
 namespace Weldalio.Tests.Controls
@@ -17,6 +19,14 @@ namespace Weldalio.Tests.Controls
 
             model.MinLeftDaysStr = "";
             Assert.Equal(double.MinValue, model.MinLeftDays);
+        }
+
+        [Fact]
+        public void ThePriceDiffStepIsTheSmallestGapBetweenNumericNeighbours()
+        {
+            var target = new Security("ZFTS", "STEPTEST");
+            OptionCommon.TargetSecurityExePriceListDic[target] = new List<string> { "9", "10", "12" };
+            Assert.Equal(1, OptionCommon.GetOptionMinPriceStep(target));
         }
     }
 }
