@@ -165,7 +165,7 @@ namespace Weldalio.CompositeControl
                 }
 
                 // 确定上边界
-                var workHeight = SystemParameters.WorkArea.Height;
+                var workHeight = SystemParameters.WorkArea.Bottom;
 
                 foreach (var item in QueueWindow)
                 {
