@@ -1012,7 +1012,7 @@ namespace Weldalio.CompositeControl.SystemSetting
                     foreach (HotKeyModel hotKeyModel in enableAndRealKey)
                     {
                         hotKeyModel.Explain.ExplainText = _repeatHotKey;
-                        SetWarnStyle(model);
+                        SetWarnStyle(hotKeyModel);
                     }
                 }
                 else
