@@ -49,6 +49,12 @@ namespace Weldalio.Sdk.StockWarn
 
         private int _enableWarnListCount;
 
+        /// <summary>
+        /// Set while the stored alerts could not be read back, so that a save does not replace the
+        /// file with the empty list.
+        /// </summary>
+        private bool _warnLoadFailed;
+
         private readonly object _jobLock = new();
 
         private readonly QuoteField[] _listFields =
@@ -1126,6 +1132,11 @@ namespace Weldalio.Sdk.StockWarn
 
         internal void SerializeWarnDataJson()
         {
+            if (_warnLoadFailed)
+            {
+                return;
+            }
+
             string warnJsonString = JsonSerializer.Serialize(new WarnJson(Instance.AddWarnDataList));
             WarnManager.Instance.WriteJson(warnJsonString, WarnManager.WarnFileType.AlertList);
         }
@@ -1329,6 +1340,7 @@ namespace Weldalio.Sdk.StockWarn
                 // alerts.
                 WarnSecurityList.Clear();
                 AddWarnDataList.Clear();
+                _warnLoadFailed = true;
 
                 (WarnJson warnjson, SearchLikeSecurityReplyData searchLikeSecurityReplyData) = await Task.Run(async () =>
                 {
@@ -1371,6 +1383,7 @@ namespace Weldalio.Sdk.StockWarn
                     var replyData = new SearchLikeSecurityReplyData(await NewProtocol.DataCenter.RequestFuzzySecurityV2(workSecurityCodes));
                     return (warnjson, replyData);
                 });
+                _warnLoadFailed = false;
 
                 if (warnjson == null || searchLikeSecurityReplyData == null)
                 {
