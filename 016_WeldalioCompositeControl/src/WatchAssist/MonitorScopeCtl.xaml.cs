@@ -16,8 +16,8 @@ namespace Weldalio.CompositeControl.WatchAssist
     public partial class MonitorScopeCtl : UserControl
     {
         /// <summary>
-        /// Raised for every checked change on the head box or any child, including changes pushed
-        /// from parent to children, so listeners see each item once per change.
+        /// Raised when the head box or a child is checked or unchecked on its own; children that the
+        /// head box sets raise none.
         /// </summary>
         public event Action<CheckBoxItemModel> ItemCheckedEventHandler;
         public event Action<string> ItemClickEventHandler;
