@@ -47,14 +47,18 @@ namespace Weldalio.Widgets.FuturesWatchAssist
         }
 
         /// <summary>
-        /// Unlike MonitorScopeCtl, this does not clear the list, so calling it again adds the
-        /// children a second time.
+        /// Each call that finds a node replaces the items and their subscriptions.
         /// </summary>
         public void InitItemsData(string key)
         {
             var model = FuturesWatchAssistManager.Instance.GetTargetNode(key);
             if (model != null)
             {
+                foreach (var oldChild in OtherScopeRangeItems)
+                {
+                    oldChild.ItemCheckedEvent -= Child_ItemCheckedEvent;
+                }
+                OtherScopeRangeItems.Clear();
                 HeadCBItem = model;
                 if (model.Children != null)
                 {
