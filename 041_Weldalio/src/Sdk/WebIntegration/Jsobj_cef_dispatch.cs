@@ -144,8 +144,8 @@ namespace Weldalio.Sdk.WebIntegration
                                 ModuleHost.Product.MainWidget.GotoPage(PageNames.IwencaiPage);
                                 ModuleHost.Product.MainWidget.FindWidgetLayoutByName(PageNames.IwencaiPage);
                                 ConsoleCommands.active_sub_page_tabitem.command.Execute(new sub_page_path_args("i问财", "", PageNames.IwencaiPage), Application.Current.MainWindow);
-                                // The keyword is appended as the final query value after "w=".
-                                ConsoleCommands.Iwencai_url_change_cast.command.Execute("http://www.Iwencai.com/stockpick/search?typed=0&preParams=&ts=1&f=1&qs=client_new_sousuo&selfsectsn=&querytype=&searchfilter=&tid=stockpick&w=" + keyword, Application.Current.MainWindow);
+                                // The keyword is encoded and appended as the final query value after "w=".
+                                ConsoleCommands.Iwencai_url_change_cast.command.Execute("http://www.Iwencai.com/stockpick/search?typed=0&preParams=&ts=1&f=1&qs=client_new_sousuo&selfsectsn=&querytype=&searchfilter=&tid=stockpick&w=" + Uri.EscapeDataString(keyword), Application.Current.MainWindow);
                             }
                         });
                     }
@@ -173,25 +173,25 @@ namespace Weldalio.Sdk.WebIntegration
                 {
                     return null;
                 }
-                WebResponse webResponse = WebRequest.Create(uri).GetResponse();
-                Stream stream = webResponse.GetResponseStream();
+                using (WebResponse webResponse = WebRequest.Create(uri).GetResponse())
+                using (Stream stream = webResponse.GetResponseStream())
                 using (System.Drawing.Image mImage = System.Drawing.Image.FromStream(stream))
                 {
                     using (Bitmap mBitmap = new Bitmap(mImage))
                     {
                         // The image is converted from a GDI+ bitmap handle into a WPF ImageSource
-                        // while the Bitmap is still alive.
+                        // while the Bitmap is still alive; the handle is deleted once it is copied.
+                        IntPtr hBitmap = mBitmap.GetHbitmap();
                         ImageSource imgsource = Imaging.CreateBitmapSourceFromHBitmap(
-                                mBitmap.GetHbitmap(),
+                                hBitmap,
                                 IntPtr.Zero,
                                 Int32Rect.Empty,
                                 BitmapSizeOptions.FromEmptyOptions());
+                        Weldalio.UI.Theming.WinApi.DeleteObject(hBitmap);
                         image.Source = imgsource;
                         image.Stretch = Stretch.Uniform;
                     }
                 }
-                stream.Close();
-                webResponse.Close();
             }
             catch (Exception)
             {
