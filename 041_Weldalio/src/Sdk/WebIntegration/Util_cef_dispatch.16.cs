@@ -26,7 +26,7 @@ namespace Weldalio.Sdk.WebIntegration
             try
             {
                 List<object> cefparams = cefWebCenter.instance.getArrayProperty(dic, "cefparams");
-                if (cefparams.Count <= 2)
+                if (cefparams.Count < 2)
                 {
                     if (error != null && !error.IsDisposed) await error.ExecuteAsync("cefparams ARGUMENTS ERROR");
                 }
@@ -118,8 +118,8 @@ namespace Weldalio.Sdk.WebIntegration
                 }
                 if (!freeBlock.IsBad)
                 {
-                    // The condition is stored as both the block name and its query.
-                    BlockStockManager.current.AddIwencaiBlock(lpszConditon, freeBlock.id, lpszConditon);
+                    // The block is named strName and keeps the condition as its query.
+                    BlockStockManager.current.AddIwencaiBlock(strName, freeBlock.id, lpszConditon);
                     return freeBlock.id;
                 }
                 else
