@@ -207,7 +207,7 @@ namespace Weldalio.Sdk.WebIntegration
                     }
                     using (var stream = await imgRequst.GetStreamAsyncWithLog(url))
                     {
-                        System.Drawing.Image image = System.Drawing.Image.FromStream(stream);
+                        using System.Drawing.Image image = System.Drawing.Image.FromStream(stream);
                         IJavascriptCallback execute = cefWebCenter.get_instance().getCallbackProperty(param, "success");
                         if (File.Exists(path))
                         {
@@ -216,14 +216,14 @@ namespace Weldalio.Sdk.WebIntegration
                         else
                         {
                             image.Save(path);
-                            image.Dispose();
                             await execute.ExecuteAsync(path);
                         }
                     }
                 }
                 catch (Exception e)
                 {
-
+                    IJavascriptCallback error = cefWebCenter.get_instance().getCallbackProperty(param, "error");
+                    if (error != null && !error.IsDisposed) await error.ExecuteAsync(e.Message);
                 }
             }
         }
@@ -580,7 +580,7 @@ namespace Weldalio.Sdk.WebIntegration
                     }
                     catch (Exception ex)
                     {
-                        await content.Error.ExecuteAsync(ex.Message);
+                        if (content.Error != null && !content.Error.IsDisposed) await content.Error.ExecuteAsync(ex.Message);
                     }
                 }
             }
