@@ -38,10 +38,21 @@ namespace Weldalio.Sdk.WebIntegration
 				return;
 			}
 
-			if (default_writer == null)
+			StreamReader reader;
+			try
 			{
-				default_writer = new StreamReader(path);
+				reader = new StreamReader(path);
 			}
+			catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+			{
+				if (async_callback != null && !async_callback.IsDisposed)
+				{
+					await async_callback.ExecuteAsync(0);
+				}
+				return;
+			}
+			default_writer?.Close();
+			default_writer = reader;
 			if (async_callback != null && !async_callback.IsDisposed)
 			{
 				await async_callback.ExecuteAsync(1);
