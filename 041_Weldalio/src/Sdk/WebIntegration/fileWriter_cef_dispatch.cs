@@ -44,8 +44,9 @@ namespace Weldalio.Sdk.WebIntegration
                     stream.Close();
                 }
 
-                if (default_writer == null)
-                    default_writer = new StreamWriter(path, false);
+                default_writer?.Close();
+                default_writer = null;
+                default_writer = new StreamWriter(path, false);
 
                 if (callback != null && !callback.IsDisposed)
                 {
@@ -81,9 +82,12 @@ namespace Weldalio.Sdk.WebIntegration
                 {
                     default_writer.Write(text);
                     default_writer.Flush();
+                    cefWebCenter.CallSuccess(dic, 1);
                 }
-
-                cefWebCenter.CallSuccess(dic, 1);
+                else
+                {
+                    cefWebCenter.CallSuccess(dic, 0);
+                }
             }
         }
     }
