@@ -233,7 +233,7 @@ namespace Weldalio.Util
                     if (root != null)
                     {
                         XmlAttribute xmlAttribute = root.Attributes["timestamp"];
-                        _DNSTestTimestamp = xmlAttribute.Value;
+                        _DNSTestTimestamp = xmlAttribute?.Value ?? String.Empty;
                     }
                     XmlNodeList dnsNodes = _dnsDoc.SelectNodes("/hosts/host");
                     if (dnsNodes != null)
