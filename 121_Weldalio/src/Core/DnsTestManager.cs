@@ -84,10 +84,8 @@ namespace Weldalio.Core
 
                 if (root != null)
                 {
-                    // A root without a timestamp attribute throws here, and the catch then
-                    // abandons loading all hosts.
                     XmlAttribute timestampAtt = root.Attributes["timestamp"];
-                    timestamp = timestampAtt.Value;
+                    timestamp = timestampAtt?.Value ?? string.Empty;
                 }
 
                 XmlNodeList config_nodes = xmlDocument.SelectNodes("/hosts/host");
