@@ -158,7 +158,8 @@ namespace Weldalio.ContextImpl
                     var jsonString = System.Text.Json.JsonSerializer.Serialize(script, options);
                     // If Type changed in this call, the file is written under the new Type's
                     // folder and any copy in the old folder is left behind.
-                    WeldalioFileHelper.WriteAllText(GetScriptPath(script), jsonString);
+                    if (!WeldalioFileHelper.WriteAllText(GetScriptPath(script), jsonString))
+                        return false;
                     ScriptChanged?.Invoke(this, new PineScriptChangedEventArgs(PineScriptChangeType.Updated, script, changedArgs));
                 }
                 return true;
