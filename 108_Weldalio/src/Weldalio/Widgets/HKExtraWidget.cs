@@ -204,7 +204,7 @@ namespace Weldalio.Widgets
                 char[] array = Convert.ToString(number, 2).ToCharArray();
                 var list = array.ToList();
                 CT = list.Last();
-                list.Remove(list.Last());
+                list.RemoveAt(list.Count - 1);
                 VT = list.Last();
             }
         }
