@@ -48,7 +48,7 @@ namespace Weldalio.Tests.Services
 
             var rewritten = await Send(url => url.Replace("quotes.example", "127.0.0.1"));
             Assert.Equal("http://127.0.0.1:8080/api/k?c=600000", rewritten.RequestUri.ToString());
-            Assert.Equal("quotes.example", rewritten.Headers.Host);
+            Assert.Equal("quotes.example:8080", rewritten.Headers.Host);
 
             // an unchanged, empty or failing lookup sends the request as it was
             foreach (Func<string, string> resolve in new Func<string, string>[] { url => url, url => " ", url => throw new DllNotFoundException() })
