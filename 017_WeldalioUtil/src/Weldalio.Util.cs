@@ -198,7 +198,9 @@ namespace Weldalio.Util {
                 pwd += "0";
             }
             pwd = pwd.Substring( 0, 32 );
-            return Encoding.UTF8.GetBytes( pwd );
+            byte[] keyBytes = Encoding.UTF8.GetBytes( pwd );
+            Array.Resize( ref keyBytes, 32 );
+            return keyBytes;
         }
 
         /// <summary>
