@@ -31,5 +31,15 @@ namespace Weldalio.Tests.Modules
             Assert.Equal(new[] { "1234", "5678" }, target.MCIteams[0].ListCode);
             Assert.Equal(new[] { "9012" }, target.MCIteams[1].ListCode);
         }
+
+        [Fact]
+        public void AnEmptySpreadLevelLeavesTheNextMarkerToNumberItsGroup()
+        {
+            var target = new SeatsTarget();
+            new HkSeatsHelper(new List<string> { "+1s", "+2s", "1234", "+3s", "5678" }, TradingType.Buy, target);
+
+            Assert.Equal(new[] { "2", "3" }, target.MRIteams.Select(g => g.Index));
+            Assert.Equal(new[] { "1234" }, target.MRIteams[0].ListCode);
+        }
     }
 }
