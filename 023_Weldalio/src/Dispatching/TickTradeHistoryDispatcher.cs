@@ -160,7 +160,7 @@ namespace Dispatching
 
                 //带特殊标记的收市价判断 收市价行情 成交明建 每日累计成交量 指数代码为 8 不显示逐笔
                 //                     竞价行情 成交明建 每日累计成交量 竞价成交收市价 指数代码为9 不显示
-                if (fields.TryGetValue(QuoteFields.volclass, out var o) && IsVolumeClassValid(o))
+                if (!fields.TryGetValue(QuoteFields.volclass, out var o) || IsVolumeClassValid(o))
                 {
                     quoteSecuritySubscribeData.Add(fields);
                 }
