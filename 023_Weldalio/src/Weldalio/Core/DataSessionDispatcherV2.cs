@@ -37,9 +37,8 @@ namespace Weldalio.Core
 					if (info.ServerTag == "market_ids")
 					{
 						string market_string;
-						// If "market" is absent, market_string stays null and the Length checks
-						// below throw when no session matches.
-						para.TryGetValue("market", out market_string);
+						if (!para.TryGetValue("market", out market_string))
+							return defaultsession;
 						var market = Market.Parse(market_string);
 						var parent_market = market.ParentMarket;
 
