@@ -109,5 +109,18 @@ namespace Weldalio.Tests.Quotes
 
             Assert.Null(data);
         }
+
+        [Fact]
+        public void TickPushRowsWithoutAVolumeClassAreKept()
+        {
+            // Built without its constructor, whose names and id come from the string table.
+            var dispatcher = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(Library.GetType("Dispatching.TickTraderDetailDispatcher", true));
+            var security = new Security("USHA600000");
+            var reply = Reply(0, File(56, Row("USHA600000", 1700000000, 1234)));
+
+            var data = (Weldalio.Core.Interfaces.Interface.Models.IQuoteSubscribeData)dispatcher.GetType().GetMethod("BuildQuoteSubscribeData").Invoke(dispatcher, new object[] { reply, security });
+
+            Assert.Equal(1234.0, Assert.Single(data.Data[security])[QuoteFields.latest]);
+        }
     }
 }
