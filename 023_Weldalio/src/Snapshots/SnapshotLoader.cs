@@ -384,8 +384,8 @@ internal static class SnapshotLoader
         if (type == StringTable.Text173())
         {
             // An unparsable double becomes NaN instead of an error, so a caller sees a number in
-            // every case. Parsing uses the current culture.
-            if (double.TryParse(value, out var d))
+            // every case. Parsing uses the invariant culture, so the decimal separator is a dot.
+            if (double.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out var d))
                 return d;
             return double.NaN;
         }
