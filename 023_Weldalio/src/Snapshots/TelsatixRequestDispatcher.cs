@@ -72,8 +72,7 @@ namespace Snapshots
         {
             _httpClientHandler = new HttpClientHandler();
             // Requests are limited to three seconds. In .NET an HttpClient timeout surfaces as
-            // TaskCanceledException, so it lands in the general catch rather than the
-            // TimeoutException one.
+            // TaskCanceledException, which the timeout catch takes along with TimeoutException.
             _httpClient = new HttpClient(_httpClientHandler) { Timeout = TimeSpan.FromSeconds(3) };
             _httpClient.DefaultRequestHeaders.Add(StringTable.Text168(), StringTable.Text169());
         }
@@ -195,7 +194,7 @@ namespace Snapshots
                 httpStatisticTraceInfo.RequestStr = jsonData;
                 return responseMessage;
             }
-            catch (TimeoutException timeout)
+            catch (Exception timeout) when (timeout is TimeoutException || timeout is TaskCanceledException)
             {
                 httpStatisticTraceInfo.Url = handle;
                 // Recorded as 408 so a timeout can be told apart from other failures in the trace.
@@ -206,7 +205,7 @@ namespace Snapshots
             catch (Exception ex)
             {
                 httpStatisticTraceInfo.Url = handle;
-                // Every other exception, including an HttpClient timeout, is recorded as 404.
+                // Every other exception is recorded as 404.
                 httpStatisticTraceInfo.StatusCode = HttpStatusCode.NotFound;
                 Weldalio.Core.Protocols.Logger.Error($"{string.Format("扶摇异常Exception:")}{ex.Message}StackTrace:{ex.StackTrace}", true);
                 return responseMessage;
