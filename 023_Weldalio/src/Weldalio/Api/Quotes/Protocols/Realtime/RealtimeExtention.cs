@@ -150,12 +150,12 @@ namespace Weldalio.Api.Quotes.Protocols.Realtime
 
             await Task.WhenAll(executing).ConfigureAwait(false);
 
-            // Every task in executing has already finished at this point, so each await inside the
-            // lambda returns its result without waiting. Each message is parsed into the shared
-            // reply r by the parser of the dispatcher that produced that task.
-            executing.ForEach(async k =>
+            // Every task in executing has already finished at this point, so reading each result
+            // inside the lambda does not block. Each message is parsed into the shared reply r by
+            // the parser of the dispatcher that produced that task.
+            executing.ForEach(k =>
             {
-                foreach (var message in await k)
+                foreach (var message in k.Result)
                 {
                     message.ForEach(p => dispatcherResponseDic[k]?.Parse(p, r));
                 }
