@@ -65,11 +65,10 @@ public static class CandleExtention
         // All requests run at once; an exception from any of them surfaces here before any reply
         // is parsed.
         await Task.WhenAll(requestTasks).ConfigureAwait(false);
-        // The async lambda is not awaited by ForEach; it finishes synchronously here only because
-        // every task already completed above.
-        requestTasks.ForEach(async task =>
+        // Every task already completed above, so reading each result here does not block.
+        requestTasks.ForEach(task =>
         {
-            foreach (var messages in await task)
+            foreach (var messages in task.Result)
             {
                 messages.ForEach(data =>
                 {
