@@ -49,6 +49,6 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.Request.Tick.PreMarket
 		/// <summary>
 		/// 订阅的操作
 		/// </summary>
-		public ISubscribeOperation SubscribeOperation => new PostMarketSubscribeTickV4Operation();
+		public ISubscribeOperation SubscribeOperation => new PreMarketSubscribeTickV4Operation();
 	}
 }
