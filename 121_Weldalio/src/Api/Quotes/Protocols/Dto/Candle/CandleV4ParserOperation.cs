@@ -20,8 +20,8 @@ class CandleV4ParserOperation : ICandleParser
 
     /// <summary>
     /// data is replaced rather than filled. The first entry that yields a non-null instance wins,
-    /// and later entries are ignored. If every entry yields null, data ends as null. An empty array
-    /// leaves it unchanged.
+    /// and later entries are ignored. If every entry yields null, or the array is empty, data is
+    /// left unchanged.
     /// </summary>
     public void Parse(IResponse response, ref ICandleReplyData data)
     {
@@ -55,10 +55,11 @@ class CandleV4ParserOperation : ICandleParser
             {
                 // CreateReplyInstance serves as the factory, so the result is a
                 // CandleMarketReplyData sized by the helper.
-                data = CommonParseHelper.ParseTimeTableV4Data(info, CreateReplyInstance);
+                var parsed = CommonParseHelper.ParseTimeTableV4Data(info, CreateReplyInstance);
 
-                if (data != null)
+                if (parsed != null)
                 {
+                    data = parsed;
                     return;
                 }
             }
