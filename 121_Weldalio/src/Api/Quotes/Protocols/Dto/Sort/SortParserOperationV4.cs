@@ -44,11 +44,9 @@ class SortParserOperationV4 : ISortParser
             }
 
             var rootElement = jsonDocument.RootElement;
-            // GetProperty requires a data node. Only an explicit JSON null reaches the check
-            // below.
-            var dataElement = rootElement.GetProperty(ResponseDefinition.Data);
-
-            if (dataElement.ValueKind == JsonValueKind.Null)
+            // A missing or explicitly null data node is logged.
+            if (!rootElement.TryGetProperty(ResponseDefinition.Data, out var dataElement)
+                || dataElement.ValueKind == JsonValueKind.Null)
             {
                 Logger.Error("SortV4ParserOperation.Parse Error! the pack is less the data node!");
                 return;
