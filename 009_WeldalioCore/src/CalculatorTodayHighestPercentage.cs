@@ -26,7 +26,7 @@ namespace Weldalio.Core
 				// pre_settlement is preferred as the base. Otherwise prev_close is used, and it
 				// may itself be NaN.
 				double prev_settlement = DataPool.GetDoubleValue(security, QuoteFields.pre_settlement);
-				if (!Double.IsNaN(prev_settlement))
+				if (!Double.IsNaN(prev_settlement) && prev_settlement != 0)
 				{
 					prevValue = prev_settlement;
 				}
