@@ -27,7 +27,7 @@ namespace Weldalio.Core
 				double prevValue = 0;
 				// pre_settlement is preferred as the base, and prev_close is the fallback.
 				double prev_settlement = DataPool.GetDoubleValue(security, QuoteFields.pre_settlement);
-				if (!Double.IsNaN(prev_settlement))
+				if (!Double.IsNaN(prev_settlement) && prev_settlement != 0)
 				{
 					prevValue = prev_settlement;
 				}
