@@ -24,7 +24,7 @@ namespace Weldalio.Core
                     return Double.NaN;
                 if (IsDouble(o1))
                 {
-                    double preClose = 0;
+                    double preClose = double.NaN;
                     object o2 = Protocols.DataPool.GetValue(security, QuoteFields.open);
                     if (IsDouble(o2) && !double.IsNaN((double)o2))
                     {
