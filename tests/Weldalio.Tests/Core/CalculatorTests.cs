@@ -72,6 +72,17 @@ namespace Weldalio.Tests.Core
         }
 
         [Fact]
+        public void AZeroSettlementFallsBackToThePreviousCloseAndNoBaseGivesNaN()
+        {
+            Security zeroSettlement = Quote("USHA601004", QuoteFields.latest, 10.5, QuoteFields.high, 11.0, QuoteFields.pre_settlement, 0.0, QuoteFields.prev_close, 10.0);
+            Assert.Equal(10.0, (double)Make("CalculatorTodayHighestPercentage").Calculator(zeroSettlement), 9);
+            Assert.Equal(-5.0, (double)Make("CalculatorTodayHighestPercentageDifference").Calculator(zeroSettlement), 9);
+
+            Security noBase = Quote("USHA601005", QuoteFields.latest, 10.5);
+            Assert.True(double.IsNaN((double)Make("CalculatorRiseAmountByPreClose").Calculator(noBase)));
+        }
+
+        [Fact]
         public void ConvertibleBondStatusesAreReadFromTheBusinessStatusCharacters()
         {
             Security bond = Quote("USHD113001", QuoteFields.BusinessStatus, "NNTF");
