@@ -50,7 +50,9 @@ namespace QuoteDispatchers
             var security = parameter.Securities.First();
             // Begin and end both zero marks a persistent request; any other range is a one-off
             // query.
-            var isPersistentRequest = parameter.TimeRange.BeginTime == parameter.TimeRange.EndTime && parameter.TimeRange.EndTime == 0;
+            var beginTime = parameter.TimeRange?.BeginTime ?? 0;
+            var endTime = parameter.TimeRange?.EndTime ?? 0;
+            var isPersistentRequest = beginTime == endTime && endTime == 0;
 
             // Only the first security is sent; the begin time goes out as its absolute value, so
             // -30 and 30 send the same "30".
@@ -59,8 +61,8 @@ namespace QuoteDispatchers
                 security,
                 parameter.Fields.ToList(),
                 isPersistentRequest,
-                Math.Abs(parameter.TimeRange.BeginTime).ToString(),
-                parameter.TimeRange.EndTime.ToString(),
+                Math.Abs(beginTime).ToString(),
+                endTime.ToString(),
                 StringTable.Text64());
 
             var queryResult = new SecurityResponse(security, response);
