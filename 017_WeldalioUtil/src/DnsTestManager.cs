@@ -193,7 +193,7 @@ namespace Weldalio.Util
                 if (root != null)
                 {
                     XmlAttribute xmlAttribute = root.Attributes["timestamp"];
-                    if (_FuturesDNSTimestamp == xmlAttribute.Value)
+                    if (_FuturesDNSTimestamp == xmlAttribute?.Value)
                         return;
                 }
 
@@ -283,7 +283,7 @@ namespace Weldalio.Util
                 if (root != null)
                 {
                     XmlAttribute xmlAttribute = root.Attributes["timestamp"];
-                    if (_DNSTestTimestamp == xmlAttribute.Value)
+                    if (_DNSTestTimestamp == xmlAttribute?.Value)
                         return;
                 }
 
