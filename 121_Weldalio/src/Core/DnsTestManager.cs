@@ -151,7 +151,7 @@ namespace Weldalio.Core
 
                             // When the downloaded timestamp equals the one loaded at startup the
                             // file is not rewritten.
-                            if (timestamp == timestampAtt.Value)
+                            if (timestamp == timestampAtt?.Value)
                             {
                                 return;
                             }
