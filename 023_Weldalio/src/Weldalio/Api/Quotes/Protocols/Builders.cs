@@ -53,12 +53,12 @@ namespace Weldalio.Api.Quotes.Protocols
         }
 
         /// <summary>
-        /// A begin time of 0 stands for "earliest". The begin kind is left as set before, which is
-        /// Time unless another setter changed it.
+        /// A begin time of 0 stands for "earliest"; its kind is Time, like a raw stamp.
         /// </summary>
         public ITimeRangeBuilder FromEarliest()
         {
             _beginTime = 0;
+            _beginTimeValueKind = Core.Interfaces.Model.TimeValueKind.Time;
             return this;
         }
 
