@@ -59,7 +59,7 @@ namespace QuoteDispatchers
             var response = await dc.RequestLevel2OneByeOneV2(
                 222,
                 security,
-                parameter.Fields.ToList(),
+                parameter.Fields?.ToList() ?? new System.Collections.Generic.List<QuoteField>(),
                 isPersistentRequest,
                 Math.Abs(beginTime).ToString(),
                 endTime.ToString(),
