@@ -54,7 +54,7 @@ namespace QuoteDispatchers
             // positive count.
             var response = await dc.RequestLevel2OredrV2(
                 security,
-                parameter.Fields.ToList(),
+                parameter.Fields?.ToList() ?? new System.Collections.Generic.List<QuoteField>(),
                 isPersistentRequest,
                 Math.Abs(beginTime).ToString(),
                 endTime.ToString(),
