@@ -158,8 +158,8 @@ namespace Weldalio.Common
         private void PopuWin_Loaded(object sender, RoutedEventArgs e)
         {
             PopuWin.SetTitleContent(NotificationTypeManager.Instance.GetKeyName(Data.GropuType));
-            var screen_width = SystemParameters.WorkArea.Width;
-            var screen_height = SystemParameters.WorkArea.Height;
+            var screen_width = SystemParameters.WorkArea.Right;
+            var screen_height = SystemParameters.WorkArea.Bottom;
 
             PopuWin.Left = screen_width - PopuWin.ActualWidth;
             PopuWin.Top = screen_height - PopuWin.ActualHeight;
