@@ -867,7 +867,6 @@ namespace Weldalio.CompositeControl
         /// </summary>
         private void OnRisePriceTextBoxLostFocus(object sender, RoutedEventArgs e)
         {
-            TextBox txt = sender as TextBox;
             double value = 0;
             if (double.TryParse((sender as TextBox).Text, out value))
             {
@@ -892,15 +891,7 @@ namespace Weldalio.CompositeControl
                 tip_lab.SetForegroundKey(BrushKeys.DataRise);
                 tip_lab.Tag = false;
             }
-            // Run last so that an empty box always ends with the empty-value error, whatever the
-            // branch above did.
             tip_lab.Visibility = Visibility.Visible;
-            if (txt.Text == "")
-            {
-                tip_lab.Content = Warn.GetWarnTypeTipText(WarnType.ErrorNull);
-                tip_lab.SetForegroundKey(BrushKeys.DataRise);
-                tip_lab.Tag = false;
-            }
         }
 
         /// <summary>
@@ -909,7 +900,6 @@ namespace Weldalio.CompositeControl
         /// </summary>
         private void OnFallPriceTextBoxLostFocus(object sender, RoutedEventArgs e)
         {
-            TextBox txt = sender as TextBox;
             double value = 0;
             if (double.TryParse((sender as TextBox).Text, out value))
             {
@@ -935,12 +925,6 @@ namespace Weldalio.CompositeControl
                 tip_lab.Tag = false;
             }
             tip_lab.Visibility = Visibility.Visible;
-            if (txt.Text == "")
-            {
-                tip_lab.Content = Warn.GetWarnTypeTipText(WarnType.ErrorNull);
-                tip_lab.SetForegroundKey(BrushKeys.DataRise);
-                tip_lab.Tag = false;
-            }
         }
         /// <summary>
         /// Space is swallowed at key-down so it never reaches the text.
