@@ -102,25 +102,19 @@ namespace Weldalio.CompositeControl
             {
                 //判断是否禁止预警
                 var configureValue = SmallWindowConfig.Instance.GetValue(ConfigureKeys.ForbiddenWarn);
-                if (bool.TryParse(configureValue, out var result) || !result)
+                bool.TryParse(configureValue, out var result);
+                if (!result)
                 {
-                    if (!result)
+                    // The indexer needs the Record key in WarnModedic, otherwise it throws.
+                    if (data.WarnModedic[WarnMode.Record])
                     {
-                        // The indexer needs the Record key in WarnModedic, otherwise it throws.
-                        if (data.WarnModedic[WarnMode.Record])
+                        AppService.GetService<IWarnManagerService>()!.ShowWarnWindow(new OpenWarnWindowArg
                         {
-                            AppService.GetService<IWarnManagerService>()!.ShowWarnWindow(new OpenWarnWindowArg
-                            {
-                                SelectedPage = WarnPage.Record,
-                                SelectedTab = WarnTab.LocalTrigger,
-                                FromType = WarnFromType.LocalRecord
-                            });
-                        }
+                            SelectedPage = WarnPage.Record,
+                            SelectedTab = WarnTab.LocalTrigger,
+                            FromType = WarnFromType.LocalRecord
+                        });
                     }
-                }
-                else
-                {
-                    return;
                 }
             }
             else
