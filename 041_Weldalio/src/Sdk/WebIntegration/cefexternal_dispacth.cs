@@ -222,8 +222,7 @@ namespace Weldalio.Sdk.WebIntegration
                 }
                 catch (Exception e)
                 {
-                    IJavascriptCallback error = cefWebCenter.get_instance().getCallbackProperty(param, "error");
-                    if (error != null && !error.IsDisposed) await error.ExecuteAsync(e.Message);
+                    cefWebCenter.CallError(param, e.Message);
                 }
             }
         }
