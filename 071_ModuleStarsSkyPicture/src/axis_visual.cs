@@ -62,7 +62,6 @@ namespace Module.StarsSkyPicture
                         // The unit is chosen once from the absolute midpoint of the range, for
                         // example 25000 for 0–50000, and every label then uses it.
                         yUnit = GetUnit(Math.Abs((axis_data.y_range.max - axis_data.y_range.min) / 2 + axis_data.y_range.min));
-                        if (yUnit.Length == 0) parent_canvas.sup_visual.YAxisStr = StripUnit(parent_canvas.sup_visual.YAxisStr);
                         if (yUnit.Length != 0)
                         {
                             // Text from the last '(' onward is replaced, so repeated plots swap
@@ -76,6 +75,10 @@ namespace Module.StarsSkyPicture
                             {
                                 parent_canvas.sup_visual.YAxisStr = parent_canvas.sup_visual.YAxisStr + "(" + yUnit + ")";
                             }
+                        }
+                        else
+                        {
+                            parent_canvas.sup_visual.YAxisStr = StripUnit(parent_canvas.sup_visual.YAxisStr);
                         }
                     }
                     MatchBigAmount(ref y_content, yUnit);
@@ -91,7 +94,6 @@ namespace Module.StarsSkyPicture
                     if (i == 0)
                     {
                         xUnit = GetUnit(Math.Abs((axis_data.x_range.max - axis_data.x_range.min) / 2 + axis_data.x_range.min));
-                        if (xUnit.Length == 0) parent_canvas.sup_visual.XAxisStr = StripUnit(parent_canvas.sup_visual.XAxisStr);
                         if (xUnit.Length != 0)
                         {
                             int lastIndex = parent_canvas.sup_visual.XAxisStr.LastIndexOf('(');
@@ -103,6 +105,10 @@ namespace Module.StarsSkyPicture
                             {
                                 parent_canvas.sup_visual.XAxisStr = parent_canvas.sup_visual.XAxisStr + "(" + xUnit + ")";
                             }
+                        }
+                        else
+                        {
+                            parent_canvas.sup_visual.XAxisStr = StripUnit(parent_canvas.sup_visual.XAxisStr);
                         }
                     }
                     MatchBigAmount(ref x_content, xUnit);
