@@ -69,8 +69,8 @@ namespace Weldalio.Widgets
                     return;
                 }
             }
-            // Boxes set up through SetInfoTypes keep their own containers and only reload. Calling
-            // ResizeNewBox would overwrite their config with the market table.
+            // Boxes set up through SetInfoTypes keep their own containers and only reload. The
+            // reload is awaited here; ResizeNewBox starts the same reload without waiting.
             if (IsHkNewsBoxs)
             {
                 await UpdateNews(_security, false);
