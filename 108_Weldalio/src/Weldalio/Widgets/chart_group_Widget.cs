@@ -30,8 +30,6 @@ namespace Weldalio.Widgets
         /// 设置停靠dock_grid.
         /// </summary>
         private System.Windows.Controls.Grid _dock_grid;
-        private KeyEventHandler _dock_grid_key_down;
-        private MouseEventHandler _dock_grid_mouse_move;
         public System.Windows.Controls.Grid dock_grid
         {
             get { return _dock_grid; }
@@ -39,8 +37,8 @@ namespace Weldalio.Widgets
             {
                 if (_dock_grid != null)
                 {
-                    _dock_grid.PreviewKeyDown -= _dock_grid_key_down;
-                    _dock_grid.MouseMove -= _dock_grid_mouse_move;
+                    _dock_grid.PreviewKeyDown -= dock_grid_PreviewKeyDown;
+                    _dock_grid.MouseMove -= dock_grid_MouseMove;
                 }
                 // The summary box gets the same grid so it can size and place itself against it.
                 summary_box._dock_grid = value;
@@ -48,26 +46,28 @@ namespace Weldalio.Widgets
                 // These handlers act only while the summary box is movable and under the mouse, so
                 // keys and drags reach the box instead of the charts. Each assignment adds
                 // handlers to the new grid after removing them from the old one.
-                _dock_grid_key_down = (sender, e) =>
-                {
-                    if (this.is_can_move_float && this.summary_box.IsMouseOver)
-                        this.on_key_down(sender, e);
-                };
-                value.PreviewKeyDown += _dock_grid_key_down;
-                _dock_grid_mouse_move = (sender, e) =>
-                {
-                    if (!this.is_can_move_float || !this.summary_box.IsMouseOver)
-                        return;
-                    this.on_mouse_move(sender, e);
-                    // After the box is dragged, every visible chart re-checks mouse-over, because
-                    // the box sits on top of them and covers their own hover detection.
-                    foreach (ChartWidget child in this.chart_grid.Children)
-                    {
-                        if (child.IsVisible)
-                            child.isChartMouseOver();
-                    }
-                };
-                value.MouseMove += _dock_grid_mouse_move;
+                value.PreviewKeyDown += dock_grid_PreviewKeyDown;
+                value.MouseMove += dock_grid_MouseMove;
+            }
+        }
+
+        void dock_grid_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (this.is_can_move_float && this.summary_box.IsMouseOver)
+                this.on_key_down(sender, e);
+        }
+
+        void dock_grid_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (!this.is_can_move_float || !this.summary_box.IsMouseOver)
+                return;
+            this.on_mouse_move(sender, e);
+            // After the box is dragged, every visible chart re-checks mouse-over, because
+            // the box sits on top of them and covers their own hover detection.
+            foreach (ChartWidget child in this.chart_grid.Children)
+            {
+                if (child.IsVisible)
+                    child.isChartMouseOver();
             }
         }
 
