@@ -978,37 +978,33 @@ namespace Weldalio.Widgets
 				return _currenttype;
 			}
 		}
-		private ExecutedRoutedEventHandler _focus_cast_handler;
 		public void app_set_focus_cast_command()
 		{
-			if (_focus_cast_handler != null)
-			{
-				ConsoleCommands.app_set_foucs_command.command_binding.Executed -= _focus_cast_handler;
-				_focus_cast_handler = null;
-			}
+			ConsoleCommands.app_set_foucs_command.command_binding.Executed -= on_focus_cast;
 			if (is_can_be_foucs)
 			{
-				// The previous handler is removed above, so at most one stays attached to the
-				// shared command.
-				_focus_cast_handler = delegate(object sender, ExecutedRoutedEventArgs e)
-					{
-						if (e.Parameter.ToString() == "search_function")
-						{
-							//聚焦
+				// The handler is removed above, so at most one stays attached to the shared
+				// command.
+				ConsoleCommands.app_set_foucs_command.command_binding.Executed += on_focus_cast;
+			}
+		}
 
-							if (IsVisible == false) return;
-							//需要设置一下才能得到获得焦点的效果
-							foreach (ChartWidget cw in chart_grid.Children)
-							{
-								if (cw.IsVisible == true)
-								{
-									cw.Focusable = true;
-									cw.Focus();
-								}
-							}
-						}
-					};
-				ConsoleCommands.app_set_foucs_command.command_binding.Executed += _focus_cast_handler;
+		private void on_focus_cast(object sender, ExecutedRoutedEventArgs e)
+		{
+			if (e.Parameter.ToString() == "search_function")
+			{
+				//聚焦
+
+				if (IsVisible == false) return;
+				//需要设置一下才能得到获得焦点的效果
+				foreach (ChartWidget cw in chart_grid.Children)
+				{
+					if (cw.IsVisible == true)
+					{
+						cw.Focusable = true;
+						cw.Focus();
+					}
+				}
 			}
 		}
 
