@@ -165,10 +165,6 @@ namespace Weldalio.Core.Protocols
                         //超时
                         Logger.Info("Login is not responded.");
                     }
-                    else
-                    {
-                        // The successful wait has taken the count, leaving room for the next release.
-                    }
                     return CurrentResult;
                 }
                 return CurrentResult;
