@@ -296,14 +296,7 @@ namespace Weldalio.Core
                             // Reading goes on until the server closes the connection, so a reply
                             // that arrives in several network packets is read whole. The segment
                             // size only sets the chunk length of each read.
-                            int len;
-                            do
-                            {
-                                var buffer = new byte[responseSegementSize];
-                                len = await stream.ReadAsync(buffer, 0, responseSegementSize);
-                                await ms.WriteAsync(buffer, 0, len);
-                            }
-                            while (len > 0);
+                            await stream.CopyToAsync(ms, responseSegementSize);
                             ms.Seek(0, SeekOrigin.Begin);
                             var result = HttpContentResolve.ResolveHttpResponse(ms);
                             // A non-success reply parsed from TCP is dropped and
@@ -367,14 +360,7 @@ namespace Weldalio.Core
 
                         using (var ms = new MemoryStream())
                         {
-                            int len;
-                            do
-                            {
-                                var buffer = new byte[responseSegementSize];
-                                len = await stream.ReadAsync(buffer, 0, responseSegementSize);
-                                await ms.WriteAsync(buffer, 0, len);
-                            }
-                            while (len > 0);
+                            await stream.CopyToAsync(ms, responseSegementSize);
 
                             ms.Seek(0, SeekOrigin.Begin);
                             var result = HttpContentResolve.ResolveHttpResponse(ms);
