@@ -81,6 +81,10 @@ namespace Weldalio.Core.Center.Manage
                 if (service == null)
                 {
                     Logger.Info("DataCenter Sub DataService Type Not Match: " + options.Type.FullName);
+                    if (!DataServices.IsEmpty)
+                    {
+                        DataCenter.Current.Pushed += Save;
+                    }
                     return;
                 }
                 DataServices.TryAdd(options.Type, service);
@@ -99,6 +103,12 @@ namespace Weldalio.Core.Center.Manage
             catch (Exception ex)
             {
                 Logger.Error("DataCenter Sub Error: " + ex.Message + " " + ex.StackTrace);
+                DataServices.TryRemove(options.Type, out _);
+                DataCenter.Current.Pushed -= Save;
+                if (!DataServices.IsEmpty)
+                {
+                    DataCenter.Current.Pushed += Save;
+                }
             }
         }
 
