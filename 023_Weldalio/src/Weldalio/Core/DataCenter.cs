@@ -293,7 +293,7 @@ namespace Weldalio.Core
         private void ImportV3ServerGroupNodes()
         {
             XElement xe = ConfigXml.Element(StringTable.Text317());
-            var groups = xe?.Elements(StringTable.Text318()).First(f => f.Attribute(StringTable.CachedString872())?.Value == StringTable.CachedString877())?.Elements(StringTable.Text319())?.Where(w => w.Attribute(StringTable.Text326())?.Value == StringTable.Text327()).Select(touristXml => new DataServerGroup
+            var groups = xe?.Elements(StringTable.Text318()).FirstOrDefault(f => f.Attribute(StringTable.CachedString872())?.Value == StringTable.CachedString877())?.Elements(StringTable.Text319())?.Where(w => w.Attribute(StringTable.Text326())?.Value == StringTable.Text327()).Select(touristXml => new DataServerGroup
             {
                 HostOrIp = touristXml.Attribute(StringTable.CachedString874()).Value,
                 Port = Convert.ToUInt16(touristXml.Attribute(StringTable.CachedString875()).Value),
@@ -892,8 +892,10 @@ namespace Weldalio.Core
                     var viceSessions = serverNodes.FirstOrDefault(p => p.Attribute(StringTable.CachedString872()).Value == StringTable.CachedString880());
                     OverwriteServersGroups(viceSessions, SessionsVice().GetServerGroups());
                 }
-                catch (Exception)
-                { }
+                catch (Exception err)
+                {
+                    Protocols.Logger.Error(string.Format(StringTable.CachedString866(), err.GetType(), err.Message, err.StackTrace), true);
+                }
             }
         }
 
