@@ -56,11 +56,11 @@ namespace Weldalio.Core
             var tasks = new List<Task<IEnumerable<DataResponseV1>>>();
             foreach (var realTimeDispatchInfo in requestRealTimeDispatchInfo.RealTimeInfos)
             {
-                // The V1 path passes fixed trace tag, request id and batch id strings and a null
-                // request time instead of the caller's refer and pushTime.
+                // The V1 path passes fixed trace tag, request id and batch id strings and the
+                // caller's pushTime.
                 tasks.Add(RequestGroupedRealtimeV1(dataCenter, realTimeDispatchInfo.Securities, realTimeDispatchInfo.Reqfields,
                     StringTable.Text379(), StringTable.Text62(),
-                    null, StringTable.Text64()));
+                    pushTime, StringTable.Text64()));
             }
             // Each dispatch group is requested concurrently; if any group's task faults, the await
             // rethrows and no partial result is returned.
@@ -108,8 +108,8 @@ namespace Weldalio.Core
             var tasks = new List<Task<IEnumerable<DataResponseV2>>>();
             foreach (var realTimeDispatchInfo in requestRealTimeDispatchInfo.RealTimeInfos)
             {
-                // Unlike the V1 path, the caller's refer and pushTime are forwarded to every group
-                // request.
+                // Unlike the V1 path, the caller's refer and the per-call key are forwarded, with
+                // pushTime, to every group request.
                 tasks.Add(RequestRealtimeV2(dataCenter, realTimeDispatchInfo.Securities, realTimeDispatchInfo.Reqfields, refer, pushTime, withCacheCommonKey));
             }
             var responses = await Task.WhenAll(tasks.ToArray());
@@ -143,9 +143,9 @@ namespace Weldalio.Core
             var market = string.Format(StringTable.GetString437(), security.Market);
             var code = string.Format(StringTable.GetString793(), security.Code);
             // The time value is Unix seconds minus 86400, one day back; for example 1,000,000
-            // seconds now gives 913,600. DateTime.Now is local time, so the epoch offset includes
-            // the local zone.
-            var time = string.Format(StringTable.CachedString1096(), (DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds - 86400d);
+            // seconds now gives 913,600. DateTime.UtcNow is used, so the epoch offset does not
+            // depend on the local zone.
+            var time = string.Format(StringTable.CachedString1096(), (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds - 86400d);
             var extra = StringTable.CachedString1095();
             // The request expression is the pieces joined in this order: head fields, data fields,
             // market, code, time, extra.
