@@ -162,7 +162,7 @@ namespace Weldalio.Core
             var _begin = $"<begin:{a_begin}>";
             var _count = $"<count:{a_count}>";
             var _fieldCode = $"<field:{a_field.FieldID}>";
-            var _order = "<order:" + (a_order == SortOrder.Ascending ? NetProtocolConstV2.Sort_Order_Ascending : NetProtocolConstV2.Sort_Order_Descending);
+            var _order = "<order:" + (a_order == SortOrder.Ascending ? NetProtocolConstV2.Sort_Order_Ascending : NetProtocolConstV2.Sort_Order_Descending) + ">";
             var _details = string.Empty;
 
             // Fields in NczjFields also get the merge-into pair, placed right after the order
