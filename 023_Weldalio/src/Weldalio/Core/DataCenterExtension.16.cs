@@ -182,9 +182,9 @@ namespace Weldalio.Core
             var ss = string.Format(StringTable.CachedString1134(), timestamp);
             var ct = string.Format(StringTable.GetString437(), security.Market);
             var id = string.Format(StringTable.GetString793(), security.Code);
-            // fields defaults to null, and Select is called on it with no check, so a caller must
-            // pass a collection.
-            var fs = FormatJoined(StringTable.GetString439(), fields.Select(SelectorCache.Instance.FieldIdLabel), StringTable.Text345());
+            // fields defaults to null. With no fields the segment stays an empty string in the
+            // joined request.
+            var fs = fields == null ? string.Empty : FormatJoined(StringTable.GetString439(), fields.Select(SelectorCache.Instance.FieldIdLabel), StringTable.Text345());
             var TAS_KLINETYPE_EX = string.Empty;
             // The kline type segment is added only for a non-empty dKLineType and otherwise stays
             // an empty string in the joined request.
