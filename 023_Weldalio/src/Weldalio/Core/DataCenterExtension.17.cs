@@ -136,7 +136,7 @@ namespace Weldalio.Core {
             }
             
             var hqStatisticTraceInfo = GetStatisticTraceInfoForHq(
-                tradesHistoryAnalysisStr, selectDates, preReceivedBeginTime, StringTable.Text64());
+                tradesHistoryAnalysisStr, customTokenId, preReceivedBeginTime, StringTable.Text64());
             
             var waitAResult = await hdpService.RequestDataV2Async(tradesHistoryAnalysisStr, hqStatisticTraceInfo);
 
