@@ -131,10 +131,10 @@ namespace Weldalio.Core
             {
                 if (type == DataSourceKind.Primary)
                 {
-                    hqFinanceFields.Insert(0, QuoteFields.date_time);
+                    existSimpleFinanceFields.Insert(0, QuoteFields.date_time);
                 }
-                // This batch is not sorted. It contains only DQLTG, so repeated entries collapse
-                // to one through Distinct.
+                // This batch is not sorted. It contains DQLTG and, for Primary, date_time, so
+                // repeated entries collapse to one through Distinct.
                 requestInfos.Add(new QuoteFieldRequestInfo { request_ids = existSimpleFinanceFields.ToList().Distinct().ToList(), request_id = request_ids[1] });
             }
             if (hqOnlyCloseFields.Any())
@@ -315,10 +315,10 @@ namespace Weldalio.Core
             List<Security> newSecurities = ConvertMarket.TranAlgorithm(securities);
             List<QuoteField> fields = reqFields.ToList();
             newSecurities = NewUndirectedGraph.Instance.Query(newSecurities).ToList();
-            // Batches are built before ResetClaculatorIds changes the list, so the industry fields
-            // themselves are requested as well.
+            // Batches are built from the original list, so the industry fields themselves are
+            // requested as well.
             List<QuoteFieldRequestInfo> requestInfos = BuildRequestInfos(fields, DataSourceKind.Primary);
-            IEnumerable<QuoteFieldRequestInfo> calcRequestInfos = ResetClaculatorIds(fields);
+            IEnumerable<QuoteFieldRequestInfo> calcRequestInfos = ResetClaculatorIds(fields.ToList());
             requestInfos.AddRange(calcRequestInfos);
             //重置计算公式所需id
             IEnumerable<QuoteFieldRequestInfo> speicalCalcRequestInfos = ResetSpeicalClaculatorIds(newSecurities, fields);
@@ -335,7 +335,7 @@ namespace Weldalio.Core
             List<QuoteField> fields = reqFields.ToList();
             newSecurities = NewUndirectedGraph.Instance.Query(newSecurities).ToList();
             List<QuoteFieldRequestInfo> requestInfos = BuildRequestInfos(fields, DataSourceKind.Primary);
-            var calcRequestInfos = ResetClaculatorIds(fields);
+            var calcRequestInfos = ResetClaculatorIds(fields.ToList());
             requestInfos.AddRange(calcRequestInfos);
             var speicalCalcRequestInfos = ResetSpeicalClaculatorIds(newSecurities, fields);
             requestInfos.AddRange(speicalCalcRequestInfos);
