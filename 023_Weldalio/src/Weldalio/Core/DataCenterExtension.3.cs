@@ -857,11 +857,14 @@ namespace Weldalio.Core
                 var buffer2 = System.Text.Encoding.UTF8.GetBytes(pushUrl);
                 var byteContent = new ByteArrayContent(buffer2);
                 var httpResponseMessage = await dataCenter.HttpClient.PostAsync(dataCenter.SocketBratenorPushUrl, byteContent);
-                dataCenter.HttpClient.DefaultRequestHeaders.Remove(HttpHeaderName.Referrer);
             }
             catch (Exception ex)
             {
                 logger.Error(ex, $"PushBratenorC13 : {value} : ");
+            }
+            finally
+            {
+                dataCenter.HttpClient.DefaultRequestHeaders.Remove(HttpHeaderName.Referrer);
             }
         }
 
@@ -877,7 +880,7 @@ namespace Weldalio.Core
         public static async Task PushC8Bratenor(this DataCenter dataCenter, byte[] bufferBytes)
         {          
             // Both headers go on the shared client's defaults and are removed only after PostAsync
-            // returns.
+            // completes or throws.
             dataCenter.HttpClient.DefaultRequestHeaders.Referrer = new Uri(dataCenter.CurPage);
             dataCenter.HttpClient.DefaultRequestHeaders.Add(HttpRequestHeader.ContentType.ToString(), HttpClientUtilities.OctetStreamValue);
 
@@ -885,14 +888,17 @@ namespace Weldalio.Core
             {
                 var byteContent = new ByteArrayContent(bufferBytes);
                 var httpResponseMessage = await dataCenter.HttpClient.PostAsync(dataCenter.SocketBratenorPushUrl, byteContent);
-                dataCenter.HttpClient.DefaultRequestHeaders.Remove(HttpHeaderName.Referrer);
-                dataCenter.HttpClient.DefaultRequestHeaders.Remove(HttpRequestHeader.ContentType.ToString());
             }
             catch (Exception ex)
             {
                 // The payload is logged as hex so that the binary buffer can be read in the log.
                 logger.Error(ex, "PushC8Bratenor : " + bufferBytes.HV_Hex());
             }                      
+            finally
+            {
+                dataCenter.HttpClient.DefaultRequestHeaders.Remove(HttpHeaderName.Referrer);
+                dataCenter.HttpClient.DefaultRequestHeaders.Remove(HttpRequestHeader.ContentType.ToString());
+            }
         }
 
         private static HttpClient GetHttpClient() => SharedHttpClient;
