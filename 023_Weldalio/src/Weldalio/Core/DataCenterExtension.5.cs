@@ -70,6 +70,7 @@ namespace Weldalio.Core
                 // The bytes are taken inside the lock, so this batch cannot pick up appends made
                 // by other calls after this point.
                 data = WeldalioHelper.GbkEncoding.GetBytes(PendingLog.ToString());
+                PendingLog.Clear();
             }
             if (data == null)
             {
@@ -80,12 +81,6 @@ namespace Weldalio.Core
             var head = StringTable.CachedString1009();
             var middle = StringTable.CachedString1007();
             var body = StringTable.CachedString1008() + compressDataString;
-            lock (SyncLock)
-            {
-                // The buffer is emptied before the send, so a later call starts a new batch while
-                // this one is still in flight.
-                PendingLog.Clear();
-            }
             await dataCenter.RequestDataV2Async(JoinAll(new string[] { head, middle, body }), null);
         }
 
@@ -142,6 +137,7 @@ namespace Weldalio.Core
                 }
                 // This log path encodes as UTF-8, while the request path uses GBK.
                 data = Encoding.UTF8.GetBytes(ResultBuilder.ToString());
+                ResultBuilder.Clear();
             }
             if (data == null)
             {
@@ -153,11 +149,6 @@ namespace Weldalio.Core
             var middle = StringTable.CachedString1007();
             var body = StringTable.CachedString1008() + compressDataString;
             await dataCenter.RequestDataV2Async(JoinAll(new string[] { head, middle, body }), null);
-            // Here the buffer is cleared only after the send has completed.
-            lock (ResultLock)
-            {
-                ResultBuilder.Clear();
-            }
         }
     }
 }
