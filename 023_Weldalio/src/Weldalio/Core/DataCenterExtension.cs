@@ -128,7 +128,7 @@ namespace Weldalio.Core
             // An empty pageId is replaced by the method name, so requests always carry a non-empty
             // page tag.
             return await data_center.RequestTradeHistoryV2(security, endtime, real_fields, date: date, is_detail: is_detail,
-                filter: FilterOption.Serialize(option), pageId: pageId == "" ? "RequestTradeHistoryV2" : pageId, businessSendTime: null);
+                filter: FilterOption.Serialize(option), pageId: pageId == "" ? "RequestTradeHistoryV2" : pageId, businessSendTime: businessSendTime);
         }
         /// <summary>
         /// 请求买卖盘大单历史
@@ -138,6 +138,12 @@ namespace Weldalio.Core
         public static async Task<DataResponseV2> RequestTradeHistoryV2(this DataCenter data_center, Security security, int endtime, int count,
             [NotNull]ICollection<QuoteField> fields, string date = null, bool is_detail = false, string filter = null, string pageId = "", DateTime? businessSendTime = null)
         {
+            FilterOption option = new FilterOption();
+
+            option.SortField = (UInt32)QuoteField.ot_time;
+            option.Count = count;
+            option.SortOrder = SortOrder.Desc;
+
             List<QuoteField> real_fields;
             if (GetActualSecurityV2(security).IsEqualWithTarget(Markets.UsaTAS))
             {
@@ -151,7 +157,7 @@ namespace Weldalio.Core
             }
 
             return await data_center.RequestTradeHistoryV2(security, endtime, real_fields, date: date, is_detail: is_detail,
-                filter: filter, pageId: pageId == "" ? "RequestTradeHistoryV2" : pageId, businessSendTime: null);
+                filter: filter ?? FilterOption.Serialize(option), pageId: pageId == "" ? "RequestTradeHistoryV2" : pageId, businessSendTime: businessSendTime);
         }
 
         /// <summary>
@@ -196,7 +202,7 @@ namespace Weldalio.Core
             }
 
             // pageIdTemp tags the request with the method name when the caller gave no page id.
-            return await data_center.RequestTradeHistoryV2(security, endtime, count, real_fields, date: date, is_detail: is_detail, pageId: pageIdTemp, businessSendTime: null);
+            return await data_center.RequestTradeHistoryV2(security, endtime, count, real_fields, date: date, is_detail: is_detail, pageId: pageIdTemp, businessSendTime: businessSendTime);
         }
 
         /// <summary>
