@@ -54,9 +54,12 @@ namespace Weldalio.Core
             //释放锁
             if (isNeedNotifyPushResponse)
             {
-                if (_emptyDataLock.CurrentCount == 0)
+                lock (_lock)
                 {
-                    _emptyDataLock.Release();
+                    if (_emptyDataLock.CurrentCount == 0)
+                    {
+                        _emptyDataLock.Release();
+                    }
                 }
             }
         }
