@@ -105,6 +105,7 @@ namespace Weldalio.Core
                         List<string> dnslist = DnsTestManager.Instance.GetHostbackups(MainHost);
                         if (dnslist.Count > 0)
                         {
+                            httpResponse.Dispose();
                             Task<HttpResponseMessage> X = HttpClientExtention.PostWithBackupAsync(httpclient, MainHost, requestUri, gbk_query_string, dnslist);
                             return await X;
                         }
@@ -140,6 +141,7 @@ namespace Weldalio.Core
                 {
                     if (backups.Count > 0)
                     {
+                        response.Dispose();
                         X = HttpClientExtention.PostWithBackupAsync(client, host, url, payload, backups);
                         response = await X;
                     }
@@ -206,13 +208,13 @@ namespace Weldalio.Core
             {
                 var backup = backuphost[0];
                 backuphost.Remove(backup);
-                DnsTestManager.Instance.DnsMainIp[mainhost] = backup;
                 request.AuthCenterHost = StringTable.CachedString924() + backup;
                 var result = await op(request);
                 if (!result.Res.IsSuccessStatusCode)
                 {
                     throw new HttpRequestException(string.Format(StringTable.CachedString925(), (object)result.Res.StatusCode));
                 }
+                DnsTestManager.Instance.DnsMainIp[mainhost] = backup;
                 return result;
             }
             catch (Exception)
