@@ -119,10 +119,13 @@ namespace Weldalio.Core
                     info_url = info_url.Replace(StringTable.CachedString962(), infoID);
                     string marketsecurity = info_ele.Element(StringTable.Text80()).Value;
                     // The security field is "market:code", where the market is an old numeric id;
-                    // a value without ':' throws IndexOutOfRange, which the general catch
-                    // swallows, ending the whole parse.
+                    // a value without ':' or with a non-numeric market skips only that item.
                     string[] ms_string = marketsecurity.Split(':');
-                    Market market = Market.ParseFromOldID(Convert.ToInt16(ms_string[0]));
+                    if (ms_string.Length < 2 || !short.TryParse(ms_string[0], out short old_market_id))
+                    {
+                        continue;
+                    }
+                    Market market = Market.ParseFromOldID(old_market_id);
                     Security security = Security.FromString(market, ms_string[1]);
 
                     string title = info_ele.Element(StringTable.CachedString957()).Value;
@@ -216,7 +219,7 @@ namespace Weldalio.Core
 
         public InfoReplyData(string rss_xml)
         {
-            // A null feed leaves data empty; any parse failure is silently swallowed, keeping the
+            // A null feed leaves data empty; any parse failure is logged, keeping the
             // items read so far.
             if (rss_xml == null) return;
 
@@ -242,9 +245,9 @@ namespace Weldalio.Core
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
-
+                Protocols.Logger.Info(ex.ToString(), true);
             }
         }
 
@@ -366,9 +369,9 @@ namespace Weldalio.Core
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-               
+                Protocols.Logger.Info(ex.ToString(), true);
             }
         }
 
