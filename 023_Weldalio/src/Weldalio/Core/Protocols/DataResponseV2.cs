@@ -628,7 +628,7 @@ namespace Weldalio.Core.Protocols
             {
                 if (_dtMerge == null)
                 {
-                    _dtMerge = dt;
+                    _dtMerge = dt.Copy();
                 }
                 else
                 {
@@ -1043,11 +1043,11 @@ namespace Weldalio.Core.Protocols
                         }
 
                         // Second try: reads full_code from the first quote record. That call
-                        // returns null on decode failure, so TryGetValue would then throw.
+                        // returns null on decode failure, in which case the lookup is skipped.
                         if (Security.IsNullOrBad(security))
                         {
                             FieldValue bvalue = FieldValue.bad_value;
-                            this.GetFirstQuoteFields().TryGetValue(QuoteFields.full_code, out bvalue);
+                            this.GetFirstQuoteFields()?.TryGetValue(QuoteFields.full_code, out bvalue);
                             string fullCode = string.Empty;
                             if(bvalue.TryValueAsString(out fullCode))
                             {
