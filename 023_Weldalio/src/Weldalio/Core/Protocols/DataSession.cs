@@ -411,14 +411,22 @@ public partial class DataSession<DataRequestT, DataResponseT, DataSubscriptionT,
     {
         string allPushString = string.Empty;
 
-        // Unlike BuildPushJobDetails, this reads the mapping without taking the read lock.
-        foreach (var pair in ActivePushJobs)
+        // Like BuildPushJobDetails, this reads the mapping under the read lock.
+        ActivePushJobLock.EnterReadLock();
+        try
         {
-            string allOfOnePushJobKey = string.Join(StringTable.CachedString1209(), pair.Value.Select(o=> o.Subscription.SubscriptionString));
+            foreach (var pair in ActivePushJobs)
+            {
+                string allOfOnePushJobKey = string.Join(StringTable.CachedString1209(), pair.Value.Select(o=> o.Subscription.SubscriptionString));
 
-            string onePushString = StringTable.CachedString1210() + pair.Key + StringTable.CachedString1211() + allOfOnePushJobKey + StringTable.CachedString1212();
+                string onePushString = StringTable.CachedString1210() + pair.Key + StringTable.CachedString1211() + allOfOnePushJobKey + StringTable.CachedString1212();
 
-            allPushString += onePushString;
+                allPushString += onePushString;
+            }
+        }
+        finally
+        {
+            ActivePushJobLock.ExitReadLock();
         }
 
         return allPushString;
@@ -1198,7 +1206,14 @@ public partial class DataSession<DataRequestT, DataResponseT, DataSubscriptionT,
 
             if (mDispatchPushResponses.TryDequeue(out var response))
             {
-                ProcessPushAsync(response);
+                try
+                {
+                    ProcessPushAsync(response);
+                }
+                catch (Exception e)
+                {
+                    Logger.Error(e.ToString(), true);
+                }
             }
         }
     }
