@@ -48,7 +48,7 @@ namespace Weldalio.Core.Protocols
             {
                 // IniData is built only once per process; later calls return the cached table, and
                 // a table swapped in through the setter overload takes its place.
-                IniData = WeldalioHelper.ParseIniFile(Path.Combine(IniFilePath, StringTable.GetString592()), WeldalioHelper.ParseIniFlag.None);
+                IniData = WeldalioHelper.ParseIniFile(Path.Combine(Path.GetDirectoryName(IniFilePath), StringTable.GetString592()), WeldalioHelper.ParseIniFlag.None);
             }
 
             return IniData;
@@ -351,6 +351,8 @@ namespace Weldalio.Core.Protocols
             {
                 // Any failure while waiting becomes an empty response, so callers never see the
                 // exception.
+                Logger.Error("request wait failed:" + ex.Message, true);
+                RemoveActiveRequest(request);
                 request.Status.Response = new DataResponseV1();
             }
             return request.Status.Response as DataResponseV1;
@@ -654,16 +656,15 @@ namespace Weldalio.Core.Protocols
             if (_RespLength > 4)
             {
                 byte* szResp = _Resp;
-                // The first 6 bytes are compared to the server-push marker, so the marker is
-                // assumed to be 6 ASCII characters. Input longer than 4 bytes is the only length
-                // check made before this read.
-                string str_responsejson = Encoding.ASCII.GetString(_Resp, 6);
+                // The first 6 bytes, or fewer when the input is shorter, are compared to the
+                // server-push marker, so the marker is assumed to be 6 ASCII characters.
+                string str_responsejson = Encoding.ASCII.GetString(_Resp, (int)Math.Min(6, _RespLength));
                 bool IsServerPush = StringTable.GetString593().Equals(str_responsejson);
                 if (IsServerPush)
                 {
                     long c = 0;
                     // This scans to the first NUL. The text after it is decoded as GBK, using the
-                    // count of bytes that came before the NUL. The scan gives up, returning false,
+                    // count of bytes that remain after the NUL. The scan gives up, returning false,
                     // if no NUL is found within the length.
                     while ((*szResp++) != '\0')
                     {
@@ -672,7 +673,7 @@ namespace Weldalio.Core.Protocols
                             return false;
                     }
 
-                    var strResp = WeldalioHelper.GbkEncoding.GetString(szResp, (int)c);
+                    var strResp = WeldalioHelper.GbkEncoding.GetString(szResp, (int)(_RespLength - c - 1));
 
                     Dictionary<string, FieldValue> respkv = new Dictionary<string, FieldValue>();
                     var arrKeyValuePair = strResp.Split(new string[] { ",", "\n", StringTable.Text51(), " " }, StringSplitOptions.RemoveEmptyEntries);
