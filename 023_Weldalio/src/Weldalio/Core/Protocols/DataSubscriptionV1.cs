@@ -30,6 +30,7 @@ public class DataSubscriptionV1 : DataSubscription
     /// </summary>
     private static readonly Memory<bool> _subscribeGroupIdAvailable = new bool[128];
     private static readonly ConcurrentDictionary<Market, byte> _subGroupIDDic = new ConcurrentDictionary<Market, byte>();
+    private static readonly object _subscribeGroupIdLock = new object();
     
     /// <summary>
     ///     将数据头的标头关键字作为Key,将2进制的数据头值作为Value 存储成键值对.
@@ -45,31 +46,34 @@ public class DataSubscriptionV1 : DataSubscription
         // not use up new ids.
         groupId = 1;
 
-        if (_subGroupIDDic.TryGetValue(SubscribeMarket, out var subGroupId))
+        lock (_subscribeGroupIdLock)
         {
-            groupId = subGroupId;
+            if (_subGroupIDDic.TryGetValue(SubscribeMarket, out var subGroupId))
+            {
+                groupId = subGroupId;
+                return true;
+            }
+
+            // The check and the claim happen under one lock, so each free id goes to one caller.
+            while (groupId < _subscribeGroupIdAvailable.Length && _subscribeGroupIdAvailable.Span[groupId])
+            {
+                groupId += 1;
+            }
+
+            if (groupId >= _subscribeGroupIdAvailable.Length)
+            {
+                // When all ids 1–127 are taken, 127 is returned together with false; callers must
+                // check the result and not rely on the id.
+                groupId = 127;
+                return false;
+            }
+
+
+            _subscribeGroupIdAvailable.Span[groupId] = true;
+            _subGroupIDDic[SubscribeMarket] = groupId;
+
             return true;
         }
-
-        // The check and the claim are not atomic, so two threads can receive the same free id.
-        while (groupId < _subscribeGroupIdAvailable.Length && _subscribeGroupIdAvailable.Span[groupId])
-        {
-            groupId += 1;
-        }
-
-        if (groupId >= _subscribeGroupIdAvailable.Length)
-        {
-            // When all ids 1–127 are taken, 127 is returned together with false; callers must
-            // check the result and not rely on the id.
-            groupId = 127;
-            return false;
-        }
-
-
-        _subscribeGroupIdAvailable.Span[groupId] = true;
-        _subGroupIDDic[SubscribeMarket] = groupId;
-
-        return true;
     }
 
     /// <summary>
