@@ -40,8 +40,7 @@ namespace Weldalio.Core.Protocols
             }
             else
             {
-                value = new DataPoolImpl();
-                _datapool[Key] = value;
+                value = _datapool.GetOrAdd(Key, k => new DataPoolImpl());
                 return value;
             }
         }
