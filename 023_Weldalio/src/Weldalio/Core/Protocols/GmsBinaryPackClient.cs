@@ -129,9 +129,9 @@ namespace Weldalio.Core.Protocols
         {
             if (e.Code != (int)HdpReturnCode.HDP_OK)
             {
-                // A failed native code still produces a callback, as a bad pack with no head and
-                // ContextId left at its default, so the waiting request is not matched by id.
-                TriggerResponseCallback(new ResponsePack { IsBad = true });
+                // A failed native code still produces a callback, as a bad pack with no head that
+                // carries the ContextId, so the waiting request is matched by id.
+                TriggerResponseCallback(new ResponsePack { IsBad = true, ContextId = new IntPtr(e.ContextId) });
                 return;
             }
 
