@@ -65,7 +65,7 @@ namespace Weldalio.Core.Protocols
         /// 判定当前连接
         /// </summary>
         public virtual IPEndPoint CurrentEndPoint
-            => string.IsNullOrEmpty(_host) || _port <= 0 ? null : new IPEndPoint(IPAddress.Parse(_host), _port);
+            => string.IsNullOrEmpty(_host) || _port <= 0 || !IPAddress.TryParse(_host, out var address) ? null : new IPEndPoint(address, _port);
 
         /// <summary>
         /// 连接断开事件
@@ -235,9 +235,9 @@ namespace Weldalio.Core.Protocols
             // finished.
             if (_pushTask.IsCompleted)
             {
-                // StartNew with an async lambda returns the outer task, which completes at the
-                // first await, so IsCompleted can turn true while the loop still runs.
-                _pushTask = Task.Factory.StartNew(async () => await ProcessPushTaskAsync(), TaskCreationOptions.LongRunning);
+                // Unwrap yields the inner task, so IsCompleted turns true only once the loop has
+                // ended.
+                _pushTask = Task.Factory.StartNew(async () => await ProcessPushTaskAsync(), TaskCreationOptions.LongRunning).Unwrap();
             }
         }
 
@@ -250,7 +250,8 @@ namespace Weldalio.Core.Protocols
             try
             {
                 // Channel.WaitToReadAsync：有数据立即返回，无数据阻塞；TryRead 消费一条处理一条
-                while (await _pushChannel.Reader.WaitToReadAsync(_cts.Token))
+                var token = _cts.Token;
+                while (await _pushChannel.Reader.WaitToReadAsync(token))
                 {
                     while (_pushChannel.Reader.TryRead(out var item))
                     {
