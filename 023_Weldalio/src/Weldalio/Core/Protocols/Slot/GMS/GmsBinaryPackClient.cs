@@ -134,11 +134,12 @@ namespace Weldalio.Core.Protocols.Slot.GMS
             {
                 // A cancelled token ends the wait with OperationCanceledException, which the catch
                 // below turns into a normal exit.
-                while (await pushChannel.Reader.WaitToReadAsync(pushCancellation.Token))
+                CancellationToken token = pushCancellation.Token;
+                while (await pushChannel.Reader.WaitToReadAsync(token))
                 {
                     // Stops before draining if cancellation arrived while items were already
                     // waiting.
-                    if (pushCancellation.IsCancellationRequested)
+                    if (token.IsCancellationRequested)
                     {
                         break;
                     }
