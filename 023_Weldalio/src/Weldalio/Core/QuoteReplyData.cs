@@ -236,6 +236,7 @@ namespace Weldalio.Core
                 item2.values = dict;
                 repay.Add(item2);
             }
+            this.Code = rsp_v4.Security;
             this.data = repay;
         }
         public TradeHistoryReplyData(Security security, IQuoteSubscribeData pushData, ConvertTimeArg timeConvertArgs)
