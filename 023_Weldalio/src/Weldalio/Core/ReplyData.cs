@@ -326,9 +326,11 @@ namespace Weldalio.Core
                 return ret;
             return await Task.Run(() =>
             {
-                // The returned object is a new instance built from the code and rows, so the
-                // ErrorCode set on ret above does not carry over and no statistic info is added.
-                return TransactionDetailReplyData.ConvertReply2TransactionDetail(ret.code, rsp_v2.Data);
+                // The returned object is a new instance built from the code and rows; the
+                // ErrorCode set on ret above is copied over and no statistic info is added.
+                var result = TransactionDetailReplyData.ConvertReply2TransactionDetail(ret.code, rsp_v2.Data);
+                result.ErrorCode = ret.ErrorCode;
+                return result;
             });
 
         }
