@@ -17,11 +17,15 @@ namespace Weldalio.Core
     /// <summary>
     /// Downloads and parses the link ini, dropping the LinkType and ConfigInfo sections. The parsed
     /// type of each remaining section is not stored, so AllLinksDictionary stays as it was. A
-    /// failed download yields an empty string.
+    /// failed download returns false.
     /// </summary>
     public static async Task<bool> InitializeDefault()
     {
       string download_result = await DownloadStockLinkIniFile(DefaultStockLinkIniFilePath);
+      if (string.IsNullOrEmpty(download_result))
+      {
+        return false;
+      }
       IniDictionary stock_link_ini_dictionary = WeldalioHelper.ParseIniString(download_result);
       stock_link_ini_dictionary.Remove("LinkType");
       stock_link_ini_dictionary.Remove("ConfigInfo");
@@ -82,9 +86,15 @@ namespace Weldalio.Core
       {
         DataResponseV2 rsp_v2 = await DataCenter.Current.RequestStockLinkV2("");
         string ini_string = rsp_v2.AsString();
-        // Writes a copy to the temp path as well as returning the text. Any failure, including the
-        // write, makes the method return an empty string.
-        System.IO.File.WriteAllText(savePath, ini_string);
+        // Writes a copy to the temp path as well as returning the text. A failed write keeps the
+        // downloaded text; a failed download makes the method return an empty string.
+        try
+        {
+          System.IO.File.WriteAllText(savePath, ini_string);
+        }
+        catch (Exception)
+        {
+        }
         return ini_string;
 
       }
