@@ -99,10 +99,13 @@ namespace Weldalio.Core
                 }
                 foreach (var time in replyData.TimeToDictionary)
                 {
-                    // convertTimeArg is dereferenced here without a null check, so callers must
-                    // pass one whenever a reply has rows.
-                    convertTimeArg.Time = time.Key;
-                    DateTime time2 = WeldalioHelper.DateTimeToOtherDateTime(convertTimeArg);
+                    // Without convertTimeArg the row time is kept as it is.
+                    DateTime time2 = time.Key;
+                    if (convertTimeArg != null)
+                    {
+                        convertTimeArg.Time = time.Key;
+                        time2 = WeldalioHelper.DateTimeToOtherDateTime(convertTimeArg);
+                    }
                     // The converted time is written back into the source row, so the input reply
                     // is changed too.
                     time.Value[QuoteFields.date_time] = time2;
