@@ -80,9 +80,10 @@ namespace Weldalio.Core
             toUploadSelfSecurities.RemoveAll(g => toBeMoved.Contains(g));
 
             // Anything in toBeMoved that was not already in the list is inserted too. Moved items
-            // land before PositionSecurity whatever insertAfter says. If PositionSecurity is
-            // missing or is itself moved, IndexOf returns -1 and InsertRange throws.
-            toUploadSelfSecurities.InsertRange(toUploadSelfSecurities.IndexOf(PositionSecurity),toBeMoved);
+            // land after PositionSecurity when insertAfter is set, otherwise before it. If
+            // PositionSecurity is missing or is itself moved, IndexOf returns -1: InsertRange then
+            // throws, or with insertAfter puts the items at the front.
+            toUploadSelfSecurities.InsertRange(toUploadSelfSecurities.IndexOf(PositionSecurity) + (insertAfter ? 1 : 0),toBeMoved);
             var result = await WatchListDataSource.UploadWatchListsAsync(userId, cookie, cloudData.Version, toUploadSelfSecurities);
 
             return result;
