@@ -81,7 +81,7 @@ namespace Weldalio.Core
 					}
 					else
 					{
-						HttpClientLogExtension.HttpHandler?.OnRequestError(requestedUrl, responseBody.StatusCode + "", "");
+						HttpClientLogExtension.HttpHandler?.OnRequestError(requestedUrl, responseBody?.StatusCode + "", "");
 					}
 
 				}
@@ -299,7 +299,7 @@ namespace Weldalio.Core
 					}
 					else
 					{
-						HttpClientLogExtension.HttpHandler?.OnRequestError(url, responseBody.StatusCode + "", "");
+						HttpClientLogExtension.HttpHandler?.OnRequestError(url, responseBody?.StatusCode + "", "");
 					}
 				}
 			}
