@@ -207,9 +207,9 @@ namespace Weldalio.Core
 
 
                     List<IwencaiField> fields = new List<IwencaiField>();
-                    // marketInfo is dereferenced here before the null check below, so a missing
-                    // WencaiRealtimeInfo throws and lands in the catch, leaving data empty.
-                    var parsed = this.ParseDataJson(dataJson, (Market)marketInfo.market, fields);
+                    // A missing WencaiRealtimeInfo passes a null market, so row codes are parsed
+                    // without a market prefix.
+                    var parsed = this.ParseDataJson(dataJson, marketInfo == null ? null : (Market)marketInfo.market, fields);
                     if (parsed)
                     {
                         var rspv2_request = data_response_v2.Request as DataRequestV3;
@@ -271,8 +271,8 @@ namespace Weldalio.Core
 
 
                         List<IwencaiField> fields = new List<IwencaiField>();
-                        var parsed = this.ParseDataJson(dataJson, (Market)marketInfo.market, fields);
-                        if (parsed)
+                        var parsed = this.ParseDataJson(dataJson, marketInfo == null ? null : (Market)marketInfo.market, fields);
+                        if (parsed && marketInfo != null)
                         {
                             var marketStr = marketInfo.market;
                             Market market = Market.Parse(marketStr);
