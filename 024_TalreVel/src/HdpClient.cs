@@ -449,9 +449,9 @@ namespace TalreVel
             timeoutMs = timeoutMs > 0 ? timeoutMs : _options.DefaultRequestTimeoutMs;
             traceId ??= TraceIdGenerator.Generate();
 
-            // The wire seq_id is always 0. Replies are matched by their seq_id against the
+            // The wire seq_id is the instanceid. Replies are matched by their seq_id against the
             // instanceid key, so concurrent requests that use the same instanceid collide.
-            ushort seqId =0;
+            ushort seqId = instanceid;
             var tcs = new TaskCompletionSource<HdpResponse>(
                 TaskCreationOptions.RunContinuationsAsynchronously);
 
