@@ -486,9 +486,8 @@ internal class ProtobufReader
         public string ReadString()
         {
             int len = (int)ReadVarint();
-            // Lengths past the buffer throw; large varints cast to a negative int are not caught
-            // here.
-            if (_position + len > _data.Length)
+            // Lengths past the buffer throw, as do large varints cast to a negative int.
+            if (len < 0 || len > _data.Length - _position)
                 throw new System.IO.InvalidDataException($"Protobuf string 长度越界: len={len}, pos={_position}, max={_data.Length}");
             string result = System.Text.Encoding.UTF8.GetString(_data, _position, len);
             _position += len;
@@ -513,6 +512,8 @@ internal class ProtobufReader
             else if (WireType == 2)
             {
                 int len = (int)ReadVarint();
+                if (len < 0)
+                    throw new System.IO.InvalidDataException($"Protobuf 字段长度越界: len={len}, pos={_position}, max={_data.Length}");
                 _position += len;
             }
         }
