@@ -22,7 +22,10 @@ namespace Weldalio.Core
         {
             try
             {
-                double position_increase = System.Convert.ToDouble(DataPool.GetValue(security, QuoteFields.position_increase));
+                object position_increase_value = DataPool.GetValue(security, QuoteFields.position_increase);
+                if (position_increase_value == null)
+                    return double.NaN;
+                double position_increase = System.Convert.ToDouble(position_increase_value);
                 double vol_class = System.Convert.ToDouble(DataPool.GetValue(security, QuoteFields.volclass));
                 object pre_close = DataPool.GetValue(security, QuoteFields.prev_close);
                 string type = string.Empty;
