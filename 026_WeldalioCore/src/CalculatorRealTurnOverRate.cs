@@ -25,9 +25,8 @@ namespace Weldalio.Core
 
                 object ltgb = DataPool.GetValue(security, QuoteFields.ZYLTGB);
 
-                // No zero guard on ZYLTGB, so a zero divisor yields infinity or NaN, not an
-                // exception.
-                if (IsDouble(trans) && IsDouble(ltgb))
+                // A zero ZYLTGB falls through to the missing value below.
+                if (IsDouble(trans) && IsDouble(ltgb) && (double)ltgb != 0)
                 {
                     // Example: volume 5000 with ZYLTGB 1,000,000 gives 0.5.
                     return (double)trans * 100 / (double)ltgb;
