@@ -17,8 +17,7 @@ namespace Weldalio.Core {
         market_display = "功能";
       } else {
         Market market = Market.Parse(market_string);
-        // If the market has no Info, market_display stays null, and TotallyEquals then throws when
-        // it is called on this item.
+        // If the market has no Info, market_display stays null.
         if (null != market.Info) {
           market_display = market.Info.ShortPrompt.Zh_Cn;
         }
@@ -45,11 +44,10 @@ namespace Weldalio.Core {
     }
 
     /// <summary>
-    /// This uses reference identity, so two items that are Equals can still hash differently, and
-    /// hash-based lookups will not find Equals matches.
+    /// Hashes market plus code, matching Equals.
     /// </summary>
     public override int GetHashCode() {
-      return base.GetHashCode();
+      return market_str.GetHashCode() ^ code.GetHashCode();
     }
 
     public bool TotallyEquals(object obj) {
@@ -59,7 +57,7 @@ namespace Weldalio.Core {
       return market_str.Equals(other_item.market_str)
         && code.Equals(other_item.code)
         && name.Equals(other_item.name)
-        && market_display.Equals(other_item.market_display)
+        && string.Equals(market_display, other_item.market_display)
         && code_display.Equals(other_item.code_display);
     }
 
@@ -90,8 +88,8 @@ namespace Weldalio.Core {
     } = new List<CodeListItem>();
 
     /// <summary>
-    /// Each line of the reply is "code|name|market|display". Empty fields are dropped by the split,
-    /// so later values shift left; fields past the fourth are ignored.
+    /// Each line of the reply is "code|name|market|display". Empty fields keep their position;
+    /// fields past the fourth are ignored.
     /// </summary>
     public CodeListReplyData(DataResponseV2 data_response) {
       string reply_text = data_response.AsString();
@@ -106,7 +104,7 @@ namespace Weldalio.Core {
         if(line.Length == 0) {
           continue;
         }
-        string[] fields = line.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+        string[] fields = line.Split(new char[] { '|' }, StringSplitOptions.None);
         string code = string.Empty;
         string code_name = string.Empty;
         string market = string.Empty;
