@@ -105,7 +105,8 @@ namespace Weldalio.Core
       {
         foreach (var item in SessionDispatcherVice.DataServerGroups)
         {
-          ServerGroupsV3.Add(item);
+          if (!ServerGroupsV3.Contains(item))
+            ServerGroupsV3.Add(item);
         }
       }
       else
@@ -113,7 +114,7 @@ namespace Weldalio.Core
         
         // ServerGroupsV3 returns the V3 dispatcher's list, so each Add here changes that
         // dispatcher's server set.
-        if (ServerGroupsV3!=null)
+        if (ServerGroupsV3!=null && !ServerGroupsV3.Any(g => g.HostOrIp == t.HostOrIp && g.Port == t.Port))
         {
           ServerGroupsV3.Add(t);
         }
@@ -145,8 +146,8 @@ namespace Weldalio.Core
       // monitor.
       if (IsV2SessionOnlined)
       {
-        Onlined?.Invoke();
         IsOnline = true;
+        Onlined?.Invoke();
       }
 
       return IsV2SessionOnlined;
@@ -314,7 +315,7 @@ namespace Weldalio.Core
             return new DataServerGroup()
             {
               HostOrIp = ep_node.Attribute("IpOrUrl").Value,
-              Port = Convert.ToInt16(ep_node.Attribute("Port").Value),
+              Port = Convert.ToUInt16(ep_node.Attribute("Port").Value),
               ServiceTags = ep_node.Attribute("Tags").Value.Split(',')
             };
           });
@@ -329,7 +330,7 @@ namespace Weldalio.Core
             return new DataServerGroup()
             {
               HostOrIp = ep_node.Attribute("IpOrUrl").Value,
-              Port = Convert.ToInt16(ep_node.Attribute("Port").Value),
+              Port = Convert.ToUInt16(ep_node.Attribute("Port").Value),
               ServiceTags = ep_node.Attribute("Tags").Value.Split(',')
             };
           });
