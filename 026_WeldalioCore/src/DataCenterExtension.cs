@@ -101,11 +101,11 @@ namespace Weldalio.Core
                 timestamp = endtime.DateTimeToUnixTimeStamp();
             }
             // The three foreign-exchange markets get 28800 seconds (8 hours) added to the
-            // timestamp, and this happens even when the timestamp is 0. So for those markets
-            // MinValue sends end=28800 rather than 0.
-            if (security.Market == Markets.BasicForeignExchange
+            // timestamp, except when the timestamp is 0. So for those markets MinValue sends end=0
+            // too.
+            if (timestamp != 0 && (security.Market == Markets.BasicForeignExchange
                 || security.Market == Markets.ReverseForeignExchange
-                || security.Market == Markets.CrossForeignExchange) {
+                || security.Market == Markets.CrossForeignExchange)) {
                 timestamp = timestamp + 28800;
             }
             // The cast to int overflows past the year 2038, and the 8-hour shift for foreign
@@ -201,14 +201,13 @@ namespace Weldalio.Core
         public static async Task<IEnumerable<DataResponseV2>> RequestTrendV2(this DataCenter data_center,
                                         Security security,
                                         string date, IEnumerable<QuoteField> fields) {
-            // One request goes out per field group, but each call passes the full field list
-            // rather than that group's own fields, so every request asks for all fields. It only
-            // differs in id and in the 207 additions.
+            // One request goes out per field group, and each call passes that group's own fields
+            // under its own id.
             var infos = DistributeRequestIds(fields, RequestType.trend);
             var tasks = new List<Task<DataResponseV2>>();
             foreach (var quoteField_request_info in infos) {
                 tasks.Add(data_center.RequestTrendV2(quoteField_request_info.request_id, security, date,
-                                        fields));
+                                        quoteField_request_info.request_ids));
             }
             Protocol.DataResponseV2[] responses = await Task.WhenAll(tasks.ToArray());
             return responses;
@@ -471,9 +470,8 @@ namespace Weldalio.Core
             string infoid_kv = string.Format("infoid={0}", 2054);
             string market_kv = string.Format("market={0}", security.Market);
             string code_kv = string.Format("code={0}", security.Code);
-            // Start is "now minus one day" in seconds since 1970. It is computed from local time
-            // rather than UTC and is formatted as a double, so it can carry a fractional part.
-            string start_kv = string.Format("start={0}", (DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds - 24 * 3600);
+            // Start is "now minus one day" in seconds since 1970, computed from UTC.
+            string start_kv = string.Format("start={0}", (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds - 24 * 3600);
             string end_kv = "end=-1";
             return await data_center.RequestDataV2Async(JoinKeyValuesV2(id_kv, infoid_kv, market_kv, code_kv, start_kv,
                                                         end_kv));
@@ -653,7 +651,7 @@ namespace Weldalio.Core
         /// <returns></returns>
         public static async Task<string> RequestQueryWencaiV2(this DataCenter data_center, string query_text)
         {
-            return await Globals.HttpGetStringAsync(string.Format("http://zx.quotes.example/i/index/index/app/11/q/{0}",query_text));
+            return await Globals.HttpGetStringAsync(string.Format("http://zx.quotes.example/i/index/index/app/11/q/{0}",Uri.EscapeDataString(query_text)));
         }
 
         /// <summary>
@@ -1771,7 +1769,7 @@ namespace Weldalio.Core
         /// <summary>
         /// Buffers analytics events and uploads them as Snappy-compressed base64 under id 1507. An
         /// urgent call flushes all held events plus the value. A non-urgent call only stores the
-        /// event until the store is full; once full, that call's own value is not appended.
+        /// event until the store is full; once full, the held events are flushed with that value.
         /// </summary>
         public static async Task PushBratenor(this DataCenter dataCenter, int id, string value, bool isRightNow) {
             byte[] bytes = null;
@@ -1788,10 +1786,11 @@ namespace Weldalio.Core
                         return;
                     }
                 } else {
-                    if (BratenorTemporaryStore.Count < DataCenterExtension.BratenorChannelMaxCount) {
+                    if (BratenorTemporaryStore.Count < DataCenterExtension.BratenorChannelMaxCount
+                        && !BratenorTemporaryStore.ContainsKey(id)) {
                         // The store is keyed by id, so a second event with an id that is already
-                        // held throws here. Each entry is written as "[id, value]", from
-                        // KeyValuePair's ToString.
+                        // held triggers a flush instead. Each entry is written as "[id, value]",
+                        // from KeyValuePair's ToString.
                         DataCenterExtension.BratenorTemporaryStore.Add(id, value);
                         return;
                     }
@@ -1799,8 +1798,10 @@ namespace Weldalio.Core
                         BratenorBuffer.Append(string.Format("{0}\r\n", content));
                     }
                     BratenorTemporaryStore.Clear();
+                    BratenorBuffer.Append(value);
                 }
                 bytes = WeldalioHelper.GbkEncoding.GetBytes(BratenorBuffer.ToString());
+                BratenorBuffer.Clear();
             }
             if (bytes == null) {
                 return;
@@ -1809,11 +1810,7 @@ namespace Weldalio.Core
             const string id_kv = "id=1507";
             const string uaFlag_kv = "UaFlag=BASED";
             string data_kv = string.Format("data={0}", base64Str);
-            // The buffer is cleared before sending. An upload that fails therefore loses the
-            // batch, and events added while encoding stay in place for the next flush.
-            lock (_bratenorOperationLocker) {
-                BratenorBuffer.Clear();
-            }
+            // The buffer is cleared with its snapshot, so an upload that fails loses the batch.
             await dataCenter.RequestDataV2Async(JoinKeyValuesV2(id_kv, uaFlag_kv, data_kv));
         }
 
@@ -1845,8 +1842,10 @@ namespace Weldalio.Core
                         BratenorHardwareBuffer.Append(string.Format("{0}\r\n", content));
                     }
                     BratenorHardwareTemporaryStore.Clear();
+                    BratenorHardwareBuffer.Append(value);
                 }
                 bytes = Encoding.UTF8.GetBytes(BratenorHardwareBuffer.ToString());
+                BratenorHardwareBuffer.Clear();
             }
             if (bytes == null) {
                 return;
@@ -1856,11 +1855,6 @@ namespace Weldalio.Core
             const string uaFlag_kv = "UaFlag=BASED";
             string data_kv = string.Format("data={0}", base64Str);
             await dataCenter.RequestDataV2Async(JoinKeyValuesV2(id_kv, uaFlag_kv, data_kv));
-            // Here the buffer is cleared only after the send finishes, so anything appended during
-            // the await is discarded along with it.
-            lock (_bratenorHardwareLocker) {
-                BratenorHardwareBuffer.Clear();
-            }
         }
         #endregion
 
