@@ -201,7 +201,12 @@ namespace Weldalio.Core
 
         public int CompareTo(object obj)
         {
-            // Compares the id with the object passed in, not with that object's FieldID.
+            // Compares the id with the FieldID of another QuoteField, or else with the object passed in.
+            QuoteField other = obj as QuoteField;
+            if (other != null)
+            {
+                return FieldID.CompareTo(other.FieldID);
+            }
             return FieldID.CompareTo(obj);
         }
         #endregion
