@@ -189,9 +189,18 @@ namespace Weldalio.Core
 
         public bool TryValueAsInt32(out int result)
         {
-            // This always returns true, because ValueAsInt32 maps null and unparsable text to 0
-            // without failing.
-            result = this.ValueAsInt32();
+            // This returns false for null, unparsable text and values that do not unbox to int.
+            result = 0;
+            if (this.IsNull || (this.value is string && !int.TryParse(this.value as string, out result)))
+                return false;
+            try
+            {
+                result = this.ValueAsInt32();
+            }
+            catch (InvalidCastException)
+            {
+                return false;
+            }
             return true;
         }
 
@@ -296,10 +305,10 @@ namespace Weldalio.Core
                 return 1;
             if (rhs.IsBad)
                 return -1;
-            // Mixed runtime types, such as int against long, are never equal and always report 1,
-            // so that ordering is not symmetric.
+            // Mixed runtime types, such as int against long, are never equal and are ordered by
+            // type name.
             if (this.value.GetType() != rhs.value.GetType())
-                return 1; // hmmmm .. don't be strange pls
+                return string.CompareOrdinal(this.value.GetType().FullName, rhs.value.GetType().FullName); // hmmmm .. don't be strange pls
 
             if (this.value is double)
                 return ((double)this.value).CompareTo((double)rhs.value);
@@ -315,8 +324,10 @@ namespace Weldalio.Core
                 return string.Compare(this.value as string, rhs.value as string, new System.Globalization.CultureInfo("zh-CN"), System.Globalization.CompareOptions.IgnoreCase);
             else if (this.value is bool)
                 return ((bool)this.value).CompareTo((bool)rhs.value);
+            else if (this.value is IComparable)
+                return ((IComparable)this.value).CompareTo(rhs.value);
             else
-                return 1;
+                return 0;
         }
 
         public override int GetHashCode()
