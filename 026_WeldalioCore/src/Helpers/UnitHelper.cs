@@ -42,9 +42,9 @@ namespace Weldalio.Core.Helpers
 			{
 				return (value / 1000000000000).ToString("F2") + " 兆";
 			}
-			// Below the 千 range the fraction is truncated toward zero before formatting, so 999.9
-			// gives "999.00".
-			return ((int)value).ToString("F2");
+			// Below the 千 range the value is formatted with two decimals, so 999.9
+			// gives "999.90".
+			return value.ToString("F2");
 		}
 
 		public static string GetValWithoutUnit(string input)
