@@ -138,10 +138,12 @@ namespace Weldalio.Core.Helpers
                 sFileName = Path.Combine( sPath, sFileName );
                 if (File.Exists( sFileName ))
                 {
-                    var fs = new FileStream( sFileName, FileMode.Open, FileAccess.Read );
-                    var xs = new XmlSerializer( typeof( T ) );
-                    entity = (T) xs.Deserialize( fs );
-                    fs.Close();
+                    using (var fs = new FileStream( sFileName, FileMode.Open, FileAccess.Read ))
+                    {
+                        var xs = new XmlSerializer( typeof( T ) );
+                        entity = (T) xs.Deserialize( fs );
+                        fs.Close();
+                    }
                 }
             }
 			catch (System.Exception exp)
