@@ -39,6 +39,7 @@ namespace Weldalio.Core
                     // Host is set from the parsed URI, so any value the caller supplied for it is
                     // overwritten.
                     headers[_HttpHeaderConstant.HOST] = uri.Host;
+                    headers["Connection"] = "close";
                     HttpRequestPack requestMessage = new HttpRequestPack
                     {
                         HttpVersion = _HttpConstant.HTTP_3,
@@ -53,15 +54,16 @@ namespace Weldalio.Core
                         await stream.WriteAsync(bs, 0, bs.Length);
                         using (var ms = new MemoryStream())
                         {
-                            // Reads at least one segment, then keeps reading only while the socket
-                            // reports buffered bytes; with the default size of 1024, a 2500-byte
-                            // reply already buffered is read as 1024, 1024 and 452 bytes.
+                            // Reads segment by segment until the server closes the connection;
+                            // with the default size of 1024, a 2500-byte reply is read as 1024,
+                            // 1024 and 452 bytes.
+                            int count;
                             do
                             {
                                 var header = new byte[responseSegementSize];
-                                var count = await stream.ReadAsync(header, 0, responseSegementSize);
+                                count = await stream.ReadAsync(header, 0, responseSegementSize);
                                 await ms.WriteAsync(header, 0, count);
-                            } while (stream.DataAvailable);
+                            } while (count > 0);
 
                             // The parser reads from the current position, so the stream is rewound
                             // after writing.
@@ -150,7 +152,7 @@ namespace Weldalio.Core
             }
             else
             {
-                var body = await HttpHelper.HttpPostByteAsync(requestUri, requestBody, _HttpConstant.GET, 4000, null, WeldalioHelper.GbkEncoding);
+                var body = await HttpHelper.HttpPostByteAsync(requestUri, requestBody, _HttpConstant.POST, 4000, null, WeldalioHelper.GbkEncoding);
                 re.StatusCode = jm.HL();
                 re.Body = WeldalioHelper.GbkEncoding.GetBytes(body);
             }
