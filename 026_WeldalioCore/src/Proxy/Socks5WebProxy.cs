@@ -194,6 +194,8 @@ namespace Weldalio.Core.Proxy
             catch(Exception ex)
             {
                 Logger.Error(($"【Socks5WebProxy】连接状态：{listening.Connected}，{ex.Message}"), true);
+                listening.TryDispose();
+                proxy?.TryDispose();
             }
         }
         private event ExceptionHandler OnException;
@@ -241,7 +243,7 @@ namespace Weldalio.Core.Proxy
                 return;
             }
             
-            ProxyClient.Close();
+            ProxyClient?.Close();
             Stopped = 1;
         }
         ~Socks5WebProxy()
