@@ -180,14 +180,16 @@ namespace Weldalio.Core
                                 var ntit = one_element.Element("title");
                                 var nurl = one_element.Element("url");
                                 var nctime = one_element.Element("ctime");
-                                // If a post lacks any of these three elements, the previous post's
-                                // title, url and ctime are reused, and on the first post the empty
-                                // ctime makes the conversion throw, which skips that post.
+                                // A post lacking any of these three elements is skipped.
                                 if (ntit != null && nurl != null && nctime != null)
                                 {
                                     title = ntit.Value;
                                     url = nurl.Value;
                                     ctime = nctime.Value;
+                                }
+                                else
+                                {
+                                    continue;
                                 }
                                 
                                 DateTime data_time = Protocols.WeldalioHelper.UnixTimeStampToDateTime(Convert.ToInt64(ctime));
