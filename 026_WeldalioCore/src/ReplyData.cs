@@ -535,12 +535,13 @@ namespace Weldalio.Core
                     {
                         // Rows are matched to requested securities by string form; unmatched rows
                         // fall back to the default and are skipped when it is bad.
-                        security = securities.FirstOrDefault(x => x.ToString().Equals(row[column].ToString()));
+                        security = securities.FirstOrDefault(x => x.ToString().Equals(row[column].ToString())) ?? Security.BadSecurity;
                         fieldValues[fieldid] = security;
                     }
                 }
                 if (!security.IsBad)
-                    data[security] = fieldValues;
+                    foreach (var kv in fieldValues)
+                        data[security][kv.Key] = kv.Value;
                 i++;
             }
         }
