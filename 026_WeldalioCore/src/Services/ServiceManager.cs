@@ -59,8 +59,8 @@ namespace Weldalio.Core.Services
         }
 
         /// <summary>
-        /// Does nothing if the ID is already present. The service is started before it is stored,
-        /// so if StartService throws, it is not registered.
+        /// Does nothing if the ID is already present. The start is not awaited: the service is
+        /// stored once StartService returns its task, and only a synchronous throw keeps it out.
         /// </summary>
         public void StartService(ISystemService service)
         {
