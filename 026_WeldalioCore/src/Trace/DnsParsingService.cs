@@ -69,8 +69,9 @@ namespace Weldalio.Core.Trace
                 // Relaxed escaping keeps non-ASCII text in error messages readable in the output.
                 JsonSerializerOptions jsonSerializerOptions = new JsonSerializerOptions() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
                 // Iterates a snapshot, so records added while serializing are not enumerated here
-                // but are still removed by the Clear below.
-                foreach (var item in DnsInfoContainer.Values.ToList())
+                // and are kept for the next call.
+                var snapshot = DnsInfoContainer.ToList();
+                foreach (var item in snapshot.Select(p => p.Value))
                 {
                     item.Xrealip = userIp;
                     item.Cip = userIp;
@@ -80,7 +81,10 @@ namespace Weldalio.Core.Trace
                     statisticLogString.Append(JsonSerializer.Serialize(item, jsonSerializerOptions)).Append('\n');
                 }
 
-                DnsInfoContainer.Clear();
+                foreach (var pair in snapshot)
+                {
+                    ((ICollection<KeyValuePair<string, DnsOrConnectInfo>>)DnsInfoContainer).Remove(pair);
+                }
                 return statisticLogString.ToString();
             }
             catch (Exception ex)
