@@ -131,6 +131,8 @@ namespace Weldalio.Core
 		    if (securities.IndexOf(taget) < 0)
 			    return false;
 
+		    if (securities.IndexOf(code) == securities.IndexOf(taget))
+			    return true;
 		    securities.Remove(code);
 		    int find_index = securities.IndexOf(taget);
 		    // The post-increment turns the index into the slot just after the target. Example:
@@ -150,6 +152,8 @@ namespace Weldalio.Core
 		    if (securities.IndexOf(taget) < 0)
 			    return false;
 
+		    if (securities.IndexOf(code) == securities.IndexOf(taget))
+			    return true;
 		    // Removes the item before looking up the target again, because the removal can shift
 		    // the target's index.
 		    securities.Remove(code);
