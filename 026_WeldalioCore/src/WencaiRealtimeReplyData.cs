@@ -126,9 +126,8 @@ namespace Weldalio.Core
                         wencaiRealtimeInfo = data_response_v3.requestInfo as DataCenterExtension.WencaiRealtimeInfo;
                     }
                     var ifields = new List<IwencaiField>();
-                    // market is read before the null check below, so a missing request info throws
-                    // here and is swallowed by the catch.
-                    if (ParseFromString(jsonString, wencaiRealtimeInfo.market, ifields))
+                    // A missing request info parses the response without a market.
+                    if (ParseFromString(jsonString, wencaiRealtimeInfo?.market, ifields))
                     {
                         var request = data_response_v3.Request;
                         if (wencaiRealtimeInfo != null)
@@ -215,7 +214,7 @@ namespace Weldalio.Core
 
                 string timestamp_0 = i <= timestamp.Count && i > 0 ? timestamp[i - 1] : "";
 
-                string type_str = i <= types.Count && i > 0 ? types[i - 1] : "";
+                string type_str = i < types.Count ? types[i] : "";
 
                 var ifield = IwencaiField.from_ui_text(fieldName);
                 var index = 2;
@@ -235,7 +234,7 @@ namespace Weldalio.Core
             }
 
 
-            codevalues = root.Element("codevalue")?.Elements().ToList();
+            codevalues = root.Element("codevalue")?.Elements().ToList() ?? new List<XElement>();
 
             foreach (var codevalue_xe in codevalues)
             {
