@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Xml;
 
@@ -131,9 +132,8 @@ namespace Weldalio.Core
 			{
 				item = null;
 
-				// item is null here, so this check passes whether or not a block with this id
-				// already exists.
-				if (this.blocklist.blocklist.IndexOf(item) < 0)
+				// The check passes only when no block with this id is in the ordered list.
+				if (!this.BlockDictionary.TryGetValue(id, out item) || this.blocklist.blocklist.IndexOf(item) < 0)
 				{
 					item = new BlockStockItem(name, id);
 					item.IsNameChanged = true;
@@ -302,7 +302,10 @@ namespace Weldalio.Core
 					index = index + 1;
 				}
 
-				list.RemoveRange(3, list.Count - 3);
+				if (list.Count > 3)
+				{
+					list.RemoveRange(3, list.Count - 3);
+				}
 				this.blocklist.bChanged = true;
 			}
 		}
@@ -391,7 +394,7 @@ namespace Weldalio.Core
 			{
 				item = null;
 
-				if (this.blocklist.blocklist.IndexOf(item) < 0)
+				if (!this.BlockDictionary.TryGetValue(id, out item) || this.blocklist.blocklist.IndexOf(item) < 0)
 				{
 					item = new BlockStockItem(name, id);
 					// Setting Xn also sets IsNameChanged, so Xn changes travel with the name
@@ -621,7 +624,7 @@ namespace Weldalio.Core
 
 							foreach (XmlNode node in this.xml_doc.SelectNodes("/weldalio/Block"))
 							{
-								string name = node.Attributes["name"].Value;
+								string name = node.Attributes["name"]?.Value ?? string.Empty;
 								int id = 0;
 								int.TryParse(node.Attributes["id"].Value, out id);
 								BlockStockItem item = new BlockStockItem(name, id);
@@ -797,7 +800,7 @@ namespace Weldalio.Core
 			path = string.Format("/weldalio/Block[@id='{0}']", id.ToString());
 			XmlNode el;
 			el = this.xml_doc.SelectSingleNode(path);
-			if (el != null)
+			if (el != null && el.Attributes["IsRemove"] == null)
 			{
 				try
 				{
@@ -1011,7 +1014,7 @@ namespace Weldalio.Core
 				first = this.xml_doc.SelectSingleNode("/weldalio");
 				if (first != null)
 				{
-					foreach (XmlNode node in this.xml_doc.SelectNodes("/weldalio/Block"))
+					foreach (XmlNode node in this.xml_doc.SelectNodes("/weldalio/Block").Cast<XmlNode>().ToList())
 					{
 						XmlAttribute attribute = node.Attributes["IsRemove"];
 						if (attribute != null && attribute.Value == "true")
