@@ -81,7 +81,7 @@ namespace Weldalio.UI.Controls
 
                     // After the sweep finishes, stop [1] turns opaque so the whole element stays
                     // visible.
-                    color_animation.BeginTime = duration;
+                    color_animation.BeginTime = startTime + duration;
                     // A default Duration is Automatic, which resolves to an immediate change for a
                     // From/To animation.
                     color_animation.Duration = new Duration();
@@ -135,7 +135,7 @@ namespace Weldalio.UI.Controls
                 UpDirection = new Vector3D(0, 1, 0), //Y轴正方向  
                 LookDirection = new Vector3D(0, 0, -1),
                 FieldOfView = 100, //视野广度  
-                FarPlaneDistance = 0.125, //远平面到相机距离  
+                FarPlaneDistance = double.PositiveInfinity, //远平面到相机距离  
             };
             viewport.Camera = camera;
             ModelVisual3D modelLight1 = new ModelVisual3D()
