@@ -16,7 +16,7 @@ namespace Weldalio.UI.Controls
 	{
 		public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(nameof(Title), typeof(string), typeof(BTSCard));
 		public static readonly DependencyProperty DateTimeProperty = DependencyProperty.Register(nameof(DateTime), typeof(DateTime), typeof(BTSCard));
-		public static readonly DependencyProperty ActualMaxCountProperty = DependencyProperty.Register(nameof(ActualMaxCount), typeof(int), typeof(BTSCard));
+		public static readonly DependencyProperty ActualMaxCountProperty = DependencyProperty.Register(nameof(ActualMaxCount), typeof(int), typeof(BTSCard), new PropertyMetadata(defaultValue: 10));
 		public static readonly DependencyProperty MaxCountProperty = DependencyProperty.Register(nameof(MaxCount), typeof(int?), typeof(BTSCard));
 		public static readonly DependencyProperty PointDatasProperty = DependencyProperty.Register(nameof(PointDatas), typeof(List<IBTSData>), typeof(BTSCard));
 		public static readonly DependencyProperty SummaryResultsProperty = DependencyProperty.Register(nameof(SummaryResults), typeof(IList<BTSSummaryData>), typeof(BTSCard));
