@@ -16,12 +16,12 @@ namespace Weldalio.UI.Controls
         public List<BindingDataUnit> Units { get; init; }
 
         /// <summary>
-        /// Size is the highest index plus one, for example columns 0..3 give 4; with no units, Max
-        /// throws, while a null list gives 1.
+        /// Size is the highest index plus one, for example columns 0..3 give 4; with no units or
+        /// a null list it gives 1.
         /// </summary>
-        public int Columns => Units?.Max(t => t.Column) + 1 ?? 1;
+        public int Columns => Units?.Select(t => t.Column).DefaultIfEmpty(0).Max() + 1 ?? 1;
 
-        public int Rows => Units?.Max(t => t.Row) + 1 ?? 1;
+        public int Rows => Units?.Select(t => t.Row).DefaultIfEmpty(0).Max() + 1 ?? 1;
 
         public BTSType BTSType { get; set; }
 
