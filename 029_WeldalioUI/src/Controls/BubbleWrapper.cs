@@ -130,9 +130,9 @@ namespace Weldalio.UI.Controls
             if (_closeType.HasFlag(BubbleCloseType.OnTimeout))
             {
                 _timer = new DispatcherTimer();
-                // TimeoutValue is in seconds and is read only at this point, so it has to be set
-                // before CloseType is assigned. For example, 2.5 gives a 2500 ms interval, and 0
-                // gives a zero interval.
+                // TimeoutValue is in seconds and is read only at this point, that is when CloseType
+                // is assigned and when the bubble is shown. For example, 2.5 gives a 2500 ms
+                // interval, and 0 gives a zero interval.
                 _timer.Interval = new TimeSpan(0, 0, 0, 0, (int)(TimeoutValue * 1000));
                 _timer.Tick += OnTimeout;
             }
@@ -293,8 +293,11 @@ namespace Weldalio.UI.Controls
 
             _parentWindow.SizeChanged += OnParentWindowSizeChanged;
 
-            // The timer exists only when OnTimeout was set while both the container and the target
-            // were present.
+            // The close handlers are attached again here, because Close detaches them and drops the
+            // timer. The timer exists only when OnTimeout was set while both the container and the
+            // target were present.
+            RemoveEventHandler();
+            AddEventHandler();
             if (_closeType.HasFlag(BubbleCloseType.OnTimeout))
             {
                 _timer.Start();
