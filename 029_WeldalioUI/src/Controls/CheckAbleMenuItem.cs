@@ -45,6 +45,7 @@ namespace Weldalio.UI.Controls
             TextBlock txt = new TextBlock() { Text = header };
             selectedStar = new WeldalioIcon("System.UserStar", BrushKeys.Blue6, BrushKeys.Blue6);
             selectedStar.Margin = new System.Windows.Thickness(0, 0, 8, 0);
+            selectedStar.Visibility = _IsChecked ? Visibility.Visible : Visibility.Hidden;
             panel.Children.Add(selectedStar);
             panel.Children.Add(txt);
             DockPanel.SetDock(txt, Dock.Left);
