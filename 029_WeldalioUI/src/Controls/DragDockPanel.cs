@@ -8,9 +8,9 @@ namespace Weldalio.UI.Controls
     public class DragDockPanel : DockPanel, ICommandSource
     {
         /// <summary>
-        /// Static, so it holds the handler of whichever panel last had a command assigned.
+        /// Per instance, so it holds the handler of this panel for as long as the panel lives.
         /// </summary>
-        static EventHandler? canExecuteChangedHandler;
+        EventHandler? canExecuteChangedHandler;
         public DragDockPanel()
         {
         }
