@@ -8,7 +8,8 @@ namespace Weldalio.UI.Controls
     {
         public static readonly System.Windows.DependencyProperty GeometryProperty =
             System.Windows.DependencyProperty.Register(
-                nameof(Geometry), typeof(Geometry), typeof(DropDownButton), new System.Windows.PropertyMetadata(null));
+                nameof(Geometry), typeof(Geometry), typeof(DropDownButton),
+                new System.Windows.PropertyMetadata(null, (d, e) => SetGeometry((DropDownButton)d, (Geometry)e.NewValue)));
         public DropDownButton()
         {
             // Resolved by resource key, so a theme can supply the arrow shape.
