@@ -142,6 +142,10 @@ namespace Weldalio.UI.Controls
 
                 // Tick mode gives a tick count, the exchange value divided by the step and rounded
                 // to even at midpoints: 1 ÷ 0.2 = 5, and 0.5 ÷ 0.2 = 2.5 gives 2.
+                if (step == 0)
+                {
+                    return null;
+                }
                 priceExchanged = (int)Math.Round(exchangeRate / step);
                 return string.Format("折合跳点数{0}", priceExchanged);
             }
