@@ -191,7 +191,22 @@ namespace Weldalio.UI.Controls
         {
             switch (msg)
             {
-
+                case 0x0308: // WM_DRAWCLIPBOARD
+                    if (this.nextHwnd != IntPtr.Zero)
+                    {
+                        Weldalio.UI.Theming.WinApi.SendMessage(this.nextHwnd, msg, wParam, lParam);
+                    }
+                    break;
+                case 0x030D: // WM_CHANGECBCHAIN
+                    if (wParam == this.nextHwnd)
+                    {
+                        this.nextHwnd = lParam;
+                    }
+                    else if (this.nextHwnd != IntPtr.Zero)
+                    {
+                        Weldalio.UI.Theming.WinApi.SendMessage(this.nextHwnd, msg, wParam, lParam);
+                    }
+                    break;
                 default:
                     break;
             }
