@@ -6,14 +6,14 @@ namespace Weldalio.UI
     public class LanguageLcids
     {
         /// <summary>
-        /// 繁体中文--中国台湾
-        /// </summary>
-        public const int zh_HK = 0x0404;
-
-        /// <summary>
         /// 繁体中文--中国香港
         /// </summary>
-        public const int zh_TW = 0X0C04;
+        public const int zh_HK = 0X0C04;
+
+        /// <summary>
+        /// 繁体中文--中国台湾
+        /// </summary>
+        public const int zh_TW = 0x0404;
 
         /// <summary>
         /// Private so the class cannot be instantiated; it only holds const values.
