@@ -443,6 +443,7 @@ public  class SourceBrush
         /// </summary>
         private void Theme_ThemeColorChanged(object sender, System.EventArgs e)
         {
+            var oldRd = TargetRd;
             TargetRd = Theme.FindResourceDictionary(BrushKeys.F1, Application.Current.Resources);
             foreach (var item in OpacityList)
             {
@@ -452,6 +453,10 @@ public  class SourceBrush
                 {
                     target = brush.OfStrength(item.OpacityValue);
                     TargetRd[item.ResourceKey] = target;
+                }
+                else if (oldRd != null && oldRd.Contains(item.ResourceKey))
+                {
+                    TargetRd[item.ResourceKey] = oldRd[item.ResourceKey];
                 }
             }
         }
