@@ -68,16 +68,16 @@ namespace Weldalio.UI
             var theme_keys = GetThemeUriDictionary(uris);
 
             var themes = new List<Theme>();
+            ColorSchemes = new List<ThemeColorScheme>();
             foreach (var theme_key in theme_keys)
             {
                 var theme = new Theme();
                 // Only the Zh_Cn name is set, and it is the folder key.
                 theme.Name.Zh_Cn = theme_key;
-                // This is reassigned on every pass, so after the loop it holds only the colour
-                // schemes of the last theme key.
-                ColorSchemes = uris.Where(uri => uri.AbsolutePath.Contains("themes/" + theme_key + "/colorschemes"))
-                                   .Select(uri => new ThemeColorScheme(uri))
-                                   .ToList();
+                // Each pass appends, so after the loop it holds the colour schemes of every
+                // theme key.
+                ColorSchemes.AddRange(uris.Where(uri => uri.AbsolutePath.Contains("themes/" + theme_key + "/colorschemes"))
+                                   .Select(uri => new ThemeColorScheme(uri)));
                 var skeletonUris = uris.Where(uri => uri.AbsolutePath.Contains("themes/" + theme_key + "/skeleton"));
                 theme.Skeleton = new ThemeSkeleton(skeletonUris);
                 themes.Add(theme);
@@ -321,7 +321,11 @@ namespace Weldalio.UI
             var rd = new ResourceDictionary();
             foreach (var uri in uris)
             {
-                rd.MergedDictionaries.Add(LoadResourceDictionaryFromUri(uri));
+                var loaded = LoadResourceDictionaryFromUri(uri);
+                if (loaded != null)
+                {
+                    rd.MergedDictionaries.Add(loaded);
+                }
             }
             return rd;
         }
@@ -369,9 +373,9 @@ namespace Weldalio.UI
             if (result != null && result.MergedDictionaries.Count > 0)
             {
                 // The search follows the first matching dictionary down while it has merged
-                // children. If none of those children contain the key, the result is null even
-                // though a parent matched.
-                result = FindResourceDictionary(SourceKey, result);
+                // children. If none of those children contain the key, the matching parent is
+                // returned.
+                result = FindResourceDictionary(SourceKey, result) ?? result;
             }
 
             return result;
