@@ -7,10 +7,12 @@ namespace Weldalio.UI
 	public class ThemeColorScheme
 	{
 		internal Uri ColorUri { get; private set; }
+		private readonly string _xamlPath;
 		public MuiString2 UniqueName { get; private set; }
 		public ResourceDictionary ResourceDictionary { get; private set; }
 		internal ThemeColorScheme(string xaml_path)
 		{
+			_xamlPath = xaml_path;
 			ResourceDictionary = Theme.LoadResourceDictionaryFromFile(xaml_path);
 			UniqueName = Theme.LoadNamesFromResourceDictioanry(ResourceDictionary);
 		}
@@ -22,9 +24,8 @@ namespace Weldalio.UI
 		}
 		internal ThemeColorScheme Clone()
 		{
-			// Reloads from the URI, so a scheme built from a file path has a null ColorUri and
-			// in-memory edits are not carried over.
-			return new ThemeColorScheme(ColorUri);
+			// Reloads from the URI or the file path, so in-memory edits are not carried over.
+			return ColorUri != null ? new ThemeColorScheme(ColorUri) : new ThemeColorScheme(_xamlPath);
 		}
 
 		//暂时用于链式数据颜色设置功能，该方法只影响资源，不存盘
