@@ -58,7 +58,7 @@ public class ResourceDictionaryEditor : UserControl
 			var textBlock = new TextBlock { Width = 384, Text = ent.Key };
 			var border = TryMakeColorBox(ent.Value);
 
-			var info = new TextBlock { Width = 96, Text = ((Color)ent.Value).ToString() };
+			var info = new TextBlock { Width = 96, Text = ent.Value?.ToString() };
 			var stackPanel = new StackPanel { Orientation = Orientation.Horizontal };
 
 			// Child order is relied on: ModifyColor reads the key from child 0 and the colour text
