@@ -70,11 +70,11 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
 
         private void PalettePop_ColorBorderMouseUp(string brushKey)
         {
-            // The BrushKey setter already raises BrushKeyChangedEvent when the key changes, so
-            // picking a different colour notifies listeners twice. Picking the same colour
-            // notifies them once, from the next line.
+            // The BrushKey setter raises BrushKeyChangedEvent when the key changes. Picking the
+            // same colour notifies listeners once, from the next line.
+            if (BrushKey == brushKey)
+                BrushKeyChangedEvent?.Invoke(this, brushKey);
             BrushKey = brushKey;
-            BrushKeyChangedEvent?.Invoke(this, brushKey);
         }
 
         /// <summary>
