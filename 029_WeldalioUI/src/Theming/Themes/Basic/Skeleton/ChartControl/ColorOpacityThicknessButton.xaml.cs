@@ -65,9 +65,8 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
                     if (_palettePop != null)
                     {
                         _palettePop.BoderIn.Opacity = _opacity;
-                        // The slider runs 0 to 100. Ceiling turns 0.335 into 34, and the slider's
-                        // ValueChanged then sets BrushOpacity to 0.34, raising OpacityChangedEvent
-                        // a second time.
+                        // The slider runs 0 to 100. Ceiling turns 0.335 into 34; the slider's
+                        // ValueChanged leaves BrushOpacity alone when it already maps to that value.
                         _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                     }
                     boderOut.Opacity = _opacity;
@@ -139,7 +138,10 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             {
                 _palettePop.TxtPercent.Text = nVal.ToString() + "%";
                 // Dividing by 100.0 keeps the fraction; 37 becomes 0.37.
-                BrushOpacity = nVal / 100.0;
+                if (Math.Ceiling(Math.Round(_opacity * 100, 6)) != nVal)
+                {
+                    BrushOpacity = nVal / 100.0;
+                }
             }
         }
 
