@@ -68,7 +68,7 @@ namespace Weldalio.UI
                 }
                 catch (Exception ex)
                 {
-                    throw ex;
+                    Debugger.Log(0, "", ex.ToString() + "\r\n");
                 }
             }
             Debugger.Log(0, "", "YHB:INewThemeColorChangedInterface接口调用结束\r\n");
@@ -181,7 +181,7 @@ namespace Weldalio.UI
         public void HideAllPopups()
         {
             // Only closes the popups; they stay registered.
-            Popups.ForEach(pop => pop.IsOpen = false);
+            Popups.ToList().ForEach(pop => pop.IsOpen = false);
         }
     }
 }
