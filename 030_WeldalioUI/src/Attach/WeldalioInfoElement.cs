@@ -46,7 +46,7 @@ public class WeldalioInfoElement {
     }
 
     public static string GetTextTrimming(DependencyObject element) {
-        return (string)element.GetValue(TextTrimmingProperty);
+        return element.GetValue(TextTrimmingProperty).ToString();
     }
 
     #endregion
