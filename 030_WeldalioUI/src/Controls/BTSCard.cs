@@ -83,7 +83,7 @@ namespace Weldalio.UI.Controls
         public List<IBTSData> PointDatas
         {
             get => (List<IBTSData>)GetValue(PointDatasProperty);
-            // Rows are rebuilt only when this setter runs; adding items to the same list, or
+            // Rows are rebuilt only when PointDatas is assigned; adding items to the same list, or
             // changing MaxCount or BTSType afterwards, does not refresh RealItems.
             set
             {
@@ -93,7 +93,7 @@ namespace Weldalio.UI.Controls
         }
 
         public static readonly DependencyProperty PointDatasProperty =
-            DependencyProperty.Register("PointDatas", typeof(List<IBTSData>), typeof(BTSCard));
+            DependencyProperty.Register("PointDatas", typeof(List<IBTSData>), typeof(BTSCard), new PropertyMetadata(null, (d, e) => ((BTSCard)d).UpdateDisplayData()));
 
         /// <summary>
         /// 数据集
@@ -185,8 +185,8 @@ namespace Weldalio.UI.Controls
             DependencyProperty.Register("BTSType", typeof(BTSType), typeof(BTSCard), new PropertyMetadata(BTSType.Candle));
 
         /// <summary>
-        /// Builds RealItems from PointDatas; on a null or empty list nothing changes, so the
-        /// previous rows and prompt remain visible.
+        /// Builds RealItems from PointDatas; on a null or empty list the rows are cleared and the
+        /// prompt is hidden.
         /// </summary>
         private void UpdateDisplayData()
         {
@@ -252,6 +252,11 @@ namespace Weldalio.UI.Controls
                     datarows.Insert(0, titleRow);
                 }
                 RealItems = datarows;
+            }
+            else
+            {
+                RealItems = new List<BindingDataRow>();
+                PromptVisible = Visibility.Collapsed;
             }
         }
     }
