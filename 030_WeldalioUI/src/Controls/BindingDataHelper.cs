@@ -28,8 +28,8 @@ namespace Weldalio.UI.Controls
             get
             {
                 // Column count is the highest column index plus one, e.g. indexes 0 to 3 give 4;
-                // null Units gives 1, and an empty list throws in Max.
-                return Units?.Max(t => t.Column) + 1 ?? 1;
+                // null or empty Units gives 1.
+                return Units?.Max(t => (int?)t.Column) + 1 ?? 1;
             }
         }
 
@@ -41,7 +41,7 @@ namespace Weldalio.UI.Controls
             get
             {
                 // Same rule for rows: the highest row index plus one.
-                return Units?.Max(t => t.Row) + 1 ?? 1;
+                return Units?.Max(t => (int?)t.Row) + 1 ?? 1;
             }
         }
 
