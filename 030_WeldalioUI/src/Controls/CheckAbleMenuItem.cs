@@ -38,7 +38,7 @@ namespace Weldalio.UI.Controls
             }
         }
         /// <summary>
-        /// Each call builds a new star that starts visible whatever IsChecked holds, and the old
+        /// Each call builds a new star whose visibility follows IsChecked, and the old
         /// star stops responding to IsChecked.
         /// </summary>
         public void SetHeader(string header, int width)
@@ -53,6 +53,7 @@ namespace Weldalio.UI.Controls
             //the icon
             selectedStar = new WeldalioIcon(@"System.UserStar", @"Brush.Blue6", @"Brush.Blue6") ;
             selectedStar.Margin = new Thickness(0, 0, 8, 0);
+            selectedStar.Visibility = _IsChecked ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
             //add icon and text in dock panel
             dockPanel.Children.Add(selectedStar);
             dockPanel.Children.Add(textBlock);
