@@ -610,6 +610,12 @@ namespace Weldalio.UI.Controls
                    TabPanel.ActualWidth - this.ItemWidth - this.VisualOffset.X);
                 #endregion
                 #region 滑鼠移過或縮後項目後 推著前後項目
+                foreach (object child in TabPanel.Children)
+                {
+                    DragTabItem other = child as DragTabItem;
+                    if (other != null && other != this)
+                        other.RenderTransform = new TranslateTransform(0, 0);
+                }
                 // Neighbours on the side the tab moves toward step aside by this tab's width once
                 // the offset passes their half-width plus the widths already passed. With 100 px
                 // tabs, 60 moves the first neighbour and 160 moves the second too. An offset of
@@ -753,11 +759,11 @@ namespace Weldalio.UI.Controls
                     if (menu != null)
                     {
                         if (menu == this._renameMenuItem && RenameVisibility.Equals(Visibility.Collapsed))
-                            continue;
+                        { menu.Visibility = Visibility.Collapsed; continue; }
                         if (menu == this._resetMenuItem && ResetVisibility.Equals(Visibility.Collapsed))
-                            continue;
+                        { menu.Visibility = Visibility.Collapsed; continue; }
                         if (menu == this._deleteMenuItem && DeleteVisibility.Equals(Visibility.Collapsed))
-                            continue;
+                        { menu.Visibility = Visibility.Collapsed; continue; }
                         menu.Visibility = Visibility.Visible;
                     }
                 }
