@@ -63,8 +63,9 @@ namespace Weldalio.UI.Controls
             double total = 0d;
             IEnumerable<DragTabItem> visualChildren = Children.Cast<DragTabItem>().Where(ch => ch.Visibility != Visibility.Collapsed);
             // Falls back to 23 when no tab is visible; otherwise starts from the first tab's
-            // Height, which is NaN when Height is not set.
+            // Height, or from 0 when Height is not set.
             double firstHeight = visualChildren.FirstOrDefault()?.Height ?? 23d;
+            if (double.IsNaN(firstHeight)) firstHeight = 0d;
 
             foreach (var child in visualChildren)
             {
