@@ -17,7 +17,7 @@ namespace Weldalio.UI.Controls
         }
 
         public Geometry Geometry { get => (Geometry)GetValue(GeometryProperty); set => SetValue(GeometryProperty, value); }
-        public static readonly DependencyProperty GeometryProperty = DependencyProperty.Register("Geometry", typeof(Geometry), typeof(DropDownButton), new PropertyMetadata(null));
+        public static readonly DependencyProperty GeometryProperty = DependencyProperty.Register("Geometry", typeof(Geometry), typeof(DropDownButton), new PropertyMetadata(null, (d, e) => WeldalioIconElement.SetGeometry((DropDownButton)d, (Geometry)e.NewValue)));
 
     }
 }
