@@ -31,7 +31,7 @@ namespace Weldalio.UI.Controls
                 nameof(Text),
                 typeof(string),
                 typeof(DropDownMenu),
-                new PropertyMetadata(null)
+                new PropertyMetadata(null, (d, e) => { var menu = (DropDownMenu)d; if (menu._textBox != null) menu._textBox.Text = (string)e.NewValue; })
             );
 
 
