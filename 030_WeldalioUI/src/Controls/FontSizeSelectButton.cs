@@ -241,8 +241,9 @@ namespace Weldalio.UI.Controls
             // or a non-numeric entry leaves the displayed size unchanged.
             if (_fontPopup != null && _fontPopup.FontSizeLB.SelectedValue != null && double.TryParse(_fontPopup.FontSizeLB.SelectedValue.ToString(), out double size))
             {
-                // Only the text block is updated here; _textFontSize keeps its old value until a
-                // caller sets TextFontSize.
+                // The text block and _textFontSize are both updated here, so TextFontSize matches
+                // the list selection.
+                _textFontSize = size;
                 this.FontSizeTB.Text = size.ToString();
                 FontSizeChangedEvent?.Invoke(this, size);
             }
