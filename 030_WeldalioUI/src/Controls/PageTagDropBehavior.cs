@@ -127,6 +127,11 @@ namespace Weldalio.UI.Controls
         private static void RestoreBackground(PageTag pageTag)
         {
             var originalBg = pageTag.GetValue(OriginalBackgroundProperty) as Brush;
+            if (originalBg == null)
+            {
+                return;
+            }
+
             pageTag.Background = originalBg == Brushes.Transparent ? null : originalBg;
             pageTag.SetValue(OriginalBackgroundProperty, null);
         }
