@@ -96,15 +96,22 @@ namespace Weldalio.UI.Controls
 
             // Deferred to Loaded because the host window is only reachable once the group is in
             // the tree. Hosts that are not a WeldalioWindow get no maximize button.
+            EventHandler stateChangedHandler = null;
+            Window hookedWindow = null;
             button.Loaded += (sender, e) =>
             {
+                if (hookedWindow != null)
+                {
+                    hookedWindow.StateChanged -= stateChangedHandler;
+                    hookedWindow = null;
+                }
                 if (Window.GetWindow(this) is not WeldalioWindow weldalioWindow)
                 {
                     button.Visibility = Visibility.Collapsed;
                     return;
                 }
 
-                weldalioWindow.StateChanged += (sender, e) =>
+                stateChangedHandler = (sender, e) =>
                 {
                     if (weldalioWindow.WindowState == WindowState.Normal)
                     {
@@ -121,6 +128,8 @@ namespace Weldalio.UI.Controls
                         button.Content = button.Content1;
                     }
                 };
+                hookedWindow = weldalioWindow;
+                weldalioWindow.StateChanged += stateChangedHandler;
 
                 //首次加载是也要处理
                 if (weldalioWindow.WindowState == WindowState.Normal)
