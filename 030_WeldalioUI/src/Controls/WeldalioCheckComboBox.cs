@@ -259,7 +259,6 @@ namespace Weldalio.UI.Controls
 
             _panel.Children.Clear();
 
-            Text = string.Empty;
             var strText = string.Empty;
 
             // Width is capped at the panel's width at this moment, and longer text is cut at a
