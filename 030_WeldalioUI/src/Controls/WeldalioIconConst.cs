@@ -35,8 +35,8 @@ namespace Weldalio.UI.Controls
         
         public string ImageSourceKey
         {
-            get => (string) this.GetValue(SourceProperty);
-            set => this.SetResourceReference(SourceProperty, (object) value);
+            get => resourcekey;
+            set => ResourceKey = value;
         }
 
         public void SetDrawing(string sourceKey)
