@@ -222,8 +222,8 @@ namespace Weldalio.UI.Controls
         {
             if (d is WeldalioNumberTextBox n)
             {
-                // The cast assumes the new value is not null; a null Value would throw here.
-                var v = (decimal)e.NewValue;
+                // A null new value reads as 0, matching the Value getter.
+                var v = ((decimal?)e.NewValue) ?? 0;
                 if (n is WeldalioNumberTextBox num)
                 {
                     // Rewrites the text only when the value was not set from the text itself.
