@@ -9,7 +9,23 @@ namespace Weldalio.UI.Controls
     /// </summary>
     public class WeldalioNumberUnitTextBox : WeldalioNumberTextBox
     {
-        public static readonly DependencyProperty UnitProperty = DependencyProperty.Register("Unit", typeof(object), typeof(WeldalioNumberUnitTextBox), new PropertyMetadata(null));
+        public static readonly DependencyProperty UnitProperty = DependencyProperty.Register("Unit", typeof(object), typeof(WeldalioNumberUnitTextBox), new PropertyMetadata(null, OnUnitChanged));
+
+        private static void OnUnitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is WeldalioNumberUnitTextBox box && box._label != null)
+            {
+                box._label.Visibility = e.NewValue == null ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+                if (e.NewValue is Geometry g)
+                {
+                    box._label.Content = new WeldalioIcon { IconGeometry = g, IsEnableHoverChange = false };
+                }
+                else if (e.NewValue is string u)
+                {
+                    box._label.Content = u;
+                }
+            }
+        }
 
         /// <summary>
         /// 单位元素
@@ -44,8 +60,8 @@ namespace Weldalio.UI.Controls
 
             if (_label != null)
             {
-                // The unit is only read when the template is applied, so a later change to Unit
-                // does not update the label.
+                // The unit is read here when the template is applied; a later change to Unit
+                // updates the label through OnUnitChanged.
                 if (Unit == null)
                 {
                     _label.Visibility= System.Windows.Visibility.Collapsed;
