@@ -1,5 +1,6 @@
 using Weldalio.UI.Commands;
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -28,10 +29,10 @@ namespace Weldalio.UI.Controls
                 // Widens DecimalPlaces to match the step; an Increment of 0.25 raises
                 // DecimalPlaces to at least 2 so steps are not rounded away. This only applies
                 // when set through this property, not through a binding.
-                var index = value.ToString().IndexOf('.');
+                var index = value.ToString(CultureInfo.InvariantCulture).IndexOf('.');
                 if (index != -1)
                 {
-                    var decimalPlaces = value.ToString().Length - index - 1;
+                    var decimalPlaces = value.ToString(CultureInfo.InvariantCulture).Length - index - 1;
                     if (DecimalPlaces < decimalPlaces)
                     {
                         DecimalPlaces = decimalPlaces;
@@ -75,8 +76,9 @@ namespace Weldalio.UI.Controls
             IsTabStop = true;
             _scrollViewer = GetTemplateChild(ElementScrollViewer) as ScrollViewer;
 
-            // Each template application adds this handler again, so repeated template application
-            // makes one key press step more than once.
+            // The handler is removed before being added, so repeated template application
+            // keeps a single subscription.
+            PreviewKeyDown -= TextBox_PreviewKeyDown;
             PreviewKeyDown += TextBox_PreviewKeyDown;
         }
 
