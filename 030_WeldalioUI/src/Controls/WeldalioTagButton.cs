@@ -81,7 +81,7 @@ namespace Weldalio.UI.Controls
                     {
                         def.SetValue(WeldalioBorderElement.CornerRadiusProperty,
                             this.Orientation == Orientation.Horizontal ? new CornerRadius(0, preRadius.TopRight, preRadius.BottomRight, 0) : 
-                                new CornerRadius(0,0,  preRadius.BottomLeft,  preRadius.BottomRight));
+                                new CornerRadius(0,0,  preRadius.BottomRight,  preRadius.BottomLeft));
                     }
                 }
                 else
@@ -97,7 +97,7 @@ namespace Weldalio.UI.Controls
         {
             set
             {
-                this.SetValue(StyleProperty, value);
+                this.SetResourceReference(StyleProperty, value);
             }
         }
     }
