@@ -16,17 +16,17 @@ namespace Weldalio.UI.Controls.Windows
         public static readonly DependencyProperty IconFillProperty =
             DependencyProperty.Register("IconFill", typeof(Brush),
                 typeof(GalvoLinIcon),
-                new FrameworkPropertyMetadata(Brushes.Gray));
+                new FrameworkPropertyMetadata(Brushes.Gray, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty IconHoverFillProperty =
             DependencyProperty.Register("IconHoverFill", typeof(Brush),
                 typeof(GalvoLinIcon),
-                new FrameworkPropertyMetadata(Brushes.Cyan));
+                new FrameworkPropertyMetadata(Brushes.Cyan, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty IconGeometryProperty =
             DependencyProperty.Register("IconGeometry", typeof(Geometry),
                 typeof(GalvoLinIcon),
-                new FrameworkPropertyMetadata(null));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         /// <summary>
         /// Side length in DIPs for each preset (IconSizePatterns.Sides).
@@ -62,9 +62,14 @@ namespace Weldalio.UI.Controls.Windows
             IconGeometryKey = geometryKey;
             InitSize(_sizePattern);
             // IsMouseOver has no overridable change callback here, so a descriptor handler redraws
-            // on hover. This handler is never removed.
+            // on hover. The handler is attached while loaded and removed when unloaded.
             var descriptor = DependencyPropertyDescriptor.FromProperty(IsMouseOverProperty, typeof(GalvoLinIcon));
-            descriptor?.AddValueChanged(this, OnIsMouseOverChanged);
+            Loaded += (s, e) =>
+            {
+                descriptor?.RemoveValueChanged(this, OnIsMouseOverChanged);
+                descriptor?.AddValueChanged(this, OnIsMouseOverChanged);
+            };
+            Unloaded += (s, e) => descriptor?.RemoveValueChanged(this, OnIsMouseOverChanged);
         }
 
         /// <summary>
