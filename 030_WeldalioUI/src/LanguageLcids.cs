@@ -8,11 +8,11 @@ namespace Weldalio.UI
         /// <summary>
         /// 繁体中文(港)
         /// </summary>
-        public const int zh_HK = 1028;
+        public const int zh_HK = 3076;
 
         /// <summary>
         /// 繁体中文
         /// </summary>
-        public const int zh_TW = 3076;
+        public const int zh_TW = 1028;
     }
 }
