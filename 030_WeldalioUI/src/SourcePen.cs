@@ -113,9 +113,8 @@ namespace Weldalio.UI
         /// <returns></returns>
         private void ReloadPensCache()
         {
-            // Only the values are replaced and no keys are added or removed while looping over the
-            // keys.
-            foreach (var s in _pensCache.Keys)
+            // Only the values are replaced; the loop runs over a copy of the keys.
+            foreach (var s in new List<string>(_pensCache.Keys))
             {
                 var p = new Pen(Theme.SolidColorBrushes[s], 1);
                 p.Freeze();
