@@ -48,7 +48,7 @@ namespace Weldalio.UI.Tools
                         return new CornerRadius(attach.TopLeft, 0, 0, attach.BottomLeft);
                 }
             }
-            return value;
+            return value[0];
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
