@@ -221,7 +221,7 @@ namespace Weldalio.UI
 
         public void HideAllPopups()
         {
-            Popups.ForEach(pop => pop.IsOpen = false);
+            Popups.ToList().ForEach(pop => pop.IsOpen = false);
         }
 
 
