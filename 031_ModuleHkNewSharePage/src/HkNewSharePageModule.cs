@@ -246,6 +246,7 @@ namespace Module.HkNewSharePage
             // list can show data while the other shows a notice.
             var RequestArgs = new http_RequestArgs(requestString);
             var req = DataService.Current.Provider.SendRequest(RequestArgs);
+            requestor1 = req;
 
             // The DoneUI/FailUI callbacks touch WPF elements, so they must run on the UI thread.
             req.DoneUI(this.handle_requestor1);
@@ -253,6 +254,7 @@ namespace Module.HkNewSharePage
 
             var RequestArgs1 = new http_RequestArgs(requestString1);
             var req1 = DataService.Current.Provider.SendRequest(RequestArgs1);
+            requestor2 = req1;
             req1.DoneUI(this.handle_requestor2);
             req1.FailUI(this.handle_faile2);
         }
