@@ -210,8 +210,9 @@ namespace Product.B2B
             try
             {
                 var data = reply_data.data;
-                // Replaced, not cleared, so CalcData later sees only this reply's entries.
-                list_data = new List<AiSimilaityData>();
+                var requested_security = _security;
+                // Built fresh, so CalcData later sees only this reply's entries.
+                var new_list_data = new List<AiSimilaityData>();
                 JObject jsonObject = JObject.Parse(reply_data.data);
                 var key_list = new List<string>();
                 foreach (JToken item in jsonObject.Children())
@@ -220,11 +221,14 @@ namespace Product.B2B
                     var code = ajtp.Path;
                     var ratio = item.Last.ToString();
                     key_list.Add(code);
-                    list_data.Add(new AiSimilaityData(code, ratio));
+                    new_list_data.Add(new AiSimilaityData(code, ratio));
                 }
                 // Resolves the bare codes into full securities, including their market.
                 var rsp_v2 = await NewProtocol.DataCenter.RequestFuzzySecurityV2(key_list);
                 var reply = await Task.Run(() => new SearchLikeSecurityReplyData(rsp_v2));
+                if (requested_security != _security)
+                    return;
+                list_data = new_list_data;
                 DoReqplySubReqsecurityHandle(reply);
             }
             catch { }
@@ -232,12 +236,15 @@ namespace Product.B2B
 
         private async void DoRequest()
         {
-            var code = security.Code.ToString();
+            var requested_security = security;
+            var code = requested_security.Code.ToString();
             // The query path is GBK-encoded and then Base64-encoded before it is sent to the info
             // server.
             var lua_path = Convert.ToBase64String(Encoding.GetEncoding("gbk").GetBytes("/zx/relevantcode.lua?op=get&code=" + code));
             var rsp_v2 = await NewProtocol.DataCenter.RequestInfoServerFileBase64V2(lua_path);
             var reply = await Task.Run(() => new InfoServerFileReplyData(rsp_v2));
+            if (requested_security != _security)
+                return;
             DoReqplyReqsecurityHandle(reply);
         }
 
