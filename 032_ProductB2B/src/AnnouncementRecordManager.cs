@@ -76,7 +76,7 @@ namespace Product.B2B
                     RecordInfos = Utility.Instance.DeserializeWithXML(typeof(AnnouncementRecordFileInfo), FilePath) as AnnouncementRecordFileInfo;
                 }
                 // A missing or empty file leaves empty records. If an exception is thrown,
-                // RecordInfos can stay null and Records will then throw.
+                // empty records are used as well.
                 if (RecordInfos == null)
                 {
                     RecordInfos = new AnnouncementRecordFileInfo();
@@ -89,6 +89,7 @@ namespace Product.B2B
             catch (Exception ex)
             {
                 Logger.Error("LoadRecordInfos Error " + ex.ToString(), true);
+                RecordInfos = new AnnouncementRecordFileInfo { Records = new List<AnnouncementRecord>() };
             }
         }
         void SaveRecordInfos()
