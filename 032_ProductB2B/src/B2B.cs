@@ -139,9 +139,10 @@ namespace Product.B2B
                 }
                 catch (Exception ex)
                 {
-                    // Errors are logged, not rethrown, so Upload still reports true when the write
+                    // Errors are logged and rethrown, so Upload reports false when the write
                     // failed.
                     Logger.Error(ex.ToString(), true);
+                    throw;
                 }
             }
         }
