@@ -103,6 +103,7 @@ namespace Product.B2B.BaseControl
         public void Processing(Dictionary<double, double> xpoints)
         {
             pathFigure.Segments.Add(lineTo);
+            storyboard.Children.Clear();
             double beginTime = 0;
             // Key is the target x and value the duration in milliseconds; steps are chained in
             // enumeration order. For {100: 300, 250: 200}, x goes 0→100 over 0–300 ms, then
@@ -137,6 +138,7 @@ namespace Product.B2B.BaseControl
         {
             // The current animated X is read before Stop and Remove, which drop the animated
             // value; the final run therefore continues from where the line is to the full width.
+            storyboard2.Children.Clear();
             AddAnimation(storyboard2, core, lineTo.Point.X, ActualWidth, during, 0);
             storyboard.Stop(this);
             storyboard.Remove(this);
