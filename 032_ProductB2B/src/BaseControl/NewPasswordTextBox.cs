@@ -22,7 +22,7 @@ namespace Product.B2B.BaseControl {
         /// </summary>
         public static readonly DependencyProperty TextProperty =
         DependencyProperty.Register("Text", typeof(string), typeof(NewPasswordTextBox),
-        new FrameworkPropertyMetadata("test", TextChanged) );
+        new FrameworkPropertyMetadata(string.Empty, TextChanged) );
 
         public static readonly DependencyProperty InputBoxFocusProperty = DependencyProperty.Register(
             "InputBoxFocus", typeof(bool), typeof(NewPasswordTextBox),
