@@ -176,7 +176,7 @@ namespace Product.B2B.BaseControl {
                 _inputContent.TextChanged += InputContentChangedHandle;
                 _inputContent.GotFocus += InputContentFocusChangedHandle;
                 _inputContent.LostFocus += InputContentFocusChangedHandle;
-                _inputContent.Text = Text;
+                SetText(Text);
                 SetMarkContent(MarkContent);
             }
             var tailElement = GetTemplateChild("tail");
