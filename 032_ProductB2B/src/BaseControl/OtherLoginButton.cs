@@ -40,6 +40,7 @@ namespace Product.B2B.BaseControl
             this.MouseEnter += OtherLoginButton_MouseEnter;
             this.MouseLeave += OtherLoginButton_MouseLeave;
             this.Unloaded += OtherLoginButton_Unloaded;
+            this.Loaded += OtherLoginButton_Loaded;
             // Circle and icon share row 0 so the icon is drawn centred on top of the circle.
             grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             circle.Width = 26;
@@ -52,9 +53,18 @@ namespace Product.B2B.BaseControl
         }
 
         /// <summary>
-        /// The handlers are removed once the control is unloaded. After that, loading it again
-        /// gives no hover effect, because they are added only in the constructor.
+        /// The handlers are removed once the control is unloaded and added again when it is loaded.
         /// </summary>
+        private void OtherLoginButton_Loaded(object sender, RoutedEventArgs e)
+        {
+            this.Unloaded -= OtherLoginButton_Unloaded;
+            this.Unloaded += OtherLoginButton_Unloaded;
+            this.MouseEnter -= OtherLoginButton_MouseEnter;
+            this.MouseEnter += OtherLoginButton_MouseEnter;
+            this.MouseLeave -= OtherLoginButton_MouseLeave;
+            this.MouseLeave += OtherLoginButton_MouseLeave;
+        }
+
         private void OtherLoginButton_Unloaded(object sender, RoutedEventArgs e)
         {
             this.Unloaded -= OtherLoginButton_Unloaded;
