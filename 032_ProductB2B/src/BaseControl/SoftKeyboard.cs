@@ -353,6 +353,7 @@ namespace Product.B2B.BaseControl
                 try
                 {
                     WinApi.keybd_event(value, 0, 0, 0);
+                    WinApi.keybd_event(value, 0, 2, 0);
                 }
                 catch (Exception ex)
                 {
@@ -411,6 +412,7 @@ namespace Product.B2B.BaseControl
                             WinApi.keybd_event(value, 0, 0, 0);
                         }
                     }
+                    WinApi.keybd_event(value, 0, 2, 0);
                 }
             }
             catch (Exception ex)
