@@ -204,7 +204,7 @@ namespace Product.B2B.BaseControl
                     var item = new System.Windows.Controls.MenuItem()
                     {
                         Header = user_record.InputedUserName,
-                        Width = this.ActualWidth - 6,
+                        Width = Math.Max(0, this.ActualWidth - 6),
                     };
                     item.SetForegroundKey(LoginBrushKeys.Foreground4);
                     this.user_name_drop_menu.Items.Add(item);
@@ -349,18 +349,9 @@ namespace Product.B2B.BaseControl
             this.user_name_drop_menu = new System.Windows.Controls.ContextMenu()
             {
                 Margin = new Thickness(0, 2, 0, 0),
+                PlacementTarget = this,
+                Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom,
             };
-            // Placement is set only if history is already enabled when this runs. The menu object
-            // is created either way.
-            if (this.EnableUserNameHistory)
-            {
-                this.user_name_drop_menu.PlacementTarget = this;
-                this.user_name_drop_menu.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
-            }
-            else
-            {
-                return;
-            }
         }
 
 
