@@ -39,7 +39,8 @@ namespace Product.B2B.BehaviorAnalysis
         {
             Producer = producer;
             LoadFileCache();
-            WeldalioBratenor.Current.ToMe += s => EnqueueUserBehaviorAsync(s);
+            WeldalioBratenor.Current.ToMe -= EnqueueUserBehaviorAsync;
+            WeldalioBratenor.Current.ToMe += EnqueueUserBehaviorAsync;
             // Removing the handler before adding it keeps a repeated initialize from saving the
             // file twice for each change.
             Producer.ProductCreated -= SaveUserBehaviorsToFile;
