@@ -60,9 +60,9 @@ namespace Product.B2B.BehaviorAnalysis
                 Logger.Info("[行为分析]服务端配置为：实时上传", true);
                 return;
             }
-            // The interval is compared in seconds but stored in milliseconds, so this branch runs
-            // on every call.
-            if (UploadTimer.Interval != uploadIntervalSecond)
+            // The interval is stored in milliseconds, so the configured seconds are converted
+            // before comparing.
+            if (UploadTimer.Interval != uploadIntervalSecond * 1000)
             {
                 UploadTimer.Stop();
                 UploadTimer.Interval = uploadIntervalSecond * 1000;
@@ -137,7 +137,7 @@ namespace Product.B2B.BehaviorAnalysis
             var upload = UploadBehaviorsAsync();
             // upload was started before the close events were queued, so the batch may not include
             // them. The file is saved after the batch so it holds whatever remains.
-            await Task.WhenAll(page, appclose).ContinueWith(t => upload).ContinueWith(t => BehaviorData.SaveUserBehaviorsToFile());
+            await Task.WhenAll(page, appclose).ContinueWith(t => upload).Unwrap().ContinueWith(t => BehaviorData.SaveUserBehaviorsToFile());
         }
         private void HandleRealTimeUploadConfig()
         {
