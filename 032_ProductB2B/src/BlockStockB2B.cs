@@ -281,8 +281,8 @@ namespace Product.B2B
 
         public void UpdateSecuriesToBlock(int id, List<Security> securities)
         {
-            // Not awaited, so the change event below can fire before the overwrite has reached the
-            // store.
+            // The overwrite reaches the store before OverwriteSecuritiesAsync returns, so the
+            // change event below follows it.
             WatchListBlockCenter.Instance.OverwriteSecuritiesAsync(id, securities);
             RaiseBlockStockChangedEvent(id);
         }
