@@ -144,11 +144,11 @@ namespace Product.B2B
                 (chart1 as IChartGroupConfigurable).is_sizechanged_request = true;
                 (chart2 as IChartGroupConfigurable).is_sizechanged_request = true;
                 //保存我们设置的宽度
-                if (right.ActualGrid.ColumnDefinitions[2].ActualWidth != 0)
+                if (layout.ActualGrid.ColumnDefinitions[2].ActualWidth != 0)
                 {
                     // The value is stored as a whole number ("F0"), e.g. 612.4 is saved as "612",
                     // so it can later be read back with Convert.ToInt32.
-                    WeldalioFunctionManager.instance.SetValue("ChinaMarketWidth", right.ActualGrid.ColumnDefinitions[2].ActualWidth.ToString("F0"), true);
+                    WeldalioFunctionManager.instance.SetValue("ChinaMarketWidth", layout.ActualGrid.ColumnDefinitions[2].ActualWidth.ToString("F0"), true);
                 }
 
             };
