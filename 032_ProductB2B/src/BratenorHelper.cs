@@ -58,15 +58,16 @@ namespace Product.B2B
         {
             set
             {
+                // Timer throws for zero, negative, or out-of-range intervals, so a bad server
+                // value ends up in GetBratenorTimeInterval's catch and the current timer is left as it
+                // was.
+                Timer newTimer = new Timer(value);
                 if (UploadBratenorTimer != null)
                 {
                     UploadBratenorTimer.Stop();
                     UploadBratenorTimer.Dispose();
                 }
-                // Timer throws for zero, negative, or out-of-range intervals, so a bad server
-                // value ends up in GetBratenorTimeInterval's catch and the current timer is left as it
-                // was.
-                UploadBratenorTimer = new Timer(value);
+                UploadBratenorTimer = newTimer;
                 UploadBratenorTimer.Elapsed += SendAsync;
                 UploadBratenorTimer.Start();
             }
@@ -83,16 +84,16 @@ namespace Product.B2B
             ActivityLogUploadUrl = UploadServer + "/cbasums/ums/postActivityLog";
             OnlineConfigurationUrl = UploadServer + "/cbasums/ums/getOnlineConfiguration";
 
-            // Runs in the background and may finish before or after the 30000 default below; if it
-            // finishes first, the default replaces the server value.
+            // Default of 30000 ms, so uploads run every 30 seconds until the server interval is
+            // applied.
+            SendBratenorTimeInterval = 30000;
+
+            // Runs in the background after the 30000 default is set, so the server value replaces
+            // the default.
             Task.Factory.StartNew(() =>
             {
                 GetBratenorTimeInterval();
             });
-
-            // Default of 30000 ms, so uploads run every 30 seconds until the server interval is
-            // applied.
-            SendBratenorTimeInterval = 30000;
 
             WeldalioBratenor.Current.ToMe += BratenorToMe;
         }
@@ -212,14 +213,13 @@ namespace Product.B2B
         }
 
         /// <summary>
-        /// Serializes the model to JSON and sends it as the raw form value content=&lt;json&gt;.
-        /// The JSON is not URL-encoded, so '&amp;' or '+' in any field will be misread by a form
-        /// parser.
+        /// Serializes the model to JSON and sends it as the form value content=&lt;json&gt;.
+        /// The JSON is URL-encoded, so '&amp;' or '+' in any field reach a form parser intact.
         /// </summary>
         private static ByteArrayContent getPostContent<T>(T type)
         {
             string jsonStr = JsonConvert.SerializeObject(type);
-            var bytes = Encoding.UTF8.GetBytes("content=" + jsonStr);
+            var bytes = Encoding.UTF8.GetBytes("content=" + System.Net.WebUtility.UrlEncode(jsonStr));
             ByteArrayContent content;
             content = new ByteArrayContent(bytes);
             content.Headers.ContentType =
