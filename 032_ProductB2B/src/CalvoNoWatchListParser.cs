@@ -137,11 +137,12 @@ namespace Product.B2B
 
 
             }
-            catch (Exception _)
+            catch (Exception ex)
             {
-                // Any failure anywhere, including a single request, throws away all results and
-                // returns an empty dictionary instead of a partial one.
-                return new Dictionary<string, List<Security>>();
+                // Any failure anywhere, including a single request, is logged and the results
+                // gathered so far are returned.
+                LoggerInfo("解析自选股出现异常: " + ex);
+                return result;
             }
 
             return result;
