@@ -61,8 +61,8 @@ namespace Product.B2B
             _updateTime = DateTime.Now;
             var cookie = await ForceGetCookie();
             
-            // No request has ever produced cookies, so the previous value is kept.
-            if (list_cookie == null)
+            // This request produced no cookies, so the previous value is kept.
+            if (list_cookie == null || string.IsNullOrEmpty(cookie))
                 return;
 
             var cookie_userid = list_cookie.FirstOrDefault(cookie => cookie.Name == "userid");
