@@ -61,12 +61,20 @@ namespace Product.B2B
             {
                 return;
             }
-            // The record is set before the upload, so a failed upload is not retried in this
-            // process even though the file is not written.
+            // The record is set before the upload and put back if the upload fails, so a failed
+            // upload is neither written to the file nor skipped on a later attempt.
+            var previousMarket = TodayLiveRecord.Market;
             TodayLiveRecord.Market = market;
             var agentPara = MakeUserAgent("yhs", market.HashMac);
 
-            await UploadAndExportLocalAsync(agentPara);
+            if (await UploadDayLiveDataAsync(agentPara))
+            {
+                Export();
+            }
+            else
+            {
+                TodayLiveRecord.Market = previousMarket;
+            }
         }
 
         async Task RecordTrade(string account)
