@@ -159,7 +159,7 @@ namespace Product.B2B
             try
             {
                 // Same limit rule as the add button: the tip shows and nothing is inserted. Any
-                // exception while adding is swallowed and the command does nothing.
+                // exception while adding is logged and the command does nothing more.
                 if (tabControl.Items.Count > TotalTabPageCount)
                 {
                     m_popup.IsOpen = true;
@@ -184,9 +184,9 @@ namespace Product.B2B
                 (tabControl.SelectedItem as DiyTabItem).SetIconImage(2, WebIcon.ResearchReportCenter);
                 ResizeDiyTabWidth();
             }
-            catch
+            catch (Exception ex)
             {
-
+                Weldalio.Core.Protocols.Logger.Error("ExecutedDiscoverPageUrl failed: " + ex, true);
             }
         }
 
@@ -362,13 +362,13 @@ namespace Product.B2B
                     (tabControl.SelectedItem as DiyTabItem).Content = AddLoadingButton(AppItem.Url);
                 }
                 (tabControl.SelectedItem as DiyTabItem).SetIconImage(AppItem.apptype, AppItem.thumbnail);
-                // Any failure, for example a selected item that is not a DiyTabItem, is swallowed
-                // and leaves the tabs as they are.
+                // Any failure, for example a selected item that is not a DiyTabItem, is logged
+                // and the tabs are not adjusted further.
                 ResizeDiyTabWidth();
             }
-            catch
+            catch (Exception ex)
             {
-
+                Weldalio.Core.Protocols.Logger.Error("OpenNewUrl failed: " + ex, true);
             }
         }
         #endregion IOpenNewWebPage接口方法
@@ -406,8 +406,9 @@ namespace Product.B2B
                  };
                 return NewWebBrower;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Weldalio.Core.Protocols.Logger.Error("AddLoadingButton failed: " + ex, true);
                 return null;
             }
         }
