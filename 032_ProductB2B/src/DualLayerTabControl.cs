@@ -157,7 +157,10 @@ namespace Product.B2B
         private static void IndexColor(WidgetContainer secondary_tab)
         {
             var tag = (secondary_tab.SelectedItem as TabItem).Tag;
-            if (IndexItem != null)
+            var own_index_item = secondary_tab.Items.OfType<TabItem>().FirstOrDefault(i => "指标股".Equals(i.Tag) && i.Header is StackPanel);
+            if (own_index_item != null)
+                IndexItem = own_index_item;
+            if (IndexItem != null && secondary_tab.Items.Contains(IndexItem))
             {
                 if (tag == null || tag is string && !tag.ToString().Equals("指标股"))
                 {
@@ -181,10 +184,9 @@ namespace Product.B2B
             }
             if (tag != null && tag is string && tag.ToString().Equals("指标股") && ((secondary_tab.SelectedItem as TabItem).Header is StackPanel))
             {
-                if (IndexItem == null)
+                if (IndexItem != secondary_tab.SelectedItem)
                 {
-                    // IndexItem is static and captured once. Later "指标股" tabs in other controls
-                    // recolor this first item, not their own.
+                    // IndexItem follows the selected "指标股" tab of the control being updated.
                     IndexItem = (secondary_tab.SelectedItem as TabItem);
                 }
                 foreach (var item in ((StackPanel)IndexItem.Header).Children)
