@@ -23,7 +23,7 @@ namespace Product.B2B
         {
             // Takes bytes 4..11 of the 16-byte digest, giving 16 hex characters. The input is
             // encoded with Encoding.Default, so results depend on that platform setting.
-            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+            using MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             string rstStr = BitConverter.ToString(md5.ComputeHash(Encoding.Default.GetBytes(strPlain)), 4, 8);
             rstStr = rstStr.Replace("-", "");
             return rstStr.ToLower();
