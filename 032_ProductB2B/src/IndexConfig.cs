@@ -129,11 +129,11 @@ namespace Product.B2B
             {
                if (File.Exists(get_user_config_path()))
                 {
-                    // The field is assigned before Load runs. If Load throws on a malformed file,
-                    // the empty document stays cached, every later lookup finds no nodes, and the
-                    // readers return empty strings.
-                    notes_xml = new XmlDocument();
-                    notes_xml.Load(get_user_config_path());
+                    // The field is assigned only after Load succeeds. If Load throws on a malformed
+                    // file, nothing is cached and a later call tries the load again.
+                    XmlDocument loaded = new XmlDocument();
+                    loaded.Load(get_user_config_path());
+                    notes_xml = loaded;
                 } else
                 {
                     // Runs only when nothing is cached and no file exists. In that case it writes
