@@ -23,6 +23,8 @@ namespace Product.B2B
 
         private Widget bar;
 
+        private PoolType poolType;
+
         public IntelligentGroupingPage(PoolType poolType)
         {
             var LeftRoot= MakeRootLayouter();
@@ -52,25 +54,9 @@ namespace Product.B2B
 
 
 
-            // Every page built here attaches its own handler, so each one checks the sender's Tag
-            // and only the page with the same pool type switches tabs.
-            StrategyHelp.NegativePoolVsFilterBoard += delegate (Object sender, int index)
-            {
-                // The sender must be a Widget whose Tag is a PoolType, or the cast throws.
-                if ((PoolType)(sender as Widget).Tag == poolType)
-                {
-                    // An index outside the tab range is ignored rather than changing the
-                    // selection.
-                    if (index < 0 || index >= RightContainer.Items.Count)
-                    {
-                        return;
-                    }
-
-
-
-                    RightContainer.SelectedIndex = index;
-                }
-            };
+            this.poolType = poolType;
+            this.Loaded += IntelligentGroupingPage_Loaded;
+            this.Unloaded += IntelligentGroupingPage_Unloaded;
 
             RightRooter.SetContent(RightContainer);
             RightContainer.Loaded += RightContainer_Loaded;
@@ -81,6 +67,35 @@ namespace Product.B2B
         private void RightContainer_Loaded(object sender, RoutedEventArgs e)
         {
             RightContainer.HideHeader(false);
+        }
+
+        private void IntelligentGroupingPage_Loaded(object sender, RoutedEventArgs e)
+        {
+            StrategyHelp.NegativePoolVsFilterBoard -= StrategyHelp_NegativePoolVsFilterBoard;
+            StrategyHelp.NegativePoolVsFilterBoard += StrategyHelp_NegativePoolVsFilterBoard;
+        }
+
+        private void IntelligentGroupingPage_Unloaded(object sender, RoutedEventArgs e)
+        {
+            StrategyHelp.NegativePoolVsFilterBoard -= StrategyHelp_NegativePoolVsFilterBoard;
+        }
+
+        // Every loaded page attaches its own handler, so each one checks the sender's Tag
+        // and only the page with the same pool type switches tabs.
+        private void StrategyHelp_NegativePoolVsFilterBoard(Object sender, int index)
+        {
+            // The sender must be a Widget whose Tag is a PoolType, or the cast throws.
+            if ((PoolType)(sender as Widget).Tag == poolType)
+            {
+                // An index outside the tab range is ignored rather than changing the
+                // selection.
+                if (index < 0 || index >= RightContainer.Items.Count)
+                {
+                    return;
+                }
+
+                RightContainer.SelectedIndex = index;
+            }
         }
 
         public RecursiveLayouter MakeRootLayouter()
