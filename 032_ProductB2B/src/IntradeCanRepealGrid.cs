@@ -198,6 +198,7 @@ namespace Product.B2B
                 IntradeFields.DealCount,
                 IntradeFields.EntrustPrice,
                 IntradeFields.OperationName,
+                IntradeFields.SecurityName,
             };
 
             foreach (var field in local_fields)
