@@ -78,7 +78,7 @@ namespace Product.B2B
                 }
                 // The remaining fields are indexed directly, so a missing column throws and is
                 // caught below. SuppleIntradeFields adds these columns to every page request for
-                // that reason, except SecurityName.
+                // that reason.
                 trade_repeal_data.wtsl = data[IntradeFields.EntrustCount].ToString().TryParseAsDouble();
                 trade_repeal_data.cjsl = data[IntradeFields.DealCount].ToString().TryParseAsDouble();
                 trade_repeal_data.price = data[IntradeFields.EntrustPrice].ToString().TryParseAsDouble();
@@ -122,12 +122,15 @@ namespace Product.B2B
             GridQueryFeed();
         }
 
+        private int query_seq;
+
         /// <summary>
         /// async void, so exceptions from the awaited requests are not observed by callers.
-        /// Overlapping calls can finish out of order, and the last reply to arrive wins.
+        /// Overlapping calls can finish out of order; replies to all but the latest call are ignored.
         /// </summary>
         private async void GridQueryFeed(int begin = -1)
         {
+            int seq = ++query_seq;
             var widget = GridWidget;
             // When logged out, the grid is emptied before the activation check, so stale rows
             // never stay visible.
@@ -161,6 +164,10 @@ namespace Product.B2B
             if (page_size <= 0)
             {
                 var count_response = await IntradeProtocol.Current.RequestEntrustCountAsync(Model.Account, EntrustType.ONLY_CAN_REPEAL);
+                if (seq != query_seq)
+                {
+                    return;
+                }
                 var position_info = new PositionInfoItem(count_response);
                 if (!position_info.IsBad)
                 {
@@ -172,6 +179,10 @@ namespace Product.B2B
             // Requests rows [begin, begin + page_size); for example begin 20 with 15 visible rows
             // asks for 20 to 35.
             var response = await IntradeProtocol.Current.RequestEntrustInfoAsync(Model.Account, EntrustType.ONLY_CAN_REPEAL, begin, begin + page_size, intrade_fields, "getiteminfo", ForceRefresh);
+            if (seq != query_seq)
+            {
+                return;
+            }
             var position_item = new PositionInfoItem(response);
             if (position_item.IsBad)
             {
@@ -181,6 +192,10 @@ namespace Product.B2B
             // read next time.
             ForceRefresh = false;
             await position_item.LoadPositionInfoData(intrade_fields);
+            if (seq != query_seq)
+            {
+                return;
+            }
             position_item.Calc(intrade_fields, null);
             (widget as IGridQueryCountSettable).TotalRowCount = position_item.Total;
             (widget as IIntradeLocalDataSettable).LocalData = position_item.SecurityFieldsList;
@@ -199,6 +214,7 @@ namespace Product.B2B
             necessary_fields.Add(IntradeFields.DealCount); //成交数量
             necessary_fields.Add(IntradeFields.EntrustPrice); //委托价格
             necessary_fields.Add(IntradeFields.OperationName); //委托方向;  
+            necessary_fields.Add(IntradeFields.SecurityName);
             foreach (var necessary_field in necessary_fields)
             {
                 if (!intrade_fields.Contains(necessary_field))
