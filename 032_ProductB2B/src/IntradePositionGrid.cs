@@ -214,6 +214,10 @@ namespace Product.B2B
       }
 
       var fields = (widget as IIntradeRequestFields).RequestFields;
+      if (fields == null || !fields.Any())
+      {
+        fields = (widget as IFieldsSettable).fields;
+      }
       var intrade_fields = IntradeField.GetIntradeFields(fields);
 
       var replydata = new GenericSubscribePushData(rsp_v2 as Weldalio.Core.Protocols.DataResponseV2, QuoteFieldsList);
