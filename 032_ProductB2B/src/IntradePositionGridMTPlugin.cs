@@ -188,6 +188,10 @@ namespace Product.B2B
             }
 
             var request_fields = (widget as IIntradeRequestFields).RequestFields;
+            if (null == request_fields || false == request_fields.Any())
+            {
+                request_fields = (widget as IFieldsSettable).fields;
+            }
             // Unlike the initial query, no market-code field is added here. Only the fields that
             // are already requested are recalculated.
             var intrade_fields = IntradeField.GetIntradeFields(request_fields);
