@@ -117,7 +117,10 @@ namespace Product.B2B
 
         public string FindAccont(int hWnd)
         {
-            return FindAccontInfo(hWnd)?.Account;
+            lock (AccountInfos)
+            {
+                return FindAccontInfo(hWnd)?.Account;
+            }
         }
 
         public int FindAcconthWnd(string account)
@@ -132,7 +135,10 @@ namespace Product.B2B
         }
         public List<string> GetAllAccount()
         {
-            return AccountInfos.Select(it => it.Account).ToList();
+            lock (AccountInfos)
+            {
+                return AccountInfos.Select(it => it.Account).ToList();
+            }
         }
 
         public bool HasAnyLoggedIn()
