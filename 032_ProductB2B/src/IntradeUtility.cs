@@ -289,7 +289,7 @@ namespace Product.B2B
         {
             // The caller owns this unmanaged block and must release it with Marshal.FreeHGlobal.
             var intptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf<T>(info));
-            System.Runtime.InteropServices.Marshal.StructureToPtr<T>(info, intptr, true);
+            System.Runtime.InteropServices.Marshal.StructureToPtr<T>(info, intptr, false);
             return intptr;
         }
 
