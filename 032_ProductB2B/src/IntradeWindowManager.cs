@@ -114,6 +114,14 @@ namespace Product.B2B
                         Application.Current.Dispatcher.BeginInvoke(
                             System.Windows.Threading.DispatcherPriority.ApplicationIdle,
                             new Action(() => {
+                                lock (TimerLocker)
+                                {
+                                    Action current;
+                                    if (!ActionDic.TryGetValue(item.Key, out current) || current != item.Value)
+                                    {
+                                        return;
+                                    }
+                                }
                                 if (item.Key.Invoke())
                                 {
                                     item.Value.Invoke();
@@ -127,8 +135,12 @@ namespace Product.B2B
             }
             catch
             {
-                // Any failure permanently closes the timer, so pending bindings no longer fire.
-                ActiveTimer?.Close();
+                // Any failure closes the timer; pending bindings fire again once a new binding restarts it.
+                lock (TimerLocker)
+                {
+                    ActiveTimer?.Close();
+                    ActiveTimer = null;
+                }
             }
         }
 
@@ -136,7 +148,7 @@ namespace Product.B2B
         {
             lock (TimerLocker)
             {
-                if (this.ActiveTimer.Enabled)
+                if (this.ActiveTimer != null && this.ActiveTimer.Enabled)
                 {
                     this.ActiveTimer.Stop();
                 }
