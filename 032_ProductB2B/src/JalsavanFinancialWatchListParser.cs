@@ -98,9 +98,17 @@ namespace Product.B2B
             }
             else
             {
-                // Assigns rather than appends, so guest data without "|" replaces any guest
+                // Guest data without "|" is appended to any guest
                 // securities merged earlier.
-                accountSecurities[ProgramWatchListDataSource.GuestName] = this.ParseToSecurities(stockStr);
+                var guestSecurities = this.ParseToSecurities(stockStr);
+                if (accountSecurities.TryGetValue(ProgramWatchListDataSource.GuestName, out var existingGuest))
+                {
+                    existingGuest.AddRange(guestSecurities);
+                }
+                else
+                {
+                    accountSecurities[ProgramWatchListDataSource.GuestName] = guestSecurities;
+                }
             }
         }
 
