@@ -42,7 +42,8 @@ namespace Weldalio.Core
 
         /// <summary>
         /// Merges already decoded replies (the quotes API's trend replies): rows are appended in
-        /// order, their times moved by convertTimeArg, and later replies overwrite earlier data_ex keys.
+        /// order, their times moved by convertTimeArg (kept as they are without one), and later
+        /// replies overwrite earlier data_ex keys.
         /// </summary>
         public TrendReplyData(ITrendReplyData[] replyDatas, ConvertTimeArg convertTimeArg = null)
         {
@@ -54,8 +55,12 @@ namespace Weldalio.Core
                     continue;
                 foreach (var time in replyData.TimeToDictionary)
                 {
-                    convertTimeArg.Time = time.Key;
-                    DateTime time2 = WeldalioHelper.DateTimeToOtherDateTime(convertTimeArg);
+                    DateTime time2 = time.Key;
+                    if (convertTimeArg != null)
+                    {
+                        convertTimeArg.Time = time.Key;
+                        time2 = WeldalioHelper.DateTimeToOtherDateTime(convertTimeArg);
+                    }
                     time.Value[QuoteFields.date_time] = time2;
                     data.Add(new TrendReplyDataItem(time2, time.Value.ToDictionary(item => item.Key, item => new FieldValue(item.Value))));
                 }
