@@ -814,10 +814,12 @@ namespace Weldalio.Core.Protocols
                 }
                 return request.Status.Response as DataResponseT;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // Any exception yields a fresh default response, so callers never get null from
                 // this method.
+                Logger.Error("request wait failed:" + ex.Message, true);
+                RemoveActiveRequest(request);
                 request.Status.Response = new DataResponseT();
                 return request.Status.Response as DataResponseT;
             }
