@@ -131,7 +131,8 @@ namespace Weldalio.Core.Protocols.Slot.GMS
             {
                 // Waits until the channel has items, then drains all of them; cancelling the token
                 // ends the loop through the caught exception.
-                while (await _pushChannel.Reader.WaitToReadAsync(_cancelSource.Token) && !_cancelSource.IsCancellationRequested)
+                var token = _cancelSource.Token;
+                while (await _pushChannel.Reader.WaitToReadAsync(token) && !token.IsCancellationRequested)
                 {
                     TryProcessHandlePushData();
                 }
