@@ -407,8 +407,7 @@ namespace Weldalio.Core
 		}
 
 		/// <summary>
-		/// Sends one trend request per split group. Each request is given the full original field
-		/// list and takes only its id from the split.
+		/// Sends one trend request per split group, each with that group's own id and fields.
 		/// </summary>
 		public static async Task<IEnumerable<DataResponseV2>> RequestTrendV2(this DataCenter data_center, Security security, string date, IEnumerable<QuoteField> fields, string pageId = "", DateTime? businessSendTime = null)
 		{
@@ -421,7 +420,7 @@ namespace Weldalio.Core
 			List<Task<DataResponseV2>> tasks = new List<Task<DataResponseV2>>();
 			foreach (DataCenterExtension.QuoteFieldRequestInfo info in dataCenterExtensionQuoteFieldRequestInfos)
 			{
-				tasks.Add(data_center.RequestTrendV2(info.request_id, security, date, fields, true, pageId, businessSendTime));
+				tasks.Add(data_center.RequestTrendV2(info.request_id, security, date, info.request_ids, true, pageId, businessSendTime));
 			}
 			return await Task.WhenAll<DataResponseV2>(tasks.ToArray());
 		}
