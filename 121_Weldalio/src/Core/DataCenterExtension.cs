@@ -1045,9 +1045,9 @@ namespace Weldalio.Core
 			string Newinfoid = "infoid=2054";
 			string Newmarket = $"market={security.Market}";
 			string Newcode = $"code={security.Code}";
-			// Seconds since 1970 computed from local time, with no UTC conversion. Start is one
-			// day (86400 s) earlier, formatted as a double.
-			double utc_now = (DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;
+			// Seconds since 1970 computed from UTC time. Start is one day (86400 s) earlier,
+			// formatted as a double.
+			double utc_now = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
 			string Newstart = $"start={utc_now - 86400.0}";
 			string Newend = "end=-1";
 			string request = DataCenterExtension.JoinKeyValuesV2(new string[]
