@@ -1428,7 +1428,7 @@ namespace Weldalio.Core
 
 		public static async Task<string> RequestQueryWencaiV2(this DataCenter data_center, string query_text)
 		{
-			return await Globals.HttpGetStringAsync("http://zx.newsfeed.example/i/index/index/app/11/q/" + query_text, false);
+			return await Globals.HttpGetStringAsync("http://zx.newsfeed.example/i/index/index/app/11/q/" + Uri.EscapeDataString(query_text), false);
 		}
 
 		public static async Task<DataResponseV2> RequestRealtimeV2(this DataCenter data_center, int id, Market market, IEnumerable<Code> codes, IEnumerable<QuoteField> fields, string pageId = "", DateTime? businessSendTime = null, string traceId = "")
