@@ -3281,8 +3281,8 @@ namespace Weldalio.Core
 
 		/// <summary>
 		/// Batches usage-statistics lines. Without isRightNow a value is only queued until
-		/// BratenorChannelMaxCount (20) entries are waiting. The next value after that triggers a send,
-		/// and that triggering value itself is not appended to the buffer. With isRightNow the
+		/// BratenorChannelMaxCount (20) entries are waiting. The next value after that triggers a send
+		/// of the queue and that value. With isRightNow the
 		/// queue and the value are flushed at once. All shared state is guarded by
 		/// _bratenorOperationLocker.
 		/// </summary>
@@ -3319,9 +3319,12 @@ namespace Weldalio.Core
 					DataCenterExtension.BratenorBuffer.Append(item2.Value + "\r\n");
 				}
 				DataCenterExtension.BratenorTemporaryStore.Clear();
-				// The buffer is encoded while still under the lock, so the bytes are a consistent
-				// snapshot even if other callers append afterwards.
+				if (!isRightNow)
+					DataCenterExtension.BratenorBuffer.Append(value);
+				// The buffer is encoded and cleared while still under the lock, so the bytes are a
+				// consistent snapshot and what other callers append later is kept for their send.
 				reqBytes = WeldalioHelper.GbkEncoding.GetBytes(DataCenterExtension.BratenorBuffer.ToString());
+				DataCenterExtension.BratenorBuffer.Clear();
 			}
 			if (reqBytes != null)
 			{
@@ -3329,13 +3332,6 @@ namespace Weldalio.Core
 				string Newid = "id=1507";
 				string NewUaFlag = "UaFlag=BASED";
 				string Newdata = "data=" + strData;
-				bratenorOperationLocker = DataCenterExtension._bratenorOperationLocker;
-				// The shared buffer is cleared before the send is awaited. Lines appended between
-				// the snapshot and this clear are dropped without being sent.
-				lock (bratenorOperationLocker)
-				{
-					DataCenterExtension.BratenorBuffer.Clear();
-				}
 				await dataCenter.RequestDataV2Async(DataCenterExtension.JoinKeyValuesV2(new string[]
 				{
 					Newid,
@@ -3400,7 +3396,10 @@ namespace Weldalio.Core
 					DataCenterExtension.BratenorHardwareBuffer.Append(item2 + "\r\n");
 				}
 				DataCenterExtension.BratenorHardwareTemporaryStore.Clear();
+				if (!isRightNow)
+					DataCenterExtension.BratenorHardwareBuffer.Append(value);
 				reqBytes = Encoding.UTF8.GetBytes(DataCenterExtension.BratenorHardwareBuffer.ToString());
+				DataCenterExtension.BratenorHardwareBuffer.Clear();
 			}
 			if (reqBytes != null)
 			{
@@ -3414,13 +3413,6 @@ namespace Weldalio.Core
 					NewUaFlag,
 					Newdata
 				}), null);
-				// Here the buffer is cleared only after the send completes. Lines appended during
-				// the await are cleared along with the rest.
-				bratenorHardwareLocker = DataCenterExtension._bratenorHardwareLocker;
-				lock (bratenorHardwareLocker)
-				{
-					DataCenterExtension.BratenorHardwareBuffer.Clear();
-				}
 			}
 		}
 
