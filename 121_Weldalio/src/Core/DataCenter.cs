@@ -432,7 +432,8 @@ namespace Weldalio.Core
             {
                 foreach (var item in SessionDispatcherVice.DataServerGroups)
                 {
-                    ServerGroupsV3.Add(item);
+                    if (!ServerGroupsV3.Contains(item))
+                        ServerGroupsV3.Add(item);
                 }
             }
 
