@@ -20,11 +20,10 @@ namespace Weldalio.Core
 			{
 				Object val1 = DataPool.GetValue(security, QuoteFields.transaction_volume);
 				Object val2 = DataPool.GetValue(security, QuoteFields.ZYLTGB);
-				if (IsDouble(val1) && IsDouble(val2))
+				if (IsDouble(val1) && IsDouble(val2) && (double)val2 != 0)
 				{
 					// Volume as a percentage of ZYLTGB. For example, 2,000,000 * 100 / 50,000,000
-					// gives 4. This is double division, so a zero ZYLTGB gives infinity or NaN
-					// instead of throwing.
+					// gives 4. A zero ZYLTGB gives NaN below.
 					return (double)val1 * 100 / (double)val2;
 				}
 			}
