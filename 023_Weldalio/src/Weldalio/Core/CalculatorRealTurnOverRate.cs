@@ -21,7 +21,7 @@ namespace Weldalio.Core
 			{
 				var transaction_volume =DataPool.GetValue (security, QuoteFields.transaction_volume);
 				var free_float_shares = DataPool.GetValue (security, QuoteFields.ZYLTGB);
-				if (IsDouble (transaction_volume) && IsDouble (free_float_shares)) {
+				if (IsDouble (transaction_volume) && IsDouble (free_float_shares) && (double)free_float_shares != 0) {
 					// Percent of free float traded. Example: volume 2e6 over 1e8 shares gives 2.
 					return (double)transaction_volume * 100 / (double)free_float_shares;
 				}
