@@ -20,11 +20,13 @@ namespace Weldalio.Core
 			try
 			{
 				double cc = DataPool.GetDoubleValue(security, QuoteFields.position_increase);
+				// A missing position_increase gives NaN rather than a label.
+				if (double.IsNaN(cc))
+					return Double.NaN;
 				double volclass = DataPool.GetDoubleValue(security, QuoteFields.volclass);
 				string opencloseposition = string.Empty;
 				// The sign of position_increase picks open versus close. volclass then picks the
-				// label as 0, below 4, or 4 and above. A NaN increase fails both comparisons and
-				// lands on 换手.
+				// label as 0, below 4, or 4 and above.
 				if (cc > 0)//持仓增
 				{
 					if(volclass==0)//双开
