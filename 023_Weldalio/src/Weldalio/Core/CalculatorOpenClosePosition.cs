@@ -12,7 +12,10 @@ namespace Weldalio.Core
         {
             try
             {
-                double position_increase = Convert.ToDouble(Weldalio.Core.Protocols.DataPool.GetValue(security, QuoteFields.position_increase));
+                object position_increase_value = Weldalio.Core.Protocols.DataPool.GetValue(security, QuoteFields.position_increase);
+                if (position_increase_value == null)
+                    return double.NaN;
+                double position_increase = Convert.ToDouble(position_increase_value);
                 double volclass = Convert.ToDouble(Weldalio.Core.Protocols.DataPool.GetValue(security, QuoteFields.volclass));
                 string str = string.Empty;
                 // A positive increase gives open labels, a negative one gives close labels, and
