@@ -58,10 +58,8 @@ namespace Weldalio.Core
 
         public override int GetHashCode()
         {
-            // Hashes market_str with code_display, while Equals compares code. Two items equal by
-            // Equals must also have equal code_display, or they can hash apart and be missed in
-            // sets and dictionaries.
-            return (this.market_str + this.code_display).GetHashCode();
+            // Hashes market_str with code, the fields Equals compares.
+            return (this.market_str + this.code).GetHashCode();
         }
 
         public bool TotallyEquals(object obj)
