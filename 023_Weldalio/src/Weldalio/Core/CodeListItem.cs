@@ -68,9 +68,9 @@ namespace Weldalio.Core
             if (other == null)
                 return false;
 
-            // Throws NullReferenceException if this item's name, market_display or code_display is
-            // null; market_display stays null when the market has no Info.
-            return this.market_str.Equals(other.market_str) && this.code.Equals(other.code) && this.name.Equals(other.name) && this.market_display.Equals(other.market_display) && this.code_display.Equals(other.code_display);
+            // Throws NullReferenceException if this item's name or code_display is null;
+            // market_display stays null when the market has no Info.
+            return this.market_str.Equals(other.market_str) && this.code.Equals(other.code) && this.name.Equals(other.name) && string.Equals(this.market_display, other.market_display) && this.code_display.Equals(other.code_display);
         }
 
         public string market_str { get; private set; }
