@@ -205,9 +205,8 @@ namespace Weldalio.Core
             foreach (var s in str.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 if (s.Length == 0) continue;
-                // Empty segments are dropped before positions are assigned, so A||B gives code A
-                // and market B.
-                var info = s.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                // Empty segments keep their position, so A||B gives code A, an empty market and name B.
+                var info = s.Split(new[] { '|' }, StringSplitOptions.None);
                 string code = string.Empty;
                 string market = string.Empty;
                 string name = string.Empty;
