@@ -39,7 +39,7 @@ namespace Weldalio.Tests.Core
         [Fact]
         public void UsAmountsAndPricesAreScaledAndRounded()
         {
-            Assert.Equal("999.00", UnitHelper.GetUsUnit(999.9));
+            Assert.Equal("999.90", UnitHelper.GetUsUnit(999.9));
             Assert.Equal("1000.00", UnitHelper.GetUsUnit(1000));
             Assert.Equal("-2.50 千", UnitHelper.GetUsUnit(-2500));
             Assert.Equal("3.00 亿", UnitHelper.GetUsUnit(3e9));
