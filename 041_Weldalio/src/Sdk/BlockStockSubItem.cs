@@ -183,6 +183,11 @@ namespace Weldalio.Sdk
                 return false;
             }
 
+            if (securities.IndexOf(code) == securities.IndexOf(taget))
+            {
+                return true;
+            }
+
             IsSecuritiesChanged = true;
 
             // code is removed before the target is looked up, because removal can shift the
@@ -213,6 +218,11 @@ namespace Weldalio.Sdk
             if (securities.IndexOf(taget) < 0)
             {
                 return false;
+            }
+
+            if (securities.IndexOf(code) == securities.IndexOf(taget))
+            {
+                return true;
             }
 
             // Removal comes first for the same reason as in MoveSecurityAfter. Example: [A,B,C],
