@@ -146,7 +146,10 @@ namespace Weldalio.Core
 
         public int CompareTo(object obj)
         {
-            // Compares FieldID with the argument object itself, not with another field's id.
+            // Compares FieldID with the FieldID of another QuoteField, or else with the object itself.
+            QuoteField other = obj as QuoteField;
+            if (other != null)
+                return FieldID.CompareTo(other.FieldID);
             return FieldID.CompareTo(obj);
 
         }
