@@ -166,7 +166,7 @@ namespace Weldalio.Core
             new_field.timestamp = timestamp;
             new_field.show_name = show_name;
             new_field.index_name = index_name;
-            new_field.timestamp = timestamp;
+            new_field.type = type;
             new_field.unit = unit;
             new_field.index = index;
             new_field.tracesource_flag = tracesource_flag;
