@@ -65,9 +65,9 @@ namespace Weldalio.CompositeControl
                     if (_palettePop != null)
                     {
                         _palettePop.BoderIn.Opacity = _opacity;
-                        // The slider takes the value in percent, rounded up. Its handler then
-                        // feeds the value back as whole percent. For example, 0.355 becomes 36 and
-                        // then 0.36.
+                        // The slider takes the value in percent, rounded up. Its handler leaves
+                        // BrushOpacity alone when it already maps to that percent, so 0.355 gives
+                        // 36 and stays 0.355.
                         _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                     }
 
@@ -152,7 +152,8 @@ namespace Weldalio.CompositeControl
             if (newValue != oldValue)
             {
                 _palettePop.TxtPercent.Text = oldValue.ToString() + "%";
-                this.BrushOpacity = oldValue / 100d;
+                if (Math.Ceiling(Math.Round(_opacity * 100, 6)) != oldValue)
+                    this.BrushOpacity = oldValue / 100d;
             }
         }
 
