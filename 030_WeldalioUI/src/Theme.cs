@@ -396,14 +396,15 @@ namespace Weldalio.UI
         internal static ResourceDictionary FindResourceDictionary(string SourceKey, ResourceDictionary rd)
         {
             // Returns the first merged dictionary whose lookup finds the key, then descends while
-            // it has children. The result is the dictionary where new entries next to that key can
-            // be written.
+            // it has children; when none of the children holds the key, the matching dictionary
+            // itself is returned. The result is the dictionary where new entries next to that key
+            // can be written.
             ResourceDictionary ret = rd.MergedDictionaries.Where(
                 dict => dict.Contains(SourceKey)).FirstOrDefault();
 
             if (ret?.MergedDictionaries.Count > 0)
             {
-                ret = FindResourceDictionary(SourceKey, ret);
+                ret = FindResourceDictionary(SourceKey, ret) ?? ret;
             }
 
             return ret;
