@@ -18,7 +18,7 @@ namespace Weldalio.UI.Controls
 		public static readonly DependencyProperty DateTimeProperty = DependencyProperty.Register(nameof(DateTime), typeof(DateTime), typeof(BTSCard));
 		public static readonly DependencyProperty ActualMaxCountProperty = DependencyProperty.Register(nameof(ActualMaxCount), typeof(int), typeof(BTSCard), new PropertyMetadata(defaultValue: 10));
 		public static readonly DependencyProperty MaxCountProperty = DependencyProperty.Register(nameof(MaxCount), typeof(int?), typeof(BTSCard));
-		public static readonly DependencyProperty PointDatasProperty = DependencyProperty.Register(nameof(PointDatas), typeof(List<IBTSData>), typeof(BTSCard));
+		public static readonly DependencyProperty PointDatasProperty = DependencyProperty.Register(nameof(PointDatas), typeof(List<IBTSData>), typeof(BTSCard), new PropertyMetadata(null, (d, e) => ((BTSCard)d).UpdateDisplayData()));
 		public static readonly DependencyProperty SummaryResultsProperty = DependencyProperty.Register(nameof(SummaryResults), typeof(IList<BTSSummaryData>), typeof(BTSCard));
 		public static readonly DependencyProperty PromptVisibleProperty = DependencyProperty.Register(nameof(PromptVisible), typeof(Visibility), typeof(BTSCard));
 		public static readonly DependencyProperty RealItemsProperty = DependencyProperty.Register(nameof(RealItems), typeof(List<BindingDataRow>), typeof(BTSCard));
@@ -64,8 +64,8 @@ namespace Weldalio.UI.Controls
 		public List<IBTSData> PointDatas
 		{
 			get { return (List<IBTSData>)GetValue(PointDatasProperty); }
-			// The rows are rebuilt only through this setter; a change made through binding or to
-			// the list's contents does not rebuild them.
+			// The rows are rebuilt when the property is assigned, also through binding; a change
+			// to the list's contents does not rebuild them.
 			set { SetValue(PointDatasProperty, value); UpdateDisplayData(); }
 		}
 		public IList<BTSSummaryData> SummaryResults
@@ -125,8 +125,7 @@ namespace Weldalio.UI.Controls
 
 			var realItems = new List<BindingDataRow>();
 
-			// A null or empty list leaves RealItems and PromptVisible unchanged from the previous
-			// data.
+			// A null or empty list clears RealItems and hides the prompt.
 			if (datas?.Count > default(int))
 			{
 				// The prompt shows only when records are dropped, for example 12 records with a
@@ -185,6 +184,11 @@ namespace Weldalio.UI.Controls
 					realItems.Insert(index: default, titleRow);
 				}
 				this.RealItems = realItems;
+			}
+			else
+			{
+				this.RealItems = realItems;
+				this.PromptVisible = Visibility.Collapsed;
 			}
 		}
 		#endregion
