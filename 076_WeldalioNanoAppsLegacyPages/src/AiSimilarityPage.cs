@@ -151,9 +151,10 @@ namespace Weldalio.NanoApps.LegacyPages
             try
             {
                 string search_data = reply_data.data.ValueAsString();
-                // list_data is replaced before parsing, so a failed parse leaves it empty or
-                // partly filled.
-                list_data = new List<AiSimilaityData>();
+                Security requested_security = _security;
+                // Built fresh and kept only for the security still shown, so CalcData sees this
+                // reply's entries alone.
+                List<AiSimilaityData> new_list_data = new List<AiSimilaityData>();
                 using System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(search_data);
                 System.Text.Json.JsonElement root = doc.RootElement;
                 List<string> valiable_codes = new List<string>();
@@ -162,12 +163,15 @@ namespace Weldalio.NanoApps.LegacyPages
                     string code = ppt.Name;
                     string value = ppt.Value.ToString();
                     valiable_codes.Add(code);
-                    list_data.Add(new AiSimilaityData(code, value));
+                    new_list_data.Add(new AiSimilaityData(code, value));
                 }
-                // Only the codes go to the lookup; the ratios wait in list_data until CalcData
+                // Only the codes go to the lookup; the ratios wait in new_list_data until CalcData
                 // matches them up.
                 DataResponseV2 rsp_v2 = await NewProtocol.DataCenter.RequestFuzzySecurityV2(valiable_codes);
                 SearchLikeSecurityReplyData security_data = await Task.Run(() => new SearchLikeSecurityReplyData(rsp_v2));
+                if (requested_security != _security)
+                    return;
+                list_data = new_list_data;
                 DoReqplySubReqsecurityHandle(security_data);
 
             }
@@ -183,11 +187,14 @@ namespace Weldalio.NanoApps.LegacyPages
         /// </summary>
         private async void DoRequest()
         {
-            string stock_code = Security.Code.ToString();
+            Security requested_security = Security;
+            string stock_code = requested_security.Code.ToString();
             // The query path is encoded as GBK and then Base64 before it goes to the info server.
             string content = System.Convert.ToBase64String(Encoding.GetEncoding("gbk").GetBytes($"/zx/relevantcode.lua?op=get&code={stock_code}"));
             DataResponseV2 rsp_v2 = await NewProtocol.DataCenter.RequestInfoServerFileBase64V2(content);
             InfoServerFileReplyData reply_data = await Task.Run(() => new InfoServerFileReplyData(rsp_v2));
+            if (requested_security != _security)
+                return;
             await DoReqplyReqsecurityHandle(reply_data);
         }
 
