@@ -138,9 +138,9 @@ public partial class BondsPage : UserControl, IClawBasePage
         {
             // A zero width, such as a collapsed column, is not saved, so the last real width is
             // kept for the stored "ChinaMarketWidth".
-            if (right.ActualGrid.ColumnDefinitions[2].ActualWidth != 0.0)
+            if (recursiveLayouter.ActualGrid.ColumnDefinitions[2].ActualWidth != 0.0)
             {
-                WeldalioFunctionManager.instance.SetValue("ChinaMarketWidth", right.ActualGrid.ColumnDefinitions[2].ActualWidth.ToString("F0"), true);
+                WeldalioFunctionManager.instance.SetValue("ChinaMarketWidth", recursiveLayouter.ActualGrid.ColumnDefinitions[2].ActualWidth.ToString("F0"), true);
             }
         };
 
