@@ -1062,9 +1062,9 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 // Saves the right column width as a whole number, so 612.4 is stored as "612". A
                 // zero width, as when the column is collapsed, is not saved.
-                if (right.ActualGrid.ColumnDefinitions[2].ActualWidth != 0)
+                if (grid_container.ActualGrid.ColumnDefinitions[2].ActualWidth != 0)
                 {
-                    WeldalioFunctionManager.instance.SetValue("ChinaMarketWidth", right.ActualGrid.ColumnDefinitions[2].ActualWidth.ToString("F0"));
+                    WeldalioFunctionManager.instance.SetValue("ChinaMarketWidth", grid_container.ActualGrid.ColumnDefinitions[2].ActualWidth.ToString("F0"));
                 }
             };
             left.SetContent(wid);
