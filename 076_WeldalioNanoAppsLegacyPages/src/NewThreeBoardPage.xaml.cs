@@ -747,9 +747,9 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 // A zero width is not saved, so a collapsed pane does not overwrite the stored
                 // width. The width is stored rounded to whole pixels, so 512.6 becomes "513".
-                if (right_column.ActualGrid.ColumnDefinitions[2].ActualWidth != 0)
+                if (layouter.ActualGrid.ColumnDefinitions[2].ActualWidth != 0)
                 {
-                    WeldalioFunctionManager.instance.SetValue("ChinaMarketWidth", right_column.ActualGrid.ColumnDefinitions[2].ActualWidth.ToString("F0"), true);
+                    WeldalioFunctionManager.instance.SetValue("ChinaMarketWidth", layouter.ActualGrid.ColumnDefinitions[2].ActualWidth.ToString("F0"), true);
                 }
             };
 
