@@ -46,5 +46,30 @@ namespace Weldalio.Tests.Products
                 Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account), true);
             }
         }
+
+        [Fact]
+        public void AnUnreadableRecordFileStartsEmptyRecords()
+        {
+            IAuthToken before = NewProtocol.CurrentToken;
+            var token = DispatchProxy.Create<IAuthToken, HotKeyManagerTests.Signed>();
+            var account = "announcement" + Guid.NewGuid().ToString("N");
+            ((HotKeyManagerTests.Signed)(object)token).Account = account;
+            NewProtocol.CurrentToken = token;
+            var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account);
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(folder, "Announcement"));
+                File.WriteAllText(Path.Combine(folder, "Announcement", "AnnouncementInfo.xml"), "<AnnouncementRecordFileInfo><Rec");
+                var records = new AnnouncementRecordManager();
+                Assert.False(records.IsRead(8));
+                records.SetIsRead(8);
+                Assert.True(new AnnouncementRecordManager().IsRead(8));
+            }
+            finally
+            {
+                NewProtocol.CurrentToken = before;
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
