@@ -44,10 +44,10 @@ namespace Product.B2B
                     this.AddRangeAccountSecurities(accountSecurities, GetWatchListsDecodedPlainData(path));
                 }
             }
-            catch (Exception _)
+            catch (Exception ex)
             {
-                // Any exception throws away everything already parsed from earlier files.
-                return new Dictionary<string, List<Security>>();
+                // Any exception is logged and the lists parsed so far are returned.
+                this.LogError($"{nameof(ParseToAccountSecuritiesTask)} {ex}");
             }
 
             return accountSecurities;
