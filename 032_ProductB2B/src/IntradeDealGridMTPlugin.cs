@@ -53,12 +53,16 @@ namespace Product.B2B
             // 如果该风格实现了推送逻辑需要在此处停止推送
         }
 
+        private int query_seq;
+
         /// <summary>
         /// 如果用户进入交易模块，该插件可以请求服务器的数据。begin 可用来做滚动更新，传 -1 则表示获取当前可视区域第一个靠前的数据。
         /// </summary>
         /// <param name="begin"></param>
         private async void GridQueryFeed(int begin = -1)
         {
+            // Overlapping calls can finish out of order; replies to all but the latest call are ignored.
+            int seq = ++query_seq;
             Widget grid = GridWidget;
             {
                 // When signed out, the count, rows and calculation securities are all cleared so
@@ -96,6 +100,10 @@ namespace Product.B2B
             if (size <= 0)
             {
                 var count_rsp = await IntradeProtocol.Current.RequestDealCountAsync(this.Model.Account);
+                if (seq != query_seq)
+                {
+                    return;
+                }
                 var position_item = new PositionInfoItem(count_rsp);
                 if (false == position_item.IsBad)
                 {
@@ -107,6 +115,10 @@ namespace Product.B2B
             // The end index is exclusive of the window size. For example, begin 20 with size 15
             // requests rows 20 to 35.
             var rsp = await IntradeProtocol.Current.RequestDealInfoAsync(this.Model.Account, begin, begin + size, intrade_fields, isrefreshdata: ForceRefresh);
+            if (seq != query_seq)
+            {
+                return;
+            }
             var item = new PositionInfoItem(rsp);
             if (item.IsBad)
             {
@@ -118,6 +130,10 @@ namespace Product.B2B
             ForceRefresh = false;
 
             await item.LoadPositionInfoData(intrade_fields);
+            if (seq != query_seq)
+            {
+                return;
+            }
 
             (grid as IGridQueryCountSettable).TotalRowCount = item.Total;
             (grid as IIntradeLocalDataSettable).LocalData = item.SecurityFieldsList;
