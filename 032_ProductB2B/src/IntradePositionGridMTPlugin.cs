@@ -83,6 +83,8 @@ namespace Product.B2B
 
         protected override void GridStartDataFeedEvent() => GridQueryFeed();
 
+        private int query_seq;
+
         /// <summary>
         /// 如果用户进入交易模块，该插件可以请求服务器的数据。begin 可用来做滚动更新，传 -1 则表示获取当前可视区域第一个靠前的数据。
         /// 我们持仓统计这里涉及到行情推送和部分本地计算。
@@ -90,6 +92,8 @@ namespace Product.B2B
         /// <param name="begin"></param>
         private async void GridQueryFeed(int begin = -1)
         {
+            // Overlapping calls can finish out of order; replies to all but the latest call are ignored.
+            int seq = ++query_seq;
             Widget grid = GridWidget;
             {
                 // When signed out, the grid is cleared before the activation check, so an inactive
@@ -124,6 +128,10 @@ namespace Product.B2B
             if (size <= 0)
             {
                 var count_rsp = await IntradeProtocol.Current.RequestPositionCountAsync(this.Model.Account);
+                if (seq != query_seq)
+                {
+                    return;
+                }
                 var position_item = new PositionInfoItem(count_rsp);
                 if (false == position_item.IsBad)
                 {
@@ -135,6 +143,10 @@ namespace Product.B2B
             // Row window runs from begin to begin plus size. For example, begin 0 with size 12
             // gives rows 0 to 12.
             var rsp = await IntradeProtocol.Current.RequestPositionInfoAsync(this.Model.Account, begin, begin + size, intrade_fields, isrefreshdata: ForceRefresh);
+            if (seq != query_seq)
+            {
+                return;
+            }
             var position_info_item = new PositionInfoItem(rsp);
             if (position_info_item.IsBad)
             {
@@ -144,6 +156,10 @@ namespace Product.B2B
             ForceRefresh = false;
 
             await position_info_item.LoadPositionInfoData(intrade_fields);
+            if (seq != query_seq)
+            {
+                return;
+            }
             var securities = position_info_item.Securities;
 
             // 先退订持仓统计推送（确保退订成功）
@@ -161,6 +177,10 @@ namespace Product.B2B
                 // before any push arrives.
                 position_info_item.Calc(intrade_fields, rsp_v2.data);
                 get_results.Reset();    // must reset again.
+                if (seq != query_seq)
+                {
+                    return;
+                }
 
                 var pushJobs = NewProtocol.DataCenter.SubscribeRealtimeV2(distinct_securities, QuoteFieldsList);
                 // Every job feeds the same handler, which recalculates all rows.
