@@ -126,10 +126,13 @@ namespace Product.B2B
         public int FindAcconthWnd(string account)
         {
             // Returns -1 when the account is unknown, and also when it has no handles left.
-            var info = AccountInfos.FirstOrDefault(it => it.Account == account);
-            if (info != null)
+            lock (AccountInfos)
             {
-                return info.FirstHWnd;
+                var info = AccountInfos.FirstOrDefault(it => it.Account == account);
+                if (info != null)
+                {
+                    return info.FirstHWnd;
+                }
             }
             return -1;
         }
