@@ -29,5 +29,25 @@ namespace Weldalio.Tests.Products
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void TheGuestListsOfSeveralFilesAreJoined()
+        {
+            var first = Path.Combine(Path.GetTempPath(), "test-StockBlock-" + Path.GetRandomFileName() + ".ini");
+            var second = Path.Combine(Path.GetTempPath(), "test-StockBlock-" + Path.GetRandomFileName() + ".ini");
+            File.WriteAllText(first, "[BLOCK_STOCK_CONTEXT]\r\n21=USHA:600000\r\n");
+            File.WriteAllText(second, "[BLOCK_STOCK_CONTEXT]\r\n21=USZA:000001\r\n");
+            try
+            {
+                var lists = new JalsavanFinancialWatchListParser().ParseToAccountSecuritiesDictionaryAsync(first, second).Result;
+
+                Assert.Equal(new[] { new Security("USHA", "600000"), new Security("USZA", "000001") }, lists[ProgramWatchListDataSource.GuestName]);
+            }
+            finally
+            {
+                File.Delete(first);
+                File.Delete(second);
+            }
+        }
     }
 }
