@@ -474,9 +474,9 @@ namespace Weldalio.Core
         }
 
         /// <summary>
-        /// Replaces V3 groups with the endpoints marked IsOverwritten in the QuoteV3 node. First
-        /// throws if there is a DataSessions node but no QuoteV3 node. A missing IpOrUrl, Port or
-        /// Tags attribute on a marked endpoint also throws.
+        /// Replaces V3 groups with the endpoints marked IsOverwritten in the QuoteV3 node; with no
+        /// QuoteV3 node the groups stay. A missing IpOrUrl, Port or Tags attribute on a marked
+        /// endpoint throws.
         /// </summary>
         private void CoverV3DataSessionByEndPoint()
         {
@@ -486,7 +486,7 @@ namespace Weldalio.Core
 
 
             var v3EndPointsNode = dataSessions
-                ?.First(node => node.Attribute("Type")?.Value == "QuoteV3");
+                ?.FirstOrDefault(node => node.Attribute("Type")?.Value == "QuoteV3");
             if (v3EndPointsNode == null) return;
             var endPoints = v3EndPointsNode
                 ?.Elements("EndPoint")
