@@ -860,7 +860,7 @@ namespace Weldalio.Core
         /// Reads the debug logging settings and any endpoint overrides from the config. The QuoteV2
         /// and QuoteV3 nodes are required, and each must have an IsOverwritten attribute. First
         /// throws if either node is missing. The vice node is optional, and any error while reading
-        /// it is ignored.
+        /// it is logged.
         /// </summary>
         public void ImportConfig(XElement xe)
         {
@@ -932,7 +932,7 @@ namespace Weldalio.Core
             try
             {
                 var v3ViceEndPointsNode = dataSessions
-                    .First(node => node.Attribute("Type").Value == "QuoteVice");
+                    .FirstOrDefault(node => node.Attribute("Type").Value == "QuoteVice");
 
                 if (v3ViceEndPointsNode != null && v3ViceEndPointsNode.Attribute("IsOverwritten").Value == "true")
                 {
@@ -951,6 +951,7 @@ namespace Weldalio.Core
             }
             catch (Exception ex)
             {
+                Logger.Error($"ImportConfig QuoteVice Error! Type:{ex.GetType()}  Message: {ex.Message} StackTrace:{ex.StackTrace}");
             }
 
         }
