@@ -78,7 +78,7 @@ namespace Weldalio.Core
             var _begin = $"<begin:{a_begin}>";
             var _count = $"<count:{a_count}>";
             var _fieldCode = $"<field:{a_field.FieldID}>";
-            var _order = "<order:" + (a_order.Equals(SortOrder.Ascending) ? NetProtocolConstV2.Sort_Order_Ascending : NetProtocolConstV2.Sort_Order_Descending);
+            var _order = "<order:" + (a_order.Equals(SortOrder.Ascending) ? NetProtocolConstV2.Sort_Order_Ascending : NetProtocolConstV2.Sort_Order_Descending) + ">";
             // The exclude tag is always sent. With ExcludeOption.None its value is empty;
             // otherwise it carries the enum name formatted with the invariant culture.
             var _excludeOption = "<exclude:" + (a_excludeOption.Equals(ExcludeOption.None) ? string.Empty : a_excludeOption.ToString(NetProtocolConstV2.Culture_Invariant));
