@@ -1739,7 +1739,7 @@ namespace Weldalio.Core
 			{
 				if (type == DataCenterExtension.RequestType.candle)
 				{
-					hqfinanceFields.Insert(0, QuoteFields.date_time);
+					QDBFields.Insert(0, QuoteFields.date_time);
 				}
 				retInfos.Add(new DataCenterExtension.QuoteFieldRequestInfo
 				{
