@@ -110,15 +110,14 @@ namespace Weldalio.Core
             {
                     var BackupNode = backHosts[0];
                     backHosts.Remove(BackupNode);
-                    // The backup is recorded as the host's main IP before the request is known to
-                    // succeed, so a failed last backup stays recorded.
-                    DnsTestManager.Instance.DnsMainIp[mainHost] = BackupNode;
                     authRequestBase.AuthCenterHost = HttpsManager.ConvertUrl("http://" + BackupNode);
                     var response = await executAction(authRequestBase);
                     if (!response.Res.IsSuccessStatusCode)
                     {
                         throw new HttpRequestException($"Request Error, HttpResponseCode:{response.Res.StatusCode}");
                     }
+                    // Only a successful reply makes this backup the host's remembered main IP.
+                    DnsTestManager.Instance.DnsMainIp[mainHost] = BackupNode;
                     return response;
             }
             catch (Exception e)
@@ -232,7 +231,7 @@ namespace Weldalio.Core
 
 
         /// <summary>
-        /// Unlike the auth variant, the backup is remembered only after the GET succeeds.
+        /// As in the auth variant, the backup is remembered only after the GET succeeds.
         /// </summary>
         private static async Task<string> GetStringAsync(this HttpClient httpclient, string MainHost, string requestUri, List< string> Backips)
         {
