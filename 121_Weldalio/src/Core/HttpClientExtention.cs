@@ -161,6 +161,7 @@ namespace Weldalio.Core
                             // A non-200 reply from the main host falls over to the backups, but
                             // only when backups exist; otherwise that reply is returned to the
                             // caller.
+                            Res.Dispose();
                             return await PostAsync(httpclient, MainHost, requestUri, gbk_query_string, Backups);
                         }
                         else
@@ -203,6 +204,7 @@ namespace Weldalio.Core
                 {
                     if (Backips.Count > 0)
                     {
+                        Res.Dispose();
                         return await PostAsync(httpclient, MainHost, requestUri, gbk_query_string, Backips);
                     }
                     else
