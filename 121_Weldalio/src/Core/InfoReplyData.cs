@@ -55,8 +55,13 @@ namespace Weldalio.Core
                     url_real = url_real.Replace("{guid}", id);
 
                     string[] code_values = dataNode.Element("code").Value.Split(':');
-                    // The code is read as "market:code", where the market is an old numeric ID.
-                    Security security = new Security(Market.ParseFromOldID(Convert.ToInt16(code_values[0])), code_values[1]);
+                    // The code is read as "market:code", where the market is an old numeric ID; a
+                    // code without ':' or with a non-numeric market skips only that entry.
+                    if (code_values.Length < 2 || !short.TryParse(code_values[0], out short old_market_id))
+                    {
+                        continue;
+                    }
+                    Security security = new Security(Market.ParseFromOldID(old_market_id), code_values[1]);
                     string title = dataNode.Element("title").Value;
                     string proeprties = dataNode.Element("properties").Value;
 
