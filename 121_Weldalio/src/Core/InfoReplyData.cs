@@ -148,7 +148,7 @@ namespace Weldalio.Core
             AddStatisticInfo(new List<DataResponseV2>() { data_response }, dtStart);
         }
         /// <summary>
-        /// Parses RSS items; any error is swallowed and leaves the items read up to that point.
+        /// Parses RSS items; any error is logged and leaves the items read up to that point.
         /// </summary>
         public InfoReplyData(string rss_xml)
         {
@@ -179,8 +179,9 @@ namespace Weldalio.Core
                 }
 
             }
-            catch  
+            catch (Exception ex)
             {
+                Logger.Info("解析RSS 失败" + ex.ToString());
             }
             
         }
@@ -299,7 +300,10 @@ namespace Weldalio.Core
 
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Logger.Info("解析Json 失败" + ex.ToString());
+            }
         }
         public InfoReplyData(List<InfoReplyDataItem> data)
         {
