@@ -555,7 +555,7 @@ namespace Weldalio.Core.Protocols
 			{
 				if (merged_data_table == null)
 				{
-					merged_data_table = table;
+					merged_data_table = table.Copy();
 				}
 				else
 				{
