@@ -100,6 +100,15 @@ namespace Weldalio.Tests.Quotes
         }
 
         [Fact]
+        public void MergingTheSegmentsOfAReplyLeavesItsDataSetAsParsed()
+        {
+            var reply = Reply(3, File(1, Row("USZA000001", 1000, 10)), File(1, Row("USZA000002", 1000, 20)));
+
+            Assert.Equal(2, reply.AsMergedSingleDataTable().Rows.Count);
+            Assert.Single(reply.AsOriginalDataSet().Tables[0].Rows.Cast<System.Data.DataRow>());
+        }
+
+        [Fact]
         public void BadRepliesLeaveTheCandleDataAlone()
         {
             var parser = Create<ICandleParser>("App.Parsing.CandleParserV2");
