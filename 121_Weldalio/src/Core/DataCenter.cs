@@ -858,8 +858,8 @@ namespace Weldalio.Core
 
         /// <summary>
         /// Reads the debug logging settings and any endpoint overrides from the config. The QuoteV2
-        /// and QuoteV3 nodes are required, and each must have an IsOverwritten attribute. First
-        /// throws if either node is missing. The vice node is optional, and any error while reading
+        /// node is required (First throws without it); a QuoteV3 node may be absent. Each must have
+        /// an IsOverwritten attribute. The vice node is optional, and any error while reading
         /// it is logged.
         /// </summary>
         public void ImportConfig(XElement xe)
@@ -910,10 +910,10 @@ namespace Weldalio.Core
             }
 
             var v3EndPointsNode = dataSessions
-                .First(node => node.Attribute("Type").Value == "QuoteV3");
+                .FirstOrDefault(node => node.Attribute("Type").Value == "QuoteV3");
 
 
-            if (v3EndPointsNode.Attribute("IsOverwritten").Value == "true")
+            if (v3EndPointsNode?.Attribute("IsOverwritten").Value == "true")
             {
                 var endpoints = v3EndPointsNode.Elements("EndPoint")
                     .Select(
