@@ -214,9 +214,7 @@ namespace Weldalio.Core
                         var sourceNode = newsNode.Element("source");
 
                         string seq="";
-                        // If a required node is missing, the values from the previous item are
-                        // kept, so a duplicate item can be added; on the first item the empty
-                        // ctime makes the conversion throw.
+                        // An item missing a required node is skipped.
                         if (titleNode != null && urlNode != null && ctimeNode != null && seqNode != null)
                         {
                             title = titleNode.Value;
@@ -224,6 +222,8 @@ namespace Weldalio.Core
                             ctime = ctimeNode.Value;
                             seq = seqNode.Value;
                         }
+                        else
+                            continue;
                         DateTime time_ctime = WeldalioHelper.UnixTimeStampToDateTime(Convert.ToInt64(ctime));
                         string date = time_ctime.ToString("yyyyMMdd");
 
@@ -278,14 +278,15 @@ namespace Weldalio.Core
                         var titleNode = newsNode.Element("title");
                         var urlNode = newsNode.Element("url");
                         var ctimeNode = newsNode.Element("ctime");
-                        // The same carry-over applies: missing nodes reuse the previous item's
-                        // values.
+                        // An item missing one of these nodes is skipped too.
                         if (titleNode != null && urlNode != null && ctimeNode != null)
                         {
                             title = titleNode.Value;
                             url = urlNode.Value;
                             ctime = ctimeNode.Value;
                         }
+                        else
+                            continue;
                         DateTime time_ctime = WeldalioHelper.UnixTimeStampToDateTime(Convert.ToInt64(ctime));
                         InfoReplyDataItem item = new InfoReplyDataItem()
                         {
