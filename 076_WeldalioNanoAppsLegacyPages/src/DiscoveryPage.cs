@@ -193,7 +193,10 @@ namespace Weldalio.NanoApps.LegacyPages
                     MainTab.SaveSerializedData();
                 }));
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Weldalio.Core.Protocols.Logger.Error("OpenNewUrl failed: " + ex, true);
+            }
         }
 
         /// <summary>
