@@ -56,6 +56,8 @@ namespace Weldalio.CompositeControl.WatchAssist
 
         private static bool IsOptionStore(WatchRange watchRange) => watchRange == WatchRange.OptionWatch || watchRange == WatchRange.Option;
 
+        private static CheckBoxItemModel GetStoredTree(WatchRange watchRange) => IsOptionStore(watchRange) ? (CheckBoxItemModel)ConfigAccessor.Get<OptionCheckBoxItemModel>() : ConfigAccessor.Get<FuturesCheckBoxItemModel>();
+
         /// <summary>
         /// 添加成功后的回调函数
         /// </summary>
@@ -134,22 +136,14 @@ namespace Weldalio.CompositeControl.WatchAssist
 
             try
             {
-                CheckBoxItemModel nodeModel;
-                if (IsOptionStore(watchRange))
-                {
-                    nodeModel = ConfigAccessor.Get<OptionCheckBoxItemModel>();
-                }
-                else
-                {
-                    nodeModel = ConfigAccessor.Get<FuturesCheckBoxItemModel>();
-                }
+                CheckBoxItemModel nodeModel = GetStoredTree(watchRange);
 
                 // Missing tree: write defaults and read again once; if the rebuilt tree still
                 // cannot be read, an empty dictionary is returned.
                 if (nodeModel == null)
                 {
                     this.RebuildNewConfigurationFile(watchRange);
-                    nodeModel = IsOptionStore(watchRange) ? (CheckBoxItemModel)ConfigAccessor.Get<OptionCheckBoxItemModel>() : ConfigAccessor.Get<FuturesCheckBoxItemModel>();
+                    nodeModel = GetStoredTree(watchRange);
                 }
 
                 this.GetChildrenNode(nodeModel, ref dicNode);
