@@ -32,17 +32,7 @@ namespace Weldalio.Core.Protocols
         /// <returns></returns>
         public static DataPoolImpl GetDataPool(TradeClass Key)
         {
-            DataPoolImpl value;
-
-            if (_datapool.TryGetValue(Key, out value))
-            {
-                return value;
-            }
-            else
-            {
-                value = _datapool.GetOrAdd(Key, k => new DataPoolImpl());
-                return value;
-            }
+            return _datapool.GetOrAdd(Key, k => new DataPoolImpl());
         }
 
 
