@@ -142,7 +142,6 @@ namespace Weldalio.Core.Helpers
                     {
                         var xs = new XmlSerializer( typeof( T ) );
                         entity = (T) xs.Deserialize( fs );
-                        fs.Close();
                     }
                 }
             }
