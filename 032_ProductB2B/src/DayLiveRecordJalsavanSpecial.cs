@@ -67,11 +67,7 @@ namespace Product.B2B
             TodayLiveRecord.Market = market;
             var agentPara = MakeUserAgent("yhs", market.HashMac);
 
-            if (await UploadDayLiveDataAsync(agentPara))
-            {
-                Export();
-            }
-            else
+            if (!await UploadAndExportLocalAsync(agentPara))
             {
                 TodayLiveRecord.Market = previousMarket;
             }
@@ -119,12 +115,14 @@ namespace Product.B2B
               + " qsid/" + B2BProduct.Config.QSID;
         }
 
-        async Task UploadAndExportLocalAsync(string agentPara)
+        async Task<bool> UploadAndExportLocalAsync(string agentPara)
         {
             if (await UploadDayLiveDataAsync(agentPara))
             {
                 Export();         // 上传成功才导出到缓存文件
+                return true;
             }
+            return false;
         }
 
         async Task<bool> UploadDayLiveDataAsync(string agentPara)
