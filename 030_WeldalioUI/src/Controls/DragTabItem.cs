@@ -636,8 +636,6 @@ namespace Weldalio.UI.Controls
                             if (offset > currentPushed + drag.ItemWidth / 2)
                                 // 如果偏移量  大於被動者的長度
                                 drag.RenderTransform = new TranslateTransform(-ItemWidth, 0);
-                            else
-                                drag.RenderTransform = new TranslateTransform(0, 0);
                             currentPushed += drag.ItemWidth;
                         }
                     }
@@ -652,8 +650,6 @@ namespace Weldalio.UI.Controls
                         {
                             if (-offset > currentPushed + drag.ItemWidth / 2)
                                 drag.RenderTransform = new TranslateTransform(ItemWidth, 0);
-                            else
-                                drag.RenderTransform = new TranslateTransform(0, 0);
                             currentPushed += drag.ItemWidth;
                         }
                     }
