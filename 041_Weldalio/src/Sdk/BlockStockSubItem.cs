@@ -178,12 +178,13 @@ namespace Weldalio.Sdk
 
         public bool MoveSecurityAfter(Security taget, Security code)
         {
-            if (securities.IndexOf(taget) < 0)
+            int taget_index = securities.IndexOf(taget);
+            if (taget_index < 0)
             {
                 return false;
             }
 
-            if (securities.IndexOf(code) == securities.IndexOf(taget))
+            if (securities.IndexOf(code) == taget_index)
             {
                 return true;
             }
@@ -215,12 +216,13 @@ namespace Weldalio.Sdk
 
         public bool MoveSecurityBefore(Security taget, Security code)
         {
-            if (securities.IndexOf(taget) < 0)
+            int taget_index = securities.IndexOf(taget);
+            if (taget_index < 0)
             {
                 return false;
             }
 
-            if (securities.IndexOf(code) == securities.IndexOf(taget))
+            if (securities.IndexOf(code) == taget_index)
             {
                 return true;
             }
