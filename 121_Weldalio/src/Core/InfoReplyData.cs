@@ -199,9 +199,6 @@ namespace Weldalio.Core
                 var arrayNodes = dataNode.Element("pageItems");
                 if (arrayNodes == null)
                     return;
-                string title = "";
-                string url = "";
-                string ctime = "";
               
                 foreach (var newsNode in arrayNodes.Elements())
                 {
@@ -213,17 +210,13 @@ namespace Weldalio.Core
                         var seqNode = newsNode.Element("seq");
                         var sourceNode = newsNode.Element("source");
 
-                        string seq="";
                         // An item missing a required node is skipped.
-                        if (titleNode != null && urlNode != null && ctimeNode != null && seqNode != null)
-                        {
-                            title = titleNode.Value;
-                            url = urlNode.Value;
-                            ctime = ctimeNode.Value;
-                            seq = seqNode.Value;
-                        }
-                        else
+                        if (titleNode == null || urlNode == null || ctimeNode == null || seqNode == null)
                             continue;
+                        string title = titleNode.Value;
+                        string url = urlNode.Value;
+                        string ctime = ctimeNode.Value;
+                        string seq = seqNode.Value;
                         DateTime time_ctime = WeldalioHelper.UnixTimeStampToDateTime(Convert.ToInt64(ctime));
                         string date = time_ctime.ToString("yyyyMMdd");
 
@@ -268,9 +261,6 @@ namespace Weldalio.Core
                 var arrayNodes = xml_root.Element("result");
                 if (arrayNodes == null)
                     return;
-                string title = "";
-                string url = "";
-                string ctime = "";
                 foreach (var newsNode in arrayNodes.Elements())
                 {
                     try
@@ -279,14 +269,11 @@ namespace Weldalio.Core
                         var urlNode = newsNode.Element("url");
                         var ctimeNode = newsNode.Element("ctime");
                         // An item missing one of these nodes is skipped too.
-                        if (titleNode != null && urlNode != null && ctimeNode != null)
-                        {
-                            title = titleNode.Value;
-                            url = urlNode.Value;
-                            ctime = ctimeNode.Value;
-                        }
-                        else
+                        if (titleNode == null || urlNode == null || ctimeNode == null)
                             continue;
+                        string title = titleNode.Value;
+                        string url = urlNode.Value;
+                        string ctime = ctimeNode.Value;
                         DateTime time_ctime = WeldalioHelper.UnixTimeStampToDateTime(Convert.ToInt64(ctime));
                         InfoReplyDataItem item = new InfoReplyDataItem()
                         {
