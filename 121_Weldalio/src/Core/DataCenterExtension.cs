@@ -3295,21 +3295,7 @@ namespace Weldalio.Core
 			object bratenorOperationLocker = DataCenterExtension._bratenorOperationLocker;
 			lock (bratenorOperationLocker)
 			{
-				if (isRightNow)
-				{
-					foreach (KeyValuePair<int, string> item in DataCenterExtension.BratenorTemporaryStore)
-					{
-						DataCenterExtension.BratenorBuffer.Append(item.Value + "\r\n");
-					}
-					DataCenterExtension.BratenorTemporaryStore.Clear();
-					DataCenterExtension.BratenorBuffer.Append(value);
-					// An empty buffer with an empty value and nothing queued sends nothing.
-					if (DataCenterExtension.BratenorBuffer.Length == 0)
-					{
-						return;
-					}
-				}
-				else if (DataCenterExtension.BratenorTemporaryStore.Count < DataCenterExtension.BratenorChannelMaxCount)
+				if (!isRightNow && DataCenterExtension.BratenorTemporaryStore.Count < DataCenterExtension.BratenorChannelMaxCount)
 				{
 					DataCenterExtension.BratenorTemporaryStore.Add(key, value);
 					return;
@@ -3319,8 +3305,12 @@ namespace Weldalio.Core
 					DataCenterExtension.BratenorBuffer.Append(item2.Value + "\r\n");
 				}
 				DataCenterExtension.BratenorTemporaryStore.Clear();
-				if (!isRightNow)
-					DataCenterExtension.BratenorBuffer.Append(value);
+				DataCenterExtension.BratenorBuffer.Append(value);
+				// An empty buffer with an empty value and nothing queued sends nothing.
+				if (DataCenterExtension.BratenorBuffer.Length == 0)
+				{
+					return;
+				}
 				// The buffer is encoded and cleared while still under the lock, so the bytes are a
 				// consistent snapshot and what other callers append later is kept for their send.
 				reqBytes = WeldalioHelper.GbkEncoding.GetBytes(DataCenterExtension.BratenorBuffer.ToString());
@@ -3373,20 +3363,7 @@ namespace Weldalio.Core
 			object bratenorHardwareLocker = DataCenterExtension._bratenorHardwareLocker;
 			lock (bratenorHardwareLocker)
 			{
-				if (isRightNow)
-				{
-					foreach (string item in DataCenterExtension.BratenorHardwareTemporaryStore)
-					{
-						DataCenterExtension.BratenorHardwareBuffer.Append(item + "\r\n");
-					}
-					DataCenterExtension.BratenorHardwareTemporaryStore.Clear();
-					DataCenterExtension.BratenorHardwareBuffer.Append(value);
-					if (DataCenterExtension.BratenorHardwareBuffer.Length == 0)
-					{
-						return;
-					}
-				}
-				else if (DataCenterExtension.BratenorHardwareTemporaryStore.Count < DataCenterExtension.BratenorChannelMaxCount)
+				if (!isRightNow && DataCenterExtension.BratenorHardwareTemporaryStore.Count < DataCenterExtension.BratenorChannelMaxCount)
 				{
 					DataCenterExtension.BratenorHardwareTemporaryStore.Add(value);
 					return;
@@ -3396,8 +3373,11 @@ namespace Weldalio.Core
 					DataCenterExtension.BratenorHardwareBuffer.Append(item2 + "\r\n");
 				}
 				DataCenterExtension.BratenorHardwareTemporaryStore.Clear();
-				if (!isRightNow)
-					DataCenterExtension.BratenorHardwareBuffer.Append(value);
+				DataCenterExtension.BratenorHardwareBuffer.Append(value);
+				if (DataCenterExtension.BratenorHardwareBuffer.Length == 0)
+				{
+					return;
+				}
 				reqBytes = Encoding.UTF8.GetBytes(DataCenterExtension.BratenorHardwareBuffer.ToString());
 				DataCenterExtension.BratenorHardwareBuffer.Clear();
 			}
