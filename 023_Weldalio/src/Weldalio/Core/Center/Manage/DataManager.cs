@@ -81,10 +81,6 @@ namespace Weldalio.Core.Center.Manage
                 if (service == null)
                 {
                     Logger.Info("DataCenter Sub DataService Type Not Match: " + options.Type.FullName);
-                    if (!DataServices.IsEmpty)
-                    {
-                        DataCenter.Current.Pushed += Save;
-                    }
                     return;
                 }
                 DataServices.TryAdd(options.Type, service);
@@ -97,13 +93,16 @@ namespace Weldalio.Core.Center.Manage
                 {
                     RefreshTimeSlice = options.RefreshTimeSlice.Value;
                 }
-                // Init has just detached Save, so after this Save is attached exactly once.
-                DataCenter.Current.Pushed += Save;
             }
             catch (Exception ex)
             {
                 Logger.Error("DataCenter Sub Error: " + ex.Message + " " + ex.StackTrace);
                 DataServices.TryRemove(options.Type, out _);
+            }
+            finally
+            {
+                // Save is attached exactly once while any service remains subscribed, and
+                // detached otherwise.
                 DataCenter.Current.Pushed -= Save;
                 if (!DataServices.IsEmpty)
                 {
