@@ -74,13 +74,10 @@ namespace Snapshots{
 
             var symbolParams = subscribe as ICodeParameters;
 
-            // This set is filled with the added securities below, and the returned subscription
-            // carries it.
-            var securitiesToSubscribe = new HashSet<Security>();
-
             var unionTupple = SubscriptionUtils.CollectSecurities(addedItems, false);
             var addedSecurities = unionTupple.SupportedSecurities;
-            securitiesToSubscribe.UnionWith(addedSecurities);
+            // The returned subscription carries the added securities.
+            var securitiesToSubscribe = new HashSet<Security>(addedSecurities);
 
             // This splits new securities from those dropped since the continued subscription; each
             // group gets its own method key below.
