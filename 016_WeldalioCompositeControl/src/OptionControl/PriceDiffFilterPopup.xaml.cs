@@ -182,19 +182,12 @@ namespace Weldalio.CompositeControl.OptionControl
         }
 
         /// <summary>
-        /// Enablement here repeats the input check, so a pre-filled value must still pass the
-        /// multiple test.
+        /// Enablement here repeats the input check, so empty text disables confirm and a
+        /// pre-filled value must still pass the multiple test.
         /// </summary>
         private void Popup_Opened(object sender, EventArgs e)
         {
-            if (string.IsNullOrEmpty(NumberInputTb.Text))
-            {
-                SureBtn.IsEnabled = false;
-            }
-            else
-            {
-                NumberInputTb_TextChanged(NumberInputTb, null);
-            }
+            NumberInputTb_TextChanged(NumberInputTb, null);
         }
 
         private bool IsNumberic(string str)
