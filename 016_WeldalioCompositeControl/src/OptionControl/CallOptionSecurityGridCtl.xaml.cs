@@ -802,6 +802,18 @@ public partial class CallOptionSecurityGridCtl : UserControl
 
     public void PushStop()
     {
+        StopTitlePushJobs();
+        if (_callSecurityGrid != null)
+        {
+            (_callSecurityGrid as ISecurityGrid).PushStop();
+        }
+    }
+
+    /// <summary>
+    /// Stops this control's own push jobs, leaving the grid's subscription alone.
+    /// </summary>
+    private void StopTitlePushJobs()
+    {
         // Handlers are detached before stopping so a late push cannot update the title after stop.
         foreach (var pushJob in _pushJobs)
         {
@@ -809,10 +821,6 @@ public partial class CallOptionSecurityGridCtl : UserControl
         }
         _pushJobs.Stop();
         _pushJobs.Clear();
-        if (_callSecurityGrid != null)
-        {
-            (_callSecurityGrid as ISecurityGrid).PushStop();
-        }
     }
 
     private List<DataPushJob> _pushJobs = new List<DataPushJob>();
@@ -824,12 +832,7 @@ public partial class CallOptionSecurityGridCtl : UserControl
             PushStop();
             var pushJob = await DataCenterWrap.SubscribeRealtimeV2(FutureSecurity, _subScribeFields);
             // A job added by another call during the wait is stopped so only this one stays.
-            foreach (var oldJob in _pushJobs)
-            {
-                oldJob.Pushed -= DoSubScribeReply;
-            }
-            _pushJobs.Stop();
-            _pushJobs.Clear();
+            StopTitlePushJobs();
             pushJob.Pushed += DoSubScribeReply;
             _pushJobs.Add(pushJob);
             if (!IsVisible)
