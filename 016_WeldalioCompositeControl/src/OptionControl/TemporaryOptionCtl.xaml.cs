@@ -254,11 +254,8 @@ namespace Weldalio.CompositeControl.OptionControl
                     {
                         await this.FillGridsDataAsync();
                         // The continuation runs on the UI synchronization context, so the
-                        // dispatcher call below runs the visibility change inline.
-                        this.Dispatcher.Invoke(() =>
-                        {
-                            this.SetGridVisibility(false, false);  // 加载完后，设置表格是否可见
-                        });
+                        // visibility change is made directly.
+                        this.SetGridVisibility(false, false);  // 加载完后，设置表格是否可见
                     }
                 }, this._cancellationToken.Token, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
             }
