@@ -340,7 +340,6 @@ namespace Product.B2B
                         {
                             _lastListTag.SetHeaderText(Languages.GetCurrentLanguageText(preArgs.block.name, true));
                         }
-                        ((_lastListTag.Control as IWidgetSettable)?.MainWidget as IkeyboardHandle).OnkeyboardHandle(sender, preArgs);
                         ((_lastListTag.Control as IWidgetSettable)?.MainWidget as IBlockSettable).block = preArgs.block;
                         if (preArgs.block == Blocks.industry_type)
                         {
