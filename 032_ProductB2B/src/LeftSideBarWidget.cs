@@ -252,7 +252,7 @@ namespace Product.B2B
             if (config != null)
             {
                 // 第二列移除
-                UniformGridTabItem tabItem = FindTabItem(config.TabHeaderKey);
+                UniformGridTabItem tabItem = FindTabItem(config.ButtonKey);
                 if (tabItem != null)
                 {
                     _leftContainer.RemoveItem(tabItem);
@@ -288,9 +288,10 @@ namespace Product.B2B
                     // handler. It is cleared before the final selection so that one call runs the
                     // whole handler with the real widget.
                     _isSettingTabControl = true;
-                    _leftContainer.RemoveItem(_favouriteListTag);
+                    RemoveFavouriteListTag();
                     CreateFavouriteList();
                     _leftContainer.AddItem(_favouriteListTag);
+                    _listDragTabItems.Add(_favouriteListTag);
                     _isSettingTabControl = false;
                     _leftContainer.SelectedItem = _favouriteListTag;
                     return;
@@ -335,6 +336,7 @@ namespace Product.B2B
                 if (!_leftContainer.ContainsItem(_favouriteListTag))
                 {
                     _leftContainer.AddItem(_favouriteListTag);
+                    _listDragTabItems.Add(_favouriteListTag);
                 }
 
                 // Favourites is auto-selected only when no button tab is open and the sidebar was
@@ -430,7 +432,6 @@ namespace Product.B2B
                     }
                     
                     DefaultCastor = (_lastListTag.Control as IWidgetSettable)?.MainWidget as ISecurityCastable;
-                    ((_lastListTag.Control as IWidgetSettable)?.MainWidget as IkeyboardHandle).OnkeyboardHandle(sender, preArgs);
                     ((_lastListTag.Control as IWidgetSettable)?.MainWidget as IBlockSettable).block = preArgs.block;
                     if (preArgs.block == Blocks.industry_type)
                     {
@@ -737,7 +738,7 @@ namespace Product.B2B
             LeftSideBarConfigItem config = button.Tag as LeftSideBarConfigItem;
             if (config != null)
             {
-                UniformGridTabItem tabItem = FindTabItem(config.TabHeaderKey);
+                UniformGridTabItem tabItem = FindTabItem(config.ButtonKey);
                 if (tabItem != null)
                 {
                     // Pages are built once per key and cached in _listDragTabItems; later clicks
