@@ -672,17 +672,21 @@ namespace Product.B2B
 		{
 			if (!string.IsNullOrEmpty(url))
 			{
-				CefWinformBrowser content = new CefWinformBrowser(new DispatchType[0])
-				{
-					Url = url,
-					Background = Brushes.White
-				};
 				if (web_window != null)
 				{
+					if (web_window.Content is CefWinformBrowser browser)
+					{
+						browser.Url = url;
+					}
 					web_window.Activate();
 				}
 				else
 				{
+					CefWinformBrowser content = new CefWinformBrowser(new DispatchType[0])
+					{
+						Url = url,
+						Background = Brushes.White
+					};
 					web_window = new WeldalioWindow(normalmode: true, isheadTitle: false);
 					web_window.EnableEscapeQuit();
 					web_window.Content = content;
@@ -1015,8 +1019,10 @@ namespace Product.B2B
 			}
 			catch (Exception ex)
 			{
-				Logger.Output(ex.Message, LogLevel.Error);
-				throw ex;
+				Logger.Output(ex.ToString(), LogLevel.Error);
+				LoginStatus.ResetLocker();
+				LoginFailed();
+				base.Cursor = Cursors.Arrow;
 			}
 		}
 
@@ -1524,8 +1530,7 @@ namespace Product.B2B
 		private string EncryPassword(string word)
 		{
 			byte[] bytes = Encoding.ASCII.GetBytes(word);
-			password = Convert.ToBase64String(bytes);
-			return password;
+			return Convert.ToBase64String(bytes);
 		}
 
 		private string DecrptyPassword(string word)
