@@ -89,6 +89,7 @@ namespace Product.B2B
         ContextMenu cm_ServerInfo = new CuteContextMenu();
 
         CuteCheckBox cb_Green = new BaseControl.CuteCheckBox();
+        TextBlock tb_green_tip;
 
         NormalBtn btn_Test = new NormalBtn()
         {
@@ -148,6 +149,7 @@ namespace Product.B2B
 
             main_stack.Children.Add(btn_Test);
             main_stack.Children.Add(cb_Green);
+            main_stack.Children.Add(tb_green_tip);
 
 
             // With Dock.Right, the first child added sits furthest right, so Cancel ends up at the
@@ -174,9 +176,10 @@ namespace Product.B2B
 
 
             cb_Green.Content = "使用绿色通道（网络受阻专用）";
-            TextBlock tb_green_tip = new TextBlock()
+            tb_green_tip = new TextBlock()
             {
-                Text = "温馨提示：仅当您的上网端口被限制时，才适合启用绿色通道。不建议在正常的网络环境下，启用该服务。\r\n 若直接连接绿色通道依然不能正常使用软件请尝试设置代理。"
+                Text = "温馨提示：仅当您的上网端口被限制时，才适合启用绿色通道。不建议在正常的网络环境下，启用该服务。\r\n 若直接连接绿色通道依然不能正常使用软件请尝试设置代理。",
+                Visibility = Visibility.Hidden
             };
             cb_Green.Checked += (object sender, RoutedEventArgs e) =>
             {
@@ -191,19 +194,25 @@ namespace Product.B2B
 
             // The test writes the form into the shared ProxyManager.Current, so those values stay
             // there even if the dialog is cancelled. The port must parse as Int16: empty text or a
-            // value above 32767 throws.
+            // value above 32767 ends the test without running it.
             btn_Test.Click += (object sender, RoutedEventArgs e) =>
             {
                 bool IsSuccess = false;
-                // The whole control stays disabled until the result dialog closes; only that path
-                // turns it back on.
+                // The whole control stays disabled until the result dialog closes, or until the
+                // port text is rejected.
                 this.IsEnabled = false;
                 CancellationTokenSource cts = new CancellationTokenSource();
                 CancellationToken token = cts.Token;
 
                 ProxyManager.Current.Category = (ProxyCategory)(ProxyTypeComboBox.SelectedItem as ComboBoxItem).Tag;
                 ProxyManager.Current.Host = tb_Address.Text;
-                ProxyManager.Current.Port = Convert.ToInt16(tb_Port.Text);
+                short test_port;
+                if (!short.TryParse(tb_Port.Text, out test_port))
+                {
+                    this.IsEnabled = true;
+                    return;
+                }
+                ProxyManager.Current.Port = test_port;
                 ProxyManager.Current.UserName = tb_Username.Text;
                 ProxyManager.Current.Password = tb_Password.Password;
                 ProxyManager.Current.IsEnabled = Convert.ToInt16(tb_True_Option.Text) == 1 ? true : false;
@@ -370,6 +379,7 @@ namespace Product.B2B
                     ServerInfoComboBox.Items.Clear();
                     cm_ServerInfo.Items.Clear();
                     PingListLabel.Clear();
+                    IpListLabel.Clear();
                     var auto_combo = new ComboBoxItem { Content = "自动选择" };
                     ServerInfoComboBox.Items.Add(auto_combo);
                     ServerInfoComboBox.SelectedIndex = 0;
@@ -593,11 +603,11 @@ namespace Product.B2B
         private void PingCompletedCallback(object sender, PingCompletedEventArgs e)
         {
             PingReply reply = e.Reply;
-            string ip = reply.Address.ToString();
-            string time = reply.RoundtripTime.ToString();
+            string ip = reply != null && reply.Address != null ? reply.Address.ToString() : null;
+            string time = reply != null ? reply.RoundtripTime.ToString() : null;
             // FastTime keeps the smallest successful round-trip time; long.MaxValue means no ping
             // has succeeded yet.
-            if (FastTime > reply.RoundtripTime && e.Cancelled == false && e.Error == null && reply.Status != IPStatus.TimedOut)
+            if (e.Cancelled == false && e.Error == null && reply != null && reply.Status != IPStatus.TimedOut && FastTime > reply.RoundtripTime)
             {
                 FastTime = reply.RoundtripTime;
                 var ser = (sender as PingEx).ServerInfo;
@@ -611,7 +621,7 @@ namespace Product.B2B
                 ((AutoResetEvent)e.UserState).Set();
 
             }
-            if (e.Error != null || reply.Status == IPStatus.TimedOut)
+            if (e.Error != null || reply == null || reply.Status == IPStatus.TimedOut)
             {
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() =>
                 {
