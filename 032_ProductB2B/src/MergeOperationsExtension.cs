@@ -97,11 +97,11 @@ namespace Product.B2B
                         // mapping is dropped.
                         changeDic.Remove(origin);
                     }
-                    // Removes the original ID, not the remapped one, so the remapped ID stays
-                    // marked as used.
-                    if (ids.Contains(origin))
+                    // Removes the ID the delete applies to, which is the remapped one when the
+                    // block was renumbered.
+                    if (ids.Contains(op.BlockId))
                     {
-                        ids.Remove(origin);
+                        ids.Remove(op.BlockId);
                     }
                 }
                 else
