@@ -135,8 +135,7 @@ namespace Product.B2B
             {
                 if (new_period_list.Count != All_perod_list.Count)
                 {
-                    candle_combo.Items.Clear();
-                    init_Combox();
+                    reset_combox();
                     return;
                 }
                 else
@@ -146,8 +145,7 @@ namespace Product.B2B
                     {
                         if (p != new_period_list[i])
                         {
-                            candle_combo.Items.Clear();
-                            init_Combox();
+                            reset_combox();
                             return;
                         }
                         i++;
@@ -156,6 +154,23 @@ namespace Product.B2B
             }
 
 
+        }
+
+        private void reset_combox()
+        {
+            var selected = candle_combo.SelectedItem as ComboBoxItem;
+            candle_combo.Items.Clear();
+            init_Combox();
+            if (selected == null)
+                return;
+            foreach (ComboBoxItem o in candle_combo.Items)
+            {
+                if ((Period)o.Tag == (Period)selected.Tag)
+                {
+                    candle_combo.SelectedItem = o;
+                    return;
+                }
+            }
         }
 
         public ComboBox candle_combo = new ComboBox() { Focusable = false, VerticalContentAlignment = VerticalAlignment.Center };
@@ -210,6 +225,7 @@ namespace Product.B2B
             WeldalioBratenor.Current.SendActionInPage(25048, BratenorInputDevice.Mouse, BratenorUserInput.Data, BratenorBurying.Null, new string[] { p.name, "多股同列" });
         }
         public event Weldalio.UI.Controls.WeldalioWindow.PageChangedEventHandler MultiStockPeriodChanged;
+        private bool m_in_set_period;
         /// <summary>
         /// Only updates the bar; it raises no period event. If the period is not in the combo the
         /// selection stays unchanged.
@@ -223,7 +239,9 @@ namespace Product.B2B
             }
             else
             {
+                m_in_set_period = true;
                 IndexSetCombox.Visibility = System.Windows.Visibility.Visible;
+                m_in_set_period = false;
             }
 
 
@@ -290,7 +308,7 @@ namespace Product.B2B
                 // Assumes the period combo has a selected item; set_period and init_Combox keep
                 // one selected.
                 Period p = (Period)((candle_combo.SelectedItem as ComboBoxItem).Tag);
-                if (MultiStockPeriodChanged != null)
+                if (MultiStockPeriodChanged != null && !m_in_set_period)
                 {
                     MultiStockPeriodChanged(this, new MutiStockPeriodChangeArgs { period = p, cur_show_pack_name = (IndexSetCombox.SelectedItem as ComboBoxItem).Content.ToString() });
                 }
@@ -298,7 +316,8 @@ namespace Product.B2B
             combox.IsVisibleChanged += (o, e) =>
             {
                 // When the combo first becomes visible with nothing chosen, selecting the first
-                // indicator raises SelectionChanged and so a period event.
+                // indicator raises SelectionChanged and so a period event, unless set_period
+                // made it visible.
                 if (IndexSetCombox.IsVisible == true && IndexSetCombox.SelectedItem == null)
                 {
                     IndexSetCombox.SelectedIndex = 0;
