@@ -149,13 +149,20 @@ namespace Product.B2B.NormeVik
                 {
                     trade_commands.instance.call_xia_dan("", "", "");
                 }
-                // Unlike the other handlers, the callback here is used without a null or disposed
-                // check.
-                cefWebCenter.instance.getCallbackProperty(dic, "success").ExecuteAsync(true);
+                // As in the other handlers, the callback is used only if present and not disposed.
+                IJavascriptCallback success = cefWebCenter.instance.getCallbackProperty(dic, "success");
+                if (success != null && !success.IsDisposed)
+                {
+                    success.ExecuteAsync(true);
+                }
             }
             catch (Exception e)
             {
-                cefWebCenter.instance.getCallbackProperty(dic, "error").ExecuteAsync(e.Message);
+                IJavascriptCallback error = cefWebCenter.instance.getCallbackProperty(dic, "error");
+                if (error != null && !error.IsDisposed)
+                {
+                    error.ExecuteAsync(e.Message);
+                }
             }
         }
 
