@@ -121,6 +121,10 @@ class NotificationClientToB: INotificationClient {
 		/// <param name="infos"></param>
 		public async Task SetTCPServer(List<ServerInfo> infos) {
 				serverInfos = infos;
+				if(tcp != null) {
+						tcp.BodyReplay -= BodyReplyCallBack;
+						tcp.Logout();
+				}
 				tcp = new TcpClientToB(serverInfos);
 				tcp.BodyReplay += BodyReplyCallBack;
 				tcp.Connected += () => RaiseOnUi(Onlined);
