@@ -22,10 +22,9 @@ namespace Product.B2B{
 
 		public string CacheFilePath {
 			get {
-				if(_CacheFilePath==null) {
-					// The cache lives in a folder per user name, built on first use; later logins
-					// in the same process keep the first user's path.
-					var path = B2BProduct.Config.CachePath + Weldalio.Sdk.NewProtocol.UserName + @"\";
+				// The cache lives in a folder per user name, rebuilt whenever the user name changes.
+				var path = B2BProduct.Config.CachePath + Weldalio.Sdk.NewProtocol.UserName + @"\";
+				if(_CacheFilePath != path + "Notification.bin") {
 					if(!Directory.Exists(path)) {
 						Directory.CreateDirectory(path);
 					}
