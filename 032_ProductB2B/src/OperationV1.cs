@@ -31,7 +31,7 @@ namespace Product.B2B
 
             ParseResponse(await GetOperationRsponse(Info.Version));
             SaveInfo();
-            DownloadImgs();
+            await DownloadImgs();
 
             await StatusUpdatedInvoke();
         }
