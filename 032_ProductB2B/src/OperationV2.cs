@@ -72,7 +72,8 @@ namespace Product.B2B
                     string response = responeItem.Value;
                     if (!string.IsNullOrEmpty(response))
                     {
-                        var response_dic = JsonDocument.Parse(response).RootElement;
+                        using var response_doc = JsonDocument.Parse(response);
+                        var response_dic = response_doc.RootElement;
                         if (response_dic.TryGetProperty("flag", out var flag) && flag.ToString() == "0" && response_dic.TryGetProperty("content", out var content))
                         {
                             ParseContent(content, responseType);
@@ -98,7 +99,8 @@ namespace Product.B2B
                     SetContainerInfo(Info.LoginSubImage, dataItem);
                     if (dataItem.TryGetProperty("data", out var loginData))
                     {
-                        var loginSubArray = JsonDocument.Parse(loginData.GetString()).RootElement.EnumerateArray();
+                        using var loginDoc = JsonDocument.Parse(loginData.GetString());
+                        var loginSubArray = loginDoc.RootElement.EnumerateArray();
                         Info.LoginSubImage.Data.Clear();
                         foreach (var subItem in loginSubArray)
                         {
@@ -118,7 +120,8 @@ namespace Product.B2B
                     SetContainerInfo(Info.ExitSubImage, dataItem);
                     if (dataItem.TryGetProperty("data", out var exitData))
                     {
-                        var exitSubArray = JsonDocument.Parse(exitData.GetString()).RootElement.EnumerateArray();
+                        using var exitDoc = JsonDocument.Parse(exitData.GetString());
+                        var exitSubArray = exitDoc.RootElement.EnumerateArray();
                         Info.ExitSubImage.Data.Clear();
                         foreach (var subItem in exitSubArray)
                         {
@@ -136,7 +139,8 @@ namespace Product.B2B
                     SetContainerInfo(Info.StatusBar, dataItem);
                     if (dataItem.TryGetProperty("data", out var statusData))
                     {
-                        var statusArray = JsonDocument.Parse(statusData.GetString()).RootElement.EnumerateArray();
+                        using var statusDoc = JsonDocument.Parse(statusData.GetString());
+                        var statusArray = statusDoc.RootElement.EnumerateArray();
                         Info.StatusBar.Data.Clear();
                         foreach (var statusItem in statusArray)
                         {
