@@ -261,10 +261,11 @@ namespace Product.B2B
             }
 
             Weldalio.Core.Security requestSecurity = this.Security;
+            QuoteField requestSalePriceField = SalePriceField;
             var dataResponse = await DataCenter.RequestRealtimeV2(new List<Security> { requestSecurity }, new List<QuoteField> { SalePriceField });
-            // The security is checked right after the await. Any reply that arrives after the user
-            // picked another security is ignored.
-            if (requestSecurity != this.Security)
+            // The security and field are checked right after the await. Any reply that arrives after
+            // the user picked another security or field is ignored.
+            if (requestSecurity != this.Security || requestSalePriceField != this.SalePriceField)
             {
                 return;
             }
@@ -295,21 +296,47 @@ namespace Product.B2B
         }
 
         private DateTime lastSalePriceUpdateTime;
+        private double pendingSalePrice;
+        private Weldalio.Core.Security pendingSalePriceSecurity;
+        private QuoteField pendingSalePriceField;
+        private bool salePricePushPending;
+
+        private async Task ApplyPendingSalePriceAsync(int delayMs)
+        {
+            await Task.Delay(delayMs);
+            salePricePushPending = false;
+            if (pendingSalePriceSecurity == this.Security && pendingSalePriceField == SalePriceField)
+            {
+                SalePrice = pendingSalePrice;
+                lastSalePriceUpdateTime = DateTime.Now;
+            }
+        }
+
         private void SaleFieldSubscribe_Pushed(DataPushJob pushJob, DataResponse data_response)
         {
             if (Security.IsNullOrBad(this.Security))
             {
                 return;
             }
-            // Pushes that arrive within 500 ms of the last applied sell price are ignored. This
-            // throttles the broker recounts that each SalePrice change triggers.
-            if ((DateTime.Now - lastSalePriceUpdateTime).TotalMilliseconds < 500)
-            {
-                return;
-            }
+            // Pushes that arrive within 500 ms of the last applied sell price are held back, and the
+            // latest one is applied once the 500 ms have passed. This throttles the broker recounts
+            // that each SalePrice change triggers.
+            var elapsed = (DateTime.Now - lastSalePriceUpdateTime).TotalMilliseconds;
             var subData = new GenericSubscribePushData(data_response as DataResponseV2).find_data_by_security(Security);
             if (subData != null && subData.TryGetValue(SalePriceField, out object value))
             {
+                if (elapsed < 500 || salePricePushPending)
+                {
+                    pendingSalePrice = value.ToString().ValueAsDouble();
+                    pendingSalePriceSecurity = Security;
+                    pendingSalePriceField = SalePriceField;
+                    if (!salePricePushPending)
+                    {
+                        salePricePushPending = true;
+                        ApplyPendingSalePriceAsync((int)(500 - elapsed) + 1);
+                    }
+                    return;
+                }
                 SalePrice = value.ToString().ValueAsDouble();
                 lastSalePriceUpdateTime = DateTime.Now;
             }
@@ -821,6 +848,8 @@ namespace Product.B2B
             // shown while the new data loads.
             ViewDataClear();
             await RequestSecurityFields();
+            if (SalePriceField != null) await SalePriceRequestAndSubscribeRealtimeField();
+            if (BuyPriceField != null) await BuyPriceRequestAndSubscribeRealtimeField();
         }
     }
 }
