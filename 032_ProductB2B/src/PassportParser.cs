@@ -139,7 +139,7 @@ namespace Product.B2B
 				{
 					// The addresses are shuffled once per process so different clients start from
 					// different servers and spread the load.
-					item.IpList = RandomSortList(item.IpList);
+					item.IpList = item.IpList == null ? null : RandomSortList(item.IpList);
 				}
 
 				_httpDomainServer = httpDomainServer;
