@@ -79,6 +79,10 @@ namespace Product.B2B
             {
                 reponsetime = PingTimeOut;
             }
+            finally
+            {
+                senderPing.Dispose();
+            }
 
 
             ipEnd.PingTime = reponsetime;
