@@ -346,7 +346,7 @@ namespace Product.B2B
             }
         }
         /// <summary>
-        /// This is async void, so exceptions are not observed by the callers. Overlapping opens can
+        /// A failed request is swallowed and leaves the panels as they were. Overlapping opens can
         /// run several requests at once.
         /// </summary>
         async void StartRequest()
@@ -355,6 +355,8 @@ namespace Product.B2B
             {
                 return;
             }
+            try
+            {
             ///////////////Start requesting stock(flash data)
             SortArgs grid_sort_args = new SortArgs(0,
                 this.requestNum,
@@ -372,6 +374,10 @@ namespace Product.B2B
                 // The response is reset only after RealtimeReplyData has been built from it.
                 realtimeResponse.Reset();
                 UpdateDataPanel(data);
+            }
+            }
+            catch (Exception)
+            {
             }
         }
         /// <summary>
@@ -402,14 +408,11 @@ namespace Product.B2B
                         }
                         else
                         {
-                            // The rise_percentage value is read here after only security_name was
-                            // checked, so a missing rise field throws.
-                            if (kv.Value.ContainsKey(QuoteFields.security_name))
-                            {
-                                (panel as TextBlock).Text = FieldTextConverter.Convert(kv.Key, QuoteFields.security_name, kv.Value[QuoteFields.rise_percentage].ToString(), FieldValueFormat.Tag);
-                            }
+                            // The rise_percentage value is read here only when that field is
+                            // present.
                             if (kv.Value.ContainsKey(QuoteFields.rise_percentage))
                             {
+                                (panel as TextBlock).Text = FieldTextConverter.Convert(kv.Key, QuoteFields.rise_percentage, kv.Value[QuoteFields.rise_percentage].ToString(), FieldValueFormat.Tag);
                                 (panel as TextBlock).SetForegroundKey(FieldColorKeyCoverter.get_compare_base_brush(kv.Value[QuoteFields.rise_percentage].ValueAsDouble()));
                             }
                         }
