@@ -375,8 +375,8 @@ namespace Product.B2B
 
         #region 订阅
 
-        private static readonly SemaphoreSlim allProfitSemaphore = new SemaphoreSlim(1, 1);
-        private static readonly SemaphoreSlim todayProfitSemaphore = new SemaphoreSlim(1, 1);
+        private readonly SemaphoreSlim allProfitSemaphore = new SemaphoreSlim(1, 1);
+        private readonly SemaphoreSlim todayProfitSemaphore = new SemaphoreSlim(1, 1);
 
         /// <summary>
         /// Trade push channels that trigger a fresh position query.
