@@ -58,7 +58,7 @@ namespace Product.B2B
             //获取Token
             try
             {
-                JsonDocument jsonDocument = JsonDocument.Parse(json);
+                using JsonDocument jsonDocument = JsonDocument.Parse(json);
 
                 Token = jsonDocument.RootElement.GetProperty("data").GetProperty("token").ToString();
 
@@ -108,7 +108,7 @@ namespace Product.B2B
 
             try
             {
-                var jsonDocument = JsonDocument.Parse(json);
+                using var jsonDocument = JsonDocument.Parse(json);
 
                 if (jsonDocument == null)
                     return false;
