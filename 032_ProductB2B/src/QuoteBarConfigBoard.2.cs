@@ -68,12 +68,12 @@ namespace Product.B2B
 
                 }
 
-                else if ((int)e.ImeProcessedKey > 74 && (int)e.ImeProcessedKey < 83)
+                else if ((int)e.ImeProcessedKey >= 74 && (int)e.ImeProcessedKey <= 83)
                 {
                     if (e.ImeProcessedKey != Key.Enter && e.ImeProcessedKey != Key.Space && e.ImeProcessedKey != Key.Back)
                     { i++; }
                 }
-                else if ((int)e.ImeProcessedKey > 34 && (int)e.ImeProcessedKey < 43)
+                else if ((int)e.ImeProcessedKey >= 34 && (int)e.ImeProcessedKey <= 43)
                 {
                     if (e.ImeProcessedKey != Key.Enter && e.ImeProcessedKey != Key.Space && e.ImeProcessedKey != Key.Back)
                     { i++; }
@@ -89,7 +89,7 @@ namespace Product.B2B
             }
             // Keys in these code ranges count as typed characters. Backspace and Delete lower the
             // counter i, and it is reset to zero after a token is committed.
-            if ((int)e.Key>44&& (int)e.Key<69 || ((int)e.Key > 74 && (int)e.Key < 83) || ((int)e.Key > 34 && (int)e.Key < 43))
+            if ((int)e.Key>=44&& (int)e.Key<=69 || ((int)e.Key >= 74 && (int)e.Key <= 83) || ((int)e.Key >= 34 && (int)e.Key <= 43))
             {
                 i++;
             }
@@ -100,11 +100,12 @@ namespace Product.B2B
                 if (Thicking != null)
                 {
                     // 因为输入框的按下导致了dispatcher引起了thicking的点击，导致了listItemBox的RE_Location
+                    bool wasVisible = Thicking.Visibility == Visibility.Visible;
                     Thicking.HandledKeyDown(o, e);
                     // This flag tells the Enter/Space branch below that the suggestion list
                     // already consumed the key. AddNewQueryItem is then skipped, so one keystroke
                     // does not add a token twice.
-                    IsFromThickingDown = true;
+                    IsFromThickingDown = wasVisible;
                 }
             }
             if (e.IsKeyPack(Key.C, ModifierKeys.Control))
@@ -404,7 +405,7 @@ namespace Product.B2B
                         // MainControlList is then looked up through Securityzs.
                         Security _name = (Security)tem_v.Tag;
                         pa.Inlines.Remove(container);
-                        List<TempItemInputBox> _li = MainControlList.Where(item => item.Securityzs.Equals(_name)).ToList();
+                        List<TempItemInputBox> _li = MainControlList.Where(item => item.Securityzs != null && item.Securityzs.Equals(_name)).ToList();
                         try
                         {
                             if (_li.Count != 0)
@@ -634,17 +635,19 @@ namespace Product.B2B
                     // example, "AAA,BBB" gives two tokens inserted before the current inline, and
                     // empty pieces such as the one after a trailing comma are skipped.
                     string[] split_list = name.Split(split);
+                    int pos = -1;
                     foreach (string item in split_list)
                     {
+                        pos++;
                         if (!string.IsNullOrEmpty(item))
                         {
                             InlineUIContainer queryBox = new InlineUIContainer() { BaselineAlignment = BaselineAlignment.Center };
                             TitleBoxSeachItem titemItem = new TitleBoxSeachItem() { Value = item, Height = ItemHeight };
-                            if (BeforeHand_ReSet && tagList.Count != 0)
+                            if (BeforeHand_ReSet && tagList.Count != 0 && pos < tagList.Count)
                             {
                                 // The tag is chosen by the piece's position in the split. This
                                 // assumes runs and pieces line up one-to-one.
-                                titemItem.Tag = tagList[split_list.ToList().IndexOf(item)];
+                                titemItem.Tag = tagList[pos];
                             }
                             else
                             {
@@ -676,7 +679,8 @@ namespace Product.B2B
                             List<string> arr1 = arr.Where(it => it != "").ToList();
                             // Empty pieces are dropped before indexing, so "A,,B" maps B to
                             // tagList[1].
-                            titemItem.Tag = tagList[arr1.IndexOf(item)];
+                            int idx = arr1.IndexOf(item);
+                            titemItem.Tag = idx < tagList.Count ? tagList[idx] : runwithSecurity.Tag;
                         }
                         else
                         {
