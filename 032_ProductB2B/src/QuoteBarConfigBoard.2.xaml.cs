@@ -75,6 +75,7 @@ namespace Product.B2B
                         pa.Inlines.InsertBefore(item, uIElement);
                         SetPointerEnd();
                         txtTemp = string.Empty;
+                        tag = null;
                     }
                     
                 }
@@ -436,7 +437,7 @@ namespace Product.B2B
                 {
                     // An entry is matched to an item when the item's Tag equals its Securityzs.
                     // Entries with no match keep their previous SortId.
-                    if(((it as InlineUIContainer).Child as TitleBoxSeachItem).Tag.Equals(item.Securityzs))
+                    if(((it as InlineUIContainer).Child as TitleBoxSeachItem).Tag?.Equals(item.Securityzs) == true)
                     {
                         item.SortId = ((it as InlineUIContainer).Child as TitleBoxSeachItem).SortId;
                     }
