@@ -126,11 +126,11 @@ namespace Product.B2B
             ItemControl f = createItemConrolBySomething(0, 5, new Security(Markets.ShenzhenIndex, "399300"), ControlId.one, "沪深300");
             ItemControl g = createItemConrolBySomething(0, 6, new Security(Markets.ShanghaiIndex, "1B0016"), ControlId.one, "上证50");
             ItemControl j = createItemConrolBySomething(0, 7, new Security(Markets.ShanghaiIndex, "1B0905"), ControlId.one, "中证500");
-            ItemControl k = createItemConrolBySomething(0, 8, new Security(Markets.IndexFuture, "IFLX0"), ControlId.one, "沪深当月");
-            ItemControl l = createItemConrolBySomething(1, 0, new Security(Markets.IndexFuture, "IHLX0"), ControlId.one, "上证当月");
-            ItemControl n = createItemConrolBySomething(1, 1, new Security(Markets.IndexFuture, "ICLX0"), ControlId.one, "中证当月");
-            ItemControl o = createItemConrolBySomething(1, 2, new Security(Markets.UsaIndex, "RENTETIA9"), ControlId.one, "富时A50");
-            ItemControl p = createItemConrolBySomething(1, 3, new Security(Markets.UsaIndex, "RENTETIA3"), ControlId.one, "富时A200");
+            ItemControl k = createItemConrolBySomething(1, 0, new Security(Markets.IndexFuture, "IFLX0"), ControlId.one, "沪深当月");
+            ItemControl l = createItemConrolBySomething(1, 1, new Security(Markets.IndexFuture, "IHLX0"), ControlId.one, "上证当月");
+            ItemControl n = createItemConrolBySomething(1, 2, new Security(Markets.IndexFuture, "ICLX0"), ControlId.one, "中证当月");
+            ItemControl o = createItemConrolBySomething(1, 3, new Security(Markets.UsaIndex, "RENTETIA9"), ControlId.one, "富时A50");
+            ItemControl p = createItemConrolBySomething(1, 4, new Security(Markets.UsaIndex, "RENTETIA3"), ControlId.one, "富时A200");
 
             list.Add(a);
             list.Add(b);
