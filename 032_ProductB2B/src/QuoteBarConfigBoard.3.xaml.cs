@@ -93,26 +93,12 @@ namespace Product.B2B
                         Security itemSecurity = itemRemove.Securityzs;
                         if (itemRemove.FromId.Equals(IsWhereFrom.txt))
                         {
-                            try
+                            // When no Run's Tag matches the removed Security, no Run is
+                            // removed.
+                            Run tempRun = TxtInputList.FirstOrDefault((Run item) => Equals(item.Tag, itemRemove.Securityzs));
+                            if (tempRun != null)
                             {
-                                // This guard keeps an empty TxtInputList from reaching the lookup
-                                // below.
-                                if (TxtInputList.Count != 0)
-                                {
-                                    // [0] throws when no Run's Tag matches the removed Security,
-                                    // and that case is handled by the catch below.
-                                    Run tempRun = (TxtInputList.Where((Run item) => item.Tag.Equals(itemRemove.Securityzs)).ToList())[0];
-                                    TxtInputList.Remove(tempRun);
-                                }
-                            }
-                            catch (Exception e1)
-                            {
-                                if (TxtInputList.Count != 0)
-                                {
-                                    // If no Tag match was found, the first Run is dropped instead,
-                                    // so the text list still shrinks by one.
-                                    TxtInputList.RemoveAt(0);
-                                }
+                                TxtInputList.Remove(tempRun);
                             }
 
                             LiveOrDie.Text = "(" + MainControlList.Count + "/5)";
@@ -120,9 +106,12 @@ namespace Product.B2B
                         else if (itemRemove.FromId.Equals(IsWhereFrom.userCtrl))
                         {
                             // Controls are matched by the text form of their security Code. If
-                            // none match, [0] throws and the outer catch ends the handler.
-                            ItemControl tempItemControl = (AllControlList.Where(item => item.Sec.Code.ToString().Equals(itemSecurity.Code.ToString()))).ToList()[0];
-                            AllControlList.Remove(tempItemControl);
+                            // none match, no control is removed.
+                            ItemControl tempItemControl = AllControlList.FirstOrDefault(item => item.Sec.Code.ToString().Equals(itemSecurity.Code.ToString()));
+                            if (tempItemControl != null)
+                            {
+                                AllControlList.Remove(tempItemControl);
+                            }
                             // Removing a pick that came from a control reopens the input box.
                             InputBoxOpen();
                             LiveOrDie.Text = "(" + MainControlList.Count + "/5)";
