@@ -207,19 +207,23 @@ namespace Product.B2B
                     try
                     {
                         // At the five-item limit, the input language is forced to English. This
-                        // keeps an IME from composing new text. Below the limit, the language
-                        // saved in `LastInputLanguage` is restored. Any failure in switching
-                        // languages is ignored.
+                        // keeps an IME from composing new text. Below the limit, after English was
+                        // forced, the language saved in `LastInputLanguage` is restored. Any failure
+                        // in switching languages is ignored.
                         if (this.MainControlList.Count.Equals(5))
                         {
 
                             #region 过滤键盘
                             this.ChangeinputToEnglish();
+                            this.IsInputForcedEnglish = true;
                             #endregion
 
                         }
-                        else
+                        else if (this.IsInputForcedEnglish)
+                        {
                             System.Windows.Forms.InputLanguage.CurrentInputLanguage = this.LastInputLanguage;
+                            this.IsInputForcedEnglish = false;
+                        }
                     }
                     catch (Exception)
                     {
@@ -641,10 +645,10 @@ namespace Product.B2B
                                 var name = Weldalio.Sdk.Helpers.GetCurUserName();
                                 var user_path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users\\" + name + "\\IndexConfigAHU.xml");
 
-                            // `File.Delete` does not throw when the file itself is absent. Any
-                            // other exception is swallowed by the catch below, and the window is
-                            // then not closed.
-                            File.Delete(user_path);
+                            // The file is deleted only when it exists. Any other exception is
+                            // reported by the catch below, and the window is then not closed.
+                            if (File.Exists(user_path))
+                                File.Delete(user_path);
 
 
 
@@ -680,9 +684,9 @@ namespace Product.B2B
 
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        System.Windows.MessageBox.Show(ex.Message);
                     }
 
 
@@ -806,6 +810,8 @@ namespace Product.B2B
         /// 最后一次当前输入法的状态
         /// </summary>
         System.Windows.Forms.InputLanguage LastInputLanguage = System.Windows.Forms.InputLanguage.CurrentInputLanguage;
+        // Whether the input language is currently forced to English by the item limit.
+        bool IsInputForcedEnglish = false;
         #endregion
         #region 增减缩放指数栏记录属性
         /// <summary>
