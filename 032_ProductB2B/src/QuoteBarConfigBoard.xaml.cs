@@ -210,20 +210,29 @@ namespace Product.B2B
                     return;
                 }
                 // One token left out of five means the box has already dropped some tokens. Only
-                // the last two entries are removed here, so the list then holds three entries.
+                // the entry matching the remaining token is kept, so the list then holds one entry.
                 if (inputbox_items.Count == 1 && MainControlList.Count == 5)
                 {
-                    MainControlList.RemoveAt(MainControlList.Count - 1);
-                    MainControlList.RemoveAt(MainControlList.Count - 1);
+                    var keepTag = (inputbox_items[0].Child as TitleBoxSeachItem)?.Tag;
+                    var keep = MainControlList.FirstOrDefault(it => Equals(it.Securityzs, keepTag)) ?? MainControlList[0];
+                    for (int i = MainControlList.Count - 1; i >= 0; i--)
+                    {
+                        if (MainControlList[i] != keep)
+                        {
+                            MainControlList.RemoveAt(i);
+                        }
+                    }
                     Remove_Event_List.Clear();
                     return;
                 }
-                // This runs when no token is left but the list still has entries. Each text change
-                // removes only the front entry, so the list shrinks by one per event rather than
-                // all at once.
+                // This runs when no token is left but the list still has entries. All entries are
+                // removed from the front, so the list ends empty and matches the box.
                 if (RichTextBox_temp_num == 0 && MainControlList.Count != 0)
                 {
-                    MainControlList.RemoveAt(0);
+                    while (MainControlList.Count != 0)
+                    {
+                        MainControlList.RemoveAt(0);
+                    }
                     Remove_Event_List.Clear();
                     return;
                 }
