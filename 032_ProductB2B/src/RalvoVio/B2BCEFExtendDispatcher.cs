@@ -67,7 +67,7 @@ namespace Product.B2B.RalvoVio
             {
                 // An HSQueryDataException is shown to the page as an alert. Other exceptions are
                 // only logged.
-                m_CefWinformBrowser.webBrowser.ExecuteScriptAsync($"alert(\"{e.Message.ToString()}\");");
+                m_CefWinformBrowser.webBrowser.ExecuteScriptAsync($"alert({JsonConvert.SerializeObject(e.Message.ToString())});");
                 if (e.exception != null)
                 {
                     Logger.Error($"{e.Message} {e.exception.ToString()}", true);
