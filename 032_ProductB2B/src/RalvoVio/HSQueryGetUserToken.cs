@@ -306,15 +306,18 @@ namespace Product.B2B.RalvoVio
         {
             try
             {
-                // A non-success status throws here, and the response is then left undisposed.
+                // A non-success status throws here. The response is disposed in either case.
                 response.EnsureSuccessStatusCode();
                 var responseData = response.Content.ReadAsStringAsync().Result;
-                response.Dispose();
                 return responseData;
             }
             catch (HttpRequestException ex)
             {
                 throw new HSQueryDataException(string.Format("{0} 请求异常", "AnalysisResponseMessage"), ex);
+            }
+            finally
+            {
+                response.Dispose();
             }
         }
     }
