@@ -131,8 +131,8 @@ namespace Product.B2B
         }
 
         /// <summary>
-        /// The area-code menu is anchored to _phoneRegion, and a menu click writes the chosen item
-        /// text back into it.
+        /// The area-code menu is anchored to _phoneRegion, and a menu click writes the chosen item's
+        /// area code back into it.
         /// </summary>
         private NewUserNameTextBox CreatePhoneRegionTextBox(string nameKey, string markKey)
         {
@@ -239,9 +239,12 @@ namespace Product.B2B
             foreach (var code in codeAndCountryData.Items ?? new List<string>())
             {
                 MenuItem item = new MenuItem() { Header = code };
+                int index = menu.Items.Count;
                 item.Click += (sender1, e1) =>
                 {
-                    _phoneRegion.Text = item.Header.ToString();
+                    _phoneRegion.Text = separatedCodeData.Items != null && index < separatedCodeData.Items.Count
+                        ? separatedCodeData.Items[index]
+                        : item.Header.ToString();
                 };
 
                 item.SetForegroundKey("BaseBrush.TextHighLight");
