@@ -71,6 +71,8 @@ namespace Product.B2B
         private void InitRolltimer()
         {
             SwitchPicTimer.Tick += new EventHandler(SwitchPicEvent);
+            Unloaded += (s, e) => SwitchPicTimer.Stop();
+            Loaded += (s, e) => SwitchPicTimer.Start();
             // The interval is whole seconds only; a value of 0 makes the timer fire as fast as the
             // dispatcher allows.
             SwitchPicTimer.Interval = new TimeSpan(0, 0, RollSetting.RollPictureInterval);
@@ -137,7 +139,8 @@ namespace Product.B2B
             // full size once the Stop fill behavior drops the animated value.
             RollImageBox.Visibility = Visibility.Collapsed;
             SetNextImage();
-            SwitchPicTimer.Start();
+            if (IsLoaded)
+                SwitchPicTimer.Start();
         }
 
         public void DoHandlerStop(DependencyProperty dp, double from, double to, double duration, UIElement element, EventHandler complateHander)
