@@ -126,10 +126,11 @@ namespace Product.B2B {
 
         // 自动截屏执行
         private void HandlerAutoScreenTick (object sender, System.EventArgs e) {
+            Bitmap bitmap = null;
             try {
                 // A minimized main window yields null, so that tick is skipped silently and the
                 // timer keeps running.
-                var bitmap = GetScreenSnapshot();
+                bitmap = GetScreenSnapshot();
                 if (bitmap == null) {
                     return;
                 }
@@ -150,6 +151,8 @@ namespace Product.B2B {
                 this.auto_timer.Stop();
                 ShowTipPopup("Product.Setting.Screen.TipsSaveError");
                 Logger.Error("HandlerAutoScreenTick 截屏失败 " + err.ToString(), true);
+            } finally {
+                bitmap?.Dispose();
             }
         }
 
@@ -256,10 +259,10 @@ namespace Product.B2B {
             var width = winMain.ActualWidth - winMain.Margin.Left - winMain.Margin.Right;
             var height = winMain.ActualHeight - winMain.Margin.Top - winMain.Margin.Bottom;
 
-            // Clamping only moves the origin and does not shrink the size, so a window partly off
-            // the left or top edge gets a rectangle shifted past its real right or bottom edge.
-            if (left < 0) { left = 0; }
-            if (top < 0) { top = 0; }
+            // Clamping moves the origin and shrinks the size by the same amount, so a window partly
+            // off the left or top edge keeps its real right or bottom edge.
+            if (left < 0) { width += left; left = 0; }
+            if (top < 0) { height += top; top = 0; }
 
             left *= scale;
             top *= scale;
@@ -295,7 +298,10 @@ namespace Product.B2B {
                     // 将jpeg图像保存到内存流。
                     encoder.Save(memoryStream);
                     // 将流由Image转换成Bitmap（只读获得流的数据信息）
-                    Bitmap bitmap = new Bitmap(System.Drawing.Image.FromStream(memoryStream));
+                    Bitmap bitmap;
+                    using (System.Drawing.Image image = System.Drawing.Image.FromStream(memoryStream)) {
+                        bitmap = new Bitmap(image);
+                    }
                     // The new Bitmap copies the pixels, so the stream can be closed before the
                     // copy is returned.
                     memoryStream.Dispose();
