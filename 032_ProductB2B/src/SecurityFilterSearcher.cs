@@ -290,8 +290,10 @@ namespace Product.B2B
                 // Input is converted to simplified characters before querying.
                 var clReplyData = new CodeListReplyData(await NewProtocol.DataCenter.RequestQuerySecuritiesV2(Languages.GetSimplifiedStr(inputText), ""));
 
-                // Old results are cleared only after the await; a slower earlier reply can still
-                // overwrite the results of a newer one.
+                // Old results are cleared only after the await; a reply for text that has since
+                // changed is dropped so it cannot overwrite the results of a newer one.
+                if (InputTB.Text != inputText)
+                    return;
                 SearchResult.Items.Clear();
 
                 // With no results the list stays empty and the popup's open state is not changed.
