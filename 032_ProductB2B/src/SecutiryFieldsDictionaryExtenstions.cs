@@ -35,7 +35,7 @@ namespace Product.B2B
         {
             if (securityFieldsMap.TryGetValue(security, out var fieldsMap)
                   && fieldsMap.TryGetValue(field, out var sharesValueObj)
-                    && int.TryParse(sharesValueObj.ToString(), out var intValue))
+                    && int.TryParse(sharesValueObj?.ToString(), out var intValue))
             {
                 outIntPara = intValue;
                 return true;
