@@ -23,7 +23,7 @@ namespace Product.B2B
         public const string TEMPID_IGNORE_VALUE = "";
 
         [DefaultValue(GROUPID_IGNORE_VALUE)]
-        public int groupId { set; get; }
+        public int groupId { set; get; } = GROUPID_IGNORE_VALUE;
 
         public string groupName { set; get; }
         public string stocks { set; get; }
