@@ -74,9 +74,18 @@ namespace Product.B2B
         public string CurrentPhoneNumber => this.LoginServeNumbRespondData?.Mob;
         /// <summary>
         /// Shows digits 0–2 and 7–10, e.g. 13812345678 becomes 138****5678; reads through Current,
-        /// not this.
+        /// not this. A phone shorter than 11 characters, or none, is returned as it is.
         /// </summary>
-        public string CurrentPhoneNumberWithSecretMark => Current.CurrentPhoneNumber.Substring(0, 3) + "****" + Current.CurrentPhoneNumber.Substring(7, 4);
+        public string CurrentPhoneNumberWithSecretMark
+        {
+            get
+            {
+                var phone = Current?.CurrentPhoneNumber;
+                if (phone == null || phone.Length < 11)
+                    return phone;
+                return phone.Substring(0, 3) + "****" + phone.Substring(7, 4);
+            }
+        }
         public void UpdatePhone(string newPhone)
         {
             this.LoginServeNumbRespondData.Mob = newPhone;

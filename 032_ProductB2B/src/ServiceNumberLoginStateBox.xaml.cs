@@ -35,8 +35,6 @@ namespace Product.B2B
             // the old layout until it is created again.
             if (ServiceNumberCenter.Current != null && ServiceNumberCenter.Current.IsLogined)
             {
-                // CurrentPhoneNumberWithSecretMark needs a phone of at least 11 characters,
-                // otherwise Substring throws here.
                 this.UserPhone.Text = ServiceNumberCenter.Current.CurrentPhoneNumberWithSecretMark;
                 this.PhoneBoard.Visibility = Visibility.Visible;
                 SignOutBlock.Visibility = Visibility.Visible;
