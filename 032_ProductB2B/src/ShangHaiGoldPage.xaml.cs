@@ -76,6 +76,7 @@ namespace Product.B2B
                 if (s_right_width != string.Empty)
                 {
                     int right_width = Convert.ToInt32(s_right_width);
+                    right_column_length = new GridLength(right_width, GridUnitType.Pixel);
 
 
                 }
