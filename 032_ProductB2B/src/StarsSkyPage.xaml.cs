@@ -123,9 +123,9 @@ namespace Product.B2B
 				{
 					WeldalioTag button = new WeldalioTag() {Margin = new Thickness(5,3,5,3),Padding = new Thickness(7,0,7,0),  Name = "WatchRadio", Tag = info };
 					button.Content = info.Name;
-					// The stored row and column are compared with each preset, so the matching
+					// The current row and column are compared with each preset, so the matching
 					// preset button starts out checked.
-					if (info.Col == positioncol && info.Row == positionrow)
+					if (info.Col == col_count && info.Row == row_count)
 					{
 						button.IsChecked = true;
 					}
@@ -283,6 +283,7 @@ namespace Product.B2B
 						{
 							// When no colours are stored, every one of the 16 slots gets the
 							// module colour and that set is saved.
+							bar.PositionSameColColor = new Dictionary<int, string>();
 							for (int i = 0; i < 16; ++i)
 							{
 								bar.PositionSameColColor[i] = BrushKeys.Module;
