@@ -232,6 +232,7 @@ namespace Product.B2B {
                     var mAvailable = Math.Min(length - start, chunk.Length);
                     readsize = networkstream.Read(chunk, 0, mAvailable);
                     if (readsize == 0) {
+                        ReConnect();
                         return;
                     }
                     result_bytes.Write(chunk, 0, readsize);
@@ -258,11 +259,29 @@ namespace Product.B2B {
         }
 
         protected void DealHeaderData(IAsyncResult result) {
+            int readsize;
+            try {
+                var buffer = (byte[])result.AsyncState;
+                readsize = networkstream.EndRead(result);
+                //包头可能分多次到达，读满期望长度
+                while (readsize > 0 && readsize < buffer.Length) {
+                    var n = networkstream.Read(buffer, readsize, buffer.Length - readsize);
+                    if (n == 0) {
+                        break;
+                    }
+                    readsize += n;
+                }
+            }
+            catch (Exception) {
+                ReConnect();
+                return;
+            }
             var result_bytes = new List<byte>();
             result_bytes.AddRange((byte[])result.AsyncState);
 
             //没有结果 或者未能读取到期望的长度 认为链接有了错误
             if (!result.IsCompleted
+                || readsize != NotificationService.PacketHeaderLength
                 || result_bytes.Count != NotificationService.PacketHeaderLength) {
                 ReConnect();
                 return;
@@ -285,6 +304,7 @@ namespace Product.B2B {
             if (Encoding.UTF8.GetString(headFlag.ToArray(), 0, headFlag.Count)
                 != NotificationService.PUSH_HEADER_FLAG) {
                 BeginReadHeader(NotificationService.PacketHeaderLength);
+                return;
             }
 
             var bodylength = bytesToInt(headSize.ToArray());
@@ -335,6 +355,7 @@ namespace Product.B2B {
             }
             catch (Exception ex) {
                 Logger.Error("DealBodyData Error: " + ex.ToString(), true);
+                BeginReadHeader(NotificationService.PacketHeaderLength);
             }
 
         }
