@@ -116,7 +116,7 @@ namespace Product.B2B
         }
         IntradeProtocol.StrongRefreshed?.Invoke(this, new StrongRefreshedEventArgs(true));
         await Task.Delay(TimeSpan.FromSeconds(2));
-        refreshBtn.IsEnabled = true;
+        refreshBtn.SetBinding(UIElement.IsEnabledProperty, enable);
       };
 
       WeldalioIcon Locked = new WeldalioIcon("DrawingGroup.TradeLock")
