@@ -32,10 +32,13 @@ namespace Product.B2B
                 if (IsBJASecurity)
                 {
                     ConfirmTip.Text = Helpers.TryFindAppStringResource("Product.VeldaFen.BJASaleTips");
-                    Label scptRemind = new Label();
-                    UiTextExtension.set_ui_text(scptRemind, "Product.VeldaFen.DeclarationType");
-                    grid.AddElement(scptRemind, 1, 13, 1, 1);
-                    grid.AddElement(DeclarationTypeValue, 2, 13, 1, 1);
+                    if (DeclarationTypeValue.Parent == null)
+                    {
+                        Label scptRemind = new Label();
+                        UiTextExtension.set_ui_text(scptRemind, "Product.VeldaFen.DeclarationType");
+                        grid.AddElement(scptRemind, 1, 13, 1, 1);
+                        grid.AddElement(DeclarationTypeValue, 2, 13, 1, 1);
+                    }
                     DeclarationTypeValue.Text = Helpers.TryFindAppStringResource("Product.VeldaFen.DeclarationSaleLimit");
                 }
             }
@@ -44,10 +47,13 @@ namespace Product.B2B
                 if (IsBJASecurity)
                 {
                     ConfirmTip.Text = Helpers.TryFindAppStringResource("Product.VeldaFen.BJABuyTips");
-                    Label scptRemind = new Label();
-                    UiTextExtension.set_ui_text(scptRemind, "Product.VeldaFen.DeclarationType");
-                    grid.AddElement(scptRemind, 1, 13, 1, 1);
-                    grid.AddElement(DeclarationTypeValue, 2, 13, 1, 1);
+                    if (DeclarationTypeValue.Parent == null)
+                    {
+                        Label scptRemind = new Label();
+                        UiTextExtension.set_ui_text(scptRemind, "Product.VeldaFen.DeclarationType");
+                        grid.AddElement(scptRemind, 1, 13, 1, 1);
+                        grid.AddElement(DeclarationTypeValue, 2, 13, 1, 1);
+                    }
                     DeclarationTypeValue.Text = Helpers.TryFindAppStringResource("Product.VeldaFen.DeclarationBuyLimit");
                 }
             }
@@ -63,7 +69,7 @@ namespace Product.B2B
 
             if (tradeType == TradeDirection.Sale)
             {
-                TradeBtn = new OkSellButton();
+                ReplaceTradeBtn(new OkSellButton());
                 UiTextExtension.set_ui_text(TradeBtn, "Product.VeldaFen.ConfirmSale");
                 if (IsSHSZSecurity)
                 {
@@ -76,7 +82,7 @@ namespace Product.B2B
             }
             else
             {
-                TradeBtn = new OkBuyButton();
+                ReplaceTradeBtn(new OkBuyButton());
                 UiTextExtension.set_ui_text(TradeBtn, "Product.VeldaFen.ConfirmBuy");
                 if (IsSHSZSecurity)
                 {
@@ -86,6 +92,25 @@ namespace Product.B2B
                 {
                     ConfirmTip.Text = Helpers.TryFindAppStringResource("Product.VeldaFen.ConfirmTips");
                 }
+            }
+        }
+
+        private void ReplaceTradeBtn(Button newBtn)
+        {
+            var oldBtn = TradeBtn;
+            TradeBtn = newBtn;
+            if (oldBtn?.Parent is Panel parent)
+            {
+                int index = parent.Children.IndexOf(oldBtn);
+                parent.Children.Remove(oldBtn);
+                newBtn.Margin = oldBtn.Margin;
+                newBtn.MinWidth = oldBtn.MinWidth;
+                newBtn.Click += (s, e) =>
+                {
+                    Window.GetWindow(s as DependencyObject).DialogResult = true;
+                };
+                DockPanel.SetDock(newBtn, DockPanel.GetDock(oldBtn));
+                parent.Children.Insert(index, newBtn);
             }
         }
 
