@@ -51,8 +51,7 @@ namespace Product.B2B
 
         /// <summary>
         /// Reads the old Graphics XML and writes one DrawLine element per supported shape. Unknown
-        /// element names are skipped. Any parse or IO failure is swallowed, so nothing is written
-        /// past that point and the caller is not told.
+        /// element names are skipped. Any parse or IO failure is passed on to the caller.
         /// </summary>
         void convert_old_to_new_xml_file(String old_file_path, String new_file_path, bool is_candle_file)
         {
@@ -78,12 +77,12 @@ namespace Product.B2B
 
                             // These shapes share a two-point layout: left_time/top_price, then
                             // right_time/bottom_price. The ruler, channel, speed-resistance and
-                            // wave names further down in this chain can never match, because this
-                            // condition does not include them, so those elements are dropped by
-                            // the final else.
+                            // wave names further down in this chain are included as well.
                             if (name == "PropertiesGraphicsHalfLine" || name == "PropertiesGraphicsSegLine" || name == "PropertiesGraphicsArrowLine"
                                 || name == "PropertiesGraphicsLine" || name == "PropertiesGraphicsRectangle" || name == "PropertiesGraphicsEllipse"
-                                || name == "PropertiesGraphicsPeriodLine" || name == "PropertiesGraphicsGannLine" || name == "PropertiesGraphicsFibPeriodLine")
+                                || name == "PropertiesGraphicsPeriodLine" || name == "PropertiesGraphicsGannLine" || name == "PropertiesGraphicsFibPeriodLine"
+                                || name == "PropertiesGraphicsAmplitudeRuler" || name == "PropertiesGraphicsChannelLine" || name == "PropertiesGraphicsSpeedResistance"
+                                || name == "PropertiesGraphicsWaveRuler" || name == "PropertiesGraphicsTimeRuler")
                             {
                                 //1.
                                 DateTime ld = System.DateTime.Parse(child.SelectSingleNode("left_time").InnerText);
@@ -495,6 +494,7 @@ namespace Product.B2B
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -517,6 +517,7 @@ namespace Product.B2B
             System.Drawing.Graphics hDC = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
             float dpiX = hDC.DpiX;
             float dpiY = hDC.DpiY;
+            hDC.Dispose();
             CustomPopupPlacement p_front_to_right = new CustomPopupPlacement(new Point(screen_width * dpiX / 96f - popupSize.Width, screen_height * dpiY / 96f - popupSize.Height), PopupPrimaryAxis.None);
 
             CustomPopupPlacement[] ttplaces = new CustomPopupPlacement[] { p_front_to_right };
