@@ -13,12 +13,16 @@ namespace Product.B2B
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
             // values[0] is expected to be a Block. Anything else makes currentItem null, and the
-            // IsBad or Equals call then throws NullReferenceException.
+            // converter then returns Collapsed.
             var currentItem = values[0] as Block;
+            if (currentItem == null)
+            {
+                return Visibility.Collapsed;
+            }
             bool isDefault = false;
             // When values[1] is not a bool, such as an unset binding, bad items are hidden, and
             // good ones are treated as not default.
-            if (!bool.TryParse(values[1].ToString(), out isDefault))
+            if (!bool.TryParse(values[1]?.ToString(), out isDefault))
             {
                 if (currentItem.IsBad)
                 {
