@@ -43,13 +43,18 @@ namespace Product.B2B
             this.RunBtn.IsEnabled = false;
             // Always uploads at least once; it repeats only while IsInfinitelyTest is set, and
             // Stop takes effect after the current upload finishes.
-            do
+            try
             {
-                await viewModel.TestUploadWatchLists();
-            } while (viewModel.IsInfinitelyTest && !viewModel.IsStop);
-
-            this.RunBtn.Content = "开始自动添加自选股";
-            this.RunBtn.IsEnabled = true;
+                do
+                {
+                    await viewModel.TestUploadWatchLists();
+                } while (viewModel.IsInfinitelyTest && !viewModel.IsStop);
+            }
+            finally
+            {
+                this.RunBtn.Content = "开始自动添加自选股";
+                this.RunBtn.IsEnabled = true;
+            }
             return true;
         }
 
@@ -90,13 +95,13 @@ namespace Product.B2B
         /// <param name="e"></param>
         private void BlockSelected(object sender, SelectionChangedEventArgs e)
         {
-            // SelectedItem can be null when the selection is cleared, so a null entry can be added
+            // SelectedItem can be null when the selection is cleared; a null item is not added
             // to SelectedBlocks.
             var selectedBlock = (Block)(sender as ListBox).SelectedItem;
             var selectedBlocks = (this.DataContext as WatchlistTestViewModel).SelectedBlocks;
             // Guards against duplicates, since clicking an already chosen block fires the event
             // again.
-            if (!selectedBlocks.Contains(selectedBlock))
+            if (selectedBlock != null && !selectedBlocks.Contains(selectedBlock))
             {
                 selectedBlocks.Add(selectedBlock);
             }
