@@ -215,9 +215,9 @@ namespace Product.B2B
                     return;
                 }
 
-                // This is assigned before the null-conditional check below, so a null StockInfo
-                // throws here first.
-                ret.Securities = rspObj.StockInfo.Securities; //云端自选股
+                // This is assigned only when StockInfo is present; otherwise the list stays as
+                // created.
+                if (rspObj.StockInfo != null) ret.Securities = rspObj.StockInfo.Securities; //云端自选股
                 if (rspObj.StockInfo?.Version != null)
                 {
                     // 数据本身判断为 null 所以这里要就行  version 用来防止数据格式可以匹配，但是实际是空值的错误情况
