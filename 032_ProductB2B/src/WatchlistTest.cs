@@ -27,17 +27,16 @@ namespace Product.B2B
         /// </summary>
         public static async Task<bool> TestUploadWatchLists()
         {
-            // The history and the counters are reset before the isTesting check, so calling this
-            // while a run is in progress clears the output of the run that is still going.
-            TestProcessHistory = new StringBuilder();
-            testTime = 0;
-            testStocks = 0;
-
+            // The history and the counters are reset after the isTesting check, so calling this
+            // while a run is in progress leaves the output of the run that is still going.
             if (isTesting)
             {
                 return true;
             }
             isTesting = true;
+            TestProcessHistory = new StringBuilder();
+            testTime = 0;
+            testStocks = 0;
 
 
             testTime = 0;
@@ -45,15 +44,20 @@ namespace Product.B2B
             clockWatch.Start();
 
             var succeed = true;
-            foreach (var block in BlocksData)
+            try
             {
-                if (!await TestUploadBlockRandomStocks(block))
+                foreach (var block in BlocksData)
                 {
-                    succeed = false;
+                    if (!await TestUploadBlockRandomStocks(block))
+                    {
+                        succeed = false;
+                    }
                 }
             }
-
-            isTesting = false;
+            finally
+            {
+                isTesting = false;
+            }
 
             clockWatch.Stop();
             if (succeed)
@@ -90,9 +94,9 @@ namespace Product.B2B
             // The start index is random within 1..499 and each request asks for 10 rows, so each
             // run samples a different page.
             var startIndex = new Random(DateTime.Now.Millisecond).Next(1, 500);
-            // startIndex / 2 is 0 only when startIndex is 1, so the order is almost always
-            // ascending.
-            var sortArgs = new SortArgs(startIndex, 10, startIndex / 2 == 0 ? SortOrder.Descending : SortOrder.Ascending, QuoteFields.security_name);
+            // Even start indexes sort descending and odd ones ascending, so both orders are
+            // sampled.
+            var sortArgs = new SortArgs(startIndex, 10, startIndex % 2 == 0 ? SortOrder.Descending : SortOrder.Ascending, QuoteFields.security_name);
             var respond = await dataCenter.RequestSortedCollectionV2(block.id, sortArgs);
 
             var rspondSecurities = new RealtimeReplyData(respond).data.Keys;
