@@ -443,7 +443,12 @@ namespace Product.B2B
         {
             List<List<T>> result = new List<List<T>>();
             int takeStockCount = StockCount;
-            // If StockCount is zero or negative, i never moves forward and the loop does not end.
+            // If StockCount is zero or negative, the whole list is returned as a single part.
+            if (StockCount <= 0)
+            {
+                result.Add(rspondSecurities.ToList());
+                return result;
+            }
             // An empty list gives no parts.
             for (int i = 0; i < rspondSecurities.Count; i += StockCount)
             {
