@@ -150,19 +150,22 @@ namespace Product.B2B
                     double width;
                     // Width, height and topmost are applied only when they parse. A value that
                     // fails to parse leaves that property unchanged.
-                    if (double.TryParse(param["width"].ToString(), out width))
+                    if (param.TryGetValue("width", out var widthValue)
+                        && double.TryParse(widthValue?.ToString(), out width))
                     {
                         parentWeldalioWindow.Width = width;
                     }
 
                     double height;
-                    if (double.TryParse(param["height"].ToString(), out height))
+                    if (param.TryGetValue("height", out var heightValue)
+                        && double.TryParse(heightValue?.ToString(), out height))
                     {
                         parentWeldalioWindow.Height = height;
                     }
 
                     bool topmost;
-                    if (bool.TryParse(param["topmost"].ToString(), out topmost))
+                    if (param.TryGetValue("topmost", out var topmostValue)
+                        && bool.TryParse(topmostValue?.ToString(), out topmost))
                     {
                         parentWeldalioWindow.Topmost = topmost;
                     }
@@ -230,7 +233,7 @@ namespace Product.B2B
                     && result == TransferDataType.qs_repwd
                     && m_CefWinformBrowser.Parent is WeldalioWindow weldalioWindow)
                 {
-                    weldalioWindow.Close();
+                    weldalioWindow.Dispatcher.Invoke(() => weldalioWindow.Close());
                 }
 
                 // The indexer overwrites an existing key, unlike a plain Add, so repeated sets of
@@ -272,8 +275,11 @@ namespace Product.B2B
             };
             // The quote page is opened first, and the chosen security is then broadcast through
             // the keyboard-elf command with the main window as its target.
-            ModuleHost.Product.MainWidget.GotoPage(PageNames.QuotationPage, null);
-            ConsoleCommands.keyboard_elf_result_cast.command.Execute(result, Application.Current.MainWindow);
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                ModuleHost.Product.MainWidget.GotoPage(PageNames.QuotationPage, null);
+                ConsoleCommands.keyboard_elf_result_cast.command.Execute(result, Application.Current.MainWindow);
+            });
         }
 
         public void selfStocksEx(object objParams)
