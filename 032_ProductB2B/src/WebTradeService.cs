@@ -38,15 +38,15 @@ namespace Product.B2B
         public string WebTradePath { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"..\transaction\", "index.html");
 
         /// <summary>
-        /// A transaction.txt beside the page replaces the default page path with its whole
-        /// contents, so any trailing newline in that file becomes part of the path.
+        /// A transaction.txt beside the page replaces the default page path with its contents,
+        /// trimmed of surrounding whitespace.
         /// </summary>
         public WebTradeService()
         {
             string tempPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"..\transaction\", "transaction.txt");
             if (File.Exists(tempPath))
             {
-                WebTradePath = File.ReadAllText(tempPath);
+                WebTradePath = File.ReadAllText(tempPath).Trim();
             }
         }
 
@@ -221,11 +221,12 @@ namespace Product.B2B
                 _quickWeldalioWindow.Height = 700;
                 _quickWeldalioWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 _quickWeldalioWindow.Owner = Application.Current.MainWindow;
-                // Only the window is cleared on close; the browser instance is kept and placed in
-                // the next window.
+                // Closing clears both the window and its browser, so the next call builds fresh
+                // ones.
                 _quickWeldalioWindow.Closed += (sender, e) =>
                 {
                     _quickWeldalioWindow = null;
+                    _quickCefWinformBrowser = null;
                 };
             }
 
