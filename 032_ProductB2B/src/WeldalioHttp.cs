@@ -56,9 +56,10 @@ namespace Product.B2B
             var bytes = Encoding.UTF8.GetBytes(bodyJson);
             request.ContentType = "application/json";
             request.ContentLength = bytes.Length;
-            var stream = request.GetRequestStream();
-            stream.Write(bytes, 0, bytes.Length);
-            stream.Close();
+            using (var stream = request.GetRequestStream())
+            {
+                stream.Write(bytes, 0, bytes.Length);
+            }
             return request;
         }
 
@@ -96,10 +97,9 @@ namespace Product.B2B
             {
                 throw new Exception("HTTP Mothod设置有误,可用常量见：Method");
             }
-            // The casing the caller passed is kept as given, while the check ignores case. A
-            // lowercase "post" is accepted here, but then fails the exact comparison in
-            // AddUrlEncodeForm.
-            request.Method = webRequestMethods;
+            // The check ignores case, and the method is stored in upper case, so a lowercase
+            // "post" also passes the exact comparison in AddUrlEncodeForm.
+            request.Method = webRequestMethods.ToUpperInvariant();
             return request;
         }
 
@@ -113,9 +113,9 @@ namespace Product.B2B
             {
                 throw new TimeoutException("任务超时");
             }
-            // postTask has already completed here. A failed request rethrows wrapped in an
-            // AggregateException, not the original WebException.
-            return postTask.Result;
+            // postTask has already completed here. A failed request rethrows the original
+            // exception.
+            return await postTask;
         }
 
         public static async Task<T> RequestAsync<T>(this HttpWebRequest request, TimeSpan timeOutSpan)
