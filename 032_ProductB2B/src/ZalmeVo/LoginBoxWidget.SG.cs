@@ -16,8 +16,8 @@ namespace Product.B2B.ZalmeVo
     {
       new AccountListItem(AccountType.ClientID, "客户号"),
       new AccountListItem(AccountType.SH_A, "上证A股"),
-      new AccountListItem(AccountType.SH_B, "深证A股"),
-      new AccountListItem(AccountType.SZ_A, "上证B股"),
+      new AccountListItem(AccountType.SZ_A, "深证A股"),
+      new AccountListItem(AccountType.SH_B, "上证B股"),
       new AccountListItem(AccountType.SZ_B, "深圳B股"),
     };
 
