@@ -35,7 +35,7 @@ public class TitleBarWidgetSpecial : TitleBarWidget
     protected override List<CodeListItem> RecomandItems { get; set; } = new List<CodeListItem>()
     {
         new CodeListItem("USHI","1A0001","上证指数","1A0001","沪深"),
-        new CodeListItem("USHI","399006","创业板指数","399006","沪深"),
+        new CodeListItem("USZI","399006","创业板指数","399006","沪深"),
         new CodeListItem("USHA","600155","示例股份","600155","沪深"),
         new CodeListItem("","","","具有高增长能力的成长股","发现")
     };
