@@ -19,15 +19,17 @@ namespace Product.B2B
         public Widget block_list;
         public Widget stock_list;
         Weldalio.Core.Security _security = Weldalio.Core.Security.BadSecurity;
+        bool _security_pending = false;
         public Security security
         {
             get { return _security; }
-            // Equal values are ignored. While the control is not Visible, the value is stored but
-            // not pushed to the children.
+            // Equal values are ignored unless a stored value has not yet reached the children.
+            // While the control is not Visible, the value is stored but not pushed to the children.
             set {
-                if(_security==value){ return; }
+                if(_security==value && !_security_pending){ return; }
                 _security = value;
-                if (Visibility != System.Windows.Visibility.Visible) { return; }
+                if (Visibility != System.Windows.Visibility.Visible) { _security_pending = true; return; }
+                _security_pending = false;
                 // Assumes Content is a Grid whose children are all Widgets, because every child is
                 // cast without a check.
                 foreach (var widget in (this.Content as Grid).Children)
