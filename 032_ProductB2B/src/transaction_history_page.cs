@@ -138,7 +138,7 @@ namespace Product.B2B
             }
             catch (Exception ex)
             {
-
+                Weldalio.Core.Protocols.Logger.Error("transaction_history_page setup failed: " + ex.ToString(), true);
             }
         }
     }
