@@ -92,8 +92,8 @@ namespace Weldalio.Widgets.B2B
                         }
                         // A duplicate field still advances count. Its column number and header
                         // slot are skipped, so later fields stay aligned with CurrentHeadList. For
-                        // fields A, A, B, A is column 1, B is column 3, and no column "2" is
-                        // created.
+                        // fields A, A, B, A is column 1, B is column 3, and column "2" is an
+                        // unused placeholder.
                         if (!DataColumnIndexs.ContainsKey(item))
                         {
                             DataColumnIndexs[item] = count;
@@ -107,6 +107,7 @@ namespace Weldalio.Widgets.B2B
                         }
                         else
                         {
+                            table.Columns.Add(new DataColumn(count.ToString(), typeof(CellData)));
                             count++;
                         }
                         
@@ -200,6 +201,7 @@ namespace Weldalio.Widgets.B2B
 
             catch (Exception e)
             {
+                Weldalio.Core.Protocols.Logger.Error("行情数据处理异常 " + e.Message + " " + e.StackTrace, true);
             }
         }
 
@@ -222,6 +224,7 @@ namespace Weldalio.Widgets.B2B
 
             catch (Exception e)
             {
+                Weldalio.Core.Protocols.Logger.Error("行业数据处理异常 " + e.Message + " " + e.StackTrace, true);
             }
         }
 
@@ -278,6 +281,7 @@ namespace Weldalio.Widgets.B2B
             }
             catch (Exception e)
             {
+                Weldalio.Core.Protocols.Logger.Error("问财数据处理异常 " + e.Message + " " + e.StackTrace, true);
             }
         }
         /// <summary>
@@ -433,6 +437,8 @@ namespace Weldalio.Widgets.B2B
         }
         private async void TimerIwencaiDoTryEventHandler(object sender, ElapsedEventArgs e)
         {
+            try
+            {
             // Each timer tick adds one to the counter. While time_try_count is 1, every tick (two
             // seconds apart) retries. After it becomes 5, a retry runs only on ticks 5, 10, 15 and
             // so on, which is about every ten seconds.
@@ -475,6 +481,11 @@ namespace Weldalio.Widgets.B2B
                 var args = new NotifyFieldsReplyArgs();
                 args.fields.AddRange(iwencai_list);
                 Application.Current.Dispatcher?.BeginInvoke(IwencaiDataReplyed, args);
+            }
+            }
+            catch (Exception ex)
+            {
+                Weldalio.Core.Protocols.Logger.Error("问财重试异常 " + ex.Message + " " + ex.StackTrace, true);
             }
         }
         public bool IsHasCheckNameBlock { set {
@@ -529,8 +540,10 @@ namespace Weldalio.Widgets.B2B
         public void reset_check_name_data(Security replied_security)
         {
             var sign = string.Empty;
-            // The row is found or added outside the lock, and an early return leaves BeginEdit
-            // without a matching EndEdit.
+            lock (_asyn)
+            {
+            // The row is found or added under the lock, and each early return ends the edit
+            // first.
             var row = table.Rows.Find(replied_security);
             if (row == null)
             {
@@ -540,9 +553,9 @@ namespace Weldalio.Widgets.B2B
             row.BeginEdit();
             Field f = QuoteFields.security_name;
             var dataColumn = GetDataColumnIndex(f);
-            if (dataColumn < 0) return;
+            if (dataColumn < 0) { row.EndEdit(); return; }
             var definition = GetDataColumnDef(f);
-            if (definition == null) return;
+            if (definition == null) { row.EndEdit(); return; }
             if (f.Equals(QuoteFields.security_name))
             {
                 string security_color = security_color_converter.GetSecurityColorKey(replied_security);
@@ -555,6 +568,7 @@ namespace Weldalio.Widgets.B2B
                 // kept, so a cell that has not been filled yet is left alone.
                 if (oldV == null)
                 {
+                    row.EndEdit();
                     return;
                 }
                 var data = new CellData(oldV.value, security_color);
@@ -575,6 +589,7 @@ namespace Weldalio.Widgets.B2B
                 row[dataColumn] = data;
             }
             row.EndEdit();
+            }
         }
         public object GetData(Security QuerySecurity, Field field)
         {
@@ -1046,11 +1061,11 @@ namespace Weldalio.Widgets.B2B
             // blocks until the UI thread has run them.
             if (updateHeaderArr)
             {
-                if (action == null)
+                var headerHandler = IwencaiHeaderUpdated;
+                if (headerHandler != null)
                 {
-                    action = IwencaiHeaderUpdated.Invoke;
+                    Application.Current.Dispatcher.Invoke(headerHandler, updateHeaderList);
                 }
-                Application.Current.Dispatcher.Invoke(action, updateHeaderList);
             }
             if (updateTypeArr)
             {
@@ -1058,7 +1073,6 @@ namespace Weldalio.Widgets.B2B
             }
         }
 
-        private Action<List<IwencaiField>> action;
         public void UpdateTableRow(Security code, DataRow TargetRow, ICollection<Field> TargetFields, ICollection<Field> ShowFields, bool isPush)
         {
             lock (_asyn)
@@ -1112,6 +1126,7 @@ namespace Weldalio.Widgets.B2B
                             }
                             catch (Exception e)
                             {
+                                Weldalio.Core.Protocols.Logger.Error("列表行更新异常 " + e.Message + " " + e.StackTrace, true);
                             }
                         }
                     }
