@@ -599,7 +599,7 @@ namespace Weldalio.Widgets.B2B
             QuoteFields.latest,
             QuoteFields.exchange_rate,
             };
-            List<Security> secs = all_security;
+            List<Security> secs = new List<Security>(all_security);
             // This security is added to the request only to get the exchange rate used for
             // sorting.
             secs.Add(new Security("USHI", "1A0001"));
@@ -630,8 +630,9 @@ namespace Weldalio.Widgets.B2B
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error("compare exchange rate sort request failed: " + ex.Message);
             }
 
         }
