@@ -115,7 +115,7 @@ namespace Weldalio.Widgets.B2B
                         {
                             if (field.FieldID == QuoteFields.AISimiliartyIsOverlap.FieldID)
                             {
-                                if (list_radio.Count > Index)
+                                if (list_radio.Count > row_index)
                                 {
                                     if (cell.value == "True")
                                     {
@@ -220,14 +220,13 @@ namespace Weldalio.Widgets.B2B
                             var display_name = pair.Key.GetFieldDisplayName();
                             var show_name = pair.Key.show_name;
                             // show_name is cut at its first "[" (only when it isn't the first
-                            // character), and parentheses are escaped. So "V(x)[t1]" gives the
+                            // character), and regex metacharacters are escaped. So "V(x)[t1]" gives the
                             // pattern V\(x\)\[(.+)\], whose group is swapped for the new
                             // timestamp.
                             var index = show_name.IndexOf("[");
                             if (index > 0)
                                 show_name = show_name.Substring(0, index);
-                            show_name = show_name.Replace("(", "\\(");
-                            show_name = show_name.Replace(")", "\\)");
+                            show_name = Regex.Escape(show_name);
                             var show_date = $"{show_name}\\[(.+)\\]";
                             var match_ret = Regex.Match(display_name, show_date);
                             if (match_ret.Success)
@@ -300,11 +299,15 @@ namespace Weldalio.Widgets.B2B
                     var sec = _securities as List<Security>;
                     var blockID = string.Empty;
                     if (_block == Blocks.dp_fx_bk)
-                        blockID = reply_data[sec[select_index]][QuoteFields.security_name].ValueAsString();
+                    {
+                        Dictionary<Field, object> reply;
+                        if (reply_data.TryGetValue(sec[select_index], out reply) && reply.ContainsKey(QuoteFields.security_name))
+                            blockID = reply[QuoteFields.security_name].ValueAsString();
+                    }
                     else if (is_futures_stock_link)
                     {
-                        var data = reply_data[sec[select_index]];
-                        if (data.ContainsKey(QuoteFields.AGGLZT))
+                        Dictionary<Field, object> data;
+                        if (reply_data.TryGetValue(sec[select_index], out data) && data.ContainsKey(QuoteFields.AGGLZT))
                             blockID = data[QuoteFields.AGGLZT].ValueAsString();
                     }
 
