@@ -215,6 +215,11 @@ namespace Weldalio.Widgets.B2B
                     this.EnableBindBlockStockChangedHandle = false;
                 }
                 _block = value;
+                china_hongkong_compare_data.instance.receive_data_changed -= china_hongkong_compare_data_changed;
+                if (_block == Blocks.china_hongkong_compare && IsVisible)
+                {
+                    china_hongkong_compare_data.instance.receive_data_changed += china_hongkong_compare_data_changed;
+                }
                 // The list head is built only once, on the first valid block. Later block changes
                 // keep the columns and sort already chosen.
                 if (head_list == null && !value.IsBad)
@@ -607,17 +612,25 @@ namespace Weldalio.Widgets.B2B
             }
             if (_block.Equals(Blocks.my_favourite))
             {
-                // These subscriptions are removed in StopDataFeed for the same block. If the block
-                // changes between start and stop, the handlers stay attached.
+                // These subscriptions are removed in StopDataFeed, whatever the block is by then.
                 SelfStockManager.instance.self_stock_changed += self_stock_changed;
                 ini_file.self_stock_changed += self_stock_changed;
              
+            }
+            if (_block == Blocks.china_hongkong_compare)
+            {
+                china_hongkong_compare_data.instance.receive_data_changed -= china_hongkong_compare_data_changed;
+                china_hongkong_compare_data.instance.receive_data_changed += china_hongkong_compare_data_changed;
             }
             request_securites();
             if (StartDataFeedDelegate != null)
             {
                 StartDataFeedDelegate();
             }
+        }
+        private void china_hongkong_compare_data_changed(object sender, stocklist_changed_args e)
+        {
+            request_securites();
         }
         public void self_stock_changed(object sender, EventArgs e)
         {
@@ -670,11 +683,9 @@ namespace Weldalio.Widgets.B2B
             _timer = null;
             cache.StopData();
             PushStop();
-            if (_block.Equals(Blocks.my_favourite))
-            {
-                SelfStockManager.instance.self_stock_changed -= self_stock_changed;
-                ini_file.self_stock_changed -= self_stock_changed;
-            }
+            SelfStockManager.instance.self_stock_changed -= self_stock_changed;
+            ini_file.self_stock_changed -= self_stock_changed;
+            china_hongkong_compare_data.instance.receive_data_changed -= china_hongkong_compare_data_changed;
             if (StopDataFeedDelegate != null)
             {
                 StopDataFeedDelegate();
@@ -795,12 +806,7 @@ namespace Weldalio.Widgets.B2B
             }
             else if (id == Blocks.china_hongkong_compare)
             {
-                // A new lambda is added every time this board builds its head, and it is never
-                // removed.
-                china_hongkong_compare_data.instance.receive_data_changed += (object sender, stocklist_changed_args e) =>
-                {
-                    request_securites();
-                };
+                // The compare-data handler is attached by the block setter and StartDataFeed.
             }
             else if (id == Blocks.full_screen_type_lgt)
             {
