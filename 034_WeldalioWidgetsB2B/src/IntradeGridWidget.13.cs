@@ -59,9 +59,8 @@ namespace Weldalio.Widgets.B2B
     {
         /// <summary>
         /// Applies a board type: rebuilds head_list and fields from that board's column
-        /// definitions, in definition order. Each call that finds the position_increase_daily
-        /// column subscribes new handlers to the compare-data events without removing earlier ones,
-        /// so repeated calls add more refresh requests per change.
+        /// definitions, in definition order. Each call removes this widget's compare-data handlers
+        /// and subscribes them again only when the position_increase_daily column is shown.
         /// </summary>
         public void SetBoardType(intrade_board_type type)
         {
@@ -109,27 +108,33 @@ namespace Weldalio.Widgets.B2B
             // The block handler ignores events while a market request is active, and the market
             // handler ignores them otherwise, so only one source drives request_securites at a
             // time.
+            good_future_compare_data.instance.receive_data_changed -= on_good_future_compare_data_changed;
+            market_future_compare_data.instance.receive_data_changed -= on_market_future_compare_data_changed;
             if (flist.Any(it => it.FieldID.Equals(QuoteFields.position_increase_daily.FieldID)))
             {
                 if (is_block_custom_sorting)
                 {
-                    good_future_compare_data.instance.receive_data_changed += delegate (object sender, stocklist_changed_args e)
-                    {
-                        if (is_market_request)
-                            return;
-                        request_securites();
-                    };
+                    good_future_compare_data.instance.receive_data_changed += on_good_future_compare_data_changed;
                 }
                 if (is_market_custom_sorting)
                 {
-                    market_future_compare_data.instance.receive_data_changed += (object sender, stocklist_changed_args e) =>
-                    {
-                        if (!is_market_request)
-                            return;
-                        request_securites();
-                    };
+                    market_future_compare_data.instance.receive_data_changed += on_market_future_compare_data_changed;
                 }
             }
+        }
+
+        private void on_good_future_compare_data_changed(object sender, stocklist_changed_args e)
+        {
+            if (is_market_request)
+                return;
+            request_securites();
+        }
+
+        private void on_market_future_compare_data_changed(object sender, stocklist_changed_args e)
+        {
+            if (!is_market_request)
+                return;
+            request_securites();
         }
 
         /// <summary>
@@ -617,7 +622,7 @@ namespace Weldalio.Widgets.B2B
                     {
                         var str = old_related_stocks + " " + sele_security + " ";
                         ini_file.WritePrivateProfileString("Trend", Security.ToString(), str, path);
-                        Ask_related_stock_add_to_trend?.Invoke((uint)Security);
+                        Ask_related_stock_add_to_trend?.Invoke(se_check);
                     }
                 };
                 raido.Unchecked += (sender, e) =>
@@ -798,7 +803,7 @@ namespace Weldalio.Widgets.B2B
                     Field field;
                     if (alias.related_obj != null)
                     {
-                        field = alias.related_obj as IwencaiField;
+                        field = alias.related_obj as Field;
                     }
                     else
                     {
