@@ -55,8 +55,8 @@ namespace Weldalio.Widgets.B2B
                 col_display_name = col_display_name.Replace("%", "");
                 col_display_name = col_display_name.Replace("/", "");
             }
-            // Columns.Add throws on a duplicate or empty name; the exception is swallowed, so that
-            // field simply gets no column and column positions can drift from the field list.
+            // Columns.Add throws on a duplicate name; the field then gets a column under a default
+            // name, so column positions still follow the field list.
             try
             {
                 DataColumn col = new DataColumn(col_display_name, typeof(Sdk.CellData));
@@ -64,12 +64,25 @@ namespace Weldalio.Widgets.B2B
             }
             catch (Exception)
             {
-
+                this.Columns.Add(new DataColumn(null, typeof(Sdk.CellData)));
             }
         }
 
         public void del_field_column(Field field)
         {
+            int index = 0;
+            foreach (Field item in _fields)
+            {
+                if (Equals(item, field))
+                {
+                    if (index < this.Columns.Count)
+                    {
+                        this.Columns.RemoveAt(index);
+                    }
+                    break;
+                }
+                index++;
+            }
             _fields.Remove(field);
         }
     }
