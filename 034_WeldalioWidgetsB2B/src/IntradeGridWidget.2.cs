@@ -364,7 +364,7 @@ namespace Weldalio.Widgets.B2B
             if (first_name == "")
             {
                 name = get_selected_security_name();
-                if (name == "")
+                if (name == "" && !is_futures_stock_link)
                 {
                     return;
                 }
