@@ -221,27 +221,26 @@ namespace Weldalio.Widgets.B2B
         }
         void popup_news_window(string url)
         {
-            // Any window left open from an earlier call is hidden before a new one is created, so
+            // Any window left open from an earlier call is closed before a new one is created, so
             // only one screening window shows at a time.
             if (m_browser != null)
             {
-                if (window == null)
-                    window = WeldalioWindow.GetParentWindow(m_browser);
+                window = WeldalioWindow.GetParentWindow(m_browser);
                 if (window != null)
                     if (window.IsVisible)
                     {
-                        window.Hide();
+                        window.Close();
 
                     }
+                m_browser.Dispose();
             }
             if (ie6_image != null)
             {
-                if (window == null)
-                    window = WeldalioWindow.GetParentWindow(ie6_image);
+                window = WeldalioWindow.GetParentWindow(ie6_image);
                 if (window != null)
                     if (window.IsVisible)
                     {
-                        window.Hide();
+                        window.Close();
 
                     }
             }
@@ -265,6 +264,9 @@ namespace Weldalio.Widgets.B2B
                         ie6_image.Source = bitmap_image;
                         ie6_image.Stretch = Stretch.None;
                     }
+                    var ie6_parent = ie6_image.Parent as ContentControl;
+                    if (ie6_parent != null)
+                        ie6_parent.Content = null;
                     window1.Content = ie6_image;
                 }
                 catch (Exception)
