@@ -330,8 +330,9 @@ namespace Weldalio.Widgets.B2B
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Core.Protocols.Logger.Info(ex.Message);
             }
         }
 
