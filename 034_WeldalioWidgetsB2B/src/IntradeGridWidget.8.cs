@@ -182,6 +182,12 @@ namespace Weldalio.Widgets.B2B
                             _local_securities = SelfStockManager.instance.CheckSort(_local_securities);
                         }
                         set__scrollbar_maxvalue(_local_securities.Count);
+                        if ((_local_securities.Count - visible_begin) <= 0)
+                        {
+                            this.securities = new List<Security>();
+                            empty_security_grid();
+                            return;
+                        }
                         done_realy_data(_local_securities.GetRange(visible_begin,
                                         Math.Max(0, Math.Min(_local_securities.Count - visible_begin, visible_row_count))));
                         return;
@@ -279,6 +285,13 @@ namespace Weldalio.Widgets.B2B
                 // whole pool.
                 if (grid_sort_args.sort_by.IsLocal())
                 {
+                    if ((securities.Count - visible_begin) <= 0)
+                    {
+                        set__scrollbar_maxvalue(securities.Count);
+                        this.securities = new List<Security>();
+                        empty_security_grid();
+                        return;
+                    }
                     done_realy_data(securities.GetRange(visible_begin, Math.Max(0, Math.Min(securities.Count - visible_begin, (visible_row_count)))));
                     set__scrollbar_maxvalue(securities.Count);
                     return;
