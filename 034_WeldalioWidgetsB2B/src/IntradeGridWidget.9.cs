@@ -147,25 +147,25 @@ namespace Weldalio.Widgets.B2B {
                     if (time.Value.TryGetValue(QuoteFields.sign, out sigObj)) {
                         string sig = sigObj.ValueAsString();
                         // Character index 5 of the sign decides the bucket. A sign of length 5 or
-                        // less is skipped. A "2" goes into both the Shenzhen list and the
+                        // less is skipped. A "\u0002" goes into both the Shenzhen list and the
                         // institutional list, so one security can appear in two lists.
                         if (sig.Length > 5 && sig.Substring(5, 1) == "L") { //上海 L
                             list_sh_xiaogongmu.Add(time.Key);
                         }
                         if (sig.Length > 5) {
-                            if (sig.Substring(5, 1) == "1" ||
-                                "2" == sig.Substring(5, 1)) //AB
+                            if (sig.Substring(5, 1) == "\u0001" ||
+                                "\u0002" == sig.Substring(5, 1)) //AB
                             {
                                 list_sz_xiaogongmu.Add(time.Key);
                             }
                         }
-                        if (sig.Length > 5 && "2" == sig.Substring(5, 1)) {
+                        if (sig.Length > 5 && "\u0002" == sig.Substring(5, 1)) {
                             list_jigouxiaogongmu.Add(time.Key);
                         }
                     }
                 }
                 //机构小公募
-                args1 = new SortArgs(10000, 9999, SortOrder.Descending, QuoteFields.sign);
+                args1 = new SortArgs(9999, 9999, SortOrder.Descending, QuoteFields.sign);
                 bond = await NewProtocol.DataCenter.RequestSortedCollectionV2(block.id, args1);
                 reply_data = new SortedCollectionReplyData(bond, args1);
                 // An empty second page is allowed here. Only the first page being empty aborts the
@@ -202,7 +202,7 @@ namespace Weldalio.Widgets.B2B {
             // so the scrollbar covers the whole list. Unknown signs return null.
             if (market_sign == "L") //上海 L
             {
-                List<Security> list = list_sh_xiaogongmu.GetRange(visible_begin, visible_row_count);
+                List<Security> list = list_sh_xiaogongmu.Skip(visible_begin).Take(visible_row_count).ToList();
                 if (need_req) {
                     var reply_data = new SortedCollectionReplyData(list, list_sh_xiaogongmu.Count);
                     handle_security_list_request(reply_data);
@@ -210,14 +210,14 @@ namespace Weldalio.Widgets.B2B {
                 return list;
             } else if (market_sign == "\u0001" && market_sign2 == "\u0002") //深圳  1和2
             {
-                List<Security> list = list_sz_xiaogongmu.GetRange(visible_begin, visible_row_count);
+                List<Security> list = list_sz_xiaogongmu.Skip(visible_begin).Take(visible_row_count).ToList();
                 if (need_req) {
                     var reply_data = new SortedCollectionReplyData(list, list_sz_xiaogongmu.Count);
                     handle_security_list_request(reply_data);
                 }
                 return list;
             } else if (market_sign == "\u0002") {
-                List<Security> list = list_jigouxiaogongmu.GetRange(visible_begin, visible_row_count);
+                List<Security> list = list_jigouxiaogongmu.Skip(visible_begin).Take(visible_row_count).ToList();
                 if (need_req) {
                     var reply_data = new SortedCollectionReplyData(list, list_jigouxiaogongmu.Count);
                     handle_security_list_request(reply_data);
