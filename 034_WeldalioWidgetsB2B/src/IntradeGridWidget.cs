@@ -247,7 +247,7 @@ namespace Weldalio.Widgets.B2B
             DataGridTextColumn col = e.Column as DataGridTextColumn;
             foreach (KeyValuePair<Field, DataGridColumn> pair in this.DisableColums)
             {
-                if (this.DisableColums.Equals(pair))
+                if (Equals(pair.Value, col))
                 {
                     return;
                 }
