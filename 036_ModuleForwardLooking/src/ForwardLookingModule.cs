@@ -28,8 +28,8 @@ namespace Module.ForwardLooking
 
         private void do_request()
         {
-            // Cancels any request still tracked before sending a new one. This call never assigns
-            // requestor, so here it only acts on a value set from outside.
+            // Cancels any request still tracked before sending a new one. The new request is
+            // tracked in requestor so it can be cancelled later.
             if (requestor != null)
             {
                 requestor.Cancel();
@@ -37,7 +37,7 @@ namespace Module.ForwardLooking
 
             var args = new http_RequestArgs("http://zx.10jqka.com.cn/hotblock/api/calendar");
 
-            DataService.Current.Provider.SendRequest(args)
+            requestor = DataService.Current.Provider.SendRequest(args)
                        .DoneUI((__, da) => 
                        {
                            try
