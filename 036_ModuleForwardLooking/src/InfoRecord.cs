@@ -282,19 +282,19 @@ namespace Module.ForwardLooking
 
         private void on_title_click(object sender, MouseButtonEventArgs args)
         {
-            WeldalioWindow web_window = new WeldalioWindow(true, false);
             var title_box = sender as TextBlock;
             string word = title_box.Text;
-            // The title text goes into the query string as it stands, with no URL encoding.
-            string url = String.Format("http://search.example/search?qs=fincalendar_jalsavan&tid=info&w={0}", word);
-            //设置支持ESC键退出
-            web_window.EnableEscapeQuit();
+            // The title text is URL encoded before it goes into the query string.
+            string url = String.Format("http://search.example/search?qs=fincalendar_jalsavan&tid=info&w={0}", Uri.EscapeDataString(word));
 
             // Only one search window is kept per record. While it is open, later title clicks
             // reuse its browser and just navigate to the new title, so that window's caption keeps
             // showing the first title.
             if (this.browser_control == null)
             {
+                WeldalioWindow web_window = new WeldalioWindow(true, false);
+                //设置支持ESC键退出
+                web_window.EnableEscapeQuit();
                 this.browser_control = new WebControl((ViewableModule)null);
                 web_window.Content = this.browser_control;
                 // Navigation waits for Loaded so the browser control is in the visual tree before
