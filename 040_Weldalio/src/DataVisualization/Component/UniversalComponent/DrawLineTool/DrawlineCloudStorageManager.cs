@@ -467,9 +467,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         {
             // The version file holds "cloudId=version" lines. Lines that do not parse are skipped.
             // A line with no '=' makes items[1] throw, which ends loading on this background task
-            // with no catch. TryAdd keeps the first value if an ID appears twice. The file is also
-            // appended to elsewhere, so an earlier, stale line for the same ID wins over a newer
-            // one.
+            // with no catch. If an ID appears more than once, the highest version is kept, so a
+            // newer line appended elsewhere wins over an older one.
             if (File.Exists(VersionFile))
             {
                 string[] lines = File.ReadAllLines(VersionFile);
@@ -478,7 +477,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     var items = line.Split('=');
                     if (long.TryParse(items[0], out long cloudId) && long.TryParse(items[1], out long version))
                     {
-                        _ = _versionDic.TryAdd(cloudId, version);
+                        _ = _versionDic.AddOrUpdate(cloudId, version, (id, old) => Math.Max(old, version));
                     }
                 }
             }
@@ -765,9 +764,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 }
                 string responseResult = await DrawlineUtil.DrawlineHttpCommonRequestAsync(IDrawLineHttpHelper.HttpMethod.DELETE, "https://drawline.example/metadata/lines/v1/delete_line", "application/json", deleteData, string.Empty).ConfigureAwait(false);
                 JToken? data = DrawlineUtil.GetResponseJsonData(responseResult, "Upload Delete Drawlines Successed!", "Delete cloud drawline error");
-                // Success needs a response token that has child values and also casts to bool
-                // true.
-                return data != null && data.HasValues && (bool)data;
+                // Success needs a boolean response token that is true.
+                return data != null && data.Type == JTokenType.Boolean && (bool)data;
             }
             catch (Exception ex)
             {
@@ -996,7 +994,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             // Enough IDs are cached only when the stack holds more than count, so an exact match
             // still triggers a fetch. The fetch size is count - cached + IDBATCHSIZE, doubled when
             // under 1000. Example: need 30, have 10, so 30 - 10 + 100 = 120, doubled to 240. The
-            // stack is not locked and is shared with the Pop calls on other threads.
+            // stack is shared with Pop calls on other threads, so pushes and pops lock on it.
             if (_newIDs.Count > count)
             {
                 return true;
@@ -1011,9 +1009,12 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 List<long> idLists = await GetCloudIDAsync(totalCount);
                 if (idLists != null && idLists.Count > 0)
                 {
-                    foreach (long id in idLists)
+                    lock (_newIDs)
                     {
-                        _newIDs.Push(id);
+                        foreach (long id in idLists)
+                        {
+                            _newIDs.Push(id);
+                        }
                     }
                     return true;
                 }
@@ -1126,10 +1127,16 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             {
                 var isNewLine = false;
                 basicNode.SetAttribute(DrawlineConfigNames.LineType, graphic.ID.ToString());
-                if (graphic.CloudID == -1 && _newIDs != null && _newIDs.Count > 0)
+                if (graphic.CloudID == -1 && _newIDs != null)
                 {
-                    graphic.CloudID = _newIDs.Pop();
-                    isNewLine = true;
+                    lock (_newIDs)
+                    {
+                        if (_newIDs.Count > 0)
+                        {
+                            graphic.CloudID = _newIDs.Pop();
+                            isNewLine = true;
+                        }
+                    }
                 }
                 basicNode.SetAttribute(DrawlineConfigNames.CloudId, graphic.CloudID.ToString());
                 basicNode.SetAttribute(DrawlineConfigNames.LineName, graphic.Name);
@@ -1509,8 +1516,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     break;
                 }
             }
-            // Versions are appended, not rewritten. LoadDrawLineVersion keeps the first value per
-            // ID, so at the next start these appended lines lose to older entries for the same ID.
+            // Versions are appended, not rewritten. LoadDrawLineVersion keeps the highest value per
+            // ID, so at the next start these appended lines win over older entries for the same ID.
             if (lineVersions.Count > 0)
             {
                 File.AppendAllLines(VersionFile, lineVersions);
@@ -1574,10 +1581,32 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 WeldalioFileHelper.Delete(oldFullPath);
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    SaveGraphicsToXmlFile(null, graphicsList, fullPath, false, null, null, false, false);
-                    SaveGraphicsToXmlFile(null, graphicsList, crossPeriodfullPath, true, null, null, false, false);
+                    List<GraphicsBase> currentGraphics = GetShownGraphics(market, code, period, page, graphicsList) ?? graphicsList;
+                    SaveGraphicsToXmlFile(null, currentGraphics, fullPath, false, null, null, false, false);
+                    SaveGraphicsToXmlFile(null, currentGraphics, crossPeriodfullPath, true, null, null, false, false);
                 }));
             }
+        }
+
+        /// <summary>
+        /// Returns a copy of the current lines of the chart that still shows the loaded lines for
+        /// this security, period and page, or null if there is none.
+        /// </summary>
+        private static List<GraphicsBase>? GetShownGraphics(string market, string code, string period, string page, List<GraphicsBase> loadedGraphics)
+        {
+            foreach (var func in DrawlineManager.GetInstance().DrawLineChartFunctions)
+            {
+                if (Security.IsNullOrBad(func.CurrentSecurity))
+                {
+                    continue;
+                }
+                if (func.CurrentSecurity.Market.ToString() == market && func.CurrentSecurity.Code.ToString() == code && func.GetPeriodID() == period
+                    && IndicatorKeyHelper.GetInditorID(func.IsCandle(), func.IndicatorKey) == page && func.GraphicsList.Any(loadedGraphics.Contains))
+                {
+                    return new List<GraphicsBase>(func.GraphicsList);
+                }
+            }
+            return null;
         }
 
         private async Task<bool> UploadNewlinesRequestAsync(string market, string code, string period, string page, Dictionary<GraphicsBase, string> uploadLines)
@@ -1593,11 +1622,14 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 // line is skipped from this request but still sits in uploadLines.
                 if (item.Key.CloudID == -1)
                 {
-                    if (_newIDs.Count <= 0)
+                    lock (_newIDs)
                     {
-                        continue;
+                        if (_newIDs.Count <= 0)
+                        {
+                            continue;
+                        }
+                        item.Key.CloudID = _newIDs.Pop();
                     }
-                    item.Key.CloudID = _newIDs.Pop();
                 }
                 line.ID = item.Key.CloudID;
                 line.Period = item.Key.IsCrossPeriodLine ? CROSSPERIOD : period;
