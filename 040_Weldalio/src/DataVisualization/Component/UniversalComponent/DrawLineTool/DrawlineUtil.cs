@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -275,9 +276,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             double k1 = (p2.Y - p1.Y) / (p2.X - p1.X);
             double k2 = (p4.Y - p3.Y) / (p4.X - p3.X);
 
-            // Equal slopes are taken as parallel and give no point; two vertical lines both give
-            // infinity and land here as well.
-            if (k1 == k2)
+            // Equal slopes are taken as parallel and give no point, and so are two vertical lines,
+            // whose slopes are +infinity or -infinity by the direction each is drawn in.
+            if (k1 == k2 || (p1.X == p2.X && p3.X == p4.X))
             {
                 interaction = new Point();
                 return false;
@@ -400,7 +401,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         public static decimal ToDecimal(this double dValue)
         {
             decimal decimalValue;
-            decimal.TryParse(dValue.ToString(), out decimalValue);
+            decimal.TryParse(dValue.ToString(), NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.CurrentCulture, out decimalValue);
             return decimalValue;
         }
 
@@ -580,10 +581,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 
             public int GetHashCode(Point p)
             {
-                // The hash uses exact coordinates, so points within epsilon but not identical
-                // usually land in different buckets and are not merged. In practice only equal
-                // points collapse.
-                return p.X.GetHashCode() ^ p.Y.GetHashCode();
+                // A constant hash puts every point in one bucket, so Equals alone decides whether
+                // points within epsilon are merged.
+                return 0;
             }
         }
     }
