@@ -96,7 +96,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     // BinarySearch only gives a meaningful index when AllDateTimes is sorted
                     // ascending.
                     var temp = this.AllDateTimes.BinarySearch(dateIterator.Date);
-                    if (temp >= 0 && this.AllDateTimes[temp].Year == 1)
+                    if (temp < 0 && (~temp >= this.AllDateTimes.Count || this.AllDateTimes[~temp].Date != dateIterator.Date))
                     {
                         var blackoutDate = new CalendarDateRange(dateIterator, dateIterator);
                         collection.Add(blackoutDate);
