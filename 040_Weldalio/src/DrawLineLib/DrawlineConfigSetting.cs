@@ -396,7 +396,7 @@ namespace Weldalio.DrawLineLib
                     string red = sb.ToString().TrimEnd('\0');
                     if (!string.IsNullOrEmpty(red) && red != "-1")
                     {
-                        string[] splits = red.Split(',');
+                        string[] splits = red.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         foreach (var item in splits)
                         {
                             // A stored "chengya" is read as "straightline". Duplicates are kept.
