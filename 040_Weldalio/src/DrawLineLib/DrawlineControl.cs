@@ -489,9 +489,9 @@ namespace Weldalio.DrawLineLib
             }
 
 
-            // The integer cast truncates the overflow. For example, 12 buttons give a totalH of
-            // 288; against a conH of 256 that is (288 - 256) / 24 = 1.
-            int n = (int)((totalH - conH) / step);
+            // The overflow is rounded up to whole buttons. For example, 12 buttons give a totalH of
+            // 288; against a conH of 256 that is (288 - 256) / 24 rounded up = 2.
+            int n = (int)Math.Ceiling((totalH - conH) / step);
             // At least one position counts as overflowing, even when the overflow is less than one
             // step.
             var showIndex = Math.Max(n, 1);
@@ -511,9 +511,9 @@ namespace Weldalio.DrawLineLib
             for (var i = 0; i < BtnZiZhuList.Count; i++)
             {
                 // The loop walks from the last button upward, so i = 0 is the bottom button.
-                // Buttons at positions up to showIndex are set Hidden, not Collapsed, so they keep
+                // Buttons at positions below showIndex are set Hidden, not Collapsed, so they keep
                 // their layout slot.
-                BtnZiZhuList[BtnZiZhuList.Count - i - 1].Visibility = i > showIndex ? Visibility.Visible : Visibility.Hidden;
+                BtnZiZhuList[BtnZiZhuList.Count - i - 1].Visibility = i >= showIndex ? Visibility.Visible : Visibility.Hidden;
             }
             //*************************副容器中的按钮显示逻辑********************///
         }
