@@ -228,8 +228,9 @@ namespace Weldalio.DrawLineLib
 
         /// <summary>
         /// Dragging within the selected list reorders it with Move. Dragging an icon from the
-        /// all-tools list inserts one placeholder copy at the hovered slot. Later moves shift that
-        /// same placeholder instead of inserting another, and leaving the list removes it.
+        /// all-tools list inserts one placeholder copy at the hovered slot, unless the list already
+        /// holds that tool. Later moves shift that same placeholder instead of inserting another,
+        /// and leaving the list removes it.
         /// </summary>
         private void DealMoveIcon()
         {
@@ -246,7 +247,7 @@ namespace Weldalio.DrawLineLib
                             CustomSelectedToolCollection.Move(CustomSelectedToolCollection.IndexOf(_selectedIcon), CustomSelectedToolCollection.IndexOf(mouseOverItem));
                         }
                     }
-                    else
+                    else if (!CustomSelectedToolCollection.Any(t => t != _hiddenIcon && t.DrawlineTypeKey == _selectedIcon.DrawlineTypeKey))
                     {
                         // The placeholder is reused only while it matches the dragged tool's key
                         // and is still in the collection. Otherwise a new copy is made.
@@ -281,9 +282,10 @@ namespace Weldalio.DrawLineLib
 
         /// <summary>
         /// On release inside the list, a placeholder becomes the real entry: it stops shaking and
-        /// the source is marked checked, which disables its add button. With no placeholder, the
-        /// source is unchecked. On release outside, any placeholder is dropped and the source is
-        /// unchecked. Both drag fields are then cleared for the next drag.
+        /// the source is marked checked, which disables its add button. With no placeholder, or on
+        /// release outside, where any placeholder is dropped, the source stays checked only if it
+        /// is an all-tools icon whose tool is in the selected list. Both drag fields are then
+        /// cleared for the next drag.
         /// </summary>
         private void DealMouseUp()
         {
@@ -297,7 +299,7 @@ namespace Weldalio.DrawLineLib
                 }     
                 else
                 {
-                    _selectedIcon.IsChecked = false;
+                    _selectedIcon.IsChecked = AllIconCollection.Contains(_selectedIcon) && CustomSelectedToolCollection.Any(t => t.DrawlineTypeKey == _selectedIcon.DrawlineTypeKey);
                 }
             }
             else
@@ -306,7 +308,7 @@ namespace Weldalio.DrawLineLib
                 {
                     CustomSelectedToolCollection.Remove(_hiddenIcon);
                 }
-                _selectedIcon.IsChecked = false;
+                _selectedIcon.IsChecked = AllIconCollection.Contains(_selectedIcon) && CustomSelectedToolCollection.Any(t => t.DrawlineTypeKey == _selectedIcon.DrawlineTypeKey);
             }
             _hiddenIcon = null;
             _selectedIcon = null;
@@ -356,11 +358,11 @@ namespace Weldalio.DrawLineLib
             }
             // A point past the last item but not below the last occupied row resolves to the last
             // item, so a drop in the empty tail of the grid lands at the end. Example: with 14
-            // items there are 14/12+1 = 2 rows, so index 20 in row 2 returns item 14, while row 3
+            // items there are (14+11)/12 = 2 rows, so index 20 in row 2 returns item 14, while row 3
             // returns null.
             if (dicIndex > indexDic.Count)
             {
-                if (height > indexDic.Count / rowMaxCount + 1)
+                if (height > (indexDic.Count + rowMaxCount - 1) / rowMaxCount)
                 {
                     return null;
                 }
