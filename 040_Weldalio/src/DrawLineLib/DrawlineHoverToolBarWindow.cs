@@ -1,6 +1,7 @@
 using ToolSet = Weldalio.Measurablity.ToolSet;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -189,7 +190,7 @@ namespace Weldalio.DrawLineLib
             var left =  _weldalioWindow.Left- workAreaDpiAdaptive.Left;
             var top =  _weldalioWindow.Top - workAreaDpiAdaptive.Top;
             ToolWindowPosition = new Point(left, top);
-            DrawlineConfigSetting.SaveInitProfile(DrawlineConfigNames.DrawLineHoverToolWindowPosition.ToString(), ToolWindowPosition.ToString());
+            DrawlineConfigSetting.SaveInitProfile(DrawlineConfigNames.DrawLineHoverToolWindowPosition.ToString(), ToolWindowPosition.ToString(CultureInfo.InvariantCulture));
         }
 
         private void DragBorder_MouseDown(object sender, MouseButtonEventArgs e)
@@ -584,7 +585,7 @@ namespace Weldalio.DrawLineLib
                 // Expects the "x,y" text written by Point.ToString; entries with fewer than two
                 // parts or non-numeric parts are ignored and leave the position at (0,0), which
                 // ShowToolBar treats as unset.
-                if (positions.Length > 1 && double.TryParse(positions[0], out var left) && double.TryParse(positions[1], out var top))
+                if (positions.Length > 1 && double.TryParse(positions[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var left) && double.TryParse(positions[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var top))
                 {
                     ToolWindowPosition = new Point(left , top ); 
                 }
