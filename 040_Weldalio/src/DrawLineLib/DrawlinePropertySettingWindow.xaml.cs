@@ -152,6 +152,10 @@ namespace Weldalio.DrawLineLib
             // Added on Loaded because CloseButton is part of the base window's template, which
             // only exists once the window has loaded.
             this.CloseButton.Click += CloseButton_Click;
+            // The size is known only once laid out, so the first opening is centered again here.
+            var rect = ScreenHelper.GetDpiAdaptiveWorkingAreaFromPoint(ScreenHelper.GetDpiAdaptiveMousePoint());
+            this.Left = (rect.Left + rect.Width / 2) - this.ActualWidth / 2;
+            this.Top = (rect.Top + rect.Height / 2) - this.ActualHeight / 2;
         }
 
         /// <summary>
@@ -622,9 +626,17 @@ namespace Weldalio.DrawLineLib
             this.ApplyNewLineSetting = NewLinePropertyManger.GetPropertyApplyNewLineValue(graphic.ID);
             NewLineSettingCb.IsChecked = this.ApplyNewLineSetting;
 
-            // Each group shows one style sub-control and snapshots the properties that
+            this._lineBrushKey = graphic.LineBrushKey;
+            this._lineOpacity = graphic.LineOpacity;
+            this._lineThickness = graphic.LineThickness;
+            this._lineDashType = graphic.DashLineType;
+            this._backgroundVisible = graphic.BackgroundVisible;
+            this._backgroundBrushKey = graphic.BackgroundBrushKey;
+            this._backgroundOpacity = graphic.BackgroundOpacity;
+
+            // Each group shows one style sub-control and snapshots any further properties that
             // CancelSetting restores. An ID not listed here leaves all five sub-controls as they
-            // were and takes no snapshot.
+            // were and keeps only the line and background snapshot above.
             switch (graphic.ID)
             {
                 // 线条类
@@ -650,10 +662,6 @@ namespace Weldalio.DrawLineLib
                     this.MultiLinesSettingCtl.Visibility = Visibility.Collapsed;
                     this.TwoConfigLineSettingCtl.Visibility = Visibility.Collapsed;
 
-                    this._lineBrushKey = graphic.LineBrushKey;
-                    this._lineOpacity = graphic.LineOpacity;
-                    this._lineThickness = graphic.LineThickness;
-                    this._lineDashType = graphic.DashLineType;
                     this.LineSettingCtl.SetProperties(graphic);
                     break;
 
@@ -671,13 +679,6 @@ namespace Weldalio.DrawLineLib
                     this.TextSettingCtl.Visibility = Visibility.Collapsed;
                     this.MultiLinesSettingCtl.Visibility = Visibility.Collapsed;
                     this.TwoConfigLineSettingCtl.Visibility = Visibility.Collapsed;
-                    this._lineBrushKey = graphic.LineBrushKey;
-                    this._lineOpacity = graphic.LineOpacity;
-                    this._lineThickness = graphic.LineThickness;
-                    this._lineDashType = graphic.DashLineType;
-                    this._backgroundVisible = graphic.BackgroundVisible;
-                    this._backgroundBrushKey = graphic.BackgroundBrushKey;
-                    this._backgroundOpacity = graphic.BackgroundOpacity;
                     this.GraphSettingCtl.SetProperties(graphic);
                     break;
 
@@ -699,15 +700,6 @@ namespace Weldalio.DrawLineLib
                     this._fontFamilyName = graphic.TextFontFamilyName;
                     this._underline = graphic.TextUnderline;
                     this._bold = graphic.TextBold;
-                    // 直线类
-                    this._lineBrushKey = graphic.LineBrushKey;
-                    this._lineOpacity = graphic.LineOpacity;
-                    this._lineThickness = graphic.LineThickness;
-                    this._lineDashType = graphic.DashLineType;
-
-                    this._backgroundVisible = graphic.BackgroundVisible;
-                    this._backgroundBrushKey = graphic.BackgroundBrushKey;
-                    this._backgroundOpacity = graphic.BackgroundOpacity;
                     this.TextSettingCtl.SetProperties(graphic);
                     break;
 
@@ -726,10 +718,6 @@ namespace Weldalio.DrawLineLib
                     this.MultiLinesSettingCtl.Visibility = Visibility.Visible;
                     this.TwoConfigLineSettingCtl.Visibility = Visibility.Collapsed;
 
-                    this._lineBrushKey = graphic.LineBrushKey;
-                    this._lineOpacity = graphic.LineOpacity;
-                    this._lineThickness = graphic.LineThickness;
-                    this._lineDashType = graphic.DashLineType;
                     // Multi-ratio graphics also snapshot their per-level configs, so CancelSetting
                     // can put back scales, colors and ticks.
                     this.SaveTempPropertyValue(graphic);
@@ -746,10 +734,6 @@ namespace Weldalio.DrawLineLib
                     this.MultiLinesSettingCtl.Visibility = Visibility.Collapsed;
                     this.TwoConfigLineSettingCtl.Visibility = Visibility.Visible;
 
-                    this._lineBrushKey = graphic.LineBrushKey;
-                    this._lineOpacity = graphic.LineOpacity;
-                    this._lineThickness = graphic.LineThickness;
-                    this._lineDashType = graphic.DashLineType;
                     this.SaveTempPropertyValue(graphic);
                     this.TwoConfigLineSettingCtl.SetProperties(graphic);
                     break;
@@ -1176,6 +1160,7 @@ namespace Weldalio.DrawLineLib
                 case 61:
                 case GraphicIDs.ArrowsLineID:
                 case 92:
+                case 105:
                     this.LineSettingCtl.SetProperties(this._currentGraph);
                     break;
 
@@ -1184,8 +1169,10 @@ namespace Weldalio.DrawLineLib
                 case 20:
                 case 70:
                 case 79:
+                case 83:
                 case 88:
                 case 97:
+                case 108:
                     this.GraphSettingCtl.SetProperties(this._currentGraph);
                     break;
 
@@ -1200,6 +1187,7 @@ namespace Weldalio.DrawLineLib
 
                 // 多比率类
                 case 23:
+                case 39:
                 case 72:
                 case 81:
                 case 82:
@@ -1211,6 +1199,8 @@ namespace Weldalio.DrawLineLib
 
                 // 多价格类
                 case 66:
+                case 106:
+                case 107:
                     this.TwoConfigLineSettingCtl.SetProperties(this._currentGraph);
                     break;
             }
