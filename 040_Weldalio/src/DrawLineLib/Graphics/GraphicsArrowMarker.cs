@@ -66,12 +66,13 @@ namespace Weldalio.DrawLineLib.Graphics
                 if (string.IsNullOrEmpty(TextContent))
                 {
                     // An empty caption on a selected arrow shows a prompt so there is something to
-                    // double-click; an unselected one draws no text and keeps the previous
+                    // double-click; an unselected one draws no text and clears
                     // TextTargetRectangle.
                     if (this.IsSelected)
                         CreateFormattedText("双击输入文字", _rectangleLocation);
                     else
                     {
+                        TextTargetRectangle = Rect.Empty;
                         base.Draw(drawingContext);
                         return;
                     }
