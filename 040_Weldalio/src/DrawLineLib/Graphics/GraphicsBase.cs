@@ -626,6 +626,8 @@ namespace Weldalio.DrawLineLib.Graphics
 			if (!isCrossPeriod)
 			{
 				var currentOpenPrice = ChartFunction.getYOpenPriceFromPoint(realTime);
+				if (currentOpenPrice == -1)
+					return -1;
 				if (IsOpenPriceValid(ptOpenPrice))
 					scale = currentOpenPrice / ptOpenPrice;
 			}
@@ -774,9 +776,9 @@ namespace Weldalio.DrawLineLib.Graphics
 				if (pointX <= 0)
 				{
 					var index = allDateTimes.BinarySearch(XmlBasePoint.RealTime);
-					// Index 0 is rejected together with the not-found negatives, so a point on the
-					// very first loaded bar fails.
-					if (index > 0)
+					// Only the not-found negatives are rejected; index 0 is the very first loaded
+					// bar.
+					if (index >= 0)
 					{
 						if (firstScreenPointDate > XmlBasePoint.RealTime)//在屏幕第一个数据之前 
 						{
@@ -816,7 +818,7 @@ namespace Weldalio.DrawLineLib.Graphics
 					if (keyPointX <= 0)
 					{
 						var index = allDateTimes.BinarySearch(pt.RealTime);
-						if (index > 0)
+						if (index >= 0)
 						{
 							if (firstScreenPointDate > pt.RealTime)
 								keyPointX = firstScreenPointMouseX - (firstScreenPointInAllDataIndex - index) * singleSpace;
@@ -1856,8 +1858,8 @@ namespace Weldalio.DrawLineLib.Graphics
 						}
 						else if (extrendLinePoints[i - 1].FirstPoint.Y == plotArea.Bottom)
 						{
-							ctx.LineTo(plotArea.BottomLeft, true /* is stroked */, false /* is smooth join */);
 							ctx.LineTo(plotArea.TopLeft, true /* is stroked */, false /* is smooth join */);
+							ctx.LineTo(plotArea.BottomLeft, true /* is stroked */, false /* is smooth join */);
 						}
 						ctx.LineTo(extrendLinePoints[i - 1].FirstPoint, true /* is stroked */, false /* is smooth join */);
 					}
