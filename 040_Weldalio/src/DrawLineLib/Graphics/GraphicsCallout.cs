@@ -138,7 +138,7 @@ namespace Weldalio.DrawLineLib.Graphics
                 (_lineStart.Y <= TextTargetRectangle.Bottom))
             {
                 //起始点在文本区域内 
-                drawingContext.DrawRoundedRectangle(backgoundBrush, pen, TextTargetRectangle, _radius, _radius);
+                drawingContext.DrawRoundedRectangle(backgoundBrush, (BorderVisible || IsSelected) ? pen : null, TextTargetRectangle, _radius, _radius);
                 Shareable = true; //解决有背景颜色时，复制粘贴注释画线只复制右侧矩形框的问题
                 return;
             }
@@ -261,7 +261,7 @@ namespace Weldalio.DrawLineLib.Graphics
                 figure.Segments.Add(new ArcSegment(new Point(TextTargetRectangle.Right, TextTargetRectangle.Top + _radius), new Size(_radius, _radius), 0, false, SweepDirection.Clockwise, true));
                 figure.Segments.Add(new LineSegment(new Point(TextTargetRectangle.Right, TextTargetRectangle.Top + (TextTargetRectangle.Height / 2) - _radius), true));
             }
-            else if (_lineStart.X > TextTargetRectangle.Right && _lineStart.Y < TextTargetRectangle.Top)
+            else if (_lineStart.X > TextTargetRectangle.Right && _lineStart.Y <= TextTargetRectangle.Top)
             {
                 // Start is above and to the right of the box. The top-right corner becomes the
                 // pointer.
