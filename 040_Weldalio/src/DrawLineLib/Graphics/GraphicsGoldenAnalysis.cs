@@ -114,7 +114,7 @@ namespace Weldalio.DrawLineLib.Graphics
             var lstGeometry = new System.Collections.Generic.List<LineGeometry>();
 
             //提前计算价格坐标
-            double dNumber = Math.Abs(d100Price - dBasePrice);
+            double dNumber = d100Price - dBasePrice;
             double d809 = dNumber * 0.809 + dBasePrice;
             double d618 = dNumber * 0.618 + dBasePrice;
             double d500 = dNumber * 0.500 + dBasePrice;
@@ -252,6 +252,7 @@ namespace Weldalio.DrawLineLib.Graphics
                 else
                 {
                     lstGeometry.Add(new LineGeometry(new Point(0, 0), new Point(0, 0)));
+                    this.rc_zhicheng = Rect.Empty;
                 }
 
 
