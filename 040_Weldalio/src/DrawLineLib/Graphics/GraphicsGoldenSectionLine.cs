@@ -153,8 +153,8 @@ namespace Weldalio.DrawLineLib.Graphics
         public override void DragWholeDrawline(double deltaX, double deltaY)
         {
             base.DragWholeDrawline(deltaX, deltaY);
-            _endPrice = ChartFunction.GetMouseYbyYValue(_lineEnd.Y);
-            _basePrice = ChartFunction.GetMouseYbyYValue(_lineStart.Y);
+            _endPrice = ChartFunction.GetYValueByMouseY(_lineEnd.Y);
+            _basePrice = ChartFunction.GetYValueByMouseY(_lineStart.Y);
         }
 
         //将重新绘画的点更新到属性里面
