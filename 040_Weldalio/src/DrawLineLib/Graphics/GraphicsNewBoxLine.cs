@@ -258,7 +258,7 @@ namespace Weldalio.DrawLineLib.Graphics
             var txt = HelperFunctions.GetFormattedText(sb.ToString(), Weldalio.UI.Theme.Brushes[Weldalio.UI.BrushKeys.F1], Weldalio.UI.Theme.Fonts[Weldalio.UI.FontKeys.Small]);
 
             //数量数据显示在箱体下边距8像素处，如果显示范围,则显示在箱体上边距8像素处（=底部剩余空间不足>=其上部剩余空间），如果依然不够就直接显示在箱体下边距内部
-            var txtBottom = _rectangleBottom + 8;
+            var txtBottom = TargetRectangle.Bottom + 8;
             // The label goes 8 px below the box. If that would run past the plot bottom it moves 8
             // px above the box, and if that is above the plot top it goes just inside the box's
             // bottom edge.
@@ -266,11 +266,11 @@ namespace Weldalio.DrawLineLib.Graphics
             if (txtBottom + txt.Height + 8 > plotBottom)//超出底线后开始向箱体内查找信息显示区域
             {
                 //箱体上边距外部显示
-                txtBottom = _rectangleTop - txt.Height - 8;
+                txtBottom = TargetRectangle.Top - txt.Height - 8;
                 if (txtBottom < rcPlot.Top)
                 {
                     //箱体下边距内部显示
-                    txtBottom = _rectangleBottom - txt.Height - 8;
+                    txtBottom = TargetRectangle.Bottom - txt.Height - 8;
                 }
             }
             // The label is anchored to the normalized left edge, so it stays at the left side
@@ -309,7 +309,7 @@ namespace Weldalio.DrawLineLib.Graphics
         /// <returns></returns>
         public override AnchorPointModel GetHandle(int handleNumber)
         {
-            // Both handles sit at the vertical middle of their side, so dragging one mainly moves
+            // Both handles sit at the vertical middle of their side, and dragging one moves only
             // that side horizontally.
             double x = _rectangleLeft;
             double y = _rectangleTop;
@@ -335,7 +335,7 @@ namespace Weldalio.DrawLineLib.Graphics
             {
                 case 1:
                 case 2:
-                // Handle 5 is treated like handle 2 here and in MoveHandleTo.
+                // Handle 5 is treated like handle 2 here.
                 case 5:
                     return Cursors.SizeWE;
                 default:
@@ -369,10 +369,12 @@ namespace Weldalio.DrawLineLib.Graphics
             {
                 case 1:
                     _rectangleLeft = point.X;
-                    _rectangleTop = point.Y;
                     break;
 
                 case 2:
+                    _rectangleRight = point.X;
+                    break;
+
                 case 5:
                     _rectangleRight = point.X;
                     _rectangleBottom = point.Y;
@@ -523,7 +525,7 @@ namespace Weldalio.DrawLineLib.Graphics
             }
 
             // Volume and amount are read from the end index because the cache holds running
-            // totals. The interval's figure is the end value minus the start value.
+            // totals. The interval's figure is the end value minus the value before the start.
             var getkv = cachedData.GetCacheValueData(endIndex);
             getkv.Item2.TryGetValue(Weldalio.Core.QuoteFields.transaction_volume, out var v1);
             var v = v1.ValueAsDouble();
@@ -540,7 +542,7 @@ namespace Weldalio.DrawLineLib.Graphics
                 }
                 else
                 {
-                    var prevkv = cachedData.GetCacheValueData(startIndex);
+                    var prevkv = cachedData.GetCacheValueData(startIndex - 1);
                     prevkv.Item2.TryGetValue(Weldalio.Core.QuoteFields.transaction_volume, out var v11);
                     var v1v = v11.ValueAsDouble();
                     prevkv.Item2.TryGetValue(Weldalio.Core.QuoteFields.transaction_amount, out var v21);
