@@ -54,9 +54,9 @@ namespace Weldalio.DrawLineLib.Graphics
             {
                 var _firstPointp = _firstPoint;
                 var _secondPointp = _secondPoint;
-                // The slope uses the absolute value, so the second line always gets a non-negative
-                // slope through the third point, even when the first line falls. Vertical first
-                // lines divide by zero, giving infinity.
+                // GetSeglineByOnePointAndK takes the slope's size and reads its direction from the
+                // two points, so the absolute value is passed. Vertical first lines divide by zero,
+                // giving infinity.
                 var _lineK = Math.Abs((_firstPointp.Y - _secondPointp.Y) / (_firstPointp.X - _secondPointp.X));
                 //过别的点
                 DrawlineUtil.GetSeglineByOnePointAndK(rcPlot, _lineK, _thirdPoint, ref _firstPointp, ref _secondPointp);
@@ -94,8 +94,12 @@ namespace Weldalio.DrawLineLib.Graphics
                 return true;
             }
 
-            // The parallel is hit-tested even when the third point is unset, using (-1, -1) as its
-            // anchor.
+            // The parallel is hit-tested only once the third point is set, as it is not drawn
+            // before then.
+            if (_thirdPoint.X == -1 || _thirdPoint.Y == -1)
+            {
+                return false;
+            }
             var _firstPointp = _firstPoint;
             var _secondPointp = _secondPoint;
             var _lineK = Math.Abs(_firstPointp.Y - _secondPointp.Y) / Math.Abs(_firstPointp.X - _secondPointp.X);
