@@ -71,11 +71,11 @@ namespace Weldalio.DrawLineLib.Graphics
             for (int i = 0; i < _linePoints.Count - 1; i++)
             {
                 // A zero-length segment is nudged one pixel down-right so it still renders and can
-                // be hit. This writes into _linePoints, so drawing changes the stored vertex
-                // without updating KeyPoints.
+                // be hit. This writes into _linePoints, so KeyPoints is reloaded to match.
                 if (_linePoints[i] == _linePoints[i + 1])
                 {
                     _linePoints[i + 1] = new Point(_linePoints[i + 1].X + 1, _linePoints[i + 1].Y + 1);
+                    this.ReloadKeyPointsList();
                 }
 
                 this.DrawTwoPointLine(drawingContext, pen, _linePoints[i], _linePoints[i + 1]);
