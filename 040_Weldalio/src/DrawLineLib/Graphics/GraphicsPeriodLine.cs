@@ -92,7 +92,7 @@ namespace Weldalio.DrawLineLib.Graphics
             }
             // Converts the pixel gap into a bar count for labels. For example, a 30 px gap with 10
             // px per bar gives 3, so lines are labelled 3, 6, 9 and so on.
-            distance = (int)Math.Ceiling(Math.Abs(length) / tempStickWidth);
+            distance = (int)Math.Round(Math.Abs(length) / tempStickWidth);
             if (barWidth == 0)
             {
                 startUp = new Point(start, plotArea.Top);
