@@ -109,8 +109,8 @@ namespace Weldalio.DrawLineLib.Graphics
                 #region 多空方块
                 // For the second config, the entry line is inserted first so the list ends up as
                 // profit, entry, loss. The loss price is then recomputed downward from BasePrice;
-                // e.g. base 100 and Scale 0.03 give 97. This replaces the rounded value computed
-                // above.
+                // e.g. base 100 and Scale 0.03 give 97. This replaces the value computed above and
+                // is rounded to the price step with the flag false.
                 if (i == 1)
                 {
                     LinePropertyConfig lineConfig = new LinePropertyConfig
@@ -123,7 +123,7 @@ namespace Weldalio.DrawLineLib.Graphics
                         Opacity = 0,
                     };
                     ProfitLossConfigLines.Add(lineConfig);
-                    newPrice = BasePrice * (1 - item.Scale);
+                    newPrice = (double)DrawlineUtil.GetNearestPrice(BasePrice * (1 - item.Scale), step, false);
                 }
                 #endregion
 
@@ -198,14 +198,17 @@ namespace Weldalio.DrawLineLib.Graphics
                     // The default text serves the profit line at index 0. The entry and loss lines
                     // replace it below. Index i counts skipped entries too, so it matches list
                     // positions.
-                    string labelContent = this.FirstContent + ":" + item.Price.ToString(digit) + "(" + profitLossValue.ToString(digit) + ", " + (profitLossValue / this.BasePrice * 100).ToString("F2") + "%";
+                    string labelContent = this.FirstContent + ":" + item.Price.ToString(digit) + "(" + profitLossValue.ToString(digit) + ", " + (profitLossValue / this.BasePrice * 100).ToString("F2") + "%)";
                     if (i == 1)
                     {
-                        labelContent = "开仓:" + this.BasePrice.ToString(digit) + ",风险回报比:1.00";
+                        double upperDistance = ProfitLossConfigLines[0].Price - this.BasePrice;
+                        double lowerDistance = this.BasePrice - ProfitLossConfigLines[2].Price;
+                        double ratio = ID == 107 ? lowerDistance / upperDistance : upperDistance / lowerDistance;
+                        labelContent = "开仓:" + this.BasePrice.ToString(digit) + ",风险回报比:" + ratio.ToString("F2");
                     }
                     if (i == 2)
                     {
-                        labelContent = this.SecondContent + ":" + item.Price.ToString(digit) + "(" + profitLossValue.ToString(digit) + ", " + (profitLossValue / this.BasePrice * 100).ToString("F2") + "%";
+                        labelContent = this.SecondContent + ":" + item.Price.ToString(digit) + "(" + profitLossValue.ToString(digit) + ", " + (profitLossValue / this.BasePrice * 100).ToString("F2") + "%)";
                     }
                     var formattedText = HelperFunctions.GetFormattedText(labelContent, Theme.Brushes[BrushKeys.F1], Theme.Fonts[FontKeys.Smallest]);
                     // The label is centred between leftX and rightX. The extra 4 and the +8 width
