@@ -150,7 +150,7 @@ namespace Weldalio.DrawLineLib.Graphics
                 {
                     // Target price moves beyond the end price in the same direction. Example: base
                     // 10, end 12, scale 0.5 gives 13. With end 8 instead, it gives 7.
-                    double num = (!(_endPrice > _basePrice)) ? (_basePrice - _diffPrice * lineConfig.Scale) : (_diffPrice * lineConfig.Scale + _basePrice);
+                    double num = (!(_endPrice > _basePrice)) ? (_endPrice - _diffPrice * lineConfig.Scale) : (_diffPrice * lineConfig.Scale + _endPrice);
                     double num2 = _lineEnd.Y - _lineStart.Y;
                     // Y is extended past the end point by scale times the start-end height, so the
                     // lines mirror the price calculation on screen.
