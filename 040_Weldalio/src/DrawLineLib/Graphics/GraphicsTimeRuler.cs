@@ -187,6 +187,13 @@ namespace Weldalio.DrawLineLib.Graphics
                 span_minute++;
             }
 
+            span_minute += span_second / 60;
+            span_second %= 60;
+            span_hour += span_minute / 60;
+            span_minute %= 60;
+            span_day += span_hour / 24;
+            span_hour %= 24;
+
             // Zero parts are left out, so a span that is all zero yields only the candle count, or
             // an empty label when not in candle mode.
             if (span_day > 0)
