@@ -89,8 +89,8 @@ namespace Weldalio.DrawLineLib.Graphics
         #region Contains
         public override bool Contains(Point point)
         {
-            // This guard checks the first point's X with the second point's Y, not a single point.
-            if (_firstPoint.X == 0 && _secondPoint.Y == 0)
+            // This guard skips a shape whose first and second points are both still at the origin.
+            if (_firstPoint.X == 0 && _firstPoint.Y == 0 && _secondPoint.X == 0 && _secondPoint.Y == 0)
             {
                 return false;
             }
