@@ -101,10 +101,10 @@ namespace Weldalio.DrawLineLib.Graphics
             VertifyShareable(_secondPoint, _thirdPoint, true);
             #region drawThirdMark
             var v3 = ChartFunction.GetYValueByMouseY(_thirdPoint.Y);
-            if (IsShowTextMark == true)
+            if (IsShowTextMark == true && v2 != v1)
             {
                 // Shows the 2→3 move as a percentage of the 1→2 move; e.g. v1=10, v2=20, v3=15
-                // gives -50.00%. Equal v1 and v2 divide by zero, giving infinity or NaN.
+                // gives -50.00%. Equal v1 and v2 leave the ratio undefined, so no label is drawn.
                 var text0 = HelperFunctions.GetFormattedText(((v3 - v2) / (v2 - v1) * 100).ToString("F2") + "%", brush, Weldalio.UI.Theme.Fonts[FontKeys.Smallest]);
                 var textPoint0 = new Point(_thirdPoint.X - text0.Width - 3, _thirdPoint.Y);
                 drawingContext.DrawText(text0, textPoint0);
