@@ -50,6 +50,10 @@ namespace Weldalio.DrawLineLib.Graphics
 				{
 					_secondPoint = FixMousePoint(_secondPoint, true);
 				}
+				if (IsCrossPeriodLine && _thirdPoint.X != -1 && _thirdPoint.Y != -1)
+				{
+					_thirdPoint = FixMousePoint(_thirdPoint, true);
+				}
 				ReloadKeyPointsList();
 				return true;
 			}
