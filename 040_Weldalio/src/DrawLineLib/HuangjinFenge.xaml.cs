@@ -23,10 +23,10 @@ public partial class HuangjinFenge : UserControl, ISelexIndexAnalysis
         InitializeComponent();
 
         selexIndexAnalysis = selex;
-        // Levels are always laid upward from dBasePrice by the absolute distance, so the order in
-        // which the two prices are passed does not flip the ladder. Example: 10 and 20 give a =
+        // Levels are laid from dBasePrice toward d100Price by the signed distance, so they always
+        // fall between the two prices. Example: d100Price 20 and dBasePrice 10 give a =
         // 10, so Run2..Run6 read 18.09, 16.18, 15.00, 13.82, 11.91.
-        double a = Math.Abs(d100Price - dBasePrice);
+        double a = d100Price - dBasePrice;
         var d0618Price = a* 0.809+ dBasePrice;
         var d0382Price = a * 0.618 + dBasePrice;
         var dhALFPrice = a * 0.5 + dBasePrice;
