@@ -70,6 +70,7 @@ namespace Weldalio.DrawLineLib
                         if (drawlineTipPopup?.IsVisible != true)
                         {
                             drawlineTipPopup = new MildTip(CurChartFunction.CurrentCanvas) {DirectionType = DirectionType.Left,TipTypeKey = TipIconType.Warn,CloseType = BubbleCloseType.OnTimeout| BubbleCloseType.OnClick,Text = "双击完成画线" };
+                            drawlineTipPopup.Closed += new EventHandler(this.DrawlineTipPopup_Closed);
                             drawlineTipPopup.OpenTip();
                         }
                     }
@@ -153,8 +154,8 @@ namespace Weldalio.DrawLineLib
                 {
                     _popupVisible = false;
                     // This runs only while the flag is true, and the tip is created only by a
-                    // click. It assumes a tip was opened before the double-click.
-                    drawlineTipPopup.CloseTip();
+                    // click. No tip may exist yet if none was opened before the double-click.
+                    drawlineTipPopup?.CloseTip();
                     DrawlineConfigSetting.SaveInitProfile("PathLineDoubleClickTipVisible", "false");
                 }
                 
