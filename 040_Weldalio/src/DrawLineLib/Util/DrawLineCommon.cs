@@ -48,6 +48,7 @@ namespace Weldalio.DrawLineLib.Util
         public const int NoArrow = 4;//代表无箭头
 
         static string _drawLineFolder = null;
+        static string _drawLineFolderUser = null;
         public static string UserName
         {
             get
@@ -60,14 +61,16 @@ namespace Weldalio.DrawLineLib.Util
         {
             get
             {
-                // The path is cached after the first successful build, so a later account change
-                // does not move it. If the account is null, the path contains an empty user
+                // The path is cached for the current account and rebuilt when the account
+                // changes. If the account is null, the path contains an empty user
                 // segment.
-                if (string.IsNullOrEmpty(_drawLineFolder))
+                string userName = UserName;
+                if (string.IsNullOrEmpty(_drawLineFolder) || _drawLineFolderUser != userName)
                 {
+                    _drawLineFolderUser = userName;
                     // Uses the literal "DrawLine_New" rather than DRAWLINEDATADIR; both must
                     // change together.
-                    _drawLineFolder = AppDomain.CurrentDomain.BaseDirectory + "users\\" + UserName + @"\DrawLine_New";
+                    _drawLineFolder = AppDomain.CurrentDomain.BaseDirectory + "users\\" + userName + @"\DrawLine_New";
                     if (!Directory.Exists(_drawLineFolder))
                     {
                         Directory.CreateDirectory(_drawLineFolder);
