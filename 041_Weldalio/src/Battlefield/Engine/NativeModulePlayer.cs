@@ -60,8 +60,13 @@ namespace Battlefield.Engine
 
         private void HandleSendCommandButton(object sender, RoutedEventArgs e)
         {
-            // Throws if no widget has been hosted yet, because Content is then null.
-            var window_handle = (this.NativeHostPad.Content as NativeHost).WindowHandle;
+            // Nothing is sent if no widget has been hosted yet, because Content is then null.
+            var native_host = this.NativeHostPad.Content as NativeHost;
+            if (native_host == null)
+            {
+                return;
+            }
+            var window_handle = native_host.WindowHandle;
             // Parameters travel as one string of name=value pairs joined by "&".
             this.CurrentNativeModule.SendWidgetCommand(window_handle, this.ParamsBox.ToParamValueString());
         }
@@ -73,15 +78,21 @@ namespace Battlefield.Engine
             {
                 return;
             }
-            // Command items exist only after a widget was chosen, so a selected widget is expected
-            // here.
-            var widget_name = (this.WidgetsComboBox.SelectedItem as ComboBoxItem).Tag as string;
+            // Command items remain after a module change clears the widget selection, so the
+            // selected widget may be missing here.
+            var selected_widget = this.WidgetsComboBox.SelectedItem as ComboBoxItem;
+            if (selected_widget == null)
+            {
+                return;
+            }
+            var widget_name = selected_widget.Tag as string;
             var command_name = selected_command.Tag as string;
             var param_names = this.CurrentNativeModule.GetCommandParamNames(widget_name, command_name);
+            // Rows from an earlier command are cleared first, so only this command's parameters
+            // are sent.
+            (this.ParamsBox.Content as Panel)?.Children.Clear();
             foreach (var p_n in param_names)
             {
-                // Every call appends a new row; rows from an earlier command stay and are sent
-                // too.
                 this.ParamsBox.AddOrSetParam(p_n, string.Empty);
             }
         }
