@@ -38,7 +38,7 @@ namespace Weldalio.ContextImpl
         /// <summary>
         /// Keyed by block id, so a later registration with the same id replaces the earlier one.
         /// </summary>
-        Dictionary<int, ISystemBlock> _systemBlocks = new Dictionary<int, ISystemBlock>();
+        ConcurrentDictionary<int, ISystemBlock> _systemBlocks = new ConcurrentDictionary<int, ISystemBlock>();
 
         public BlockManager()
         {
