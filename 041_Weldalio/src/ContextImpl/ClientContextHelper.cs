@@ -111,7 +111,7 @@ namespace Weldalio.ContextImpl
             var prev = LumiLightTheme;
             LumiLightTheme = name == "ThemeLight";
             // Unlike ApplyLumiTheme, a failing skin change is swallowed after restoring the flag,
-            // and the method still returns true.
+            // and the method returns false.
             try
             {
                 ApplyClientSkin(name);
@@ -119,6 +119,7 @@ namespace Weldalio.ContextImpl
             catch
             {
                 LumiLightTheme = prev;
+                return false;
             }
             return true;
         }
