@@ -511,7 +511,7 @@ public class ClientContextManager : Singleton<ClientContextManager>, IClientCont
         {
             var dataTable = await Sdk.NewsCenter.Instanse.RequestNews(InfoType.stock_info, security, Weldalio.Sdk.NewsRequestType.FirstRequest);
             var news = ConvertNewsData(dataTable, 5);
-            var result = JsonSerializer.Serialize(news, _jsonOptions);
+            var result = JsonConvert.SerializeObject(news);
             return result;
         }
         catch (Exception ex)
@@ -565,7 +565,7 @@ public class ClientContextManager : Singleton<ClientContextManager>, IClientCont
         {
             var dataTable = await Sdk.NewsCenter.Instanse.RequestNews(InfoType.announcement, security, Weldalio.Sdk.NewsRequestType.FirstRequest);
             var news = ConvertNewsData(dataTable, 5);
-            var result = JsonSerializer.Serialize(news, _jsonOptions);
+            var result = JsonConvert.SerializeObject(news);
             return result;
         }
         catch (Exception ex)
@@ -583,7 +583,7 @@ public class ClientContextManager : Singleton<ClientContextManager>, IClientCont
         {
             var dataTable = await Sdk.NewsCenter.Instanse.RequestNews(InfoType.announcement, security, Weldalio.Sdk.NewsRequestType.FirstRequest);
             var news = ConvertNewsData(dataTable, 5);
-            var result = JsonSerializer.Serialize(news, _jsonOptions);
+            var result = JsonConvert.SerializeObject(news);
             return result;
         }
         catch (Exception ex)
