@@ -109,7 +109,7 @@ namespace Weldalio.ContextImpl
             double baseVal = Math.Pow(10, decimalPlace);
             // Truncates toward zero on the magnitude, then restores the sign, so -12399 becomes
             // -12300 rather than -12400.
-            double newValue = (Math.Floor(Math.Abs(value) / baseVal) * baseVal);
+            double newValue = (Math.Floor(double.Parse((Math.Abs(value) / baseVal).ToString("G15", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)) * baseVal);
             if(value < 0)
             {
                 newValue = (-1 * newValue);
