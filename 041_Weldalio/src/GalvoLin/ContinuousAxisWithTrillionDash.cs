@@ -25,7 +25,7 @@ namespace GalvoLin
             {
                 if (!_dashLinePen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.Yellow4]))
                 {
-                    _dashLinePen = Theme.Pens.MakePen(GridLineBrushKey, _dashLinePen.Thickness, _dashLinePen.DashStyle);
+                    _dashLinePen = Theme.Pens.MakePen(BrushKeys.Yellow4, _dashLinePen.Thickness, _dashLinePen.DashStyle);
                 }
 
                 return _dashLinePen;
