@@ -60,6 +60,16 @@ namespace Weldalio.New.Internals
                         // 连接已关闭
                         break;
                     }
+                    while (head_recv_length < response_pack.HeadSize)
+                    {
+                        int head_more = await network_stream.ReadAsync(response_pack.FullBytes, head_recv_length, response_pack.HeadSize - head_recv_length);
+                        if (head_more == 0)
+                        {
+                            // 连接已关闭
+                            return;
+                        }
+                        head_recv_length += head_more;
+                    }
                     response_pack.HeadReceivedTime = DateTime.Now;
                     _TotalReceived += head_recv_length;
 
@@ -83,11 +93,21 @@ namespace Weldalio.New.Internals
                         break;
                     }
 
-                    // Four-byte bodies are read once, counted and dropped without raising
+                    // Four-byte bodies are read in full, counted and dropped without raising
                     // PackReceived.
                     if (expectd_rsp_body_size == 4)
                     {
-                        int body_recv_length = await network_stream.ReadAsync(response_pack.FullBytes, response_pack.BodyStartIndex, expectd_rsp_body_size);
+                        int body_recv_length = 0;
+                        while (body_recv_length < expectd_rsp_body_size)
+                        {
+                            int body_more = await network_stream.ReadAsync(response_pack.FullBytes, response_pack.BodyStartIndex + body_recv_length, expectd_rsp_body_size - body_recv_length);
+                            if (body_more == 0)
+                            {
+                                // 连接已关闭
+                                return;
+                            }
+                            body_recv_length += body_more;
+                        }
                         _TotalReceived += body_recv_length;
                         continue;
                     }
