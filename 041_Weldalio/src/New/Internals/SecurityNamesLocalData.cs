@@ -83,6 +83,7 @@ namespace Weldalio.New.Internals
                 sr.name_pinyin.Contains(keyword_uper) ||
                 sr.upper_name.Contains(keyword_uper))
             {
+                sr.is_full_match = false;
                 if(sr.upper_code == keyword_uper ||
                     sr.name_pinyin == keyword_uper ||
                     sr.upper_name == keyword_uper)
