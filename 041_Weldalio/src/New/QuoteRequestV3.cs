@@ -334,16 +334,18 @@ namespace Weldalio.New
         }
 
         /// <summary>
-        /// There is no await here, so this completes synchronously once the pack is handed to the
-        /// client and recorded. Dictionary.Add throws if the instance id is already registered.
+        /// There is no await here, so this completes synchronously once the pack is recorded and
+        /// handed to the client. Dictionary.Add throws if the instance id is already registered.
         /// </summary>
         internal async Task SendRequest(QuoteRequestV3 quote_request) {
             //将他封装成请求包
             var req_pack = quote_request.ToRequestPack();
+            //将此次请求添加到SentRequests集合中
+            lock (SentRequests) {
+                SentRequests.Add(req_pack.InstanceID, quote_request);
+            }
             //发送包请求
             MainClient.SendReqPackAsync(req_pack);
-            //将此次请求添加到SentRequests集合中
-            SentRequests.Add(req_pack.InstanceID, quote_request);               
         }
 
         public async Task RequestStopTradeRiseFall(Market market, IEnumerable<Code> codes, IEnumerable<QuoteField> quote_fields, RespondedEventHandler handler) {
@@ -373,7 +375,9 @@ namespace Weldalio.New
         /// </summary>
         private QuoteRequestV3 _GetSentRequest (uint instance_id) {
             QuoteRequestV3 req;
-            SentRequests.TryGetValue(instance_id, out req);
+            lock (SentRequests) {
+                SentRequests.TryGetValue(instance_id, out req);
+            }
             return req;
         }
 
