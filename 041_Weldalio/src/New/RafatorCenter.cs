@@ -130,17 +130,22 @@ namespace Weldalio.New
             {
                 return;
             }
-            if (session_v3 != null)
+            QuoteSessionV3 old_session = Interlocked.Exchange(ref session_v3, null);
+            if (old_session != null)
             {
-                session_v3.StopSession();
-                session_v3 = null;
+                old_session.StopSession();
             }
             Task.Factory.StartNew(() =>
             {
-                session_v3 = new QuoteSessionV3();
+                QuoteSessionV3 session = new QuoteSessionV3();
+                QuoteSessionV3 previous = Interlocked.Exchange(ref session_v3, session);
+                if (previous != null)
+                {
+                    previous.StopSession();
+                }
                 EventWaitHandle event_wait_handle = new EventWaitHandle(false, EventResetMode.ManualReset);
                 IPEndPoint remote_endpoint = new IPEndPoint(IPAddress.Parse(ip), Convert.ToInt32(port));
-                session_v3.Started += (StartedEventArgs e) => {
+                session.Started += (StartedEventArgs e) => {
                     this.cur_sever = new Weldalio.Sdk.ServerInfo()
                     {
                         ip = ip,
@@ -149,13 +154,13 @@ namespace Weldalio.New
                     RuntimeMonitor.Current.OutPutLogger(ip + ":" + port + "      Connect OK.");
                     event_wait_handle.Set();
                 };
-                session_v3.Responded += (RespondedEventArgs e) =>
+                session.Responded += (RespondedEventArgs e) =>
                 {
                     RuntimeMonitor.Current.OutPutLogger("Receive a pack, Length :   " + e.decoded_pack.DataLength);
                 };
                 try
                 {                           
-                    session_v3.StartSessionAsync(remote_endpoint).GetAwaiter().GetResult();                            
+                    session.StartSessionAsync(remote_endpoint).GetAwaiter().GetResult();                            
                     event_wait_handle.WaitOne();
                 }
                 catch (Exception ex)
@@ -185,6 +190,10 @@ namespace Weldalio.New
             {
                 return;
             }
+            if (this.session_v3 == null)
+            {
+                return;
+            }
             List<Code> code_list_ushas = new List<Code>();   
             EventWaitHandle event_wait_handle = new EventWaitHandle(false, EventResetMode.ManualReset);
             this.session_v3.RequestSuperCash(Market.Parse("USHA"), code_list_ushas, limit_money, new RespondedEventHandler((RespondedEventArgs e) => {                
@@ -204,6 +213,10 @@ namespace Weldalio.New
         public void requset_security_supercash(Security sec, OnSuperCashMarketReply reply, int limit_money)
         {
             if (!RafatorCenter.IsEnable())
+            {
+                return;
+            }
+            if (this.session_v3 == null)
             {
                 return;
             }
