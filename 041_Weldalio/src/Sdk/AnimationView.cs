@@ -240,8 +240,8 @@ namespace Weldalio.Sdk
         //清除动画的线程
         public void on_timer_clean(object obj, ElapsedEventArgs arg)
         {
-            // Runs on a timer thread; removals are marshalled to the UI thread.
-            lock (list_push_item)
+            // Runs on a timer thread; the scan and removals are marshalled to the UI thread.
+            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new System.Action(() =>
             {
                 DateTime now_time = DateTime.Now;
 
@@ -258,14 +258,11 @@ namespace Weldalio.Sdk
                         Border tmp_border = item;
                         if (tmp_border != null)
                         {
-                            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new System.Action(() =>
-                            {
-                                RemovePushItem(tmp_border);
-                            }));
+                            RemovePushItem(tmp_border);
                         }
                     }
                 }
-            }
+            }));
         }
 
         /// <summary>
