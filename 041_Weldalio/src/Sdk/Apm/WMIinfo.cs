@@ -21,8 +21,10 @@ namespace Weldalio.Sdk.Apm
                 // The enum member name is used as the WMI class name, so each HardwareEnum member
                 // must spell a real WMI class exactly.
                 using (ManagementObjectSearcher mBoard = new ManagementObjectSearcher("select * from " + hardType.ToString()))
+                using (ManagementObjectCollection mCollection = mBoard.Get())
                 {
-                    foreach (ManagementObject mObject in mBoard.Get())
+                    foreach (ManagementObject mObject in mCollection)
+                    using (mObject)
                     {
                         foreach (PropertyData mProperty in mObject.Properties)
                         {
