@@ -210,7 +210,7 @@ namespace Weldalio.Sdk.ApmReport
         {
             try
             {
-                var jsonDoc = JsonDocument.Parse(strInfo);
+                using var jsonDoc = JsonDocument.Parse(strInfo);
                 var rootElement = jsonDoc.RootElement;
                 var jsonObject = rootElement.GetProperty("performanceProcessId");
                 PerformanceProcessID = int.Parse(jsonObject.ToString());
