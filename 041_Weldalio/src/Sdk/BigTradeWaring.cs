@@ -175,13 +175,20 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// Sets is_init_data for the length of the refresh, so pushed batches arriving meanwhile
-        /// are dropped by DoSubScribeReplySH instead of mixing with the reloaded list.
+        /// are dropped by DoSubScribeReplySH and DoSubScribeReplySZ instead of mixing with the
+        /// reloaded list.
         /// </summary>
         private async Task RefreshDataAsync()
         {
             is_init_data = true;
-            await this.Refresh_DataAsync();
-            is_init_data = false;
+            try
+            {
+                await this.Refresh_DataAsync();
+            }
+            finally
+            {
+                is_init_data = false;
+            }
         }
 
         /// <summary>
@@ -252,6 +259,7 @@ namespace Weldalio.Sdk
                 if (showwindow == null)
                 {
                     WriteLog("SetDataAsync begin  BeginInvokeShowDataAsync 3");
+                    bool created = false;
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
                     {
                         WriteLog("SetDataAsync begin  BeginInvokeShowDataAsync 4");
@@ -299,6 +307,7 @@ namespace Weldalio.Sdk
                             // Assigned before Show so that a batch arriving while the window is
                             // opening takes the append path and does not build a second window.
                             showwindow = module_window;
+                            created = true;
                             module_window.Show();
                             WriteLog("SetDataAsync begin  BeginInvokeShowDataAsync 7");
                         }
@@ -306,12 +315,23 @@ namespace Weldalio.Sdk
                     WriteLog("SetDataAsync begin  BeginInvokeShowDataAsync 8");
                     // Guard is set around the reload so pushes received during it are dropped
                     // instead of being shown twice.
-                    this.is_init_data = true;
-                    await this.Refresh_DataAsync();
-
-                    this.is_init_data = false;
-                    WriteLog("SetDataAsync begin  BeginInvokeShowDataAsync 9");
-                    return;
+                    if (created)
+                    {
+                        this.is_init_data = true;
+                        try
+                        {
+                            await this.Refresh_DataAsync();
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        finally
+                        {
+                            this.is_init_data = false;
+                        }
+                        WriteLog("SetDataAsync begin  BeginInvokeShowDataAsync 9");
+                        return;
+                    }
                 }
             }
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
@@ -546,8 +566,8 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
-        /// Batches received while a refresh is running are ignored here; DoSubScribeReplySZ has no
-        /// such check.
+        /// Batches received while a refresh is running are ignored here, as in
+        /// DoSubScribeReplySZ.
         /// </summary>
         public void DoSubScribeReplySH(DataPushJob push_job, DataResponse rsp_v2)
         {
@@ -600,6 +620,9 @@ namespace Weldalio.Sdk
 
         public void DoSubScribeReplySZ(DataPushJob push_job, DataResponse rsp_v2)
         {
+            if (is_init_data)
+                return;
+
             SuperCashReplyData reply = new SuperCashReplyData(rsp_v2 as DataResponseV3, 1000);
 
             if (reply == null || reply.Dic_Code_To_List_Data == null)
@@ -662,7 +685,7 @@ namespace Weldalio.Sdk
         public async Task Refresh_DataAsync()
         {
             WriteLog("Refresh_DataAsync begin  Refresh_DataAsync");
-            list_data.Clear();
+            Application.Current.Dispatcher.Invoke(new Action(() => list_data.Clear()));
             List<Code> list_code = new List<Code>();
 
             // 沪市
@@ -715,6 +738,8 @@ namespace Weldalio.Sdk
 
                     foreach (var item1 in item2)
                     {
+                        try
+                        {
                         // Rows with fewer than four fields are skipped; this count alone does not
                         // guarantee the four looked-up fields are present.
                         if (item1.Count >= 4)
@@ -736,6 +761,10 @@ namespace Weldalio.Sdk
                                 list_data.Add(new table_class(date_t, date_t.ToString("HH:mm:ss"), sec, amount));
                             }
                         }
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
 
                 }
@@ -745,7 +774,7 @@ namespace Weldalio.Sdk
                 list_data.Sort(new data_compare());
 
                 WriteLog("market_cash_replyAsync begin   3");
-                this.SetDataAsync(list_data);
+                await this.SetDataAsync(list_data);
                 WriteLog("market_cash_replyAsync begin   4");
             }
             catch (Exception error)
