@@ -383,6 +383,10 @@ namespace Weldalio.Sdk
         /// </summary>
         private void BigTransactionSettingWindow_Closing(object sender, CancelEventArgs e)
         {
+            if (_bigTransactionSettingWindow.Visibility != Visibility.Visible)
+            {
+                return;
+            }
             SetButton_PreviewMouseLeftButtonDown(sender, null);
             e.Cancel = true;
         }
@@ -490,6 +494,7 @@ namespace Weldalio.Sdk
                         _radioButtonGlobalSetting.IsChecked = true;
                         _radioButtonGlobalSettingNumberInputControl.text_box.Text = "5";
                         _bigTransactionRadio = 5.0;
+                        SetThresholdValue(_bigTransactionRadio * _yestertodayAverageTransactionCount, false);
                     }
                     else
                     {
