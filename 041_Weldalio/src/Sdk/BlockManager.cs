@@ -433,7 +433,8 @@ public class BlockManager
                 {
                      // Current format: a BlockConfig wrapping the items, cloud version, sort
                      // string, change flag and removed ids.
-                     var config = JsonConvert.DeserializeObject<BlockConfig>(configText);
+                     var config = JsonConvert.DeserializeObject<BlockConfig>(configText)
+                                  ?? new BlockConfig { Items = new List<BlockStockItem>() };
                     _cloudVersion = config.Version;
                     // Without a stored sort string, the order is rebuilt from the item ids in hex,
                     // so ids 35 and 233 give "23,E9".
