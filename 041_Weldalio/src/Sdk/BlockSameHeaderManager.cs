@@ -24,9 +24,9 @@ namespace Weldalio.Sdk
 
         public Weldalio.UGC.Service.SchemeDataDto GetUserScheme(string uniqueId)
         {
-            // The cache key is only the text before the first underscore, so every id sharing that
+            // Only the text before the first underscore names the file, so every id sharing that
             // prefix shares one SchemeDataDto and one file; "12_a" and "12_b" both map to "12". A
-            // leading underscore gives an empty key and an empty, uncached result.
+            // leading underscore gives an empty prefix and an empty, uncached result.
             string uid = uniqueId.Split('_').FirstOrDefault();
             if (string.IsNullOrEmpty(uid))
             {
@@ -35,17 +35,18 @@ namespace Weldalio.Sdk
             }
 
             Weldalio.UGC.Service.SchemeDataDto schemeDataDto;
-            if (!LayoutScheme.TryGetValue(uid, out schemeDataDto))
+            string cacheKey = GetUserPath(uniqueId);
+            if (!LayoutScheme.TryGetValue(cacheKey, out schemeDataDto))
             {
                 bool result;
-                schemeDataDto = JsonHelper.ReadJsonFileData<Weldalio.UGC.Service.SchemeDataDto>(GetUserPath(uniqueId), out result, false);
+                schemeDataDto = JsonHelper.ReadJsonFileData<Weldalio.UGC.Service.SchemeDataDto>(cacheKey, out result, false);
                 if (!result)
                 {
                     schemeDataDto = new Weldalio.UGC.Service.SchemeDataDto();
                 }
                 // A failed or missing read is cached as an empty set, so the file is not read
                 // again for this key until the process restarts.
-                LayoutScheme[uid] = schemeDataDto;
+                LayoutScheme[cacheKey] = schemeDataDto;
             }
 
             return schemeDataDto;
@@ -63,9 +64,8 @@ namespace Weldalio.Sdk
 
             string value = parts[0];
             string account = NewProtocol.CurrentToken.Info.Account;
-            // The path is built per call from the current account, but the cache above ignores the
-            // account, so after the account changes cached layouts still belong to the previous
-            // one.
+            // The path is built per call from the current account, and the cache above is keyed by
+            // this path, so each account keeps its own cached layouts.
             return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users\\" + account + "\\PositionBlock\\" + value + "\\" + value + ".json");
         }
 
