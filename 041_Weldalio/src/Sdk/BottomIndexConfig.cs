@@ -468,6 +468,7 @@ namespace Weldalio.Sdk
         /// </summary>
         private void CopyOldFileToNewPath()
         {
+            bool saved = false;
             try
             {
                 string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users\\" +
@@ -480,6 +481,7 @@ namespace Weldalio.Sdk
                     // The old file is saved to the new path before it is deleted. If the save
                     // throws, the old file is kept for the next attempt.
                     notes_xml.Save(ConfigPath);
+                    saved = true;
 
                     // Deleting the old file makes the migration run only once per user. The
                     // per-screen instance that moves it first gets the old contents, and the
@@ -489,9 +491,12 @@ namespace Weldalio.Sdk
             }
             catch (Exception)
             {
-                // Any failure clears the partly loaded document, so the caller falls back to
-                // building defaults.
-                notes_xml = null;
+                // A failure before the new file is saved clears the partly loaded document, so
+                // the caller falls back to building defaults.
+                if (!saved)
+                {
+                    notes_xml = null;
+                }
             } 
         }
     }
