@@ -19,7 +19,8 @@ namespace Weldalio.Sdk
     {
         /// <summary>
         /// Maps page and product keys to an Id, a display name and a name. Lookups go by the
-        /// dictionary key: PageToDisplay uses DisplayName, and Is_Module_In_Current_Page uses Name.
+        /// dictionary key: PageToDisplay uses DisplayName, and Is_Module_In_Current_Page uses Name
+        /// and DisplayName.
         /// Keys must be unique, or the static initialiser throws.
         /// </summary>
         public static readonly Dictionary<string, Info> PathNodes = new Dictionary<string, Info>()
@@ -265,7 +266,7 @@ namespace Weldalio.Sdk
 
             { "Product.BetterSelectLayer", new Info(){Id = 4612, DisplayName = "精选层", Name =  "Product.BetterSelectLayer"}},
             { "Product.ContinuousBid", new Info(){Id = 4613, DisplayName = "连续竞价", Name =  "Product.ContinuousBid"}},
-            { "Product.IssuingTransaction", new Info(){Id = 4614, DisplayName = "发行业务", Name =  "Product.ContinuousBid"}},
+            { "Product.IssuingTransaction", new Info(){Id = 4614, DisplayName = "发行业务", Name =  "Product.IssuingTransaction"}},
 
             { "Product.LondonGold", new Info { Id = 4355 , DisplayName = "伦敦金" , Name = "Product.LondonGold"}},
             { "Product.NightZLHY", new Info { Id = 4362 , DisplayName = "夜盘主力" , Name = "Product.NightZLHY"}},
@@ -358,8 +359,9 @@ namespace Weldalio.Sdk
         public static bool IsCurrent(string pageName)
         {
             // Only level 0 is compared, by exact ordinal match. After SendPathAction that slot
-            // holds a display name, so a key passed here matches only until then.
-            return cur_page_path[0].Equals(pageName);
+            // holds a display name, so a key passed here is also compared by its display name.
+            return cur_page_path[0].Equals(pageName)
+                || (pageName != null && cur_page_path[0].Equals(PageToDisplay(pageName)));
         }
         private static Dictionary<string, List<string>> ModulePathPair = new Dictionary<string, List<string>>();
         /// <summary>
@@ -423,10 +425,10 @@ namespace Weldalio.Sdk
         public static bool Is_Module_In_Current_Page(string moduleKey, string pageName)
         {
             var cur_page = get_module_path(moduleKey, 0);
-            // Entry 0 is compared with the Name of the page entry. pageName must be a key of
-            // PathNodes, or this throws. An unknown module yields an empty string, which never
-            // matches a non-empty Name.
-            return cur_page.Equals(PathNodes[pageName].Name);
+            // Entry 0 is compared with the Name and the DisplayName of the page entry. pageName
+            // must be a key of PathNodes, or this throws. An unknown module yields an empty
+            // string, which never matches a non-empty Name or DisplayName.
+            return cur_page.Equals(PathNodes[pageName].Name) || cur_page.Equals(PathNodes[pageName].DisplayName);
         }
 
         /// <summary>
@@ -622,12 +624,12 @@ namespace Weldalio.Sdk
         public static void SendActionByModulePath(int id, string moduleKey, Weldalio.Bratenor.BratenorKeyInput keyInput
             , Weldalio.Bratenor.BratenorMouseInput mouseInput, params string[] action_name)
         {
-            // Entry 0 of the module path is the page part of the event. It is empty when the
-            // module has never set a path.
-            string pagePath = get_module_path(moduleKey, 0);
             // Nothing is sent or logged when no module key is given.
             if (string.IsNullOrEmpty(moduleKey))
                 return;
+            // Entry 0 of the module path is the page part of the event. It is empty when the
+            // module has never set a path.
+            string pagePath = get_module_path(moduleKey, 0);
             // Empty or null action parts are dropped before the page is put in front.
             var action = new List<string>(action_name.Where(it => !string.IsNullOrEmpty(it)));
             action.Insert(0, pagePath);
@@ -735,12 +737,15 @@ namespace Weldalio.Sdk
 
             var timer = new System.Timers.Timer()
             {
-                Interval = 5 * 60 * 1000
+                Interval = 5 * 60 * 1000,
+                AutoReset = false
             };
             timer.Elapsed += (_, __) =>
             {
                 ShieldingMarkList.Remove(mark);
+                timer.Dispose();
             };
+            timer.Start();
         }
 
         public static bool FlashNewsOpen = false;
