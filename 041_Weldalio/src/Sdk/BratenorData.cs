@@ -796,25 +796,13 @@ namespace Weldalio.Sdk
         /// <param name="pageKey">新的路径节点</param>
         public static void SetBratenorFirstPathNode(string pageKey)
         {
-            // Level 0 is compared with the raw key, but a known key is stored as its display name.
-            // Calling this twice with the same known key therefore writes again and clears the
-            // deeper levels both times.
+            // Level 0 is compared with the raw key, and the key itself is stored, known or not, as
+            // the static constructor and SetCurPath store it, so IsCurrent and GetCurrentPath find
+            // it. Calling this twice with the same key leaves the deeper levels alone the second
+            // time, and no call is pushed from here.
             if (GetCurPath(0).Equals(pageKey) == false)
             {
-                if (PathNodes.ContainsKey(pageKey))
-                {
-                    var node = PathNodes[pageKey];
-                    // After this call, level 0 holds a display name such as "自选". The static
-                    // constructor and SetCurPath store keys, and IsCurrent and GetCurrentPath look
-                    // up keys, so level 0 can hold either form depending on which setter ran last.
-                    SetCurPath(0, node.DisplayName);
-                }
-                else
-                {
-                    // An unknown key is stored as it is. This is the only setter here that stores
-                    // display names, and no call is pushed from it.
-                    SetCurPath(0, pageKey);
-                }
+                SetCurPath(0, pageKey);
             }
         }
 
@@ -854,9 +842,8 @@ namespace Weldalio.Sdk
                 }
                 else if(cur == 0)
                 {
-                    // An unknown non-empty path throws KeyNotFoundException here. A known path is
-                    // stored as its display name.
-                    moduleList[0] = PathNodes[path].DisplayName;
+                    // A non-empty path is stored as the key it was given.
+                    moduleList[0] = path;
                     return;
                 }
                 if (moduleList.Count > cur)
@@ -870,15 +857,11 @@ namespace Weldalio.Sdk
                 ModulePathPair.Add(moduleKey, moduleList);
                 // On the first call for a module, the value is stored at index 0 whatever cur is.
                 // With cur 0, an empty path takes the current level-0 page and any other path is
-                // translated through PathNodes, which throws for an unknown key.
+                // stored as the key it was given.
                 string actualPath = path;
                 if(cur == 0 && string.IsNullOrEmpty(actualPath))
                 {
                     actualPath = cur_page_path[0];
-                }
-                else if(cur == 0)
-                {
-                    actualPath = PathNodes[path].DisplayName;
                 }
                 moduleList.Add(actualPath);
             }
@@ -983,13 +966,17 @@ namespace Weldalio.Sdk
         /// <param name="model"></param>
         public static void PushModel(BratenorModel model)
         {
-            // Stack.Pop removes the most recently pushed model, so once 30 are held, each new push
-            // replaces the previous newest entry and the 29 oldest stay. The 30 passed to the
-            // Stack constructor is only an initial capacity, so this check is what keeps the count
-            // at 30.
+            // Once 30 are held, the stack is rebuilt from the 29 newest models, so the oldest entry
+            // is dropped and the recent ones stay. The 30 passed to the Stack constructor is only
+            // an initial capacity, so this check is what keeps the count at 30.
             if (StackCachedData.Count >= 30)
             {
-                StackCachedData.Pop();
+                var recent = StackCachedData.Take(29).Reverse().ToList();
+                StackCachedData.Clear();
+                foreach (var item in recent)
+                {
+                    StackCachedData.Push(item);
+                }
             }
             StackCachedData.Push(model);
         }
