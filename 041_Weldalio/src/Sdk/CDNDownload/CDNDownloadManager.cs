@@ -61,7 +61,7 @@ public class CDNDownloadManager
         {
             if (window.Tag is string fileKey && !string.IsNullOrEmpty(fileKey))
             {
-                if (_dicFileToken.ContainsKey(fileKey))
+                if (_dicFileToken.ContainsKey(fileKey) && _dicBusinessWindow.TryGetValue(fileKey, out var current) && current == window)
                 {
                     _dicFileToken[fileKey].Cancel();
                 }
@@ -192,7 +192,7 @@ public class CDNDownloadManager
             // Cancellation also ends here.
             _dicFileStage[fileKey] = CDNDownloadStage.Error;
             UpdateDownloadProgress(fileKey);
-            RemoveFileCache(fileKey);
+            Application.Current.Dispatcher.BeginInvoke(() => RemoveFileCache(fileKey));
         }
         return false;
     }
@@ -265,14 +265,15 @@ public class CDNDownloadManager
             LogHelper.Quote.LogError("GetCDNFileInfo request error,result " + fileInfoRes.code);
             return false;
         }
-        _dicFileInfo = new Dictionary<string, CDNDownloadFileInfo>();
+        var dicFileInfo = new Dictionary<string, CDNDownloadFileInfo>();
         foreach (var fileInfo in fileInfoRes.data)
         {
             if (fileInfo.FileKey != null)
             {
-                _dicFileInfo[fileInfo.FileKey] = fileInfo;
+                dicFileInfo[fileInfo.FileKey] = fileInfo;
             }
         }
+        _dicFileInfo = dicFileInfo;
 
         return true;
     }
