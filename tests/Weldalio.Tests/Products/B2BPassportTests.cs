@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using Product.B2B;
 using Xunit;
@@ -36,6 +37,24 @@ namespace Weldalio.Tests.Products
 
                 Assert.Equal(Passport("not json"), PassportParser.ParseRspContent(Passport("not json")));
                 Assert.Equal("k1", melleTor.UserBehaviorAppKey);
+            }
+            finally
+            {
+                PassportParser.ParseRspContent(Passport("{}"));
+            }
+        }
+
+        [Fact]
+        public void AHostWithNoAddressListLeavesTheOtherHostsServersInUse()
+        {
+            try
+            {
+                PassportParser.ParseRspContent(Passport("{\"HttpDomainServer\":[{\"Host\":\"auth.example\"}," +
+                                        "{\"Host\":\"push.example\",\"IpList\":[{\"IP\":\"127.0.0.1\",\"Port\":\"\",\"Type\":\"None\"}]}]}"));
+                var parser = (DomainNameParser)Activator.CreateInstance(typeof(DomainNameParser), true);
+
+                var servers = parser.GetIpsPortsByAddress("http://push.example/", "7001");
+                Assert.Equal(new[] { "127.0.0.1:7001" }, servers.Select(it => it.ip + ":" + it.port));
             }
             finally
             {
