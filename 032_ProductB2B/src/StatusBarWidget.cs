@@ -314,7 +314,7 @@ namespace Product.B2B
             {
                 foreach (var i in list)
                 {
-                    if (m_cur_show_ads_index >= 20)
+                    if (m_ad_info_arrary.Count >= 20)
                         break;
                     m_ad_info_arrary.Add(new Link() { Text = i.Content, Param = i.JumpUrl, FontColor = "#FF6600", FuncName = action.url });
                 }
