@@ -132,7 +132,7 @@ namespace Product.B2B
         public static bool IsNull = false;
 
         /// <summary>
-        /// Forwarded key handler from the input bar. Up and Down stay within the list bounds and
+        /// Forwarded key handler from the input bar. Up and Down stay within the shown rows and
         /// are always consumed; Enter or Space commits the selected row only if it holds a valid
         /// security.
         /// </summary>
@@ -149,7 +149,7 @@ namespace Product.B2B
             }
             if (e.Key == Key.Down)
             {
-                if (liBstData.SelectedIndex < liBstData.Items.Count - 1)
+                if (liBstData.SelectedIndex < liBstData.Items.Count - 1 && (liBstData.Items[liBstData.SelectedIndex + 1] as ListBoxItem).Visibility == Visibility.Visible)
                 {
                     liBstData.SelectedIndex++;
                 }
