@@ -58,7 +58,7 @@ namespace Module.TorteLio
             {
                 // Down and Up are marked handled even at the ends of the list so the owning text
                 // box does not move its caret.
-                if (list.SelectedIndex < list.Items.Count - 1)
+                if (list.SelectedIndex < list.Items.Count - 1 && (list.Items[list.SelectedIndex + 1] as ListBoxItem).Visibility == System.Windows.Visibility.Visible)
                     list.SelectedIndex++;
                 e.Handled = true;
             }
