@@ -276,8 +276,11 @@ namespace Weldalio.Widgets
                         
 
 
+                        // A repeated field gets an unused column under its number, so later
+                        // fields keep their column number as ordinal.
                         if (DataColumnIndexs.ContainsKey(@field))
                         {
+                            table.Columns.Add(new DataColumn(count.ToString(), typeof(CellData)));
                             count++;
                             continue;
                         }
