@@ -960,12 +960,14 @@ namespace Weldalio.Widgets
             var col_index = GetDataColumnIndex(field);
             if (col_index < 0)
             {
+                row.EndEdit();
                 return;
             }
 
             var def = GetDataColumnDef(field);
             if (def is null)
             {
+                row.EndEdit();
                 return;
             }
 
@@ -979,6 +981,7 @@ namespace Weldalio.Widgets
                 var cell = row[col_index] as CellData;
                 if (cell == null)
                 {
+                    row.EndEdit();
                     return;
                 }
 
