@@ -865,6 +865,10 @@ namespace Weldalio.Widgets
                     return;
             }
 
+            // The handler runs on a timer thread, so a failed retry is logged here rather than
+            // left to end the process.
+            try
+            {
             var iwencai_list = GetReTryFields().Select(item => item as IwencaiField);
 
             WencaiRealtimeReplyData reply;
@@ -902,6 +906,11 @@ namespace Weldalio.Widgets
                 var args = new NotifyFieldsReplyArgs();
                 args.fields.AddRange(iwencai_list);
                 Application.Current.Dispatcher?.BeginInvoke(IwencaiDataReplyed, args);
+            }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error($"TimerIwencaiDoTryEventHandler Error {ex}");
             }
         }
 
