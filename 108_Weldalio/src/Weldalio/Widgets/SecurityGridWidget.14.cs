@@ -243,8 +243,8 @@ namespace Weldalio.Widgets
                     {
                         string DisplayName = old_field.GetFieldDisplayName();
                         string outString = old_field.show_name;
-                        // The bracket suffix is cut from show_name, and its parentheses are
-                        // escaped so the name can be used as a regex prefix. The text inside the
+                        // The bracket suffix is cut from show_name, and its regex metacharacters
+                        // are escaped so the name can be used as a regex prefix. The text inside the
                         // first [...] that follows in the display name is then swapped for the new
                         // timestamp.
                         int index = outString.IndexOf("[");
@@ -253,8 +253,7 @@ namespace Weldalio.Widgets
                         if (index > 0)
                             outString = outString.Substring(0, index);
 
-                        outString = outString.Replace("(","\\(");
-                        outString = outString.Replace(")","\\)");
+                        outString = System.Text.RegularExpressions.Regex.Escape(outString);
                         string pattern = outString + "\\[(.+)\\]";
                         var match= System.Text.RegularExpressions.Regex.Match(DisplayName, pattern);
                         // When the display name has no bracketed part, nothing changes and the
