@@ -75,6 +75,7 @@ namespace Weldalio.DrawLineLib.Graphics
                     else
                     {
                         Shareable = true;
+                        TextTargetRectangle = Rect.Empty;
                         base.Draw(drawingContext);
 
                         return;
