@@ -48,6 +48,15 @@ namespace Weldalio.Tests.Charting
         }
 
         [Fact]
+        public void TwoVerticalLinesDrawnInOppositeDirectionsHaveNoCrossing()
+        {
+            // The flag channel meets its vertical helper (drawn downward) with a side drawn upward.
+            Assert.False(DrawlineUtil.GetTwoLineInteractionPoint(new Point(30, 10), new Point(30, 20), new Point(60, 40), new Point(60, 5), out _));
+            Assert.True(DrawlineUtil.GetTwoLineInteractionPoint(new Point(30, 10), new Point(30, 20), new Point(0, 0), new Point(60, 30), out Point crossing));
+            Assert.Equal(new Point(30, 15), crossing);
+        }
+
+        [Fact]
         public void SavedKeyPointTimesReadBackByTheirLength()
         {
             var time = new DateTime(2024, 3, 5, 9, 31, 45);
