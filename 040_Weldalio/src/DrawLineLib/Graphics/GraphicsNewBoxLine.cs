@@ -200,6 +200,10 @@ namespace Weldalio.DrawLineLib.Graphics
                 // One minute is always added, so the span counts the minute at the starting edge
                 // as well; a zero-width box shows 1分.
                 minutes = minutes + 1;
+                hours += minutes / 60;
+                minutes %= 60;
+                days += hours / 24;
+                hours %= 24;
 
                 if (days > 0)
                 {
