@@ -1,8 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
+using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Util;
+using Weldalio.UGC;
 using Xunit;
 
 namespace Weldalio.Tests.Charting
@@ -10,8 +13,9 @@ namespace Weldalio.Tests.Charting
     /// <summary>
     /// The draw-line code that runs without PresentationCore: where an extended line meets the
     /// plot area (the graphics' visibility and extended-line hits rest on it) and the key-point
-    /// times a saved line is written and read with. The graphics themselves hold WPF pens and
-    /// colours, so their own hit tests and XML round trip do not load under Mono.
+    /// times a saved line is written and read with, and the account's folder it is saved in. The
+    /// graphics themselves hold WPF pens and colours, so their own hit tests and XML round trip do
+    /// not load under Mono.
     /// </summary>
     public class DrawlineGeometryTests
     {
@@ -66,6 +70,34 @@ namespace Weldalio.Tests.Charting
             Assert.Equal(new DateTime(2024, 3, 5), DrawLineCommon.TryParseExactDateTime("20240305"));
             Assert.Equal(default, DrawLineCommon.TryParseExactDateTime("2024030509"));
             Assert.Equal(default, DrawLineCommon.TryParseExactDateTime(null));
+        }
+
+        [Fact]
+        public void SavedLinesGoToTheFolderOfTheAccountSignedInNow()
+        {
+            DrawLineControler.Current.RegisterType<SwitchingAccount, IAccountStorage>(true).Build();
+            SwitchingAccount.Name = "drawline-test-a";
+            var first = DrawLineCommon.DrawLineFolder;
+            SwitchingAccount.Name = "drawline-test-b";
+            var second = DrawLineCommon.DrawLineFolder;
+
+            Assert.EndsWith("drawline-test-a\\DrawLine_New", first);
+            Assert.EndsWith("drawline-test-b\\DrawLine_New", second);
+            Directory.Delete(first);
+            Directory.Delete(second);
+        }
+
+        private sealed class SwitchingAccount : IAccountStorage
+        {
+            public static string Name;
+
+            public string Account => Name;
+
+            public string UserConfigDirectory => null;
+
+            public string Cookies => null;
+
+            public bool IsGuest => false;
         }
     }
 }
