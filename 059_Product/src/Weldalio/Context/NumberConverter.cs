@@ -71,7 +71,7 @@ namespace Weldalio.Context
             // give a usable power.
             int power = (int)Math.Floor(Math.Log10(Math.Abs(value))) - significantDigits + 1;
             double thousand = Math.Pow(10, power);
-            double number = Math.Floor(Math.Abs(value) / thousand) * thousand;
+            double number = Math.Floor(double.Parse((Math.Abs(value) / thousand).ToString("G15", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)) * thousand;
             if (value < 0)
             {
                 number = -1 * number;
