@@ -111,15 +111,14 @@ namespace Weldalio.ContextImpl
             {
                 var changedArgs = new List<string>();
                 // Parsing runs only when the source text differs. On a parse error the method
-                // returns false, but the new source has already been stored in memory and is
-                // neither saved nor announced.
+                // returns false and the new source is not stored, saved or announced.
                 if (param.PineScriptObject != script.ScriptSourceCode)
                 {
                     changedArgs.Add("SourceCode");
-                    script.ScriptSourceCode = param.PineScriptObject;
                     try
                     {
                         var singleScript = PineScript.Parse(param.PineScriptObject);
+                        script.ScriptSourceCode = param.PineScriptObject;
                         script.Title = singleScript.Title;
                         // Any script that is not an overlay gets an empty Model string.
                         script.Model = singleScript.Overlay ? "overlay" : "";
@@ -140,6 +139,7 @@ namespace Weldalio.ContextImpl
                     changedArgs.Add("Description");
                     script.Description = param.Description;
                 }
+                var oldPath = GetScriptPath(script);
                 if (script.Type != param.Type)
                 {
                     changedArgs.Add("Type");
@@ -157,9 +157,14 @@ namespace Weldalio.ContextImpl
 
                     var jsonString = System.Text.Json.JsonSerializer.Serialize(script, options);
                     // If Type changed in this call, the file is written under the new Type's
-                    // folder and any copy in the old folder is left behind.
-                    if (!WeldalioFileHelper.WriteAllText(GetScriptPath(script), jsonString))
+                    // folder and the copy in the old folder is removed.
+                    var newPath = GetScriptPath(script);
+                    if (!WeldalioFileHelper.WriteAllText(newPath, jsonString))
                         return false;
+                    if (oldPath != newPath)
+                    {
+                        WeldalioFileHelper.Delete(oldPath);
+                    }
                     ScriptChanged?.Invoke(this, new PineScriptChangedEventArgs(PineScriptChangeType.Updated, script, changedArgs));
                 }
                 return true;
