@@ -54,6 +54,8 @@ namespace Weldalio.Tests.Context
             Assert.Equal("12300", Converter.ConvertToStringBySignificantDigits(12399, 3, false, one));
             Assert.Equal("-12300", Converter.ConvertToStringBySignificantDigits(-12399, 3, false, one));
             Assert.Equal("0.012", Converter.ConvertToStringBySignificantDigits(0.012345, 2, true, one));
+            // 0.29 / 0.01 is 28.999999999999996 in binary
+            Assert.Equal("0.29", Converter.ConvertToStringBySignificantDigits(0.29, 2, true, one));
             Assert.Equal("0", Converter.ConvertToStringBySignificantDigits(0, 3, true, one));
         }
     }
