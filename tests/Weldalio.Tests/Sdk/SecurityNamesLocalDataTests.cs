@@ -28,6 +28,8 @@ namespace Weldalio.Tests.Sdk
             Assert.Equal("601318", Assert.Single(byInitials).upper_code);
             Assert.True(byInitials[0].is_full_match);
             Assert.Equal(new[] { "600000", "601318" }, names.Search("60", 10).Select(r => r.upper_code));
+            // a partial match after a full one is no full match
+            Assert.False(Assert.Single(names.Search("6013", 10)).is_full_match);
             Assert.Empty(names.Search("ConfigVer", 10));
         }
     }
