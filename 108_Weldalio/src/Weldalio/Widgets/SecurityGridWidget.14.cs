@@ -330,8 +330,8 @@ namespace Weldalio.Widgets
             if (_block == Blocks.dp_fx_bk || is_futures_stock_link)
             {
                 // The code is taken from the selected row's reply. It assumes _securities is a
-                // List<Security> whose order matches the rows, and that the reply holds that
-                // security.
+                // List<Security> whose order matches the rows. A security the reply does not hold
+                // leaves the code empty.
                 int index = data_grid.SelectedIndex;
                 if (index < 0)
                     return;
@@ -341,15 +341,17 @@ namespace Weldalio.Widgets
                 if (_block == Blocks.dp_fx_bk)
                 {
                     //--F10
-                    code = reply_data[list[index]][QuoteFields.security_name].ValueAsString();
+                    Dictionary<Field, object> reply;
+                    if (reply_data.TryGetValue(list[index], out reply) && reply.ContainsKey(QuoteFields.security_name))
+                        code = reply[QuoteFields.security_name].ValueAsString();
                 }
                 else
                 {
                     //面板图请求匹配数据
                     if (is_futures_stock_link)
                     {
-                        var fields = reply_data[list[index]];
-                        if (fields.ContainsKey(QuoteFields.AGGLZT))
+                        Dictionary<Field, object> fields;
+                        if (reply_data.TryGetValue(list[index], out fields) && fields.ContainsKey(QuoteFields.AGGLZT))
                             code = fields[QuoteFields.AGGLZT].ValueAsString();
                     }
                 }
