@@ -1774,31 +1774,23 @@ namespace Weldalio.Core
         public static async Task PushBratenor(this DataCenter dataCenter, int id, string value, bool isRightNow) {
             byte[] bytes = null;
             lock (_bratenorOperationLocker) {
-                if (isRightNow) {
-                    foreach (var content in BratenorTemporaryStore) {
-                        BratenorBuffer.Append(string.Format("{0}\r\n", content));
-                    }
-                    BratenorTemporaryStore.Clear();
-                    BratenorBuffer.Append(value);
-                    // This covers an urgent call with nothing held and an empty value. In that
-                    // case nothing is sent.
-                    if (BratenorBuffer.Length == 0) {
-                        return;
-                    }
-                } else {
-                    if (BratenorTemporaryStore.Count < DataCenterExtension.BratenorChannelMaxCount
-                        && !BratenorTemporaryStore.ContainsKey(id)) {
-                        // The store is keyed by id, so a second event with an id that is already
-                        // held triggers a flush instead. Each entry is written as "[id, value]",
-                        // from KeyValuePair's ToString.
-                        DataCenterExtension.BratenorTemporaryStore.Add(id, value);
-                        return;
-                    }
-                    foreach (var content in BratenorTemporaryStore) {
-                        BratenorBuffer.Append(string.Format("{0}\r\n", content));
-                    }
-                    BratenorTemporaryStore.Clear();
-                    BratenorBuffer.Append(value);
+                if (!isRightNow && BratenorTemporaryStore.Count < DataCenterExtension.BratenorChannelMaxCount
+                    && !BratenorTemporaryStore.ContainsKey(id)) {
+                    // The store is keyed by id, so a second event with an id that is already
+                    // held triggers a flush instead. Each entry is written as "[id, value]",
+                    // from KeyValuePair's ToString.
+                    DataCenterExtension.BratenorTemporaryStore.Add(id, value);
+                    return;
+                }
+                foreach (var content in BratenorTemporaryStore) {
+                    BratenorBuffer.Append(string.Format("{0}\r\n", content));
+                }
+                BratenorTemporaryStore.Clear();
+                BratenorBuffer.Append(value);
+                // This covers an urgent call with nothing held and an empty value. In that
+                // case nothing is sent.
+                if (BratenorBuffer.Length == 0) {
+                    return;
                 }
                 bytes = WeldalioHelper.GbkEncoding.GetBytes(BratenorBuffer.ToString());
                 BratenorBuffer.Clear();
@@ -1824,25 +1816,17 @@ namespace Weldalio.Core
         public static async Task PushHardwareBratenor(this DataCenter dataCenter, int id, string value, bool isRightNow) {
             byte[] bytes = null;
             lock (_bratenorHardwareLocker) {
-                if (isRightNow) {
-                    foreach (var content in BratenorHardwareTemporaryStore) {
-                        BratenorHardwareBuffer.Append(string.Format("{0}\r\n", content));
-                    }
-                    BratenorHardwareTemporaryStore.Clear();
-                    BratenorHardwareBuffer.Append(value);
-                    if (BratenorHardwareBuffer.Length == 0) {
-                        return;
-                    }
-                } else {
-                    if (BratenorHardwareTemporaryStore.Count < DataCenterExtension.BratenorChannelMaxCount) {
-                        DataCenterExtension.BratenorHardwareTemporaryStore.Add(value);
-                        return;
-                    }
-                    foreach (var content in BratenorHardwareTemporaryStore) {
-                        BratenorHardwareBuffer.Append(string.Format("{0}\r\n", content));
-                    }
-                    BratenorHardwareTemporaryStore.Clear();
-                    BratenorHardwareBuffer.Append(value);
+                if (!isRightNow && BratenorHardwareTemporaryStore.Count < DataCenterExtension.BratenorChannelMaxCount) {
+                    DataCenterExtension.BratenorHardwareTemporaryStore.Add(value);
+                    return;
+                }
+                foreach (var content in BratenorHardwareTemporaryStore) {
+                    BratenorHardwareBuffer.Append(string.Format("{0}\r\n", content));
+                }
+                BratenorHardwareTemporaryStore.Clear();
+                BratenorHardwareBuffer.Append(value);
+                if (BratenorHardwareBuffer.Length == 0) {
+                    return;
                 }
                 bytes = Encoding.UTF8.GetBytes(BratenorHardwareBuffer.ToString());
                 BratenorHardwareBuffer.Clear();
