@@ -54,16 +54,9 @@ namespace Weldalio.Core
                         await stream.WriteAsync(bs, 0, bs.Length);
                         using (var ms = new MemoryStream())
                         {
-                            // Reads segment by segment until the server closes the connection;
-                            // with the default size of 1024, a 2500-byte reply is read as 1024,
-                            // 1024 and 452 bytes.
-                            int count;
-                            do
-                            {
-                                var header = new byte[responseSegementSize];
-                                count = await stream.ReadAsync(header, 0, responseSegementSize);
-                                await ms.WriteAsync(header, 0, count);
-                            } while (count > 0);
+                            // Reads until the server closes the connection, in segments of
+                            // responseSegementSize bytes.
+                            await stream.CopyToAsync(ms, responseSegementSize);
 
                             // The parser reads from the current position, so the stream is rewound
                             // after writing.
