@@ -191,8 +191,10 @@ namespace Weldalio.Core
         {
             // This returns false for null, unparsable text and values that do not unbox to int.
             result = 0;
-            if (this.IsNull || (this.value is string && !int.TryParse(this.value as string, out result)))
+            if (this.IsNull)
                 return false;
+            if (this.value is string)
+                return int.TryParse(this.value as string, out result);
             try
             {
                 result = this.ValueAsInt32();
