@@ -13,17 +13,9 @@ namespace Weldalio.UI.Controls
 
         private static void OnUnitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is WeldalioNumberUnitTextBox box && box._label != null)
+            if (d is WeldalioNumberUnitTextBox box)
             {
-                box._label.Visibility = e.NewValue == null ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
-                if (e.NewValue is Geometry g)
-                {
-                    box._label.Content = new WeldalioIcon { IconGeometry = g, IsEnableHoverChange = false };
-                }
-                else if (e.NewValue is string u)
-                {
-                    box._label.Content = u;
-                }
+                box.UpdateUnitLabel();
             }
         }
 
@@ -58,10 +50,16 @@ namespace Weldalio.UI.Controls
                 _scrollViewer.Padding = new Thickness(0);
             }
 
+            UpdateUnitLabel();
+        }
+
+        /// <summary>
+        /// Shows Unit in the label; runs when the template is applied and when Unit changes.
+        /// </summary>
+        private void UpdateUnitLabel()
+        {
             if (_label != null)
             {
-                // The unit is read here when the template is applied; a later change to Unit
-                // updates the label through OnUnitChanged.
                 if (Unit == null)
                 {
                     _label.Visibility= System.Windows.Visibility.Collapsed;
