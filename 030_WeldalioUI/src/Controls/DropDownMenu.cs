@@ -69,7 +69,7 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 适用于自定义显示文本
         /// </summary>
-        public string Text { get => (string)GetValue(TextProperty); set { if (_textBox != null) _textBox.Text = value; SetValue(TextProperty, value); } }
+        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
 
 
         #endregion
