@@ -198,17 +198,6 @@ namespace Product.B2B
                         inputbox_items.Add(item);
                     }
                 }
-                // Clearing the whole box while five tokens were listed removes all five entries
-                // from the front, so the list ends empty and matches the box.
-                if (inputbox_items.Count == 0 && MainControlList.Count == 5)
-                {
-                    for (int i = 0; i < 5; i++)
-                    {
-                        MainControlList.RemoveAt(0);
-                    }
-                    Remove_Event_List.Clear();
-                    return;
-                }
                 // One token left out of five means the box has already dropped some tokens. Only
                 // the entry matching the remaining token is kept, so the list then holds one entry.
                 if (inputbox_items.Count == 1 && MainControlList.Count == 5)
@@ -235,20 +224,6 @@ namespace Product.B2B
                     }
                     Remove_Event_List.Clear();
                     return;
-                }
-                if (inputbox_items.Count.Equals(0))
-                {
-                    if (Remove_Event_List.Count.Equals(1))
-                    {
-                        if (MainControlList.Count != 0)
-                        {
-                            MainControlList.RemoveAt(0);
-
-                        }
-
-                        Remove_Event_List.Clear();
-                        return;
-                    }
                 }
                 // With tokens still in the box, the next steps compare them against the tokens
                 // recorded before the edit to find the one that is gone.
