@@ -707,11 +707,7 @@ namespace Weldalio.DrawLineLib
                 Canvas currentCanvas = CurChartFunction.CurrentCanvas;
                 // The system DPI is read from a GDI graphics on the desktop handle, so all
                 // monitors are treated as having this one ratio.
-                float dpiRatio;
-                using (System.Drawing.Graphics desktopGraphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
-                {
-                    dpiRatio = desktopGraphics.DpiX / 96f;
-                }
+                float dpiRatio = (float)WeldalioOSHelpers.GetDpiScale();
                 // PointToScreen returns physical pixels; dividing by the DPI ratio gives the
                 // device-independent units WPF windows are placed in. At 144 DPI the ratio is 1.5,
                 // so screen X 900 becomes 600.
