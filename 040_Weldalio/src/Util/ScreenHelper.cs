@@ -16,8 +16,7 @@ namespace Weldalio.Util
             // The scale comes from the primary desktop's horizontal DPI and not from the screen
             // holding the point. For example, 144 DPI gives a scale of 1.5, so a working area 2880
             // pixels wide comes back as 1920.
-            float screenScale;
-            using (var graphics = Graphics.FromHwnd(System.IntPtr.Zero)) screenScale = graphics.DpiX / 96;
+            var screenScale = (float)Weldalio.UI.WeldalioOSHelpers.GetDpiScale();
             // Each edge is divided by the scale and truncated to int, so an odd pixel count can
             // lose one unit.
             var rectangle = new Rectangle
@@ -40,8 +39,7 @@ namespace Weldalio.Util
             // This uses the same primary-desktop DPI scale as the working-area lookup, so both
             // results share one coordinate space. At 120 DPI, a cursor at (1500, 900) becomes
             // (1200, 720).
-            float screenScale;
-            using (var graphics = Graphics.FromHwnd(System.IntPtr.Zero)) screenScale = graphics.DpiX / 96;
+            var screenScale = (float)Weldalio.UI.WeldalioOSHelpers.GetDpiScale();
             point = new Point() { X = (int)(point.X / screenScale), Y = (int)(point.Y / screenScale) };
             return point;
         }
