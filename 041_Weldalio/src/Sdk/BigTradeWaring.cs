@@ -317,17 +317,12 @@ namespace Weldalio.Sdk
                     // instead of being shown twice.
                     if (created)
                     {
-                        this.is_init_data = true;
                         try
                         {
-                            await this.Refresh_DataAsync();
+                            await this.RefreshDataAsync();
                         }
                         catch (Exception)
                         {
-                        }
-                        finally
-                        {
-                            this.is_init_data = false;
                         }
                         WriteLog("SetDataAsync begin  BeginInvokeShowDataAsync 9");
                         return;
