@@ -20,14 +20,15 @@ namespace Weldalio.Sdk.Cache
         /// </summary>
         private static readonly Lazy<QuoteFieldCache> _Instance = new Lazy<QuoteFieldCache>(() => { return new QuoteFieldCache(); });
         /// <summary>
-        /// Lazy gives one instance, but the cache dictionary is static and unlocked, so concurrent
-        /// callers share and mutate it without synchronisation.
+        /// Lazy gives one instance; the static cache dictionary is shared by all callers and is
+        /// accessed under a lock.
         /// </summary>
         public static QuoteFieldCache Instance { get => _Instance.Value; }
         /// <summary>
         /// 缓存
         /// </summary>
         private static Dictionary<Security, Dictionary<Field, object>> FieldCache = new Dictionary<Security, Dictionary<Field, object>>();
+        private static readonly object FieldCacheLock = new object();
         /// <summary>
         /// 获取行情项缓存，需要先订阅，异步
         /// </summary>
@@ -43,6 +44,7 @@ namespace Weldalio.Sdk.Cache
             // security name instead.
             var noRequestSecurityList = new List<Security>();
             // 先尝试从缓存中获取，如果缓存值不为空，则认为缓存可用
+            lock (FieldCacheLock)
             foreach (var item in securityList)
             {
                 // A cached value only counts if its text is non-empty; a stored value of null
@@ -62,6 +64,7 @@ namespace Weldalio.Sdk.Cache
                 // 需要从行情请求数据
                 await RequestQuoteFiledAsync(field, noCacheSecurityList);
                 // 再次进行判断，判断是否利用行情信息
+                lock (FieldCacheLock)
                 foreach (var item in noCacheSecurityList)
                 {
                     // The second pass accepts any stored value, including an empty one, because a
@@ -108,6 +111,7 @@ namespace Weldalio.Sdk.Cache
                 if (data.data != null)
                 {
                     // 获取行情数据
+                    lock (FieldCacheLock)
                     foreach (var item in data.data.Keys)
                     {
                         //如果之前有缓存信息，则从中更新缓存
