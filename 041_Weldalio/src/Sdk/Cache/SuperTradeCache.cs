@@ -42,6 +42,7 @@ namespace Weldalio.Sdk.Cache
   
         }
         private static SuperTradeCache _instance;
+        private static readonly object _instanceSync = new object();
 
         /// <summary>
         /// Created lazily on first access and shared afterwards.
@@ -51,8 +52,11 @@ namespace Weldalio.Sdk.Cache
 
             get
             {
-                if (_instance == null)
-                    _instance = new SuperTradeCache();
+                lock (_instanceSync)
+                {
+                    if (_instance == null)
+                        _instance = new SuperTradeCache();
+                }
 
                 return _instance;
 
@@ -293,7 +297,7 @@ namespace Weldalio.Sdk.Cache
                 }
                 catch (Exception  )
                 {
-
+                    DistributeRequest(new DataTable(), security, date);
                 }
             }
 
@@ -716,6 +720,7 @@ namespace Weldalio.Sdk.Cache
         {
 
             bool needToRequest = false;
+            int id = 0;
 
             string key = code + Date;
 
@@ -728,6 +733,7 @@ namespace Weldalio.Sdk.Cache
                 // The counter is shared with SubScribeDetailTrade, so request and subscription ids
                 // never collide.
                 request_id++;
+                id = request_id;
 
                 // The handler is registered before the in-flight check. A caller who arrives while
                 // a fetch for the same key is running is still served when that reply is
@@ -768,20 +774,27 @@ namespace Weldalio.Sdk.Cache
             if (needToRequest)
             {
 
-                DoRequestDetailTradeWhenNeedRequest(code, Date, key, request_id);
+                DoRequestDetailTradeWhenNeedRequest(code, Date, key, id);
             }
 
 
-            return request_id;
+            return id;
         }
 
         void DoRequestDetailTradeWhenNeedRequest(Security code, string Date, string Key, int request_id)
         {
-            requestors.Add(Key);
+            lock (_sync)
+            {
+                if (requestors.IndexOf(Key) >= 0)
+                    return;
+                requestors.Add(Key);
+            }
 
 
             Application.Current.Dispatcher.BeginInvoke(new Action(async () =>
             {
+                try
+                {
 
 
 
@@ -811,7 +824,10 @@ namespace Weldalio.Sdk.Cache
              
 
                     handleThreadReplyData(code, Date,Key, reply_data);
-                    requestors.Remove(Key);
+                    lock (_sync)
+                    {
+                        requestors.Remove(Key);
+                    }
 
 
 
@@ -826,7 +842,10 @@ namespace Weldalio.Sdk.Cache
                     var reply_data = await GetTradeHistoryReplyDataAsync(rsp);
 
                     handleThreadReplyData(code, Date, Key, reply_data);
-                    requestors.Remove(Key);
+                    lock (_sync)
+                    {
+                        requestors.Remove(Key);
+                    }
 
 
                 }
@@ -840,6 +859,15 @@ namespace Weldalio.Sdk.Cache
 
 
 
+                }
+                catch (Exception)
+                {
+                    handleThreadReplyData(code, Date, Key, null);
+                    lock (_sync)
+                    {
+                        requestors.Remove(Key);
+                    }
+                }
             }));
 
 
@@ -941,6 +969,8 @@ namespace Weldalio.Sdk.Cache
                     // The response is reset once RealtimeReplyData has read it.
                     resps.Reset();
 
+                    lock (_sync)
+                    {
                     if (!extra_datas.TryGetValue(security, out var dic))
                     {
                         dic = new Dictionary<Field, FieldValue>();
@@ -958,6 +988,7 @@ namespace Weldalio.Sdk.Cache
                         {
                             dic[item.Key] = new FieldValue(item.Value);
                         }
+                    }
                     }
 
 
