@@ -513,13 +513,16 @@ namespace Weldalio.Sdk
                 {
                     lock (lockhelper)
                     {
-                        if (ChartConfigManager.chartShowConfig == null && File.Exists(filePath))
+                        if (ChartConfigManager.chartShowConfig != null)
+                            return ChartConfigManager.chartShowConfig;
+                        ChartShowConfig loaded = null;
+                        if (File.Exists(filePath))
                         {
                             bool ret;
                             var str = Util.JsonHelper.ReadJsonFileData<ChartShowConfig>(filePath, out ret);
-                            ChartConfigManager.chartShowConfig = str;
+                            loaded = str;
                         }
-                        ChartConfigManager.chartShowConfig = GetNotNullDefaultChartShowConfig(ChartConfigManager.chartShowConfig);
+                        ChartConfigManager.chartShowConfig = GetNotNullDefaultChartShowConfig(loaded);
                         // The analytics events are sent once per load, inside the lock, and report
                         // whether each order and condition line is checked. Every property read
                         // here was filled in above, so none of them is null.
