@@ -422,8 +422,8 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// Writes "key:number" pairs joined by commas, with the trailing comma trimmed. A null or
-        /// empty dictionary gives "". The number text uses the current culture, and GetDicConfig
-        /// parses it with the current culture.
+        /// empty dictionary gives "". The number text uses the invariant culture, and GetDicConfig
+        /// parses it with the invariant culture.
         /// </summary>
         private string DicConvertToConfigValue(Dictionary<string, double> dicProportionRecord)
         {
@@ -432,7 +432,7 @@ namespace Weldalio.Sdk
             {
                 foreach (var item in dicProportionRecord.Keys)
                 {
-                    strconfig += item + ":" + dicProportionRecord[item].ToString() + ",";
+                    strconfig += item + ":" + dicProportionRecord[item].ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
                 }
             }
             return strconfig.Trim(',');
@@ -490,7 +490,7 @@ namespace Weldalio.Sdk
                         key = ChartHelpers.RecoverValue(o.Split(':')[0]);
                     }
 
-                    dicProportionRecord.Add(key, Convert.ToDouble(o.Split(':')[1]));
+                    dicProportionRecord.Add(key, Convert.ToDouble(o.Split(':')[1], System.Globalization.CultureInfo.InvariantCulture));
                 });
             }
             return dicProportionRecord;
