@@ -85,7 +85,10 @@ namespace Weldalio.Sdk
                 Logger.Error("代码列Security未设置，标记显示异常");
             }
 
-            maxTextWidth -= LeftPadding;
+            // With the heat map on, the text starts at 20 to clear the 8 px marker square, which is
+            // drawn from x 8 to 16.
+            double textLeft = visualData != null && visualData.VisualType == VisualMenuType.HeatMap && visualData.bEnable ? 20 : LeftPadding;
+            maxTextWidth -= textLeft;
 
             if (maxTextWidth > 0)
             {
@@ -99,23 +102,16 @@ namespace Weldalio.Sdk
                 text2.MaxTextHeight = text2.Height;
 
                 //热力图
-                if (visualData != null && visualData.VisualType == VisualMenuType.HeatMap)
+                if (visualData != null && visualData.VisualType == VisualMenuType.HeatMap && visualData.bEnable)
                 {
-                    if (visualData.VisualType == VisualMenuType.None || !visualData.bEnable)
-                    {
-                        return;
-                    }
                     Brush fillBrush = Theme.Brushes[visualData.FillBrushKey];
                     Point fillpoint = new Point { X = 8, Y = (rect.Height / 2) - 4 };
                     Size fillsize = new Size { Height = 8, Width = 8 };
                     Rect vRect = new Rect(fillpoint, fillsize);
                     drawingContext.DrawRectangle(fillBrush, Theme.Pens.MakePen(visualData.FillBrushKey), vRect);
-                    // The text starts at 20 to clear the 8 px marker square, which is drawn from x
-                    // 8 to 16.
-                    LeftPadding = 20;
                 }
 
-                drawingContext.DrawText(text2, new Point(LeftPadding, yPosition));
+                drawingContext.DrawText(text2, new Point(textLeft, yPosition));
             }
 
             drawingContext.Close();
@@ -155,9 +151,9 @@ namespace Weldalio.Sdk
                     var pointList = new List<Point>();
                     pointList.Add(fixedTagPos);
                     pointList.Add(fixedTagPos2);
-                    // One guideline set is shared by both tags, so it is cleared before the
-                    // corners of this box are added. The guidelines snap the border onto device
-                    // pixels.
+                    // One guideline set is reused for both tags, so it is cleared before the
+                    // corners of this box are added, and each tag pushes its own copy. The
+                    // guidelines snap the border onto device pixels.
                     guidelineSet.GuidelinesX.Clear();
                     guidelineSet.GuidelinesY.Clear();
                     foreach (Point item in pointList)
@@ -165,7 +161,7 @@ namespace Weldalio.Sdk
                         guidelineSet.GuidelinesX.Add(item.X);
                         guidelineSet.GuidelinesY.Add(item.Y);
                     }
-                    drawingContext.PushGuidelineSet(guidelineSet);
+                    drawingContext.PushGuidelineSet(guidelineSet.Clone());
 
                     string borderColor = lgt ? (enter ? BrushKeys.Pink6 : BrushKeys.Pink3) : (enter ? BrushKeys.Blue6 : BrushKeys.Blue3);
                     Pen pen = Theme.Pens.MakePen(borderColor);
@@ -173,6 +169,7 @@ namespace Weldalio.Sdk
                     // against it directly.
                     tagRect = new Rect(Theme.Pens.FixPoint(fixedTagPos, pen.Thickness), Theme.Pens.FixPoint(fixedTagPos2, pen.Thickness));
                     drawingContext.DrawRoundedRectangle(null, pen, tagRect, 2, 2);
+                    drawingContext.Pop();
                     maxWidth = maxWidth - (tagRect.Width + leftMargin);
                 }
             }
