@@ -108,13 +108,13 @@ namespace Weldalio.Sdk.CommodityIndex
                 {
                     var varietyIndexJObj = JsonHelper.GetJObjectByString(ret);
                     var Respcode = varietyIndexJObj["code"];
-                    // A non-zero code is only logged; the data field is still deserialized
-                    // afterwards, so a missing or null data node reaches the deserializer.
+                    // A non-zero code is logged and the current, still-empty dictionary is
+                    // returned without reading the data field.
                     if (Respcode.ToString() != "0")
                     {
                         LogHelper.Quote.LogError($"Request GetCommodityIndexVariety Error,code：{Respcode}," +
                             $"msg：{varietyIndexJObj["msg"]}");
-
+                        return _dicCommodityVariety;
                     }
                     // Replaces the whole dictionary rather than merging, so earlier results are
                     // dropped.
