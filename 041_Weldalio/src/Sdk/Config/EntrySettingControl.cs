@@ -134,9 +134,9 @@ public class EntrySettingControl : UserControl
             }
         }
 
-        // Equals the number of unselected items, including previews that were skipped, so it can
-        // exceed the hidden leaves actually added.
-        group.ProtectedTailCount = entryCollection.UnselectedItemKey.Count;
+        // Equals the number of unselected items that are not previews, so it matches
+        // the hidden leaves actually added.
+        group.ProtectedTailCount = entryCollection.UnselectedItemKey.Count(i => !i.IsPreview);
         return true;
     }
 
