@@ -1682,11 +1682,13 @@ namespace Weldalio.Sdk.Config
                                             }
                                             subGroup.IsExpanded = false;
                                             subGroup.IsVisible = true;
+                                            subGroup.ProtectedTailCount = 0;
                                         }
                                     }
                                 }
                                 else
                                 {
+                                    group.ProtectedTailCount = 0;
                                     for (int j = group.Children.Count - 1; j >= 0; j--)
                                     {
                                         NavLeafItem leaf = group.Children[j] as NavLeafItem;
@@ -1746,6 +1748,10 @@ namespace Weldalio.Sdk.Config
                 }
                 else if (_pendingKind == DeleteKind.Leaf && _pendingDeleteLeaf != null && _pendingDeleteLeafGroup != null)
                 {
+                    if (!_pendingDeleteLeaf.IsVisible)
+                    {
+                        _pendingDeleteLeafGroup.ProtectedTailCount--;
+                    }
                     _pendingDeleteLeafGroup.Children.Remove(_pendingDeleteLeaf);
                     UpdateEmptyHint(_pendingDeleteLeafGroup);
                     LeafItemDeleted?.Invoke(this, _pendingDeleteLeaf);
@@ -1807,6 +1813,7 @@ namespace Weldalio.Sdk.Config
                         }
                         navGroupItem.Children[i].Title = collection.UnselectedItemKey[unselectedIndex].FullName;
                         (navGroupItem.Children[i] as NavLeafItem).IsVisible = false;
+                        navGroupItem.ProtectedTailCount++;
                     }
                 }
             }
@@ -2657,7 +2664,11 @@ namespace Weldalio.Sdk.Config
                 if (leafInFirstChildren is NavGroupItem)
                 {
                     var currentIndex = innerGroup.Children.IndexOf(group);
-                    if (currentIndex < 0 || currentIndex >= innerGroup.Children.Count - 1)
+                    if (currentIndex < 0)
+                    {
+                        continue;
+                    }
+                    if (currentIndex >= innerGroup.Children.Count - 1)
                     {
                         break;
                     }
@@ -2694,13 +2705,16 @@ namespace Weldalio.Sdk.Config
                     if (leafInFirstChildren is NavGroupItem)
                     {
                         var currentIndex = innerGroup.Children.IndexOf(group);
+                        if (currentIndex < 0)
+                        {
+                            continue;
+                        }
                         // 找到第一个不可见的隐藏组
                         int index = innerGroup.Children.FindIndex(x => x is NavGroupItem g && !g.IsVisible);
                         // 在目录中无隐藏节点 || 显示当前隐藏节点 || 无变化情况，不进行移动
                         if (index < 0
                         || index > innerGroup.Children.Count - 1
                         || currentIndex == index
-                        || currentIndex < 0
                         || currentIndex > innerGroup.Children.Count - 1)
                         {
                             break;
@@ -3090,8 +3104,12 @@ namespace Weldalio.Sdk.Config
                 Point current = e.GetPosition(_root);
                 Vector delta = current - secondLevelDragStartPoint;
 
-                // This starts a drag on the first move past the threshold. Unlike the first-level
-                // header, it does not check CanDrag or IsVisible first.
+                // This starts a drag on the first move past the threshold. Like the first-level
+                // header, a hidden sub-group never starts one.
+                if (!sub.IsVisible)
+                {
+                    return;
+                }
                 if (Math.Abs(delta.X) >= SystemParameters.MinimumHorizontalDragDistance ||
                     Math.Abs(delta.Y) >= SystemParameters.MinimumVerticalDragDistance)
                 {
