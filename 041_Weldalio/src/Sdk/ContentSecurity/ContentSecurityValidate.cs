@@ -71,6 +71,7 @@ namespace Weldalio.Sdk.ContentSecurity
         #region 审查内容缓存
         private static string _lastContent;
         private static ContentSecurityResult _lastResult;
+        private static SecurityAppId? _lastAppId;
         #endregion
 
 
@@ -86,7 +87,7 @@ namespace Weldalio.Sdk.ContentSecurity
 
             // The cache holds only the last content that got a definite answer. Errors and
             // timeouts are never cached, so the same text is sent again on the next call.
-            if (content.Equals(_lastContent))
+            if (content.Equals(_lastContent) && _lastAppId == appID)
             {
                 return _lastResult;
             }
@@ -112,8 +113,9 @@ namespace Weldalio.Sdk.ContentSecurity
             {
                 // The result is set before the content, so a reader that sees the new content can
                 // get the previous content's result. Writes are not locked, and concurrent calls
-                // can mix the two fields.
+                // can mix the three fields.
                 _lastResult = result.Data.Result ? ContentSecurityResult.Success : ContentSecurityResult.Fail;
+                _lastAppId = appID;
                 _lastContent = content;
                 return _lastResult;
             }
