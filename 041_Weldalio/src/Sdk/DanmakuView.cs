@@ -118,7 +118,7 @@ namespace Weldalio.Sdk
             };
             m_show_next_interval_min = 1000;
             m_show_next_interval_max = 3000;
-            // Cached storyboards carry the old start X, so they are dropped when the size changes.
+            // Cached storyboards are dropped when the size changes.
             _trend_navi.SizeChanged += (object sender, SizeChangedEventArgs e) =>
             {
                 StoryCaches.Clear();
@@ -177,9 +177,14 @@ namespace Weldalio.Sdk
         /// </summary>
         public void on_danmu_timer(object obj, System.Timers.ElapsedEventArgs arg)
         {
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.BeginInvoke(new Action(() => on_danmu_timer(obj, arg)));
+                return;
+            }
             BaseDotNetControlInstance.instance.AddCount("WeldalioTimer       on_danmu_timer");
-            // Elapsed fires on a pool thread, so this reads a dependency property off the UI
-            // thread.
+            // Elapsed fires on a pool thread, so the tick is passed to the UI thread before it
+            // reads dependency properties.
             if (this.Visibility == Visibility.Collapsed)
             {
                 request_danmaku_timer.Stop();
@@ -187,10 +192,13 @@ namespace Weldalio.Sdk
             }
 
             //防止保存过多的id
-            if (set_showed_danmu_id.Count + set_showed_danmu_id_other_type.Count > 50000)
+            lock (_lock)
             {
-                set_showed_danmu_id.Clear();
-                set_showed_danmu_id_other_type.Clear();
+                if (set_showed_danmu_id.Count + set_showed_danmu_id_other_type.Count > 50000)
+                {
+                    set_showed_danmu_id.Clear();
+                    set_showed_danmu_id_other_type.Clear();
+                }
             }
 
             if (is_show())
@@ -423,9 +431,9 @@ namespace Weldalio.Sdk
             TextBlock agree_text = new TextBlock() { Text = item.agree_num, VerticalAlignment = VerticalAlignment.Center };
             d.Children.Add(agree_text);
 
-            // Convert.ToInt32 returns 0 for null but throws on text that is not a number, so the
-            // icon shows only for at least one like plus a key.
-            if (Convert.ToInt32(item.agree_num) >= 1 && !string.IsNullOrEmpty(item.agree_key))
+            // A like count that is missing or not a number counts as none, so the icon shows only
+            // for at least one like plus a key.
+            if (int.TryParse(item.agree_num, out int agree_count) && agree_count >= 1 && !string.IsNullOrEmpty(item.agree_key))
             {
                 agree.Visibility = Visibility.Visible;
                 agree_text.Visibility = Visibility.Visible;
@@ -517,12 +525,15 @@ namespace Weldalio.Sdk
         /// <returns></returns>
         private Storyboard GetStoryBoard(double right_start, double left_end)
         {
-            // A reused storyboard keeps the start and end X and duration it was built with. The
-            // new canvas width and text width are ignored, which is why size changes clear the
-            // cache.
+            // A reused storyboard keeps the duration it was built with. Its start and end X are
+            // set again from the current canvas width and text width.
             if (StoryCaches.Count > 0)
             {
-                return StoryCaches.Dequeue() as Storyboard;
+                Storyboard cached = StoryCaches.Dequeue() as Storyboard;
+                DoubleAnimation cached_move = cached.Children.First(sub_child => sub_child is DoubleAnimation) as DoubleAnimation;
+                cached_move.From = right_start;
+                cached_move.To = left_end;
+                return cached;
             }
             // 根据需求生成不同的弹幕动画
             int time_run = new Random().Next(11, 13);
@@ -776,19 +787,19 @@ namespace Weldalio.Sdk
 
             string uri_request = $"http://bi.danmaku.example/{sec.Code}_{sec.Market.Info.OldID}/latest.json";
 
+            // The stored server_time is later used by thread_handle_show_message to drop
+            // comments from other days. Every request refreshes it.
+            server_time = NewProtocol.DataCenter.ServerTimeV2;
             //请求非最新的数据, 精确到5秒, 目前的时间都是服务器时间
             if (!request_lastest)
             {
-                // The stored server_time is later used by thread_handle_show_message to drop
-                // comments from other days. A first-time request does not refresh it.
-                server_time = NewProtocol.DataCenter.ServerTimeV2;
                 // 5秒，抓秒地址
                 int interval_request = (server_time.Second / 5) * 5;
                 uri_request = $"http://bi.danmaku.example/{sec.Code}_{sec.Market.Info.OldID}/{interval_request}.json";
             }
 
             var list_data_str = await Weldalio.Core.Globals.HttpByteArrayAsyncByGZip(uri_request, true);
-            if (String.IsNullOrEmpty(list_data_str))
+            if (String.IsNullOrEmpty(list_data_str) || DanmakuInstance.get_instance().m_is_has_finish != 1)
             {
                 return;
             }
@@ -906,9 +917,12 @@ namespace Weldalio.Sdk
                 {
                     // Ids that fail to parse stay -1 and are never added to the set, so they pass
                     // this check every time.
-                    if (set_showed_danmu_id.Contains(danmu_id))
+                    lock (_lock)
                     {
-                        continue;
+                        if (set_showed_danmu_id.Contains(danmu_id))
+                        {
+                            continue;
+                        }
                     }
                     if (!DateTime.TryParseExact(data[i].ctime,
                          "yyyyMMddHHmmss",
@@ -931,9 +945,12 @@ namespace Weldalio.Sdk
                 {
                     //其他type
                     string new_str = data[i].type + danmu_id.ToString();
-                    if (set_showed_danmu_id_other_type.Contains(new_str))
+                    lock (_lock)
                     {
-                        continue;
+                        if (set_showed_danmu_id_other_type.Contains(new_str))
+                        {
+                            continue;
+                        }
                     }
                 }
 
@@ -947,14 +964,13 @@ namespace Weldalio.Sdk
                     {
                         break;
                     }
-                    int index_end = msg.IndexOf("<end>");
+                    int index_end = msg.IndexOf("<end>", index_begin);
                     if (index_end >= 0)
                     {
-                        // Removes from the first "<begin>" through the end of the first "<end>";
-                        // the +1+4 covers the five characters of "<end>". If "<end>" comes before
-                        // "<begin>", the length is negative and Substring throws out of the
-                        // method. If "<begin>" has no "<end>", the pass changes nothing, and the
-                        // 20-pass cap is what ends the loop.
+                        // Removes from the first "<begin>" through the end of the first "<end>"
+                        // after it; the +1+4 covers the five characters of "<end>". An "<end>"
+                        // before "<begin>" is passed over. If "<begin>" has no "<end>", the pass
+                        // changes nothing, and the 20-pass cap is what ends the loop.
                         string sub_sub_msg = msg.Substring(index_begin, index_end - index_begin + 1 + 4);
                         msg = msg.Replace(sub_sub_msg, "");
                     }
@@ -979,17 +995,23 @@ namespace Weldalio.Sdk
 
                 if (data[i].type == "1" || data[i].type == "talk")
                 {
-                    if (danmu_id > 0)
+                    lock (_lock)
                     {
-                        set_showed_danmu_id.Add(danmu_id);
+                        if (danmu_id > 0)
+                        {
+                            set_showed_danmu_id.Add(danmu_id);
+                        }
                     }
                 }
                 else
                 {
                     string new_str = data[i].type + danmu_id.ToString();
-                    if (danmu_id > 0)
+                    lock (_lock)
                     {
-                        set_showed_danmu_id_other_type.Add(new_str);
+                        if (danmu_id > 0)
+                        {
+                            set_showed_danmu_id_other_type.Add(new_str);
+                        }
                     }
                 }
 
@@ -1036,8 +1058,11 @@ namespace Weldalio.Sdk
             }
             // show() clears the seen ids, so comments already shown earlier in the day can appear
             // again.
-            set_showed_danmu_id.Clear();
-            set_showed_danmu_id_other_type.Clear();
+            lock (_lock)
+            {
+                set_showed_danmu_id.Clear();
+                set_showed_danmu_id_other_type.Clear();
+            }
 
             request_data_first_time();
             request_danmaku_timer.Start();
@@ -1055,8 +1080,11 @@ namespace Weldalio.Sdk
             {
                 DanmakuInstance.get_instance().cur_danmaku_canvas.Children.Clear();
             }
-            set_showed_danmu_id.Clear();
-            set_showed_danmu_id_other_type.Clear();
+            lock (_lock)
+            {
+                set_showed_danmu_id.Clear();
+                set_showed_danmu_id_other_type.Clear();
+            }
 
             //默认滚动的行
             m_user_cur_row_index = 1;
@@ -1094,9 +1122,9 @@ namespace Weldalio.Sdk
             lock (_lock)
             {
                 DanmakuInstance.get_instance().m_is_has_finish = 1;
+                set_showed_danmu_id.Clear();
+                set_showed_danmu_id_other_type.Clear();
             }
-            set_showed_danmu_id.Clear();
-            set_showed_danmu_id_other_type.Clear();
         }
     }
 }
