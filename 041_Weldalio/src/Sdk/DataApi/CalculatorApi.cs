@@ -131,7 +131,7 @@ namespace Weldalio.Sdk.DataApi
                     Type = period.ToRangeType()
                 })
             {
-                Fields = requestlist.Select(e => e.FieldID.ToString()).ToList(),
+                Fields = requestlist.Select(e => ToRequestField(e)).ToList(),
                 CodeList = securities.Select(it => new SecurityItemModel(it)).ToList()
             };
 
