@@ -38,9 +38,9 @@ namespace Weldalio.Sdk.DataApi
 
         public async Task<DateTime?> GetTradeDayBefore(DateTime endtime, int request_count)
         {
-            // Only the first call after a clear hits the network, so a later call with a larger
-            // request_count is answered from the smaller cached list and may return null.
-            if (cache != null && cache.Count > 0)
+            // A call that asks for more days than are cached requests them again; otherwise the
+            // answer comes from the cache.
+            if (cache != null && cache.Count > 0 && cache.Count >= request_count)
             {
                 return GetTradeDayBeforeByCache(endtime, request_count);
             }
@@ -71,10 +71,9 @@ namespace Weldalio.Sdk.DataApi
         private DateTime? GetTradeDayBeforeByCache(DateTime endtime, int request_count)
         {
             int index = -1;
-            // For today, or when enough days are cached, the answer counts back from the newest
-            // cached day and endtime is ignored. Example: 250 cached days, request_count 20 gives
-            // index 230.
-            if (endtime.IsToday() || cache.Count >= request_count)
+            // For today, the answer counts back from the newest cached day. Example: 250 cached
+            // days, request_count 20 gives index 230.
+            if (endtime.IsToday())
             {
                 index = cache.Count - request_count;
             }
