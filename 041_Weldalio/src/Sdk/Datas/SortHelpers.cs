@@ -293,9 +293,8 @@ namespace Weldalio.Sdk.Datas
                     result.ErrorCode = SortedError.ERROR_NOT_FOUND;
                     return result;
                 }
-                // After the IsBad check, SortedSecurities is assigned without a null check, so a
-                // null list replaces the empty default.
-                result.Securities = response.SortedSecurities;
+                // After the IsBad check, a null SortedSecurities keeps the empty default list.
+                result.Securities = response.SortedSecurities ?? result.Securities;
                 result.TotalCount = response.Count;
             }
             else
