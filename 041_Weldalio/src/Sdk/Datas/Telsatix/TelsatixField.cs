@@ -61,8 +61,8 @@ namespace Weldalio.Sdk.Datas.Telsatix
         }
 
         /// <summary>
-        /// True when bit value 4 is set, the third bit from zero, which the Option list marks as
-        /// index support rather than source tracing.
+        /// True when bit value 4 is set, the origin bit (HeadDefines.IWC_DATA_OPT_ORIGIN) that the
+        /// column editors set for source tracing.
         /// </summary>
         public bool tracesource_flag
         {
@@ -129,6 +129,7 @@ namespace Weldalio.Sdk.Datas.Telsatix
             field.DataId = DataId;
             field.Option = Option;
             field.Scheme = Scheme;
+            field.type = type;
             return field;
         }
 
