@@ -162,8 +162,8 @@ namespace Weldalio.Sdk
             };
 
             // Minimizing the main window stops polling and restoring it restarts polling. This
-            // handler is attached to the main window and keeps a reference to this panel.
-            Application.Current.MainWindow.StateChanged += delegate(object sender, EventArgs e)
+            // handler is attached to the main window only while this panel is loaded.
+            EventHandler main_window_state_handler = delegate(object sender, EventArgs e)
             {
                 if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
                 {
@@ -187,7 +187,18 @@ namespace Weldalio.Sdk
             };
             this.Content = MainDoc;
             AddGrid.PreviewMouseMove += new MouseEventHandler(PreviewMouseMoveeEvent);
-            command_delegate_class.SetSourcePopWindowRect += new set_source_pop_window_rect(SetWindowRect);
+            this.Loaded += delegate(object sender, RoutedEventArgs e)
+            {
+                Application.Current.MainWindow.StateChanged -= main_window_state_handler;
+                Application.Current.MainWindow.StateChanged += main_window_state_handler;
+                command_delegate_class.SetSourcePopWindowRect -= new set_source_pop_window_rect(SetWindowRect);
+                command_delegate_class.SetSourcePopWindowRect += new set_source_pop_window_rect(SetWindowRect);
+            };
+            this.Unloaded += delegate(object sender, RoutedEventArgs e)
+            {
+                Application.Current.MainWindow.StateChanged -= main_window_state_handler;
+                command_delegate_class.SetSourcePopWindowRect -= new set_source_pop_window_rect(SetWindowRect);
+            };
         }
 
         /// <summary>
@@ -218,6 +229,7 @@ namespace Weldalio.Sdk
                     window = Helpers.get_nearest_parent_with_type<WeldalioWindow>(AddGrid);
                 }
                 if (window == null) return;
+                window.PreviewMouseDown -= new MouseButtonEventHandler(Window_PreviewMouseDown);
                 window.PreviewMouseDown += new MouseButtonEventHandler(Window_PreviewMouseDown);
                 // While the window is inactive and no popup is showing, hovering does not start a
                 // new trace.
@@ -275,7 +287,7 @@ namespace Weldalio.Sdk
             {
                 this.create_pop_broser_control();
             }
-            if (!target_field.tracesource_flag)
+            if (target_field == null || !target_field.tracesource_flag)
             {
                 source_popup_timer.Stop();
                 source_popup.IsOpen = false;
@@ -296,7 +308,7 @@ namespace Weldalio.Sdk
             {
                 market = "33";
             }
-            else if (security.market.IsOneOf(new Market[] { Markets.UsaNyse, Markets.UsaAmes, Markets.UsaNasdaqQ, Markets.UsaNasdaqS }))
+            else if (security.market.IsOneOf(new Market[] { Markets.UsaNyse, Markets.UsaAmes }))
             {
                 market = "168";
             }
@@ -476,7 +488,8 @@ namespace Weldalio.Sdk
                 // match are left unchanged.
                 var target_item = DiyItemPanleList.Find(delegate(DiyItemPanel item1)
                 {
-                    return (item1.definition.related_obj as IwencaiField).Equals(item.Key);
+                    IwencaiField item_field = item1.definition.related_obj as IwencaiField;
+                    return item_field != null && item_field.Equals(item.Key);
                 });
                 if (target_item != null)
                 {
