@@ -59,11 +59,11 @@ namespace Weldalio.Sdk
                 var casting = e.NewValue as CellData;
                 if (casting != null)
                 {
-                    // Text is only written when a previous CellData and an extra part both exist;
-                    // otherwise the cell is cleared.
-                    if (e.OldValue is CellData && casting.extra != null)
+                    // Text is only written when a previous CellData exists, with no count when the
+                    // extra part is missing; otherwise the cell is cleared.
+                    if (e.OldValue is CellData)
                     {
-                        tbox.FreshTextBlock(casting.value, casting.foreground_key, casting.extra.value);
+                        tbox.FreshTextBlock(casting.value, casting.foreground_key, casting.extra != null ? casting.extra.value : string.Empty);
                     }
                     else
                     {
