@@ -74,7 +74,7 @@ namespace Weldalio.Sdk
             // Decimals = digits minus integer digits, never below zero. With digits 4: 123.45
             // gives 1 decimal, "123.5"; 12345 gives 0.
             int num4 = ((num3 <= digits) ? (digits - num3) : 0);
-            string text = Math.Round(num, num4).ToString("G");
+            string text = Math.Round(num, num4).ToString("G", System.Globalization.CultureInfo.InvariantCulture);
             int num5 = text.IndexOf('.');
             if (num5 >= 0)
             {
