@@ -26,12 +26,15 @@ namespace Weldalio.Sdk.DrawLineTool
             DrawLineShareHelper.OpenDrawLineCommunity(DrawLineShareHelper.CurrentSecurity);
         }
 
+        private int _openVersion;
+
         private async void Popup_OpenedAsync(object sender, System.EventArgs e)
         {
-            // Closes itself 3 s after each open. An earlier pending delay can also close a popup
-            // that was reopened.
+            // Closes itself 3 s after each open. Only the delay of the latest open closes the popup.
+            int version = ++_openVersion;
             await System.Threading.Tasks.Task.Delay(3000);
-            IsOpen = false;
+            if (version == _openVersion)
+                IsOpen = false;
         }
     }
 
