@@ -149,8 +149,8 @@ namespace Weldalio.Sdk
                     Logger.Error("FavoriteHeaderSyncImpl => HeadGroupSyncStart => 下载表头失败, 错误：" + retResult.StatusMsg);
                     StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo(nameof(FavoriteHeaderSyncImpl), nameof(HeadGroupSyncStart), retResult.StatusMsg), retResult.Exception);
                 }
-                // userComm is dereferenced here without a null check, unlike at line 91.
-                UsedId = userComm.UsedID;
+                // With no local user data the current UsedId is kept.
+                UsedId = userComm?.UsedID ?? UsedId;
                 return null;
             }
             if (retResult.StateCode == 0)
@@ -226,12 +226,16 @@ namespace Weldalio.Sdk
                     responseDto = await action(param);
                     FieldDirector.IsLocal = true;
                     // Any exception from the action or the callback gives false. On that path
-                    // FieldDirector.IsLocal is not set back to true.
+                    // FieldDirector.IsLocal is still set back to true.
                     return await callback(responseDto);
                 }
                 catch (Exception)
                 {
                     return false;
+                }
+                finally
+                {
+                    FieldDirector.IsLocal = true;
                 }
             }
         }
@@ -254,6 +258,7 @@ namespace Weldalio.Sdk
 
             return await RunTask(async (SwitchSchemeInUseParams data) =>
             {
+                data.Version = Version;
                 // The local scheme is marked as in use before the request goes out, so the UI
                 // changes at once whatever the server replies.
                 list_head_scheme_manager.instance.SetInUsed(schemeId , true);
@@ -295,6 +300,7 @@ namespace Weldalio.Sdk
             };
             return await RunTask(async (AddOrUpdateHeadGroupRequestParams data) =>
             {
+                data.Version = Version;
                 // Only schemes not pending as Add are marked Update. The mark is left in place if
                 // the request fails, so the next start sends it again.
                 if (schemeDto.SchemePreviewState != SchemePreviewStates.Add)
@@ -402,6 +408,7 @@ namespace Weldalio.Sdk
             };
             return await RunTask(async (UpdateHeadGroupNameParams data) =>
             {
+                data.Version = Version;
                 // As with the other edits, the scheme is marked pending and changed locally before
                 // the upload. A failure leaves the mark so it can be replayed.
                 SetSchemeStateById(ID, SchemePreviewStates.Update);
@@ -438,6 +445,7 @@ namespace Weldalio.Sdk
             };
             return await RunTask(async (DeleteHeadNameParams data) =>
             {
+                data.Version = Version;
                 // The local scheme is marked Delete and then removed. If it no longer exists after
                 // removal, the later reset to None finds nothing.
                 SetSchemeStateById(index, SchemePreviewStates.Delete);
@@ -475,6 +483,7 @@ namespace Weldalio.Sdk
             };
             return await RunTask(async (ChangeHeadOrderParams data) =>
             {
+                data.Version = Version;
                 // ChangeOrder is not one of the states replayed at startup, so a failed reorder is
                 // not sent again then.
                 SetSchemeStateById(id, SchemePreviewStates.ChangeOrder);
@@ -530,6 +539,7 @@ namespace Weldalio.Sdk
             };
             return await RunTask(async (AddOrUpdateHeadGroupRequestParams data) =>
             {
+                data.Version = Version;
                 schemeDto.SchemePreviewState = SchemePreviewStates.Add;
                 var res = await WeldalioUGCService.AddNewHeadGroupAsync(data);
                 // The local copy needs the 排序 column at index 0. The check is by field name, so
