@@ -32,11 +32,12 @@ namespace Weldalio.Sdk
             // WPF dispatcher, so the mark tables are rebuilt on the UI thread.
             do_ui_action = on_cloud_file_data_done_ui;
             // With a local file, Load decides whether to upload or to ask the cloud for a newer
-            // version. Without one, the cloud is asked straight away and the five-minute refresh
-            // starts here.
+            // version. Without one, the cloud is asked straight away. The five-minute refresh
+            // starts in both cases.
             if (File.Exists(get_user_config_path()))
             {
                 Load();
+                RunTimer();
             }
             else
             {
@@ -366,39 +367,42 @@ namespace Weldalio.Sdk
 
         private void on_cloud_file_data_done_ui(List<CloudFile> files, bool isConflict, bool isUpload, int cloud_version)
         {
-            if (!isConflict)
+            lock (_sync)
             {
-                //本次同步时没有和其他同时间的冲突时，需要和字段本次缓存的其他已解决的冲突的版本号进行比对，如果相同则无需更新
-                if (this.version != cloud_version)
+                if (!isConflict)
                 {
-                    this.version = cloud_version;
-                    if (!isUpload)
+                    //本次同步时没有和其他同时间的冲突时，需要和字段本次缓存的其他已解决的冲突的版本号进行比对，如果相同则无需更新
+                    if (this.version != cloud_version)
                     {
-                        files?.ForEach((file) =>
+                        this.version = cloud_version;
+                        if (!isUpload)
+                        {
+                            files?.ForEach((file) =>
+                            {
+                                this.handle_file(file);
+                            });
+                            Save(true);
+                            UpdateFromCloudHandler?.Invoke();
+                        }
+                    }
+
+                }
+                else
+                {
+                    // On a conflict the cloud files win and are merged in through handle_file. With no
+                    // files, the local version is kept.
+                    if (files != null)
+                    {
+                        this.version = cloud_version;
+                        files.ForEach((file) =>
                         {
                             this.handle_file(file);
                         });
                         Save(true);
                         UpdateFromCloudHandler?.Invoke();
                     }
-                }
 
-            }
-            else
-            {
-                // On a conflict the cloud files win and are merged in through handle_file. With no
-                // files, the local version is kept.
-                if (files != null)
-                {
-                    this.version = cloud_version;
-                    files.ForEach((file) =>
-                    {
-                        this.handle_file(file);
-                    });
-                    Save(true);
-                    UpdateFromCloudHandler?.Invoke();
                 }
-
             }
         }
 
