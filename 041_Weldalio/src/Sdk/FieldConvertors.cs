@@ -265,13 +265,13 @@ namespace Weldalio.Sdk
             {QuoteFields.RZF2,FieldValueFormat.PercentRatio},//	近2日涨跌幅
             {QuoteFields.RZCZB3,FieldValueFormat.PercentRatio},//近3日主力成本
             {QuoteFields.RPM3,FieldValueFormat.StockUnit},//近3日排名
-            {QuoteFields.RZF3,FieldValueFormat.Price},//近3日涨跌幅			
+            {QuoteFields.RZF3,FieldValueFormat.PercentRatio},//近3日涨跌幅			
             {QuoteFields.RZCZB5,FieldValueFormat.PercentRatio},//近5日主力成本
             {QuoteFields.RPM5,FieldValueFormat.StockUnit},//近5日排名
             {QuoteFields.RZF5,FieldValueFormat.PercentRatio},//近5日涨跌幅
             {QuoteFields.RZCZB10,FieldValueFormat.PercentRatio},//近10日主力成本	
             {QuoteFields.RPM10,FieldValueFormat.StockUnit},//近10日排名
-            {QuoteFields.RZF10,FieldValueFormat.Price},//近10日涨跌幅
+            {QuoteFields.RZF10,FieldValueFormat.PercentRatio},//近10日涨跌幅
             {QuoteFields.ZHANGDIFU_5D,FieldValueFormat.Ratio},//五日幅度
             {QuoteFields.ZHANGDIFU_10D,FieldValueFormat.Ratio},//十日幅度
             {QuoteFields.ZHANGDIFU_20D,FieldValueFormat.Ratio},//二十日幅度
@@ -511,7 +511,7 @@ namespace Weldalio.Sdk
             {QuoteFields.RZF5,FieldValueColor.SelfRiseValueK1Blue},//近5日涨跌幅
             {QuoteFields.RZCZB10,FieldValueColor.SelfRiseValueK1Blue},//近10日主力成本	
             {QuoteFields.RPM10,FieldValueColor.ColorWhite},//近10日排名
-            {QuoteFields.RZF10,FieldValueColor.ColorWhite},//近10日涨跌幅
+            {QuoteFields.RZF10,FieldValueColor.SelfRiseValueK1Blue},//近10日涨跌幅
             {QuoteFields.ZHANGDIFU_5D,FieldValueColor.SelfRiseValueK1Blue},//五日幅度
             {QuoteFields.ZHANGDIFU_10D,FieldValueColor.SelfRiseValueK1Blue},//十日幅度
             {QuoteFields.ZHANGDIFU_20D,FieldValueColor.SelfRiseValueK1Blue},//二十日幅度
