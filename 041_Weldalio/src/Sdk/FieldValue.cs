@@ -280,11 +280,13 @@ String, new CultureInfo("zh-CN"), CompareOptions.IgnoreCase);
         }
 
         /// <summary>
-        /// This delegates to the struct's default hash. That hash is not the same as the bad-value
-        /// and type rules used in Equals.
+        /// All bad values share one hash, and a good value hashes by its value alone, matching
+        /// the bad-value and type rules used in Equals.
         /// </summary>
         public int GetHashCode(FieldValue obj) {
-            return obj.GetHashCode();
+            if (obj.IsBad)
+                return 0;
+            return obj.value.GetHashCode();
         }
 
         #endregion
