@@ -17,9 +17,6 @@ namespace Weldalio.Sdk
     {
         private FileCloudStorage()
         {
-            _timer = new System.Timers.Timer();
-            _timer.Interval = 200;
-            _timer.Elapsed += new System.Timers.ElapsedEventHandler(DoTask);
             Start();
         }
 
@@ -48,7 +45,8 @@ namespace Weldalio.Sdk
 
         private async void DoTask(object obj, EventArgs e)
         {
-            _timer.Stop();
+            var timer = _timer;
+            timer.Stop();
             CloudFileTask task  = null;
             if (_tasks.TryTake(out task))
             {
@@ -56,23 +54,30 @@ namespace Weldalio.Sdk
                 {
                     await HandleTask(task);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Weldalio.Util.LogHelper.Quote.LogError("处理云端文件任务出错：" + ex.ToString());
                 }
-                _timer.Interval = 200;
+                timer.Interval = 200;
             }
             else
             {
-                _timer.Interval = 2000;
+                timer.Interval = 2000;
             }
-            if (_isStart)
+            if (_isStart && timer == _timer)
             {
-                _timer.Start();
+                timer.Start();
             }
         }
 
         public void Start()
         {
+            if (_timer == null)
+            {
+                _timer = new System.Timers.Timer();
+                _timer.Interval = 200;
+                _timer.Elapsed += new System.Timers.ElapsedEventHandler(DoTask);
+            }
             _isStart = true;
             _timer.Start();
         }
@@ -194,6 +199,8 @@ namespace Weldalio.Sdk
                     {
                         return;
                     }
+                    task.ResultHandler?.Invoke(null, false, false, task.Version, task.StorePath);
+                    task.ResultHandler = null;
                 }
                 else
                 {
