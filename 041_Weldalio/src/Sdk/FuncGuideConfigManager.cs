@@ -102,8 +102,8 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
-        /// Returns false only when the stored value already equals the new one; it returns true
-        /// even when the save failed and the file was reset.
+        /// Returns false when the stored value already equals the new one or when the save failed;
+        /// a failed save leaves the file as it was.
         /// </summary>
         public bool SetValue(string configuration, string value)
         {
@@ -139,8 +139,9 @@ namespace Weldalio.Sdk
             }
             catch (Exception e)
             {
-                DeleteConfigFile();
+                CreateXml();
                 LogHelper.Quote.LogWarn("FuncGuideConfig.xml异常：" + e.ToString());
+                return false;
             }
 
             return true;
