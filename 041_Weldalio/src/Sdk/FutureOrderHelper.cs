@@ -408,11 +408,11 @@ namespace Weldalio.Sdk
                 foreach (var item in restings.Split(','))
                 {
                     if (string.IsNullOrWhiteSpace(item))
-                        return;
+                        continue;
 
                     var infos = item.Split('|');
                     if (infos.Length != 5)
-                        return;
+                        continue;
 
                     FutureRestingOrder fro = new FutureRestingOrder();
                     fro.Code = infos[0];
