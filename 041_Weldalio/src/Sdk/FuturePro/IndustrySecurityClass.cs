@@ -40,8 +40,8 @@ namespace Weldalio.Sdk.FuturePro
         {
             if (_initTask != null && !_initTask.IsCompleted)
             {
-                // Every public getter waits for the initial load first, so callers never see
-                // half-filled dictionaries. If the load faulted, awaiting rethrows its exception.
+                // Every public getter waits for an initial load still running, so callers never see
+                // half-filled dictionaries; a faulted load throws only to the calls waiting on it.
                 await _initTask;
             }
             return _dicCommodityIndex;
@@ -207,7 +207,6 @@ namespace Weldalio.Sdk.FuturePro
             {
                 // A refresh refills only the flat list; _dicKindSecurities keeps the groups built
                 // during the first load.
-                _hyflSecurityList.Clear();
                 await ReqeustMarketAndReturnSecurityList();
             }
             // The shared static list itself is returned, so callers see later refreshes and any
@@ -250,8 +249,9 @@ namespace Weldalio.Sdk.FuturePro
             var dataResponseGuoZhai = await NewProtocol.DataCenter.RequestSortedCollectionV2(Blocks.country_futures.id, argsGuoZhai);
             SortedCollectionReplyData replyGuoZhaiFuture = new SortedCollectionReplyData(dataResponseGuoZhai, argsGuoZhai);
 
-            // Index and treasury-futures blocks are appended first, then the exchanges; any reply
-            // without securities is skipped.
+            // The list is emptied only once every reply is in. Index and treasury-futures blocks
+            // are appended first, then the exchanges; any reply without securities is skipped.
+            _hyflSecurityList.Clear();
             if (replyIndexFuture.securities != null)
             {
                 _hyflSecurityList.AddRange(replyIndexFuture.securities);
