@@ -66,7 +66,8 @@ namespace Weldalio.Sdk.FuturePro
             udpClient.Client.IOControl((int)SIO_UDP_CONNRESET, new Byte[] { Convert.ToByte(false) }, null);
 
             recevieThread = new Thread(new ThreadStart(ReceiveMsg));
-            // Not a background thread, so it keeps the process alive until it ends.
+            // Background thread, so it does not keep the process alive.
+            recevieThread.IsBackground = true;
             recevieThread.Start();
         }
 
@@ -77,8 +78,8 @@ namespace Weldalio.Sdk.FuturePro
                 try
                 {
                     Byte[] buffer = udpClient.Receive(ref CacheIP);
-                    // Datagrams from non-loopback senders are ignored.
-                    if (CacheIP == null || !IPAddress.IsLoopback(CacheIP.Address))
+                    // Datagrams from non-loopback senders, or sent by this client to itself, are ignored.
+                    if (CacheIP == null || !IPAddress.IsLoopback(CacheIP.Address) || CacheIP.Port == QuoteClinetPort)
                         continue;
                     string str = Encoding.UTF8.GetString(buffer);
                     string[] strs = Regex.Split(str, @"\|\|", RegexOptions.None);//以||分隔
@@ -97,9 +98,9 @@ namespace Weldalio.Sdk.FuturePro
                 }
                 catch (Exception e)
                 {
-                    // Rethrowing on this thread, for example when a message type is not a number,
-                    // ends the process as an unhandled exception.
-                    throw e;
+                    // Errors, for example when a message type is not a number, are logged and
+                    // receiving continues.
+                    Debugger.Log(0, "", $"future 行情接收异常:{e.Message}");
                 }
             }
         }
