@@ -301,8 +301,8 @@ namespace Weldalio.Sdk
         /// <returns></returns>
         private async Task UploadFuturesSelfCodeToCloudAsync()
         {
-            // The timer is stopped for the whole run. Every exit path below except the catch sets
-            // a new interval and restarts it.
+            // The timer is stopped for the whole run. Every exit path below sets a new interval
+            // and restarts it.
             _isUpdating = true;
             try
             {
@@ -435,8 +435,11 @@ namespace Weldalio.Sdk
 
 
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                LogToFile($"UploadFuturesSelfCodeToCloudAsync Exception {exception}");
+                _timer.Interval = s_updateInterval;
+                _timer.Start();
                 return;
             }
             finally
@@ -858,7 +861,7 @@ namespace Weldalio.Sdk
                 {
                     // 服务端如果出现问题以服务端为准 下次上传的时候自己上传数据会恢复版本
                     LogToFile("自选股兜底，返回上一次的自选");
-                    tempSelfStockStamp = _currentSelfStockStamp!;
+                    tempSelfStockStamp = _currentSelfStockStamp ?? new SelfStockStamp();
                     return tempSelfStockStamp;
                 }
 
@@ -965,7 +968,16 @@ namespace Weldalio.Sdk
                     LogToFile("UploadDataToCloud, 版本错误，先下载最新版本，然后再上传。");
                     // 版本出错 需要先下载最新版本，然后将自选股覆盖云端，然后重新变更版本。
                     var stamp = await DownloadCloudDataAsync(0);
-                    _currentSelfStockStamp = stamp;
+                    // A download that fails gives a stamp of version 0 or -1.
+                    if (stamp.VersionNumber <= 0)
+                    {
+                        return false;
+                    }
+                    lock (_behavious)
+                    {
+                        _currentSelfStockStamp = stamp;
+                        _isNeedUpdate = true;
+                    }
                     var toBeUploadedSelfCodes =
                         CurrentSecuities.Where(f => f.Market.IsFuturesSelf()).ToList();
 
@@ -1011,7 +1023,7 @@ namespace Weldalio.Sdk
                     foreach (var selfCode in selfCodeList)
                     {
                         jsonSelfCode.Append(
-                            $"{{\"stockName\":\"{selfCode.StockName}\",\"stockCode\":\"{selfCode.StockCode}\",\"stockMarket\":\"{selfCode.StockMarket}\"}},");
+                            $"{{\"stockName\":{JsonConvert.ToString(selfCode.StockName)},\"stockCode\":\"{selfCode.StockCode}\",\"stockMarket\":\"{selfCode.StockMarket}\"}},");
                     }
                     jsonSelfCode.Remove(jsonSelfCode.Length - 1, 1);
                 }
