@@ -70,6 +70,10 @@ namespace Weldalio.Sdk
         private Task<string> HandleGoToQuotationPage(GatewayMessage msg, PageModel pageModel)
         {
             var page = pageModel.DeserializeTo<PageCell>(JsonOptions);
+            if (page?.Stock == null)
+            {
+                return Task.FromResult(ResponseGatewayMessage.BadResponse(msg.Cmd, msg.ContextId, "request message is bad", statusCode: 1));
+            }
             // BeginInvoke is not awaited. "success" means only that the work was queued, and
             // failures inside it never reach the caller.
             Application.Current.Dispatcher.BeginInvoke(() =>
@@ -85,6 +89,10 @@ namespace Weldalio.Sdk
         private Task<string> HandleGoToF10Page(GatewayMessage msg, PageModel pageModel)
         {
             var page = pageModel.DeserializeTo<PageCell>(JsonOptions);
+            if (page?.Stock == null)
+            {
+                return Task.FromResult(ResponseGatewayMessage.BadResponse(msg.Cmd, msg.ContextId, "request message is bad", statusCode: 1));
+            }
             Application.Current.Dispatcher.BeginInvoke(() =>
             {
                 var args = new KeyboardElfResultCastArgs();
