@@ -29,6 +29,11 @@ namespace Weldalio.Sdk
             // Wait two seconds after the app reports its window before sending the first stock
             // code.
             this.m_timer_show_delay.Interval = new TimeSpan(0, 0, 0, 2);
+            this.m_timer_show_delay.Tick += delegate (object sender, EventArgs e) {
+                BaseDotNetControlInstance.instance.AddCount("WeldalioTimer      show_glt_client");
+                this.show_glt_client(this.m_last_show_code);
+                this.m_timer_show_delay.Stop();
+            };
         }
 
         public void before_show_glt_client(string code)
@@ -79,9 +84,10 @@ namespace Weldalio.Sdk
                             }
                             catch (Exception)
                             {
+                                return;
                             }
 
-                            // Set even when Process.Start fails, so later calls show the wait
+                            // Set once the launch has started, so later calls show the wait
                             // message until set_glt_hwnd clears it.
                             this.m_is_re_running_glt = true;
                         }
@@ -112,13 +118,6 @@ namespace Weldalio.Sdk
             {
                 this.m_timer_show_delay.Stop();
                 this.m_timer_show_delay.Start();
-                // A new handler is attached on every relaunch and none are ever removed, so old
-                // handlers stay attached.
-                this.m_timer_show_delay.Tick += delegate (object sender, EventArgs e) {
-                    BaseDotNetControlInstance.instance.AddCount("WeldalioTimer      show_glt_client");
-                    this.show_glt_client(this.m_last_show_code);
-                    this.m_timer_show_delay.Stop();
-                };
                 this.m_is_re_running_glt = false;
             }
         }
