@@ -142,6 +142,7 @@ namespace Weldalio.Sdk
             //矩形绘制
             drawingContext.PushGuidelineSet(guidelines);
             drawingContext.DrawRectangle(brush, pen, new Rect(pointList[0], pointList[1]));
+            drawingContext.Pop();
         }
         /// <summary>
         /// 热度 颜色计算逻辑
