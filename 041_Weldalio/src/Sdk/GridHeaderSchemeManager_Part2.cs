@@ -93,9 +93,9 @@ namespace Weldalio.Sdk
                     return string.Empty;
                 }
 
-                // The document is built on a pool thread while the dictionaries stay live. An edit
-                // made during the build can end up half in the file.
-                await Task.Run(() => BuildConfigurationXml(xml));
+                // The document is built on the calling thread, the same thread that edits the
+                // dictionaries.
+                BuildConfigurationXml(xml);
 
                 var xmlString = xml.OuterXml;
 
@@ -1041,9 +1041,13 @@ namespace Weldalio.Sdk
                     if (!int.TryParse(verStr, out var pushVer)) break;
                     var curVer = UgcVersionConfigManager.Instance.GetVersion(UgcBizTypes.SecurityGridHeaderSettingBizType, UgcBizTypes.SecurityGridHeaderDataModule);
                     if (curVer >= pushVer) break;
+                    _cloudHeaderXmlStr = null;
                     await RequestCloudHeaderDataAsync();
-                    LoadUserConfig(_cloudHeaderXmlStr);
-                    SaveScheme(false);
+                    if (!string.IsNullOrEmpty(_cloudHeaderXmlStr))
+                    {
+                        LoadUserConfig(_cloudHeaderXmlStr);
+                        SaveScheme(false);
+                    }
                     break;
                 }
             }
