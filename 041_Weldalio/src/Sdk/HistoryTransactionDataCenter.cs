@@ -50,9 +50,9 @@ namespace Weldalio.Sdk
                     // Ceiling(65/30) = 3 batches covering day offsets 0-29, 30-59 and 60 to
                     // endDate. The last batch is not shortened by a day and is then capped at
                     // endDate.
-                    int days = (endDate.Date - startDate.Date).Days;
-                    // When startDate equals endDate, days is 0 and no request is made, so that
-                    // single day is never loaded.
+                    int days = (endDate.Date - startDate.Date).Days + 1;
+                    // days counts both startDate and endDate, so a single day still gives one
+                    // request.
                     int requestCount = (int)Math.Ceiling((double)days / MAXREQUESTCOUNT);
                     List<BSMarkModel> markModelList = new List<BSMarkModel>();
                     // 根据每次请求天数,分批次请求
@@ -160,15 +160,14 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// Paper accounts are capped at one year before server time. Real accounts first move the
-        /// start up to the first upload date, then apply the same cap. The cap applies whenever the
-        /// calendar years differ, even when the gap is under a year, because it compares Year
-        /// values.
+        /// start up to the first upload date, then apply the same cap. The cap applies only when the
+        /// start is earlier than one year before server time.
         /// </summary>
         private static async Task<DateTime> AdjustStartDate(BrokerAccount account, DateTime startDate)
         {
             if (CompanyCollection.IsMoNi(account))
             {
-                if ((DateTimeService.ServerTime.Year - startDate.Year) >= 1)
+                if (startDate.Date < DateTimeService.ServerTime.Date.AddYears(-1))
                     startDate = DateTimeService.ServerTime.Date.AddYears(-1);
             }
             else
@@ -179,7 +178,7 @@ namespace Weldalio.Sdk
                 if (firstUploadDate.Date > startDate.Date)
                     startDate = firstUploadDate.Date;
 
-                if ((DateTimeService.ServerTime.Year - startDate.Year) >= 1)
+                if (startDate.Date < DateTimeService.ServerTime.Date.AddYears(-1))
                     startDate = DateTimeService.ServerTime.Date.AddYears(-1);
             }
             return startDate;
