@@ -51,6 +51,7 @@ namespace Weldalio.Sdk
             lock (obj)
             {
                 HotKeyGlobalValueList.Clear();
+                _xmlHotKeyConfigDocument = null;
                 var document = GetUserHotKeyConfig();
                 if (document != null)
                 {
