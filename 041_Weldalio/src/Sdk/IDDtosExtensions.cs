@@ -65,7 +65,8 @@ namespace Weldalio.Sdk
                 Scheme = wenCaiData.Scheme,
                 ShowName = wenCaiData.ShowName,
                 TimeStamp = wenCaiData.TimeStamp,
-                WencaiType = wenCaiData.WencaiType
+                WencaiType = wenCaiData.WencaiType,
+                Unit = wenCaiData.Unit
             };
         }
 
