@@ -287,8 +287,7 @@ namespace Weldalio.Sdk
 
 
         /// <summary>
-        /// Removes in memory only, with no SaveToLocal call, so the deletion persists only through
-        /// a later save.
+        /// Removes the preset and saves the change to disk.
         /// </summary>
         public void DeleteIndexCombination(string pagename, IndicatorCombinationDataItem item)
         {
@@ -297,6 +296,7 @@ namespace Weldalio.Sdk
                 var pageData = GetPageIndexCombinations(pagename);
                 pageData.RemoveCombinationData(item);
             }
+            SaveToLocal();
             
             DeleteCombinationEvent?.Invoke();
         }
