@@ -113,11 +113,15 @@ namespace Weldalio.Sdk
         public HashSet<string> GetCandleIndicators(string pageName)
         {
             // Cached pages return the shared stored set, as trend does.
-            if (_candleIndicatorsDic.TryGetValue(pageName, out var set))
+            HashSet<string> set;
+            lock (_lock)
             {
-                return set;
+                if (_candleIndicatorsDic.TryGetValue(pageName, out set))
+                {
+                    return set;
+                }
             }
-            else if (pageName.Equals(QuotationLayoutKeys.IndexFuture) || pageName.Equals(QuotationLayoutKeys.FuturesIndexContract) || pageName.Equals(QuotationLayoutKeys.SHSZ))
+            if (pageName.Equals(QuotationLayoutKeys.IndexFuture) || pageName.Equals(QuotationLayoutKeys.FuturesIndexContract) || pageName.Equals(QuotationLayoutKeys.SHSZ))
             {
                 set = new HashSet<string>(GetCandleIndicatorList(pageName));
                 return set;
