@@ -15,14 +15,14 @@ public sealed class IndicatorSetParameter
     private readonly Dictionary<string, List<IndicatorLineInfoModel>> _indicatorLineInfoModelMap = new();
          
     /// <summary>
-    /// The line list is built only when names match colors in count and show flags match widths in
-    /// count; otherwise an empty list is stored for the period, which hides any "ALL" fallback for
-    /// it. A null colorList or showList throws here even when lineNameList is null.
+    /// The line list is built only when names, colors, show flags and widths all match in count;
+    /// otherwise an empty list is stored for the period, which hides any "ALL" fallback for
+    /// it. With a non-null lineNameList, a null colorList, showList or lineWidthList throws here.
     /// </summary>
     public void SetLineStyle(string periodStr, List<int> showList, List<string> colorList, List<string> lineNameList, List<double> lineWidthList,List<IndicatorLineInfoModel> indicatorLineInfoModels)
     {
         var indicatorLineInfos = new List<IndicatorLineInfo>();
-        if (lineNameList != null && lineNameList.Count == colorList.Count && showList.Count == lineWidthList.Count)
+        if (lineNameList != null && lineNameList.Count == colorList.Count && lineNameList.Count == showList.Count && showList.Count == lineWidthList.Count)
         {
             for (int i = 0; i < lineNameList.Count; i++)
             {
