@@ -302,16 +302,20 @@ namespace Weldalio.Sdk.IntelligenceTrade
                 // Only ids recorded by SendRequest are handled. A response whose id was never
                 // sent, or whose id is not an integer, is dropped without logging beyond the raw
                 // message.
-                if (!_dicRequestActionType.TryGetValue(id, out string action))
+                string action;
+                lock (_dicRequestActionType)
                 {
-                    return;
+                    if (!_dicRequestActionType.TryGetValue(id, out action))
+                    {
+                        return;
+                    }
                 }
 
                 // Only createwnd responses are passed on to waiters. Responses to navigateurl,
                 // setpos, setprice and setcode are logged and ignored, since nothing awaits them.
                 if (action == "createwnd")  //创建窗体
                 {
-                    string hwndData = jOb["result"]["hwnd"].ToString();
+                    string hwndData = jOb["result"]?["hwnd"]?.ToString();
                     AddRsp(id, 0, "", hwndData);
                 }
             }
@@ -413,7 +417,7 @@ namespace Weldalio.Sdk.IntelligenceTrade
                 // this case, unlike the exception path below, which answers with error -1.
                 if (!int.TryParse(jOb["counterid"].ToString(), out int counterid))
                 {
-                    LogHelper.Quote.LogError($"notifyaccount counterid error: {jOb.ToString()}");
+                    LogHelper.Quote.LogError($"notifyaccount counterid error: {MaskSecrets(jOb.ToString())}");
                     return;
                 }
                 var password = jOb["password"].ToString();
@@ -694,7 +698,10 @@ namespace Weldalio.Sdk.IntelligenceTrade
             // The id is recorded before the message goes out. A reply that arrives at once can
             // then already be matched to its action. Entries are never removed, so this map grows
             // by one per request.
-            _dicRequestActionType[requestId] = actionType;
+            lock (_dicRequestActionType)
+            {
+                _dicRequestActionType[requestId] = actionType;
+            }
             _hBus.SendRequest(request, true);
         }
         private void SendResponse(string response)
