@@ -256,6 +256,7 @@ namespace Weldalio.Sdk
             // After Stop, any further Info, Step, Data or Error call throws
             // ObjectDisposedException from Release. Log nothing after calling it.
             _cts.Cancel();
+            _processorTask.Value.Wait();
             _semaphore.Dispose();
             _cts.Dispose();
         }
