@@ -1542,8 +1542,8 @@ namespace Weldalio.Sdk.Logs
                 CompressFile(password, zipDir, filePathName, specialInfo, specialInfoPathName, lumiZipFiles);
                 // 并入协议指定的 targetFile 文件
                 AddTargetFilesIntoUploadZip(filePathName, password, protocol);
-                var status = CheckFileStatus(zippath);
-                if (status == "Fail:Copress File Fail!")
+                var status = CheckFileStatus(filePathName);
+                if (status == "Fail:Compress File Fail!")
                 {
                     // 压缩失败：只上报状态，不附文件
                     content.Add(new StringContent(model.PushEntryId), "pushEntryId");
@@ -1745,9 +1745,11 @@ namespace Weldalio.Sdk.Logs
                 Exponent = FromHex(model.RsaExp),
                 Modulus = FromHex(model.RsaMod)
             };
-            RSACryptoServiceProvider pubRsa = new RSACryptoServiceProvider();
-            pubRsa.ImportParameters(paraPublic);
-            return Convert.ToBase64String(pubRsa.Encrypt(Encoding.UTF8.GetBytes(password), false));
+            using (RSACryptoServiceProvider pubRsa = new RSACryptoServiceProvider())
+            {
+                pubRsa.ImportParameters(paraPublic);
+                return Convert.ToBase64String(pubRsa.Encrypt(Encoding.UTF8.GetBytes(password), false));
+            }
         }
 
         private static byte[] FromHex(string hex)
