@@ -52,6 +52,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 var script = input["script"]?.ToString()?.Trim();
                 var name = input["name"]?.ToString()?.Trim();
                 var elementid = input["elementId"]?.ToString()?.Trim();
+                var hasName = !string.IsNullOrEmpty(name);
 
                 if (string.IsNullOrEmpty(name))
                 {
@@ -128,7 +129,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 if (operationType == "modify")
                 {
                     // 修改操作逻辑
-                    return await HandleModifyOperation(script, name, elementid, info, indictorEngine, toolId);
+                    return await HandleModifyOperation(script, hasName || string.IsNullOrEmpty(elementid) ? name : null, elementid, info, indictorEngine, toolId);
                 }
                 else
                 {
@@ -315,7 +316,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 
             if (targetScript == null)
             {
-                // name is never null here because the caller supplies a default, so the message
+                // name is null only when an ID was given without a name; otherwise the message
                 // shows the name even when the lookup was by ID.
                 LoggerAi.Error($"[generateIndicator] [toolId: {toolId}] 未找到要修改的指标: {name ?? elementid}");
                 return CreateErrorResponse($"未找到要修改的指标: {name ?? elementid}");
@@ -333,7 +334,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 instance.UpdateScript(targetScript.ID, new PineScriptParam
                 {
                     PineScriptObject = script,
-                    Name = name,
+                    Name = name ?? targetScript.Name,
                     Type = info.ScriptType.ToString()
                 });
                 // 添加到指标列表
