@@ -29,9 +29,8 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 
                 Logger.Debug($"[DEBUG] [GetCandlestickChartsInfoTool] 执行完成 - isTrendChart:{isTrendChart}, hasData:{data != null} [toolId: {toolId}]", true);
 
-                // Checked before data and success because the trend-chart case comes back with
-                // data null and success false; testing data first would turn it into the generic
-                // not-on-K-line error.
+                // Checked before success because the trend-chart case comes back with success
+                // false; testing success first would report it as a plain failure.
                 if (isTrendChart)
                 {
                     LoggerAi.Info($"当前在分时页面 [toolId: {toolId}]");
@@ -40,15 +39,6 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                         ["success"] = false,
                         ["message"] = "获取 K 线信息失败，但当前在分时页面，也可使用 switchChartPeriod 工具切换周期"
                     };
-                }
-
-                // A null data here also covers a missing service, a UI-thread exception and a
-                // timeout, so those all report "not on K-line page" and the error text from the UI
-                // thread is never reached.
-                if (data == null)
-                {
-                    LoggerAi.Error($"获取 K 线信息失败，当前不在 K 线页面 [toolId: {toolId}]");
-                    return CreateErrorResponse("获取 K 线信息失败，当前不在 K 线页面");
                 }
 
                 if (!success)
