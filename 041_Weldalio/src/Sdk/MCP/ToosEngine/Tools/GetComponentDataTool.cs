@@ -25,8 +25,8 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 // before the emptiness checks below.
                 var componentId = input["componentId"]?.ToString()?.Trim();
                 var componentName = input["name"]?.ToString()?.Trim();
-                // Lowercased, so the "strategy" comparison and the script-name match below only
-                // succeed against lowercase names.
+                // Lowercased, so the "strategy" comparison below only succeeds against the
+                // lowercase name; the script-name match ignores case.
                 var module = input["module"]?.ToString()?.Trim()?.ToLower();
                 bool includeDataConfig = ParseBoolParameter(input["includeDataConfig"], false);
                 bool includeCurrentData = ParseBoolParameter(input["includeCurrentData"], true);
@@ -62,10 +62,10 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                     else if (!string.IsNullOrEmpty(module))
                     {
                         var scriptManager = Weldalio.Util.Singleton<Weldalio.ContextImpl.PineScriptManagerImpl>.GetInstance();
-                        // Takes the first script whose Name equals the lowercased module exactly;
+                        // Takes the first script whose Name equals the module ignoring case;
                         // duplicates beyond the first are ignored.
                         targetScript = System.Linq.Enumerable.FirstOrDefault(scriptManager.GetAllScripts(),
-                            script => script.Name == module);
+                            script => string.Equals(script.Name, module, StringComparison.OrdinalIgnoreCase));
                     }
 
                     if (targetScript != null)
