@@ -71,9 +71,8 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 }
 
                 // The default is applied after validation, so a missing or empty market passes the
-                // check above. Only null becomes ashare. An empty string stays empty, every branch
-                // below skips it, and the output has MarketType "".
-                if (marketType == null)
+                // check above. Both null and an empty string become ashare.
+                if (string.IsNullOrEmpty(marketType))
                 {
                     marketType = "ashare";
                 }
@@ -231,10 +230,8 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                     {
                         // The counts are cast to int, which cuts off any fraction.
                         result.LimitUpCount = (int)todayInfo.Today.ToLimitPriceCount;
-                        // The down count is read even when LimitDownInfo is null, because the null
-                        // check only guards Data. A null LimitDownInfo throws here, and the catch
-                        // then returns the partly filled result with LimitUpCount already set.
-                        result.LimitDownCount = (int)(response.Value.Data?.LimitDownInfo.Today.ToLimitPriceCount ?? 0);
+                        // The down count falls back to 0 when LimitDownInfo or its Today entry is missing.
+                        result.LimitDownCount = (int)(response.Value.Data?.LimitDownInfo?.Today?.ToLimitPriceCount ?? 0);
                         result.LockingRate = todayInfo.Today.lockingRate;
                     }
                 }
@@ -318,7 +315,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                         {
                             // Without a returned name, the code is used, so Name is never null
                             // here.
-                            var name = realtimeResult.GetStringValue(sec, QuoteFields.security_name) ?? sec.Code.ToString();
+                            var name = realtimeResult?.GetStringValue(sec, QuoteFields.security_name) ?? sec.Code.ToString();
                             result.Add(new HotIndexItem
                             {
                                 Name = name,
