@@ -238,11 +238,11 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools {
         /// </summary>
         private static string ResolveIndicatorName(string elementType, string uuid, string name, bool isRemove)
         {
-            // Indicator and otherindicator are passed through as the raw name. Only strategy,
-            // pattern and pinescript are looked up in the script manager.
+            // Indicator and otherindicator are passed through as the raw name, or the uuid when no
+            // name is given. Only strategy, pattern and pinescript are looked up in the script manager.
             if (!IsScriptIndicatorType(elementType))
             {
-                return name;
+                return string.IsNullOrEmpty(name) ? uuid : name;
             }
 
             var pineScriptManager = Singleton<PineScriptManagerImpl>.GetInstance();
