@@ -416,8 +416,31 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 this.MouseLeftButtonDown += OnMaskClicked;
             }
 
+            // 组件或遮罩离开可视树时停止动画，重新加载时恢复
+            Loaded += OnAttachedLoaded;
+            Unloaded += OnDetachedUnloaded;
+            if (adornedElement is FrameworkElement element)
+            {
+                element.Loaded += OnAttachedLoaded;
+                element.Unloaded += OnDetachedUnloaded;
+            }
+
             // 启动动画
             StartAnimation();
+        }
+
+        private void OnAttachedLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_animationTimer == null && VisualTreeHelper.GetParent(this) != null
+                && (!(AdornedElement is FrameworkElement element) || element.IsLoaded))
+            {
+                StartAnimation();
+            }
+        }
+
+        private void OnDetachedUnloaded(object sender, RoutedEventArgs e)
+        {
+            StopAnimation();
         }
 
         /// <summary>
