@@ -36,8 +36,8 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 // 1. 解析查询条件
                 var queryConditions = ParseQueryConditions(input);
                 // An empty array, or one whose entries are all blank, reaches here as a
-                // zero-length array and is reported as missing conditions. A single blank string
-                // does not; it passes through as one empty condition.
+                // zero-length array and is reported as missing conditions. So does a single blank
+                // string or a JSON null.
                 if (queryConditions == null || queryConditions.Length == 0)
                 {
                     LoggerAi.Info($"[smartStockSelection] [toolId: {toolId}] 查询条件为空");
@@ -120,7 +120,8 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
             }
 
             // 如果是单个字符串，转换为数组
-            return new[] { conditionsToken.ToString().Trim() };
+            var single = conditionsToken.ToString().Trim();
+            return string.IsNullOrEmpty(single) ? new string[0] : new[] { single };
         }
 
         /// <summary>
