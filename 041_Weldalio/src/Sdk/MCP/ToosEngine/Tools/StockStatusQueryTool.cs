@@ -167,9 +167,10 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 if (!string.IsNullOrEmpty(dateStr))
                 {
                     // DateTime.TryParse follows the current culture. A compact value such as
-                    // "20240102" may fail to parse even though the error text lists yyyyMMdd as
-                    // accepted.
-                    if (!DateTime.TryParse(dateStr, out dateTime))
+                    // "20240102" is then parsed with the exact yyyyMMdd format that the error
+                    // text lists as accepted.
+                    if (!DateTime.TryParse(dateStr, out dateTime)
+                        && !DateTime.TryParseExact(dateStr, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateTime))
                     {
                         return CreateErrorResponse(toolId, $"无效的日期格式: {dateStr}，正确格式: yyyy-MM-dd HH:mm:ss 或 yyyyMMdd");
                     }
@@ -229,7 +230,8 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 // 解析日期
                 if (!string.IsNullOrEmpty(dateStr))
                 {
-                    if (!DateTime.TryParse(dateStr, out dateTime))
+                    if (!DateTime.TryParse(dateStr, out dateTime)
+                        && !DateTime.TryParseExact(dateStr, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateTime))
                     {
                         return CreateErrorResponse(toolId, $"无效的日期格式: {dateStr}，正确格式: yyyy-MM-dd HH:mm:ss 或 yyyyMMdd");
                     }
