@@ -526,8 +526,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
             {
                 var schemeId = GetStringParam(input, "schemeId");
                 var newName = GetStringParam(input, "name");
-                // fields is not optional in effect. When it is absent, ParseFields returns an
-                // empty list and UpdateScheme receives a scheme with no columns.
+                // When fields is absent, the scheme's current columns are kept.
                 var fieldsArray = input["fields"] as JArray;
 
                 if (string.IsNullOrEmpty(schemeId))
@@ -535,7 +534,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                     return CreateErrorResponse("schemeId 不能为空");
                 }
 
-                var fields = ParseFields(fieldsArray);
+                var fields = fieldsArray == null ? list_head_scheme_manager.instance.GetItemsDefs(schemeId) : ParseFields(fieldsArray);
 
                 // 构建更新方案
                 var updateScheme = new SchemeDto
@@ -751,7 +750,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 fields.Insert(position, newField);
             }
 
-            return await UpdateSchemeFieldsAsync(schemeId, fields, new JObject
+            return await UpdateSchemeFieldsAsync(schemeId, fields, toolId, new JObject
             {
                 ["position"] = position
             });
@@ -797,7 +796,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 
             fields.Remove(fieldToRemove);
 
-            return await UpdateSchemeFieldsAsync(schemeId, fields, new JObject
+            return await UpdateSchemeFieldsAsync(schemeId, fields, toolId, new JObject
             {
                 ["removedField"] = CreateFieldInfo(fieldToRemove)
             });
@@ -870,7 +869,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 }
             }
 
-            return await UpdateSchemeFieldsAsync(schemeId, reordered, new JObject
+            return await UpdateSchemeFieldsAsync(schemeId, reordered, toolId, new JObject
             {
                 ["newOrder"] = JArray.FromObject(reordered.Select(f => CreateFieldInfo(f)))
             });
@@ -879,7 +878,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
         /// <summary>
         /// 更新方案字段
         /// </summary>
-        private async Task<JObject> UpdateSchemeFieldsAsync(string schemeId, List<IDDtos> fields, JObject extraData)
+        private async Task<JObject> UpdateSchemeFieldsAsync(string schemeId, List<IDDtos> fields, string toolId, JObject extraData)
         {
             // Shared write path for addfield, removefield and reorder: update, then save, then
             // refresh. extraData keys override the base keys when names collide.
@@ -917,7 +916,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 
                 return CreateErrorResponse($"更新方案失败: {schemeId}");
 
-            }, "update_fields");
+            }, toolId);
         }
 
         // ==================== 辅助方法 ====================
@@ -1174,7 +1173,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 allFieldList.AddRange(specialFields);
 
                 // 1) 行情/财务/特殊字段：在字段定义库中按 ID 查找。
-                var defField = allFieldList.FirstOrDefault(item => item.ID == id || item.RealID == id);
+                var defField = id != 0 ? allFieldList.FirstOrDefault(item => item.ID == id || item.RealID == id) : null;
                 if (defField != null)
                 {
                     return defField;
