@@ -217,7 +217,7 @@ namespace Weldalio.Sdk.Managers
                                 var otherrsp_v2 = await NewProtocol.DataCenter.RequestTodayTimeInfoV2(releated_securites.sh_index);
                                 time_zone_market_info_service.instance.SaveData(releated_securites.sh_index, otherrsp_v2.AsString());
                                 newdate = time_zone_market_info_service.instance.GetTradeDate(releated_securites.sh_index);
-                                if (newdate != UpdateTime.ToString() && DateTime.Now.ToString("yyyyMMdd") != newdate)
+                                if (newdate != UpdateTime.ToString() && DateTime.Now.ToString("yyyyMMdd") == newdate)
                                 {
                                     break;
                                 }
@@ -227,6 +227,7 @@ namespace Weldalio.Sdk.Managers
                             if(await RequestData())
                             {
                                 int.TryParse(newdate, out UpdateTime);
+                                Save();
                                 return;
                             }
                             // Leaves the push subscriptions running until 10:00; if none of them
@@ -254,6 +255,7 @@ namespace Weldalio.Sdk.Managers
                                 if (await RequestData())
                                 {
                                     int.TryParse(newdate, out UpdateTime);
+                                    Save();
                                     return;
                                 }
                                 var timespan = endTime - DateTime.Now;
@@ -270,6 +272,7 @@ namespace Weldalio.Sdk.Managers
                                 if (await RequestData())
                                 {
                                     int.TryParse(newdate, out UpdateTime);
+                                    Save();
                                     return;
                                 }
                                 timespan = endTime - DateTime.Now;
@@ -388,6 +391,10 @@ namespace Weldalio.Sdk.Managers
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        if (push_jobs.Count == 0)
+                        {
+                            return;
+                        }
                         int.TryParse(time_zone_market_info_service.instance.GetTradeDate(releated_securites.sh_index), out UpdateTime);
                         Tip = security_data.TryGetValue(QuoteFields.security_name, out var name)? $"历史推荐的{name}涨停拉！~":"历史推荐的股票涨停拉！~";
                         TipStateChanged?.Invoke(this, EventArgs.Empty);
@@ -402,6 +409,10 @@ namespace Weldalio.Sdk.Managers
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        if (push_jobs.Count == 0)
+                        {
+                            return;
+                        }
                         int.TryParse(time_zone_market_info_service.instance.GetTradeDate(releated_securites.sh_index), out UpdateTime);
                         if (security_data.ContainsKey(QuoteFields.security_name))
                         {
