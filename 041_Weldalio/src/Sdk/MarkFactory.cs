@@ -51,10 +51,12 @@ namespace Weldalio.Sdk
             {
                 manager.Dispose();
             };
-            // IsVisibleChanged fires on both show and hide, so this report is sent on each change.
+            // IsVisibleChanged fires on both show and hide; this report is sent only when the
+            // window becomes visible.
             // Reporting errors are swallowed so they never affect the window.
             markManagerWindow.IsVisibleChanged += (sender, e) =>
             {
+                if (!(bool)e.NewValue) return;
                 //Dna上报 
                 try
                 {
