@@ -29,7 +29,7 @@ namespace Weldalio.Sdk
     public partial class MarkManager : UserControl, IDisposable
     {
         private readonly System.Windows.Data.ListCollectionView _view;
-        private Dictionary<Weldalio.Core.Security, SecurityItemModel> _securityItems;
+        private Dictionary<Weldalio.Core.Security, SecurityItemModel> _securityItems = new Dictionary<Weldalio.Core.Security, SecurityItemModel>();
         public MarkManager()
         {
             Context<SecurityMarkService>.Current.MarkChanged += Current_MarkChanged;
@@ -63,6 +63,7 @@ namespace Weldalio.Sdk
 
         private void Current_StickyNoteChanged(IReadOnlyList<Weldalio.Core.Security> obj)
         {
+            var added = false;
             foreach (var security in obj)
             {
                 // A security first seen through a note change gets a new row, and the header
@@ -73,13 +74,20 @@ namespace Weldalio.Sdk
                     _securityItems[security] = item;
                     _items.Add(item);
                     ResetGlobalCheck(true);
+                    added = true;
                 }
                 item.Note = Context<StickyNoteService>.Current.GetStickyNote(security);
+            }
+            if (added)
+            {
+                manager.max_value = _items.Count - _maxRowCount;
+                _ = InitSecurityName();
             }
         }
 
         private void Current_MarkChanged(IReadOnlyList<Weldalio.Core.Security> obj)
         {
+            var added = false;
             foreach (var security in obj)
             {
                 // A security first seen through a mark change gets a new row in the same way.
@@ -89,9 +97,15 @@ namespace Weldalio.Sdk
                     _securityItems[security] = item;
                     _items.Add(item);
                     ResetGlobalCheck(true);
+                    added = true;
                 }
                 item.NumberMark = Context<SecurityMarkService>.Current.GetNumberMarkInfo(security);
                 item.ColorMark = Context<SecurityMarkService>.Current.GetColorMarkInfo(security);
+            }
+            if (added)
+            {
+                manager.max_value = _items.Count - _maxRowCount;
+                _ = InitSecurityName();
             }
             // The refresh re-sorts the rows, because the custom sort depends on the marks just
             // changed.
