@@ -110,8 +110,8 @@ namespace Weldalio.Sdk.McpServer
             }
 
             // The dispatcher is passed so tools can marshal work onto the UI thread;
-            // Application.Current must be non-null here, so the console path depends on that too.
-            var handler = new McpRequestHandler(tools.ToArray(), Application.Current.Dispatcher);
+            // without a WPF application (console path) no dispatcher is available and null is passed.
+            var handler = new McpRequestHandler(tools.ToArray(), Application.Current?.Dispatcher);
             handler.OnLog += OnLog;
 
             _server = new McpHttpServer(handler, _sessionManager);
@@ -209,7 +209,7 @@ namespace Weldalio.Sdk.McpServer
             };
             var endpointLabel = new TextBlock
             {
-                Text = (_server?.IsRunning ?? false) ? $"http://localhost:{_port}/mcp/" : "",
+                Text = (_server?.IsRunning ?? false) ? $"http://localhost:{ActualPort}/mcp/" : "",
                 Foreground = Brushes.Blue
             };
             statusPanel.Children.Add(statusLabel);
