@@ -53,13 +53,16 @@ namespace Weldalio.Sdk.McpServer.Server
                 },
                 (_, existing) =>
                 {
-                    existing.CallCount++;
-                    existing.LastCallTime = entry.Timestamp;
-                    existing.LastArguments = arguments;
-                    // Cap history size
-                    if (existing.RecentCalls.Count >= MaxHistorySize)
-                        existing.RecentCalls.TryDequeue(out CallEntry _);
-                    existing.RecentCalls.Enqueue(entry);
+                    lock (existing)
+                    {
+                        existing.CallCount++;
+                        existing.LastCallTime = entry.Timestamp;
+                        existing.LastArguments = arguments;
+                        // Cap history size
+                        if (existing.RecentCalls.Count >= MaxHistorySize)
+                            existing.RecentCalls.TryDequeue(out CallEntry _);
+                        existing.RecentCalls.Enqueue(entry);
+                    }
                     return existing;
                 });
         }
