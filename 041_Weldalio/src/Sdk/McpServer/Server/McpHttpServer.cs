@@ -180,7 +180,7 @@ namespace Weldalio.Sdk.McpServer.Server
                     if (sessionId != null)
                     {
                         _sessionManager.RemoveSession(sessionId);
-                        OnLog?.Invoke("Session closed: " + sessionId.Substring(0, 8) + "...");
+                        OnLog?.Invoke("Session closed: " + sessionId.Substring(0, Math.Min(8, sessionId.Length)) + "...");
                     }
 
                     response.StatusCode = 200;
