@@ -53,7 +53,7 @@ namespace Weldalio.Sdk.McpServer.Tools
                     var input = new JObject();
 
                     // 从 MCP 参数中提取输入
-                    if (arguments.TryGetProperty("input", out var inputElement))
+                    if (arguments.ValueKind == JsonValueKind.Object && arguments.TryGetProperty("input", out var inputElement))
                     {
                         input = JsonElementToJObject(inputElement) ?? new JObject();
                     }
