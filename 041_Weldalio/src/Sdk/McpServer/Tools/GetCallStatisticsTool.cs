@@ -50,11 +50,11 @@ namespace Weldalio.Sdk.McpServer.Tools
                 try
                 {
                     // 获取查询类型
-                    var queryType = arguments.TryGetProperty("type", out var typeElement)
+                    var queryType = arguments.ValueKind == JsonValueKind.Object && arguments.TryGetProperty("type", out var typeElement)
                         ? typeElement.GetString()?.ToLower()
                         : TypeSummary;
 
-                    var toolName = arguments.TryGetProperty("name", out var nameElement)
+                    var toolName = arguments.ValueKind == JsonValueKind.Object && arguments.TryGetProperty("name", out var nameElement)
                         ? nameElement.GetString()
                         : null;
 
