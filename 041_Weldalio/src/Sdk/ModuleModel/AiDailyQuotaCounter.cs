@@ -62,7 +62,7 @@ namespace Weldalio.Sdk.ModuleModel
         {
             // Reads only today's bucket. An unseen scope or category reports 0 without creating an
             // entry.
-            var key = new QuotaKey(scope, _currentDate, category);
+            var key = new QuotaKey(scope, DateTime.UtcNow.ToString("yyyyMMdd"), category);
             return _counters.TryGetValue(key, out var cell)
                 ? Volatile.Read(ref cell.Count)
                 : 0;
