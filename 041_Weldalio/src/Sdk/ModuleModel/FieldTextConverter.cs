@@ -394,6 +394,9 @@ namespace Weldalio.Sdk.ModuleModel
                         v7 = Math.Abs(v7);
                         posi = false;
                     }
+                    // Converts stored units to plain units before the K/M/B text or the 亿/万 split.
+                    // WAN and GM are held in 亿 (×1e8); QFWXSG, SYGM and ZQYE are held in 万 (×1e4).
+                    IsNeedDataFormat(id, cell_format, ref v7);
                     if (Languages.CurrentLanguageID != "zh_cn" && Languages.CurrentLanguageID != "zh_tw")
                     {
                         // Outside zh_cn and zh_tw the magnitude is shown as K/M/B. FXSGB gets 0
@@ -402,11 +405,6 @@ namespace Weldalio.Sdk.ModuleModel
                         str_value = GetQFWNumber(v7, QuoteFields.FXSGB.Equals(id) ? 0 : 2);
                         return posi == true || cell_format == FieldValueFormat.QFWHBB ? str_value : "-" + str_value;
                     }
-                    // Converts stored units to plain units before the 亿/万 split. WAN and GM are
-                    // held in 亿 (×1e8); QFWXSG, SYGM and ZQYE are held in 万 (×1e4). The
-                    // non-Chinese path above has already returned, so its K/M/B text is built from
-                    // the unscaled value.
-                    IsNeedDataFormat(id, cell_format, ref v7);
                     double database = v7 / 100000000;
                     if (database > 1)
                     {
@@ -568,7 +566,7 @@ namespace Weldalio.Sdk.ModuleModel
                                 // pre-settlement is a number.
                                 if (security.Market.IsCalRisePercentByPreSettle())
                                 {
-                                    var vv4 = fields_data[QuoteFields.pre_settlement].ValueAsDouble();
+                                    var vv4 = fields_data.TryGetValue(QuoteFields.pre_settlement, out var pre_settle) ? pre_settle.ValueAsDouble() : double.NaN;
                                     if (!double.IsNaN(vv4))
                                     {
                                         v4 = vv4;
