@@ -117,11 +117,17 @@ public sealed class PrimaryModeRuntime : IDisposable
                 if (Environment.OSVersion.Version < new Version(6, 2))
                     throw new PrimaryStartupException("unsupported_os");
                 var input = openInput();
-                runtime.bootstrap = PrimaryBootstrapReader.ReadAsync(
-                    input, TimeSpan.FromSeconds(5), runtime.Lifetime).GetAwaiter().GetResult();
-                // The bootstrap stream is closed once it has been read, so no more input is
-                // accepted on it.
-                input.Dispose();
+                try
+                {
+                    runtime.bootstrap = PrimaryBootstrapReader.ReadAsync(
+                        input, TimeSpan.FromSeconds(5), runtime.Lifetime).GetAwaiter().GetResult();
+                }
+                finally
+                {
+                    // The bootstrap stream is closed once it has been read, so no more input is
+                    // accepted on it.
+                    input.Dispose();
+                }
                 var peer = Process.GetProcessById(runtime.bootstrap.ClientPid);
                 runtime.monitoredPeer = peer;
                 // Reading Handle opens the peer's process handle now, while the PID still points
