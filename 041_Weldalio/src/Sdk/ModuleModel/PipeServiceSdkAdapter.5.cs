@@ -365,9 +365,9 @@ namespace Weldalio.Sdk.ModuleModel
             switch (value)
             {
                 case DateTime dateTime:
-                    return (long)(new DateTimeOffset(dateTime.ToUniversalTime()) - EpochUtc).TotalSeconds;
+                    return (long)(new DateTimeOffset(dateTime.ToUniversalTime()) - EpochUtc).TotalMilliseconds;
                 case DateTimeOffset dateTimeOffset:
-                    return (long)(dateTimeOffset - EpochUtc).TotalSeconds;
+                    return (long)(dateTimeOffset - EpochUtc).TotalMilliseconds;
                 case long l:
                     return l;
                 default:
