@@ -660,9 +660,11 @@ namespace Weldalio.Sdk.ModuleModel
         {
             foreach (var kvp in _subscriptions)
             {
-                kvp.Value.Dispose();
+                if (_subscriptions.TryRemove(kvp.Key, out var sub))
+                {
+                    sub.Dispose();
+                }
             }
-            _subscriptions.Clear();
         }
 
         #endregion
