@@ -122,6 +122,15 @@ namespace Weldalio.Sdk.ModuleModel.PrisalinPrimary {
             }
         }
 
+        private static async Task<bool> SendReplayAsync(Task<bool> previous, NativeTarget target, string requestId) {
+            try {
+                await previous;
+            } catch (Exception) {
+                // An earlier send's failure was already reported to its own caller.
+            }
+            return await PipeServiceHost.Instance.CommitNavigationTargetAsync(target, "replay", requestId);
+        }
+
         private static async Task<bool> SendVisitAsync(Task<bool> previous, NativeTarget target, string generation) {
             try {
                 await previous;
@@ -225,7 +234,7 @@ namespace Weldalio.Sdk.ModuleModel.PrisalinPrimary {
                 // The replay send becomes the chain tail so later visits queue behind it.
                 // Replaying is cleared before the await so visits can queue again while it is in
                 // flight; the finally clears it once more on every other path.
-                var replaySent = PipeServiceHost.Instance.CommitNavigationTargetAsync(actual, "replay", requestId);
+                var replaySent = SendReplayAsync(visitSent, actual, requestId);
                 visitSent = replaySent;
                 Replaying = false;
                 return await replaySent ? actual : RejectRestore("replay_send_failed", target, requestId, actual);
