@@ -80,6 +80,8 @@ public partial class ControlDisplayTip : UserControl
         mildTip.BorderThickness = thickness;
         mildTip.AutoCloseDuration = autoCloseDuration;
         mildTip.DirectionType = directionType;
+        if (clickToClose)
+            mildTip.CloseType |= BubbleCloseType.OnClick;
         return mildTip;
     }
 
