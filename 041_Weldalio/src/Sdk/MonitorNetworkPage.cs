@@ -31,6 +31,7 @@ namespace Weldalio.Sdk
         private MonitorService _service = MonitorService.instance;
         private int _selected_index = -1;
         private int ViewRowCount;
+        private System.Threading.CancellationTokenSource _status_polling;
 
         private Label ReplyCountLab = new Label
         {
@@ -158,22 +159,6 @@ namespace Weldalio.Sdk
                 _service.DoFilter(IsCheckedReq, IsCheckedPush, -1, -1);
             });
 
-            Task.Factory.StartNew(() =>
-            {
-                // This loop has no exit condition, so it keeps polling status for the life of the
-                // process, even after the page is unloaded. Each pass queues its text update on
-                // the UI thread.
-                while (true)
-                {
-                    System.Threading.Thread.Sleep(500);//0.5秒刷新
-                    var status_string = DataService.Current.Provider.GetStatusInfo();
-                    Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        status_box.Text = status_string;
-                    }));
-                }
-            });
-
             Loaded += loaded;
 
             //计算当前下载速度
@@ -202,15 +187,44 @@ namespace Weldalio.Sdk
 
 
             };
-            // The timer is disposed on Unloaded and never recreated, so after the page is unloaded
-            // and loaded again the speed label stops updating.
+            // The timer and the status polling stop on Unloaded and start again on Loaded.
+            Loaded += (object sender, RoutedEventArgs args) =>
+                {
+                    timer.Enabled = true;
+                };
             Unloaded += (object sender, RoutedEventArgs args) =>
                 {
-                    timer.Dispose();
+                    timer.Enabled = false;
+                    _status_polling?.Cancel();
+                    _status_polling = null;
+                    _service.NetworkChanged -= on_network_changed;
+                    _service.SubscriChanged -= on_subscri_changed;
                 };
             timer.Enabled = true;
 
             Content = MainPanel;
+        }
+
+        private void StartStatusPolling()
+        {
+            if (_status_polling != null)
+                return;
+            var polling = new System.Threading.CancellationTokenSource();
+            _status_polling = polling;
+            Task.Factory.StartNew(() =>
+            {
+                // The loop polls status while the page is loaded. Each pass queues its text
+                // update on the UI thread.
+                while (!polling.IsCancellationRequested)
+                {
+                    System.Threading.Thread.Sleep(500);//0.5秒刷新
+                    var status_string = DataService.Current.Provider.GetStatusInfo();
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        status_box.Text = status_string;
+                    }));
+                }
+            });
         }
 
         // 初始化回应包逻辑
@@ -252,10 +266,11 @@ namespace Weldalio.Sdk
                 if (i + begin >= R_Manger.actual_maximum)
                     break;
                 var dic = ResponseDataList[i + begin];
+                foreach (DataColumn column in ResponseDataTable.Columns)
+                    ResponseDataTable.Rows[i][column] = DBNull.Value;
                 foreach(var key in dic.Keys)
                 {
-                    // Only the keys present in each record are written. A record that lacks a
-                    // field leaves that cell's old value in place.
+                    // The row is blanked first, so a field that a record lacks shows empty.
                     ResponseDataTable.Rows[i][key.ToString()] = dic[key];
                 }
             }
@@ -740,20 +755,28 @@ namespace Weldalio.Sdk
             L_Manger.maximum = _service.network_package_count;
             L_Manger.value = L_Manger.maximum;
 
-            // These handlers are added on every Loaded event and never removed, so each time the
-            // page is loaded again, one more handler is attached to the service.
-            _service.NetworkChanged += () =>
-            {
-                this.Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    UpDateDataToUI();
-                }));
-            };
+            StartStatusPolling();
 
-            // This handler touches sub_box directly, without going through the Dispatcher. It
-            // relies on SubscriChanged being raised on the UI thread.
-            _service.SubscriChanged += (string info) =>
+            // These handlers are attached on Loaded and removed on Unloaded, so the service
+            // holds at most one of each.
+            _service.NetworkChanged -= on_network_changed;
+            _service.NetworkChanged += on_network_changed;
+            _service.SubscriChanged -= on_subscri_changed;
+            _service.SubscriChanged += on_subscri_changed;
+        }
+
+        private void on_network_changed()
+        {
+            this.Dispatcher.BeginInvoke(new Action(() =>
             {
+                UpDateDataToUI();
+            }));
+        }
+
+        // This handler touches sub_box directly, without going through the Dispatcher. It
+        // relies on SubscriChanged being raised on the UI thread.
+        private void on_subscri_changed(string info)
+        {
                 if (sub_box.IsVisible && IsCanUpdate)
                 {
                     info_list.Add(info);
@@ -780,7 +803,6 @@ namespace Weldalio.Sdk
                         sub_box.ScrollToEnd();
                     }
                 }
-            };
         }
 
         // 刷新值
@@ -814,6 +836,7 @@ namespace Weldalio.Sdk
             // shows nothing stale until the service reports the filtered count.
             L_Manger.maximum = 0;
             ClearData(ViewRowCount);
+            _selected_index = -1;
 
             int requestid = -1;
             int pushid = -1;
@@ -969,7 +992,8 @@ namespace Weldalio.Sdk
             // to parse and leaves index at -1, so it is ignored.
             var str = pSelectedItem["index"].ToString();
             int index = -1;
-            int.TryParse(str, out index);
+            if (!int.TryParse(str, out index))
+                index = -1;
             // Selecting the same packet again does not rebuild the detail pane.
             if (index == -1 || index == _selected_index)
                 return;
@@ -1205,6 +1229,7 @@ namespace Weldalio.Sdk
                         BorderThickness = new Thickness(0, 0, 0, 0)
                     };
                     DetailResponseView.Content = pTextBox;
+                    ResponseCountLab.Content = "";
                 }
                 else if (pft.response_package is monitor_network_binary_response_package)
                 {
@@ -1212,8 +1237,7 @@ namespace Weldalio.Sdk
                 }
                 else
                 {
-                    // The count label is cleared for unknown formats and empty responses, but the
-                    // text-response branch leaves the previous count in place.
+                    // The count label is cleared for unknown formats, text and empty responses.
                     DetailResponseView.Content = "未知格式";
                     ResponseCountLab.Content = "";
                 }
