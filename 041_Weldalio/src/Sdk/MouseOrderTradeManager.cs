@@ -27,9 +27,10 @@ namespace Weldalio.Sdk
 
         private static MouseOrderConfig _mouseOrderConfig;
         private static readonly object lockhelper = new object();
+        private static string _mouseOrderConfigPath;
 
         /// <summary>
-        /// The path depends on the current account, so the cached config is not reloaded after the
+        /// The path depends on the current account, so the cached config is reloaded after the
         /// account changes.
         /// </summary>
         private static string filePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users\\" + NewProtocol.CurrentToken.Info.Account + "\\mouseOrder.json");
@@ -43,13 +44,14 @@ namespace Weldalio.Sdk
         {
             get
             {
-                if (_mouseOrderConfig == null)
+                if (_mouseOrderConfig == null || _mouseOrderConfigPath != filePath)
                 {
                     lock (lockhelper)
                     {
-                        if (_mouseOrderConfig == null)
+                        var path = filePath;
+                        if (_mouseOrderConfig == null || _mouseOrderConfigPath != path)
                         {
-                            if (!File.Exists(filePath))
+                            if (!File.Exists(path))
                             {
                                 _mouseOrderConfig = GetNotNullDefaultMouseOrderConfig(null);
                             }
@@ -57,9 +59,10 @@ namespace Weldalio.Sdk
                             {
                                 // A failed read can yield null, which falls back to the defaults
                                 // below. isSuccess is ignored.
-                                _mouseOrderConfig = Util.JsonHelper.ReadJsonFileData<Interface.MouseOrderConfig>(filePath, out var isSuccess);
+                                _mouseOrderConfig = Util.JsonHelper.ReadJsonFileData<Interface.MouseOrderConfig>(path, out var isSuccess);
                                 _mouseOrderConfig = GetNotNullDefaultMouseOrderConfig(_mouseOrderConfig);
                             }
+                            _mouseOrderConfigPath = path;
                         }
                     }
                 }
@@ -70,6 +73,7 @@ namespace Weldalio.Sdk
                 // Assigning the config does not save it or raise the change event. The caller must
                 // do both.
                 _mouseOrderConfig = value;
+                _mouseOrderConfigPath = filePath;
             }
         }
 
@@ -98,7 +102,7 @@ namespace Weldalio.Sdk
         {
             // Writes the cached field directly, which may still be null if the getter has never
             // run.
-            JsonHelper.SaveJsonFile(_mouseOrderConfig, filePath);
+            JsonHelper.SaveJsonFile(_mouseOrderConfig, _mouseOrderConfigPath ?? filePath);
         }
 
         private static string ItemfilePath => AppDomain.CurrentDomain.BaseDirectory + "users\\" + NewProtocol.CurrentToken.Info.Account + "\\MouseOrderItemsSetting\\" + "MouseOrderItemsSetting.ini";
