@@ -104,14 +104,12 @@ namespace Weldalio.Sdk.MultiScreen
                 }
 
                 // FileMode.Create replaces any existing file with the same name.
-                FileStream fs = new FileStream(Path.Combine(_configDirectory, fileName + ".json"), FileMode.Create, FileAccess.Write);
-                StreamWriter sw = new StreamWriter(fs);
-                // WriteLine adds a trailing newline after the JSON.
-                sw.WriteLine(jsonStr);
-                // The writer is closed first so its buffer is flushed into the stream before the
-                // stream closes.
-                sw.Close();
-                fs.Close();
+                using (FileStream fs = new FileStream(Path.Combine(_configDirectory, fileName + ".json"), FileMode.Create, FileAccess.Write))
+                using (StreamWriter sw = new StreamWriter(fs))
+                {
+                    // WriteLine adds a trailing newline after the JSON.
+                    sw.WriteLine(jsonStr);
+                }
             }
             catch (Exception ex)
             {
