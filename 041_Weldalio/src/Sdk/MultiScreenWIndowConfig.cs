@@ -318,7 +318,7 @@ namespace Weldalio.Sdk
         {
             try
             {
-                var result = string.Empty;
+                var result = defaultValue;
 
                 var commonNode = xmlDoc.DocumentElement.SelectSingleNode("CommonNode");
                 if (commonNode == null)
