@@ -506,6 +506,11 @@ namespace Weldalio.Sdk
 
             var data = await RequestListQuotionData(dataList);
 
+            if (tokenSource.IsCancellationRequested)
+            {
+                return;
+            }
+
             BigListBox.Items.Clear();
 
             var delayTime = 0;   //延迟时间
@@ -565,7 +570,7 @@ namespace Weldalio.Sdk
                 listBoxItem.BorderThickness = new Thickness(0, 1, 0, 0);
                 listBoxItem.Margin = new Thickness(10, 1, 10, 2);
                 listBoxItem.Content = stockWarnMessageSecurityListItem;
-                this.IsHitTestVisible = false;
+                listBoxItem.IsHitTestVisible = false;
 
                 // Header rows take their quote fields from the batch fetched by
                 // RequestListQuotionData. Without an entry, the header is fed an empty field set.
@@ -583,7 +588,6 @@ namespace Weldalio.Sdk
             else
             {
                 listBoxItem.Content = stockWarnMessageSecurityListItem;
-                this.IsHitTestVisible = true;
                 listBoxItem.BorderThickness = new Thickness(0, 0, 0, 0);
                 listBoxItem.Margin = new Thickness(10, 1, 10, 1);
             }
