@@ -347,10 +347,10 @@ namespace Weldalio.Sdk
                                         effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
                                     bool ispopu = true;
-                                    // Both conditions must hold to suppress the popup. Day is only
-                                    // the day of the month, so with time on the 31st and the
-                                    // server on the 1st, 1 >= 31 fails and the popup stays on.
-                                    if(servertime >= effectTime && servertime.Day >= time1.Day)
+                                    // Both conditions must hold to suppress the popup. The whole
+                                    // date is compared, so an item from an earlier month also
+                                    // counts as past.
+                                    if(servertime >= effectTime && servertime.Date >= time1.Date)
                                     {
                                         ispopu = false;
                                     }
