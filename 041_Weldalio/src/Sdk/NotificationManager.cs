@@ -121,6 +121,7 @@ namespace Weldalio.Sdk
             catch (Exception ex)
             {
                 CreateCenterXml();
+                ListDataList = new List<GroupNotifyData>();
                 InitData();
             }
         }
@@ -275,7 +276,9 @@ namespace Weldalio.Sdk
                 SaveCenterXml();
             }
             catch (Exception ex)
-            { }
+            {
+                Logger.Error("SaveItemData Error " + ex, true);
+            }
         }
 
         /// <summary>
@@ -401,9 +404,8 @@ namespace Weldalio.Sdk
         #region Private Method
 
         /// <summary>
-        /// Rebuilds the whole document from ListDataList. On failure the file is recreated empty
-        /// and reread. The lock is re-entrant, so the nested lock in CreateCenterXml does not
-        /// block.
+        /// Rebuilds the whole document from ListDataList. On failure the error is logged and the
+        /// in-memory groups are kept, so the next save writes them again.
         /// </summary>
         private void SaveCenterXml()
         {
@@ -437,8 +439,7 @@ namespace Weldalio.Sdk
                 }
                 catch (Exception ex)
                 {
-                    CreateCenterXml();
-                    InitData();
+                    Logger.Error("SaveCenterXml Error " + ex, true);
                 }
             }
         }
