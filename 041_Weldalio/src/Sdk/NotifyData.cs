@@ -61,12 +61,11 @@ namespace Weldalio.Sdk
             FunData fun = new FunData();
             try
             {
-                JsonDocument document = JsonDocument.Parse(value);
+                using JsonDocument document = JsonDocument.Parse(value);
                 JsonElement root = document.RootElement;
                 fun.fun_name = root.GetProperty("fun_name").ToString();
                 fun.fun_act = root.GetProperty("fun_act").ToString();
                 fun.fun_data = root.GetProperty("fun_data").ToString();
-                document.Dispose();
             }
             catch(Exception ex)
             {
