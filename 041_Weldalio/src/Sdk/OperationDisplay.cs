@@ -47,6 +47,7 @@ namespace Weldalio.Sdk
                 if (Security.IsNullOrBad(value))
                     return;
 
+                this._security = value;
                 this.superTrans.security = value;
             }
         }
