@@ -282,9 +282,9 @@ namespace Weldalio.Sdk.OptionStrategy
             int index = 0;
             foreach (Security security in securities)
             {
-                // Only legs before the last entry of legsList use their configured count; the last
-                // leg, and every leg beyond the list, use 1.
-                int count = index < legsList.Count - 1 ? legsList[index] : 1;
+                // Each leg covered by legsList uses its configured count; every leg beyond the
+                // list uses 1.
+                int count = index < legsList.Count ? legsList[index] : 1;
                 string isOne = isBuyList[index] ? "" : "-";
                 if (index == securities.Count -1)
                 {
