@@ -610,7 +610,7 @@ namespace Weldalio.Sdk
                         var industry = await GetCounterpartIndustryAsync(curSecurity);//行业指数：szbk888560
                         if(!Security.IsNullOrBad(industry.Key))
                         {
-                            resultList.Add(new OverlapSecuritiy 
+                            lock (resultList) resultList.Add(new OverlapSecuritiy 
                             { 
                                 SecurityString = industry.Key.ToString(), 
                                 SecurityName = industry.Value, 
@@ -663,7 +663,7 @@ namespace Weldalio.Sdk
                                     }
                                 }
                                 // Securities for which no name came back are dropped.
-                                resultList.AddRange(bhBondList.FindAll(f => !string.IsNullOrEmpty(f.SecurityName)));
+                                lock (resultList) resultList.AddRange(bhBondList.FindAll(f => !string.IsNullOrEmpty(f.SecurityName)));
                             }
                         }
                     });
@@ -674,7 +674,7 @@ namespace Weldalio.Sdk
                 var marketindexName = releted_security_manager.get_releated_security_name(curSecurity);
                 if (!Security.IsNullOrBad(marketIndex))
                 {
-                    resultList.Add(new OverlapSecuritiy { SecurityString = marketIndex.ToString(), SecurityName = marketindexName, Kind = OverlapKind.MarketIndex });
+                    lock (resultList) resultList.Add(new OverlapSecuritiy { SecurityString = marketIndex.ToString(), SecurityName = marketindexName, Kind = OverlapKind.MarketIndex });
                 }
 
                 if (taskList.Count > 0)
