@@ -46,7 +46,7 @@ public static class PluginLoadersHelper
                     {
                         // Every concrete exported IPluginLoader type in the assembly is created
                         // and run, not just the first.
-                        if (typeof(IPluginLoader).IsAssignableFrom(type) && type.IsClass)
+                        if (typeof(IPluginLoader).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract)
                         {
                             var loader = Activator.CreateInstance(type) as IPluginLoader;
                             loader?.Run(Weldalio.Api.Quotes.Protocols.Api.DataCenterService.Current.DataAccessor);
@@ -90,7 +90,7 @@ public static T CreateToolInstance<T>(string path) where T : class
                 Type[] types = assembly.GetExportedTypes();
                 foreach (Type type in types)
                 {
-                    if (typeof(T).IsAssignableFrom(type) && type.IsClass)
+                    if (typeof(T).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract)
                     {
                         object plugin = Activator.CreateInstance(type);
                         return plugin as T;
