@@ -61,11 +61,12 @@ public static class ProgramStartLogger
 
         // Written on a pool thread with failures only logged. The list keeps growing, and each
         // write replaces the whole file with everything collected since startup.
+        string[] snapshot = LoggerList.ToArray();
         Task.Run(() =>
         {
             try
             {
-                File.WriteAllLines(LoggerFilePath, LoggerList);
+                File.WriteAllLines(LoggerFilePath, snapshot);
             }
             catch (Exception ex)
             {
