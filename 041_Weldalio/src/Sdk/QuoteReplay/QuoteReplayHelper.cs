@@ -304,9 +304,10 @@ namespace Weldalio.Sdk.QuoteReplay
         public delegate void OnLogNotify(long current_handle, int logLevel, IntPtr log_msg, System.UInt32 length);
 
         /// <summary>
-        /// Unlike OnLogNotify and StatusCallback this delegate carries no UnmanagedFunctionPointer
-        /// attribute, so it is marshalled with the platform default convention.
+        /// Like OnLogNotify and StatusCallback this delegate declares Cdecl, so it is marshalled
+        /// with the convention the native library uses to invoke it.
         /// </summary>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void ReplayDataCallback(long current_handle, IntPtr data, int length);
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
