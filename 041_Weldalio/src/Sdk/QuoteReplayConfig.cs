@@ -55,6 +55,7 @@ namespace Weldalio.Sdk
             }
         }
         private XmlDocument xmlDoc;
+        private bool _lastSetSaved;
 
         /// <summary>
         /// Set only after a successful save or load of the args; false until then.
@@ -98,9 +99,11 @@ namespace Weldalio.Sdk
 
                 // Every set rewrites the whole file right away.
                 if (_configPath != null) xmlDoc?.Save(_configPath);
+                _lastSetSaved = true;
             }
             catch (Exception e)
             {
+                _lastSetSaved = false;
                 APMLogger.AddQuoteExceptionAndLocal(e, "QuotationPageConfig.SetValue", "");
             }
         }
@@ -140,6 +143,7 @@ namespace Weldalio.Sdk
 
                 var str = JsonParser.Instanse.Serialize(args);
                 SetValue(xmlKey, str);
+                if (!_lastSetSaved) return;
 
                 this.IsJumpClosedTime = args.JumpClosedTime;
                 this.IsOpenReplayingWaterMark = args.WaterMark;
