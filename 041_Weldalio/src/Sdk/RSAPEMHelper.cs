@@ -13,9 +13,9 @@ namespace Weldalio.Sdk {
                 byte[] result;
                 using (RSACryptoServiceProvider rsa = RSA_PEM.FromPEM(keydata)) {
                     // 11 bytes is the PKCS#1 v1.5 padding overhead, e.g. a 1024-bit key gives
-                    // 117-byte chunks; OAEP needs more room, so with OAEP on a full chunk is too
-                    // long for the key.
-                    int bufferSize = rsa.KeySize / 8 - 11;
+                    // 117-byte chunks; OAEP with SHA-1 needs 42 bytes (2 * 20 + 2), so chunks are
+                    // smaller with OAEP on.
+                    int bufferSize = rsa.KeySize / 8 - (is_do_oaep_padding ? 42 : 11);
                     byte[] buffer = new byte[bufferSize];
                     using (MemoryStream input_stream = new MemoryStream(original_data), output_stream = new MemoryStream()) {
                         while (true) {
