@@ -186,9 +186,9 @@ namespace Weldalio.Sdk
                 pngEncoder.Frames.Add(BitmapFrame.Create(bmp));
                 if (File.Exists(fullPath))
                 {
-                    // FileMode.Open overwrites from the start without truncating, so if the new
-                    // image is smaller than the old file, old bytes remain at the end.
-                    using (Stream stm = new FileStream((fullPath), FileMode.Open))
+                    // FileMode.Create truncates the existing file, so no old bytes remain at the
+                    // end when the new image is smaller.
+                    using (Stream stm = new FileStream((fullPath), FileMode.Create))
                     {
                         pngEncoder.Save(stm);
                     }
