@@ -4,6 +4,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -93,6 +94,7 @@ namespace Weldalio.Sdk.Service.WatchAssist
         private readonly List<string> _riseQuicklyIds = new List<string>() { "1074269404","1074269423","1074269424","1074269425", "1074269426", "1074269427" };
         private readonly List<string> _fallQuicklyIds = new List<string>() { "1074269405","1074269428", "1074269429","1074269430", "1074269431", "1074269432" };
         private bool _disposedValue;
+        private int _startGeneration;
 
         private WatchAssistService() {
             _configManager = new SoundConfigManager();
@@ -129,17 +131,20 @@ namespace Weldalio.Sdk.Service.WatchAssist
                 // so a slow request can overlap the next tick.
                 _requestTimer.Elapsed += async (sender, e) =>
                 {
+                    try
+                    {
                     if (_pendingSecurityCodes.IsEmpty) return;
-                    // The buffer is sized from the count at this moment. Items pushed after this
-                    // line are cleared by the Clear below without ever being requested. If the
-                    // stack shrank meanwhile, trailing slots stay null.
+                    // The buffer is sized from the count at this moment. The pop takes the newest
+                    // items, and any older ones beyond that count wait for the next tick. If the
+                    // stack shrank meanwhile, the buffer is trimmed to what was popped.
                     var ItemDatas = new WatchAssistItemData[_pendingSecurityCodes.Count];
                     int numRetrieved = Math.Min(_pendingSecurityCodes.Count, ItemDatas.Length);
-                    if (_pendingSecurityCodes.TryPopRange(ItemDatas, 0, numRetrieved) > 0)
+                    int popped = _pendingSecurityCodes.TryPopRange(ItemDatas, 0, numRetrieved);
+                    if (popped > 0)
                     {
-                        // Drops anything left after the pop, so each tick handles at most one
+                        // Anything left after the pop stays queued, so each tick handles at most one
                         // snapshot-sized batch.
-                        _pendingSecurityCodes.Clear();
+                        Array.Resize(ref ItemDatas, popped);
                         IEnumerable<Security> securities = ItemDatas.Select(item => item.Security);
                         var dataWithCache = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(securities, new List<QuoteField>() { QuoteFields.security_name });
                         RealtimeReplyDataWithCache Replied = new RealtimeReplyDataWithCache(dataWithCache, new List<QuoteField>() { QuoteFields.security_name });
@@ -158,6 +163,11 @@ namespace Weldalio.Sdk.Service.WatchAssist
                             }
                             Logger.Info($"批量请求股票名称 已新增{ItemDatas.Length}个");
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error($"批量请求股票名称时发生异常: {ex.Message}");
                     }
                     
                 };
@@ -184,11 +194,12 @@ namespace Weldalio.Sdk.Service.WatchAssist
         {
             // Clears earlier push jobs first so a restart never stacks duplicate subscriptions.
             StopMonitoring();
+            int generation = Interlocked.Increment(ref _startGeneration);
             if (!WatchAssistSettings.Instance.IsLoaded)
             {
                 await WatchAssistSettings.Instance.Load(true);
             }
-            if (await InitializeAsync())
+            if (await InitializeAsync() && generation == Volatile.Read(ref _startGeneration))
             {
                 try
                 {
@@ -443,7 +454,7 @@ namespace Weldalio.Sdk.Service.WatchAssist
                 if (checkBox.IsChecked)
                 {
                     //首次使用时初始化一次新股的名单
-                    if (!_isInitNewStock && checkBox.Identity == "ST")
+                    if (!_isInitNewStock && checkBox.Identity is "ST" or "NewStock")
                     {
                         _isInitNewStock = true;
                         MarketChanged("SH");
@@ -466,15 +477,16 @@ namespace Weldalio.Sdk.Service.WatchAssist
 
         public async static Task MarketChanged(string market)
         {
-            // Only SH or SZ reload the new-stock list. The list is cleared before the await, so it
-            // reads as empty until the query returns.
+            // Only SH or SZ reload the new-stock list. The list is replaced as a whole once the
+            // query returns.
             if (market is "SH" or "SZ")
             {
-                _newStockSecurity.Clear();
+                var newStocks = new List<Security>();
                 foreach (var item in await Singleton<WenCaiHttpQuery>.GetInstance().GetNewStocks(1))
                 {
-                    _newStockSecurity.Add(item);
+                    newStocks.Add(item);
                 }
+                _newStockSecurity = newStocks;
             }
         }
 
@@ -524,9 +536,9 @@ namespace Weldalio.Sdk.Service.WatchAssist
                 {
                     foreach (var configItem in watchAssistItemes)
                     {
-                        // An item reaches Screen once for each config group whose identity fired
-                        // and is selected in RangeOptions. An item hitting two identities can
-                        // therefore be added, and announced, twice.
+                        if (filteredItemList.Contains(item)) break;
+                        // An item reaches Screen for each config group whose identity fired
+                        // and is selected in RangeOptions, until it has been added once.
                         if (identities.Contains(configItem.Identity) && soundConfig != null && (soundConfig.RangeOptions?.Any(option => string.Compare(option.Key, configItem.Identity, true) == 0 && option.IsSelected == true)??false))
                         {
                             Screen(filteredItemList, item, configItem);
@@ -543,8 +555,10 @@ namespace Weldalio.Sdk.Service.WatchAssist
             var removedSet = new HashSet<Security>(args.Removed);
             // Removals are applied before additions, so a security present in both ends up in the
             // list.
-            _myFavouriteList.RemoveAll(removedSet.Contains);
-            _myFavouriteList.AddRange(args.Added);
+            var updated = new List<Security>(_myFavouriteList);
+            updated.RemoveAll(removedSet.Contains);
+            updated.AddRange(args.Added);
+            _myFavouriteList = updated;
         }
 
         // 获取板块股票的函数
