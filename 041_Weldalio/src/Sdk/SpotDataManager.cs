@@ -19,8 +19,8 @@ namespace Weldalio.Sdk
         // 基差数据缓存
         private readonly Dictionary<string, BasisData> _cachedBasisData = new Dictionary<string, BasisData>();
         /// <summary>
-        /// Keyed by the full contract passed to GetFuturesConvertPrice. Nothing here clears it, so
-        /// a price stays cached after the basis cache is refreshed.
+        /// Keyed by the full contract passed to GetFuturesConvertPrice. The hourly refresh clears it
+        /// together with the basis cache.
         /// </summary>
         private readonly Dictionary<string, double> _cachedFuturesConvertPriceData = new Dictionary<string, double>();
         /// <summary>
@@ -58,6 +58,7 @@ namespace Weldalio.Sdk
                 // The clear must come first because RequestBasisDataAsync returns early whenever
                 // the cache is non-empty.
                 _cachedBasisData.Clear();
+                _cachedFuturesConvertPriceData.Clear();
                 _lastDateTime = dateTime;
                 //请求基差数据
                 RequestBasisDataAsync();
@@ -134,8 +135,8 @@ namespace Weldalio.Sdk
             //先从字典里取值
             if (_cachedFuturesConvertPriceData.TryGetValue(contract, out double convertPrice))
             {
-                // A cache hit skips the basis lookup entirely, so a value cached earlier survives
-                // any refresh.
+                // A cache hit skips the basis lookup entirely until the next hourly refresh clears
+                // the cached value.
                 return convertPrice;
             }
             string shortContract = FuturesKindTypeClass.GetHomeSecurityTypeStr(contract);
