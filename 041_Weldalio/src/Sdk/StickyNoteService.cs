@@ -20,6 +20,7 @@ namespace Weldalio.Sdk
 		private static XmlDocument notes_xml = null;
 		private static List<CloudFile> wait_files = new List<CloudFile>();
 		private static bool isHasLoaded = false;
+		private static bool isLoadFailed = false;
 		private static int node_version = 0;
 		private static SelfStockChangedArgs args = new SelfStockChangedArgs("number");
 
@@ -151,11 +152,18 @@ namespace Weldalio.Sdk
 		/// </summary>
 		private static void DeleteNoteSecuritySpareTitle(string userName, Security security)
 		{
+			if (notes_xml == null)
+			{
+				load_xml();
+			}
 			XmlNode node = get_user_node(userName, security);
 			node.Attributes["SpareTitle"].Value = "false";
 			try
 			{
-				notes_xml.Save(get_notes_xml_path());
+				if (!isLoadFailed)
+				{
+					notes_xml.Save(get_notes_xml_path());
+				}
 			}
 			catch (Exception)
 			{
@@ -242,10 +250,12 @@ namespace Weldalio.Sdk
 					}
 					catch (Exception)
 					{
+						isLoadFailed = true;
 						update_latest_version();
 						return;
 					}
 
+					isLoadFailed = false;
 					check_nodes_version_after_load();
 					isHasLoaded = true;
 				}
@@ -324,7 +334,10 @@ namespace Weldalio.Sdk
 						handle_file(file);
 					}
 
-					Util.WeldalioFile.XmlSave(notes_xml, get_notes_xml_path());
+					if (!isLoadFailed)
+					{
+						Util.WeldalioFile.XmlSave(notes_xml, get_notes_xml_path());
+					}
 					StickyNoteChangedEvent?.Invoke(null, args);
 				}
 			}
@@ -367,7 +380,10 @@ namespace Weldalio.Sdk
 					}
 					StickyNoteChangedEvent?.Invoke(null, args);
 				}
-				Util.WeldalioFile.XmlSave(notes_xml, get_notes_xml_path());
+				if (!isLoadFailed)
+				{
+					Util.WeldalioFile.XmlSave(notes_xml, get_notes_xml_path());
+				}
 			}
 		}
 
@@ -398,14 +414,14 @@ namespace Weldalio.Sdk
 
 					if (!isChanged)
 					{
-						// RemoveAll drops attributes as well as items. The attribute loop below
-						// copies back the remote security, Title and SpareTitle, so an isChanged
-						// flag never survives this branch unless the remote copy carries one.
-						node.RemoveAll();
 						XmlDocument doc = new XmlDocument();
 						doc.LoadXml(file.file_content);
 						XmlNode node2 = doc.SelectSingleNode($"/securities");
 						if (node2 == null) return;
+						// RemoveAll drops attributes as well as items. The attribute loop below
+						// copies back the remote security, Title and SpareTitle, so an isChanged
+						// flag never survives this branch unless the remote copy carries one.
+						node.RemoveAll();
 						foreach (XmlAttribute attri in node2.Attributes)
 						{
 							XmlAttribute newAttri = notes_xml.CreateAttribute(attri.Name);
@@ -623,13 +639,12 @@ namespace Weldalio.Sdk
 			SecurityStickyNote result = new SecurityStickyNote(Security.FromString(security));
 			try
 			{
-				// The first call only loads the document and returns an empty result for this
-				// security. Later calls read the loaded data.
+				// The document is loaded on first use before it is read.
 				if (notes_xml == null)
 				{
 					load_xml();
 				}
-				else
+				if (notes_xml != null)
 				{
 					string nodepath = string.Format("/weldalio/notes[@user='{0}']/securities[@security='{1}']", userName, security);
 					var node = notes_xml.SelectSingleNode(nodepath);
@@ -671,8 +686,11 @@ namespace Weldalio.Sdk
 			var result = new List<SecurityStickyNote>();
 			try
 			{
-				// Before anything is loaded this returns an empty list. It does not trigger a
-				// load.
+				// The document is loaded on first use before it is read.
+				if (notes_xml == null)
+				{
+					load_xml();
+				}
 				if (notes_xml != null)
 				{
 					string nodepath = string.Format("/weldalio/notes[@user='{0}']/securities", userName);
@@ -751,7 +769,10 @@ namespace Weldalio.Sdk
 
 					}
 				}
-				notes_xml.Save(get_notes_xml_path());
+				if (!isLoadFailed)
+				{
+					notes_xml.Save(get_notes_xml_path());
+				}
 				wait_files.AddRange(changedList0);
 			}
 			catch (Exception)
@@ -856,7 +877,10 @@ namespace Weldalio.Sdk
 			dr.Value = "true";
 			try
 			{
-				notes_xml.Save(get_notes_xml_path());
+				if (!isLoadFailed)
+				{
+					notes_xml.Save(get_notes_xml_path());
+				}
 			}
 			catch (Exception)
 			{
