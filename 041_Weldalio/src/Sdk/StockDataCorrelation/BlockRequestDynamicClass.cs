@@ -39,8 +39,8 @@ namespace Weldalio.Sdk.StockDataCorrelation
             var priceDecimalFilterValue = GetFilerData(dict, StaticString.PriceDecimal);
             var codeDecimalFilterValue = GetFilerData(dict, StaticString.CodeDecimal);
 
-            // The four updates run in this order and an exception stops the rest silently, leaving
-            // earlier ones applied.
+            // The four updates run in this order and an exception stops the rest and is logged,
+            // leaving earlier ones applied.
             try
             {
                 defaults_special_decimal.UpdateCodeDecimal(codeDecimalFilterValue);
@@ -48,7 +48,10 @@ namespace Weldalio.Sdk.StockDataCorrelation
                 defaults_special_decimal.UpdateVolumeUnit(volumeUnitFilterValue);
                 defaults_special_decimal.UpdatePriceDecimal(priceDecimalFilterValue);
             }
-            catch (Exception) { }
+            catch (Exception e)
+            {
+                LogHelper.Quote.LogError(e.ToString());
+            }
         }
 
         private static List<KeyValuePair<Market, string>> GetFilerData(Dictionary<Market, List<KeyValuePair<string, string>>> data, string compareString)
@@ -135,9 +138,9 @@ namespace Weldalio.Sdk.StockDataCorrelation
                 // Reads the current local files before downloading, so the defaults are set at
                 // once from cached data and set again once downloads finish.
                 var dataList = GetAllSecurityDecimal();
-                // Not awaited: this update may run at the same time as the downloads and the later
-                // update by the caller, and its exceptions are not observed.
-                Task.Run(() => UpdateMarketDefaults(dataList));
+                // Awaited, so this update finishes before the downloads and the later update by
+                // the caller.
+                await Task.Run(() => UpdateMarketDefaults(dataList));
             }
 
             if (recreateFile)
