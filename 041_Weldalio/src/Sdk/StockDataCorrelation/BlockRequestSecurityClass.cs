@@ -105,12 +105,10 @@ namespace Weldalio.Sdk.StockDataCorrelation
                         {
                             // The prefix before the first "*" in the entry becomes the code
                             // filter, for example "A(S):012*" keeps only codes starting with
-                            // "012"; an entry with no "*" makes FirstOrDefault return null and
-                            // throws.
+                            // "012"; an entry with no "*" uses its listed code as the filter.
                             normalSecurity.AddRange(StockCommonClass.ReplyCombineSecurity(secondStringList[1],
                                 containMarketDictionary,
-                                secondStringList.FirstOrDefault(q => q.Contains("*")).Substring(0,
-                                        secondStringList.FirstOrDefault(q => q.Contains("*")).IndexOf("*"))).Value);
+                                (secondStringList.FirstOrDefault(q => q.Contains("*")) ?? secondStringList.Last()).Split('*')[0]).Value);
                         }
                     }
                 }
