@@ -38,8 +38,18 @@ namespace Weldalio.Sdk.StockDataCorrelation
                 try
                 {
                     // The reload is fire-and-forget; this catch sees only failures to start the
-                    // task, not errors inside it.
-                    System.Threading.Tasks.Task.Run(async () => { await MarketIniManager.StartInitMarketIni(false); });
+                    // task, and errors inside it are logged by the task itself.
+                    System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        try
+                        {
+                            await MarketIniManager.StartInitMarketIni(false);
+                        }
+                        catch (Exception ex)
+                        {
+                            LogHelper.Quote.LogError(ex.ToString());
+                        }
+                    });
                 }
                 catch (Exception ee)
                 {
@@ -96,7 +106,7 @@ namespace Weldalio.Sdk.StockDataCorrelation
                     Match match;
                     // A range like "658000;-658199;i;" splits into its ends; the letter prefix, if
                     // any, is stripped from each end before the numbers are parsed.
-                    var splitCodes = codeString.Split('-', ';').ToList();
+                    var splitCodes = codeString.Split(new[] { '-', ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
                     var restringResult = new List<string>();
                     var regex = new Regex("[a-zA-Z]+");
@@ -106,6 +116,7 @@ namespace Weldalio.Sdk.StockDataCorrelation
                         firstMatch = regex.Match(str);
                         restringResult.Add(str.Substring(str.IndexOf(firstMatch.Value) + firstMatch.Value.Length));
                     }
+                    firstMatch = regex.Match(splitCodes[0]);
 
                     // The ends may come in either order; the loop always runs from the smaller to
                     // the larger, inclusive.
@@ -121,7 +132,7 @@ namespace Weldalio.Sdk.StockDataCorrelation
                         //组建解析
                         for (int i = minNumber; i <= maxNumber; i++)
                         {
-                            // The letter prefix found in the last split part is reattached before
+                            // The letter prefix found in the first end is reattached before
                             // each generated number.
                             securitieStringResults.Add(splitCodes[0].Substring(0, splitCodes[0].IndexOf(match.Value) + match.Value.Length) + i.ToString().PadLeft(placeNumber, '0'));
                         }
