@@ -100,6 +100,7 @@ public class StockNameSqlite
 
                 var needRequestSecurities = QueryRequestSecurities(queryMarket);
                 var updateList = new List<Dictionary<QuoteField, object>>();
+                var responses = new List<DataResponseV1>();
                 for (var i = 0; i < queryMarket.Count; i++)
                 {
                     if (needRequestSecurities.TryGetValue(queryMarket[i], out var s))
@@ -120,20 +121,27 @@ public class StockNameSqlite
                         if (s.Count <= 0 || 0.75 * num < s.Count || s.Count >= 5000)
                         {
                             var response = await DataCenter.Current.RequestStockNameInitV1Async(new List<Market> { Market.Parse(queryMarket[i]) }, new List<QuoteField> { QuoteFields.security_name, QuoteFields.full_code });
+                            responses.Add(response);
                             updateList.AddRange(response.AsListDictionary());
                         }
                         else
                         {
                             var response = await DataCenter.Current.RequestStockNameV1Async(Market.Parse(queryMarket[i]), s, new List<QuoteField> { QuoteFields.security_name, QuoteFields.full_code });
+                            responses.Add(response);
                             updateList.AddRange(response.AsListDictionary());
                         }
                     }
                 }
                 // All fetched rows for this server group are written in one transaction before
                 // they are read back into the pool, so the pool is filled from the database rather
-                // than straight from the responses.
-                InsertOrUpdateSecurities(updateList);
+                // than straight from the responses; when the write fails, the fetched names are
+                // merged into the pool after it, so they are not lost.
+                bool saved = InsertOrUpdateSecurities(updateList);
                 await MergeDataPool(queryMarket);
+                if (!saved)
+                {
+                    responses.ForEach(it => it.AsMergeDataPool());
+                }
             }
         }
     }
@@ -173,7 +181,7 @@ public class StockNameSqlite
         InsertOrUpdateSecurities(response.AsListDictionary());
     }
 
-    public void InsertOrUpdateSecurities(List<Dictionary<QuoteField, object>> fieldDicList)
+    public bool InsertOrUpdateSecurities(List<Dictionary<QuoteField, object>> fieldDicList)
     {
         try
         {
@@ -213,12 +221,14 @@ public class StockNameSqlite
                 Logger.Info($"✅ Insert or update {fieldDicList.Count}", true);
             }
 
+            return true;
         }
         catch (Exception ex)
         {
             // Any failure rolls back the whole batch, since the transaction is disposed
-            // uncommitted, and is only logged; callers do not see the exception.
+            // uncommitted, is logged and is reported to the caller as false.
             Logger.Error($"Message : {ex.Message}", true);
+            return false;
         }
     }
 
