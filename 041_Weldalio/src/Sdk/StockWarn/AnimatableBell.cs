@@ -22,6 +22,7 @@ namespace Weldalio.Sdk.StockWarn
         private Security _security = Security.BadSecurity;
         private ImageType _type = ImageType.Gone;
         private readonly DispatcherTimer _timer = new DispatcherTimer();
+        private bool _isWarnRegistered;
         public string FromPage { get; set; } = string.Empty;
 
         public AnimatableBell(ImageType defaultImageType = ImageType.Gone)
@@ -31,6 +32,13 @@ namespace Weldalio.Sdk.StockWarn
             // Each tick toggles opacity, giving one on-off flash cycle every 1.6 seconds.
             _timer.Interval = new TimeSpan(0, 0, 0, 0, 800);
             _timer.Tick += HandlerFlashTick;
+            Loaded += (sender, e) =>
+            {
+                if (!_isWarnRegistered) return;
+                WarnController.Instance.WarnTriggered -= WarnTriggered;
+                WarnController.Instance.WarnTriggered += WarnTriggered;
+            };
+            Unloaded += (sender, e) => WarnController.Instance.WarnTriggered -= WarnTriggered;
             Visibility = Visibility.Hidden;
             Click += (sender, e) =>
             {
@@ -121,10 +129,15 @@ namespace Weldalio.Sdk.StockWarn
         }
 
         /// <summary>
-        /// Subscribes to a singleton event with no matching unsubscribe here, so each call adds
-        /// another handler.
+        /// Subscribes to a singleton event once; the handler is removed while the bell is unloaded
+        /// and added again when it is loaded.
         /// </summary>
-        public void RegisterWarnTriggered() => WarnController.Instance.WarnTriggered += WarnTriggered;
+        public void RegisterWarnTriggered()
+        {
+            _isWarnRegistered = true;
+            WarnController.Instance.WarnTriggered -= WarnTriggered;
+            WarnController.Instance.WarnTriggered += WarnTriggered;
+        }
 
         private void Clear()
         {
