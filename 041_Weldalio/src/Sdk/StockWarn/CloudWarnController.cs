@@ -31,8 +31,6 @@ namespace Weldalio.Sdk.StockWarn
         /// </summary>
         private IList<OtherWarnPushSettingDto> _othersPushSettingOthers;
 
-        private StockWarnSettingDto _stockWarnSettingDto;
-
         public Dictionary<Security, string> CodeNameMap { get; set; } = new Dictionary<Security, string>();
 
         public Dictionary<Security, Dictionary<Field, object>> DataMap { get; set; } = new Dictionary<Security, Dictionary<Field, object>>();
@@ -122,7 +120,7 @@ namespace Weldalio.Sdk.StockWarn
             {
                 // These are the defaults for a new alert: enabled ("1"), with the type and
                 // frequency as the string "0". Frequency is overwritten below.
-                _stockWarnSettingDto = new StockWarnSettingDto
+                var stockWarnSettingDto = new StockWarnSettingDto
                 {
                     Frequency = "0",
                     WarnStatus = "1",
@@ -148,7 +146,7 @@ namespace Weldalio.Sdk.StockWarn
                     frequency = WarnController.Instance.WeldalioWarnPushFrequency;
                     if (editingCloudStockWarnSettingDto != null)
                     {
-                        _stockWarnSettingDto = editingCloudStockWarnSettingDto;
+                        stockWarnSettingDto = editingCloudStockWarnSettingDto;
                     }
                 }
 
@@ -159,25 +157,25 @@ namespace Weldalio.Sdk.StockWarn
                     return;
                 }
 
-                _stockWarnSettingDto.Id = Id;
-                _stockWarnSettingDto.MarketCode = security.Market.Info.OldID.ToString();
-                _stockWarnSettingDto.Code = security.Code.ToString();
-                _stockWarnSettingDto.PushSetting = pushSetting;
-                _stockWarnSettingDto.Frequency = frequency.ToString();
+                stockWarnSettingDto.Id = Id;
+                stockWarnSettingDto.MarketCode = security.Market.Info.OldID.ToString();
+                stockWarnSettingDto.Code = security.Code.ToString();
+                stockWarnSettingDto.PushSetting = pushSetting;
+                stockWarnSettingDto.Frequency = frequency.ToString();
 
                 // This throws KeyNotFoundException if the security was never added to CodeNameMap.
                 // The catch below logs it and nothing is sent.
-                _stockWarnSettingDto.Name = CodeNameMap[security];
-                if (string.IsNullOrEmpty(_stockWarnSettingDto.UserId))
+                stockWarnSettingDto.Name = CodeNameMap[security];
+                if (string.IsNullOrEmpty(stockWarnSettingDto.UserId))
                 {
-                    _stockWarnSettingDto.UserId = GetUserId();
+                    stockWarnSettingDto.UserId = GetUserId();
                 }
 
-                _stockWarnSettingDto.WarnIndexs = warnIndexs;
+                stockWarnSettingDto.WarnIndexs = warnIndexs;
 
                 var dto = new StockWarnAddOrUpdateDto
                 {
-                    Info = _stockWarnSettingDto
+                    Info = stockWarnSettingDto
                 };
 
                 var s = JsonSerializer.Serialize(dto);
@@ -928,7 +926,7 @@ namespace Weldalio.Sdk.StockWarn
             }
             // If the cookie is unchanged, reinitializing would not help, so the current
             // configuration is kept.
-            if (cookie == ConfigurationManager.Instance.Configuration["warnCookie"])
+            if (cookie == ConfigurationManager.Instance.Configuration?["warnCookie"])
             {
                 Logger.Prompt("云预警协议层尝试初始化失败，cookie相等，不需要重新初始化", true);
                 return;
