@@ -151,8 +151,8 @@ namespace Weldalio.Sdk.StockWarn
         }
 
         /// <summary>
-        /// Only existing items are updated. An unknown key writes nothing and still returns true,
-        /// as does an exception.
+        /// Only existing items are updated. An unknown key writes nothing and still returns true.
+        /// An exception returns false.
         /// </summary>
         public bool write_key_value(string key, string vlue)
         {
@@ -182,7 +182,7 @@ namespace Weldalio.Sdk.StockWarn
             catch(Exception ex)
             {
                 StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo() { WidgetName = nameof(ExtraWarnManger), Business = nameof(write_key_value) }, ex);
-                return true;
+                return false;
             }
             return true;
 
