@@ -106,12 +106,12 @@ namespace Weldalio.Sdk.StockWarn
             }
             _mainTabControl.SelectionChanged += (sender, e) =>
             {
-                if (_mainTabControl.SelectedItem is TabItem tab && tab.Header != null)
+                if (e.OriginalSource == _mainTabControl && _mainTabControl.SelectedItem is TabItem tab && tab.Header != null)
                 {
                     WeldalioBratenor.Current.SendActionNew(25184, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, "股票预警",tab.Header.ToString());
                 }
                 // Handled stops SelectionChanged events from child selectors inside tabs bubbling
-                // further. Those bubbled events also reach this handler and send the action.
+                // further. Those bubbled events also reach this handler but do not send the action.
                 e.Handled = true;
             };
         }
