@@ -39,9 +39,9 @@ namespace Weldalio.Sdk.StockWarn.UI.Views
             Content = _tabs;
 
             Loaded += (_, __) => SetTitleContentByKey("StockWarn.Warn");
-            // Pending changes are flushed before the instance is cleared. A failed flush is
-            // swallowed so _open is reset either way; the reset runs after the flush finishes.
-            Closing += async (_, __) => { try { await StockWarnModule.FlushAsync(); } catch { } _open = null; };
+            // The instance is cleared as soon as closing starts, then pending changes are flushed.
+            // A failed flush is swallowed.
+            Closing += async (_, __) => { _open = null; try { await StockWarnModule.FlushAsync(); } catch { } };
         }
 
         public Security? Security { get => _create.Security; set => _create.Security = value; }
