@@ -320,7 +320,11 @@ namespace Weldalio.Sdk.StockWarn.UI.Views
                 return;
             }
             var sec = StockWarnModule.Warn.CurrentSecurity;
-            this._textBox.Indexvalue = await StockWarnModule.Warn.GetConditionDefaultValueAsync(sec, this._vm.Key);
+            string fetched = await StockWarnModule.Warn.GetConditionDefaultValueAsync(sec, this._vm.Key);
+            if (string.IsNullOrEmpty(this._textBox.Indexvalue))
+            {
+                this._textBox.Indexvalue = fetched;
+            }
         }
 
         private void OnLimitLabelClick(object sender, MouseButtonEventArgs e)
