@@ -158,6 +158,10 @@ namespace Weldalio.Sdk.StockWarn
         {
             if (sender is ComboBoxItem item)
             {
+                if (item.IsSelected)
+                {
+                    popupMenu.IsOpen = false;
+                }
                 // Selecting on preview mouse-down makes the click go through Item_Selected even
                 // though the items are not hosted in a ComboBox.
                 item.IsSelected = true;
