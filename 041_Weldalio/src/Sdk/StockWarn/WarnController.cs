@@ -487,8 +487,9 @@ namespace Weldalio.Sdk.StockWarn
                 UpdatingSecurity = data.WarnData.Security;
             }
 
-            // The enabled and disabled counts are not recalculated here; they keep their values
-            // from the last DataRefresh.
+            // The enabled and disabled counts are recalculated here from the merged list.
+            _enableWarnListCount = CloudWarnAddDataList.Count(i => i.WarnStatus);
+            _disableWarnListCount = CloudWarnAddDataList.Count(i => !i.WarnStatus);
             ReFreshAllTypeWarnListCount?.Invoke(new List<int>
             {
                 CloudWarnAddDataList.Count,
@@ -633,8 +634,9 @@ namespace Weldalio.Sdk.StockWarn
 
                 // Starts from a copy of the last cloud result, so the merge below does not add
                 // items to the cached list itself. The inner per-security lists are still shared,
-                // though.
+                // so local items left there by the last merge are taken out first.
                 WarnSecurityList = _cloudWarnData.ToList();
+                WarnSecurityList.ForEach(i => i.StockWarnSingleDataList.RemoveAll(d => !d.IsCloudWarn));
 
                 /// 本地数据合并到云预警
                 if (Instance.AddWarnDataList.Count > 0)
@@ -767,7 +769,7 @@ namespace Weldalio.Sdk.StockWarn
             {
                 string a = FieldDataFormat(fieldValue, quote);
                 // Zero limits and all Hong Kong markets show "--" in place of a limit price.
-                if (a == "0" || Security.Market.IsOneOfHongkong())
+                if (fieldValue.ValueAsDouble() == 0 || Security.Market.IsOneOfHongkong())
                 {
                     a = "--";
                 }
