@@ -525,8 +525,8 @@ namespace Weldalio.Sdk.StockWarn
                     Margin = new Thickness(8, 0, -5, 0)
                 };
                 this.warnConditionTabControl.Items.Add(iitem);
-                // This handler is attached only when the combo is first built, so it fires once
-                // per selection change even after the tabs are rebuilt.
+                // This handler is attached when the combo is built and detached when the tabs are
+                // cleared, so it fires once per selection change even after the tabs are rebuilt.
                 warnConditionTabControl.SelectionChanged += OnWarnConditionTabControlSelectionChanged;
 
             }
@@ -768,6 +768,11 @@ namespace Weldalio.Sdk.StockWarn
         private void LoadCreateWarnConditionTab()
         {
             this.warnConditionTabControl.Items.Clear();
+            if (comboBox != null)
+            {
+                warnConditionTabControl.SelectionChanged -= OnWarnConditionTabControlSelectionChanged;
+                comboBox = null;
+            }
 
             if (this.AllConditionUIMakeData.SelectMany(i => i.Conds).Count() > MaxItemCount)
             {
@@ -973,8 +978,6 @@ namespace Weldalio.Sdk.StockWarn
             }
             if (indexList.Count > 0 && Weldalio.Core.Security.IsGood(this.Security))
             {
-                // Cleared before the call, so AddOrUpdate always receives null here.
-                this.editingCloudStockWarnSettingDto = null;
                 foreach (var key in noChangePannelList)
                 {
                     if (cloudConditionTextBlockMap.ContainsKey(key))
@@ -1005,6 +1008,8 @@ namespace Weldalio.Sdk.StockWarn
                     }
                 }
                 await CloudWarnController.Instance.AddOrUpdate(this.Security, indexList, this.Id, this.editingCloudStockWarnSettingDto);
+                // Cleared after the call, so the next save does not reuse the edited alert.
+                this.editingCloudStockWarnSettingDto = null;
                 if (string.IsNullOrEmpty(this.Id))
                     _mildTip = this.ShowDefaultTipByText(DirectionType.TopCenter, TipIconType.Info, "新建成功");
                 else
