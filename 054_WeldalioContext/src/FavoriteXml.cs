@@ -49,9 +49,8 @@ namespace Weldalio.Context
         {
             do_ui_action = on_cloud_file_data_done_ui;
 
-            // With no local file there is nothing to upload, so only the cloud version is fetched
-            // and periodic polling starts; polling is never started when a local file already
-            // exists.
+            // With no local file there is nothing to upload, so only the cloud version is fetched;
+            // periodic polling starts either way.
             if (File.Exists(get_user_config_path()) == false)
             {
                 UpdateLastVersion();
@@ -60,6 +59,7 @@ namespace Weldalio.Context
             else
             {
                 Load();
+                RunTimer();
             }
 
             // The timer is created with no due time or period, so on_timer never fires unless it
@@ -375,36 +375,39 @@ namespace Weldalio.Context
 
         private void on_cloud_file_data_done_ui(List<CloudFile> files, bool isConflict, bool isUpload, int cloud_version)
         {
-            // On conflict the cloud data wins: its version is adopted, files merged, and the
-            // result rewritten locally.
-            if (isConflict)
+            lock (_sync)
             {
-                if (files != null)
+                // On conflict the cloud data wins: its version is adopted, files merged, and the
+                // result rewritten locally.
+                if (isConflict)
                 {
-                    version = cloud_version;
-                    files.ForEach(file =>
+                    if (files != null)
                     {
-                        handle_file(file);
-                    });
-                    Save(true);
-                    UpdateFromCloudHandler?.Invoke();
-                }
-            }
-            else
-            {
-                // Equal versions mean nothing new; after an upload only the new version is
-                // recorded, since the cloud holds local data.
-                if (version != cloud_version)
-                {
-                    version = cloud_version;
-                    if (isUpload == false)
-                    {
-                        files?.ForEach(file =>
+                        version = cloud_version;
+                        files.ForEach(file =>
                         {
                             handle_file(file);
                         });
                         Save(true);
                         UpdateFromCloudHandler?.Invoke();
+                    }
+                }
+                else
+                {
+                    // Equal versions mean nothing new; after an upload only the new version is
+                    // recorded, since the cloud holds local data.
+                    if (version != cloud_version)
+                    {
+                        version = cloud_version;
+                        if (isUpload == false)
+                        {
+                            files?.ForEach(file =>
+                            {
+                                handle_file(file);
+                            });
+                            Save(true);
+                            UpdateFromCloudHandler?.Invoke();
+                        }
                     }
                 }
             }
