@@ -7,8 +7,8 @@ namespace Weldalio.Tests.Charting
 {
     /// <summary>
     /// The chart's resting-order line (QuamevikPositionLine) hears the order program's resting orders
-    /// through the registered order service: each report reaches it whole, a CLEAR report as no orders,
-    /// and after it unsubscribes nothing more.
+    /// through the registered order service: each report reaches it whole (less any short or empty
+    /// record), a CLEAR report as no orders, and after it unsubscribes nothing more.
     /// </summary>
     [Collection("OrderProgramReports")]
     public class RestingOrderLineFeedTests
@@ -39,6 +39,24 @@ namespace Weldalio.Tests.Charting
             }
             FutureOrderHelper.RecivePositionAndResting(";IF2401|1|K|S|3490", true);
             Assert.Equal(2, reports.Count);
+        }
+
+        [Fact]
+        public void AReportWithAShortOrEmptyRecordStillBringsItsWholeRecords()
+        {
+            IFutureOrderHelperService service = new FutureOrderHelperService();
+            var reports = new List<List<FutureRestingOrder>>();
+            System.Action<List<FutureRestingOrder>> line = reports.Add;
+            service.RestingNotify += line;
+            try
+            {
+                FutureOrderHelper.RecivePositionAndResting(";IF2401|1|P|S|3520,IF2401|2|K,", true);
+                Assert.Equal(3520, Assert.Single(Assert.Single(reports)).Price);
+            }
+            finally
+            {
+                service.RestingNotify -= line;
+            }
         }
     }
 }
