@@ -276,7 +276,7 @@ namespace Weldalio.Sdk
             // Every CEF browser in the logical tree is disposed, not just the first one.
             window.FindLogicChildren<CefWinformBrowser>()?.ToList().ForEach(item => item?.CefDisposed());
 
-            webWindows.Remove(window.Name);
+            webWindows.Remove(string.IsNullOrEmpty(window.Name) ? (window.Tag as string ?? string.Empty) : window.Name);
         }
     }
 }
