@@ -83,7 +83,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
         /// <summary>
         /// Builds the full response shape with every field present and empty, so callers always see
         /// the same keys; coverage marks which fields were actually filled, and only industry
-        /// starts true.
+        /// can start true, when the realtime row holds a non-empty value.
         /// </summary>
         private static async Task<JObject> RequestBaseQuoteTagsAsync(Security security, string toolId)
         {
@@ -121,7 +121,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 ["hotRank"] = string.Empty,
                 ["coverage"] = new JObject
                 {
-                    ["industry"] = true,
+                    ["industry"] = !string.IsNullOrEmpty(response.GetStringValue(security, QuoteFields.industry)),
                     ["concepts"] = false,
                     ["highlights"] = false,
                     ["mainBusiness"] = false,
@@ -286,7 +286,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
             }
 
             // mostProfitableBusiness has no coverage flag, so it is filled silently.
-            string mostProfitableBusiness = GetFirstObjectString(highlights["most_profitable_business"]?["data"], "most_profitable_business");
+            string mostProfitableBusiness = GetFirstObjectString((highlights["most_profitable_business"] as JObject)?["data"], "most_profitable_business");
             if (!string.IsNullOrEmpty(mostProfitableBusiness))
             {
                 data["mostProfitableBusiness"] = mostProfitableBusiness;
@@ -306,7 +306,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 
             // The rank is read from the third element of valueList; lists with fewer than three
             // items leave hotRank empty.
-            string hotRank = highlights["hot_rank"]?["valueList"] is JArray valueList && valueList.Count > 2
+            string hotRank = (highlights["hot_rank"] as JObject)?["valueList"] is JArray valueList && valueList.Count > 2
                 ? valueList[2]?.ToString()
                 : null;
             if (!string.IsNullOrEmpty(hotRank))
