@@ -94,10 +94,11 @@ namespace Weldalio.Sdk
                 markManagerWindow.MaximizeButton.Visibility = Visibility.Collapsed;
                 markManagerWindow.MinimizeButton.Visibility = Visibility.Collapsed;
             };
-            // Fires on both show and hide, so the tracking action is sent each time visibility
-            // changes.
+            // Fires on both show and hide; the tracking action is sent only when the window
+            // becomes visible.
             markManagerWindow.IsVisibleChanged += (sender, e) =>
             {
+                if (!(bool)e.NewValue) return;
                 try
                 {
                     // The event is sent only when the current navigation path has a first-level
