@@ -43,6 +43,11 @@ namespace Weldalio.Tests.Sdk
             Assert.False(stats.TryGetProperty("isError", out _));
             Assert.Contains("\"action\":\"fly\"", stats.GetProperty("content")[0].GetProperty("text").GetString());
             Assert.Empty(McpCallStatistics.GetHistory("getCallStatistics"));
+
+            // A call without arguments gets the summary, which counts the engine tool's call.
+            var summary = (await Post("{\"id\":4,\"method\":\"tools/call\",\"params\":{\"name\":\"getCallStatistics\"}}")).GetProperty("result");
+            Assert.False(summary.TryGetProperty("isError", out _));
+            Assert.Contains("WIDGETLAYOUT", summary.GetProperty("content")[0].GetProperty("text").GetString());
         }
 
         [Fact]
