@@ -485,6 +485,11 @@ namespace Weldalio.Sdk.StockWarn
             dataList ??= this.MainData;
             var quoteReplyData = await this.RequestListQuotionData(dataList);
             var data = quoteReplyData;
+            if (tokenSource.IsCancellationRequested)
+            {
+                return;
+            }
+
             this.BigListBox.Items.Clear();
             int index = 0;
             var dispatchPriorityNormal = DispatcherPriority.Background;
@@ -536,9 +541,7 @@ namespace Weldalio.Sdk.StockWarn
                 temp1.BorderThickness = new Thickness(0, 1, 0, 0);
                 temp1.Margin = new Thickness(10, 1, 10, 2);
                 temp1.Content = listItem;
-                // This sets hit-testing on the whole widget, not the item. The last row built
-                // decides the widget's final state.
-                this.IsHitTestVisible = false;
+                temp1.IsHitTestVisible = false;
                 // If the quote reply has no entry for this security, the header is filled from an
                 // empty field set instead.
                 if (data.TryGetValue(listItem.StockWarnMessageSecurityListItemHeaderLab?.Security, out var temp))
@@ -556,7 +559,6 @@ namespace Weldalio.Sdk.StockWarn
                 temp1.Content = listItem;
                 temp1.BorderThickness = new Thickness(0, 0, 0, 0);
                 temp1.Margin = new Thickness(10, 1, 10, 1);
-                IsHitTestVisible = true;
             }
 
             temp1.SetBorderBrushKey(BrushKeys.L2);
