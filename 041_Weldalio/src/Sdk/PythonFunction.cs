@@ -189,7 +189,7 @@ namespace Weldalio.Sdk
         public Boolean IsTradeDay(Int32 i)
         {
             // Compares against the server date, not the local clock.
-            DateTime check_date = list_time[i];
+            DateTime check_date = list_time[i].Date;
             DateTime cur_date = ServerTimerManager.current.GetServerDateTime().Date;
             if (check_date == cur_date)
                 return true;
@@ -261,8 +261,8 @@ namespace Weldalio.Sdk
                     {
                         return;
                     }
-                    text = text.Replace("\r\n", "@");
-                    string[] list = text.Split('@');
+                    text = text.Replace("\r\n", "\n");
+                    string[] list = text.Split('\n');
                     step stp = step.none;
                     string str_param = "";
                     string str_color = "";
@@ -997,7 +997,7 @@ namespace Weldalio.Sdk
             }
             for (int tt = 0; tt < ma_param; tt++)
             {
-                if (i - tt >= 0 && i - tt <= value_price.Count)
+                if (i - tt >= 0 && i - tt < value_price.Count)
                 {
                     double value_x = value_price[i - tt];
                     if (Double.IsNaN(value_x))
@@ -1021,7 +1021,7 @@ namespace Weldalio.Sdk
             }
             for (int tt = 0; tt < ma_param; tt++)
             {
-                if (i - tt >= 0 && i - tt <= value_price.Count)
+                if (i - tt >= 0 && i - tt < value_price.Count)
                 {
                     double value_x = value_price[i - tt];
                     if (Double.IsNaN(value_x))
@@ -1034,6 +1034,10 @@ namespace Weldalio.Sdk
             result_ma /= ma_param;
             for (int tt = 0; tt < ma_param; tt++)
             {
+                if (i - tt >= value_price.Count)
+                {
+                    continue;
+                }
                 double value_x = value_price[i - tt];
                 if (Double.IsNaN(value_x))
                 {
@@ -1042,7 +1046,7 @@ namespace Weldalio.Sdk
                 count++;
                 stdev += (value_x - result_ma) * (value_x - result_ma);
             }
-            long devide = ma_param + 1;
+            long devide = ma_param;
             return Math.Sqrt(stdev / devide);
         }
         #endregion
