@@ -50,6 +50,7 @@ namespace Weldalio.Sdk
         private bool _isInitedBlock = false;
         private readonly List<DataPushJob> _pushJobs = new();
         private List<Security> _myFavouriteList = new List<Security>();
+        private int _startGeneration;
         public List<Security> _blockStocksList { get; set; }= new List<Security>();
         private System.Timers.Timer _requestTimer;
         private readonly ConcurrentStack<WatchAssistItemData> _pendingSecurityCodes = new();
@@ -96,6 +97,8 @@ namespace Weldalio.Sdk
                 // for in one batch request instead of one request per item.
                 _requestTimer = new Timer(300);
                 _requestTimer.Elapsed += async (sender, e) => {
+                    try
+                    {
                     if (_pendingSecurityCodes.Count == 0)
                     {
                         return;
@@ -106,15 +109,12 @@ namespace Weldalio.Sdk
                     var ItemDatas = new WatchAssistItemData[_pendingSecurityCodes.Count];
                     int cntDequeued = Math.Min(_pendingSecurityCodes.Count, ItemDatas.Length);
                     // TryPopRange takes items newest first, so ItemDatas holds the latest pushes
-                    // at the front; the array is sized from a Count read earlier, and only the
-                    // first count slots are filled when items are popped elsewhere in between.
+                    // at the front; the array is sized from a Count read earlier, and is trimmed
+                    // to the popped count when items are popped elsewhere in between.
                     int count = _pendingSecurityCodes.TryPopRange(ItemDatas, 0, cntDequeued);
                     if (count > 0)
                     {
-                        // Anything pushed after TryPopRange and before this Clear is dropped
-                        // without a name request; those items keep their empty name until they are
-                        // pushed again.
-                        _pendingSecurityCodes.Clear();
+                        Array.Resize(ref ItemDatas, count);
 
                         var securityCodesToRequest = ItemDatas.Select(item => item.Security);
 
@@ -146,6 +146,11 @@ namespace Weldalio.Sdk
                             Logger.Info($"批量请求股票名称 已新增{ItemDatas.Count()}个", true);
                         }
                     }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error($"批量请求股票名称时发生异常: {ex.Message}", true);
+                    }
                 };
             }
             // Stop then Start restarts the interval, so calling this again never adds a second
@@ -166,11 +171,12 @@ namespace Weldalio.Sdk
                 // Old jobs are stopped first so that restarting after a settings change never
                 // leaves duplicate subscriptions.
                 StopMonitoring();
+                int generation = System.Threading.Interlocked.Increment(ref _startGeneration);
 
                 if (!WatchAssistsUserConfig.Instance.IsLoaded)
                     await WatchAssistsUserConfig.Instance.Load();
 
-                if (!await InitializeAsync())
+                if (!await InitializeAsync() || generation != System.Threading.Volatile.Read(ref _startGeneration))
                 {
                     return;
                 }
@@ -271,6 +277,7 @@ namespace Weldalio.Sdk
                 {
                     foreach (var configItem in configItems.WatchAssistItemes)
                     {
+                        if (filteredList.Contains(item)) break;
                         if (satisfiedOptions.Contains(configItem.Identity) &&
                             soundConfig.RangeOptions?.Any(option =>
                                 string.Compare(option.Key, configItem.Identity, true) == 0 && option.IsSelected) == true)
@@ -298,16 +305,12 @@ namespace Weldalio.Sdk
         }
         public static async Task MarketChanged(string market)
         {
-            // The list is only refilled when the market is SH or SZ, and it is cleared before the
-            // await, so it is briefly empty while the query runs.
+            // The list is only refilled when the market is SH or SZ, and it is replaced as a whole
+            // once the query returns.
             if (market == "SH" || market == "SZ")
             {
-                _newStockSecurity.Clear();
                 var stocks = await Singleton<WenCaiHttpQuery>.GetInstance().GetNewStocks(1);
-                foreach (var security in stocks)
-                {
-                    _newStockSecurity.Add(security);
-                }
+                _newStockSecurity = new List<Security>(stocks);
             }
         }
         private async Task<bool> InitializeAsync()
@@ -488,10 +491,10 @@ namespace Weldalio.Sdk
             {
                 if (chechBox.IsChecked)
                 {
-                    // The new stock list is loaded once, on the first pass with the ST box
-                    // checked; the call is not awaited, so early items compare against an empty
-                    // list.
-                    if (!_isInitNewStock && chechBox.Identity == "ST")
+                    // The new stock list is loaded once, on the first pass with the ST or new stock
+                    // box checked; the call is not awaited, so early items compare against an
+                    // empty list.
+                    if (!_isInitNewStock && chechBox.Identity is "ST" or "NewStock")
                     {
                         _isInitNewStock = true;
                         MarketChanged("SH");
@@ -722,8 +725,10 @@ namespace Weldalio.Sdk
             // Removed items are deleted before added items are appended, so a security in both
             // lists ends up kept.
             var removedSet = new HashSet<Security>(args.Removed);
-            _myFavouriteList.RemoveAll(security => removedSet.Contains(security));
-            _myFavouriteList.AddRange(args.Added);
+            var updated = new List<Security>(_myFavouriteList);
+            updated.RemoveAll(security => removedSet.Contains(security));
+            updated.AddRange(args.Added);
+            _myFavouriteList = updated;
         }
 
         public async static Task<List<Security>> GetBlockSecurity()
