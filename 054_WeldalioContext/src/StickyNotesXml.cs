@@ -542,10 +542,6 @@ namespace Weldalio.Context
 
                     if (!conflict)
                     {
-                        // RemoveAll drops the attributes too. The cloud copy puts them back,
-                        // including any isChanged value it carries.
-                        node.RemoveAll();
-
                         XmlDocument doc = new XmlDocument();
                         // No resolver, so external entities in downloaded content are not fetched.
                         doc.XmlResolver = null;
@@ -553,10 +549,13 @@ namespace Weldalio.Context
                         XmlNode securities = doc.SelectSingleNode("/securities");
                         if (securities == null)
                         {
-                            // The node was already cleared, so content without a root securities
-                            // element leaves it empty.
+                            // Content without a root securities element leaves the node as it is.
                             return;
                         }
+
+                        // RemoveAll drops the attributes too. The cloud copy puts them back,
+                        // including any isChanged value it carries.
+                        node.RemoveAll();
 
                         foreach (var attr in securities.Attributes)
                         {
