@@ -408,9 +408,6 @@ namespace Weldalio.CompositeControl
 
                     if (!isNeedMerge)
                     {
-                        // remove all attributes and nodes
-                        security_node.RemoveAll();
-
                         // add node and attributes
                         XmlDocument xml = new XmlDocument { XmlResolver = null };
                         xml.LoadXml(file.FileContent);
@@ -420,6 +417,9 @@ namespace Weldalio.CompositeControl
                         {
                             return;
                         }
+
+                        // remove all attributes and nodes
+                        security_node.RemoveAll();
                         // attributes
                         foreach (XmlAttribute attribute in nw_security_node.Attributes)
                         {
