@@ -27,9 +27,8 @@ public static class QuotePresenter
         }
 
         var text = value.ToString("F" + priceDecimals);
-        // A zero limit shows as "--" only when priceDecimals is 0, because only the exact text "0"
-        // is replaced.
-        return text == "0" ? "--" : text;
+        // A zero limit shows as "--".
+        return value == 0 ? "--" : text;
     }
 
     /// <summary>Live distance hint: for a/b the percent distance between the user's input and
