@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Module.NotificationCenter;
 using Weldalio.Context.Misc;
 using Weldalio.Sdk;
@@ -49,6 +50,31 @@ namespace Weldalio.Tests.Modules
             finally
             {
                 Directory.Delete(manager.Folder, true);
+            }
+        }
+
+        [Fact]
+        public void StoredItemWithoutItsAttributesReloadsEachGroupOnce()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "notify" + Guid.NewGuid().ToString("N"));
+            Manager.In(folder);
+            // A last group whose item lacks its attributes fails the load after the earlier
+            // groups are read.
+            var bytes = File.ReadAllBytes(Path.Combine(folder, "NotifInfos.xml"));
+            var end = System.Text.Encoding.ASCII.GetBytes("</weldalio>");
+            int at = bytes.Length - end.Length;
+            while (!bytes.Skip(at).Take(end.Length).SequenceEqual(end))
+                at--;
+            var bad = System.Text.Encoding.ASCII.GetBytes("<bad><item /></bad>");
+            File.WriteAllBytes(Path.Combine(folder, "NotifInfos.xml"), bytes.Take(at).Concat(bad).Concat(bytes.Skip(at)).ToArray());
+            try
+            {
+                var groups = Manager.In(folder).ListDataList;
+                Assert.Equal(groups.Select(g => g.GropuType).Distinct().Count(), groups.Count);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
     }
