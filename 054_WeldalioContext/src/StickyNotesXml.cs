@@ -29,6 +29,7 @@ namespace Weldalio.Context
         /// leaves it false and a later load_xml will try the file again.
         /// </summary>
         private static bool isHasLoaded = false;
+        private static bool isLoadFailed = false;
 
         /// <summary>
         /// Local copy of the cloud version. Every CloudFileTask is created with it, and incoming
@@ -188,7 +189,7 @@ namespace Weldalio.Context
                     user_node.Attributes["TitleColor"].Value = titleColor;
                 }
 
-                notes_xml.Save(get_notes_xml_path());
+                if (!isLoadFailed) notes_xml.Save(get_notes_xml_path());
 
                 CloudFile file = new CloudFile();
                 file.FileName = user_node.Attributes["security"].Value;
@@ -317,7 +318,7 @@ namespace Weldalio.Context
             try
             {
                 //save file to local
-                notes_xml.Save(get_notes_xml_path());
+                if (!isLoadFailed) notes_xml.Save(get_notes_xml_path());
             }
             catch (Exception)
             {
@@ -366,10 +367,12 @@ namespace Weldalio.Context
                     }
                     catch (Exception ex)
                     {
+                        isLoadFailed = true;
                         update_latest_version();
                         return;
                     }
 
+                    isLoadFailed = false;
                     check_nodes_version_after_load();
 
                     isHasLoaded = true;
@@ -496,7 +499,7 @@ namespace Weldalio.Context
                         }
 
                     }
-                    WeldalioFileHelper.XmlSave(notes_xml, get_notes_xml_path());
+                    if (!isLoadFailed) WeldalioFileHelper.XmlSave(notes_xml, get_notes_xml_path());
                 }
             }
             else
@@ -509,7 +512,7 @@ namespace Weldalio.Context
                         handle_file(file);
                     }
 
-                    WeldalioFileHelper.XmlSave(notes_xml, get_notes_xml_path());
+                    if (!isLoadFailed) WeldalioFileHelper.XmlSave(notes_xml, get_notes_xml_path());
                     SecurityNoteChanged?.Invoke(files.Select(file => file.FileName).ToList());
                 }
             }
