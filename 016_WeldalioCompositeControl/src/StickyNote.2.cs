@@ -26,6 +26,7 @@ namespace Weldalio.CompositeControl
         /// timer and the UI action exist.
         /// </summary>
         private static bool isHasLoaded = false;
+        private static bool isLoadFailed = false;
         /// <summary>
         /// The last cloud version known locally. Every task sends it, and set_nodes_version updates
         /// it from cloud results.
@@ -157,7 +158,7 @@ namespace Weldalio.CompositeControl
             security_node.Attributes["SpareTitle"].Value = "false";
             try
             {
-                notes_xml.Save(get_notes_xml_path());
+                if (!isLoadFailed) notes_xml.Save(get_notes_xml_path());
             }
             catch (Exception) { }
             // Content is captured before isChanged is set below, so the uploaded copy does not
@@ -224,12 +225,14 @@ namespace Weldalio.CompositeControl
                     catch (Exception)//解析有异常
                     {
                         // isHasLoaded stays false and notes_xml stays an empty document, so a
-                        // later load_xml parses the file again. Cloud results save this document
-                        // to the same path.
+                        // later load_xml parses the file again. Until then nothing saves this
+                        // document over the file.
+                        isLoadFailed = true;
                         update_latest_version();
                         return;
                     }
 
+                    isLoadFailed = false;
                     StickyHelper.check_nodes_version_after_load();
                     isHasLoaded = true;
                 }
@@ -346,7 +349,7 @@ namespace Weldalio.CompositeControl
                             }
                         }
                     }
-                    try { notes_xml.Save(get_notes_xml_path()); }
+                    try { if (!isLoadFailed) notes_xml.Save(get_notes_xml_path()); }
                     catch (Exception) { }
 
                     // notify self stock changed
@@ -369,7 +372,7 @@ namespace Weldalio.CompositeControl
                     {
                         handle_file(file);
                     }
-                    try { notes_xml.Save(get_notes_xml_path()); }
+                    try { if (!isLoadFailed) notes_xml.Save(get_notes_xml_path()); }
                     catch (Exception) { }
 
                     // notify self stock changed
@@ -755,7 +758,7 @@ namespace Weldalio.CompositeControl
             NewProtocol.FileCloud.AddTask(task);
             try
             {
-                notes_xml.Save(get_notes_xml_path());
+                if (!isLoadFailed) notes_xml.Save(get_notes_xml_path());
             }
             catch (Exception)
             {
