@@ -310,12 +310,11 @@ namespace Weldalio.DataVisualization
         }
 
         /// <summary>
-        /// True only when the bar's timestamp equals the server date exactly, that is, a bar
-        /// stamped at midnight of today.
+        /// True when the bar's date, whatever its time of day, is the server date.
         /// </summary>
         public bool IsTradeDay(int i)
         {
-            var c = list_time[i];
+            var c = list_time[i].Date;
             var today = NewProtocol.DataCenter.ServerTimeV2.Date;
             if (c == today)
                 return true;
@@ -1799,7 +1798,7 @@ namespace Weldalio.DataVisualization
             double ma_value = 0;
             for (int series_index = 0; series_index < ma_param; series_index++)
             {
-                if(i - series_index >=0 &&  i - series_index <= value_price.Count)
+                if(i - series_index >=0 &&  i - series_index < value_price.Count)
                 {
                     double temp = Convert.ToDouble(value_price[i - series_index]);
                     if (double.IsNaN(temp))
@@ -1869,7 +1868,7 @@ namespace Weldalio.DataVisualization
             double ma_value = 0;
             for (int series_index = 0; series_index < ma_param; series_index++)
             {
-                if (i - series_index >= 0 && i - series_index <= value_price.Count)
+                if (i - series_index >= 0 && i - series_index < value_price.Count)
                 {
                     var temp = Convert.ToDouble(value_price[i - series_index]);
                     if (double.IsNaN(temp))
@@ -1885,6 +1884,7 @@ namespace Weldalio.DataVisualization
             int idx = 0;
             for (int series_index = 0; series_index < ma_param; series_index++)
             {
+                if (i - series_index >= value_price.Count) continue;
                 double temp = Convert.ToDouble(value_price[i - series_index]);
                 if (double.IsNaN(temp))
                 {
