@@ -331,12 +331,12 @@ namespace Weldalio.Widgets
             return false;
         }
         /// <summary>
-        /// A bar counts as a trade day only when its time equals the server's date at midnight, so
-        /// intraday bar times never match.
+        /// A bar counts as a trade day when its date, whatever its time of day, is the server's
+        /// date.
         /// </summary>
         public bool IsTradeDay(int i)
         {
-            DateTime curTime = list_time[i];
+            DateTime curTime = list_time[i].Date;
             DateTime server_time = Sdk.NewProtocol.DataCenter.ServerTimeV2.Date;
 
             return curTime == server_time;
@@ -2050,7 +2050,7 @@ namespace Weldalio.Widgets
             double total_price = 0.0;
             for (int j = 0; j < ma_param; j++)
             {
-                if (i - j >= 0 && i - j <= value_price.Count)
+                if (i - j >= 0 && i - j < value_price.Count)
                 {
                     double val = Convert.ToDouble(value_price[i - j]);
                     // Any NaN inside the window makes the whole average NaN.
@@ -2127,7 +2127,7 @@ namespace Weldalio.Widgets
             double total_price = 0.0;
             for (int j = 0; j < ma_param; j++)
             {
-                if (i - j >= 0 && i - j <= value_price.Count)
+                if (i - j >= 0 && i - j < value_price.Count)
                 {
                     double val = Convert.ToDouble(value_price[i - j]);
                     if (Double.IsNaN(val))
@@ -2145,7 +2145,7 @@ namespace Weldalio.Widgets
             total_price = 0;
             for (int j = 0; j < ma_param; j++)
             {
-
+                if (i - j >= value_price.Count) continue;
                 {
                     double val = Convert.ToDouble(value_price[i - j]);
                     if (Double.IsNaN(val))
