@@ -142,7 +142,6 @@ namespace Product.B2B
                 // Any failure anywhere, including a single request, is logged and the results
                 // gathered so far are returned.
                 LoggerInfo("解析自选股出现异常: " + ex);
-                return result;
             }
 
             return result;
