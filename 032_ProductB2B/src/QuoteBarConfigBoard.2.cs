@@ -643,7 +643,7 @@ namespace Product.B2B
                         {
                             InlineUIContainer queryBox = new InlineUIContainer() { BaselineAlignment = BaselineAlignment.Center };
                             TitleBoxSeachItem titemItem = new TitleBoxSeachItem() { Value = item, Height = ItemHeight };
-                            if (BeforeHand_ReSet && tagList.Count != 0 && pos < tagList.Count)
+                            if (BeforeHand_ReSet && pos < tagList.Count)
                             {
                                 // The tag is chosen by the piece's position in the split. This
                                 // assumes runs and pieces line up one-to-one.
