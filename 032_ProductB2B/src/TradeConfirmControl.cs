@@ -32,13 +32,7 @@ namespace Product.B2B
                 if (IsBJASecurity)
                 {
                     ConfirmTip.Text = Helpers.TryFindAppStringResource("Product.VeldaFen.BJASaleTips");
-                    if (DeclarationTypeValue.Parent == null)
-                    {
-                        Label scptRemind = new Label();
-                        UiTextExtension.set_ui_text(scptRemind, "Product.VeldaFen.DeclarationType");
-                        grid.AddElement(scptRemind, 1, 13, 1, 1);
-                        grid.AddElement(DeclarationTypeValue, 2, 13, 1, 1);
-                    }
+                    AddDeclarationTypeRow();
                     DeclarationTypeValue.Text = Helpers.TryFindAppStringResource("Product.VeldaFen.DeclarationSaleLimit");
                 }
             }
@@ -47,15 +41,24 @@ namespace Product.B2B
                 if (IsBJASecurity)
                 {
                     ConfirmTip.Text = Helpers.TryFindAppStringResource("Product.VeldaFen.BJABuyTips");
-                    if (DeclarationTypeValue.Parent == null)
-                    {
-                        Label scptRemind = new Label();
-                        UiTextExtension.set_ui_text(scptRemind, "Product.VeldaFen.DeclarationType");
-                        grid.AddElement(scptRemind, 1, 13, 1, 1);
-                        grid.AddElement(DeclarationTypeValue, 2, 13, 1, 1);
-                    }
+                    AddDeclarationTypeRow();
                     DeclarationTypeValue.Text = Helpers.TryFindAppStringResource("Product.VeldaFen.DeclarationBuyLimit");
                 }
+            }
+        }
+
+        /// <summary>
+        /// Places the declaration type label and value in row 13, once; later calls find the
+        /// value already placed and leave the row as it is.
+        /// </summary>
+        private void AddDeclarationTypeRow()
+        {
+            if (DeclarationTypeValue.Parent == null)
+            {
+                Label scptRemind = new Label();
+                UiTextExtension.set_ui_text(scptRemind, "Product.VeldaFen.DeclarationType");
+                grid.AddElement(scptRemind, 1, 13, 1, 1);
+                grid.AddElement(DeclarationTypeValue, 2, 13, 1, 1);
             }
         }
 
