@@ -87,7 +87,8 @@ namespace Weldalio.Sdk
 
             // With the heat map on, the text starts at 20 to clear the 8 px marker square, which is
             // drawn from x 8 to 16.
-            double textLeft = visualData != null && visualData.VisualType == VisualMenuType.HeatMap && visualData.bEnable ? 20 : LeftPadding;
+            bool showHeatMap = visualData != null && visualData.VisualType == VisualMenuType.HeatMap && visualData.bEnable;
+            double textLeft = showHeatMap ? 20 : LeftPadding;
             maxTextWidth -= textLeft;
 
             if (maxTextWidth > 0)
@@ -102,7 +103,7 @@ namespace Weldalio.Sdk
                 text2.MaxTextHeight = text2.Height;
 
                 //热力图
-                if (visualData != null && visualData.VisualType == VisualMenuType.HeatMap && visualData.bEnable)
+                if (showHeatMap)
                 {
                     Brush fillBrush = Theme.Brushes[visualData.FillBrushKey];
                     Point fillpoint = new Point { X = 8, Y = (rect.Height / 2) - 4 };
