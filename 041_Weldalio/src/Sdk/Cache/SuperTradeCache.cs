@@ -767,6 +767,9 @@ namespace Weldalio.Sdk.Cache
                     }
 
                 }
+                // The key is claimed under the same lock as the in-flight check, so only one
+                // caller fetches it.
+                requestors.Add(key);
                 needToRequest = true;
 
             }
@@ -783,12 +786,6 @@ namespace Weldalio.Sdk.Cache
 
         void DoRequestDetailTradeWhenNeedRequest(Security code, string Date, string Key, int request_id)
         {
-            lock (_sync)
-            {
-                if (requestors.IndexOf(Key) >= 0)
-                    return;
-                requestors.Add(Key);
-            }
 
 
             Application.Current.Dispatcher.BeginInvoke(new Action(async () =>
