@@ -821,10 +821,6 @@ namespace Weldalio.Sdk.Cache
              
 
                     handleThreadReplyData(code, Date,Key, reply_data);
-                    lock (_sync)
-                    {
-                        requestors.Remove(Key);
-                    }
 
 
 
@@ -839,12 +835,12 @@ namespace Weldalio.Sdk.Cache
                     var reply_data = await GetTradeHistoryReplyDataAsync(rsp);
 
                     handleThreadReplyData(code, Date, Key, reply_data);
-                    lock (_sync)
-                    {
-                        requestors.Remove(Key);
-                    }
 
 
+                }
+                lock (_sync)
+                {
+                    requestors.Remove(Key);
                 }
 
 
