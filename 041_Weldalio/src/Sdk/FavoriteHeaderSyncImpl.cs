@@ -216,12 +216,14 @@ namespace Weldalio.Sdk
         /// left by the one before it. FieldDirector.IsLocal is false only while the action runs.
         /// </summary>
         async Task<bool> RunTask<TParam>(Func<TParam, Task<ResponseDto>> action, Func<ResponseDto, Task<bool>> callback, TParam param)
+            where TParam : RequestParamsBase
         {
             ResponseDto responseDto = null;
             using (await semaphore.LockAsync())
             {
                 try
                 {
+                    param.Version = Version;
                     FieldDirector.IsLocal = false;
                     responseDto = await action(param);
                     FieldDirector.IsLocal = true;
@@ -258,7 +260,6 @@ namespace Weldalio.Sdk
 
             return await RunTask(async (SwitchSchemeInUseParams data) =>
             {
-                data.Version = Version;
                 // The local scheme is marked as in use before the request goes out, so the UI
                 // changes at once whatever the server replies.
                 list_head_scheme_manager.instance.SetInUsed(schemeId , true);
@@ -300,7 +301,6 @@ namespace Weldalio.Sdk
             };
             return await RunTask(async (AddOrUpdateHeadGroupRequestParams data) =>
             {
-                data.Version = Version;
                 // Only schemes not pending as Add are marked Update. The mark is left in place if
                 // the request fails, so the next start sends it again.
                 if (schemeDto.SchemePreviewState != SchemePreviewStates.Add)
@@ -408,7 +408,6 @@ namespace Weldalio.Sdk
             };
             return await RunTask(async (UpdateHeadGroupNameParams data) =>
             {
-                data.Version = Version;
                 // As with the other edits, the scheme is marked pending and changed locally before
                 // the upload. A failure leaves the mark so it can be replayed.
                 SetSchemeStateById(ID, SchemePreviewStates.Update);
@@ -445,7 +444,6 @@ namespace Weldalio.Sdk
             };
             return await RunTask(async (DeleteHeadNameParams data) =>
             {
-                data.Version = Version;
                 // The local scheme is marked Delete and then removed. If it no longer exists after
                 // removal, the later reset to None finds nothing.
                 SetSchemeStateById(index, SchemePreviewStates.Delete);
@@ -483,7 +481,6 @@ namespace Weldalio.Sdk
             };
             return await RunTask(async (ChangeHeadOrderParams data) =>
             {
-                data.Version = Version;
                 // ChangeOrder is not one of the states replayed at startup, so a failed reorder is
                 // not sent again then.
                 SetSchemeStateById(id, SchemePreviewStates.ChangeOrder);
@@ -539,7 +536,6 @@ namespace Weldalio.Sdk
             };
             return await RunTask(async (AddOrUpdateHeadGroupRequestParams data) =>
             {
-                data.Version = Version;
                 schemeDto.SchemePreviewState = SchemePreviewStates.Add;
                 var res = await WeldalioUGCService.AddNewHeadGroupAsync(data);
                 // The local copy needs the 排序 column at index 0. The check is by field name, so
