@@ -34,9 +34,7 @@ namespace Weldalio.Sdk.StockWarn
             _timer.Tick += HandlerFlashTick;
             Loaded += (sender, e) =>
             {
-                if (!_isWarnRegistered) return;
-                WarnController.Instance.WarnTriggered -= WarnTriggered;
-                WarnController.Instance.WarnTriggered += WarnTriggered;
+                if (_isWarnRegistered) RegisterWarnTriggered();
             };
             Unloaded += (sender, e) => WarnController.Instance.WarnTriggered -= WarnTriggered;
             Visibility = Visibility.Hidden;
