@@ -42,9 +42,9 @@ namespace Weldalio.Sdk {
         }
 
         internal void OnPush(PushData data) {
-            // This locks _push_handlers, while registration and Cancel lock _handler_lock, so
-            // pushes are not serialized with those operations.
-            lock (_push_handlers) {
+            // This locks _handler_lock, the same lock as registration and Cancel, so pushes are
+            // serialized with those operations.
+            lock (_handler_lock) {
                 if (_ui_dispather_operations.Count > 0) {
                     // Completed dispatcher operations are pruned on each push, so the list holds
                     // only pending UI callbacks.
