@@ -290,6 +290,7 @@ namespace Weldalio.Sdk
             {
                 try { File.Delete(Theme.ConfigurationPath); }
                 catch { }
+                xdoc.RemoveAll();
 
                 XmlElement weldalio = xdoc.CreateElement("weldalio");
                 xdoc.AppendChild(weldalio);
