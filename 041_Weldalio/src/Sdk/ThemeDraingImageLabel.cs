@@ -51,7 +51,7 @@ namespace Weldalio.Sdk
             SetDock ( tb, Dock.Left );
             SetDock ( image, Dock.Left );
             //Hack:修改src属性，需要访问clip
-            drawing_group = Theme.ResourceAs<System.Windows.Media.DrawingGroup> ( drawing_group_key );
+            drawing_group = Theme.ResourceAs<System.Windows.Media.DrawingGroup> ( drawing_group_key ).Clone ();
             drawing_image.Drawing = drawing_group;
             //Hack:修改字体和边框的颜色，需要访问brush:
             if ( brush != null )
@@ -101,11 +101,11 @@ namespace Weldalio.Sdk
                         System.Windows.Media.DrawingGroup d = drawing_group.Clone();
                         foreach (var item in d.Children)
                         {
-                            ((GeometryDrawing)item).Brush = QuickBrushes.StaticText;
+                            ((GeometryDrawing)item).Brush = brush ?? QuickBrushes.StaticText;
                         }
                         drawing_image.Drawing = d;
                     }
-                    this.tb.Foreground = QuickBrushes.StaticText;
+                    this.tb.Foreground = brush ?? QuickBrushes.StaticText;
                 };
                 this.MouseLeftButtonDown += (sender, e) =>
                 {
