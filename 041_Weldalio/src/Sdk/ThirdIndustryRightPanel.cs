@@ -28,8 +28,8 @@ namespace Weldalio.Sdk
         }
         List<Block> data = new List<Block>();
         /// <summary>
-        /// Maps each row to its block so selection can report the block; it is never cleared, so
-        /// rows from earlier refreshes stay in it.
+        /// Maps each row to its block so selection can report the block; it is cleared on each
+        /// refresh, so only current rows stay in it.
         /// </summary>
         readonly Dictionary<ListBoxItem, Block> keyValuePairs = new Dictionary<ListBoxItem, Block>();
         readonly ListBox listBox = new ListBox();
@@ -60,6 +60,7 @@ namespace Weldalio.Sdk
         private void RefreshPanel(List<Block> blocks)
         {
             listBox.Items.Clear();
+            keyValuePairs.Clear();
             // An empty list collapses the panel even though the header exists.
             this.Visibility = blocks.Count == 0 ? Visibility.Collapsed : Visibility.Visible;
             foreach (var block in blocks)
