@@ -227,7 +227,12 @@ namespace Weldalio.Sdk
             }
             // The popup content lives in its own HwndSource; its handle is the native popup window
             // whose Z-order is set.
-            IntPtr handle = ((HwndSource)PresentationSource.FromVisual(Child)).Handle;
+            HwndSource source = PresentationSource.FromVisual(Child) as HwndSource;
+            if (source == null)
+            {
+                return;
+            }
+            IntPtr handle = source.Handle;
             WinApi.RECT rect = new WinApi.RECT();
             int uFlags = 0;
             if (!IsActiovePop)
@@ -237,7 +242,11 @@ namespace Weldalio.Sdk
             if (WinApi.GetWindowRect(handle, ref rect))
             {
                 // -1 puts the window in the topmost band and -2 takes it out. The current left/top
-                // are kept, and the size comes from Width and Height.
+                // are kept, and the size comes from Width and Height when both are set.
+                if (double.IsNaN(Width) || double.IsNaN(Height))
+                {
+                    uFlags |= 1;//SWP_NOSIZE
+                }
                 WinApi.SetWindowPos(handle, Topmost ? -1/*最顶层*/ : -2/*非最顶层*/, rect.left, rect.top, (int)Width, (int)Height, uFlags);
             }
         }
@@ -262,6 +271,10 @@ namespace Weldalio.Sdk
                 }
                 if (WinApi.GetWindowRect(handle, ref rect))
                 {
+                    if (double.IsNaN(Width) || double.IsNaN(Height))
+                    {
+                        uFlags |= 1;//SWP_NOSIZE
+                    }
                     WinApi.SetWindowPos(handle, z, rect.left, rect.top, (int)Width, (int)Height, uFlags);
                 }
             }
