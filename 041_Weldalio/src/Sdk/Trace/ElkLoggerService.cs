@@ -1,5 +1,6 @@
 using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Protocols;
+using Newtonsoft.Json;
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -25,12 +26,12 @@ namespace Weldalio.Sdk.Trace
                 var datetimestring = currentTime.ToString("[yyyy-MM-dd HH:mmm:ss.fff]");
                 //拼日志字符串
                 var logStr = datetimestring + " [TRACE] [" + elkId + "] [ixlera-weldalio-client] [" + moduleName+ "] "
-                    + "[{\"code\":\"" + codeResult + "\",\"filever\":\"" + Helpers.GetExeVersion() + "\",\"flags\":\"1\",\"kind\":\"CLIENT\",\"message\":\"\",\"name\":\"\",\"output_0\":[\"" + loggerString + "\"],\"parent_span_id\":\"\",\"result\":\"N\",\"rt\":\"0\",\"span_id\":\"0\",\"subname\":\"" + subName + "\",\"user_id\":\"" + userId + "\",\"ver\":\"1.1\"}]\n"
+                    + "[{\"code\":\"" + JsonEscape(codeResult) + "\",\"filever\":\"" + JsonEscape(Helpers.GetExeVersion()) + "\",\"flags\":\"1\",\"kind\":\"CLIENT\",\"message\":\"\",\"name\":\"\",\"output_0\":[\"" + JsonEscape(loggerString) + "\"],\"parent_span_id\":\"\",\"result\":\"N\",\"rt\":\"0\",\"span_id\":\"0\",\"subname\":\"" + JsonEscape(subName) + "\",\"user_id\":\"" + JsonEscape(userId) + "\",\"ver\":\"1.1\"}]\n"
                     ;
 
                 var rl = "http://apm.tracing.example/trace";
                 var url = rl + "?appId=4&isZip=1";
-                var client = new HttpClient() { BaseAddress = new Uri(rl) };
+                using var client = new HttpClient() { BaseAddress = new Uri(rl) };
                 byte[] bytes = Encoding.UTF8.GetBytes(logStr);
                 MemoryStream outStream = new MemoryStream();
                 // leaveOpen keeps outStream usable after the gzip stream is disposed. Disposing
@@ -41,16 +42,22 @@ namespace Weldalio.Sdk.Trace
                 }
                 // Rewind so StreamContent sends from the first compressed byte.
                 outStream.Position = 0;
-                StreamContent requestContent = new StreamContent(outStream);
+                using StreamContent requestContent = new StreamContent(outStream);
                 requestContent.Headers.ContentType = MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded");
                 // Together with isZip=1 in the query, this marks the body as gzip-compressed.
                 requestContent.Headers.ContentEncoding.Add("gzip");
-                HttpResponseMessage response = await client.PostAsyncWithLog(url, requestContent);
+                using HttpResponseMessage response = await client.PostAsyncWithLog(url, requestContent);
             }
             catch (Exception ex)
             {
                 Logger.Info("SendLoggerToElk Error, Message:"+ ex.Message, true);
             }
+        }
+
+        private static string JsonEscape(string value)
+        {
+            string quoted = JsonConvert.ToString(value);
+            return quoted.Substring(1, quoted.Length - 2);
         }
     }
 }
