@@ -25,8 +25,8 @@ namespace Weldalio.Sdk.Trade
             {
                 var dictionary = ini_file.GetPrivateProfileIniDictionary(path);
                 // Only the first section of the ini file is consulted.
-                var item = dictionary.First();
-                if (item.Value.TryGetValue("DefaultBrokerage", out var defaultBrokerage))
+                var item = dictionary.FirstOrDefault();
+                if (dictionary.Any() && item.Value.TryGetValue("DefaultBrokerage", out var defaultBrokerage))
                 {
                     // Any brokerage other than "600" launches the client with that brokerage and
                     // skips account selection entirely.
