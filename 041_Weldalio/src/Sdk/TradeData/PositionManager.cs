@@ -151,6 +151,7 @@ namespace Weldalio.Sdk.TradeData
             // Parse sets this flag, so the market lookup runs only once per parsed list.
             if (_isNeedRequestMarket)
             {
+                _isNeedRequestMarket = false;
                 List<string> codes;
                 lock (_positionDatas)
                 {
@@ -158,7 +159,16 @@ namespace Weldalio.Sdk.TradeData
                     codes = _positionDatas.Select(positionData => $"{positionData.Security.Code}").ToList();
                 }
                 // An empty holdings list still sends a request, with an empty code list.
-                var queryRst = new SearchLikeSecurityReplyData(await NewProtocol.DataCenter.RequestFuzzySecurityV2(codes));
+                SearchLikeSecurityReplyData queryRst;
+                try
+                {
+                    queryRst = new SearchLikeSecurityReplyData(await NewProtocol.DataCenter.RequestFuzzySecurityV2(codes));
+                }
+                catch
+                {
+                    _isNeedRequestMarket = true;
+                    throw;
+                }
                 lock (_positionDatas)
                 {
                     //根据查出的数据，逐个在持仓中查
@@ -176,7 +186,6 @@ namespace Weldalio.Sdk.TradeData
                         }
                     }
                 }
-                _isNeedRequestMarket = false;
             }
 
             lock (_positionDatas)
