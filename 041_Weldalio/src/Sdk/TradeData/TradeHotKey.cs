@@ -26,12 +26,12 @@ namespace Weldalio.Sdk.TradeData
             if (File.Exists(iniPath))
             {
                 var iniDic = ini_file.GetPrivateProfileIniDictionary(iniPath);
-                var firstSection = iniDic.First();
+                var firstSection = iniDic.FirstOrDefault();
                 var sectionPair = firstSection.Value;
                 string value;
                 // A stored default brokerage other than "600" is launched directly, skipping the
                 // account menu.
-                if (sectionPair.TryGetValue("DefaultBrokerage", out value) && value != "600")
+                if (sectionPair != null && sectionPair.TryGetValue("DefaultBrokerage", out value) && value != "600")
                 {
                     string xml = trade_commands.instance.MakeXiadanCmd(new string[] { "" }, $"-sc {value}", "");
                     trade_commands.instance.call_xia_dan2(xml);
