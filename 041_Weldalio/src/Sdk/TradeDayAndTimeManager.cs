@@ -95,13 +95,13 @@ namespace Weldalio.Sdk
                 requestSecurity = security;
             }
             string key = GetTradeDayTimeKey(requestSecurity);
-            if (_codeTradeDayTime.ContainsKey(key))
+            if (_codeTradeDayTime.TryGetValue(key, out var cachedTradeDayTime))
             {
-                return _codeTradeDayTime[key];
+                return cachedTradeDayTime;
             }
-            if (_failedTimeDic.ContainsKey(key))
+            if (_failedTimeDic.TryGetValue(key, out var failedTime))
             {
-                if (DateTime.Now.Subtract(_failedTimeDic[key]).TotalSeconds < 3) //3秒内不重新请求，避免高频请求
+                if (DateTime.Now.Subtract(failedTime).TotalSeconds < 3) //3秒内不重新请求，避免高频请求
                 {
                     return null;
                 }
@@ -120,9 +120,9 @@ namespace Weldalio.Sdk
                     await Task.Delay(50);
                 }
             }
-            if (_codeTradeDayTime.ContainsKey(key))
+            if (_codeTradeDayTime.TryGetValue(key, out cachedTradeDayTime))
             {
-                return _codeTradeDayTime[key];
+                return cachedTradeDayTime;
             }
             // A caller that waited never issues its own request. It returns whatever the other
             // fetch cached, or null.
@@ -136,9 +136,9 @@ namespace Weldalio.Sdk
             {
                 _failedTimeDic[key] = DateTime.Now;
             }
-            if (_codeTradeDayTime.ContainsKey(key))
+            if (_codeTradeDayTime.TryGetValue(key, out cachedTradeDayTime))
             {
-                return _codeTradeDayTime[key];
+                return cachedTradeDayTime;
             }
             else
             {
@@ -333,9 +333,9 @@ namespace Weldalio.Sdk
                                 if (i < 0)
                                     break;
                                 // DateOffset -1 moves to the previous trading day in TradeDays,
-                                // which assumes the list is in ascending order. Running past the
-                                // start, or a missing day, stops processing the current timetable.
-                                if (i + (tradeTime.DateOffset * -1) < 0)
+                                // which assumes the list is in ascending order. Running past either
+                                // end, or a missing day, stops processing the current timetable.
+                                if (i + (tradeTime.DateOffset * -1) < 0 || i + (tradeTime.DateOffset * -1) >= tradeDayTime.TradeDays.Count)
                                     break;
                                 if (!DateTime.TryParseExact(tradeDayTime.TradeDays[i + (tradeTime.DateOffset * -1)], "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out realTradeDay))
                                     break;
