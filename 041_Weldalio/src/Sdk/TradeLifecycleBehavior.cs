@@ -47,6 +47,11 @@ namespace Weldalio.Sdk
             // and setting null leaves the element with no lifecycle handlers.
             target.Loaded -= Fe_Loaded;
             target.Unloaded -= Fe_Unloaded;
+            var oldAct = e.OldValue as Weldalio.Sdk.IBidAskDateReplyed;
+            if (oldAct != null)
+            {
+                TradePointManager.instance.OnBidAskNofity -= oldAct.RefreshBidAskSigns;
+            }
             if (e.NewValue != null)
             {
                 target.Loaded += Fe_Loaded;
@@ -59,8 +64,8 @@ namespace Weldalio.Sdk
             var fe = sender as UIElement;
             if (fe != null)
             {
-                // Reads the current property value; setting null before Unloaded would leave this
-                // subscription in place.
+                // Reads the current property value; a value replaced earlier was already
+                // unsubscribed when it changed.
                 var act = fe.GetValue(BidAskNotifyProperty) as Weldalio.Sdk.IBidAskDateReplyed;
                 if (act != null)
                 {
