@@ -379,7 +379,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// The temp file must decode, hold exactly the planned record count, hold for each server
-        /// date exactly as many records as the server sent, and hold none on a purged date.
+        /// date exactly as many records as the plan holds, and hold none on a purged date.
         /// </summary>
         private static bool ValidateBsDataTemporaryFile(ManualBsHistoryFilePlan plan, string path)
         {
@@ -391,7 +391,7 @@ namespace Weldalio.Sdk
             foreach (long date in plan.Authoritative.Select(item => item.m_lDate).Distinct())
             {
                 if (verified.Count(item => item.m_lDate == date)
-                    != plan.Authoritative.Count(item => item.m_lDate == date))
+                    != plan.Snapshot.Records.Count(item => item.m_lDate == date))
                 {
                     return false;
                 }
