@@ -155,6 +155,7 @@ namespace Weldalio.Sdk
         {
             // Default layout: the root holds QuotationPage, DiyPage, MultiPeriod with one child
             // per market group, and MultiStock, and is saved at once.
+            _xmlDocment.RemoveAll();
             var rootNode = _xmlDocment.CreateElement(TrendAverageComptibleKey);
             _xmlDocment.AppendChild(rootNode);
             rootNode.AppendChild(CreateDefaultNode(QuotationPageConfig));
