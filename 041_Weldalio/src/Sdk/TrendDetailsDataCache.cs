@@ -171,7 +171,11 @@ namespace Weldalio.Sdk
             //清理缓存
             ClearAllData();
             //重新请求数据
-            var resetKeys = Subscribetors.Select(it => it.Value.FindKey).Distinct().ToList();
+            List<TrendDetailsFindKey> resetKeys;
+            lock (_sync)
+            {
+                resetKeys = Subscribetors.Select(it => it.Value.FindKey).Distinct().ToList();
+            }
             foreach (var key in resetKeys)
             {
                 RequestData(key.Code, key.Date);
@@ -191,23 +195,32 @@ namespace Weldalio.Sdk
             var key = GetFindKey(code, date);
             // Concurrent callers for the same key share one in-flight task instead of each
             // starting its own request set.
-            if (!DetailsDataCache.ContainsKey(key))
+            bool cached;
+            lock (_sync)
             {
-                if (!RequestTasks.TryGetValue(key, out Task setTask))
+                cached = DetailsDataCache.ContainsKey(key);
+            }
+            if (!cached)
+            {
+                Task setTask;
+                lock (_sync)
                 {
-                    lock (_sync)
+                    if (!RequestTasks.TryGetValue(key, out setTask))
                     {
-                        if (!RequestTasks.TryGetValue(key, out setTask))
-                        {
-                            setTask = DoAllRequests(code, date);
-                            RequestTasks[key] = setTask;
-                        }
+                        setTask = DoAllRequests(code, date);
+                        RequestTasks[key] = setTask;
                     }
                 }
-                await setTask;
-                // The task is dropped only after it has finished. Later misses can then start a
-                // fresh request, for example after ClearAllData.
-                RemoveRequestTask(key);
+                try
+                {
+                    await setTask;
+                }
+                finally
+                {
+                    // The task is dropped only after it has finished. Later misses can then start a
+                    // fresh request, for example after ClearAllData.
+                    RemoveRequestTask(key);
+                }
             }
             lock (_sync)
             {
