@@ -305,7 +305,7 @@ namespace Weldalio.Sdk.Util
 			var hstart = Path.Combine(RootDir + "\\hstart.exe");
 			if (File.Exists(hstart))
 			{
-				WinApi.WinExec(hstart, 0);
+				WinApi.WinExec("\"" + hstart + "\"", 0);
 				Application.Current.Shutdown();
 			}
 		}
