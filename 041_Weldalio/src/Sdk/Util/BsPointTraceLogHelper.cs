@@ -602,13 +602,13 @@ namespace Weldalio.Sdk.Util
                 if (!_exitHandlerRegistered)
                 {
                     _exitHandlerRegistered = true;
-                    AppDomain.CurrentDomain.ProcessExit += async (_, _) =>
+                    AppDomain.CurrentDomain.ProcessExit += (_, _) =>
                     {
                         try
                         {
                             // The exit handler waits at most 3 seconds for queued writes. A
                             // timeout is logged and does not block exit.
-                            if (!await ShutdownAsync(TimeSpan.FromSeconds(3)).ConfigureAwait(false))
+                            if (!ShutdownAsync(TimeSpan.FromSeconds(3)).GetAwaiter().GetResult())
                             {
                                 Logger.Info($"BsPointTraceLogHelper shutdown timed out session={_sessionRoot}");
                             }
