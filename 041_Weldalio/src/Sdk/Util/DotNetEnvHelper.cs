@@ -15,7 +15,7 @@ public class DotNetEnvHelper
     {
         string registrySubKeyValue = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full";
         // A missing Install value defaults to 0, and that path returns 0.0.0.0.
-        int releaseStatus = (int)Registry.GetValue(registrySubKeyValue, "Install", 0);
+        int releaseStatus = (Registry.GetValue(registrySubKeyValue, "Install", 0) as int?) ?? 0;
         if (releaseStatus != 0)
         {
             // If Version is absent, "4.0" is parsed instead.
