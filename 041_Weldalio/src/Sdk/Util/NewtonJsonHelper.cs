@@ -102,10 +102,10 @@ namespace Weldalio.Sdk.Util
             try
             {
                 // For a bare file name GetDirectoryName returns an empty string, and
-                // CreateDirectory throws on that. The exception is logged and reported, and
-                // nothing is written.
+                // no directory is created; the file is written relative to the current
+                // working directory.
                 String dirname = System.IO.Path.GetDirectoryName(filePath);
-                if (!System.IO.Directory.Exists(dirname)) {
+                if (!string.IsNullOrEmpty(dirname) && !System.IO.Directory.Exists(dirname)) {
                     System.IO.Directory.CreateDirectory(dirname);
                 }
                 var jsonStr = JsonConvert.SerializeObject(obj,settings);
