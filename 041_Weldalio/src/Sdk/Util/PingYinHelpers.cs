@@ -156,9 +156,10 @@ namespace Weldalio.Sdk.Util
                 for (int i = 0; i < strChinese.Length; i++)
                 {
                     var c = strChinese[i];
-                    // GetSpell returns an empty string for characters that have no reading, so
-                    // non-Chinese characters are dropped, not kept.
-                    result.Append(GetSpell(c));
+                    // Characters that have no reading are skipped, so non-Chinese characters are
+                    // dropped, not kept.
+                    if (ChineseChar.IsValidChar(c))
+                        result.Append(GetSpell(c));
                 }
                 return result.ToString().ToUpper();
             }
