@@ -74,7 +74,7 @@ namespace Weldalio.Sdk.Util
             }
 
             var dir1 = new DirectoryInfo(path + "\\Weldalio\\WeldalioB2C\\" + AppHelpers.GetExeVersion());
-            foreach (FileInfo fi in dir1.GetFiles("同花顺远航版*.log", SearchOption.AllDirectories))
+            foreach (FileInfo fi in dir1.Exists ? dir1.GetFiles("同花顺远航版*.log", SearchOption.AllDirectories) : new FileInfo[0])
             {
                 // Skips any name containing "copy", so copies made by earlier runs are not copied
                 // again.
