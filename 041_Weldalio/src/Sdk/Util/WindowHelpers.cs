@@ -92,12 +92,12 @@ namespace Weldalio.Sdk.Util
             // suggested name passed in, not to the path the user actually chose.
             if ((System.Windows.Forms.DialogResult.OK == sfd.ShowDialog()) && (fileName != String.Empty && fileName != null))
             {
-                using (FileStream stream = new FileStream(sfd.FileName, FileMode.Create))
+                // The extension is taken literally after the last dot and compared
+                // case-sensitively. "a.PNG" and "a.jpg" therefore fall through to the message
+                // box, and no file is created for them.
+                string fileType = sfd.FileName.Substring(sfd.FileName.LastIndexOf(".") + 1).ToString();
+                using (FileStream stream = (fileType == "png" || fileType == "jpeg") ? new FileStream(sfd.FileName, FileMode.Create) : null)
                 {
-                    // The extension is taken literally after the last dot and compared
-                    // case-sensitively. "a.PNG" and "a.jpg" therefore fall through to the message
-                    // box, leaving behind an empty file that has already been created.
-                    string fileType = sfd.FileName.Substring(sfd.FileName.LastIndexOf(".") + 1).ToString();
                     if (fileType != string.Empty)
                     {
                         switch (fileType)
