@@ -56,11 +56,11 @@ namespace Weldalio.Sdk.Warn
             {
                 if (!Directory.Exists(_directory))
                     Directory.CreateDirectory(_directory);
-                var filestream = new FileStream(_filePath, FileMode.Create, FileAccess.Write);
-                var streamWrite = new StreamWriter(filestream);
-                streamWrite.WriteLine(text);
-                streamWrite.Close();
-                filestream.Close();
+                using (var filestream = new FileStream(_filePath, FileMode.Create, FileAccess.Write))
+                using (var streamWrite = new StreamWriter(filestream))
+                {
+                    streamWrite.WriteLine(text);
+                }
             }
             catch(Exception ex)
             {
@@ -82,12 +82,11 @@ namespace Weldalio.Sdk.Warn
 
                 if (!File.Exists(_filePath))
                     return str;
-                // If an exception occurs before Close, the stream is not closed here.
-                var filestream = new FileStream(_filePath, FileMode.Open, FileAccess.Read);
-                var streamReader = new StreamReader(filestream);
-                str = streamReader.ReadToEnd();
-                streamReader.Close();
-                filestream.Close();
+                using (var filestream = new FileStream(_filePath, FileMode.Open, FileAccess.Read))
+                using (var streamReader = new StreamReader(filestream))
+                {
+                    str = streamReader.ReadToEnd();
+                }
             }
             catch(Exception ex)
             {
@@ -105,11 +104,11 @@ namespace Weldalio.Sdk.Warn
             {
                 if (!Directory.Exists(_directory))
                     Directory.CreateDirectory(_directory);
-                var filestream = new FileStream(_fileResultPath, FileMode.Create, FileAccess.Write);
-                var streamWrite = new StreamWriter(filestream);
-                streamWrite.WriteLine(text);
-                streamWrite.Close();
-                filestream.Close();
+                using (var filestream = new FileStream(_fileResultPath, FileMode.Create, FileAccess.Write))
+                using (var streamWrite = new StreamWriter(filestream))
+                {
+                    streamWrite.WriteLine(text);
+                }
             }
             catch (Exception ex)
             {
@@ -130,11 +129,11 @@ namespace Weldalio.Sdk.Warn
 
                 if (!File.Exists(_fileResultPath))
                     return str;
-                var filestream = new FileStream(_fileResultPath, FileMode.Open, FileAccess.Read);
-                var streamReader = new StreamReader(filestream);
-                str = streamReader.ReadToEnd();
-                streamReader.Close();
-                filestream.Close();
+                using (var filestream = new FileStream(_fileResultPath, FileMode.Open, FileAccess.Read))
+                using (var streamReader = new StreamReader(filestream))
+                {
+                    str = streamReader.ReadToEnd();
+                }
             }
             catch (Exception ex)
             {
