@@ -263,7 +263,7 @@ namespace Weldalio.Sdk
             }
             // Serialized as six comma-separated fields: always, message tip, voice, status ("1"
             // open, "0" otherwise), alert voice name, phone. InitStausAndMode reads the same
-            // positions but ignores the voice name at index 4. All four touch modes must be in
+            // positions, including the voice name at index 4. All four touch modes must be in
             // WarnModedic, or the lookup throws.
             return Warn.WarnModeJsonMap[WarnModedic[WarnTouchMode.Always]] + "," +
                 Warn.WarnModeJsonMap[WarnModedic[WarnTouchMode.MessageTip]] + "," +
@@ -305,6 +305,7 @@ namespace Weldalio.Sdk
             string schedMode = modearry[1];
             string voiceMode = modearry[2];
             string stauts = modearry[3];
+            AlertVoice = modearry[4];
             string phoneMode = modearry[5];
 
             // Add throws on a duplicate key. This relies on being called only from the server
