@@ -118,9 +118,9 @@ public class WatchAssistItemData : INotifyPropertyChanged , IEquatable<WatchAssi
 
     public override int GetHashCode()
     {
-        // Combines TimeStamp and Price exactly, so two instances that Equals accepts through the
-        // time window or a NaN price can still hash differently in hash-based collections.
-        return System.HashCode.Combine(this.TimeStamp, this.ID, this.Security, this.Number, this.Price);
+        // Leaves out TimeStamp and Price, since Equals accepts a time window and a NaN price,
+        // so instances that Equals accepts always hash the same.
+        return System.HashCode.Combine(this.ID, this.Security, this.Number);
     }
 
     /// <summary>
