@@ -183,6 +183,12 @@ namespace Weldalio.Sdk
                 return;
             }
 
+            if (xe_default == null)
+            {
+                ImportConfig(xe_user);
+                return;
+            }
+
             _watchAssistItemsParent = new List<WatchAssistItemParent>();
             _Checkboxes = new List<Checkbox>();
 
@@ -344,6 +350,12 @@ namespace Weldalio.Sdk
                 return;
             }
 
+            if (xe_default == null)
+            {
+                ImportConfig(xe_user);
+                return;
+            }
+
             _watchAssistItems = new List<WatchAssistItem>();
             _identity = xe_user.Attribute("Identity")?.Value ?? xe_default.Attribute("Identity").Value;
             _name = xe_user.Attribute("Name")?.Value ?? xe_default.Attribute("Name").Value;
@@ -396,9 +408,10 @@ namespace Weldalio.Sdk
                             new XAttribute("Id", Id),
                             new XAttribute("IsChecked", IsChecked)
                             );
-            // The description is always written, even when it is the empty instance created during
-            // import.
-            xe.Add(_watchAssistItemDescription.ExportConfig());
+            // The description is written only when it has an Identity; the empty instance created
+            // during import is skipped.
+            if (_watchAssistItemDescription.Identity != null)
+                xe.Add(_watchAssistItemDescription.ExportConfig());
             foreach (WatchAssistItemControlsTitle wact in _watchAssistItemControlsTitle)
             {
                 xe.Add(wact.ExportConfig());
@@ -440,6 +453,12 @@ namespace Weldalio.Sdk
             if (xe_user == null)
             {
                 ImportConfig(xe_default);
+                return;
+            }
+
+            if (xe_default == null)
+            {
+                ImportConfig(xe_user);
                 return;
             }
 
