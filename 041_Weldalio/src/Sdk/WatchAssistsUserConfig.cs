@@ -79,12 +79,12 @@ namespace Weldalio.Sdk
             }
         }
         /// <summary>
-        /// Because this is async void, the caller cannot await it or see its errors. Any failure is
+        /// The caller waits until the write has finished, but cannot see its errors. Any failure is
         /// only logged inside the task.
         /// </summary>
-        public async void Save(XElement xe)
+        public void Save(XElement xe)
         {
-            await Task.Run(() =>
+            Task.Run(() =>
             {
                 try
                 {
@@ -109,7 +109,7 @@ namespace Weldalio.Sdk
                     StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo() { WidgetName = "WatchAssistsUserConfig", Business = "Save", Message = "用户设置保存失败" }, e);
                     Logger.Error($"{e.StackTrace}", true);
                 }
-            });
+            }).Wait();
         }
 
         /// <summary>
