@@ -74,10 +74,11 @@ namespace Weldalio.Sdk.WebIntegration
                 }
             }
 
-            using var devToolsClient = chromiumWebBrowser.GetDevToolsClient();
+            var devToolsClient = chromiumWebBrowser.GetDevToolsClient();
             // The override is sent through DevTools, which applies it to the browser rather than
             // only to this request.
-            devToolsClient.Network.SetUserAgentOverrideAsync(sb.ToString(), acceptLanguage: null, platform: null, userAgentMetadata: null);
+            devToolsClient.Network.SetUserAgentOverrideAsync(sb.ToString(), acceptLanguage: null, platform: null, userAgentMetadata: null)
+                .ContinueWith(t => devToolsClient.Dispose());
 
             return new ResourceRequestHandler();
         }
