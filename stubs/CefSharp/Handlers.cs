@@ -49,6 +49,7 @@ namespace CefSharp
     public interface IFileDialogCallback
     {
         void Continue(int selectedAcceptFilter, List<string> filePaths);
+        void Cancel();
     }
 
     public interface IBeforeDownloadCallback : IDisposable

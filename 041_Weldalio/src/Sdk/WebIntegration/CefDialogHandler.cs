@@ -37,9 +37,13 @@ namespace Weldalio.Sdk.WebIntegration
                 var dlgRet = saveFileDialog.ShowDialog();
                 if (dlgRet == DialogResult.OK)
                 {
-                    // The reply is only sent when the user confirms; on cancel nothing is passed
-                    // to the callback.
+                    // The chosen file is passed on when the user confirms; on cancel the request
+                    // is cancelled.
                     callback.Continue(0, new List<string>() { saveFileDialog.FileName });
+                }
+                else
+                {
+                    callback.Cancel();
                 }
             }
             else if (mode == CefFileDialogMode.OpenFolder)
@@ -50,6 +54,10 @@ namespace Weldalio.Sdk.WebIntegration
                 if (dlgRet == DialogResult.OK)
                 {
                     callback.Continue(0, new List<string>() { openFolderDialog.SelectedPath });
+                }
+                else
+                {
+                    callback.Cancel();
                 }
             }
             else
@@ -71,6 +79,10 @@ namespace Weldalio.Sdk.WebIntegration
                     {
                         callback.Continue(0, new List<string>() { fileDialog.FileName });
                     }
+                }
+                else
+                {
+                    callback.Cancel();
                 }
             }
             // Returning true tells the browser the dialog was handled here, even when the user
