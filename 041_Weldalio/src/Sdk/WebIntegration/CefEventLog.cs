@@ -28,6 +28,7 @@ namespace Weldalio.Sdk.WebIntegration
         private long _loadingEnd;
 
         private bool bFirstLoad = true;
+        private readonly object _firstLoadLock = new object();
 
         public CefEventLog(){ }
 
@@ -131,9 +132,15 @@ namespace Weldalio.Sdk.WebIntegration
 
                                         // Only the first reported entry carries the start-up time.
                                         // Later entries pass 0 and are marked as not first.
-                                        var duration = bFirstLoad ?GetInitTime() :0;
-                                        Web.AddLoadSuccessLog(pageUrl, bFirstLoad, (long)duration, (long)duration_s, (long)pageLoaded_1, entryString);
-                                        bFirstLoad = false;
+                                        bool isFirst;
+                                        double duration;
+                                        lock (_firstLoadLock)
+                                        {
+                                            isFirst = bFirstLoad;
+                                            duration = isFirst ?GetInitTime() :0;
+                                            bFirstLoad = false;
+                                        }
+                                        Web.AddLoadSuccessLog(pageUrl, isFirst, (long)duration, (long)duration_s, (long)pageLoaded_1, entryString);
                                     }
 
                                 }
