@@ -125,10 +125,17 @@ namespace Weldalio.Sdk.WebIntegration {
         }
         private void DisposeTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            this._disposeTimer.Stop();
-            this._disposeTimer.Dispose();
-            this._disposeTimer = null;
-            base.Dispatcher.BeginInvoke(new System.Action(() => { this.CefDisposed(); }));
+            base.Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                if (!ReferenceEquals(this._disposeTimer, sender))
+                {
+                    return;
+                }
+                this._disposeTimer.Stop();
+                this._disposeTimer.Dispose();
+                this._disposeTimer = null;
+                this.CefDisposed();
+            }));
         }
 
         private void WebBrowser_IsBrowserInitializedChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -371,6 +378,10 @@ namespace Weldalio.Sdk.WebIntegration {
                         continue;
                     }
                     string[] dictionary = item.Split(new[] { '=' }, 2);
+                    if (dictionary.Length < 2)
+                    {
+                        continue;
+                    }
                     var name = dictionary[0].Trim();
                     var value = dictionary[1];
                     await cookieManager.SetCookieAsync("http://quotes.example", new CefSharp.Cookie() { Domain = ".quotes.example", Name = name, Value = value, Expires = DateTime.Now.AddMonths(1) });
@@ -582,7 +593,7 @@ namespace Weldalio.Sdk.WebIntegration {
     }
     public void loadHtml(string html)
     {
-        this.url = html;
+        this.url = "data:text/html;base64," + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(html));
         this.CefWebBrowser.LoadHtml(html);
     }
     public void setMargin(System.Windows.Thickness th)
