@@ -160,7 +160,13 @@ namespace Weldalio.Sdk.WebIntegration
                 }
                 return;
             }
-            javaCallback.ExecuteAsync("");
+            if (javaCallback != null && !javaCallback.IsDisposed)
+            {
+                using (javaCallback)
+                {
+                    javaCallback.ExecuteAsync("");
+                }
+            }
         }
 
         async public void getMarketStock(dynamic dic = null)
