@@ -25,8 +25,9 @@ namespace Weldalio.Sdk.WebIntegration
             {
                 if (_jsonSerializerOptions == null)
                 {
-                    _jsonSerializerOptions = new JsonSerializerOptions();
-                    _jsonSerializerOptions.Converters.Add(new JsonStringEnumConverter());
+                    var options = new JsonSerializerOptions();
+                    options.Converters.Add(new JsonStringEnumConverter());
+                    _jsonSerializerOptions = options;
                 }
                 return _jsonSerializerOptions;
             }
