@@ -83,10 +83,10 @@ namespace Weldalio.Sdk.WebIntegration
                         }
                         wrappers = wrappers.Where(it => invoker(it));
                     }
-                    // The limit applies after the class filter, so the page gets up to ten
-                    // matches. The LINQ chain runs lazily, only when the result is serialized
-                    // below.
-                    wrappers = wrappers.Take(10);
+                    // The limit applies after the class filter, so the page gets up to count
+                    // matches, or ten when no positive count is given. The LINQ chain runs lazily,
+                    // only when the result is serialized below.
+                    wrappers = wrappers.Take(count > 0 ? count : 10);
                     if (retmarket)
                     {
                         // The market is the old numeric id as text.
