@@ -26,10 +26,11 @@ namespace Weldalio.Sdk.WebIntegration
             int id = cefWebCenter.instance.getProperty<int>(dictionary, "cefparams");
             if (id == 30992)
             {
-                // The lambda becomes an Action, so this await returns at the lambda's first await
-                // and not when login finishes. The success callback below can run before the token
-                // is replaced.
-                await Task.Factory.StartNew(new Action(async () =>
+                // This await returns only when login finishes, so the success callback below runs
+                // after the token is replaced.
+                try
+                {
+                await Task.Run(async () =>
                 { 
                 // This logs in again with the stored user name, password and login mode from the
                 // current token, so the refreshed token keeps the same account.
@@ -45,7 +46,12 @@ namespace Weldalio.Sdk.WebIntegration
                 {
                         NewProtocol.CurrentToken = token;
                 }
-                }));
+                });
+                }
+                catch (Exception)
+                {
+                    // A failed login leaves the current token in place.
+                }
             }
             // This runs for every cefparams value, not only the token refresh.
             if (callback != null && !callback.IsDisposed)
@@ -158,6 +164,8 @@ namespace Weldalio.Sdk.WebIntegration
                     Level2PopupView.ShowPrimaryCompatible();
                 }
             }
+            if (callback != null && !callback.IsDisposed)
+                callback.ExecuteAsync();
             
         }
         public void showWndByGlt(dynamic dictionary = null)
