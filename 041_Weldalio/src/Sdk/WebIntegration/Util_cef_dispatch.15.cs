@@ -216,6 +216,8 @@ namespace Weldalio.Sdk.WebIntegration
                                     }
                                 }
                                 AIE01RobotQuestion(aimiQuestion);
+                                cefWinform.CefDisposed();
+                                web_window.Close();
                                 return;
                             }
 
@@ -240,6 +242,8 @@ namespace Weldalio.Sdk.WebIntegration
                                     PrimaryNativeWindowDpi.ShowPrimaryCompatible(adapterBrowser);
                                 });
 
+                                cefWinform.CefDisposed();
+                                web_window.Close();
                                 return;
                             }
                             web_window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
@@ -359,6 +363,8 @@ namespace Weldalio.Sdk.WebIntegration
                         newWindowHeight = Convert.ToInt32(data_dic["height"]);
                     if (data_dic.ContainsKey("title"))
                         title = Convert.ToString(data_dic["title"]);
+                    if (data_dic.ContainsKey("success"))
+                        success = (data_dic["success"]) as CefSharp.IJavascriptCallback;
                     string businessID = string.Empty;
                     if (data_dic.ContainsKey("businessid"))
                         businessID = data_dic["businessid"].ToString();
@@ -394,6 +400,8 @@ namespace Weldalio.Sdk.WebIntegration
                         webWindow.Width = newWindowWidth;
                         webWindow.Height = newWindowHeight;
 
+                        if (!webWindow.IsLoaded)
+                        {
                         cefWinform.webBrowser.TitleChanged += (sender, e) =>
                         {
                             Application.Current.Dispatcher.BeginInvoke(new Action<WeldalioWindow, string>(this.setTitleAction), webWindow, e.Title.ToString());
@@ -406,6 +414,7 @@ namespace Weldalio.Sdk.WebIntegration
                             cefWinform = null;
                             webWindow = null;
                         };
+                        }
 
                         PrimaryNativeWindowDpi.ShowPrimaryCompatible(webWindow);
                         webWindow.WindowState = WindowState.Normal;
