@@ -238,12 +238,13 @@ namespace Weldalio.Sdk.WebIntegration
                 if (success != null)
                 {
                     // The latest registration is also kept as the single event_callback/type.
-                    // Every registration is appended to the list, so repeated registrations of one
-                    // type accumulate.
+                    // Callbacks of the type that are disposed or can no longer run are dropped before
+                    // the new one is appended; live ones of other pages stay.
                     cefWebCenter.get_instance().event_callback = success;
                     cefWebCenter.get_instance().type = type;
                     if (cefWebCenter.get_instance().EventCallbackRegistors.ContainsKey(type))
                     {
+                        cefWebCenter.get_instance().EventCallbackRegistors[type].RemoveAll(c => c.IsDisposed || !c.CanExecute);
                         cefWebCenter.get_instance().EventCallbackRegistors[type].Add(success);
                     }
                     else
