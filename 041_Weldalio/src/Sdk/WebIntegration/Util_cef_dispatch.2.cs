@@ -274,9 +274,8 @@ namespace Weldalio.Sdk.WebIntegration
             {
                 schemeId = value;
             }
-            // The Action is async, so awaiting BeginInvoke waits only until the lambda's first
-            // await. The save calls inside can still be running when success fires.
-            await ((AppEntry)Application.Current).Dispatcher.BeginInvoke(new Action(async () =>
+            // The returned task is awaited, so the save calls have finished before success fires.
+            var saveTask = await ((AppEntry)Application.Current).Dispatcher.InvokeAsync(new Func<Task>(async () =>
             {
                 // Ordinary schemes are saved as a view and a page. Self-stock schemes are instead
                 // made the block's current scheme.
@@ -310,6 +309,15 @@ namespace Weldalio.Sdk.WebIntegration
                     }
                 }
             }));
+            try
+            {
+                await saveTask;
+            }
+            catch (Exception e)
+            {
+                StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo { WidgetName = nameof(Util_cef_dispatch), Business = nameof(saveScheme) }, e);
+                return;
+            }
             if (success != null && !success.IsDisposed)
                 await success.ExecuteAsync(true);
         }
