@@ -83,7 +83,7 @@ namespace Weldalio.Sdk.WebIntegration
         static DateTime UnixTimeStampToDateTime(long unixTimeStamp)
         {
             // Unix timestamp is seconds past epoch
-            DateTime dtDateTime = DateTimeOffset.FromUnixTimeSeconds(unixTimeStamp).DateTime;
+            DateTime dtDateTime = DateTimeOffset.FromUnixTimeSeconds(unixTimeStamp).LocalDateTime;
             return dtDateTime;
         }
     }
