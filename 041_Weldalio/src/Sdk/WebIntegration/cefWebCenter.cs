@@ -122,7 +122,7 @@ namespace Weldalio.Sdk.WebIntegration
         {
             if (dic != null)
             {
-                var temp = dic as Dictionary<string, object>;
+                var temp = dic as IDictionary<string, object>;
                 if (temp != null && temp.ContainsKey(key))
                 {
                     return true;
