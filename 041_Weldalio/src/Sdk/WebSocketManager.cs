@@ -135,8 +135,8 @@ namespace Weldalio.Sdk
             }
 
             byte[] urlBytes = WebGatewayApi.ToBytes(url);
-            // IsConnected records only whether the start call succeeded. The connection callbacks
-            // never change it.
+            // IsConnected records whether the start call succeeded, until a stop succeeds. The
+            // connection callbacks never change it.
             IsConnected = WebGatewayApi.StartWbGatewayConnect(GateWayId, urlBytes, urlBytes.Length);
 
             return IsConnected;
@@ -159,6 +159,10 @@ namespace Weldalio.Sdk
             }
 
             bool result = WebGatewayApi.StopWbGatewayConnect(GateWayId);
+            if (result)
+            {
+                IsConnected = false;
+            }
 
             return result;
         }
