@@ -109,6 +109,10 @@ namespace Weldalio.Sdk
             // Reads period id, name and stock from the same data payload. Stock must be present
             // here, while QueryPeriod never fills it.
             var periodInfo = toolModel.DeserializeTo<PeriodInfo>(JsonOptions);
+            if (periodInfo?.Stock == null)
+            {
+                return Task.FromResult(ResponseGatewayMessage.BadResponse(msg.Cmd, msg.ContextId, "request message is bad", 1));
+            }
             Application.Current.Dispatcher.BeginInvoke(() =>
             {
                 var p = new Period(periodInfo.Id, periodInfo.Name);
@@ -268,7 +272,7 @@ namespace Weldalio.Sdk
             int updateCount = 0;
             ContextServiceLocator.Get<IStockNoteService>().UpdateStockNotes(updateNotes.Keys.ToList(), (notes) =>
             {
-                updateCount = notes.Count;
+                updateCount = notes.Count(n => updateNotes.ContainsKey(n.MarketCode));
                 Application.Current.Dispatcher.BeginInvoke(() =>
                 {
                     foreach (var note in notes)
@@ -283,7 +287,6 @@ namespace Weldalio.Sdk
                             note.TitleVisible = update.TitleVisible;
                             note.CheckNumber = update.CheckNumber;
                             note.NodeItemUpdates(update.NodeItems);
-                            updateCount++;
                         }
                     }
                 });
