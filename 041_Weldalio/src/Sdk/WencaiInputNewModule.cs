@@ -141,6 +141,11 @@ namespace Weldalio.Sdk
         /// </summary>
         int dash_index = -1;
 
+        /// <summary>
+        /// Incremented for each thinking lookup so that replies to earlier lookups are dropped.
+        /// </summary>
+        int thinking_request_seq = 0;
+
         bool is_default_visible = true;
 
         public WencaiInputNewModule(IDDtos[] selected_array, RoutedEventHandler handler, IwncaiType type = IwncaiType.GridHeader)
@@ -151,7 +156,7 @@ namespace Weldalio.Sdk
                 default_list_box.Margin = new Thickness(0, 0, 8, 0);
             }
 
-            thinking_list_box.SetResourceReference(ScrollViewer.HorizontalScrollBarVisibilityProperty, Visibility.Collapsed);
+            thinking_list_box.SetValue(ScrollViewer.HorizontalScrollBarVisibilityProperty, ScrollBarVisibility.Disabled);
             thinking_list_box.SetBackgroundKey(BrushKeys.F2);
             recommand_list_box.SetBackgroundKey(BrushKeys.F2);
 
@@ -356,7 +361,7 @@ namespace Weldalio.Sdk
                     list_box.SelectedIndex--;
                 }
 
-                object viz = list_box.SelectedItem;
+                object viz = ((list_box.SelectedItem as ListBoxItem)?.Content as StackPanel)?.Children[0];
                 if (viz is TextBlock)
                 {
                     var tb = viz as TextBlock;
@@ -403,7 +408,7 @@ namespace Weldalio.Sdk
                     list_box.SelectedIndex++;
                 }
 
-                object viz = list_box.SelectedItem;
+                object viz = ((list_box.SelectedItem as ListBoxItem)?.Content as StackPanel)?.Children[0];
                 if (viz is TextBlock)
                 {
                     var tb = viz as TextBlock;
@@ -696,6 +701,7 @@ namespace Weldalio.Sdk
         /// </summary>
         private async void request_thinking_parse(string text)
         {
+            int seq = ++thinking_request_seq;
             dash_index = -1;
 
             search.ShowIcon();
@@ -779,7 +785,12 @@ namespace Weldalio.Sdk
                 text = text + "日";
             }
 
-            string res = await Globals.HttpGetStringAsync($"http://zx.quotes.example/i/index/index/app/13/q/{text}/c/7", false);
+            string res = await Globals.HttpGetStringAsync($"http://zx.quotes.example/i/index/index/app/13/q/{Uri.EscapeDataString(text)}/c/7", false);
+
+            if (seq != thinking_request_seq)
+            {
+                return;
+            }
 
             try
             {
@@ -833,9 +844,10 @@ namespace Weldalio.Sdk
                 return;
             }
 
+            int seq = thinking_request_seq;
             string reply = await NewProtocol.DataCenter.RequestQueryWencaiV2(text);
 
-            if (reply is null)
+            if (reply is null || seq != thinking_request_seq)
             {
                 return;
             }
