@@ -59,9 +59,9 @@ namespace Weldalio.Sdk
                 drawingContext.DrawText(formattedText, new Point(Math.Max(LeftPadding, 8), offsetY));
             }
             else {
-                // Non-"STR" text is right-aligned within the padded width. It draws with no left
-                // offset, so RightPadding is the only margin.
-                drawingContext.DrawText(formattedText, new Point(formattedText.MaxTextWidth - formattedText.Width, offsetY));
+                // Non-"STR" text is right-aligned within the padded width. It draws offset by
+                // LeftPadding, so RightPadding is the right margin.
+                drawingContext.DrawText(formattedText, new Point(LeftPadding + formattedText.MaxTextWidth - formattedText.Width, offsetY));
             }
 
             drawingContext.Close();
