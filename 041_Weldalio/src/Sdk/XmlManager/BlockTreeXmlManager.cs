@@ -154,6 +154,7 @@ namespace Weldalio.Sdk.XmlManager
                 await ReDownloadAndBuildBlockTree();
                 InitTempBlockTreeXml();
                 await InitBlocksDataList();
+                _dicBlockToString.Clear();
                 _blockTreeInitFinished = true;
             }
             catch (Exception ex)
@@ -381,8 +382,8 @@ namespace Weldalio.Sdk.XmlManager
             // set; otherwise the market's text form is used.
             securityCode = security.Market.Info.OldID != 0 ? Helpers.GetMarketId(security, security.Market.Info.OldID) + ":" + security.Code : security.Market.ToString() + ":" + security.Code;
             string newCodeType = string.Format($"{securityCode}");
-            // A SecurityCode node matches when its code list contains this text anywhere.
-            var result = _tempSecurityNode.Where(q => q.Attributes[StaticString.SecuritieCodes].InnerText.ToString().Contains(newCodeType)).ToList();
+            // A SecurityCode node matches when one item of its comma-separated code list equals this text.
+            var result = _tempSecurityNode.Where(q => q.Attributes[StaticString.SecuritieCodes].InnerText.ToString().Split(',').Contains(newCodeType)).ToList();
             return result;
 
         }
