@@ -169,6 +169,7 @@ namespace Weldalio.Sdk.Controls
                 }
 
                 sp.Width = e.NewSize.Width - 12;
+                left_value_min_dx = get_cur_dx_by_time(_left_value_min, sp.Width);
                 if (is_filter)
                 {
                     double dx_right = get_cur_dx_by_time(right_value, sp.Width);
@@ -263,6 +264,7 @@ namespace Weldalio.Sdk.Controls
                     // past right_value_max_dx.
                     dx = Math.Min(dx, dx_end - 1);
                     dx = Math.Min(dx, right_value_max_dx);
+                    dx = Math.Max(dx, left_value_min_dx);
 
                     btn_left.SetValue(Canvas.LeftProperty, dx);
                     lb_left.SetValue(Canvas.LeftProperty, dx - 10);
@@ -484,8 +486,9 @@ namespace Weldalio.Sdk.Controls
 
         public double get_cur_dx_by_time(DateTime time, double sp_width)
         {
-            // Maps a time to an offset along the track in 242 steps, counting minutes from 09:30
-            // with the lunch break removed. With sp_width 242, 10:15 gives 45 and 13:00 gives 121.
+            // Maps a time to an offset along the track in the same 243 slots as get_cur_time: 09:25
+            // is slot 0, then one slot per minute from 09:30 with the lunch break removed. With
+            // sp_width 243, 10:15 gives 46 and 13:00 gives 122.
             double dx;
             switch (time.Hour)
             {
@@ -493,23 +496,23 @@ namespace Weldalio.Sdk.Controls
                     dx = 0;
                     break;
                 case 9:
-                    // Every minute up to 09:30, including the 09:25 default, lands on the track
+                    // Every minute before 09:30, including the 09:25 default, lands on the track
                     // start.
-                    dx = time.Minute <= 30 ? 0 : (time.Minute - 30) * (sp_width / 242);
+                    dx = time.Minute < 30 ? 0 : (time.Minute - 29) * (sp_width / 243);
                     break;
                 case 10:
-                    dx = (time.Minute + 30) * (sp_width / 242);
+                    dx = (time.Minute + 31) * (sp_width / 243);
                     break;
                 case 11:
-                    dx = (time.Minute + 90) * (sp_width / 242);
+                    dx = (time.Minute + 91) * (sp_width / 243);
                     break;
                 case 13:
-                    dx = (time.Minute + 121) * (sp_width / 242);
+                    dx = (time.Minute + 122) * (sp_width / 243);
                     break;
                 default:
                     // Hours other than 9, 10, 11, 13 and 14 (so 12 and anything from 15 on) go to
                     // the right end of the track. The 15:03 default lands there.
-                    dx = time.Hour == 14 ? (time.Minute + 181) * (sp_width / 242) : sp_width;
+                    dx = time.Hour == 14 ? (time.Minute + 182) * (sp_width / 243) : sp_width;
                     break;
             }
             return dx;
