@@ -130,7 +130,7 @@ namespace Weldalio.Sdk.Controls
 
                 // Configs are read only while idx is below rows × columns. For example, 3 columns
                 // × 4 rows use at most 12 configs.
-                if (label_configs != null && label_configs.Count > 0 && idx < row_count * col_count)
+                if (label_configs != null && label_configs.Count > 0 && idx < label_configs.Count && idx < row_count * col_count)
                 {
                     // A custom panel takes a config and a grid cell but gets no header. It still
                     // advances the cursor the same way as a normal item.
@@ -229,22 +229,26 @@ namespace Weldalio.Sdk.Controls
                     Padding = padding,
                     VerticalAlignment = VerticalAlignment.Center,
                 };
-                header_label.SetFontSizeKey(label_configs[idx].FontSizeKey);
-                // && binds tighter than ||, so margin_th is applied to every header whenever there
-                // are more than two columns. With two columns or fewer it is applied only in
-                // column 1, and only when it differs from zero.
-                if (!label_configs[idx].margin_th.Equals(label_left_padding_holder) && col_idx == 1 || col_count > 2)
+                if (label_configs != null && idx < label_configs.Count)
                 {
-                    header_label.Margin = label_configs[idx].margin_th;
-                }
+                    header_label.SetFontSizeKey(label_configs[idx].FontSizeKey);
+                    // && binds tighter than ||, so margin_th is applied to every header whenever there
+                    // are more than two columns. With two columns or fewer it is applied only in
+                    // column 1, and only when it differs from zero.
+                    if (!label_configs[idx].margin_th.Equals(label_left_padding_holder) && col_idx == 1 || col_count > 2)
+                    {
+                        header_label.Margin = label_configs[idx].margin_th;
+                    }
 
-                //是否显示tip
-                if (label_configs[idx].is_show_tip && label_configs[idx].tooltip != null && label_configs[idx].is_tip_fixed)
-                    header_label.ToolTip = label_configs[idx].tooltip;
+                    //是否显示tip
+                    if (label_configs[idx].is_show_tip && label_configs[idx].tooltip != null && label_configs[idx].is_tip_fixed)
+                        header_label.ToolTip = label_configs[idx].tooltip;
+                }
 
                 status_label.Padding = padding2;
                 // Header colour always comes from the first config, whatever field this is.
-                header_label.SetForegroundKey(FieldColorKeyCoverter.get_single_brush(label_configs[0].field_name_color));
+                if (label_configs != null && label_configs.Count > 0)
+                    header_label.SetForegroundKey(FieldColorKeyCoverter.get_single_brush(label_configs[0].field_name_color));
                 // The header panel is added before the value label, so the value label is always
                 // Children[1] of a normal item. handle_language_envent_changed, update_item and
                 // update_data all read it at that index.
@@ -303,6 +307,7 @@ namespace Weldalio.Sdk.Controls
                         text.SetForegroundKey(Weldalio.UI.BrushKeys.DataFieldValue);
                         mainContBorder.SetBorderBrushKey(Weldalio.UI.BrushKeys.DataFieldValue);
                         mainContBorder.Child = text;
+                        (mainContBorder.Parent as Panel)?.Children.Remove(mainContBorder);
                         item.AddChild(mainContBorder, Dock.Left);
                     }
                 }
