@@ -69,18 +69,17 @@ namespace Weldalio.Sdk.Controls
             add_tag("使用帮助", m_help_scroll);
             add_tag("炒股帮助", player_school);
 
-            // Both commands act only through on_scroll_mouse_down. It opens a page only if the
-            // pointer last rested on region 1 or 2.
+            // Each command opens its page directly, whatever region the pointer last rested on.
             ConsoleCommands.command_respond.command_binding.Executed += (s, e) =>
             {
                 command_id cid = (command_id)(e.Parameter);
                 if (cid == command_id.web_helper)
                 {
-                    on_scroll_mouse_down(null, null);
+                    UI.Theming.WinApi.ShellExecute(IntPtr.Zero, "open", "http://www.stockportal.example/", null, null, 5);
                 }
                 else if (cid == command_id.stock_forum)
                 {
-                    on_scroll_mouse_down(null, null);
+                    UI.Theming.WinApi.ShellExecute(IntPtr.Zero, "open", "http://t.stockportal.example/circle/11889/", null, null, 5);
                 }
             };
             player_school.Navigate(player_school_link);
@@ -145,7 +144,7 @@ namespace Weldalio.Sdk.Controls
             }
         }
         /// <summary>
-        /// Also called with null arguments from the command handler. Neither argument is read.
+        /// Neither argument is read.
         /// </summary>
         void on_scroll_mouse_down(object sender, MouseButtonEventArgs e)
         {
