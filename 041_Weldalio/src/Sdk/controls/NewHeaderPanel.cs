@@ -36,6 +36,7 @@ namespace Weldalio.Sdk.Controls
 
         private readonly Label _headerNameBlock = new Label();
         private readonly string _displayName = string.Empty;
+        private int _loadVersion;
 
         #endregion 字段
 
@@ -111,6 +112,7 @@ namespace Weldalio.Sdk.Controls
         public void InitDataItems(List<OverlapSecuritiy> list, bool asynchronous, List<Security> secList = null)
         {
             Clear();
+            var version = ++_loadVersion;
             foreach (var item in list)
             {
                 // Index is the item's position in the source list, found before any deferred work
@@ -125,7 +127,7 @@ namespace Weldalio.Sdk.Controls
                     // hidden panel can end up with fewer rows than the list.
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        if (!IsVisible)
+                        if (!IsVisible || version != _loadVersion)
                             return;
 
                         InitItem(item, index, secList);
