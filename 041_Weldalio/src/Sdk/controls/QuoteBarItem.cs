@@ -67,6 +67,8 @@ namespace Weldalio.Sdk.Controls
                 // FullName takes precedence, and Name is used only when FullName is null or empty.
                 string name = string.IsNullOrEmpty(model.FullName) ? model.Name : model.FullName;
                 nameTextBlock.Text = Theme.Languages.GetCurrentLanguageText(name, true);
+                this.MouseEnter -= ItemMouseEnter;
+                this.MouseLeave -= ItemMouseLeave;
                 this.MouseEnter += ItemMouseEnter;
                 this.MouseLeave += ItemMouseLeave;
 
