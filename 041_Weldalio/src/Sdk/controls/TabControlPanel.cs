@@ -145,7 +145,6 @@ namespace Weldalio.Sdk.Controls
                         }
                         
                     }
-                }
                 // Indexes follow the AddItem order in the constructor: 0 watchlist, 1 groups, 2
                 // short-term alerts, 3 anomalies, 4 assistant. Reordering the tabs means updating
                 // these branches. When the assistant tab is absent, index 4 never occurs.
@@ -157,7 +156,6 @@ namespace Weldalio.Sdk.Controls
                 else if (MiniAppMainTab.SelectedIndex == 2)
                 {
                     MiniAppEvent?.Invoke(MiniAppType.TabSelectionChanged, Security.BadSecurity, "短线精灵");
-                    WeldalioBratenor.Current.SendActionAnywhere(24840, PageNames.GlobalPage, BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.action, new string[2] { "短线精灵", "小窗" });
                 }
                 else if  (MiniAppMainTab.SelectedIndex == 3)
                 {
@@ -173,6 +171,7 @@ namespace Weldalio.Sdk.Controls
                 {
                     MiniAppEvent?.Invoke(MiniAppType.TabSelectionChanged, Security.BadSecurity, "智能客服-小花");
                     WeldalioBratenor.Current.SendActionAnywhere(24850, PageNames.GlobalPage, BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.action, new string[2] { "智能客服", "小窗" });
+                }
                 }
                 // Marking the event handled keeps this selection change from reaching selectors
                 // further up the tree.
@@ -455,6 +454,7 @@ namespace Weldalio.Sdk.Controls
             {
                 comboBox.Content = list[0].name;
                 (sec_widget as IBlockSettable).Block = new Block(list[0].id, list[0].name);
+                BindBlockSecuritiesChanged(list[0].id);
             }
             else
             {
