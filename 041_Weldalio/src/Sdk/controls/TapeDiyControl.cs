@@ -179,24 +179,28 @@ namespace Weldalio.Sdk.Controls
 
         #region 处理逻辑
         /// <summary>
-        /// Writes each item's moduleinfo into info.data at the item's grid row. This assumes rows
-        /// line up with indexes of info.data, but rows count only the listed keys, so unlisted
-        /// entries can shift. Rows past the end are ignored.
+        /// Writes each item's moduleinfo into the slot of info.data that holds the listed key for
+        /// the item's grid row; unlisted entries keep their places. Rows past the end are ignored.
         /// </summary>
         private void save_section1_pos()
         {
             type_custom_info info = tape_custom_manager.current.inquery(_security.market);
             if (info != null)
             {
+                List<int> listed = new List<int>();
+                for (int i = 0; i < info.data.Count; ++i)
+                {
+                    if (ModuleNames.ContainsKey(info.data[i].ModuleKey)) listed.Add(i);
+                }
                 foreach (var item in section1.Children)
                 {
                     if (item is tape_item)
                     {
                         int row = Grid.GetRow((item as tape_item));
 
-                        if (row < info.data.Count)
+                        if (row < listed.Count)
                         {
-                            info.data[row] = (item as tape_item).Tag as moduleinfo;
+                            info.data[listed[row]] = (item as tape_item).Tag as moduleinfo;
                         }
                     }
                 }
