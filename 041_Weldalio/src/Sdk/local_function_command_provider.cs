@@ -18,11 +18,11 @@ namespace Weldalio.Sdk
 
         public virtual int Compare(IwencaiCommand x, IwencaiCommand y)
         {
-            // Only x is checked for an exact name match. An x equal to the query ranks first
+            // Both sides are checked for an exact name match. A command equal to the query ranks first
             // regardless of its initials.
-            if(x._name == _expr)
+            if(x._name == _expr || y._name == _expr)
             {
-                return -1;
+                return x._name == y._name ? 0 : (x._name == _expr ? -1 : 1);
             }
             string pinyin_x = Weldalio.Core.Protocols.Pinyin.GetFirstLetters(x._name);
             string pinyin_y = Weldalio.Core.Protocols.Pinyin.GetFirstLetters(y._name);
@@ -42,7 +42,7 @@ namespace Weldalio.Sdk
                 }
                 else
                 {
-                    return 0;
+                    return pinyin_x.Length > pinyin_y.Length ? 1 : 0;
                 }
             }
             else
