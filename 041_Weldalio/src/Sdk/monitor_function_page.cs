@@ -186,8 +186,8 @@ public class monitor_function_page : UserControl
             }
             var max = 1000;
             var sendcount = 1;
-            // Interval in milliseconds; text that is not a number gives 1000.
-            if (int.TryParse(textime_box.Text, out sendcount))
+            // Interval in milliseconds; text that is not a number, or a negative number, gives 1000.
+            if (int.TryParse(textime_box.Text, out sendcount) && sendcount >= 0)
             {
                 max = sendcount;
             }
@@ -391,6 +391,7 @@ public class monitor_function_page : UserControl
         }
         catch (Exception ex)
         {
+            timer.Stop();
             MessageBox.Show(ex.ToString());
         }
     }
