@@ -94,17 +94,33 @@ public abstract class QuotaServiceServer : QuotaService.IQuotaService
         args.Read(prot);
         prot.ReadMessageEnd();
         var result = new QuotaService.RequestData_result();
-        result.Success = await RequestData(args.SubType, args.OperCode, args.Options, args.Period, args.Data);
-        prot = m_prot.Value;
-        var membuf = m_protbuf.Value;
-        // Reset so this reply starts at offset 0 instead of following the previous reply written
-        // on this thread.
-        membuf.Reset();
-        prot.WriteMessageBegin(new TMessage("RequestDataAsync", TMessageType.Reply, 0));
-        byte[] bin2write = membuf.GetBuffer();
-        BattleFiledHelper.Send(sendcontext, bin2write, (uint)bin2write.Length);
-        // The send context is released here and must not be used again.
-        BattleFiledHelper.DeleteSendContext(sendcontext);
+        try
+        {
+            try
+            {
+                result.Success = await RequestData(args.SubType, args.OperCode, args.Options, args.Period, args.Data);
+            }
+            catch (Exception)
+            {
+                // Success stays unset, so the reply carries no result.
+            }
+            prot = m_prot.Value;
+            var membuf = m_protbuf.Value;
+            // Reset so this reply starts at offset 0 instead of following the previous reply written
+            // on this thread.
+            membuf.Reset();
+            prot.WriteMessageBegin(new TMessage("RequestDataAsync", TMessageType.Reply, 0));
+            result.Write(prot);
+            prot.WriteMessageEnd();
+            prot.Transport.Flush();
+            byte[] bin2write = membuf.GetBuffer();
+            BattleFiledHelper.Send(sendcontext, bin2write, (uint)bin2write.Length);
+        }
+        finally
+        {
+            // The send context is released here and must not be used again.
+            BattleFiledHelper.DeleteSendContext(sendcontext);
+        }
     }
 
     public async void DispatchCall(TBinaryProtocol prot, int SeqId, IntPtr send_context)
