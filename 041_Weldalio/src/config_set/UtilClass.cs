@@ -93,7 +93,7 @@ namespace config_set
         /// ANSI to the "A" entry points.
         /// </summary>
         [DllImport("kernel32")]//写Ini文件
-        private static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
+        private static extern int WritePrivateProfileString(string section, string key, string val, string filePath);
         [DllImport("kernel32")]//读Ini文件
         private static extern int GetPrivateProfileString(string lpAppName, string lpKeyName, string lpDefault, StringBuilder lpReturnedString, int nSize, string lpFileName);
         /// <summary>
