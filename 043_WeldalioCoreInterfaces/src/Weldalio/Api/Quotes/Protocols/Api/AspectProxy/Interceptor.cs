@@ -73,7 +73,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.AspectProxy
                 {
                     // Every exported concrete class implementing IPluginLoader is created and run,
                     // in the order the assembly exports them.
-                    if (typeof(IPluginLoader).IsAssignableFrom(t) && t.IsClass)
+                    if (typeof(IPluginLoader).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract)
                     {
                         if (Activator.CreateInstance(t) is IPluginLoader loader)
                         {
