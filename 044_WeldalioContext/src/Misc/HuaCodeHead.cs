@@ -63,7 +63,7 @@ namespace Weldalio.Context.Misc
                     return;
 
                 XmlAttribute attribute = root.Attributes["Version"];
-                // TryParse writes Version even when it fails; it is then 0, not -1.
+                // TryParse writes Version even when it fails; it is then 0, so it is set back to -1.
                 if (int.TryParse(attribute.Value, out Version))
                 { 
                     // The other attributes are read only for a non-negative version; a missing one
@@ -85,6 +85,10 @@ namespace Weldalio.Context.Misc
                         attribute = root.Attributes["Encode"];
                         EnCode = attribute.Value;
                     }
+                }
+                else
+                {
+                    Version = -1;
                 }
             }
             catch { }
