@@ -102,7 +102,7 @@ namespace Module.BlockStockSetPanel
             // during a drag.
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                Point point = e.GetPosition(e.Source as UIElement);
+                Point point = e.GetPosition(AssociatedObject);
                 int index = -1;
                 if (e.Delta > 0)
                 {
@@ -121,7 +121,8 @@ namespace Module.BlockStockSetPanel
                 {
                     index = 0;
                 }
-                AssociatedObject.ScrollIntoView(AssociatedObject.Items[index]);
+                if (AssociatedObject.Items.Count > 0)
+                    AssociatedObject.ScrollIntoView(AssociatedObject.Items[index]);
             }
         }
 
@@ -284,6 +285,7 @@ namespace Module.BlockStockSetPanel
                             // a resize mid-drag is not reflected.
                             _mouse_down = true;
                             isDragging = true;
+                            is_can_change = false;
                             draggedItem = find_item;
                             IsShowTip = false;
                             find_item.IsSelected = true;
@@ -542,10 +544,11 @@ namespace Module.BlockStockSetPanel
 
             if (!isDragging)
                 return;
-            // The favourites-group release shows the tip and returns before the state is reset.
-            // isDragging and IsShowTip remain set until the next mouse down.
+            // The favourites-group release resets the drag state, shows the tip and moves nothing.
             if (IsShowTip)
             {
+                isDragging = false;
+                AssociatedObject.ReleaseMouseCapture();
                 ShowTip();
                 return;
             }
