@@ -76,6 +76,21 @@ namespace Module.BlockStockSetPanel
                         OldStatue = BlockStockPopup.IsOpen;
                     }
                 };
+            this.Unloaded += (sender, e) =>
+                {
+                    BossKey.Current.BossCome -= BossComeHandle;
+                    BossKey.Current.BossLeave -= BossLeaveHandle;
+                };
+            this.Loaded += (sender, e) =>
+                {
+                    if (BlockStockPopup != null)
+                    {
+                        BossKey.Current.BossCome -= BossComeHandle;
+                        BossKey.Current.BossLeave -= BossLeaveHandle;
+                        BossKey.Current.BossCome += BossComeHandle;
+                        BossKey.Current.BossLeave += BossLeaveHandle;
+                    }
+                };
             grid.Children.Add(RightModuleBar);
             RightModuleBar.Margin = new Thickness(3, 0, 7, 0);
             Grid.SetRow(RightModuleBar, 0);
@@ -84,8 +99,13 @@ namespace Module.BlockStockSetPanel
             RightModuleBar.AddButton.Click += (sender, e) =>
                 {
                     // The popup and its widget are built only once and reused on later clicks. The
-                    // boss-key handlers are subscribed only here, so BossComeHandle and
-                    // BossLeaveHandle never run while BlockStockPopup is null.
+                    // boss-key handlers are first subscribed here (Loaded subscribes them again after
+                    // Unloaded), so BossComeHandle and BossLeaveHandle never run while
+                    // BlockStockPopup is null.
+                    if (rightModule.ReleatedItem == null)
+                    {
+                        return;
+                    }
                     if (BlockStockPopup == null)
                     {
                         BlockStockPopup = new TopMostPopup() { Topmost = false };
