@@ -121,6 +121,8 @@ namespace Module.BlockStockSetPanel
                 // With no valid stocks the rows are cleared and no request is sent.
                 if (securities.Count <= 0)
                 {
+                    data_requestor?.Cancel();
+                    data_requestor = null;
                     MainPanel.Children.Clear();
                     return;
                 }
