@@ -208,7 +208,7 @@ namespace Module.BlockStockSetPanel
                 var stock_item = (item as ListBoxItem).Content as BlockStockKeyboardElfItem;
                 // isIn keeps a security from being added twice. Setting it flips the row's tip to
                 // the added text.
-                if (!stock_item.isIn)
+                if (!stock_item.isIn && BlockManager != null)
                 {
                     BlockManager.AddSecurityToBlock(CurrentBlock, new List<Security>() { new Security((Market)stock_item.code_item.market, new Code(stock_item.code_item.code)) });
 
@@ -414,7 +414,7 @@ namespace Module.BlockStockSetPanel
                 stockItem.PreviewMouseDown += (sender, e) =>
                    {
                        var s = (sender as BlockStockKeyboardElfItem);
-                       if (!s.isIn)
+                       if (!s.isIn && BlockManager != null)
                        {
                            //添加到板块
                            BlockManager.AddSecurityToBlock(CurrentBlock, new List<Security>() { new Security((Market)s.code_item.market, new Code(s.code_item.code)) });
