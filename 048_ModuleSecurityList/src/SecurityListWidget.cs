@@ -279,6 +279,10 @@ namespace Module.SecurityList
                 if (_block != value)
                 {
                     _block = value;
+                    if (_block == Blocks.my_recent)
+                    {
+                        this._local_securities = null;
+                    }
                     request_securities();
                 }
             }
@@ -555,9 +559,9 @@ namespace Module.SecurityList
                 this.request_commit_real_time();
             }
             else if (_block == Blocks.my_recent) {
-                // The recent list is read from UserConfig only the first time. Later calls reuse
-                // the cached list, so recent_changed does not pull in new entries once a list is
-                // cached.
+                // The recent list is read from UserConfig when the block switches to it. Later calls
+                // reuse the cached list, so recent_changed does not pull in new entries once a list
+                // is cached.
                 if(this._local_securities == null) {
                     _list = Weldalio.Sdk.Internals.UserConfig.Current.securities;
                     this._local_securities = _list;
@@ -1115,6 +1119,7 @@ namespace Module.SecurityList
                 // Rows are rebuilt only when a sort column was set, because the row layout
                 // includes the sort field.
                 this.create_items(this.base_info.visible_count);
+                this.request_securities();
             }
         }
         #endregion
