@@ -655,12 +655,13 @@ namespace Module.TorteLio
         /// </summary>
         void mouse_left_button_up(object sender, MouseButtonEventArgs e)
         {
-            // Releasing a top-tag drag only shows the tip, and the drag state is left unchanged.
+            // Releasing a top-tag drag only shows the tip and ends the drag state.
             if (IsShowTip && IsNeedShowTip)
             {
                 Window tip = Weldalio.Sdk.Helpers.make_Tip("\"利空股票池\"不可移动");
                 tip.ShowDialog();
                 IsShowTip = false;
+                isDragging = false;
                 return;
             }
 
@@ -861,6 +862,7 @@ namespace Module.TorteLio
 
             this._popup.IsOpen = false;
             m_seperator.IsOpen = false;
+            is_can_change = false;
         }
 
         /// <summary>
