@@ -307,6 +307,11 @@ namespace Module.TorteLio
       _ask.input_module.Text = string.Empty;
       trend_chart_group.StopDataFeed();
       candle_chart.StopDataFeed();
+      if (security_list_requestor != null)
+      {
+        security_list_requestor.Cancel();
+        security_list_requestor = null;
+      }
       tip.show_home();
       request_msg = String.Empty;
     }
@@ -429,12 +434,11 @@ namespace Module.TorteLio
                       }
                   }
               }
-              updated_recommand_module();
           }
           catch (Exception)
           {
-              return;
           }
+          updated_recommand_module();
       });
     }
 
