@@ -571,6 +571,8 @@ namespace Module.Charting
 
                         // The last candidate is whichever ends first, the screen or the data.
                         int index = Math.Min(total_candle_count1 - 1, points.Count - 1);
+                        if (index < 0)
+                            return -1;
 
                         Point parent_canvas_pt = point_to_candle_crosee_line_drawing_point(index,
                             points[index].value, stick_width, stick_inner);
