@@ -136,13 +136,16 @@ namespace Module.Charting
                 // i of sorted_time from these buffers.
                 list_expma_line.Add(new double[list_close.Count]);
             }
-            // Computes all eight lines in one call with all eight periods, so list_param must hold
-            // at least eight entries.
+            // Computes all eight lines in one call with all eight periods; periods missing from
+            // list_param are passed as 0.
+            List<int> expma_param = new List<int>(list_param);
+            while (expma_param.Count < 8)
+                expma_param.Add(0);
             formulas.get_expma_data
             (close_array, list_expma_line[0], list_expma_line[1], list_expma_line[2], list_expma_line[3],
             list_expma_line[4], list_expma_line[5], list_expma_line[6], list_expma_line[7],
-            list_param[0],list_param[1],list_param[2],list_param[3],
-            list_param[4],list_param[5],list_param[6],list_param[7]
+            expma_param[0],expma_param[1],expma_param[2],expma_param[3],
+            expma_param[4],expma_param[5],expma_param[6],expma_param[7]
             );
 
             for (int i = 0; i < sorted_time.Count; i++)
@@ -290,16 +293,16 @@ namespace Module.Charting
 
                     for (int i = 0; i < list_param.Count; ++i)
                     {
-                        // Only list_value is bounds-checked here, so list_value_before must have
-                        // at least as many entries; a failure ends in the empty catch below.
+                        // A missing previous value leaves the mark at None; a failure ends in the
+                        // empty catch below.
                         if (list_param[i] <= 0 || i >= list_value.Count || !list_series[i].is_show)
                             continue;
                         SeriesMark mark = Weldalio.Sdk.SeriesMark.None;
-                        if (list_value[i] > list_value_before[i])
+                        if (i < list_value_before.Count && list_value[i] > list_value_before[i])
                         {
                             mark = Weldalio.Sdk.SeriesMark.Up;
                         }
-                        else if (list_value[i] < list_value_before[i])
+                        else if (i < list_value_before.Count && list_value[i] < list_value_before[i])
                         {
                             mark = Weldalio.Sdk.SeriesMark.Down;
                         }
