@@ -34,6 +34,7 @@ namespace Module.Charting
 
         protected Requestor ZDMR_requestor;
         private double pre_mouse_x = 0;
+        private bool skip_series_title = false;
 
         column_series candle_volume_series = new column_series();
         Dictionary<DateTime, double> all_ZDMR = new Dictionary<DateTime, double>();
@@ -168,7 +169,7 @@ namespace Module.Charting
                 notify_arg.index = 1;
                 parent_chart_Widget.FillTitleBarContent(null, GetType(), notify_arg);
             }
-            else
+            else if (!skip_series_title)
             {
                 this.UpdateTitleData(last_time_before, last_data_time);
             }
@@ -360,7 +361,16 @@ namespace Module.Charting
                     {
                         List<DateTime> sorted_time = gather.main_serise.group_main_series_cache_dic.Keys.ToList();
                         DateTime last_time_before = new DateTime(1, 1, 1);
-                        DateTime last_data_time = this.GetSeriesData(sorted_time, ref last_time_before);
+                        skip_series_title = group_chart.IsMouseOver && group_chart.menu_is_show_cross_line;
+                        DateTime last_data_time;
+                        try
+                        {
+                            last_data_time = this.GetSeriesData(sorted_time, ref last_time_before);
+                        }
+                        finally
+                        {
+                            skip_series_title = false;
+                        }
                         // The title is only refreshed when the cursor is outside the group chart
                         // or the cross line is hidden, so a reply never overwrites the title the
                         // user is reading under the cross line.
