@@ -218,10 +218,10 @@ namespace Weldalio.Widgets
                     }
                     if (index == 0)
                     {
-                        // The range starts from line 1's first visible value; a NaN there becomes
-                        // -1 so the Max and Min below still give numbers.
-                        max = double.IsNaN(kdj_data.list_expma_item_value[0]) ? -1 : kdj_data.list_expma_item_value[0];
-                        min = double.IsNaN(kdj_data.list_expma_item_value[0]) ? -1 : kdj_data.list_expma_item_value[0];
+                        // The range starts from line 1's first visible value; a NaN there or a
+                        // hidden line 1 becomes -1 so the Max and Min below still give numbers.
+                        max = (!list_series[0].is_show || double.IsNaN(kdj_data.list_expma_item_value[0])) ? -1 : kdj_data.list_expma_item_value[0];
+                        min = (!list_series[0].is_show || double.IsNaN(kdj_data.list_expma_item_value[0])) ? -1 : kdj_data.list_expma_item_value[0];
                     }
                     ++index;
                 }
