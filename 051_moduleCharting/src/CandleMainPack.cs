@@ -219,9 +219,8 @@ namespace Module.Charting
                     item.vol_value = vol_value_ma[i];
                     item.MR_value = MR_value_ma[i];
                     item.MC_value = MC_value_ma[i];
-                    // JMR_value is filled from the averaged buy total, not from the averaged net
-                    // list computed above.
-                    item.JMR_value = MR_value_ma[i];
+                    // JMR_value is filled from the averaged net list computed above.
+                    item.JMR_value = JMR_value_ma[i];
                     item.ave_value = ave_value[i];
 
                     kdj_dic[cur_time] = item;
@@ -309,7 +308,10 @@ namespace Module.Charting
             candle_volume_series.series_data = candle_vol_series;
             ave_series.series_data = ave_series_data;
 
-            UpdateTitleData(last_time_before, last_data_tm);
+            if (!parent_chart_Widget.IsMouseOver || !parent_chart_Widget.menu_is_show_cross_line)
+            {
+                UpdateTitleData(last_time_before, last_data_tm);
+            }
             return last_data_tm;
         }
 
