@@ -685,12 +685,12 @@ namespace Module.Charting
             {
                 return;
             }
-            int now_tick_count = DateTime.Now.Second;
-            if (_security.IsBad && now_tick_count - pre_request_tick_count <= 0 && group_main_series_cache_dic != null)
+            long now_tick_count = DateTime.Now.Ticks;
+            if (_security.IsBad || (now_tick_count - pre_request_tick_count < TimeSpan.TicksPerSecond && group_main_series_cache_dic != null))
             {
                 return;
             }
-            pre_request_tick_count = DateTime.Now.Second;
+            pre_request_tick_count = now_tick_count;
             this._requestList = get_request_fields();
 
 
