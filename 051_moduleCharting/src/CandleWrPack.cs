@@ -385,7 +385,8 @@ namespace Module.Charting
 
         public override bool is_param_correct(List<int> load_list_param)
         {
-            if (load_list_param.Count == 2 && load_list_param[0] >= list_min_max[0].Key && load_list_param[0] <= list_min_max[0].Value)
+            if (load_list_param.Count == 2 && load_list_param[0] >= list_min_max[0].Key && load_list_param[0] <= list_min_max[0].Value
+                && load_list_param[1] >= list_min_max[1].Key && load_list_param[1] <= list_min_max[1].Value)
                 return true;
             return false;
         }
