@@ -20,12 +20,13 @@ namespace Module.Charting {
         /// </summary>
 		public BasicChartType _BasicChartType {
 			// The getter returns m_BasicChartType, which starts as BasicChartType.index; the
-			// setter below reads only the incoming value.
+			// setter below stores the incoming value there.
 			get { return m_BasicChartType; }
 			// Each assignment appends children to top_panel, grid and root_panel, so this setter
 			// is meant to run once per Chart; a second call would try to add set_button and the
 			// panels again.
 			set {
+                m_BasicChartType = value;
                 // set_button is added first for every chart kind, so it comes before the
                 // kind-specific children in top_panel's docking order.
                 top_panel.Children.Add(set_button);
