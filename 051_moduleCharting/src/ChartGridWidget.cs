@@ -918,7 +918,7 @@ namespace Module.Charting
             // OnSecurityChartTabSizeChanged starts from the same figure, so both must change
             // together.
             double width = 174;
-            List<Period> list_need_combox = MultiPageSettingInstance.get_instance().list_show_period;//const size 174
+            List<Period> list_need_combox = new List<Period>(MultiPageSettingInstance.get_instance().list_show_period);//const size 174
             if (list_need_combox.Count == 0)
             {
                 return false;
@@ -1401,9 +1401,9 @@ namespace Module.Charting
                                   };
 
             (candle_chart_group as IChartGroupConfigurable).is_can_be_foucs = true;
-            this.security_chart_tab_bar.Loaded += new RoutedEventHandler(hide_head_tab);
+            security_chart_tab_bar.Loaded += new RoutedEventHandler(hide_head_tab);
 
-            this.security_chart_tab_bar.Margin = new Thickness(1);
+            security_chart_tab_bar.Margin = new Thickness(1);
             (trend_chart_group as IChartGroupConfigurable).show_tag = false;
             (trend_chart_group as IChartGroupConfigurable).menu_is_show_info_mine_bar = false;
 
@@ -2875,8 +2875,6 @@ namespace Module.Charting
                 {
                     if (security.market == Markets.ShanghaiStockB || security.market == Markets.ShenzhenStockB)
                         (item as WeldalioTag).Visibility = System.Windows.Visibility.Collapsed;
-                    else
-                        (item as WeldalioTag).Visibility = System.Windows.Visibility.Visible;
                 }
 
             }
@@ -2890,8 +2888,6 @@ namespace Module.Charting
                 {
                     if (security.market.IsOneOfHongkong)
                         (item as WeldalioTag).Visibility = System.Windows.Visibility.Collapsed;
-                    else
-                        (item as WeldalioTag).Visibility = System.Windows.Visibility.Visible;
                 }
 
             }
