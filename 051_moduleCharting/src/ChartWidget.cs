@@ -344,8 +344,7 @@ namespace Module.Charting
                     axis_x.AxisType = datetime_axis_type.cn_stock_trading;
                 }
 
-                // The flag is only ever set to true here, never cleared, so it stays true after
-                // switching from one of these markets to any other.
+                // The flag is set to true for these markets and cleared for any other.
                 if (value.market.IsOneOf(
                         Markets.ShanghaiStockA,
                         Markets.ShanghaiStockB,
@@ -359,6 +358,10 @@ namespace Module.Charting
                         ))
                 {
                     axis_x.isSHfundBond = true;
+                }
+                else
+                {
+                    axis_x.isSHfundBond = false;
                 }
             }
 
