@@ -385,8 +385,8 @@ namespace Module.Charting
                 valid_end,
                 new List<QuoteField> { id, QuoteFields.section_rise_percentage, QuoteFields.section_volume }));
             
-            // The reply fills rows by index from zero; rows past the last item keep their old
-            // text, because nothing here clears them.
+            // The reply fills rows by index from zero; rows past the last item are cleared
+            // after the fill.
             this.contribution_requestor.DoneUI((sender, e) =>
             {
                 dynamic reply = e;
@@ -441,6 +441,13 @@ namespace Module.Charting
                         row_1[3] = new CellData(Double.IsNaN(cc) ? "--" : cc.ToString("F2"), color);
 
                         index++;
+                    }
+                }
+                for (int r = index; r < data_table.Rows.Count; r++)
+                {
+                    for (int c = 0; c < data_table.Columns.Count; c++)
+                    {
+                        data_table.Rows[r][c] = DBNull.Value;
                     }
                 }
                 // The list is swapped only after the rows are filled, so a double-click reads
