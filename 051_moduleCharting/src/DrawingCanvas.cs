@@ -116,8 +116,14 @@ namespace Module.Charting
             // handler stops the timer, so each Start re-enables focus exactly once, 500 ms later.
             textbox_focus_timer.Elapsed += (sender, e) =>
             {
-                this.is_can_set_focus = true;
-                this.textbox_focus_timer.Stop();
+                DateTime signal_time = e.SignalTime;
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if ((signal_time - this.textbox_focus_started).TotalMilliseconds < this.textbox_focus_timer.Interval / 2)
+                        return;
+                    this.is_can_set_focus = true;
+                    this.textbox_focus_timer.Stop();
+                }));
             };
 
             string username = Weldalio.Sdk.DataService.Current.auth_info.UserAccount;
@@ -511,15 +517,13 @@ namespace Module.Charting
                 if (item is GraphicsPositionLine && IsUserDeleteAll)
                     continue;
                 s_remove_list.Add(item);
-                // Collection stops at the first statistics rectangle, so its window is hidden and
-                // subscribers are told only once.
+                // Each statistics rectangle collected hides its window and tells subscribers.
                 if (item is GriaphicsStatisticRectangle)
                 {
                     if (result_statistic_window != null && result_statistic_window.IsVisible)
                         result_statistic_window.Hide();
                     if (statistic_handler != null)
                         statistic_handler(ToolType.interval_statistics, graphic_behavior.remove);
-                    break;
                 }
             }
             foreach (var item in s_remove_list)
@@ -1185,6 +1189,7 @@ namespace Module.Charting
                     // in quick succession.
                     textbox_focus_timer.Stop();
                     is_can_set_focus = false;
+                    textbox_focus_started = DateTime.Now;
                     textbox_focus_timer.Start();
                     e.Handled = true;
                     break;
@@ -1295,6 +1300,7 @@ namespace Module.Charting
         /// 500 ms interval; the handler makes it one-shot per Start.
         /// </summary>
         public System.Timers.Timer textbox_focus_timer = new System.Timers.Timer(500);//定时器 短时间内只能置位一次
+        private DateTime textbox_focus_started;
 
     }
 }
