@@ -527,11 +527,13 @@ namespace Module.Charting
                     {
                         // The tooltip holds the name from when editing began, set when isEdit
                         // became true, so it is read back here as the old name.
+                        if (!isEdit) return;
                         string oldname = btn_edit.ToolTip.ToString();
                         btn_edit.ToolTip = EditString;
                         btn_edit.Content = editimage;
                         blockName.Visibility = Visibility.Visible;
                         blockChangedName.Visibility = Visibility.Collapsed;
+                        if (oldname == blockChangedName.Text) return;
 
                         // A name that was not added during this session is treated as an existing
                         // file and queued in RemoveIndicatorKeys; a name added this session is
@@ -682,7 +684,7 @@ namespace Module.Charting
                 }
                 foreach (PythonNameModuleItem item in parentModule.Items)
                 {
-                    if (item.Visibility == Visibility.Visible && item.name.ToLower() == name)
+                    if (item != this && item.Visibility == Visibility.Visible && item.name.ToLower() == name)
                     {
                         return true;
                     }
