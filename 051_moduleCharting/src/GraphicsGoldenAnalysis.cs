@@ -181,6 +181,8 @@ namespace Module.Charting {
                         // Levels are measured up from the lower base by the absolute range.
                         // Example: top 20.00, low 10.00 gives a range of 10.00, so 0.809 is 18.09,
                         // 0.618 is 16.18, 0.5 is 15.00, 0.382 is 13.82 and 0.191 is 11.91.
+                        d_1 = top_price;
+                        d_base = low_price;
                         d_0809 = top_bottom_length * 0.809 + low_price;
                         d_618 = top_bottom_length * 0.618 + low_price;
                         d_500 = top_bottom_length * 0.5 + low_price;
