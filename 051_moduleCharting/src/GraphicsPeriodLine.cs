@@ -262,7 +262,17 @@ namespace Module.Charting
         public override bool IntersectsWith(Rect rectangle)
         {
             var rectangleGeometry = new RectangleGeometry(rectangle);
-            var lineGeometry = new LineGeometry(lineStart, lineEnd);
+            Rect plot_rect = drawline_instance.get_instance().get_cur_main_chart().canvas.plot_area;
+            var min_step = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.stick_width;
+            if (min_step < 1)
+                min_step = 1;
+            var step = lineEnd.X - lineStart.X;
+            if (Math.Abs(step) < Math.Abs(min_step))
+                step = step > 0 ? min_step : -min_step;
+            var lineGeometry = new GeometryGroup();
+            lineGeometry.Children.Add(new LineGeometry(new Point(lineStart.X, plot_rect.Top), new Point(lineStart.X, plot_rect.Bottom)));
+            for (double x = lineStart.X + step; x >= plot_rect.Left && x <= plot_rect.Right; x += step)
+                lineGeometry.Children.Add(new LineGeometry(new Point(x, plot_rect.Top), new Point(x, plot_rect.Bottom)));
             // Create a PathGeometry that contains the widened outline of the GraphicsLine
             var areaGeometry = lineGeometry.GetWidenedPathGeometry(new Pen(Brushes.Black, LineHitTestWidth));
             // Perform a hit test on the rectangle geometry and widened geometry.
