@@ -83,11 +83,11 @@ namespace Weldalio.Widgets {
 				drawingContext.DrawLine(pen, pt_left, pt_right);
 			}
 			if (show_blank) {
-				// top and bottom clamp the label band to the plot, but the rectangles below use
-				// lineStart.Y ± 8 directly.
+				// top and bottom clamp the label band to the plot, and the rectangles below use them.
 				double top = lineStart.Y - 8;
 				double bottom = lineStart.Y + 8;
 				if (top < canvas.Top) {
+					top = canvas.Top;
 					bottom = canvas.Top + 16;
 				} else if (bottom > canvas.Bottom) {
 					bottom = canvas.Bottom;
@@ -96,25 +96,25 @@ namespace Weldalio.Widgets {
 				// The label sits on the opposite side from the cursor: at the left when the cursor
 				// is on the right half, and the reverse.
 				if (!show_left) {
-					Point pt_left = new Point(canvas.Left, lineStart.Y - 8);
-					// The label box is 155 wide and 16 tall, centred on the line.
-					Point pt_right = new Point(canvas.Left + 155, lineStart.Y + 8);
+					Point pt_left = new Point(canvas.Left, top);
+					// The label box is 155 wide and 16 tall, centred on the line within the plot.
+					Point pt_right = new Point(canvas.Left + 155, bottom);
 					var myRect = new Rect(pt_left, pt_right);
 					Brush br = new SolidColorBrush(Colors.Orange);
 					Pen pen = new Pen(br, 1);
 					drawingContext.DrawRectangle(br, pen, myRect);
 					FormattedText ft = Weldalio.Sdk.Misc.OS.make_formatted_text("成本:" + _price.ToString("F2") + "  数量: " + _ratio, Brushes.Black, Constants.LabelFontSize);
-					Point point = new Point(canvas.Left + 7, lineStart.Y - 8);
+					Point point = new Point(canvas.Left + 7, top);
 					drawingContext.DrawText(ft, point);
 				} else {
-					Point pt_left = new Point(canvas.Right - 155, lineStart.Y - 8);
-					Point pt_right = new Point(canvas.Right, lineStart.Y + 8);
+					Point pt_left = new Point(canvas.Right - 155, top);
+					Point pt_right = new Point(canvas.Right, bottom);
 					var myRect = new Rect(pt_left, pt_right);
 					Brush br = new SolidColorBrush(Colors.Orange);
 					Pen pen = new Pen(br, 1);
 					drawingContext.DrawRectangle(br, pen, myRect);
 					FormattedText ft = Weldalio.Sdk.Misc.OS.make_formatted_text("成本:" + _price.ToString("F2") + "  数量: " + _ratio, Brushes.Black, Constants.LabelFontSize);
-					Point point = new Point(canvas.Right - 150, lineStart.Y - 8);
+					Point point = new Point(canvas.Right - 150, top);
 					drawingContext.DrawText(ft, point);
 				}
 			}
@@ -140,9 +140,8 @@ namespace Weldalio.Widgets {
 			bool result = mylineGeometry.StrokeContains(new Pen(Brushes.Black, LineHitTestWidth), point);
 			if (result) {
 				show_blank = true;
-				// This compares the cursor with half of canvas.Right, not with the plot area's
-				// midpoint.
-				if (point.X < canvas.Right / 2) {
+				// This compares the cursor with the plot area's horizontal midpoint.
+				if (point.X < canvas.Left + canvas.Width / 2) {
 					show_left = true;
 				} else {
 					show_left = false;
