@@ -118,10 +118,10 @@ namespace Module.Charting
                     return;
                 }
                 // IndexOf returns -1 when the marker is missing, which makes begin_index 13; the
-                // check below treats anything under 13 as a missing "zhangfustats([" prefix.
+                // check below treats anything under 14 as a missing "zhangfustats([" prefix.
                 int begin_index = data.IndexOf("zhangfustats([") + 14;
                 int end_index = data.IndexOf("])");
-                if (end_index < 0 || begin_index < 13 || (end_index - begin_index) <= 0)
+                if (end_index < 0 || begin_index < 14 || (end_index - begin_index) <= 0)
                 {
                     is_thread_finish = true;
                     return;
@@ -162,10 +162,10 @@ namespace Module.Charting
                     volume_series_data.points.Clear();
                     foreach (double volumeItem in double_datas)
                     {
-                        // Each column is keyed by a DateTime of date_index ticks. The x axis below
+                        // Each column is keyed by a DateTime of date_index minutes. The x axis below
                         // spans eight minutes from 00:00 so that the nine columns get evenly
                         // spaced slots.
-                        DateTime time = new DateTime(date_index);
+                        DateTime time = new DateTime(date_index * TimeSpan.TicksPerMinute);
                         volume_series_data.points.Add(new Weldalio.Sdk.column_point(0, volumeItem, time, "1"));
                         if (volumeItem > max)
                         {
