@@ -346,7 +346,7 @@ namespace Module.Charting
                     {
                         // Foreign markets get 10% headroom, so 1.2 becomes 1.32. Other markets
                         // only add 0.001, which keeps the range non-zero when every value is 0.
-                        absMax = absMax + absMax / 10;
+                        absMax = absMax > 0 ? absMax + absMax / 10 : 0.001;
                     }
                     else
                         absMax += 0.001;
