@@ -227,11 +227,10 @@ namespace Module.Charting
                     kdj_dic[k_series_data.points[i].date_time] = kdj;
                 }
 
-                // The y range follows only the J line, because J swings wider than K and D. An
-                // empty series or a NaN extreme falls back to 0.
-                double min = Js.Length == 0 ? 0 : Js.Min();
+                // The y range follows only the J line, because J swings wider than K and D. NaN
+                // points are left out of the low; an empty series or a NaN high falls back to 0.
+                double min = Js.Where(v => !double.IsNaN(v)).DefaultIfEmpty(0).Min();
                 double max = Js.Length == 0 ? 0 : Js.Max();
-                min = double.IsNaN(min) ? 0 : min;
                 max = double.IsNaN(max) ? 0 : max;
                 parent_canvas.axis_y.set_single_range(min, max);
 
