@@ -489,6 +489,10 @@ namespace Module.Charting
                 {
                     ini_file.WritePrivateProfileString("Config", "MutilCount", "2", file_name_path);
                 }
+                else if (this.gird.ColumnDefinitions[1].Width == new GridLength(0))
+                {
+                    ini_file.WritePrivateProfileString("Config", "MutilCount", "1_2", file_name_path);
+                }
                 else
                 {
                     ini_file.WritePrivateProfileString("Config", "MutilCount", "4", file_name_path);
@@ -527,10 +531,16 @@ namespace Module.Charting
                 //读取相应的行列个数
                 if (various_val9.ToString() == "2")
                 {
-                    // For "2", only row 1 is collapsed and columns are left as they are. Any other
-                    // value, including "1_2" or the default "4", restores both rows but does not
-                    // touch the column widths.
+                    // For "2", only row 1 is collapsed and columns are left as they are. "1_2"
+                    // restores both rows and collapses column 1. Any other value, including the
+                    // default "4", restores both rows but does not touch the column widths.
                     this.gird.RowDefinitions[1].Height = new GridLength(0);
+                }
+                else if (various_val9.ToString() == "1_2")
+                {
+                    this.gird.RowDefinitions[0].Height = new GridLength(50, GridUnitType.Star);
+                    this.gird.RowDefinitions[1].Height = new GridLength(50, GridUnitType.Star);
+                    this.gird.ColumnDefinitions[1].Width = new GridLength(0, GridUnitType.Pixel);
                 }
                 else
                 {
