@@ -49,6 +49,7 @@ namespace Module.Charting
 
         private object lock_obj = new object();
         Subscriptor sub_timer;
+        private int service_generation = 0;
 
         private string str_data = "";
         private string str_trade_date = "";
@@ -124,6 +125,7 @@ namespace Module.Charting
 
         public void start_data_service()
         {
+            int generation = ++service_generation;
             // Cancelling the old subscription first keeps a repeated start from leaving two
             // one-minute timers pushing into the same series.
             if (sub_timer != null)
@@ -164,7 +166,10 @@ namespace Module.Charting
                                 // Stamping today's date makes the next start reuse the cached
                                 // trade date. A change of calendar day forces a fresh lookup.
                                 request_trade_date = DateTime.Today;
-                                request_data(str_trade_date);
+                                if (generation == service_generation)
+                                {
+                                    request_data(str_trade_date);
+                                }
                             }
                         }
                     }
@@ -230,6 +235,7 @@ namespace Module.Charting
 
         public void stop_data_service()
         {
+            service_generation++;
             if (sub_timer != null)
             {
                 sub_timer.Cancel();
@@ -270,7 +276,8 @@ namespace Module.Charting
                         // Times parse as HH:mm on today's date, for example "09:31" becomes today
                         // at 09:31.
                         time_value._time = System.DateTime.ParseExact(str_time, "HH:mm", System.Globalization.CultureInfo.CurrentCulture);
-                        time_value.value = Convert.ToDouble(value.ToString());
+                        double parsed;
+                        time_value.value = value != null && double.TryParse(value.ToString(), out parsed) ? parsed : double.NaN;
                         list_hgt_time_value.Add(time_value);
                     }
                     foreach (JToken o in totalObject["sgt"]["data"].Children())
@@ -280,7 +287,8 @@ namespace Module.Charting
                         var value = o["value"];
                         string str_time = time.ToString();
                         time_value._time = System.DateTime.ParseExact(str_time, "HH:mm", System.Globalization.CultureInfo.CurrentCulture);
-                        time_value.value = Convert.ToDouble(value.ToString());
+                        double parsed;
+                        time_value.value = value != null && double.TryParse(value.ToString(), out parsed) ? parsed : double.NaN;
                         list_sgt_time_value.Add(time_value);
                     }
                     foreach (var item in list_hgt_time_value)
@@ -335,9 +343,9 @@ namespace Module.Charting
 
         public override void StartDataFeed()
         {
-            // The trade-day request is issued off the UI thread. Its reply comes back through
+            // The trade-day request is issued on the UI thread. Its reply comes back through
             // DoneUI.
-            Task.Factory.StartNew(start_data_service);
+            this.parent_chart_navi.Dispatcher.BeginInvoke(new Action(start_data_service));
         }
 
         public uint get_y_ratios()
