@@ -232,9 +232,9 @@ namespace Module.Charting
             {
                 chart_group_Widget chart_group_widget = Helpers.get_nearest_parent_with_type<chart_group_Widget>(parent_chart_navi);
 
-                // Unlike summary_from_position, this ratio does not subtract the jihe area width,
-                // so with a non-empty jihe area the same mouse x maps to a different time here.
-                var ratio = (pre_mouse_x - parent_canvas.axis_y_area.Width) / parent_canvas.plot_area.Width;
+                // As in summary_from_position, this ratio subtracts the jihe area width,
+                // so the same mouse x maps to the same time here.
+                var ratio = (pre_mouse_x - parent_canvas.jihe_area.Width - parent_canvas.axis_y_area.Width) / parent_canvas.plot_area.Width;
 
                 List<summary_value> value_list = new List<summary_value>();
 
