@@ -33,6 +33,18 @@ namespace Weldalio.Tests.Trading
         }
 
         [Fact]
+        public void ASessionOffsetPastTheLastListedTradeDayIsLeftOut()
+        {
+            var table = new TradeDayTime { TradeDays = new List<string> { "20261214", "20261215" } };
+            table.CommonTradeTimes[Tuple.Create("20260101", "20261231")] = new List<TradeTime>
+            {
+                new TradeTime { StartTime = "210000", EndTime = "023000", DateOffset = -1, IsOffsetTradeDay = true, TimeType = "continuous" },
+            };
+
+            Assert.Empty(TradeDayAndTimeManager.GetInstance().GetTradeTimeListByTradeDay(table, "20261215", null));
+        }
+
+        [Fact]
         public void ACandleTimeBeltRequestGoesBackToTheSecuritysZoneForMinuteCandlesAndKeepsTheDateOtherwise()
         {
             var shownInLocalTime = new Weldalio.Core.ConvertTimeArg { TimeZone = 0, TimeZoneConvert = -28800 };
