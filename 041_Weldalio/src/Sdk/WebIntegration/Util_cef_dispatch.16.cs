@@ -29,20 +29,22 @@ namespace Weldalio.Sdk.WebIntegration
                 if (cefparams.Count < 2)
                 {
                     if (error != null && !error.IsDisposed) await error.ExecuteAsync("cefparams ARGUMENTS ERROR");
+                    return;
                 }
                 string blockName = cefparams[0].ToString();
                 // IsBlockExsis returns HEVOW_NONE_ID when no block matches. Any other value means
                 // the name is taken, and that is reported through success, not error.
                 if (BlockStockManager.current.IsBlockExsis(blockName) != ((int)SpecialBlockId.HEVOW_NONE_ID))
                 {
-                    await callback.ExecuteAsync("[" + blockName + "]板块已存在");
+                    if (callback != null && !callback.IsDisposed) await callback.ExecuteAsync("[" + blockName + "]板块已存在");
                 }
                 else
                 {
                     // 查询板块数.大于 99提示不能新增
-                    if (BlockStockManager.current.GetAllBlockListCount() >= 100 && error != null && !error.IsDisposed)
+                    if (BlockStockManager.current.GetAllBlockListCount() >= 100)
                     {
-                        await error.ExecuteAsync("超出最大板块数量"); ;
+                        if (error != null && !error.IsDisposed) await error.ExecuteAsync("超出最大板块数量");
+                        return;
                     }
                     // IsBad means no new self block could be allocated, which is reported with the
                     // same over-limit message.
