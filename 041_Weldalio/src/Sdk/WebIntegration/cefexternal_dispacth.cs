@@ -241,7 +241,9 @@ namespace Weldalio.Sdk.WebIntegration
                     {
                         using (var bmp = new System.Drawing.Bitmap(img))
                         {
-                            System.Windows.Media.ImageSource imgsource = Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(img.Width, img.Height));
+                            IntPtr hBitmap = bmp.GetHbitmap();
+                            System.Windows.Media.ImageSource imgsource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(img.Width, img.Height));
+                            WinApi.DeleteObject(hBitmap);
                             image.Source = imgsource;
                             image.Stretch = Stretch.Uniform;
                             image.Width = img.Width;
