@@ -30,10 +30,19 @@ namespace Weldalio.CompositeControl.WebIntegration
             dynamic cefparams = cefWebCenter.instance.getProperty<int>(dictionary, "cefparams");
             if (cefparams == 30992)
             {
-                await Task.Factory.StartNew(new Action(async () =>
+                // This await returns only when login finishes, so the callback below runs after the
+                // token is replaced.
+                try
                 {
-                    Weldalio.Sdk.NewProtocol.CurrentToken = await Weldalio.Core.AuthCenter.AuthAsync(new Weldalio.Core.Auth.V1.AuthLoginTokenV1 { Account = Weldalio.Sdk.NewProtocol.UserName, AccountToken = Weldalio.Sdk.NewProtocol.Password });
-                }));
+                    await Task.Run(async () =>
+                    {
+                        Weldalio.Sdk.NewProtocol.CurrentToken = await Weldalio.Core.AuthCenter.AuthAsync(new Weldalio.Core.Auth.V1.AuthLoginTokenV1 { Account = Weldalio.Sdk.NewProtocol.UserName, AccountToken = Weldalio.Sdk.NewProtocol.Password });
+                    });
+                }
+                catch (Exception)
+                {
+                    // A login that throws leaves the current token in place.
+                }
             }
             await callback.ExecuteAsync();
         }
