@@ -140,10 +140,12 @@ namespace Weldalio.CompositeControl.WebIntegration
                     }
                 }
             }
-            else
+            else if (null != javaCallback && !javaCallback.IsDisposed)
             {
-                javaCallback.ExecuteAsync("");
-                return;
+                using (javaCallback)
+                {
+                    javaCallback.ExecuteAsync("");
+                }
             }
         }
 
