@@ -32,6 +32,7 @@ namespace Weldalio.DataVisualization.Component
         private readonly Label detailImgLable;
         private readonly Label headerNameBlock;
         private readonly string displayName;
+        private int loadVersion;
 
         public NewHeaderPanel(string name)
         {
@@ -95,6 +96,7 @@ namespace Weldalio.DataVisualization.Component
         public void InitDataItems(List<OverlapSecuritiy> list, bool asynchronous, List<Security> secList = null)
         {
             this.Clear();
+            int version = ++this.loadVersion;
             foreach (var item in list)
             {
                 // IndexOf returns the first match, so a duplicate entry gets the row of its first
@@ -104,12 +106,12 @@ namespace Weldalio.DataVisualization.Component
                 {
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        if (!this.IsVisible)
+                        if (!this.IsVisible || version != this.loadVersion)
                         {
                             return;
                         }
-                        // Queued items are added in queue order; Clear does not cancel items
-                        // already queued, so they can still be added after a later Clear.
+                        // Queued items are added in queue order; items queued by an earlier call
+                        // are skipped once a later call has started.
                         InitItem(item, index, secList);
 
                     }), System.Windows.Threading.DispatcherPriority.Background);
