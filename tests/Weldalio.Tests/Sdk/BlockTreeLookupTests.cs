@@ -4,6 +4,7 @@ using System.Linq;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
+using Weldalio.Sdk.XmlManager;
 using Xunit;
 
 namespace Weldalio.Tests.Sdk
@@ -54,6 +55,31 @@ namespace Weldalio.Tests.Sdk
             {
                 foreach (var file in paths)
                     File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ASecurityIsFoundOnlyInListsHoldingItsOwnMarketAndCode()
+        {
+            var security = new Security(Markets.USHA, new Code("600001"));
+            // A pair names the market by its old id, or by its name where it has none.
+            string pair = (security.Market.Info.OldID != 0 ? security.Market.Info.OldID.ToString() : security.Market.ToString()) + ":600001";
+            string file = Path.Combine(Path.GetTempPath(), "block_tree_lookup_" + Guid.NewGuid() + ".xml");
+            // The second list holds the same code under a market whose text ends with this one's.
+            File.WriteAllText(file,
+                "<block_tree BlockId=\"0\">" +
+                "<SecurityCode BlockId=\"C010\" SecuritieCodes=\"" + pair + "," + pair.Replace("600001", "600003") + "\"/>" +
+                "<SecurityCode BlockId=\"C020\" SecuritieCodes=\"1" + pair + "\"/>" +
+                "</block_tree>");
+            try
+            {
+                BlockTreeXmlManager.LoadBlockXmlByFilePath(file);
+                var nodes = BlockTreeXmlManager.GetXmlNodesBySecurity(security);
+                Assert.Equal(new[] { "C010" }, nodes.Select(n => n.Attributes["BlockId"].Value));
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
     }
