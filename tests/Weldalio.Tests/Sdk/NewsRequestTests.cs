@@ -60,6 +60,14 @@ namespace Weldalio.Tests.Sdk
             var f10 = provider.get_Iwencai_command("f10").Single(c => c._name == "个股资料");
             Assert.Equal(("stock_infomation", IwencaiCommandType.command), (f10._params["CommandId"], f10._datatype));
             Assert.Equal("自选股", provider.get_Iwencai_command(Initials("自选股"))[0]._name);
+
+            // the order is the same whichever side a command is on: an exact name first, then
+            // shorter initials
+            var order = new IwencaiCommandComparer("XG");
+            IwencaiCommand C(string name) => new IwencaiCommand { _name = name };
+            Assert.Equal(0, order.Compare(C("XG"), C("XG")));
+            Assert.Equal(1, order.Compare(C("XGS"), C("XG")));
+            Assert.Equal(1, order.Compare(C("XGSA"), C("XGS")));
         }
     }
 }
