@@ -668,6 +668,7 @@ namespace Module.TorteLio
 			// recreate every StrategyItem from the saved block list.
 			isFirstLoaded = false;
 			StrategyPanel.Children.Clear();
+			ModifyingStrategy = null;
 			StartDataFeed();
 			delay_set_check(msg);
         }
