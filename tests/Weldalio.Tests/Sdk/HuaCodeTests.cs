@@ -20,6 +20,7 @@ namespace Weldalio.Tests.Sdk
             manager.HandleHuaCode(code, true);
             manager.HandleHuaCode(code, false);
             manager.HandleHuaCode("<HuaCode Version=\"-1\"/>", true);
+            manager.HandleHuaCode("<HuaCode Version=\"x\"/>", true);
             manager.HandleHuaCode("not a code", true);
             manager.HandleHuaCode(code, true, true);
 
