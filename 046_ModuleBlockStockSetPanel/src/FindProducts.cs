@@ -103,7 +103,7 @@ namespace Module.BlockStockSetPanel
                 {
                     // Installed means the exe can be opened for reading. A missing file or denied
                     // access both land in the catch and count as not installed.
-                    var resultFS = File.Open(DFCFDefaultPath + @"\mainfree.exe", FileMode.Open, FileAccess.Read, FileShare.Read);
+                    using var resultFS = File.Open(DFCFDefaultPath + @"\mainfree.exe", FileMode.Open, FileAccess.Read, FileShare.Read);
                     //有打开文件的权限就说明有本地东方财富的路径，就是安装东方财富   
                     if (resultFS != null)
                     {
@@ -269,7 +269,7 @@ namespace Module.BlockStockSetPanel
             {
                 try
                 {
-                    var resultFS = File.Open(@path + @"\BritezaW.exe", FileMode.Open, FileAccess.Read, FileShare.Read);
+                    using var resultFS = File.Open(@path + @"\BritezaW.exe", FileMode.Open, FileAccess.Read, FileShare.Read);
                     if (resultFS != null)
                     {
                         IsHaveBRITEZAPath = true;
@@ -286,7 +286,7 @@ namespace Module.BlockStockSetPanel
             //以下开始直接运用路径打开文件看有无此权限，来判断通达信是否安装 
             try
             {
-                var resultFS = File.Open(@BRITEZADefaultPath + @"\BritezaW.exe", FileMode.Open, FileAccess.Read, FileShare.Read);
+                using var resultFS = File.Open(@BRITEZADefaultPath + @"\BritezaW.exe", FileMode.Open, FileAccess.Read, FileShare.Read);
                 //有打开文件的权限就说明有本地通达信的路径，就是安装通达信
                 if (resultFS != null)//已确保有路径
                 {
@@ -407,7 +407,7 @@ namespace Module.BlockStockSetPanel
                 {
                     try
                     {
-                        var resultFS = File.Open(@path + @"\dzh2.exe", FileMode.Open, FileAccess.Read, FileShare.Read);
+                        using var resultFS = File.Open(@path + @"\dzh2.exe", FileMode.Open, FileAccess.Read, FileShare.Read);
                         if (resultFS != null)
                         {
                             IsHaveDZH = true;
@@ -426,7 +426,7 @@ namespace Module.BlockStockSetPanel
             try
             {
                 // If no folder matched, DZHDefaultPath is still "" here.
-                var resultFS = File.Open(@DZHDefaultPath + @"\dzh2.exe", FileMode.Open, FileAccess.Read, FileShare.Read);
+                using var resultFS = File.Open(@DZHDefaultPath + @"\dzh2.exe", FileMode.Open, FileAccess.Read, FileShare.Read);
                 //有打开文件的权限就说明有本地大智慧的路径，就是安装大智慧
                 if (resultFS != null)//已确保有路径
                 {
