@@ -277,14 +277,14 @@ namespace Module.Charting
 					if ((null == highest_point) && (highest == point_data.high))
 					{
 						highest_point = point_data;
-						highest_count = draw_count;
+						highest_count = draw_count - 1;
 						is_has_draw_highest = true;
 					}
 
 					if ((null == lowest_point) && (lowest == point_data.low))
 					{
 						lowest_point = point_data;
-						lowest_count = draw_count;
+						lowest_count = draw_count - 1;
 						is_has_draw_lowest = true;
 					}
 					continue;
@@ -703,9 +703,7 @@ namespace Module.Charting
 				// Set the data to the Geometry and return.
 				if (collection.Count == 0)
 				{
-					// This closes the shared drawing context while dc stays set, so later drawing
-					// in this pass hits a closed context.
-					dc.Close();
+					// Nothing to draw; the shared drawing context stays open for the rest of the pass.
 					return;
 				}
 				fig.StartPoint = collection[0];
@@ -832,9 +830,9 @@ namespace Module.Charting
 					// 获取子状态点的Y坐标.
 					value = item1.ListData[0];
 					// 默认为左竖坐标的值.
-					var x1 = parent_canvas.axis_x.value_to_index(item1.time) * (stick_width + stick_interval) + parent_canvas.default_margin_x + offset_point.X;
-					// This checks the first item's index, not the second one's.
-					if (index == -1)
+					int index1 = parent_canvas.axis_x.value_to_index(item1.time);
+					var x1 = index1 * (stick_width + stick_interval) + parent_canvas.default_margin_x + offset_point.X;
+					if (index1 == -1)
 					{
 						x1 = -1;
 					}
