@@ -197,16 +197,17 @@ namespace Module.TorteLio
                     {
                         http_ReplyData data = rpy as http_ReplyData;
                         // Any parse or lookup failure is swallowed here, leaving the header
-                        // unchanged. A reply to an earlier selection is dropped.
+                        // empty. A reply to an earlier selection is dropped.
                         try
                         {
                             GC_Timer_Instance.GetInstance().AddNewRequest(req);
                             if (request_id != backtest_request)
                                 return;
+                            grid_label.Content = string.Empty;
                             JObject jObj = JObject.Parse(data.data);
 
                             // Only the first entry of "data" is read. If either figure fails to
-                            // parse, the loop stops and the header keeps its previous text.
+                            // parse, the loop stops and the header stays empty.
                             foreach (var item in jObj["data"].Children())
                             {
                                 string earnings = item["averageIncome"].ToString();
