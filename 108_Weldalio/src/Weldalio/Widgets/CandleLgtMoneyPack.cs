@@ -21,6 +21,7 @@ namespace Weldalio.Widgets
     public class CandleLgtMoneyPack : CandleBasePack
     {
         private readonly List<QuoteField> request_fields = new List<QuoteField>();
+        private bool skip_series_title = false;
 
         public override List<QuoteField> get_need_request_data_ids()
         {
@@ -193,7 +194,7 @@ namespace Weldalio.Widgets
                 TitleBarDataNotifyEventArgs notifyArgs = new TitleBarDataNotifyEventArgs { index = (int)TitleBarNotifyID.kNotifyTopRightFinish };
                 this.parent_chart_Widget.FillTitleBarContent(null, this.GetType(), notifyArgs);
             }
-            else
+            else if (!skip_series_title)
                 UpdateTitleData(last_time_before, cur_select_time);
 
             // The last visible bar, or year 1 when nothing is visible. UpdateTitleData treats
@@ -428,7 +429,16 @@ namespace Weldalio.Widgets
                         {
                             var sorted_time = new List<DateTime>(main_serise_gather.main_serise.group_main_series_cache_dic.Keys);
                             DateTime last_time_before = new DateTime(1, 1, 1);
-                            var cur_select_time = GetSeriesData(sorted_time, ref last_time_before);
+                            skip_series_title = parent_group.IsMouseOver && parent_group.menu_is_show_cross_line;
+                            DateTime cur_select_time;
+                            try
+                            {
+                                cur_select_time = GetSeriesData(sorted_time, ref last_time_before);
+                            }
+                            finally
+                            {
+                                skip_series_title = false;
+                            }
                             // The title is refreshed only when the crosshair is not in use, so a
                             // late reply does not overwrite the values the user is hovering over.
                             if (!parent_group.IsMouseOver || parent_group.menu_is_show_cross_line == false)
