@@ -743,8 +743,8 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Same rule as ClearStock_B, but for Hong Kong markets. Whichever of the two runs last
-        /// decides the tab's visibility.
+        /// Hides the same tab for Hong Kong markets; it runs after ClearStock_B, which decides the
+        /// tab's visibility for every other market.
         /// </summary>
         private void ClearHongKongStock(Security security)
         {
@@ -755,10 +755,6 @@ namespace Weldalio.Widgets
                     if (security.Market.IsOneOfHongkong())
                     {
                         tag.Visibility = Visibility.Collapsed;
-                    }
-                    else
-                    {
-                        tag.Visibility = Visibility.Visible;
                     }
                 }
             }

@@ -81,8 +81,8 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Hides the diagnosis tab (caption containing "诊股") for the UKQBYG market and shows it for
-        /// every other market; the tab is found by its caption text, so renaming the caption breaks
+        /// Hides the diagnosis tab (caption containing "诊股") for the UKQBYG market and leaves it
+        /// alone for others; the tab is found by its caption text, so renaming the caption breaks
         /// this. Security.Market is read without a null check, so the security must not be null
         /// here.
         /// </summary>
@@ -95,10 +95,6 @@ namespace Weldalio.Widgets
                     if(security.Market.IsOneOf(Markets.UKQBYG))
                     {
                         tag.Visibility = System.Windows.Visibility.Collapsed;
-                    }
-                    else
-                    {
-                        tag.Visibility = System.Windows.Visibility.Visible;
                     }
                 }
             }
