@@ -112,6 +112,8 @@ namespace Weldalio.Widgets
                 if (value.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockA, Markets.ShenzhenStockB,
                         Markets.ShenzhenFund, Markets.ShanghaiFund, Markets.ShenzhenBond, Markets.ShanghaiBond, Markets.ShanghaiRisk))
                     core_chart.canvas.axis_x.isSHfundBond = true;
+                else
+                    core_chart.canvas.axis_x.isSHfundBond = false;
             }
         }
 
