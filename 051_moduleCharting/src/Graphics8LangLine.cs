@@ -34,9 +34,9 @@ namespace Module.Charting
             this.point3 = new Point(pt3_x, pt3_y);
             //点4
             double pt4_x = drawline_instance.get_instance().make_point_fix_line(pt3_x + df);
-            // With the same clicks, pt4_y = -50*1.618 + 50 = -30.9, so point4 goes 1.618 legs
-            // beyond point2.
-            double pt4_y = (pt2.Y - pt1.Y) * 1.618 + pt2.Y;
+            // With the same clicks, pt4_y = -50*1.618 + 80.9 = 0, so point4 goes 1.618 legs
+            // beyond point3.
+            double pt4_y = (pt2.Y - pt1.Y) * 1.618 + pt3_y;
             this.point4 = new Point(pt4_x, pt4_y);
             //点5
             double pt5_x = drawline_instance.get_instance().make_point_fix_line(pt4_x + df);
