@@ -87,6 +87,9 @@ namespace Module.Charting {
 				double a = third_point.X - x;
 				double x1 = x - a;
 				Point pt = new Point(x1, third_point.Y);
+				if (k == 0) {
+					pt = new Point(third_point.X, 2 * pt_left.Y - third_point.Y);
+				}
 				this.get_second_segline_start_end_point(pt, ref pt_left_1, ref pt_right_1);
 				drawingContext.DrawLine(new Pen(new SolidColorBrush(this.ObjectColor), ActualLineWidth), pt_left_1, pt_right_1);
 			}
@@ -250,6 +253,9 @@ namespace Module.Charting {
 			double a = third_point.X - x;
 			double x1 = x - a;
 			Point pt = new Point(x1, third_point.Y);
+			if (k == 0) {
+				pt = new Point(third_point.X, 2 * pt_left_new.Y - third_point.Y);
+			}
 			this.get_second_segline_start_end_point(pt, ref pt_left1, ref pt_right1);
 			LineGeometry mylineGeometry2 = new LineGeometry(pt_left1, pt_right1);
 			return mylineGeometry.StrokeContains(new Pen(Brushes.Black, LineHitTestWidth), point)
