@@ -220,8 +220,11 @@ namespace Module.Charting
         public override bool IntersectsWith(Rect rectangle)
         {
             RectangleGeometry r1 = new RectangleGeometry(rectangle);
+            Point v_left = lineStart;
+            Point v_right = lineEnd;
+            get_segline_start_end_point(lineStart, lineEnd, ref v_left, ref v_right);
             PathGeometry p1 = new LineGeometry(
-                lineStart, lineEnd).GetWidenedPathGeometry(
+                lineStart, lineEnd.X < lineStart.X ? v_left : v_right).GetWidenedPathGeometry(
                 new Pen(Brushes.Black, LineHitTestWidth));
             return !Geometry.Combine(r1, p1,
                 GeometryCombineMode.Intersect, null).IsEmpty();
