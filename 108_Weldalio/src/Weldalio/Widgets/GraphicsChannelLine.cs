@@ -146,7 +146,7 @@ namespace Weldalio.Widgets
       double pt_new_x = pt_x_tmp - dis;
 
       //绘制平行线
-      get_second_segline_start_end_point(new Point(pt_new_x, third_point.Y), ref pt_parallel_left, ref pt_parallel_right);
+      get_second_segline_start_end_point(new Point(pt_new_x, k_f == 0 ? 2 * pt_left.Y - third_point.Y : third_point.Y), ref pt_parallel_left, ref pt_parallel_right);
       drawingContext.DrawLine(Weldalio.UI.Factory.CreateFrozenPen(Weldalio.UI.Factory.CreateFrozenSolidColorBrush(ObjectColor),
           ActualLineWidth), pt_parallel_left, pt_parallel_right);
 
@@ -438,7 +438,7 @@ namespace Weldalio.Widgets
       double pt_new_x = pt_x_tmp - dis;
 
       //绘制平行线
-      get_second_segline_start_end_point(new Point(pt_new_x, third_point.Y), ref pt_first, ref pt_second);
+      get_second_segline_start_end_point(new Point(pt_new_x, k_f == 0 ? 2 * pt_left.Y - third_point.Y : third_point.Y), ref pt_first, ref pt_second);
 
       LineGeometry line3 = new LineGeometry(pt_first, pt_second);
 
