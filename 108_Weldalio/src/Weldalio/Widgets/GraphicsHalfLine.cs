@@ -281,14 +281,17 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Rectangle selection tests only the segment between the two stored points, not the
-        /// extended ray.
+        /// Rectangle selection tests the ray from the start point to the plot edge, as Contains
+        /// does.
         /// </summary>
         public override bool IntersectsWith(Rect rectangle)
         {
             RectangleGeometry rg = new RectangleGeometry(rectangle);
+            Point pt_left = this.lineStart;
+            Point pt_right = this.lineEnd;
+            get_segline_start_end_point(this.lineStart, this.lineEnd, ref pt_left, ref pt_right);
             PathGeometry line = new LineGeometry(this.lineStart,
-                                                     this.lineEnd).GetWidenedPathGeometry(
+                                                     this.lineEnd.X < this.lineStart.X ? pt_left : pt_right).GetWidenedPathGeometry(
                 Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth));
             return (!Geometry.Combine(
                 rg,
