@@ -182,9 +182,9 @@ namespace Weldalio.Widgets
                 foreach (var one_double in list_nums)
                 {
 
-                    // Bucket index becomes a tick count, so the bars land on DateTime values one
-                    // tick apart. The axis below spans minutes 0 to 8 of year 1.
-                    DateTime update_time = new DateTime(max_index);
+                    // Bucket index becomes a minute, so the bars land on the minute slots of the
+                    // axis below, which spans minutes 0 to 8 of year 1.
+                    DateTime update_time = new DateTime(max_index * TimeSpan.TicksPerMinute);
                     volume_series_data.points.Add(new column_point(0, one_double, update_time, "1"));
                     if (one_double > max_value) max_value = one_double;
 
