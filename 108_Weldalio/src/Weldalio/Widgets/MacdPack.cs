@@ -418,14 +418,14 @@ namespace Weldalio.Widgets
                     // The axis is made symmetric about zero using the largest magnitude. Example:
                     // highest 0.05 and lowest -0.08 give 0.08. For a domestic market the range
                     // becomes ±0.081; for a foreign market it becomes ±0.088. If every value is
-                    // NaN the margin is 0, so the range is only the margin.
+                    // NaN or 0, the range is ±0.001.
                     double double_notation_value = Math.Max(Math.Abs(double_all_highest), Math.Abs(double_all_lowest));
                     // Math.Max and Math.Abs pass NaN through, so a series with no numbers would
                     // otherwise give a NaN range.
                     double_notation_value = double.IsNaN(double_notation_value) ? 0 : double_notation_value;
 
                     if (_security.Market.IsOneOfForeign())
-                        double_notation_value = double_notation_value + double_notation_value / 10;
+                        double_notation_value = double_notation_value > 0 ? double_notation_value + double_notation_value / 10 : 0.001;
                     else
                         double_notation_value = double_notation_value + 0.001;
 
