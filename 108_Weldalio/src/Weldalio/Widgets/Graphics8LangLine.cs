@@ -73,9 +73,9 @@ namespace Weldalio.Widgets
             this.point3 = new Point(new_x2_1, new_y2_1);
 
             var new_x = drawline_instance.get_instance().make_point_fix_line(new_x2_1 + x_step);
-            // Point 4 extends past point 2 by 1.618 of the first leg, e.g. Y1 = 200, Y2 = 100
-            // gives -161.8 + 100 = -61.8.
-            var new_y = (pt2.Y - pt1.Y) * 1.618 + pt2.Y;
+            // Point 4 extends past point 3 by 1.618 of the first leg, e.g. Y1 = 200, Y2 = 100
+            // gives -161.8 + 161.8 = 0.
+            var new_y = (pt2.Y - pt1.Y) * 1.618 + new_y2_1;
             this.point4 = new Point(new_x, new_y);
 
             var new_x1_2 = drawline_instance.get_instance().make_point_fix_line(new_x + x_step);
@@ -384,8 +384,7 @@ namespace Weldalio.Widgets
                 this.point3 = new Point(new_x, new_y);
 
                 var new_x1 = drawline_instance.get_instance().make_point_fix_line(new_x + x_step);
-                // Builds on the new point 3 height rather than point 2, so heights chain
-                // differently from the constructor.
+                // Builds on the new point 3 height, as the constructor does.
                 var new_y1 = (point2.Y - point1.Y) * 1.618 + point3.Y;
                 this.point4 = new Point(new_x1, new_y1);
 
