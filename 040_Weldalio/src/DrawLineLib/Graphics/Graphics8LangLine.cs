@@ -365,8 +365,7 @@ namespace Weldalio.DrawLineLib.Graphics
                 _point83 = new Point(x1, y1);
 
                 var x2 = x1 + width;
-                // This adds to the clamped _point83.Y. SetDefaultPoints adds to pt82.Y instead, so
-                // dragging and creation can place this point differently.
+                // This adds to the clamped _point83.Y, as SetDefaultPoints adds to point 3's Y.
                 var y2 = (_point82.Y - _point81.Y) * 1.618 + _point83.Y;
                 //数据区域范围
                 if (!isCandle)
@@ -553,14 +552,13 @@ namespace Weldalio.DrawLineLib.Graphics
             //X加宽度
             var width = pt82.X - pt81.X;                                                
             var x1 = pt82.X + width;
-            // For example, pt81.Y=200 and pt82.Y=100 give y1=161.8, y2=-61.8, y3=-10.28,
-            // y4=-200.2, y5=-61.8, y6=-90.0 and y7=-79.4. These are screen Y values, which grow
-            // downward.
+            // For example, pt81.Y=200 and pt82.Y=100 give y1=161.8, y2=0, y3=38.2, y4=-100.0,
+            // y5=0, y6=23.6 and y7=14.6. These are screen Y values, which grow downward.
             var y1 = pt82.Y - (pt82.Y - pt81.Y) * 0.618;
             _point83 = new Point(x1, y1);
 
             var x2 = x1 + width;
-            var y2 = (pt82.Y - pt81.Y) * 1.618 + pt82.Y;
+            var y2 = (pt82.Y - pt81.Y) * 1.618 + y1;
             _point84 = new Point(x2, y2);
 
             var x3 = x2 + width;
