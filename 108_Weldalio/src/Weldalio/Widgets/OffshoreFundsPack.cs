@@ -268,9 +268,8 @@ namespace Weldalio.Widgets
                         // time. This lines the points up with the session built below from today's
                         // date.
                         time_value._time = DateTime.ParseExact(str_date_temp, "HH:mm", System.Globalization.CultureInfo.CurrentCulture);
-                        // A value that is not numeric throws here and abandons the rest of the
-                        // parse. The points already added before the failure are kept.
-                        time_value.value = Convert.ToDouble(value_element.ToString());
+                        // A value that is not numeric becomes NaN and is left out of the series.
+                        time_value.value = double.TryParse(value_element.ToString(), out double parsed_value) ? parsed_value : double.NaN;
 
                         list_hgt_time_value.Add(time_value);
                     }
@@ -286,7 +285,7 @@ namespace Weldalio.Widgets
 
                         string str_date_temp = time_element.ToString();
                         time_value._time = DateTime.ParseExact(str_date_temp, "HH:mm", System.Globalization.CultureInfo.CurrentCulture);
-                        time_value.value = Convert.ToDouble(value_element.ToString());
+                        time_value.value = double.TryParse(value_element.ToString(), out double parsed_value) ? parsed_value : double.NaN;
 
                         list_sgt_time_value.Add(time_value);
                     }
