@@ -246,12 +246,16 @@ namespace Weldalio.CompositeControl.WebIntegration
 
         private void DisposeTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            _disposeTimer.Stop();
-            _disposeTimer.Dispose();
-            _disposeTimer = null;
-
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
+                if (!ReferenceEquals(_disposeTimer, sender))
+                {
+                    return;
+                }
+                _disposeTimer.Stop();
+                _disposeTimer.Dispose();
+                _disposeTimer = null;
+
                 CefDisposed();  //释放cef
             }));
         }
