@@ -229,6 +229,7 @@ namespace Weldalio.Sdk
             }
             catch (Exception)
             {
+                Logger.Error("停止语音服务监控时发生异常。", true);
             }
         }
 
