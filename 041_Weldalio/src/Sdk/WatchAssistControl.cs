@@ -273,6 +273,12 @@ namespace Weldalio.Sdk
                 return;
             }
 
+            if (xe_default == null)
+            {
+                ImportConfig(xe_user);
+                return;
+            }
+
             // Missing user attributes throw here instead of falling back, because .Value is read
             // before ?? applies.
             _identity = xe_user.Attribute("Identity").Value ?? xe_default.Attribute("Identity").Value;

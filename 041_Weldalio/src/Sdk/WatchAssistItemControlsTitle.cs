@@ -137,6 +137,12 @@ namespace Weldalio.Sdk
                 return;
             }
 
+            if (xe_default == null)
+            {
+                ImportConfig(xe_user);
+                return;
+            }
+
             _watchAssistControls = new List<WatchAssistControl>();
             _watchAssistSpecialControls = new List<WatchAssistSpecialControl>();
 
@@ -160,8 +166,8 @@ namespace Weldalio.Sdk
                 var targetItemXml_def = xe_default.Elements("WatchAssistControl").FirstOrDefault(e => e.Attribute("Identity").Value == key);
 
                 // A null user element means the control exists only in the default and is imported
-                // unchanged. A control found only in the user file gets a null default, which must
-                // have every attribute the child reads from the default.
+                // unchanged. A control found only in the user file gets a null default and is
+                // imported from the user element alone.
                 watchAssistControls.ImportMergedConfig(targetItemXml_def, targetItemXml_user);
                 _watchAssistControls.Add(watchAssistControls);
             }
