@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Linq;
+using Weldalio.Core;
 using Weldalio.Sdk;
 using Xunit;
 
@@ -6,7 +9,8 @@ namespace Weldalio.Tests.Sdk
 {
     /// <summary>
     /// A watch-assistant condition's value kept as text beside its type name
-    /// (WatchAssistControl over DynamicParameterBase).
+    /// (WatchAssistControl over DynamicParameterBase), the merge of the shipped and user
+    /// settings, and the equality of alerts.
     /// </summary>
     public class WatchAssistConfigTests
     {
@@ -39,6 +43,51 @@ namespace Weldalio.Tests.Sdk
 
             control.ImportConfig(Control("abc", "STRING", "0"));
             Assert.Equal("abc", (string)control.Value);
+        }
+
+        [Fact]
+        public void EntriesOnlyTheUserSettingsHoldAreMergedAndSavedBack()
+        {
+            var defaults = XElement.Parse(
+                "<WatchAssistsConfig><WatchAssistItems Identity=\"g\" Name=\"G\">" +
+                "<WatchAssistItemParent Identity=\"p1\" Name=\"P1\" IsChecked=\"true\" IsHalf=\"false\">" +
+                "<WatchAssistItem Identity=\"i1\" Name=\"I1\" Id=\"1\" IsChecked=\"true\">" +
+                "<WatchAssistItemControlsTitle Identity=\"t1\" Name=\"T1\" Title=\"T\" />" +
+                "</WatchAssistItem></WatchAssistItemParent></WatchAssistItems></WatchAssistsConfig>");
+            var user = XElement.Parse(
+                "<WatchAssistsConfig><WatchAssistItems Identity=\"g\" Name=\"G\">" +
+                "<WatchAssistItemParent Identity=\"p1\" Name=\"P1\" IsChecked=\"false\" IsHalf=\"false\">" +
+                "<WatchAssistItem Identity=\"i1\" Name=\"I1\" Id=\"1\" IsChecked=\"true\">" +
+                "<WatchAssistItemControlsTitle Identity=\"t1\" Name=\"T1\" Title=\"T\">" + Control("3", "int", "0") +
+                "</WatchAssistItemControlsTitle></WatchAssistItem>" +
+                "<WatchAssistItem Identity=\"i2\" Name=\"I2\" Id=\"2\" IsChecked=\"false\" /></WatchAssistItemParent>" +
+                "<WatchAssistItemParent Identity=\"p2\" Name=\"P2\" IsChecked=\"true\" IsHalf=\"false\" /></WatchAssistItems>" +
+                "<WatchAssistItems Identity=\"g2\" Name=\"G2\" /></WatchAssistsConfig>");
+
+            var config = new WatchAssistsConfig();
+            config.ImportMergedConfig(defaults, user);
+
+            Assert.Equal(new[] { "g", "g2" }, config.WatchAssistItemes.Select(g => g.Identity));
+            var parents = config.WatchAssistItemes[0].ItemParent;
+            Assert.Equal(new[] { "p1", "p2" }, parents.Select(p => p.Identity));
+            Assert.Equal(new[] { "i1", "i2" }, parents[0].WatchAssistItems.Select(i => i.Identity));
+            Assert.Equal(3, (int)parents[0].WatchAssistItems[0].ControlsTitle[0].WatchAssistControls.Single().Value);
+
+            // An item read without a description is written back without one.
+            var saved = config.ExportConfig().Descendants("WatchAssistItem").ToList();
+            Assert.Equal(new[] { "i1", "i2" }, saved.Select(i => i.Attribute("Identity").Value));
+            Assert.Empty(saved[1].Elements("WatchAssistItemDescription"));
+        }
+
+        [Fact]
+        public void AlertsThatCountAsEqualHashAlike()
+        {
+            var security = new Security("USHA600000");
+            var first = new WatchAssistItemData { ID = "1", Security = security, Number = 2, TimeStamp = 1000, Price = double.NaN };
+            var second = new WatchAssistItemData { ID = "1", Security = security, Number = 2, TimeStamp = 1005, Price = 9.5 };
+
+            Assert.Equal(first, second);
+            Assert.Contains(second, new HashSet<WatchAssistItemData> { first });
         }
     }
 }
