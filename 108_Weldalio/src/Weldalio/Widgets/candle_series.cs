@@ -441,7 +441,7 @@ namespace Weldalio.Widgets
                         if (data_highest == p.high)
                         {
                             need_paint_higest_data = p;
-                            need_paint_higest_data_i = i;
+                            need_paint_higest_data_i = i - 1;
                             is_need_replot_higest = true;
                         }
                     }
@@ -451,7 +451,7 @@ namespace Weldalio.Widgets
                         if (data_lowest == p.low)
                         {
                             need_paint_lowest_data = p;
-                            need_paint_lowest_data_i = i;
+                            need_paint_lowest_data_i = i - 1;
                             is_need_replot_lowest = true;
                         }
                     }
