@@ -101,9 +101,9 @@ using Weldalio.Util;
 					// 0.
 					different = double.IsNaN(different)||different.Equals(double.MaxValue) ? 0 : different;
 					// Foreign markets pad by a tenth, such as 1.2 to 1.32; others add a fixed
-					// 0.001, which also keeps the range non-zero when every value is 0.
+					// 0.001. When every value is 0, both take 0.001, so the range is never zero.
 					if (_trendDataHandler.security.Market.IsOneOfForeign()) {
-						different += different / 10.0;
+						different = different > 0 ? different + different / 10.0 : 0.001;
 					}else {
 						different += 0.001;
 					}
