@@ -35,7 +35,6 @@ namespace Product.B2B
             }
             isTesting = true;
             TestProcessHistory = new StringBuilder();
-            testTime = 0;
             testStocks = 0;
 
 
