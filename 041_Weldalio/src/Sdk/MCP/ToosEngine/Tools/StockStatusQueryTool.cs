@@ -169,8 +169,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                     // DateTime.TryParse follows the current culture. A compact value such as
                     // "20240102" is then parsed with the exact yyyyMMdd format that the error
                     // text lists as accepted.
-                    if (!DateTime.TryParse(dateStr, out dateTime)
-                        && !DateTime.TryParseExact(dateStr, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateTime))
+                    if (!TryParseDate(dateStr, out dateTime))
                     {
                         return CreateErrorResponse(toolId, $"无效的日期格式: {dateStr}，正确格式: yyyy-MM-dd HH:mm:ss 或 yyyyMMdd");
                     }
@@ -230,8 +229,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 // 解析日期
                 if (!string.IsNullOrEmpty(dateStr))
                 {
-                    if (!DateTime.TryParse(dateStr, out dateTime)
-                        && !DateTime.TryParseExact(dateStr, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateTime))
+                    if (!TryParseDate(dateStr, out dateTime))
                     {
                         return CreateErrorResponse(toolId, $"无效的日期格式: {dateStr}，正确格式: yyyy-MM-dd HH:mm:ss 或 yyyyMMdd");
                     }
@@ -283,6 +281,15 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 LoggerAi.Error($"[stockStatusQuery] GetTradeDays 执行异常 [toolId: {toolId}]: {ex.Message}");
                 return CreateErrorResponse(toolId, "查询交易日失败: " + ex.Message);
             }
+        }
+
+        /// <summary>
+        /// Parses a date with the current culture, or else with the exact yyyyMMdd format.
+        /// </summary>
+        private static bool TryParseDate(string dateStr, out DateTime dateTime)
+        {
+            return DateTime.TryParse(dateStr, out dateTime)
+                || DateTime.TryParseExact(dateStr, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateTime);
         }
 
         /// <summary>
