@@ -55,7 +55,6 @@ namespace Weldalio.Sdk
             }
         }
         private XmlDocument xmlDoc;
-        private bool _lastSetSaved;
 
         /// <summary>
         /// Set only after a successful save or load of the args; false until then.
@@ -68,7 +67,7 @@ namespace Weldalio.Sdk
 
         }
 
-        public void SetValue(String key, String SetValue)
+        public bool SetValue(String key, String SetValue)
         {
             try
             {
@@ -99,12 +98,12 @@ namespace Weldalio.Sdk
 
                 // Every set rewrites the whole file right away.
                 if (_configPath != null) xmlDoc?.Save(_configPath);
-                _lastSetSaved = true;
+                return true;
             }
             catch (Exception e)
             {
-                _lastSetSaved = false;
                 APMLogger.AddQuoteExceptionAndLocal(e, "QuotationPageConfig.SetValue", "");
+                return false;
             }
         }
 
@@ -142,8 +141,7 @@ namespace Weldalio.Sdk
                 if (args == null) return;
 
                 var str = JsonParser.Instanse.Serialize(args);
-                SetValue(xmlKey, str);
-                if (!_lastSetSaved) return;
+                if (!SetValue(xmlKey, str)) return;
 
                 this.IsJumpClosedTime = args.JumpClosedTime;
                 this.IsOpenReplayingWaterMark = args.WaterMark;
