@@ -195,22 +195,17 @@ namespace Weldalio.Sdk
             var key = GetFindKey(code, date);
             // Concurrent callers for the same key share one in-flight task instead of each
             // starting its own request set.
-            bool cached;
+            Task setTask = null;
             lock (_sync)
             {
-                cached = DetailsDataCache.ContainsKey(key);
-            }
-            if (!cached)
-            {
-                Task setTask;
-                lock (_sync)
+                if (!DetailsDataCache.ContainsKey(key) && !RequestTasks.TryGetValue(key, out setTask))
                 {
-                    if (!RequestTasks.TryGetValue(key, out setTask))
-                    {
-                        setTask = DoAllRequests(code, date);
-                        RequestTasks[key] = setTask;
-                    }
+                    setTask = DoAllRequests(code, date);
+                    RequestTasks[key] = setTask;
                 }
+            }
+            if (setTask != null)
+            {
                 try
                 {
                     await setTask;
