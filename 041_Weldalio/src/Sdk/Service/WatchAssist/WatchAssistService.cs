@@ -481,12 +481,7 @@ namespace Weldalio.Sdk.Service.WatchAssist
             // query returns.
             if (market is "SH" or "SZ")
             {
-                var newStocks = new List<Security>();
-                foreach (var item in await Singleton<WenCaiHttpQuery>.GetInstance().GetNewStocks(1))
-                {
-                    newStocks.Add(item);
-                }
-                _newStockSecurity = newStocks;
+                _newStockSecurity = (await Singleton<WenCaiHttpQuery>.GetInstance().GetNewStocks(1)).ToList();
             }
         }
 
