@@ -321,11 +321,6 @@ namespace Weldalio.Widgets
 			candle_volume_series.series_data = candle_volume_data;
 			ave_series.series_data = ave_series_data;
 
-			if (false == parent_chart_Widget.IsMouseOver || false == parent_chart_Widget.menu_is_show_cross_line)
-			{
-				UpdateTitleData(last_time_before, select_point_date);
-			}
-
 			return select_point_date;
 		}
 
