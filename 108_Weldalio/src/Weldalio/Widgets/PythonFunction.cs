@@ -2145,7 +2145,7 @@ namespace Weldalio.Widgets
             total_price = 0;
             for (int j = 0; j < ma_param; j++)
             {
-                if (i - j >= value_price.Count) continue;
+                if (i - j < value_price.Count)
                 {
                     double val = Convert.ToDouble(value_price[i - j]);
                     if (Double.IsNaN(val))
