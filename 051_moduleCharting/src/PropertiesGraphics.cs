@@ -124,9 +124,13 @@ namespace Weldalio.Widgets
                     {
                         garvitia_time = this.long_distance_to_time(time_with_price.time, first_time, point_interval);
                     }
-                    // Unlike the second anchor, the third has no Year == 1 fallback. A default
-                    // date from long_distance_to_time falls through to get_point_x_from_datetime.
+                    // Like the second anchor, the third has a Year == 1 fallback. A default
+                    // date from long_distance_to_time is placed by extrapolation.
                     if (time_with_price.time <= 100000000 && ((first_index >= 0 && first_index + time_with_price.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count) || time_with_price.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
+                    {
+                        x = point1.X + point_interval * time_with_price.time;
+                    }
+                    else if (time_with_price.time <= 100000000 && garvitia_time.Year == 1)
                     {
                         x = point1.X + point_interval * time_with_price.time;
                     }
