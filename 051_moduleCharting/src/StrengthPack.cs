@@ -168,7 +168,8 @@ namespace Weldalio.Widgets
                 str_trade_date.Length != 8)
             {
                 http_RequestArgs request_trade_day_args = new http_RequestArgs(string.Format("http://sp.quotes-data.example/api/tradeday/get/"));
-                DataService.Current.Provider.SendRequest(request_trade_day_args).DoneUI((Requestor a, ReplyData e) =>
+                Requestor requestor_trade_day = DataService.Current.Provider.SendRequest(request_trade_day_args);
+                requestor_trade_day.DoneUI((Requestor a, ReplyData e) =>
                 {
                     http_ReplyData reply = e as http_ReplyData;
                     try
@@ -198,6 +199,10 @@ namespace Weldalio.Widgets
                         is_thread_finish = true;
                     }
 
+                });
+                requestor_trade_day.FailUI((Requestor _, FailData e) =>
+                {
+                    is_thread_finish = true;
                 });
             }
             else
@@ -289,12 +294,15 @@ namespace Weldalio.Widgets
                     foreach (var item in list_time_value)
                     {
                         // A minute is plotted only when both zt and dt were present. fyzzt is
-                        // added regardless, so it can plot -1 where that field was missing.
+                        // added only where that field was present.
                         if (item._zt != -1 && item._dt != -1)
                         {
                             trend_series_data.points.Add(new polyline_point(item._zt, item._time));
                             fall_series_data.points.Add(new polyline_point(item._dt, item._time));
-                            fyzzt_series_data.points.Add(new polyline_point(item._fyzzt, item._time));
+                            if (item._fyzzt != -1)
+                            {
+                                fyzzt_series_data.points.Add(new polyline_point(item._fyzzt, item._time));
+                            }
                             max_value = Math.Max(max_value, item._zt);
                             max_value = Math.Max(max_value, item._dt);
                         }
@@ -353,15 +361,19 @@ namespace Weldalio.Widgets
         {
             polyline_series_data trend_series_data = rise_series.series_data as polyline_series_data;
             polyline_series_data fall_series_data = down_series.series_data as polyline_series_data;
+            polyline_series_data fyzzt_data = fyzzt_series.series_data as polyline_series_data;
             if (trend_series_data != null && fall_series_data != null && trend_series_data.points.Count > 0 && fall_series_data.points.Count > 0)
             {
-                // All three series are indexed by the fyzzt count. The three lists are filled in
-                // step, so this is the same last minute for each. The result is "zt|dt|fyzzt", or
-                // "-1|-1|-1" when there is no data.
-                polyline_point trend_value_point = trend_series_data.points[fyzzt_series_data.points.Count - 1];
-                polyline_point falld_value_point = fall_series_data.points[fyzzt_series_data.points.Count - 1];
-                polyline_point fyzt_value_point = fyzzt_series_data.points[fyzzt_series_data.points.Count - 1];
-                return trend_value_point.value + "|" + falld_value_point.value + "|" + fyzt_value_point.value;
+                // Each displayed series is read at its own last point. The result is "zt|dt|fyzzt",
+                // with -1 for fyzzt when it has no points, or "-1|-1|-1" when there is no data.
+                polyline_point trend_value_point = trend_series_data.points[trend_series_data.points.Count - 1];
+                polyline_point falld_value_point = fall_series_data.points[fall_series_data.points.Count - 1];
+                string fyzt_value = "-1";
+                if (fyzzt_data != null && fyzzt_data.points.Count > 0)
+                {
+                    fyzt_value = fyzzt_data.points[fyzzt_data.points.Count - 1].value + "";
+                }
+                return trend_value_point.value + "|" + falld_value_point.value + "|" + fyzt_value;
             }
             return "-1|-1|-1";
         }
