@@ -405,14 +405,13 @@ namespace Module.Charting
                                 {
                                     var sv = v as summary_value;
 
-                                    // displayname is written over string_value straight after, so
-                                    // only the display name remains visible.
+                                    // The display name, if any, is shown in front of string_value.
                                     dic_index_to_textblock[i].Text = sv.string_value;
                                     if (sv.foreground_resource_key.Length > 0)
                                     {
                                         dic_index_to_textblock[i].SetForegroundKey(sv.foreground_resource_key);
                                     }
-                                    dic_index_to_textblock[i].Text = sv.displayname;
+                                    dic_index_to_textblock[i].Text = sv.displayname + sv.string_value;
                                 }
                                 else
                                 {
