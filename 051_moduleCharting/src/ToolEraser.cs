@@ -126,7 +126,10 @@ namespace Weldalio.Widgets
                     drawline_instance.get_instance().get_cur_main_chart().Cursor = curs;
                 }
                 else
+                {
+                    drawingCanvas.Cursor = ToolCursor;
                     drawline_instance.get_instance().get_cur_main_chart().Cursor = ToolCursor;
+                }
             }
         }
 
