@@ -118,8 +118,8 @@ namespace Weldalio.Widgets
 
                     // If either price falls outside the visible plot area the chart is zoomed;
                     // otherwise only this object is redrawn.
-                    if (max_line_y > chartPaintArea.Bottom
-                        || min_line_y < chartPaintArea.Top
+                    if (max_line_y < chartPaintArea.Top
+                        || min_line_y > chartPaintArea.Bottom
                         )
                     {
                         drawline_instance.get_instance()._Widget.zoom_kline();
