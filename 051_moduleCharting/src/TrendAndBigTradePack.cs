@@ -255,7 +255,7 @@ namespace Module.Charting {
                     max_abs = double.IsNaN(max_abs) ? 0 : max_abs;
 
                     if (_security.market.IsOneOfForeign) {
-                        max_abs += (max_abs / 10);
+                        max_abs += max_abs > 0 ? (max_abs / 10) : 0.001;
                     } else {
                         max_abs += 0.001;
                     }
