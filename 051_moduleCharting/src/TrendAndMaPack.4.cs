@@ -610,7 +610,10 @@ namespace Module.Charting
                                             // clicked marker.
                                             if (request.Response.realdetail[0].date_time.Day == dt.Day &&
                                                 request.Response.realdetail[0].date_time.TimeOfDay == dt.TimeOfDay)
+                                            {
                                                 url = request.Response.realdetail[0].url;
+                                                web_windows_show.trend_informine_instance.show_window(cn, url, 900, 620, false);
+                                            }
                                         }
                                 });
                         }
