@@ -203,9 +203,9 @@ namespace Module.Charting
                             load_one_security_overlap(o);
                             sender.Cancel();
                         });
-                    // The loop stops at the first security that lacks a session. Securities after
-                    // it are not loaded on this pass.
-                    return;
+                    // A security that lacks a session is skipped here and loaded in its callback.
+                    // The loop goes on with the securities after it.
+                    continue;
                 }
                 load_one_security_overlap(o);
             }
@@ -264,9 +264,9 @@ namespace Module.Charting
             var tmp_user_data = new Tuple<code_to_name, List<DateTime>, lap_info, polyline_series_data>(o, cur_overlap_code_date_list, tmp_lap_info, cur_overlap_series_data);
             context.user_data = tmp_user_data;
             var requestor = DataService.Current.Provider.SendRequest(context);
-            requestor._is_ui_handled_state = is_ui_handled_state._handled_by_other_thread;
             if (requestor != null)
             {
+                requestor._is_ui_handled_state = is_ui_handled_state._handled_by_other_thread;
                 list_last_requestor.Add(requestor);
                 requestor.DoneUI(handle_one_security_overlap_trend);
             }
@@ -440,6 +440,7 @@ namespace Module.Charting
                         _rise_percentage = "+" + _rise_percentage;
                     _rise_percentage = _rise_percentage.PadLeft(7);
                     string _title = "【" + o._name + "】" + rise_value.ToString("F2") + " " + _rise_percentage;
+                    OverLapRiseInvoke("【" + o._name + "】", rise_value.ToString("F2"), _rise_percentage, o.color_index, o._se);
                     if (mulity_day_trend_count == 1)
                     {
                         o.base_value = _pre_close;
@@ -461,8 +462,8 @@ namespace Module.Charting
             polyline_series_data cur_overlap_series_data = tmp_user_data.Item4;
 
             context.user_data = null;
-            // This uses the requestor field of the class rather than the req parameter.
-            requestor._is_ui_handled_state = is_ui_handled_state._handled_by_trend_trans;
+            // This uses the req parameter rather than the requestor field of the class.
+            req._is_ui_handled_state = is_ui_handled_state._handled_by_trend_trans;
 
             var trend_replied = data1 as Quotes.TrendReplyData;
 
@@ -584,7 +585,7 @@ namespace Module.Charting
             {
                 // Single-day rescaling needs real high and low values from the realtime reply.
                 // Without them the line is drawn at the axes it already has.
-                if (!double.IsNaN(tmp_lap_info.high) && !double.IsNaN(tmp_lap_info.low) && parent_canvas.axis_ya != null && parent_canvas.axis_ya.ranges.Count > 0)
+                if (!double.IsNaN(tmp_lap_info.high) && !double.IsNaN(tmp_lap_info.low) && _pre_close != 0 && parent_canvas.axis_ya != null && parent_canvas.axis_ya.ranges.Count > 0)
                 {
 
                     double pre_axisYa_max = parent_canvas.axis_ya.ranges[0].max;
@@ -657,7 +658,7 @@ namespace Module.Charting
                 }
 
             }
-            requestor.Cancel();
+            req.Cancel();
         }
 
         private void load_one_security_overlap(code_to_name o)
