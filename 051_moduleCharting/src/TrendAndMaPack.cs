@@ -872,6 +872,11 @@ namespace Module.Charting
             {
 
 
+                if (requestor != null)
+                {
+                    requestor.Cancel();
+                    requestor = null;
+                }
                 requestor = request();
                 if (requestor != null)
                 {
@@ -883,7 +888,7 @@ namespace Module.Charting
                         data = null;
                         // The request is cancelled after its first reply, because later updates
                         // arrive through the subscription.
-                        requestor.Cancel();
+                        req.Cancel();
                     });
                 }
             }
