@@ -56,14 +56,25 @@ namespace Module.Charting
             this.Content = stackPanel;
 
             // Each keyboard-elf result switches the chart's security. Results marked IsBad are
-            // ignored. The handler holds the chart for as long as the command exists.
-            ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += (sender, e) =>
+            // ignored. The handler is removed when the control unloads and attached again when it
+            // loads.
+            System.Windows.Input.ExecutedRoutedEventHandler on_elf_result = (sender, e) =>
             {
                 var s = ((e.Parameter as KeyboardElfResultCastArgs).new_security);
                 if (!s.IsBad)
                 {
                     ((chart_widget as ISecuritySettable).security) = s;
                 }
+            };
+            ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += on_elf_result;
+            this.Loaded += (sender, e) =>
+            {
+                ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed -= on_elf_result;
+                ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += on_elf_result;
+            };
+            this.Unloaded += (sender, e) =>
+            {
+                ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed -= on_elf_result;
             };
         }
 
