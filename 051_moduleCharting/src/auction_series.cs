@@ -278,6 +278,7 @@ namespace Module.Charting
                 {
                     Tuple<Point, Point> c_pts = auction_column_point_to_drawing_point(pt, plot_area_top_left, w, h,
                             max);
+                    pen = QuickPens.DataWhite;
                     // Imbalance bars grow downward from the area top, with length |ask - bid| /
                     // max of the height. The colour shows which side is larger, and the same pen
                     // then draws the volume column.
