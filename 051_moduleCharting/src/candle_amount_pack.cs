@@ -208,11 +208,10 @@ namespace Module.Charting
             int visible_points = visible_count(true);
             DateTime TodayDateTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
             bool IsTodayDateTime = false;
-            // The series data was created empty a few lines above, so this test is false at this
-            // point and IsTodayDateTime stays false.
-            if (candle_series_data.points.Count > 0)
+            // Today is flagged when the latest stored period falls on the current date.
+            if (sorted_time.Count > 0)
             {
-                IsTodayDateTime = candle_series_data.points[0].date_time == TodayDateTime;
+                IsTodayDateTime = sorted_time[sorted_time.Count - 1].Date == TodayDateTime;
             }
             candle_amount_series.is_draw_vr_volume =
                 security.market.IsOneOfShanghaiShenzhenStockA ||
