@@ -209,10 +209,10 @@ namespace Module.Charting
 			{
 				var request = new CandleRequestArgs(currentsecurity, Periods.candle_financial,"0",0,new RightArgs{ Status = RightStatus.no_right }, _fields, true);
 
-				DataService.Current.Provider.SendRequest(request).RequestReplied(Handle_Q);
+				DataService.Current.Provider.SendRequest(request).RequestReplied((r,d)=>{ if(_security==currentsecurity) Handle_Q(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); });
 
 				var request1=new http_RequestArgs(q_URL+currentsecurity.code.ToString()+".txt");
-					DataService.Current.Provider.SendRequest(request1).RequestReplied(Handle_http);
+					DataService.Current.Provider.SendRequest(request1).RequestReplied((r,d)=>{ if(_security==currentsecurity) Handle_http(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); });
 			}
 
 			#endregion
@@ -236,7 +236,7 @@ namespace Module.Charting
 					string path=@"client/lhb/"+currentsecurity.code.ToString()+@".xml";
 
 					var request=new InfoServerFileRequestArgs(path);
-					DataService.Current.Provider.SendRequest(request).RequestReplied(Handle_bang);
+					DataService.Current.Provider.SendRequest(request).RequestReplied((r,d)=>{ if(_security==currentsecurity) Handle_bang(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); });
 				}
 			#endregion
 
@@ -256,7 +256,7 @@ namespace Module.Charting
 				private void request_zhang(Security currentsecurity,ViewableModule parent_module)
 				{
 					var request=new InfoServerFileRequestArgs(@"/zx/harden.lua?code="+currentsecurity.code.ToString());
-					DataService.Current.Provider.SendRequest(request).RequestReplied(Handle_zhang);
+					DataService.Current.Provider.SendRequest(request).RequestReplied((r,d)=>{ if(_security==currentsecurity) Handle_zhang(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); });
 				}
 				#endregion
 
@@ -280,7 +280,7 @@ namespace Module.Charting
 				{
 					var request=new InfoServerFileRequestArgs(@"client/report/"+currentsecurity.code.ToString()+@".xml");
 
-					DataService.Current.Provider.SendRequest(request).RequestReplied(handle_cai);
+					DataService.Current.Provider.SendRequest(request).RequestReplied((r,d)=>{ if(_security==currentsecurity) handle_cai(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); });
 				}
 			#endregion
 
@@ -853,6 +853,7 @@ namespace Module.Charting
 			int candle_count=0;
 	        private void do_effect()
 	        {
+				lock(_sync)
 				try
 				{
 					// Redraws from scratch. All children are cleared and every date in
@@ -1118,11 +1119,12 @@ namespace Module.Charting
 					stick_interval=series_data.stick_interval;
 					candle_period=per;
 				// Markers are drawn only for the listed markets and only while the control is
-				// visible. Otherwise the strip is cleared, but _security is still recorded.
+				// visible. Otherwise the strip is cleared; _security is kept only while visible,
+				// so showing the control again reloads its data.
 				if(!currentsecurity.market.IsOneOf(new Market[]{ Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk, Markets.ShanghaiFund, Markets.ShenzhenFund }) || !IsVisible)
 				{
 					main_canva.Children.Clear();
-					_security=currentsecurity;
+					_security=IsVisible ? currentsecurity : Security.bad_value;
 					return;
 				}
 
