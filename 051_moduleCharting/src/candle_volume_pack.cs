@@ -207,9 +207,9 @@ namespace Module.Charting
 
             DateTime server_date = ServerTimerManager.current.GetServerDateTime().Date;
             bool today_datetime = false;
-            if (dsd.points.Count > 0)
+            if (sorted_time.Count > 0)
             {
-                today_datetime = dsd.points[0].date_time == server_date;
+                today_datetime = sorted_time[sorted_time.Count - 1].Date == server_date;
             }
 
             candle_volume_series.is_draw_vr_volume = security.market.IsOneOfShanghaiShenzhenStockA ||
