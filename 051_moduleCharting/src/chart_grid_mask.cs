@@ -256,7 +256,7 @@ namespace Module.Charting
                 // Keeps the y labels inside the plot. If the centred top would cross the top
                 // margin, the label snaps to it. If it would cross the bottom margin, it is pinned
                 // above plot_margin_y.
-                if (top < slider_height /2 + millLimitTopPoint)
+                if (top < millLimitTopPoint)
                 {
                     top = millLimitTopPoint;
                 }
