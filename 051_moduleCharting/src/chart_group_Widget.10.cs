@@ -41,6 +41,7 @@ namespace Module.Charting
         {
           Startx = candle_pack.parent_canvas.axis_y_area.Width + candle_pack.parent_canvas.default_margin_x;
           rect.X = Startx;
+          rect.Width = Math.Max(0, Endx - Startx);
         }
         // The right limit is the end of the last visible candle; a selection starting beyond it
         // has nothing to measure, so the rect is emptied and null returned.
@@ -83,6 +84,7 @@ namespace Module.Charting
         {
           Startx = trend_pack.parent_canvas.axis_y_area.Width + trend_pack.parent_canvas.jihe_area.Width;
           rect.X = Startx;
+          rect.Width = Math.Max(0, Endx - Startx);
         }
 
         // An empty intraday cache yields no statistic and clears the rect.
@@ -151,6 +153,7 @@ namespace Module.Charting
         {
           Startx = candle_pack.parent_canvas.axis_y_area.Width + candle_pack.parent_canvas.default_margin_x;
           rect.X = Startx;
+          rect.Width = Math.Max(0, Endx - Startx);
         }
         var Startindex = this.get_candle_cur_mouse_x_to_index(candle_pack, Startx - 0.5);
         var Endindex = this.get_candle_cur_mouse_x_to_index(candle_pack, Endx - 0.5); 
@@ -191,6 +194,7 @@ namespace Module.Charting
         {
           Startx = trend_pack.parent_canvas.axis_y_area.Width + trend_pack.parent_canvas.jihe_area.Width;
           rect.X = Startx;
+          rect.Width = Math.Max(0, Endx - Startx);
         }
         var Startindex =  (int)Math.Round((Startx - trend_pack.parent_canvas.axis_y_area.Width - trend_pack.parent_canvas.jihe_area.Width) / trend_pack.parent_canvas.plot_area.Width*trend_pack.parent_canvas.axis_x.get_count(), 4);
         var trend_result = this.get_trend_statistic_data(cache_data, Startindex, Endindex);
