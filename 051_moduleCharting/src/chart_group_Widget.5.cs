@@ -481,6 +481,7 @@ namespace Module.Charting
                 }
                 var right = new RightArgs
                 {
+                    IsVolumeExclude = RightManager.instance.GetRight(RightManager.instance.get_key_value("fuquan_state")).IsVolumeExclude,
                     Status = name
                 };
 
@@ -657,10 +658,10 @@ namespace Module.Charting
                 }
                 var key_value_right = RightManager.instance.SetRight(right);
                 RightManager.instance.write_key_value("fuquan_state", key_value_right);
-                // Setting the combo also raises its SelectionChanged handler, so a visible panel
-                // applies and saves the setting a second time.
-                right_combo.SelectedIndex = click_index;
             }
+            // Setting the combo also raises its SelectionChanged handler, so a visible panel
+            // applies and saves the setting a second time.
+            right_combo.SelectedIndex = click_index;
             RightManager.instance.notify_changed(null, right);
         }
 
