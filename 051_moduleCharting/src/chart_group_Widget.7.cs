@@ -46,6 +46,16 @@ namespace Module.Charting
                 return;
             }
         }
+
+        private void OnRightChanged(object sender, RightArgs e)
+        {
+            change_chu_quan_state_ex(e);
+        }
+
+        private void OnSelfStockChangedUi(SelfStock sender, SelfStockSecuritiesDataPack e)
+        {
+            ChangeSecurityNameColor();
+        }
         /// <summary>
         /// 根据Family样式，添加默认body、工具栏的字体大小颜色，添加初始化连接数据等。
         /// </summary>
@@ -84,10 +94,7 @@ namespace Module.Charting
                     // cleared at the end of the setter.
                     if (is_first_init_family)
                     {
-                        RightManager.instance.notifyrightchanged += (object sender, RightArgs e) =>
-                            {
-                                change_chu_quan_state_ex(e);
-                            };
+                        RightManager.instance.notifyrightchanged += OnRightChanged;
                         this.SizeChanged += (object sender, SizeChangedEventArgs e) =>
                             {
                                 // A resize restarts the data feeds only when
@@ -111,11 +118,19 @@ namespace Module.Charting
 
                         // When the watch list changes, recolour the security name so the colour
                         // shows whether the security is in the list.
-                        DataService.Current.Provider.selfstock.changed_ui += 
-                            (sender, e) =>
-                                {
-                                    ChangeSecurityNameColor();
-                                };
+                        DataService.Current.Provider.selfstock.changed_ui += OnSelfStockChangedUi;
+                        this.Loaded += (object sender, RoutedEventArgs e) =>
+                            {
+                                RightManager.instance.notifyrightchanged -= OnRightChanged;
+                                RightManager.instance.notifyrightchanged += OnRightChanged;
+                                DataService.Current.Provider.selfstock.changed_ui -= OnSelfStockChangedUi;
+                                DataService.Current.Provider.selfstock.changed_ui += OnSelfStockChangedUi;
+                            };
+                        this.Unloaded += (object sender, RoutedEventArgs e) =>
+                            {
+                                RightManager.instance.notifyrightchanged -= OnRightChanged;
+                                DataService.Current.Provider.selfstock.changed_ui -= OnSelfStockChangedUi;
+                            };
                     }
 
                 }
