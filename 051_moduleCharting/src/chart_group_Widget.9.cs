@@ -520,7 +520,7 @@ namespace Module.Charting
 				_history_window.CloseButton.PreviewMouseDown += delegate(object sender2, MouseButtonEventArgs e2)
 				{
 					_history_window.Hide();
-					e.Handled = true;
+					e2.Handled = true;
 				};
 			};
 		}
