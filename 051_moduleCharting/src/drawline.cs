@@ -244,6 +244,10 @@ namespace Module.Charting
 
                             // BinarySearch relies on the keys being in ascending order.
                             index = datelist.BinarySearch(start_time);
+                            if (index < 0)
+                            {
+                                index = ~index;
+                            }
                             //BinarySearch对于数组，采用折半查找法，查找指定数值,
                             //找到返回该索引，不同时返回一个负数，
                             //该负数的绝对值为正确索引后移1位！（从0开始计数）
@@ -383,7 +387,9 @@ namespace Module.Charting
             else
             {
                 per_line_distance = drawline_instance.get_instance().
-                    get_cur_main_chart().canvas.axis_x_area.Width / 240;
+                    get_cur_main_chart().canvas.axis_x_area.Width /
+                    drawline_instance.get_instance().get_cur_main_chart().
+                    canvas.axis_x.get_count();
             }
 
 
