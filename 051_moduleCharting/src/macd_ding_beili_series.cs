@@ -182,9 +182,9 @@ namespace Module.Charting {
                                     pt_mid_a1.Y = parent_canvas.plot_area.Top;
                             }
                             else {
-                                // A start ratio of exactly 0 also moves the leg's top to the top
+                                // A start level above the area moves the leg's top to the top
                                 // of the area.
-                                if ( pt_end_line.Y < parent_canvas.plot_area.Top || y_ratio_a1 == 0 )
+                                if ( pt_mid_a1.Y < parent_canvas.plot_area.Top )
                                     pt_mid_a1.Y = parent_canvas.plot_area.Top;
                             }
                        
