@@ -384,10 +384,10 @@ namespace Module.Charting
                             }
                         } else {
                             // At the base tick with units shown, the unit name is drawn in place
-                            // of the number. When the unit is 1 there is no name, so nothing is
-                            // drawn.
+                            // of the number. When the unit is 1 or 0 there is no name, so nothing
+                            // is drawn.
                             if (show_unit) {
-                                if (unit == 1) {
+                                if (unit <= 1) {
                                     // 单位为空时, 不需要显示任何东西
                                     continue;
                                 }
