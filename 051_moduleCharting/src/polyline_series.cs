@@ -637,6 +637,7 @@ namespace Module.Charting
             DrawingContext dc = RenderOpen();
             if (parent_canvas.axis_x.is_empty())
             {
+                dc.Close();
                 return;
             }
 
