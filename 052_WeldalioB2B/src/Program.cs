@@ -22,6 +22,7 @@ namespace Weldalio.B2B
 			// class of the edition's class.
 			string instancingMethod = "RunInstance";
 			MethodInfo mainEntry = null;
+			AppDomain.CurrentDomain.AssemblyResolve += OnResolveAssembly;
 			try
 			{
 				string prodFilePlainString = LoadStringResource(3000);
@@ -37,6 +38,8 @@ namespace Weldalio.B2B
 						Assembly.GetEntryAssembly().Location), instancingAssembly))
 					.GetType(prodClassName)
 					.GetMethod(instancingMethod, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+				if (mainEntry == null)
+					throw new MissingMethodException(prodClassName, instancingMethod);
 
 			}
 			catch
