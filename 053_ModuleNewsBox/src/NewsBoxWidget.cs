@@ -26,6 +26,7 @@ namespace Module.NewsBox
         {
             this.type = type;
             this.category = category_text_block;
+            this.category_text_block = category_text_block;
             // Research reports show the bare category, while every other type is wrapped in
             // brackets, for example "[macro]"; category always keeps the unwrapped text.
             if (!type.Equals(InfoType.ResearchReport))
