@@ -173,7 +173,7 @@ namespace Weldalio.Context
 
             var idList = _blockStock.GetBlockList().Select(item => item.id).ToList();
 
-            if (!idList.Contains(block.Block.id) || !idList.Contains(refBlock.Block.id))
+            if (!idList.Contains(block.Block.id) || !idList.Contains(refBlock.Block.id) || block.Block.id == refBlock.Block.id)
             {
                 return;
             }
@@ -204,7 +204,7 @@ namespace Weldalio.Context
             var idList = _blockStock.GetBlockList().Select(item => item.id).ToList();
             idList.AddRange(_blockStock.GetStragyBlockList().Select(item => item.id));
 
-            if (!idList.Contains(block.Block.id) || !idList.Contains(refBlock.Block.id))
+            if (!idList.Contains(block.Block.id) || !idList.Contains(refBlock.Block.id) || block.Block.id == refBlock.Block.id)
             {
                 return;
             }
