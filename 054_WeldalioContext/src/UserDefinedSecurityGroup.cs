@@ -26,12 +26,11 @@ namespace Weldalio.Context
         }
 
         /// <summary>
-        /// The returned task is created but not started, so awaiting it never finishes unless the
-        /// caller calls Start.
+        /// The returned task is already started and runs the membership check on the thread pool.
         /// </summary>
         public Task<bool> ContainsAsync(Core.Security security)
         {
-            return new Task<bool>(() => Contains(security));
+            return Task.Run(() => Contains(security));
         }
 
         public int Count => _getSecuritiesFunc?.Invoke()?.Count ?? 0;
