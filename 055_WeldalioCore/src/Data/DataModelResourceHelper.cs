@@ -20,8 +20,10 @@ namespace Weldalio.Core.Data
             // Resource names are the assembly's simple name plus ".Data." plus the sub path, e.g.
             // "Weldalio.Core" and "a.xml" give "Weldalio.Core.Data.a.xml".
             var path = assembly.FullName.Split(',')[0] + ".Data." + sub_path;
-            var sr = new StreamReader(assembly.GetManifestResourceStream(path));
-            return sr.ReadToEnd();
+            using (var sr = new StreamReader(assembly.GetManifestResourceStream(path)))
+            {
+                return sr.ReadToEnd();
+            }
         }
     }
 }
