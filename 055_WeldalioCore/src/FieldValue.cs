@@ -127,7 +127,14 @@ namespace Weldalio.Core
                 case long l:
                     return l;
                 default:
-                    return Convert.ToDouble(value);
+                    try
+                    {
+                        return Convert.ToDouble(value);
+                    }
+                    catch (Exception)
+                    {
+                        return double.NaN;
+                    }
             }
         }
 
@@ -158,9 +165,9 @@ namespace Weldalio.Core
 
                     return 0;
                 }
-                // This unboxing only succeeds for a boxed int. A long, uint, bool or any other
-                // type throws InvalidCastException, which the catch below turns into 0.
-                return (int)value;
+                // Other types go through Convert.ToInt32. A value that cannot be converted or is out
+                // of range throws, which the catch below turns into 0.
+                return Convert.ToInt32(value);
             }
             catch (Exception)
             {
@@ -212,10 +219,21 @@ namespace Weldalio.Core
         // -------------------------------------------------------------------------------
         public bool TryValueAsInt32(out int result)
         {
-            // Returns true for every input. A failed conversion shows only as a result of 0, which
-            // looks the same as a stored zero.
+            // Returns false when the value is null or cannot be converted. A stored zero still
+            // returns true.
             result = ValueAsInt32();
-            return true;
+            if (result != 0) return true;
+            if (IsNull) return false;
+            if (value is string) return int.TryParse(value as string, out _);
+            try
+            {
+                Convert.ToInt32(value);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         // try to convert value to double - return a boolean update result variable
@@ -302,11 +320,11 @@ namespace Weldalio.Core
                 return -1;
             }
 
-            // Values of different runtime types are not compared by content. An int 5 against a
-            // long 5 gives 1, not 0.
+            // Values of different runtime types are not compared by content. They are ordered by
+            // type name, so an int 5 against a long 5 never gives 0.
             if (value.GetType() != rhs.value.GetType())
             {
-                return 1;
+                return string.CompareOrdinal(value.GetType().FullName, rhs.value.GetType().FullName);
             }
 
             switch (value)
