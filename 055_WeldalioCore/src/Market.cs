@@ -197,7 +197,7 @@ namespace Weldalio.Core
                 }
                 else
                 {
-                    if (byte.TryParse(value, out byte result))
+                    if (short.TryParse(value, out short result))
                     {
                         return ParseFromOldID(result);
                     }
@@ -318,7 +318,7 @@ namespace Weldalio.Core
             }
             else
             {
-                if (byte.TryParse(marketId, out byte result))
+                if (short.TryParse(marketId, out short result))
                 {
                     return ParseFromParentOldID(result);
                 }
