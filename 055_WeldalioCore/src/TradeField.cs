@@ -85,7 +85,11 @@ namespace Weldalio.Core
 
         public int CompareTo(object obj)
         {
-            // Compares FieldID with the argument object itself, not with another field's id.
+            // Compares FieldID with another field's id, or else with the argument object itself.
+            if (obj is TradeField)
+            {
+                return FieldID.CompareTo(((TradeField)obj).FieldID);
+            }
             return FieldID.CompareTo(obj);
 
         }
