@@ -6,13 +6,15 @@ namespace Weldalio.Core
 {
     public static class WeldalioXmlHelper
     {
+        private static readonly ConcurrentDictionary<Type, XmlSerializer> serializerCache = new ConcurrentDictionary<Type, XmlSerializer>();
+
         /// <summary>
-        /// Each call builds a new serializer with an empty overrides object, so the type's own
-        /// attributes apply.
+        /// Builds a serializer with an empty overrides object once per type and reuses it, so the
+        /// type's own attributes apply.
         /// </summary>
         public static XmlSerializer CreateXmlSerializer(Type type)
         {
-            return (new XmlSerializer(type, new XmlAttributeOverrides()));
+            return serializerCache.GetOrAdd(type, t => new XmlSerializer(t, new XmlAttributeOverrides()));
         }
     }
 }
