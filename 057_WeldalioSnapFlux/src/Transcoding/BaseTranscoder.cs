@@ -102,9 +102,9 @@ public abstract class BaseTranscoder : ITranscoder
         // 如果有转码结果且设置了回调，则触发通知
         if (context?.TransResult != null)
         {
-            // The callback gets the raw snapshot values, not TransResult; subclasses signal
-            // success only by setting TransResult.
-            _transcodeCallback?.Invoke(context, context.Values);
+            // The callback gets TransResult; subclasses signal success only by setting
+            // TransResult.
+            _transcodeCallback?.Invoke(context, context.TransResult);
         }
     }
     
