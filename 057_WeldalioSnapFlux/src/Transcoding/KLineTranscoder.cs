@@ -173,8 +173,8 @@ namespace Weldalio.SnapFlux.Transcoding
 
         private bool ValidateMinuteData(double? price, double? volume)
         {
-            // A NaN price passes this check, because NaN <= 0 is false.
-            if (price == null || price <= 0)
+            // A NaN price is rejected explicitly, because NaN <= 0 is false.
+            if (price == null || double.IsNaN(price.Value) || price <= 0)
                 return false;
 
             return true;
