@@ -235,6 +235,7 @@ namespace Weldalio.SnapFlux.Transcoding
             {
                 // 最新价发生变化，说明有新成交，将现手设置为0
                 context.Values[QuoteFields.latest_transaction_volume] = 0.0;
+                sourceData[QuoteFields.latest_transaction_volume] = 0.0;
                 _logger?.LogDebug($"现手为空且最新价变化，设置现手为0: {context.Security.Code}, 最新价={context.Snapshot.LatestPrice}");
             }
             else
@@ -245,6 +246,7 @@ namespace Weldalio.SnapFlux.Transcoding
                 {
                     // 保持现手为空（通过将值设置为 double.NaN）
                     context.Values[QuoteFields.latest_transaction_volume] = double.NaN;
+                    sourceData[QuoteFields.latest_transaction_volume] = double.NaN;
                 }
                 _logger?.LogDebug($"现手为空且最新价未变化，设置现手为空: {context.Security.Code}");
             }
