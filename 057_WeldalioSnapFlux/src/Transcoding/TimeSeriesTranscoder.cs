@@ -236,9 +236,9 @@ namespace Weldalio.SnapFlux.Transcoding
                 // 添加其他字段
                 if (context.Fields?.Any() == true)
                 {
-                    // The extra fields are copied only when context.Fields is non-empty, but they
-                    // are taken from every key in Values.
-                    foreach (var field in values.Keys)
+                    // The extra fields are copied only when context.Fields is non-empty, and only
+                    // the requested fields are taken from Values.
+                    foreach (var field in context.Fields.OfType<QuoteField>())
                     {
                         // Keys already set above win, so Values cannot overwrite the computed
                         // price, volume or minute.
