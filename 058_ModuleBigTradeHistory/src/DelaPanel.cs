@@ -188,6 +188,7 @@ namespace Module.BigTradeHistory
       Margin = new Thickness(0, 2, 0, 0)
     };
     private string DrawingImageKey = string.Empty;
+    private bool _reloadPending;
     public VolumeMask(string count, Int32 mask)
     {
       StackPanel MainPanel = new StackPanel()
@@ -200,14 +201,23 @@ namespace Module.BigTradeHistory
       MainPanel.Children.Add(label);
       MainPanel.Children.Add(image);
       ThemeColorEventMananger.AddListener(Theme.current, this);
+      this.IsVisibleChanged += (sender, e) =>
+      {
+        if (this.IsVisible && _reloadPending)
+        {
+          _reloadPending = false;
+          image.Source = SourceHelper.Current.GetDrawingImage(DrawingImageKey);
+        }
+      };
       this.Content = MainPanel;
     }
 
     bool IWeakEventListener.ReceiveWeakEvent(Type managerType, object source, EventArgs e)
     {
-      // Hidden rows skip the reload; returning true still marks the event as handled.
+      // Hidden rows defer the reload until shown; returning true still marks the event as handled.
       if (!this.IsVisible)
       {
+        _reloadPending = true;
         return true;
       }
       image.Source = SourceHelper.Current.GetDrawingImage(DrawingImageKey);
