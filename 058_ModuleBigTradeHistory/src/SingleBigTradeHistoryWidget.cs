@@ -241,6 +241,11 @@ namespace Module.BigTradeHistory
                     DoHistoryData(data as TradeHistoryReplyData, KeyAction.KeyUp);
                 });
 
+                _history_requestor.FailUI((_, data) =>
+                {
+                    IsKeyOrPageUp = false;
+                });
+
                 return;
             }
 
@@ -254,9 +259,9 @@ namespace Module.BigTradeHistory
                 FirstIndex -= count;
             }
 
-            UpdateSelectChanged();
             PanelesList[Index].UnFocus();
             PanelesList[0].SetFocus();
+            UpdateSelectChanged();
             SetIsDown(false);
         }
 
@@ -436,6 +441,7 @@ namespace Module.BigTradeHistory
             FilterDataList.Clear();
             TradeHistoryRequestArgs trans_requestargs = new TradeHistoryRequestArgs(_security, RowCount, TradeFields);
             RequestCount = RowCount;
+            IsKeyOrPageUp = false;
             if (_history_requestor != null)
             {
                 _history_requestor.Cancel();
@@ -1155,6 +1161,7 @@ namespace Module.BigTradeHistory
                 _history_requestor = null;
             }
 
+            IsKeyOrPageUp = false;
             // Zero start and count here ask for the full day's history that the filter works over.
             TradeHistoryRequestArgs trans_requestargs = new TradeHistoryRequestArgs(_security, 0, 0, TradeFields);
             _history_requestor = DataService.Current.Provider.SendRequest(trans_requestargs);
@@ -1557,6 +1564,7 @@ namespace Module.BigTradeHistory
             CurrentMode = BigMode.Common;
             IsAlreadyFilterMode = false;
             RequestCount = 0;
+            IsKeyOrPageUp = false;
         }
 
         public override void MarketChanged(string market)
