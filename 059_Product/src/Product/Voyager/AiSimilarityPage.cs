@@ -119,8 +119,7 @@ namespace Product.Voyager
                 string json = reply.data;// 返回的数据，6个字符长度的所谓相关代码集合
                 list_data = new List<AiSimilaityData>();
 
-                // A parse failure is swallowed by the empty catch, so the page keeps whatever it
-                // showed before.
+                // A parse failure hides both lists and shows both no-result labels.
                 JObject jData = JObject.Parse(json);
                 List<string> codes = new List<string>();
                 foreach (var child in jData.Children())//这边解json对象
@@ -148,7 +147,12 @@ namespace Product.Voyager
                 });
             }
             catch
-            { }
+            {
+                stock_list.Visibility = Visibility.Collapsed;
+                block_list.Visibility = Visibility.Collapsed;
+                NoResultLabel1.Visibility = Visibility.Visible;
+                NoResultLabel2.Visibility = Visibility.Visible;
+            }
 
             // The request is handed to the GC timer even when parsing failed.
             GC_Timer_Instance.GetInstance().AddNewRequest(req);
