@@ -17,8 +17,8 @@ namespace Product.Voyager
         {
             if (param.Action == CompressAction.Compress)
             {
-                // Compression uses the whole source array and ignores StartIndex and Count.
-                return Snappy.Snappy.Compress(param.Flow.SourceBytes);
+                // Compression uses only the slice given by StartIndex and Count.
+                return Snappy.Snappy.Compress(param.Flow.SourceBytes.Skip(param.Flow.StartIndex).Take(param.Flow.Count).ToArray());
             }
             else if (param.Action == CompressAction.Decompress)
             {
