@@ -62,8 +62,12 @@ namespace Product.Voyager
                 {
                     // Each time the widget becomes visible, sort state is reset to descending by
                     // share of net value before reloading.
+                    dic_sort[CYL] = "N";
+                    dic_sort[SZ] = "N";
                     dic_sort[ZJZ] = "D";
+                    data_table.DefaultView.Sort = ZJZ + " DESC";
                     do_request_security_and_fill_grid();
+                    dg.ItemsSource = data_table.DefaultView;
                 }
             };
             data_table.Columns.Add(GPMC);
@@ -367,7 +371,7 @@ namespace Product.Voyager
 
         /// <summary>
         /// Pads short codes with leading zeros to four digits, e.g. "HK700" gives "0700"; codes
-        /// longer than four are cut to their first character and then padded.
+        /// longer than four lose leading zeros down to four digits and are otherwise kept.
         /// </summary>
         private string deal_hk_code(string input_code)
         {
@@ -377,7 +381,11 @@ namespace Product.Voyager
             {
                 if (input_code.Length > 4)
                 {
-                    input_code = input_code.Substring(0, 1);
+                    if (input_code[0] != '0')
+                    {
+                        break;
+                    }
+                    input_code = input_code.Substring(1);
                 }
                 else if (input_code.Length < 4)
                 {
