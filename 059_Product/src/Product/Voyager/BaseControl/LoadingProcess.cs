@@ -16,7 +16,7 @@ namespace Product.Voyager.BaseControl
     /// </summary>
     public class LoadingProcess : UserControl
     {
-        private static double thickness = 10.0;
+        private double thickness = 10.0;
         private Path path;
         private PathFigure pathFigure;
         private PathGeometry geometry;
