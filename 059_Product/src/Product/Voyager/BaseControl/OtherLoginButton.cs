@@ -49,6 +49,7 @@ namespace Product.Voyager.BaseControl
             base.MouseEnter += new MouseEventHandler(this.OtherLoginButton_MouseEnter);
             base.MouseLeave += new MouseEventHandler(this.OtherLoginButton_MouseLeave);
             this.Unloaded += OtherLoginButton_Unloaded;
+            this.Loaded += OtherLoginButton_Loaded;
             // Circle and icon share row 0 of one grid; the icon is added last, so it draws on top
             // of the 26-unit circle.
             this.grid.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
@@ -59,6 +60,16 @@ namespace Product.Voyager.BaseControl
             icon.SetValue(Grid.RowProperty, 0);
             this.grid.Children.Add(this.icon);
             base.Content = this.grid;
+        }
+
+        private void OtherLoginButton_Loaded(object sender, RoutedEventArgs e)
+        {
+            this.Unloaded -= OtherLoginButton_Unloaded;
+            base.MouseEnter -= new MouseEventHandler(this.OtherLoginButton_MouseEnter);
+            base.MouseLeave -= new MouseEventHandler(this.OtherLoginButton_MouseLeave);
+            this.Unloaded += OtherLoginButton_Unloaded;
+            base.MouseEnter += new MouseEventHandler(this.OtherLoginButton_MouseEnter);
+            base.MouseLeave += new MouseEventHandler(this.OtherLoginButton_MouseLeave);
         }
 
         private void OtherLoginButton_Unloaded(object sender, RoutedEventArgs e)
