@@ -103,15 +103,15 @@ namespace Product.Voyager.BaseControl
                 Canvas.SetLeft(imgFront, initX);
                 Canvas.SetTop(imgFront, initY);
                 // The background is drawn at 0.8 opacity so the dragged piece stands out over it.
-                IntPtr bitMapBack = SetOpacity(imgB, 0.8f).GetHbitmap();  //转换位图
+                using (Bitmap bmpBack = SetOpacity(imgB, 0.8f))
+                {
+                    imgBack.Source = ToImageSource(bmpBack);
+                }
 
-                imgBack.Source = (ImageSource)Imaging.CreateBitmapSourceFromHBitmap(bitMapBack, IntPtr.Zero,
-                        Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-
-                IntPtr bitMapFront = new Bitmap(imgF).GetHbitmap();  //转换位图
-
-                imgFront.Source = (ImageSource)Imaging.CreateBitmapSourceFromHBitmap(bitMapFront, IntPtr.Zero,
-                        Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                using (Bitmap bmpFront = new Bitmap(imgF))
+                {
+                    imgFront.Source = ToImageSource(bmpFront);
+                }
                 canvasImg.Children.Add(imgBack);
                 canvasImg.Children.Add(imgFront);
                 // The knob starts at the same X as the piece, so knob position and piece position
@@ -220,11 +220,13 @@ namespace Product.Voyager.BaseControl
 
         private void ImgFrontMouseUp(object sender, MouseButtonEventArgs e)
         {
-            // A click with no movement leaves the drag flag set and reports nothing.
+            // A click with no movement clears the drag flag and reports nothing.
+            isCanDrag = false;
             if (isMoved)
             {
                 try
                 {
+                    isMoved = false;
                     isCanDrag = false;
                     var imageControl = (System.Windows.Controls.Image)e.OriginalSource;
                     imageControl.ReleaseMouseCapture();
@@ -250,6 +252,23 @@ namespace Product.Voyager.BaseControl
         }
 
         /// <summary>
+        /// The HBITMAP is deleted once WPF has copied it into the image source.
+        /// </summary>
+        private static ImageSource ToImageSource(Bitmap bitmap)
+        {
+            IntPtr hBitmap = bitmap.GetHbitmap();  //转换位图
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
+                        Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                Weldalio.UI.Theming.WinApi.DeleteObject(hBitmap);
+            }
+        }
+
+        /// <summary>
         /// 调整图片透明度
         /// </summary>
         /// <param name="imgSource"></param>
@@ -260,12 +279,12 @@ namespace Product.Voyager.BaseControl
             ColorMatrix colormatrix = new ColorMatrix();// 颜色矩阵
             colormatrix.Matrix33 = opacity;// 颜色矩阵设置为一个透明度的颜色矩阵
 
-            ImageAttributes imgAttributes = new ImageAttributes();// 定义一个图像属性
+            using ImageAttributes imgAttributes = new ImageAttributes();// 定义一个图像属性
                                                                   // 用到一个默认色彩调整，图片增加透明度
             imgAttributes.SetColorMatrix(colormatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 
 
-            Image img = new Bitmap(imgSource.Width, imgSource.Height);
+            using Image img = new Bitmap(imgSource.Width, imgSource.Height);
             using (Graphics g = Graphics.FromImage(img))
             {
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
