@@ -27,7 +27,7 @@ namespace Product.Voyager.BaseControl
         /// </summary>
         public double MainOpacity
         {
-            set { tb_main.Opacity = value; _opacity = value; }
+            set { if (tb_main.Password == "") tb_main.Opacity = value; _opacity = value; }
             get { return _opacity; }
         }
         public double MainWidth
