@@ -95,13 +95,14 @@ namespace Product.Voyager
             this.IsVisibleChanged += (sender, e) =>
                 {
                     // When shown with no outer block and no valid current one, the first block in
-                    // the list is picked.
+                    // the list that is not in the watches list is picked.
                     if (!isHasOuterBlock && current.id <= 0)
                     {
                         var blocks = BlockStockManager.current.GetBlockList();
-                        if (blocks.Count > 0)
+                        var blockWatch = personal_center.instance.GetValue("blocks/watches").Split(',').ToList();
+                        var blockLast = blocks.FirstOrDefault(b => !blockWatch.Contains(b.id.ToString()));
+                        if (blockLast != null)
                         {
-                            var blockLast = blocks[0];
 
                             title.Content = blockLast.name;
                             current = new Block(blockLast.id, blockLast.name);
