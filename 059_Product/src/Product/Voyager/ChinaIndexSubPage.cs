@@ -31,7 +31,7 @@ namespace Product.Voyager {
 			appendix_tab.Items.Add(tab_info);
 
 			var tapeWidget = ModuleHost.GetViewableModule(InternalKeys.TapeAnalysis).CreateWidget();
-			info_box.CastGroup = WidgetGroups.InLayout;
+			tapeWidget.CastGroup = WidgetGroups.InLayout;
 			MarketAnalysisTag = new TabItemAnimation("Product.MarketAnalysis", tapeWidget, appendix_tab);
 			appendix_tab.Items.Add(MarketAnalysisTag);
 
