@@ -178,12 +178,17 @@ namespace Product.Voyager
             {
                 _containerHwnd = GetContainerHwnd();
             }
+            var previousChild = _childHwnd;
             _childHwnd = childHwnd;
 
-            // Only one watcher is ever created. It stays bound to the first child handle even if a
-            // later embed brings a new one.
-            if (_monitor == null)
+            // A new watcher is created whenever a later embed brings a different child handle.
+            if (_monitor == null || previousChild != _childHwnd)
             {
+                if (_monitor != null)
+                {
+                    _monitor.VisibilityChanged -= OnVisibilityChanged;
+                    _monitor.Dispose();
+                }
                 _monitor = new ExternalWindowWatcher(_childHwnd);
                 _monitor.VisibilityChanged += OnVisibilityChanged;
                 _monitor.Start();
