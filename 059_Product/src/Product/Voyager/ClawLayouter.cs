@@ -37,13 +37,11 @@ namespace Product.Voyager
             {
                 if (ActualGrid == null)
                     return null;
-                if (ActualGrid.Children.Count <= 1)
+                if (ActualGrid.Children.Count <= 2)
                     return null;
-                // Children[3] is only present after DivideToChilds, which adds part1, Splitter,
-                // part2 and then the tab control, so index 3 is the tab control, not a
-                // RecursiveLayouter, and this yields null. A count of 2 or 3 passes the check
-                // above and throws.
-                return ActualGrid?.Children[3] as RecursiveLayouter;
+                // DivideToChilds adds part1, Splitter, part2 and then the tab control, so index 2
+                // is the second pane.
+                return ActualGrid?.Children[2] as RecursiveLayouter;
             }
         }
         public GridSplitter Splitter { get; }
