@@ -217,7 +217,7 @@ namespace Product.Voyager
                 return;
             }
             // An ArtifactId closes only the first temporary tab found, whichever artifact it
-            // holds. The visibility update at the end is skipped.
+            // holds. The strip collapses here if that leaves it empty.
             if (!string.IsNullOrEmpty(args.ArtifactId))
             {
                 string clawPrefix = WeldalioContextHelper.WeldalioContext.GetInterface<IClawEntry>().ClawEntryPrefix;
@@ -228,10 +228,16 @@ namespace Product.Voyager
                     {
                         WeldalioContextHelper.WeldalioContext.GetInterface<IClawEntry>().RemoveTempClaw(tag.Substring(clawPrefix.Length));
                         // Removing during the foreach is followed straight away by break, so the
-                        // enumerator is never advanced over the changed collection.
+                        // enumerator is never advanced over the changed collection. The widget
+                        // container stays registered: the page the preview is saved to takes it
+                        // over.
                         _tabControl.Items.Remove(item);
                         break;
                     }
+                }
+                if (_tabControl.Items.Count == 0)
+                {
+                    Visibility = Visibility.Collapsed;
                 }
                 return;
             }
