@@ -176,9 +176,11 @@ namespace Product.Voyager
             return context_menu;
         }
 
+        MouseButtonEventHandler tail_mouse_down;
+
         /// <summary>
         /// Loaded can fire more than once, for example after the control is re-attached. Each time
-        /// builds a new menu and adds another MouseDown handler.
+        /// builds a new menu and replaces the previous MouseDown handler.
         /// </summary>
         void HandleLoaded(object sender, RoutedEventArgs e)
         {
@@ -186,9 +188,11 @@ namespace Product.Voyager
 
             if (TailBorder != null)
             {
+                if (tail_mouse_down != null)
+                    TailBorder.Child.MouseDown -= tail_mouse_down;
                 // Handling the event stops the text box from taking the click, which would
                 // otherwise interfere with the menu toggle.
-                TailBorder.Child.MouseDown += (object sender1, System.Windows.Input.MouseButtonEventArgs e1) =>
+                tail_mouse_down = (object sender1, System.Windows.Input.MouseButtonEventArgs e1) =>
                 {
                     if (user_name_drop_menu.IsOpen)
                     {
@@ -200,6 +204,7 @@ namespace Product.Voyager
                     }
                     e1.Handled = true;
                 };
+                TailBorder.Child.MouseDown += tail_mouse_down;
             }
         }
     }
