@@ -505,7 +505,7 @@ namespace Product.Voyager
                     ["elementType"] = "drawing",
                     ["drawingType"] = item.GetType().Name,
                     ["LineColor"] = item.LineBrushKey,
-                    ["FillOpacity"] = item.LineOpacity,
+                    ["FillOpacity"] = item.BackgroundOpacity,
                     ["keyPoints"] = keyPoints
                 };
                 result.Add(obj);
