@@ -55,6 +55,7 @@ namespace Product.Voyager
                 // are detached.
                 MainGrid.Children.Clear();
                 MainGrid.Children.Add(Pages[value]);
+                _PageName = value;
             }
         }
 
