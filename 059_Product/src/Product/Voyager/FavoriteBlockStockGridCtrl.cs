@@ -245,7 +245,7 @@ namespace Product.Voyager
                 {
                     BlockStockSecondGrid.Visibility = Visibility.Collapsed;
                 }
-                else BlockStockSecondGrid.Visibility = Visibility.Collapsed;
+                else if (!BlockStockId.Equals(Blocks.my_favourite)) BlockStockSecondGrid.Visibility = Visibility.Collapsed;
                 // The data feed restarts only while the grid is visible.
                 if (BlockStockGrid.IsVisible) BlockStockGrid.RestartDataFeed();
             }
@@ -257,6 +257,7 @@ namespace Product.Voyager
         private void jn(SelfStock s,SelfStockSecuritiesDataPack e)
         {
 
+            if (!BlockStockId.Equals(Blocks.my_favourite)) return;
             // The default-entries check can only pass at exactly three entries, so any other count
             // hides the prompt without running it.
             if (DataService.Current.Provider.selfstock.query().Count != 3)
