@@ -298,6 +298,11 @@ namespace Product.Voyager
                     script: pineScript,
                     isAdd: true,
                     pageName: pageName);
+                if (result != IndicatorUpdateHelper.UpdateResult.Success)
+                {
+                    LoggerAi.Error($"AddPineScripIndicatorAsync 添加指标失败 indexName={indexName} result={result}");
+                    return $"添加失败: {result}";
+                }
 
                 // 2. 获取主图表 (MainWindow 包含周期选择和指标条)
                 var mainWindow = System.Windows.Application.Current?.MainWindow;
@@ -423,12 +428,12 @@ namespace Product.Voyager
 
         /// <summary>
         /// 判断脚本是否可编辑 / Check if script is editable
-        /// 检查脚本的类型
+        /// 检查脚本的所有者
         /// </summary>
         private static bool IsEditable(IPineScript script)
         {
             // 用户自己的脚本可编辑，平台内置脚本不可编辑
-            return script.Type == "user";
+            return script.Owner == "user";
         }
 
         /// <summary>
