@@ -360,7 +360,7 @@ namespace Product.Voyager
                 // Buttons without a url show but do nothing when clicked, and send no statistics.
                 if (!string.IsNullOrEmpty(item.url))
                 {
-                    WeldalioBratenor.Current.SendActionNew(item.BratenorID, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, pageName == PageNames.QuotationPage ? "个股页边栏" : "表格页边栏", Helpers.GetSpecialResourceValue(item.buttonname));
+                    WeldalioBratenor.Current.SendActionNew(item.BratenorID, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, ModuleHost.CurrentPageName == PageNames.QuotationPage ? "个股页边栏" : "表格页边栏", Helpers.GetSpecialResourceValue(item.buttonname));
                     // The shared page-link parameters are appended to the url as a hash fragment.
                     App.Irp.Ask(IrpCommands.MSDUrl, false, $"{item.url}#common={PageLinkHelper.CommonParam}");
                 }
