@@ -471,6 +471,12 @@ namespace Product.Voyager
                     stub_relative_label.block_list.Visibility = Visibility.Hidden;
                     stub_relative_label.stock_list.Visibility = Visibility.Hidden;
                 }
+                if (aiSillarity != null)
+                {
+                    aiSillarity.Visibility = Visibility.Hidden;
+                    aiSillarity.stock_list.Visibility = Visibility.Hidden;
+                    aiSillarity.block_list.Visibility = Visibility.Hidden;
+                }
             }
         }
 
