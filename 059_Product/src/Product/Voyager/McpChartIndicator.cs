@@ -132,9 +132,9 @@ namespace Product.Voyager
             }
 
             var chartInfo = new JObject();
-            // The candle group's period takes precedence whenever that group exists. The trend
-            // group's period is used only when the candle group is null.
-            if (candleChartGroup != null)
+            // The candle group's period takes precedence whenever that group is visible. The trend
+            // group's period is used only when the candle group is null or hidden.
+            if (candleChartGroup != null && candleChartGroup.IsVisible)
             {
                 chartInfo = new JObject
                 {
