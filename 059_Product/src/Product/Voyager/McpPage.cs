@@ -188,7 +188,7 @@ namespace Product.Voyager
 
             // 如果ParentCategory中不包含新的主类别，则追加
             if (!string.IsNullOrEmpty(primaryName) &&
-                !existingItem.ParentCategory.Contains(primaryName, System.StringComparison.OrdinalIgnoreCase))
+                !existingItem.ParentCategory.Split(new[] { ", " }, System.StringSplitOptions.None).Contains(primaryName, StringComparer.OrdinalIgnoreCase))
             {
                 existingItem.ParentCategory = existingItem.ParentCategory + $", {primaryName}";
             }
