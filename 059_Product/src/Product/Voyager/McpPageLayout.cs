@@ -657,17 +657,15 @@ namespace Product.Voyager
                 }
 
                 // When the root still splits along the other axis, all of its current children are
-                // moved, in order, into a new panel with the requested orientation. That new panel
-                // becomes the root's only child.
+                // moved, in order, into a new panel that keeps the old orientation. The root then
+                // switches to the requested axis and that new panel becomes its only child.
                 if (rootPanel.Orientation != (isHorizontal
                     ? System.Windows.Controls.Orientation.Horizontal
                     : System.Windows.Controls.Orientation.Vertical))
                 {
                     var newRootPanel = new Weldalio.LayoutManager.Layout.LayoutPanel
                     {
-                        Orientation = isHorizontal
-                            ? System.Windows.Controls.Orientation.Horizontal
-                            : System.Windows.Controls.Orientation.Vertical
+                        Orientation = rootPanel.Orientation
                     };
                     // Each child is removed from the root before it is added to the new panel, so
                     // it never has two parents at once. Always taking index 0 preserves the
@@ -678,12 +676,15 @@ namespace Product.Voyager
                         rootPanel.Children.RemoveAt(0);
                         newRootPanel.Children.Add(child);
                     }
+                    rootPanel.Orientation = isHorizontal
+                        ? System.Windows.Controls.Orientation.Horizontal
+                        : System.Windows.Controls.Orientation.Vertical;
                     rootPanel.Children.Add(newRootPanel);
                 }
 
                 // Only star-sized children along the insert axis contribute to the totals. Fixed
-                // or auto sizes add 0, and so does any child that is neither a pane nor a pane
-                // group.
+                // or auto sizes add 0, and so does any child that is neither a pane, a pane
+                // group nor a panel.
                 double totalWidth = 0;
                 double totalHeight = 0;
                 foreach (var child in rootPanel.Children)
@@ -708,6 +709,17 @@ namespace Product.Voyager
                         else
                         {
                             totalHeight += group.DockHeight.IsStar ? group.DockHeight.Value : 0;
+                        }
+                    }
+                    else if (child is Weldalio.LayoutManager.Layout.LayoutPanel childPanel)
+                    {
+                        if (isHorizontal)
+                        {
+                            totalWidth += childPanel.DockWidth.IsStar ? childPanel.DockWidth.Value : 0;
+                        }
+                        else
+                        {
+                            totalHeight += childPanel.DockHeight.IsStar ? childPanel.DockHeight.Value : 0;
                         }
                     }
                 }
