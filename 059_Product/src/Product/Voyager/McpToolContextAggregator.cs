@@ -113,8 +113,11 @@ namespace Product.Voyager
                 // 提取当前活跃 Tab 的工具（统一必须通过 WPF UI 线程读取）
                 Application.Current?.Dispatcher?.BeginInvoke(new Action(() =>
                 {
+                    try
+                    {
                     // Inside the dispatcher callback so the selected tab and providers are read on
-                    // the UI thread; the outer try does not catch exceptions thrown here.
+                    // the UI thread; the outer try does not reach here, so this callback catches
+                    // its own.
                     var pageTools = GetPageTools();
 
                     // 提取当前活跃图表的组件工具（从注册表读取）
@@ -131,6 +134,11 @@ namespace Product.Voyager
                     // _version is incremented only on the UI thread, so pushes carry strictly
                     // rising numbers starting at 1.
                     Logger.Info($"[McpToolContext] pushed v={_version} page={pageTools.Length} components={components.Count}", true);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error($"[McpToolContext] Push error: {ex.Message}", true);
+                    }
                 }));
             }
             catch (Exception ex)
