@@ -127,6 +127,7 @@ namespace Product.Voyager
         private void check_need_reset_combox()
         {
             var B = Weldalio.Sdk.Helpers.GetAllPeiods(true);
+            var prev_period = (candle_combo.SelectedItem as ComboBoxItem)?.Tag;
             if(All_perod_list != null)
             {
                 if (B.Count != All_perod_list.Count)
@@ -148,6 +149,17 @@ namespace Product.Voyager
                             break;
                         }
                         i++;
+                    }
+                }
+            }
+            if (prev_period != null)
+            {
+                foreach (ComboBoxItem item in candle_combo.Items)
+                {
+                    if ((Period)item.Tag == (Period)prev_period)
+                    {
+                        candle_combo.SelectedItem = item;
+                        break;
                     }
                 }
             }
