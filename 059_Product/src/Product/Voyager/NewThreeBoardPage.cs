@@ -87,9 +87,8 @@ namespace Product.Voyager
         /// <param name="e"></param>
         private void BondsPageVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // The first show reads its width from "FutureMarketWidth", but the toggle and the
-            // splitter use "BondsMarketWidth". A width dragged on this page is therefore not what
-            // is restored the first time the page appears.
+            // The first show reads its width from "BondsMarketWidth", the same setting the toggle
+            // and the splitter use.
             if ((bool)e.NewValue)
             {
 
@@ -104,7 +103,7 @@ namespace Product.Voyager
                     else
                     {
                         int right_column_width = 500;
-                        var right_width = WeldalioFunctionManager.instance.GetValue("FutureMarketWidth");
+                        var right_width = WeldalioFunctionManager.instance.GetValue("BondsMarketWidth");
                         if (right_width != string.Empty)
                         {
                             right_column_width = Convert.ToInt32(right_width);
