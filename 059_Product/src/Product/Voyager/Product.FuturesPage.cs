@@ -480,7 +480,6 @@ namespace Product.Voyager
                                 // while the buttons keep the order of preNameAndSecuritys.
                                 var old_button = d.Children[1+ pos] as WeldalioThirdTag;
                                 (old_button.Tag as BarCommandInfo).extra_data[ExtraDataType.CurrentSecurity] = item.Value;
-                                old_button.Tag = Tag;
                                 continue;
                             }
                             else
