@@ -120,17 +120,19 @@ namespace Product.Voyager
             });
 
             // The first page is bound here. Later pages are bound on PageChanged. The handler is
-            // added again each time a page becomes current.
+            // removed before it is added, so a page that becomes current again holds it once.
             bind_sub_page();
             var index = main_layout.GetPageByName(QuotationLayoutKeys.INDEX);
             if (index != null)
             {
+                index.EventMessageNotifyed -= handle_message_nofify;
                 index.EventMessageNotifyed += handle_message_nofify;
             }
 
             var hongkong = main_layout.GetPageByName(QuotationLayoutKeys.hongkong);
             if (hongkong != null)
             {
+                hongkong.EventMessageNotifyed -= handle_message_nofify;
                 hongkong.EventMessageNotifyed += handle_message_nofify;
             }
             IsVisibleChanged += HandleIsVisibleChanged;
@@ -156,6 +158,7 @@ namespace Product.Voyager
             var sub_page = main_layout.get_current_page();
             if (sub_page != null)
             {
+                sub_page.EventMessageNotifyed -= handle_message_nofify;
                 sub_page.EventMessageNotifyed += handle_message_nofify;
             }
         }
@@ -647,6 +650,11 @@ namespace Product.Voyager
             if (security.IsBad)
                 return;
 
+            // Only one notes window is allowed per security. This check runs before the window
+            // and widget are created.
+            if(Helpers.ShowedWeldalioWindows.Any(q=>(Security)q.Tag == security))
+                return;
+
             var note_window = new WeldalioWindow(true,false) { Owner = Application.Current.MainWindow };
             note_window.EnableEscapeQuit();
             note_window.SetResourceReference(WeldalioWindow.TitleProperty, "Common.Module.MyNotes");
@@ -654,11 +662,6 @@ namespace Product.Voyager
             note_window.Height = 360;
             note_window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             var stickyNote = ModuleHost.GetViewableModule(InternalKeys.StickyNotes).CreateWidget();
-
-            // Only one notes window is allowed per security. The widget is created before this
-            // check, and is simply discarded when a window already exists.
-            if(Helpers.ShowedWeldalioWindows.Any(q=>(Security)q.Tag == security))
-                return;
 
             stickyNote.Tag = security;
             Helpers.ShowedWeldalioWindows.Add(stickyNote);
