@@ -193,12 +193,14 @@ namespace Product.Voyager {
 				zx_bottom_right_panel_br.Child = btn_lgt;
 				zx_bottom_right_panel_br.BorderThickness = new Thickness(0.0, 0.0, 1.0, 1.0);
 				zx_bottom_right_panel_br.BorderBrush = Theme.ResourceBrush("Brush.WeldalioTag.OtherBorder");
-				zx_bottom_right_panel.Children.Add(zx_bottom_right_panel_br);
+				if (zx_bottom_right_panel_br.Parent == null) {
+					zx_bottom_right_panel.Children.Add(zx_bottom_right_panel_br);
+				}
 			}
 			if (zx_bottom_panel != null) {
 				// Unsubscribing happens only once the left header panel exists; if it is still
 				// null the handler stays attached and retries on the next Loaded, but the right
-				// panel part above runs again each time and adds the border again.
+				// panel part above runs again each time and adds the border only once.
 				Loaded -= this.LoadBottomButtonsOnce;
 				bottom_button = Theme.MakeBoolStatusLabel("DrawingGroup.BottomPanel", "DrawingGroup.TopPanel");
 				bottom_button.Name = "Quotation_BottomButton";
