@@ -52,6 +52,7 @@ namespace Product.Voyager
         Widget summary_rank_nav_amplitude;
 
         double m_status_bar_Widget_height = 31;
+        bool market_changed_subscribed = false;
         public RankingIntegration()
         {
 
@@ -128,17 +129,21 @@ namespace Product.Voyager
                     summary_rank_window.CaptionBar.Title.VerticalAlignment = VerticalAlignment.Center;
                     summary_rank_window.CaptionBar.dock_panel.VerticalAlignment = VerticalAlignment.Center;
                     summary_rank_window.CaptionBar.dock_panel.LastChildFill = true;
-                    // Subscribed on Loaded, so each new window adds its own handlers; the
-                    // unsubscriptions on close only remove do_request_data.
+                    // do_request_data is subscribed on Loaded and removed on close; the market
+                    // handler is added only once for the lifetime of this object.
                     DataService.Current.Onlined += do_request_data;
-                    DataService.Current.MarketChanged += (sender2, e2) =>
+                    if (!market_changed_subscribed)
                     {
-                        foreach (var nav_widget in summary_rank_nav_list)
+                        market_changed_subscribed = true;
+                        DataService.Current.MarketChanged += (sender2, e2) =>
                         {
-                            if (nav_widget.IsVisible)
-                                nav_widget.MarketChanged(e2.market);
-                        }
-                    };
+                            foreach (var nav_widget in summary_rank_nav_list)
+                            {
+                                if (nav_widget.IsVisible)
+                                    nav_widget.MarketChanged(e2.market);
+                            }
+                        };
+                    }
 
                     summary_rank_window.BorderThickness = new Thickness(1);
                     // Going to maximized or back to normal rebuilds the grid layout for the new
