@@ -73,7 +73,7 @@ namespace Product.Voyager
                     else
                     {
                         int width = 500;
-                        string width_str = WeldalioFunctionManager.instance.GetValue("FutureMarketWidth");
+                        string width_str = WeldalioFunctionManager.instance.GetValue("BondsMarketWidth");
                         // An empty setting keeps the 500 pixel default; a non-numeric value makes
                         // Convert.ToInt32 throw.
                         if (width_str != string.Empty)
