@@ -455,7 +455,7 @@ namespace Product.Voyager
             // The choice is stored in the bar's table for this position and is written to the
             // layout at the end of this method.
             bar.PositionSameCol[index] = ((sender as MenuItem).Tag as Block);
-            block = ((sender as MenuItem).Tag as Block);
+            _block = ((sender as MenuItem).Tag as Block);
 
             // A top-level entry's parent is the ContextMenu itself. A nested entry's parent is the
             // top-level MenuItem, so one more Parent step is needed to reach the menu and its
