@@ -125,23 +125,17 @@ namespace Product.Voyager
 
         /// <summary>
         /// Centres on the work area, which leaves out the taskbar. With a 1920x1040 area: Left =
-        /// (1920-500)/2 = 710, Top = (1040-440)/2 = 300. The offsets do not add the work area's
-        /// origin, so a taskbar on the left or top shifts the result.
+        /// (1920-500)/2 = 710, Top = (1040-440)/2 = 300. The offsets add the work area's
+        /// origin, so a taskbar on the left or top is allowed for.
         /// </summary>
         private void CenterWindow()
         {
             // 确保在工作区域内居中
 
-			// 窗口加载后在居中
-			Loaded += (s, e) =>
-			{
-				CenterWindow();
-			};
-
             var workArea = SystemParameters.WorkArea;
 			//调整左上角坐标实现居中显示
-			Left = (workArea.Width - _expandedWidth) / 2;
-            Top = (workArea.Height - _expandedHeight) / 2;
+			Left = workArea.Left + (workArea.Width - _expandedWidth) / 2;
+            Top = workArea.Top + (workArea.Height - _expandedHeight) / 2;
         }
 
         private void MinimizeToCorner()
@@ -159,9 +153,9 @@ namespace Product.Voyager
 
 			var workArea = SystemParameters.WorkArea;
 			// 确保位置正好在边角
-			double targetLeft = 10;
+			double targetLeft = workArea.Left + 10;
 			// Bottom-left corner: with a 1040 high work area, Top = 1040-24-10 = 1006.
-			double targetTop = workArea.Height - _titleBarHeight - 10;
+			double targetTop = workArea.Top + workArea.Height - _titleBarHeight - 10;
 
 			// 更快的动画
 			var duration = TimeSpan.FromMilliseconds(200);
@@ -225,18 +219,31 @@ namespace Product.Voyager
 
 			// 使用工作区域计算居中位置
 			var workArea = SystemParameters.WorkArea;
-			double centerLeft = (workArea.Width - _expandedWidth) / 2;
-			double centerTop = (workArea.Height - _expandedHeight) / 2;
+			double centerLeft = workArea.Left + (workArea.Width - _expandedWidth) / 2;
+			double centerTop = workArea.Top + (workArea.Height - _expandedHeight) / 2;
 
 			// Target position repeats CenterWindow's arithmetic. CenterWindow's direct sets above
 			// have no visible effect while the minimize animation still holds Left and Top.
 			var leftAnim = new DoubleAnimation(Left, centerLeft, duration) { EasingFunction = easing };
             var topAnim = new DoubleAnimation(Top, centerTop, duration) { EasingFunction = easing };
 
+			widthAnim.Completed += (s, e) => ReleaseAnimation(WidthProperty, _expandedWidth);
+			heightAnim.Completed += (s, e) => ReleaseAnimation(HeightProperty, _expandedHeight);
+			leftAnim.Completed += (s, e) => ReleaseAnimation(LeftProperty, centerLeft);
+			topAnim.Completed += (s, e) => ReleaseAnimation(TopProperty, centerTop);
+
 			BeginAnimation(WidthProperty, widthAnim);
 			BeginAnimation(HeightProperty, heightAnim);
 			BeginAnimation(LeftProperty, leftAnim);
 			BeginAnimation(TopProperty, topAnim);
 		}
+
+        private void ReleaseAnimation(DependencyProperty property, double value)
+        {
+            if (_isMinimized)
+                return;
+            SetValue(property, value);
+            BeginAnimation(property, null);
+        }
     }
  }
