@@ -788,11 +788,16 @@ namespace Product.Voyager {
 
         #region Ads
         /// <summary>
-        /// Runs on a timer thread every 180 seconds. UI work is passed to the dispatcher through
-        /// Invoke.
+        /// Raised on a timer thread every 180 seconds and run on the dispatcher, where SetData
+        /// also rebuilds the ad list.
         /// </summary>
         private void _timer_elapsed(Object sender, EventArgs e)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(() => _timer_elapsed(sender, e), System.Windows.Threading.DispatcherPriority.Send);
+                return;
+            }
             // 如果最小化运营位窗口不需要切换
             if (Dispatcher.Invoke(() => m_ads_txt.Visibility) == Visibility.Visible)
             {
@@ -892,8 +897,8 @@ namespace Product.Voyager {
         private void PingCompletedCallback(object sender, PingCompletedEventArgs e)
         {
             PingReply reply = e.Reply;//获取对象
-            string ip = reply.Address.ToString();
-            string time = reply.RoundtripTime.ToString();
+            string ip = reply?.Address?.ToString();
+            string time = reply?.RoundtripTime.ToString();
             // A cancelled ping signals the waiting caller through the AutoResetEvent passed as
             // UserState.
             if (e.Cancelled)
@@ -901,7 +906,7 @@ namespace Product.Voyager {
                 ((AutoResetEvent)e.UserState).Set();
             }
 
-            if (e.Error != null || reply.Status == IPStatus.TimedOut)
+            if (e.Error != null || reply?.Status == IPStatus.TimedOut)
             {
 
                 // Labels are matched by the DataServerGroup host in their Tag, against the pinging
