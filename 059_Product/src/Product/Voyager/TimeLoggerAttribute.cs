@@ -50,7 +50,14 @@ namespace Product.Voyager
         {
             if (iRetval is Task task)
             {
-                await task.ConfigureAwait(false);
+                try
+                {
+                    await task.ConfigureAwait(false);
+                }
+                catch (Exception e)
+                {
+                    OnException(e);
+                }
                 Logger.Info($"TimeLogger End Async: {MethodName} {Watch.ElapsedMilliseconds}!", true);
             }
             else
@@ -103,7 +110,14 @@ namespace Product.Voyager
         {
             if (iRetval is Task task)
             {
-                await task.ConfigureAwait(false);
+                try
+                {
+                    await task.ConfigureAwait(false);
+                }
+                catch (Exception e)
+                {
+                    OnException(e);
+                }
                 Logger.Info($"TimeLogger End Async: {MethodName} {_logInfo} {Watch.ElapsedMilliseconds}!", true);
             }
             else
