@@ -1963,13 +1963,17 @@ namespace Product.Voyager
 
             pop_about_window.Show();
             // When opened by command, the window is owned by ParentWindow and hides when the owner
-            // deactivates or is clicked. This relies on ParentWindow being set earlier by
-            // HandleStockDetail.
+            // deactivates or is clicked. ParentWindow is looked up here if HandleStockDetail has
+            // not set it yet.
             if (is_function_command)
             {
+                ParentWindow ??= Window.GetWindow(this) as WeldalioWindow;
                 pop_about_window.Owner = ParentWindow;
-                ParentWindow.Deactivated += close_about_window;
-                ParentWindow.MouseDown += close_about_window;
+                if (ParentWindow != null)
+                {
+                    ParentWindow.Deactivated += close_about_window;
+                    ParentWindow.MouseDown += close_about_window;
+                }
                 pop_about_window.MouseDown += close_about_window;
             }
             else
