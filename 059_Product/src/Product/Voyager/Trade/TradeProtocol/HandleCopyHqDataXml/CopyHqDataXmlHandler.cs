@@ -288,10 +288,9 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 				new Action(async () =>
 				{
 					PositionManager.Clear();
-					// This is an async lambda typed as Action. Task.Run(Action) therefore
-					// completes at the lambda's first await, so PositionManager.Parse may still be
-					// running when the refresh below starts.
-					Action parsePositions = async () =>
+					// This is an async lambda typed as Func<Task>, so Task.Run waits for
+					// PositionManager.Parse to finish before the refresh below starts.
+					Func<Task> parsePositions = async () =>
 					{
 						// Position data is expected in the sibling that directly follows the cmd
 						// element, named "data" and containing a "list" child. Any other layout
@@ -546,7 +545,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 		}
 
 		// Restore the Hong Kong market of each item from the registered securities.
-		var securitiesByCode = trade_registor_securities
+		var securitiesByCode = SnapshotRegisteredSecurities()
 			.Where(security => !Security.IsNullOrBad(security) && security.Market.IsOneOfHongkong())
 			.GroupBy(security => security.Code.ToString(), StringComparer.OrdinalIgnoreCase)
 			.ToDictionary(
@@ -941,11 +940,14 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 				var flag = false;
 				// A security is removed at most once. Each successful removal stops and clears all
 				// push jobs, then resubscribes only while some registered codes remain.
-				if (trade_registor_securities.Contains(e))
+				lock (trade_registor_lock)
 				{
-					trade_registor_securities.Remove(e);
-					flag = true;
+					if (trade_registor_securities.Contains(e))
+					{
+						trade_registor_securities.Remove(e);
+						flag = true;
 
+					}
 				}
 
 				if (flag)
@@ -1013,10 +1015,13 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 			{
 				// Only codes not already registered are added. A resubscription happens only when
 				// the set actually changed.
-				if (!trade_registor_securities.Contains(e))
+				lock (trade_registor_lock)
 				{
-					trade_registor_securities.Add(e);
-					change = true;
+					if (!trade_registor_securities.Contains(e))
+					{
+						trade_registor_securities.Add(e);
+						change = true;
+					}
 				}
 			}
 
@@ -1042,7 +1047,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 		}
 
 		push_jobs?.Clear();
-		var jobs = NewProtocol.DataCenter.SubscribeRealtimeV2(trade_registor_securities, trade_registor_fields);
+		var jobs = NewProtocol.DataCenter.SubscribeRealtimeV2(SnapshotRegisteredSecurities(), trade_registor_fields);
 		foreach (var job in jobs)
 		{
 			push_jobs.Add(job);
@@ -1068,9 +1073,12 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 				// A push row whose full code cannot be turned into a Security is skipped silently.
 				// Only codes still in the registered list are reported as changed.
 				var s = new Security(each[QuoteFields.full_code].ValueAsString());
-				if (trade_registor_securities.IndexOf(s) >= 0)
+				lock (trade_registor_lock)
 				{
-					changed_sec.Add(s);
+					if (trade_registor_securities.IndexOf(s) >= 0)
+					{
+						changed_sec.Add(s);
+					}
 				}
 			}
 			catch
@@ -1106,7 +1114,10 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 			// stop. The notice is still sent to the stale handle once.
 			if (!WinApi.IsWindow(hwnd))
 			{
-				trade_registor_securities.Clear();
+				lock (trade_registor_lock)
+				{
+					trade_registor_securities.Clear();
+				}
 				if (push_jobs == null)
 				{
 				}
@@ -1139,9 +1150,18 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 		"<?xml version=\"1.0\" encoding=\"GB2312\"?><reply><notify_stockcode></notify_stockcode></reply>";
 	/// <summary>
 	/// Registered codes and push jobs are static and shared by every handler instance. The list is
-	/// not synchronized, yet it is read and changed from both push callbacks and request handling.
+	/// guarded by trade_registor_lock, as it is read and changed from both push callbacks and request handling.
 	/// </summary>
 	private static List<Security> trade_registor_securities = new List<Security>();
+	private static readonly object trade_registor_lock = new object();
+
+	private static List<Security> SnapshotRegisteredSecurities()
+	{
+		lock (trade_registor_lock)
+		{
+			return new List<Security>(trade_registor_securities);
+		}
+	}
 	private static ConcurrentBag<DataPushJob> push_jobs = new ConcurrentBag<DataPushJob>();
 
 	private static List<QuoteField> trade_registor_fields = new List<QuoteField>() {
