@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -140,10 +141,10 @@ namespace Product.Voyager
                 // 1. 按钮类：优先真实触发 Click 事件（最安全、最可靠）
                 if (element is ButtonBase buttonBase)
                 {
-                    // Raising ClickEvent directly runs the Click handlers only. It bypasses the
-                    // OnClick override, so a bound Command is not executed and a ToggleButton does
-                    // not change state.
-                    buttonBase.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+                    // Calling the OnClick override runs the Click handlers, executes a bound
+                    // Command and lets a ToggleButton change state.
+                    typeof(ButtonBase).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(buttonBase, null);
                     return $"已点击：{buttonBase}";
                 }
 
