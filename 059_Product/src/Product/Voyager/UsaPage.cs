@@ -26,6 +26,7 @@ namespace Product.Voyager {
         private Widget right_bottom_trend_chart;
         private Widget right_candle_chart;
         private bool first_visiable;
+        private bool right_collapsed;
 
         private GridLength right_column_length;
         private GridLength zero_column_length;
@@ -134,13 +135,14 @@ namespace Product.Voyager {
             this.UsaHome = add_tag_and_item("Product.UsaHome", usa_page);//动态创建
 
             // The overview tab has no right chart panel: the column collapses while it is shown
-            // and goes back to the remembered width when another tab is shown.
+            // and goes back to the remembered width when another tab is shown, unless the user
+            // collapsed it.
             usa_page.IsVisibleChanged += (sender, e) => {
                 if ((bool)e.NewValue) {
                     this.RightWidth = zero_column_length;
 
                 }
-                else {
+                else if (!right_collapsed) {
                     this.RightWidth = this.right_column_length;
                 }
             };
@@ -193,6 +195,7 @@ namespace Product.Voyager {
                     RightWidth = right_column_length;
                 }
 
+                right_collapsed = is_expand;
                 // The collapsed state is saved as "true"/"false" under the SHSZ layout keys; si
                 // reads it back on the first show to restore the collapsed panel.
                 personal_center.instance.SetLayoutValue(
@@ -266,6 +269,7 @@ namespace Product.Voyager {
               RightWidth = zero_column_length;
             } 
             else if (arg.type == BlockBarCommand.BlockChanged) {
+                primary_Bar.right_button.Visibility = System.Windows.Visibility.Visible;
                 // Blocks missing from the map go to the board_type.none tab, and boardTabItems has
                 // no entry for that key unless one was added under it, so the lookup throws
                 // KeyNotFoundException.
@@ -386,6 +390,7 @@ namespace Product.Voyager {
                     if (personal_center.instance.GetLayoutValue(QuotationLayoutKeys.SHSZ, "collapsed_button").Contains("global_market_page_button"))
                     {
                         RightWidth = zero_column_length;
+                        right_collapsed = true;
                     }
                     first_visiable = false;
                 }
