@@ -300,18 +300,21 @@ namespace Product.Voyager
             // dock and alignment but adds just the text and the buy button.
             SafeAddPanelChild(dockPanel, _level2LeftDaysLabel);
             //单独查询
-            _level2LeftDaysLabel.IsVisibleChanged += (sender, e) =>
-            {
-                if ((bool) e.NewValue == false)
-                {
-                    //窗体关闭
-                    return;
-                }
-                //窗体打开:查询访问状态
-                DoLevel2LeftDaysInfo();
-            };
+            _level2LeftDaysLabel.IsVisibleChanged -= Level2LeftDaysLabel_IsVisibleChanged;
+            _level2LeftDaysLabel.IsVisibleChanged += Level2LeftDaysLabel_IsVisibleChanged;
 
             return dockPanel;
+        }
+
+        private void Level2LeftDaysLabel_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool) e.NewValue == false)
+            {
+                //窗体关闭
+                return;
+            }
+            //窗体打开:查询访问状态
+            DoLevel2LeftDaysInfo();
         }
         /// <summary>
         ///     跳转Level2购买界面
