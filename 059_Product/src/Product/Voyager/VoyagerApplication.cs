@@ -115,7 +115,7 @@ namespace Product.Voyager
             }
 
             WeldalioContextHelper.WeldalioContext.GetInterface<Weldalio.Context.IClawEntry>()?.Save();
-            PipeServiceHost.Instance.SendCommandAsync("notify", "Close");
+            Task.Run(() => PipeServiceHost.Instance.SendCommandAsync("notify", "Close")).Wait();
             ApmReport.PerformanceMonitor.Stop();
             HxDaemonManager.ClearCacheInstruction();
             WinApi.TerminateProcess(WinApi.GetCurrentProcess(), 0);
