@@ -270,8 +270,9 @@ namespace Product.Voyager
 
                 IPluginInfo plugin = PluginInfoFactory.GetPlugin(args.PluginId);
                 UIElement floatWindow = PluginHelps.CreateFloatCustomWidget(plugin, false);
-                if (floatWindow != null)
-                    (floatWindow as ISecuritySettable).Security = args.Security;
+                if (floatWindow == null)
+                    return;
+                (floatWindow as ISecuritySettable).Security = args.Security;
 
                 Window curWindow = Window.GetWindow(floatWindow);
                 if (curWindow != null)
@@ -690,9 +691,9 @@ namespace Product.Voyager
                     RealtimeReplyDataWithCache realtime = new RealtimeReplyDataWithCache(data, new List<QuoteField> { QuoteFields.security_name });
                     if (realtime?.Data != null && realtime.Data.TryGetValue(sec, out var secDic) && secDic.TryGetValue(QuoteFields.security_name, out var secName))
                     {
-                        if (LayoutTab.SelectedItem is QuotationPage)
+                        if (LayoutTab.SelectedItem is QuotationPage selectedPage)
                         {
-                            Singleton<TradeProtocolFactory>.GetInstance().PageChange.CreateNotifyPageProtocol(page.SubPage.page_name, sec, secName.ToString());
+                            Singleton<TradeProtocolFactory>.GetInstance().PageChange.CreateNotifyPageProtocol(selectedPage.SubPage.page_name, sec, secName.ToString());
                         }
                         else
                         {
@@ -1852,6 +1853,8 @@ namespace Product.Voyager
                     Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
                     {
                         WeldalioWindow window = WebWindowControl.OpenWebWindow(WebKeys.BindPhone, trade_commands.instance.BindPhoneUrl, "绑定手机", width: 659, height: 494);
+                        if (window == null)
+                            return;
                         window.Closed -= trade_commands.OnBindPhondWindowClosed;
                         window.Closed += trade_commands.OnBindPhondWindowClosed;
                         window?.SetTitleContentByKey("Trade.BindPhone");
@@ -1954,7 +1957,7 @@ namespace Product.Voyager
                 try
                 {
                     Directory.CreateDirectory(user_dir);
-                    FileStream des_file = File.Open(savepath, FileMode.Create, FileAccess.ReadWrite);
+                    using FileStream des_file = File.Open(savepath, FileMode.Create, FileAccess.ReadWrite);
 
                     int real_byte_len = System.Text.Encoding.Default.GetBytes(real_data).Length;
                     int save_real_byte_len = ((real_byte_len - 1) / 8 + 1) * 8;
@@ -2306,15 +2309,17 @@ namespace Product.Voyager
             if (personal_center.instance.GetValue("basic_set/Display/animation") == "true")
             {
                 if (KeyFarmes_Leave == null)
+                {
                     KeyFarmes_Leave = new ColorAnimation();
+                    KeyFarmes_Leave.Completed += (s1, e1) =>
+                    {
+                        gridLayer.Visibility = Visibility.Collapsed;
+                    };
+                }
 
                 KeyFarmes_Leave.To = SolidColorBrushes.MakeOpacityBrush(BrushKeys.F3, OpacityKeys.Opacity0).Color;
                 KeyFarmes_Leave.From = SolidColorBrushes.MakeOpacityBrush(BrushKeys.F3, OpacityKeys.Opacity7).Color;
                 KeyFarmes_Leave.Duration = new Duration(TimeSpan.FromSeconds(0.5));
-                KeyFarmes_Leave.Completed += (s1, e1) =>
-                {
-                    gridLayer.Visibility = Visibility.Collapsed;
-                };
                 SolidColorBrush scb = new SolidColorBrush();
                 scb.BeginAnimation(SolidColorBrush.ColorProperty, KeyFarmes_Leave,HandoffBehavior.Compose);
                 gridLayer.Background = scb;
