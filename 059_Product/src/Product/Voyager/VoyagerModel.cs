@@ -315,7 +315,7 @@ namespace Product.Voyager
             RiseFallValue_label_config.margin_th = new Thickness(4, 0, 4, 0);
             var TurnoverVolume_label_config = new LabelConfig(double.NaN, false, FieldValueColor.gray, FieldValueFormat.abbreviation, FieldValueColor.none, false);
             TurnoverVolume_label_config.margin_th = new Thickness(4, 0, 4, 0);
-            fal.LabelLayout.label_configs = new List<LabelConfig>() { LastPrice_label_config, RiseFallRange_label_config, RiseFallValue_label_config, TurnoverVolume_label_config };
+            fal.LabelLayout.label_configs = new List<LabelConfig>() { LastPrice_label_config, RiseFallValue_label_config, RiseFallRange_label_config, TurnoverVolume_label_config };
             (brief as IFieldLayoutsSettable).fields_and_layouts = fal;
             (brief as ISecuritySettable).security = security;
             return brief;
