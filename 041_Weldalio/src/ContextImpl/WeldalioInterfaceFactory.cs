@@ -36,13 +36,12 @@ namespace Weldalio.ContextImpl
             _interfacesSingleTypes.TryGetValue(typeof(T), out var type);
             if (type != null)
             {
-                // Two threads racing here can each create an instance. TryAdd keeps the first, yet
-                // the loser still returns its own object.
+                // Two threads racing here can each create an instance. GetOrAdd keeps the first, and
+                // both threads return that stored object.
                 var obj = Activator.CreateInstance(type);
                 if (obj is T singleIface)
                 {
-                    _interfaces.TryAdd(typeof(T), singleIface);
-                    return singleIface;
+                    return (T)_interfaces.GetOrAdd(typeof(T), singleIface);
                 }
                 // A stored type that does not implement T returns default without falling through
                 // to the resolvers.
