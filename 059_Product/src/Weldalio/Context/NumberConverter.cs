@@ -69,6 +69,10 @@ namespace Weldalio.Context
         {
             // For a value of 0, Log10 gives negative infinity, and casting that to int does not
             // give a usable power.
+            if (value == 0)
+            {
+                return 0d.ToString(unit.Culture) + unit.DisplayName;
+            }
             int power = (int)Math.Floor(Math.Log10(Math.Abs(value))) - significantDigits + 1;
             double thousand = Math.Pow(10, power);
             double number = Math.Floor(double.Parse((Math.Abs(value) / thousand).ToString("G15", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)) * thousand;
@@ -117,9 +121,8 @@ namespace Weldalio.Context
 
         public NumberUnit GetSuitedUnit(double minValue, double maxValue, CultureInfo cultureInfo)
         {
-            // Only maxValue picks the unit, so a range whose larger magnitude is its negative
-            // minimum can get too small a unit.
-            return GetSuitedUnit(maxValue, cultureInfo);
+            // The bound with the larger magnitude picks the unit.
+            return GetSuitedUnit(Math.Max(Math.Abs(minValue), Math.Abs(maxValue)), cultureInfo);
         }
        
         /// <summary>
