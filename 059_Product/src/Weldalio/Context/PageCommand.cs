@@ -54,7 +54,7 @@ namespace Weldalio.Context
 
         public bool GotoPage(PageLocation pageLocation, Dictionary<string, object> param)
         {
-            // Any location with a path is handled here and returns false, even when it navigates
+            // Any location with a path is handled here; it returns true only when it navigates
             // for SelfStock with a Block.
             if (pageLocation.PagePath.Any())
             {
@@ -69,6 +69,7 @@ namespace Weldalio.Context
                         block = block,
                     };
                     ModuleHost.Product.MainWidget.GotoPage(PageNames.QuotationPage, args);
+                    return true;
                 }
                 return false;
             }
