@@ -410,7 +410,10 @@ namespace Module.TradeHistory
                 e.Handled = true;
             if (e.Key == Key.PageUp)
             {
-                DoKeyUp(_data_grid.Items.Count);
+                if (!IsKeyOrPageUp)
+                {
+                    DoKeyUp(_data_grid.Items.Count);
+                }
                 return;
             }
             if (e.Key == Key.PageDown)
