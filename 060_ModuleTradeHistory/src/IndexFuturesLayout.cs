@@ -352,6 +352,8 @@ namespace Module.TradeHistory
 
                 var args = new TradeHistoryRequestArgs(_security, BigDataList[FirstIndex].Key, _data_grid.Items.Count + 2, TradeFields);
                 RequestCount = _data_grid.Items.Count + 2;
+                if (_history_requestor != null)
+                    _history_requestor.Cancel();
                 _history_requestor = DataService.Current.Provider.SendRequest(args);
                 _history_requestor.RequestReplied((_, data) => DoHistoryData(data as TradeHistoryReplyData, KeyAction.KeyUp));
                                
@@ -546,6 +548,11 @@ namespace Module.TradeHistory
        
         public void DoHistoryData(TradeHistoryReplyData reply,KeyAction action)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.BeginInvoke(new Action(() => DoHistoryData(reply, action)));
+                return;
+            }
             int count_before = reply.data.Count; //查询出来的数量
             int DataCount = 0;
             int i = reply.data.Count;
@@ -587,8 +594,7 @@ namespace Module.TradeHistory
             BigDataList = BigDataList.OrderBy(c => c.Key).ToList() ;
 
 
-            // FirstIndex is moved on the UI thread because this reply handler is not marshalled
-            // there, unlike the push handler.
+            // FirstIndex is moved in a later dispatcher turn, after the list above is sorted.
             Dispatcher.BeginInvoke(new Action(() =>
             {
                 GetFirstIndex(action, DataCount);
