@@ -259,7 +259,7 @@ namespace Module.TradeHistory
         {
             get
             {
-                return ((LayoutSlider.SelectedItem as WidgetLayout) as IWidgetModeSetable).mode;
+                return ((LayoutSlider.SelectedItem as WidgetLayout).Content as IWidgetModeSetable).mode;
             }
             set
             {
