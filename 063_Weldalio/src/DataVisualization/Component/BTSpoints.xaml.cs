@@ -156,9 +156,9 @@ namespace Weldalio.DataVisualization.Component
                 // IsRefreshCurrent, so it cannot draw points of the previous security onto the new
                 // one.
                 Interlocked.Increment(ref _refreshGeneration);
-                Children.Clear();
-                // Children were just cleared, so this finds no icons and returns none to the pool.
+                // Icons go back to the pool, with any open popup closed, before the rest is cleared.
                 RecycleIcons(this, BTSIConCandleMouseEnter);
+                Children.Clear();
                 security = (e as SecurityChangedArgs).NewSecurity;
             }
             else if (type == EventType.UpdateDisplayLayout)
@@ -783,7 +783,7 @@ namespace Weldalio.DataVisualization.Component
         private static TradePoint BuildMergedDisplayPoint(List<TradePoint> items, DateTime displayTime)
         {
             var mergedDetails = items
-                .SelectMany(point => point.details.Select(detail => CloneDetailWithOwnerDealNumber(detail, point.m_dealNumber)))
+                .SelectMany(point => (point.details ?? new List<TradePointDetail>()).Select(detail => CloneDetailWithOwnerDealNumber(detail, point.m_dealNumber)))
                 .OrderBy(detail => detail.Time)
                 .ThenBy(detail => detail.buy_direction)
                 .ThenBy(detail => detail.deal_volume)
