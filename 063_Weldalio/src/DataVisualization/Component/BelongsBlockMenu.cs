@@ -89,11 +89,11 @@ namespace Weldalio.DataVisualization.Component
             var any = DataProvider?.SelectedSecurities?.Any() is true;
             if (any)
             {
-                ShowBelongsWindow();
+                ShowBelongsWindow(DataProvider.SelectedSecurities.LastOrDefault());
             }
         }
 
-        private void ShowBelongsWindow()
+        private void ShowBelongsWindow(Security security = null)
         {
             try
             {
@@ -104,7 +104,7 @@ namespace Weldalio.DataVisualization.Component
                     return;
 
                 ((UIElement)BelongsWindow.Current.getWindow(layoutWindow)).Visibility = Visibility.Visible;
-                SetBelongsHeaderAsync(SelectedSecurity, true);
+                SetBelongsHeaderAsync(security ?? SelectedSecurity, true);
             }
             catch (Exception e)
             {
