@@ -132,7 +132,8 @@ namespace Weldalio.DataVisualization.Component
                         await _ctlManager.OnResetCellModelIsEnableAsync(_securityGrid, Containers, _dataProvider, false, null);
                         break;
                     case PaintGridEventType.MouseMove:
-                        HandleOptionStrategyAsync(e);
+                        DecorateLine(e);
+                        await HandleOptionStrategyAsync(e);
                         break;
                 }
             }
@@ -243,7 +244,7 @@ namespace Weldalio.DataVisualization.Component
                 // hovered column.
                 if (mouseMoveArgs.SelectedSecurity.Market == Markets.OptionStrategy)
                 {
-                    args.IsBuy = _optionStrategy.GroupSecurityIsBuy;
+                    args.IsBuy = _ctlManager.curOptionStrategy.GroupSecurityIsBuy;
                 }
                 var containers = Containers;
                 await _ctlManager.OnResetCellModelIsEnableAsync(_securityGrid, containers, _dataProvider, false, args);
