@@ -286,6 +286,7 @@ namespace Weldalio.DataVisualization.Component
         {
             handCursor = CursorManager.Cursors.Hand;
             handgrabCursor = CursorManager.Cursors.HandGrab;
+            eraserCurCursor = CursorManager.Cursors.EraserHit;   // CursorManager holds no eraser cursor of its own, so the eraser shows its cross off a line too
             eraserHitCursor = CursorManager.Cursors.EraserHit;
         }
 
