@@ -94,6 +94,7 @@ namespace Weldalio.DataVisualization.Component
                 }
 
                 var isCover = false;
+                var coverIndex = -1;
                 // Only earlier labels within one badge width horizontally are tested, newest
                 // first, and the scan stops at the first overlap.
                 for (var i = _markArgList.Count - 1; i >= 0; i--)
@@ -110,6 +111,7 @@ namespace Weldalio.DataVisualization.Component
 
                     if (isCover)
                     {
+                        coverIndex = i;
                         break;
                     }
                 }
@@ -119,11 +121,11 @@ namespace Weldalio.DataVisualization.Component
                     return true;
                 }
 
-                // The new line is lengthened to stack against the last placed label, not the one
-                // that overlapped. Example, top side: previous line 20, height 16, Y 100, current
+                // The new line is lengthened to stack against the label that overlapped.
+                // Example, top side: previous line 20, height 16, Y 100, current
                 // Y 110 gives 20 + 16 + 1 - 100 + 110 = 47, so the new badge sits 1 above the
                 // previous one.
-                var preArg = _markArgList.Last();
+                var preArg = _markArgList[coverIndex];
                 if (pointCoordinateArg.PlacementMode == PlacementMode.Top)
                 {
                     pointCoordinateArg.LineLength =
