@@ -55,11 +55,12 @@ namespace Weldalio.DataVisualization.Component
         private const string _RATIO = "占股本比";
         private const string _TYPE = "类型";
         /// <summary>
-        /// This grid and its table are static, so all instances share them. Each refresh overwrites
-        /// both, and the last security loaded decides what every chart shows.
+        /// Each instance holds its own grid and table. Each refresh overwrites both with the data
+        /// of this chart's security.
         /// </summary>
-        static readonly DataGrid qxzl_datagrid;
-        static readonly DataTable qxzl_datatable;
+        readonly DataGrid qxzl_datagrid = new ();
+        readonly DataTable qxzl_datatable = new ();
+        private int request_version;
 
         private readonly Canvas main_canva = new ();
 
@@ -81,25 +82,12 @@ namespace Weldalio.DataVisualization.Component
         public ComponentType componentType { get; } = ComponentType.CBL;
         public IOuterDataProvider DataProvider { get; set; }
 
-        /// <summary>
-        /// The shared table is built once here. Each instance builds its own cai grid and table in
-        /// the constructor.
-        /// </summary>
-        static CandleBottomLine()
-        {
-            qxzl_datagrid = new DataGrid();
-            qxzl_datatable = new DataTable();
-            InitDataTable(qxzl_datatable,"qxzl");
-            InitDataGrid(qxzl_datagrid,qxzl_datatable,"qxzl");
-
-
-
-        }
-
         public CandleBottomLine()
         {
             VerticalAlignment = VerticalAlignment.Top;
             Height = canvas_height;
+            InitDataTable(qxzl_datatable,"qxzl");
+            InitDataGrid(qxzl_datagrid,qxzl_datatable,"qxzl");
             InitDataTable(cai_datatable, "cai");
             InitDataGrid(cai_datagrid, cai_datatable,"cai");
             // The z-index keeps the marker row above the other components on the shared canvas.
@@ -148,7 +136,7 @@ namespace Weldalio.DataVisualization.Component
                                 builder = new QLabelBuilder((_, e) =>
                                 {
                                     // The Parent check stops a second window opening while the
-                                    // shared grid is already hosted.
+                                    // grid is already hosted.
                                     if (qxzl_datagrid.Parent is null)
                                         new web_windows_show().show_Q_window(this, qxzl_datagrid, 390, 340);
                                     e.Handled = true;
@@ -377,11 +365,11 @@ namespace Weldalio.DataVisualization.Component
                     foreach (XmlNode xn in xmldoc.SelectNodes(xmlpath))
                     {
                         // The first child is taken as the date and its next sibling as the title.
-                        // A repeated date makes Add throw. The catch then returns the items
-                        // gathered so far, and the rest are dropped.
+                        // A repeated date keeps the first title and the remaining items are still
+                        // read.
                         var content = xn.FirstChild.NextSibling.InnerText;
                         var date = DateTime.ParseExact(xn.FirstChild.InnerText, "yyyyMMdd", CultureInfo.CurrentCulture);
-                        TimeDic.Add(date, content);
+                        TimeDic.TryAdd(date, content);
                     }
                 }
                 catch
@@ -407,6 +395,7 @@ namespace Weldalio.DataVisualization.Component
         public async Task start_all_request()
         {
             var candle_period = DataProvider.candleDataCollection.KlinePeriod;
+            var version = ++request_version;
 
             // && binds tighter than ||. So the canvas is cleared when the market is in neither the
             // listed set nor the US set, or when the control is not visible.
@@ -563,6 +552,8 @@ namespace Weldalio.DataVisualization.Component
             {
                 Task<ZhangBangCaiData> ZBCTask = GetZhangBangCaiDataAsync();
                 await Task.WhenAll(new Task[] { QRequst, LRequst, NameRequst , ZBCTask});
+                if (version != request_version)
+                    return;
 
                 ZhangResult = ZBCTask.Result.ZhangResult;
                 BangResult = ZBCTask.Result.BangResult;
@@ -572,6 +563,8 @@ namespace Weldalio.DataVisualization.Component
             else
             {
                 await Task.WhenAll(new Task[] { QRequst, LRequst, NameRequst });
+                if (version != request_version)
+                    return;
             }
 
             //防止核心1时间轴线程 跟核心1鼠标线程同时运行，导致btndic在使用时被清空
@@ -601,6 +594,8 @@ namespace Weldalio.DataVisualization.Component
             // the dispatcher.
             Application.Current.Dispatcher.Invoke(() =>
             {
+                if (version != request_version)
+                    return;
                 qxzl_datagrid.Tag = string.Format(@"{0}({1})", NameRequst.Result, _security.Code);
                 DoEffect(Qresult, Lresult);
             });
@@ -846,7 +841,7 @@ namespace Weldalio.DataVisualization.Component
                     var f = Containers.GetPlotAreaData();
                     Canvas.SetTop(this, f.TitleBarHeight + f.TopInterval + f.PlotAreaHeight - canvas_height);
                     Canvas.SetLeft(this, f.LeftAxisWidth);
-                    Width = f.PlotAreaWidth;
+                    Width = f.PlotAreaWidth < 0 ? 0 : f.PlotAreaWidth;
                 }
                  // Fire-and-forget: any exception outside the per-task catches goes unobserved.
                  _ = start_all_request();
