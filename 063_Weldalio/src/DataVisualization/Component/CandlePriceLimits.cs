@@ -153,9 +153,9 @@ namespace Weldalio.DataVisualization.Component
             {
                 DataDic = dic,
                 LimitUpPen = Pens.MakePen(CandleConfig.LimitCandleUp.BrushKey, 1d, CandleConfig.LimitCandleUp.Opacity, null),
-                LimitDownPen = Pens.MakePen(CandleConfig.LimitCandleDown.BrushKey, 1d, CandleConfig.LimitCandleUp.Opacity, null),
-                BombBoardPen = Pens.MakePen(CandleConfig.BombCandleBoard.BrushKey, 1d, CandleConfig.LimitCandleUp.Opacity, null),
-                UpWarpPen = Pens.MakePen(CandleConfig.UpWarpCandleBoard.BrushKey, 1d, CandleConfig.LimitCandleUp.Opacity, null),
+                LimitDownPen = Pens.MakePen(CandleConfig.LimitCandleDown.BrushKey, 1d, CandleConfig.LimitCandleDown.Opacity, null),
+                BombBoardPen = Pens.MakePen(CandleConfig.BombCandleBoard.BrushKey, 1d, CandleConfig.BombCandleBoard.Opacity, null),
+                UpWarpPen = Pens.MakePen(CandleConfig.UpWarpCandleBoard.BrushKey, 1d, CandleConfig.UpWarpCandleBoard.Opacity, null),
             };
 
             NotifyHostEvent?.Invoke(EventType.KLinePriceLimtRefresh, this, args);
