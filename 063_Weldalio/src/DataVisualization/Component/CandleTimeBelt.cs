@@ -449,6 +449,10 @@ namespace Weldalio.DataVisualization.Component
             //从左拖动过程中左边界异常处理
             if (left <= 0)
             {
+                if (_dragStatus == CandleTimeBeltDragStatus.DragRect)
+                {
+                    right -= left;
+                }
                 left = 0;
             }
 
@@ -461,6 +465,10 @@ namespace Weldalio.DataVisualization.Component
             //从右拖动过程中出现右边界异常超出图表处理
             if (right > _replotArea.Width)
             {
+                if (_dragStatus == CandleTimeBeltDragStatus.DragRect)
+                {
+                    left = Math.Max(0, left - (right - _replotArea.Width));
+                }
                 right = _replotArea.Width;
             }
 
@@ -689,7 +697,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 // A step of 1 keeps every point. When the cache is no larger than the width, the
                 // integer division gives 0 and drop equals the count, so step becomes 1.
-                if (step == 1 || tempI == 0 || tempI == drop - 1 || (tempI + 1) % step == 0)
+                if (step == 1 || tempI == 0 || tempI == _closeCache.Count - 1 || (tempI + 1) % step == 0)
                 {
                     _polyLineDataSet.points.Add(new PolyLinePoint(pair.Value, pair.Key, tempI));
                 }
@@ -887,10 +895,10 @@ namespace Weldalio.DataVisualization.Component
             //缓存数据
             var convertTimeArg = Helpers.GetTimeConvertArg(_security, false, _security);
             var candleData = new CandleReplyDataV2(result, tempPeriod, convertTimeArg);
-            // A reply no larger than the count requested is taken as reaching the oldest data, so
+            // A reply smaller than the count requested is taken as reaching the oldest data, so
             // _isDataToLeftEnd is set. This happens before the empty check, so an empty reply also
             // marks the left end.
-            if (candleData.data.Count <= requestCount)
+            if (candleData.data.Count < requestCount)
             {
                 _isDataToLeftEnd = true;
             }
