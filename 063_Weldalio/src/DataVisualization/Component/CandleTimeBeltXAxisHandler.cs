@@ -211,9 +211,9 @@ namespace Weldalio.DataVisualization.Component
         public int GetIndexByMouseX(double mouseX)
         {
             int count = axis_x.get_count();
-            // This divides by count rather than count - 1, so it is not the exact inverse of
-            // GetMouseXByIndex; with 11 scales and width 500, x = 200 gives index 4.
-            int index = (int)(mouseX * count / PlotAreaData.Width);
+            // The inverse of GetMouseXByIndex, rounded to the nearest scale; with 11 scales and
+            // width 500, x = 200 gives index 4 and x = 460 gives 9.
+            int index = (int)Math.Round(mouseX * (count - 1) / PlotAreaData.Width);
             // With no scales this sets -1, but the later clamp turns it into 0.
             if (count == 0)
                 index = -1;
