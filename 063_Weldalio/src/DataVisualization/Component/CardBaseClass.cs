@@ -292,9 +292,9 @@ namespace Weldalio.DataVisualization.Component
                 }
                 else 
                 {
-                    // A failed delete still shows the install text, and no uninstall notice or
+                    // A failed delete keeps the uninstall text, and no uninstall notice or
                     // event is raised.
-                    SetLabelText("安装");
+                    SetLabelText("卸载");
                 }
 
                 // Usage is logged for every uninstall click, whether the delete succeeded or not.
