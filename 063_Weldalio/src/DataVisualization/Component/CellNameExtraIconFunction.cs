@@ -25,7 +25,6 @@ namespace Weldalio.DataVisualization.Component
         private static readonly double _stickyContentMarginOffset = 10;
         private static readonly DrawingImage _bellEnableDrawingImage = Weldalio.UI.Theme.DrawingImages["DrawingGroup.AlertAble"];
         private static readonly DrawingImage _bellDisableDrawingImage = Weldalio.UI.Theme.DrawingImages["DrawingGroup.AlertDisAble"];
-        private int _isStarted = 0;
         private static readonly DrawingImage _stickyDrawingImage = Weldalio.UI.Theme.DrawingImages["DrawingGroup.Marker.T"];
         private static DiyToolTipPopup _toolTipPopup = null;
         private Dictionary<Security, StickyModel> _stickyCache = new Dictionary<Security, StickyModel>();
@@ -624,15 +623,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 case ImageType.Enable:
                     {
-                        // 不要重复创建告警，因为这个函数会被重复调用。
-                        if (Interlocked.Exchange(ref _isStarted, 1) == 1)
-                        {
-                            Interlocked.Exchange(ref _isStarted, 0);
-                            // Returning true here still makes the caller reserve one icon width,
-                            // so the sticky or number marker keeps its place as if a bell were
-                            // shown.
-                            return true;
-                        }
+                        // 每次重绘前已回收全部铃铛，这里不会重复创建告警。
                         AddWarnBellImage(true, marginLeft, marginTop, sec);
                     }
                     break;
