@@ -110,7 +110,12 @@ namespace Weldalio.DataVisualization.Component
             }
 
             // _modifyIndicatorArgs is assigned only through OnNotifyCustomizedEvent, so a click
-            // before any DiyIndicatorManager event dereferences null here.
+            // before any DiyIndicatorManager event has nothing to act on.
+            if (_modifyIndicatorArgs == null)
+            {
+                return;
+            }
+
             if (_modifyIndicatorArgs.IsMainChart)
             {
                 BratenorControl.SendActionAnywhere(0, PageNames.QuotationPage, BratenorKeyInput.NoneKey, BratenorMouseInput.LeftButtonDown, BratenorBurying.None, null, "主图指标", "修改当前指标公式");
@@ -481,6 +486,8 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         public Security CurSecurity { get; set; } = Security.BadSecurity;
 
+        private int _openingVersion;
+
         /// <summary>
         /// 构造函数
         /// </summary>
@@ -510,17 +517,22 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>
         /// async void: visibility is set only after Contains completes, so the menu may already be
         /// on screen with the previous visibility. Opening the menu again for another security
-        /// while a lookup is pending can let the older result arrive last.
+        /// while a lookup is pending discards the older result when it arrives.
         /// </summary>
         public async void OnNotifyContextMenuOpening(Security security, Period period)
         {
             CurSecurity = security;
+            int version = ++_openingVersion;
             bool visible = security.Market.IsDiyArbitrageMarket();
             if (visible)
             {
                 // Membership is checked only after the market test passes, so securities outside
                 // the arbitrage market never trigger the lookup.
                 visible = await DiyArbitrageContractManager.Contains(security);
+                if (version != _openingVersion)
+                {
+                    return;
+                }
             }
 
             if (visible)
