@@ -100,8 +100,10 @@ namespace Weldalio.DataVisualization.Component
 
             _closeLabel.PreviewMouseDown += (sender, e) =>
             {
-                // Hiding goes through is_show so Visibility and the stored flag stay in step.
+                // Hiding goes through is_show so Visibility and the stored flag stay in step; the
+                // record keeps the close, so later quotes leave the tag hidden.
                 is_show = false;
+                cur_StockRecord.close_flag = true;
             };
 
             DockPanel.SetDock(TitleLabel, Dock.Left);
@@ -170,9 +172,9 @@ namespace Weldalio.DataVisualization.Component
 
             this.SetBackgroundKey(BrushKeys.T2);
 
-            // Whatever the quote showed, visibility ends up following the user setting for limit
-            // analysis; a setting other than "true" always hides the tag.
-            this.is_show = personal_center.instance.GetValue("function_set/information/limit_analysis") == "true";
+            // The tag shows only when the record needs it, the user has not closed it and the user
+            // setting for limit analysis is "true".
+            this.is_show = !cur_StockRecord.close_flag && cur_StockRecord.need_visible && personal_center.instance.GetValue("function_set/information/limit_analysis") == "true";
         }
 
         #region IActivatable Members
