@@ -371,7 +371,7 @@ namespace Weldalio.DataVisualization.Component
                             {
                                 if (!double.IsNaN(c.m_fJeton))
                                 {
-                                    if (c.m_fPrice >= yminvalue && c.m_fPrice < ymaxvalue && c.m_fJeton > maxjetom)
+                                    if (c.m_fPrice >= yminvalue && c.m_fPrice <= ymaxvalue && c.m_fJeton > maxjetom)
                                     {
                                         maxjetom = c.m_fJeton;
                                     }
