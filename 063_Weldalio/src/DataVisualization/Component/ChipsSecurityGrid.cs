@@ -315,9 +315,10 @@ namespace Weldalio.DataVisualization.Component
                     double space3 = right2echelon - (left3 + width3 + 4) < 4 ? 4 : right2echelon -(left3 + width3 + 4);
                     left3 = left3 - space3 / 2;
                     right3 = right3 + space3 / 2;
+                    Canvas.SetLeft(block3, left3);
                     // When the left label would run past the canvas's left edge, it is pinned at 0
                     // instead.
-                    if (left3-space3/2<0)
+                    if (left3<0)
                     {
                         left3 = 0;
                         Canvas.SetLeft(block3, left3);
