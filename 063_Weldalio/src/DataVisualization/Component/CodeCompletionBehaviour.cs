@@ -94,9 +94,9 @@ namespace Weldalio.DataVisualization.Component
                         {
                             if (mouseHoverToolTipControl.DataContext is MouseHoverTooTipViewModel viewModel)
                             {
-                                // Plain case-sensitive comparison, and the word is not upper-cased
-                                // here.
-                                if (hoverText != viewModel.FuncName)
+                                // Upper-cased here, as on hover, before the case-sensitive
+                                // comparison.
+                                if (hoverText.ToUpper() != viewModel.FuncName)
                                 {
                                     _mouseHoverTooTip.IsOpen = false;
                                 }
@@ -244,9 +244,10 @@ namespace Weldalio.DataVisualization.Component
                 if (document.Text.Length > e.RemovalLength)
                 {
                     // Reached only when some text will remain after the deletion. The word ending
-                    // at the new window's end offset becomes the filter.
+                    // where the removal starts becomes the filter.
+                    CloseCompletionWindow();
                     CompletionWindow completionWindow = GetCompletionWindow();
-                    var end = completionWindow.EndOffset;
+                    var end = e.Offset;
                     int start = GetLocation(end, document.Text, 0);
 
                     if (end > start)
