@@ -185,8 +185,8 @@ namespace Weldalio.DataVisualization.Component
                 this.UpdateTextAndPoint(this.LockBorder, "锁定");
             }
             // Width is the sum of visible borders plus 4 each to match the 4-pixel left margin,
-            // e.g. 40 and 16 wide give 64. Hidden borders still take layout space but are left out
-            // of this sum.
+            // e.g. 40 and 16 wide give 64. Borders of the other view are collapsed, so they take no
+            // layout space and are left out of this sum.
             double width = 0;
             foreach (var child in _pnlMessage.Children)
             {
@@ -273,16 +273,16 @@ namespace Weldalio.DataVisualization.Component
             this.isSimple = isSimple;
             if (isSimple)
             {
-                ConditionBorder.Visibility = Visibility.Hidden;
+                ConditionBorder.Visibility = Visibility.Collapsed;
                 SimpleInfoBorder.Visibility = Visibility.Visible;
-                OrderBorder.Visibility = Visibility.Hidden;
-                LockBorder.Visibility = Visibility.Hidden;
-                StopBorder.Visibility = Visibility.Hidden;
+                OrderBorder.Visibility = Visibility.Collapsed;
+                LockBorder.Visibility = Visibility.Collapsed;
+                StopBorder.Visibility = Visibility.Collapsed;
             }
             else
             {
                 ConditionBorder.Visibility = Visibility.Visible;
-                SimpleInfoBorder.Visibility = Visibility.Hidden;
+                SimpleInfoBorder.Visibility = Visibility.Collapsed;
                 OrderBorder.Visibility = Visibility.Visible;
                 LockBorder.Visibility = Visibility.Visible;
                 StopBorder.Visibility = Visibility.Visible;
@@ -305,9 +305,9 @@ namespace Weldalio.DataVisualization.Component
 
         public override void OperateData(DataOperateTypes operateType)
         {
-            // A modify or remove is skipped when the price equals SourceConditionPrice; this is a
+            // A modify is skipped when the price equals SourceConditionPrice; this is a
             // string comparison, so "10" and "10.0" count as different.
-            if (operateType == DataOperateTypes.DataOperateType_Modify || operateType == DataOperateTypes.DataOperateType_Remove)
+            if (operateType == DataOperateTypes.DataOperateType_Modify)
             {
                 if (ConditionOrder.ConditionPrice == ConditionOrder.SourceConditionPrice)
                     return;
