@@ -142,7 +142,7 @@ namespace Weldalio.DataVisualization.Component
             // the helper can match them.
             FutureHelperCommandArg arg = new FutureHelperCommandArg()
             {
-                CommandType = FutureCommandType.Register,
+                CommandType = FutureCommandType.CancelEvent,
                 EventType = EventTypes.LoadConditionLine,
                 EventAction = _loadConditionAction
             };
