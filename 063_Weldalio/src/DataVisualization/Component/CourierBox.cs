@@ -44,8 +44,8 @@ namespace Weldalio.DataVisualization.Component
 
         public CourierBox()
         {
-            // This handler is attached to a static command binding and is never detached, so every
-            // CourierBox instance responds to the command.
+            // This handler is attached to a static command binding and is detached again in
+            // RemoveComponent.
             ConsoleCommands.ShowGarviTiaCourierCommand.command_binding.Executed += Command_binding_Executed;
         }
 
@@ -87,6 +87,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     canvas.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        if (box != null && canvas.Children.Contains(box)) return;
                         box = new CourierBoxControl(Containers)
                         {
                             Height = BOX_HEIGHT,
@@ -119,8 +120,7 @@ namespace Weldalio.DataVisualization.Component
                 if (sizeChangedEventArgs != null && box != null)
                 {
                     // At or below the mini-width threshold, the box is hidden and the return skips
-                    // AdjustLocation. A wider layout forces it shown again, which overrides the
-                    // user setting.
+                    // AdjustLocation. A wider layout restores the user setting.
                     if (sizeChangedEventArgs.NewSize.Width <= ChartHelpers.MiniWidthJudge)
                     {
                         box.IsShow = false;
@@ -128,7 +128,7 @@ namespace Weldalio.DataVisualization.Component
                     }
                     else
                     {
-                        box.IsShow = true;
+                        box.IsShow = personal_center.instance.GetValue("function_set/information/show_garvitia_courier") == "true";
                         box?.SetState(BoxState.Normal);
                     }
                 }
@@ -252,6 +252,7 @@ namespace Weldalio.DataVisualization.Component
         private double height;
         public void RemoveComponent()
         {
+            ConsoleCommands.ShowGarviTiaCourierCommand.command_binding.Executed -= Command_binding_Executed;
         }
 
         public List<Core.QuoteField> GetQuotes(bool isOnlySubQuotes)
