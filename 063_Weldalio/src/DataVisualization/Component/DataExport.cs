@@ -99,6 +99,15 @@ namespace Weldalio.DataVisualization.Component
 
         public void RemoveComponent()
         {
+            lock (_registerLock)
+            {
+                ExecutedRoutedEventHandler handler = Command_binding_Executed;
+                if (_invocationList.Remove(handler))
+                {
+                    ConsoleCommands.DataExportCommand.command_binding.Executed -= handler;
+                    _preSecurity = Security.BadSecurity;
+                }
+            }
         }
 
         public List<QuoteField> GetQuotes(bool isOnlySubQuotes)
