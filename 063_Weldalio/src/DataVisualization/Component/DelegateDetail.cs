@@ -157,7 +157,6 @@ namespace Weldalio.DataVisualization.Component
         private double _end = 0;
         private FullDelegateStatistics _cacheData = null;
         private readonly object _locker = new object();
-        private readonly object _levelDataLock = new object();
 
         public DelegateDetail()
         {
@@ -235,8 +234,8 @@ namespace Weldalio.DataVisualization.Component
                         BrushInfo = brushInfo
                     };
                     // _currentInfo exists only after InitVisual, which creates it before calling
-                    // this method.
-                    _currentInfo.ResetConfig(_currentConfig);
+                    // this method; an earlier call leaves it for InitVisual to apply.
+                    _currentInfo?.ResetConfig(_currentConfig);
                 }
             }
         }
@@ -511,7 +510,7 @@ namespace Weldalio.DataVisualization.Component
             }
 
             LevelDelegateStatistics currentData;
-            lock (_levelDataLock)
+            lock (_locker)
             {
                 // _levelData is null after a reset or after a 500-order load, so standard-mode
                 // pushes stop here until a new standard request seeds it.
