@@ -131,6 +131,10 @@ namespace Weldalio.DataVisualization.Component
             {
                 DrawlineWindow.GetInstance().currentFunc = this;
                 Tool tool = this.GetToolByType(toolType);
+                if (tool == null)
+                {
+                    return;
+                }
                 // A cached tool is bound to the first chart function that uses it, and later calls
                 // keep that binding.
                 if (tool.chartFunction == null)
@@ -164,6 +168,10 @@ namespace Weldalio.DataVisualization.Component
                     return;
                 }
                 Tool tool = this.GetToolByType(toolType);
+                if (tool == null)
+                {
+                    return;
+                }
                 if (tool.chartFunction == null)
                 {
                     tool.chartFunction = this;
@@ -189,6 +197,10 @@ namespace Weldalio.DataVisualization.Component
                 }
 
                 Tool tool = this.GetToolByType(toolType);
+                if (tool == null)
+                {
+                    return;
+                }
                 if (tool.chartFunction == null)
                 {
                     tool.chartFunction = this;
