@@ -381,6 +381,7 @@ namespace Weldalio.DataVisualization.Component
                 string normal = DrawLineControl.ResourceLoaction + item.Value + ".png";
                 string over = DrawLineControl.ResourceLoaction + item.Value + "_over.png";
                 ImageToolButton btn = new ImageToolButton(normal, over, item.Key,"");
+                btn.Name = item.Key;
                 this.panel_tools_group.Children.Add(btn);
                 // The colour button opens a dialog instead of acting as a tool, so it is never
                 // allowed to show a checked state.
