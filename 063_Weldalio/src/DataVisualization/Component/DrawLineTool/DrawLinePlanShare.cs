@@ -301,7 +301,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
                 var item = reply.data[security];
 
-                _codeNameDic.Add(security, item);
+                _codeNameDic[security] = item;
             }
             // Later calls format the name from the cached fields without a request.
             return FieldTextConverter.Convert(security, QuoteFields.security_name, _codeNameDic[security], FieldValueFormat.Normal);
