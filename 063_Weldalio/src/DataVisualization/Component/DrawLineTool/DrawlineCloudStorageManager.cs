@@ -1040,10 +1040,13 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 {
                     // An ID is taken only when sync is on and the stack is not empty. Otherwise
                     // the line keeps -1 and counts as new on a later save.
-                    if (_newIDs.Count > 0)
+                    lock (_newIDs)
                     {
-                        graphic.CloudID = _newIDs.Pop();
-                        hasNewLine = true;
+                        if (_newIDs.Count > 0)
+                        {
+                            graphic.CloudID = _newIDs.Pop();
+                            hasNewLine = true;
+                        }
                     }
                 }
                 // The CloudId attribute is written after any assignment, so the serialized node
@@ -1435,9 +1438,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 {
                     // When the ID stack is empty, the line is left out of this request and keeps
                     // CloudID -1 until a later save assigns one.
-                    if (_newIDs.Count <= 0)
-                        continue;
-                    item.Key.CloudID = _newIDs.Pop();
+                    lock (_newIDs)
+                    {
+                        if (_newIDs.Count <= 0)
+                            continue;
+                        item.Key.CloudID = _newIDs.Pop();
+                    }
                 }
                 line.ID = item.Key.CloudID;
                 if (item.Key.IsCrossPeriodLine)
@@ -1499,9 +1505,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 // stop before assigning any IDs.
                 if (ids != null && ids.Count > 0)
                 {
-                    foreach (var id in ids)
+                    lock (_newIDs)
                     {
-                        _newIDs.Push(id);
+                        foreach (var id in ids)
+                        {
+                            _newIDs.Push(id);
+                        }
                     }
                     return true;
                 }
@@ -1854,7 +1863,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                     metaData.Page = page;
                     metaData.LineList = new List<MetaDataLineModel>();
                     metaData.LineList.AddRange(crossMetaLineList);
-                    _allLinesMateDataDic.TryAdd(key, new List<MetaDataResponseData> { metaData });
+                    if (!_allLinesMateDataDic.TryAdd(key, new List<MetaDataResponseData> { metaData }))
+                        AddMetaData(key, CROSSPERIOD, page, crossMetaLineList);
                 }
             }
         }
