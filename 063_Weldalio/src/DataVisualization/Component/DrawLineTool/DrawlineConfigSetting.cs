@@ -212,8 +212,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 if (!string.IsNullOrEmpty(result) && result != "-1")
                 {
                     // A trailing comma, as written by SaveCustomDrawlineTools, yields an empty
-                    // last key that is added as-is.
-                    var keys = result.Split(',');
+                    // last key that is skipped.
+                    var keys = result.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (var key in keys)
                     {
                         // The stored key "chengya" is loaded as "straightline", so old saved lists
