@@ -303,8 +303,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                     CustomSelectedToolCollection.Remove(_hiddenIcon);
                 }
                 // Dropping outside the list undoes the IsChecked set on mouse down for a tool from
-                // the full list. Any placeholder is discarded.
-                _selectedIcon.IsChecked = false;
+                // the full list, unless that tool is already in the custom list. Any placeholder is
+                // discarded.
+                _selectedIcon.IsChecked = !CustomSelectedToolCollection.Contains(_selectedIcon) && CustomSelectedToolCollection.Any(m => m.NameKey == _selectedIcon.NameKey);
             }
             // Both references are cleared, so the next drag starts fresh and MouseMove stops
             // acting.
