@@ -386,7 +386,8 @@ namespace Weldalio.Widgets
                     {
                         // Imbalance columns hang down from the area top with length |ask - bid| /
                         // max of the area height; more asks than bids is drawn with the fall color
-                        // and more bids with the rise color.
+                        // and more bids with the rise color; a point without one keeps the gray pen.
+                        fallcolorPen = Weldalio.UI.Theme.Pens[Weldalio.UI.PenKeys.Gray9];
                         if (point.ask_count_2_value > 0 || point.bid_count_2_value > 0)
                         {
                             var fixvalue = point.ask_count_2_value - point.bid_count_2_value;
@@ -430,8 +431,8 @@ namespace Weldalio.Widgets
                     }
                      lastend = point.end_value; 
                     }
-                    // For non-index data the pen here is whatever the imbalance branch last set,
-                    // or gray if no point has had a nonzero count yet.
+                    // For non-index data the pen here is the one the imbalance branch set for this
+                    // point, or gray when it has no imbalance.
                     dc.DrawLine(fallcolorPen, Misc.fix_new_point(pt.Item1), Misc.fix_new_point(pt.Item2));
                    
                 }
