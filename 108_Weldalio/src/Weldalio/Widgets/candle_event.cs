@@ -1187,12 +1187,13 @@ namespace Weldalio.Widgets
                 request_FXJ(currentsecurity, parent_module, cache_count);
             }
 
-            // Other markets, or a hidden control, clear the markers but still record the security,
-            // so returning to a supported one counts as a switch.
+            // Other markets, or a hidden control, clear the markers. Other markets still record the
+            // security, so returning to a supported one counts as a switch; a hidden control records
+            // none, so showing it again loads the security's data.
             if (!(currentsecurity.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk, Markets.ShanghaiFund, Markets.ShenzhenFund)) || !IsVisible)
             {
                 main_canva.Children.Clear();
-                _security = currentsecurity;
+                _security = IsVisible ? currentsecurity : Security.BadSecurity;
                 return;
             }
 
