@@ -57,6 +57,7 @@ namespace Module.Charting
         {
             total_title.set_data(base_data);
             main_grid.Children.Clear();
+            cancel_pending_requests();
             // This must be stored before any request is sent. The turnover handlers read
             // cache.volume when their replies arrive.
             cache = base_data;
@@ -156,6 +157,16 @@ namespace Module.Charting
         }
         #endregion
         #region oprations
+        private void cancel_pending_requests()
+        {
+            foreach (var requestor in new Requestor[] { data_requestor, contribution_requestor, fenshi_data_requestor, fenshi_industry_data_requestor, fenshi_industry_rate_data_requestor, candle_data_requestor, candle_industry_data_requestor, candle_industry_rate_data_requestor })
+            {
+                if (requestor != null)
+                    requestor.Cancel();
+            }
+            data_requestor = contribution_requestor = fenshi_data_requestor = fenshi_industry_data_requestor = null;
+            fenshi_industry_rate_data_requestor = candle_data_requestor = candle_industry_data_requestor = candle_industry_rate_data_requestor = null;
+        }
         public string get_end_time_by_period(DateTime date_time, Period candle_period)
         {
             // Intraday periods are turned into a numeric time through Helpers.to_garvitia_time. Every
@@ -416,9 +427,8 @@ namespace Module.Charting
                     FieldValue outstanding_shares;
                     if (kv.Value.TryGetValue(QuoteFields.outstanding_shares, out outstanding_shares) && !outstanding_shares.IsBad && cache != null)
                     {
-                        // This uses the same turnover formula as the candle handler. cache may
-                        // already belong to a later selection if set_data ran again before this
-                        // reply came back.
+                        // This uses the same turnover formula as the candle handler. A later
+                        // set_data call cancels this request, so cache is this selection's.
                         double turnover_rate = cache.volume * 100 / outstanding_shares.ValueAs<double>();
                         main_grid.Children.Add(CreatePanel("换手:", turnover_rate.ToString("F2") + "%",
                             "Brush.Macro", 6, tmp_count));
