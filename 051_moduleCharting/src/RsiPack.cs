@@ -291,10 +291,16 @@ namespace Module.Charting
                     UpdateTitleData();
                     return;
                 }
-                // The vertical range comes only from the non-NaN values of the third line, padded
-                // to 60% of its minimum and 140% of its maximum. For example, values from 20 to 80
-                // give an axis from 12 to 112. The first two lines are not considered, so their
-                // points can fall outside this range.
+                // The vertical range comes from the non-NaN values of all three lines, padded
+                // to 60% of their minimum and 140% of their maximum. For example, values from 20 to 80
+                // give an axis from 12 to 112.
+                foreach (var item in rsi1_series_data.points.Concat(rsi2_series_data.points))
+                {
+                    if (!double.IsNaN(item.value))
+                    {
+                        tmp.Add(item.value);
+                    }
+                }
                 var baseMinValue = Math.Abs(tmp.Min()) * 0.6;
                 var baseMaxValue = Math.Abs(tmp.Max()) * 1.4;
                 rsi6_series.parent_canvas.axis_y.set_single_range(baseMinValue, baseMaxValue);
