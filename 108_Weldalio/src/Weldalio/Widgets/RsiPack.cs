@@ -405,9 +405,10 @@ namespace Weldalio.Widgets
                 UpdateTitleData();
                 return;
             }
-            // Axis floor is 60% of the smallest valid slow-line value and the ceiling 140% of the
-            // largest; any ceiling above 1 is then pinned to 100. Example: slow values 40..70 give
+            // Axis floor is 60% of the smallest valid value of the three lines and the ceiling 140%
+            // of the largest; any ceiling above 1 is then pinned to 100. Example: values 40..70 give
             // a range of 24 to 100, so only an all-sub-unit day keeps the 1.4 ceiling.
+            rsi_list.AddRange(rsi6.Concat(rsi12).Where(value => !double.IsNaN(value)));
             var min_value = Math.Abs(rsi_list.Min()) * 0.6;
             var max_value = Math.Abs(rsi_list.Max()) * 1.4;
             if (max_value > 1)
