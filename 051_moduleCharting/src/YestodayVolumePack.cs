@@ -305,8 +305,8 @@ namespace Module.Charting
                     }
                     // The re-dating is repeated after the removals. Then kdj_dic is built, keyed
                     // by time, with k_value holding today's amount and d_value holding
-                    // yesterday's. Today's values are paired by index, not by time, so any index
-                    // past today_result leaves k_value at its default. A duplicate time makes Add
+                    // yesterday's. Today's values are paired by time, so any time missing from
+                    // today's points leaves k_value at its default. A duplicate time makes Add
                     // throw, which the outer catch swallows, leaving the dictionary partly filled.
                     for (int i = 0; i < yestoday_result.Count; i++)
                     {
@@ -315,9 +315,10 @@ namespace Module.Charting
                             yestoday_series_data.points[i].date_time = last_time + yestoday_series_data.points[i].date_time.TimeOfDay;
                         }
                         kdj_item_data item = new kdj_item_data();
-                        if (i < today_result.Count)
+                        var today_point = temp.points.FirstOrDefault(p => p.date_time == yestoday_series_data.points[i].date_time);
+                        if (today_point != null)
                         {
-                            item.k_value = today_result[i];
+                            item.k_value = today_point.value;
                         }
                         item.d_value = yestoday_result[i];
                         kdj_dic.Add(yestoday_series_data.points[i].date_time, item);
