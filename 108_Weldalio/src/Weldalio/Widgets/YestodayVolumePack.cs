@@ -457,15 +457,16 @@ namespace Weldalio.Widgets
                     {
                         // This pass rewrites the dates again, because the removal loop above can
                         // shift points into indexes that the first pass already handled. Each key
-                        // pairs today's value at the same index with yesterday's value at that
-                        // index, so the caption compares the two days point by point.
+                        // pairs today's value at the same time with yesterday's value at that
+                        // time, so the caption compares the two days point by point.
                         for (int i = 0; i < yestoday_result.Count; i++)
                         {
                             if (date != new DateTime())
                                 yestoday_series_data.points[i].date_time = date + yestoday_series_data.points[i].date_time.TimeOfDay;
                             kdj_item_data item = new kdj_item_data();
-                            if (i < today_result.Count)
-                                item.k_value = today_result[i];
+                            var today_point = point_data.points.FirstOrDefault(p => p.date_time == yestoday_series_data.points[i].date_time);
+                            if (today_point != null)
+                                item.k_value = today_point.value;
                             item.d_value = yestoday_result[i];
                             // SortedDictionary.Add throws on a duplicate time. The throw is caught
                             // by the outer catch and skips the rest of the redraw, so two of
