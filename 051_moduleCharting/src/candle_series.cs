@@ -184,15 +184,15 @@ namespace Module.Charting
 				}
 
 				// Points whose slot is not a multiple of merge_count are folded into one bar. The
-				// first folded point is itself widened, so its stored high and low change in the
-				// series data.
+				// folded bar is a copy of the run's first point widened to the run's high and low,
+				// so the stored points keep their own prices.
 				if (merge_count > 0 && i % merge_count != 0)
 				{
 					// 碰到非最后一个点，而且是多个点压缩的。
 					i++;
 					if (mergePoint == null)
 					{
-						mergePoint = point_data;
+						mergePoint = new candle_point(point_data.date_time, point_data.high, point_data.low, point_data.open, point_data.close);
 					}
 					else
 					{
@@ -211,13 +211,13 @@ namespace Module.Charting
 					if (merge_high_point == null && highest == point_data.high)
 					{
 						merge_high_point = point_data;
-						merge_high_i = i;
+						merge_high_i = i - 1;
 						is_has_draw_highest_price = true;
 					}
 					if (merge_low_point == null && lowest == point_data.low)
 					{
 						merge_low_point = point_data;
-						merge_low_i = i;
+						merge_low_i = i - 1;
 						is_has_draw_lowest_price = true;
 					}
 				}
@@ -289,6 +289,7 @@ namespace Module.Charting
 			var stickWidth  = series_data.stick_width;
 			var halfStickW = stickWidth / 2;
 			int circle = 0;
+			var start_price = double.IsNaN(open_price) ? series_data.points[0].open : open_price;
 			// Scans from the newest bar back. max_high and min_low hold the range of the newer
 			// bars checked so far.
 			for (int i = series_data.points.Count - 1; i >= 0; i--)
@@ -311,15 +312,15 @@ namespace Module.Charting
 					var end_x = parent_canvas.plot_area.TopRight.X - parent_canvas.plot_margin_x - parent_canvas.default_margin_x;
 					if (current_low > max_high)
 					{
-						y1 = dy * (1 - parent_canvas.axis_y.value_to_ratio(current_low, series_data.points[0].open));
-						y2 = dy * (1 - parent_canvas.axis_y.value_to_ratio(max_high, series_data.points[0].open));
+						y1 = dy * (1 - parent_canvas.axis_y.value_to_ratio(current_low, start_price));
+						y2 = dy * (1 - parent_canvas.axis_y.value_to_ratio(max_high, start_price));
 						text = Misc.make_formatted_text(max_high.ToString(parent_canvas.axis_y.format_string) + "-" + current_low.ToString(parent_canvas.axis_y.format_string), QuickBrushes.DataAxisLabel, Constants.LabelFontSize);
 						position = new Point(Misc.fix_position_value(x) + offset_point.X + 1 + stickWidth / 2, Misc.fix_delta_value(y1) + offset_point.Y - text.Height);
 					}
 					else if (current_high < min_low)
 					{
-						y1 = dy * (1 - parent_canvas.axis_y.value_to_ratio(current_high, series_data.points[0].open));
-						y2 = dy * (1 - parent_canvas.axis_y.value_to_ratio(min_low, series_data.points[0].open));
+						y1 = dy * (1 - parent_canvas.axis_y.value_to_ratio(current_high, start_price));
+						y2 = dy * (1 - parent_canvas.axis_y.value_to_ratio(min_low, start_price));
 						text = Misc.make_formatted_text(current_high.ToString(parent_canvas.axis_y.format_string) + "-" + min_low.ToString(parent_canvas.axis_y.format_string), QuickBrushes.DataAxisLabel, Constants.LabelFontSize);
 						position = new Point(Misc.fix_position_value(x) + offset_point.X + 1 + stickWidth / 2, Misc.fix_delta_value(y1) + offset_point.Y);
 					}
