@@ -627,6 +627,7 @@ namespace Weldalio.Widgets
             double width = series_data.stick_width;                                         //连线宽度
             double half_width = width / 2;                                                                      //下一个连线距离变量
             int draw_count = 0;                                                             //画一次+1，控制缺口线段的数量
+            var start_price = double.IsNaN(open_price) ? series_data.points[0].open : open_price;
             for (int i = series_data.points.Count - 1; i >= 0; i--)
             {
 
@@ -658,11 +659,11 @@ namespace Weldalio.Widgets
                     if (tmp_low_price > highest_price)
                     {
 
-                        // Y values are scaled against the first point's open, not against
-                        // open_price.
-                        point1_price_ratio_y = dy * (1 - parent_canvas.axis_y.value_to_ratio(tmp_low_price, series_data.points[0].open));
+                        // Y values are scaled against the same base price as the candles:
+                        // open_price when set, else the first point's open.
+                        point1_price_ratio_y = dy * (1 - parent_canvas.axis_y.value_to_ratio(tmp_low_price, start_price));
 
-                        point2_price_ratio_y = dy * (1 - parent_canvas.axis_y.value_to_ratio(highest_price, series_data.points[0].open));
+                        point2_price_ratio_y = dy * (1 - parent_canvas.axis_y.value_to_ratio(highest_price, start_price));
 
                         text = Theme.Fonts.MakeFormattedText((highest_price.ToString(parent_canvas.axis_y.format_string) + "-" + tmp_low_price.ToString(parent_canvas.axis_y.format_string)), Theme.Brushes[BrushKeys.C2], Constants.LabelFontSize);
 
@@ -671,9 +672,9 @@ namespace Weldalio.Widgets
                     else if (tmp_high_price < lowest_price)
                     {
 
-                        point1_price_ratio_y = dy * (1 - parent_canvas.axis_y.value_to_ratio(tmp_high_price, series_data.points[0].open));
+                        point1_price_ratio_y = dy * (1 - parent_canvas.axis_y.value_to_ratio(tmp_high_price, start_price));
 
-                        point2_price_ratio_y = dy * (1 - parent_canvas.axis_y.value_to_ratio(lowest_price, series_data.points[0].open));
+                        point2_price_ratio_y = dy * (1 - parent_canvas.axis_y.value_to_ratio(lowest_price, start_price));
 
                         text = Theme.Fonts.MakeFormattedText((tmp_high_price.ToString(parent_canvas.axis_y.format_string) + "-" + lowest_price.ToString(parent_canvas.axis_y.format_string)), Theme.Brushes[BrushKeys.C2], Constants.LabelFontSize);
                         new_end_point = new Point(Misc.fix_position_value(x) + offset_point.X + 1 + width / 2, Misc.fix_delta_value(point1_price_ratio_y) + offset_point.Y);
