@@ -334,9 +334,9 @@ namespace Weldalio.Widgets
                     fix_i = 10;
                 }
 
-                // Example: slider height 20 and fix_i 10 gives a limit of 20; a line at y=25 gives
-                // fix_y=15, which is under the limit and becomes 10.
-                if (fix_y < (slider_height / 2) + fix_i)
+                // Example: slider height 20 and fix_i 10; a line at y=15 gives fix_y=5, which is
+                // under the limit and becomes 10.
+                if (fix_y < fix_i)
                 {
                     fix_y = fix_i;
                 }
@@ -442,7 +442,7 @@ namespace Weldalio.Widgets
                     fix_i = 10;
                 }
 
-                if (fix_y < ((slider_height / 2) + fix_i))
+                if (fix_y < fix_i)
                 {
                     fix_y = fix_i;
                 }
