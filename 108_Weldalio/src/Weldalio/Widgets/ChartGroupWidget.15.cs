@@ -442,6 +442,7 @@ namespace Weldalio.Widgets
 				{
 					r_topleft_x = candle_pack.parent_canvas.axis_y_area.Width + candle_pack.parent_canvas.default_margin_x;
 					rect.X = r_topleft_x;  //保证左边界不能超过行情区域的右边界，重新确定左边距X的位置
+					rect.Width = Math.Max(0, r_topright_x - r_topleft_x);
 				}
 				// The right edge is pulled back to the last drawn candle, so the box shrinks. A
 				// box lying wholly past the candles becomes empty and gives no statistics.
@@ -477,6 +478,7 @@ namespace Weldalio.Widgets
 				{
 					r_topleft_x = trend_pack.parent_canvas.axis_y_area.Width + trend_pack.parent_canvas.jihe_area.Width;
 					rect.X = r_topleft_x;  //保证不能超过右边界，重新确定右边距X的位置
+					rect.Width = Math.Max(0, r_topright_x - r_topleft_x);
 				}
 
 				if (data.data.Count <= 0) //分时图暂无数据情况
@@ -545,6 +547,7 @@ namespace Weldalio.Widgets
 					r_topleft_x = candle_pack.parent_canvas.axis_y_area.Width + candle_pack.parent_canvas.default_margin_x;
 					// 特别重要角落赋值,重构宽度框,放心修改本人,不改已经完美状态
 					rect.X = r_topleft_x;
+					rect.Width = Math.Max(0, r_topright_x - r_topleft_x);
 				}
 				
 
@@ -590,6 +593,7 @@ namespace Weldalio.Widgets
 				{
 					r_topleft_x = trend_pack.parent_canvas.axis_y_area.Width + trend_pack.parent_canvas.jihe_area.Width;
 					rect.X = r_topleft_x;
+					rect.Width = Math.Max(0, r_topright_x - r_topleft_x);
 				}
 				int mouse1Index = (int)Math.Round((r_topleft_x - trend_pack.parent_canvas.axis_y_area.Width - trend_pack.parent_canvas.jihe_area.Width) / trend_pack.parent_canvas.plot_area.Width * trend_pack.parent_canvas.axis_x.get_count(), 4);
 				var ret = get_trend_statistic_data(data, mouse1Index, mouse2Index);
