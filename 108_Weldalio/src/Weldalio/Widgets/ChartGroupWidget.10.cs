@@ -53,6 +53,19 @@ namespace Weldalio.Widgets
             }
         }
 
+        private void on_right_changed(object sender, RightArgs e)
+        {
+            change_chu_quan_state_ex(e);
+        }
+
+        private void on_self_stock_changed(object sender, SelfStockChangedEventArgs e)
+        {
+            if (_candle_navi != null && _candle_navi.IsVisible)
+            {
+                ChangeSecurityNameColor();
+            }
+        }
+
         #region i_chartfamilysettable
         public chart_family family
         {
@@ -79,17 +92,14 @@ namespace Weldalio.Widgets
                 {
                     group_id = ChartGroupManager.get_instance().get_new_group_id();//取得一个表格组的数字
                     toggle_panel.list_toggle_btn = list_toggle;//修改当前的表格族为交易支持功能表格族
-                    // These three handlers are attached only while is_first_init_family is true;
+                    // These handlers are attached only while is_first_init_family is true;
                     // it is cleared at the end of the setter, so setting the family again does not
                     // attach duplicates.
                     if (is_first_init_family)
                     {
-                        // Rights changes are forwarded to the adjustment state handler for the
-                        // lifetime of this widget.
-                        Weldalio.Sdk.RightManager.instance.notifyrightchanged += (sender, e) =>
-                        {
-                            change_chu_quan_state_ex(e);
-                        };
+                        // Rights changes are forwarded to the adjustment state handler while this
+                        // widget is loaded.
+                        Weldalio.Sdk.RightManager.instance.notifyrightchanged += on_right_changed;
                         this.SizeChanged += (sender, e) =>
                         {
                             // Skip the restart unless a size-change request is enabled, the new
@@ -114,12 +124,18 @@ namespace Weldalio.Widgets
                         // The watch-list colour is refreshed only while the candle chart is
                         // visible; ChangeSecurityNameColor itself also checks that chart before
                         // touching its title.
-                        NewProtocol.SelfStock.SelfStockChanged += (sender, e) =>
+                        NewProtocol.SelfStock.SelfStockChanged += on_self_stock_changed;
+                        this.Loaded += (sender, e) =>
                         {
-                            if (_candle_navi != null && _candle_navi.IsVisible)
-                            {
-                                ChangeSecurityNameColor();
-                            }
+                            Weldalio.Sdk.RightManager.instance.notifyrightchanged -= on_right_changed;
+                            Weldalio.Sdk.RightManager.instance.notifyrightchanged += on_right_changed;
+                            NewProtocol.SelfStock.SelfStockChanged -= on_self_stock_changed;
+                            NewProtocol.SelfStock.SelfStockChanged += on_self_stock_changed;
+                        };
+                        this.Unloaded += (sender, e) =>
+                        {
+                            Weldalio.Sdk.RightManager.instance.notifyrightchanged -= on_right_changed;
+                            NewProtocol.SelfStock.SelfStockChanged -= on_self_stock_changed;
                         };
                     }
                 }
