@@ -809,6 +809,7 @@ namespace Weldalio.Widgets
             {
                 enable_tool_btn_change_state(true);
                 panel_wencai_group.Children.Clear();
+                wencai_btn_list.Clear();
                 init_wencai_tools_icon(panel_wencai_group);
 
                 // The analysis buttons are enabled only on the day period. The same rule is
@@ -1168,8 +1169,7 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Creates the analysis buttons. Every call appends to wencai_btn_list without clearing it,
-        /// so buttons from earlier builds stay in that list.
+        /// Creates the analysis buttons and appends them to wencai_btn_list.
         /// </summary>
         void init_wencai_tools_icon(DockPanel panel_group)
         {
@@ -1961,10 +1961,9 @@ namespace Weldalio.Widgets
                                 {
                                     int fast_index = all_date_list.BinarySearch(time, new Sdk.Misc.formulas.date_compare());
                                     int iLastPlotIndex = candle_info.m_plot_start_index;
-                                    // Only -1 (a time before every cached date) goes to the
-                                    // close-price time list. Other negative search results go on
-                                    // to the index arithmetic.
-                                    if (fast_index == -1)
+                                    // A time that is not a cached date goes to the close-price
+                                    // time list.
+                                    if (fast_index < 0)
                                     {
                                         var time_to_dic = candle_pack.dic_time_to_close_price;
                                         if (time_to_dic == null)
@@ -1975,7 +1974,7 @@ namespace Weldalio.Widgets
                                         {
                                             var list_time_to_dic = time_to_dic.Keys.ToList();
                                             fast_index = list_time_to_dic.BinarySearch(time, new Sdk.Misc.formulas.date_compare());
-                                            if (fast_index == -1)
+                                            if (fast_index < 0)
                                             {
                                                 return width * ratio_x + chart_canvas.axis_y_area.Width + chart_canvas.jihe_area.Width + candle_info.point_width / 2 + chart_canvas.default_margin_x;
                                             }
