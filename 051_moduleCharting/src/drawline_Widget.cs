@@ -788,6 +788,7 @@ namespace Module.Charting
                     this.enable_tool_btn_change_state(true);
                     //去掉所有工具状态为灰色，进入正常状态
                     panel_wencai_group.Children.Clear();
+                    wencai_btn_list.Clear();
                     init_wencai_tools_icon(panel_wencai_group);
                     // The one-click analyses are only usable on the daily period. On every other
                     // period they are disabled.
@@ -2146,16 +2147,15 @@ namespace Module.Charting
                                     int firstindex = info.m_plot_start_index;
 
                                     int index_temx = tem_dic_alltime.BinarySearch(time, new date_compare());
-                                    // This only falls back to the close-price list when the search
-                                    // result is exactly -1, meaning the time sorts before every
-                                    // cached bar.
-                                    if (index_temx == -1)
+                                    // This falls back to the close-price list whenever the search
+                                    // misses, meaning the time is not a cached bar.
+                                    if (index_temx < 0)
                                     {
                                         //在收盘价字典中查寻
                                         List<DateTime> tem_dic_alltime2 = (chart.series_pack as CandlePack).dic_time_to_close_price.Keys.ToList();
                                         index_temx = tem_dic_alltime2.BinarySearch(time, new date_compare());
 
-                                        if (index_temx == -1)
+                                        if (index_temx < 0)
                                         {
                                             return kline_width * pos + cur_canvas.axis_y_area.Width + cur_canvas.jihe_area.Width + info.point_width / 2 + cur_canvas.default_margin_x;//index min false
                                         }
