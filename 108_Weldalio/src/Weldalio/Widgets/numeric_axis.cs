@@ -431,7 +431,7 @@ namespace Weldalio.Widgets
                         {
                             // A label at the base value in unit mode shows the unit name in place
                             // of the number when a unit is in use.
-                            if (unit == 1) //没有单位的 走下面
+                            if (unit <= 1) //没有单位的 走下面
                             {
                                 if (show_type != AxisYType.PercentageWithLargeLabel && !show_base_zero)
                                     continue;
