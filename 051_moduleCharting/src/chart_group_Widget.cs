@@ -322,7 +322,7 @@ namespace Module.Charting
                                 string string_time = "";
                                 // Volume shows seconds. Over-day periods show yyyyMMdd plus the
                                 // current culture's day name, which convert_string_to_Datetime
-                                // cuts off only when it contains 星期.
+                                // cuts off before parsing.
                                 if (family == chart_family.volumn)
                                 {
                                     string_time = move_time.ToString("HH:mm:ss");
@@ -560,8 +560,8 @@ BratenorInputDevice.Mouse, BratenorUserInput.KeyDown, BratenorBurying.单点, ne
         /// Parses X slider text back into a date. Volume: the text before the last colon is read as
         /// MM-dd HH:mm with the year of candle_date_time, and the two characters after it as
         /// seconds, 0 if not a number. Over-day: the first 8 characters are read as yyyyMMdd when a
-        /// 星期 day name follows. Anything else: yyyy-MM-dd HH:mm. Any failure, or volume text with
-        /// no colon after its first character, gives DateTime(1,1,1).
+        /// space and a day name follow. Anything else: yyyy-MM-dd HH:mm. Any failure, or volume
+        /// text with no colon after its first character, gives DateTime(1,1,1).
         /// </summary>
         public DateTime convert_string_to_Datetime(string str_date)
         {
@@ -588,7 +588,7 @@ BratenorInputDevice.Mouse, BratenorUserInput.KeyDown, BratenorBurying.单点, ne
                 {
                     if (this.module_period.IsOverDay)
                     {
-                        if (str_date.IndexOf("星期") > 0)
+                        if (str_date.IndexOf(' ') == 8)
                             str_date = str_date.Substring(0, 8);
                         return System.DateTime.ParseExact(str_date, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
                     }
