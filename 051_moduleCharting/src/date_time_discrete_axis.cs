@@ -384,7 +384,7 @@ namespace Module.Charting
                         {
                             double item = ratios[i];
                             d = item;
-                            if (!show_last && indx == ratios.Count - 1)
+                            if (!show_last && i == ratios.Count - 1)
                             {
                                 continue;
                             }
@@ -420,8 +420,7 @@ namespace Module.Charting
                                 FormattedText formatted_text = Misc.make_formatted_text(text, QuickBrushes.DataAxisLabel, Constants.LabelFontSize);
                                 Point real_label_point = new Point(center.X - formatted_text.Width / 2, label_point.Y);
                                 // A label is drawn only when it starts at least 30 pixels to the
-                                // right of the last drawn one; indx does not rise for skipped
-                                // labels.
+                                // right of the last drawn one.
                                 if (real_label_point.X - pre_point.X >= 30)
                                 {
                                     pre_point = real_label_point;
@@ -441,7 +440,7 @@ namespace Module.Charting
 
                         bool IsDfFirst = true;
                         int lastDate = 0;
-                        double lastTextWidth = 0;
+                        double lastTextWidth = double.NegativeInfinity;
 
                         bool IsShowAllYear = false;
                         bool UnderDay = false;
