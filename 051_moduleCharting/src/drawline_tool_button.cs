@@ -214,7 +214,7 @@ namespace Module.Charting
                 };
                 this.MouseLeftButtonDown += (sender, e) =>
                 {
-                    if (_is_enable_check_change)
+                    if (_is_enable_check_change && e.OriginalSource != img)
                     {
                         ischeck = !ischeck;
                     }
@@ -232,7 +232,7 @@ namespace Module.Charting
                 {
                     if ((bool)e.NewValue)
                     {
-                        border.Child = img;
+                        border.Child = ischeck ? img_over : img;
                     }
                     else
                     {
