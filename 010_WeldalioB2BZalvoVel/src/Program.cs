@@ -21,6 +21,7 @@ namespace Weldalio.B2B.ZalvoVel
             string method = "RunInstance";
 
             MethodInfo met = null;
+            AppDomain.CurrentDomain.AssemblyResolve += OnResolveAssembly;
             try
             {
                 // Resolved from the launcher's own folder, not the working directory.
@@ -28,6 +29,8 @@ namespace Weldalio.B2B.ZalvoVel
                 // A missing type makes GetType return null, and the resulting
                 // NullReferenceException reaches the catch.
                 met = ass.GetType(klass).GetMethod(method, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+                if (met == null)
+                    throw new MissingMethodException(klass, method);
             }
             catch
             {
@@ -42,8 +45,8 @@ namespace Weldalio.B2B.ZalvoVel
                 new Window() { Background = Brushes.Black, Foreground = Brushes.White, SizeToContent = SizeToContent.WidthAndHeight, ResizeMode = ResizeMode.NoResize, Content = panel}.ShowDialog();
             }
             // Runs outside the try, so exceptions from the product are not caught here. met stays
-            // null if no public static RunInstance exists; then no dialog shows and the launcher
-            // exits. Invoking without arguments needs a parameterless method.
+            // null only after the dialog above has closed; then the launcher exits. Invoking
+            // without arguments needs a parameterless method.
             met?.Invoke(null, null);
         }
 
