@@ -546,14 +546,14 @@ namespace Weldalio.Context
         }
 
         /// <summary>
-        /// Clearing does not set the changed flag, so Save will not persist or upload the cleared
-        /// state.
+        /// Clearing sets the changed flag, so Save persists and uploads the cleared state.
         /// </summary>
         public void ClearNumberCheck()
         {
             lock (_sync)
             {
                 m_number_check_self.Clear();
+                isNumberChanged = true;
             }
         }
 
@@ -562,6 +562,7 @@ namespace Weldalio.Context
             lock (_sync)
             {
                 m_color_check_self.Clear();
+                isColorChanged = true;
             }
         }
 

@@ -194,8 +194,8 @@ namespace Weldalio.Context
         #endregion
 
         /// <summary>
-        /// Clears both sets without marking them changed, so nothing is saved or uploaded by this
-        /// call.
+        /// Clears both sets and marks them changed, so the next Save writes and uploads the
+        /// cleared state.
         /// </summary>
         public void ClearAllMark()
         {
