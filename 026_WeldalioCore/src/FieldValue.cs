@@ -123,7 +123,14 @@ namespace Weldalio.Core
             }
             else
             {
-                return Convert.ToDouble(this.value);
+                try
+                {
+                    return Convert.ToDouble(this.value);
+                }
+                catch (Exception)
+                {
+                    return double.NaN;
+                }
             }
         }
 
@@ -150,9 +157,9 @@ namespace Weldalio.Core
             }
             else
             {
-                // Unboxing must match the exact type, so a boxed long or uint here throws
-                // InvalidCastException.
-                return (int)this.value;
+                // Other types go through Convert.ToInt32, so a long or uint in range converts; a
+                // value that cannot be converted or is out of range throws.
+                return Convert.ToInt32(this.value);
             }
         }
 
@@ -189,7 +196,7 @@ namespace Weldalio.Core
 
         public bool TryValueAsInt32(out int result)
         {
-            // This returns false for null, unparsable text and values that do not unbox to int.
+            // This returns false for null, unparsable text and values that do not convert to int.
             result = 0;
             if (this.IsNull)
                 return false;
@@ -199,7 +206,7 @@ namespace Weldalio.Core
             {
                 result = this.ValueAsInt32();
             }
-            catch (InvalidCastException)
+            catch (Exception)
             {
                 return false;
             }
