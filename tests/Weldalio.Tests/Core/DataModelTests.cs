@@ -162,6 +162,14 @@ namespace Weldalio.Tests.Core
         }
 
         [Fact]
+        public void FieldValuesOfOtherRuntimeTypesConvertOrGiveTheBadResult()
+        {
+            Assert.Equal(5, new FieldValue(5L).ValueAsInt32());
+            Assert.True(new FieldValue(5u).TryValueAsInt32(out int five) && five == 5);
+            Assert.True(double.IsNaN(new FieldValue(new DateTime(2024, 3, 1)).ValueAsDouble()));
+        }
+
+        [Fact]
         public void SelfSelectedGroupsReorderTheirSecuritiesAndTrackChanges()
         {
             stock_security a = new stock_security("USHA", "600000"), b = new stock_security("USHA", "600519"), c = new stock_security("USZA", "000001"), d = new stock_security("USZA", "000002");
