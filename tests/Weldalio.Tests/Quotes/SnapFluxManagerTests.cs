@@ -67,6 +67,21 @@ namespace Weldalio.Tests.Quotes
         }
 
         [Fact]
+        public void TimeSeriesPointsCarryOnlyTheRequestedExtraFields()
+        {
+            var subscriptions = new Subscriptions();
+            subscriptions.Contexts.Add(new SubscriptionContext(DataType.TimeSeries) { Fields = new List<Field> { QuoteFields.volclass } });
+            var manager = new SnapFluxManager(new PushService(), null, subscriptions, DispatchProxy.Create<IDataAccessor, Accessor>());
+            var done = new List<TranscodeContext>();
+            manager.TranscodeCompleted += (context, input) => done.Add(context);
+
+            Assert.True(manager.Import(Security.FromString("USHA600000"), Snapshot(QuoteFields.latest, 10.5, QuoteFields.volclass, 1, QuoteFields.open, 10.0), 1700000000));
+            var point = Assert.IsType<Dictionary<QuoteField, object>>(Assert.Single(done).TransResult);
+            Assert.Equal(1, point[QuoteFields.volclass]);
+            Assert.False(point.ContainsKey(QuoteFields.open));
+        }
+
+        [Fact]
         public void FiltersDropOnlyTheSnapshotsTheirRuleNames()
         {
             var security = Security.FromString("USHA600000");
