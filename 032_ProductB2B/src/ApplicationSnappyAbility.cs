@@ -1,6 +1,7 @@
 namespace Product.B2B
 {
     using System;
+    using System.Linq;
     using Weldalio.Core.Interfaces;
     using Snappy;
 
@@ -12,7 +13,7 @@ namespace Product.B2B
         {
             if (param.Action == CompressAction.Compress)
             {
-                return Snappy.Compress(param.Flow.SourceBytes);
+                return Snappy.Compress(param.Flow.SourceBytes.Skip(param.Flow.StartIndex).Take(param.Flow.Count).ToArray());
             }
             else if (param.Action == CompressAction.Decompress)
             {
