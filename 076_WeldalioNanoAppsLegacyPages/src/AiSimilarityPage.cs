@@ -148,10 +148,10 @@ namespace Weldalio.NanoApps.LegacyPages
         /// </summary>
         public async Task DoReqplyReqsecurityHandle(InfoServerFileReplyData reply_data)
         {
+            Security requested_security = _security;
             try
             {
                 string search_data = reply_data.data.ValueAsString();
-                Security requested_security = _security;
                 // Built fresh and kept only for the security still shown, so CalcData sees this
                 // reply's entries alone.
                 List<AiSimilaityData> new_list_data = new List<AiSimilaityData>();
@@ -177,7 +177,14 @@ namespace Weldalio.NanoApps.LegacyPages
             }
             catch
             {
-
+                // A reply that does not parse, or a failed lookup, shows both no-result labels
+                // while its security is still shown.
+                if (requested_security != _security)
+                    return;
+                stock_list.Visibility = Visibility.Collapsed;
+                block_list.Visibility = Visibility.Collapsed;
+                NoResultLabel1.Visibility = Visibility.Visible;
+                NoResultLabel2.Visibility = Visibility.Visible;
             }
         }
 
