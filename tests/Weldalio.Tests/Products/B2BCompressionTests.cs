@@ -35,6 +35,7 @@ namespace Weldalio.Tests.Products
 
             var snappy = Snappy.Snappy.Compress(Text);
             Assert.Equal(snappy, ability.Run(Param(CompressAction.Compress, CompressType.Snappy, Text)));
+            Assert.Equal(snappy, ability.Run(Param(CompressAction.Compress, CompressType.Snappy, new byte[] { 9, 9 }.Concat(Text).Concat(new byte[] { 9 }).ToArray(), 2, Text.Length)));
             var snappyPackage = new byte[] { 9, 9 }.Concat(snappy).ToArray();
             Assert.Equal(new Snappy.SnappyDecompressor().Decompress(snappy, 0, snappy.Length),
                 ability.Run(Param(CompressAction.Decompress, CompressType.Snappy, snappyPackage, 2)));
