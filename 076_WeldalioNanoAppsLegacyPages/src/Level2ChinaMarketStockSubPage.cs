@@ -1268,6 +1268,12 @@ namespace Weldalio.NanoApps.LegacyPages
                         stub_relative_label.block_list.Visibility = Visibility.Collapsed;
                         stub_relative_label.stock_list.Visibility = Visibility.Collapsed;
                     }
+                    if (aiSillarity != null)
+                    {
+                        aiSillarity.Visibility = Visibility.Collapsed;
+                        aiSillarity.stock_list.Visibility = Visibility.Collapsed;
+                        aiSillarity.block_list.Visibility = Visibility.Collapsed;
+                    }
                 }
             };
 
