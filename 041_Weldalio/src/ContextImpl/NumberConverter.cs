@@ -164,9 +164,8 @@ namespace Weldalio.ContextImpl
 
         public NumberUnit GetSuitedUnit(double minValue, double maxValue, CultureInfo cultureInfo)
         {
-            // Only maxValue picks the unit; minValue is ignored, so a range spanning signs scales
-            // by its top end.
-            return GetSuitedUnit(maxValue, cultureInfo);
+            // The bound with the larger magnitude picks the unit.
+            return GetSuitedUnit(Math.Max(Math.Abs(minValue), Math.Abs(maxValue)), cultureInfo);
         }
 
         KeyValuePair<double, string> QueryUnit(double value, SortedDictionary<double, string> table)
