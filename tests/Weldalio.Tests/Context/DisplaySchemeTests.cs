@@ -38,6 +38,12 @@ namespace Weldalio.Tests.Context
         }
 
         [Fact]
+        public void RangeWithALargerNegativeBottomTakesItsUnit()
+        {
+            Assert.Equal("亿", Converter.GetSuitedUnit(-3e8, 5, Chinese).DisplayName);
+        }
+
+        [Fact]
         public void DecimalPlacesKeepOrDropTrailingZeros()
         {
             NumberUnit wan = Converter.GetSuitedUnit(15000, Chinese);
