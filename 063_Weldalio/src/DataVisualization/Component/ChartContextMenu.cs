@@ -570,6 +570,8 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         public Security CurSecurity { get; set; } = Security.BadSecurity;
 
+        private int _openingVersion;
+
         /// <summary>
         /// 构造函数
         /// </summary>
@@ -589,10 +591,16 @@ namespace Weldalio.DataVisualization.Component
         public async void OnNotifyContextMenuOpening(Security security, Period period)
         {
             CurSecurity = security;
+            int version = ++_openingVersion;
             bool visible = security.Market.IsDiyArbitrageMarket();
             if (visible)
             {
                 visible = await DiyArbitrageContractManager.Contains(security);
+                // A lookup that finishes after a later opening is discarded.
+                if (version != _openingVersion)
+                {
+                    return;
+                }
             }
 
             if (visible)
