@@ -60,5 +60,22 @@ namespace Weldalio.Tests.Charting
             Assert.Equal(new[] { minute, minute.AddMinutes(1) }, kept.Select(r => r.date_time));
             Assert.Same(replies[3], kept[1]);
         }
+
+        [Fact]
+        public void CandleTimeBeltFindsTheDateNearestThePointer()
+        {
+            // The candle chart's time belt (CandleTimeBeltXAxisHandler): 11 days spread over 500 pixels, one each 50.
+            var handler = new Weldalio.DataVisualization.Component.CandleTimeBeltXAxisHandler { PlotAreaData = new System.Windows.Rect(0, 0, 500, 40) };
+            var first = new DateTime(2026, 12, 1);
+            handler.SetScales(Enumerable.Range(0, 11).Select(i => first.AddDays(i)).ToList());
+
+            Assert.Equal(first.AddDays(9), handler.GetDatetimeByMouseX(460));
+            Assert.Equal(first.AddDays(10), handler.GetDatetimeByMouseX(490));
+
+            // A date's own x leads back to that date.
+            handler.PlotAreaData = new System.Windows.Rect(0, 0, 737, 40);
+            handler.SetScales(Enumerable.Range(0, 1234).Select(i => first.AddDays(i)).ToList());
+            Assert.All(Enumerable.Range(0, 1234), i => Assert.Equal(i, handler.GetIndexByMouseX(handler.GetMouseXByIndex(i))));
+        }
     }
 }
