@@ -94,8 +94,8 @@ namespace Weldalio.CompositeControl
                     if (e.Key == Key.Left || e.Key == Key.Right)
                     {
                         // Takes the word around the character before the caret. The tip closes
-                        // once the caret moves onto a different word; the comparison with the
-                        // stored name is case-sensitive.
+                        // once the caret moves onto a different word; the word is upper-cased, as
+                        // on hover, before the case-sensitive comparison with the stored name.
                         int index = this.AssociatedObject.TextArea.Caret.Offset - 1;
                         string line = this.AssociatedObject.Text;
                         int start = GetLocation(index, line, 0);
@@ -104,7 +104,7 @@ namespace Weldalio.CompositeControl
                         // With the caret outside any word, the tip stays open.
                         if (end > start)
                         {
-                            string funcName = this.AssociatedObject.Document.GetText(start, end - start);
+                            string funcName = this.AssociatedObject.Document.GetText(start, end - start).ToUpper();
                             if (this._mouseHoverTooTip.Content is MouseHoverToolTipControl mouseToolControl &&
                                mouseToolControl.DataContext is MouseHoverTooTipViewModel viewModel && viewModel.FuncName != funcName)
                             {
