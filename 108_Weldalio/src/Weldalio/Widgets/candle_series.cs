@@ -417,10 +417,9 @@ namespace Weldalio.Widgets
                     i++;
                     if (droped_point == null)                   // 在以一定的间隔绘制蜡烛时，若对应的数据点为dropped_point，为下一个蜡烛的起始点
                     {
-                        // The first skipped point becomes the accumulator itself. Its high and low
-                        // fields are overwritten in place, so the point object in the data is
-                        // changed.
-                        droped_point = p;
+                        // The accumulator starts as a copy of the first skipped point, so widening
+                        // its high and low leaves the points in the data unchanged.
+                        droped_point = new candle_point(p.date_time, p.high, p.low, p.open, p.close);
                     }
                     else
                     {
