@@ -286,7 +286,7 @@ namespace Weldalio.Widgets
                 };
                 MouseLeftButtonDown += (sender, e) =>
                 {
-                    if (_is_enable_check_change)
+                    if (_is_enable_check_change && e.OriginalSource != img)
                         ischeck = !ischeck;
                 };
                 img.MouseLeftButtonDown += (sender, e) =>
@@ -294,13 +294,13 @@ namespace Weldalio.Widgets
                     if (_is_enable_check_change)
                         ischeck = !ischeck;
                 };
-                // Swaps the image when enabled changes. Re-enabling shows the normal image
-                // whatever ischeck holds.
+                // Swaps the image when enabled changes. Re-enabling shows the pressed image when
+                // checked, else the normal one.
                 this.IsEnabledChanged += (sender, e) =>
                 {
                     if ((bool) e.NewValue)
                     {
-                        this.border.Child = img;
+                        this.border.Child = ischeck ? img_over : img;
                     }
                     else
                     {
