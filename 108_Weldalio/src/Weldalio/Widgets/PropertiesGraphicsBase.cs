@@ -127,7 +127,8 @@ namespace Weldalio.Widgets
                 List<DateTime> cached = (main?.series_pack as CandlePack)?.group_main_series_cache_dic?.Keys.ToList();
                 if (cached == null || cached.Count == 0)
                     return new DateTime(1, 1, 1);
-                int at = cached.BinarySearch(start_time) + (int)distance_count;
+                int at = cached.BinarySearch(start_time);
+                at = (at < 0 ? ~at : at) + (int)distance_count;
                 return cached[Math.Max(0, Math.Min(cached.Count - 1, at))];
             }
             index += (int)distance_count;
