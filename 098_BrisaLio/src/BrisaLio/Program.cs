@@ -22,6 +22,8 @@ namespace BrisaLio
                 var assembly = Assembly.LoadFile(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), appDomain));
                 var type = assembly.GetType(appType);
                 method = type.GetMethod(methodName, BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy);
+                if (method == null)
+                    throw new MissingMethodException(appType, methodName);
             }
             catch (Exception ex)
             {
