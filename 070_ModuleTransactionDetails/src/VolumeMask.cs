@@ -27,6 +27,7 @@ namespace Module.TransactionDetails
             VerticalAlignment = System.Windows.VerticalAlignment.Center
         };
         private string DrawingImageKey = string.Empty;
+        private bool _reloadPending;
         public VolumeMask(string count, int mask)
         {            
             var sp = new StackPanel()
@@ -41,6 +42,14 @@ namespace Module.TransactionDetails
             // Subscribed through a weak-event manager, so the theme does not keep this control
             // alive.
             ThemeColorEventMananger.AddListener(Theme.current, this);
+            this.IsVisibleChanged += (sender, e) =>
+            {
+                if (IsVisible && _reloadPending)
+                {
+                    _reloadPending = false;
+                    image.Source = SourceHelper.Current.GetDrawingImage(DrawingImageKey);
+                }
+            };
             this.Content = sp;
         }
 
@@ -48,13 +57,13 @@ namespace Module.TransactionDetails
         #region IWeakEventListener 成员
 
         /// <summary>
-        /// Hidden controls skip the redraw; the arrow picks up the new theme the next time
-        /// ImageMask changes to a different value.
+        /// Hidden controls defer the redraw until they are shown again.
         /// </summary>
         bool IWeakEventListener.ReceiveWeakEvent(Type managerType, object source, EventArgs e)
         {
             if (!IsVisible)
             {
+                _reloadPending = true;
                 return true;
             }            
             image.Source = SourceHelper.Current.GetDrawingImage(DrawingImageKey);            
