@@ -49,6 +49,17 @@ namespace Weldalio.Tests.Core
         }
 
         [Fact]
+        public void LegacyMarketIdTextAboveAByteResolves()
+        {
+            Market parent = Market.Parse("UTPE"), child = Market.Parse("UTPF");
+            DataModelConstants.MarketDictionary[parent] = new MarketInfo { OldID = 0x7400 };
+            DataModelConstants.MarketDictionary[child] = new MarketInfo { OldID = 0x7456 };
+
+            Assert.Equal(child, Market.ParseFromOldID("29782"));
+            Assert.Equal(parent, Market.ParseFromParentOldID("29782"));
+        }
+
+        [Fact]
         public void MarketKindsFollowTheBusinessMarketSets()
         {
             Assert.True(Markets.ShanghaiStockA.IsOneOfShanghaiShenzhenStockA());
