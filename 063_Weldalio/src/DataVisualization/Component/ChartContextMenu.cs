@@ -921,6 +921,8 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         public Security CurSecurity { get; set; } = Security.BadSecurity;
 
+        private int _openingVersion;
+
         /// <summary>
         /// 构造函数
         /// </summary>
@@ -939,12 +941,18 @@ namespace Weldalio.DataVisualization.Component
         public async void OnNotifyContextMenuOpening(Security security, Period period)
         {
             CurSecurity = security;
+            int version = ++_openingVersion;
             // Trade is offered only when arbitrage trading is enabled, the market is the arbitrage
             // market, and the contract is in the managed set.
             bool visible = DiyArbitrageHelper.IsArbitrageTradeEnable() && security.Market.IsDiyArbitrageMarket();
             if (visible)
             {
                 visible = await DiyArbitrageContractManager.Contains(security);
+                // A lookup that finishes after a later opening is discarded.
+                if (version != _openingVersion)
+                {
+                    return;
+                }
             }
 
             if (visible)
