@@ -227,10 +227,11 @@ namespace Weldalio.Sdk
                 if (window == null)
                 {
                     window = Helpers.get_nearest_parent_with_type<WeldalioWindow>(AddGrid);
+                    // The window is found once, so its press handler is attached once, here.
+                    if (window != null)
+                        window.PreviewMouseDown += new MouseButtonEventHandler(Window_PreviewMouseDown);
                 }
                 if (window == null) return;
-                window.PreviewMouseDown -= new MouseButtonEventHandler(Window_PreviewMouseDown);
-                window.PreviewMouseDown += new MouseButtonEventHandler(Window_PreviewMouseDown);
                 // While the window is inactive and no popup is showing, hovering does not start a
                 // new trace.
                 if (this.source_popup != null && !window.IsActive &&!this.source_popup.IsOpen) return; 
