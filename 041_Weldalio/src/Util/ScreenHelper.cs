@@ -22,7 +22,7 @@ namespace Weldalio.Util
 
             // Scale is the primary display's horizontal DPI over 96, e.g. 144 DPI gives 1.5, and
             // is applied to every screen and to both axes.
-            float dpi = GetPrimaryDpiScale();
+            float dpi = (float)Weldalio.UI.WeldalioOSHelpers.GetDpiScale();
             // Each value is divided and truncated, so at 1.5 a 1920x1040 work area becomes
             // 1280x693.
             return
@@ -44,7 +44,7 @@ namespace Weldalio.Util
             // The screen is the one holding the largest part of the window behind hwnd.
             var screen = System.Windows.Forms.Screen.FromHandle(hwnd);
 
-            float dpi = GetPrimaryDpiScale();
+            float dpi = (float)Weldalio.UI.WeldalioOSHelpers.GetDpiScale();
             return
                     new Rectangle
                     {
@@ -64,7 +64,7 @@ namespace Weldalio.Util
             // nearest one.
             var screen = System.Windows.Forms.Screen.FromPoint(point);
 
-            float dpi = GetPrimaryDpiScale();
+            float dpi = (float)Weldalio.UI.WeldalioOSHelpers.GetDpiScale();
             return
                     new Rectangle
                     {
@@ -84,7 +84,7 @@ namespace Weldalio.Util
 
             // At 1.25 a cursor at (1000, 501) becomes (800, 400); the fraction is truncated, not
             // rounded.
-            float dpi = GetPrimaryDpiScale();
+            float dpi = (float)Weldalio.UI.WeldalioOSHelpers.GetDpiScale();
             mousePosition = new System.Drawing.Point((int)(mousePosition.X / dpi), (int)(mousePosition.Y / dpi));
 
             return mousePosition;
@@ -97,7 +97,7 @@ namespace Weldalio.Util
         {
             // Here the scale multiplies, turning DPI-independent input back into physical pixels
             // to match Screen bounds.
-            float dpi = GetPrimaryDpiScale();
+            float dpi = (float)Weldalio.UI.WeldalioOSHelpers.GetDpiScale();
             System.Drawing.Rectangle rec = new System.Drawing.Rectangle((int)(pointExpected.X * dpi), (int)(pointExpected.Y * dpi), (int)(width * dpi), (int)(height * dpi));
 
             // The whole area must fit inside a single screen's work area; an area spanning two
@@ -112,7 +112,7 @@ namespace Weldalio.Util
         {
             // Same division and truncation as the work area methods, so a 96 DPI display returns
             // rect unchanged.
-            float dpi = GetPrimaryDpiScale();
+            float dpi = (float)Weldalio.UI.WeldalioOSHelpers.GetDpiScale();
             return
                     new Rectangle
                     {
@@ -121,17 +121,6 @@ namespace Weldalio.Util
                         Width = (int)(rect.Width / dpi),
                         Height = (int)(rect.Height / dpi)
                     };
-        }
-
-        /// <summary>
-        /// The primary display's horizontal DPI over 96; the desktop Graphics is released once read.
-        /// </summary>
-        private static float GetPrimaryDpiScale()
-        {
-            using (var g = Graphics.FromHwnd(System.IntPtr.Zero))
-            {
-                return g.DpiX / 96f;
-            }
         }
     }
 }
