@@ -203,16 +203,23 @@ namespace Module.Charting
 
 		#endregion
 
+			// A reply is handled only while its security is still the one shown; a reply for an
+			// earlier security goes straight to GC_Timer_Instance.
+			private RequestRepliedEventHandler for_security(Security currentsecurity,RequestRepliedEventHandler handle)
+			{
+				return (r,d)=>{ if(_security==currentsecurity) handle(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); };
+			}
+
 			#region request_Q_func
 
 			private void request_Q(Security currentsecurity,ViewableModule parent_module)
 			{
 				var request = new CandleRequestArgs(currentsecurity, Periods.candle_financial,"0",0,new RightArgs{ Status = RightStatus.no_right }, _fields, true);
 
-				DataService.Current.Provider.SendRequest(request).RequestReplied((r,d)=>{ if(_security==currentsecurity) Handle_Q(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); });
+				DataService.Current.Provider.SendRequest(request).RequestReplied(for_security(currentsecurity,Handle_Q));
 
 				var request1=new http_RequestArgs(q_URL+currentsecurity.code.ToString()+".txt");
-					DataService.Current.Provider.SendRequest(request1).RequestReplied((r,d)=>{ if(_security==currentsecurity) Handle_http(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); });
+					DataService.Current.Provider.SendRequest(request1).RequestReplied(for_security(currentsecurity,Handle_http));
 			}
 
 			#endregion
@@ -236,7 +243,7 @@ namespace Module.Charting
 					string path=@"client/lhb/"+currentsecurity.code.ToString()+@".xml";
 
 					var request=new InfoServerFileRequestArgs(path);
-					DataService.Current.Provider.SendRequest(request).RequestReplied((r,d)=>{ if(_security==currentsecurity) Handle_bang(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); });
+					DataService.Current.Provider.SendRequest(request).RequestReplied(for_security(currentsecurity,Handle_bang));
 				}
 			#endregion
 
@@ -256,7 +263,7 @@ namespace Module.Charting
 				private void request_zhang(Security currentsecurity,ViewableModule parent_module)
 				{
 					var request=new InfoServerFileRequestArgs(@"/zx/harden.lua?code="+currentsecurity.code.ToString());
-					DataService.Current.Provider.SendRequest(request).RequestReplied((r,d)=>{ if(_security==currentsecurity) Handle_zhang(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); });
+					DataService.Current.Provider.SendRequest(request).RequestReplied(for_security(currentsecurity,Handle_zhang));
 				}
 				#endregion
 
@@ -280,7 +287,7 @@ namespace Module.Charting
 				{
 					var request=new InfoServerFileRequestArgs(@"client/report/"+currentsecurity.code.ToString()+@".xml");
 
-					DataService.Current.Provider.SendRequest(request).RequestReplied((r,d)=>{ if(_security==currentsecurity) handle_cai(r,d); else GC_Timer_Instance.GetInstance().AddNewRequest(r); });
+					DataService.Current.Provider.SendRequest(request).RequestReplied(for_security(currentsecurity,handle_cai));
 				}
 			#endregion
 
