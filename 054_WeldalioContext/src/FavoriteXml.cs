@@ -54,13 +54,12 @@ namespace Weldalio.Context
             if (File.Exists(get_user_config_path()) == false)
             {
                 UpdateLastVersion();
-                RunTimer();
             }
             else
             {
                 Load();
-                RunTimer();
             }
+            RunTimer();
 
             // The timer is created with no due time or period, so on_timer never fires unless it
             // is changed elsewhere.
