@@ -41,22 +41,14 @@ namespace Weldalio.Tests.Core
             Assert.Equal(child, Market.ParseFromOldID((short)0x7123));
             Assert.Equal(parent, child.ParentMarket);
             Assert.Equal((uint)0x7100, child.ParentOldId);
+            // an id above a byte, given as text, resolves to the market and to its parent
+            Assert.Equal(child, Market.ParseFromOldID("28963"));
+            Assert.Equal(parent, Market.ParseFromParentOldID("28963"));
             // an id no market has keeps its digits; the short form reports a bad market
             Assert.Equal("29000", Market.Parse("29000").ToString());
             Assert.True(Market.ParseFromOldID("29001").IsBad);
             // a market missing from the table gets placeholder info
             Assert.Equal(100u, Market.Parse("UTPC").Info.ShareCountPerUnit);
-        }
-
-        [Fact]
-        public void LegacyMarketIdTextAboveAByteResolves()
-        {
-            Market parent = Market.Parse("UTPE"), child = Market.Parse("UTPF");
-            DataModelConstants.MarketDictionary[parent] = new MarketInfo { OldID = 0x7400 };
-            DataModelConstants.MarketDictionary[child] = new MarketInfo { OldID = 0x7456 };
-
-            Assert.Equal(child, Market.ParseFromOldID("29782"));
-            Assert.Equal(parent, Market.ParseFromParentOldID("29782"));
         }
 
         [Fact]
