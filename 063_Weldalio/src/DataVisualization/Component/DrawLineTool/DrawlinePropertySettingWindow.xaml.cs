@@ -439,6 +439,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
 			ApplyNewLineSetting = NewLinePropertyManger.GetPropertyApplyNewLineValue(graphic.ID);
 			NewLineSettingCb.IsChecked = ApplyNewLineSetting;
+			_backgroundVisible = graphic.BackgroundVisible;
+			_backgroundBrushKey = graphic.BackgroundBrushKey;
+			_backgroundOpacity = graphic.BackgroundOpacity;
 
 			switch (graphic.ID)
 			{
@@ -487,9 +490,6 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 					_lineOpacity = graphic.LineOpacity;
 					_lineThickness = graphic.LineThickness;
 					_lineDashType = graphic.DashLineType;
-					_backgroundVisible = graphic.BackgroundVisible;
-					_backgroundBrushKey = graphic.BackgroundBrushKey;
-					_backgroundOpacity = graphic.BackgroundOpacity;
 					GraphSettingCtl.SetProperties(graphic);
 					break;
 
@@ -513,9 +513,6 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 					_lineOpacity = graphic.LineOpacity;
 					_lineThickness = graphic.LineThickness;
 					_lineDashType = graphic.DashLineType;
-					_backgroundVisible = graphic.BackgroundVisible;
-					_backgroundBrushKey = graphic.BackgroundBrushKey;
-					_backgroundOpacity = graphic.BackgroundOpacity;
 					TextSettingCtl.SetProperties(graphic);
 					break;
 
