@@ -223,7 +223,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         {
             var K1 = (p2.Y - p1.Y) / (p2.X - p1.X);
             var K2 = (p4.Y - p3.Y) / (p4.X - p3.X);
-            if (K1 == K2)
+            if (K1 == K2 || (p1.X == p2.X && p3.X == p4.X))
             {
                 interaction = default;
                 return false;
