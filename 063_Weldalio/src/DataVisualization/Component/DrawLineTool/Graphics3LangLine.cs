@@ -94,6 +94,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             else if (KeyPoints.Count == 2)
             {
                 SetDefaultPoints(KeyPoints[0], KeyPoints[1]);
+                ReloadKeyPointsList();
                 return true;
             }
             else if (KeyPoints.Count == 4)
