@@ -475,10 +475,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             List<Dictionary<string, string>> vList = new List<Dictionary<string, string>>();
             foreach (var pointData in this.XmlPointData)
             {
-                if (pointData.ExtraProperty.Count > 0)
-                {
-                    vList.Add(pointData.ExtraProperty);
-                }
+                vList.Add(pointData.ExtraProperty);
             }
             return vList;
         }
@@ -618,9 +615,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 if (baseMouseX <= 0)
                 {
                     var resultIndex = allDateTimes.BinarySearch(XmlBasePoint.RealTime);
-                    // This uses > 0, not >= 0, so a match at index 0 is also treated as not found,
-                    // and the load fails.
-                    if (resultIndex > 0)
+                    // A negative result means the time is not in the loaded data, and the load
+                    // fails.
+                    if (resultIndex >= 0)
                     {
                         if (firstScreenPointDate > XmlBasePoint.RealTime)
                         {
@@ -657,7 +654,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                     if (pixelX <= 0)
                     {
                         var resultIndex = allDateTimes.BinarySearch(pointData.RealTime);
-                        if (resultIndex > 0)
+                        if (resultIndex >= 0)
                         {
                             if (firstScreenPointDate > pointData.RealTime)
                             {
@@ -904,9 +901,13 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             {
                 if (!isCrossPeriod)
                 {
-                    // There is no -1 guard here: a missing current open gives a negative ratio
-                    // rather than -1.
-                    return (ChartFunction.getYOpenPriceFromPoint(realTime) / ptOpenPrice);
+                    // A missing current open gives -1.
+                    var nowOpenPrice = ChartFunction.getYOpenPriceFromPoint(realTime);
+                    if (nowOpenPrice == -1)
+                    {
+                        return -1;
+                    }
+                    return (nowOpenPrice / ptOpenPrice);
                 }
                 else
                 {
@@ -1188,9 +1189,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                     //allpoint处理方式
                     if (keyPointIndex == -1)
                     {
-                        // Extra properties are matched to points by order. Empty dictionaries are
-                        // skipped when collected, so after a gap the properties shift onto earlier
-                        // points.
+                        // Extra properties are matched to points by order. Empty dictionaries keep
+                        // their place when collected.
                         var exList = GetExtraProperties();
                         XmlPointData.Clear();
                         int i = 0;
@@ -1915,8 +1915,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                         }
                         else if (extrendLinePoints[i - 1].FirstPoint.Y == rect.Bottom)
                         {
-                            streamGeometryContext.LineTo(rect.BottomLeft, true, false);
                             streamGeometryContext.LineTo(rect.TopLeft, true, false);
+                            streamGeometryContext.LineTo(rect.BottomLeft, true, false);
                         }
                         streamGeometryContext.LineTo(extrendLinePoints[i - 1].FirstPoint, true, false);
                     }
