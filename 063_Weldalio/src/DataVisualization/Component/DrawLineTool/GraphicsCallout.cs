@@ -575,7 +575,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                   true));
             }
             else if (_lineStart.X > TextTargetRectangle.Right &&
-                     _lineStart.Y < TextTargetRectangle.Top)
+                     _lineStart.Y <= TextTargetRectangle.Top)
             {
                 pathFigure.Segments.Add(new LineSegment(
                     new Point(TextTargetRectangle.Right, TextTargetRectangle.Top + _radius),
