@@ -262,7 +262,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             // edges at (-1,-1) degenerate to a point.
             return IsContain(point, _linePoint1, _linePoint2)
                 || IsContain(point, _linePoint2, _linePoint3)
-                || IsContain(point, _linePoint3, _linePoint4)
+                || (!(_linePoint4.X == -1 && _linePoint4.Y == -1) && IsContain(point, _linePoint3, _linePoint4))
 
                 || IsContain(point, _flagPoint1, _flagPoint2)
                 || IsContain(point, _flagPoint2, _flagPoint3)
