@@ -148,8 +148,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         public override void DragWholeDrawline(double deltaX, double deltaY)
         {
             base.DragWholeDrawline(deltaX, deltaY);
-            this.ChartFunction.GetMouseYbyYValue(_lineEnd.Y, out _endPrice);
-            this.ChartFunction.GetMouseYbyYValue(_lineStart.Y, out _basePrice);
+            _endPrice = this.ChartFunction.GetYValueByMouseY(_lineEnd.Y);
+            _basePrice = this.ChartFunction.GetYValueByMouseY(_lineStart.Y);
         }
 
         private void UpdateCheckedLineConfigPoint()
