@@ -435,7 +435,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool {
                 // shares; other markets show "--".
                 if (ChartFunction.CurrentSecurity.Market.IsHomeFutures() || ChartFunction.CurrentSecurity.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA)) {
                     if (startIndex == 0) {
-                        data.AveragePrice = sum_vol_e > 0 ? (sum_amount_e / sum_vol_e) : double.NaN;
+                        data.AveragePrice = sum_vol_e > 0 ? (sum_amount_e / sum_vol_e / GetTradeUnit()) : double.NaN;
                     }
                     else {
                         // 起始时点的总成交量
@@ -447,8 +447,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool {
                         item_start.field_values.TryGetValue(QuoteFields.transaction_amount, out field_amount);
                         sum_amount_s = field_amount.ValueAsDouble();
 
-                        // Only this branch divides by the trade unit; when the range starts at
-                        // index 0 the end totals are used as they are.
+                        // Both branches divide by the trade unit; when the range starts at
+                        // index 0 the end totals are used with no start totals taken off.
                         data.AveragePrice = (sum_vol_e - sum_vol_s) > 0 ? (sum_amount_e - sum_amount_s) / (sum_vol_e - sum_vol_s) / GetTradeUnit() : double.NaN;
                     }
                 }
