@@ -38,8 +38,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool {
             if (_thirdPoint.X != -1 && _thirdPoint.Y != -1) {
                 Point point3 = _firstPoint;
                 Point point4 = _secondPoint;
-                // The slope is an absolute value, so its sign is lost; equal X values give an
-                // infinite or NaN slope.
+                // The helper takes the slope's size and reads its direction from the first two
+                // points; equal X values give an infinite or NaN slope.
                 double k = Math.Abs((point3.Y - point4.Y) / (point3.X - point4.X));
                 DrawlineUtil.GetSeglineByOnePointAndK(plotArea, k, _thirdPoint, ref point3, ref point4);
                 DrawTwoPointLine(drawingContext, linePen1, point3, point4);
@@ -64,10 +64,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool {
             if (_lineGeometry.StrokeContains(_hitTestPen, point)) {
                 return true;
             }
+            // The parallel is only tested once the third point has been placed.
+            if (_thirdPoint.X == -1 || _thirdPoint.Y == -1) {
+                return false;
+            }
             Point point6 = _firstPoint;
             Point point7 = _secondPoint;
-            // The parallel is tested even when the third point is (-1, -1), which is not checked
-            // here.
             double k = Math.Abs(point6.Y - point7.Y) / Math.Abs(point6.X - point7.X);
             DrawlineUtil.GetSeglineByOnePointAndK(plotArea, k, _thirdPoint, ref point6, ref point7);
             _lineGeometry.StartPoint = point6;
