@@ -174,8 +174,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
             if (_lineGeometry.StrokeContains(_hitTestPen, point))
                 return true;
-            // Hit testing repeats the spacing of Draw, but without skipping copies on the near
-            // side of the plot.
+            // Hit testing repeats the spacing of Draw, skipping copies on the near side of the
+            // plot as Draw does.
             double diff = _lineEnd.X - _lineStart.X;
             double StickWidth = ChartFunction.GetStickWidth();
             if (StickWidth < 1)
@@ -208,6 +208,11 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
                     if (diff < 0 && x < plotArea.Left)
                         break;
+
+                    if (diff > 0 && x < plotArea.Left)
+                        continue;
+                    if (diff < 0 && x > plotArea.Right)
+                        continue;
 
                     Point basePoint1 = new Point(x, plotArea.Top);
                     Point secondPoint1 = new Point(x, plotArea.Bottom);
