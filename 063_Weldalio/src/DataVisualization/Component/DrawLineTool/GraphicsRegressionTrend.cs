@@ -304,7 +304,6 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             {
                 var trendItemValue = trendCachedData.data[i];
                 double mouseX = ChartFunction.GetMouseXByIndex(i);
-                sumX += mouseX;
                 trendItemValue.field_values.TryGetValue(QuoteFields.latest, out FieldValue latest);
                 double tradedValue = latest.ValueAsDouble();
                 ChartFunction.GetMouseYbyYValue(tradedValue, out double y);
@@ -313,6 +312,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                     ++exceptionCount;
                     continue;
                 }
+                sumX += mouseX;
                 sumY += y;
                 sumXY += mouseX * y;
                 sumXX += mouseX * mouseX;
@@ -338,7 +338,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 sumErrorSquare += (y - regressionY) * (y - regressionY);
             }
             //赋值样本均方根
-            this._offsetY =Math.Sqrt( sumErrorSquare / (endIndex - startIndex + 1));
+            this._offsetY =Math.Sqrt( sumErrorSquare / n);
         }
 
         private void CalculatoCandleRegression(bool switched, int startIndex, int endIndex, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> allData, List<DateTime> allDateTimes, Point start, Point end,double ItemWidth)
@@ -387,7 +387,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             }
 
             //赋值样本均方根
-            this._offsetY = Math.Sqrt(sumErrorSquare / (endIndex - startIndex + 1));
+            this._offsetY = Math.Sqrt(sumErrorSquare / n);
 
         }
 
