@@ -166,6 +166,10 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                             case 'm':
                                 if (int.TryParse(period.Key.Remove(0, 1), out int minute))
                                     time_minutes += minute;
+                                time_hours += time_minutes / 60;
+                                time_minutes %= 60;
+                                time_days += time_hours / 24;
+                                time_hours %= 24;
                                 break;
                             case 'd':
                                 time_days++;
