@@ -89,7 +89,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
         public override bool Contains(Point point)
         {
-            if (_firstPoint.X == 0 && _secondPoint.Y == 0)
+            if (_firstPoint.X == 0 && _firstPoint.Y == 0 && _secondPoint.X == 0 && _secondPoint.Y == 0)
                 return false;
 
             if (!InPlotArea(_firstPoint) && !InPlotArea(_secondPoint) && !InPlotArea(_thirdPoint))
