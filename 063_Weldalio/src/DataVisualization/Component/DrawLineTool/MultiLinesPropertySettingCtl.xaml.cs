@@ -84,6 +84,16 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             Line8ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
             Line9ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
             Line10ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
+            Line11ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
+            Line12ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
+            Line13ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
+            Line14ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
+            Line15ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
+            Line16ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
+            Line17ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
+            Line18ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
+            Line19ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
+            Line20ColorBtn.BrushKeyChangedEvent += BackgroundColorBtn_BrushKeyChangedEvent;
 
             Line1ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
             Line2ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
@@ -95,6 +105,16 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             Line8ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
             Line9ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
             Line10ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
+            Line11ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
+            Line12ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
+            Line13ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
+            Line14ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
+            Line15ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
+            Line16ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
+            Line17ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
+            Line18ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
+            Line19ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
+            Line20ColorBtn.OpacityChangedEvent += BackgroundColorBtn_OpacityChangedEvent;
         }
 
         /// <summary>
@@ -235,8 +255,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         }
 
         /// <summary>
-        /// All twenty colour buttons are meant to share this handler, with the row found from the
-        /// button's Tag. The constructor subscribes only the first ten.
+        /// All twenty colour buttons share this handler, with the row found from the button's
+        /// Tag.
         /// </summary>
         private void BackgroundColorBtn_BrushKeyChangedEvent(MosaicColorAndOpacityButton btn, string brushKey)
         {
@@ -285,10 +305,10 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             {
                 LineTypeCtl.Visibility = Visibility.Visible;
             }
-            // Fewer than ten configs triggers a reset through the multi-scale base type. The cast
+            // Fewer than twenty configs triggers a reset through the multi-scale base type. The cast
             // gives null for any other type, and the call then throws. The reads below index up to
             // 19, so after this point the list must hold at least twenty entries.
-            if (graphic.LineConfigs.Count < 10)
+            if (graphic.LineConfigs.Count < 20)
             {
                 (graphic as GraphicsMultiScaleLinesBase).ResetDefaultValue();
             }
