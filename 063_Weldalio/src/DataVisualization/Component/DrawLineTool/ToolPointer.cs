@@ -745,6 +745,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 // is applied to Y.
                 System.Drawing.Graphics grfx = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
                 float dpiX = grfx.DpiX / 96.0f;
+                grfx.Dispose();
 
                 Point windowPosition = new Point(canvas.PointToScreen(currHandlePoint).X / dpiX, canvas.PointToScreen(currHandlePoint).Y / dpiX);
 
