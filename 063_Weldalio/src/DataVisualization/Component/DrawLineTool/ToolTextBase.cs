@@ -212,7 +212,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                         
                         }
                     }
-                    this.CurChartFunction.CurrentCanvas.Children.Remove(this._inpuTextBox);
+                    this.CurChartFunction.Containers.MasterChart.GetElementMask().AsCanvas().GetOwnerWindow().PreviewMouseDown -= new MouseButtonEventHandler(ToolTextBase_PreviewMouseDown);
+                    this.CurChartFunction.Containers.MasterChart.GetElementMask().AsCanvas().Children.Remove(this._inpuTextBox);
 
                     // Only text-type tools switch state after commit: continuous mode waits for
                     // the next placement, otherwise the tool falls back to Pointer.
@@ -306,9 +307,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 this._inpuTextBox.MinWidth = maxWidthValue + 6;
             }
             this._inpuTextBox.MaxWidth = maxWidthValue + 6;
-            // The box is added to the mask canvas rather than CurrentCanvas, so this check stays
-            // false and a new PreviewMouseDown handler can be attached on each edit.
-            if (!(this.CurChartFunction.CurrentCanvas.Children.Contains(this._inpuTextBox)))
+            // The box is added to the mask canvas, and the PreviewMouseDown handler is attached
+            // only when the box is not already there.
+            if (!(this.CurChartFunction.Containers.MasterChart.GetElementMask().AsCanvas().Children.Contains(this._inpuTextBox)))
             {
                 //放于MaskCanvas上,避免像上次一样放到chart0Scope层上层级关系会受affiliate影响的
                 this.CurChartFunction.Containers.MasterChart.GetElementMask().AsCanvas().Children.Add(this._inpuTextBox);
