@@ -126,7 +126,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 {
                     // A minus is accepted only while the box has none yet, or when it replaces a
                     // selection that contains the existing one; any other non-digit is rejected.
-                    if (!(e.Text == "-" && !textBox.Text.Contains("-")) && !textBox.SelectedText.Contains("-"))
+                    if (!(e.Text == "-" && (!textBox.Text.Contains("-") || textBox.SelectedText.Contains("-"))))
                     {
                         e.Handled = true;
                         return;
