@@ -71,6 +71,7 @@ namespace Weldalio.DataVisualization.Component
         {
             if (chartFunctionName != ChartFunctionManager.ChartFunctionName.DrawLine.ToString() && _toolType != ToolType.Pointer)
             {
+                _toolType = ToolType.Pointer;
                 DrawLineChartFunctions.ForEach(item => item.CurrentToolType = ToolType.Pointer);
                 CurrentFunc?.RemoveUnfinishedLine();
             }
