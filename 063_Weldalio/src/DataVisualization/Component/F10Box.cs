@@ -204,6 +204,7 @@ namespace Weldalio.DataVisualization.Component
 
         public void RemoveComponent ()
         {
+            ConsoleCommands.ShowF10Command.command_binding.Executed -= Command_binding_Executed;
         }
 
         public List<QuoteField> GetQuotes ( bool isOnlySubQuotes )
