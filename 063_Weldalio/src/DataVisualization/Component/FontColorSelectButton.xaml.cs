@@ -283,9 +283,8 @@ namespace Weldalio.DataVisualization.Component
         {
             if (isEnable)
             {
-                // Enabling always restores F1, not MainBorderBackgroudKey; RefreshUI applies the
-                // configured key.
-                MainBorder.SetBackgroundKey(BrushKeys.F1);
+                // Enabling restores the configured MainBorderBackgroudKey.
+                MainBorder.SetBackgroundKey(MainBorderBackgroudKey);
             }
             else
             {
