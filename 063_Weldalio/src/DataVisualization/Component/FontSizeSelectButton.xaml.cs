@@ -169,8 +169,8 @@ namespace Weldalio.DataVisualization.Component
             {
                 if (double.TryParse(PalettePop.FontSizeLB.SelectedValue.ToString(), out double result))
                 {
-                    // _textFontSize is not updated here. Setting TextFontSize back to its last
-                    // programmatic value after a user pick is therefore ignored by the guard.
+                    // _textFontSize follows the user's pick, so the getter and the guard see it.
+                    _textFontSize = result;
                     FontSizeTB.Text = result.ToString();
                     FontSizeChangedEvent?.Invoke(this, result);
                 }
