@@ -594,6 +594,7 @@ for i in range(0, total):
                 // No list entry is mapped to the current tab, so nothing is applied.
                 if (!this.dic_btn_to_expanderitem.TryGetValue(this.CurSelectedButton, out ExpandItem))
                 {
+                    IsBtnClick = false;
                     return;
                 }
                 if (ExpandItem != null)
@@ -902,9 +903,8 @@ for i in range(0, total):
         }
 
         /// <summary>
-        /// Writes the tab's editor text to disk. Market indicators and tabs with no mapping are
-        /// skipped. The unsaved mark is cleared before the write, so a failed write still leaves
-        /// the tab marked saved.
+        /// Writes the tab's editor text to disk. Market indicators, read-only editors and tabs with
+        /// no mapping are skipped. The unsaved mark is cleared only after the write succeeds.
         /// </summary>
         private void SaveIndicator(TagButton tagButton, string str_show_text, bool save_txt)
         {
@@ -918,17 +918,12 @@ for i in range(0, total):
             if (this.dic_btn_to_expanderitem.TryGetValue(tagButton, out expandItem) &&
                 this.dic_btn_to_editor.TryGetValue(tagButton, out editor))
             {
-                if (expandItem.IsFromIndexMarket)
+                if (expandItem.IsFromIndexMarket || editor.IsReadOnly)
                     return;
             }
             else
                 return;
 
-            if (tagButton.IsUnSave)
-            {
-                tagButton.IsUnSave = false;
-            }
-           
             if (expandItem.IsDiyPack)
             {
                 string pack_name = expandItem._pack_name;
@@ -964,6 +959,10 @@ for i in range(0, total):
                             sw.Write(editor.Text);
                             sw.Close();
                         }
+                    }
+                    if (tagButton.IsUnSave)
+                    {
+                        tagButton.IsUnSave = false;
                     }
                     // The list entry is replaced rather than edited, and the old name is recorded
                     // as removed. The new entry takes the txt flag of this save.
@@ -1381,7 +1380,7 @@ for i in range(0, total):
                 this.dic_btn_to_editor[tag1] = new_editor;
 
                 // Market indicators open read-only.
-                new_editor.IsReadOnly = expandItem.IsFromIndexMarket;
+                new_editor.IsReadOnly = new_editor.IsReadOnly || expandItem.IsFromIndexMarket;
                
 
                 if (is_new_add)
@@ -1462,8 +1461,12 @@ for i in range(0, total):
             {
                 edi.Visibility = System.Windows.Visibility.Collapsed;
                 this.list_editor.Remove(edi);
+                if (edi != this.TipEditor)
+                    this.grid.Children.Remove(edi);
                 edi = null;
             }
+            this.dic_btn_to_editor.Remove(tag1);
+            this.dic_btn_to_expanderitem.Remove(tag1);
             tag1 = null;
 
             // With no tabs left, all actions are disabled and the tutorial canvas comes back.
@@ -1708,9 +1711,15 @@ for i in range(0, total):
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     edi.Text = "";
+                    if (File.Exists(filename))
+                    {
+                        Weldalio.Core.Protocols.Logger.Error("Pythone指标读取失败。" + ex.ToString(), true);
+                        edi.IsReadOnly = true;
+                        BanTip("读取失败！", WeldalioWindow.GetParentWindow(this));
+                    }
                 }
             }
         }
