@@ -148,7 +148,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     // Not awaited; the list is fetched and cast after this method returns, so the
                     // catch below does not see failures in it.
-                    RequestGoToQuotationPage();
+                    RequestGoToQuotationPage().ContinueWith(t => APMLogger.AddQuoteExceptionAndLocal(t.Exception, "GoToQuotationPage.RequestGoToQuotationPage", ""), TaskContinuationOptions.OnlyOnFaulted);
                 }
             }
             catch (Exception ee)
@@ -408,7 +408,7 @@ namespace Weldalio.DataVisualization.Component
                 }
                 var newSecurities = new List<Security>();
 
-                foreach (var item in SecurityGrid.LocalSecurities)
+                foreach (var item in SecurityGrid.LocalSecurities ?? new List<Security>())
                 {
                     if (!Security.IsNullOrBad(item) && !item.isUnsurpport)
                         newSecurities.Add(item);
