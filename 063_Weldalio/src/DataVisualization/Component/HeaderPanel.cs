@@ -98,8 +98,8 @@ namespace Weldalio.DataVisualization.Component
                 this.DataPanel.AddChild(n, Dock.Top);
                 this.DiyItemPanleList.Add(dataItem);
                 // For DYDPZZ and DYHYZZ items the compare target is the related security of
-                // cur_sec; with no mapping the hover does nothing. Other items fall back to each
-                // row's own security, which makes every row match itself.
+                // cur_sec; with no mapping the hover does nothing. Other items compare each row's
+                // own security, so only the row of the hovered item is highlighted.
                 dataItem.MouseEnter += (s1, e1) =>
                 {
                     Security sec = Security.BadSecurity;
@@ -115,11 +115,12 @@ namespace Weldalio.DataVisualization.Component
                         var item = it as OverlappedControl.ResultListBoxItem;
                         if (item is not null)
                         {
-                            if(Security.IsNullOrBad(sec))
+                            var cmp_sec = sec;
+                            if(Security.IsNullOrBad(cmp_sec))
                             {
-                                sec = item.security;
+                                cmp_sec = item.security;
                             }
-                            item.SetBackgroundKey(sec.CompareTo(key.Value) == 0 ? BrushKeys.F4 : BrushKeys.F2);
+                            item.SetBackgroundKey(cmp_sec.CompareTo(key.Value) == 0 ? BrushKeys.F4 : BrushKeys.F2);
                         }
                     }
                 };
