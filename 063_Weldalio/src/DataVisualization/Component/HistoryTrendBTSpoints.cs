@@ -87,7 +87,7 @@ namespace Weldalio.DataVisualization.Component
             if (type == EventType.ReversedConfirm)//切换复权
             {
                 RefreshPoints(trader_instance.instance.is_loging);
-                SendShow();
+                Dispatcher.BeginInvoke(new Action(SendShow));
             }
             else if (type == EventType.ChangeSecurity)
             {
@@ -193,8 +193,8 @@ namespace Weldalio.DataVisualization.Component
                     }
                     else
                     {
-                        // Uses current-culture formatting, unlike the invariant format used for
-                        // Date elsewhere.
+                        // Uses current-culture formatting, as HistoryTrendManagement does when it
+                        // sets Date.
                         points = realtimeTrendPoints.Where(p => p.time.ToString("yyyyMMdd").Equals(Date))
                         .ToList();
                     }
