@@ -301,13 +301,8 @@ namespace Weldalio.DataVisualization.Component
 
             _historyWindow.Owner = main_window;
             // Keeps the pop-up from lingering when the main window is hidden.
-            main_window.IsVisibleChanged += delegate
-            {
-                if (!main_window.IsVisible && _historyWindow.IsVisible)
-                {
-                    _historyWindow.Hide();
-                }
-            };
+            main_window.IsVisibleChanged -= MainWindowIsVisibleChanged;
+            main_window.IsVisibleChanged += MainWindowIsVisibleChanged;
 
             // On restore from minimized, snaps back to the owner's corner.
             _historyWindow.StateChanged += (sender, e) =>
@@ -319,6 +314,7 @@ namespace Weldalio.DataVisualization.Component
             };
 
             // Moving the main window drags the pop-up along, docked to its bottom-left edge.
+            main_window.LocationChanged -= MainWindowLocationChanged;
             main_window.LocationChanged += MainWindowLocationChanged;
 
             _historyWindow.Loaded += (sender, e) =>
@@ -328,7 +324,7 @@ namespace Weldalio.DataVisualization.Component
                 _historyWindow.CloseButton.PreviewMouseDown += (sender2, e2) =>
                  {
                      _historyWindow.Hide();
-                     e.Handled = true;
+                     e2.Handled = true;
                  };
             };
 
@@ -370,13 +366,21 @@ namespace Weldalio.DataVisualization.Component
             }
         }
 
-        private void MainWindowLocationChanged(object sender, EventArgs e)
+        private static void MainWindowLocationChanged(object sender, EventArgs e)
         {
             if (_historyWindow != null && _historyWindow.IsVisible)
             {
-                var mainWindow = Window.GetWindow(Containers.GetElementMask().AsCanvas()) as WeldalioWindow;
-                _historyWindow.Left = mainWindow.Left;
-                _historyWindow.Top = mainWindow.Top + (mainWindow.ActualHeight - _historyWindow.Height);
+                var mainWindow = sender as Window;
+                _historyWindow.Left = mainWindow.Left + 10;
+                _historyWindow.Top = mainWindow.Top + (mainWindow.ActualHeight - _historyWindow.Height - 30);
+            }
+        }
+
+        private static void MainWindowIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (!(sender as Window).IsVisible && _historyWindow != null && _historyWindow.IsVisible)
+            {
+                _historyWindow.Hide();
             }
         }
 
@@ -538,9 +542,8 @@ namespace Weldalio.DataVisualization.Component
                 if (security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB,
                     Markets.ShenzhenStockA, Markets.ShenzhenStockB, Markets.ShanghaiRisk, Markets.StockOff, Markets.ShanghaiCDR))
                 {
-                    // In a mini container the order-book tab is created on demand if it does not
-                    // exist yet.
-                    if (Containers.IsMini)
+                    // The order-book tab is created on demand if it does not exist yet.
+                    if (Containers.IsMini || _history == null)
                     {
                         if (SuperTradeMenu == null)
                         {
