@@ -91,9 +91,9 @@ public class ImageShowView : UserControl
         set
         {
             this._cur_max_count = value;
-            // Each resize calls this setter again and keeps inserting new borders from where the
-            // image index stopped; it stops early once ObjectGenerator runs out of images.
-            for (int i = 0; i < _cur_max_count; i++)
+            // Each resize calls this setter again and only adds borders for slots that are still
+            // empty; it stops early once ObjectGenerator runs out of images.
+            for (int i = this.canvas.Children.Count; i < _cur_max_count; i++)
             {
                 Border? b = this.ObjectGenerator();
                 if (b == null)
@@ -218,14 +218,15 @@ public class ImageShowView : UserControl
                 return;
             }
             // The leftmost image goes onto the recovery stack so the left arrow can bring it back;
-            // the shift below assumes exactly two slots, at 5 and 375.
+            // the rest shift one slot to the left.
             var ele = canvas.Children[0];
             canvas.Children.RemoveAt(0);
             recovery.Push(ele);
             
-            Canvas.SetLeft(canvas.Children[0], 5);
+            for (int i = 0; i < canvas.Children.Count; i++)
+                Canvas.SetLeft(canvas.Children[i], i * (ImageWidth + 10) + 5);
             canvas.Children.Add(obj as UIElement);
-            Canvas.SetLeft(obj as UIElement, ImageWidth+10 + 5);
+            Canvas.SetLeft(obj as UIElement, (canvas.Children.Count - 1) * (ImageWidth + 10) + 5);
             
             // The right arrow hides once the last image is on screen.
             if (cur_index >= IamgeList.Count)
@@ -251,13 +252,14 @@ public class ImageShowView : UserControl
                 arrow_left.Visibility = System.Windows.Visibility.Hidden;
                 return;
             }
-            // The image in slot 1 goes back onto the factory stack so the right arrow shows it
+            // The rightmost image goes back onto the factory stack so the right arrow shows it
             // again before generating new ones.
-            var ele = canvas.Children[1];
-            canvas.Children.RemoveAt(1);
+            var ele = canvas.Children[canvas.Children.Count - 1];
+            canvas.Children.RemoveAt(canvas.Children.Count - 1);
             factory.Push(ele);
             
-            Canvas.SetLeft(canvas.Children[0], ImageWidth+10 + 5);
+            for (int i = 0; i < canvas.Children.Count; i++)
+                Canvas.SetLeft(canvas.Children[i], (i + 1) * (ImageWidth + 10) + 5);
             canvas.Children.Insert(0,obj);
             Canvas.SetLeft(obj, 5);
             arrow_right.Visibility = System.Windows.Visibility.Visible;
