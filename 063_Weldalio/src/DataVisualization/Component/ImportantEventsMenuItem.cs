@@ -36,7 +36,7 @@ namespace Weldalio.DataVisualization.Component
             }
             else
             {
-                Visibility = Visibility.Hidden;
+                Visibility = Visibility.Collapsed;
             }
             this.security = security;
             // Only the exact string "true" counts as on; a missing value means off.
