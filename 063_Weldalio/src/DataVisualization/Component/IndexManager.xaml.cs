@@ -699,7 +699,7 @@ namespace Weldalio.DataVisualization.Component
                 if (changInfo.is_old_zhutu)
                 {
                     // For every change that starts on the main chart, the old name is dropped from
-                    // the main-name map. Only a main-to-main rename adds an entry back, mapped to
+                    // the main-name map. Only a main-to-main rename adds an entry back, keyed by
                     // the new name.
                     system_variable_instance.instance.DicKeyToMainPackName.Remove(changInfo.old_name);
                     if (changInfo.is_new_zhutu)  //主图为主图
@@ -716,7 +716,7 @@ namespace Weldalio.DataVisualization.Component
                         }
 
                         // Written whether or not the name was found in list_zhutu_name.
-                        system_variable_instance.instance.DicKeyToMainPackName[changInfo.old_name] = changInfo.new_name;
+                        system_variable_instance.instance.DicKeyToMainPackName[changInfo.new_name] = changInfo.new_name;
                     }
                     else
                     {
