@@ -165,7 +165,7 @@ namespace Weldalio.DataVisualization.Component
                 var temp = res as DependencyObject;
                 if (temp != null)
                 {
-                    var target = temp.get_nearest_parent_with_type<IDragMoveAble>();
+                    var target = temp as IDragMoveAble ?? temp.get_nearest_parent_with_type<IDragMoveAble>();
                     //Row,Column属性只存在Grid的子元素中，只需要明白Index就可以
                     if (target != null && target.dragable && target != TargetItem)
                     {
