@@ -112,9 +112,9 @@ namespace Weldalio.DataVisualization.Component
             // AllMainIndexs; IndexDefaultDic maps each name back to its unselected position.
             foreach (var name in DataItem.MainIndicatorList)
             {
-                // A saved name that is not in AllMainIndexs gets Default 0, so removing it shows
-                // the first unselected tag rather than nothing.
-                IndexDefaultDic.TryGetValue(name, out int defaultIdx);
+                // A saved name that is not in AllMainIndexs gets Default -1, so removing it shows
+                // no unselected tag.
+                int defaultIdx = IndexDefaultDic.TryGetValue(name, out int foundIdx) ? foundIdx : -1;
                 WeldalioDragTag selectedDragTag = MakeDragTag(name, defaultIdx);
                 selectedDragTag.OnItemClick += MainIndexsOnItemClick;
                 selectedDragTag.HasChecked = true;
@@ -142,7 +142,7 @@ namespace Weldalio.DataVisualization.Component
 
             foreach (var name in DataItem.DeputyIndicatorList)
             {
-                IndexDefaultDic.TryGetValue(name, out int defaultIdx);
+                int defaultIdx = IndexDefaultDic.TryGetValue(name, out int foundIdx) ? foundIdx : -1;
                 WeldalioDragTag selectedDragTag = MakeDragTag(name, defaultIdx);
                 selectedDragTag.OnItemClick += DeputyIndicatorsOnItemClick;
                 selectedDragTag.HasChecked = true;
