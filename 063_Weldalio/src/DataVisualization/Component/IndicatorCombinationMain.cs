@@ -57,8 +57,18 @@ namespace Weldalio.DataVisualization.Component
             IsVisibleChanged += IndexCombinationMain_IsVisibleChanged;
             // These handlers are on the shared manager instance, so they run for events it raises
             // from any card.
-            IndexCombinationManager.Instance.GotoDetailsPageEvent += Instance_GotoDetailsPageEvent;
-            IndexCombinationManager.Instance.DeleteCombinationEvent += Instance_DeleteCombinationEvent;
+            Loaded += (s, e) =>
+            {
+                IndexCombinationManager.Instance.GotoDetailsPageEvent -= Instance_GotoDetailsPageEvent;
+                IndexCombinationManager.Instance.DeleteCombinationEvent -= Instance_DeleteCombinationEvent;
+                IndexCombinationManager.Instance.GotoDetailsPageEvent += Instance_GotoDetailsPageEvent;
+                IndexCombinationManager.Instance.DeleteCombinationEvent += Instance_DeleteCombinationEvent;
+            };
+            Unloaded += (s, e) =>
+            {
+                IndexCombinationManager.Instance.GotoDetailsPageEvent -= Instance_GotoDetailsPageEvent;
+                IndexCombinationManager.Instance.DeleteCombinationEvent -= Instance_DeleteCombinationEvent;
+            };
         }
 
         private void IndexCombinationMain_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
