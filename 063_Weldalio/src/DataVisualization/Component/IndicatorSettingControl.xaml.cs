@@ -690,7 +690,7 @@ namespace Weldalio.DataVisualization.Component
             }
             // A shallow copy, so setting Params and LineStyles does not replace them on the cached
             // model.
-            var indicatorMy = IndicatorConfig.GetIndicatorModel(_currentSelectedVM.NodeName, false).ShallowCopy();
+            var indicatorMy = IndicatorConfig.GetIndicatorModel(_currentSelectedVM.NodeName, false)?.ShallowCopy();
             if (indicatorMy == null)
             {
                 return true;
