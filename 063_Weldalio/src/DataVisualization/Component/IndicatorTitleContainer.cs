@@ -199,11 +199,21 @@ namespace Weldalio.DataVisualization.Component
                 }
             };
 
-            // Only strategy packs follow the shared strategy id; the handler is never removed
-            // here, so the static event keeps this control alive.
+            // Only strategy packs follow the shared strategy id; the handler is removed on unload
+            // and attached again on load.
             if (isStrategy)
             {
                 CurrentStrategyContext.StrategyIdChanged += CurrentStrategyContext_StrategyIdChanged;
+                Loaded += (sender, e) =>
+                {
+                    CurrentStrategyContext.StrategyIdChanged -= CurrentStrategyContext_StrategyIdChanged;
+                    CurrentStrategyContext.StrategyIdChanged += CurrentStrategyContext_StrategyIdChanged;
+                    if (_isVisible && Tag != null && Tag.ToString() != CurrentStrategyContext.CurrentStrategyId)
+                    {
+                        CurrentStrategyContext_StrategyIdChanged(CurrentStrategyContext.CurrentStrategyId);
+                    }
+                };
+                Unloaded += (sender, e) => CurrentStrategyContext.StrategyIdChanged -= CurrentStrategyContext_StrategyIdChanged;
             }
 
             if (!_isVisible)
@@ -223,12 +233,13 @@ namespace Weldalio.DataVisualization.Component
         }
 
         /// <summary>
-        /// Runs for every strategy title bar on each id change. The early return skips bars that
-        /// are not currently shown by WPF, whatever their pack state.
+        /// Runs on each id change for every strategy title bar that is not unloaded, and on load
+        /// for an id change missed while unloaded. The early return skips bars that have no pack
+        /// key.
         /// </summary>
         private void CurrentStrategyContext_StrategyIdChanged(string id)
         {
-            if (Tag == null || IsVisible == false)
+            if (Tag == null)
             {
                 return;
             }
@@ -239,6 +250,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 visiblity.Content = _iconHide;
                 _isVisible = false;
+                _datasetPanel.Visibility = Visibility.Collapsed;
                 _notifyHost(EventType.RequestForPackUpdateVisibility,
                     new IndicatorVisibilityArgs { IndicatorKey = indicator, IsVisible = false });
                 _notifyHost(EventType.RequestForPackUpdateTitleTextColor,
