@@ -370,7 +370,9 @@ namespace Weldalio.DataVisualization.Component
                 if (system_variable_instance.instance.DicKeyToMainPackName.ContainsKey(key) ||
                     key.StartsWith("PineScriptMain_") ||
                     key.StartsWith("StrategyMain_") ||
-                    key.StartsWith("PatternMain_"))
+                    key.StartsWith("PatternMain_") ||
+                    key.StartsWith("UMAIN_") ||
+                    key.StartsWith("MLMAIN_"))
                 {
                     string packname = key;
                     // 处理带前缀的ID
