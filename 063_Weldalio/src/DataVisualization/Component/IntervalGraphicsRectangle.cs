@@ -218,16 +218,16 @@ namespace Weldalio.DataVisualization.Component
 
 		/// <summary>
 		/// Handles take precedence over the body. Within 2 pixels of the left or right edge, at any
-		/// height, this returns 1 or 3. Returns 0 for the body and -1 for a miss.
+		/// height, this returns side handle 8 or 4. Returns 0 for the body and -1 for a miss.
 		/// </summary>
 		public override int MakeHitTest(Point point)
 		{
 			if (IsSelected)
 			{
 				if (Math.Abs(CurrentRect.Left - point.X) <= 2)
-					return 1;
+					return 8;
 				if (Math.Abs(CurrentRect.Right - point.X) <= 2)
-					return 3;
+					return 4;
 			}
 
 			//没有选择任何手柄返回的值
