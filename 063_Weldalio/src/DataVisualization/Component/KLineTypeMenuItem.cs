@@ -253,7 +253,8 @@ namespace Weldalio.DataVisualization.Component
                         NormalKLine.IsChecked = true;
                         break;
                     case KLineType.AverageKLine:
-                        AverageKLine.IsChecked = true;
+                        if (AverageKLine != null)
+                            AverageKLine.IsChecked = true;
                         break;
                     case KLineType.SolidKLine:
                         SolidKLine.IsChecked = true;
