@@ -87,9 +87,9 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         public void ClickKxydItem(Period period, Security security)
         {
-            if (security.Market.IsOneOfShanghaiShenzhenStockA() ||
+            if ((security.Market.IsOneOfShanghaiShenzhenStockA() ||
                 security.Market.IsOneOf(Markets.ShanghaiIndex, Markets.JalsavanTreeIndustry, Markets.ShenzhenIndex,
-                    Markets.JalsavanIndex) && !period.Equals(Periods.trend))
+                    Markets.JalsavanIndex) && !period.Equals(Periods.trend)) && period.Key != Periods.trend.Key)
             {
                 ClickKxydItem();
             }
