@@ -269,7 +269,7 @@ namespace Weldalio.DataVisualization.Component
                 }
                 else
                 {
-                    if (Parent != null && Parent != null)
+                    if (Parent != null && Parent.Parent != null)
                     {
                         _currentGroup = Parent.Parent.ChildItems.IndexOf(Parent);
                     }
