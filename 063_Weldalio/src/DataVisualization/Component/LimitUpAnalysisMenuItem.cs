@@ -28,6 +28,7 @@ namespace Weldalio.DataVisualization.Component
         }
 
         bool isshow;
+        private static bool _appliedHooked;
         public void OnNotifyContextMenuOpening(Security security, Period period)
         {
             // Visible only for Shanghai/Shenzhen A-shares and ShanghaiRisk on the trend period.
@@ -51,7 +52,11 @@ namespace Weldalio.DataVisualization.Component
             Click += LimitUpAnalysisMenuItem_Click;
 
             // Keeps the overlay in step when settings are applied from outside this menu.
-            ModuleHost.SettingsApplied += new SettingsAppliedHandler(on_applied);
+            if (!_appliedHooked)
+            {
+                _appliedHooked = true;
+                ModuleHost.SettingsApplied += new SettingsAppliedHandler(on_applied);
+            }
             this.SetResourceReference(StyleProperty, typeof(MenuItem));
         }
 
