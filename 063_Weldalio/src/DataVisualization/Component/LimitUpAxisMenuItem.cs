@@ -71,9 +71,9 @@ namespace Weldalio.DataVisualization.Component
         {
             if (type == EventType.SecurityChanged)
             {
-                // IsSupport tests the previous security, not the new one, so a switch away from an
-                // unsupported market does not reapply the setting.
-                if (e is SecurityChangedArgs securityChangedArgs && IsSupport(security))
+                // The new security is always stored; SetLimitUpCoordinate clears the axis when its
+                // market is not supported.
+                if (e is SecurityChangedArgs securityChangedArgs)
                 {
                     security = securityChangedArgs.NewSecurity;
                     string configStr = Weldalio.Sdk.personal_center.instance.GetValue("function_set/axis_type/limit_up_type");
