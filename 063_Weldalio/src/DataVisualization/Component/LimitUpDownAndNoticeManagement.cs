@@ -15,6 +15,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -39,16 +40,18 @@ namespace Weldalio.DataVisualization.Component
 
         public ComponentType componentType => ComponentType.LimitUpDownAndImportant;
 
+        private readonly ExecutedRoutedEventHandler _showImportantEventsHandler;
+
         public LimitUpDownAndNoticeManagement()
         {
             // The console command reloads data for the current security and then forces the events
             // tag to the Boolean passed as the command parameter; a non-Boolean parameter throws
             // on the cast.
-            ConsoleCommands.ShowImportantEvents.command_binding.Executed += (sender, e) =>
+            _showImportantEventsHandler = async (sender, e) =>
             {
                 if (_importantNotice != null)
                 {
-                    SetLimitUpDownAndImportantNoticeVisibleAsync(security);
+                    await SetLimitUpDownAndImportantNoticeVisibleAsync(security);
                     _importantNotice.is_show = (bool)e.Parameter;
                 }
             };
@@ -75,9 +78,13 @@ namespace Weldalio.DataVisualization.Component
                         SecurityChangedArgs s = e as SecurityChangedArgs;
                         if (s != null)
                         {
-                            // Only the security is recorded here; tag content is loaded when
-                            // SetLimitUpDownAndImportantNoticeVisibleAsync runs.
+                            // The security is recorded and, once the tags exist, their content is
+                            // reloaded by SetLimitUpDownAndImportantNoticeVisibleAsync.
                             security = s.NewSecurity;
+                            if (_limitUpAnalysis != null && _importantNotice != null)
+                            {
+                                _ = SetLimitUpDownAndImportantNoticeVisibleAsync(security);
+                            }
                         }
                         break;
                     }
@@ -104,6 +111,8 @@ namespace Weldalio.DataVisualization.Component
                         {
                             Containers.GetElementMask().AsCanvas().Children.Add(_importantNotice);
                         }
+                        ConsoleCommands.ShowImportantEvents.command_binding.Executed -= _showImportantEventsHandler;
+                        ConsoleCommands.ShowImportantEvents.command_binding.Executed += _showImportantEventsHandler;
                         break;
                     }
                 case EventType.PlotAreaChanged:
@@ -142,6 +151,8 @@ namespace Weldalio.DataVisualization.Component
 
         public void RemoveComponent()
         {
+            ConsoleCommands.ShowImportantEvents.command_binding.Executed -= _showImportantEventsHandler;
+
             if (_limitUpAnalysis != null)
                 Containers.GetElementMask().AsCanvas().Children.Remove(_limitUpAnalysis);
 
