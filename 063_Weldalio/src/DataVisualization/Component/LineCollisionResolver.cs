@@ -80,13 +80,13 @@ namespace Weldalio.DataVisualization.Component
         }
 
         /// <summary>
-        /// Returns the first line on the same mask in insertion order; a later line on that mask is
-        /// never found.
+        /// Returns the most recently added line on the same mask.
         /// </summary>
         private static TradeConditionLine FindAnotherLine(PositionLine line)
         {
-            foreach (TradeConditionLine tline in _tradeConditionLines)
+            for (int i = _tradeConditionLines.Count - 1; i >= 0; i--)
             {
+                TradeConditionLine tline = _tradeConditionLines[i];
                 if (tline.Containers.GetElementMask()==line.Containers.GetElementMask())
                 {
                     return tline;
@@ -98,8 +98,9 @@ namespace Weldalio.DataVisualization.Component
 
         private static PositionLine FindAnotherLine(TradeConditionLine line)
         {
-            foreach (PositionLine pline in _positionLines)
+            for (int i = _positionLines.Count - 1; i >= 0; i--)
             {
+                PositionLine pline = _positionLines[i];
                 if (pline.Containers.GetElementMask() == line.Containers.GetElementMask())
                 {
                     return pline;
