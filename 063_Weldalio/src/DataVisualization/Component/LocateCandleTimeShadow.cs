@@ -73,12 +73,13 @@ namespace Weldalio.DataVisualization.Component
         public void RemoveComponent()
         {
             Containers.MasterChart.AdjustVisuals(rectVisual, VisualType.Rectangle, VisualLevelType.FunctionComponentsMiddleRectangle, CurdType.Remove);
+            isInit = false;
         }
 
         private void InitVisual()
         {
-            // The visual is added to the chart only once. Because the flag is never reset, a later
-            // RegistComponent removes the visual and does not add it back.
+            // The visual is added to the chart only once per registration. The flag is reset when the
+            // visual is removed, so a later RegistComponent adds it back.
             if (!isInit)
             {
                 isInit = true;
