@@ -115,7 +115,7 @@ namespace Weldalio.DataVisualization.Component
 
                 if (keyboard_elf_args.BlockID.isMarketBlock() || keyboard_elf_args.BlockID == Blocks.ShanghaiEngery || keyboard_elf_args.BlockID.isForeignBlock())
                 {
-                    var sortArgs = new SortArgs((short)0, (short)0, DataProvider.SortOrderType, DataProvider.SortField);
+                    var sortArgs = new SortArgs((short)0, (short)0, SortOrder.ASC, QuoteFields.full_code);
                     var securities = await Weldalio.BusinessModule.BlockSecurityRequestManager.GetSortSecuritiesByBlockid(keyboard_elf_args.BlockID, sortArgs, null);
                     LocateBySercurities(securities.securities, keyboard_elf_args, false);
                 }
