@@ -366,10 +366,9 @@ namespace Weldalio.DataVisualization.Component.MeasurementTool
                         SetCursor(_currentCursor);
                         _measureToolGraphic.SecondKeyPoint.Price = GetYValueByMouseY(_measureToolGraphic.SecondPoint.Y);
                         _measureToolGraphic.SecondKeyPoint.RealTime = GetDatetimeByMouseX(_measureToolGraphic.SecondPoint.X);
-                        // State returns to Ready and the graphic is hidden, so the measurement is
-                        // shown only while the mouse is being dragged.
-                        CurrentState = DrawLineState.Ready;
-                        _measureToolGraphic.Visible = false;
+                        // State becomes Drawed and the graphic stays visible, so the measurement is
+                        // shown until the next click.
+                        CurrentState = DrawLineState.Drawed;
                         _measureToolGraphic.RefreshDrawing();
                         NotifyCrossLine();
                         if (realEvent.ChangedButton == MouseButton.Right)
