@@ -222,6 +222,9 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         public void RemoveComponent()
         {
+            _debounceTimer.Stop();
+            _isLocatePending = false;
+
             // 移除迷你图容器
             foreach (var container in _activeContainers)
             {
