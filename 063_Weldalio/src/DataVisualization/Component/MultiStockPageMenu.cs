@@ -223,12 +223,11 @@ namespace Weldalio.DataVisualization.Component
                 }
                 else if (currBlock.isMarketBlock())
                 {
-                    // Same 400-row window as above, but the end index is cast to short, so it
-                    // wraps once the end passes 32767.
+                    // Same 400-row window as above.
                     var sortArgs =
                         new SortArgs(
                             Math.Max(0, orderBegin - 200),
-                            (short)(Math.Max(0, orderBegin - 200) + 400),
+                            Math.Max(0, orderBegin - 200) + 400,
                             sortType,
                             sortField);
                     var sortedSecurityReply = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(currBlock, sortArgs, null);
