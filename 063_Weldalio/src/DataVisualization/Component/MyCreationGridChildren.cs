@@ -38,13 +38,40 @@ namespace Weldalio.DataVisualization.Component
             this.parent = parent;
             this.setUpHappended = setUpHappended;
 
-            // Subscribes to a singleton, the visibility change and a static event. These are never
-            // removed here, so they keep this control alive.
+            // Subscribes to a singleton, the visibility change and a static event. The singleton and
+            // static subscriptions are removed on unload and added again on load.
             Singleton<PineScriptManagerImpl>.GetInstance().ScriptChanged += OnScriptChanged;
             IsVisibleChanged += OnIsVisibleChanged;
             Languages.LanguageChanged += OnLanguageChanged;
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
             
             CreateDefaultLayout();
+        }
+
+        private bool _detached;
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            var manager = Singleton<PineScriptManagerImpl>.GetInstance();
+            manager.ScriptChanged -= OnScriptChanged;
+            manager.ScriptChanged += OnScriptChanged;
+            Languages.LanguageChanged -= OnLanguageChanged;
+            Languages.LanguageChanged += OnLanguageChanged;
+            if (_detached)
+            {
+                _detached = false;
+                WatchAssist.Items.Clear();
+                main_dock.Children.Clear();
+                CreateDefaultLayout();
+            }
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            Singleton<PineScriptManagerImpl>.GetInstance().ScriptChanged -= OnScriptChanged;
+            Languages.LanguageChanged -= OnLanguageChanged;
+            _detached = true;
         }
 
         private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
