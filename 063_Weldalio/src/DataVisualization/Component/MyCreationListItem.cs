@@ -151,9 +151,11 @@ namespace Weldalio.DataVisualization.Component
             {
                 OpenQuotePageRightEventArgs ca = new OpenQuotePageRightEventArgs();
                 IPineScript outCustomScript;
-                // The edit handler uses the result without a null check and reads ID and Name from
-                // it.
+                // The edit handler returns when the lookup finds no script, otherwise it reads ID
+                // and Name from it.
                 outCustomScript = PineScriptManagerImpl.GetInstance().GetScriptByID(_card.IndexId);
+                if (outCustomScript == null)
+                    return;
 
                 ca.UniqueId = outCustomScript.ID;
                 ca.IndicatorName = outCustomScript.Name;
