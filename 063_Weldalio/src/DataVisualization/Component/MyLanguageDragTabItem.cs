@@ -201,6 +201,8 @@ namespace Weldalio.DataVisualization.Component
                     MyLanguageDragTabItem.ItemIsDragging = false;
                     this._isDragged = false;
                     this.MoveTabItemToMousePointIndex();
+                    Panel.SetZIndex(this, this._zIndex);
+                    this.ReleaseMouseCapture();
                 }
             }
         }
