@@ -41,7 +41,7 @@ namespace Weldalio.DataVisualization.Component
 
         private async void renameConfirmBtn_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var length = renameInput.Text.Length;
+            var length = renameInput.Text.Trim().Length;
             // Names of 1 to 10 characters pass; anything else is rejected with no message here.
             var result = length <= 10 && length > 0;
             if (result)
