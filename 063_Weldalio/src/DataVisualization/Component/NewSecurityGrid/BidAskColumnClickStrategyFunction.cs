@@ -91,7 +91,7 @@ namespace Weldalio.DataVisualization.Component.NewSecurityGrid
                             // For a combined strategy security the buy side comes from the current
                             // strategy, not from the clicked cell.
                             if (selectedArgs.Security.Market == Markets.OptionStrategy)
-                                selectedArgs.IsBuy = _optionStrategy.GroupSecurityIsBuy;
+                                selectedArgs.IsBuy = CtlManager.curOptionStrategy.GroupSecurityIsBuy;
                             await CtlManager.OnResetCellModelIsEnableAsync(this._securityGrid, this.Containers, DataProvider, false, selectedArgs);
                             //如果是联动模式下，切换数据行，让其他可视的买卖表也切换
                             if ((CtlManager.curOptionStrategy.StrategyType == OptionStrategyType.BasicCoveredCall
