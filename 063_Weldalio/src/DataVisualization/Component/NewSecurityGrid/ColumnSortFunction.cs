@@ -292,7 +292,6 @@ namespace Weldalio.DataVisualization.Component.NewSecurityGrid
                 {
                     optionGrid.IsCanRequest = false;
                     optionGrid.IsCanUpdate = false;
-                    optionGrid.AllWatchDataCacheDic.Keys.Min();
                     optionGrid.ColumnFieldSortedHandler?.Invoke(sortField, sortOrder);
                 }
             }
