@@ -49,9 +49,9 @@ namespace Weldalio.DataVisualization.Component.NewSecurityGrid
 
         public void OnNotifyContextMenuOpening(List<Security> selectedSecurities, Block block)
         {
-            // An empty or null selection keeps the previously stored security instead of clearing
-            // it.
-            if (selectedSecurities == null || !selectedSecurities.Any()) { return; }
+            // An empty or null selection clears the stored security and disables the entry.
+            if (selectedSecurities == null || !selectedSecurities.Any()) { _security = null; IsEnabled = false; return; }
+            IsEnabled = true;
             // With multiple rows selected, only the first is edited.
             _security = selectedSecurities.First();
         }
