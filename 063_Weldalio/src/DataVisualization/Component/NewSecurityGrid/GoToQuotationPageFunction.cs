@@ -186,7 +186,7 @@ namespace Weldalio.DataVisualization.Component.NewSecurityGrid
                         {
                             // Not awaited: the list request runs in the background and its
                             // exceptions are not caught by the surrounding try.
-                            RequestGoToQuotationPage();     
+                            RequestGoToQuotationPage().ContinueWith(t => APMLogger.AddQuoteExceptionAndLocal(t.Exception, "GoToQuotationPage.RequestGoToQuotationPage"), TaskContinuationOptions.OnlyOnFaulted);     
                         }                   
                     }
                 }
@@ -256,9 +256,8 @@ namespace Weldalio.DataVisualization.Component.NewSecurityGrid
             }
             else
             {
-                // Not awaited; any failure in the fallback request is neither logged nor reported
-                // here.
-                GotoQuoationPageFromblock(_gridBlock);
+                // Awaited, so a failure in the fallback request reaches the caller's task.
+                await GotoQuoationPageFromblock(_gridBlock);
             }
         }
 
