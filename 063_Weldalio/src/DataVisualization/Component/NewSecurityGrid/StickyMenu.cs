@@ -164,9 +164,8 @@ namespace Weldalio.DataVisualization.Component.NewSecurityGrid
                     {
                         if (IsClose)
                         {
-                            // Reads SelectedSecurity when the note closes, not when it opened, so
-                            // a later context-menu selection is what gets checked.
-                            var security = this.SelectedSecurity;
+                            // Uses the security the note was opened for, carried in its tag.
+                            var security = (Security)stickyNote.Tag;
                             if (StickyHelper.IsWriteContent(Helpers.GetCurUserName(), security))
                                 SelfStockManager.instance.set_number_check(security.ToString(), -1);
                             // Asks the host to mark the chart for the grid's current selection,
