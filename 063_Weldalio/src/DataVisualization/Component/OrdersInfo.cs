@@ -90,6 +90,7 @@ namespace Weldalio.DataVisualization.Component
                 bigThan.Visibility = System.Windows.Visibility.Collapsed;
             } else {
                 bigThan.Visibility = System.Windows.Visibility.Visible;
+                tbBigThanValue.Text = GetValue (model.BiggerThan);
                 // The bar is the large-order share of the total; for example BiggerThan 300 and
                 // Total 1200 give 0.25. A zero total gives an empty bar instead of a division by
                 // zero.
