@@ -30,8 +30,10 @@ namespace Weldalio.DataVisualization.Component
             // The source file is decoded as GB2312. On .NET 5, this encoding needs
             // CodePagesEncodingProvider to be registered, or GetEncoding throws.
             Encoding encode = Encoding.GetEncoding("GB2312");
-            StreamReader sr = new StreamReader(pypath, encode);
-            _funcEditor.Text = sr.ReadToEnd();
+            using (StreamReader sr = new StreamReader(pypath, encode))
+            {
+                _funcEditor.Text = sr.ReadToEnd();
+            }
             _funcEditor.PreviewMouseLeftButtonDown += (sender, e) =>
             {
                 // Reports the file name without its extension as the indicator name. Any left
