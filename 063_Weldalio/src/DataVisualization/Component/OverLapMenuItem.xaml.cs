@@ -262,11 +262,12 @@ namespace Weldalio.DataVisualization.Component
                 WeldalioBratenor.Current.SendActionNew(25215, NoneKey, LeftButtonDown, "个股", "图表", _isTrend ? "分时" : "K线", "右键菜单", "自动叠加对应大盘指数");
             }
 
-            // First throws if the counterpart list has no market index entry; the visibility check
-            // in the submenu handler does not cover this kind.
-            var marketIndex = OverlapHandler.CounterpartSecurities.First(f => f.Kind == OverlapKind.MarketIndex);
-            var marketSecurity = marketIndex.Security;
-            var marketSecurityName = marketIndex.SecurityName;
+            // A counterpart list without a market index entry yields no security, so the not-found
+            // tip below is shown; the visibility check in the submenu handler does not cover this
+            // kind.
+            var marketIndex = OverlapHandler.CounterpartSecurities.FirstOrDefault(f => f.Kind == OverlapKind.MarketIndex);
+            var marketSecurity = marketIndex?.Security;
+            var marketSecurityName = marketIndex?.SecurityName;
             OverlapHandler.UpdateXmlDocument(_isTrend, _security, isChecked ? OverlapOperation.AddAutomaticMarketIndex : OverlapOperation.RemoveAutomaticMarketIndex);
             if (marketSecurity.IsNullOrBad())
             {
