@@ -647,6 +647,10 @@ namespace Weldalio.DataVisualization.Component
             // traditional-character input matches as well.
             DataResponseV2 quoteReply = await NewProtocol.DataCenter.RequestQuerySecuritiesV2(Languages.GetSimplifiedStr(query_key));
 
+            // A reply for text that is no longer in the box is dropped.
+            if (query_key != input_box.Text)
+                return;
+
             // The lists are cleared only after the awaited reply arrives, so a reply that comes
             // back later still replaces the options in full rather than adding to them.
             option_listbox.Items.Clear();
