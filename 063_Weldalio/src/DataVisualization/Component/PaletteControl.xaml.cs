@@ -94,7 +94,7 @@ namespace Weldalio.DataVisualization.Component
                     // The slider shows transparency, not opacity. Setting it re-enters
                     // slider_ValueChanged, which snaps Opacity to a whole percent: 0.705 gives
                     // slider 30, then Opacity 0.7 and a second event.
-                    this.slider.Value = Math.Ceiling(100 - (opacity * 100));
+                    this.slider.Value = Math.Ceiling(Math.Round(100 - (opacity * 100), 10));
                 }
             }
         }
@@ -174,14 +174,14 @@ namespace Weldalio.DataVisualization.Component
             // units as the popup sizes.
             pointAccordingScreen = new Point(pointAccordingScreen.X / this._dpiScale, pointAccordingScreen.Y / this._dpiScale);
 
-            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)pointAccordingScreen.X, (int)pointAccordingScreen.Y));
+            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)(pointAccordingScreen.X * this._dpiScale), (int)(pointAccordingScreen.Y * this._dpiScale)));
             double screenWidth, screenHeight, destinySelection, destinyUp;
 
             screenWidth = screen.Bounds.Width / this._dpiScale;
             screenHeight = screen.Bounds.Height / this._dpiScale;
 
             double relativeX = 273 + palettePop.HorizontalOffset;
-            var relativeRightX = relativeX - screen.Bounds.X;
+            var relativeRightX = relativeX - screen.Bounds.X / this._dpiScale;
             var distance2ScreenRight = screenWidth - pointAccordingScreen.X;
             // Positive when the popup would pass the screen's right edge. The arrow then shifts
             // right by that amount, and it is clamped at 0 so it never moves left of its default
