@@ -100,7 +100,7 @@ namespace Weldalio.DataVisualization.Component
                 case EventType.MOUSE_UP:
                     // A release over a trade line is ignored unless this line was being dragged.
                     // This lets a drag that ends over a trade line still place the order.
-                    if (IsMouseInTradeLine(e) && !_isDragged) break;
+                    if (IsMouseInTradeLine(e) && !_isDragged) { _isClick = false; break; }
                     if (_isDragged)
                     {
                         // The release point is clamped and converted exactly as during MOUSE_MOVE,
