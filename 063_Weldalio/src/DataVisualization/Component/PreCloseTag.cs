@@ -231,8 +231,8 @@ namespace Weldalio.DataVisualization.Component {
             lineParam.Lines.Clear();
             // Clipping to the plot area stops the line from being painted over the axes, except
             // where its right end runs into the tag strip.
-            this.lineVisual.Clip = new System.Windows.Media.RectangleGeometry(this.Containers.MasterChart.GetPlotAreaData().GetPlotArea());
             System.Windows.Rect plotData = this.Containers.MasterChart.GetPlotAreaData().GetPlotArea();
+            this.lineVisual.Clip = new System.Windows.Media.RectangleGeometry(new System.Windows.Rect(plotData.Left, plotData.Top, plotData.Width + this.Containers.MasterChart.GetPlotAreaData().RightTagWidth, plotData.Height));
             double left = plotData.Left;
             // The line reaches past the plot area into the right tag column, so it lines up with
             // the price tags there.
