@@ -174,8 +174,8 @@ namespace Weldalio.DataVisualization.Component
                 }
                 _progress.Width = targetWidth;
                 Canvas.SetLeft(_gridProgress, PlotArea.X + (PlotArea.Width / 2) - _progress.Width / 2);
-                // The vertical offset is taken from the plot area's X coordinate, not its Y.
-                Canvas.SetTop(_gridProgress, PlotArea.X - 20);
+                // The vertical offset centres the bar on the plot area's height.
+                Canvas.SetTop(_gridProgress, PlotArea.Y + (PlotArea.Height / 2) - _progress.Height / 2);
             }
         }
 
