@@ -24,6 +24,7 @@ namespace Weldalio.DataVisualization.Component
     {
         private Weldalio.Core.Security security { get; set; } = Weldalio.Core.Security.BadSecurity;
         private bool isInit = false;
+        private object lastRestingArg;
         public override ComponentType componentType { get; } = ComponentType.QuamevikPositionLine;
         /// <summary>
         /// These events drive redraws; any other event type is ignored in OnNotifyCustomizedEvent.
@@ -95,6 +96,10 @@ namespace Weldalio.DataVisualization.Component
                     this.InitVisual();
                     this.RequestPositionAndResting();
                     break;
+                case EventType.PlotAreaSizeChanged:
+                case EventType.EndPaintDrawingVisual:
+                    this.LoadRestingLine(this.lastRestingArg);
+                    break;
                 default:
                     return;
             }
@@ -133,6 +138,7 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         private void LoadRestingLine(object arg)
         {
+            this.lastRestingArg = arg;
             this._restVisual.ListLineParameter.Clear();
             this._restTextVisual.DataParameter.Clear();
             this._restRectVisual.RectParamter.Clear();
