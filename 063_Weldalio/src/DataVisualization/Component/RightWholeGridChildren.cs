@@ -90,8 +90,8 @@ public class RightWholeGridChildren : UserControl
     }
 
     /// <summary>
-    /// Rebuilds every tab so headers and texts pick up the new language. The old rows stay in
-    /// _listItems and keep getting star refreshes.
+    /// Rebuilds every tab so headers and texts pick up the new language. The old rows are
+    /// dropped from _listItems first.
     /// </summary>
     private void OnLanguageChanged(string lang_id)
     {
@@ -105,6 +105,7 @@ public class RightWholeGridChildren : UserControl
                 main_dock.Children.Clear();
             }
 
+            _listItems.Clear();
             CreateDefaultLayout();
         });
     }
@@ -215,11 +216,12 @@ public class RightWholeGridChildren : UserControl
     }
 
     /// <summary>
-    /// Rebuilds cards from the system folder. UsersCards only grows, and it is never shown in a tab
+    /// Rebuilds cards from the system folder. UsersCards is rebuilt too, and it is never shown in a tab
     /// here.
     /// </summary>
     private void LoadData()
     {
+        UsersCards.Clear();
         cards = IndicatorFileManager.DirectoryWalk(
                 Path.Combine("modules", "System_Index"),
                 Path.Combine("modules", "System_Index", "System_index_config.xml"));
@@ -447,7 +449,12 @@ public class IndicatorListItem : Grid
                 var script_item = Singleton<PineScriptManagerImpl>.GetInstance().GetScriptByID(_card.IndexId);
 
                 // GetScriptByID may return nothing if the script was removed after this row was
-                // built; nothing here checks for that.
+                // built; the click is then ignored.
+                if (script_item == null)
+                {
+                    e.Handled = true;
+                    return;
+                }
                 args.UniqueId = script_item.ID;
                 args.IndicatorName = script_item.Name;
                 args.Operation = OpenQuotePageRightEventArgs.Action.Edit;
@@ -482,11 +489,16 @@ public class IndicatorListItem : Grid
                     //移除该指标
                     bool deleteResult = IndicatorFileManager.DeleteIndex(Path.Combine(IndicatorFileManager.BaseDir, "users", Helpers.GetCurUserName(), "function", "candle", _card.index_name));
                     // The list entry is removed only when the folder was deleted. If deletion
-                    // fails, the list keeps the entry, yet the uninstall tip and event still
-                    // follow.
+                    // fails, the list keeps the entry and nothing more is done.
                     if (deleteResult)
                     {
                         RightWholeGridChildren.UpdateIndexShowIni(_card, false);
+                    }
+                    else
+                    {
+                        UpdateStar();
+                        e.Handled = true;
+                        return;
                     }
                 }
 
@@ -725,7 +737,7 @@ public class IndexCard
                     return true;
                 }
             }
-            else if (name == id)
+            if (name == id)
             {
                 return true;
             }
