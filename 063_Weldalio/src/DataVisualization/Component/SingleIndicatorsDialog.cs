@@ -94,7 +94,7 @@ namespace Weldalio.DataVisualization.Component
 				IndicatorConfigParamter indicatorConfigParamter = indicatorConfigParamters.GetIndicatorConfigParamter(_indicatorSettingArgs.Period);
 				// With no default params and no named lines there is nothing to restore or apply,
 				// so only a cancel button is offered.
-				if (indicatorConfigParamter.CurrentScheme.IndicatorParamter.GetDefaultParam().Count == 0 && (indicatorConfigParamter.CurrentScheme.IndicatorParamter.LineInfoList.Any((IndicatorLineInfo it) => it.DisplayName == null) || indicatorConfigParamter.CurrentScheme.IndicatorParamter.LineInfoList.Count == 0))
+				if (indicatorConfigParamter.CurrentScheme.IndicatorParamter.GetDefaultParam().Count == 0 && indicatorConfigParamter.CurrentScheme.IndicatorParamter.LineInfoList.All((IndicatorLineInfo it) => it.DisplayName == null))
 				{
 					DockPanel dockPanel = new DockPanel
 					{
@@ -112,12 +112,6 @@ namespace Weldalio.DataVisualization.Component
 					};
 					dockPanel.Children.Add(weldalioButton);
 					DockPanel.SetDock(weldalioButton, Dock.Right);
-					// A second close handler is attached, so one click invokes the close callback
-					// twice.
-					weldalioButton.Click += delegate
-					{
-						_closeDelegate?.Invoke();
-					};
 					return dockPanel;
 				}
 				return base.CreateBottomPanel();
