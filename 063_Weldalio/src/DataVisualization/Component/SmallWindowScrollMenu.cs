@@ -90,13 +90,13 @@ public class SmallWindowScrollMenu : BaseSecurityGridMenuItem, IPaintGridFunctio
         SmallWindowConfig.Instance.SetValue(ConfigureKeys.Scolling, newState.ToString());
 
         // 控制计时器
-        double.TryParse(SmallWindowConfig.Instance.GetValue(ConfigureKeys.Speed), out var speed);
+        var hasSpeed = double.TryParse(SmallWindowConfig.Instance.GetValue(ConfigureKeys.Speed), out var speed) && speed > 0;
 
-        if (newState)
+        if (newState && hasSpeed)
         {
             // Speed is stored in seconds, so 2.5 gives an interval of 2500 ms. If the stored value
-            // fails to parse, speed is 0, and System.Timers.Timer rejects an interval of zero or
-            // less with an exception.
+            // fails to parse or is not positive, the timer is not started, since System.Timers.Timer
+            // rejects an interval of zero or less with an exception.
             _wheelTimer.Interval = speed * 1000;
             _wheelTimer.Start();
         }
@@ -178,9 +178,10 @@ public class SmallWindowScrollMenu : BaseSecurityGridMenuItem, IPaintGridFunctio
             }
 
             // 根据当前菜单状态控制计时器
-            if (IsMiniScrollingEnabled())
+            if (IsMiniScrollingEnabled()
+                && double.TryParse(SmallWindowConfig.Instance.GetValue(ConfigureKeys.Speed), out var speed)
+                && speed > 0)
             {
-                double.TryParse(SmallWindowConfig.Instance.GetValue(ConfigureKeys.Speed), out var speed);
                 _wheelTimer.Interval = speed * 1000;
                 _wheelTimer.Start();
             }
