@@ -52,6 +52,8 @@ namespace Weldalio.DataVisualization.Component
 
         LineParameter _difLineParam;
 
+        int _updateVersion;
+
         public StopLine(BusLineBaseManager linkManager)
             : base(linkManager)
         {
@@ -390,6 +392,7 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         public async Task UpdateStopLine(Rect plotArea, double mouseY)
         {
+            int version = ++_updateVersion;
             line.X1 = plotArea.Left;
             line.Y1 = mouseY;
             line.X2 = plotArea.Right;
@@ -536,6 +539,10 @@ namespace Weldalio.DataVisualization.Component
 
                 var security = new Security(this.StopOrder.Market, this.StopOrder.Code);
                 var code = await FutureHelper.GetQuamevikOrderCode(security);
+                if (version != _updateVersion)
+                {
+                    return;
+                }
 
 
                 double zhiyingzhisun = 0;
