@@ -85,11 +85,10 @@ namespace Weldalio.DataVisualization.Component
             List<BusBaseLine> targetLines = new List<BusBaseLine>();
             foreach (var line in _controler.BusLineList)
             {
-                if (line is ConditionLine)
+                if (line is StopLine)
                 {
-                    // Placed lines are always cleared. Lines in progress are cleared only when the
-                    // condition sheet is turned off.
-                    if (!line.IsDrawing && !line.IsMoving || !AppService.ConfigAccessor.Get<Flight.Base.ChartShowConfig>(null).ConditionSheet.ConditionSheetStatus)
+                    // Placed lines are cleared. Lines in progress are kept.
+                    if (!line.IsDrawing && !line.IsMoving)
                         targetLines.Add(line);
                 }
             }
