@@ -140,11 +140,11 @@ namespace Weldalio.DataVisualization.Component {
                     double num3 = GetFirstBigerTimeMouseX(beginTime, IsMutilPeriod() ? tradeTime.Equals(beginTime) : arg.CanEqual);
                     double num4 = GetFirstBigerTimeMouseX(endTime);
                     // On the intraday trend chart an end time past the last bar gives -1 while the
-                    // start is found; the plot area's left edge is used so the shading still has a
+                    // start is found; the plot area's right edge is used so the shading still has a
                     // right bound.
                     if (num3 >= 0.0 && num4 == -1.0 && trend == Periods.trend)
                     {
-                        num4 = Containers.GetPlotAreaData().GetPlotArea().Left;
+                        num4 = Containers.GetPlotAreaData().GetPlotArea().Right;
                     }
                     num = num3;
                     num2 = num4;
@@ -170,7 +170,9 @@ namespace Weldalio.DataVisualization.Component {
 				// Only the mouse Y is used here; X is the shaded right edge, so the price labels
 				// follow the pointer's height.
 				point = new Point(num2, Mouse.GetPosition(Containers.GetElementMask().AsCanvas()).Y);
-				var ss = DataProvider.trendDataCollection.ConvertYSliderFormmat(point);
+				var ss = IsCandle ?
+					DataProvider.candleDataCollection.ConvertYSliderFormmat(point) :
+					DataProvider.trendDataCollection.ConvertYSliderFormmat(point);
 				text = ss.Item1;
 				text2 = ss.Item2;
 			}
@@ -288,15 +290,14 @@ namespace Weldalio.DataVisualization.Component {
                     DataProvider.trendDataCollection.GetMouseXByIndex(num, true) :
                     DataProvider.candleDataCollection.GetMouseXByIndex(num);
             }
-            // This fallback passes num, which is negative here, to GetMouseXByIndex rather than
-            // preTradeDateIndex.
+            // This fallback uses the index of the previous trade date.
             int preTradeDateIndex = axisXHandler?.GetPreTradeDateIndex(dateTime) ?? -1;
             if (preTradeDateIndex >= 0)
             {
                 return
                     !IsCandle ?
-                    DataProvider.trendDataCollection.GetMouseXByIndex(num, true) :
-                    DataProvider.candleDataCollection.GetMouseXByIndex(num);
+                    DataProvider.trendDataCollection.GetMouseXByIndex(preTradeDateIndex, true) :
+                    DataProvider.candleDataCollection.GetMouseXByIndex(preTradeDateIndex);
             }
             return -1.0;
         }
