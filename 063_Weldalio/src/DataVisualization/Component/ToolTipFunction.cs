@@ -257,7 +257,16 @@ namespace Weldalio.DataVisualization.Component
                 _toolTip.PlacementRectangle = targetRect;
                 // The content is awaited before IsOpen is set, so for custom arbitrage instruments
                 // the hint opens only once the contract text has arrived.
+                CancellationToken showToken;
+                lock (_tooltipLock)
+                {
+                    showToken = _tooltipCancellationTokenSource?.Token ?? new CancellationToken(true);
+                }
                 _toolTip.Content = await GetToolTipContent(security, displayText);
+                if (showToken.IsCancellationRequested)
+                {
+                    return;
+                }
                 _toolTip.IsOpen = true;
 
             }
