@@ -137,6 +137,7 @@ namespace Weldalio.DataVisualization.Component
 
         void IChartFunction.RemoveComponent()
         {
+            ((ConsoleCommand)ConsoleCommands.ShowBigTradeCommand).command_binding.Executed -= Command_binding_Executed;
         }
 
         public bool IsNeedReverseNotify { get; set; }
@@ -342,6 +343,7 @@ namespace Weldalio.DataVisualization.Component
                     {
                         return;
                     }
+                    ClearPushJob(false);
                     sh_push_jobs = NewProtocol.DataCenter.SubscribeBigTradeV3(security.Market, new List<Code>() { security.Code }, "change", 1000000);
                     sh_push_jobs.Pushed += new PushedEventHandler<DataResponse>(DoSubScribeReplyBigTrade);
                     WriteLog("订阅 += DoSubScribeReplyBigTrade     Invoke  end");
@@ -799,7 +801,7 @@ namespace Weldalio.DataVisualization.Component
             foreach (var one in DicEllipseToMoney)
             {
                 Containers.GetFloatElementMask().AsCanvas().Children.Remove(one.ellipse);
-                one.ellipse.MouseLeftButtonDown -= OnEllipesMouseDown;
+                one.ellipse.PreviewMouseLeftButtonDown -= OnEllipesMouseDown;
                 one.ellipse.MouseEnter -= OnEllipesMouseEnter;
                 one.ellipse.MouseLeave -= OnEllipesMouseLeave;
             }
