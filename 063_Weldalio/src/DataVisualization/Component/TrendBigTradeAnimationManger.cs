@@ -103,6 +103,7 @@ namespace Weldalio.DataVisualization.Component
                     }
                 }
                 list_click_item.Clear();
+                scrollViewerList.Clear();
                 cleaner_timer.Start();
             }));
         }
@@ -152,6 +153,7 @@ namespace Weldalio.DataVisualization.Component
                             {
                                 iContainer.GetFloatElementMask().AsCanvas().Children.Remove(item);
                                 list_click_item.Remove(item);
+                                scrollViewerList.Remove(item as ScrollViewerNonSpace);
                             }
                         }
                     }
@@ -285,10 +287,12 @@ namespace Weldalio.DataVisualization.Component
         /// <param name="arg"></param>
         public void on_timer_clean(object obj, ElapsedEventArgs arg)
         {
-            // The timer fires on a thread-pool thread. Each removal is marshalled to the UI thread
-            // because RemovePushItem touches the canvas.
+            // The timer fires on a thread-pool thread. The scan is marshalled to the UI thread,
+            // where the list and dictionary are changed and RemovePushItem touches the canvas.
             lock (list_push_item)
             {
+                this.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
+                {
                 DateTime now = DateTime.Now;
                 for (int j = list_push_item.Count - 1; j >= 0; j--)
                 {
@@ -302,13 +306,11 @@ namespace Weldalio.DataVisualization.Component
                         Border b = border;
                         if (b != null)
                         {
-                            this.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
-                            {
-                                RemovePushItem(b);
-                            }));
+                            RemovePushItem(b);
                         }
                     }
                 }
+                }));
             }
         }
 
@@ -641,6 +643,7 @@ namespace Weldalio.DataVisualization.Component
                     // is not advanced, so the next entry tries the same slot.
                     if (up_top - followingtick < 5)///下影线和上影线都会超出范围则不处理故事图
                     {
+                        iContainer.GetFloatElementMask().AsCanvas().Children.Remove(border);
                         continue;
                     }
                 }
@@ -652,6 +655,7 @@ namespace Weldalio.DataVisualization.Component
                     // Skips the entry when the row would pass the bottom of the canvas.
                     if (up_top + followingtick > totalheight)
                     {
+                        iContainer.GetFloatElementMask().AsCanvas().Children.Remove(border);
                         continue;
                     }
                 }
