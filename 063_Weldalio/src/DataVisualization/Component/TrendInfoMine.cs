@@ -52,6 +52,8 @@ namespace Weldalio.DataVisualization.Component
 
         private bool IsNeedReqDetialData = true;
 
+        private int feedVersion;
+
         public TrendInfoMine()
         {
             // Markers are drawn only when the stored setting is exactly "true"; any other value,
@@ -99,6 +101,7 @@ namespace Weldalio.DataVisualization.Component
             // Every new load of markers invalidates the detail links, so the next click fetches
             // them again.
             IsNeedReqDetialData = true;
+            var version = ++feedVersion;
             var parentCanvas = Containers.GetElementMask();
             if (parentCanvas != null && DataProvider.trendDataCollection != null)
             {
@@ -117,7 +120,14 @@ namespace Weldalio.DataVisualization.Component
 
                 // The list is replaced rather than filled in place, so a click arriving during the
                 // request works against the old, already-cleared list.
-                TrendListInfos = await RequestTrendInfoMaineData();
+                var infos = await RequestTrendInfoMaineData();
+                // A load replaced by a newer one, or finishing after markers were switched off,
+                // draws nothing.
+                if (version != feedVersion || !HasChecked)
+                {
+                    return;
+                }
+                TrendListInfos = infos;
                 foreach (var item in TrendListInfos)
                 {
                     // Events whose time has no slot on the time axis give a negative index and get
@@ -179,6 +189,9 @@ namespace Weldalio.DataVisualization.Component
 
         private async void Rect_PreviewMouseLeftButtonDownAsync(object sender, MouseButtonEventArgs e)
         {
+            // Marks the click as handled so the chart's own press handling, such as the order line
+            // drag, does not also act on it.
+            e.Handled = true;
             // Detail links are fetched lazily on the first click after each load, then reused
             // until the next load.
             if (TrendListInfos.Count > 0 && IsNeedReqDetialData)
@@ -193,9 +206,6 @@ namespace Weldalio.DataVisualization.Component
                 // Uses the item's url, which the detail request above may have just replaced.
                 web_windows_show.trend_informine_instance.show_window(Containers.GetElementMask().AsCanvas(), item.url, 900, 620);
             }
-            // Marks the click as handled so the chart's own press handling, such as the order line
-            // drag, does not also act on it.
-            e.Handled = true;
         }
 
 
@@ -275,6 +285,19 @@ namespace Weldalio.DataVisualization.Component
 
         public void RemoveComponent()
         {
+            ConsoleCommands.InfoMineCommand.command_binding.Executed -= Command_binding_Executed;
+            feedVersion++;
+            var parentCanvas = Containers?.GetElementMask();
+            foreach (var item in RectangleList)
+            {
+                if (parentCanvas != null && parentCanvas.AsCanvas().Children.Contains(item))
+                {
+                    parentCanvas.AsCanvas().Children.Remove(item);
+                }
+                item.PreviewMouseLeftButtonDown -= Rect_PreviewMouseLeftButtonDownAsync;
+            }
+            TrendListInfos.Clear();
+            RectangleList.Clear();
         }
 
         public List<QuoteField> GetQuotes(bool isOnlySubQuotes)
