@@ -34,6 +34,8 @@ namespace Weldalio.DataVisualization.Component
 
         private bool IsDraged { get; set; }
 
+        private bool IsMoved { get; set; }
+
         private bool IsShowLeft { get; set; }
 
         private bool IsInit { get; set; }
@@ -130,11 +132,16 @@ namespace Weldalio.DataVisualization.Component
                     {
                         break;
                     }
+                    if (!IsShow || !MainChartVisible)
+                    {
+                        break;
+                    }
                     Point point = GetMousePoint(e);
                     if (!IsSelected(point))
                     {
                         break;
                     }
+                    IsMoved = false;
                     IsDraged = true;
                     break;
                 case EventType.ChartMouseMove:
@@ -145,6 +152,11 @@ namespace Weldalio.DataVisualization.Component
                     // leaves the order alone.
                     if (!IsDraged)
                     {
+                        break;
+                    }
+                    if (!IsMoved)
+                    {
+                        IsDraged = false;
                         break;
                     }
                     Point point1 = GetMousePoint(e);
@@ -172,6 +184,7 @@ namespace Weldalio.DataVisualization.Component
             Point point = GetMovingPoint(e);
             if (IsDraged)
             {
+                IsMoved = true;
                 PlotLine(true, point.Y);
             }
             else
