@@ -373,6 +373,10 @@ namespace Weldalio.DataVisualization.Component
                     }
                 });
             });
+            if (trendReplyData == null)
+            {
+                return false;
+            }
             // Realtime fields such as prev_close and security_name are copied into the trend
             // reply's data_ex, which is where the caption and scaling read them.
             if (preTrendReplyData != null && preTrendReplyData.data.ContainsKey(requestSecurity))
@@ -724,7 +728,10 @@ namespace Weldalio.DataVisualization.Component
                         var timeConvertArg = _parentSecurity.GetTimeConvertArg(false,_security);
                         var trendDataItem = new TrendReplyData(tempResult,timeConvertArg);
                         this._multipleTrendReplyData.Add(trendDataItem);
-                        this._multipleTrendReplyDataCache.Add(item, trendDataItem);
+                        if (!tempResult.IsBad)
+                        {
+                            this._multipleTrendReplyDataCache[item] = trendDataItem;
+                        }
                     }
                 }
             }
@@ -740,9 +747,9 @@ namespace Weldalio.DataVisualization.Component
             // 需根据历史数据和当日数据基线值的id的比值，得出新数据的Y值。
             double tempVaule = double.NaN;
             bool flag = true;
-            // LastOrDefault is used on Points, so the data set must hold at least one point when
-            // this is called.
-            DateTime maxtime = dataSet.Points.LastOrDefault().DateTime;
+            // An empty data set gives DateTime.MinValue here, so no point is added and an empty
+            // set is returned.
+            DateTime maxtime = dataSet.Points.LastOrDefault()?.DateTime ?? DateTime.MinValue;
             double gridbaseline = this.DataProvider.trendDataCollection.GetGridBaseLineValue();
             
             foreach (var item in scales)
@@ -785,7 +792,7 @@ namespace Weldalio.DataVisualization.Component
         {
             // The Y range is widened only when the line runs outside the current range. It stays
             // symmetric about the base: with base 100 and low 90 the new range is 90 to 110, at
-            // ±11.1%.
+            // ±10%.
             bool result = DataProvider.trendDataCollection.GetYAxis().GetRange(out double lowrange, out double highrange);
             if(result)
             {
@@ -798,13 +805,13 @@ namespace Weldalio.DataVisualization.Component
                 }
                 if (low< lowrange)
                 {
-                    // The proportion is the drop from the base measured against the low, for
-                    // example (100 − 90) / 90 ≈ 0.111.
-                    maxproportion = (baseLineValue - low) / low;
+                    // The proportion is the drop from the base measured against the base, for
+                    // example (100 − 90) / 100 = 0.1.
+                    maxproportion = (baseLineValue - low) / baseLineValue;
                 }
                 if(high> highrange)
                 {
-                    minproportion = (high - baseLineValue) / high;
+                    minproportion = (high - baseLineValue) / baseLineValue;
                 }
                 // The side that needs the larger proportion sets the range, and the other side
                 // mirrors it around the base.
@@ -852,7 +859,11 @@ namespace Weldalio.DataVisualization.Component
             return tradeTimeSpan;
         }
 
-        public void RemoveComponent() { }
+        public void RemoveComponent()
+        {
+            ((Weldalio.Sdk.ConsoleCommand)Weldalio.Sdk.ConsoleCommands.ShowUnderlyingStockLineCommand).command_binding.Executed -= Command_binding_Executed;
+            _pushJob?.Stop();
+        }
 
         public List<QuoteField> GetQuotes(bool isOnlySubQuotes)
         {
