@@ -199,7 +199,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             _delayUploadTimer.Stop();
 
             //序列化上传画线
-            while (_toBeUploadModifyLines.TryTake(out ModifiedLinesRequest lines))
+            while (TryTakeModifiedLines(out ModifiedLinesRequest lines))
             {
                 await UploadModifiedLinesAsync(lines);
             }
@@ -221,6 +221,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 {
                     await Task.Delay(REQUESTDELAYTIME);
                     deleteTask.Start();
+                    await deleteTask;
                 }
             }
 
@@ -397,16 +398,14 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         /// </summary>
         private void LoadDrawLineVersion()
         {
-            // Each line is expected in the form "id=version". A line with no '=' makes pair[1]
-            // throw, and because this runs inside Task.Run, that exception ends the rest of the
-            // load without being noticed.
+            // Each line is expected in the form "id=version". A line with no '=' is skipped.
             if (File.Exists(VersionFile))
             {
                 var datas = File.ReadAllLines(VersionFile);
                 foreach (var item in datas)
                 {
                     string[] pair = item.Split('=');
-                    if (long.TryParse(pair[0], out long id) && long.TryParse(pair[1], out long version))
+                    if (pair.Length > 1 && long.TryParse(pair[0], out long id) && long.TryParse(pair[1], out long version))
                     {
                         _versionDic.TryAdd(id, version);
                     }
@@ -790,9 +789,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     item.Key.CloudID = -1;
                 }
             }
-            // If the key already exists, its entries are merged into it. Otherwise TryAdd is used,
-            // so when both normal and cross-period lines are present, the second TryAdd fails and
-            // the cross-period entry is not stored.
+            // If the key already exists, its entries are merged into it. Otherwise a new list is
+            // added, and the cross-period entry is appended to it when normal lines are present too.
             if (_allLinesMateDataDic.ContainsKey(key))
             {
                 AddMetaData(key, period, page, metaLineList);
@@ -816,7 +814,15 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     crossMetaResponse.Page = page;
                     crossMetaResponse.LineList = new List<MetaDataLineModel>();
                     crossMetaResponse.LineList.AddRange(crossMetaLineList);
-                    _allLinesMateDataDic.TryAdd(key, new List<MetaDataResponseData>() { crossMetaResponse });
+                    _allLinesMateDataDic.AddOrUpdate(key, new List<MetaDataResponseData>() { crossMetaResponse }, (k, list) =>
+                    {
+                        if (list == null)
+                        {
+                            list = new List<MetaDataResponseData>();
+                        }
+                        list.Add(crossMetaResponse);
+                        return list;
+                    });
                 }
             }
         }
@@ -928,9 +934,12 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 List<long> idResponse = await GetCloudIDAsync(num);
                 if (idResponse != null && idResponse.Count > 0)
                 {
-                    foreach (var item in idResponse)
+                    lock (_newIDs)
                     {
-                        _newIDs.Push(item);
+                        foreach (var item in idResponse)
+                        {
+                            _newIDs.Push(item);
+                        }
                     }
                     return true;
                 }
@@ -1050,12 +1059,19 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 bool isFromCloud = false;
                 basicNode.SetAttribute(DrawlineConfigNames.LineType, graphic.ID.ToString());
                 // A line still at -1 takes an ID from the pool. The pool is a plain Stack that
-                // this method and UploadNewlinesRequestAsync pop from on different threads. When
-                // the pool is empty, the line is written with -1 and is not reported as new.
-                if (graphic.CloudID == -1 && _newIDs != null && _newIDs.Count > 0)
+                // this method and UploadNewlinesRequestAsync pop from on different threads, so
+                // each takes a lock on it. When the pool is empty, the line is written with -1
+                // and is not reported as new.
+                if (graphic.CloudID == -1 && _newIDs != null)
                 {
-                    graphic.CloudID = _newIDs.Pop();
-                    isFromCloud = true;
+                    lock (_newIDs)
+                    {
+                        if (_newIDs.Count > 0)
+                        {
+                            graphic.CloudID = _newIDs.Pop();
+                            isFromCloud = true;
+                        }
+                    }
                 }
                 basicNode.SetAttribute(DrawlineConfigNames.CloudId, graphic.CloudID.ToString());
                 basicNode.SetAttribute(DrawlineConfigNames.LineName, graphic.Name);
@@ -1471,11 +1487,14 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     }
                 }
             }
-            // Versions are appended as "id=version" lines. LoadDrawLineVersion reads the file with
-            // TryAdd, so when an id appears twice the earliest line wins on the next load.
+            // Each version is saved under its id in the version file, replacing any earlier entry.
             if (versions.Count > 0)
             {
-                File.AppendAllLines(VersionFile, versions);
+                foreach (var entry in versions)
+                {
+                    string[] pair = entry.Split('=');
+                    IniFile.SaveIniFile(VERSION, pair[0], pair[1], VersionFile);
+                }
             }
         }
 
@@ -1556,14 +1575,17 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 UploadLineMode uploadLine = new UploadLineMode();
                 if (item.Key.CloudID == -1)
                 {
-                    if (_newIDs.Count == 0)
+                    lock (_newIDs)
                     {
+                        if (_newIDs.Count == 0)
+                        {
 
-                        continue;
+                            continue;
+                        }
+
+
+                        item.Key.CloudID = _newIDs.Pop();                     //取出拿到服务器发回来的线条ID
                     }
-
-
-                    item.Key.CloudID = _newIDs.Pop();                     //取出拿到服务器发回来的线条ID
                 }
 
                 uploadLine.ID = item.Key.CloudID;
@@ -1618,29 +1640,40 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             //添加到待上传队列
             _delayUploadTimer.Stop();
 
-            bool isInclude = false;
-            foreach (var item in _toBeUploadModifyLines)
+            lock (_toBeUploadModifyLines)
             {
-                if (item.Market == lines.Market && item.Code == lines.Code)
+                bool isInclude = false;
+                foreach (var item in _toBeUploadModifyLines)
                 {
-                    isInclude = true;
-                    foreach (var line in lines.LineList)
+                    if (item.Market == lines.Market && item.Code == lines.Code)
                     {
-                        var oldLine = item.LineList.Find(x => x.ID == line.ID);
-                        if (oldLine != null)
+                        isInclude = true;
+                        foreach (var line in lines.LineList)
                         {
-                            item.LineList.Remove(oldLine);
+                            var oldLine = item.LineList.Find(x => x.ID == line.ID);
+                            if (oldLine != null)
+                            {
+                                item.LineList.Remove(oldLine);
+                            }
+                            item.LineList.Add(line);
                         }
-                        item.LineList.Add(line);
                     }
                 }
-            }
-            if (!isInclude)
-            {
-                _toBeUploadModifyLines.Add(lines);
+                if (!isInclude)
+                {
+                    _toBeUploadModifyLines.Add(lines);
+                }
             }
 
             _delayUploadTimer.Start();
+        }
+
+        private bool TryTakeModifiedLines(out ModifiedLinesRequest lines)
+        {
+            lock (_toBeUploadModifyLines)
+            {
+                return _toBeUploadModifyLines.TryTake(out lines);
+            }
         }
 
         private async Task UploadModifiedLinesAsync(ModifiedLinesRequest lines)
@@ -1662,9 +1695,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                         }
                         else
                         {
-                            // This string has no $ prefix, so the braces are logged literally and
-                            // not filled in.
-                            Core.Protocols.Logger.Error("Modified line ID And version miss match, ID={item.Key.CloudID}!");
+                            // The line ID is filled into the logged message.
+                            Core.Protocols.Logger.Error($"Modified line ID And version miss match, ID={item.Key}!");
                         }
                     }
                     UpdateDrawlineMetaData(lines.Market, lines.Code, lineVerisonDic);
@@ -2049,6 +2081,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                                     else
                                     {
                                         needDownloadLines.Remove(GraphicsItem.CloudID);
+                                        _versionDic[linemateData.ID] = newVersion;
                                         IniFile.SaveIniFile(VERSION, linemateData.ID.ToString(), linemateData.Version
                                             , VersionFile);
                                     }
@@ -2280,9 +2313,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 _delayUploadTimer.Stop();
                 // Bulk deletes are queued unstarted and run in order by the timer, 300 ms apart.
                 // Deletes that are not bulk run right away.
-                Task task = new Task(async () =>
+                Task task = new Task(() =>
                 {
-                    await UploadDeleteLinesAsync(deleteLines, securityKey, securityCrossKey, largeData, lastBatch);
+                    UploadDeleteLinesAsync(deleteLines, securityKey, securityCrossKey, largeData, lastBatch).GetAwaiter().GetResult();
                 });
                 _deleteTasks.Enqueue(task);
                 _delayUploadTimer.Start();
