@@ -557,9 +557,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 }
                 return;
             }
-            // With 10 buttons, the total is 10 × 24 = 240. Against 156 available, count = (int)(84
-            // / 24) = 3. Any overflow of less than one button still gives at least 1.
-            var count = (int)((totalBtnHeight - showMaxHeight) / singleLineHeight);
+            // With 10 buttons, the total is 10 × 24 = 240. Against 156 available, count = ceil(84
+            // / 24) = 4. Any overflow of less than one button still gives at least 1.
+            var count = (int)Math.Ceiling((totalBtnHeight - showMaxHeight) / singleLineHeight);
             count = Math.Max(count, 1);
 
             //总高度大于可设置的显示的高度, 需要隐藏显示一部分设置按钮
@@ -573,11 +573,11 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 return;
             }
             // Hiding walks from the end of the list, so the buttons placed first stay visible.
-            // With count = 3, indices i = 0..3 hide the last four buttons.
+            // With count = 4, indices i = 0..3 hide the last four buttons.
             for (int i = 0; i < BtnZiZhuList.Count; i++)
             {
                 // 隐藏数量，设置逆序隐藏按钮
-                if (i > count)
+                if (i >= count)
                 {
                     BtnZiZhuList[BtnZiZhuList.Count - i - 1].Visibility = Visibility.Visible;
                 }
