@@ -151,6 +151,10 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             {
                 if ((sender as DockPanel).DataContext is CustomDragIconModel model)
                 {
+                    if (CustomSelectedToolCollection.Any(t => t.NameKey == model.NameKey))
+                    {
+                        return;
+                    }
                     model.IsChecked = true;
                     _selectedIcon = model;
                     SetPopupChild(model.GeometryValue);
