@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -188,9 +189,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             var rect = Weldalio.Util.ScreenHelper.GetDpiAdaptiveWorkingAreaFromPoint(new System.Drawing.Point((int)_weldalioWindow.Left, (int)_weldalioWindow.Top));
             ToolWindowPosition = new Point(_weldalioWindow.Left - rect.Left, _weldalioWindow.Top - rect.Top);
 
-            // The position is stored as Point.ToString(), which LoadConfigs splits on ','. A
-            // culture that writes a different separator or decimal comma would not parse back.
-            DrawlineConfigSetting.SaveInitProfile(DrawlineConfigNames.DrawLineHoverToolWindowPosition.ToString(), ToolWindowPosition.ToString());
+            // The position is stored as Point.ToString() in the invariant culture, which LoadConfigs
+            // splits on ',' and parses in the same culture.
+            DrawlineConfigSetting.SaveInitProfile(DrawlineConfigNames.DrawLineHoverToolWindowPosition.ToString(), ToolWindowPosition.ToString(CultureInfo.InvariantCulture));
         }
 
         private void DragBorder_MouseDown(object sender, MouseButtonEventArgs e)
@@ -597,7 +598,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 string[] position = hoverWindowPosition.Split(',');
                 // At least two parts must parse as double. Anything else leaves ToolWindowPosition
                 // at (0,0), which ShowToolBar treats as unset and centres.
-                if (position.Length > 1 && double.TryParse(position[0], out double x) && double.TryParse(position[1], out double y))
+                if (position.Length > 1 && double.TryParse(position[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double x) && double.TryParse(position[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double y))
                 {
                     ToolWindowPosition = new Point(x, y);
                 }
