@@ -576,9 +576,6 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     _lineOpacity = graphic.LineOpacity;
                     _lineThickness = graphic.LineThickness;
                     _lineDashType = graphic.DashLineType;
-                    _backgroundVisible = graphic.BackgroundVisible;
-                    _backgroundBrushKey = graphic.BackgroundBrushKey;
-                    _backgroundOpacity = graphic.BackgroundOpacity;
                     GraphSettingCtl.SetProperties(graphic);
                     break;
                 case GraphType.GraphText: //文字
@@ -601,9 +598,6 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     _lineOpacity = graphic.LineOpacity;
                     _lineThickness = graphic.LineThickness;
                     _lineDashType = graphic.DashLineType;
-                    _backgroundVisible = graphic.BackgroundVisible;
-                    _backgroundBrushKey = graphic.BackgroundBrushKey;
-                    _backgroundOpacity = graphic.BackgroundOpacity;
                     TextSettingCtl.SetProperties(graphic);
                     break;
                 case GraphType.GraphFibonacci://斐波那契
@@ -650,6 +644,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 
         private void InitCheckBoxVisibility(GraphicsBase graphic)
         {
+            _backgroundVisible = graphic.BackgroundVisible;
+            _backgroundBrushKey = graphic.BackgroundBrushKey;
+            _backgroundOpacity = graphic.BackgroundOpacity;
             _showMark = graphic.IsShowTextMark;
             _extrendLine = graphic.IsExtendLine;
             _extrendDown = graphic.IsExtendDownLine;
@@ -1088,6 +1085,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 case GraphType.GraphTrendLine:
                 case GraphType.GraphFib234Trend:
                 case GraphType.GraphFib18Line:
+                case GraphType.GraphDoubleLine:
                     LineSettingCtl.SetProperties(_currentGraph);
                     break;
                 case GraphType.GraphNewBoxLine:
@@ -1096,6 +1094,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 case GraphType.GraphRegressionTrend:
                 case GraphType.GraphFibChannel:
                 case GraphType.GraphFibArcTime:
+                case GraphType.GraphFibExpansion:
+                case GraphType.GraphFib1618Line:
                     GraphSettingCtl.SetProperties(_currentGraph);
                     break;
                 case GraphType.GraphText:
@@ -1112,7 +1112,13 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 case GraphType.GraphReviseLine:
                 case GraphType.GraphGannBox:
                 case GraphType.FiboTimeExtension:
+                case GraphType.GraphPolyline:
                         MultiLinesSettingCtl.SetProperties(_currentGraph);
+                    break;
+                case GraphType.GraphParallelLine:
+                case GraphType.GraphOverlapLine:
+                case GraphType.GraphSymmetryTrendLine:
+                    TwoConfigLineSettingCtl.SetProperties(_currentGraph);
                     break;
                 default:
                     break;
@@ -1281,6 +1287,10 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             // ShowDialog blocks until the window is hidden by OK, Cancel, Esc or the close button.
             // ShowDialogResult is true only after OK.
             _drawlinePropertySettingWindow.ShowDialog();
+            if (KeyPointsSettingTabSelected)
+            {
+                KeyPointsSettingTabSelected = false;
+            }
         }
 
 
