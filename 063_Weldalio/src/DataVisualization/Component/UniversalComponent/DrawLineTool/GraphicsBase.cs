@@ -1363,8 +1363,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 this.CanDraw = this.ReSetKeyPoints();
                 return this.CanDraw;
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.Error("xml转化为keypoint出错：" + ex.ToString(), true);
                 this.CanDraw = false;
                 return false;
             }
@@ -2447,8 +2448,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                         }
                         else if (extrendLinePoints[i - 1].FirstPoint.Y == plotArea.Bottom)
                         {
-                            ctx.LineTo(plotArea.BottomLeft, true, false);
                             ctx.LineTo(plotArea.TopLeft, true, false);
+                            ctx.LineTo(plotArea.BottomLeft, true, false);
                         }
                         ctx.LineTo(extrendLinePoints[i - 1].FirstPoint, true, false);
                     }
