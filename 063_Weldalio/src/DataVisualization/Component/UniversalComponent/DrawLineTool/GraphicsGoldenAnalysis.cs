@@ -141,10 +141,10 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             // _selectIndex, so that order must not change.
             List<LineGeometry> listTmp = new List<LineGeometry>();
             #region 计算坐标点
-            // Every level is measured up from dBasePrice by the absolute gap. For example, base 10
-            // and top 20 give a gap of 10, so 0.618 is at 16.18 and 0.191 is at 11.91. If
-            // d100Price is below dBasePrice, the levels still sit above the base line.
-            double priceDiff = Math.Abs(d100Price - dBasePrice);
+            // Every level is measured from dBasePrice toward d100Price by the signed gap. For
+            // example, base 10 and top 20 give a gap of 10, so 0.618 is at 16.18 and 0.191 is at
+            // 11.91. If d100Price is below dBasePrice, the levels sit below the base line.
+            double priceDiff = d100Price - dBasePrice;
             double p809 = priceDiff * 0.809 + dBasePrice;
             double p618 = priceDiff * 0.618 + dBasePrice;
             double p500 = priceDiff * 0.5 + dBasePrice;
