@@ -66,8 +66,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             {
                 Point p3 = this._firstPoint;
                 Point p4 = this._secondPoint;
-                // The slope is taken as an absolute value, so the copy through the third point
-                // always uses a non-negative slope; equal X values give an infinite or NaN slope.
+                // The helper takes the slope's size and reads its direction from the first two
+                // points; equal X values give an infinite or NaN slope.
                 double lineK = Math.Abs((p3.Y - p4.Y) / (p3.X - p4.X));
                 DrawlineUtil.GetSeglineByOnePointAndK(plotArea, lineK, this._thirdPoint, ref p3, ref p4);
                 DrawTwoPointLine(drawingContext, pen, p3, p4);
@@ -108,7 +108,12 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             }
             else
             {
-                // The second line is tested even when the third point is unset at -1, -1.
+                // The second line is tested only when the third point is placed, as in Draw.
+                if (this._thirdPoint.X == -1 || this._thirdPoint.Y == -1)
+                {
+                    return false;
+                }
+
                 Point p5 = this._firstPoint;
                 Point p6 = this._secondPoint;
                 double lineK = Math.Abs(p5.Y - p6.Y) / Math.Abs(p5.X - p6.X);
