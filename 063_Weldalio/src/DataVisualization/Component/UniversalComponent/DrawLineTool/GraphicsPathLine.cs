@@ -72,6 +72,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 if (_linePoints[i] == _linePoints[i + 1])
                 {
                     _linePoints[i + 1] = new Point(_linePoints[i + 1].X + 1, _linePoints[i + 1].Y + 1);
+                    ReloadKeyPointsList();
                 }
 
                 DrawTwoPointLine(drawingContext, lineColor, _linePoints[i], _linePoints[i + 1]);
