@@ -297,9 +297,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                         Opacity = 0,
                     });
 
-                    // Replaces the snapped value, so the second level is never snapped. Example:
-                    // base 100 and Scale 0.05 give a price of 95.
-                    price = BasePrice * (1 - cfg.Scale);
+                    // Recomputes the second level below the entry and snaps it the same way.
+                    // Example: base 100 and Scale 0.05 give a price of 95 before snapping.
+                    price = DrawlineUtil.GetNearestPrice(BasePrice * (1 - cfg.Scale), step, false);
                 }
 
                 double p = ChartFunction.GetMouseYbyYValue(price);
