@@ -291,10 +291,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 var yy = a + k * index;
                 sumdd += (y - yy) * (y - yy);
             }
-            // The divisor is the full span, skipped points included, unlike n in the fit. So gaps
-            // make the bands narrower: 10 valid out of 12 with sumdd 400 gives sqrt(400/12) ≈
-            // 5.77, not sqrt(40) ≈ 6.32.
-            _offsetY = Math.Sqrt(sumdd / (endIndex - startIndex + 1));
+            // The divisor counts only valid points, the same n as in the fit: 10 valid out of 12
+            // with sumdd 400 gives sqrt(40) ≈ 6.32.
+            _offsetY = Math.Sqrt(sumdd / arrayCount);
         }
         void CalculatoCandleRegression(bool switched, int startIndex, int endIndex, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> allData, List<DateTime> allDateTimes, Point start, Point end, double ItemWidth)
         {
@@ -334,8 +333,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 var trend_y = a + k * x;
                 sumdd += (y - trend_y) * (y - trend_y);
             }
-            // As in the trend version, the divisor includes skipped bars.
-            _offsetY = Math.Sqrt(sumdd / (endIndex - startIndex + 1));
+            // As in the trend version, the divisor counts only valid bars.
+            _offsetY = Math.Sqrt(sumdd / arrayCount);
         }
 
         /// <summary>
