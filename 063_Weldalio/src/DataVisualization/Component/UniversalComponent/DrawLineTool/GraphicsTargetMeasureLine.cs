@@ -208,11 +208,11 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 // 10, end 12, Scale 0.5 gives 13. With base 12 and end 10 it gives 9.
                 if (_endPrice > _basePrice)
                 {
-                    price = _diffPrice * item.Scale + _basePrice;
+                    price = _diffPrice * item.Scale + _endPrice;
                 }
                 else
                 {
-                    price = _basePrice - _diffPrice * item.Scale;
+                    price = _endPrice - _diffPrice * item.Scale;
                 }
                 var orgDiffPrice = _lineEnd.Y - _lineStart.Y;
                 // The pixel mirror of the price rule: Y moves beyond the end by Scale times the
