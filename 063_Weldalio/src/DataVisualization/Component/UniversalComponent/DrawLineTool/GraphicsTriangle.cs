@@ -109,8 +109,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         /// <returns></returns>
         public override bool Contains(Point point)
         {
-            // This unplaced check tests the first point's X and the second point's Y.
-            if (_firstPoint.X == 0 && _secondPoint.Y == 0)
+            // This unplaced check tests whether the first point is still at the origin.
+            if (_firstPoint.X == 0 && _firstPoint.Y == 0)
             {
                 return false;
             }
