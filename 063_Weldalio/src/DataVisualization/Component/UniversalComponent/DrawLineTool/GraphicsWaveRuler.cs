@@ -117,11 +117,11 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 
             //绘制第三个点的价格
             double priceC = ChartFunction.GetYValueByMouseY(_thirdPoint.Y);
-            if (IsShowTextMark.HasValue && IsShowTextMark.Value == true)
+            if (IsShowTextMark.HasValue && IsShowTextMark.Value == true && priceB != priceA)
             {
                 // This label is the retrace of leg BC against leg AB. For example, A=10, B=20 and
-                // C=15 give (15-20)/(20-10) = -50.00%. When A and B are at the same price, this
-                // divides by zero.
+                // C=15 give (15-20)/(20-10) = -50.00%. When A and B are at the same price, no
+                // retrace label is drawn.
                 FormattedText formattedTextC = ChartHelpers.GetFormattedText(((priceC - priceB) / (priceB - priceA) * 100).ToString("F2") + "%", brush, Weldalio.UI.Theme.Fonts[Weldalio.UI.FontKeys.Smallest]);
                 IntPoint pointC = new IntPoint(_thirdPoint.X - formattedTextC.Width - 3, _thirdPoint.Y);
                 drawingContext.DrawText(formattedTextC, pointC);
@@ -189,6 +189,10 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 return true;
             }
 
+            if (_thirdPoint.X == -1.0 && _thirdPoint.Y == -1.0)
+            {
+                return false;
+            }
             _lineGeometry.StartPoint = _secondPoint;
             _lineGeometry.EndPoint = _thirdPoint;
             return _lineGeometry.StrokeContains(_hitTestPen, point);
