@@ -25,9 +25,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             InitializeComponent();
             selexIndexAnalysis = selex;
 
-            // Abs makes the levels always sit above dBasePrice, even when d100Price is below it;
+            // The signed gap keeps the levels between dBasePrice and d100Price, whichever is higher;
             // e.g. 20 and 10 give gap 10 and levels 18.09, 16.18, 15, 13.82, 11.91.
-            var Gapdistance = Math.Abs(d100Price - dBasePrice);//相差距离
+            var Gapdistance = d100Price - dBasePrice;//相差距离
             var Wujiu = Gapdistance * 0.809 + dBasePrice;
             var Liuba = Gapdistance * 0.618 + dBasePrice;
             var Wu = Gapdistance * 0.5 + dBasePrice;
