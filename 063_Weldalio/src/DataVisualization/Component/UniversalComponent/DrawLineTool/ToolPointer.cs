@@ -733,7 +733,11 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 
                 var hoverDisplayContainer = CurChartFunction.CurrentCanvas;
                 //屏幕分辨率
-                float dpi = System.Drawing.Graphics.FromHwnd(IntPtr.Zero).DpiX / 96;
+                float dpi;
+                using (System.Drawing.Graphics screenGraphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+                {
+                    dpi = screenGraphics.DpiX / 96;
+                }
 
                 Point screenPoint = new Point( hoverDisplayContainer.PointToScreen(point).X / dpi,
                                                hoverDisplayContainer.PointToScreen(point).Y / dpi);
