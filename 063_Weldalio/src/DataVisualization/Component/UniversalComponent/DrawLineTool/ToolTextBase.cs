@@ -214,6 +214,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     }
                 }
                 CurChartFunction.CurrentCanvas.Children.Remove(_inpuTextBox);
+                Application.Current.MainWindow.PreviewMouseDown -= ToolTextBase_PreviewMouseDown;
                 CurChartFunction.RefreshDrawing();
 
                 // After an edit, text tools either rearm for the next shape (continuous) or drop
