@@ -62,11 +62,12 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.Util
         {
             get
             {
-                if (string.IsNullOrEmpty(_drawLineFolder))
+                string folder = AppDomain.CurrentDomain.BaseDirectory + "users\\" + UserName + "\\" + DRAWLINEDATADIR;
+                if (_drawLineFolder != folder)
                 {
-                    // The path is built once for each run from the current account. If the account
-                    // changes later, the cached folder stays the same.
-                    _drawLineFolder = AppDomain.CurrentDomain.BaseDirectory + "users\\" + UserName + "\\" + DRAWLINEDATADIR;
+                    // The path is built from the current account. If the account changes later,
+                    // the cached folder is rebuilt for the new account.
+                    _drawLineFolder = folder;
                     if (!Directory.Exists(_drawLineFolder))
                         Directory.CreateDirectory(_drawLineFolder);
                 }
