@@ -25,7 +25,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     var binding = BindingOperations.GetBinding(parent, entry.Property);
 
-                    if (binding.ValidationRules.Any())
+                    if (binding != null && binding.ValidationRules.Any())
                     {
                         foreach (var rule in binding.ValidationRules)
                         {
