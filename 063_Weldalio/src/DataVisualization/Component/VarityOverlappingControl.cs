@@ -514,6 +514,8 @@ namespace Weldalio.DataVisualization.Component
             pop_up.Child = optionListbox;
 
             var dres = await NewProtocol.DataCenter.RequestQuerySecuritiesV2(Languages.GetSimplifiedStr(query_key));
+            if (_inputBox.Text != query_key)
+                return;
             // Both lists are cleared after the await, so the popup only holds the reply to this
             // query.
             optionListbox.Items.Clear();
@@ -654,6 +656,12 @@ namespace Weldalio.DataVisualization.Component
             {
                 resultListbox.Items.Remove(item1);
                 UpdateOverlapCount();
+                var rIndex = 0;
+                foreach (var r in resultListbox.Items)
+                {
+                    (r as OverlappedControl.ResultListBoxItem).index = rIndex;
+                    rIndex++;
+                }
                 UpdateXmlDocument(OverlapOperation.Delete, item.security);
                 SaveCurSecurityOverlap(CurSecurity);
                 NotifyHostEvent?.Invoke(
