@@ -169,8 +169,8 @@ namespace Weldalio.DataVisualization.Component
 
 						if (warn.warn_type == WarnCondType.GE || warn.warn_type == WarnCondType.LE)
 						{
-							if (warn.WarnStatus == WarnStatus.开启
-								&& !CompositeControl.WarnControlManager.GetIsWarning(warn))
+							if (warn.WarnStatus != WarnStatus.开启
+								|| CompositeControl.WarnControlManager.GetIsWarning(warn))
 							{
 								WarnLine remove = null;
 								foreach (BusBaseLine line in _controler.BusLineList)
@@ -243,8 +243,8 @@ namespace Weldalio.DataVisualization.Component
 							// Only enabled alerts that have not yet fired are kept; an alert that
 							// fires is dropped on the next refresh, and HandleCloseWarnLine
 							// removes it right away.
-							if (warn.WarnStatus!=WarnStatus.开启 
-								|| CompositeControl.WarnControlManager.GetIsWarning(warn))
+							if (warn.WarnStatus==WarnStatus.开启 
+								&& !CompositeControl.WarnControlManager.GetIsWarning(warn))
 							{
 								warnList.Add(warn);
 							}
