@@ -226,8 +226,9 @@ namespace Weldalio.DataVisualization.Component
                     }
                 }
                 FuturesWatchListFilterManager.GetInstance().AddFilterMarketList(_ownerWindow, index, GetPaintGridConfig().IsFromDiyWidget, true, guid);
-                // The set is replaced with only the "All" index. It is not cleared in place.
-                _currentFilterTagIndexSet = new HashSet<int> { index };
+                // The set is cleared in place and left with only the "All" index.
+                _currentFilterTagIndexSet.Clear();
+                _currentFilterTagIndexSet.Add(index);
                 _filterAllMenuItem.IsChecked = true;
                 SetFilterIconForegroundColor();
             }
