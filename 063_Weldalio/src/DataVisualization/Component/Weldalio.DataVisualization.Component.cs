@@ -153,7 +153,7 @@ namespace Weldalio.DataVisualization.Component
                     {
                         // When switching from a B share to an A share with the overlay checked,
                         // the title is re-raised through ChartStyleTheme. That event clears the
-                        // data and redraws, and the return skips the init path.
+                        // data and redraws; if visuals are not attached yet, InitVisual does it.
                         if ((_security.Market == Weldalio.DataModel.Business.Markets.ShenzhenStockB || _security.Market == Weldalio.DataModel.Business.Markets.ShanghaiStockB)
                             &&
                            ((securityChangedArgs.NewSecurity.Market == Weldalio.DataModel.Business.Markets.ShenzhenStockA || securityChangedArgs.NewSecurity.Market == Weldalio.DataModel.Business.Markets.ShanghaiStockA)))
@@ -161,7 +161,14 @@ namespace Weldalio.DataVisualization.Component
                             if (trendKLineHandler.OverIndicatorChecked)
                             {
                                 this._security = securityChangedArgs.NewSecurity;
-                                SetTrendTitle(EventType.ChartStyleTheme);
+                                if (_isInit)
+                                {
+                                    SetTrendTitle(EventType.ChartStyleTheme);
+                                }
+                                else
+                                {
+                                    InitVisual();
+                                }
                                 return;
                             }
 
@@ -354,7 +361,7 @@ namespace Weldalio.DataVisualization.Component
                 // On the current day before hour 0x0C, labels sit at the right end of the line (2
                 // px inside) and are right-aligned, since bLeft false shifts them left by their
                 // own width.
-                if (item.Key.Day == DateTime.Now.Day)
+                if (item.Key.Date == DateTime.Now.Date)
                 {
                     var time = DateTime.Now;
                     if (time.Hour < 0x0C)
@@ -489,7 +496,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 // A reply for another security is dropped when both securities are valid, so an
                 // old request cannot fill the cache of the current security.
-                if (candle_replied.RequestSecurity != security)
+                if (candle_replied.RequestSecurity != this._security)
                     return;
             }
             // 计算该点类型是否需要特殊处理（目前只处理缺失值的情况）
@@ -727,9 +734,9 @@ namespace Weldalio.DataVisualization.Component
             //分日，分时间点循环
             foreach (var day in listDateTime)
             {
-                // Only the first day is looked up. Later days are taken as the next cache entries,
+                // Days are looked up until one is found. Later days are taken as the next cache entries,
                 // which relies on the shown days being consecutive trading days in the cache.
-                if (end == 0)
+                if (end <= 0)
                 {
                     end = listDate.IndexOf(day);
                 }
