@@ -15,7 +15,7 @@ namespace Weldalio.DataVisualization.Component {
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
 
         public WeldalioWindowHotKeyControl(bool is_need_resize_border = false, bool need_aero = false)
-            : base(false, false)
+            : base(is_need_resize_border, need_aero)
         {
             HotKeyGlobalHandleDic = Weldalio.CompositeControl.HotKeyActions.Route(() => PreviewKeyDownAction);
             // Looks up the style keyed by the base window type, so this subclass gets the standard
