@@ -292,7 +292,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 // The copy has no handlers, and istxt is false, so it gets the normal look. It
                 // takes the current rendered size, so it matches the item while dragged.
-                return new WrapExpanderItem(_show_name, _pack_name, IsDiyPack, IsMainPack, IsPythonPack, false, IsFromIndexMarket, IsMyLanguageSyntax, IsStrategySyntax, IsPatternSyntax, IsPineScriptSyntax, _ExpanderType, null, null, null)
+                return new WrapExpanderItem(_show_name, _pack_name, !IsDiyPack, IsMainPack, IsPythonPack, false, IsFromIndexMarket, IsMyLanguageSyntax, IsStrategySyntax, IsPatternSyntax, IsPineScriptSyntax, _ExpanderType, null, null, null)
                 {
                     Width = ActualWidth,
                     Height = ActualHeight
