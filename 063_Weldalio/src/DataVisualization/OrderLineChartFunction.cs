@@ -41,6 +41,7 @@ namespace Weldalio.DataVisualization
         /// </summary>
         private List<QuoteField> _requestFields = new List<QuoteField> { QuoteFields.security_name, QuoteFields.latest };
         private List<DataPushJob> _pushJobs = new List<DataPushJob>();
+        private int _subscribeVersion;
         public ComponentType componentType => ComponentType.OrderLine;
 
         public List<EventType> NeededEvents { get; set; } = new List<EventType>() {
@@ -366,9 +367,15 @@ namespace Weldalio.DataVisualization
             // subscriptions pushing into this handler.
             _pushJobs?.Stop();//防止重复订阅
             _pushJobs?.Clear();
+            var version = ++_subscribeVersion;
             if (CurrentSecurity != Core.Security.BadSecurity)
             {
                 IEnumerable<DataPushJob> jobs = await DataCenterWrap.SubscribeRealtimeV2(new List<Core.Security>() { CurrentSecurity }, _subscribeFields);
+                if (version != _subscribeVersion)
+                {
+                    jobs.Stop();
+                    return;
+                }
                 foreach (var job in jobs)
                 {
                     job.Pushed += QuotationPushed;
@@ -383,6 +390,7 @@ namespace Weldalio.DataVisualization
         /// </summary>
         private void StopDataFeed()
         {
+            _subscribeVersion++;
             _pushJobs?.Stop();
             _pushJobs?.Clear();
         }
