@@ -45,7 +45,7 @@ namespace Weldalio.DrawLineTool
         /// <summary>
         /// Keyed by share ID. A missing key and a false value are treated the same way: the plan is
         /// downloaded before it is loaded. An entry is set to true only after a successful response
-        /// (Code == 0), before its files are written.
+        /// (Code == 0) whose files were written without an exception.
         /// </summary>
         public Dictionary<long, bool> SharedPlanIsDownload { get; set; } = new Dictionary<long, bool>();
         public const long LOCALPLANID = -1;//我的画线的id默认为-1
@@ -247,11 +247,13 @@ namespace Weldalio.DrawLineTool
                     {
                         if (downloadModel.Code == 0)
                         {
-                            // Marked as downloaded before the files are saved. If saving then
-                            // fails, later loads will find no file and show an empty chart instead
-                            // of downloading again.
-                            SharedPlanIsDownload[shareID] = true;
+                            // Marked as downloaded only after the files are saved. If saving
+                            // fails, later loads download the plan again.
                             dic = SaveDrawLineXml(downloadModel.Data.ShareID, downloadModel.Data.Market, downloadModel.Data.Code, downloadModel.Data.Period, downloadModel.Data.LineList);
+                            if (dic != null)
+                            {
+                                SharedPlanIsDownload[shareID] = true;
+                            }
                             if (dic != null && dic.Count > 0)
                             {
                                 // Chart graphics belong to the WPF UI thread, and this
