@@ -200,6 +200,10 @@ namespace Weldalio.DrawLineTool
                         // Delete tasks are built cold in DeleteChartDrawlines and only run here,
                         // which keeps large deletions in sequence with the other uploads.
                         deleteTask.Start();
+                        if (deleteTask is Task<Task> uploadTask)
+                        {
+                            await uploadTask.Unwrap();
+                        }
                     }
                 }
 
@@ -677,6 +681,7 @@ namespace Weldalio.DrawLineTool
                             for (int i = 0; i < pushData.Lines.Count; i++)
                             {
                                 bool findPeriod = false;
+                                handleDelete = false;
                                 PushLineData lineData = pushData.Lines[i];
                                 if (lineData.Period == CROSSPERIOD)
                                 {
@@ -976,20 +981,29 @@ namespace Weldalio.DrawLineTool
                             // Code 0 means the security has metadata; 10001 means it has none, and
                             // that still counts as a successful request, so local lines missing
                             // from the server can be deleted.
-                            _allMateDataRequestDic[key] = true;
+                            lock (_allMateDataRequestDic)
+                            {
+                                _allMateDataRequestDic[key] = true;
+                            }
                             _allLinesMateDataDic[key] = responseData.Data;
                             LogHelper.Quote.LogWhenInnerUser($"Get drawline cloud meta data success!");
                         }
                         else if(responseData.Code == 10001)
                         {
                             _allLinesMateDataDic[key] = null;
-                            _allMateDataRequestDic[key] = true;
+                            lock (_allMateDataRequestDic)
+                            {
+                                _allMateDataRequestDic[key] = true;
+                            }
                         }
                         else
                         {
                             // Any other code marks the request as failed, so on load lines missing
                             // from the metadata are kept.
-                            _allMateDataRequestDic[key] = false;
+                            lock (_allMateDataRequestDic)
+                            {
+                                _allMateDataRequestDic[key] = false;
+                            }
                             LogHelper.Quote.LogError($"Get drawline cloud meta data error! Code = {responseData.Code}");
                         }
                     }
@@ -1001,9 +1015,12 @@ namespace Weldalio.DrawLineTool
                 {
                     _allLinesMateDataDic[key] = null;
                 }
-                if (!_allMateDataRequestDic.ContainsKey(key))
+                lock (_allMateDataRequestDic)
                 {
-                    _allMateDataRequestDic[key] = false;
+                    if (!_allMateDataRequestDic.ContainsKey(key))
+                    {
+                        _allMateDataRequestDic[key] = false;
+                    }
                 }
             }
             catch (Exception exception)
@@ -1012,7 +1029,10 @@ namespace Weldalio.DrawLineTool
                 {
                     _allLinesMateDataDic[key] = null;
                 }
-                _allMateDataRequestDic[key] = false;
+                lock (_allMateDataRequestDic)
+                {
+                    _allMateDataRequestDic[key] = false;
+                }
                 APMLogger.AddQuoteExceptionAndLocal(exception, "DownloadDrawLineMetaData", "");
             }
         }
@@ -1220,9 +1240,11 @@ namespace Weldalio.DrawLineTool
                     metaData.LineList = new List<MetaDataLineModel>();
                     metaData.LineList.AddRange(corsslineMetaDatas);
                     // TryAdd leaves the key alone if it already exists, so when the first block
-                    // has added the list this cross-period entry is not stored; AddMetaData is the
-                    // path that merges both.
-                    _allLinesMateDataDic.TryAdd(key, new List<MetaDataResponseData>() { metaData });
+                    // has added the list this cross-period entry is merged in through AddMetaData.
+                    if (!_allLinesMateDataDic.TryAdd(key, new List<MetaDataResponseData>() { metaData }))
+                    {
+                        AddMetaData(key, CROSSPERIOD, page, corsslineMetaDatas);
+                    }
                 }             
             }
         }
@@ -1326,7 +1348,10 @@ namespace Weldalio.DrawLineTool
                 {
                     foreach (long id in ids)
                     {
-                        _newIDs.Push(id);
+                        lock (_newIDs)
+                        {
+                            _newIDs.Push(id);
+                        }
                     }                    
                     return true;
                 }
@@ -1430,7 +1455,12 @@ namespace Weldalio.DrawLineTool
                                 else
                                 {
                                     bool result;
-                                    if (_allMateDataRequestDic.TryGetValue(key, out result) && result)
+                                    bool requested;
+                                    lock (_allMateDataRequestDic)
+                                    {
+                                        requested = _allMateDataRequestDic.TryGetValue(key, out result);
+                                    }
+                                    if (requested && result)
                                     {
                                         findNeedDeleteLines = true;
                                         continue;
@@ -1488,11 +1518,17 @@ namespace Weldalio.DrawLineTool
                 {
                     // SetDrawlineNodeValue may take an ID from _newIDs; a true result is what
                     // marks the line as new for upload and history.
-                    result = DrawLineCommon.SetDrawlineNodeValue(xmlDoc, element, graphicsBase, _newIDs);
+                    lock (_newIDs)
+                    {
+                        result = DrawLineCommon.SetDrawlineNodeValue(xmlDoc, element, graphicsBase, _newIDs);
+                    }
                 }
                 if (!isCrossPeriodLine && !graphicsBase.IsCrossPeriodLine)
                 {
-                    result = DrawLineCommon.SetDrawlineNodeValue(xmlDoc, element, graphicsBase, _newIDs);
+                    lock (_newIDs)
+                    {
+                        result = DrawLineCommon.SetDrawlineNodeValue(xmlDoc, element, graphicsBase, _newIDs);
+                    }
                 }
 
                 if (result && recordOperate && func != null)
@@ -1786,6 +1822,20 @@ namespace Weldalio.DrawLineTool
             }
         }
 
+        private bool TryPopNewID(out long id)
+        {
+            lock (_newIDs)
+            {
+                if (_newIDs.Count > 0)
+                {
+                    id = _newIDs.Pop();
+                    return true;
+                }
+                id = -1;
+                return false;
+            }
+        }
+
         private async Task<bool> UploadNewlinesRequestAsync(string market, string code, string period, string page, Dictionary<GraphicsBase, string> uploadLines)
         {
             UploadNewLineRequest lineRequest = new UploadNewLineRequest();
@@ -1797,9 +1847,9 @@ namespace Weldalio.DrawLineTool
                 UploadLineMode mode = new UploadLineMode();
                 if (kv.Key.CloudID == -1)
                 {
-                    if (_newIDs.Count > 0)
+                    if (TryPopNewID(out long newId))
                     {                     
-                        kv.Key.CloudID = _newIDs.Pop();
+                        kv.Key.CloudID = newId;
                     }
                     else
                     {
@@ -2429,10 +2479,7 @@ namespace Weldalio.DrawLineTool
                 _delayUploadTimer.Stop();
                 // Created without starting; the timer handler starts it, so large deletions run in
                 // order and spaced out.
-                Task task = new Task(async () =>
-                 {
-                     await UploadDeleteLinesAsync(deleteLines, securityKey, securityCrossKey, largeData, lastBatch);
-                 });
+                Task task = new Task<Task>(() => UploadDeleteLinesAsync(deleteLines, securityKey, securityCrossKey, largeData, lastBatch));
                 _deleteTasks.Enqueue(task);
                 _delayUploadTimer.Start();
             }
