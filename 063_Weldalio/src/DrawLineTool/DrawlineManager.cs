@@ -70,6 +70,7 @@ namespace Weldalio.DrawLineTool
                     {
                         item.CurrentToolType = ToolType.None;
                     });
+                    this._toolType = ToolType.None;
                     this.CurrentFunc?.RemoveUnfinishedLine();
                 }
             }
