@@ -61,6 +61,7 @@ namespace Weldalio.DrawLineTool.Graphics
             else if (KeyPoints.Count == 2)
             {
                 SetDefaultPoints(KeyPoints[0], KeyPoints[1]);
+                ReloadKeyPointsList();
                 return true;
             }
             else if (KeyPoints.Count == 4)
