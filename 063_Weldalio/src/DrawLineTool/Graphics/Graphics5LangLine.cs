@@ -389,7 +389,7 @@ namespace Weldalio.DrawLineTool.Graphics
         }
         /// <summary>
         /// Derives points 3..6 from the first two. Example: first (0,100), second (10,50), step 10:
-        /// third (20,80.9), fourth (30,-30.9), fifth (40,-4.52), sixth (50,-99.99). When both
+        /// third (20,80.9), fourth (30,-30.9), fifth (40,-4.52), sixth (50,-73.61). When both
         /// points are equal the step is 0, so all six points share one X.
         /// </summary>
         private void SetDefaultPoints(System.Windows.Point pt51, System.Windows.Point pt52)
@@ -415,9 +415,9 @@ namespace Weldalio.DrawLineTool.Graphics
             this._point55 = new System.Windows.Point(Fivth_X, Fivth_Y);
             //第六个点
             double Sixth_X = Fivth_X + Second_First_X;
-            // The sixth point is measured from the fourth point's Y, adding 0.618 times the
+            // The sixth point is measured from the fifth point's Y, adding 0.618 times the
             // third-to-fourth height.
-            double Sixth_Y = (Fourth_Y - Third_Y) * 0.618 + Fourth_Y;
+            double Sixth_Y = (Fourth_Y - Third_Y) * 0.618 + Fivth_Y;
             this._point56 = new System.Windows.Point(Sixth_X, Sixth_Y);
         }
     }
