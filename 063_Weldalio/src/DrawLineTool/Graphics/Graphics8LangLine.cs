@@ -93,9 +93,10 @@ namespace Weldalio.DrawLineTool.Graphics
             }
             if (this.KeyPoints.Count == 2)
             {
-                // SetDefaultPoints leaves KeyPoints as the two points it was given; it does not
-                // reload the list.
+                // SetDefaultPoints assigns the fields but does not refresh KeyPoints, so the list is
+                // reloaded to hold all nine points.
                 SetDefaultPoints(this.KeyPoints[0], this.KeyPoints[1]);
+                this.ReloadKeyPointsList();
                 return true;
             }
             if (this.KeyPoints.Count == 9)
@@ -497,7 +498,7 @@ namespace Weldalio.DrawLineTool.Graphics
         }
         /// <summary>
         /// Derives points 3..9 from the first two. With first (0,100), second (10,50) and step 10,
-        /// points 3..6 match the five-wave line: (20,80.9), (30,-30.9), (40,-4.52), (50,-99.99).
+        /// points 3..6 are (20,80.9), (30,-30.9), (40,-4.52), (50,-99.99).
         /// Then seventh (60,-30.9), eighth (70,-14.24) and ninth (80,-20.60).
         /// </summary>
         private void SetDefaultPoints(System.Windows.Point pt81, System.Windows.Point pt82)
