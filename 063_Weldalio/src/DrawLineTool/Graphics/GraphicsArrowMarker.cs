@@ -115,6 +115,7 @@ namespace Weldalio.DrawLineTool.Graphics
                     {
                         // An unselected arrow with no text skips the label box and the key point
                         // numbers; the base class still gets its draw call.
+                        TextTargetRectangle = Rect.Empty;
                         base.Draw(drawingContext);
                         return;
                     }
