@@ -393,6 +393,9 @@ namespace Weldalio.DrawLineTool.Graphics
 				this.UsingObjectColor = true;
 				this.graphicsObjectColor = value;
 				_lineBrush = UI.Theme.SolidColorBrushes.CreateFrozenSolidColorBrush(this.graphicsObjectColor);
+				_normalPen = Pens.CreateFrozenPen(_lineBrush, LineThickness, DrawlineUtil.GetDashStyle(DashLineType));
+				_solidPen = Pens.CreateFrozenPen(_lineBrush, LineThickness, null);
+				_dotPen = Pens.CreateFrozenPen(_lineBrush, LineThickness, DashStyles.Dot);
 			}
 		}
 		#endregion
@@ -829,9 +832,9 @@ namespace Weldalio.DrawLineTool.Graphics
 				if (mouseX <= 0.0)
 				{
 					int resultIndex = allDateTimes.BinarySearch(XmlBasePoint.RealTime);//获取日期点的在绘图K线的Index的X坐标
-					// An index of 0 is treated as not found, as is any negative complement from
-					// BinarySearch, so the line is not drawn.
-					if (resultIndex > 0)
+					// A negative complement from BinarySearch is treated as not found, so the line
+					// is not drawn.
+					if (resultIndex >= 0)
 					{
 						if (firstScreenPointDate > XmlBasePoint.RealTime)
 						{
@@ -874,7 +877,7 @@ namespace Weldalio.DrawLineTool.Graphics
 					if (mouseX <= 0.0)
 					{
 						int resultIndex = allDateTimes.BinarySearch(kpData.RealTime);//获取日期点的在绘图K线的Index的X坐标
-						if (resultIndex > 0)
+						if (resultIndex >= 0)
 						{
 							if (firstScreenPointDate > kpData.RealTime)
 							{
@@ -1587,6 +1590,10 @@ namespace Weldalio.DrawLineTool.Graphics
 							if (item.ExtraProperty.Count > 0)
 							{
 								listExtraProperty.Add(item.ExtraProperty);
+							}
+							else
+							{
+								listExtraProperty.Add(new Dictionary<string, string>());
 							}
 						}
 
