@@ -283,7 +283,7 @@ namespace Weldalio.DrawLineTool.Graphics
                         if (_firstPoint.Y <= TextTargetRectangle.Bottom)
                         {
                             // 如果第一个点在矩形区域内，直接画矩形
-                            drawingContext.DrawRoundedRectangle(backgoundBrush, _normalPen, TextTargetRectangle, _radius, _radius);
+                            drawingContext.DrawRoundedRectangle(backgoundBrush, (this.BorderVisible || this.IsSelected) ? _normalPen : null, TextTargetRectangle, _radius, _radius);
                             return;
                         }
                     }
