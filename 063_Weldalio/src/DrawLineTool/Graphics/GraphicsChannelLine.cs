@@ -50,8 +50,8 @@ namespace Weldalio.DrawLineTool.Graphics
             //画直线B
             double k = (b.Y - a.Y) / (b.X - a.X);
             double absK = Math.Abs(k);
-            // The parallel lines are built from the absolute slope, so they share its steepness
-            // but always use the same sign.
+            // The helper takes the slope's size and reads its direction from a and b, so the
+            // parallel lines get the absolute slope.
             DrawlineUtil.GetSeglineByOnePointAndK(r, absK, this._thirdPoint, ref a, ref b);
             DrawTwoPointLine(drawingContext, this._normalPen, a, b);
 
@@ -114,6 +114,11 @@ namespace Weldalio.DrawLineTool.Graphics
             }
             double k = (line1Point2.Y - line1Point1.Y) / (line1Point2.X - line1Point1.X);
             double absK = Math.Abs(k);
+            if (_thirdPoint.X == -1 &&
+                _thirdPoint.Y == -1)
+            {
+                return false;
+            }
             System.Windows.Point tempPoint1 = line1Point1;
             System.Windows.Point tempPoint2 = line1Point2;
             // The parallel lines are rebuilt here exactly as Draw builds them, so hits match what
