@@ -113,8 +113,8 @@ namespace Weldalio.DrawLineTool.Graphics
             base.DragWholeDrawline(deltaX, deltaY);
             // Y is changed by the drag, so the cached prices are refreshed from the new screen
             // positions.
-            ChartFunction.GetMouseYbyYValue(_secondPoint.Y, out _endPrice);
-            ChartFunction.GetMouseYbyYValue(_firstPoint.Y, out _basePrice);
+            _endPrice = ChartFunction.GetYValueByMouseY(_secondPoint.Y);
+            _basePrice = ChartFunction.GetYValueByMouseY(_firstPoint.Y);
         }
 
         /// <summary>
