@@ -573,7 +573,7 @@ internal class GraphicsNewBoxLine : GraphicsBase
             }
             else
             {
-                TrendReplyDataItem curStartReply = cachedData[startIndex];
+                TrendReplyDataItem curStartReply = cachedData[Math.Min(startIndex, endIndex)];
                 curStartReply.field_values.TryGetValue(QuoteFields.TransactionVolume, out FieldValue startSumVolumeObj);
                 double startSumVolume = startSumVolumeObj.ValueAsDouble();
                 curStartReply.field_values.TryGetValue(QuoteFields.transaction_amount, out FieldValue startSumAmountObj);
