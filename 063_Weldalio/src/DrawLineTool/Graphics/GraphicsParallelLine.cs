@@ -117,10 +117,13 @@ namespace Weldalio.DrawLineTool.Graphics
             }
 
             //准备第二条线
+            // Contains tests the second line only once point 3 is placed, as Draw does.
+            if (_thirdPoint.X == -1 || _thirdPoint.Y == -1)
+            {
+                return false;
+            }
             var oldP1 = _firstPoint;
             var oldP2 = _secondPoint;
-            // Contains tests the second line even when point 3 is unset, so a hit can come from
-            // the (−1,−1) line.
             var k = Math.Abs(oldP1.Y - oldP2.Y) / Math.Abs(oldP1.X - oldP2.X);
             DrawlineUtil.GetSeglineByOnePointAndK(plotArea, k, _thirdPoint, ref oldP1, ref oldP2);
 
