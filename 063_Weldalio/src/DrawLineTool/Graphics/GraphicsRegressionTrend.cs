@@ -66,14 +66,14 @@ namespace Weldalio.DrawLineTool.Graphics
         /// <param name="drawingContext"></param>
         public override void Draw(DrawingContext drawingContext)
         {
+            // Cleared before the out-of-area return so Contains never tests against lines from an
+            // earlier frame.
+            _regressionLinePoints.Clear();
             // With no extension the whole tool can be skipped when it lies outside the plot; with
             // either extension it may still cross the visible area.
             if (!IsExtendLeftLine && !IsExtendRightLine && FixedGraphicsIsOutArea(_firstPoint, _secondPoint))
                 return;
 
-            // Cleared before the branch so Contains never tests against lines from an earlier
-            // frame.
-            _regressionLinePoints.Clear();
             if (double.IsNaN(_offsetY) || _offsetY == 0)
             {
                 DrawLineSegment(drawingContext);
@@ -291,7 +291,7 @@ namespace Weldalio.DrawLineTool.Graphics
                 CalculatoTrendRegression(switched, startIndex, endIndex, allData, start, end);
 
             }
-            return true;
+            return !double.IsNaN(_offsetY);
         }
 
         /// <summary>
@@ -340,8 +340,8 @@ namespace Weldalio.DrawLineTool.Graphics
 
                 sumXX += mouseX * mouseX;
             }
-            // If every point was skipped this is 0 and the averages in CalcParameter become NaN,
-            // which Draw then treats as no fit.
+            // If every point was skipped this is 0; CalcParameter then keeps the handles and the
+            // deviation becomes NaN, which Draw then treats as no fit.
             var validCount = endIndex - startIndex + 1 - nanCount;
             CalcParameter(switched, sumX, sumY, sumXX, sumXY, validCount, start, end, out var a, out var b);
 
@@ -365,7 +365,7 @@ namespace Weldalio.DrawLineTool.Graphics
             }
 
             //计算标准差
-            var offset = Math.Sqrt(sumEi2 / (endIndex - startIndex + 1));
+            var offset = Math.Sqrt(sumEi2 / validCount);
 
             // Setting this to a non-zero value switches Draw from the raw segment to the band
             // drawing.
@@ -443,7 +443,7 @@ namespace Weldalio.DrawLineTool.Graphics
             }
 
             //计算标准差
-            var offset = Math.Sqrt(sumEi2 / (endIndex - startIndex + 1));
+            var offset = Math.Sqrt(sumEi2 / validCount);
 
             _offsetY = offset;
         }
@@ -469,6 +469,12 @@ namespace Weldalio.DrawLineTool.Graphics
             out double a, out double b)
         {
             // 下面用到的公式均为线代教材的推导出的结论
+            if (n <= 0)
+            {
+                a = double.NaN;
+                b = double.NaN;
+                return;
+            }
             var averageX = sumX / n;
             // Least-squares slope b equals (Σxy − n·x̄·ȳ) / (Σxx − n·x̄²), and intercept a equals
             // ȳ − b·x̄; for points (0,0), (1,2), (2,4) this gives b = 2 and a = 0.
