@@ -494,7 +494,7 @@ namespace Weldalio.DrawLineTool.Graphics
                             FirstPoint = upOrDownPoint22,
                             Opacity = line.Opacity
                         });
-                        if (!Shareable && DrawlineUtil.IsLineCrossPlotArea(plotArea, _firstPoint, upOrDownPoint11))
+                        if (!Shareable && DrawlineUtil.IsLineCrossPlotArea(plotArea, _firstPoint, upOrDownPoint22))
                         {
                             this.Shareable = true;
                         }
