@@ -71,7 +71,7 @@ namespace Weldalio.DrawLineTool.Graphics
         public FormattedText FormattedText;
         public Point TextLocation;//文字区域文字位置
         public bool BorderVisible { get; set; } = false;//文本框边框是否显示
-        FontWeight _textFontWeight = FontWeights.Normal;
+        FontWeight _textFontWeight = DrawlineConfigSetting.DefaultTextBold ? FontWeights.Bold : FontWeights.Normal;
         bool _textBold = DrawlineConfigSetting.DefaultTextBold;
         string _textFontBrushKey = DrawlineConfigSetting.DefaultTextFontBrushKey;
         public GraphicsTextBase(Point first) : base(first)
