@@ -129,7 +129,7 @@ namespace Weldalio.DrawLineTool.Graphics
 
             // The span is carried as a DateTime counted from year 1 so the period step can be
             // added with AddSeconds/AddMinutes/AddDays.
-            DateTime dtSpan = new DateTime(span.Ticks);
+            DateTime dtSpan = new DateTime(Math.Max(0, span.Ticks));
             StringBuilder text = new StringBuilder();
             if (this.ChartFunction.IsCandle())
             {
@@ -201,7 +201,10 @@ namespace Weldalio.DrawLineTool.Graphics
             else
             {
                 // Non-candle charts take no period step, so the span is off by one minute.
-                minutes = minutes + 1;//15:00-9:30的显示固定为360分钟，故加1.避免出现359。
+                span = span.Add(TimeSpan.FromMinutes(1));//15:00-9:30的显示固定为360分钟，故加1.避免出现359。
+                days = span.Days;
+                hours = span.Hours;
+                minutes = span.Minutes;
             }
 
             // Zero-valued units are left out, so a span of exactly one day shows only "1天".
