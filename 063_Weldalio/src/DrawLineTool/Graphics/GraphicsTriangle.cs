@@ -81,9 +81,9 @@ namespace Weldalio.DrawLineTool.Graphics
 
         public override bool Contains(Point point)
         {
-            // This checks the first point's X together with the second point's Y. A shape lying on
-            // those axes is treated as unplaced.
-            if (_firstPoint.X == 0 && _secondPoint.Y == 0)
+            // This checks whether the first point is at the origin. A shape whose first point lies
+            // there is treated as unplaced.
+            if (_firstPoint.X == 0 && _firstPoint.Y == 0)
             {
                 return false;
             }
