@@ -212,7 +212,7 @@ namespace Weldalio.DrawLineTool.Graphics
             {
                 return true;
             }
-            if (IsContainsPoint(point, _secondPoint, _thirdPoint))
+            if (!(_thirdPoint.X == -1 && _thirdPoint.Y == -1) && IsContainsPoint(point, _secondPoint, _thirdPoint))
             {
                 return true;
             }
