@@ -74,6 +74,8 @@ namespace Weldalio.DrawLineTool.Graphics
             }
             var point1 = new Point(_firstPoint.X, plotArea.Top);
             var point2 = new Point(_firstPoint.X, plotArea.Bottom);
+            if (_firstPoint.X <= plotArea.Left || _firstPoint.X >= plotArea.Right)
+                return false;
             return IsContainsPoint(point, point1, point2)
                 ? true
                 : false;
