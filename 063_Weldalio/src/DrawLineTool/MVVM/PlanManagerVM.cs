@@ -87,6 +87,8 @@ namespace Weldalio.DrawLineTool.MVVM
 
         private Visibility _clearSearchTextIconVisibility = Visibility.Collapsed;
 
+        private int _subscribedRequestVersion;
+
         //头像路径
         private readonly string _backUpAvatarAddress = AppDomain.CurrentDomain.BaseDirectory + "res/user_avatar.png";
 
@@ -582,7 +584,7 @@ namespace Weldalio.DrawLineTool.MVVM
             }
         }
 
-        private void ViewPlanUpdate(object o, bool viewLatestPost)
+        private async void ViewPlanUpdate(object o, bool viewLatestPost)
         {
             if (o is long didShareID)
             {
@@ -620,7 +622,7 @@ namespace Weldalio.DrawLineTool.MVVM
 
                     if (isFindPlan)
                     {
-                        ViewPostDetailAsync(viewLatestPost, postID, latestShareID);
+                        await ViewPostDetailAsync(viewLatestPost, postID, latestShareID);
                     }
                 }
                 catch (Exception ex)
@@ -644,8 +646,7 @@ namespace Weldalio.DrawLineTool.MVVM
                 {
                     var resultModel = JsonHelper.DeserializeObjectByString<GetSharedPostInfoResponseModel>(JsonResult);
 
-                    // resultModel is not null-checked here, unlike the other requests.
-                    if (resultModel.Code == 0)
+                    if (resultModel != null && resultModel.Code == 0)
                     {
                         LogHelper.Quote.LogWhenInnerUser("Get Shared Post Information data success!");
 
@@ -657,7 +658,7 @@ namespace Weldalio.DrawLineTool.MVVM
                     }
                     else
                     {
-                        LogHelper.Quote.LogError($"Get Shared Post Information data error! Code = {resultModel.Code}");
+                        LogHelper.Quote.LogError($"Get Shared Post Information data error! Code = {resultModel?.Code}");
                     }
                 }
             }
@@ -786,9 +787,9 @@ namespace Weldalio.DrawLineTool.MVVM
                                         }
                                     }
 
-                                    // First throws when no match exists, so the null check below
-                                    // never catches a miss.
-                                    DrawLinePlanInfoModel cancelPlan = SubscribedPlanList.First(x => x.ShareID == cancelShareID);
+                                    // FirstOrDefault returns null when no match exists, which the
+                                    // null check below handles.
+                                    DrawLinePlanInfoModel cancelPlan = SubscribedPlanList.FirstOrDefault(x => x.ShareID == cancelShareID);
 
                                     if (cancelPlan != null)
                                     {
@@ -959,9 +960,9 @@ namespace Weldalio.DrawLineTool.MVVM
             {
                 bool downloadAvatorSuccess = await DrawlineUtil.DownloadImageAsync(data.Avatar, plan.HeadPictureAddress);
 
-                // This assignment runs when the download reports success, replacing the
-                // just-downloaded avatar path with the fallback avatar.
-                if (downloadAvatorSuccess)
+                // This assignment runs when the download fails, replacing the missing avatar
+                // path with the fallback avatar.
+                if (!downloadAvatorSuccess)
                 {
                     plan.HeadPictureAddress = _backUpAvatarAddress;
                 }
@@ -1051,7 +1052,7 @@ namespace Weldalio.DrawLineTool.MVVM
             {
                 bool downloadAvatorSuccess = await DrawlineUtil.DownloadImageAsync(data.User.Avatar, plan.HeadPictureAddress);
 
-                if (downloadAvatorSuccess)
+                if (!downloadAvatorSuccess)
                 {
                     plan.HeadPictureAddress = _backUpAvatarAddress;
                 }
@@ -1085,7 +1086,7 @@ namespace Weldalio.DrawLineTool.MVVM
         private string ReplaceHTMLEmoJiFace(string content)
         {
             //Convert HTML to Normal Content.
-            Regex emojiReg = new Regex("<.*?title=\"(.*?)\".*?>");
+            Regex emojiReg = new Regex("<[^<>]*?title=\"([^\"]*)\"[^<>]*>");
 
             // Each HTML tag carrying a title attribute, such as an emoji image, is replaced by its
             // title text. For example, <img title="[笑]"> becomes [笑]. Tags without a title are
@@ -1314,7 +1315,7 @@ namespace Weldalio.DrawLineTool.MVVM
                 InitLocalPlan(localImage);
 
                 // These requests are not awaited; they run fire-and-forget and clear their lists
-                // first. Overlapping calls can interleave additions to the same collections.
+                // first. An older call stops adding once a newer call has started.
                 RequestSubscribedPlanInfoAsync();
 
             }
@@ -1703,10 +1704,10 @@ namespace Weldalio.DrawLineTool.MVVM
                     {
                         var fileExtesion = Path.GetExtension(item2);
                         var fileName = item2;
-                        // The substring match "{period}_{shareID}" can also hit files whose share
-                        // ID merely starts with these digits. For example, period 5 and share 12
-                        // also match "5_123".
-                        if (fileName.Contains($"{ _currentPeriodID}_{ shareID}") && fileExtesion == ".xml")
+                        // A shared plan's pages are saved as "{shareID}_{period}_{page}.xml", so
+                        // only names that start with this share ID and the current period are
+                        // deleted; share 12 at period 5 does not match "123_5_K.xml" or "5_12.xml".
+                        if (Path.GetFileName(fileName).StartsWith($"{shareID}_{_currentPeriodID}_") && fileExtesion == ".xml")
                         {
                             File.Delete(item2);
                         }
@@ -1725,6 +1726,8 @@ namespace Weldalio.DrawLineTool.MVVM
         {
             try
             {
+                int requestVersion = ++_subscribedRequestVersion;
+
                 SubscribedPlanList.Clear();
 
                 NotFindSubscribedPlanTipVisibility = Visibility.Collapsed;
@@ -1732,6 +1735,11 @@ namespace Weldalio.DrawLineTool.MVVM
                 string requestURL = string.Format(HttpManager.GetReplaceUrl(UrlType.SubscribedPlan), _currentMarket, _currentCode, _currentPeriodID);
 
                 string JsonResult = await DrawlineUtil.DrawlineHttpCommonRequestAsync(HttpMethod.Get, requestURL, "application/x-www-form-urlencoded", string.Empty);
+
+                if (requestVersion != _subscribedRequestVersion)
+                {
+                    return;
+                }
 
                 if (!string.IsNullOrEmpty(JsonResult))
                 {
@@ -1750,6 +1758,11 @@ namespace Weldalio.DrawLineTool.MVVM
                                 foreach (var item in resultModel.Data)
                                 {
                                     var plan = await InitsubscribePlanInfoAsync(item, _currentMarket, _currentCode, _currentAppliedID);
+
+                                    if (requestVersion != _subscribedRequestVersion)
+                                    {
+                                        return;
+                                    }
 
                                     if (plan.ShareID == _currentAppliedID)
                                     {
