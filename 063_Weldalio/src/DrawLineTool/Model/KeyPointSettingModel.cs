@@ -416,9 +416,9 @@ namespace Weldalio.DrawLineTool.Model
             }
             else
             {
-                // Fewer decimals than allowed are returned as typed. Otherwise the value is
-                // reformatted, so "12.3456" with "F2" gives "12.35".
-                if (existSteps - 1 < stepTime)
+                // Fewer decimals than allowed are returned as typed unless clamping changed the
+                // value. Otherwise the value is reformatted, so "12.3456" with "F2" gives "12.35".
+                if (existSteps - 1 < stepTime && !hasChanged)
                 {
                     return value;
                 }
