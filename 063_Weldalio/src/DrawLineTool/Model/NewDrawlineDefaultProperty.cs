@@ -179,10 +179,17 @@ namespace Weldalio.DrawLineTool.Model
                 }
                 else
                 {
-                    // A figure level with no matching Index is added as the figure's own object,
-                    // not a copy. Later changes to that figure's level therefore also show up in
-                    // this list.
-                    LinePropertyConfigs.Add(config);
+                    // A figure level with no matching Index is added as a copy, so later changes
+                    // to that figure's level do not show up in this list.
+                    LinePropertyConfigs.Add(new LinePropertyConfig
+                    {
+                        Index = config.Index,
+                        Scale = config.Scale,
+                        IsChecked = config.IsChecked,
+                        Brushkey = config.Brushkey,
+                        Opacity = config.Opacity,
+                        Content = config.Content
+                    });
                 }
             }
         }
