@@ -752,7 +752,11 @@ namespace Weldalio.DrawLineTool.Model
                 AnchorPointValueWindow.GetInstance().SetValue(time, value);
                 Canvas myCanvas = CurChartFunction.CurrentCanvas;
                 // Dpi缩放比
-                var scale = System.Drawing.Graphics.FromHwnd(IntPtr.Zero).DpiX / 96;
+                float scale;
+                using (var dpiGraphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+                {
+                    scale = dpiGraphics.DpiX / 96;
+                }
                 var ptWin = new System.Windows.Point(myCanvas.PointToScreen(point).X / scale, myCanvas.PointToScreen(point).Y / scale);
 
                 // 悬浮框的宽高
