@@ -94,7 +94,7 @@ namespace Weldalio.DrawLineTool.UIControl
             var pointIndex = Text.IndexOf('.');
             bool isDecimalStart = pointIndex != -1 && SelectionStart > pointIndex;
 
-            int decimalNumber = Text.ToDouble(0.0).GetDecimalNumber();
+            int decimalNumber = pointIndex == -1 ? 0 : Text.Length - pointIndex - 1;
             int maxDigitalNumer = GetMaxDigitalNumer();
             // Once the decimals reach the cap, typing after the point is blocked unless the
             // selection is at least as long as the input, so the new text replaces existing
