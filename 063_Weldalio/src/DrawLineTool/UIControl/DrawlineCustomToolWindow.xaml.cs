@@ -298,6 +298,10 @@ namespace Weldalio.DrawLineTool.UIControl
 							CustomSelectedToolCollection.Move(CustomSelectedToolCollection.IndexOf(_selectedIcon), CustomSelectedToolCollection.IndexOf(mouseOverItem));
 						}
 					}
+					else if (CustomSelectedToolCollection.Any(x => x != _hiddenIcon && x.NameKey == _selectedIcon.NameKey))
+					{
+						// The tool is already chosen, so no placeholder is inserted.
+					}
 					else if (_hiddenIcon == null || _hiddenIcon.NameKey != _selectedIcon.NameKey || !CustomSelectedToolCollection.Contains(_hiddenIcon))
 					{
 						_hiddenIcon = new CustomDragIconModel(_selectedIcon.ChineseName, _selectedIcon.NameKey);
@@ -334,7 +338,7 @@ namespace Weldalio.DrawLineTool.UIControl
 				}
 				else
 				{
-					_selectedIcon.IsChecked = false;
+					_selectedIcon.IsChecked = !CustomSelectedToolCollection.Contains(_selectedIcon) && CustomSelectedToolCollection.Any(x => x.NameKey == _selectedIcon.NameKey);
 				}
 			}
 			else
