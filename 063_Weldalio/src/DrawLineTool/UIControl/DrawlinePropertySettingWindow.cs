@@ -826,6 +826,17 @@ namespace Weldalio.DrawLineTool.UIControl
                         _backgroundBrushKey = graphic.BackgroundBrushKey;
                         _backgroundOpacity = graphic.BackgroundOpacity;
 
+                        if (graphic is GraphicsTextBase)
+                        {
+                            var shapeTextGraphic = graphic as GraphicsTextBase;
+                            _textBrushKey = shapeTextGraphic.TextFontBrushKey;
+                            _borderVisible = shapeTextGraphic.BorderVisible;
+                            _fontSize = shapeTextGraphic.TextFontSize;
+                            _fontFamilyName = shapeTextGraphic.TextFontFamilyName;
+                            _underline = shapeTextGraphic.TextUnderline;
+                            _bold = shapeTextGraphic.TextBold;
+                        }
+
                         GraphSettingCtl.SetProperties(graphic);
 
                         break;
@@ -1061,6 +1072,7 @@ namespace Weldalio.DrawLineTool.UIControl
                 lineConfig.IsChecked = graphicsMulti.LineConfigs[i].IsChecked;
                 lineConfig.Opacity = graphicsMulti.LineConfigs[i].Opacity;
                 lineConfig.Content = graphicsMulti.LineConfigs[i].Content;
+                lineConfig.Price = graphicsMulti.LineConfigs[i].Price;
                 _tempLineConfigs.Add(lineConfig);
             }
         }
@@ -1213,7 +1225,7 @@ namespace Weldalio.DrawLineTool.UIControl
                         // More than one bar to the right of the base goes through the period
                         // calendar, because those dates lie beyond the loaded candles. Otherwise
                         // the date is read from allDateTimes, and the code falls back to the
-                        // stored RealTime when the index runs past the end of the list.
+                        // stored RealTime when the index falls outside the list.
                         if (moveDays > 1)
                         {
                             keyPointData.CurrentDisplayTime = graphic.ChartFunction.GetFuturePeriodDate(newBasePointTime,
@@ -1221,7 +1233,7 @@ namespace Weldalio.DrawLineTool.UIControl
                         }
                         else
                         {
-                            if (allDateTimes.Count > newBasePointIndex + moveDays)
+                            if (newBasePointIndex + moveDays >= 0 && allDateTimes.Count > newBasePointIndex + moveDays)
                             {
                                 keyPointData.CurrentDisplayTime = allDateTimes[newBasePointIndex + moveDays];
                             }
@@ -1719,6 +1731,8 @@ namespace Weldalio.DrawLineTool.UIControl
 
             if (graphic is GraphicsGraffitiLine)
             {
+                _lastModifyPeriod = graphic.LastModifyPeriodID;
+                _baseXmlPoint = null;
                 keyPointTab.Visibility = Visibility.Collapsed;
                 crossPeriodTab.Visibility = Visibility.Collapsed;
                 styleTab.IsSelected = true;
