@@ -343,9 +343,9 @@ namespace Weldalio.DrawLineTool.UIControl
             {
                 MultiLineTypeCtl.Visibility = Visibility.Visible;
             }
-            // A graphic with fewer than 10 configs is reset to its defaults before the rows are
+            // A graphic with fewer than 20 configs is reset to its defaults before the rows are
             // filled.
-            if (graphic.LineConfigs.Count < 10)
+            if (graphic.LineConfigs.Count < 20)
             {
                 graphic.ResetDefaultValue();
             }
