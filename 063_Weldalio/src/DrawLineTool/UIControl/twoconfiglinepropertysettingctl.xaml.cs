@@ -134,7 +134,7 @@ namespace Weldalio.DrawLineTool.UIControl
                 {
                     // The only sign allowed is a single minus; a minus is also let through when
                     // the selection holds the existing one, since typing replaces it.
-                    if ((e.Text != "-" || tb.Text.Contains("-")) && !tb.SelectedText.Contains("-"))
+                    if (e.Text != "-" || (tb.Text.Contains("-") && !tb.SelectedText.Contains("-")))
                     {
                         e.Handled = true;
                         return;
@@ -399,6 +399,7 @@ namespace Weldalio.DrawLineTool.UIControl
                 {
                     double priceStep = DrawlineManager.GetInstance().GetPriceStep(this._currentGraph.ChartFunction.CurrentSecurity);
                     UpdatePercentScale(profitLossGraphic, sender as TextBox, priceStep);
+                    this._perctengTBTextChanged = false;
                     this.RefreshGraphics();
                 }
             }
@@ -447,6 +448,8 @@ namespace Weldalio.DrawLineTool.UIControl
             {
                 LineTypeCtl.Visibility = Visibility.Collapsed;
                 this._allowNegativeValue = true;
+                Line1Tb.IsEnabled = true;
+                Line2Tb.IsEnabled = true;
                 PriceType1Cbb.Visibility = Visibility.Collapsed;
                 PriceType2Cbb.Visibility = Visibility.Collapsed;
                 Line1Tb.Text = configs[0].Scale.ToString("F3");
@@ -483,6 +486,7 @@ namespace Weldalio.DrawLineTool.UIControl
 
                 UpdatePercentScale(profitLossGraphic, Line1Tb, priceStep);
                 UpdatePercentScale(profitLossGraphic, Line2Tb, priceStep);
+                this._perctengTBTextChanged = false;
             }
         }
 
@@ -539,7 +543,7 @@ namespace Weldalio.DrawLineTool.UIControl
                     if (distance % priceStep != 0)
                     {
                         //调整为相对于步长的整倍数
-                        int temp = (int)(distance / priceStep);
+                        int temp = (int)((decimal)distance / (decimal)priceStep);
                         distance = priceStep * temp;
                     }
                     if (index == 1)
