@@ -1381,9 +1381,9 @@ namespace Weldalio.DrawLineTool.Util
                 Owner = ownerWindow
             };
             var dialogResult = dialog.ShowDialog();
-            // Confirmation is the right-hand button, which shows cancelContent. Any other result,
+            // Confirmation is the left-hand button, which shows okContent. Any other result,
             // including closing the dialog, returns false.
-            if (dialogResult == Weldalio.UI.StandardWindows.StandardDialogResult.Right)
+            if (dialogResult == Weldalio.UI.StandardWindows.StandardDialogResult.Left)
             {
                 return true;
             }
