@@ -301,12 +301,12 @@ namespace Weldalio.DrawLineTool.Util
         {
             //计算两条线的斜率
             double k1 = (p2.Y - p1.Y) / (p2.X - p1.X);
-            // A vertical line gives an infinite slope here. Two vertical lines compare equal, so
-            // they are reported as non-intersecting.
+            // A vertical line gives an infinite slope here, positive or negative by the direction
+            // it is drawn in. Two vertical lines are reported as non-intersecting.
             double k2 = (p4.Y - p3.Y) / (p4.X - p3.X);
 
             //斜率相等，必然不相交
-            if (k1 == k2)
+            if (k1 == k2 || (p1.X == p2.X && p3.X == p4.X))
             {
                 interaction = new Point();
                 return false;
@@ -693,7 +693,7 @@ namespace Weldalio.DrawLineTool.Util
                 //如果文件不存在则返回空张空白的图片
                 if (File.Exists(path))
                 {
-                    using (FileStream file = new FileStream(path, FileMode.Open))
+                    using (FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         bitmap.BeginInit();
                         // OnLoad reads the whole stream during EndInit. That lets the file be
@@ -838,10 +838,10 @@ namespace Weldalio.DrawLineTool.Util
             string locationZoneId = TimeZoneInfo.Local.Id;
 
             //将格林尼治时间转成本地时间
-            DateTime utcTime = TimeZoneInfo.ConvertTime(new DateTime(1970, 1, 1) + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now), TimeZoneInfo.FindSystemTimeZoneById(locationZoneId));
+            DateTime utcTime = TimeZoneInfo.ConvertTimeFromUtc(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(timestamp), TimeZoneInfo.FindSystemTimeZoneById(locationZoneId));
             //应用层设值通过毫秒的方式设置时间戳
 
-            return utcTime.AddMilliseconds(timestamp).ToString(fomart);
+            return utcTime.ToString(fomart);
         }
 
         /// <summary>
@@ -852,9 +852,9 @@ namespace Weldalio.DrawLineTool.Util
         public static Window GetOwnerWindow(DependencyObject control)
         {
             var tmpControl = VisualTreeHelper.GetParent(control);
-            // Throws if the control has no Window ancestor, because GetParent eventually returns
-            // null and the walk continues on null.
-            while (!(tmpControl is Window))
+            // Returns null if the control has no Window ancestor, because GetParent eventually
+            // returns null and the walk stops there.
+            while (tmpControl != null && !(tmpControl is Window))
             {
                 tmpControl = VisualTreeHelper.GetParent(tmpControl);
             }
@@ -905,9 +905,8 @@ namespace Weldalio.DrawLineTool.Util
 
                 if (System.IO.File.Exists(fullName))
                 {
-                    // Opening an existing file without truncation leaves trailing bytes if the new
-                    // PNG is shorter than the old one.
-                    using (var fsWriter = new FileStream(fullName, FileMode.Open, System.IO.FileAccess.ReadWrite, FileShare.None))
+                    // The existing file is truncated before the new PNG is written.
+                    using (var fsWriter = new FileStream(fullName, FileMode.Create, System.IO.FileAccess.ReadWrite, FileShare.None))
                     {
                         png.Save(fsWriter);
                     }
