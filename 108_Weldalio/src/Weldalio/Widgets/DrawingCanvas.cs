@@ -1137,8 +1137,8 @@ namespace Weldalio.Widgets
                     if (warnData.warnType == WarnType.GJSZ || warnData.warnType == WarnType.GJXD)
                     {
                         // Only PriceUp and PriceDown alerts for the current security are shown.
-                        // Enabled alerts are shown only while they are currently warning.
-                        if (warnData.WarnStatus != WarnStatus.Open || GetIsWarning(warnData))
+                        // Of those, only enabled alerts that are not warning get a line.
+                        if (warnData.WarnStatus == WarnStatus.Open && !GetIsWarning(warnData))
                         {
                             lstWarnData.Add(warnData);
                         }
@@ -1208,8 +1208,8 @@ namespace Weldalio.Widgets
                 {
                     if (warnData.warnType == WarnType.GJSZ || warnData.warnType == WarnType.GJXD)
                     {
-                        // An enabled alert that is no longer warning loses its line and its popup.
-                        if (warnData.WarnStatus == WarnStatus.Open && !GetIsWarning(warnData))
+                        // An alert that is warning or no longer enabled loses its line and its popup.
+                        if (warnData.WarnStatus != WarnStatus.Open || GetIsWarning(warnData))
                         {
                             GraphicsWarnLine closeWarnLine = null;
                             foreach (Visual visual in this.graphicsList)
