@@ -150,9 +150,10 @@ namespace Weldalio.DrawLineLib.Graphics
             }
             else if (this.KeyPoints.Count == 2)
             { // 初始化的时候，会有2个点
-                // This derives points 3 and 4 from the two given points. KeyPoints is not rebuilt
-                // here, so it still holds two entries after this returns.
+                // This derives points 3 and 4 from the two given points, and KeyPoints is then
+                // rebuilt to four entries.
                 this.SetDefaultPoints(this.KeyPoints[0], this.KeyPoints[1]);
+                this.ReloadKeyPointsList();
                 return true;
             }
             else if (this.KeyPoints.Count == 4)
