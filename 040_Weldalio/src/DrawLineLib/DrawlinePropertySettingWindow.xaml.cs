@@ -1391,6 +1391,10 @@ namespace Weldalio.DrawLineLib
             }
             DrawlinePropertySettingWindow._drawlinePropertySettingWindow.Title = "设置";
             _drawlinePropertySettingWindow.ShowDialog();
+            if (this.KeyPointsSettingTabSelected)
+            {
+                this.KeyPointsSettingTabSelected = false;
+            }
         }
     }
 }
