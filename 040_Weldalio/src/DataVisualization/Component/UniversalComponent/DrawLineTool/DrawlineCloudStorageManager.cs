@@ -231,7 +231,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             _delayUploadTimer?.Stop();
             // Modified lines go first, then metadata downloads, then deletes. A metadata download
             // made after a modify upload therefore sees the new versions.
-            while (_toBeUploadModifyLines.TryTake(out var modifiedLines))
+            while (TryTakeModifiedLines(out var modifiedLines))
             {
                 await UploadModifiedLinesAsync(modifiedLines);
             }
@@ -244,14 +244,15 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 }
             }
             // Delete tasks are created cold in DeleteChartDrawlines and started only here, one
-            // every REQUESTDELAYTIME (300 ms). Start is not awaited, so the requests may overlap.
-            // The gap only spaces out when they begin.
+            // every REQUESTDELAYTIME (300 ms). Each one is awaited before the next starts, so the
+            // requests run in order.
             while (_deleteTasks.TryDequeue(out var deleteTask))
             {
                 if (deleteTask != null)
                 {
                     await Task.Delay(REQUESTDELAYTIME);
                     deleteTask.Start();
+                    await deleteTask;
                 }
             }
             // The timer is stopped, not restarted. Items added while this handler was draining are
@@ -465,17 +466,17 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         /// </summary>
         private void LoadDrawLineVersion()
         {
-            // The version file holds "cloudId=version" lines. Lines that do not parse are skipped.
-            // A line with no '=' makes items[1] throw, which ends loading on this background task
-            // with no catch. If an ID appears more than once, the highest version is kept, so a
-            // newer line appended elsewhere wins over an older one.
+            // The version file holds "cloudId=version" lines. Lines that do not parse, and lines
+            // with no '=' such as the section header, are skipped. If an ID appears more than
+            // once, the highest version is kept, so a newer line appended elsewhere wins over an
+            // older one.
             if (File.Exists(VersionFile))
             {
                 string[] lines = File.ReadAllLines(VersionFile);
                 foreach (var line in lines)
                 {
                     var items = line.Split('=');
-                    if (long.TryParse(items[0], out long cloudId) && long.TryParse(items[1], out long version))
+                    if (items.Length > 1 && long.TryParse(items[0], out long cloudId) && long.TryParse(items[1], out long version))
                     {
                         _ = _versionDic.AddOrUpdate(cloudId, version, (id, old) => Math.Max(old, version));
                     }
@@ -1681,28 +1682,39 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             // line with the same ID is replaced, so only its latest XML and version are sent. The
             // timer restart delays the flush to 500 ms after the last edit.
             _delayUploadTimer?.Stop();
-            bool isAdd = false;
-            foreach (var waitUpload in _toBeUploadModifyLines)
+            lock (_toBeUploadModifyLines)
             {
-                if (waitUpload.Market == modifiedLinesRequest.Market && waitUpload.Code == modifiedLinesRequest.Code)
+                bool isAdd = false;
+                foreach (var waitUpload in _toBeUploadModifyLines)
                 {
-                    isAdd = true;
-                    foreach (var line in modifiedLinesRequest.LineList)
+                    if (waitUpload.Market == modifiedLinesRequest.Market && waitUpload.Code == modifiedLinesRequest.Code)
                     {
-                        var findOne = waitUpload.LineList.Find(x => x.ID == line.ID);
-                        if (findOne != null)
+                        isAdd = true;
+                        foreach (var line in modifiedLinesRequest.LineList)
                         {
-                            waitUpload.LineList.Remove(findOne);
+                            var findOne = waitUpload.LineList.Find(x => x.ID == line.ID);
+                            if (findOne != null)
+                            {
+                                waitUpload.LineList.Remove(findOne);
+                            }
+                            waitUpload.LineList.Add(line);
                         }
-                        waitUpload.LineList.Add(line);
                     }
                 }
-            }
-            if (!isAdd)
-            {
-                _toBeUploadModifyLines.Add(modifiedLinesRequest);
+                if (!isAdd)
+                {
+                    _toBeUploadModifyLines.Add(modifiedLinesRequest);
+                }
             }
             _delayUploadTimer?.Start();
+        }
+
+        private bool TryTakeModifiedLines(out ModifiedLinesRequest lines)
+        {
+            lock (_toBeUploadModifyLines)
+            {
+                return _toBeUploadModifyLines.TryTake(out lines);
+            }
         }
 
         private async Task UploadModifiedLinesAsync(ModifiedLinesRequest lines)
@@ -2100,6 +2112,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                                         {
                                             //用本地版本画线，暂以本地为最高优先级
                                             needDownloadLines.Remove(GraphicsItem.CloudID);
+                                            _versionDic[findMetaLine.ID] = cloudRelatedVersion;
                                             IniFile.SaveIniFile(VERSION, findMetaLine.ID.ToString(), findMetaLine.Version, VersionFile);
                                         }
                                     }
@@ -2351,9 +2364,9 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             if (largeData)
             {
                 _delayUploadTimer?.Stop();
-                var deleteTask = new Task(async () =>
+                var deleteTask = new Task(() =>
                 {
-                    await UploadDeleteLinesAsync(deleteLines, securityKey, securityCrossKey, largeData, lastBatch);
+                    UploadDeleteLinesAsync(deleteLines, securityKey, securityCrossKey, largeData, lastBatch).GetAwaiter().GetResult();
                 });
                 _deleteTasks.Enqueue(deleteTask);
                 _delayUploadTimer?.Start();
