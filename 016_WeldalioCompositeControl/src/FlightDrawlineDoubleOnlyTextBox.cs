@@ -193,7 +193,7 @@ namespace Weldalio.CompositeControl
             //光标位置是否在小数点上或小数点后
             bool isAfterDecimalPoint = pos != -1 && this.SelectionStart > pos;
 
-            int oldDecimalNumber = (Text ?? "0").ToDouble(0).GetDecimalNumber();
+            int oldDecimalNumber = pos == -1 ? 0 : Text.Length - pos - 1;
             int digitalNumer = GetMaxDigitalNumer(); //最大小数位数
             if (oldDecimalNumber >= digitalNumer)
             {
