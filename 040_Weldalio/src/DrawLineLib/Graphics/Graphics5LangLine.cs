@@ -249,8 +249,8 @@ namespace Weldalio.DrawLineLib.Graphics
             // Each new point steps right by the X distance from point 1 to point 2. Points 3 and 4
             // follow the same rules as the three-wave line. Point 5 comes back from point 4 by
             // 23.6% of the point 3 to point 4 height, and point 6 lies 61.8% of that height beyond
-            // point 4. For example, (100,200) and (140,150) give (180,180.9), (220,69.1),
-            // (260,95.48) and (300,0.01). Only the fields change; KeyPoints is not touched.
+            // point 5. For example, (100,200) and (140,150) give (180,180.9), (220,69.1),
+            // (260,95.48) and (300,26.39). Only the fields change; KeyPoints is not touched.
             var value = pt52.X - pt51.X;
             var x_51 = pt52.X + value;
             var y_52 = pt52.Y - ((pt52.Y - pt51.Y) * 0.618);
@@ -265,7 +265,7 @@ namespace Weldalio.DrawLineLib.Graphics
             this._point55 = new Point(x_53, y_54);
 
             var x_54 = x_53 + value;
-            var y_53 = ((y_51 - y_52) * 0.618) + y_51;
+            var y_53 = ((y_51 - y_52) * 0.618) + y_54;
             this._point56 = new Point(x_54, y_53);
         }
         #endregion CoreFunction
