@@ -109,9 +109,10 @@ namespace Weldalio.DrawLineLib.Graphics
             }
             else if (KeyPoints.Count == 2)
             {
-                // SetDefaultPoints assigns the fields but does not refresh KeyPoints. That matches
-                // here because KeyPoints already holds the two source points.
+                // SetDefaultPoints assigns the fields but does not refresh KeyPoints, so the list is
+                // reloaded to hold all nine points.
                 SetDefaultPoints(KeyPoints[0], KeyPoints[1]);
+                ReloadKeyPointsList();
 
                 return true;
             }
