@@ -119,6 +119,10 @@ namespace Weldalio.DrawLineLib.Graphics
             if (_lineGeometry.StrokeContains(_hitTestPen, pointChannel))
                 return true;
 
+            // The parallels are not drawn before the third point is placed.
+            if (_thirdPoint.X == -1 && _thirdPoint.Y == -1)
+                return false;
+
             double k = (lineright.Y - lineleft.Y) / (lineright.X - lineleft.X);
             double absk = Math.Abs(k);
 
