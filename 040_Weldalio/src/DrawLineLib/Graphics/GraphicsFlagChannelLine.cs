@@ -235,9 +235,11 @@ namespace Weldalio.DrawLineLib.Graphics
         public override bool Contains(Point point)
         {
             // Pennant edges are tested too; while the pennant is unset its corners are all
-            // (-1,-1), which gives zero-length segments.
+            // (-1,-1), which gives zero-length segments. The third segment is not drawn while
+            // point 4 is still unset at (-1,-1).
             return IsContain(point, _linePoint1, _linePoint2) || IsContain(point, _linePoint2, _linePoint3) ||
-                   IsContain(point, _linePoint3, _linePoint4) || IsContain(point, _flagPoint1, _flagPoint2) ||
+                   (!(_linePoint4.X == -1 && _linePoint4.Y == -1) && IsContain(point, _linePoint3, _linePoint4)) ||
+                   IsContain(point, _flagPoint1, _flagPoint2) ||
                    IsContain(point, _flagPoint2, _flagPoint3) ||
                    IsContain(point, _flagPoint3, _flagPoint1);
         }
