@@ -546,7 +546,7 @@ namespace Weldalio.DrawLineLib.Graphics
                 }
                 else
                 {
-                    var prevkv = cachedData.GetCacheValueData(startIndex - 1);
+                    var prevkv = cachedData.GetCacheValueData(Math.Min(startIndex - 1, endIndex));
                     prevkv.Item2.TryGetValue(Weldalio.Core.QuoteFields.transaction_volume, out var v11);
                     var v1v = v11.ValueAsDouble();
                     prevkv.Item2.TryGetValue(Weldalio.Core.QuoteFields.transaction_amount, out var v21);
