@@ -214,13 +214,16 @@ namespace Weldalio.DrawLineLib.Graphics
             {
                 while (true)
                 {
-                    // Lines before the near edge are also tested here, unlike in Draw; they lie
-                    // outside the area, so clicks rarely reach them.
+                    // Lines before the near edge are skipped, as in Draw, since they are not drawn.
                     start += length;
 
                     if (Math.Abs(length) < barWidth || (length > 0 && start > plotArea.Right) || (length < 0 && start < plotArea.Left))
                     {
                         break;
+                    }
+                    if ((length > 0 && start < plotArea.Left) || (length < 0 && start > plotArea.Right))
+                    {
+                        continue;
                     }
                     startUp = new Point(start, plotArea.Top);
                     startDown = new Point(start, plotArea.Bottom);
