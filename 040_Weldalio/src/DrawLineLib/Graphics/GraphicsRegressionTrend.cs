@@ -306,9 +306,9 @@ namespace Weldalio.DrawLineLib.Graphics
                 var newY = a + b * x;
                 offectY += (y - newY) * (y - newY);
             }
-            // The spread is the root of the summed squared residuals over the range, in pixels,
-            // and is the unit for band spacing.
-            _offsetY = Math.Sqrt(offectY / (endIndex - startIndex + 1));
+            // The spread is the root of the mean squared residual over the valid points, in
+            // pixels, and is the unit for band spacing.
+            _offsetY = Math.Sqrt(offectY / size);
         }
 
         private void CalculatoCandleRegression(bool switched, int startIndex, int endIndex, ICandleCacheData allData, List<DateTime> allDateTimes, Point start, Point end, double ItemWidth)
@@ -358,7 +358,7 @@ namespace Weldalio.DrawLineLib.Graphics
                     offectY += (y - newY) * (y - newY);
                 }
             }
-            _offsetY = Math.Sqrt(offectY / (endIndex - startIndex + 1));
+            _offsetY = Math.Sqrt(offectY / size);
         }
         /// <summary>
         /// b is the slope and a the intercept. For points (0,0), (10,10) and (20,20): sumXY 500
