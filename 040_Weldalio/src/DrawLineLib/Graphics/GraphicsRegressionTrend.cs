@@ -61,13 +61,13 @@ namespace Weldalio.DrawLineLib.Graphics
         }
         public override void Draw(DrawingContext drawingContext)
         {
+            _regressionLinePoints.Clear();
             // An extended line can cross the plot even when both endpoints lie outside it, so
             // off-area culling only applies when neither side is extended.
             if (!IsExtendLeftLine && !IsExtendRightLine && FixedGraphicsIsOutArea(_lineStart, _lineEnd))
             {
                 return;
             }
-            _regressionLinePoints.Clear();
             // _offsetY stays zero or NaN until a fit has produced a spread, and then only the
             // plain segment between the handles is drawn.
             if (double.IsNaN(_offsetY) || _offsetY == 0)
