@@ -241,7 +241,7 @@ namespace Weldalio.DrawLineLib.Graphics
                     return false;
                 }
                 CalculatoCandleRegression(switched, startP, endP, dataCache, dateTimes, start, end, itemWidth);
-                return true;
+                return !double.IsNaN(_offsetY);
             }
             var trendCachedData = ChartFunction.GetCachedTrendRepliedData();
             if (trendCachedData is null || trendCachedData.Totoal <= 0)
@@ -258,7 +258,7 @@ namespace Weldalio.DrawLineLib.Graphics
                 return false;
             }
             CalculatoTrendRegression(switched, startIndex, endIndex, trendCachedData, start, end);
-            return true;
+            return !double.IsNaN(_offsetY);
         }
 
         /// <summary>
@@ -368,6 +368,13 @@ namespace Weldalio.DrawLineLib.Graphics
         /// </summary>
         private void CalcParameter(bool switched, double sumX, double sumY, double sumXX, double sumXY, int n, Point start, Point end, out double a, out double b)
         {//计算系数
+            // With no valid point the endpoints are kept and the spread becomes NaN.
+            if (n <= 0)
+            {
+                a = double.NaN;
+                b = double.NaN;
+                return;
+            }
             var averageX = sumX / n;
             var averageY = sumY / n;
             b = (sumXY - n * averageX * averageY) / (sumXX - n * averageX * averageX);
