@@ -170,6 +170,11 @@ namespace Weldalio.DrawLineLib.Graphics
                 return true;
             }
 
+            if (_thirdPoint.X == -1 && _thirdPoint.Y == -1)
+            {
+                return false;
+            }
+
             _lineGeometry.StartPoint = _secondPoint;
             _lineGeometry.EndPoint = _thirdPoint;
             return _lineGeometry.StrokeContains(_hitTestPen, point);
