@@ -282,12 +282,12 @@ namespace Weldalio.DrawLineLib
                 // to 20 (or 1 to 2) without gaps or repeats, so a preset always matches its own
                 // level.
                 LinePropertyConfig linelines = LinePropertyConfigs.Find(x => x.Index == item.Index);
-                // An Index with no preset is appended as the caller's own object, not a copy, so
-                // later edits to that item also change this list. Appending past 20 entries also
-                // makes the next call rebuild the defaults.
+                // An Index with no preset is appended as a copy, so later edits to that item do
+                // not change this list. Appending past 20 entries also makes the next call
+                // rebuild the defaults.
                 if (linelines == null)
                 {
-                    LinePropertyConfigs.Add(item);
+                    LinePropertyConfigs.Add(new LinePropertyConfig() { Index = item.Index, IsChecked = item.IsChecked, Scale = item.Scale, Brushkey = item.Brushkey, Opacity = item.Opacity, Content = item.Content });
                 }
                 else
                 {
