@@ -203,6 +203,7 @@ public class ToolTextBase : Tool
             }
 
             CurChartFunction.CurrentCanvas.Children.Remove(_inpuTextBox);
+            Application.Current.MainWindow.PreviewMouseDown -= ToolTextBase_PreviewMouseDown;
             CurChartFunction.RefreshDrawing();
 
             if (DrawlineManager.GetInstance().ToolType is ToolType.Text || DrawlineManager.GetInstance().ToolType is ToolType.Callout || 
