@@ -114,8 +114,8 @@ namespace Weldalio.DrawLineLib
         #region 文本框、复选框处理事件
         /// <summary>
         /// Digits always pass, and "." passes only when the text has none yet. Other input is
-        /// rejected unless negatives are allowed and either it is a "-" and the text has none, or
-        /// the selection contains a "-". Where the "-" lands is not checked here; text that fails
+        /// rejected unless negatives are allowed and it is a "-" while the text has none or the
+        /// selection contains the "-". Where the "-" lands is not checked here; text that fails
         /// to parse is ignored by LineTb_TextChanged.
         /// </summary>
         private void LineTb_PreviewTextInput(object sender, TextCompositionEventArgs e)
@@ -132,7 +132,7 @@ namespace Weldalio.DrawLineLib
             {
                 if (this._allowNegativeValue)
                 {
-                    if ((e.Text != "-" || tb.Text.Contains("-")) && !tb.SelectedText.Contains("-"))
+                    if (e.Text != "-" || (tb.Text.Contains("-") && !tb.SelectedText.Contains("-")))
                     {
                         e.Handled = true;
                     }
