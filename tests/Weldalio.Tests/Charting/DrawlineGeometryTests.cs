@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -85,6 +86,24 @@ namespace Weldalio.Tests.Charting
             Assert.EndsWith("drawline-test-b\\DrawLine_New", second);
             Directory.Delete(first);
             Directory.Delete(second);
+        }
+
+        [Fact]
+        public void ALevelWithNoPresetIsCopiedIntoTheNewLineDefaults()
+        {
+            var defaults = new Weldalio.DrawLineLib.SpeedResistance();
+            defaults.InitLinePropertyConfigs();
+            var level = new Weldalio.DrawLineLib.LinePropertyConfig { Index = 0, Scale = 0.5 };
+            defaults.UpdateLineConfigs(new DrawnLevels { LineConfigs = { level } });
+
+            // Editing the drawn figure's level afterwards leaves the saved defaults as they were.
+            level.Scale = 0.9;
+            Assert.Equal(0.5, defaults.LinePropertyConfigs.Single(x => x.Index == 0).Scale);
+        }
+
+        private sealed class DrawnLevels : ILinePropertyConfig
+        {
+            public List<Weldalio.DrawLineLib.LinePropertyConfig> LineConfigs { get; } = new List<Weldalio.DrawLineLib.LinePropertyConfig>();
         }
 
         private sealed class SwitchingAccount : IAccountStorage
