@@ -965,8 +965,8 @@ namespace Weldalio.Widgets
                 bool ischange = false;
                 if (that_info.is_old_zhutu)
                 {
-                    // The old key is always removed. It is re-added below only when the pack stays
-                    // on the main chart, mapping the old key to the new name.
+                    // The old key is always removed. An entry keyed by the new name is added below
+                    // only when the pack stays on the main chart.
                     system_variable_instance.instance.DicKeyToMainPackName.Remove(that_info.old_name);
                     if (that_info.is_new_zhutu)
                     {
@@ -980,7 +980,7 @@ namespace Weldalio.Widgets
                             }
                         }
 
-                        system_variable_instance.instance.DicKeyToMainPackName[that_info.old_name] = that_info.new_name;
+                        system_variable_instance.instance.DicKeyToMainPackName[that_info.new_name] = that_info.new_name;
                     }
                     else
                     {
