@@ -205,8 +205,8 @@ namespace Weldalio.DataVisualization.Component
             }
             else
             {
-                // Not awaited, so any exception in it is not caught here.
-                GotoQuoationPageFromblock(this._gridBlock);
+                // Awaited, so a failure in the fallback request reaches the caller's task.
+                await GotoQuoationPageFromblock(this._gridBlock);
             }
         }
 
