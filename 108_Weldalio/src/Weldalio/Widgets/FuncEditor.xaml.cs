@@ -819,8 +819,9 @@ namespace Weldalio.Widgets
                 {
                     return;
                 }
-                // Market packs are left untouched by save.
-                if (ExpandItem.IsFromIndexMarket)
+                // Market packs and editors whose file could not be read are left untouched by
+                // save.
+                if (ExpandItem.IsFromIndexMarket || editor.IsReadOnly)
                 {
                     return;
                 }
@@ -1256,7 +1257,7 @@ namespace Weldalio.Widgets
 
             dic_btn_to_editor[button_new] = new_editor;
 
-            new_editor.IsReadOnly = expandItem.IsFromIndexMarket;
+            new_editor.IsReadOnly = new_editor.IsReadOnly || expandItem.IsFromIndexMarket;
             if (is_new_add)
             {
                 new_editor.Text = str_tip;
@@ -1626,9 +1627,15 @@ namespace Weldalio.Widgets
 
 
                 }
-                catch
+                catch (Exception ex)
                 {
                     edi.Text = "";
+                    if (File.Exists(path))
+                    {
+                        Logger.Error("Pythone指标读取失败。" + ex.ToString(), true);
+                        edi.IsReadOnly = true;
+                        BanTip("读取失败！", WeldalioWindow.GetParentWindow(this));
+                    }
                 }
             }
         }
