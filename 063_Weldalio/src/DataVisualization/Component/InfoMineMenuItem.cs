@@ -15,6 +15,7 @@ namespace Weldalio.DataVisualization.Component
         private Period _period;
         private string _HeaderTextKey = "Charting.InfoMine";
         private bool HasChecked;
+        private static bool _appliedHooked;
 
         public string HeaderTextKey
         {
@@ -57,7 +58,11 @@ namespace Weldalio.DataVisualization.Component
             Click += new RoutedEventHandler(CandleInfoMineMenuItem_Click);
             // After settings are applied elsewhere, the saved value is reapplied to the chart even
             // if this menu was never opened.
-            ModuleHost.SettingsApplied += new SettingsAppliedHandler(on_applied);
+            if (!_appliedHooked)
+            {
+                _appliedHooked = true;
+                ModuleHost.SettingsApplied += new SettingsAppliedHandler(on_applied);
+            }
             SetResourceReference(StyleProperty, typeof(MenuItem));
         }
 
