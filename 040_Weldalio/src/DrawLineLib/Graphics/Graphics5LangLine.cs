@@ -167,9 +167,10 @@ namespace Weldalio.DrawLineLib.Graphics
             }
             else if (this.KeyPoints.Count == 2)
             { // 初始化的时候，会有2个点
-                // This derives points 3 to 6 from the two given points. KeyPoints is not rebuilt
-                // here, so it still holds two entries after this returns.
+                // This derives points 3 to 6 from the two given points, then reloads KeyPoints to
+                // hold all six.
                 this.SetDefaultPoints(this.KeyPoints[0], this.KeyPoints[1]);
+                this.ReloadKeyPointsList();
                 return true;
             }
             else if (this.KeyPoints.Count == 6)
