@@ -114,8 +114,8 @@ namespace Weldalio.Widgets
             double bottom_price = drawline_instance.get_instance()._Widget.get_y_price_from_point(third_point.Y);
             // Percentage labelled at the third point: how far the second leg retraced the first.
             // With p1 at 10, p2 at 20 and the third point at 15, this gives (20-15)/(20-10)*100 =
-            // 50.00%. If p1 and p2 sit at the same price the divisor is zero and the label shows a
-            // non-finite value.
+            // 50.00%. If p1 and p2 sit at the same price the divisor is zero and no label is
+            // drawn.
             var bottom_rate = ((yprice - bottom_price) / (yprice - drawline_instance.get_instance()._Widget.get_y_price_from_point(p1.Y))) * 100;
 
             textFormatted = UI.Theme.Fonts.MakeFormattedText(bottom_rate.ToString("F2") + "%", UI.Factory.CreateFrozenSolidColorBrush(ObjectColor), Constants.LabelFontSize);
@@ -126,7 +126,10 @@ namespace Weldalio.Widgets
 
 
 
-            drawingContext.DrawText(textFormatted, m_stringHandlerPoint2);
+            if (yprice != drawline_instance.get_instance()._Widget.get_y_price_from_point(p1.Y))
+            {
+                drawingContext.DrawText(textFormatted, m_stringHandlerPoint2);
+            }
 
             // Signed price length of the first leg (p2 minus p1). Every projected level below is
             // bottom_price plus a multiple of this, so a falling first leg projects downward.
