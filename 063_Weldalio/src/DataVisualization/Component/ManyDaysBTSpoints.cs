@@ -96,7 +96,7 @@ namespace Weldalio.DataVisualization.Component
                     if (DataProvider.trendDataCollection.IsMultiStatus())
                     {
                         RefreshPoints(trader_instance.instance.is_loging);
-                        SendShow();
+                        this.Dispatcher.BeginInvoke(new System.Action(SendShow));
                     }
                     else
                     {
@@ -188,8 +188,7 @@ namespace Weldalio.DataVisualization.Component
         }
         private void SendShow()
         {
-            // Sends the show report only when points are loaded; RefreshPoints fills the list
-            // later on the dispatcher, so this call sees the count from the last finished refresh.
+            // Sends the show report only when points are loaded.
             if (mulDayTradePoints.Count > 0)
             {
                 WeldalioBratenor.Current.SendShow(25261, new string[] { "个股", "图表", "分时", "多日分时", "分时买卖点" });
