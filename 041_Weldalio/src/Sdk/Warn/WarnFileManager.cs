@@ -46,9 +46,8 @@ namespace Weldalio.Sdk.Warn
         }
 
         /// <summary>
-        /// FileMode.Create truncates, so every call replaces the whole file with text plus a
-        /// newline. Errors are logged and swallowed, so a failed save leaves no trace for the
-        /// caller.
+        /// Every call replaces the whole file with text plus a newline. Errors are logged and
+        /// swallowed, so a failed save leaves no trace for the caller.
         /// </summary>
         public void WriteJson(string text)
         {
@@ -56,11 +55,7 @@ namespace Weldalio.Sdk.Warn
             {
                 if (!Directory.Exists(_directory))
                     Directory.CreateDirectory(_directory);
-                using (var filestream = new FileStream(_filePath, FileMode.Create, FileAccess.Write))
-                using (var streamWrite = new StreamWriter(filestream))
-                {
-                    streamWrite.WriteLine(text);
-                }
+                File.WriteAllText(_filePath, text + Environment.NewLine);
             }
             catch(Exception ex)
             {
@@ -82,11 +77,7 @@ namespace Weldalio.Sdk.Warn
 
                 if (!File.Exists(_filePath))
                     return str;
-                using (var filestream = new FileStream(_filePath, FileMode.Open, FileAccess.Read))
-                using (var streamReader = new StreamReader(filestream))
-                {
-                    str = streamReader.ReadToEnd();
-                }
+                str = File.ReadAllText(_filePath);
             }
             catch(Exception ex)
             {
@@ -104,11 +95,7 @@ namespace Weldalio.Sdk.Warn
             {
                 if (!Directory.Exists(_directory))
                     Directory.CreateDirectory(_directory);
-                using (var filestream = new FileStream(_fileResultPath, FileMode.Create, FileAccess.Write))
-                using (var streamWrite = new StreamWriter(filestream))
-                {
-                    streamWrite.WriteLine(text);
-                }
+                File.WriteAllText(_fileResultPath, text + Environment.NewLine);
             }
             catch (Exception ex)
             {
@@ -129,11 +116,7 @@ namespace Weldalio.Sdk.Warn
 
                 if (!File.Exists(_fileResultPath))
                     return str;
-                using (var filestream = new FileStream(_fileResultPath, FileMode.Open, FileAccess.Read))
-                using (var streamReader = new StreamReader(filestream))
-                {
-                    str = streamReader.ReadToEnd();
-                }
+                str = File.ReadAllText(_fileResultPath);
             }
             catch (Exception ex)
             {
