@@ -19,8 +19,8 @@ namespace Weldalio.Sdk
     {
         private WatchAssistsConfig _watchAssistConfig;
         /// <summary>
-        /// Guards the settings reference and the file reads and writes, so that Load and Save on
-        /// background tasks do not overlap.
+        /// Guards the settings reference and the file reads and writes, so that Load on its
+        /// background task and Save do not overlap.
         /// </summary>
         private readonly object _locker = new object();
 
@@ -79,37 +79,34 @@ namespace Weldalio.Sdk
             }
         }
         /// <summary>
-        /// The caller waits until the write has finished, but cannot see its errors. Any failure is
-        /// only logged inside the task.
+        /// The write has finished when this returns, but the caller cannot see its errors. Any
+        /// failure is only logged here.
         /// </summary>
         public void Save(XElement xe)
         {
-            Task.Run(() =>
+            try
             {
-                try
+                lock (_locker)
                 {
-                    lock (_locker)
+                    // A level 2 user and a level 1 user write to different files, so the
+                    // settings for one subscription level never overwrite the other.
+                    if (NewProtocol.CurrentToken.AuthPassport.IsLevel2())
                     {
-                        // A level 2 user and a level 1 user write to different files, so the
-                        // settings for one subscription level never overwrite the other.
-                        if (NewProtocol.CurrentToken.AuthPassport.IsLevel2())
-                        {
-                            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", Helpers.GetCurUserName(), "WatchAssistUserConfig.xml"), xe.ToString(), Encoding.UTF8);
-                        }
-                        else
-                        {
-                            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", Helpers.GetCurUserName(), "WatchAssistUserLevelOneConfig.xml"), xe.ToString(), Encoding.UTF8);
-                        }
+                        File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", Helpers.GetCurUserName(), "WatchAssistUserConfig.xml"), xe.ToString(), Encoding.UTF8);
                     }
+                    else
+                    {
+                        File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", Helpers.GetCurUserName(), "WatchAssistUserLevelOneConfig.xml"), xe.ToString(), Encoding.UTF8);
+                    }
+                }
 
-                }
-                catch (Exception e)
-                {
-                    Logger.Error($"用户设置保存失败{e.Message}", true);
-                    StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo() { WidgetName = "WatchAssistsUserConfig", Business = "Save", Message = "用户设置保存失败" }, e);
-                    Logger.Error($"{e.StackTrace}", true);
-                }
-            }).Wait();
+            }
+            catch (Exception e)
+            {
+                Logger.Error($"用户设置保存失败{e.Message}", true);
+                StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo() { WidgetName = "WatchAssistsUserConfig", Business = "Save", Message = "用户设置保存失败" }, e);
+                Logger.Error($"{e.StackTrace}", true);
+            }
         }
 
         /// <summary>
