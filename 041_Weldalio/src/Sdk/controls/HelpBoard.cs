@@ -75,11 +75,11 @@ namespace Weldalio.Sdk.Controls
                 command_id cid = (command_id)(e.Parameter);
                 if (cid == command_id.web_helper)
                 {
-                    UI.Theming.WinApi.ShellExecute(IntPtr.Zero, "open", "http://www.stockportal.example/", null, null, 5);
+                    open_region_page(1);
                 }
                 else if (cid == command_id.stock_forum)
                 {
-                    UI.Theming.WinApi.ShellExecute(IntPtr.Zero, "open", "http://t.stockportal.example/circle/11889/", null, null, 5);
+                    open_region_page(2);
                 }
             };
             player_school.Navigate(player_school_link);
@@ -148,11 +148,18 @@ namespace Weldalio.Sdk.Controls
         /// </summary>
         void on_scroll_mouse_down(object sender, MouseButtonEventArgs e)
         {
-            if (m_status == 1)
+            open_region_page(m_status);
+        }
+        /// <summary>
+        /// Opens the page of region 1 or 2; any other region opens nothing.
+        /// </summary>
+        void open_region_page(int region)
+        {
+            if (region == 1)
             {
                 UI.Theming.WinApi.ShellExecute( IntPtr.Zero, "open", "http://www.stockportal.example/", null, null, 5);
             }
-            if (m_status == 2)
+            if (region == 2)
             {
                 UI.Theming.WinApi.ShellExecute(IntPtr.Zero, "open", "http://t.stockportal.example/circle/11889/", null, null, 5);
             }
