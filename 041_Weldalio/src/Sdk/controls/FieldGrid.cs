@@ -130,7 +130,7 @@ namespace Weldalio.Sdk.Controls
 
                 // Configs are read only while idx is below rows × columns. For example, 3 columns
                 // × 4 rows use at most 12 configs.
-                if (label_configs != null && label_configs.Count > 0 && idx < label_configs.Count && idx < row_count * col_count)
+                if (label_configs != null && idx < label_configs.Count && idx < row_count * col_count)
                 {
                     // A custom panel takes a config and a grid cell but gets no header. It still
                     // advances the cursor the same way as a normal item.
