@@ -799,7 +799,7 @@ namespace Product.Voyager {
                 return;
             }
             // 如果最小化运营位窗口不需要切换
-            if (Dispatcher.Invoke(() => m_ads_txt.Visibility) == Visibility.Visible)
+            if (m_ads_txt.Visibility == Visibility.Visible)
             {
                 if (m_ad_info_arrary != null && m_ad_info_arrary.Count > 0 && m_ad_info_arrary[0] != null)
                 {
@@ -818,7 +818,7 @@ namespace Product.Voyager {
                         m_cur_show_ads_index = 0;
                     }
 
-                    Dispatcher.Invoke(() => { update_text(); }, System.Windows.Threading.DispatcherPriority.Send);
+                    update_text();
                 }
                 else
                 {
@@ -827,7 +827,7 @@ namespace Product.Voyager {
             }
             // The quote refresh runs only when the ad text is hidden, or when it is visible and
             // the rotation above has run.
-            Dispatcher.Invoke(do_try_request, System.Windows.Threading.DispatcherPriority.Send);
+            do_try_request();
         }
 
         private void do_try_request()
