@@ -1857,9 +1857,7 @@ namespace Product.Voyager
                             return;
                         window.Closed -= trade_commands.OnBindPhondWindowClosed;
                         window.Closed += trade_commands.OnBindPhondWindowClosed;
-                        window?.SetTitleContentByKey("Trade.BindPhone");
-                        if (window == null)
-                            return;
+                        window.SetTitleContentByKey("Trade.BindPhone");
                         window.Show();
 
                     }), DispatcherPriority.Send);
