@@ -227,7 +227,6 @@ namespace Product.Voyager.BaseControl
                 try
                 {
                     isMoved = false;
-                    isCanDrag = false;
                     var imageControl = (System.Windows.Controls.Image)e.OriginalSource;
                     imageControl.ReleaseMouseCapture();
 
