@@ -154,14 +154,7 @@ namespace Product.Voyager
             }
             if (prev_period != null)
             {
-                foreach (ComboBoxItem item in candle_combo.Items)
-                {
-                    if ((Period)item.Tag == (Period)prev_period)
-                    {
-                        candle_combo.SelectedItem = item;
-                        break;
-                    }
-                }
+                select_period((Period)prev_period);
             }
             
             
@@ -228,6 +221,10 @@ namespace Product.Voyager
             {
                 IndexSetCombox.Visibility = Visibility.Visible;
             }
+            select_period(period);
+        }
+        private void select_period(Period period)
+        {
             foreach (ComboBoxItem item in candle_combo.Items)
             {
                 // If no item matches, the selection is left unchanged.
