@@ -89,7 +89,7 @@ namespace Weldalio.DataVisualization.Component
         {
             if ((security.Market.IsOneOfShanghaiShenzhenStockA() ||
                 security.Market.IsOneOf(Markets.ShanghaiIndex, Markets.JalsavanTreeIndustry, Markets.ShenzhenIndex,
-                    Markets.JalsavanIndex) && !period.Equals(Periods.trend)) && period.Key != Periods.trend.Key)
+                    Markets.JalsavanIndex)) && period.Key != Periods.trend.Key)
             {
                 ClickKxydItem();
             }
