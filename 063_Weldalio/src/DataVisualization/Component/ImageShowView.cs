@@ -223,10 +223,9 @@ public class ImageShowView : UserControl
             canvas.Children.RemoveAt(0);
             recovery.Push(ele);
             
+            canvas.Children.Add(obj as UIElement);
             for (int i = 0; i < canvas.Children.Count; i++)
                 Canvas.SetLeft(canvas.Children[i], i * (ImageWidth + 10) + 5);
-            canvas.Children.Add(obj as UIElement);
-            Canvas.SetLeft(obj as UIElement, (canvas.Children.Count - 1) * (ImageWidth + 10) + 5);
             
             // The right arrow hides once the last image is on screen.
             if (cur_index >= IamgeList.Count)
@@ -258,10 +257,9 @@ public class ImageShowView : UserControl
             canvas.Children.RemoveAt(canvas.Children.Count - 1);
             factory.Push(ele);
             
-            for (int i = 0; i < canvas.Children.Count; i++)
-                Canvas.SetLeft(canvas.Children[i], (i + 1) * (ImageWidth + 10) + 5);
             canvas.Children.Insert(0,obj);
-            Canvas.SetLeft(obj, 5);
+            for (int i = 0; i < canvas.Children.Count; i++)
+                Canvas.SetLeft(canvas.Children[i], i * (ImageWidth + 10) + 5);
             arrow_right.Visibility = System.Windows.Visibility.Visible;
             cur_index--;
             // cur_index never drops below the visible count, because those first images are always
