@@ -733,11 +733,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 
                 var hoverDisplayContainer = CurChartFunction.CurrentCanvas;
                 //屏幕分辨率
-                float dpi;
-                using (System.Drawing.Graphics screenGraphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
-                {
-                    dpi = screenGraphics.DpiX / 96;
-                }
+                float dpi = (float)WeldalioOSHelpers.GetDpiScale();
 
                 Point screenPoint = new Point( hoverDisplayContainer.PointToScreen(point).X / dpi,
                                                hoverDisplayContainer.PointToScreen(point).Y / dpi);
