@@ -289,10 +289,8 @@ namespace Weldalio.DataVisualization.Component
         {
             // The timer fires on a thread-pool thread. The scan is marshalled to the UI thread,
             // where the list and dictionary are changed and RemovePushItem touches the canvas.
-            lock (list_push_item)
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
             {
-                this.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
-                {
                 DateTime now = DateTime.Now;
                 for (int j = list_push_item.Count - 1; j >= 0; j--)
                 {
@@ -310,8 +308,7 @@ namespace Weldalio.DataVisualization.Component
                         }
                     }
                 }
-                }));
-            }
+            }));
         }
 
         /// <summary>
