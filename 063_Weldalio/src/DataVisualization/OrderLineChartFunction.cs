@@ -365,9 +365,8 @@ namespace Weldalio.DataVisualization
         {
             // Existing jobs are stopped and cleared first so switching contracts never leaves two
             // subscriptions pushing into this handler.
-            _pushJobs?.Stop();//防止重复订阅
-            _pushJobs?.Clear();
-            var version = ++_subscribeVersion;
+            StopDataFeed();//防止重复订阅
+            var version = _subscribeVersion;
             if (CurrentSecurity != Core.Security.BadSecurity)
             {
                 IEnumerable<DataPushJob> jobs = await DataCenterWrap.SubscribeRealtimeV2(new List<Core.Security>() { CurrentSecurity }, _subscribeFields);
