@@ -109,11 +109,8 @@ namespace Weldalio.Widgets
                 _security = value;
                 series_pack.Security = value;
                 // the grid lines of these markets' days are laid out as the Shanghai/Shenzhen day
-                if (value.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockA, Markets.ShenzhenStockB,
-                        Markets.ShenzhenFund, Markets.ShanghaiFund, Markets.ShenzhenBond, Markets.ShanghaiBond, Markets.ShanghaiRisk))
-                    core_chart.canvas.axis_x.isSHfundBond = true;
-                else
-                    core_chart.canvas.axis_x.isSHfundBond = false;
+                core_chart.canvas.axis_x.isSHfundBond = value.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockA, Markets.ShenzhenStockB,
+                        Markets.ShenzhenFund, Markets.ShanghaiFund, Markets.ShenzhenBond, Markets.ShanghaiBond, Markets.ShanghaiRisk);
             }
         }
 
