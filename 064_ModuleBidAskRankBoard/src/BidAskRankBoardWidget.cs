@@ -84,11 +84,10 @@ namespace Module.BidAskRankBoard
             {
                 return _IsDataFromSuperTradeCache;
             }
-            // The setter ignores its value: once assigned, cache mode stays on for the life of the
-            // widget.
+            // The setter switches cache mode on or off.
             set
             {
-                _IsDataFromSuperTradeCache = true;
+                _IsDataFromSuperTradeCache = value;
             }
         }
 
@@ -593,15 +592,19 @@ namespace Module.BidAskRankBoard
         public void on_push(Subscriptor requestor, PushData data)
         {
             var push_data = data as RankOrderPushData;
-            // Each push replaces reply; in cache mode it is only appended to history, not drawn.
-            reply = new RankOrder_ReplyData(push_data.time, push_data.Price, push_data.Count, push_data.record, push_data.Total, push_data.OrderOptions, push_data.Volumes);
+            // In cache mode each push is only appended to history, not drawn; otherwise it
+            // replaces reply.
+            var push_reply = new RankOrder_ReplyData(push_data.time, push_data.Price, push_data.Count, push_data.record, push_data.Total, push_data.OrderOptions, push_data.Volumes);
             if (this._IsDataFromSuperTradeCache)
             {
                 if (this.all_reply != null)
-                    this.all_reply.list.Add(reply);
+                    this.all_reply.list.Add(push_reply);
             }
             else
+            {
+                reply = push_reply;
                 do_reply(reply);
+            }
         }
 
         private void UpdatePrice()
@@ -642,7 +645,8 @@ namespace Module.BidAskRankBoard
             int xSubscript = -1;// 横坐标
             int ySubscript = -1;// 纵坐标
             int xnum = (int)(ActualWidth - 18) / ((int)RankPanel.label_width + 2);
-            if (xnum <= 0 || this.RankPanles.Count <= 0) return;
+            int rows = Math.Min(this.RankPanles.Count, (int)ActualHeight / RowHeight - 2);
+            if (xnum <= 0 || rows <= 0) return;
             foreach (int point in volumes)
             {
                 xSubscript = index / xnum;
@@ -657,7 +661,7 @@ namespace Module.BidAskRankBoard
                 }
                 // The last cell of the last row becomes an ellipsis when more entries remain than
                 // cells.
-                if (xSubscript == this.RankPanles.Count - 1 && ySubscript == xnum - 1)
+                if (xSubscript == rows - 1 && ySubscript == xnum - 1)
                 {
                     rankpanel.SetData(ySubscript, "......", volumesKey, volumesKeyTemp);
                     rankpanel.clear_data(ySubscript + 1);
