@@ -377,9 +377,15 @@ namespace Modules.CheckVersion
             else if (status.Equals(CheckStatus.CheckSucess))
             {
                 LatestReleaseVersion = GetLatestReleaseInfo(LatestReleaseFilePath, "weldalio/release/latest_version");
+                if (string.IsNullOrEmpty(LatestReleaseVersion))
+                {
+                    SetBtnStatus(CheckStatus.CheckFailed);
+                    return;
+                }
                 if (Weldalio.Sdk.Misc.application.compare_version(LatestReleaseVersion, AppVersion) > 0)
                 {
                     List<string> Latestnodes = GetLatestReleaseNodes(LatestReleaseFilePath, "weldalio/release/latest_infos");
+                    NewTip = string.Empty;
                     int index = 1;
                     foreach (string str in Latestnodes)
                     {
@@ -665,7 +671,7 @@ namespace Modules.CheckVersion
 
             }
             catch (Exception ex)
-            { }
+            { logger.output(ex.ToString()); }
 
 
             return node_text;
