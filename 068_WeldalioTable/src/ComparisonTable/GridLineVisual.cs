@@ -12,7 +12,7 @@ namespace Weldalio.Table.ComparisonTable
         {
             // A cached pen is rebuilt when its colour no longer matches the theme brush for the
             // same key, so theme switches take effect without clearing the cache.
-            if (!_linePenCache.TryGetValue(linePenKey, out Pen pen) || !pen.Brush.EqualsRGB(Theme.Brushes[linePenKey]))
+            if (!_linePenCache.TryGetValue(linePenKey, out Pen pen) || !pen.Brush.EqualsRGB(Theme.Brushes[linePenKey]) || pen.Thickness != thickness)
             {
                 // The brush is cloned before freezing so the frozen pen does not lock or share the
                 // live theme brush.
@@ -24,7 +24,7 @@ namespace Weldalio.Table.ComparisonTable
                 _linePenCache[linePenKey] = pen;
             }
             // The cache key holds only the brush key, not the thickness, so a pen cached at one
-            // width is returned for later calls with another width while the colour is unchanged.
+            // width is rebuilt above when a later call asks for another width.
             return _linePenCache[linePenKey];
         }
 
