@@ -34,6 +34,8 @@ internal class IconRenderer : ICellRenderer
         var height  = myMeta.IconHeight;
         var spacing = myMeta.LeftSpacing;
         var renderRect = CalculateRect(ctx.AvailableBounds, ha, width, height);
+        if (ha == HorizontalAlignment.Left)
+            renderRect.X += spacing;
         // With partial rendering only the part inside the cell is marked dirty, so an icon wider
         // than the cell still yields a visible slice.
         var dirtyRect = ctx.AllowPartialIconRendering
