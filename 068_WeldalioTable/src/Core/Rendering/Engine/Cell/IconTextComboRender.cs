@@ -240,7 +240,7 @@ internal class IconTextComboRenderResult : CellRenderResult,ISubResultsHolder
                 var totalUsed = elementRect.Width + spacing;
                 var remaining = availableRect.Width - totalUsed;
                 return new Rect(
-                    availableRect.X + remaining / 2,
+                    availableRect.X + totalUsed / 2,
                     availableRect.Y,
                     Math.Max(0, remaining),
                     availableRect.Height);
