@@ -11,6 +11,11 @@ public struct CellData
     public object? Value { get; set; }
 
     /// <summary>
+    /// 格式化文本
+    /// </summary>
+    private string? _formattedText;
+
+    /// <summary>
     /// 是否有工具提示
     /// </summary>
     public bool HasTooltip { get; set; }
@@ -48,9 +53,9 @@ public struct CellData
     /// <returns>单元格显示的文本</returns>
     public readonly string GetDisplayText()
     {
-        // A null Value yields an empty string. Otherwise the text comes from the value's own
-        // ToString, so numbers follow the current culture.
-        return Value?.ToString() ?? string.Empty;
+        // A formatted text, when given, is used as is. Otherwise a null Value yields an empty
+        // string, and any other value uses its own ToString, so numbers follow the current culture.
+        return _formattedText ?? Value?.ToString() ?? string.Empty;
     }
 
     /// <summary>
@@ -88,6 +93,7 @@ public struct CellData
         return new CellData
         {
             Value = value,
+            _formattedText = formattedText,
             State = CellState.Normal,
             SourceObject = sourceObject
         };
