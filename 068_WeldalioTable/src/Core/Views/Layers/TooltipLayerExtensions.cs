@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Table.Core.ViewModels;
@@ -10,6 +11,9 @@ namespace Weldalio.Table.Core.Views.Layers
 /// </summary>
 public static class TooltipLayerExtensions
 {
+    private static readonly ConditionalWeakTable<TooltipLayer, SizeChangedEventHandler> SizeHandlers =
+        new ConditionalWeakTable<TooltipLayer, SizeChangedEventHandler>();
+
     /// <summary>
     /// Adds a tooltip layer to a parent canvas
     /// </summary>
@@ -24,13 +28,14 @@ public static class TooltipLayerExtensions
         tooltipLayer.Width = parentCanvas.ActualWidth;
         tooltipLayer.Height = parentCanvas.ActualHeight;
 
-        // The handler is never unsubscribed, so it keeps the layer alive and resizing even after
-        // RemoveTooltipLayer.
-        parentCanvas.SizeChanged += (s, e) =>
+        // The handler is unsubscribed by RemoveTooltipLayer.
+        SizeChangedEventHandler sizeHandler = (s, e) =>
         {
             tooltipLayer.Width = e.NewSize.Width;
             tooltipLayer.Height = e.NewSize.Height;
         };
+        parentCanvas.SizeChanged += sizeHandler;
+        SizeHandlers.Add(tooltipLayer, sizeHandler);
 
         parentCanvas.Children.Add(tooltipLayer);
         // Initialize runs only after the layer is in the canvas's children.
@@ -48,6 +53,11 @@ public static class TooltipLayerExtensions
     {
         if (tooltipLayer is not null)
         {
+            if (SizeHandlers.TryGetValue(tooltipLayer, out var sizeHandler))
+            {
+                parentCanvas.SizeChanged -= sizeHandler;
+                SizeHandlers.Remove(tooltipLayer);
+            }
             // The layer is disposed before it leaves the canvas; a null layer is ignored.
             tooltipLayer.Dispose();
             parentCanvas.Children.Remove(tooltipLayer);
