@@ -110,7 +110,7 @@ namespace Weldalio.Table
             LabelSortSetting.PreviewMouseDown += (sender, e) =>
             {
                 var headMenu = GetDropContextMenu();
-                _checkItem.IsEnabled = false;
+                _checkItem.IsEnabled = true;
 
                 if(_addStockMenuItem != null)
                 {
