@@ -51,11 +51,14 @@ namespace Weldalio.Table
                 var limitDownValue = WeldalioContext.DataAccessor.DataProviders.DataPoolProvider.GetDoubleValue(Security, QuoteFields.lowerlim);
                 //是否需要下划线
                 double result;
-                // Text that does not parse, such as "--", leaves IsUnderline unchanged instead of
-                // clearing it.
+                // Text that does not parse, such as "--", clears IsUnderline.
                 if (Double.TryParse(ShowText, out result))
                 {
                     this.IsUnderline = TableServiceProvider.Instance.TextConvert.IsLimitUpOrLimitDown(Security, result, limitUpValue, limitDownValue);
+                }
+                else
+                {
+                    this.IsUnderline = false;
                 }
             }
         }
