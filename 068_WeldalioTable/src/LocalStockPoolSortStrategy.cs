@@ -75,7 +75,7 @@ namespace Weldalio.Table
                     NoEffectiveSecurity = stockDic.Where(q => q.Value[sortArgs.Field]?.ToString() == "--").ToDictionary(q => q.Key, o => o.Value);
                     var security = stockDic.Where(q => NoEffectiveSecurity.Keys.Contains(q.Key) == false).ToDictionary(q => q.Key, o => o.Value);
 
-                    if (sortArgs.Order == SortOrder.Descending)
+                    if (sortArgs.Order != SortOrder.Descending)
                     {
                         // The indexer throws if a local field has no entry in CodeFieldDic. The
                         // catch below then returns the result as built so far, empty for this
@@ -156,7 +156,7 @@ namespace Weldalio.Table
                     sortArgs.Begin,
                     Math.Max(0, Math.Min(result.Securities.Count - sortArgs.Begin, sortArgs.Count)));
 
-                securities.TotalCount = listSecurities.Count;
+                securities.TotalCount = result.TotalCount;
             }
             catch (Exception e)
             {
