@@ -55,12 +55,17 @@ namespace Weldalio.Table
             else if (lis.Any() && !sortField.Equals(QuoteFields.zero))
             {
                 // All matches are sorted in one request, so TotalCount equals the match count and
-                // no paging applies. With matches but a zero sortField, the input is returned
-                // untouched.
+                // no paging applies. With matches but a zero sortField, the matches are returned
+                // unsorted.
                 sortArgs = new SortArgs(0, lis.Count, sortOrder, sortField);
                 TableSortedResult result = await requestService.RequestInterface.SecuriteisSortedAsync(lis, sortArgs,true);
                 listSecuritiesAndTotalCount.ListSecurities = result.Securities.ToList();
                 listSecuritiesAndTotalCount.TotalCount = result.Securities.Count;
+            }
+            else
+            {
+                listSecuritiesAndTotalCount.ListSecurities = lis;
+                listSecuritiesAndTotalCount.TotalCount = lis.Count;
             }
 
 
