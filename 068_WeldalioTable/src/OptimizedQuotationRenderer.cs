@@ -353,8 +353,8 @@ internal sealed class OptimizedQuotationRenderer : IDisposable
         else if (columnInfo740.StartX < columnInfo.StartX || columnInfo740.StartX + columnInfo740.Width > columnInfo.EndX)
         {
             // Unfrozen columns partly outside the visible StartX..EndX range are clipped to that
-            // range. The width passed is EndX itself, not EndX - StartX.
-            clip = new Rect(columnInfo.StartX, request.HeaderHeight, Math.Max(0, columnInfo.EndX), Math.Max(0, request.ActualHeight - request.HeaderHeight));
+            // range. The width passed is EndX - StartX, so the clip ends at EndX.
+            clip = new Rect(columnInfo.StartX, request.HeaderHeight, Math.Max(0, columnInfo.EndX - columnInfo.StartX), Math.Max(0, request.ActualHeight - request.HeaderHeight));
         }
 
         // Rows beyond either list are ignored, and empty-text cells are skipped, so the list can
