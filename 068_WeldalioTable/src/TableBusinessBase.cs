@@ -175,7 +175,7 @@ namespace Weldalio.Table
             var listSecuritiesAndTotalCount = new ListSecuritiesAndTotalCount();
             if (this.ExtraSecuritiesProcessor != null)
             {
-                listSecuritiesAndTotalCount = await this.ExtraSecuritiesProcessor?.ProcessSecuritiesAsync(listSecuritiesAndTotalCount, Block, SortOrder, sortField, visibleBegin, visibleRowCount, requestService);
+                listSecuritiesAndTotalCount = await this.ExtraSecuritiesProcessor?.ProcessSecuritiesAsync(listSecuritiesAndTotalCount, Block, sortOrderType, sortField, visibleBegin, visibleRowCount, requestService);
             }
             else if (this.IsStockPool())
             {
