@@ -32,10 +32,12 @@ public class TableMediator : IMediator
     /// </summary>
     public List<Security> ListSecurities = new();
 
+    private readonly object _listSecuritiesLock = new();
+
     /// <summary>
     /// 按 area VM key 存放各股市模式下的证券，切换模式时直接读取而不覆盖
     /// </summary>
-    public Dictionary<string, List<Security>> OtherAreaSecurities { get; set; }
+    public Dictionary<string, List<Security>> OtherAreaSecurities { get; set; } = new();
 
     /// <summary>
     /// 按 area VM key 存放的展示数据，切换模式时直接读取，同时为保存/读取 candle max/min 提供仪器数据基准
@@ -55,9 +57,8 @@ public class TableMediator : IMediator
     /// <param name="listSecurities"></param>
     public void SetListSecurities(List<Security> listSecurities)
     { 
-        // Locks the old list object, which is then swapped out, so a later caller locks a
-        // different object.
-        lock (ListSecurities)
+        // Locks a dedicated object, so every caller serializes on the same lock.
+        lock (_listSecuritiesLock)
         {
             if (listSecurities == null)
             {
