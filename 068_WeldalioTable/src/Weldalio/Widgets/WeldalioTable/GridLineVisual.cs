@@ -48,7 +48,7 @@ namespace Weldalio.Widgets.WeldalioTable
 
             bottomY = 0;
             // Starts at 1 because the line above the first row is the header line drawn above;
-            // bottomY ends as the bottom of the last row, or 0 when fewer than two rows exist.
+            // bottomY ends as the bottom of the last row, or 0 when no rows exist.
             for (int j = 1; j < listRowInfo.Count; j++)
             {
                 lastY = listRowInfo[j].RowY + 0.5;
@@ -60,6 +60,7 @@ namespace Weldalio.Widgets.WeldalioTable
             {
                 lastY = listRowInfo[listRowInfo.Count - 1].RowY + listRowInfo[listRowInfo.Count - 1].RowHeight + 0.5;
                 dc.DrawLine(LinePen, new Point(0, lastY), new Point(ActualWidth, lastY));
+                bottomY = lastY;
             }
 
             // With a dictionary, each entry's columns are drawn on their own; otherwise the single
