@@ -589,13 +589,13 @@ namespace Weldalio.Table
             else if (e.Key == Key.Up)
             {//向上方向键
                 // When all data fits on one screen, Up on the first row wraps the selection to the
-                // last visible row instead of scrolling.
+                // last data row instead of scrolling.
                 if (totalDataRowCount <= visibleRowCount && preSelect.Index == 0)
                 {//数据够一页
                     if (ScrollLoop)
                     {
                         SetVScrollbarValue(0);
-                        TableView.SelectRowIndex = new SelectIndexModel { Index = visibleRowCount - 1, AreaKey = preSelect.AreaKey };
+                        TableView.SelectRowIndex = new SelectIndexModel { Index = totalDataRowCount - 1, AreaKey = preSelect.AreaKey };
                     }
                     e.Handled = true;
                     IsMouseWheeling = false;
@@ -958,13 +958,9 @@ namespace Weldalio.Table
 
             // A ScrollBar coerces Value into [Minimum, Maximum]; widening the range to include the
             // current value keeps a limit change from moving the thumb and raising ValueChanged.
-            scrollBar.Maximum = maxNum;
-            if (scrollBar.Value > maxNum)
-                scrollBar.Maximum = scrollBar.Value;
+            scrollBar.Maximum = Math.Max(maxNum, scrollBar.Value);
 
-            scrollBar.Minimum = minNum;
-            if (scrollBar.Value < minNum)
-                scrollBar.Minimum = scrollBar.Value;
+            scrollBar.Minimum = Math.Min(minNum, scrollBar.Value);
 
             scrollBar.ViewportSize = viewportSize;
             IsMouseWheeling = false;
