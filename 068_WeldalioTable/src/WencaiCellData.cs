@@ -95,13 +95,18 @@ namespace Weldalio.Table
                         }
                     }
 
-                    // Colour follows the sign of the value compared with zero; for other colour
-                    // rules ForegroundKey keeps its previous value unless null.
+                    // Colour follows the sign of the value compared with zero; a bad value gets the
+                    // default colour, and for other colour rules ForegroundKey keeps its previous
+                    // value unless null.
                     if (def.Color == FieldValueColor.ZeroColor
                         && !fieldValue.IsBad)
                     {
                         var value = fieldValue.ValueAsDouble();
                         this.ForegroundKey = TableServiceProvider.Instance.ColorKeyConvert.ConvertWhenByZero(value);
+                    }
+                    else if (fieldValue.IsBad)
+                    {
+                        this.ForegroundKey = BrushKeys.DataFieldValue;
                     }
 
                     this.ShowText = sValue;
@@ -110,10 +115,11 @@ namespace Weldalio.Table
                 {
                     // 其他情况
                     this.ShowText = "--";
+                    this.ForegroundKey = BrushKeys.DataFieldValue;
                 }
 
-                // Covers bad values, the "--" case and non-zero colour rules, so the cell never
-                // renders without a brush key.
+                // Covers other colour rules on a cell's first fill, so the cell never renders
+                // without a brush key.
                 if (this.ForegroundKey == null)
                 {
                     this.ForegroundKey = BrushKeys.DataFieldValue;
