@@ -19,6 +19,7 @@ namespace Module.TabbedBrowser
     public class TabbedBrowserWidget : Widget, IUrlsSettable, i_active_gettable, i_active_tab
     {
         TabControl browser_tab = new TabControl();
+        bool handlers_added;
 
         public TabbedBrowserWidget(ViewableModule parent_module)
             : base(parent_module)
@@ -58,9 +59,8 @@ namespace Module.TabbedBrowser
                     if (web == null)
                         continue;
 
-                    // The returned pairs carry a new TextMapping, not the one the tab was built
-                    // from, so setting this value back does not keep the tab titles.
-                    urls.Add(new Tuple<TextMapping, string>(new TextMapping(), web._webbrowser.Url.ToString()));
+                    // The returned pairs carry the TextMapping the tab was built from.
+                    urls.Add(new Tuple<TextMapping, string>((TextMapping)tab_item.Tag, web._webbrowser.Url.ToString()));
                 }
 
                 return urls;
@@ -74,6 +74,7 @@ namespace Module.TabbedBrowser
                     TabItem tabitem = new TabItem();
 
                     tabitem.set_header_text(pair.Item1.text_key);
+                    tabitem.Tag = pair.Item1;
                     
                     WebControl web = new WebControl(ParentModule);
 
@@ -92,21 +93,24 @@ namespace Module.TabbedBrowser
                         item.Visibility = Visibility.Hidden;
                 }
 
-                // The handler is added on every assignment of urls and never removed, so each
-                // further assignment makes one selection change run the handler one more time.
-                browser_tab.SelectionChanged += browser_tab_SelectionChanged;
-
-                // set to bratenor
-                browser_tab.IsVisibleChanged += (sender, e) =>
+                // The handlers are added on the first assignment of urls only.
+                if (!handlers_added)
                 {
-                    if((bool)e.NewValue)
+                    handlers_added = true;
+                    browser_tab.SelectionChanged += browser_tab_SelectionChanged;
+
+                    // set to bratenor
+                    browser_tab.IsVisibleChanged += (sender, e) =>
                     {
-                        TabItem the_item = browser_tab.SelectedItem as TabItem;
-                        if (the_item == null)
-                            return;
-                        Bratenor.Current.SetCurrentPath(2, the_item.Header.ToString());
-                    }
-                };
+                        if((bool)e.NewValue)
+                        {
+                            TabItem the_item = browser_tab.SelectedItem as TabItem;
+                            if (the_item == null)
+                                return;
+                            Bratenor.Current.SetCurrentPath(2, the_item.Header.ToString());
+                        }
+                    };
+                }
 
             }
         }
