@@ -37,6 +37,7 @@ namespace Module.TransactionDetails
             double each_money = 0;
             total_Sel = 0;
             total_buy = 0;
+            big_trade_on_upper_limit = 0;
             // Keyed by time cut down to the minute, so every qualifying trade in the same minute
             // adds into one chart point. Example: trades at 10:01:05 and 10:01:40 both go to
             // 10:01:00.
