@@ -540,15 +540,14 @@ namespace Module.TransactionDetails
             if (dialog.ShowDialog().Value)
             {
 
-                using (FileStream fs = new FileStream(dialog.FileName, FileMode.Open))
+                using (FileStream fs = new FileStream(dialog.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     using (StreamReader sr = new StreamReader(fs, Encoding.Default))
                     {
                         string content = sr.ReadToEnd();
                         if (string.IsNullOrEmpty(content)) return;
-                        // Only CRLF line breaks are split; a file with bare LF lines stays one
-                        // item and yields at most one code.
-                        content = content.Replace("\r\n", "@");
+                        // Both CRLF and bare LF line breaks are split into separate items.
+                        content = content.Replace("\r\n", "@").Replace('\n', '@');
                         string[] strarray = content.Split('@');
                         foreach (var item in strarray)
                         {
