@@ -399,6 +399,10 @@ namespace Module.TransactionDetails
                         {
                             newest_datetime = (long)every_time;
                         }
+                        if (dic_index_to_price_volume.Count == 1)
+                        {
+                            list_all_trade_data.Add(new per_trade_data_struct(total_money, every_price, total_trade_vol, com_volclass, back_time, list_single_trade_data));
+                        }
                         // Limit-price money is counted per tick, not per merged trade. A tick
                         // matching neither limit adds nothing, and the exact double comparison
                         // only matches prices equal to the stored limit values.
@@ -433,10 +437,9 @@ namespace Module.TransactionDetails
                         }
                         else  //说明是两笔不同的交易
                         {
-                            // Closing the previous trade uses the current tick's price rather than
-                            // the last price of the trade being closed, while time, side and
-                            // volume are the closed trade's own values.
-                            list_all_trade_data.Add(new per_trade_data_struct(total_money, every_price, total_trade_vol, com_volclass, back_time, list_single_trade_data));
+                            // Closing the previous trade uses the last price of the trade being
+                            // closed, and time, side and volume are the closed trade's own values.
+                            list_all_trade_data.Add(new per_trade_data_struct(total_money, list_single_trade_data[list_single_trade_data.Count - 1].price, total_trade_vol, com_volclass, back_time, list_single_trade_data));
                             total_money = money;
                             total_trade_vol = vol;
                             list_single_trade_data = new List<data_struct>();
@@ -458,8 +461,8 @@ namespace Module.TransactionDetails
                             newest_datetime = (long)every_time;
                         }
                         // The last tick is flushed here because the loop has no trailing step
-                        // after it. With a single tick the index == 0 branch runs instead, so that
-                        // lone trade is never added to list_all_trade_data.
+                        // after it. With a single tick the index == 0 branch runs instead and
+                        // flushes that lone trade itself.
                         if (index == dic_index_to_price_volume.Count - 1)
                         {
                             list_all_trade_data.Add(new per_trade_data_struct(total_money, every_price, total_trade_vol, com_volclass, back_time, list_single_trade_data));
