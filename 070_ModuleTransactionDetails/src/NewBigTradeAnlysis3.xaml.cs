@@ -625,11 +625,12 @@ namespace Module.TransactionDetails
 			pannel_input.Children.Add(gridttl);
 
 			lb.VerticalAlignment = VerticalAlignment.Center;
-			// This keeps the chosen date as yyyyMMdd text. The handler assumes SelectedDate has a
-			// value.
+			// This keeps the chosen date as yyyyMMdd text. A cleared date leaves the previous text in
+			// place.
 			picker.SelectedDateChanged += (sender, e) =>
 			{
-				str_date = picker.SelectedDate.Value.ToString("yyyyMMdd");
+				if (picker.SelectedDate.HasValue)
+					str_date = picker.SelectedDate.Value.ToString("yyyyMMdd");
 			};
 
 			btn_clear = new Weldalio.UI.Controls.DialogButton() { Content = "重置" };
@@ -1089,6 +1090,8 @@ namespace Module.TransactionDetails
 			};
 			btn_cal.Click += (se1, e1) =>
 			{
+				if (!picker.SelectedDate.HasValue)
+					return;
 				Weldalio.Sdk.Bratenor.Current.SendAction("", "", "超级资金.计算", Bratenor.input_mode_type.both_have, "");
 				Weldalio.Sdk.WeldalioBratenor.Current.SendActionInPage(
 					Weldalio.Sdk.BratenorInputDevice.keyboard,
@@ -1223,6 +1226,7 @@ namespace Module.TransactionDetails
 				if (!security.Market.IsOneOfShanghaiShenzhenStockA() && security.Market != Markets.QuitArrange)
 				{
 					tb_state.Text = "暂不支持当前品种！";
+					br_total.Child = tb_state;
 					this.m_timer_time_out.Stop();
 					reset_state();
 					return;
@@ -1285,8 +1289,8 @@ namespace Module.TransactionDetails
 						{
 							request_next("  该日期暂无交易数据");
 						}));
-
-
+						this.m_timer_time_out.Stop();
+						return;
 					}
 					_prev_close_price = preclose;
 					// Limit prices are ±10% of the previous close, rounded to the cent by adding
