@@ -38,6 +38,7 @@ namespace Module.TransactionDetails
         double limit_money = 2000;
         string str_date = "";
         bool is_on_timer = false;
+        volatile bool is_downloading = false;
         List<Security> list_Sec = new List<Security>();
         Dictionary<Security, string> dic_sec_to_name = new Dictionary<Security, string>();
         CheckBox check_zm = new CheckBox() { Content = "主买", IsChecked = true };
@@ -206,25 +207,32 @@ namespace Module.TransactionDetails
             if (is_on_timer)
             {
                 is_on_timer = false;
+                m_tip_timer.Stop();
                 btn_timer.Content = "定时：关";
             }
             else
             {
                 btn_timer.Content = "定时：开";
                 is_on_timer = true;
+                // Polling interval is 15 seconds. The timer is stopped by each tick that starts a
+                // download and restarted only when `download` finishes. So the 15 seconds count
+                // from the end of one download, and downloads never overlap through the timer. A
+                // download already running restarts the timer when it finishes.
+                m_tip_timer.Interval = new TimeSpan(0, 0, 0, 15);
+                if (is_downloading)
+                {
+                    return;
+                }
                 // All state is reset before the first timed download, so the lists and table show
                 // only this run's results.
                 ticks = 0;
                 list_Sec.Clear();
                 m_tip_timer.Stop();
-                // Polling interval is 15 seconds. The timer is stopped by each tick and restarted
-                // only when `download` finishes. So the 15 seconds count from the end of one
-                // download, and downloads never overlap through the timer.
-                m_tip_timer.Interval = new TimeSpan(0, 0, 0, 15);
                 m_tip_timer.Start();
                 tb_box.Clear();
                 list_grid_data.Clear();
                 Thread thr = new Thread(download);
+                is_downloading = true;
                 thr.Start();
             }
         }
@@ -234,12 +242,17 @@ namespace Module.TransactionDetails
         /// </summary>
         private void do_on_timer_once()
         {
+            if (is_downloading)
+            {
+                return;
+            }
             ticks = 0;
             list_Sec.Clear();
             m_tip_timer.Stop();
             tb_box.Clear();
             list_grid_data.Clear();
             Thread thr = new Thread(download);
+            is_downloading = true;
             thr.Start();
         }
 
@@ -270,6 +283,7 @@ namespace Module.TransactionDetails
                     tb.Text = "更新失败";
                 }, DispatcherPriority.Send);
             }
+            is_downloading = false;
             // The timer is restarted here only while timer mode is on. A one-off download leaves
             // it stopped.
             if (is_on_timer)
@@ -351,11 +365,15 @@ namespace Module.TransactionDetails
                         // codes are parsed as large trades.
                         if (code.IndexOf("1") != 0 && code.IndexOf("5") != 0 && code.IndexOf("01") != 0 && code.IndexOf("9") != 0 && code.IndexOf("20") != 0)
                         {
-                            // Any conversion failure here, or on the amount below, is caught by
-                            // the outer catch. It ends parsing of the whole file but keeps the
-                            // codes collected so far.
-                            DateTime time_date = converter.to_datetime(Convert.ToInt64(time), -28800);
-                            double jin_e = Convert.ToDouble(money);
+                            // A line whose time or amount does not convert is skipped, and
+                            // parsing goes on with the next line.
+                            long time_num;
+                            double jin_e;
+                            if (!long.TryParse(time, out time_num) || !double.TryParse(money, out jin_e))
+                            {
+                                continue;
+                            }
+                            DateTime time_date = converter.to_datetime(time_num, -28800);
                             // `limit_money` is entered in units of 10,000 yuan. The default box
                             // value of 3000 means trades of at least 30,000,000 are kept.
                             if (jin_e >= limit_money * 10000)
@@ -370,7 +388,10 @@ namespace Module.TransactionDetails
                                 // Names come from `dic_code_to_name`, which is filled only when a
                                 // quote reply arrives. A code whose reply has not yet arrived gets
                                 // an empty name in the table.
-                                dic_code_to_name.TryGetValue(code, out code_name);
+                                lock (dic_code_to_name)
+                                {
+                                    dic_code_to_name.TryGetValue(code, out code_name);
+                                }
                                 // A trade is kept only when its direction code matches and that
                                 // direction's checkbox is ticked. Unknown direction codes still
                                 // create an empty entry for the code below.
@@ -474,10 +495,13 @@ namespace Module.TransactionDetails
                                 // list, not once per trade.
                                 list_Sec.Add(security);
                                 dic_sec_to_name[security] = code_name;
-                                dic_code_to_name[startcode] = code_name;
+                                lock (dic_code_to_name)
+                                {
+                                    dic_code_to_name[startcode] = code_name;
+                                }
                                 is_first1 = false;
                             }
-                            show_text = show_text + "    " + show_item.Key + "  买入" + (show_item.Value / 10000.0).ToString("F0") + "万元" + "\r\n";
+                            show_text = show_text + "    " + show_item.Key + (show_item.Key.IndexOf("卖出") >= 0 ? "  卖出" : "  买入") + (show_item.Value / 10000.0).ToString("F0") + "万元" + "\r\n";
                         }
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
@@ -648,19 +672,23 @@ namespace Module.TransactionDetails
             }
             try
             {
-                FileStream fs = new FileStream(tempFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
-                WebRequest wreq = WebRequest.Create(url);
-                HttpWebResponse wresp = (HttpWebResponse)wreq.GetResponse();
-                Stream s = wresp.GetResponseStream();
-                byte[] bytes = new byte[1024];
-                int size = s.Read(bytes, 0, (int)bytes.Length);
-                while (size > 0)
+                using (FileStream fs = new FileStream(tempFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
                 {
-                    fs.Write(bytes, 0, size);
-                    size = s.Read(bytes, 0, (int)bytes.Length);
+                    WebRequest wreq = WebRequest.Create(url);
+                    using (HttpWebResponse wresp = (HttpWebResponse)wreq.GetResponse())
+                    {
+                        Stream s = wresp.GetResponseStream();
+                        byte[] bytes = new byte[1024];
+                        int size = s.Read(bytes, 0, (int)bytes.Length);
+                        while (size > 0)
+                        {
+                            fs.Write(bytes, 0, size);
+                            size = s.Read(bytes, 0, (int)bytes.Length);
+                        }
+                        fs.Close();
+                        s.Close();
+                    }
                 }
-                fs.Close();
-                s.Close();
                 // `File.Move` throws if `path` already exists. That case, like any network error,
                 // returns false.
                 File.Move(tempFile, path);  //将文件移到指定目录
@@ -895,7 +923,7 @@ namespace Module.TransactionDetails
 
         private void Btn3_Click(object sender, RoutedEventArgs e)
         {
-            string title = picker.SelectedDate.Value.ToString("MM月dd日2000万大单");
+            string title = picker.SelectedDate.Value.ToString("MM月dd日") + limit_money.ToString() + "万大单";
             Block block = Helpers.ShowCreateNewBlockWindow(Application.Current.MainWindow as WeldalioWindow, title);
             // A cancelled or failed block dialog is checked through `IsBad`, and nothing is added.
             if (block.IsBad == false)
@@ -1018,8 +1046,11 @@ namespace Module.TransactionDetails
 
         private void Picker_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-            // `SelectedDate.Value` throws if the user clears the date.
-            str_date = picker.SelectedDate.Value.ToString("yyyyMMdd");
+            // A cleared date leaves the previous `str_date` in place.
+            if (picker.SelectedDate.HasValue)
+            {
+                str_date = picker.SelectedDate.Value.ToString("yyyyMMdd");
+            }
         }
 
         private void Number_box_TextChanged(object s1, TextChangedEventArgs e1)
@@ -1077,10 +1108,15 @@ namespace Module.TransactionDetails
 
         private void M_tip_timer_Tick(object sender, EventArgs e)
         {
+            if (is_downloading)
+            {
+                return;
+            }
             list_Sec.Clear();
             list_grid_data.Clear();
             tb_box.Clear();
             Thread thr = new Thread(download);
+            is_downloading = true;
             thr.Start();
             // The timer is stopped right after the worker starts. `download` restarts it when it
             // finishes, if timer mode is still on.
