@@ -131,9 +131,9 @@ namespace Module.TransactionDetails.Tools
                         sortflag = "↓";
                     }
                     (last_column.Header as DataGridColumnHeader).Content = name + sortflag;   //排序添加标志，表示升序降序
-                    // Only the amount column is sorted by hand on int_total; the other columns use
-                    // the grid's built-in text sort.
-                    if (name.ToString().Contains("大单金额"))
+                    // The amount and average price columns are sorted by hand on int_total and
+                    // int_ave; the other columns use the grid's built-in text sort.
+                    if (name.ToString().Contains("大单金额") || name.ToString().Contains("平均成本"))
                     {
                         CustomSorting(e);
                     }
@@ -234,9 +234,9 @@ namespace Module.TransactionDetails.Tools
         private void CustomSorting(DataGridSortingEventArgs e)
         {
             e.Handled = true;
-            if (e.Column.SortMemberPath == lastSortMemberPath)
+            if (e.Column.SortDirection != null)
             {
-                if (lastSortDirection == ListSortDirection.Descending)
+                if (e.Column.SortDirection == ListSortDirection.Descending)
                 {
                     e.Column.SortDirection = ListSortDirection.Ascending;
                 }
