@@ -95,12 +95,13 @@ namespace Module.TransactionDetails
                         colorkey = "Brush.Rise";
                     }
 
-                    // -1 clears the arrow and returns before the backing field is updated, so
-                    // _ImageMask keeps its old value and the label keeps its previous colour.
+                    // -1 clears the arrow and returns early, so the label keeps its previous
+                    // colour.
                     if (value == -1)
                     {
                         DrawingImageKey = "";
                         image.Source = null;
+                        _ImageMask = value;
                         return;
                     }                    
                     label.SetForegroundKey(colorkey);
