@@ -168,6 +168,11 @@ namespace Module.StarsSkyPicture
         public void MouseMoveEvent(Object o, MouseEventArgs e)
         {
             // Dragging only works while a left button press on this panel is still unreleased.
+            if (is_begin_drag && e.LeftButton != MouseButtonState.Pressed)
+            {
+                is_begin_drag = false;
+                this.Cursor = Cursors.Arrow;
+            }
             if (is_begin_drag && FullData != null)
             {
                 x++;
