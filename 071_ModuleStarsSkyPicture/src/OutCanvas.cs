@@ -188,9 +188,9 @@ namespace Module.StarsSkyPicture
                 double x_point = inner_canvas.plot_area.Width * (data.x_value - full_Data.x_min) / (full_Data.x_max - full_Data.x_min) + inner_canvas.plot_left;
                 double y_point = inner_canvas.plot_bottom - inner_canvas.plot_area.Height * (data.y_value - full_Data.y_min) / (full_Data.y_max - full_Data.y_min);
 
-                // The right edge is not tested, so points past it stay visible; the +10 keeps the
+                // Points outside the left and right edges are hidden; the +10 keeps the
                 // dot bottom above the axis.
-                if (x_point >= inner_canvas.plot_left && (y_point + 10) <= inner_canvas.plot_bottom && y_point >= inner_canvas.plot_top)
+                if (x_point >= inner_canvas.plot_left && x_point <= inner_canvas.plot_left + inner_canvas.plot_area.Width && (y_point + 10) <= inner_canvas.plot_bottom && y_point >= inner_canvas.plot_top)
                 {
                     // Only a hidden pair is re-shown, so the name checkbox setting is applied
                     // again when a point comes back into view.
