@@ -1151,7 +1151,7 @@ namespace Module.StarsSkyPicture
                        {
 
                            is_data_replied = true;
-                           full_data = null;
+                           this.full_data = null;
                            _enemies.Visibility = Visibility.Hidden;
                            out_canvas.Visibility = Visibility.Hidden;
                            inner_canvas.Visibility = Visibility.Hidden;
@@ -1168,7 +1168,7 @@ namespace Module.StarsSkyPicture
                     max_y_value = Math.Max(max_y_value, sedata.y_value);
                     min_y_vlaue = Math.Min(min_y_vlaue, sedata.y_value);
                 }
-                full_data = new full_security_data() { reply_data = list_sedata };
+                full_security_data full_data = new full_security_data() { reply_data = list_sedata };
                 // The axis range is padded by 10% of the data span on each side so edge points are
                 // not drawn on the border. Example: x from 2 to 12 gives dx = 1, so the axis runs
                 // from 1 to 13.
@@ -1215,6 +1215,7 @@ namespace Module.StarsSkyPicture
                 // the 2-second timer has already ended; otherwise the timer tick does it.
                 this.Dispatcher.BeginInvoke((Action)(() =>
                 {
+                    this.full_data = full_data;
                     is_data_replied= true;
                     if(is_timer_end == true)
                     {
