@@ -69,9 +69,10 @@ namespace Module.StarsSkyPicture
         override public void plot(visual_data data)
         {
             grid_data data1 = data as grid_data;
+            DrawingContext dc = null;
             try
             {
-                DrawingContext dc = RenderOpen();
+                dc = RenderOpen();
 
                 if (data != null)
                 {
@@ -207,12 +208,15 @@ namespace Module.StarsSkyPicture
                     dc.DrawGeometry(QuickBrushes.DataRise, Red_pen, pg);
                 }
                
-                // Any exception, such as parent_canvas being null, is swallowed, and nothing is
-                // drawn for that frame.
-                dc.Close();
+                // Any exception, such as parent_canvas being null, is swallowed, and the frame
+                // keeps only what was drawn before it.
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                if (dc != null) dc.Close();
             }
         }
 
@@ -273,9 +277,9 @@ namespace Module.StarsSkyPicture
             }
             if (data.y_range.min < 0 && data.y_range.max > 0)
             {
-                // This uses max / (max - min) of plot_height without adding any top offset. For y
+                // This uses max / (max - min) of plot_height below plot_top. For y
                 // between -1 and 3, the origin sits at 0.75 of plot_height.
-                y = parent_canvas.plot_height*(data.y_range.max/(data.y_range.max - data.y_range.min));
+                y = parent_canvas.plot_top + parent_canvas.plot_height*(data.y_range.max/(data.y_range.max - data.y_range.min));
             }
             return new Point(x, y);
         }
