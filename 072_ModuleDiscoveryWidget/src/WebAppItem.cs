@@ -68,9 +68,9 @@ namespace Module.DiscoveryWidget
                     return;
                 }
                 WebAppItem web_appitem;
+                string url;
                 try
                 {
-                    string url;
 
                     url = tb_url.Text;
                     if (!url.StartsWith("http://") && !url.StartsWith("https://"))
@@ -96,7 +96,7 @@ namespace Module.DiscoveryWidget
                 web_appitem = new WebAppItem()
                 {
                     name = (string.IsNullOrEmpty(tb_name.Text.Trim())) ? tb_url.Text : tb_name.Text,
-                    Url = tb_url.Text,
+                    Url = url,
                     thumbnail = WebIcon.DefaultBrowser,
                     apptype = -1
                 };
