@@ -10,6 +10,7 @@ using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using System.IO;
 using System.Threading.Tasks;
+using System.Runtime.InteropServices;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Input;
 using Weldalio.Sdk.Misc;
@@ -194,21 +195,31 @@ namespace Module.DiscoveryWidget
             this.SetBackgroundKey("Brush.Transparent");
 
         }
+        [DllImport("user32.dll", SetLastError = true)]
+        private static extern bool DestroyIcon(IntPtr hIcon);
         void SetDefaultImage(MemoryStream ms)
         {
             try
             {
-                var bitmap = new System.Drawing.Bitmap(ms);
-
+                using (ms)
+                using (var bitmap = new System.Drawing.Bitmap(ms))
+                {
                 // GetHicon creates an unmanaged icon handle. The handle is released below once the
                 // WPF image has been built from it.
                 IntPtr icon = bitmap.GetHicon();
+                try
+                {
                 var result = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(icon, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
                 this.MainImage.Child = new System.Windows.Controls.Image() { Source = result, Width = 90, Height = 90 };
                 // The 1-pixel border is shown only around decoded favicons. Icon resources keep
                 // the border at its default.
                 MainImage.BorderThickness = new Thickness(1);
-                ini_file.DeleteObject(icon);
+                }
+                finally
+                {
+                    DestroyIcon(icon);
+                }
+                }
             }
             catch
             {
