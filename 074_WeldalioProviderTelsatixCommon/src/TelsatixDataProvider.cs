@@ -60,8 +60,9 @@ namespace Weldalio.Provider.TelsatixCommon
                     return success;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Diagnostics.Trace.TraceError($"Telsatix request to {requestUrl} failed: {e}");
             }
             return null;
         }
