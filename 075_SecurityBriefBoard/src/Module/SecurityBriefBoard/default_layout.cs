@@ -33,7 +33,7 @@ namespace Module.SecurityBriefBoard
             {QuoteField.MGWFPLR,"SecurityBriefBoard.MGWFPLR" },
             {QuoteField.MGXJL,"SecurityBriefBoard.MGXJL" },
             {QuoteField.ROE,"SecurityBriefBoard.ROE" },
-            {QuoteField.GDZS,"SecurityBriefBoard.ROE" },
+            {QuoteField.GDZS,"SecurityBriefBoard.GDZS" },
             {QuoteField.GDRSBHL,"SecurityBriefBoard.GDRSBHL" }
         };
         readonly List<Requestor> _requestors = new List<Requestor>();
@@ -227,7 +227,7 @@ namespace Module.SecurityBriefBoard
                             new[] { "展开盘口数据", "盘口" });
                     }
                 };
-            (ConsoleCommands.app_module_shrink_spage as ConsoleCommand).command_binding.Executed += (e, ec) =>
+            ExecutedRoutedEventHandler shrink_handler = (e, ec) =>
                 {
                     if (_scroll_view.Height != 75)
                     {
@@ -236,6 +236,14 @@ namespace Module.SecurityBriefBoard
                         dock_panel.set_text_tooltip("SecurityBriefBoard.CanDown");
                         dock_panel.Height = common_brief_height + 5;
                     }
+                };
+            var shrink_binding = (ConsoleCommands.app_module_shrink_spage as ConsoleCommand).command_binding;
+            shrink_binding.Executed += shrink_handler;
+            Unloaded += (s, e) => shrink_binding.Executed -= shrink_handler;
+            Loaded += (s, e) =>
+                {
+                    shrink_binding.Executed -= shrink_handler;
+                    shrink_binding.Executed += shrink_handler;
                 };
         }
 
