@@ -59,9 +59,11 @@ namespace Weldalio.NanoApps.LegacyPages
                 if (IsVisible)
                 {
                     // Switching to another fund starts again with 占净值% marked as sorted
-                    // descending. Only the sort state is reset here; the view's own Sort is left
-                    // as is.
+                    // descending. The sort state and the view's own Sort are both reset here.
+                    dic_sort[CYL] = "N";
+                    dic_sort[SZ] = "N";
                     dic_sort[ZJZ] = "D";//多只基金切换时恢复默认排序
+                    data_table.DefaultView.Sort = ZJZ + " DESC";
                     do_request_security_and_fill_grid();
                     dg.ItemsSource = data_table.DefaultView;
                 }
@@ -236,7 +238,6 @@ namespace Weldalio.NanoApps.LegacyPages
         {
             // With zero or one row there is nothing to reorder.
             if (data_table.Rows.Count <= 1) return;
-            var temp = data_table.Copy();
 
             DataView dv = data_table.DefaultView;
             // A click cycles N or A to D, and D to A. So the first click on a column always sorts
@@ -258,10 +259,9 @@ namespace Weldalio.NanoApps.LegacyPages
                 dic_sort[header_name] = "A";
             }
 
-            // The grid shows a sorted snapshot while data_table keeps fetch order. A new fetch
-            // replaces the snapshot by rebinding to data_table.DefaultView.
-            temp = dv.ToTable();
-            dg.ItemsSource = temp.DefaultView;
+            // The grid shows data_table's sorted default view while data_table keeps fetch
+            // order, so rows added later by a running fetch are shown too.
+            dg.ItemsSource = dv;
         }
 
         void change_grid_content()
@@ -269,12 +269,15 @@ namespace Weldalio.NanoApps.LegacyPages
             Content = txt_content;
         }
 
+        int fill_generation = 0;
+
         /// <summary>
         /// Because this is async void, every failure must be caught here; otherwise the exception
         /// would be lost to the caller. Any exception swaps the grid for the "no holdings" text.
         /// </summary>
         async void do_request_security_and_fill_grid()
         {
+            int generation = ++fill_generation;
             try
             {
                 // An earlier empty result may have left the text in place; the grid is put back
@@ -296,6 +299,8 @@ namespace Weldalio.NanoApps.LegacyPages
                 }
 
                 string reply =await Weldalio.Core.Globals.HttpGetStringAsync("http://fund.10jqka.com.cn/" + code + "/holdstock.json", false);
+                if (generation != fill_generation)
+                    return;
                 if (string.IsNullOrEmpty(reply))
                 {
                     change_grid_content();
@@ -337,6 +342,8 @@ namespace Weldalio.NanoApps.LegacyPages
                     {
                         query_json = new CodeListReplyData(await DataCenterExtension.RequestQuerySecuritiesV2(Weldalio.Sdk.NewProtocol.DataCenter, tokens.FirstOrDefault()));
                     }
+                    if (generation != fill_generation)
+                        return;
 
                     // A stock whose lookup returns no match is dropped from the table.
                     if (query_json?.data?.Count < 1)
