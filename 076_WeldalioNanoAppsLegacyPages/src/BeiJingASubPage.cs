@@ -208,6 +208,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
         async void SetBelongsHeader(object sender, RoutedEventArgs e)
         {
+            BelongsWindow.Current.getWindow().Loaded -= SetBelongsHeader;
             await BelongsWindow.Current.setContent(new BelongsConfiguare()
             {
                 securityName = "",
@@ -595,6 +596,10 @@ namespace Weldalio.NanoApps.LegacyPages
                         else
                         {
                             var result = await NewProtocol.DataCenter.RequestIndustryNameV2(new[] { value });
+                            if (!value.Equals(this.security))
+                            {
+                                return;
+                            }
                             var name = result.AsString();
                             if (string.IsNullOrEmpty(name))
                             {
