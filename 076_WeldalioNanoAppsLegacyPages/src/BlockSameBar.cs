@@ -123,9 +123,9 @@ namespace Weldalio.NanoApps.LegacyPages
                 };
                 button.SetContentKey(info.ResourceKey);
 
-                // The preset is checked against the raw ini values, so when nothing was saved no
-                // preset starts checked even though the grid defaults to 2 by 2.
-                if (info.Col == colPos && info.Row == rowPos)
+                // The preset is checked against the effective grid, so when nothing was saved the
+                // 2 by 2 default preset starts checked.
+                if (info.Col == col_count && info.Row == row_count)
                 {
                     button.IsChecked = true;
                 }
