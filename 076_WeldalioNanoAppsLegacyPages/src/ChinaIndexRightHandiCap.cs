@@ -305,7 +305,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 YearArr2[(year - 4) % 12],//年被十二整除对应前面的地支
                 Zodiac[(year - 4) % 12],//年被十二整除也对应前面的生肖
                 ChineseMonth[leapMonth > 0 && leapMonth <= month ? month - 1 : month],//闰月及其之后的月份需减一
-                Named[(day == 10 ? day - 1 : day) / 10],//其中有个唯一特殊的就是初十，需要单独判定
+                day == 20 ? ChineseNumer[2] : Named[(day == 10 ? day - 1 : day) / 10],//其中特殊的是初十和二十，需要单独判定
                 ChineseNumer[day % 10]);
         }
 
