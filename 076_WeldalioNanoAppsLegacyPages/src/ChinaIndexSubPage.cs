@@ -398,7 +398,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 try
                 {
                     string strShow = "";
-                    var document = JsonDocument.Parse(content);
+                    using var document = JsonDocument.Parse(content);
                     var root = document.RootElement;
 
                     var results = root.GetProperty("result");
