@@ -1143,6 +1143,8 @@ namespace Weldalio.NanoApps.LegacyPages
                             if (isShShA)
                             {
                                 var ret = await NewProtocol.DataCenter.RequestIndustryNameV2(new[] { value }, "");
+                                if (!value.Equals(this.security))
+                                    return;
                                 var industryStr = ret.AsString();
                                 if (string.IsNullOrEmpty(industryStr))
                                     break;
@@ -1495,6 +1497,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // Set before any width work so that Middle_right_layouter_SizeChanged and
             // Right_layouter_IsVisibleChanged treat the column changes below as editor changes.
             // Otherwise they would save them as panel widths or collapse the column.
+            bool wasWebLayerVisible = _isWebLayerVisible;
             _isWebLayerVisible = true;
 
             // With skipNavigation the browser keeps its current page. Only the width and slide
@@ -1527,7 +1530,7 @@ namespace Weldalio.NanoApps.LegacyPages
             }
 
             // 1. 读取列表框当前宽度（用户拖拽宽度）
-            if (middle_right_layouter != null)
+            if (middle_right_layouter != null && !wasWebLayerVisible)
             {
                 // The current column width is taken as the panel width to restore on hide. A value
                 // of zero or NaN counts as "unknown", and the width then falls back to the saved
