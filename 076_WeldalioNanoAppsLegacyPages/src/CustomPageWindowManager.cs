@@ -390,9 +390,9 @@ namespace Weldalio.NanoApps.LegacyPages
                 System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromHandle(new System.Windows.Interop.WindowInteropHelper(mainWindow).Handle);
                 double num = Weldalio.Sdk.Misc.OS.dpi_scale;//DPI放缩
                 window.Left = screen.WorkingArea.Right / num - window.Width - 1;
-                // Uses the working-area height, not its bottom, so this is correct only when that
-                // screen's working area starts at top 0.
-                window.Top = screen.WorkingArea.Height / num - window.Height - StatusBarHeight;
+                // Uses the working-area bottom, so this holds for screens whose working area does
+                // not start at top 0.
+                window.Top = screen.WorkingArea.Bottom / num - window.Height - StatusBarHeight;
             }
             else
             {
@@ -464,9 +464,8 @@ namespace Weldalio.NanoApps.LegacyPages
         {
             if (_windows.TryGetValue(windowId, out WeldalioWindow? window))
             {
-                // Hides the window rather than closing it, so Closing and Closed do not run, and
-                // its position is not saved.
-                window.Hide();
+                // Closes the window, so Closing saves its position and Closed removes its id.
+                window.Close();
                 _windows.Remove(windowId);
             }
         }
