@@ -328,9 +328,8 @@ namespace Weldalio.NanoApps.LegacyPages
             var tabItem = MainTab.SelectedItem as SaveableDragTabItem;
             if (tabItem != null && tabItem.Content == null)
             {
-                // Reads selectedDragTab before it is updated below, so the path holds the previous
-                // tab's header, or null on the first switch.
-                BratenorData.SetCurPath(ePageNodeLevel.Level1, this.selectedDragTab?.Header?.ToString(), false);
+                // The path holds the header of the newly selected tab.
+                BratenorData.SetCurPath(ePageNodeLevel.Level1, tabItem.Header?.ToString(), false);
                 CreateTabItemContentByKey(tabItem);
             }
             // Switches made while hidden are neither logged nor recorded in selectedDragTab, so
