@@ -189,6 +189,7 @@ namespace Weldalio.NanoApps.LegacyPages
                                 await Task.Delay((int)(this.AnimationTimeSpan.TotalMilliseconds / 2 + 1));
 
                             UnRegisterDataAnalysisFocusEvent(this.dataAnlaysis.SubChild);
+                            this.types = null;
                             (this.dataAnlaysis.SubChild as IDataAnalysisConfigurable).DataAnalysisTypes = info.dataAnalysis;
                             RegisterDataAnalysisFocusEvent(this.dataAnlaysis.SubChild);
                             (this.dataAnlaysis.SubChild as IDataAnalysisConfigurable).Resize(2, 2);
@@ -367,19 +368,42 @@ namespace Weldalio.NanoApps.LegacyPages
                 this.timer = null;
             }
             this.timer = new Timer(60000);
+            var current = this.timer;
             this.timer.Elapsed += async (object sender, ElapsedEventArgs e) =>
             {
-                List<Security> list1 = await v3MethodAsync(tt);
-                this.Dispatcher.Invoke(() =>
+                try
                 {
-                    (this.CurGridWidget as ILocalSecuritiesSettable).OnlySetSecurities(list1);
-                    this.SetCustom(header, securityGrid, list1.Count);
-                });
+                    List<Security> list1 = await v3MethodAsync(tt);
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        if (this.timer != current)
+                            return;
+                        (this.CurGridWidget as ILocalSecuritiesSettable).OnlySetSecurities(list1);
+                        this.SetCustom(header, securityGrid, list1.Count);
+                    });
+                }
+                catch (Exception ex)
+                {
+                    Weldalio.Core.Protocols.Logger.Error("FullScreenPage.StartTimer:" + ex.Message, true);
+                }
             };
-            List<Security> list = await v3MethodAsync(tt);
-            (this.CurGridWidget as ILocalSecuritiesSettable).OnlySetSecurities(list);
-            this.SetCustom(header, securityGrid, list.Count);
-            this.timer?.Start();
+            List<Security> list = null;
+            try
+            {
+                list = await v3MethodAsync(tt);
+            }
+            catch (Exception ex)
+            {
+                Weldalio.Core.Protocols.Logger.Error("FullScreenPage.StartTimer:" + ex.Message, true);
+            }
+            if (this.timer != current)
+                return;
+            if (list != null)
+            {
+                (this.CurGridWidget as ILocalSecuritiesSettable).OnlySetSecurities(list);
+                this.SetCustom(header, securityGrid, list.Count);
+            }
+            current.Start();
         }
 
         private void SetCustom(string header, PresentationItem securityGrid, int num)
