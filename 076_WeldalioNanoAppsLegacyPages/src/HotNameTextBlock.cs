@@ -43,8 +43,8 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 // Accepts only a new security in the JalsavanIndex or HongkongJalsavanIndex market; a
                 // repeated or other-market value is ignored and keeps the old name, and a null
-                // value throws on its Market.
-                if (!(_se == value || !value.Market.IsOneOf(Markets.JalsavanIndex, Markets.HongkongJalsavanIndex)))
+                // value is stored without a name lookup.
+                if (!(_se == value || (value != null && !value.Market.IsOneOf(Markets.JalsavanIndex, Markets.HongkongJalsavanIndex))))
                 {
                     _se = value;
                     // Not awaited, so a later setter call can start a second lookup and whichever
