@@ -175,6 +175,10 @@ namespace Weldalio.NanoApps.LegacyPages
             FrameworkElement frameworkElement = new FrameworkElement();
             if (_defaultSelectedTabItems.TryGetValue(dockingName, out var str))
             {
+                if (_normevikCefWinform?.Parent is ContentControl previousOwner)
+                {
+                    previousOwner.Content = null;
+                }
                 frameworkElement = this.ToUrlChrome(str);
                 this.AddActionInPage();
                 this.UpdateTimeDic();
