@@ -145,9 +145,9 @@ namespace Weldalio.NanoApps.LegacyPages
             RightLayouterChild0.ColumnDefinitions.Last().Width = new GridLength(0, GridUnitType.Pixel);
             watch_part_width = (int)e.NewSize.Width;
             middle_right_layouter.ColumnDefinitions.Last().Width = new GridLength(watch_part_width, GridUnitType.Pixel);
-            // The first layout pass comes with an empty PreviousSize, and skipping it stops the
+            // The first layout pass comes with a zero PreviousSize, and skipping it stops the
             // initial size from overwriting the stored width.
-            if (!e.PreviousSize.IsEmpty)
+            if (!e.PreviousSize.IsEmpty && e.PreviousSize.Width > 0)
             {
                 personal_center.instance.SetLayoutValue("layout_set/layout_btn_state//" + page_name + "/level2_right_layout_width", $"{watch_part_width}", "right_layout");
             }
@@ -162,6 +162,7 @@ namespace Weldalio.NanoApps.LegacyPages
             if ((bool)e.NewValue)
             {
                 middle_right_layouter.ColumnDefinitions.Last().MinWidth = 400;
+                middle_right_layouter.Splitter.IsEnabled = true;
                 string val2 = personal_center.instance.GetValue("//level2");
                 int val = -1;
                 int.TryParse(val2, out val);
