@@ -395,6 +395,7 @@ namespace Weldalio.NanoApps.LegacyPages
             if (_rightContentContainer == null || _rightWebLayer == null)
                 return;
 
+            bool wasWebLayerVisible = _isWebLayerVisible;
             _isWebLayerVisible = true;
             if (_rightWebBrowser != null && !skipNavigation)
             {
@@ -422,7 +423,7 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 // 记录当前的盘中宽度，防止覆盖为 0
                 double currentColWidth = middle_right_layouter.ColumnDefinitions.Last().Width.Value;
-                if (!double.IsNaN(currentColWidth) && currentColWidth > 0)
+                if (!wasWebLayerVisible && !double.IsNaN(currentColWidth) && currentColWidth > 0)
                 {
                     _handicapGuard.UserHandicapWidth = currentColWidth;
                 }
@@ -1466,11 +1467,13 @@ namespace Weldalio.NanoApps.LegacyPages
                         if (isHaveIndustyFlag)
                         {
                             var industryName = (await Weldalio.Core.DataCenterExtension.RequestIndustryNameV2(Weldalio.Sdk.NewProtocol.DataCenter, new Weldalio.Core.Security[] { value })).AsString();
+                            if (!value.Equals(this.security)) return;
                             //如果返回行业名为空。就说明为新股，或者其他未知原因 不需要获取
                             if (string.IsNullOrEmpty(industryName))
                             {
-                                // An empty industry name ends the loop, leaving the header as it
-                                // was. The visibility step below still runs.
+                                // An empty industry name resets the header and ends the loop.
+                                // The visibility step below still runs.
+                                tabItem.Header = "行业资讯";
                                 break;
                             }
                             else
