@@ -265,6 +265,10 @@ namespace Weldalio.NanoApps.LegacyPages
 						if (isStock)
 						{
 							var response = await NewProtocol.DataCenter.RequestIndustryNameV2(new[] { value });
+							if (oldSecurity != value)
+							{
+								return;
+							}
 							string industryName = response.AsString();
 							string[] splittedIndustry = industryName.Split(',');
 							// With at least three comma-separated parts the second one is the
