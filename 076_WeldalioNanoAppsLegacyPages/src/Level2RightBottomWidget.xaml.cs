@@ -52,15 +52,15 @@ namespace Weldalio.NanoApps.LegacyPages
         public WeldalioWindow NewWindow;
 
         /// <summary>
-        /// Each widget is registered under its WidgetKeys name. set_module_security looks them up
-        /// by ModuleKey, so the two names must match.
+        /// Each widget is registered under the WidgetKeys name of its tab definition.
+        /// set_module_security looks them up by ModuleKey, so the two names must match.
         /// </summary>
         public Level2RightBottomWidget()
         {
             this.trade_detail_nav = ModuleHost.CreateWidget(WidgetKeys.TradingDetails);
             (this.trade_detail_nav as ISetBigTradeDetails).IsBigTradeMode = false;
             trade_detail_nav.CastGroup = WidgetGroups.InLayout;
-            ModuleDictionary[WidgetKeys.TradingDetails.ToString()] = trade_detail_nav;
+            ModuleDictionary[WidgetKeys.TradingHistory.ToString()] = trade_detail_nav;
 
             this.capital_nav = ModuleHost.CreateWidget(WidgetKeys.CapitalFlow);
             this.capital_nav.CastGroup = WidgetGroups.InLayout;
@@ -163,11 +163,11 @@ namespace Weldalio.NanoApps.LegacyPages
                 double btnMouwWidth = Weldalio.UI.Theme.Fonts.MakeFormattedText("▪▪▪", System.Windows.Media.Brushes.White, Weldalio.UI.Theme.Fonts.Bigger).Width + 10;
                 var items = transaction_and_captal_tab.Items;
                 var allTabItemWidth = new List<double>();
-                // The measure is unconstrained, so DesiredSize is the natural width. Example: a
-                // desired width of 400 and overflow text of 20 give btnMouwWidth 30 and totalwidth
+                // The available width is the panel's laid-out width. Example: an actual width of
+                // 400 and overflow text of 20 give btnMouwWidth 30 and totalwidth
                 // 400 - 25 - 30 = 345.
                 this.Measure(new System.Windows.Size(double.PositiveInfinity, double.PositiveInfinity));
-                var totalwidth = this.DesiredSize.Width - btn_new.Width - btnMouwWidth;
+                var totalwidth = this.ActualWidth - btn_new.Width - btnMouwWidth;
 
                 int index = 0;
                 Dictionary<int, TabItem> hideIndexs = new Dictionary<int, TabItem>();
@@ -416,6 +416,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     {
                         (TabPanel as FrameworkElement).Visibility = Visibility.Visible;
                     }
+                    transaction_and_captal_tab.Tag = null;
                     // Coming from a market outside this list, the new button is offered except for
                     // B shares and CDRs, and the first tab is selected.
                     if (orgSecurity.Market.IsNotOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB,
