@@ -50,9 +50,16 @@ namespace Weldalio.NanoApps.LegacyPages
             }
 
             sub_timer = new Timer(8000);
-            sub_timer.Elapsed += (sender, e) =>
+            sub_timer.Elapsed += async (sender, e) =>
             {
-                do_request();
+                try
+                {
+                    await do_request();
+                }
+                catch (Exception ex)
+                {
+                    Weldalio.Core.Protocols.Logger.Error("LimitupWidget.do_request:" + ex.Message, true);
+                }
             };
 
             sub_timer.Start();
