@@ -34,10 +34,16 @@ namespace Weldalio.NanoApps.LegacyPages
             this.PreviewKeyDown += HandlePreviewKeyDown;
             this.KeyDown += handleKeyDown;
             this.IsVisibleChanged += HandleIsVisibleChanged;
+            this.Unloaded += delegate (object sender, RoutedEventArgs e)
+            {
+                ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed -= change_selected_code;
+            };
 
             //快捷键家在问题转这里解决临时方案
             this.Loaded += delegate (object sender, RoutedEventArgs e)
             {
+                ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed -= change_selected_code;
+                ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += change_selected_code;
                 // Loaded can fire while the page is hidden. Focus is only given to the grid when
                 // the page is both visible and loaded, so the hotkeys reach it.
                 if (IsVisible && IsLoaded)
