@@ -20,6 +20,7 @@ namespace Weldalio.NanoApps.LegacyPages
     {
         private Security _security = Security.BadSecurity;
         private bool _bIsETFSecurity = false;
+        private int _requestId = 0;
         public Security Security
         {
             get
@@ -143,6 +144,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // Snapshot of the code taken before the await. A security change during the request
             // does not alter the URL already built.
             string curSecuCode = this._security.Code.ToString();
+            int requestId = ++_requestId;
             // A hidden control or a bad security never issues a request and shows the empty-data
             // tip instead. curSecuCode is read before this check, so _security must not be null.
             if (!IsVisible || Security.IsNullOrBad(this._security))
@@ -162,6 +164,10 @@ namespace Weldalio.NanoApps.LegacyPages
                 else
                 {
                     strReply = await Globals.HttpGetStringAsync("http://ai.quotes.example/fund/api/toptenstock?code=" + curSecuCode, bCloseConnection: false);
+                }
+                if (requestId != _requestId)
+                {
+                    return;
                 }
 
                 // An empty reply is treated as a timeout or no data. It is logged and the
