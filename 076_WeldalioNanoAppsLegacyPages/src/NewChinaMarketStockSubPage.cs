@@ -807,6 +807,10 @@ namespace Weldalio.NanoApps.LegacyPages
                             // the loop, which also skips the tab visibility updates for the
                             // remaining tabs.
                             var industry = (await NewProtocol.DataCenter.RequestIndustryNameV2(new[] { args_new_security })).AsString();
+                            if (this.security != args_new_security)
+                            {
+                                return;
+                            }
                             if (industry == null)
                             {
                                 break;
