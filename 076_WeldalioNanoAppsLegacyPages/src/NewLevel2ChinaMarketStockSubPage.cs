@@ -116,12 +116,13 @@ namespace Weldalio.NanoApps.LegacyPages
             if (!this.right_layouter.IsVisible)
             {
                 middle_right_layouter.ActualGrid.ColumnDefinitions.Last().Width = new System.Windows.GridLength(0, System.Windows.GridUnitType.Pixel);
-                // The splitter stays disabled after this, because the visible branch below never
+                // The splitter stays disabled while the panel is hidden. The visible branch below
                 // turns it back on.
                 this.middle_right_layouter.Splitter.IsEnabled = false;
             }
             else
             {
+                this.middle_right_layouter.Splitter.IsEnabled = true;
                 // The fractional width is truncated. For example, 503.7 px is saved as "503".
                 this.watch_part_width = (int)e.NewSize.Width;
                 middle_right_layouter.ActualGrid.ColumnDefinitions.Last().Width = new System.Windows.GridLength(watch_part_width, System.Windows.GridUnitType.Pixel);
@@ -826,15 +827,15 @@ namespace Weldalio.NanoApps.LegacyPages
                 // throws. The loop stops at the first industry tab.
                 var tab = item as System.Windows.Controls.TabItem;
                 string _headstr = "";
-                // Both branches use ToString. A Border header therefore yields its type name and
-                // will not match, so only string headers can be found and renamed.
+                // A string header uses ToString. A Border header uses the text of its first
+                // TextBlock.
                 if (!(tab.Header is System.Windows.Controls.Border))
                 {
                     _headstr = tab.Header.ToString();
                 }
                 else
                 {
-                    _headstr = tab.Header.ToString();
+                    _headstr = (tab.Header as System.Windows.Controls.Border).find_visual_children<System.Windows.Controls.TextBlock>().FirstOrDefault()?.Text ?? "";
                 }
                 if (_headstr.Contains("行业资讯"))
                 {
@@ -909,7 +910,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         }
                         else
                         {
-                            _headstr = tab.Header.ToString();
+                            _headstr = (tab.Header as System.Windows.Controls.Border).find_visual_children<System.Windows.Controls.TextBlock>().FirstOrDefault()?.Text ?? "";
                         }
                         if (_headstr.Contains("行业资讯"))
                         {
@@ -940,10 +941,14 @@ namespace Weldalio.NanoApps.LegacyPages
                                 // enumeration.
                                 var response = await Weldalio.Core.DataCenterExtension.RequestIndustryNameV2(
                                     Weldalio.Sdk.NewProtocol.DataCenter, new List<Weldalio.Core.Security> { new_security });
-                                // An empty reply leaves the industry tab header as it was, which
-                                // may still name the previous stock's industry.
+                                if (!this._security.Equals(new_security))
+                                {
+                                    return;
+                                }
+                                // An empty reply resets the industry tab header to the plain name.
                                 if (string.IsNullOrEmpty(response.AsString()))
                                 {
+                                    tab.Header = "行业资讯";
                                     break;
                                 }
                                 DoReplyIndustryTab(response.AsString());
