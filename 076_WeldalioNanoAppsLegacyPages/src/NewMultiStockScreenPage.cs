@@ -25,6 +25,13 @@ namespace Weldalio.NanoApps.LegacyPages
         {
             widget = ModuleHost.CreateWidget(WidgetKeys.StockCompareKey);
             (ConsoleCommands.keyboard_elf_result_cast as ConsoleCommand).command_binding.Executed += change_selected_code; ;
+            Loaded += (s, e) =>
+            {
+                var binding = (ConsoleCommands.keyboard_elf_result_cast as ConsoleCommand).command_binding;
+                binding.Executed -= change_selected_code;
+                binding.Executed += change_selected_code;
+            };
+            Unloaded += (s, e) => (ConsoleCommands.keyboard_elf_result_cast as ConsoleCommand).command_binding.Executed -= change_selected_code;
             this.Child = widget;
         }
 
