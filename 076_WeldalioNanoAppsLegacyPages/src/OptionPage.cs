@@ -109,7 +109,10 @@ namespace Weldalio.NanoApps.LegacyPages
         { 
             QuoteFields.exerciseprice,
             QuoteFields.option_callput_flag,
-            QuoteFields.option_info
+            QuoteFields.option_info,
+            QuoteFields.option_exercise_price,
+            QuoteFields.option_expire_day,
+            QuoteFields.option_exercise_day
         };
 
         private Dictionary<Market, Market> _optionMarketDic;
@@ -434,14 +437,15 @@ namespace Weldalio.NanoApps.LegacyPages
             // -1 marks "no price yet". Theme and language handlers skip recolouring while the
             // price is below zero.
             _lastPrice = -1;
-            var pushResult = await DataCenterExtension.RequestRealTimeV2WithCache(NewProtocol.DataCenter, new List<Security>() { selectSecurity }, _subScribeFields);
+            var nameFields = new List<QuoteField>(_subScribeFields) { QuoteFields.security_name };
+            var pushResult = await DataCenterExtension.RequestRealTimeV2WithCache(NewProtocol.DataCenter, new List<Security>() { selectSecurity }, nameFields);
             // The request was awaited, so another underlying may have been chosen meanwhile. Stale
             // replies are dropped.
             if (!selectSecurity.Equals(_selectSecurity))
             {
                 return;
             }
-            var data = new RealtimeReplyDataWithCache(pushResult, _optionFieldsList);
+            var data = new RealtimeReplyDataWithCache(pushResult, nameFields);
             if (data.Data.ContainsKey(selectSecurity))
             {
                 securyNameLable.Content = data.Data[selectSecurity][QuoteFields.security_name].ValueAsString();
