@@ -71,14 +71,17 @@ namespace Weldalio.NanoApps.LegacyPages
         {
             // This runs outside the try, so a resource missing under that name throws here instead
             // of returning null.
-            XmlReader xmlReader = XmlReader.Create(Assembly.GetExecutingAssembly().GetManifestResourceStream(FilePath));
+            XmlReader xmlReader = XmlReader.Create(Assembly.GetExecutingAssembly().GetManifestResourceStream(FilePath), new XmlReaderSettings { CloseInput = true });
             XmlSerializer xml = new XmlSerializer(typeof(T));
             // A malformed file yields null here, which leaves quotePages null.
             try { return xml.Deserialize(xmlReader) as T; }
             catch (Exception)
             {
-                xmlReader.Dispose();
                 return default(T);
+            }
+            finally
+            {
+                xmlReader.Dispose();
             }
         }
     }
