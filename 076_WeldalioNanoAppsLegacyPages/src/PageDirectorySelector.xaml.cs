@@ -140,9 +140,10 @@ namespace Weldalio.NanoApps.LegacyPages
             get => _newCategoryName;
             set
             {
-                // Null is stored as empty so Trim in ConfirmAddNew cannot throw. Only the command
-                // is notified, not the binding.
+                // Null is stored as empty so Trim in ConfirmAddNew cannot throw. Both the binding
+                // and the command are notified.
                 _newCategoryName = value ?? string.Empty;
+                OnPropertyChanged(nameof(NewCategoryName));
                 ((LumiRelayCommand)ConfirmAddNewCommand).RaiseCanExecuteChanged(); // 通知命令状态变化
             }
         }
