@@ -261,7 +261,8 @@ namespace Weldalio.NanoApps.LegacyPages
         //设置一级行业地域数据
         private void InitStocksGrid()
         {
-            // Entries are never removed, so a rebuild adds to or overwrites the existing map.
+            // The map is cleared first, so a rebuild holds only the current blocks.
+            dicStocksGird.Clear();
             StockList.ForEach(item => {
                 dicStocksGird[item.name] = item;
             });
