@@ -16,7 +16,7 @@ namespace Weldalio.NanoApps.LegacyPages
         /// These properties use new to hide inherited members and are registered on this type, so
         /// they only affect this board's own layout and drawing.
         /// </summary>
-        public static readonly DependencyProperty PaddingProperty = DependencyProperty.Register("Padding", typeof(Thickness), typeof(PresentationBoard), new PropertyMetadata(new Thickness(10)));
+        public static readonly DependencyProperty PaddingProperty = DependencyProperty.Register("Padding", typeof(Thickness), typeof(PresentationBoard), new FrameworkPropertyMetadata(new Thickness(10), FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender));
 
         public new Thickness Padding
         {
