@@ -198,14 +198,12 @@ namespace Weldalio.NanoApps.LegacyPages
                 return Items.IndexOf(SelectedItem);
             }
             // Out-of-range values clamp to the first or last page, so GoNext and GoAhead stop at
-            // the ends. The early return compares the raw value, so a value that clamps to the
-            // current index still raises SelectionChanging and updates PreIndex.
+            // the ends. A value that clamps to the current index changes nothing, PreIndex included.
             set
             {
                 if (Items.Count == 0) return;
                 var _oldIndex = _selectedIndex;
                 if (value == _oldIndex) return;
-                PreIndex = _oldIndex;
                 if (value >= Items.Count)
                     _selectedIndex = Items.Count - 1;
                 else if (value < 0)
@@ -216,6 +214,8 @@ namespace Weldalio.NanoApps.LegacyPages
                 {
                     _selectedIndex = value;
                 }
+                if (_selectedIndex == _oldIndex) return;
+                PreIndex = _oldIndex;
                 var currentItem = Items[_selectedIndex];
 
                 // The event fires with the old item before SelectedItem changes, so handlers see
