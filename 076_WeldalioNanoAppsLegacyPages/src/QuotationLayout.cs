@@ -132,7 +132,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 // A placeholder security is cast first and the current security second. The
                 // current security therefore arrives as a new selection and the pages reload it.
                 ConsoleCommands.keyboard_elf_result_cast.command.Execute(kw_args, Application.Current.MainWindow);
-                kw_args.new_security = Helpers._Security;
+                kw_args.new_security = security;
                 ConsoleCommands.keyboard_elf_result_cast.command.Execute(kw_args, Application.Current.MainWindow);
                 #endregion
             });
