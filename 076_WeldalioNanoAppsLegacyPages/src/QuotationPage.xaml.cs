@@ -1086,7 +1086,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
                 reply_data = new SortedCollectionReplyData(sortCollection.securities, sortCollection.total_count);
             }
-            else if (pre_args.securities.Count > 200)
+            else if (pre_args.securities != null && pre_args.securities.Count > 200)
             {
                 FutureProRiseSecuritiesEvent(pre_args.block, pre_args.securities, security);
                 return;
@@ -1106,7 +1106,10 @@ namespace Weldalio.NanoApps.LegacyPages
                 reply_data = new SortedCollectionReplyData(ee, args);
             }
 
-            ProcessSort(reply_data);
+            if (reply_data != null)
+            {
+                ProcessSort(reply_data);
+            }
         }
 
         private async Task<MarketListReplyData> GetReqeustSecurityByMarket(Block m_block, int begin, short Count, SortArgs sortArg)
