@@ -225,7 +225,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 else
                     this.trade_latest_time1 = time_zone_market_info_service.instance.GetTradeDate(security);
 
-                CandleReplyDataV2 candleReplyData = new CandleReplyDataV2(await NewProtocol.DataCenter.RequestCandleV2(releated_securites.sh_index, Periods.day, 21L, "0", (IEnumerable<QuoteField>)this._fields, new RightArgs()
+                CandleReplyDataV2 candleReplyData = new CandleReplyDataV2(await NewProtocol.DataCenter.RequestCandleV2(releated_securites.sh_index, Periods.day, 22L, "0", (IEnumerable<QuoteField>)this._fields, new RightArgs()
                 {
                     Status = RightStatus.Normal
                 }, "", new DateTime?()), Periods.day, null);
@@ -233,16 +233,15 @@ namespace Weldalio.NanoApps.LegacyPages
                 int index = 21;
                 // The history columns are labelled from the index candles, newest first. When the
                 // session's trade date is not the newest candle's date, that trade date belongs to
-                // a day with no candle yet. Id 592550 then takes the trade date, and every other
-                // id moves one candle further back.
+                // a day with no candle yet. Id 592550 then takes the trade date, and the other ids
+                // start from the newest candle.
                 if (!this.trade_latest_time1.Equals(candleReplyData.data[index][(Field)QuoteFields.date_time].ToString()))
                 {
                     this.keyValues.Add("592550", this.trade_latest_time1);
-                    // This removes the id from the field list itself, so the shift happens only
-                    // once. RequestHead runs only on the first show, which keeps a second pass
+                    // This removes the id from the field list itself, so the loop below skips
+                    // it. RequestHead runs only on the first show, which keeps a second pass
                     // from meeting a shortened list.
                     this._ids.Remove("592550");
-                    --index;
                 }
                 // The ids are in newest-first order, and index counts down in step with them. Each
                 // id therefore gets the date one candle older than the id before it.
@@ -253,13 +252,13 @@ namespace Weldalio.NanoApps.LegacyPages
                 }
                 // The optional columns are hidden to match the checkbox defaults in
                 // MakeCenterPanel. With no saved settings, every optional column except 900031
-                // (reason) is dropped. With saved settings, only the ids stored as false are
-                // dropped, and ids missing from the file stay in the header.
+                // (reason) is dropped. With saved settings, the ids stored as false are dropped,
+                // and ids missing from the file follow the same defaults.
                 foreach (string removeId in this._removeIds)
                 {
                     if (_congfig.Count != 0)
                     {
-                        if (_congfig.ContainsKey(removeId) && !_congfig[removeId])
+                        if (_congfig.ContainsKey(removeId) ? !_congfig[removeId] : !removeId.Equals("900031"))
                         {
                             IEnumerable<IDDtos> configlist = configDto.Where(p => p.RealID.ToString().Equals(removeId));
                             if (configlist.Count() != 0)
@@ -363,30 +362,30 @@ namespace Weldalio.NanoApps.LegacyPages
                         fundJsonData.TURN_OVER_RATE = jdata["turnOverRate"].ToString();
                         // Here the first history entry is the latest trade day. Each DATEn takes
                         // the entry one position later than in the else branch, and DATE22 has no
-                        // entry and is always "--". The emptiness test is made on the entry just
-                        // before the one that is shown.
+                        // entry and is always "--". The emptiness test is made on the entry that
+                        // is shown.
                         if (this.trade_latest_time1.Equals(DateTime.Parse(jdata["histories"][0]["tradeDate"].ToString()).ToString("yyyyMMdd")))
                         {
-                            fundJsonData.DATE2 = jdata["histories"][0]["increaseRate"].ToString() != "" ? jdata["histories"][1]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE3 = jdata["histories"][1]["increaseRate"].ToString() != "" ? jdata["histories"][2]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE4 = jdata["histories"][2]["increaseRate"].ToString() != "" ? jdata["histories"][3]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE5 = jdata["histories"][3]["increaseRate"].ToString() != "" ? jdata["histories"][4]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE6 = jdata["histories"][4]["increaseRate"].ToString() != "" ? jdata["histories"][5]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE7 = jdata["histories"][5]["increaseRate"].ToString() != "" ? jdata["histories"][6]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE8 = jdata["histories"][6]["increaseRate"].ToString() != "" ? jdata["histories"][7]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE9 = jdata["histories"][7]["increaseRate"].ToString() != "" ? jdata["histories"][8]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE10 = jdata["histories"][8]["increaseRate"].ToString() != "" ? jdata["histories"][9]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE11 = jdata["histories"][9]["increaseRate"].ToString() != "" ? jdata["histories"][10]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE12 = jdata["histories"][10]["increaseRate"].ToString() != "" ? jdata["histories"][11]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE13 = jdata["histories"][11]["increaseRate"].ToString() != "" ? jdata["histories"][12]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE14 = jdata["histories"][12]["increaseRate"].ToString() != "" ? jdata["histories"][13]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE15 = jdata["histories"][13]["increaseRate"].ToString() != "" ? jdata["histories"][14]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE16 = jdata["histories"][14]["increaseRate"].ToString() != "" ? jdata["histories"][15]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE17 = jdata["histories"][15]["increaseRate"].ToString() != "" ? jdata["histories"][16]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE18 = jdata["histories"][16]["increaseRate"].ToString() != "" ? jdata["histories"][17]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE19 = jdata["histories"][17]["increaseRate"].ToString() != "" ? jdata["histories"][18]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE20 = jdata["histories"][18]["increaseRate"].ToString() != "" ? jdata["histories"][19]["increaseRate"].ToString() : "--";
-                            fundJsonData.DATE21 = jdata["histories"][19]["increaseRate"].ToString() != "" ? jdata["histories"][20]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE2 = jdata["histories"][1]["increaseRate"].ToString() != "" ? jdata["histories"][1]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE3 = jdata["histories"][2]["increaseRate"].ToString() != "" ? jdata["histories"][2]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE4 = jdata["histories"][3]["increaseRate"].ToString() != "" ? jdata["histories"][3]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE5 = jdata["histories"][4]["increaseRate"].ToString() != "" ? jdata["histories"][4]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE6 = jdata["histories"][5]["increaseRate"].ToString() != "" ? jdata["histories"][5]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE7 = jdata["histories"][6]["increaseRate"].ToString() != "" ? jdata["histories"][6]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE8 = jdata["histories"][7]["increaseRate"].ToString() != "" ? jdata["histories"][7]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE9 = jdata["histories"][8]["increaseRate"].ToString() != "" ? jdata["histories"][8]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE10 = jdata["histories"][9]["increaseRate"].ToString() != "" ? jdata["histories"][9]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE11 = jdata["histories"][10]["increaseRate"].ToString() != "" ? jdata["histories"][10]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE12 = jdata["histories"][11]["increaseRate"].ToString() != "" ? jdata["histories"][11]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE13 = jdata["histories"][12]["increaseRate"].ToString() != "" ? jdata["histories"][12]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE14 = jdata["histories"][13]["increaseRate"].ToString() != "" ? jdata["histories"][13]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE15 = jdata["histories"][14]["increaseRate"].ToString() != "" ? jdata["histories"][14]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE16 = jdata["histories"][15]["increaseRate"].ToString() != "" ? jdata["histories"][15]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE17 = jdata["histories"][16]["increaseRate"].ToString() != "" ? jdata["histories"][16]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE18 = jdata["histories"][17]["increaseRate"].ToString() != "" ? jdata["histories"][17]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE19 = jdata["histories"][18]["increaseRate"].ToString() != "" ? jdata["histories"][18]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE20 = jdata["histories"][19]["increaseRate"].ToString() != "" ? jdata["histories"][19]["increaseRate"].ToString() : "--";
+                            fundJsonData.DATE21 = jdata["histories"][20]["increaseRate"].ToString() != "" ? jdata["histories"][20]["increaseRate"].ToString() : "--";
                             fundJsonData.DATE22 = "--";
                         }
                         else
@@ -590,6 +589,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 if (this.j < 24)
                 {
                     this.requestDateDarwTimer.Interval = 5000.0;
+                    this.requestDateDarwTimer.Elapsed -= new ElapsedEventHandler(this.HandleRequestDateDarwTimerElapsed);
                     this.requestDateDarwTimer.Elapsed += new ElapsedEventHandler(this.HandleRequestDateDarwTimerElapsed);
                     this.requestDateDarwTimer.Start();
                     this.error_flag = true;
@@ -913,9 +913,9 @@ namespace Weldalio.NanoApps.LegacyPages
                 bool isContain = false;
                 foreach (IDDtos item in list)
                 {
-                    // This parses _newData, so before any day has been picked the parse throws and
-                    // the empty catch leaves the header unchanged.
-                    if (item.FieldName.Equals(DateTime.Parse(this._newData).ToString("MM-dd")))
+                    // This parses _newData. Before any day has been picked it is null and no
+                    // column matches.
+                    if (this._newData != null && item.FieldName.Equals(DateTime.Parse(this._newData).ToString("MM-dd")))
                     {
                         isContain = true;
                         configItem.Add(item);
@@ -942,8 +942,8 @@ namespace Weldalio.NanoApps.LegacyPages
                 list_head_scheme_manager.instance.AddScheme(itemDto, GridBoardTypes.ReviewLimitUp);
                 // The last caption is parsed from MM-dd, which takes the current year. If the
                 // selected day is on or before that date, the grid reloads with the new column
-                // order. Otherwise only the columns are reset.
-                if (DateTime.Parse(list.Last().FieldName).CompareTo(DateTime.Parse(this._newData)) >= 0)
+                // order. Otherwise, or with no day selected, only the columns are reset.
+                if (this._newData != null && DateTime.Parse(list.Last().FieldName).CompareTo(DateTime.Parse(this._newData)) >= 0)
                 {
                     ((IBoardTypeSettable)this.stockList).ReloadedType(GridIdentity.CreateGridIdentity(GridBoardTypes.ReviewLimitUp, string.Empty), configItem.ToArray(), "reset");
                 }
