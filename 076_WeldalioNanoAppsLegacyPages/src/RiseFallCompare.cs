@@ -202,12 +202,12 @@ namespace Weldalio.NanoApps.LegacyPages
                 }
 
                 // For counts other than three, only the first segment triggered by this check
-                // shrinks to leave 15 for the rest.
-                if (delta_path - (delta_path * perc) <= Fixed_Length)
+                // shrinks to leave 15 for each of the others.
+                if (delta_path - (delta_path * perc) <= (Percents.Count - 1) * Fixed_Length)
                 {
                     flag = true;
-                    lastlen += (delta_path - Fixed_Length);
-                    return (delta_path - Fixed_Length);
+                    lastlen += (delta_path - (Percents.Count - 1) * Fixed_Length);
+                    return (delta_path - (Percents.Count - 1) * Fixed_Length);
                 }
                 else
                 {
