@@ -49,6 +49,12 @@ namespace Weldalio.NanoApps.LegacyPages
             // Layout is saved when the main window closes, in addition to the delayed save after
             // each edit.
             Application.Current.MainWindow.Closed += MainWindow_Closed;
+            Loaded += (s, e) =>
+            {
+                Application.Current.MainWindow.Closed -= MainWindow_Closed;
+                Application.Current.MainWindow.Closed += MainWindow_Closed;
+            };
+            Unloaded += (s, e) => Application.Current.MainWindow.Closed -= MainWindow_Closed;
         }
 
         /// <summary>
