@@ -94,10 +94,10 @@ namespace Weldalio.NanoApps.LegacyPages
             // cleared, so an interrupted switch leaves no half-faded element.
             BeforeAnimation?.Invoke();
 
-            storyboard.SkipToFill();
+            storyboard.SkipToFill(AnimationContainer);
             storyboard.Children.Clear();
 
-            storyboard2.SkipToFill();
+            storyboard2.SkipToFill(AnimationContainer);
             storyboard2.Children.Clear();
 
             // Both handlers are removed before being re-added so repeated Play calls never attach
