@@ -113,6 +113,11 @@ namespace Weldalio.NanoApps.LegacyPages
                 bool isOpen = await OperationSwitches.Instance.IsOpen(OperationSwitches.USAOperationString,
                     1627, false);
 
+                if (!IsVisible)
+                {
+                    return;
+                }
+
                 if (isOpen)
                 {
                     OperationSwitches.Instance.OpenOperationWeb(OperationSwitches.USAOperationString);
