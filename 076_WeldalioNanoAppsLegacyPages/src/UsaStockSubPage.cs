@@ -289,10 +289,10 @@ namespace Weldalio.NanoApps.LegacyPages
         private async void HandleVisibleChanged(object obj, DependencyPropertyChangedEventArgs e)
         {
             // Checks only when the page is shown. Because the method is async void, a quick hide
-            // can land before the await completes and the web page still opens.
+            // can land before the await completes, so visibility is checked again after it.
             if ((bool)e.NewValue)
             {
-                if (await OperationSwitches.Instance.IsOpen(OperationSwitches.USAOperationString, OperationDefines.UsaStockSubID, false))
+                if (await OperationSwitches.Instance.IsOpen(OperationSwitches.USAOperationString, OperationDefines.UsaStockSubID, false) && this.IsVisible)
                 {
                     OperationSwitches.Instance.OpenOperationWeb(OperationSwitches.USAOperationString);
                 }
