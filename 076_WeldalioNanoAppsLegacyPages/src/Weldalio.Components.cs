@@ -277,8 +277,8 @@ namespace Weldalio.NanoApps.LegacyPages
         }
 
         /// <summary>
-        /// Selects the matching item and returns early. The indicator combo visibility only changes
-        /// when no item matches: hidden for trend, shown otherwise.
+        /// Selects the matching item, then sets the indicator combo visibility: hidden for trend,
+        /// shown otherwise.
         /// </summary>
         public void set_period(Period period)
         {
@@ -288,7 +288,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 if ((Period)i.Tag == period)
                 {
                     candle_combo.SelectedItem = i;
-                    return;
+                    break;
                 }
             }
             if (period == Periods.trend)
