@@ -290,8 +290,11 @@ namespace Weldalio.NanoApps
             {
                 _tradeTimeSpans = GetTradeTimeSpan(releated_securites.sh_index);
             }
-            // This assumes the trade spans exist and are not empty; Last() throws on an empty
-            // collection.
+            // Without known trade spans the time is not treated as after the close.
+            if (_tradeTimeSpans == null || _tradeTimeSpans.Count == 0)
+            {
+                return false;
+            }
             return DateTime.Compare(dateTime, _tradeTimeSpans.Last().stop) > 0;
 
         }
