@@ -104,10 +104,10 @@ namespace Weldalio.NanoApps.LegacyPages
             AddSeparator(grid, new Thickness(0, 1, 0, 0), VerticalAlignment.Bottom, HorizontalAlignment.Stretch, 0, 0, 2, 1);
             AddSeparator(grid, new Thickness(1, 0, 0, 0), VerticalAlignment.Stretch, HorizontalAlignment.Left, 1, 0, 1, 2);
 
-            // The left column holds the southbound pair and the right column the northbound pair.
-            // The headers are added in the other order, north at column 0 and south at column 1.
-            var widget_left = ChartMakeWidget(new[] { DataAnalysis.RiseInSouthBound, DataAnalysis.YieldInSouthBound });
-            var widget_right = ChartMakeWidget(new[] { DataAnalysis.RiseInNorthBound, DataAnalysis.YieldInNorthBound }); ;
+            // The left column holds the northbound pair and the right column the southbound pair.
+            // The headers are added in the same order, north at column 0 and south at column 1.
+            var widget_left = ChartMakeWidget(new[] { DataAnalysis.RiseInNorthBound, DataAnalysis.YieldInNorthBound });
+            var widget_right = ChartMakeWidget(new[] { DataAnalysis.RiseInSouthBound, DataAnalysis.YieldInSouthBound }); ;
 
             widget_right.Margin = new Thickness(1, 0, 0, 0);
             ModuleBlock module_hk_north = new ModuleBlock("HSGTWidget.NouthMoney");
