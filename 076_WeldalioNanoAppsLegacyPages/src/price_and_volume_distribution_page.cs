@@ -26,7 +26,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // Initial security shown until a lookup or Helpers._Security supplies another.
             Security stock_one = new Security(Markets.ShenzhenStockA, new Code("300033"));
             (price_and_volume_distributio as ISecuritySettable).Security = stock_one;
-            (ConsoleCommands.keyboard_elf_result_cast as ConsoleCommand).command_binding.Executed += (sender, e) =>
+            System.Windows.Input.ExecutedRoutedEventHandler on_result_cast = (sender, e) =>
             {
                 var parameter = e.Parameter as Weldalio.Sdk.KeyboardElfResultCastArgs;
                 var new_security = parameter.new_security;
@@ -35,6 +35,12 @@ namespace Weldalio.NanoApps.LegacyPages
                     (price_and_volume_distributio as ISecuritySettable).Security = new_security;
                 }
             };
+            Loaded += (s, a) =>
+            {
+                (ConsoleCommands.keyboard_elf_result_cast as ConsoleCommand).command_binding.Executed -= on_result_cast;
+                (ConsoleCommands.keyboard_elf_result_cast as ConsoleCommand).command_binding.Executed += on_result_cast;
+            };
+            Unloaded += (s, a) => (ConsoleCommands.keyboard_elf_result_cast as ConsoleCommand).command_binding.Executed -= on_result_cast;
             IsVisibleChanged += (sender, e) =>
             {
                 // On showing, it takes the security last stored in Helpers._Security, which the
