@@ -119,8 +119,7 @@ namespace Module.LiveShow
                             // is parsed, so this happens even when parsing throws.
                             GC_Timer_Instance.GetInstance().AddNewRequest(e);
                             // An empty body leaves the button unchanged and shows no message. A
-                            // body without "errorCode" throws inside the try and is swallowed,
-                            // again with no feedback.
+                            // body without "errorCode" throws inside the try and is only logged.
                             if (request.data.Length > 0)
                             {
                                 var login_jobj = JObject.Parse(request.data);
@@ -141,7 +140,7 @@ namespace Module.LiveShow
                         }
                         catch (Exception e5)
                         {
-
+                            System.Diagnostics.Trace.TraceError("AnchorCard.CancleGuanzhu: " + e5);
                         }
                     });
         }
@@ -386,8 +385,8 @@ namespace Module.LiveShow
         }
         private void DoSendApplyData(string ApplyText)
         {
-            // The reason text is appended to the query as it is, without URL encoding.
-            var req_args = new http_RequestArgs(LiveShowCacheData.join_circle_url + CurrentAnchor.Fid + "&cookie=" + http_request.current_cookie + "&reason=" + ApplyText);
+            // The reason text is URL-encoded before it is appended to the query.
+            var req_args = new http_RequestArgs(LiveShowCacheData.join_circle_url + CurrentAnchor.Fid + "&cookie=" + http_request.current_cookie + "&reason=" + Uri.EscapeDataString(ApplyText));
 
             DataService.Current.Provider.SendRequest(req_args)
                     .DoneUI((e, e1) =>
@@ -417,7 +416,7 @@ namespace Module.LiveShow
                         }
                         catch (Exception e5)
                         {
-
+                            System.Diagnostics.Trace.TraceError("AnchorCard.DoSendApplyData: " + e5);
                         }
 
                     });
@@ -501,7 +500,7 @@ namespace Module.LiveShow
                         }
                         catch (Exception e5)
                         {
-
+                            System.Diagnostics.Trace.TraceError("AnchorCard.DoJoinCircleRequest: " + e5);
                         }
                     });
         }
@@ -585,6 +584,7 @@ namespace Module.LiveShow
                 return;
             }
 
+            var anchor = _Anchor;
             var req_args = new http_RequestArgs(LiveShowCacheData.gei_user_allinfo_url + _Anchor.Fid.ToString());
             DataService.Current.Provider.SendRequest(req_args)
             .RequestReplied((_, e) =>
@@ -596,7 +596,7 @@ namespace Module.LiveShow
                     {
                         // The list is replaced, not appended to, so repeated hovers do not pile up
                         // duplicate messages.
-                        CurrentAnchor.ListAnchorMsg = new List<AnchorMessage>();
+                        var list = new List<AnchorMessage>();
                         foreach (JToken ss_1 in jobj["result"].Children())
                         {
                             AnchorMessage temp = new AnchorMessage();
@@ -606,11 +606,16 @@ namespace Module.LiveShow
                             {
                                 LiveShowCacheData.analysis_anchor_msg(ss, temp);
                             }
-                            CurrentAnchor.ListAnchorMsg.Add(temp);
+                            list.Add(temp);
                         }
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            pop.CurrentAnchor = CurrentAnchor;
+                            if (anchor != _Anchor)
+                            {
+                                return;
+                            }
+                            anchor.ListAnchorMsg = list;
+                            pop.CurrentAnchor = anchor;
                         }));
                     }
                 }
