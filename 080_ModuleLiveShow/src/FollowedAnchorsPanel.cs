@@ -88,7 +88,7 @@ namespace Module.LiveShow
         /// </summary>
         private void AddiWenCaiCircle()
         {
-            if (LiveShowCacheData.ad_top_circle_fid.Length == 0) return;
+            if (LiveShowCacheData.ad_top_circle_fid == null || LiveShowCacheData.ad_top_circle_fid.Length == 0) return;
             foreach (string str in LiveShowCacheData.ad_top_circle_fid)
             {
                 // The promoted circle is added only when "-100" is among the configured fids and
@@ -240,7 +240,7 @@ namespace Module.LiveShow
             try
             {
                 http_RequestArgs httpRequestArg = new http_RequestArgs(LiveShowCacheData.get_user_detail_url + fid);
-                DataService.Current.Provider.SendRequest(httpRequestArg).RequestReplied(delegate(Requestor requestor, ReplyData e)
+                DataService.Current.Provider.SendRequest(httpRequestArg).DoneUI(delegate(Requestor requestor, ReplyData e)
                 {
                     GC_Timer_Instance.GetInstance().AddNewRequest(requestor);
                     JObject json = LiveShowCacheData.IsHttpRequestSucessfull(e);
