@@ -297,7 +297,10 @@ namespace Module.LiveShow
                         }
                         catch
                         {
-                            LiveShowCacheData.ListHotAnchorCard[i].CurrentAnchor.CircleTopic = download["topic"].ToString();
+                            if (download["topic"] != null)
+                            {
+                                LiveShowCacheData.ListHotAnchorCard[i].CurrentAnchor.CircleTopic = download["topic"].ToString();
+                            }
                         }
                     }
 
