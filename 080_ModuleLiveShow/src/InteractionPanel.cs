@@ -54,8 +54,8 @@ namespace Module.LiveShow
             // to the account name.
             GetNickName();
   
-            // System.Timers.Timer raises Elapsed on a pool thread, so the handler only builds a
-            // URL and leaves UI work to the DoneUI callback.
+            // System.Timers.Timer raises Elapsed on a pool thread, so the handler passes its work
+            // to the UI thread, where the message list is read and changed.
             _timer.Elapsed += _timer_elapsed;
             Content = MainInteractionPanel;
 
@@ -279,9 +279,10 @@ namespace Module.LiveShow
         /// </summary>
         private void DoCapatureScreen()
         {
+            PrireFen.CaptureImage.CaptureImageTool tool = null;
             try
             {
-                PrireFen.CaptureImage.CaptureImageTool tool = new PrireFen.CaptureImage.CaptureImageTool();
+                tool = new PrireFen.CaptureImage.CaptureImageTool();
                 if (tool.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     // The capture path is kept so the temporary file can be deleted after a
@@ -347,6 +348,11 @@ namespace Module.LiveShow
                                     // The paragraph is cleared so that it holds exactly one image.
                                     ImagePargraph.Inlines.Clear();
                                     ImagePargraph.Inlines.Add(uiContainer);
+                                    FlowDocument ownerDoc = ImagePargraph.Parent as FlowDocument;
+                                    if (ownerDoc != null)
+                                    {
+                                        ownerDoc.Blocks.Remove(ImagePargraph);
+                                    }
                                     TalkRichTextBox.Document.Blocks.Add(ImagePargraph);
 
                                 }
@@ -368,14 +374,20 @@ namespace Module.LiveShow
                     }
                 }
 
-                // The capture tool is disposed only when no exception is thrown. An exception goes
-                // straight to the generic warning.
-                tool.Dispose();
             }
             catch (Exception ex)
             {
+                // An exception goes straight to the generic warning.
                 string str = "上传图片失败，请稍后重试！";
                 AddWaringRecord(str, WaringType.T5);
+            }
+            finally
+            {
+                // The capture tool is disposed whether or not an exception is thrown.
+                if (tool != null)
+                {
+                    tool.Dispose();
+                }
             }
         }
 
@@ -448,6 +460,11 @@ namespace Module.LiveShow
                                     // capture. The PictureButton guard above is what keeps it to
                                     // one image.
                                     ImagePargraph.Inlines.Add(uiContainer);
+                                    FlowDocument ownerDoc = ImagePargraph.Parent as FlowDocument;
+                                    if (ownerDoc != null)
+                                    {
+                                        ownerDoc.Blocks.Remove(ImagePargraph);
+                                    }
                                     TalkRichTextBox.Document.Blocks.Add(ImagePargraph);
 
                                 }
@@ -530,39 +547,47 @@ namespace Module.LiveShow
             contentLength = postHeaderBytes.Length + fileStream.Length + boundaryBytes.Length;
             request.ContentLength = contentLength;
 
-            Stream requestStream = request.GetRequestStream();
-
-            //先把messageBody写到请求流
-            requestStream.Write(postHeaderBytes, 0, postHeaderBytes.Length);
-
-            // The buffer is at most 4 KB and no larger than the file itself.
-            byte[] buff = new byte[Math.Min(4096, fileStream.Length)];
-            int size = 0;
-            int count = 0;
-            while ((size = fileStream.Read(buff, 0, buff.Length)) != 0)
+            try
             {
-                requestStream.Write(buff, 0, size);
-                count++;
+                using (Stream requestStream = request.GetRequestStream())
+                {
+                    //先把messageBody写到请求流
+                    requestStream.Write(postHeaderBytes, 0, postHeaderBytes.Length);
+
+                    // The buffer is at most 4 KB and no larger than the file itself.
+                    byte[] buff = new byte[Math.Min(4096, fileStream.Length)];
+                    int size = 0;
+                    int count = 0;
+                    while ((size = fileStream.Read(buff, 0, buff.Length)) != 0)
+                    {
+                        requestStream.Write(buff, 0, size);
+                        count++;
+                    }
+                    //把尾部写到请求流
+                    requestStream.Write(boundaryBytes, 0, boundaryBytes.Length);
+                }
+
+                // 获取响应内容  
+                string line = "";
+                string Result = "";
+                // The reply is decoded with the system's default code page, not UTF-8. Each line is
+                // rejoined with "\r\n", so the result ends with a line break.
+                using (WebResponse response = request.GetResponse())
+                using (Stream stream = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(stream, Encoding.Default))
+                {
+                    while ((line = streamReader.ReadLine()) != null)
+                    {
+                        Result = Result + line + "\r\n";
+                    }
+                }
+
+                return Result;
             }
-            //把尾部写到请求流
-            requestStream.Write(boundaryBytes, 0, boundaryBytes.Length);
-
-            // 获取响应内容  
-            Stream stream = request.GetResponse().GetResponseStream();
-            string line = "";
-            string Result = "";
-            // The reply is decoded with the system's default code page, not UTF-8. Each line is
-            // rejoined with "\r\n", so the result ends with a line break.
-            StreamReader streamReader = new StreamReader(stream, Encoding.Default);
-
-            while ((line = streamReader.ReadLine()) != null)
+            finally
             {
-                Result = Result + line + "\r\n";
+                fileStream.Close();
             }
-
-            fileStream.Close();
-
-            return Result;
             # endregion
         }
 
@@ -840,21 +865,26 @@ namespace Module.LiveShow
         /// <param name="e"></param>
         void _timer_elapsed(object sender, ElapsedEventArgs e)
         {
-            string url = LiveShowCacheData.friend_interact_url + Fid;
-            // New messages are polled after the newest loaded pid (the last item), 10 at a time,
-            // in "down" order.
-            string pid = LiveShowCacheData.ListInteractiontData[LiveShowCacheData.ListInteractiontData.Count-1].Pid;
-            url += "&pid=" + pid;
-            url += "&limit=10" + "&sort=down";
-
-            http_RequestArgs args = new http_RequestArgs(url);
-
-            DataService.Current.Provider.SendRequest(args)
-            .DoneUI(delegate(Requestor req, ReplyData e1)
+            Dispatcher.BeginInvoke(new Action(delegate
             {
-                RefreshInteractionPanel(e1);
-                GC_Timer_Instance.GetInstance().AddNewRequest(req);
-            });
+                // Without a loaded message there is no newest pid to poll after.
+                if (LiveShowCacheData.ListInteractiontData.Count == 0) return;
+                string url = LiveShowCacheData.friend_interact_url + Fid;
+                // New messages are polled after the newest loaded pid (the last item), 10 at a time,
+                // in "down" order.
+                string pid = LiveShowCacheData.ListInteractiontData[LiveShowCacheData.ListInteractiontData.Count-1].Pid;
+                url += "&pid=" + pid;
+                url += "&limit=10" + "&sort=down";
+
+                http_RequestArgs args = new http_RequestArgs(url);
+
+                DataService.Current.Provider.SendRequest(args)
+                .DoneUI(delegate(Requestor req, ReplyData e1)
+                {
+                    RefreshInteractionPanel(e1);
+                    GC_Timer_Instance.GetInstance().AddNewRequest(req);
+                });
+            }));
         }
 
         /// <summary>
@@ -913,6 +943,9 @@ namespace Module.LiveShow
 
             int pid = -1;
 
+            // A poll is sent only while messages are loaded, so an empty list here was reloaded
+            // since and the reply is dropped.
+            if (LiveShowCacheData.ListInteractiontData.Count == 0) return;
             // Only messages with a pid above the newest loaded one are appended, so a poll that
             // overlaps earlier results adds no duplicates.
             Int32.TryParse(LiveShowCacheData.ListInteractiontData[LiveShowCacheData.ListInteractiontData.Count - 1].Pid, out pid);
@@ -1056,7 +1089,10 @@ namespace Module.LiveShow
         private void AddNoMessagePanel()
         {   
             // NoMsgTextBox is one shared control inserted at the top of the list.
-            RecordListBox.Items.Insert(0,NoMsgTextBox);
+            if (!RecordListBox.Items.Contains(NoMsgTextBox))
+            {
+                RecordListBox.Items.Insert(0,NoMsgTextBox);
+            }
         }
 
         /// <summary>
