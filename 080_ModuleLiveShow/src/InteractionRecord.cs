@@ -160,7 +160,7 @@ namespace Module.LiveShow
                     Mode = InteractionRecordMode.Normal;
                 }
                 //检测是否是消息@响应
-                else if ((value.AtContent != null) && value.AtContent.Length > 0 && (value.AtNickname != null) && (value.AtPid != null))
+                else if ((value.AtContent != null) || (value.AtPid != null))
                 {
                     Mode = InteractionRecordMode.AtResponse;
                 }
