@@ -255,8 +255,9 @@ namespace Module.LiveShow
                     GetPopPopularity();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError("LiveInRoomPanel.get_anchor_message: " + ex);
             }
         }
 
@@ -302,9 +303,9 @@ namespace Module.LiveShow
                     }
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    System.Diagnostics.Trace.TraceError("LiveInRoomPanel.GetPopPopularity: " + ex);
                 }
             });
             #endregion
