@@ -1147,7 +1147,10 @@ namespace Weldalio.NanoApps.LegacyPages
                                     return;
                                 var industryStr = ret.AsString();
                                 if (string.IsNullOrEmpty(industryStr))
+                                {
+                                    tab.Header = "行业资讯";
                                     break;
+                                }
                                 string[] arr = industryStr.Split(',');
 
                                 // When the reply has three or more comma parts, the second part is
