@@ -603,8 +603,9 @@ namespace Weldalio.NanoApps.LegacyPages
                             var name = result.AsString();
                             if (string.IsNullOrEmpty(name))
                             {
-                                // An empty reply leaves the header unchanged and ends the loop
-                                // over the tabs.
+                                // An empty reply resets the header and ends the loop over the
+                                // tabs.
+                                tab.Header = "行业资讯";
                                 break;
                             }
                             var tmp = name.Split(',');
