@@ -134,6 +134,8 @@ namespace Weldalio.NanoApps.LegacyPages
             if ((bool)e.NewValue == true)
             {
                 bool is_subid_open = await OperationSwitches.Instance.IsOpen(OperationSwitches.USAOperationString, OperationDefines.UsaStockSubID, false);
+                // The home grid may have been hidden again while the check was awaited.
+                if (!((UIElement)obj).IsVisible) return;
 
                 if (is_subid_open)
                 {
