@@ -815,8 +815,8 @@ namespace Module.TransactionDetails
                 .FailUI((Requestor e, FailData data) =>
                 {
 
-                    // On failure the popup content is replaced with the no-result label. Nothing
-                    // shown here puts the list back as the popup content.
+                    // On failure the popup content is replaced with the no-result label. A later
+                    // successful reply puts the list back as the popup content.
                     this.pop_up.Child = this.no_resule_label;
                     e.Cancel();
                 });
@@ -833,6 +833,7 @@ namespace Module.TransactionDetails
         private void fill_options_from_code_list_items(CodeListReplyData reply, string query_key)
         {
             option_listbox.Items.Clear();
+            this.pop_up.Child = this.option_listbox;
             // The old suggestions are cleared before the empty check, so a reply with no matches
             // leaves an empty list.
             if (reply.data.Count == 0)
