@@ -451,16 +451,16 @@ namespace Module.TransactionDetails
                 {
                     double prev = obj_info.data[_security][QuoteField.prev_close].ValueAs<double>();
 
-                    // A NaN previous close shows the no-data message, but execution still falls
-                    // through. The limit prices are then computed from NaN and the detail request
-                    // is still sent.
+                    // A NaN previous close shows the no-data message and stops the timeout timer;
+                    // no limit prices are computed and no detail request is sent.
                     if (double.IsNaN(prev))
                     {
                         this.Dispatcher.Invoke(new Action(delegate()
                         {
                             request_next("  该日期暂无交易数据");
                         }));
-
+                        m_timer_time_out.Stop();
+                        return;
                     }
                     _prev_close_price = prev;
                     // Limit prices are prev_close ×1.1 and ×0.9, rounded half-up to cents by
