@@ -320,6 +320,7 @@ namespace Module.TransactionDetails
         {
             DataService.Current.Provider.SendRequest(new CodeListRequestArgs(query_key, "")).DoneUI(//DoneUI：请求数据成功，
                 (Requestor requestor, ReplyData data) => {
+                    pop_up.Child = option_listbox;
                     fill_options_from_code_list_items(data as CodeListReplyData, query_key);
                     GC_Timer_Instance.GetInstance().AddNewRequest(requestor);
                 }).FailUI((Requestor _, FailData data) => {
