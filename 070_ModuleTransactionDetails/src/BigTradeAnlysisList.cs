@@ -472,7 +472,11 @@ namespace Module.TransactionDetails
                 var day = picker.SelectedDate.Value.ToString("yyyyMMdd");
                 var req = new Weldalio.Sdk.Quotes.CandleRequestArgs(security, Periods.day, day
                 , 2, new RightArgs { Status = RightStatus.Forward }, fileds, false);
-                DataService.Current.Provider.SendRequest(req).DoneUI(handle_preclose_data);              
+                DataService.Current.Provider.SendRequest(req).DoneUI(handle_preclose_data).FailUI((fail_req, fail_data) =>
+                {
+                    GC_Timer_Instance.GetInstance().AddNewRequest(fail_req);
+                    request_next("该日期暂无交易数据，请重新选择日期");
+                });
             });
         }
 
@@ -485,6 +489,7 @@ namespace Module.TransactionDetails
             var req_args = pre_req.request_args as Weldalio.Sdk.Quotes.CandleRequestArgs;
             var reply = data as Weldalio.Sdk.Quotes.CandleReplyData;
           
+            bool is_sent = false;
             if (reply.data.Count > 0)
             {
                 double prev_close = 0;
@@ -524,6 +529,7 @@ namespace Module.TransactionDetails
                             // because the merge step tags trades by comparing against them.
                             var request_args = new Weldalio.Sdk.Quotes.transaction_detail_RequestArgs(_security, end_time, start_time, request_fileds);
                             DataService.Current.Provider.SendRequest(request_args).RequestReplied(new RequestRepliedEventHandler(OnHandleReply));
+                            is_sent = true;
                         }
                         else
                         {
@@ -531,6 +537,10 @@ namespace Module.TransactionDetails
                         }
                     }
                 }
+            }
+            if (!is_sent)
+            {
+                request_next("该日期暂无交易数据，请重新选择日期");
             }
             GC_Timer_Instance.GetInstance().AddNewRequest(pre_req);
         }
@@ -884,6 +894,7 @@ namespace Module.TransactionDetails
             double index_tmp=-1;
             int volclass_tmp = -1;
             double trade_time_tmp = -1;
+            double price_tmp = -1;
             trade_on_upper_limit = 0;
             trade_on_lowwer_limit = 0;
             big_trade_on_upper_limit = 0;
@@ -910,7 +921,12 @@ namespace Module.TransactionDetails
                         index_tmp = index;
                         volclass_tmp = volclass;
                         trade_time_tmp = trade_time;
+                        price_tmp = price;
                         tmp_list.Add(new data_struct(price, tmpvolume, volclass, trade_time));
+                        if (dic_index_to_price_volume.Count == 1)
+                        {
+                            list_all_trade_data.Add(new per_trade_data_struct(total_money, price, total_vol, volclass_tmp, trade_time_tmp, tmp_list));
+                        }
                         if (trade_time > newest_datetime)
                         {
                             newest_datetime = (long)trade_time;
@@ -949,10 +965,9 @@ namespace Module.TransactionDetails
                             }
                             else
                             {
-                                // The closed block is stored with the price of the trade that
-                                // breaks it, not its own last price. Limit flags downstream
-                                // compare against this stored price.
-                                list_all_trade_data.Add(new per_trade_data_struct(total_money, price, total_vol, volclass_tmp, trade_time_tmp, tmp_list));
+                                // The closed block is stored with its own last price. Limit flags
+                                // downstream compare against this stored price.
+                                list_all_trade_data.Add(new per_trade_data_struct(total_money, price_tmp, total_vol, volclass_tmp, trade_time_tmp, tmp_list));
                                 total_money = tmpmoney;
                                 total_vol = tmpvolume;
                                 tmp_list = new List<data_struct>();
@@ -969,7 +984,7 @@ namespace Module.TransactionDetails
                         }
                         else
                         {
-                            list_all_trade_data.Add(new per_trade_data_struct(total_money, price, total_vol, volclass_tmp, trade_time_tmp, tmp_list));
+                            list_all_trade_data.Add(new per_trade_data_struct(total_money, price_tmp, total_vol, volclass_tmp, trade_time_tmp, tmp_list));
                             total_money = tmpmoney;
                             total_vol = tmpvolume;
                             tmp_list = new List<data_struct>();
@@ -987,25 +1002,16 @@ namespace Module.TransactionDetails
                         index_tmp = index;
                         volclass_tmp = volclass;
                         trade_time_tmp = trade_time;
+                        price_tmp = price;
                         if (trade_time > newest_datetime)
                         {
                             newest_datetime = (long)trade_time;
                         }
-                        // The final block is flushed only inside the else branch, so with exactly
-                        // one trade nothing is added to list_all_trade_data. On the last trade
-                        // this branch also adds its money to the limit totals a second time.
+                        // The final block is flushed here; a single trade is flushed in the first
+                        // branch. Its money was already added to the limit totals above.
                         if (index_count == dic_index_to_price_volume.Count - 1)
                         {
                             list_all_trade_data.Add(new per_trade_data_struct(total_money, price, total_vol, volclass_tmp,  trade_time_tmp, tmp_list));
-
-                            if(price==_uplimit_price)
-                            {
-                                trade_on_upper_limit += tmpmoney;
-                            }
-                            else if(price==_lowerlimit_price)
-                            {
-                                trade_on_lowwer_limit += tmpmoney;
-                            }
                         }
                     }
                     index_count++;
@@ -1185,6 +1191,10 @@ namespace Module.TransactionDetails
                     volclass_tmp = volclass;
                     trade_time_tmp = trade_time;
                     tmp_list.Add(new data_struct(price, tmpvolume, volclass, trade_time));
+                    if (dic_price_volume.Count == 1)
+                    {
+                        list_all_trade_data_new.Add(new per_trade_data_struct(total_money, price, total_vol, volclass_tmp, trade_time_tmp, tmp_list));
+                    }
                     // For a single-trade batch, the slider end follows that trade, unless the user
                     // is filtering by time.
                     if(dic_price_volume.Count==1&& _is_filter_time==false)
@@ -1212,7 +1222,7 @@ namespace Module.TransactionDetails
                     }
                     else
                     {
-                        list_all_trade_data_new.Add(new per_trade_data_struct(total_money, price, total_vol, volclass_tmp, trade_time_tmp, tmp_list));
+                        list_all_trade_data_new.Add(new per_trade_data_struct(total_money, tmp_list[tmp_list.Count - 1].price, total_vol, volclass_tmp, trade_time_tmp, tmp_list));
                         total_money = tmpmoney;
                         total_vol = tmpvolume;
                         tmp_list = new List<data_struct>();
@@ -1222,8 +1232,8 @@ namespace Module.TransactionDetails
                     volclass_tmp = volclass;
                     trade_time_tmp = trade_time;
 
-                    // The last block of a batch is flushed here. A one-trade batch never reaches
-                    // this point and adds no row.
+                    // The last block of a batch is flushed here. A one-trade batch is flushed in
+                    // the first branch instead.
                     if (index_count == dic_price_volume.Count - 1)
                     {
                         list_all_trade_data_new.Add(new per_trade_data_struct(total_money, price, total_vol, volclass_tmp, trade_time_tmp, tmp_list));
