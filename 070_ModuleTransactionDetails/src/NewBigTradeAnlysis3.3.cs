@@ -67,9 +67,14 @@ namespace Module.TransactionDetails
                     default_class = tmp_class;
                     default_time = tmp_time;
                     big_list.Add(new data_struct(tmp_price, tmp_vol, tmp_class, tmp_time));
+                    // With a single entry, the flush branch further down never runs, so the order
+                    // is closed here.
+                    if (dic_price_volume.Count == 1)
+                    {
+                        list_per_trade.Add(new per_trade_data_struct(money, tmp_price, vol, default_class, default_time, big_list));
+                    }
 
-                    // With a single entry, the slider's right bound is taken from that entry. The
-                    // flush branch further down never runs in that case.
+                    // With a single entry, the slider's right bound is taken from that entry.
                     if (dic_price_volume.Count == 1 && _is_filter_time == false)
                     {
                         // The timestamp is converted with an offset of -8 hours, so the Hour and
@@ -807,11 +812,14 @@ namespace Module.TransactionDetails
 
             // Each request cancels its requestor after the reply arrives; a reply for text the box
             // no longer holds is not shown. On failure, the pop-up content is replaced by
-            // no_resule_label.
+            // no_resule_label until a later reply is shown.
             DataService.Current.Provider.SendRequest(new CodeListRequestArgs(query_key, "")).DoneUI((Requestor e, ReplyData data) =>
             {
                 if (main_textbox.Text == query_key)
+                {
+                    this.pop_up.Child = this.option_listbox;
                     this.fill_options_from_code_list_items(data as CodeListReplyData, query_key);
+                }
                 e.Cancel();
             }).FailUI((Requestor e, FailData data) =>
             {
