@@ -432,15 +432,16 @@ namespace Module.TransactionDetails
                 if (!quote_data.data.ContainsKey(this._security))
                     return;
                 double prev_close = quote_data.data[this._security][QuoteField.prev_close].ValueAs<double>();
-                // A NaN previous close is reported through request_next on the UI thread, but
-                // execution continues, so the limit prices below become NaN and the detail request
-                // is still sent.
+                // A NaN previous close is reported through request_next on the UI thread, and no
+                // detail request is sent.
                 if (double.IsNaN(prev_close))
                 {
                     Dispatcher.Invoke(new Action(() =>
                     {
                         this.request_next("  该日期暂无交易数据");
                     }));
+                    this.m_timer_time_out.Stop();
+                    return;
                 }
                 this._prev_close_price = prev_close;
                 // Limit-up and limit-down are taken as 110% and 90% of the previous close, rounded
