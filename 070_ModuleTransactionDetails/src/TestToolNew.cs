@@ -741,10 +741,11 @@ namespace Module.TransactionDetails
             {
                 File.Delete(tempFile);    //存在则删除
             }
+            FileStream fs = null;
             try
             {
                 //创建写入文件流（创建.temp文件，读取网页返回的数据流，写入.temp文件）
-                FileStream fs = new FileStream(tempFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                fs = new FileStream(tempFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
                 HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
                 using (Stream ns = (request.GetResponse() as HttpWebResponse).GetResponseStream())
                 {
@@ -766,6 +767,8 @@ namespace Module.TransactionDetails
             }
             catch (Exception)
             {
+                if (fs != null)
+                    fs.Close();
                 return false;
             }
         }
@@ -818,11 +821,6 @@ namespace Module.TransactionDetails
                     tb.Text = "下载深圳";
                 }));
                 string url = "http://quotes.example:1080/select/sourceFile/sz_" + str_date + ".txt";
-                Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    tb_box.AppendText("股票名称\t净流入\t买入笔数\t卖出笔数" + "\r\n");
-                    tb_box.ScrollToEnd();
-                }));
                 download_url_for_all_code(url, true);
                 Dispatcher.Invoke(new Action(() =>
                 {
@@ -859,6 +857,7 @@ namespace Module.TransactionDetails
                 Dispatcher.Invoke(new Action(() =>
                 {
                     tb_box.Clear();
+                    tb_box.AppendText("股票名称\t净流入\t买入笔数\t卖出笔数" + "\r\n");
                     tb.Text = out_put;
                 }), DispatcherPriority.Send);
             }
