@@ -304,6 +304,7 @@ namespace Module.TransactionDetails.Tools {
             // Changing the size threshold refreshes right away; changing the market filter only
             // takes effect at the next refresh.
             cb_sel.SelectionChanged += (sender, e) => {
+                m_reqeuset_timer.Stop();
                 timer_value = 30;
                 tb_state.Text = "正在请求，请稍后。。。";
                 Refresh_Data();
