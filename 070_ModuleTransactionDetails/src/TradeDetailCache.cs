@@ -629,9 +629,11 @@ namespace Module.TransactionDetails
         // 清空
         public void Clear()
         {
-            // Only the range is reset. The next reply or push sees _end <= 0 and replaces _data.
+            // The range and the aggregates are reset. The next reply or push sees _end <= 0 and
+            // replaces _data.
             lock (_lock)
             {
+                _RevertDataList.Clear();
                 _begin = 0;
                 _end = 0;
             }
