@@ -230,7 +230,9 @@ namespace Module.TransactionDetails {
                 var tabitem = MainTab.SelectedItem as TabItem;
                 // Switching tabs drops the grouped data and the selected time, so the new tab
                 // opens on the latest trades.
-                cache.SpecialData.valuelist.Clear();
+                lock (_ValueListSync) {
+                    cache.SpecialData.valuelist.Clear();
+                }
                 ClearCurTime();
                 if (tabitem == DetailTabItem) {
                     DrawCanva.Children.Clear();
@@ -334,6 +336,7 @@ namespace Module.TransactionDetails {
         }
 
         private object _ScrollValue = new object();
+        private readonly object _ValueListSync = new object();
         private bool CheckScrollvalue(int value) {
             lock (_ScrollValue) {
                 return NewValue == value;
@@ -350,11 +353,12 @@ namespace Module.TransactionDetails {
                     if (!CheckScrollvalue(value)) {
                         return;
                     }
+                    lock (_ValueListSync) {
                     var valueData = new CurTimeDetailData();
                     int start = (NewValue >= 0) ? NewValue : 0;
-                    // Takes ViewCount rows starting at the scroll position. Negative scroll values
-                    // are clamped to 0.
-                    List<Tuple<int, Dictionary<Field, FieldValue>>> list = cache.SpecialData.valuelist.GetRange(start, ViewCount);
+                    // Takes up to ViewCount rows starting at the scroll position. Negative scroll
+                    // values are clamped to 0.
+                    List<Tuple<int, Dictionary<Field, FieldValue>>> list = cache.SpecialData.valuelist.GetRange(start, Math.Max(0, Math.Min(ViewCount, cache.SpecialData.valuelist.Count - start)));
                     valueData.CacheStartIndex = cache.SpecialData.CacheStartIndex;
                     valueData.CacheEndIndex = cache.SpecialData.CacheEndIndex;
                     valueData.CacheCount = cache.SpecialData.CacheCount;
@@ -376,6 +380,7 @@ namespace Module.TransactionDetails {
                         }
                         UpPanelUI(valueData, false);
                     }));
+                    }
                 } catch (Exception) {
                 }
             });
@@ -721,8 +726,8 @@ namespace Module.TransactionDetails {
                     // If the picked time is older than the cache, older trades are requested from
                     // just before the cache start back to 120 seconds before the picked time.
                     if (time < cur) {
-                        if (DetailRequestor._state == RequestState.Completed) {
-                            // When the current request has completed, the range is stored and
+                        if (DetailRequestor != null && DetailRequestor._state != RequestState.Completed) {
+                            // While the current request is still pending, the range is stored and
                             // nothing is sent. ThreadHandleReply clears the stored range and calls
                             // SetCurTime again.
                             set_next_request_params(new Tuple<Security, int, int>(this._security, cur - 1, time - 120));
