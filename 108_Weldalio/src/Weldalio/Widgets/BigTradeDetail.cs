@@ -85,9 +85,9 @@ namespace Weldalio.Widgets {
                         arrow = "↓";
                     }
                     (last_column.Header as DataGridColumnHeader).Content = content.ToString() + arrow;
-                    // The match is on the header's display text, so renaming the "大单金额" label in
-                    // the Display attribute turns off numeric sorting for that column.
-                    if (content.ToString().Contains("大单金额")) {
+                    // The match is on the header's display text, so renaming the "大单金额" or
+                    // "平均成本" label in the Display attribute turns off numeric sorting for it.
+                    if (content.ToString().Contains("大单金额") || content.ToString().Contains("平均成本")) {
                         CustomSorting(e);
                     }
                 }
@@ -186,8 +186,8 @@ namespace Weldalio.Widgets {
                     int_total = 0;
                 }
                 try {
-                    // This value is parsed from total, not from ave.
-                    this.int_ave = Convert.ToDouble(Regex.Replace(this.total, @"[^0-9\-]", ""));
+                    // Digits, '-' and '.' are kept, so "12.50" becomes 12.5.
+                    this.int_ave = Convert.ToDouble(Regex.Replace(this.ave, @"[^0-9\-\.]", ""));
                 } catch (Exception) {
                     int_ave = 0;
                 }
@@ -209,8 +209,8 @@ namespace Weldalio.Widgets {
         private DataGrid data_grid;
         private ObservableCollection<TabHeaderClass> list_data;
         /// <summary>
-        /// These fields remember the last custom sort, so that clicking the same column again flips
-        /// its direction.
+        /// These fields hold the column and direction of the last custom sort, which
+        /// UpdateBySorting applies.
         /// </summary>
         private ListSortDirection lastSortDirection;
         private string lastSortMemberPath;
@@ -224,10 +224,10 @@ namespace Weldalio.Widgets {
             // Marking the event handled stops the DataGrid's default string sort, which would put
             // "900万元" after "1200万元".
             e.Handled = true;
-            // A column sorted for the first time, or one sorted after a different column, always
-            // begins ascending.
-            if (e.Column.SortMemberPath == lastSortMemberPath) {
-                if (lastSortDirection == ListSortDirection.Ascending) {
+            // A column sorted for the first time, or one whose direction the grid's own sort of
+            // another column cleared, begins ascending; otherwise its direction is turned.
+            if (e.Column.SortDirection != null) {
+                if (e.Column.SortDirection == ListSortDirection.Ascending) {
                     e.Column.SortDirection = ListSortDirection.Descending;
                 } else {
                     e.Column.SortDirection = ListSortDirection.Ascending;
