@@ -62,6 +62,10 @@ namespace Weldalio.Table
                 {
                     this.IsUnderline = TableServiceProvider.Instance.TextConvert.IsLimitUpOrLimitDown(Security, result, limitUpValue, limitDownValue);
                 }
+                else
+                {
+                    this.IsUnderline = false;
+                }
             }
 
         }
