@@ -173,18 +173,10 @@ namespace Weldalio.Table.InternalModule
         {
             InitialSecondBar(info);
             IsMouseWheeling = true;
-            this.Maximum = maxNum;
             // When the current value lies outside the new range the range is widened to include
             // it, rather than clamping the value and moving the view.
-            if (this.Value > maxNum)
-            {
-                this.Maximum = this.Value;
-            }
-            this.Minimum = minNum;
-            if (this.Value < minNum)
-            {
-                this.Minimum = this.Value;
-            }
+            this.Maximum = Math.Max(maxNum, this.Value);
+            this.Minimum = Math.Min(minNum, this.Value);
             this.ViewportSize = viewportSize;
             IsMouseWheeling = false;
         }
