@@ -1185,9 +1185,12 @@ namespace Weldalio.Widgets.WeldalioTable
                 return (int)RowIndex.Header;
 
             // Reuses the cached row when Y still falls inside the last hit row's band. This skips
-            // the strategy lookup on every mouse move. The cache is valid only while
-            // `_listRowInfo` keeps the same layout, since nothing here clears it on redraw.
+            // the strategy lookup on every mouse move. The cache is used only while the cached
+            // row in `_listRowInfo` still has the same bounds.
             if (_lastMouseYIndex >= 0 &&
+              _lastMouseYIndex < _listRowInfo.Count &&
+              _listRowInfo[_lastMouseYIndex].RowY == _lastRowUp &&
+              _listRowInfo[_lastMouseYIndex].RowY + _listRowInfo[_lastMouseYIndex].RowHeight == _lastRowDown &&
               _lastRowUp >= 0 &&
               _lastRowDown >= 0 &&
               pointY >= _lastRowUp && pointY <= _lastRowDown)
