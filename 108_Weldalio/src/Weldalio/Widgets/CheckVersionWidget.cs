@@ -369,9 +369,15 @@ namespace Weldalio.Widgets
             else if (status.Equals(CheckStatus.CheckSucess))
             {
                 LatestReleaseVersion = GetLatestReleaseInfo(LatestReleaseFilePath, "weldalio/release/latest_version");
+                if (string.IsNullOrEmpty(LatestReleaseVersion))
+                {
+                    SetBtnStatus(CheckStatus.CheckFailed);
+                    return;
+                }
                 if (Weldalio.Sdk.Misc.application.compare_version(LatestReleaseVersion,AppVersion)>0)
                 {
                     List<string> NewList = this.GetLatestReleaseNodes(LatestReleaseFilePath, "weldalio/release/latest_infos");
+                    NewTip = string.Empty;
 
                     int count = 1;
                     foreach (string info in NewList)
