@@ -824,6 +824,7 @@ namespace Module.BidAskRankBoard
             // and nothing is drawn.
             int PerRowCount = ((int)((this.ActualWidth - 18)) / ((int)(RankPanel.label_width + 2)));
 
+            int rows = Math.Min(RankPanles.Count, (int)ActualHeight / RowHeight - 2);
             if (PerRowCount <= 0) return;
 
             foreach (var el in volumes)
@@ -832,7 +833,7 @@ namespace Module.BidAskRankBoard
                 // the last row are skipped.
                 outrow = k / PerRowCount;
                 outcolumn = k % PerRowCount;
-                if (outrow < RankPanles.Count)
+                if (outrow < rows)
                 {
                     RankPanel item = RankPanles[outrow];
                     item.Visibility = Visibility.Visible;
@@ -844,7 +845,7 @@ namespace Module.BidAskRankBoard
                     }
                     // The last cell of the last row shows an ellipsis instead of a value, to
                     // signal the queue is longer than the visible grid.
-                    if ((outrow == (RankPanles.Count - 1)) && (outcolumn == (PerRowCount - 1)))
+                    if ((outrow == (rows - 1)) && (outcolumn == (PerRowCount - 1)))
                     {
                         item.SetData(outcolumn, "......", volumesKey, key);
                         item.clear_data(outcolumn + 1);
