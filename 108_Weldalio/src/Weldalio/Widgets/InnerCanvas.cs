@@ -131,6 +131,12 @@ namespace Weldalio.Widgets
                 return;
             }
 
+            // A release outside the panel sends no button-up here; a move without the button ends
+            // the drag.
+            if (is_begin_drag && e.LeftButton != MouseButtonState.Pressed)
+            {
+                MouseLeftButtonUpEvent(o, e);
+            }
             if (is_begin_drag)
             {
                 // Only every fifth move event is handled, which lowers the redraw rate. The full
