@@ -32,9 +32,10 @@ namespace Module.StarsSkyPicture
             string xUnit = string.Empty;
             string yUnit = string.Empty;
 
+            DrawingContext dc = null;
             try
             {
-                DrawingContext dc = RenderOpen();
+                dc = RenderOpen();
                 // grid_line_count lines make count+1 cells; for example, 4 lines over 500 px gives
                 // 100 px cells.
                 double grid_width = parent_canvas.plot_width / (axis_data.grid_line_count + 1);
@@ -118,11 +119,14 @@ namespace Module.StarsSkyPicture
                     dc.DrawText(x_ft, new Point(x_pos, offset_y));
 
                 }
-
-                dc.Close();
             }
             catch (Exception)
             { }
+            finally
+            {
+                if (dc != null)
+                    dc.Close();
+            }
         }
 
         /// <summary>
