@@ -31,9 +31,10 @@ namespace Weldalio.Widgets
             string xUnit = string.Empty;
             string yUnit = string.Empty;
 
+            DrawingContext axis_context = null;
             try
             {
-                var axis_context = this.RenderOpen();
+                axis_context = this.RenderOpen();
 
                 // There are grid_line_count+1 spacings, so grid_line_count+1 labels are drawn,
                 // starting at the min. The max itself gets no label.
@@ -115,12 +116,15 @@ namespace Weldalio.Widgets
                     double textX = parent_canvas.plot_left + x_dis * i;
                     axis_context.DrawText(true_orgText_x, new Point(textX, yText_y_value));
                 }
-
-                axis_context.Close();
             }
             catch (Exception)
             {
 
+            }
+            finally
+            {
+                if (axis_context != null)
+                    axis_context.Close();
             }
         }
 
