@@ -73,11 +73,12 @@ namespace Weldalio.Widgets
         public override void plot(visual_data data)
         {
             grid_data data1 = data as grid_data;
+            DrawingContext dc = null;
             try
             {
-                // Any exception thrown after RenderOpen is swallowed, and Close is then skipped
-                // for this pass.
-                DrawingContext dc = this.RenderOpen();
+                // Any exception thrown after RenderOpen is swallowed; what was drawn before it is
+                // kept for this pass.
+                dc = this.RenderOpen();
                 if (data != null)
                 {
                     this.zero_point = FindZeroPoint(data1);
@@ -187,11 +188,15 @@ namespace Weldalio.Widgets
                     // dashed pen in one call.
                     dc.DrawGeometry(Weldalio.UI.Theme.Brushes[BrushKeys.DataRise], Red_pen, pathGeometry);
                 }
-                dc.Close();
             }
             catch (Exception)
             {
 
+            }
+            finally
+            {
+                if (dc != null)
+                    dc.Close();
             }
         }
         /// <summary>
