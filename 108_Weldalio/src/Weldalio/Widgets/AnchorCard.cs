@@ -398,7 +398,10 @@ namespace Weldalio.Widgets
                     return;
                 }
 
+                var anchor = _Anchor;
                 string response = await Weldalio.Core.Globals.HttpGetStringAsync(LiveShowCacheData.gei_user_allinfo_url + _Anchor.Fid.ToString(), false);
+                // A reply for an anchor the card no longer shows is dropped.
+                if (anchor != _Anchor) return;
                 try
                 {
                     JsonElement result = LiveShowCacheData.IsHttpRequestSucessfull(response);
