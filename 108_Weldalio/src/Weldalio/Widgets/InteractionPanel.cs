@@ -1008,11 +1008,11 @@ namespace Weldalio.Widgets
 
         }
         /// <summary>
-        /// Puts the "no more messages" label at the top of the list, above the oldest message.
+        /// Puts the "no more messages" label at the top of the list, above the oldest message, once.
         /// </summary>
         private void AddNoMessagePanel()
         {
-            RecordListBox.Items.Insert(0,NoMsgTextBox);
+            if (!RecordListBox.Items.Contains(NoMsgTextBox)) RecordListBox.Items.Insert(0,NoMsgTextBox);
 
         }
 
