@@ -39,8 +39,9 @@ namespace Weldalio.Plugins
             set
             {
                 // Only securities from the three listed index and industry markets are accepted;
-                // anything else, or the same security again, leaves the text unchanged.
-                if (_se == value || !value.Market.IsOneOf(new Market[] { Markets.JalsavanIndex, Markets.JalsavanTreeIndustry ,Markets.HongkongJalsavanIndex}))
+                // anything else, or the same security again, leaves the text unchanged. A null
+                // security is stored without a name lookup.
+                if (_se == value || (value != null && !value.Market.IsOneOf(new Market[] { Markets.JalsavanIndex, Markets.JalsavanTreeIndustry ,Markets.HongkongJalsavanIndex})))
                 {
                     return;
                 }
