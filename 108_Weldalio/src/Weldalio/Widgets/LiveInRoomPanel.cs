@@ -194,8 +194,9 @@ namespace Weldalio.Widgets
                 // the parse above fills in.
                 GetPopPopularity();
             }
-            catch
+            catch (Exception ex)
             {
+                Weldalio.Core.Protocols.Logger.Error("LiveInRoomPanel get_anchor_message:" + ex.Message, true);
             }
         }
 
@@ -250,8 +251,9 @@ namespace Weldalio.Widgets
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Weldalio.Core.Protocols.Logger.Error("LiveInRoomPanel GetPopPopularity:" + ex.Message, true);
             }
         }
 
