@@ -66,6 +66,52 @@ namespace Weldalio.Tests.Controls
         }
 
         [Fact]
+        public void AnAShareAtItsLimitIsUnderlinedUntilItsPriceTurnsToDashes()
+        {
+            var pool = new Answering<Weldalio.Core.Interfaces.DataAccess.DataFetch.DataProviders.IDataPoolProvider>(new Dictionary<string, Func<object[], object>>
+            {
+                ["GetDoubleValue"] = args => (QuoteField)args[1] == QuoteFields.upperlim ? 11.0 : 9.0,
+            });
+            var providers = new Answering<Weldalio.Core.Interfaces.DataAccess.DataProviders.IDataProviders>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_DataPoolProvider"] = _ => pool.Object,
+            });
+            var accessor = new Answering<Weldalio.Core.Interfaces.Interface.DataAccess.IDataAccessor>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_DataProviders"] = _ => providers.Object,
+            });
+            var context = new Answering<Weldalio.Context.IWeldalioContext>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_DataAccessor"] = _ => accessor.Object,
+            });
+            var text = new Answering<ITextConvert>(new Dictionary<string, Func<object[], object>>
+            {
+                ["Convert"] = args => ((IDictionary<Field, object>)args[2])[(Field)args[1]].ToString(),
+                ["IsLimitUpOrLimitDown"] = args => (double)args[1] == (double)args[2] || (double)args[1] == (double)args[3],
+            });
+            var color = new Answering<IColorKeyConvert>(new Dictionary<string, Func<object[], object>>
+            {
+                ["GetBrushKey"] = _ => "Gray",
+            });
+            TableServiceProvider.Instance.InitConvert(color.Object, text.Object, null, null);
+            var before = TableServiceProvider.Instance.WeldalioContext;
+            TableServiceProvider.Instance.WeldalioContext = context.Object;
+            try
+            {
+                var cell = new LatestCellData(Security.FromString("USHA600000"), QuoteFields.latest, Latest("11.00"), new IDDtos(), new CellDataStyle { FontSize = 12 }, null);
+                Assert.True(cell.IsUnderline);
+
+                cell.ResetCellData(QuoteFields.latest, Latest("--"), new IDDtos());
+
+                Assert.False(cell.IsUnderline);
+            }
+            finally
+            {
+                TableServiceProvider.Instance.WeldalioContext = before;
+            }
+        }
+
+        [Fact]
         public void ATwoFieldCellShowsItsLinkedFieldAndNaNAsZero()
         {
             var server = new Answering<IRequestInterface>(new Dictionary<string, Func<object[], object>>
