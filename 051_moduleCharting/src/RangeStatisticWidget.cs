@@ -57,6 +57,8 @@ namespace Module.Charting
         {
             total_title.set_data(base_data);
             main_grid.Children.Clear();
+            // Requests left from an earlier selection are cancelled before new ones are sent.
+            // Otherwise late replies would add cells to the rebuilt grid.
             cancel_pending_requests();
             // This must be stored before any request is sent. The turnover handlers read
             // cache.volume when their replies arrive.
@@ -312,23 +314,6 @@ namespace Module.Charting
             {
                 is_market_security = true;
             }
-            // Requests left from an earlier selection are cancelled before new ones are sent.
-            // Otherwise late replies would add cells to the rebuilt grid.
-            if (this.candle_data_requestor != null)
-            {
-                this.candle_data_requestor.Cancel();
-                this.candle_data_requestor = null;
-            }
-            if (this.candle_industry_data_requestor != null)
-            {
-                this.candle_industry_data_requestor.Cancel();
-                this.candle_industry_data_requestor = null;
-            }
-            if (this.candle_industry_rate_data_requestor != null)
-            {
-                this.candle_industry_rate_data_requestor.Cancel();
-                this.candle_industry_rate_data_requestor = null;
-            }
             if (is_market_security)
             {
                 int pre_start_date;
@@ -346,12 +331,6 @@ namespace Module.Charting
                 candle_industry_data_requestor.DoneUI(handle_candle_industry_data_requestor);
             }
             RealtimeRequestArgs args1 = new RealtimeRequestArgs(stock_candle_data.code, new List<Field> { QuoteFields.latest, QuoteFields.outstanding_shares });
-            //clear 区间统计stats
-            if (this.data_requestor != null)
-            {
-                this.data_requestor.Cancel();
-                this.data_requestor = null;
-            }
             // Turnover is requested for every market. The reply always adds a cell at row 6,
             // column 0: either a value or "--".
             data_requestor = DataService.Current.Provider.SendRequest(args1);
@@ -405,12 +384,6 @@ namespace Module.Charting
                 is_hs_security = true;
             }
             RealtimeRequestArgs args1 = new RealtimeRequestArgs(stock_trend_data.code, new List<Field> { QuoteFields.latest, QuoteFields.outstanding_shares });
-            //clear 区间统计stats
-            if (this.data_requestor != null)
-            {
-                this.data_requestor.Cancel();
-                this.data_requestor = null;
-            }
             data_requestor = DataService.Current.Provider.SendRequest(args1);
             // Turnover arrives asynchronously, so its cell is added to the grid after the
             // synchronous cells below.
@@ -440,26 +413,6 @@ namespace Module.Charting
                 main_grid.Children.Add(CreatePanel("换手:", "--", "Brush.Macro", 6, tmp_count));
                 this.data_requestor = null;
             });
-            if (this.fenshi_data_requestor != null)
-            {
-                this.fenshi_data_requestor.Cancel();
-                this.fenshi_data_requestor = null;
-            }
-            if (this.fenshi_industry_data_requestor != null)
-            {
-                this.fenshi_industry_data_requestor.Cancel();
-                this.fenshi_industry_data_requestor = null;
-            }
-            if (this.fenshi_industry_rate_data_requestor != null)
-            {
-                this.fenshi_industry_rate_data_requestor.Cancel();
-                this.fenshi_industry_rate_data_requestor = null;
-            }
-            if (this.contribution_requestor != null)
-            {
-                this.contribution_requestor.Cancel();
-                this.contribution_requestor = null;
-            }
             //（1）沪深个股：显示大盘对比、行业对比、贡献度
             if (is_hs_security)
             {
