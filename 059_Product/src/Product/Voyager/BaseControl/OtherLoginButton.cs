@@ -64,9 +64,7 @@ namespace Product.Voyager.BaseControl
 
         private void OtherLoginButton_Loaded(object sender, RoutedEventArgs e)
         {
-            this.Unloaded -= OtherLoginButton_Unloaded;
-            base.MouseEnter -= new MouseEventHandler(this.OtherLoginButton_MouseEnter);
-            base.MouseLeave -= new MouseEventHandler(this.OtherLoginButton_MouseLeave);
+            OtherLoginButton_Unloaded(sender, e);
             this.Unloaded += OtherLoginButton_Unloaded;
             base.MouseEnter += new MouseEventHandler(this.OtherLoginButton_MouseEnter);
             base.MouseLeave += new MouseEventHandler(this.OtherLoginButton_MouseLeave);
