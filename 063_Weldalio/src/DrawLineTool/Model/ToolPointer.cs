@@ -752,11 +752,7 @@ namespace Weldalio.DrawLineTool.Model
                 AnchorPointValueWindow.GetInstance().SetValue(time, value);
                 Canvas myCanvas = CurChartFunction.CurrentCanvas;
                 // Dpi缩放比
-                float scale;
-                using (var dpiGraphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
-                {
-                    scale = dpiGraphics.DpiX / 96;
-                }
+                float scale = (float)Weldalio.UI.WeldalioOSHelpers.GetDpiScale();
                 var ptWin = new System.Windows.Point(myCanvas.PointToScreen(point).X / scale, myCanvas.PointToScreen(point).Y / scale);
 
                 // 悬浮框的宽高
