@@ -25,8 +25,6 @@ namespace Module.TransactionDetails.Tools
     public partial class BigTradeDetail : UserControl
     {
 
-        private ListSortDirection lastSortDirection;
-        private string lastSortMemberPath;
         /// <summary>
         /// Row model for the grid; the string properties are shown, and the numeric copies exist
         /// for sorting by value rather than by text.
@@ -250,13 +248,13 @@ namespace Module.TransactionDetails.Tools
                 e.Column.SortDirection = ListSortDirection.Ascending;
             }
 
-            lastSortDirection = (ListSortDirection)e.Column.SortDirection;
-            lastSortMemberPath = e.Column.SortMemberPath;
+            var sortDirection = (ListSortDirection)e.Column.SortDirection;
+            var sortMemberPath = e.Column.SortMemberPath;
 
             // Existing sort descriptions are cleared, or the view would re-sort the rows that are
             // inserted manually below.
             CollectionViewSource.GetDefaultView(data_grid.ItemsSource).SortDescriptions.Clear();
-            UpdateBySorting(lastSortMemberPath, lastSortDirection);
+            UpdateBySorting(sortMemberPath, sortDirection);
         }
         void UpdateBySorting(string path, ListSortDirection direction)
         {
