@@ -208,12 +208,6 @@ namespace Weldalio.Widgets {
         #region 私有成员
         private DataGrid data_grid;
         private ObservableCollection<TabHeaderClass> list_data;
-        /// <summary>
-        /// These fields hold the column and direction of the last custom sort, which
-        /// UpdateBySorting applies.
-        /// </summary>
-        private ListSortDirection lastSortDirection;
-        private string lastSortMemberPath;
         #endregion
 
 
@@ -235,12 +229,11 @@ namespace Weldalio.Widgets {
             } else {
                 e.Column.SortDirection = ListSortDirection.Ascending;
             }
-            lastSortDirection = e.Column.SortDirection.Value;
-            lastSortMemberPath = e.Column.SortMemberPath;
+            ListSortDirection direction = e.Column.SortDirection.Value;
             // Any existing SortDescriptions are cleared so the view keeps the order of the
             // reordered collection.
             CollectionViewSource.GetDefaultView(data_grid.ItemsSource).SortDescriptions.Clear();
-            UpdateBySorting(lastSortMemberPath, lastSortDirection);
+            UpdateBySorting(e.Column.SortMemberPath, direction);
         }
         private void UpdateBySorting(string path, ListSortDirection direction) {
 
