@@ -6,7 +6,7 @@ using System.Windows.Input;
 namespace Weldalio.Sdk.Config;
 
 /// <summary>
-/// ConfirmDialog.xaml 的交互逻辑
+/// EntryConfirmDialog.xaml 的交互逻辑
 /// </summary>
 public partial class EntryConfirmDialog : Border
 {
