@@ -22,7 +22,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// The one-year repair of the K-line buy/sell points (063's "fix trade mark data" menu) and the trade
     /// client's get_kline_bst replies (059's copy-data handler hands them to <see cref="ParseJson"/>), beside the
-    /// repair's other halves (TradePointManager.cs, .2.cs, TradePointManager2.cs).
+    /// repair's other halves (TradePointManager.cs, .PartialHistory.cs, .DateSnapshots.cs).
     /// <para>
     /// A repair asks the trade client for the account's last year and waits for its history reply, which may
     /// come in several packets: each is added to the request's accumulator, and a quiet period after the last
