@@ -1,7 +1,7 @@
 namespace Weldalio.Sdk.WebIntegration
 {
     /// <summary>
-    /// The block service's constants that the stock-pick pages' dispatcher (Util_cef_dispatch.16) walks.
+    /// The block service's constants that the stock-pick pages' dispatcher (Util_cef_dispatch.CustomBlocks) walks.
     /// </summary>
     public static class ServiceDefine
     {

@@ -1,7 +1,7 @@
 namespace PrefabComponent.UI
 {
     /// <summary>
-    /// What the AI page asks to create or edit (041's Util_cef_dispatch.18, its only caller): an indicator or a
+    /// What the AI page asks to create or edit (041's Util_cef_dispatch.ToolCalls, its only caller): an indicator or a
     /// strategy (in the order the caller names them).
     /// </summary>
     public enum IndicatorType

@@ -5,7 +5,7 @@ using Weldalio.UI.Controls;
 namespace PrefabComponent.UI
 {
     /// <summary>
-    /// The indicator-creation dialog that the AI page opens (041's Util_cef_dispatch.18):
+    /// The indicator-creation dialog that the AI page opens (041's Util_cef_dispatch.ToolCalls):
     /// the name and description boxes (20 and 1000 characters, as the caller cuts them), the confirm button
     /// under the view model's key and a cancel button. Confirming writes the boxes back into the view model and
     /// answers true; closing otherwise answers false and leaves the view model as it was.
