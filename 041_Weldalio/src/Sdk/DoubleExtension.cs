@@ -36,24 +36,24 @@ namespace Weldalio.Sdk
                 return 0;
             }
 
-            double num = number;
-            double num2 = Math.Abs(number);
+            double scaled = number;
+            double magnitude = Math.Abs(number);
             // 万亿
-            if (num2 / 10000 >= 100000000)
+            if (magnitude / 10000 >= 100000000)
             {
-                num = number / 10000 / 100000000;
+                scaled = number / 10000 / 100000000;
                 unit = Languages.GetCurrentLanguageText("万亿");
             }
             // 亿
-            else if (num2 >= 100000000)
+            else if (magnitude >= 100000000)
             {
-                num = number / 100000000;
+                scaled = number / 100000000;
                 unit = Languages.GetCurrentLanguageText("亿");
             }
             // 万
-            else if (num2 >= 10000)
+            else if (magnitude >= 10000)
             {
-                num = number / 10000;
+                scaled = number / 10000;
                 unit = Languages.GetCurrentLanguageText("万");
             }
             else
@@ -63,35 +63,35 @@ namespace Weldalio.Sdk
 
             // Counts the integer digits of the scaled value; 123.45 gives 3, and values below 1
             // give 0.
-            num2 = num;
-            int num3 = 0;
-            while (Math.Abs(num2) >= 1)
+            magnitude = scaled;
+            int integerDigits = 0;
+            while (Math.Abs(magnitude) >= 1)
             {
-                num2 /= 10;
-                num3++;
+                magnitude /= 10;
+                integerDigits++;
             }
 
             // Decimals = digits minus integer digits, never below zero. With digits 4: 123.45
             // gives 1 decimal, "123.5"; 12345 gives 0.
-            int num4 = ((num3 <= digits) ? (digits - num3) : 0);
-            string text = Math.Round(num, num4).ToString("G", System.Globalization.CultureInfo.InvariantCulture);
-            int num5 = text.IndexOf('.');
-            if (num5 >= 0)
+            int decimals = ((integerDigits <= digits) ? (digits - integerDigits) : 0);
+            string roundedText = Math.Round(scaled, decimals).ToString("G", System.Globalization.CultureInfo.InvariantCulture);
+            int dotIndex = roundedText.IndexOf('.');
+            if (dotIndex >= 0)
             {
                 // Trims the decimals to those that remain after rounding, so 1.5 is shown as F1
                 // rather than F3.
-                num4 = Math.Min(text.Length - (num5 + 1), num4);
+                decimals = Math.Min(roundedText.Length - (dotIndex + 1), decimals);
             }
             else
             {
-                num4 = 0;
+                decimals = 0;
             }
 
             // The caller must print the returned scaled value with this format, followed by the
             // unit.
-            format = $"F{num4}";
+            format = $"F{decimals}";
             // 显示原数值（千、百、十、无前缀与符号）or 显示万或亿单位
-            return num;
+            return scaled;
         }
     }
 }
