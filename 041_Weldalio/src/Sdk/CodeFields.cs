@@ -94,13 +94,13 @@ namespace Weldalio.Sdk
             if (maxTextWidth > 0)
             {
                 Brush textForegroud = Theme.Brushes[foregroudKey];
-                FormattedText text2 = Theme.Fonts.MakeFormattedText(text, textForegroud, Theme.Fonts[FontKey]);
-                text2.Trimming = TextTrimming.CharacterEllipsis;
+                FormattedText formattedText = Theme.Fonts.MakeFormattedText(text, textForegroud, Theme.Fonts[FontKey]);
+                formattedText.Trimming = TextTrimming.CharacterEllipsis;
                 // Casting to int starts the text on a whole pixel.
-                int yPosition = (int)((rect.Height - text2.Height) / 2);
-                text2.MaxTextWidth = System.Math.Max(0, maxTextWidth);
+                int yPosition = (int)((rect.Height - formattedText.Height) / 2);
+                formattedText.MaxTextWidth = System.Math.Max(0, maxTextWidth);
                 // Capping the height at one line keeps the ellipsis trimming on a single line.
-                text2.MaxTextHeight = text2.Height;
+                formattedText.MaxTextHeight = formattedText.Height;
 
                 //热力图
                 if (showHeatMap)
@@ -112,7 +112,7 @@ namespace Weldalio.Sdk
                     drawingContext.DrawRectangle(fillBrush, Theme.Pens.MakePen(visualData.FillBrushKey), vRect);
                 }
 
-                drawingContext.DrawText(text2, new Point(textLeft, yPosition));
+                drawingContext.DrawText(formattedText, new Point(textLeft, yPosition));
             }
 
             drawingContext.Close();
