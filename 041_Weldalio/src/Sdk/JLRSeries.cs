@@ -52,11 +52,11 @@ namespace Weldalio.Sdk
             if (maxTextWidth > 0)
             {
                 Brush textForeground = Theme.Brushes[BrushKeys.DataFieldValue];
-                FormattedText text2 = Theme.Fonts.MakeFormattedText(text, textForeground, Theme.Fonts[FontKeys.Normal]);
-                text2.MaxTextWidth = System.Math.Max(0, maxTextWidth);
-                text2.MaxTextHeight = rect.Height;
+                FormattedText formattedText = Theme.Fonts.MakeFormattedText(text, textForeground, Theme.Fonts[FontKeys.Normal]);
+                formattedText.MaxTextWidth = System.Math.Max(0, maxTextWidth);
+                formattedText.MaxTextHeight = rect.Height;
 
-                int yPosition = (int)((rect.Height - text2.Height) / 2);
+                int yPosition = (int)((rect.Height - formattedText.Height) / 2);
 
                 //栏位样式放在两侧
                 if (!this.isLeft)
@@ -64,7 +64,7 @@ namespace Weldalio.Sdk
                     // This ends the text at RightPadding from the edge, or 20 px further left when
                     // there is an icon. For example, a width of 100 with 40-wide text gives x 52
                     // and a right edge at 92.
-                    drawingContext.DrawText(text2, new Point(LeftPadding + (maxTextWidth - text2.Width), yPosition));
+                    drawingContext.DrawText(formattedText, new Point(LeftPadding + (maxTextWidth - formattedText.Width), yPosition));
                 }
             }
 
