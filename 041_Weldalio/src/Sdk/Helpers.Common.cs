@@ -80,42 +80,42 @@ namespace Weldalio.Sdk
 				}
 				return list;
 			}
-			List<Period> list2 = new List<Period>();
+			List<Period> parsed = new List<Period>();
 			// A stored value containing "日线" yields an empty list, with no default fallback and no
 			// day period added.
 			if (value.IndexOf("日线") >= 0)
 			{
-				return list2;
+				return parsed;
 			}
-			string[] array = value.Split(',');
-			foreach (string text in array)
+			string[] entries = value.Split(',');
+			foreach (string entry in entries)
 			{
-				string[] array2 = text.Split('|');
-				if (array2.Length < 2)
+				string[] parts = entry.Split('|');
+				if (parts.Length < 2)
 				{
 					continue;
 				}
 				int result = 0;
-				if (int.TryParse(array2[0], out result))
+				if (int.TryParse(parts[0], out result))
 				{
-					list2.Add(new Period(result, array2[1]));
+					parsed.Add(new Period(result, parts[1]));
 				}
 			}
 			// When nothing parses, the defaults are copied and the day period is not appended even
 			// if requested.
-			if (list2.Count <= 0)
+			if (parsed.Count <= 0)
 			{
-				foreach (Period period2 in DefaultPeriods.periods)
+				foreach (Period defaultPeriod in DefaultPeriods.periods)
 				{
-					list2.Add(new Period(period2.Id(), period2.name));
+					parsed.Add(new Period(defaultPeriod.Id(), defaultPeriod.name));
 				}
-				return list2;
+				return parsed;
 			}
 			if (is_with_day)
 			{
-				list2.Add(Periods.day);
+				parsed.Add(Periods.day);
 			}
-			return list2;
+			return parsed;
 		}
 
 		public static bool is_contans_period(string code)
@@ -150,60 +150,60 @@ namespace Weldalio.Sdk
 			string value = personal_center.instance.GetValue("periods/all_period");
 			if (value == bad_value || string.IsNullOrEmpty(value))
 			{
-				List<Period> list2 = DefaultPeriods.all_periods;
+				List<Period> defaultList = DefaultPeriods.all_periods;
 				if (isWithDay)
 				{
-					list2 = (from period in list2
+					defaultList = (from period in defaultList
 					where !period.IsBad
 					select period).ToList();
-					list2.Add(Periods.day);
+					defaultList.Add(Periods.day);
 				}
 				// When the day period is not wanted, the removals below act on the shared
 				// DefaultPeriods.all_periods list itself.
 				if (!isWithSecond)
 				{
-					list2.Remove(Periods.five_sec);
-					list2.Remove(Periods.ten_sec);
-					list2.Remove(Periods.fifteen_sec);
-					list2.Remove(Periods.thirty_sec);
+					defaultList.Remove(Periods.five_sec);
+					defaultList.Remove(Periods.ten_sec);
+					defaultList.Remove(Periods.fifteen_sec);
+					defaultList.Remove(Periods.thirty_sec);
 				}
-				return list2;
+				return defaultList;
 			}
 			// Each check looks for "id|name," with a trailing comma, so an entry that is last in
 			// the string is not found and gets added again.
-			string text = $"{Periods.three_min.Id()}|{Periods.three_min.name},";
-			if (!value.Contains(text))
+			string threeMinEntry = $"{Periods.three_min.Id()}|{Periods.three_min.name},";
+			if (!value.Contains(threeMinEntry))
 			{
-				value = value + "," + text;
+				value = value + "," + threeMinEntry;
 				personal_center.instance.SetValue("periods/all_period", value, true);
 			}
-			string text2 = $"{Periods.tick.Id()}|{Periods.tick.name},";
-			if (!value.Contains(text2))
+			string tickEntry = $"{Periods.tick.Id()}|{Periods.tick.name},";
+			if (!value.Contains(tickEntry))
 			{
-				value = text2 + "," + value;
+				value = tickEntry + "," + value;
 				personal_center.instance.SetValue("periods/all_period", value, false);
 			}
-			string text3 = $"{Periods.five_sec.Id()}|{Periods.five_sec.name},";
-			if (!value.Contains(text3))
+			string fiveSecEntry = $"{Periods.five_sec.Id()}|{Periods.five_sec.name},";
+			if (!value.Contains(fiveSecEntry))
 			{
 				// Prepends the four second periods; the doubled commas leave empty entries that
 				// the parser skips.
-				value = text3 + "," + $"{Periods.ten_sec.Id()}|{Periods.ten_sec.name}," + "," + $"{Periods.fifteen_sec.Id()}|{Periods.fifteen_sec.name}," + "," + $"{Periods.thirty_sec.Id()}|{Periods.thirty_sec.name}," + "," + value;
+				value = fiveSecEntry + "," + $"{Periods.ten_sec.Id()}|{Periods.ten_sec.name}," + "," + $"{Periods.fifteen_sec.Id()}|{Periods.fifteen_sec.name}," + "," + $"{Periods.thirty_sec.Id()}|{Periods.thirty_sec.name}," + "," + value;
 				personal_center.instance.SetValue("periods/all_period", value, false);
 			}
 			List<Period> list = new List<Period>();
-			string[] array = value.Split(',');
-			foreach (string text4 in array)
+			string[] entries = value.Split(',');
+			foreach (string entry in entries)
 			{
-				string[] array2 = text4.Split('|');
-				if (array2.Length < 2)
+				string[] parts = entry.Split('|');
+				if (parts.Length < 2)
 				{
 					continue;
 				}
 				int result = 0;
-				if (int.TryParse(array2[0], out result))
+				if (int.TryParse(parts[0], out result))
 				{
-					list.Add(new Period(result, array2[1]));
+					list.Add(new Period(result, parts[1]));
 				}
 			}
 			// The fallback uses the short default list, not all_periods, and skips the day and
