@@ -91,18 +91,18 @@ namespace Weldalio.Sdk.ModuleModel
             value = value / (double)unit;
             if (Languages.CurrentLanguageID != "zh_cn" && Languages.CurrentLanguageID != "zh_tw")
                 return GetQFWNumber(value, 0);
-            double num = value / 100000000.0;
-            if (Math.Abs(num) > 1.0)
+            double inYi = value / 100000000.0;
+            if (Math.Abs(inYi) > 1.0)
             {
-                if ((double)Math.Abs(num) <= 10000.0)
-                    return num.ToString("F2") + GetYi();
+                if ((double)Math.Abs(inYi) <= 10000.0)
+                    return inYi.ToString("F2") + GetYi();
                 // Above 10000亿 the quotient in 亿 goes through this method again before 亿 is
-                // appended. 1.5e12 gives num = 15000, which becomes "1.50万" and then "1.50万亿".
-                return get_volume(num, 1U) + GetYi();
+                // appended. 1.5e12 gives inYi = 15000, which becomes "1.50万" and then "1.50万亿".
+                return get_volume(inYi, 1U) + GetYi();
             }
-            double num1 = value / 10000.0;
-            if ((double)Math.Abs(num1) > 1.0)
-                return num1.ToString("F2") + GetWan();
+            double inWan = value / 10000.0;
+            if ((double)Math.Abs(inWan) > 1.0)
+                return inWan.ToString("F2") + GetWan();
             return value.ToString("F0");
         }
 
