@@ -125,19 +125,19 @@ namespace Weldalio.Sdk
             List<Weldalio.Table.BaseModel.IDDtos> list = GetUserScheme(uniqueId).Schemes.FirstOrDefault((Weldalio.Table.BaseModel.SchemeDto it) => it.ID.Equals(uniqueId))?.IDDtos;
             if (list != null)
             {
-                List<Weldalio.Table.BaseModel.IDDtos> list2 = new List<Weldalio.Table.BaseModel.IDDtos>();
+                List<Weldalio.Table.BaseModel.IDDtos> uniqueItems = new List<Weldalio.Table.BaseModel.IDDtos>();
                 if (list != null)
                 {
                     foreach (Weldalio.Table.BaseModel.IDDtos item in list)
                     {
-                        // IndexOf uses the IDDtos equality, and list2 holds copies, so duplicate
+                        // IndexOf uses the IDDtos equality, and uniqueItems holds copies, so duplicate
                         // detection depends on how IDDtos defines Equals.
-                        if (list2.IndexOf(item) < 0)
+                        if (uniqueItems.IndexOf(item) < 0)
                         {
                             // This clears RelatedObj on the cached item itself, not just on the
                             // copy, before copying.
                             item.RelatedObj = null;
-                            list2.Add(item.Copy());
+                            uniqueItems.Add(item.Copy());
                         }
                         else
                         {
@@ -145,7 +145,7 @@ namespace Weldalio.Sdk
                         }
                     }
 
-                    return list2;
+                    return uniqueItems;
                 }
             }
 
