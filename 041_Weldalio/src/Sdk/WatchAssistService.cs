@@ -793,9 +793,9 @@ namespace Weldalio.Sdk
                                 }
                             }
 
-                            var list1 = await Singleton<WenCaiHttpQuery>.GetInstance().GetQuerySecuritiesAsync(xn, 3000, true);
+                            var querySecurities = await Singleton<WenCaiHttpQuery>.GetInstance().GetQuerySecuritiesAsync(xn, 3000, true);
 
-                            result.TryAddWithoutDuplicates(list1);
+                            result.TryAddWithoutDuplicates(querySecurities);
                         }
                         catch (Exception ex)
                         {
