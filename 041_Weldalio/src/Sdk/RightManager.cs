@@ -150,21 +150,21 @@ using Weldalio.Core;
         /// </summary>
         public string SetRight(RightArgs opt) {
             string str = "{0},{1}";
-            string str2 = string.Empty;
+            string status = string.Empty;
             switch (opt.Status) {
                 case RightStatus.None:
-                    str2 = "0";
+                    status = "0";
                     break;
 
                 case RightStatus.Front:
-                    str2 = "1";
+                    status = "1";
                     break;
 
                 case RightStatus.Back:
-                    str2 = "2";
+                    status = "2";
                     break;
             }
-            return string.Format(str, str2, opt.IsVolumeExclude ? "1" : "0");
+            return string.Format(str, status, opt.IsVolumeExclude ? "1" : "0");
         }
 
         /// <summary>
