@@ -19,9 +19,9 @@ namespace Weldalio.Sdk {
                         // As a title, text between the first "]" and the marker is kept; if "]" is
                         // missing or sits right before the marker, everything before the marker is
                         // kept.
-                        int num2 = errMsg.IndexOf("]");
-                        if (((num2 != -1) && ((num2 + 1) < errMsg.Length)) && ((index - num2) > 1)) {
-                            errMsg = errMsg.Substring(num2 + 1, (index - num2) - 1);
+                        int bracketIndex = errMsg.IndexOf("]");
+                        if (((bracketIndex != -1) && ((bracketIndex + 1) < errMsg.Length)) && ((index - bracketIndex) > 1)) {
+                            errMsg = errMsg.Substring(bracketIndex + 1, (index - bracketIndex) - 1);
                         } else {
                             errMsg = errMsg.Substring(0, index);
                         }
