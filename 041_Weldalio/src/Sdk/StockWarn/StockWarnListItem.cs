@@ -172,10 +172,10 @@ namespace Weldalio.Sdk.StockWarn
             // This is narrower than the 472 MaxWidth set on the condition text at construction.
             // Any branch that trims overwrites that value.
             var maxWidth = 440;
-            // text has no frequency and is used for local alerts. text1 adds the frequency and is
+            // conditionAndTrigger has no frequency and is used for local alerts. withFrequency adds the frequency and is
             // used for cloud alerts.
-            var text = warnConditionText.Text + " | " + warnTriggerModeText.Text;
-            var text1 = warnConditionText.Text + " | " + warnTriggerModeText.Text + " | " + warnFrequencyText.Text;
+            var conditionAndTrigger = warnConditionText.Text + " | " + warnTriggerModeText.Text;
+            var withFrequency = warnConditionText.Text + " | " + warnTriggerModeText.Text + " | " + warnFrequencyText.Text;
 
             if (!cloudWarn)
             {
@@ -185,9 +185,9 @@ namespace Weldalio.Sdk.StockWarn
                     this.AddChild(warnConditionText, Dock.Left);
                     warnConditionText.TextTrimming = TextTrimming.CharacterEllipsis;//展示...
                     warnConditionText.MaxWidth = maxWidth;
-                    ToolTip = text;
+                    ToolTip = conditionAndTrigger;
                 }
-                else if (IsTextTrimmed(text, maxWidth))
+                else if (IsTextTrimmed(conditionAndTrigger, maxWidth))
                 {
                     //条件 | 触发方式:xx
                     this.AddChild(warnConditionText, Dock.Left);
@@ -199,7 +199,7 @@ namespace Weldalio.Sdk.StockWarn
                     // 440 gives 0, never a negative width.
                     double width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " |", System.Windows.Media.Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
                     warnTriggerModeText.MaxWidth = maxWidth - width > 0 ? maxWidth - width : 0;
-                    ToolTip = text;
+                    ToolTip = conditionAndTrigger;
                 }
                 else
                 {
@@ -217,9 +217,9 @@ namespace Weldalio.Sdk.StockWarn
                     this.AddChild(warnConditionText, Dock.Left);
                     warnConditionText.TextTrimming = TextTrimming.CharacterEllipsis;//展示...
                     warnConditionText.MaxWidth = maxWidth;
-                    ToolTip = text1;
+                    ToolTip = withFrequency;
                 }
-                else if (IsTextTrimmed(text, maxWidth))
+                else if (IsTextTrimmed(conditionAndTrigger, maxWidth))
                 {
                     //条件 | 触发方式:xx
                     this.AddChild(warnConditionText, Dock.Left);
@@ -228,9 +228,9 @@ namespace Weldalio.Sdk.StockWarn
                     warnTriggerModeText.TextTrimming = TextTrimming.CharacterEllipsis;
                     double width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " |", System.Windows.Media.Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
                     warnTriggerModeText.MaxWidth = maxWidth - width > 0 ? maxWidth - width : 0;
-                    ToolTip = text1;
+                    ToolTip = withFrequency;
                 }
-                else if (IsTextTrimmed(text1, maxWidth))
+                else if (IsTextTrimmed(withFrequency, maxWidth))
                 {
                     //条件 | 触发方式 | 频率:xx 
                     this.AddChild(warnConditionText, Dock.Left);
@@ -243,7 +243,7 @@ namespace Weldalio.Sdk.StockWarn
                     // example, a prefix of 400 leaves 40 for the frequency.
                     var width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " | " + warnTriggerModeText.Text + " |", System.Windows.Media.Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
                     warnFrequencyText.MaxWidth = maxWidth - width > 0 ? maxWidth - width : 0;
-                    ToolTip = text1;
+                    ToolTip = withFrequency;
                 }
                 else
                 {
