@@ -10,8 +10,7 @@ namespace Weldalio.Sdk
         /// </summary>
         public static bool IsKeyPack(this KeyEventArgs input_key_args, Key key, params ModifierKeys[] modifiers)
         {
-            bool flag = input_key_args.Key == key;
-            return (flag && input_key_args.KeyboardDevice.Modifiers.IsEqual(modifiers));
+            return (input_key_args.Key == key && input_key_args.KeyboardDevice.Modifiers.IsEqual(modifiers));
         }
 
         /// <summary>
@@ -20,8 +19,7 @@ namespace Weldalio.Sdk
         /// </summary>
         public static bool IsKeyPackSpecialAlt(this KeyEventArgs input_key_args, Key key, params ModifierKeys[] modifiers)
         {
-            bool flag = (input_key_args.Key == key) || (input_key_args.SystemKey == key);
-            return (flag && input_key_args.KeyboardDevice.Modifiers.IsEqual(modifiers));
+            return (((input_key_args.Key == key) || (input_key_args.SystemKey == key)) && input_key_args.KeyboardDevice.Modifiers.IsEqual(modifiers));
         }
     }
 }
