@@ -108,7 +108,7 @@ namespace Weldalio.Sdk.ModuleModel
 
         public static string Convert(Weldalio.Core.Security security, Weldalio.Core.Field id, string str_value, FieldValueFormat cell_format, IReadOnlyDictionary<Weldalio.Core.Field, object> fields_data)
         {
-            object field_value = (object)str_value;
+            object field_value = str_value;
             return Convert(security, id, field_value, cell_format, fields_data);
         }
 
