@@ -15,8 +15,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// The block-tree lookups by numeric block id, read from the block_tree.xml that
     /// BlockTreeXmlManager writes (its user copy, else the install copy). BlockTreeXmlManager holds
-    /// the same lookups by hex id text but stays out of the build until MarketIniManager is written;
-    /// when it comes in, these should call it (GetBlockAreaByBlockId(id.ToString("X")), ...).
+    /// the same lookups by hex id text (GetBlockAreaByBlockId(id.ToString("X")), ...).
     /// </summary>
     public static class InitTransXml
     {
