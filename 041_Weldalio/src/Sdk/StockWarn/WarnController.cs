@@ -807,8 +807,7 @@ namespace Weldalio.Sdk.StockWarn
                 return null;
             }
 
-            string a = FieldDataFormat(fieldValue, quote);
-            return a;
+            return FieldDataFormat(fieldValue, quote);
         }
 
         internal string GetPriceOrRisePencentLabelValue(WarnType type = WarnType.None, int id = 0, double inputValue = 0)
