@@ -88,7 +88,7 @@ namespace Weldalio.Sdk
             {
                 this.Cursor = WeldalioCours.Hand;
             };
-            this.Background = (Brush)Brushes.Transparent;
+            this.Background = Brushes.Transparent;
             this.Content = dock;
             // The row index is the child count before the caller adds this panel. The first item
             // goes to row 0, the next to row 1, and so on.
@@ -101,7 +101,7 @@ namespace Weldalio.Sdk
         /// </summary>
         public DiyItemPanel(Weldalio.Sdk.ModuleModel.RelatedQuotationDefinition item)
         {
-               DockPanel dock = new DockPanel() { LastChildFill = false, Background= (Brush)Brushes.Transparent };
+               DockPanel dock = new DockPanel() { LastChildFill = false, Background= Brushes.Transparent };
             delimage.Width = 12;
             delimage.Height = 12;
             Label ImgLab = new Label()
