@@ -321,8 +321,8 @@ ar：action_rank一次xi内客户端action的顺序
                             pos = m_cur_path.IndexOf(";", pos) + 1;
                         }
                         m_cur_path = m_cur_path.Substring(0, pos);
-                        string temp2 = string.Format("{0}:{1};", cur_index, name);
-                        m_cur_path += temp2;
+                        string newSegment = string.Format("{0}:{1};", cur_index, name);
+                        m_cur_path += newSegment;
                     }
 
                     if (cur_index == 2)
