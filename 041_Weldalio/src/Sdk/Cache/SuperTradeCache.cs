@@ -1287,14 +1287,14 @@ namespace Weldalio.Sdk.Cache
                                     id.Equals(QuoteFields.ask_price_10)
                                     )
                                 {
-                                    double aa = double.NaN;
+                                    double bookPrice = double.NaN;
 
 
 
 
                                     // A book price of exactly 0 means no data, so it is returned
                                     // as bad.
-                                    if (fieldValue.TryValueAsDouble(out aa) && aa == 0)
+                                    if (fieldValue.TryValueAsDouble(out bookPrice) && bookPrice == 0)
                                     {
 
                                         new_dic[id] = FieldValue.bad_value;
@@ -1468,10 +1468,10 @@ namespace Weldalio.Sdk.Cache
                                 if (!high.IsBad && !low.IsBad)
                                 {
 
-                                    double aa = 0;
-                                    high.TryValueAsDouble(out aa);
-                                    double bb = 0;
-                                    low.TryValueAsDouble(out bb);
+                                    double highValue = 0;
+                                    high.TryValueAsDouble(out highValue);
+                                    double lowValue = 0;
+                                    low.TryValueAsDouble(out lowValue);
 
 
 
@@ -1482,7 +1482,7 @@ namespace Weldalio.Sdk.Cache
                                     if (latestPreClose > 0)
                                     {
 
-                                        new_dic[QuoteFields.amplitude] = new FieldValue(FieldDataType.Double, (aa - bb) / latestPreClose * 100);
+                                        new_dic[QuoteFields.amplitude] = new FieldValue(FieldDataType.Double, (highValue - lowValue) / latestPreClose * 100);
 
 
 
@@ -1520,16 +1520,16 @@ namespace Weldalio.Sdk.Cache
                                 if (!all_buy_count.IsBad && !all_sell_count.IsBad)
                                 {
 
-                                    double aa = 0;
-                                    all_buy_count.TryValueAsDouble(out aa);
-                                    double bb = 0;
-                                    all_sell_count.TryValueAsDouble(out bb);
-                                    double cc = aa - bb;
-                                    double ee = aa + bb;
+                                    double buyCount = 0;
+                                    all_buy_count.TryValueAsDouble(out buyCount);
+                                    double sellCount = 0;
+                                    all_sell_count.TryValueAsDouble(out sellCount);
+                                    double difference = buyCount - sellCount;
+                                    double total = buyCount + sellCount;
 
 
 
-                                    new_dic[QuoteFields.Level2commission_difference] = new FieldValue(FieldDataType.Double, cc);
+                                    new_dic[QuoteFields.Level2commission_difference] = new FieldValue(FieldDataType.Double, difference);
 
 
 
@@ -1537,9 +1537,9 @@ namespace Weldalio.Sdk.Cache
                                     // The ratio is difference over total times 100. For example,
                                     // buy 300 and sell 100 give a difference of 200 and a ratio of
                                     // 50. It is omitted when the total is 0.
-                                    if (ee > 0)
+                                    if (total > 0)
                                     {
-                                        new_dic[QuoteFields.Level2commission_ratio] = new FieldValue(FieldDataType.Double, cc / ee * 100);
+                                        new_dic[QuoteFields.Level2commission_ratio] = new FieldValue(FieldDataType.Double, difference / total * 100);
 
                                     }
 
@@ -1554,21 +1554,21 @@ namespace Weldalio.Sdk.Cache
                             {
                                 try
                                 {
-                                    double aa = 0;
+                                    double bidTotal = 0;
                                     // Level-1 commission sums the five bid counts against the five
                                     // ask counts. NaN or missing levels count as 0.
                                     foreach (var item in Level1BidFields)
                                     {
                                         if (DataColumnIndexs.ContainsKey((int)item.FieldID))
                                         {
-                                            var a1 = row[DataColumnIndexs[(int)item.FieldID]];
-                                            if (a1 != null && a1 is FieldValue)
+                                            var cell = row[DataColumnIndexs[(int)item.FieldID]];
+                                            if (cell != null && cell is FieldValue)
                                             {
 
-                                                var countValue = ((FieldValue)a1).ValueAsDouble();
+                                                var countValue = ((FieldValue)cell).ValueAsDouble();
                                                 if (!double.IsNaN(countValue))
                                                 {
-                                                    aa += countValue;
+                                                    bidTotal += countValue;
                                                 }
 
                                             }
@@ -1579,19 +1579,19 @@ namespace Weldalio.Sdk.Cache
 
                                     }
 
-                                    var bb = 0d;
+                                    var askTotal = 0d;
                                     foreach (var item in Level1AskFields)
                                     {
                                         if (DataColumnIndexs.ContainsKey((int)item.FieldID))
                                         {
-                                            var a1 = row[DataColumnIndexs[(int)item.FieldID]];
-                                            if (a1 != null && a1 is FieldValue)
+                                            var cell = row[DataColumnIndexs[(int)item.FieldID]];
+                                            if (cell != null && cell is FieldValue)
                                             {
 
-                                                var countValue = ((FieldValue)a1).ValueAsDouble();
+                                                var countValue = ((FieldValue)cell).ValueAsDouble();
                                                 if (!double.IsNaN(countValue))
                                                 {
-                                                    bb += countValue;
+                                                    askTotal += countValue;
                                                 }
 
                                             }
@@ -1600,17 +1600,17 @@ namespace Weldalio.Sdk.Cache
 
 
                                     }
-                                    var dd = (aa + bb);
-                                    var ez = (aa - bb) * 100;
+                                    var total = (bidTotal + askTotal);
+                                    var scaledDifference = (bidTotal - askTotal) * 100;
 
-                                    new_dic[QuoteFields.commission_difference] = new FieldValue(FieldDataType.Double, aa - bb);
+                                    new_dic[QuoteFields.commission_difference] = new FieldValue(FieldDataType.Double, bidTotal - askTotal);
 
-                                    if (dd > 0)
+                                    if (total > 0)
                                     {
                                         // The same ratio as the level-2 one, for example (300 -
                                         // 100) * 100 / 400 = 50. It is omitted when the total is
                                         // 0.
-                                        new_dic[QuoteFields.commission_ratio] = new FieldValue(FieldDataType.Double, ez / dd);
+                                        new_dic[QuoteFields.commission_ratio] = new FieldValue(FieldDataType.Double, scaledDifference / total);
                                     }
 
                                 }
