@@ -99,10 +99,10 @@ public class HeaderPanel2 : UserControl
         // while it is collapsed.
         DetailImgLable.PreviewMouseDown += (sender, e) =>
         {
-            var bb = (DataPanel.Visibility == Visibility.Visible);
-            DataPanel.Visibility = (bb) ? Visibility.Collapsed : Visibility.Visible;
-            bb = (DataPanel.Visibility == Visibility.Visible);
-            DetailImgLable.Content = (bb) ? downimage : detailimage;
+            var visible = (DataPanel.Visibility == Visibility.Visible);
+            DataPanel.Visibility = (visible) ? Visibility.Collapsed : Visibility.Visible;
+            visible = (DataPanel.Visibility == Visibility.Visible);
+            DetailImgLable.Content = (visible) ? downimage : detailimage;
         };
 
         // Clicking the name re-raises the same event on the arrow label, so both toggle the list.
