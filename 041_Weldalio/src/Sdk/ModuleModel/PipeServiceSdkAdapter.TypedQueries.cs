@@ -247,11 +247,11 @@ public partial class PipeServiceSdkAdapter
         if (result == null)
             return new { success = false, error = "telsatix_result_null" };
 
-        var dd = result.Value;
-        if (dd == null)
+        var reply = result.Value;
+        if (reply == null)
             return new { success = false, error = "telsatix_interval_failed: null_response" };
 
-        var resp = dd.Data;
+        var resp = reply.Data;
 
         // ---- 5. Wrap into typed primitives
         var success = new
