@@ -408,12 +408,12 @@ namespace Weldalio.Sdk.Controls
             var blockData = e as BlockSecuritiesChangedReplyData;
             if (blockData != null)
             {
-                Block bb = (sec_widget as IBlockSettable).Block;
+                Block shownBlock = (sec_widget as IBlockSettable).Block;
                 // Only changes to the block currently shown are applied; changes to other blocks
                 // are ignored.
-                if (bb.id == blockData.blockid)
+                if (shownBlock.id == blockData.blockid)
                 {
-                    (sec_widget as IBlockSettable).Block = bb;
+                    (sec_widget as IBlockSettable).Block = shownBlock;
                 }
             }
         }
