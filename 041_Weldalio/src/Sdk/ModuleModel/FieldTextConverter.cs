@@ -837,37 +837,37 @@ namespace Weldalio.Sdk.ModuleModel
                         return str_value;
                     }
                 case FieldValueFormat.QFWHkHgtIsNanhuiStock:
-                    double xx5 = field_value.ValueAsDouble();
+                    double nanhuiValue = field_value.ValueAsDouble();
                     // A positive value means 否 here, the opposite of QFWDaparts.
-                    str_value = xx5 > 0 ? "否" : "是";
+                    str_value = nanhuiValue > 0 ? "否" : "是";
                     return str_value;
                 case FieldValueFormat.QFWDaparts:
-                    double xx6 = field_value.ValueAsDouble();
-                    str_value = xx6 > 0 ? "是" : "否";
+                    double dapartsValue = field_value.ValueAsDouble();
+                    str_value = dapartsValue > 0 ? "是" : "否";
                     return str_value;
                 case FieldValueFormat.QFWzdcj_yc:
-                    double xx7 = field_value.ValueAsDouble();
-                    str_value = xx7 > 0 ? "+" + xx7.ToString("F2") : xx7.ToString("F2");
+                    double zdcjValue = field_value.ValueAsDouble();
+                    str_value = zdcjValue > 0 ? "+" + zdcjValue.ToString("F2") : zdcjValue.ToString("F2");
                     return str_value;
                 case FieldValueFormat.QFWdate:
-                    Dictionary<string, string> dic = new Dictionary<string, string> { { "0331", "一季" }, { "0630", "中" }, { "0930", "三季" }, { "1231", "年" } };
-                    string sss = "{0}年{1}报";
-                    string sssvv = field_value.ValueAsString();
-                    if (!string.IsNullOrEmpty(sssvv))
+                    Dictionary<string, string> periodNames = new Dictionary<string, string> { { "0331", "一季" }, { "0630", "中" }, { "0930", "三季" }, { "1231", "年" } };
+                    string reportFormat = "{0}年{1}报";
+                    string reportDate = field_value.ValueAsString();
+                    if (!string.IsNullOrEmpty(reportDate))
                     {
                         // A non-empty value must have at least eight characters: the first four
                         // are the year and the next four the period end. A value ending in 0630
                         // becomes "<year>年中报". Unknown period codes return the text unchanged.
-                        var s1 = sssvv.Substring(0, 4);
-                        var s2 = sssvv.Substring(4, 4);
-                        string s3 = string.Empty;
-                        if (!dic.TryGetValue(s2, out s3))
+                        var year = reportDate.Substring(0, 4);
+                        var periodEnd = reportDate.Substring(4, 4);
+                        string periodName = string.Empty;
+                        if (!periodNames.TryGetValue(periodEnd, out periodName))
                         {
-                            return sssvv;
+                            return reportDate;
                         }
-                        return string.Format(sss, s1, s3);
+                        return string.Format(reportFormat, year, periodName);
                     }
-                    return sssvv;
+                    return reportDate;
                 case FieldValueFormat.QFWSimpleRaisePercent:
                     string stop_brand = "";
                     // stop_brand comes from fields_data, or from DataPool when fields_data lacks
