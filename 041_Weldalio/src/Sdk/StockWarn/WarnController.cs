@@ -419,22 +419,22 @@ namespace Weldalio.Sdk.StockWarn
 
         internal static Tuple<int, WarnStatus> TransferWarnMode(string strMode)
         {
-            int flag = 0;
+            int mode = 0;
             WarnStatus status = WarnStatus.Close;
             var modeArray = strMode.Split(',');
             // Only mode strings with at least six comma-separated slots are parsed; shorter input
-            // yields flag 0 and a closed status. Slot 0 maps to bit 8, slot 1 to bit 1, slot 2 to
+            // yields mode 0 and a closed status. Slot 0 maps to bit 8, slot 1 to bit 1, slot 2 to
             // bit 2, slot 5 to bit 4, slot 3 is the open flag, and slot 4 is not read.
             if (modeArray.Length >= 6)
             {
-                flag += (modeArray[0] == "1" ? 8 : 0);
-                flag += (modeArray[1] == "1" ? 1 : 0);
-                flag += (modeArray[2] == "1" ? 2 : 0);
-                flag += (modeArray[5] == "1" ? 4 : 0);
+                mode += (modeArray[0] == "1" ? 8 : 0);
+                mode += (modeArray[1] == "1" ? 1 : 0);
+                mode += (modeArray[2] == "1" ? 2 : 0);
+                mode += (modeArray[5] == "1" ? 4 : 0);
                 // Slot 3 equal to "1" means the alert is open; any other value means closed.
-                status = (WarnStatus)(modeArray[3] == "1" ? WarnStatus.Open : WarnStatus.Close);
+                status = modeArray[3] == "1" ? WarnStatus.Open : WarnStatus.Close;
             }
-            return new Tuple<int, WarnStatus>(flag, status);
+            return new Tuple<int, WarnStatus>(mode, status);
         }
 
         /// <summary>
