@@ -474,9 +474,9 @@ namespace Weldalio.Sdk.Controls
             foreach (var block in BlockStockManager.current.GetBlockList())
             {
                 bool isExisted = false;
-                foreach (Block bb in DiyBlocks)
+                foreach (Block listed in DiyBlocks)
                 {
-                    if (bb.name.Equals(block.name))
+                    if (listed.name.Equals(block.name))
                     {
                         isExisted = true;
                         break;
