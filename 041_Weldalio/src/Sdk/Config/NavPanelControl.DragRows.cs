@@ -1229,24 +1229,24 @@ namespace Weldalio.Sdk.Config
                 LastChildFill = false
             };
 
-            var btn = new WeldalioSecondaryButton();
-            UiTextExtension.set_ui_text(btn, "Claw.RestoreDefault");
-            dockPanel.AddChild(btn, Dock.Left);
-            btn.HorizontalAlignment = HorizontalAlignment.Left;
-            btn.Click += OnRestoreButtonClick;
+            var restoreButton = new WeldalioSecondaryButton();
+            UiTextExtension.set_ui_text(restoreButton, "Claw.RestoreDefault");
+            dockPanel.AddChild(restoreButton, Dock.Left);
+            restoreButton.HorizontalAlignment = HorizontalAlignment.Left;
+            restoreButton.Click += OnRestoreButtonClick;
 
-            var btn2 = new WeldalioPrimaryButton()
+            var saveButton = new WeldalioPrimaryButton()
             {
                 Margin = new Thickness(12, 0, 12, 0),
             };
-            UiTextExtension.set_ui_text(btn2, "Claw.Save");
-            dockPanel.AddChild(btn2, Dock.Right);
-            btn2.Click += OnSaveBtnClick;
+            UiTextExtension.set_ui_text(saveButton, "Claw.Save");
+            dockPanel.AddChild(saveButton, Dock.Right);
+            saveButton.Click += OnSaveBtnClick;
 
-            var btn3 = new WeldalioSecondaryButton();
-            UiTextExtension.set_ui_text(btn3, "Claw.Cancel");
-            dockPanel.AddChild(btn3, Dock.Right);
-            btn3.Click += OnCancleBtnClick;
+            var cancelButton = new WeldalioSecondaryButton();
+            UiTextExtension.set_ui_text(cancelButton, "Claw.Cancel");
+            dockPanel.AddChild(cancelButton, Dock.Right);
+            cancelButton.Click += OnCancleBtnClick;
 
 
             return dockPanel;
