@@ -58,22 +58,22 @@ namespace Weldalio.Sdk.WebIntegration
 
                 var market = cefWebCenter.instance.getStringProperty(dic, "market");
                 var code = cefWebCenter.instance.getStringProperty(dic, "code");
-                // "period" holds the script id and "period2" holds the numeric period.
-                var period = cefWebCenter.instance.getStringProperty(dic, "scriptId");
-                var period2 = cefWebCenter.instance.getProperty<int>(dic, "period");
+                // The page's "scriptId" is the script id and its "period" the numeric period.
+                var scriptId = cefWebCenter.instance.getStringProperty(dic, "scriptId");
+                var intPeriod = cefWebCenter.instance.getProperty<int>(dic, "period");
                 // Input with a missing value or a period of zero or less is dropped without any
                 // callback to the page.
-                if (string.IsNullOrEmpty(market) || string.IsNullOrEmpty(code) || string.IsNullOrEmpty(period) || period2 <= 0) return;
+                if (string.IsNullOrEmpty(market) || string.IsNullOrEmpty(code) || string.IsNullOrEmpty(scriptId) || intPeriod <= 0) return;
 
-                var ss = new StrategySubscribeInfo
+                var current = new StrategySubscribeInfo
                 {
                     security = new Core.Security(market, code),
-                    period = (int)period2,
-                    scriptId = (string)period
+                    period = (int)intPeriod,
+                    scriptId = (string)scriptId
                 };
                 // TryRemove lets only one caller take a given subscription, so the engine is told
                 // to stop it once. When nothing matches, no reply goes back to the page.
-                if (_mapStrategySubscribeInfoToGuid.TryRemove(ss, out var info))
+                if (_mapStrategySubscribeInfoToGuid.TryRemove(current, out var info))
                 {
                     // If no engine is present, the entry is still removed and success is still
                     // reported.
