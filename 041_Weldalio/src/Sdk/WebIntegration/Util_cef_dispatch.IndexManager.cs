@@ -129,14 +129,14 @@ namespace Weldalio.Sdk.WebIntegration
                 if (item.StartsWith("StrategyMain_"))
                 {
                     string strategyString = item.Substring("StrategyMain_".Length);
-                    var item2 = PineScriptManagerImpl.GetInstance().GetScriptByID(strategyString);
+                    var script = PineScriptManagerImpl.GetInstance().GetScriptByID(strategyString);
                     // IDs with no matching script are skipped rather than reported to the page.
-                    if (item2 != null)
+                    if (script != null)
                     {
                         strategiesList.Add(new
                         {
                             id = strategyString,
-                            name = item2.Name,
+                            name = script.Name,
                         });
                     }
                 }
