@@ -147,14 +147,14 @@ public partial class PipeServiceSdkAdapter
                     var valueDict = new Dictionary<string, object>();
                     if (kvp.Value != null)
                     {
-                        foreach (var kvp2 in kvp.Value)
+                        foreach (var fieldEntry in kvp.Value)
                         {
-                            var val = kvp2.Value;
+                            var val = fieldEntry.Value;
                             // Skip NaN values
                             if (val is double d && double.IsNaN(d)) continue;
                             // Convert Security to string
                             if (val is Security s) val = s.ToString();
-                            valueDict[kvp2.Key.FieldID.ToString()] = val;
+                            valueDict[fieldEntry.Key.FieldID.ToString()] = val;
                         }
                     }
                     snapshot[key] = valueDict;
