@@ -351,10 +351,10 @@ namespace Weldalio.Sdk.ModuleModel
                     {
                         // NaN, or a value that rounds to 0.00, shows "--". Otherwise an "X" is
                         // appended, so 12.5 gives "12.50X".
-                        double ef = field_value.ValueAsDouble();
-                        if (Double.IsNaN(ef))
+                        double multiple = field_value.ValueAsDouble();
+                        if (Double.IsNaN(multiple))
                             return EMPTY_SLASH;
-                        str_value = ef.ToString("F2");
+                        str_value = multiple.ToString("F2");
                         if (str_value == "0.00")
                             return EMPTY_SLASH;
                         return str_value + "X";
@@ -363,15 +363,15 @@ namespace Weldalio.Sdk.ModuleModel
                     // The literal "limitup" shows a translated 涨停. Zero is checked before NaN, and
                     // positive values get "+".
                     if (field_value.ValueAsString() == "limitup") return Languages.GetCurrentLanguageText("涨停",false,false);
-                    double rv = field_value.ValueAsDouble();
-                    if (rv == 0)
+                    double limitPercent = field_value.ValueAsDouble();
+                    if (limitPercent == 0)
                         return "0.00%";
-                    if (Double.IsNaN(rv))
+                    if (Double.IsNaN(limitPercent))
                         return EMPTY_SLASH;
-                    if (rv > 0)
-                        return "+" + rv.ToString("F2") + "%";
+                    if (limitPercent > 0)
+                        return "+" + limitPercent.ToString("F2") + "%";
                     else
-                        return rv.ToString("F2") + "%";
+                        return limitPercent.ToString("F2") + "%";
                 case FieldValueFormat.QFWmg_status:
                     // Only the exact text 融资融券 gives "R". An empty value reaches here because this
                     // format is in UnEmptySlashCellFormat.
@@ -387,26 +387,26 @@ namespace Weldalio.Sdk.ModuleModel
                 case FieldValueFormat.QFWHBB:
                 case FieldValueFormat.QFWXSG:
                 case FieldValueFormat.WAN:
-                    double v7 = field_value.ValueAsDouble();
+                    double amount = field_value.ValueAsDouble();
                     bool posi = true;
-                    if (v7 < 0)
+                    if (amount < 0)
                     {
-                        v7 = Math.Abs(v7);
+                        amount = Math.Abs(amount);
                         posi = false;
                     }
                     // Converts stored units to plain units before the K/M/B text or the 亿/万 split.
                     // WAN and GM are held in 亿 (×1e8); QFWXSG, SYGM and ZQYE are held in 万 (×1e4).
-                    IsNeedDataFormat(id, cell_format, ref v7);
+                    IsNeedDataFormat(id, cell_format, ref amount);
                     if (Languages.CurrentLanguageID != "zh_cn" && Languages.CurrentLanguageID != "zh_tw")
                     {
                         // Outside zh_cn and zh_tw the magnitude is shown as K/M/B. FXSGB gets 0
                         // decimals in the K range and everything else gets 2. QFWHBB never shows a
                         // minus sign, in either path.
-                        str_value = GetQFWNumber(v7, QuoteFields.FXSGB.Equals(id) ? 0 : 2);
+                        str_value = GetQFWNumber(amount, QuoteFields.FXSGB.Equals(id) ? 0 : 2);
                         return posi == true || cell_format == FieldValueFormat.QFWHBB ? str_value : "-" + str_value;
                     }
-                    double database = v7 / 100000000;
-                    if (database > 1)
+                    double scaledAmount = amount / 100000000;
+                    if (scaledAmount > 1)
                     {
                         int dec = 10000;
                         // US and Hong Kong quotes drop decimals from 1000亿 up, and other markets
@@ -416,40 +416,40 @@ namespace Weldalio.Sdk.ModuleModel
                         {
                             dec = 1000;
                         }
-                        str_value = (database >= dec ? database.ToString("F0") : database.ToString("F2")) + GetYi();
+                        str_value = (scaledAmount >= dec ? scaledAmount.ToString("F0") : scaledAmount.ToString("F2")) + GetYi();
                         if (posi != true && cell_format != FieldValueFormat.QFWHBB)
                             str_value = "-" + str_value;
                     }
                     else
                     {
-                        database = v7 / 10000;
+                        scaledAmount = amount / 10000;
 
                         if (id.Equals(QuoteFields.FXSGB))
                         {
-                            str_value = database > 1 ? Math.Round(database, 0) + GetWan() : v7.ToString();
+                            str_value = scaledAmount > 1 ? Math.Round(scaledAmount, 0) + GetWan() : amount.ToString();
                         }
                         else
                         {
                             if (id.Equals(QuoteFields.SYGM) || id.Equals(QuoteFields.GM) || id.Equals(QuoteFields.ZQYE))
                             {
                                 // G4 keeps four significant digits, so 56789 gives "5.679万".
-                                str_value = database > 1 ? database.ToString("G4") + GetWan() : v7.ToString();
+                                str_value = scaledAmount > 1 ? scaledAmount.ToString("G4") + GetWan() : amount.ToString();
                             }
                             else
                             {
                                 if (security.Market.IsOneOfUsa() || security.Market.IsOneOfHongkong())
                                 {
-                                    if (database > 1000)
-                                        database = Math.Round(database, 0);
-                                    else if (database > 100)
-                                        database = Math.Round(database, 1);
+                                    if (scaledAmount > 1000)
+                                        scaledAmount = Math.Round(scaledAmount, 0);
+                                    else if (scaledAmount > 100)
+                                        scaledAmount = Math.Round(scaledAmount, 1);
                                 }
                                 // Exactly 1万 prints the raw number 10000. Below 1万 the raw value
                                 // keeps four significant digits.
-                                if (database == 1)
-                                    str_value = v7.ToString();
+                                if (scaledAmount == 1)
+                                    str_value = amount.ToString();
                                 else
-                                    str_value = database > 1 ? Math.Round(database, 2) + GetWan() : v7.ToString("G4");
+                                    str_value = scaledAmount > 1 ? Math.Round(scaledAmount, 2) + GetWan() : amount.ToString("G4");
                             }
                         }
 
@@ -463,28 +463,28 @@ namespace Weldalio.Sdk.ModuleModel
                     // own.
                     break;
                 case FieldValueFormat.QFWPct:
-                    double d4 = field_value.ValueAsDouble();
-                    int decimal4;
+                    double percent = field_value.ValueAsDouble();
+                    int percentDecimals;
                     if (security.Market == Markets.ShanghaiStockB)
-                        decimal4 = 3;
+                        percentDecimals = 3;
                     else
-                        decimal4 = 2;
+                        percentDecimals = 2;
 
                     // Magnitudes below one unit of the last shown decimal are snapped to 0, so
                     // they print "0.00" instead of "-0.00" or "+0.00". With 2 decimals, -0.004
                     // becomes 0. Shanghai B shares use 3 decimals throughout.
-                    if (DirtyIsZero(d4, decimal4))
+                    if (DirtyIsZero(percent, percentDecimals))
                     {
-                        d4 = 0.0;
+                        percent = 0.0;
                     }
 
-                    if (id.Equals(QuoteFields.rise_percentage) && d4 > 0)
+                    if (id.Equals(QuoteFields.rise_percentage) && percent > 0)
                     {
-                        str_value = "+" + (security.Market == Markets.ShanghaiStockB ? d4.ToString("F3") : d4.ToString("F2"));
+                        str_value = "+" + (security.Market == Markets.ShanghaiStockB ? percent.ToString("F3") : percent.ToString("F2"));
                     }
                     else
                     {
-                        str_value = security.Market == Markets.ShanghaiStockB ? d4.ToString("F3") : d4.ToString("F2");
+                        str_value = security.Market == Markets.ShanghaiStockB ? percent.ToString("F3") : percent.ToString("F2");
                     }
 
                     // Only fields in ListPercentField get a "%" suffix, and only rise_percentage
@@ -495,38 +495,38 @@ namespace Weldalio.Sdk.ModuleModel
                     }
                     return str_value;
                 case FieldValueFormat.QFWStock:/*三个小数*/
-                    double dv6 = field_value.ValueAsDouble();
-                    str_value = dv6.ToString("F3");
+                    double stockValue = field_value.ValueAsDouble();
+                    str_value = stockValue.ToString("F3");
                     return str_value;
                 case FieldValueFormat.QFWRange:/*@收益增长*/
-                    double d8 = field_value.ValueAsDouble();
-                    str_value = d8.ToString("F2");
+                    double growth = field_value.ValueAsDouble();
+                    str_value = growth.ToString("F2");
                     if (str_value == "0.00")
                         return EMPTY_SLASH;
                     return str_value;
                 case FieldValueFormat.QFWYoy:/*@同比*/
-                    double d9 = field_value.ValueAsDouble();
-                    str_value = d9.ToString("F3");
+                    double yoy = field_value.ValueAsDouble();
+                    str_value = yoy.ToString("F3");
                     if (str_value == "0.000")
                         return EMPTY_SLASH;
                     return str_value;
                 case FieldValueFormat.QFWHBL:
-                    double d11 = field_value.ValueAsDouble();
-                    str_value = d11.ToString("F4");
+                    double hbl = field_value.ValueAsDouble();
+                    str_value = hbl.ToString("F4");
                     return str_value;
                 case FieldValueFormat.QFWAddH:
                     // Shows the negated value with the security's code decimals, or 2 when the
                     // security is null or bad.
-                    double rv7 = -field_value.ValueAsDouble();
-                    uint decimal7 = Weldalio.Core.Security.IsNullOrBad(security) ? 2 : security.GetCodeDecimal();
-                    str_value = rv7.ToString("F" + decimal7);
+                    double negated = -field_value.ValueAsDouble();
+                    uint addHDecimals = Weldalio.Core.Security.IsNullOrBad(security) ? 2 : security.GetCodeDecimal();
+                    str_value = negated.ToString("F" + addHDecimals);
                     return str_value;
                 //交易时间
                 case FieldValueFormat.QFWTradeTime:
-                    Int64 sv8 = field_value.ValueAsInt64();
+                    Int64 tradeTime = field_value.ValueAsInt64();
                     // Zero means no trade time. Anything else is read as a Unix timestamp and
                     // shown as HH:mm:ss.
-                    str_value = sv8 == 0 ? EMPTY_SLASH : WeldalioHelper.UnixTimeStampToDateTime((Int64)sv8).ToString("HH:mm:ss");
+                    str_value = tradeTime == 0 ? EMPTY_SLASH : WeldalioHelper.UnixTimeStampToDateTime((Int64)tradeTime).ToString("HH:mm:ss");
                     return str_value;
                 case FieldValueFormat.QFWPriceType:
                 case FieldValueFormat.QFWUpDown:
@@ -544,41 +544,41 @@ namespace Weldalio.Sdk.ModuleModel
                         return field_value.ValueAsString();
                     }
 
-                    double v31 = field_value.ValueAsDouble();
+                    double price = field_value.ValueAsDouble();
                     // A zero on an order-book level means the level has no order. It skips
                     // formatting and falls through the break to the final "--".
-                    if (!PriceFileds.Contains(id) || v31 != 0)
+                    if (!PriceFileds.Contains(id) || price != 0)
                     {
-                        uint decimals3 = Weldalio.Core.Security.IsNullOrBad(security) ? 2 : security.GetCodeDecimal();
-                        str_value = v31.ToString("F" + decimals3);
+                        uint priceDecimals = Weldalio.Core.Security.IsNullOrBad(security) ? 2 : security.GetCodeDecimal();
+                        str_value = price.ToString("F" + priceDecimals);
                         // QZXCCBHL on QZX futures is shown as a whole number.
                         if (Helpers.IsQzxFuture(security) && id.FieldID == QuoteFields.QZXCCBHL.FieldID)
                         {
-                            str_value = v31.ToString("F0");
+                            str_value = price.ToString("F0");
                         }
                         if (cell_format == FieldValueFormat.QFWUpDown)
                         {
                             if (fields_data != null && fields_data.TryGetValue(QuoteFields.prev_close, out var pre_cloase))
                             {
-                                var v4 = fields_data[QuoteFields.prev_close].ValueAsDouble();
+                                var reference = fields_data[QuoteFields.prev_close].ValueAsDouble();
                                 // Markets that compute rise percent from pre-settlement compare
                                 // against it instead of previous close, but only when
                                 // pre-settlement is a number.
                                 if (security.Market.IsCalRisePercentByPreSettle())
                                 {
-                                    var vv4 = fields_data.TryGetValue(QuoteFields.pre_settlement, out var pre_settle) ? pre_settle.ValueAsDouble() : double.NaN;
-                                    if (!double.IsNaN(vv4))
+                                    var preSettlePrice = fields_data.TryGetValue(QuoteFields.pre_settlement, out var pre_settle) ? pre_settle.ValueAsDouble() : double.NaN;
+                                    if (!double.IsNaN(preSettlePrice))
                                     {
-                                        v4 = vv4;
+                                        reference = preSettlePrice;
                                     }
                                 }
-                                if (v31 > v4)
+                                if (price > reference)
                                     str_value += "↑";
-                                else if (v31 < v4)
+                                else if (price < reference)
                                     str_value += "↓";
                             }
                         }
-                        else if (cell_format == FieldValueFormat.QFWZAF && v31 > 0)
+                        else if (cell_format == FieldValueFormat.QFWZAF && price > 0)
                         {
                             str_value = "+" + str_value;
                         }
@@ -587,114 +587,114 @@ namespace Weldalio.Sdk.ModuleModel
                     break;
                 case FieldValueFormat.QFWRises:
                     {
-                        double v4 = field_value.ValueAsDouble();
-                        v4 = Math.Round(v4, 3);
+                        double rise = field_value.ValueAsDouble();
+                        rise = Math.Round(rise, 3);
                         // Rounded to three decimals, with "+" only on a positive rise_percentage.
-                        str_value = (id.Equals(QuoteFields.rise_percentage) && v4 > 0) ? "+" + v4.ToString("F3") : v4.ToString("F3");
+                        str_value = (id.Equals(QuoteFields.rise_percentage) && rise > 0) ? "+" + rise.ToString("F3") : rise.ToString("F3");
                         return str_value;
                     }
                 case FieldValueFormat.QFWCONTRACT:
-                    double v03 = field_value.ValueAsDouble();
+                    double contractValue = field_value.ValueAsDouble();
                     // Exercise price shows no decimals except on SHANGFOption and SHENFOption,
                     // which show three. Other fields get decimals by market.
                     if (id.Equals(QuoteFields.exerciseprice))
                     {
                         if (!security.Market.IsOneOf(Markets.SHANGFOption, Markets.SHENFOption))
                         {
-                            str_value = v03.ToString("F0");
+                            str_value = contractValue.ToString("F0");
                         }
                         else
                         {
-                            str_value = v03.ToString("F3");
+                            str_value = contractValue.ToString("F3");
                             return str_value;
                         }
                     }
                     else
                     {
                         if (security.Market.IsOneOf(Markets.SHANGFOption, Markets.SHENFOption))
-                            str_value = v03.ToString("F4");
+                            str_value = contractValue.ToString("F4");
                         else if (security.Market.IsOneOf(Markets.IndexOption))
-                            str_value = v03.ToString("F3");
+                            str_value = contractValue.ToString("F3");
                         else if (security.Market.IsOneOf(Markets.SHOption))
-                            str_value = v03.ToString("F2");
+                            str_value = contractValue.ToString("F2");
                         else
                         {
-                            str_value = v03.ToString("F1");
+                            str_value = contractValue.ToString("F1");
                         }
                     }
                     return str_value;
                 case FieldValueFormat.QFWHand:
                 case FieldValueFormat.QFWVol:
-                    double v8 = field_value.ValueAsDouble();
+                    double volume = field_value.ValueAsDouble();
                     // Volumes are shown in lots: 1,500,000 shares at 100 per lot gives 15000,
                     // shown as "1.50万".
-                    uint unit12 = security.Market.Info.ShareCountPerUnit;
-                    str_value = get_volume(v8, unit12);
+                    uint volumeUnit = security.Market.Info.ShareCountPerUnit;
+                    str_value = get_volume(volume, volumeUnit);
                     return str_value;
                 case FieldValueFormat.QFWQSH:
-                    double v10 = field_value.ValueAsDouble();
-                    uint unit14 = security.Market.Info.ShareCountPerUnit;
+                    double qsh = field_value.ValueAsDouble();
+                    uint qshUnit = security.Market.Info.ShareCountPerUnit;
                     // QFWQSH always shows the magnitude without a sign.
-                    str_value = get_volume(Math.Abs(v10), unit14);
+                    str_value = get_volume(Math.Abs(qsh), qshUnit);
                     return str_value;
                 case FieldValueFormat.QFWZJL:
-                    double v9 = field_value.ValueAsDouble();
-                    uint unit13 = security.Market.Info.ShareCountPerUnit;
+                    double zjl = field_value.ValueAsDouble();
+                    uint zjlUnit = security.Market.Info.ShareCountPerUnit;
                     // QFWZJL puts an explicit "-" or "+" in front of the magnitude.
-                    str_value = get_volume(Math.Abs(v9), unit13);
+                    str_value = get_volume(Math.Abs(zjl), zjlUnit);
 
-                    if (v9 < 0)
+                    if (zjl < 0)
                         str_value = "-" + str_value;
-                    if (v9 > 0)
+                    if (zjl > 0)
                         return "+" + str_value;
                     return str_value;
                 case FieldValueFormat.QFWGTColumn://沪深股通持股金额单位为元
-                    double v13 = field_value.ValueAsDouble();
-                    uint unit15 = security.Market.Info.ShareCountPerUnit;
-                    str_value = get_volume(v13, unit15);
+                    double holding = field_value.ValueAsDouble();
+                    uint holdingUnit = security.Market.Info.ShareCountPerUnit;
+                    str_value = get_volume(holding, holdingUnit);
                     return str_value;
                 case FieldValueFormat.QFWIncrFund://允许显示负数
                     {
                         // Amounts are rounded to 2 decimals in 亿 or 万 before they are compared.
                         // Magnitudes below 0.001 get no sign. 250,000,000 gives "+2.5亿", and
                         // exactly 1亿 gives "+10000万".
-                        double v014 = field_value.ValueAsDouble();
-                        double v1 = Math.Abs(v014);
-                        double database14 = Math.Round(v1 / 100000000, 2);
-                        string flag = v014 > 0 ? "+" : "-";
-                        if (DirtyIsZero(v1, 3))
-                            flag = "";
+                        double fund = field_value.ValueAsDouble();
+                        double fundMagnitude = Math.Abs(fund);
+                        double scaledFund = Math.Round(fundMagnitude / 100000000, 2);
+                        string sign = fund > 0 ? "+" : "-";
+                        if (DirtyIsZero(fundMagnitude, 3))
+                            sign = "";
                         if (Languages.CurrentLanguageID != "zh_cn" && Languages.CurrentLanguageID != "zh_tw")
                         {
-                            str_value = GetQFWNumber(v1, 0);
-                            return flag + str_value;
+                            str_value = GetQFWNumber(fundMagnitude, 0);
+                            return sign + str_value;
                         }
-                        if (database14 > 1)
+                        if (scaledFund > 1)
                         {
-                            return (flag + database14 + GetYi());
+                            return (sign + scaledFund + GetYi());
                         }
                         else
                         {
-                            database14 = Math.Round(v1 / 10000, 2);
-                            str_value = (database14 > 1) ? database14 + GetWan() : v1.ToString("F2");
-                            str_value = flag + str_value;
+                            scaledFund = Math.Round(fundMagnitude / 10000, 2);
+                            str_value = (scaledFund > 1) ? scaledFund + GetWan() : fundMagnitude.ToString("F2");
+                            str_value = sign + str_value;
                             return str_value;
                         }
                     }
                 case FieldValueFormat.QFWSInt://单位为个
-                    double v20 = field_value.ValueAsDouble();
-                    if (v20 > 0)
-                        return "+" + v20.ToString();
+                    double count = field_value.ValueAsDouble();
+                    if (count > 0)
+                        return "+" + count.ToString();
                     else
-                        return v20.ToString();
+                        return count.ToString();
                 case FieldValueFormat.QFWQFWPct:
-                    double dv = field_value.ValueAsDouble();
-                    if (dv != 0)
+                    double pct = field_value.ValueAsDouble();
+                    if (pct != 0)
                     {
-                        if (dv > 0)
-                            return "+" + dv.ToString("F2") + "%";
+                        if (pct > 0)
+                            return "+" + pct.ToString("F2") + "%";
                         else
-                            return dv.ToString("F2") + "%";
+                            return pct.ToString("F2") + "%";
                     }
                     else
                         return "0.00%";
@@ -702,20 +702,20 @@ namespace Weldalio.Sdk.ModuleModel
                     // The literal 涨停板 passes through as it is. Other non-numeric text is shown
                     // unchanged.
                     if (field_value.Equals("涨停板")) return "涨停板";
-                    double dv45 = field_value.ValueAsDouble();
-                    if (dv45 == 0)
+                    double customLimitPercent = field_value.ValueAsDouble();
+                    if (customLimitPercent == 0)
                         return "0.00%";
-                    if (Double.IsNaN(dv45))
+                    if (Double.IsNaN(customLimitPercent))
                         return field_value.ValueAsString();
-                    if (dv45 > 0)
-                        return "+" + dv45.ToString("F2") + "%";
+                    if (customLimitPercent > 0)
+                        return "+" + customLimitPercent.ToString("F2") + "%";
                     else
-                        return dv45.ToString("F2") + "%";
+                        return customLimitPercent.ToString("F2") + "%";
                 case FieldValueFormat.QFWPctPoint:
-                    double dv2 = field_value.ValueAsDouble();
+                    double pctPoint = field_value.ValueAsDouble();
                     // Unlike QFWQFWPct, positive values get no plus sign.
-                    if (dv2 != 0)
-                        return dv2.ToString("F2") + "%";
+                    if (pctPoint != 0)
+                        return pctPoint.ToString("F2") + "%";
                     else
                         return "0.00%";
                 case FieldValueFormat.QFWCNYA://单位为  亿  ，
@@ -739,37 +739,37 @@ namespace Weldalio.Sdk.ModuleModel
                         return str_value;
                 #region sub5指标显示转换
                 case FieldValueFormat.ZYSub5:
-                    double v100 = field_value.ValueAsDouble();
-                    if (v100 == 0)
+                    double sub5 = field_value.ValueAsDouble();
+                    if (sub5 == 0)
                         return "0%";
                     // Above 100 the percentage keeps no decimals. Zero shows "0%".
-                    if (v100 > 100)
-                        return v100.ToString("F0") + "%";
+                    if (sub5 > 100)
+                        return sub5.ToString("F0") + "%";
                     else
-                        return v100.ToString("F2") + "%";
+                        return sub5.ToString("F2") + "%";
                 #endregion
                 #region 财务指标  小数位2位   带%
                 case FieldValueFormat.ZYIndex:
-                    double v101 = field_value.ValueAsDouble();
-                    if (v101 == 0)
+                    double ratio = field_value.ValueAsDouble();
+                    if (ratio == 0)
                         return "0%";
                     else
-                        return (v101 * 100).ToString("F2") + "%";
+                        return (ratio * 100).ToString("F2") + "%";
                 #endregion
                 case FieldValueFormat.SimplePercent:
                     // The value is a ratio with a sign: 0.05 gives "+5.00%".
-                    double v102 = field_value.ValueAsDouble() * 100;
-                    if (v102 == 0)
+                    double percentValue = field_value.ValueAsDouble() * 100;
+                    if (percentValue == 0)
                         return "0.00%";
-                    if (v102 > 0)
-                        return "+" + v102.ToString("F2") + "%";
+                    if (percentValue > 0)
+                        return "+" + percentValue.ToString("F2") + "%";
                     else
-                        return v102.ToString("F2") + "%";
+                        return percentValue.ToString("F2") + "%";
                 case FieldValueFormat.QFWSF://市盈亏，注意，负数不显示，返回"亏损"
-                    double dv8 = field_value.ValueAsDouble();
+                    double valuation = field_value.ValueAsDouble();
                     // Zero shows "--". A negative value shows 亏损, or 负资产 for price_to_book_ratio.
-                    if (dv8 == 0) return EMPTY_SLASH;
-                    if (dv8 < 0)
+                    if (valuation == 0) return EMPTY_SLASH;
+                    if (valuation < 0)
                     {
                         //市净率是负资产
                         if (!id.Equals(QuoteFields.price_to_book_ratio))
@@ -781,7 +781,7 @@ namespace Weldalio.Sdk.ModuleModel
                             return "负资产";
                         }
                     }
-                    if (Double.IsNaN(dv8))//没有市盈率时显示--
+                    if (Double.IsNaN(valuation))//没有市盈率时显示--
                     {
                         // For NaN, the same labels are shown when DataPool holds a value for this
                         // QuoteField, and "--" otherwise.
@@ -804,36 +804,36 @@ namespace Weldalio.Sdk.ModuleModel
                     }
                     //b股的市盈率保留三位小数
                     if (security.Market == Markets.ShanghaiStockB)
-                       return  dv8.ToString("F3");
-                    return dv8.ToString("F2");
+                       return  valuation.ToString("F3");
+                    return valuation.ToString("F2");
                 case FieldValueFormat.QFWPE://市盈亏，注意，负数不显示，返回"亏损"
-                    double dv9 = field_value.ValueAsDouble();
+                    double pe = field_value.ValueAsDouble();
                     // At or below 1e-6, including zero and negatives, the text is a translated 亏损.
                     // Otherwise three decimals are shown.
-                    if (dv9 <= 0.000001)
+                    if (pe <= 0.000001)
                         return Languages.GetCurrentLanguageText("亏损");
                     else
-                        return dv9.ToString("F3");
+                        return pe.ToString("F3");
                 case FieldValueFormat.QFWYe:
-                    double v11 = field_value.ValueAsDouble();
+                    double balance = field_value.ValueAsDouble();
                     // Zero and negatives show "--". Rounding to 2 decimals happens before the
                     // threshold, so exactly 1亿 gives "10000万".
-                    if (v11 <= 0) return EMPTY_SLASH;
-                    double absValue = Math.Abs(v11);
+                    if (balance <= 0) return EMPTY_SLASH;
+                    double absValue = Math.Abs(balance);
                     if (Languages.CurrentLanguageID != "zh_cn" && Languages.CurrentLanguageID != "zh_tw")
                     {
-                        str_value = GetQFWNumber(v11, 0);
+                        str_value = GetQFWNumber(balance, 0);
                         return str_value;
                     }
-                    double v1000 = Math.Round(absValue / 100000000, 2);
-                    if (v1000 > 1)
+                    double scaledBalance = Math.Round(absValue / 100000000, 2);
+                    if (scaledBalance > 1)
                     {
-                        return (v1000 + GetYi());
+                        return (scaledBalance + GetYi());
                     }
                     else
                     {
-                        v1000 = Math.Round(absValue / 10000, 2);
-                        str_value = (v1000 > 1) ? v1000 + GetWan() : absValue.ToString("F2");
+                        scaledBalance = Math.Round(absValue / 10000, 2);
+                        str_value = (scaledBalance > 1) ? scaledBalance + GetWan() : absValue.ToString("F2");
                         return str_value;
                     }
                 case FieldValueFormat.QFWHkHgtIsNanhuiStock:
@@ -914,68 +914,68 @@ namespace Weldalio.Sdk.ModuleModel
                     {
                         return EMPTY_SLASH;
                     }
-                    double v29 = field_value.ValueAsDouble();
+                    double risePercent = field_value.ValueAsDouble();
                     // The three rise-percent fields get a plus sign. Any other field uses the
                     // security's code decimals.
                     if (id.Equals(QuoteFields.rise_percentage) || id.Equals(QuoteFields.USaBeforeRisePercentage) || id.Equals(QuoteFields.UsaAfterRisePercentage))
                     {
-                        str_value = (v29 > 0) ? "+" + (security.Market == Markets.ShanghaiStockB ? v29.ToString("F3") : v29.ToString("F2"))
-                            : security.Market == Markets.ShanghaiStockB ? v29.ToString("F3") : v29.ToString("F2");
+                        str_value = (risePercent > 0) ? "+" + (security.Market == Markets.ShanghaiStockB ? risePercent.ToString("F3") : risePercent.ToString("F2"))
+                            : security.Market == Markets.ShanghaiStockB ? risePercent.ToString("F3") : risePercent.ToString("F2");
                     }
                     else
                     {
                         uint decimals = Weldalio.Core.Security.IsNullOrBad(security) ? 2 : security.GetCodeDecimal();
-                        str_value = v29.ToString("F" + decimals);
+                        str_value = risePercent.ToString("F" + decimals);
                     }
                     return str_value;
                 case FieldValueFormat.QFWSimpleRaisePercentwithpercent:
-                    var yv = Convert(security, id, field_value, FieldValueFormat.QFWSimpleRaisePercent, fields_data);
-                    double v30 = 0.0;
+                    var riseText = Convert(security, id, field_value, FieldValueFormat.QFWSimpleRaisePercent, fields_data);
+                    double parsed = 0.0;
                     // The "%" is appended only when the result parses as a number, so labels such
                     // as 停牌 and "--" stay bare. A leading "+" still parses.
-                    if (!double.TryParse(yv, out v30)) { return yv; }
-                    return yv + "%";
+                    if (!double.TryParse(riseText, out parsed)) { return riseText; }
+                    return riseText + "%";
                 case FieldValueFormat.QFWRiseLimitState:
                     return RiseUpLimitStateText(field_value);
                 case FieldValueFormat.QFWRiseLimitType:
                     return RiseUpLimitTypeText(field_value);
                 case FieldValueFormat.Hundred_million_Format:
-                    double v32 = field_value.ValueAsDouble();
+                    double plainAmount = field_value.ValueAsDouble();
                     // The value is stored in 万, so it is scaled to plain units first.
-                    v32 = v32 * 10000;
-                    bool posi32 = true;
-                    if (v32 < 0)
+                    plainAmount = plainAmount * 10000;
+                    bool plainIsPositive = true;
+                    if (plainAmount < 0)
                     {
-                        v32 = Math.Abs(v32);
-                        posi32 = false;
+                        plainAmount = Math.Abs(plainAmount);
+                        plainIsPositive = false;
                     }
                     if (Languages.CurrentLanguageID != "zh_cn" && Languages.CurrentLanguageID != "zh_tw")
                     {
-                        str_value = GetQFWNumber(v32, 0);
-                        return posi32 ? str_value : "-" + str_value;
+                        str_value = GetQFWNumber(plainAmount, 0);
+                        return plainIsPositive ? str_value : "-" + str_value;
                     }
 
-                    double database32 = v32 / 100000000;
-                    if (database32 > 1)
+                    double plainScaled = plainAmount / 100000000;
+                    if (plainScaled > 1)
                     {
-                        str_value = (database32 >= 10000 ? database32.ToString("F0") : database32.ToString("F2")) + GetYi();
-                        if (posi32 != true)
+                        str_value = (plainScaled >= 10000 ? plainScaled.ToString("F0") : plainScaled.ToString("F2")) + GetYi();
+                        if (plainIsPositive != true)
                             str_value = "-" + str_value;
                     }
                     else
                     {
-                        database32 = v32 / 10000;
-                        str_value = (database32 > 1) ? Math.Round(database32, 0) + GetWan() : v32.ToString();
-                        if (posi32 != true)
+                        plainScaled = plainAmount / 10000;
+                        str_value = (plainScaled > 1) ? Math.Round(plainScaled, 0) + GetWan() : plainAmount.ToString();
+                        if (plainIsPositive != true)
                             str_value = "-" + str_value;
                         return str_value;
                     }
                     // As in QFWHMBZ, the 亿 text reaches the final return through this break.
                     break;
                 case FieldValueFormat.QFWDAY://单位为个
-                    double dv49 = field_value.ValueAsDouble();
-                    if (!double.IsNaN(dv49))
-                        return dv49.ToString("F0");
+                    double days = field_value.ValueAsDouble();
+                    if (!double.IsNaN(days))
+                        return days.ToString("F0");
                     return EMPTY_SLASH;
                 case FieldValueFormat.QFWRiseUpLimit:
                     // Only the RiseLimitState and RiseLimitType fields produce text. Other ids
