@@ -21,7 +21,7 @@ using Weldalio.DataModel.Business;
 namespace Weldalio.Widgets
 {
     // The header and stock-pool members that this grid's pieces call: the bodies of its B2B
-    // copy (034 IntradeGridWidget.12), which keeps the same grid members.
+    // copy (034 IntradeGridWidget.Settables), which keeps the same grid members.
     public partial class SecurityGridWidget
     {
         /// <summary>

@@ -4,7 +4,7 @@ using Weldalio.Sdk.ModuleModel;
 namespace Weldalio.Widgets
 {
     // The grid's own layout, which its constructor shows (this.Child = CreateDefaultLayout()): the
-    // base Widget's gives null, so the grid showed nothing. The body of its B2B copy (034 IntradeGridWidget.4).
+    // base Widget's gives null, so the grid showed nothing. The body of its B2B copy (034 IntradeGridWidget.Headers).
     public partial class SecurityGridWidget
     {
         /// <summary>

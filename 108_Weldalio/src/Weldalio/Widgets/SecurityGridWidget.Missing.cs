@@ -24,7 +24,7 @@ using CheckSettingControl = Weldalio.CompositeControl.CheckSettingControl;
 namespace Weldalio.Widgets
 {
     // Members that this grid's pieces call (SetColumnHeaderTextAlignment is the body of the grid's B2B copy,
-    // 034 IntradeGridWidget.4).
+    // 034 IntradeGridWidget.Headers).
     public partial class SecurityGridWidget
     {
         /// <summary>

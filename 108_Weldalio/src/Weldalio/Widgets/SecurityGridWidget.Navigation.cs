@@ -28,7 +28,7 @@ namespace Weldalio.Widgets
 {
     // The jumps from the grid to the quotation page and to the multi-stock page that this grid's pieces call:
     // handle_go_to_quotation_page, HandleSpecialRedirect and the GoToQuotationPageFrom* sources are the
-    // bodies of the grid's B2B copy (034 IntradeGridWidget.6).
+    // bodies of the grid's B2B copy (034 IntradeGridWidget.QuotationPage).
     public partial class SecurityGridWidget
     {
         /// <summary>Set while a click's jump is being worked out, so a second click is dropped (mouse_up).</summary>

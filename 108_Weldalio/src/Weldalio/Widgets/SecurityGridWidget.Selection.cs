@@ -24,7 +24,7 @@ using Weldalio.DataModel.Business;
 namespace Weldalio.Widgets
 {
     // The selection, context-menu and row-fitting members that this grid's pieces call: the
-    // bodies of its B2B copy (034 IntradeGridWidget.5), which keeps the same grid members.
+    // bodies of its B2B copy (034 IntradeGridWidget.Selection), which keeps the same grid members.
     public partial class SecurityGridWidget
     {
         private Security get_selected_security()
