@@ -4,16 +4,20 @@ namespace Product.B2B
 {
     public class XDRequest
     {
-        /// <summary>
-        /// Created up front so RequestXml can set QueryId without a null check.
-        /// </summary>
-        [XmlElement(XDRequestConst.LOCAL)]
+        [XmlElement("local")]
         public Local Local { get; set; } = new Local();
     }
 
     public class Local
     {
-        [XmlElement(XDRequestConst.QUERY_ID)]
+        [XmlElement("query_id")]
         public int QueryId { get; set; }
+    }
+
+    public class XDRequestConst
+    {
+        public const string LOCAL = "local";
+        public const string QUERY_ID = "query_id";
+        public const string DATA = "data";
     }
 }
