@@ -37,29 +37,29 @@ namespace Product.B2B.BaseControl
         {
             // Centres both parts, e.g. height 20 and bodyHeight 10 put the body from 5 to 15;
             // width 9 and coreWidth 3 put the wick from 3 to 6.
-            double num = (height - bodyHeight) / 2;
-            double num2 = bodyHeight + num;
-            double num3 = (width - coreWidth) / 2;
-            double num4 = num3 + coreWidth;
+            double bodyTop = (height - bodyHeight) / 2;
+            double bodyBottom = bodyHeight + bodyTop;
+            double wickLeft = (width - coreWidth) / 2;
+            double wickRight = wickLeft + coreWidth;
 
             StreamGeometry result = new StreamGeometry();
             using (StreamGeometryContext streamGeometryContext = result.Open())
             {
                 // Wick figure from the top edge down to height.
-                streamGeometryContext.BeginFigure(new Point(num3, 0), isFilled: true, isClosed: true);
+                streamGeometryContext.BeginFigure(new Point(wickLeft, 0), isFilled: true, isClosed: true);
                 streamGeometryContext.PolyLineTo(new List<Point>
                 {
-                    new Point(num4, 0),
-                    new Point(num4, height),
-                    new Point(num3, height)
+                    new Point(wickRight, 0),
+                    new Point(wickRight, height),
+                    new Point(wickLeft, height)
                 }, isStroked: true, isSmoothJoin: true);
                 // Body figure spanning the full width.
-                streamGeometryContext.BeginFigure(new Point(0, num), isFilled: true, isClosed: true);
+                streamGeometryContext.BeginFigure(new Point(0, bodyTop), isFilled: true, isClosed: true);
                 streamGeometryContext.PolyLineTo(new List<Point>
                 {
-                    new Point(width, num),
-                    new Point(width, num2),
-                    new Point(0, num2)
+                    new Point(width, bodyTop),
+                    new Point(width, bodyBottom),
+                    new Point(0, bodyBottom)
                 }, isStroked: true, isSmoothJoin: false);
                 streamGeometryContext.Close();
             }
