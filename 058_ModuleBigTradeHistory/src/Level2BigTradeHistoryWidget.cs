@@ -166,8 +166,8 @@ namespace Module.BigTradeHistory
 				// The title text is built only when security_name is present, so the code and name
 				// always appear together.
 				txt_title.Text = code_name + " " + _security.Code + " 成交明细";
-				LatestLab.SetForegroundKey(FieldColorKeyCoverter.Convert(this.security, QuoteField.latest, values, (FieldValueColor)9));
-				RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(this.security, QuoteField.rise_percentage, values, (FieldValueColor)11));
+				LatestLab.SetForegroundKey(FieldColorKeyCoverter.Convert(this.security, QuoteField.latest, values, FieldValueColor.rise_fall_by_preclose));
+				RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(this.security, QuoteField.rise_percentage, values, FieldValueColor.negate_rise_fall_by_zero));
 				LatestLab.Content = latesttext;
 				RisePercentageLab.Content = percentagetext;
 			}));
