@@ -12,7 +12,7 @@ namespace Product.B2B
         /// <summary>
         /// Defaults to plugin group 1.
         /// </summary>
-        public PluginGroupIDs PluginGroupID { get; set; } = (PluginGroupIDs)1;
+        public PluginGroupIDs PluginGroupID { get; set; } = PluginGroupIDs.Group1;
 
         public VeldaFenProfitMTGeneralSettings()
         {
