@@ -674,8 +674,7 @@ namespace WelmeVan
         /// </summary>
         private void TimerTagVisibleChanged(object sender, DependencyPropertyChangedEventArgs args)
         {
-            bool v = (bool)args.NewValue;
-            if (v)
+            if ((bool)args.NewValue)
             {
                 if (CurrentSelectedIndex == -1) return;
                 int Index = CurrentSelectedIndex;
