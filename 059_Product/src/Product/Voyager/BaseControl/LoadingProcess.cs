@@ -38,11 +38,11 @@ namespace Product.Voyager.BaseControl
             this.Content = canvas;
             // The name scope lets storyboards begun on this control find the segment registered as
             // "LineTo2".
-            NameScope.SetNameScope((DependencyObject)this, (INameScope)new NameScope());
+            NameScope.SetNameScope(this, new NameScope());
             this.path = new Path();
             this.path.StrokeThickness = thickness;
             this.path.SetResourceReference(Shape.StrokeProperty, "BaseBrush.Main");
-            this.path.Effect = (Effect)new BlurEffect()
+            this.path.Effect = new BlurEffect()
             {
                 Radius = 2.0,
                 RenderingBias = RenderingBias.Performance,
@@ -57,12 +57,12 @@ namespace Product.Voyager.BaseControl
                 IsClosed = false
             };
             this.geometry.Figures.Add(this.pathFigure);
-            this.RegisterName("LineTo2", (object)this.lineTo);
+            this.RegisterName("LineTo2", this.lineTo);
             this.lineTo.Point = new Point(0.0, core);
             this.pathFigure.StartPoint = new Point(0.0, core);
-            this.pathFigure.Segments.Add((PathSegment)this.lineTo);
-            this.path.Data = (Geometry)this.geometry;
-            canvas.Children.Add((UIElement)this.path);
+            this.pathFigure.Segments.Add(this.lineTo);
+            this.path.Data = this.geometry;
+            canvas.Children.Add(this.path);
         }
 
         public void Reset()
@@ -78,7 +78,7 @@ namespace Product.Voyager.BaseControl
         /// </summary>
         public void Processing(Dictionary<double, double> xpoints)
         {
-            this.pathFigure.Segments.Add((PathSegment)this.lineTo);
+            this.pathFigure.Segments.Add(this.lineTo);
             double num = 0;
             Storyboard storyboard1 = new Storyboard();
             storyboard1.FillBehavior = FillBehavior.HoldEnd;
@@ -96,7 +96,7 @@ namespace Product.Voyager.BaseControl
             this.storyboard = storyboard;
             // Controllable begin (true) is needed so Completed can Stop and Remove it on this
             // element.
-            this.storyboard.Begin((FrameworkElement)this, true);
+            this.storyboard.Begin(this, true);
         }
 
         private PointAnimation AddAnimation(Storyboard story, double height, double fromPoint, double toPointx, double interval, double beginTime)
@@ -105,12 +105,12 @@ namespace Product.Voyager.BaseControl
 
             Storyboard.SetTargetName(pointAnimation, "LineTo2");
 
-            Storyboard.SetTargetProperty(pointAnimation, new PropertyPath((object)LineSegment.PointProperty));
+            Storyboard.SetTargetProperty(pointAnimation, new PropertyPath(LineSegment.PointProperty));
 
 
             pointAnimation.BeginTime = new TimeSpan?(TimeSpan.FromMilliseconds(beginTime));
             pointAnimation.Freeze();
-            story.Children.Add((Timeline)pointAnimation);
+            story.Children.Add(pointAnimation);
             return pointAnimation;
         }
 
@@ -119,9 +119,9 @@ namespace Product.Voyager.BaseControl
             // The start x is read before Stop, which drops the animated value and returns the
             // point to its base (0, core). ActualWidth is 0 before layout.
             this.AddAnimation(this.storyboard2, core, this.lineTo.Point.X, (double)this.ActualWidth, during,0);
-            this.storyboard.Stop((FrameworkElement)this);
-            this.storyboard.Remove((FrameworkElement)this);
-            this.storyboard2.Begin((FrameworkElement)this,false);
+            this.storyboard.Stop(this);
+            this.storyboard.Remove(this);
+            this.storyboard2.Begin(this,false);
         }
     }
 }
