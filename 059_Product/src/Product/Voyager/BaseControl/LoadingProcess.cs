@@ -79,14 +79,13 @@ namespace Product.Voyager.BaseControl
         public void Processing(Dictionary<double, double> xpoints)
         {
             this.pathFigure.Segments.Add(this.lineTo);
-            double num = 0;
-            Storyboard storyboard1 = new Storyboard();
-            storyboard1.FillBehavior = FillBehavior.HoldEnd;
-            Storyboard storyboard = storyboard1;
+            double beginTime = 0;
+            Storyboard storyboard = new Storyboard();
+            storyboard.FillBehavior = FillBehavior.HoldEnd;
             foreach (KeyValuePair<double, double> xpoint in xpoints)
             {
-                this.AddAnimation(storyboard, core, this.lastPointx, xpoint.Key, xpoint.Value, num);
-                num += xpoint.Value;
+                this.AddAnimation(storyboard, core, this.lastPointx, xpoint.Key, xpoint.Value, beginTime);
+                beginTime += xpoint.Value;
                 // Each step, and the next call, starts from the last target until Reset returns it
                 // to 0.
                 this.lastPointx = xpoint.Key;
