@@ -1573,8 +1573,7 @@ namespace Product.Voyager
                 {
                     try
                     {
-                        bool flag = WinApi.DwmIsCompositionEnabled();
-                        if (flag)
+                        if (WinApi.DwmIsCompositionEnabled())
                         {
                             NotificatioWidget.BorderThickness = ThickNessHelper.zero;
                         }
