@@ -48,7 +48,7 @@ namespace Product.Voyager.Trade.TradeProtocol
                             // then applies the new security on that page.
                             ModuleHost.Product.MainWidget.GotoPage(PageNames.QuotationPage, null);
 
-                            ((RoutedCommand)ConsoleCommands.keyboard_elf_result_cast.command).Execute(new_args, Application.Current.MainWindow);
+                            ConsoleCommands.keyboard_elf_result_cast.command.Execute(new_args, Application.Current.MainWindow);
                         });
                     }
                 }
