@@ -308,7 +308,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 					await Task.Run(parsePositions);
 					TradePointManager.instance.RefreshBTSTrendDataReply();
 					TradePointManager.instance.RefreshBTSCandleDataReply();
-					((RoutedCommand)((ConsoleCommand)ConsoleCommands.app_reload_drawline_command).command).Execute(
+					ConsoleCommands.app_reload_drawline_command.command.Execute(
 						null,
 						Application.Current.MainWindow);
 				}));
