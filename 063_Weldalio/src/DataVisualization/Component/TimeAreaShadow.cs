@@ -105,8 +105,8 @@ namespace Weldalio.DataVisualization.Component {
 				(!IsCandle) ?
 				Periods.trend :
 				DataProvider?.candleDataCollection?.KlinePeriod  ?? Periods.trend;
-			double num = 0.0;
-			double num2 = 0.0;
+			double leftX = 0.0;
+			double rightX = 0.0;
 			if (beginTime.Year == 1)
 			{
 				return;
@@ -124,35 +124,35 @@ namespace Weldalio.DataVisualization.Component {
 			if (!sourcePeriod.IsOverDay && trend.IsOverDay)
 			{
 				DateTime dateTime = new DateTime(arg.TradeTime.Year, arg.TradeTime.Month, arg.TradeTime.Day, 0, 0, 0);
-				num = GetFirstBigerTimeMouseX(dateTime, is_can_equal: true);
-				num2 = num;
+				leftX = GetFirstBigerTimeMouseX(dateTime, is_can_equal: true);
+				rightX = leftX;
 			}
 			else if (sourcePeriod.IsOverDay && !trend.IsOverDay)
 			{
-				num = find_relative_mouse_x_over_day_start(beginTime);
-				num2 = find_relative_mouse_x_over_day_end(endTime);
+				leftX = find_relative_mouse_x_over_day_start(beginTime);
+				rightX = find_relative_mouse_x_over_day_end(endTime);
 			}
 			else
 			{
                 {
                     // In the Spread group the begin bar counts as a match only when the trade time
                     // equals the begin time; otherwise the caller's CanEqual decides.
-                    double num3 = GetFirstBigerTimeMouseX(beginTime, IsMutilPeriod() ? tradeTime.Equals(beginTime) : arg.CanEqual);
-                    double num4 = GetFirstBigerTimeMouseX(endTime);
+                    double beginX = GetFirstBigerTimeMouseX(beginTime, IsMutilPeriod() ? tradeTime.Equals(beginTime) : arg.CanEqual);
+                    double endX = GetFirstBigerTimeMouseX(endTime);
                     // On the intraday trend chart an end time past the last bar gives -1 while the
                     // start is found; the plot area's right edge is used so the shading still has a
                     // right bound.
-                    if (num3 >= 0.0 && num4 == -1.0 && trend == Periods.trend)
+                    if (beginX >= 0.0 && endX == -1.0 && trend == Periods.trend)
                     {
-                        num4 = Containers.GetPlotAreaData().GetPlotArea().Right;
+                        endX = Containers.GetPlotAreaData().GetPlotArea().Right;
                     }
-                    num = num3;
-                    num2 = num4;
+                    leftX = beginX;
+                    rightX = endX;
                 }
 			}
 			// A missing right edge hides everything, except in Spread mode with a price given,
 			// where the crosshair is still moved and only the shading is skipped further down.
-			if (num2 < 0.0)
+			if (rightX < 0.0)
 			{
                 if (Containers.CrossLineController.GetChartGroupBarType() != ChartGroupBarTypes.Spread || double.IsNaN(arg.PriceValue))
 				{
@@ -162,23 +162,23 @@ namespace Weldalio.DataVisualization.Component {
 					return;
 				}
 			}
-			string text = "";
-			string text2 = "";
+			string leftText = "";
+			string rightText = "";
 			Point point;
 			if (arg.IsShowLine)
 			{
 				// Only the mouse Y is used here; X is the shaded right edge, so the price labels
 				// follow the pointer's height.
-				point = new Point(num2, Mouse.GetPosition(Containers.GetElementMask().AsCanvas()).Y);
+				point = new Point(rightX, Mouse.GetPosition(Containers.GetElementMask().AsCanvas()).Y);
 				var ss = IsCandle ?
 					DataProvider.candleDataCollection.ConvertYSliderFormmat(point) :
 					DataProvider.trendDataCollection.ConvertYSliderFormmat(point);
-				text = ss.Item1;
-				text2 = ss.Item2;
+				leftText = ss.Item1;
+				rightText = ss.Item2;
 			}
 			else
 			{
-				point = new Point(num2, -1.0);
+				point = new Point(rightX, -1.0);
 			}
 			if (arg.IsEnabeleCrosslineOperation)
 			{
@@ -214,21 +214,21 @@ namespace Weldalio.DataVisualization.Component {
 						{
 							point.Y = mouseY;
 							var ss = DataProvider.candleDataCollection.ConvertYSliderFormmat(point);
-							text = ss.Item1;
-							text2 = ss.Item2;
+							leftText = ss.Item1;
+							rightText = ss.Item2;
 						}
 					}
 					else if (DataProvider.trendDataCollection.GetMouseYbyYValue(arg.PriceValue, out double mouseY))
 					{
 						point.Y = mouseY;
 						var ss = DataProvider.trendDataCollection.ConvertYSliderFormmat(point);
-						text = ss.Item1;
-						text2 = ss.Item2;
+						leftText = ss.Item1;
+						rightText = ss.Item2;
 					}
 				}
 				Containers.CrossLineController.ReSetLocation(point);
-				Containers.CrossLineController.ReSetSliderContent(text,
-					text2, DataProvider.CurDataCollection.ConvertXSliderFormmat(Containers.CrossLineController.CurrentDateTime));
+				Containers.CrossLineController.ReSetSliderContent(leftText,
+					rightText, DataProvider.CurDataCollection.ConvertXSliderFormmat(Containers.CrossLineController.CurrentDateTime));
 			}
 			// Runs after the crosshair block, so it uses the X already centred there when
 			// crosshair operation is enabled too.
@@ -240,16 +240,16 @@ namespace Weldalio.DataVisualization.Component {
 					IsCandle ?
 					DataProvider.candleDataCollection.GetDatetimeByMouseX(point.X) :
 					DataProvider.trendDataCollection.GetDatetimeByMouseX(point.X);
-				Containers.CrossLineController.ReSetSliderContent(text,
-					text2, DataProvider.CurDataCollection.ConvertXSliderFormmat(Containers.CrossLineController.CurrentDateTime));
+				Containers.CrossLineController.ReSetSliderContent(leftText,
+					rightText, DataProvider.CurDataCollection.ConvertXSliderFormmat(Containers.CrossLineController.CurrentDateTime));
 			}
-            if (num2 < 0 &&
+            if (rightX < 0 &&
                 Containers.CrossLineController.GetChartGroupBarType() == ChartGroupBarTypes.Spread)
             {
 				NotifyHostEvent?.Invoke(EventType.TimeAreaShadow, this, new IntervalMaskArgs(double.NaN, double.NaN));
 				return;
 			}
-			if (num < 0.0 && num2 < 0.0)
+			if (leftX < 0.0 && rightX < 0.0)
 			{
                 Containers.CrossLineController.HideLines();
                 Containers.CrossLineController.CollapsedMask();
@@ -258,22 +258,22 @@ namespace Weldalio.DataVisualization.Component {
 			}
 			// A start before the first loaded bar while the end is on screen clamps the shading to
 			// bar index 0.
-			if (num < 0.0 && num2 > 0.0)
+			if (leftX < 0.0 && rightX > 0.0)
 			{
-				num = 
+				leftX = 
                     IsCandle ?
                     DataProvider.candleDataCollection.GetMouseXByIndex(0) :
                     DataProvider.trendDataCollection.GetMouseXByIndex(0, true);
 			}
-			Point point2 = new Point(num, ChartHelpers.TitleBarHeight);
-			Point point3 = new Point(num2, Containers.GetElementMask().AsCanvas().ActualHeight - ChartHelpers.SliderHeight);
+			Point maskTopLeft = new Point(leftX, ChartHelpers.TitleBarHeight);
+			Point maskBottomRight = new Point(rightX, Containers.GetElementMask().AsCanvas().ActualHeight - ChartHelpers.SliderHeight);
             // A left edge at or left of zero is treated as not drawable and no interval is sent,
             // so any earlier shading stays as it was.
-            if (point2.X <= 0)
+            if (maskTopLeft.X <= 0)
             {
                 return;
             }
-			NotifyHostEvent?.Invoke(EventType.TimeAreaShadow, this, new IntervalMaskArgs(point2.X, point3.X));
+			NotifyHostEvent?.Invoke(EventType.TimeAreaShadow, this, new IntervalMaskArgs(maskTopLeft.X, maskBottomRight.X));
 		}
 
         /// <summary>
