@@ -34,25 +34,25 @@ namespace Weldalio.Core
                 {
                     return string.Empty;
                 }
-                string str1 = this.Info.Name.Zh_Cn;
+                string localizedName = this.Info.Name.Zh_Cn;
                 switch (WeldalioCoreLanguage.Current)
                 {
                     case LanguageKey.Zh_Cn:
                         // When the registered Chinese or English name equals the marker string,
                         // the name passed to the constructor is used instead.
-                        str1 = this.Info.Name.Zh_Cn == Resources.StringTable.GetString23() ? base.DisplayName : this.Info.Name.Zh_Cn;
+                        localizedName = this.Info.Name.Zh_Cn == Resources.StringTable.GetString23() ? base.DisplayName : this.Info.Name.Zh_Cn;
                         break;
                     case LanguageKey.Zh_Tw:
-                        str1 = this.Info.Name.Zh_Tw;
+                        localizedName = this.Info.Name.Zh_Tw;
                         break;
                     case LanguageKey.En_Us:
-                        str1 = this.Info.Name.En_Us == Resources.StringTable.GetString24() ? base.DisplayName : this.Info.Name.En_Us;
+                        localizedName = this.Info.Name.En_Us == Resources.StringTable.GetString24() ? base.DisplayName : this.Info.Name.En_Us;
                         break;
                     case LanguageKey.Ja_Jp:
-                        str1 = this.Info.Name.Ja_Jp;
+                        localizedName = this.Info.Name.Ja_Jp;
                         break;
                 }
-                return str1;
+                return localizedName;
             }
             // Setter does nothing, so the assignment in the constructor does not change the text
             // this property returns.
