@@ -94,12 +94,12 @@ namespace Weldalio.DataVisualization.Component
                 prior_item.SetResourceReference(ListBoxItem.BorderBrushProperty, BrushKeys.L2);
             }
            
-            object obj1 = list_box.SelectedItem;
+            object selected = list_box.SelectedItem;
             // The type check skips the case where the selection was cleared and SelectedItem is
             // null.
-            if (obj1 is ListBoxItem)
+            if (selected is ListBoxItem)
             {
-                ListBoxItem item = obj1 as ListBoxItem;
+                ListBoxItem item = selected as ListBoxItem;
                 item.SetResourceReference(ListBoxItem.BackgroundProperty, BrushKeys.T3);
                 item.SetResourceReference(ListBoxItem.BorderBrushProperty, BrushKeys.L3);
                 // Each row's Content is expected to be a ChooseWebItem, as CreateItem builds it.
