@@ -61,7 +61,7 @@ namespace Weldalio.DataVisualization.Component
         {
             StackPanel topChild = new StackPanel() { Margin = new Thickness(0, 8, 0, 0) };
 
-            DockPanel str1 = new DockPanel() { LastChildFill = false, Margin = new Thickness(0.0) };
+            DockPanel topBar = new DockPanel() { LastChildFill = false, Margin = new Thickness(0.0) };
             topChild.SetBackgroundKey(BrushKeys.F2);//背景 F2
 
             Button button = new Button() { Width = 80, Height = 30, Cursor = Cursors.Hand, BorderThickness = new Thickness(1), Content = "返回", VerticalContentAlignment = VerticalAlignment.Center, HorizontalContentAlignment = HorizontalAlignment.Center };
@@ -74,7 +74,7 @@ namespace Weldalio.DataVisualization.Component
                 // names the action.
                 WeldalioBratenor.Current.SendActionRightNow(25073, PageNames.QuotationPage, BratenorInputDevice.None, BratenorUserInput.None, BratenorBurying.None, "indexstore", "all", indexCard.index_name, "back");
             };
-            str1.AddChild(button, Dock.Left);
+            topBar.AddChild(button, Dock.Left);
             // The button caption shows the current install state. Btn_save_Click later decides
             // what to do by comparing this caption, so both must use the same text.
             Button btn_setup = new Button() { Content = indexCard.isSetup ? "卸载" : "安装", Width = 80, Height = 30, Margin = new Thickness(0, 0, 8, 0), Cursor = Cursors.Hand };
@@ -85,8 +85,8 @@ namespace Weldalio.DataVisualization.Component
                 btn_setup.SetBackgroundKey(BrushKeys.T2);
             }
             btn_setup.Click += Btn_save_Click;
-            str1.AddChild(btn_setup, Dock.Right);
-            main_stack.Children.Add(str1);
+            topBar.AddChild(btn_setup, Dock.Right);
+            main_stack.Children.Add(topBar);
             TextBlock indexName = new TextBlock() { Text = indexCard.index_name, Margin = new Thickness(8, 8, 0, 0), VerticalAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Left };
             topChild.Children.Add(indexName);
             indexName.SetForegroundKey(BrushKeys.DataUnchanged);
