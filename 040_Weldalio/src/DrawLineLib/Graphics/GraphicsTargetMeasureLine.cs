@@ -150,13 +150,13 @@ namespace Weldalio.DrawLineLib.Graphics
                 {
                     // Target price moves beyond the end price in the same direction. Example: base
                     // 10, end 12, scale 0.5 gives 13. With end 8 instead, it gives 7.
-                    double num = (!(_endPrice > _basePrice)) ? (_endPrice - _diffPrice * lineConfig.Scale) : (_diffPrice * lineConfig.Scale + _endPrice);
-                    double num2 = _lineEnd.Y - _lineStart.Y;
+                    double targetPrice = (!(_endPrice > _basePrice)) ? (_endPrice - _diffPrice * lineConfig.Scale) : (_diffPrice * lineConfig.Scale + _endPrice);
+                    double startToEndHeight = _lineEnd.Y - _lineStart.Y;
                     // Y is extended past the end point by scale times the start-end height, so the
                     // lines mirror the price calculation on screen.
-                    Point point = new Point(_lineStart.X, _lineEnd.Y + (num2 * lineConfig.Scale));
+                    Point point = new Point(_lineStart.X, _lineEnd.Y + (startToEndHeight * lineConfig.Scale));
                     lineConfig.FirstPoint = point;
-                    lineConfig.Price = num;
+                    lineConfig.Price = targetPrice;
                     VertifyShareable(_lineStart, point, false);
                 }
             }
