@@ -42,8 +42,7 @@ namespace Weldalio.DataVisualization.Component
             }
             // The check mark mirrors whichever flag belongs to the current period, so switching
             // between trend and candle views can show different states.
-            bool flag = period == Periods.trend ? TradeConfing.TrendPositionLine.IsEnabled : TradeConfing.CandlePositionLine.IsEnabled;
-            IsChecked = flag;
+            IsChecked = period == Periods.trend ? TradeConfing.TrendPositionLine.IsEnabled : TradeConfing.CandlePositionLine.IsEnabled;
 
         }
 
