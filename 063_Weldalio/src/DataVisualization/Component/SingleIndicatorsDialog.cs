@@ -49,10 +49,10 @@ namespace Weldalio.DataVisualization.Component
 			List<IndicatorLineInfo> lineInfoList = indicatorConfigParamter.IndicatorParamter.LineInfoList;
 			// Indicators with nothing to edit, or whose lines all lack display names, get the
 			// short 134-pixel content row instead of 334.
-			bool flag = (paramList.Count == 0 && lineInfoList.Count == 0) || lineInfoList.All((IndicatorLineInfo it) => it.DisplayName == null);
+			bool nothingToEdit = (paramList.Count == 0 && lineInfoList.Count == 0) || lineInfoList.All((IndicatorLineInfo it) => it.DisplayName == null);
 			base.RowDefinitions.Add(new RowDefinition
 			{
-				Height = new GridLength(flag ? 134 : 334, GridUnitType.Pixel)
+				Height = new GridLength(nothingToEdit ? 134 : 334, GridUnitType.Pixel)
 			});
 			base.RowDefinitions.Add(new RowDefinition
 			{
