@@ -746,7 +746,7 @@ namespace Weldalio.DataVisualization.Component
             PolyLineDataSet temDataSet = new PolyLineDataSet();
             // 需根据历史数据和当日数据基线值的id的比值，得出新数据的Y值。
             double tempVaule = double.NaN;
-            bool flag = true;
+            bool noPointMatched = true;
             // An empty data set gives DateTime.MinValue here, so no point is added and an empty
             // set is returned.
             DateTime maxtime = dataSet.Points.LastOrDefault()?.DateTime ?? DateTime.MinValue;
@@ -760,7 +760,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     nvalue = gridbaseline * (scale.Value / currentBaseValue);
                     tempVaule = nvalue;
-                    flag = false;
+                    noPointMatched = false;
                 }
                 else if (item <= maxtime)
                 {
@@ -772,7 +772,7 @@ namespace Weldalio.DataVisualization.Component
                 temDataSet.Points.Add(new PolyLinePoint(nvalue, item));
             }
 
-            return flag ? new PolyLineDataSet() : temDataSet;
+            return noPointMatched ? new PolyLineDataSet() : temDataSet;
         }
 
         private PolylineParameter GetTrendSeriesPolyParameter(PolyLineDataSet polyLineDataSet, double currentBaseValue, List<DateTime> currentMainSecScales)
