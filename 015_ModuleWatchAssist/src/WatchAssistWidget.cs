@@ -954,7 +954,7 @@ namespace Module.WatchAssist
         /// </summary>
         void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            bool flag = false;
+            bool panelFocused = false;
             int i = GetIndex();
             if (i >= 0)
             {
@@ -968,10 +968,10 @@ namespace Module.WatchAssist
                 if (panel.Visibility == Visibility.Visible)
                 {
                     Point ps = panel.TranslatePoint(new Point(0, 0), this);
-                    if (panel.InputHitTest(new Point(p.X - ps.X, p.Y - ps.Y)) != null && !flag)
+                    if (panel.InputHitTest(new Point(p.X - ps.X, p.Y - ps.Y)) != null && !panelFocused)
                     {
                         panel.SetFocus();
-                        flag = true;
+                        panelFocused = true;
                     }
                     else
                     {
