@@ -442,8 +442,7 @@ namespace Weldalio.DataVisualization.Component
                         // Hover handling only runs when the pointer is within hotAreaLimit pixels
                         // of a visible line. IsHotSort also marks that line full and pending
                         // redraw.
-                        bool b = this.IsHotSort(pt);
-                        if (b)
+                        if (this.IsHotSort(pt))
                         {
                             // When the pointer is over a position line owned by
                             // LineCollisionResolver, the cursor and cross line are left alone so
