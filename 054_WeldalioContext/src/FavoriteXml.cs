@@ -482,8 +482,7 @@ namespace Weldalio.Context
         {
             lock (_sync)
             {
-                bool num = m_number_check_self.Remove(combine_code);
-                if (num)
+                if (m_number_check_self.Remove(combine_code))
                 {
                     isNumberChanged = true;
                 }
@@ -494,8 +493,7 @@ namespace Weldalio.Context
         {
             lock (_sync)
             {
-                bool color = m_color_check_self.Remove(combine_code);
-                if (color)
+                if (m_color_check_self.Remove(combine_code))
                 {
                     isColorChanged = true;
                 }
