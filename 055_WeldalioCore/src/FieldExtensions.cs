@@ -104,8 +104,7 @@ namespace Weldalio.Core
             // bits before the range test. For example, 0x0000912D and 0x0000012D both become 301,
             // the first finance id.
             var value = (fid & 0xFFFF8FFF) & 0xFFFF & ~(1 << 15);
-            var flag = value >= FinanceMin && value <= FinanceMax;
-            return flag;
+            return value >= FinanceMin && value <= FinanceMax;
         }
     }
 }
