@@ -763,18 +763,15 @@ namespace Module.TradeHistory
         {
             if (trade.bids == "1")
             {
-                var x = new Thickness(5, 1, 1, 1);
-                return x;
+                return new Thickness(5, 1, 1, 1);
             }
 
             if (trade.bids == "5" || trade.bids == "0")
             {
-                var x = new Thickness(5, 1, 1, 1);
-                return x;
+                return new Thickness(5, 1, 1, 1);
             }
 
-            var y = new Thickness(0);
-            return y;
+            return new Thickness(0);
         }
 
         private void BindTemplateColumn(DataGridAutoGeneratingColumnEventArgs e)
