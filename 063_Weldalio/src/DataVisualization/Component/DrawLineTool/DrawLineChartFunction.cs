@@ -144,10 +144,10 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         // Each visual is removed before it is added, so assigning Containers again re-registers it
         // on the new chart instead of registering it a second time. The container is the chart
         // itself (104's IGetContainer), which the chart group hands in.
-        this._containers.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Remove);
-        this._containers.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Add);
-        this._containers.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Remove);
-        this._containers.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Add);
+        this._containers.AdjustVisuals(this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.AdjustVisuals(this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Add);
+        this._containers.AdjustVisuals(this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.AdjustVisuals(this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Add);
         // The mask canvas is cached here. CurrentCanvas falls back to asking the chart only while
         // this cache is null.
         this._currentCanvas = this.Containers.GetElementMask().AsCanvas();
@@ -341,14 +341,14 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       AnchorPointValueWindow.GetInstance().HidePointValueWindow();
       if (this._containers != null)
       {
-        this._containers.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Remove);
-        this._containers.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.AdjustVisuals(this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.AdjustVisuals(this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Remove);
       }
       this.GraphicsList.Clear();
       DrawlineManager.GetInstance().DrawLineChartFunctions.Remove(this);
       if (DrawlineManager.GetInstance().CurrentFunc != this)
         return;
-      DrawlineManager.GetInstance().CurrentFunc = (DrawLineChartFunction) null;
+      DrawlineManager.GetInstance().CurrentFunc = null;
     }
 
     private void SecurityChanged(EventArgs e)
@@ -467,7 +467,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       // Only single clicks inside this chart's area are handled. A right click is handled only
       // when no tool is active, because a right click during drawing is taken by ChartMouseUp to
       // cancel.
-      if (e != null && e is MouseButtonEventArgs eventArgs && (eventArgs.ClickCount <= 1 && this.InsideCurrentChart((MouseEventArgs) eventArgs)) && (eventArgs.ChangedButton != MouseButton.Right || this.CurrentToolType == ToolType.Pointer))
+      if (e != null && e is MouseButtonEventArgs eventArgs && (eventArgs.ClickCount <= 1 && this.InsideCurrentChart(eventArgs)) && (eventArgs.ChangedButton != MouseButton.Right || this.CurrentToolType == ToolType.Pointer))
       {
         DrawlineManager.GetInstance().CurrentFunc = this;
         DrawlineManager.GetInstance().IsSelectedMoving = false;
@@ -525,11 +525,11 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         // handled so the context menu does not open.
         if (eventArgs.ChangedButton == MouseButton.Right && this.CancelCurrentDrawline())
         {
-          ((RoutedEventArgs) eventArgs).Handled = true;
+          eventArgs.Handled = true;
         }
         else
         {
-          if (eventArgs.ClickCount > 1 || this.GraphicsList.Count == 0 || !this.InsideCurrentChart((MouseEventArgs) eventArgs))
+          if (eventArgs.ClickCount > 1 || this.GraphicsList.Count == 0 || !this.InsideCurrentChart(eventArgs))
             return;
           Weldalio.DrawLineLib.Tool toolByType = HelperFunctions.GetToolByType(this.CurrentToolType);
           toolByType.CurChartFunction = this;
@@ -851,7 +851,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
     {
       if (e == null || this.Containers == null || !this.CurrentCanvas.IsVisible)
         return false;
-      Point position = e.GetPosition((IInputElement) this.CurrentCanvas);
+      Point position = e.GetPosition(this.CurrentCanvas);
       IPlotArea plotAreaData = this.Containers.GetPlotAreaData();
       // The bounds include the axes, the right tag, the title bar and the bottom strip, not just
       // the plot area, so a click on the axes still counts as inside.
@@ -1075,7 +1075,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       GraphicsBase restoredGraphics = DrawLineCommon.GetDrawLineFromXml(this, xmlDoc.FirstChild, allDateTimes, firstPtX, firstTime, firstInAllDataIndex);
       if (restoredGraphics == null)
         return;
-      GraphicsBase existingGraphics = (GraphicsBase) null;
+      GraphicsBase existingGraphics = null;
       foreach (GraphicsBase graphics in this.GraphicsList)
       {
         if ((long) graphics.CloudID == id)
@@ -1104,7 +1104,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       this._tipBox.Code = this.CurrentSecurity.Code.ToString();
       this._tipBox.PeriodID = this.GetPeriodID(true);
       this._tipBox.Placement = PlacementMode.Center;
-      this._tipBox.PlacementTarget = (UIElement) this.ChartGrid;
+      this._tipBox.PlacementTarget = this.ChartGrid;
       this._tipBox.VerticalOffset = -1.0 * this.ChartGrid.ActualHeight / 3.0;
       this._tipBox.IsOpen = true;
 #endif
@@ -1307,8 +1307,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       }
       if (graphicsBaseList.Count <= 0)
         return;
-      this.GraphicsList.AddRange((IEnumerable<GraphicsBase>) graphicsBaseList);
-      Window window = Window.GetWindow((DependencyObject) this.CurrentCanvas);
+      this.GraphicsList.AddRange(graphicsBaseList);
+      Window window = Window.GetWindow(this.CurrentCanvas);
       DrawlineHoverToolBarWindow.GetInstance()?.ShowToolBar(graphicsBaseList, this, window);
       this.RefreshDrawing();
       DrawlineCloudStorageManager.GetInstance().SaveDataToXml(this, true, true, true);
@@ -1444,7 +1444,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       graphicsBase.SettingKeyPoints = DrawlinePropertySettingWindow.GetInstance().KeyPointsSettingTabSelected;
       this.RefreshDrawing();
       bool isCrossPeriodLine = graphicsBase.IsCrossPeriodLine;
-      Window window = Window.GetWindow((DependencyObject) this.CurrentCanvas);
+      Window window = Window.GetWindow(this.CurrentCanvas);
       window.Activate();
       DrawlinePropertySettingWindow.GetInstance().SetGraphicsProperty(graphicsBase, graphicsBase.SelectedHandleNumber);
       if (DrawlinePropertySettingWindow.GetInstance().ShowDialogResult)
@@ -1500,7 +1500,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       ChartNotifyHostEventHandler notifyHostEvent = this.NotifyHostEvent;
       if (notifyHostEvent == null)
         return;
-      notifyHostEvent(EventType.SetPositionCross, (object) null, (EventArgs) null);
+      notifyHostEvent(EventType.SetPositionCross, null, null);
     }
 
     /// <summary>
@@ -2547,7 +2547,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       ChartNotifyHostEventHandler notifyHostEvent = this.NotifyHostEvent;
       if (notifyHostEvent == null)
         return;
-      notifyHostEvent(EventType.ChartCursor, (object) this, (EventArgs) new CursorArgs(cursor));
+      notifyHostEvent(EventType.ChartCursor, this, new CursorArgs(cursor));
     }
 
     public void ScreenShotToFile(string saveDir, string fileName)
@@ -2555,7 +2555,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       ChartNotifyHostEventHandler notifyHostEvent = this.NotifyHostEvent;
       if (notifyHostEvent == null)
         return;
-      notifyHostEvent(EventType.ChartScreenShot, (object) this, (EventArgs) new DrawLineScreenShotArgs(saveDir, fileName));
+      notifyHostEvent(EventType.ChartScreenShot, this, new DrawLineScreenShotArgs(saveDir, fileName));
     }
 
     public void SetOwnerPeriod(string name, int periodID)
@@ -2563,7 +2563,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       ChartNotifyHostEventHandler notifyHostEvent = this.NotifyHostEvent;
       if (notifyHostEvent == null)
         return;
-      notifyHostEvent(EventType.SetOwnerPeriod, (object) this, (EventArgs) new DrawLinePeriodChangedArgs(name, periodID));
+      notifyHostEvent(EventType.SetOwnerPeriod, this, new DrawLinePeriodChangedArgs(name, periodID));
     }
 
     public void SetOwnerSecurity(Security security)
@@ -2571,7 +2571,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       ChartNotifyHostEventHandler notifyHostEvent = this.NotifyHostEvent;
       if (notifyHostEvent == null)
         return;
-      notifyHostEvent(EventType.SetOwnerSecurity, (object) this, (EventArgs) new SecurityChangedArgs(security));
+      notifyHostEvent(EventType.SetOwnerSecurity, this, new SecurityChangedArgs(security));
     }
 
     /// <summary>
