@@ -93,18 +93,18 @@ namespace Weldalio.DataVisualization.Component
             this.OrderBorder = this.MakeMessageBox();
             this.LockBorder = this.MakeLockBox();
             this.StopBorder = this.MakeMessageBox();
-            this._pnlMessage.Children.Add((UIElement)this.FlagBorder);
-            this._pnlMessage.Children.Add((UIElement)this.SimpleInfoBorder);
-            this._pnlMessage.Children.Add((UIElement)this.ConditionBorder);
-            this._pnlMessage.Children.Add((UIElement)this.OrderBorder);
-            this._pnlMessage.Children.Add((UIElement)this.LockBorder);
-            this._pnlMessage.Children.Add((UIElement)this.StopBorder);
-            DockPanel.SetDock((UIElement)this.FlagBorder, Dock.Left);
-            DockPanel.SetDock((UIElement)this.SimpleInfoBorder, Dock.Left);
-            DockPanel.SetDock((UIElement)this.ConditionBorder, Dock.Left);
-            DockPanel.SetDock((UIElement)this.OrderBorder, Dock.Left);
-            DockPanel.SetDock((UIElement)this.LockBorder, Dock.Left);
-            DockPanel.SetDock((UIElement)this.StopBorder, Dock.Left);
+            this._pnlMessage.Children.Add(this.FlagBorder);
+            this._pnlMessage.Children.Add(this.SimpleInfoBorder);
+            this._pnlMessage.Children.Add(this.ConditionBorder);
+            this._pnlMessage.Children.Add(this.OrderBorder);
+            this._pnlMessage.Children.Add(this.LockBorder);
+            this._pnlMessage.Children.Add(this.StopBorder);
+            DockPanel.SetDock(this.FlagBorder, Dock.Left);
+            DockPanel.SetDock(this.SimpleInfoBorder, Dock.Left);
+            DockPanel.SetDock(this.ConditionBorder, Dock.Left);
+            DockPanel.SetDock(this.OrderBorder, Dock.Left);
+            DockPanel.SetDock(this.LockBorder, Dock.Left);
+            DockPanel.SetDock(this.StopBorder, Dock.Left);
             DockPanelExtension.SetBackgroundKey(this._pnlMessage, BrushKeys.Transparent);
         }
 
@@ -117,10 +117,10 @@ namespace Weldalio.DataVisualization.Component
             bool lockLine = DrawLineTools_instance.instance.LockContitionLine;
             Border border = new Border();
             Image image = lockLine ? this.lockImage : this.unlockImage;
-            border.Tag = (object)lockLine;
+            border.Tag = lockLine;
             border.BorderThickness = new Thickness(1.0);
             BorderExtension.SetBorderBrushKey(border, BrushKeys.L2);
-            border.Child = (UIElement)image;
+            border.Child = image;
             return border;
         }
 
@@ -128,20 +128,20 @@ namespace Weldalio.DataVisualization.Component
 
         public override void AddToCanvas(Canvas canvas)
         {
-            canvas.Children.Add((UIElement)this.line);
-            canvas.Children.Add((UIElement)this._pnlMessage);
+            canvas.Children.Add(this.line);
+            canvas.Children.Add(this._pnlMessage);
             // A StopType with no label removes StopBorder from the panel for good, so the width
             // sum in UpdateConditionLine skips it.
             if (!_stopTypeNameDic.ContainsKey(this.ConditionOrder.StopType))
             {
-                this._pnlMessage.Children.Remove((UIElement)this.StopBorder);
+                this._pnlMessage.Children.Remove(this.StopBorder);
             }
         }
 
         public override void RemoveFromCanvas(Canvas canvas)
         {
-            canvas.Children.Remove((UIElement)this.line);
-            canvas.Children.Remove((UIElement)this._pnlMessage);
+            canvas.Children.Remove(this.line);
+            canvas.Children.Remove(this._pnlMessage);
         }
 
         /// <summary>
@@ -364,7 +364,7 @@ namespace Weldalio.DataVisualization.Component
             // the click does not also start a drag.
             bool tag = !(bool)parent.Tag;
             parent.Child = tag ? this.lockImage : this.unlockImage;
-            parent.Tag = (object)tag;
+            parent.Tag = tag;
             DrawLineTools_instance.instance.LockContitionLine = tag;
             e.Handled = true;
         }
