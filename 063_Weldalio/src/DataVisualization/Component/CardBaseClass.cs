@@ -120,7 +120,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 try
                 {
-                    var label = ((RoutedEventArgs)e1).Source as Label;
+                    var label = e1.Source as Label;
                     _ = label.Content.ToString();
                 }
                 catch (Exception ex)
