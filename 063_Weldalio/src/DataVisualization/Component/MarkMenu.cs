@@ -131,8 +131,8 @@ namespace Weldalio.DataVisualization.Component
             // transparent, so only the control's visuals show.
             MenuItem subitem = new MenuItem();
             this._checkItem = new CheckSettingControl();
-            ((FrameworkElement)subitem).Resources["Brush.T2"] = System.Windows.Media.Brushes.Transparent;
-            ((FrameworkElement)subitem).Resources["Brush.L3"] = System.Windows.Media.Brushes.Transparent;
+            subitem.Resources["Brush.T2"] = System.Windows.Media.Brushes.Transparent;
+            subitem.Resources["Brush.L3"] = System.Windows.Media.Brushes.Transparent;
             subitem.Header = this._checkItem;
             // PreviewMouseUp is used because clicks are read from the inner target element, not
             // from the MenuItem Click event.
