@@ -86,7 +86,7 @@ namespace Weldalio.DataVisualization.Component
 
             // Collects every Border under the palette once; each one's Tag holds the brush key it
             // stands for.
-            Helpers.FindChildControl<Border>((DependencyObject)this.plColor, ref this.colorBorders);
+            Helpers.FindChildControl<Border>(this.plColor, ref this.colorBorders);
             if (colorBorders != null)
             {
                 colorBorders.ForEach(border=>border.MouseDown += this.ColorBorder_MouseDown);
