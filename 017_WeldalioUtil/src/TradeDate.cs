@@ -221,17 +221,17 @@ public class TradeDate
             }
             lock(objLock)
             {
-                if(_tradeDays.TryGetValue(dateTime.Year, out Dictionary<int, List<int>>? value1))
+                if(_tradeDays.TryGetValue(dateTime.Year, out Dictionary<int, List<int>>? yearMonths))
                 {
-                    if(value1.TryGetValue(dateTime.Month, out List<int>? value2))
+                    if(yearMonths.TryGetValue(dateTime.Month, out List<int>? cachedDays))
                     {
                         // Assigning to the out variable does not change the stored entry, so a
                         // month that is already cached keeps its first list.
-                        value2 = days;
+                        cachedDays = days;
                     }
                     else
                     {
-                        value1.Add(dateTime.Month, days);
+                        yearMonths.Add(dateTime.Month, days);
                     }
                 }
                 else
