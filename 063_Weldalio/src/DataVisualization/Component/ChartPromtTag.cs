@@ -296,7 +296,7 @@ namespace Weldalio.DataVisualization.Component
             _closeLabel.Visibility = visibility;
         }
 
-        private void qc(object sender, MouseButtonEventArgs e)
+        private void TitleLabel_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             if (limit_StockRecord_list.Where(item => item.this_security == cur_StockRecord.this_security).ToList().Count == 0)
             {
@@ -320,7 +320,7 @@ namespace Weldalio.DataVisualization.Component
             }
         }
 
-        private void qe(object sender, MouseButtonEventArgs e)
+        private void CloseLabel_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             is_show = false;
         }
