@@ -367,7 +367,7 @@ namespace Module.LimitUpperGrid
                 on_preview_key_down(sender, e);
             });
 
-            data_grid.MouseDoubleClick += new MouseButtonEventHandler(s);
+            data_grid.MouseDoubleClick += new MouseButtonEventHandler(DataGrid_MouseDoubleClick);
 
             data_grid.LoadingRow += new EventHandler<DataGridRowEventArgs>((sender, e) => 
             {
@@ -379,7 +379,7 @@ namespace Module.LimitUpperGrid
                 e.Row.MouseLeave += Row_MouseLeave;
             });
 
-            data_grid.MouseRightButtonDown += new MouseButtonEventHandler(u);
+            data_grid.MouseRightButtonDown += new MouseButtonEventHandler(DataGrid_MouseRightButtonDown);
         }
 
         private void Row_MouseLeave(object sender, MouseEventArgs e)
@@ -587,7 +587,7 @@ namespace Module.LimitUpperGrid
             StockBlockMenu.Items.Add(sep);
 
             var newBlock = new MenuItem { Header = "新建板块" };
-            newBlock.Click += new RoutedEventHandler(w);
+            newBlock.Click += new RoutedEventHandler(NewBlock_Click);
             StockBlockMenu.Items.Add(newBlock);
         }
 
@@ -1756,7 +1756,7 @@ namespace Module.LimitUpperGrid
             }
         }
 
-        private void s(object sender, MouseButtonEventArgs e)
+        private void DataGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             Point pos = e.GetPosition(data_grid);
             IInputElement element = data_grid.InputHitTest(pos);
@@ -1778,7 +1778,7 @@ namespace Module.LimitUpperGrid
             }
         }
 
-        private void u(object sender, MouseButtonEventArgs e)
+        private void DataGrid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
             Point pos = e.GetPosition(data_grid);
             IInputElement element = data_grid.InputHitTest(pos);
@@ -1803,7 +1803,7 @@ namespace Module.LimitUpperGrid
                 }
             }
         }
-        private void w(object sender, RoutedEventArgs e)
+        private void NewBlock_Click(object sender, RoutedEventArgs e)
         {
             // A new block is refused when the block count already reaches MaxCount. Once created,
             // the selected rows are added to it at once.
