@@ -86,7 +86,7 @@ namespace Weldalio.DataVisualization.Component
         {
             // Clicking the option that is already selected does nothing, so the config is not
             // rewritten and no duplicate event is sent.
-            if ((bool)_noneType.IsChecked)
+            if (_noneType.IsChecked)
             {
                 return;
             }
@@ -103,7 +103,7 @@ namespace Weldalio.DataVisualization.Component
 
         private void DoubleType_Click(object sender, RoutedEventArgs e)
         {
-            if ((bool)_doubleType.IsChecked)
+            if (_doubleType.IsChecked)
             {
                 return;
             }
@@ -119,7 +119,7 @@ namespace Weldalio.DataVisualization.Component
 
         private void RightType_Click(object sender, RoutedEventArgs e)
         {
-            if ((bool)_rightType.IsChecked)
+            if (_rightType.IsChecked)
             {
                 return;
             }
@@ -135,7 +135,7 @@ namespace Weldalio.DataVisualization.Component
 
         private void LeftType_Click(object sender, RoutedEventArgs e)
         {
-            if ((bool)_leftType.IsChecked)
+            if (_leftType.IsChecked)
             {
                 return;
             }
