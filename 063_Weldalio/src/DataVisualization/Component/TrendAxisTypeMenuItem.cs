@@ -62,7 +62,7 @@ namespace Weldalio.DataVisualization.Component
         {
             // Clicking the item that is already checked does nothing, so no redundant config write
             // is made.
-            if ((bool)_holdAllType.IsChecked)
+            if (_holdAllType.IsChecked)
             {
                 return;
             }
@@ -72,7 +72,7 @@ namespace Weldalio.DataVisualization.Component
 
         private void LimitType_Click(object sender, RoutedEventArgs e)
         {
-            if ((bool)_limitType.IsChecked)
+            if (_limitType.IsChecked)
             {
                 return;
             }
@@ -82,7 +82,7 @@ namespace Weldalio.DataVisualization.Component
 
         private void NormalType_Click(object sender, RoutedEventArgs e)
         {
-            if ((bool)_normalType.IsChecked)
+            if (_normalType.IsChecked)
             {
                 return;
             }
