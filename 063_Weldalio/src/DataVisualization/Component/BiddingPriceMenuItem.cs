@@ -165,7 +165,7 @@ namespace Weldalio.DataVisualization.Component
             // The value is stored as lowercase "true"/"false" because the reads compare against
             // "true" exactly.
             personal_center.instance.SetValue("function_set/information/show_valuation_line_trend", _isShow.ToString().ToLower(), true);
-            ConsoleCommands.ShowValuationLineCommand.command.Execute((Object)_isShow, Application.Current.MainWindow);
+            ConsoleCommands.ShowValuationLineCommand.command.Execute(_isShow, Application.Current.MainWindow);
         }
     }
 
@@ -250,7 +250,7 @@ namespace Weldalio.DataVisualization.Component
             personal_center.instance.SetValue("function_set/information/show_trend_bigtrade_push", isshow.ToString().ToLower(), true);
             // The command receives the security captured at menu opening, not the new on/off
             // state. That state travels through the shared flag and the stored setting.
-            ConsoleCommands.ShowBigTradeCommand.command.Execute((Object)this.security, Application.Current.MainWindow);
+            ConsoleCommands.ShowBigTradeCommand.command.Execute(this.security, Application.Current.MainWindow);
 
             WeldalioBratenor.Current.SendActionNew(25204, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "个股", "图表", "分时", "工具", "大单异动" });
         }
@@ -456,7 +456,7 @@ namespace Weldalio.DataVisualization.Component
             // without a prior opening toggles from false.
             _isShow = !_isShow;
             personal_center.instance.SetValue("function_set/information/show_underlyingstock_line_trend", _isShow.ToString().ToLower(), true);
-            ConsoleCommands.ShowUnderlyingStockLineCommand.command.Execute((Object)_isShow, Application.Current.MainWindow);
+            ConsoleCommands.ShowUnderlyingStockLineCommand.command.Execute(_isShow, Application.Current.MainWindow);
         }
     }
 
