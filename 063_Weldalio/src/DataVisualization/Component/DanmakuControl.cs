@@ -43,7 +43,7 @@ namespace Weldalio.DataVisualization.Component
 
         public DanmakuControl()
         {
-            ((ConsoleCommand)ConsoleCommands.DanmakuSendCommand).command_binding.Executed += OnSend;
+            ConsoleCommands.DanmakuSendCommand.command_binding.Executed += OnSend;
         }
 
         public void OnNotifyCustomizedEvent(EventType type, EventArgs e)
@@ -144,7 +144,7 @@ namespace Weldalio.DataVisualization.Component
 
         public void RemoveComponent()
         {
-            ((ConsoleCommand)ConsoleCommands.DanmakuSendCommand).command_binding.Executed -= OnSend;
+            ConsoleCommands.DanmakuSendCommand.command_binding.Executed -= OnSend;
             _view?.hide();
             if (_host != null)
             {
