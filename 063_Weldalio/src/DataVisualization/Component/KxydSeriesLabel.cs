@@ -45,7 +45,7 @@ namespace Weldalio.DataVisualization.Component
 
         public KxydSeriesLabel()
         {
-            ((ConsoleCommand)ConsoleCommands.KXYDCommand).command_binding.Executed += OnKxydCommand;
+            ConsoleCommands.KXYDCommand.command_binding.Executed += OnKxydCommand;
         }
 
         private void OnKxydCommand(object sender, ExecutedRoutedEventArgs e)
@@ -131,7 +131,7 @@ namespace Weldalio.DataVisualization.Component
 
         public void RemoveComponent()
         {
-            ((ConsoleCommand)ConsoleCommands.KXYDCommand).command_binding.Executed -= OnKxydCommand;
+            ConsoleCommands.KXYDCommand.command_binding.Executed -= OnKxydCommand;
             _notices = new SortedDictionary<DateTime, KxydSeriesPoint>();
             Place();
         }
