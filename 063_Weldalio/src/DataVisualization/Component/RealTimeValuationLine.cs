@@ -53,7 +53,7 @@ namespace Weldalio.DataVisualization.Component
 
         public RealTimeValuationLine()
         {
-            ((ConsoleCommand)ConsoleCommands.ShowValuationLineCommand).command_binding.Executed += OnShowCommand;
+            ConsoleCommands.ShowValuationLineCommand.command_binding.Executed += OnShowCommand;
         }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace Weldalio.DataVisualization.Component
         public void RemoveComponent()
         {
             _pushJob?.Stop();
-            ((ConsoleCommand)ConsoleCommands.ShowValuationLineCommand).command_binding.Executed -= OnShowCommand;
+            ConsoleCommands.ShowValuationLineCommand.command_binding.Executed -= OnShowCommand;
             if (_isInit)
             {
                 Containers.AdjustVisuals(_visual, VisualType.Grid, CurdType.Remove);
