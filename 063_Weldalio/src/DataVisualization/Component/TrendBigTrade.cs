@@ -62,7 +62,7 @@ namespace Weldalio.DataVisualization.Component
 
         public TrendBigTrade()
         {
-            ((ConsoleCommand)ConsoleCommands.ShowBigTradeCommand).command_binding.Executed += Command_binding_Executed;
+            ConsoleCommands.ShowBigTradeCommand.command_binding.Executed += Command_binding_Executed;
             isShow = personal_center.instance.GetValue(@"function_set/information/show_trend_bigtrade_push") == "true";
         }
 
@@ -137,7 +137,7 @@ namespace Weldalio.DataVisualization.Component
 
         void IChartFunction.RemoveComponent()
         {
-            ((ConsoleCommand)ConsoleCommands.ShowBigTradeCommand).command_binding.Executed -= Command_binding_Executed;
+            ConsoleCommands.ShowBigTradeCommand.command_binding.Executed -= Command_binding_Executed;
         }
 
         public bool IsNeedReverseNotify { get; set; }
