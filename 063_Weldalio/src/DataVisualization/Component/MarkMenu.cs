@@ -458,7 +458,7 @@ namespace Weldalio.DataVisualization.Component
                 // The note's inner control is reached through the widget's child and content. If
                 // that control does not implement ICloseWindow, no close callback is wired, and a
                 // cast failure is only logged.
-                if (((ContentControl)(((Decorator)stickyNote).Child as UserControl))?.Content is Weldalio.Sdk.ModuleModel.ICloseWindow userControl)
+                if ((stickyNote.Child as UserControl)?.Content is Weldalio.Sdk.ModuleModel.ICloseWindow userControl)
                 {
                     userControl.CloseWindow += (isClose) =>
                     {
@@ -484,7 +484,7 @@ namespace Weldalio.DataVisualization.Component
             // When closed via the X or Escape key, confirm if there are unsaved edits.
             if (noteWindow.Tag == null || (string)noteWindow.Tag != "IsConfirm")
             {
-                Weldalio.Sdk.ModuleModel.ICloseWindow closeWindow = ((ContentControl)(((Decorator)stickyNote).Child as UserControl))?.Content as Weldalio.Sdk.ModuleModel.ICloseWindow;
+                Weldalio.Sdk.ModuleModel.ICloseWindow closeWindow = (stickyNote.Child as UserControl)?.Content as Weldalio.Sdk.ModuleModel.ICloseWindow;
                 if (closeWindow != null && closeWindow.GetIsTip() && Weldalio.Sdk.Helpers.TipIsClose("Common.Tip.MyNotes.IsNeedSave") == true)
                 {
                     // Tag is set before saving so later code can tell that the note was saved
