@@ -204,7 +204,7 @@ namespace Weldalio.DataVisualization.Component
                 if (tb != null)
                 {
                     DockPanel dockPanelHeader =
-                        ((Control)tb).Template.FindName("BattleHeaderPanel", tb) as DockPanel;
+                        tb.Template.FindName("BattleHeaderPanel", tb) as DockPanel;
                     if (dockPanelHeader != null)
                     {
                         DockPanelExtension.SetBackgroundKey(dockPanelHeader, BrushKeys.F2);
