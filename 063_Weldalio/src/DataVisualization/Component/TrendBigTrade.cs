@@ -419,10 +419,10 @@ namespace Weldalio.DataVisualization.Component
 
                             // 如果低于限制值
                             double cur_money = Convert.ToDouble(amount);
-                            int flag = Convert.ToInt32(volclass);
+                            int direction = Convert.ToInt32(volclass);
 
                             // 除外数据类型
-                            if (flag != 1 && flag != -1)
+                            if (direction != 1 && direction != -1)
                             {
                                 continue;
                             }
@@ -432,7 +432,7 @@ namespace Weldalio.DataVisualization.Component
                                 continue;
                             }
                             cur_money = cur_money / 10000;
-                            if (flag < 0)
+                            if (direction < 0)
                             {
                                 cur_money = -cur_money;
                             }
@@ -637,15 +637,15 @@ namespace Weldalio.DataVisualization.Component
                             continue;
                         }
                         cur_money = cur_money / 10000;
-                        int flag = Convert.ToInt32(volclass);
+                        int direction = Convert.ToInt32(volclass);
 
                         // 除外数据类型
-                        if (flag != 1 && flag != -1)
+                        if (direction != 1 && direction != -1)
                         {
                             continue;
                         }
 
-                        if (flag < 0)
+                        if (direction < 0)
                         {
                             cur_money = -cur_money;
                         }
