@@ -123,7 +123,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         if (this._tradeMinutes <= 0 && this.TradeTimeSpans != null)
         {
           double totalMinutes = 0.0;
-          foreach (TradeTimeSpan tradeTimeSpan in (List<TradeTimeSpan>) this.TradeTimeSpans)
+          foreach (TradeTimeSpan tradeTimeSpan in this.TradeTimeSpans)
             totalMinutes += (tradeTimeSpan.stop - tradeTimeSpan.start).TotalMinutes;
           this._tradeMinutes = (int) totalMinutes;
         }
@@ -2081,7 +2081,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       futureDateTimes = new List<DateTime>();
       if (this.TradeTimeSpans == null || distance <= 0)
         return dateTime;
-      List<TradeTimeSpan> tradeTimeSpans = (List<TradeTimeSpan>) this.TradeTimeSpans;
+      List<TradeTimeSpan> tradeTimeSpans = this.TradeTimeSpans;
       bool started = false;
       for (int index = 0; index < tradeTimeSpans.Count; ++index)
       {
@@ -2257,7 +2257,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         }
         if (current < sourceDateTime)
         {
-          List<TradeTimeSpan> tradeTimeSpans = (List<TradeTimeSpan>) this.TradeTimeSpans;
+          List<TradeTimeSpan> tradeTimeSpans = this.TradeTimeSpans;
           bool started = false;
           for (int spanIndex = 0; spanIndex < tradeTimeSpans.Count; ++spanIndex)
           {
