@@ -115,7 +115,7 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 widgetETF = ModuleHost.CreateWidget(WidgetKeys.SecurityGrid);
                 widgetETF.CastGroup = WidgetGroups.NoGroup;
-                (widgetETF as IBoardTypeSettable).SetBoardType(GridIdentity.CreateGridIdentity((GridBoardTypes)167, ""));
+                (widgetETF as IBoardTypeSettable).SetBoardType(GridIdentity.CreateGridIdentity(GridBoardTypes.ETFHoldSharesStock, ""));
                 (widgetETF as IBlockSettable).Block = DataModel.Business.Blocks.ETFHoldSharesStock;
                 (widgetETF as IBoardTypeSettable).SetDefaultFields(QuoteFields.ETF_ZJZ, SortOrder.Descending);
                 (widgetETF as IFrozenColumnCountSettable).SetFrozenColumnCount(6);
