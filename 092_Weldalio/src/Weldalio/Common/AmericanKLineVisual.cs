@@ -179,53 +179,53 @@ namespace Weldalio.Common
 			System.Windows.Point topLeft = plot_area.TopLeft;
 			double width = plot_area.Width;
 			double height = plot_area.Height;
-			bool flag;
+			bool isRise;
 			// Close above open rises. With close equal to open, the candle rises only if the
 			// previous close was below this open; the first candle compares its close with
 			// pre_close instead.
 			if (point_data.close > point_data.open)
 			{
-				flag = true;
+				isRise = true;
 			}
 			else if (point_data.close == point_data.open && i > 0)
 			{
-				flag = current_series_data.points[i - 1].close < point_data.open;
+				isRise = current_series_data.points[i - 1].close < point_data.open;
 			}
 			else if (point_data.close == point_data.open && i == 0)
 			{
-				flag = point_data.close > current_series_data.pre_close;
+				isRise = point_data.close > current_series_data.pre_close;
 			}
 			else
 			{
-				flag = false;
+				isRise = false;
 			}
-			int num;
+			int slotIndex;
 			// The main candle series places candles by loop order; other series look up their slot
 			// on the x axis by time, and a negative slot skips the candle.
 			if (CandleParameter.isMainCandle)
 			{
-				num = i;
+				slotIndex = i;
 			}
 			else
 			{
-				num = CandleParameter.axis_x.value_to_index(point_data.date_time);
+				slotIndex = CandleParameter.axis_x.value_to_index(point_data.date_time);
 			}
-			if (num < 0)
+			if (slotIndex < 0)
 			{
 				return;
 			}
 			double stickWidth = current_series_data.stickWidth;
-			// Left edge of the slot, and num3 its centre; for example slot 3, width 7, interval 2
+			// Left edge of the slot, and centerX its centre; for example slot 3, width 7, interval 2
 			// and margin 4 give 3 * 9 + 4 = 31, and the centre is 31 + 3 = 34.
-			double num2 = (double)num * (stickWidth + current_series_data.stickInterval) + current_series_data.leftDefaultMargin;
-			double num3 = num2 + (stickWidth - 1.0) / 2.0;
+			double slotLeft = (double)slotIndex * (stickWidth + current_series_data.stickInterval) + current_series_data.leftDefaultMargin;
+			double centerX = slotLeft + (stickWidth - 1.0) / 2.0;
 			// A ratio of 1 maps to the top of the area and 0 to the bottom, so a higher price gets
 			// a smaller y; prices are scaled against the first candle's open.
-			double num4 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.high, current_series_data.points[0].open, IsUsePercentage));
-			double num5 = num3;
-			double num6 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.low, current_series_data.points[0].open, IsUsePercentage));
-			System.Windows.Point p = new System.Windows.Point(num3 + topLeft.X, num4 + topLeft.Y);
-			System.Windows.Point p2 = new System.Windows.Point(num5 + topLeft.X, num6 + topLeft.Y);
+			double highY = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.high, current_series_data.points[0].open, IsUsePercentage));
+			double lowX = centerX;
+			double lowY = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.low, current_series_data.points[0].open, IsUsePercentage));
+			System.Windows.Point p = new System.Windows.Point(centerX + topLeft.X, highY + topLeft.Y);
+			System.Windows.Point p2 = new System.Windows.Point(lowX + topLeft.X, lowY + topLeft.Y);
 			// The shadow runs from the high (point) down to the low (point2).
 			System.Windows.Point[] array = ChartHelpers.FixStraightLinePoints(p, p2, 1.0);
 			System.Windows.Point point = array[0];
@@ -233,7 +233,7 @@ namespace Weldalio.Common
 			// A one-pixel stick has no body, only the shadow line.
 			if (stickWidth == 1.0)
 			{
-				if (flag)
+				if (isRise)
 				{
 					list_rise_line.Add(new LinePoint
 					{
@@ -252,7 +252,7 @@ namespace Weldalio.Common
 			}
 			else
 			{
-				if (flag)
+				if (isRise)
 				{
 					// A wide stick without auto line width draws the shadow as a rectangle
 					// (stickWidth - 1) / 6 to each side of the centre; width 7 gives 1 on each
@@ -290,29 +290,29 @@ namespace Weldalio.Common
 						End = point2
 					});
 				}
-				// num7 is the top y of the body and num8 its height; the higher of open and close
+				// bodyTop is the top y of the body and bodyHeight its height; the higher of open and close
 				// is on top, so a rising candle starts from close.
-				double num7 = 0.0;
-				double num8 = 0.0;
-				if (flag)
+				double bodyTop = 0.0;
+				double bodyHeight = 0.0;
+				if (isRise)
 				{
-					num7 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, IsUsePercentage));
-					num8 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, IsUsePercentage)) - num7;
+					bodyTop = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, IsUsePercentage));
+					bodyHeight = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, IsUsePercentage)) - bodyTop;
 				}
 				else
 				{
-					num7 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, IsUsePercentage));
-					num8 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, IsUsePercentage)) - num7;
+					bodyTop = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, IsUsePercentage));
+					bodyHeight = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, IsUsePercentage)) - bodyTop;
 				}
-				System.Windows.Point p3 = new System.Windows.Point(num2 + topLeft.X, num7 + topLeft.Y);
-				System.Windows.Point p4 = new System.Windows.Point(num2 + topLeft.X + stickWidth, num7 + num8 + topLeft.Y);
+				System.Windows.Point p3 = new System.Windows.Point(slotLeft + topLeft.X, bodyTop + topLeft.Y);
+				System.Windows.Point p4 = new System.Windows.Point(slotLeft + topLeft.X + stickWidth, bodyTop + bodyHeight + topLeft.Y);
 				// The body corners are snapped through the helpers; the right edge uses the x
 				// variant.
 				p3.X = ChartHelpers.fix_delta_value(p3.X);
 				p3.Y = ChartHelpers.fix_delta_value(p3.Y);
 				p4.X = ChartHelpers.fix_delta_x_value(p4.X);
 				p4.Y = ChartHelpers.fix_delta_value(p4.Y);
-				if (flag)
+				if (isRise)
 				{
 					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
 					{
@@ -456,51 +456,51 @@ namespace Weldalio.Common
 			System.Windows.Point topLeft = plot_area.TopLeft;
 			double width = plot_area.Width;
 			double height = plot_area.Height;
-			bool flag;
+			bool isRise;
 			if (point_data.close > point_data.open)
 			{
-				flag = true;
+				isRise = true;
 			}
 			else if (point_data.close == point_data.open && i > 0)
 			{
-				flag = current_series_data.points[i - 1].close < point_data.open;
+				isRise = current_series_data.points[i - 1].close < point_data.open;
 			}
 			else if (point_data.close == point_data.open && i == 0)
 			{
-				flag = point_data.close > current_series_data.pre_close;
+				isRise = point_data.close > current_series_data.pre_close;
 			}
 			else
 			{
-				flag = false;
+				isRise = false;
 			}
-			int num;
+			int slotIndex;
 			if (CandleParameter.isMainCandle)
 			{
-				num = i;
+				slotIndex = i;
 			}
 			else
 			{
-				num = CandleParameter.axis_x.value_to_index(point_data.date_time);
+				slotIndex = CandleParameter.axis_x.value_to_index(point_data.date_time);
 			}
-			if (num < 0)
+			if (slotIndex < 0)
 			{
 				return;
 			}
 			double stickWidth = current_series_data.stickWidth;
-			double num2 = (double)num * (stickWidth + current_series_data.stickInterval) + current_series_data.leftDefaultMargin;
-			double num3 = num2 + (stickWidth - 1.0) / 2.0;
+			double slotLeft = (double)slotIndex * (stickWidth + current_series_data.stickInterval) + current_series_data.leftDefaultMargin;
+			double centerX = slotLeft + (stickWidth - 1.0) / 2.0;
 			// Percentage scaling is always passed as false here, whatever IsUsePercentage holds.
-			double num4 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.high, current_series_data.points[0].open, false));
-			double num5 = num3;
-			double num6 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.low, current_series_data.points[0].open, false));
-			System.Windows.Point p = new System.Windows.Point(num3 + topLeft.X, num4 + topLeft.Y);
-			System.Windows.Point p2 = new System.Windows.Point(num5 + topLeft.X, num6 + topLeft.Y);
+			double highY = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.high, current_series_data.points[0].open, false));
+			double lowX = centerX;
+			double lowY = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.low, current_series_data.points[0].open, false));
+			System.Windows.Point p = new System.Windows.Point(centerX + topLeft.X, highY + topLeft.Y);
+			System.Windows.Point p2 = new System.Windows.Point(lowX + topLeft.X, lowY + topLeft.Y);
 			System.Windows.Point[] array = ChartHelpers.FixStraightLinePoints(p, p2, 1.0);
 			System.Windows.Point point = array[0];
 			System.Windows.Point point2 = array[1];
 			if (stickWidth == 1.0)
 			{
-				if (flag)
+				if (isRise)
 				{
 					list_rise_line.Add(new LinePoint
 					{
@@ -519,7 +519,7 @@ namespace Weldalio.Common
 			}
 			else
 			{
-				if (flag)
+				if (isRise)
 				{
 					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
 					{
@@ -554,25 +554,25 @@ namespace Weldalio.Common
 						End = point2
 					});
 				}
-				double num7 = 0.0;
-				double num8 = 0.0;
-				if (flag)
+				double bodyTop = 0.0;
+				double bodyHeight = 0.0;
+				if (isRise)
 				{
-					num7 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, false));
-					num8 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, false)) - num7;
+					bodyTop = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, false));
+					bodyHeight = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, false)) - bodyTop;
 				}
 				else
 				{
-					num7 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, false));
-					num8 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, false)) - num7;
+					bodyTop = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, false));
+					bodyHeight = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, false)) - bodyTop;
 				}
-				System.Windows.Point p3 = new System.Windows.Point(num2 + topLeft.X, num7 + topLeft.Y);
-				System.Windows.Point p4 = new System.Windows.Point(num2 + topLeft.X + stickWidth, num7 + num8 + topLeft.Y);
+				System.Windows.Point p3 = new System.Windows.Point(slotLeft + topLeft.X, bodyTop + topLeft.Y);
+				System.Windows.Point p4 = new System.Windows.Point(slotLeft + topLeft.X + stickWidth, bodyTop + bodyHeight + topLeft.Y);
 				p3.X = ChartHelpers.fix_delta_value(p3.X);
 				p3.Y = ChartHelpers.fix_delta_value(p3.Y);
 				p4.X = ChartHelpers.fix_delta_x_value(p4.X);
 				p4.Y = ChartHelpers.fix_delta_value(p4.Y);
-				if (flag)
+				if (isRise)
 				{
 					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
 					{
