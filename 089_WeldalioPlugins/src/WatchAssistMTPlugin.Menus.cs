@@ -39,11 +39,11 @@ namespace Weldalio.Plugins
 					{
 						// An item is screened once for each config entry whose Identity matches
 						// the current filter, so duplicate identities can add it more than once.
-						foreach (WatchAssistItems item2 in WatchAssistsUserConfig.Instance.WatchAssistsConfig.WatchAssistItemes)
+						foreach (WatchAssistItems filterConfig in WatchAssistsUserConfig.Instance.WatchAssistsConfig.WatchAssistItemes)
 						{
-							if (item2.Identity == CurrentFilter.ToString())
+							if (filterConfig.Identity == CurrentFilter.ToString())
 							{
-								Screen(list, item, item2);
+								Screen(list, item, filterConfig);
 							}
 						}
 					}
@@ -178,30 +178,30 @@ namespace Weldalio.Plugins
 		{
 			if (sender is MenuItem menuItem)
 			{
-				string a = menuItem.Tag?.ToString();
-				bool flag = a == "WatchAssist.GeneralSettingsRange";
-				bool flag2 = a == "WatchAssist.IndependentSettingRange";
-				if (flag || flag2)
+				string rangeTag = menuItem.Tag?.ToString();
+				bool isGeneralRange = rangeTag == "WatchAssist.GeneralSettingsRange";
+				bool isIndependentRange = rangeTag == "WatchAssist.IndependentSettingRange";
+				if (isGeneralRange || isIndependentRange)
 				{
 					// The two range items act as a radio pair: general is checked exactly when
 					// UsePluginBlockSetting is false, and independent when it is true.
-					menuItem.IsChecked = flag ? (!MTOptions.GeneralSettings.UsePluginBlockSetting) : MTOptions.GeneralSettings.UsePluginBlockSetting;
+					menuItem.IsChecked = isGeneralRange ? (!MTOptions.GeneralSettings.UsePluginBlockSetting) : MTOptions.GeneralSettings.UsePluginBlockSetting;
 				}
 			}
 		}
 
 		private void WatchAssistMenuItem_Click(object sender, RoutedEventArgs e)
 		{
-			bool flag = false;
+			bool openBlockEditor = false;
 			if (sender is MenuItem menuItem)
 			{
-				string a = menuItem.Tag?.ToString();
-				if (!(a == "WatchAssist.GeneralSettingsRange"))
+				string rangeTag = menuItem.Tag?.ToString();
+				if (!(rangeTag == "WatchAssist.GeneralSettingsRange"))
 				{
-					if (a == "WatchAssist.IndependentSettingRange")
+					if (rangeTag == "WatchAssist.IndependentSettingRange")
 					{
 						MTOptions.GeneralSettings.UsePluginBlockSetting = true;
-						flag = true;
+						openBlockEditor = true;
 					}
 				}
 				else
@@ -217,7 +217,7 @@ namespace Weldalio.Plugins
 				SaveSettings();
 				// The block editor opens only when the independent range is chosen; the general
 				// range reuses the shared block list.
-				if (flag)
+				if (openBlockEditor)
 				{
 					ShowBlockSetWindow();
 				}
@@ -228,7 +228,7 @@ namespace Weldalio.Plugins
 		private void ShowBlockSetWindow()
 		{
 			List<WatchAssistBlockConfig> list = new List<WatchAssistBlockConfig>();
-			string text = string.Empty;
+			string blockJson = string.Empty;
 			// The saved block list is only loaded for the independent range; otherwise the editor
 			// starts from an empty string and an empty list.
 			if (MTOptions.GeneralSettings.UsePluginBlockSetting)
@@ -238,30 +238,30 @@ namespace Weldalio.Plugins
 					// The setting holds Base64 of UTF-8 JSON; the Closed handler writes it back in
 					// the same form, so both sides must stay in step.
 					byte[] bytes = Convert.FromBase64String(MTOptions.GeneralSettings.BlockEditJsonString);
-					text = Encoding.UTF8.GetString(bytes);
-					List<WatchAssistBlockConfig> list2 = JsonConvert.DeserializeObject<List<WatchAssistBlockConfig>>(text);
-					if (list2 != null)
+					blockJson = Encoding.UTF8.GetString(bytes);
+					List<WatchAssistBlockConfig> savedBlocks = JsonConvert.DeserializeObject<List<WatchAssistBlockConfig>>(blockJson);
+					if (savedBlocks != null)
 					{
-						list = list2;
+						list = savedBlocks;
 					}
 				}
 				else
 				{
 					// An empty setting is shown to the editor as an empty JSON array.
-					text = "[]";
+					blockJson = "[]";
 				}
 			}
-			WatchAssistPlateEdit watchAssistPlateEdit = new WatchAssistPlateEdit(text);
+			WatchAssistPlateEdit watchAssistPlateEdit = new WatchAssistPlateEdit(blockJson);
 			// Each toggle adds or removes by BlockId in the local list; a second select of the
 			// same id adds a duplicate entry.
-			watchAssistPlateEdit.ChooseBlock += delegate(string tag, string text2, bool state, string type)
+			watchAssistPlateEdit.ChooseBlock += delegate(string tag, string blockName, bool state, string type)
 			{
 				if (state)
 				{
 					list.Add(new WatchAssistBlockConfig
 					{
 						BlockId = tag,
-						Name = text2,
+						Name = blockName,
 						Type = type
 					});
 				}
