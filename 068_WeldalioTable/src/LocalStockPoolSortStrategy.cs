@@ -170,37 +170,37 @@ namespace Weldalio.Table
 
         private async Task<IDictionary<Security, Dictionary<Field, object>>> GetLimitUpSortSecurity(List<Security> securities, ISecuritySortArg sortArgs, IRequestService requestService)
         {
-            // str1 collects each distinct market once, as text.
-            List<string> str1 = new List<string>();
-            List<string> str2 = new List<string>();
+            // markets collects each distinct market once, as text.
+            List<string> markets = new List<string>();
+            List<string> marketCodes = new List<string>();
             foreach (var securitiesInfo in securities)
             {
-                if (!str1.Contains(securitiesInfo.Market.ToString()))
+                if (!markets.Contains(securitiesInfo.Market.ToString()))
                 {
-                    str1.Add(string.Format("{0}", securitiesInfo.Market));
+                    markets.Add(string.Format("{0}", securitiesInfo.Market));
                 }
             }
             // Builds one entry per market with its codes, each followed by a comma. For example,
             // market 1 with codes A and B gives "1(A,B,)".
-            foreach (var item1 in str1)
+            foreach (var market in markets)
             {
-                string str = "";
+                string codes = "";
                 foreach (var securitiesInfo in securities)
                 {
-                    if (securitiesInfo.Market.ToString().Equals(item1))
+                    if (securitiesInfo.Market.ToString().Equals(market))
                     {
-                        str += string.Format("{0},", securitiesInfo.Code);
+                        codes += string.Format("{0},", securitiesInfo.Code);
                     }
                 }
-                str2.Add(item1 + "(" + str + ")");
+                marketCodes.Add(market + "(" + codes + ")");
             }
             // Begin and Count are 0, so the request covers the whole set. Paging is applied
             // afterwards to the returned keys.
-            var sortArgs1 = new SortArgs(0, 0, sortArgs.Order, sortArgs.Field) {
+            var fullSortArgs = new SortArgs(0, 0, sortArgs.Order, sortArgs.Field) {
                 ExcludeBlock = sortArgs.ExcludeBlock,
                 ExcludeCodes = sortArgs.ExcludeCodes
             };
-            var stocks = (await requestService.RequestInterface.RequestStatssortRealtimeV3(str1, str2, sortArgs1));
+            var stocks = (await requestService.RequestInterface.RequestStatssortRealtimeV3(markets, marketCodes, fullSortArgs));
             return stocks.Item1;
         }
     }
