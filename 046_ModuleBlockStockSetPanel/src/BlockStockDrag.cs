@@ -348,15 +348,15 @@ namespace Module.BlockStockSetPanel
             int mlabel_height = (int)m_label.ActualHeight/2-1;
             popup.PlacementRectangle = new Rect(0, currentmousepoint.Y- mlabel_height, size.Width, size.Height);
 
-            var item1 = AssociatedObject.InputHitTest(new Point(currentmousepoint.X, currentmousepoint.Y + mlabel_height));
+            var hitElement = AssociatedObject.InputHitTest(new Point(currentmousepoint.X, currentmousepoint.Y + mlabel_height));
 
-            if (item1 != null)
+            if (hitElement != null)
             {
-                var item2 = Helpers.get_nearest_parent_with_type<ListBoxItem>(item1 as DependencyObject);
-                if (item2 != null)
+                var targetItem = Helpers.get_nearest_parent_with_type<ListBoxItem>(hitElement as DependencyObject);
+                if (targetItem != null)
                 {
-                    Point point = e.GetPosition(item2);
-                    // The Y offset of the pointer inside item2 is subtracted, so the line snaps to
+                    Point point = e.GetPosition(targetItem);
+                    // The Y offset of the pointer inside targetItem is subtracted, so the line snaps to
                     // that item's top edge, 4 pixels above it.
                     m_seperator.PlacementRectangle = new Rect(0, currentmousepoint.Y - point.Y - 4, size.Width, 3);
                     if (currentmousepoint.Y - point.Y - 4 < ListBoxLength - 5)//解决拖到白线但指针在外部不显示的问题
@@ -364,7 +364,7 @@ namespace Module.BlockStockSetPanel
                         m_seperator.IsOpen = true;
                     }
 
-                    if (item2 != find_item)
+                    if (targetItem != find_item)
                     {
                         is_can_change = true;
                     }
@@ -490,20 +490,20 @@ namespace Module.BlockStockSetPanel
             if (point.Y > ListBoxLength-5)
             {
                 var item = AssociatedObject.InputHitTest(new Point(point.X, point.Y));
-                ListBoxItem fart = null;
+                ListBoxItem hitItem = null;
                 if (item != null)
                 {
-                    fart = Helpers.get_nearest_parent_with_type<ListBoxItem>(item as DependencyObject);
+                    hitItem = Helpers.get_nearest_parent_with_type<ListBoxItem>(item as DependencyObject);
                 }
 
-                if (fart != null)
+                if (hitItem != null)
                 {
-                    foreach (var item1 in listbox.Items)
+                    foreach (var listItem in listbox.Items)
                     {
 
-                        if (item1 == fart)
+                        if (listItem == hitItem)
                         {
-                            int index = listbox.Items.IndexOf(fart) + 1;
+                            int index = listbox.Items.IndexOf(hitItem) + 1;
                             if (index <= ItemsCount)
                             {
                                 return listbox.Items[index] as ListBoxItem;
@@ -571,9 +571,9 @@ namespace Module.BlockStockSetPanel
 
             var pos = e.GetPosition(AssociatedObject);
 
-            var p1 = pos;
-            p1.Y = p1.Y + dragMargin;
-            var result = AssociatedObject.InputHitTest(p1);
+            var probePoint = pos;
+            probePoint.Y = probePoint.Y + dragMargin;
+            var result = AssociatedObject.InputHitTest(probePoint);
             if (result == null && find_item != null)
             {
                 // Within 4 pixels of the bottom, including exactly 4, the pointer counts as past
@@ -700,11 +700,11 @@ namespace Module.BlockStockSetPanel
             var index = -1;
             // Hit-tests 6 pixels above the line at X=10 to find the item the line follows. This
             // returns -1 when nothing is hit, and the downward insert then goes to index 0.
-            var p2 = new Point(10, m_seperator.PlacementRectangle.Top - 6);
-            var fart = AssociatedObject.InputHitTest(p2);
-            if (fart != null)
+            var probePoint = new Point(10, m_seperator.PlacementRectangle.Top - 6);
+            var hitElement = AssociatedObject.InputHitTest(probePoint);
+            if (hitElement != null)
             {
-                var item = Helpers.get_nearest_parent_with_type<ListBoxItem>(fart as DependencyObject);
+                var item = Helpers.get_nearest_parent_with_type<ListBoxItem>(hitElement as DependencyObject);
 
                 if (item != null)
                 {
