@@ -432,8 +432,7 @@ namespace Weldalio.Plugins
         {
             if (type == DataType.datetime)
             {
-                bool flag = string.IsNullOrEmpty(num);
-                if (flag)
+                if (string.IsNullOrEmpty(num))
                 {
                     return "--";
                 }
@@ -441,8 +440,7 @@ namespace Weldalio.Plugins
             }
             else if (type == DataType.content)
             {
-                bool flag = string.IsNullOrEmpty(num);
-                if (flag)
+                if (string.IsNullOrEmpty(num))
                 {
                     return "--";
                 }
@@ -622,8 +620,7 @@ namespace Weldalio.Plugins
                     {
                         GeneField gf = tag as GeneField;
                         FieldValue value;
-                        var flag = data.TryGetValue(gf, out value);
-                        if (flag)
+                        if (data.TryGetValue(gf, out value))
                         {
                             if (!string.IsNullOrEmpty(gf.Color))
                             {
