@@ -720,8 +720,7 @@ namespace Module.LimitupGene
                     }
                     else
                     {
-                        var t_ = DateTime.ParseExact(num, "yyyyMMdd", null, DateTimeStyles.AllowWhiteSpaces).ToString("yyyy/MM/dd");
-                        return t_;
+                        return DateTime.ParseExact(num, "yyyyMMdd", null, DateTimeStyles.AllowWhiteSpaces).ToString("yyyy/MM/dd");
                     }
                 case DataType.content:
                     if (string.IsNullOrEmpty(num))
