@@ -196,7 +196,7 @@ namespace Weldalio.NanoApps.LegacyPages
             Widget widget = ModuleHost.CreateWidget(WidgetKeys.SecurityGrid);
             ((IFrozenColumnCountSettable)widget).SetFrozenColumnCount(3);
             widget.CastGroup = WidgetGroups.InLayout;
-            ((IFunctionSettable)widget).weldalio_func = focuse_index == 0 ? (weldalio_function)9 : (weldalio_function)12;
+            ((IFunctionSettable)widget).weldalio_func = focuse_index == 0 ? weldalio_function.datagrid_first_focus_func : weldalio_function.datagrid_second_focus_func;
             return widget;
         }
 
@@ -759,47 +759,47 @@ namespace Weldalio.NanoApps.LegacyPages
             // 900031 (reason) defaults to checked and the other four to unchecked. RequestHead
             // hides columns by the same defaults when no settings file exists, so both places must
             // change together.
-            bool flag1 = true;
+            bool showReason = true;
             if (this._congfig.ContainsKey("900031"))
-                flag1 = this._congfig["900031"];
+                showReason = this._congfig["900031"];
             this.limitUpReson.set_ui_text("LimitUpAnalyse.LimitUpReason");
             this.limitUpReson.Tag = (object)"900031";
             // IsChecked is set before the handlers are attached. Restoring the saved state
             // therefore does not run Check and does not rewrite the file.
-            this.limitUpReson.IsChecked = new bool?(flag1);
+            this.limitUpReson.IsChecked = new bool?(showReason);
             this.limitUpReson.Checked += new RoutedEventHandler(this.Check);
             this.limitUpReson.Unchecked += new RoutedEventHandler(this.Check);
-            bool flag2 = false;
+            bool showState = false;
             if (this._congfig.ContainsKey("900032"))
-                flag2 = this._congfig["900032"];
+                showState = this._congfig["900032"];
             this.limitUpState.set_ui_text("LimitUpAnalyse.LimitUpState");
-            this.limitUpState.IsChecked = new bool?(flag2);
+            this.limitUpState.IsChecked = new bool?(showState);
             this.limitUpState.Tag = (object)"900032";
             this.limitUpState.Checked += new RoutedEventHandler(this.Check);
             this.limitUpState.Unchecked += new RoutedEventHandler(this.Check);
-            bool flag3 = false;
+            bool showType = false;
             if (this._congfig.ContainsKey("900033"))
-                flag3 = this._congfig["900033"];
+                showType = this._congfig["900033"];
             this.limitUpType.set_ui_text("LimitUpAnalyse.LimitUpType");
             this.limitUpType.Tag = (object)"900033";
-            this.limitUpType.IsChecked = new bool?(flag3);
+            this.limitUpType.IsChecked = new bool?(showType);
             this.limitUpType.Checked += new RoutedEventHandler(this.Check);
             this.limitUpType.Unchecked += new RoutedEventHandler(this.Check);
-            bool flag4 = false;
+            bool showFloatCap = false;
             if (this._congfig.ContainsKey("900034"))
-                flag4 = this._congfig["900034"];
+                showFloatCap = this._congfig["900034"];
             this.floatCap.set_ui_text("LimitUpAnalyse.FloatCap");
             this.floatCap.Tag = (object)"900034";
-            this.floatCap.IsChecked = new bool?(flag4);
+            this.floatCap.IsChecked = new bool?(showFloatCap);
             this.floatCap.Checked += new RoutedEventHandler(this.Check);
             this.floatCap.Unchecked += new RoutedEventHandler(this.Check);
-            bool flag5 = false;
-            // TryGetValue leaves flag5 false when the key is missing, the same as the ContainsKey
+            bool showTurnoverRate = false;
+            // TryGetValue leaves showTurnoverRate false when the key is missing, the same as the ContainsKey
             // pattern used above.
-            this._congfig.TryGetValue("900035", out flag5);
+            this._congfig.TryGetValue("900035", out showTurnoverRate);
             this.turnoverRate.set_ui_text("LimitUpAnalyse.TurnoverRate");
             this.turnoverRate.Tag = (object)"900035";
-            this.turnoverRate.IsChecked = new bool?(flag5);
+            this.turnoverRate.IsChecked = new bool?(showTurnoverRate);
             this.turnoverRate.Checked += new RoutedEventHandler(this.Check);
             this.turnoverRate.Unchecked += new RoutedEventHandler(this.Check);
             Border border1 = new Border();
