@@ -281,7 +281,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 {
                     IEnumerable<IDDtos> configlist = configDto.Where(p => p.RealID.ToString().Equals(keyValue.Key));
                     if (configlist.Count() != 0)
-                        configlist.First().FieldName = DateTime.ParseExact(keyValue.Value, "yyyyMMdd", (IFormatProvider)CultureInfo.CurrentCulture).ToString("MM-dd");
+                        configlist.First().FieldName = DateTime.ParseExact(keyValue.Value, "yyyyMMdd", CultureInfo.CurrentCulture).ToString("MM-dd");
                 }
 
                 SchemeDto scheme = SchemeDto.CreateNewSchemeDto(GridBoardTypes.ReviewLimitUp.ToString(), GridBoardTypes.ReviewLimitUp.ToString(), string.Empty, string.Empty, configDto);
@@ -418,7 +418,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     // on screen.
                     if (this.secList.Count < 1)
                     {
-                        ((ISetStockPoolDataSettable)this.stockList).StockPoolData = (RealtimeReplyData)null;
+                        ((ISetStockPoolDataSettable)this.stockList).StockPoolData = null;
                     }
                     else
                     {
@@ -426,72 +426,72 @@ namespace Weldalio.NanoApps.LegacyPages
                         foreach (FundJsonData jsonData in this.jsonDatalist)
                         {
                             Dictionary<Field, object> dictionary = new Dictionary<Field, object>();
-                            dictionary.Add((Field)QuoteFields.REASON, (object)jsonData.REASON);
-                            dictionary.Add((Field)QuoteFields.STATUS, (object)jsonData.STATUS);
-                            dictionary.Add((Field)QuoteFields.TYPE, (object)jsonData.TYPE);
-                            dictionary.Add((Field)QuoteFields.FLOAT_CAP, (object)jsonData.FLOAT_CAP);
-                            dictionary.Add((Field)QuoteFields.TURN_OVER_RATE, (object)jsonData.TURN_OVER_RATE);
-                            dictionary.Add((Field)QuoteFields.DATE2, (object)jsonData.DATE2);
-                            dictionary.Add((Field)QuoteFields.DATE3, (object)jsonData.DATE3);
-                            dictionary.Add((Field)QuoteFields.DATE4, (object)jsonData.DATE4);
-                            dictionary.Add((Field)QuoteFields.DATE5, (object)jsonData.DATE5);
-                            dictionary.Add((Field)QuoteFields.DATE6, (object)jsonData.DATE6);
-                            dictionary.Add((Field)QuoteFields.DATE7, (object)jsonData.DATE7);
-                            dictionary.Add((Field)QuoteFields.DATE8, (object)jsonData.DATE8);
-                            dictionary.Add((Field)QuoteFields.DATE9, (object)jsonData.DATE9);
-                            dictionary.Add((Field)QuoteFields.DATE10, (object)jsonData.DATE10);
-                            dictionary.Add((Field)QuoteFields.DATE11, (object)jsonData.DATE11);
-                            dictionary.Add((Field)QuoteFields.DATE12, (object)jsonData.DATE12);
-                            dictionary.Add((Field)QuoteFields.DATE13, (object)jsonData.DATE13);
-                            dictionary.Add((Field)QuoteFields.DATE14, (object)jsonData.DATE14);
-                            dictionary.Add((Field)QuoteFields.DATE15, (object)jsonData.DATE15);
-                            dictionary.Add((Field)QuoteFields.DATE16, (object)jsonData.DATE16);
-                            dictionary.Add((Field)QuoteFields.DATE17, (object)jsonData.DATE17);
-                            dictionary.Add((Field)QuoteFields.DATE18, (object)jsonData.DATE18);
-                            dictionary.Add((Field)QuoteFields.DATE19, (object)jsonData.DATE19);
-                            dictionary.Add((Field)QuoteFields.DATE20, (object)jsonData.DATE20);
-                            dictionary.Add((Field)QuoteFields.DATE21, (object)jsonData.DATE21);
-                            dictionary.Add((Field)QuoteFields.DATE22, (object)jsonData.DATE22);
+                            dictionary.Add(QuoteFields.REASON, jsonData.REASON);
+                            dictionary.Add(QuoteFields.STATUS, jsonData.STATUS);
+                            dictionary.Add(QuoteFields.TYPE, jsonData.TYPE);
+                            dictionary.Add(QuoteFields.FLOAT_CAP, jsonData.FLOAT_CAP);
+                            dictionary.Add(QuoteFields.TURN_OVER_RATE, jsonData.TURN_OVER_RATE);
+                            dictionary.Add(QuoteFields.DATE2, jsonData.DATE2);
+                            dictionary.Add(QuoteFields.DATE3, jsonData.DATE3);
+                            dictionary.Add(QuoteFields.DATE4, jsonData.DATE4);
+                            dictionary.Add(QuoteFields.DATE5, jsonData.DATE5);
+                            dictionary.Add(QuoteFields.DATE6, jsonData.DATE6);
+                            dictionary.Add(QuoteFields.DATE7, jsonData.DATE7);
+                            dictionary.Add(QuoteFields.DATE8, jsonData.DATE8);
+                            dictionary.Add(QuoteFields.DATE9, jsonData.DATE9);
+                            dictionary.Add(QuoteFields.DATE10, jsonData.DATE10);
+                            dictionary.Add(QuoteFields.DATE11, jsonData.DATE11);
+                            dictionary.Add(QuoteFields.DATE12, jsonData.DATE12);
+                            dictionary.Add(QuoteFields.DATE13, jsonData.DATE13);
+                            dictionary.Add(QuoteFields.DATE14, jsonData.DATE14);
+                            dictionary.Add(QuoteFields.DATE15, jsonData.DATE15);
+                            dictionary.Add(QuoteFields.DATE16, jsonData.DATE16);
+                            dictionary.Add(QuoteFields.DATE17, jsonData.DATE17);
+                            dictionary.Add(QuoteFields.DATE18, jsonData.DATE18);
+                            dictionary.Add(QuoteFields.DATE19, jsonData.DATE19);
+                            dictionary.Add(QuoteFields.DATE20, jsonData.DATE20);
+                            dictionary.Add(QuoteFields.DATE21, jsonData.DATE21);
+                            dictionary.Add(QuoteFields.DATE22, jsonData.DATE22);
                             // Dictionary.Add throws on a security that is already present, so a
                             // reply that lists the same stock twice ends in the catch and an empty
                             // grid.
                             this.spdata.Add(jsonData.security, dictionary);
                         }
-                        RealtimeReplyData pooldata = this.CalcData((Dictionary<Security, Dictionary<Field, object>>)this.spdata);
+                        RealtimeReplyData pooldata = this.CalcData(this.spdata);
                         // These fields are passed as NotSupportSortFields, so the grid does not
                         // sort by them. REASON is not in the list, and the constructor makes it
                         // the default sort field, descending.
                         List<Field> fieldList = new List<Field>();
-                        fieldList.Add((Field)QuoteFields.full_code);
-                        fieldList.Add((Field)QuoteFields.security_name);
-                        fieldList.Add((Field)QuoteFields.STATUS);
-                        fieldList.Add((Field)QuoteFields.TYPE);
-                        fieldList.Add((Field)QuoteFields.FLOAT_CAP);
-                        fieldList.Add((Field)QuoteFields.TURN_OVER_RATE);
-                        fieldList.Add((Field)QuoteFields.DATE1);
-                        fieldList.Add((Field)QuoteFields.DATE2);
-                        fieldList.Add((Field)QuoteFields.DATE3);
-                        fieldList.Add((Field)QuoteFields.DATE4);
-                        fieldList.Add((Field)QuoteFields.DATE5);
-                        fieldList.Add((Field)QuoteFields.DATE6);
-                        fieldList.Add((Field)QuoteFields.DATE7);
-                        fieldList.Add((Field)QuoteFields.DATE8);
-                        fieldList.Add((Field)QuoteFields.DATE9);
-                        fieldList.Add((Field)QuoteFields.DATE10);
-                        fieldList.Add((Field)QuoteFields.DATE11);
-                        fieldList.Add((Field)QuoteFields.DATE12);
-                        fieldList.Add((Field)QuoteFields.DATE13);
-                        fieldList.Add((Field)QuoteFields.DATE14);
-                        fieldList.Add((Field)QuoteFields.DATE15);
-                        fieldList.Add((Field)QuoteFields.DATE16);
-                        fieldList.Add((Field)QuoteFields.DATE17);
-                        fieldList.Add((Field)QuoteFields.DATE18);
-                        fieldList.Add((Field)QuoteFields.DATE19);
-                        fieldList.Add((Field)QuoteFields.DATE20);
-                        fieldList.Add((Field)QuoteFields.DATE21);
-                        fieldList.Add((Field)QuoteFields.DATE22);
+                        fieldList.Add(QuoteFields.full_code);
+                        fieldList.Add(QuoteFields.security_name);
+                        fieldList.Add(QuoteFields.STATUS);
+                        fieldList.Add(QuoteFields.TYPE);
+                        fieldList.Add(QuoteFields.FLOAT_CAP);
+                        fieldList.Add(QuoteFields.TURN_OVER_RATE);
+                        fieldList.Add(QuoteFields.DATE1);
+                        fieldList.Add(QuoteFields.DATE2);
+                        fieldList.Add(QuoteFields.DATE3);
+                        fieldList.Add(QuoteFields.DATE4);
+                        fieldList.Add(QuoteFields.DATE5);
+                        fieldList.Add(QuoteFields.DATE6);
+                        fieldList.Add(QuoteFields.DATE7);
+                        fieldList.Add(QuoteFields.DATE8);
+                        fieldList.Add(QuoteFields.DATE9);
+                        fieldList.Add(QuoteFields.DATE10);
+                        fieldList.Add(QuoteFields.DATE11);
+                        fieldList.Add(QuoteFields.DATE12);
+                        fieldList.Add(QuoteFields.DATE13);
+                        fieldList.Add(QuoteFields.DATE14);
+                        fieldList.Add(QuoteFields.DATE15);
+                        fieldList.Add(QuoteFields.DATE16);
+                        fieldList.Add(QuoteFields.DATE17);
+                        fieldList.Add(QuoteFields.DATE18);
+                        fieldList.Add(QuoteFields.DATE19);
+                        fieldList.Add(QuoteFields.DATE20);
+                        fieldList.Add(QuoteFields.DATE21);
+                        fieldList.Add(QuoteFields.DATE22);
                         ((ISetStockPoolDataSettable)this.stockList).StockPoolData = pooldata;
-                        ((ILocalSecuritiesSettable)this.stockList).local_securities = (ICollection<Security>)this.secList;
+                        ((ILocalSecuritiesSettable)this.stockList).local_securities = this.secList;
                         ((INotSupportSortFieldsSettable)this.stockList).IsEnableSortTimer = false;
                         ((INotSupportSortFieldsSettable)this.stockList).NotSupportSortFields = fieldList;
                     }
@@ -499,7 +499,7 @@ namespace Weldalio.NanoApps.LegacyPages
             }
             catch (Exception ex)
             {
-                ((ISetStockPoolDataSettable)this.stockList).StockPoolData = (RealtimeReplyData)null;
+                ((ISetStockPoolDataSettable)this.stockList).StockPoolData = null;
                 StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo()
                 {
                     WidgetName = "ReviewLimitUp",
@@ -548,30 +548,30 @@ namespace Weldalio.NanoApps.LegacyPages
                     foreach (Newtonsoft.Json.Linq.JToken jobject in jtoken.Children())
                     {
                         string key = jobject["date"].ToString();
-                        if (!this.softspdata.ContainsKey((object)key))
+                        if (!this.softspdata.ContainsKey(key))
                         {
                             Dictionary<SoftDataGridColumnObject, SoftDataGridDataObject> dictionary = new Dictionary<SoftDataGridColumnObject, SoftDataGridDataObject>();
                             // The header texts here are also the keys of the annotation
                             // dictionary. Renaming a header drops its tooltip text unless the
                             // matching annotation key is renamed too.
-                            dictionary[new SoftDataGridColumnObject("时间", TextAlignment.Center)] = new SoftDataGridDataObject((object)DateTime.Parse(key).ToString("MM-dd"), FieldValueFormat.None, FieldValueColor.Fixed_General);
-                            dictionary[new SoftDataGridColumnObject("涨停总数", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpAll"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("一板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpOne"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("二板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpTwo"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("三板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpThree"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("四板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpFour"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("五板及以上", TextAlignment.Center, 100.0)] = new SoftDataGridDataObject((object)jobject["lpFive"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("封板率", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpCloseRate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("一进二连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp12Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("二进三连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp23Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("三进四连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp34Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("四进五连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp45Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
-                            dictionary[new SoftDataGridColumnObject("昨日涨停收益", TextAlignment.Center, 118.0)] = new SoftDataGridDataObject((object)jobject["ydHitProfitAvg"].ToString(), FieldValueFormat.Per_100, FieldValueColor.GeneralMark);
-                            dictionary[new SoftDataGridColumnObject("今日接板收益", TextAlignment.Center, 118.0)] = new SoftDataGridDataObject((object)jobject["tdHitProfitAvg"].ToString(), FieldValueFormat.Per_100, FieldValueColor.GeneralMark);
-                            this.softspdata.Add((object)key, dictionary);
+                            dictionary[new SoftDataGridColumnObject("时间", TextAlignment.Center)] = new SoftDataGridDataObject(DateTime.Parse(key).ToString("MM-dd"), FieldValueFormat.None, FieldValueColor.Fixed_General);
+                            dictionary[new SoftDataGridColumnObject("涨停总数", TextAlignment.Center)] = new SoftDataGridDataObject(jobject["lpAll"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("一板", TextAlignment.Center)] = new SoftDataGridDataObject(jobject["lpOne"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("二板", TextAlignment.Center)] = new SoftDataGridDataObject(jobject["lpTwo"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("三板", TextAlignment.Center)] = new SoftDataGridDataObject(jobject["lpThree"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("四板", TextAlignment.Center)] = new SoftDataGridDataObject(jobject["lpFour"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("五板及以上", TextAlignment.Center, 100.0)] = new SoftDataGridDataObject(jobject["lpFive"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("封板率", TextAlignment.Center)] = new SoftDataGridDataObject(jobject["lpCloseRate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("一进二连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject(jobject["lp12Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("二进三连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject(jobject["lp23Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("三进四连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject(jobject["lp34Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("四进五连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject(jobject["lp45Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("昨日涨停收益", TextAlignment.Center, 118.0)] = new SoftDataGridDataObject(jobject["ydHitProfitAvg"].ToString(), FieldValueFormat.Per_100, FieldValueColor.GeneralMark);
+                            dictionary[new SoftDataGridColumnObject("今日接板收益", TextAlignment.Center, 118.0)] = new SoftDataGridDataObject(jobject["tdHitProfitAvg"].ToString(), FieldValueFormat.Per_100, FieldValueColor.GeneralMark);
+                            this.softspdata.Add(key, dictionary);
                         }
                     }
-                    ((ISoftDataGridDataSettable)this.blockList).Annotation = (Dictionary<string, string>)this.annotation;
+                    ((ISoftDataGridDataSettable)this.blockList).Annotation = this.annotation;
                     ((ISoftDataGridDataSettable)this.blockList).HeadFontSize = FontKeys.Smaller;
                     ((ISoftDataGridDataSettable)this.blockList).SoftDataGridData = this.softspdata;
                     // The title shows the first entry's date, which the flag check above also
@@ -665,7 +665,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // the checkbox states and the initial header hiding come from the same data.
             Border element2 = this.MakeCenterPanel();
             Border border = new Border();
-            border.Child = (UIElement)element1;
+            border.Child = element1;
             border.BorderThickness = new Thickness(0, 1.0, 0, 0);
             Border element3 = border;
             element3.SetBorderBrushKey(BrushKeys.L2);
@@ -676,17 +676,17 @@ namespace Weldalio.NanoApps.LegacyPages
             this.dateText.SetFontSizeKey(FontKeys.Smaller);
             this.titleVolText.SetForegroundKey(BrushKeys.C2);
             this.dateText.SetForegroundKey(BrushKeys.C2);
-            element1.AddChild((UIElement)this.titleVolText, Dock.Left);
-            element1.AddChild((UIElement)this.dateText, Dock.Left);
-            Grid.SetRow((UIElement)element3, 0);
-            Grid.SetRow((UIElement)this.blockList, 1);
-            Grid.SetRow((UIElement)element2, 2);
-            Grid.SetRow((UIElement)this.stockList, 3);
-            this._mainGrid.Children.Add((UIElement)element3);
-            this._mainGrid.Children.Add((UIElement)this.blockList);
-            this._mainGrid.Children.Add((UIElement)element2);
-            this._mainGrid.Children.Add((UIElement)this.stockList);
-            this.Child = (UIElement)this._mainGrid;
+            element1.AddChild(this.titleVolText, Dock.Left);
+            element1.AddChild(this.dateText, Dock.Left);
+            Grid.SetRow(element3, 0);
+            Grid.SetRow(this.blockList, 1);
+            Grid.SetRow(element2, 2);
+            Grid.SetRow(this.stockList, 3);
+            this._mainGrid.Children.Add(element3);
+            this._mainGrid.Children.Add(this.blockList);
+            this._mainGrid.Children.Add(element2);
+            this._mainGrid.Children.Add(this.stockList);
+            this.Child = this._mainGrid;
         }
 
         private void HandleVisibleChanged(
@@ -763,7 +763,7 @@ namespace Weldalio.NanoApps.LegacyPages
             if (this._congfig.ContainsKey("900031"))
                 showReason = this._congfig["900031"];
             this.limitUpReson.set_ui_text("LimitUpAnalyse.LimitUpReason");
-            this.limitUpReson.Tag = (object)"900031";
+            this.limitUpReson.Tag = "900031";
             // IsChecked is set before the handlers are attached. Restoring the saved state
             // therefore does not run Check and does not rewrite the file.
             this.limitUpReson.IsChecked = new bool?(showReason);
@@ -774,14 +774,14 @@ namespace Weldalio.NanoApps.LegacyPages
                 showState = this._congfig["900032"];
             this.limitUpState.set_ui_text("LimitUpAnalyse.LimitUpState");
             this.limitUpState.IsChecked = new bool?(showState);
-            this.limitUpState.Tag = (object)"900032";
+            this.limitUpState.Tag = "900032";
             this.limitUpState.Checked += new RoutedEventHandler(this.Check);
             this.limitUpState.Unchecked += new RoutedEventHandler(this.Check);
             bool showType = false;
             if (this._congfig.ContainsKey("900033"))
                 showType = this._congfig["900033"];
             this.limitUpType.set_ui_text("LimitUpAnalyse.LimitUpType");
-            this.limitUpType.Tag = (object)"900033";
+            this.limitUpType.Tag = "900033";
             this.limitUpType.IsChecked = new bool?(showType);
             this.limitUpType.Checked += new RoutedEventHandler(this.Check);
             this.limitUpType.Unchecked += new RoutedEventHandler(this.Check);
@@ -789,7 +789,7 @@ namespace Weldalio.NanoApps.LegacyPages
             if (this._congfig.ContainsKey("900034"))
                 showFloatCap = this._congfig["900034"];
             this.floatCap.set_ui_text("LimitUpAnalyse.FloatCap");
-            this.floatCap.Tag = (object)"900034";
+            this.floatCap.Tag = "900034";
             this.floatCap.IsChecked = new bool?(showFloatCap);
             this.floatCap.Checked += new RoutedEventHandler(this.Check);
             this.floatCap.Unchecked += new RoutedEventHandler(this.Check);
@@ -798,7 +798,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // pattern used above.
             this._congfig.TryGetValue("900035", out showTurnoverRate);
             this.turnoverRate.set_ui_text("LimitUpAnalyse.TurnoverRate");
-            this.turnoverRate.Tag = (object)"900035";
+            this.turnoverRate.Tag = "900035";
             this.turnoverRate.IsChecked = new bool?(showTurnoverRate);
             this.turnoverRate.Checked += new RoutedEventHandler(this.Check);
             this.turnoverRate.Unchecked += new RoutedEventHandler(this.Check);
@@ -807,19 +807,19 @@ namespace Weldalio.NanoApps.LegacyPages
             border1.SetBorderBrushKey(BrushKeys.L2);
 
             DockPanel dockPanel = new DockPanel();
-            dockPanel.SetResourceReference(Control.FontSizeProperty, (object)FontKeys.Smaller);
-            dockPanel.AddChild((UIElement)this.centerVolText, Dock.Left);
-            dockPanel.AddChild((UIElement)this.histroydateText, Dock.Left);
+            dockPanel.SetResourceReference(Control.FontSizeProperty, FontKeys.Smaller);
+            dockPanel.AddChild(this.centerVolText, Dock.Left);
+            dockPanel.AddChild(this.histroydateText, Dock.Left);
             dockPanel.SetBackgroundKey(BrushKeys.F3);
             // With Dock.Right, the first child added sits furthest right. The bar therefore reads
             // reason, state, type, float cap, turnover from left to right.
-            dockPanel.AddChild((UIElement)this.turnoverRate, Dock.Right);
-            dockPanel.AddChild((UIElement)this.floatCap, Dock.Right);
-            dockPanel.AddChild((UIElement)this.limitUpType, Dock.Right);
-            dockPanel.AddChild((UIElement)this.limitUpState, Dock.Right);
-            dockPanel.AddChild((UIElement)this.limitUpReson, Dock.Right);
+            dockPanel.AddChild(this.turnoverRate, Dock.Right);
+            dockPanel.AddChild(this.floatCap, Dock.Right);
+            dockPanel.AddChild(this.limitUpType, Dock.Right);
+            dockPanel.AddChild(this.limitUpState, Dock.Right);
+            dockPanel.AddChild(this.limitUpReson, Dock.Right);
 
-            border1.Child = (UIElement)dockPanel;
+            border1.Child = dockPanel;
             return border1;
         }
 
@@ -894,7 +894,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 list_head_scheme_manager.instance.AddScheme(scheme, GridBoardTypes.ReviewLimitUp);
                 ((IResetColumnSettable)this.stockList).ResetColumn(GridBoardTypes.ReviewLimitUp);
             }
-            string s = Newtonsoft.Json.JsonConvert.SerializeObject((object)this._congfig);
+            string s = Newtonsoft.Json.JsonConvert.SerializeObject(this._congfig);
             string account = NewProtocol.CurrentToken.Info.Account;
             File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "users\\" + account + "\\LimitUpAnalyseItem.ini", s, Encoding.UTF8);
         }
