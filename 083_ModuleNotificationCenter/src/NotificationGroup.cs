@@ -138,8 +138,8 @@ namespace Module.NotificationCenter
                 Margin = new Thickness(15.0, 0.0, 5.0, 0.0),
                 Stretch = Stretch.Fill
             };
-            rectangle.SetResourceReference(Shape.FillProperty, (object)"Brush.ImageBlue");
-            rectangle.SetResourceReference(Shape.StrokeProperty, (object)"Brush.ImageBlue");
+            rectangle.SetResourceReference(Shape.FillProperty, "Brush.ImageBlue");
+            rectangle.SetResourceReference(Shape.StrokeProperty, "Brush.ImageBlue");
             this.FirstDoc.AddChild((UIElement)rectangle, Dock.Left);
             this.FirstDoc.AddChild((UIElement)this.TitleBlock, Dock.Left);
             this.FirstDoc.AddChild((UIElement)this.ExPandLab, Dock.Right);
@@ -163,20 +163,20 @@ namespace Module.NotificationCenter
                 Height = 1.0,
                 Margin = new Thickness(15.0, 5.0, 0.0, 5.0)
             };
-            splitLine.SetResourceReference(Shape.FillProperty, (object)"Brush.Module");
-            splitLine.SetResourceReference(Shape.StrokeProperty, (object)"Brush.Module");
+            splitLine.SetResourceReference(Shape.FillProperty, "Brush.Module");
+            splitLine.SetResourceReference(Shape.StrokeProperty, "Brush.Module");
             Grid BottomPanle = new Grid()
             {
                 Margin = new Thickness(0.0, 5.0, 0.0, 0.0)
             };
-            this.DownLab.Content = (object)new WeldalioIconConst("DrawingGroup.NotifiUp");
+            this.DownLab.Content = new WeldalioIconConst("DrawingGroup.NotifiUp");
             this.DownLab.HorizontalAlignment = HorizontalAlignment.Center;
             this.DownLab.Visibility = Visibility.Collapsed;
-            this.DownLab.ToolTip = (object)"点击查看更多消息";
-            this.UpLab.Content = (object)new WeldalioIconConst("DrawingGroup.NotifiUp");
+            this.DownLab.ToolTip = "点击查看更多消息";
+            this.UpLab.Content = new WeldalioIconConst("DrawingGroup.NotifiUp");
             this.UpLab.HorizontalAlignment = HorizontalAlignment.Center;
             this.UpLab.Visibility = Visibility.Collapsed;
-            this.UpLab.ToolTip = (object)"点击收拢消息";
+            this.UpLab.ToolTip = "点击收拢消息";
             BottomPanle.Children.Add((UIElement)this.DownLab);
             BottomPanle.Children.Add((UIElement)this.UpLab);
             innerPanel.AddChild((UIElement)this.FirstDoc, Dock.Top);
@@ -233,7 +233,7 @@ namespace Module.NotificationCenter
             // reachable as long as it holds the handler.
             NotificationManager.NotifyIncomeSecond += this.NotifyIncomeSeond;
             this.SetBackgroundKey("Brush.Transparent");
-            this.Content = (object)innerPanel;
+            this.Content = innerPanel;
         }
 
         private void BlockListPanle_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
@@ -268,13 +268,13 @@ namespace Module.NotificationCenter
             };
             notifyBox.RightButton.SetContentKey("Common.DialogCancel");
             WeldalioIcon weldalioIcon = new WeldalioIcon("DrawingGroup.About");
-            notifyBox.ImageLabel.Content = (object)weldalioIcon;
+            notifyBox.ImageLabel.Content = weldalioIcon;
             notifyBox.ImageLabel.Visibility = Visibility.Visible;
             weldalioIcon.Width = 30.0;
             weldalioIcon.Height = 30.0;
             notifyBox.ImageLabel.VerticalContentAlignment = VerticalAlignment.Center;
             notifyBox.ImageLabel.HorizontalContentAlignment = HorizontalAlignment.Left;
-            WeldalioWindow notifyWindow = notifyBox.MakeNotifyWindow((object)notifyBox, 310.0, 140.0, WindowStartupLocation.CenterOwner, Application.Current.MainWindow, "提示");
+            WeldalioWindow notifyWindow = notifyBox.MakeNotifyWindow(notifyBox, 310.0, 140.0, WindowStartupLocation.CenterOwner, Application.Current.MainWindow, "提示");
             notifyWindow.ShowInTaskbar = false;
             bool? nullable = notifyWindow.ShowDialog();
             bool flag = true;
@@ -293,7 +293,7 @@ namespace Module.NotificationCenter
                 this.Visibility = Visibility.Collapsed;
                 NotificationManager.Current.RemoveGroup((int)this.GropuType);
                 window.Deactivated += new EventHandler(NotifyData.HiddenEvent);
-                NotificationManager.ClearData?.Invoke((object)this, NotificationManager.Current.HasMessage());
+                NotificationManager.ClearData?.Invoke(this, NotificationManager.Current.HasMessage());
                 WeldalioBratenor.Current.SendActionAnywhere(Weldalio.Context.Misc.PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "清空", NotificationTypeManager.Instance.GetKeyName((int)this.GropuType), "消息中心");
             }
             else
@@ -403,7 +403,7 @@ namespace Module.NotificationCenter
             }
             this.TitleBlock.Text = this.GetCountStr();
             // Tell listeners whether any group still holds messages after this removal.
-            NotificationManager.ClearData?.Invoke((object)this, NotificationManager.Current.HasMessage());
+            NotificationManager.ClearData?.Invoke(this, NotificationManager.Current.HasMessage());
         }
     }
 }
