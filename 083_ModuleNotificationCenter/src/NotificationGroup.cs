@@ -276,11 +276,10 @@ namespace Module.NotificationCenter
             notifyBox.ImageLabel.HorizontalContentAlignment = HorizontalAlignment.Left;
             WeldalioWindow notifyWindow = notifyBox.MakeNotifyWindow(notifyBox, 310.0, 140.0, WindowStartupLocation.CenterOwner, Application.Current.MainWindow, "提示");
             notifyWindow.ShowInTaskbar = false;
-            bool? nullable = notifyWindow.ShowDialog();
-            bool flag = true;
+            bool? dialogResult = notifyWindow.ShowDialog();
             // Only an explicit true result clears the group. Both false and null (the dialog
             // closed without an answer) keep every item.
-            if (nullable.GetValueOrDefault() == flag & nullable.HasValue)
+            if (dialogResult.GetValueOrDefault() == true & dialogResult.HasValue)
             {
                 // The items are removed before the manager is told the group is gone and before
                 // ClearData reports whether any messages remain, so that report reflects the
@@ -306,14 +305,14 @@ namespace Module.NotificationCenter
         /// </summary>
         private void SetItemVisibility(int count)
         {
-            int num = 0;
+            int shownCount = 0;
             foreach (object child in this.BlockListPanle.Children)
             {
                 NotificationBlockItem notificationBlockItem = child as NotificationBlockItem;
-                if (num < count)
+                if (shownCount < count)
                 {
                     notificationBlockItem.Visibility = Visibility.Visible;
-                    ++num;
+                    ++shownCount;
                 }
                 else
                     notificationBlockItem.Visibility = Visibility.Collapsed;
