@@ -99,7 +99,7 @@ namespace Weldalio.NanoApps.LegacyPages
         private string trade_latest_time1 = "";
         private System.Timers.Timer requestDateDarwTimer { get; } = new System.Timers.Timer();
         private bool _isFirstEnter = true;
-        private int j;
+        private int failedRequestCount;
         private bool techboard;
         private bool nboard;
         private bool st;
@@ -174,7 +174,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 if (DateTime.Compare(serverTimeV2, dateTime) <= 0)
                     return;
                 // The request touches WPF elements, so it has to run on the UI thread. Passing
-                // flag = true makes RequestHistoryDarwHandle accept the reply only when its newest
+                // requireToday = true makes RequestHistoryDarwHandle accept the reply only when its newest
                 // date is today, and only then stop this timer.
                 this.Dispatcher.Invoke(new Action(() =>
                 {
@@ -517,7 +517,7 @@ namespace Weldalio.NanoApps.LegacyPages
           bool block_techboard,
           bool block_2ndboard,
           bool block_st,
-          bool flag = false)
+          bool requireToday = false)
         {
             if (!this.IsVisible)
                 return;
@@ -528,9 +528,9 @@ namespace Weldalio.NanoApps.LegacyPages
                 if (jobject1["code"].ToString() == "0")
                 {
                     Newtonsoft.Json.Linq.JToken jtoken = jobject1["data"]["query"];
-                    if (flag)
+                    if (requireToday)
                     {
-                        // In flag mode the first entry of the query array is taken as the newest
+                        // In requireToday mode the first entry of the query array is taken as the newest
                         // day. If that day is not today, the server has not rolled over yet and
                         // nothing is replaced. The minute timer keeps running and asks again.
                         DateTime dateTime = DateTime.Parse(jtoken[0]["date"].ToString());
@@ -574,7 +574,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     ((ISoftDataGridDataSettable)this.blockList).Annotation = this.annotation;
                     ((ISoftDataGridDataSettable)this.blockList).HeadFontSize = FontKeys.Smaller;
                     ((ISoftDataGridDataSettable)this.blockList).SoftDataGridData = this.softspdata;
-                    // The title shows the first entry's date, which the flag check above also
+                    // The title shows the first entry's date, which the requireToday check above also
                     // treats as the newest day.
                     this.dateText.Text = DateTime.Parse(jobject1["data"]["query"][0]["date"].ToString()).ToString("yyyy/MM/dd") + " " + CultureInfo.CurrentCulture.DateTimeFormat.GetDayName(DateTime.Parse(jobject1["data"]["query"][0]["date"].ToString()).DayOfWeek) + ")";
                     if (this.error_flag)
@@ -583,10 +583,10 @@ namespace Weldalio.NanoApps.LegacyPages
             }
             catch (Exception ex)
             {
-                // Retries stop once j reaches 24, so at most 23 failures schedule a retry. The
-                // shown code never resets j.
-                ++this.j;
-                if (this.j < 24)
+                // Retries stop once failedRequestCount reaches 24, so at most 23 failures schedule a retry. The
+                // shown code never resets failedRequestCount.
+                ++this.failedRequestCount;
+                if (this.failedRequestCount < 24)
                 {
                     this.requestDateDarwTimer.Interval = 5000.0;
                     this.requestDateDarwTimer.Elapsed -= new ElapsedEventHandler(this.HandleRequestDateDarwTimerElapsed);
