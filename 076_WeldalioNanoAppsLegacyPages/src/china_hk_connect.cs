@@ -235,7 +235,7 @@ namespace Weldalio.NanoApps.LegacyPages
             MakePanelBarButton(panelBar);
             dockPanel.AddChild(panelBar, Dock.Top);
             dockPanel.AddChild(HSGTTypeWidget, Dock.Top);
-            dockPanel.SizeChanged += lx;
+            dockPanel.SizeChanged += DockPanel_SizeChanged;
 
 
         }
@@ -361,7 +361,7 @@ namespace Weldalio.NanoApps.LegacyPages
             private Label tb_title;
         }
 
-        private void lx(object sender, SizeChangedEventArgs e)
+        private void DockPanel_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             if (e.NewSize.Height > 25)
                 HSGTTypeWidget.Height = e.NewSize.Height - 25;
