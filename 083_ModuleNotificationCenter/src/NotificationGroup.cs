@@ -101,7 +101,7 @@ namespace Module.NotificationCenter
                 else
                     this.Visibility = Visibility.Visible;
                 foreach (NotifyData data in value)
-                    this.BlockListPanle.Children.Add((UIElement)new NotificationBlockItem(data, new RoutedEventHandler(this.RemoveBlockItem)));
+                    this.BlockListPanle.Children.Add(new NotificationBlockItem(data, new RoutedEventHandler(this.RemoveBlockItem)));
                 if (value.Count > this.DefaultViewCount)
                     this.DownLab.Visibility = Visibility.Visible;
                 if (!this.GropuType.Equals((object)NotificationType.ShowDocument))
@@ -140,11 +140,11 @@ namespace Module.NotificationCenter
             };
             rectangle.SetResourceReference(Shape.FillProperty, "Brush.ImageBlue");
             rectangle.SetResourceReference(Shape.StrokeProperty, "Brush.ImageBlue");
-            this.FirstDoc.AddChild((UIElement)rectangle, Dock.Left);
-            this.FirstDoc.AddChild((UIElement)this.TitleBlock, Dock.Left);
-            this.FirstDoc.AddChild((UIElement)this.ExPandLab, Dock.Right);
-            this.FirstDoc.AddChild((UIElement)this.FoldLab, Dock.Right);
-            this.FirstDoc.AddChild((UIElement)this.ClearLab, Dock.Right);
+            this.FirstDoc.AddChild(rectangle, Dock.Left);
+            this.FirstDoc.AddChild(this.TitleBlock, Dock.Left);
+            this.FirstDoc.AddChild(this.ExPandLab, Dock.Right);
+            this.FirstDoc.AddChild(this.FoldLab, Dock.Right);
+            this.FirstDoc.AddChild(this.ClearLab, Dock.Right);
             SetItem.InitControl(this.ExPandLab);
             SetItem.InitControl(this.FoldLab);
             SetItem.InitControl(this.ClearLab);
@@ -177,12 +177,12 @@ namespace Module.NotificationCenter
             this.UpLab.HorizontalAlignment = HorizontalAlignment.Center;
             this.UpLab.Visibility = Visibility.Collapsed;
             this.UpLab.ToolTip = "点击收拢消息";
-            BottomPanle.Children.Add((UIElement)this.DownLab);
-            BottomPanle.Children.Add((UIElement)this.UpLab);
-            innerPanel.AddChild((UIElement)this.FirstDoc, Dock.Top);
-            innerPanel.AddChild((UIElement)splitLine, Dock.Top);
-            innerPanel.AddChild((UIElement)this.BlockListPanle, Dock.Top);
-            innerPanel.AddChild((UIElement)BottomPanle, Dock.Top);
+            BottomPanle.Children.Add(this.DownLab);
+            BottomPanle.Children.Add(this.UpLab);
+            innerPanel.AddChild(this.FirstDoc, Dock.Top);
+            innerPanel.AddChild(splitLine, Dock.Top);
+            innerPanel.AddChild(this.BlockListPanle, Dock.Top);
+            innerPanel.AddChild(BottomPanle, Dock.Top);
             this.Padding = new Thickness(0.0, 5.0, 0.0, 5.0);
             this.BlockListPanle.PreviewMouseWheel += new MouseWheelEventHandler(this.BlockListPanle_PreviewMouseWheel);
             this.ClearLab.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(this.ClearLab_PreviewMouseLeftButtonDown);
@@ -221,7 +221,7 @@ namespace Module.NotificationCenter
             this.Loaded += (RoutedEventHandler)((sender, e) =>
             {
                 // The translated point is not stored.
-                this.DownLab.TranslatePoint(new Point(0.0, 0.0), (UIElement)BottomPanle);
+                this.DownLab.TranslatePoint(new Point(0.0, 0.0), BottomPanle);
                 // DownLab shows the same icon as UpLab and is turned 180 degrees about its own
                 // centre so it points the other way. ActualWidth and ActualHeight are only set
                 // after layout, which is why this runs on Loaded. For example, a 20x20 label
@@ -361,7 +361,7 @@ namespace Module.NotificationCenter
             // A group hidden while empty becomes visible again when its first new message arrives.
             this.Visibility = Visibility.Visible;
             NotificationBlockItem notificationBlockItem = new NotificationBlockItem(e.data, new RoutedEventHandler(this.RemoveBlockItem));
-            this.BlockListPanle.Children.Insert(0, (UIElement)notificationBlockItem);
+            this.BlockListPanle.Children.Insert(0, notificationBlockItem);
             // Show the "more" toggle only when the count first goes past the limit and neither
             // toggle is showing. If UpLab is visible the list is expanded, so it stays expanded
             // and the new item is simply shown.
@@ -383,7 +383,7 @@ namespace Module.NotificationCenter
             NotificationBlockItem notificationBlockItem = sender as NotificationBlockItem;
             if (notificationBlockItem == null)
                 return;
-            this.BlockListPanle.Children.Remove((UIElement)notificationBlockItem);
+            this.BlockListPanle.Children.Remove(notificationBlockItem);
             // Removing the last item hides the whole group.
             if (this.BlockListPanle.Children.Count <= 0)
                 this.Visibility = Visibility.Collapsed;
