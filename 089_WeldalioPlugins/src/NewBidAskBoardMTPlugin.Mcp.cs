@@ -10,8 +10,8 @@ using Weldalio.Widgets.BidAskBoard;
 namespace Weldalio.Plugins;
 
 /// <summary>
-/// The bid/ask board as an MCP component (the members its interfaces ask and no part of the plug-in holds,
-/// written in the form of 089's other plug-ins): its data are the levels it shows, each side's price and volume
+/// The bid/ask board as an MCP component, answering in the form of 089's other plug-ins: its data are the
+/// levels it shows, each side's price and volume
 /// from the last quote it drew.
 /// </summary>
 public partial class NewBidAskBoardMTPlugin
