@@ -25,8 +25,8 @@ using Security = Weldalio.Core.Security;
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// The main part of the short-term event plug-in (短线精灵), which its other parts (WatchAssistMTPlugin.cs,
-    /// .2-.7) and its callers use. It lays out the title bar's
+    /// The main part of the short-term event plug-in (短线精灵), which its other partial files
+    /// and its callers use. It lays out the title bar's
     /// pause button, the column header, the rows (WatchPanel), the scroll bar and the empty-list prompt;
     /// keeps one event list per filter (all markets, favourites, the current security, indexes, blocks);
     /// requests a page of events, subscribes to the pushes and screens them by the user's watch assist
