@@ -296,8 +296,8 @@ namespace Weldalio.Plugins
                 Grid.SetRow(price_label, 0);
                 grid.Children.Add((price_label));
 
-                var grid2 = new Grid();
-                grid2.Children.Add(count_label);
+                var countCell = new Grid();
+                countCell.Children.Add(count_label);
                 var diff_lable2 = new Label { Margin = new Thickness(0, -1, 0, 0), HorizontalContentAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, };
                 update_label_layout(diff_lable2, all_config);
 
@@ -330,11 +330,11 @@ namespace Weldalio.Plugins
                     map_id_to_sign_panel[BidAskConstDefine.ask_price_filed_id[buy_sig_index - 1]] = bid_label;
                     buy_sig_index -= 1;
                 }
-                grid2.Children.Add(bid_label);
+                countCell.Children.Add(bid_label);
 
-                Grid.SetColumn(grid2, colum_index++);
-                Grid.SetRow(grid2, 0);
-                grid.Children.Add(grid2);
+                Grid.SetColumn(countCell, colum_index++);
+                Grid.SetRow(countCell, 0);
+                grid.Children.Add(countCell);
 
                 var list_box_item = new ListBoxItem()
                 {
@@ -354,7 +354,7 @@ namespace Weldalio.Plugins
                 update_label_layout(diff2_label, all_config);
 
 
-                var grid3 = new DockPanel();
+                var markerPanel = new DockPanel();
                 if (sorting == Index_sorting.Ascending)
                 {
 
@@ -363,7 +363,7 @@ namespace Weldalio.Plugins
                     // details" toggle has nothing to show.
                     if (bid_ask_prices_and_counts > 5)
                     {
-                        var label23 = new Label()
+                        var markerLabel = new Label()
                         {
                             Height = 12,
                             Width = 12,
@@ -379,8 +379,8 @@ namespace Weldalio.Plugins
                             VerticalAlignment = VerticalAlignment.Center,
                         };
                         ellipse.SetBackgroundKey(BrushKeys.DataRise);
-                        label23.Content = ellipse;
-                        label23.PreviewMouseLeftButtonDown += (sender, e) =>
+                        markerLabel.Content = ellipse;
+                        markerLabel.PreviewMouseLeftButtonDown += (sender, e) =>
                         {
                             // A double-click is swallowed here, so it does not open the detail
                             // window twice or reach the list item underneath.
@@ -399,21 +399,21 @@ namespace Weldalio.Plugins
                             // one marker-width to the right, so the detail window opens just
                             // beside the marker.
                             Point p = ellipse.TranslatePoint(new Point(0, 0), this);
-                            var m2 = this.PointToScreen(p);
-                            m2.X += ellipse.Width;
+                            var screenPoint = this.PointToScreen(p);
+                            screenPoint.X += ellipse.Width;
                             // The marker's Tag must already hold a boxed double price;
                             // EllipseRefreshHandle only shows markers with a non-null Tag, and the
                             // Visibility check above keeps this cast from running on a hidden
                             // marker.
-                            double p2 = (double)ellipse.Tag;
+                            double markerPrice = (double)ellipse.Tag;
 
                             WeldalioBratenor.Current.SendActionNew(28928, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, "个股_盘口_买卖档位", "L2队列明细");
-                            Level2Window.GetLevel2WindowAndShowDetail(this, Security, EntrustType.Buy, p2, BrushKeys.Red3, m2);
+                            Level2Window.GetLevel2WindowAndShowDetail(this, Security, EntrustType.Buy, markerPrice, BrushKeys.Red3, screenPoint);
                         };
                         // The buy-side marker is keyed by the count field id, not the price field
                         // id, unlike the sign panels and the list item tag.
-                        map_id_to_rectanges[BidAskConstDefine.bid_count_filed_id[sig_index - 1]] = label23;
-                        grid3.AddChild(label23, Dock.Left);
+                        map_id_to_rectanges[BidAskConstDefine.bid_count_filed_id[sig_index - 1]] = markerLabel;
+                        markerPanel.AddChild(markerLabel, Dock.Left);
                     }
 
                     // Each level registers three labels so data updates can find them by field id;
@@ -431,7 +431,7 @@ namespace Weldalio.Plugins
                     map_id_to_label_struct[BidAskConstDefine.ask_diff_filed_id[sig_index - 1]] = diff_config;
                     if (bid_ask_prices_and_counts > 5)
                     {
-                        var label23 = new Label()
+                        var markerLabel = new Label()
                         {
                             Height = 12,
                             Width = 12,
@@ -447,8 +447,8 @@ namespace Weldalio.Plugins
                             VerticalAlignment = VerticalAlignment.Center,
                         };
 
-                        label23.Content = ellipse;
-                        label23.PreviewMouseLeftButtonDown += (sender, e) =>
+                        markerLabel.Content = ellipse;
+                        markerLabel.PreviewMouseLeftButtonDown += (sender, e) =>
                         {
                             if (e.ClickCount >= 2)
                             {
@@ -460,34 +460,34 @@ namespace Weldalio.Plugins
                                 return;
                             }
                             Point p = ellipse.TranslatePoint(new Point(0, 0), this);
-                            var m2 = this.PointToScreen(p);
-                            m2.X += ellipse.Width;
-                            double p2 = (double)ellipse.Tag;
+                            var screenPoint = this.PointToScreen(p);
+                            screenPoint.X += ellipse.Width;
+                            double markerPrice = (double)ellipse.Tag;
 
                             WeldalioBratenor.Current.SendActionNew(28928, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, "个股_盘口_买卖档位", "L2队列明细");
-                            Level2Window.GetLevel2WindowAndShowDetail(this, Security, EntrustType.Sale, p2, BrushKeys.Green3, m2);
+                            Level2Window.GetLevel2WindowAndShowDetail(this, Security, EntrustType.Sale, markerPrice, BrushKeys.Green3, screenPoint);
                         };
                         // The sell marker's background is set after the click handler is attached;
                         // the order does not matter because the handler does not read the
                         // background.
                         ellipse.SetBackgroundKey(BrushKeys.DataFall);
-                        map_id_to_rectanges[BidAskConstDefine.ask_count_filed_id[sig_index - 1]] = label23;
-                        grid3.AddChild(label23, Dock.Left);
+                        map_id_to_rectanges[BidAskConstDefine.ask_count_filed_id[sig_index - 1]] = markerLabel;
+                        markerPanel.AddChild(markerLabel, Dock.Left);
                     }
                     list_box_item.Tag = BidAskConstDefine.ask_price_filed_id[sig_index - 1];
                     sig_index -= 1;
                 }
 
-                Grid.SetColumn(grid3, colum_index++);
-                Grid.SetRow(grid3, 0);
-                grid.Children.Add(grid3);
+                Grid.SetColumn(markerPanel, colum_index++);
+                Grid.SetRow(markerPanel, 0);
+                grid.Children.Add(markerPanel);
 
-                var grid4 = new DockPanel();
+                var diffPanel = new DockPanel();
 
-                grid4.AddChild(diff2_label, Dock.Right);
-                Grid.SetColumn(grid4, colum_index++);
-                Grid.SetRow(grid4, 0);
-                grid.Children.Add(grid4);
+                diffPanel.AddChild(diff2_label, Dock.Right);
+                Grid.SetColumn(diffPanel, colum_index++);
+                Grid.SetRow(diffPanel, 0);
+                grid.Children.Add(diffPanel);
 
                 // The tag label takes the last column; colum_index is not incremented afterward
                 // because no more cells follow.
