@@ -57,79 +57,79 @@ namespace Weldalio.Plugins
 
 		public override void InitMTPluginContextMenu(ContextMenu contextMenu)
 		{
-			DockPanel dockPanel = MakeUserMenu("WatchAssist.FullMarket");
+			DockPanel fullMarketHeader = MakeUserMenu("WatchAssist.FullMarket");
 			allMarketHelperMenu.Tag = DisplayFilters.AllMarket;
-			allMarketHelperMenu.Header = dockPanel;
+			allMarketHelperMenu.Header = fullMarketHeader;
 			allMarketHelperMenu.IsChecked = CurrentFilter == DisplayFilters.AllMarket;
 			// All four filter items share one handler, which reads the chosen filter from Tag.
 			allMarketHelperMenu.Click += allMarketHelp;
-			DockPanel dockPanel2 = MakeUserMenu("WatchAssist.MyFavourite");
+			DockPanel favouriteHeader = MakeUserMenu("WatchAssist.MyFavourite");
 			favourteStockHelperMenu.Tag = DisplayFilters.FavourteStock;
-			favourteStockHelperMenu.Header = dockPanel2;
+			favourteStockHelperMenu.Header = favouriteHeader;
 			favourteStockHelperMenu.IsChecked = CurrentFilter == DisplayFilters.FavourteStock;
 			favourteStockHelperMenu.Click += allMarketHelp;
-			DockPanel dockPanel3 = MakeUserMenu("WatchAssist.CurrentSecurity");
+			DockPanel currentSecurityHeader = MakeUserMenu("WatchAssist.CurrentSecurity");
 			currentStcokHelperMenu.Tag = DisplayFilters.CurrentStcok;
-			currentStcokHelperMenu.Header = dockPanel3;
+			currentStcokHelperMenu.Header = currentSecurityHeader;
 			currentStcokHelperMenu.IsChecked = CurrentFilter == DisplayFilters.CurrentStcok;
 			currentStcokHelperMenu.Click += allMarketHelp;
-			DockPanel dockPanel4 = MakeUserMenu("WatchAssist.Index");
+			DockPanel indexHeader = MakeUserMenu("WatchAssist.Index");
 			indexHelperMenu.Tag = DisplayFilters.Index;
-			indexHelperMenu.Header = dockPanel4;
+			indexHelperMenu.Header = indexHeader;
 			indexHelperMenu.IsChecked = CurrentFilter == DisplayFilters.Index;
 			indexHelperMenu.Click += allMarketHelp;
-			DockPanel dockPanel5 = MakeUserMenu("WatchAssist.Block");
+			DockPanel blockHeader = MakeUserMenu("WatchAssist.Block");
 			// The block item has no Click handler of its own; it acts through its two range
 			// sub-items.
 			blockHelperMenu.Tag = DisplayFilters.Block;
-			blockHelperMenu.Header = dockPanel5;
+			blockHelperMenu.Header = blockHeader;
 			blockHelperMenu.IsChecked = CurrentFilter == DisplayFilters.Block;
-			MenuItem menuItem = new MenuItem
+			MenuItem generalRangeItem = new MenuItem
 			{
 				Header = "通用设置范围",
 				Tag = "WatchAssist.GeneralSettingsRange",
 				IsChecked = true
 			};
-			menuItem.set_header_text("WatchAssist.GeneralSettingsRange");
-			menuItem.Click += WatchAssistMenuItem_Click;
-			menuItem.IsVisibleChanged += WatchAssistMenuItem_VisibleChanged;
-			MenuItem menuItem2 = new MenuItem
+			generalRangeItem.set_header_text("WatchAssist.GeneralSettingsRange");
+			generalRangeItem.Click += WatchAssistMenuItem_Click;
+			generalRangeItem.IsVisibleChanged += WatchAssistMenuItem_VisibleChanged;
+			MenuItem independentRangeItem = new MenuItem
 			{
 				Header = "独立设置范围",
 				Tag = "WatchAssist.IndependentSettingRange"
 			};
-			menuItem2.set_header_text("WatchAssist.IndependentSettingRange");
-			menuItem2.Click += WatchAssistMenuItem_Click;
-			menuItem2.IsVisibleChanged += WatchAssistMenuItem_VisibleChanged;
-			blockHelperMenu.Items.Add(menuItem);
-			blockHelperMenu.Items.Add(menuItem2);
-			Separator item = new Separator();
-			DockPanel dockPanel6 = MakeUserMenu("WatchAssist.MiniAssist");
-			miniHelperMenu.Header = dockPanel6;
+			independentRangeItem.set_header_text("WatchAssist.IndependentSettingRange");
+			independentRangeItem.Click += WatchAssistMenuItem_Click;
+			independentRangeItem.IsVisibleChanged += WatchAssistMenuItem_VisibleChanged;
+			blockHelperMenu.Items.Add(generalRangeItem);
+			blockHelperMenu.Items.Add(independentRangeItem);
+			Separator filterSeparator = new Separator();
+			DockPanel miniAssistHeader = MakeUserMenu("WatchAssist.MiniAssist");
+			miniHelperMenu.Header = miniAssistHeader;
 			miniHelperMenu.Click += MinHelp;
-			DockPanel dockPanel7 = MakeUserMenu("WatchAssist.ShowAmount");
-			showAmoutOrHandMenu.Header = dockPanel7;
+			DockPanel showAmountHeader = MakeUserMenu("WatchAssist.ShowAmount");
+			showAmoutOrHandMenu.Header = showAmountHeader;
 			showAmoutOrHandMenu.Click += amoutOrHandHelp;
 			showAmoutOrHandMenu.IsChecked = CurrentDisplyType == DisplyTypes.Money;
-			Separator item2 = new Separator();
-			MenuItem menuItem3 = new MenuItem();
-			menuItem3.SetResourceReference(HeaderedItemsControl.HeaderProperty, "WeiTuoDetail.FontStyle");
-			menuItem3.MouseEnter += DisplayStyleItemMouseEnter;
-			menuItem3.MouseLeave += DisplayStyleItemMouseLeave;
-			DockPanel dockPanel8 = MakeUserMenu("WatchAssist.Setting");
-			screeningMenu.Header = dockPanel8;
+			Separator optionsSeparator = new Separator();
+			MenuItem fontStyleItem = new MenuItem();
+			fontStyleItem.SetResourceReference(HeaderedItemsControl.HeaderProperty, "WeiTuoDetail.FontStyle");
+			fontStyleItem.MouseEnter += DisplayStyleItemMouseEnter;
+			fontStyleItem.MouseLeave += DisplayStyleItemMouseLeave;
+			DockPanel settingHeader = MakeUserMenu("WatchAssist.Setting");
+			screeningMenu.Header = settingHeader;
 			screeningMenu.Click += screeningHelp;
 			MTPluginContextMenu.Items.Add(allMarketHelperMenu);
 			MTPluginContextMenu.Items.Add(favourteStockHelperMenu);
 			MTPluginContextMenu.Items.Add(currentStcokHelperMenu);
 			MTPluginContextMenu.Items.Add(indexHelperMenu);
 			MTPluginContextMenu.Items.Add(blockHelperMenu);
-			MTPluginContextMenu.Items.Add(item);
+			MTPluginContextMenu.Items.Add(filterSeparator);
 			MTPluginContextMenu.Items.Add(miniHelperMenu);
 			MTPluginContextMenu.Items.Add(showAmoutOrHandMenu);
 			MTPluginContextMenu.Items.Add(screeningMenu);
-			MTPluginContextMenu.Items.Add(item2);
-			MTPluginContextMenu.Items.Add(menuItem3);
+			MTPluginContextMenu.Items.Add(optionsSeparator);
+			MTPluginContextMenu.Items.Add(fontStyleItem);
 		}
 
 		public override void CastMessage(PluginMessageArgs args)
