@@ -660,31 +660,31 @@ namespace Weldalio.NanoApps.LegacyPages
                 WeldalioBratenor.Current.SendActionNew(25165, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "自选", "涨停分析", "涨停复盘.涨停股票" });
             });
             ((ISoftDataGridDataSettable)this.blockList).RequseStockDate += new RequseStockDateEventHandler(this.RequestDateDarwHandle);
-            DockPanel element1 = new DockPanel();
+            DockPanel titlePanel = new DockPanel();
             // MakeCenterPanel reads the saved settings into _congfig before RequestHead runs, so
             // the checkbox states and the initial header hiding come from the same data.
-            Border element2 = this.MakeCenterPanel();
+            Border centerPanel = this.MakeCenterPanel();
             Border border = new Border();
-            border.Child = element1;
+            border.Child = titlePanel;
             border.BorderThickness = new Thickness(0, 1.0, 0, 0);
-            Border element3 = border;
-            element3.SetBorderBrushKey(BrushKeys.L2);
-            element1.SetBackgroundKey(BrushKeys.F3);
-            element2.SetBackgroundKey(BrushKeys.F3);
+            Border titleBorder = border;
+            titleBorder.SetBorderBrushKey(BrushKeys.L2);
+            titlePanel.SetBackgroundKey(BrushKeys.F3);
+            centerPanel.SetBackgroundKey(BrushKeys.F3);
             this.titleVolText.set_ui_text("LimitUpAnalyse.titleVol");
             this.titleVolText.SetFontSizeKey(FontKeys.Smaller);
             this.dateText.SetFontSizeKey(FontKeys.Smaller);
             this.titleVolText.SetForegroundKey(BrushKeys.C2);
             this.dateText.SetForegroundKey(BrushKeys.C2);
-            element1.AddChild(this.titleVolText, Dock.Left);
-            element1.AddChild(this.dateText, Dock.Left);
-            Grid.SetRow(element3, 0);
+            titlePanel.AddChild(this.titleVolText, Dock.Left);
+            titlePanel.AddChild(this.dateText, Dock.Left);
+            Grid.SetRow(titleBorder, 0);
             Grid.SetRow(this.blockList, 1);
-            Grid.SetRow(element2, 2);
+            Grid.SetRow(centerPanel, 2);
             Grid.SetRow(this.stockList, 3);
-            this._mainGrid.Children.Add(element3);
+            this._mainGrid.Children.Add(titleBorder);
             this._mainGrid.Children.Add(this.blockList);
-            this._mainGrid.Children.Add(element2);
+            this._mainGrid.Children.Add(centerPanel);
             this._mainGrid.Children.Add(this.stockList);
             this.Child = this._mainGrid;
         }
@@ -802,9 +802,9 @@ namespace Weldalio.NanoApps.LegacyPages
             this.turnoverRate.IsChecked = new bool?(showTurnoverRate);
             this.turnoverRate.Checked += new RoutedEventHandler(this.Check);
             this.turnoverRate.Unchecked += new RoutedEventHandler(this.Check);
-            Border border1 = new Border();
-            border1.BorderThickness = new Thickness(0, 1.0, 0, 0);
-            border1.SetBorderBrushKey(BrushKeys.L2);
+            Border centerBorder = new Border();
+            centerBorder.BorderThickness = new Thickness(0, 1.0, 0, 0);
+            centerBorder.SetBorderBrushKey(BrushKeys.L2);
 
             DockPanel dockPanel = new DockPanel();
             dockPanel.SetResourceReference(Control.FontSizeProperty, FontKeys.Smaller);
@@ -819,8 +819,8 @@ namespace Weldalio.NanoApps.LegacyPages
             dockPanel.AddChild(this.limitUpState, Dock.Right);
             dockPanel.AddChild(this.limitUpReson, Dock.Right);
 
-            border1.Child = dockPanel;
-            return border1;
+            centerBorder.Child = dockPanel;
+            return centerBorder;
         }
 
         /// <summary>
