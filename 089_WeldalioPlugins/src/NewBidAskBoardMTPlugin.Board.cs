@@ -229,15 +229,15 @@ namespace Weldalio.Plugins
             double commissionSell = 0;
             if (_key == "level2")
             {
-                if (data.TryGetValue(QuoteFields.all_sell_count, out var obj))
+                if (data.TryGetValue(QuoteFields.all_sell_count, out var sellCountValue))
                 {
-                    commissionSell = obj.ValueAsDouble();
+                    commissionSell = sellCountValue.ValueAsDouble();
                     if (double.IsNaN(commissionSell))
                         commissionSell = 0;
                 }
-                if (data.TryGetValue(QuoteFields.all_buy_count, out var obj2))
+                if (data.TryGetValue(QuoteFields.all_buy_count, out var buyCountValue))
                 {
-                    commissionBuy = obj2.ValueAsDouble();
+                    commissionBuy = buyCountValue.ValueAsDouble();
                     if (double.IsNaN(commissionBuy))
                         commissionBuy = 0;
                 }
