@@ -244,15 +244,15 @@ namespace Weldalio.Plugins
                 ComboBoxItem comboBoxItem = weldalioBorderComboBox.SelectedItem as ComboBoxItem;
                 if (comboBoxItem != null)
                 {
-                    var keyValuePair = comboBoxItem.Tag;
-                    if (keyValuePair is KeyValuePair<RankSpeeds, SummaryRankType>)
+                    var itemTag = comboBoxItem.Tag;
+                    if (itemTag is KeyValuePair<RankSpeeds, SummaryRankType>)
                     {
-                        KeyValuePair<RankSpeeds, SummaryRankType> keyValuePair2 = (KeyValuePair<RankSpeeds, SummaryRankType>)keyValuePair;
+                        KeyValuePair<RankSpeeds, SummaryRankType> speedAndType = (KeyValuePair<RankSpeeds, SummaryRankType>)itemTag;
                         // The speed must be stored before RefreshColumns, which picks the column
                         // from _selectedRankSpeed. The sort field and the column must change
                         // together.
-                        this._selectedRankSpeed = keyValuePair2.Key;
-                        this._sortField = new QuoteField(keyValuePair2.Value.FieldID, "");
+                        this._selectedRankSpeed = speedAndType.Key;
+                        this._sortField = new QuoteField(speedAndType.Value.FieldID, "");
                         this.RefreshColumns();
                         this.Refresh();
                     }
