@@ -15,8 +15,7 @@ namespace Infrastructure.Common
                 return list;
             }
             // A fresh list is created on each null call, so results never share one instance.
-            IEnumerable<T> list2 = new List<T>();
-            return list2;
+            return new List<T>();
 
         }
         
