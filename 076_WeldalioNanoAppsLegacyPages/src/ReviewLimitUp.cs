@@ -584,7 +584,7 @@ namespace Weldalio.NanoApps.LegacyPages
             catch (Exception ex)
             {
                 // Retries stop once failedRequestCount reaches 24, so at most 23 failures schedule a retry. The
-                // shown code never resets failedRequestCount.
+                // class never resets failedRequestCount.
                 ++this.failedRequestCount;
                 if (this.failedRequestCount < 24)
                 {
