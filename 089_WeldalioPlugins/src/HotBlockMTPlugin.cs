@@ -155,7 +155,7 @@ namespace Weldalio.Plugins
             block_list = create_security_grid_by_collection_id();
             stock_list = create_security_grid_by_collection_id();
             ThirdIndustryControl= ModuleHost.CreateWidget(WidgetKeys.ThirdIndustryControl);
-            // Hidden at creation; the shown code only sets IsShowSubdivide on it afterwards, so
+            // Hidden at creation; the plug-in only sets IsShowSubdivide on it afterwards, so
             // any later showing is decided by the widget.
             ThirdIndustryControl.Visibility = System.Windows.Visibility.Hidden;
             if(ThirdIndustryControl is ISecurityFocusChanged securityFocusChanged)
@@ -402,7 +402,7 @@ namespace Weldalio.Plugins
                 HotBlockBar.SetTargetWeldalioThirdTag("Product.HK.JalsavanIndex");
 
                 // HK mode switches casting from broadcast-to-all to the group-filtered walk in
-                // cast_security; nothing in the shown code sets this back to true, so changing
+                // cast_security; nothing in the plug-in sets this back to true, so changing
                 // back from HK mode keeps group casting.
                 _isInLayoutContent = false;
             }
