@@ -690,7 +690,7 @@ namespace Module.LimitupGene
         }
 
         /// <summary>
-        /// No shown code calls parse. For content it returns null.
+        /// Nothing calls parse. For content it returns null.
         /// </summary>
         private object parse(string num, DataType type)
         {
