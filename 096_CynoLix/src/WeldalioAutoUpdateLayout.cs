@@ -465,15 +465,15 @@ namespace CynoLix
             }
 
             //升级主程序
-            var result1 = UpdateMain(cacheCurrentVerDir, backupDir, userBinDir);
+            var mainResult = UpdateMain(cacheCurrentVerDir, backupDir, userBinDir);
             var tradeResult = false;
-            if (result1)
+            if (mainResult)
             {
                 //升级交易程序
                 tradeResult = UpdateTrade(cacheCurrentVerDir, backupDir, userTransactionDir);
             }
 
-            if (result1 && tradeResult)
+            if (mainResult && tradeResult)
             {
                 var updateFilesResult = UpdateFiles(userBinDir);
                 Helps.OutPut($"updateFilesResult={updateFilesResult}", Array.Empty<object>());
@@ -481,7 +481,7 @@ namespace CynoLix
 
             // Only the main and trade results decide success. A failure in UpdateFiles is logged
             // but does not fail the update.
-            return result1 && tradeResult;
+            return mainResult && tradeResult;
         }
 
         /// <summary>
