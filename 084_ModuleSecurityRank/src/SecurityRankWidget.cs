@@ -1323,52 +1323,52 @@ namespace Module.SecurityRank
             // the code column; large mode uses star widths.
             data_grid.AutoGeneratingColumn += (sender, e) =>
             {
-                DataGridTextColumn t1 = new DataGridTextColumn();
+                DataGridTextColumn textColumn = new DataGridTextColumn();
                 Style cell_style = Theme.MakeCellStyleCopy();
-                Style style1 = new Style(typeof(System.Windows.Controls.TextBlock));
-                style1.Setters.Add(new Setter(System.Windows.FrameworkElement.VerticalAlignmentProperty, System.Windows.VerticalAlignment.Center));
-                Binding binding1 = new Binding(e.PropertyName);
-                t1.Binding = binding1;
+                Style textStyle = new Style(typeof(System.Windows.Controls.TextBlock));
+                textStyle.Setters.Add(new Setter(System.Windows.FrameworkElement.VerticalAlignmentProperty, System.Windows.VerticalAlignment.Center));
+                Binding valueBinding = new Binding(e.PropertyName);
+                textColumn.Binding = valueBinding;
 
                 if (e.PropertyName == SECURITY_NAME)
                 {
                     if (IsSmall)
                     {
-                        style1.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Left));
-                        t1.Width = 75;
+                        textStyle.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Left));
+                        textColumn.Width = 75;
                     }
                     else
                     {
-                        style1.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Center));
-                        t1.Width = new System.Windows.Controls.DataGridLength(27, System.Windows.Controls.DataGridLengthUnitType.Star);
+                        textStyle.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Center));
+                        textColumn.Width = new System.Windows.Controls.DataGridLength(27, System.Windows.Controls.DataGridLengthUnitType.Star);
                     }
                 }
                 else if (e.PropertyName == SECURITY_CODE)
                 {
                     if(IsSmall)
                     {
-                        style1.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Center));
-                        t1.Width = 0;
-                        t1.Visibility = Visibility.Collapsed;
+                        textStyle.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Center));
+                        textColumn.Width = 0;
+                        textColumn.Visibility = Visibility.Collapsed;
                     }
                     else
                     {
-                        style1.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Left));
-                        t1.Width = new System.Windows.Controls.DataGridLength(19, System.Windows.Controls.DataGridLengthUnitType.Star);
-                        t1.Visibility = Visibility.Visible;
+                        textStyle.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Left));
+                        textColumn.Width = new System.Windows.Controls.DataGridLength(19, System.Windows.Controls.DataGridLengthUnitType.Star);
+                        textColumn.Visibility = Visibility.Visible;
                     }
                 }
                 else if (e.PropertyName == LASTEST_PRICE)
                 {
                     if (IsSmall)
                     {
-                        style1.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Right));
-                        t1.Width = 60;
+                        textStyle.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Right));
+                        textColumn.Width = 60;
                     }
                     else
                     {
-                        style1.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Center));
-                        t1.Width = new System.Windows.Controls.DataGridLength(27, System.Windows.Controls.DataGridLengthUnitType.Star);
+                        textStyle.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Center));
+                        textColumn.Width = new System.Windows.Controls.DataGridLength(27, System.Windows.Controls.DataGridLengthUnitType.Star);
                     }
                 }
                 else
@@ -1376,17 +1376,17 @@ namespace Module.SecurityRank
 
                     if (IsSmall)
                     {
-                        style1.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Right));
+                        textStyle.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Right));
 
-                        t1.Width = 90;
+                        textColumn.Width = 90;
                     }
                     else
                     {
-                        style1.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Center));
-                        t1.Width = new System.Windows.Controls.DataGridLength(27, System.Windows.Controls.DataGridLengthUnitType.Star);
+                        textStyle.Setters.Add(new Setter(System.Windows.Controls.TextBlock.TextAlignmentProperty, TextAlignment.Center));
+                        textColumn.Width = new System.Windows.Controls.DataGridLength(27, System.Windows.Controls.DataGridLengthUnitType.Star);
                     }
 
-                    style1.Setters.Add(new Setter(System.Windows.Controls.TextBlock.PaddingProperty, new Thickness(0, 0, 2, 0)));
+                    textStyle.Setters.Add(new Setter(System.Windows.Controls.TextBlock.PaddingProperty, new Thickness(0, 0, 2, 0)));
                 }
 
 
@@ -1396,9 +1396,9 @@ namespace Module.SecurityRank
                 sr_convert.type_id = 0;
                 cell_style.Setters.Add(new Setter(System.Windows.Controls.Control.ForegroundProperty, color_binding));
 
-                t1.CellStyle = cell_style;
-                t1.ElementStyle = style1;
-                e.Column = t1;
+                textColumn.CellStyle = cell_style;
+                textColumn.ElementStyle = textStyle;
+                e.Column = textColumn;
 
             };
             data_grid.ItemsSource = data_table.DefaultView;
