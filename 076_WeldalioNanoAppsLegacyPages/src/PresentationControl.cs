@@ -245,10 +245,10 @@ namespace Weldalio.NanoApps.LegacyPages
 
         public AnimationType SwitchAnimation { get; set; }
 
-        public void ShowItem(PresentationItem item1)
+        public void ShowItem(PresentationItem item)
         {
-            var pr = Items.IndexOf(item1);
-            PresentationItem item2 = SelectedItem;
+            var pr = Items.IndexOf(item);
+            PresentationItem previousItem = SelectedItem;
             if (pr >= 0)
             {
                 var old = SelectedIndex;
@@ -256,17 +256,17 @@ namespace Weldalio.NanoApps.LegacyPages
                 // Reshowing the current page raises SelectionUnChangedShow instead of a switch.
                 if (SelectedIndex == old)
                 {
-                    SelectionUnChangedShow?.Invoke(item2.Content, SelectedItem.Content);
+                    SelectionUnChangedShow?.Invoke(previousItem.Content, SelectedItem.Content);
                 }
             }
         }
 
-        private void Switch(PresentationItem item1, PresentationItem item2)
+        private void Switch(PresentationItem oldItem, PresentationItem newItem)
         {
 
             // The event is skipped when old and new pages share the same Content.
-            if (item1 != null && item1.Content == item2.Content) return;
-            SelectionChanging?.Invoke(item1?.Content, item2.Content);
+            if (oldItem != null && oldItem.Content == newItem.Content) return;
+            SelectionChanging?.Invoke(oldItem?.Content, newItem.Content);
 
         }
         private void Switch(int index, bool forward)
