@@ -299,7 +299,7 @@ namespace Weldalio.CompositeControl
         /// <summary>
         /// A tree item's right click opens the group menu or the indicator menu on that item (the
         /// item is the clicked element's: the top tree takes it for all its items, the bottom
-        /// tree's item panels through .6's connection 21).
+        /// tree's item panels through IStyleConnector.Connect's connection 21).
         /// </summary>
         private void TreeViewItem_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
@@ -373,7 +373,7 @@ namespace Weldalio.CompositeControl
         #region template elements' connection ids
 
         /// <summary>
-        /// The id of .6's IStyleConnector.Connect case that attaches a template element's handlers,
+        /// The id of the IStyleConnector.Connect case that attaches a template element's handlers,
         /// set on the element in MyLanguageEditor.xaml (the markup compiler only connects the
         /// view's own elements).
         /// </summary>
