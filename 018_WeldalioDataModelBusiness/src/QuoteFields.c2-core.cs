@@ -5,7 +5,7 @@ namespace Weldalio.Core
 	/// <summary>
 	/// The fields that 023's calculators compute: the rise against the previous
 	/// close or the open (as the grid header schemes switch them) and the position increase (PRE).
-	/// Like QuoteFields.2.cs, each takes an id of the client-defined range, in the order below.
+	/// Like QuoteFields.StockFlags.cs, each takes an id of the client-defined range, in the order below.
 	/// </summary>
 	public static partial class QuoteFields
 	{
