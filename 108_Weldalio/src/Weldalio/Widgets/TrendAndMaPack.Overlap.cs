@@ -12,7 +12,7 @@ namespace Weldalio.Widgets
     {
         /// <summary>
         /// An overlaid security's range over the trend: the overlay axis' max and min, and the day's high,
-        /// low and previous close (NaN until known), as in 051's TrendAndMaPack.7. (.8 names it linse_info)
+        /// low and previous close (NaN until known), as in 051's TrendAndMaPack.MulityReplies. (.8 names it linse_info)
         /// </summary>
         internal class lap_info
         {
