@@ -9,7 +9,7 @@ namespace Weldalio.Core
     /// </summary>
     public partial class Handler
     {
-        private void fug()
+        private void ReleaseResources()
         {
             if (_related_resources != null)
             {

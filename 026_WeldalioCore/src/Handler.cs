@@ -21,7 +21,7 @@ namespace Weldalio.Core
 	    }
 	    private void Destructor()
 	    {
-            fug();
+            ReleaseResources();
 	    }
 	    public Handler attach_related_resource(IDisposable resource)
 	    {
@@ -37,17 +37,17 @@ namespace Weldalio.Core
 	    }
 
         [HandleProcessCorruptedStateExceptions]
-	    protected virtual void Dispose(bool A_0)
+	    protected virtual void Dispose(bool disposing)
         {
             // Both paths end up at the same cleanup, so disposing explicitly and finalizing behave
             // alike.
-            if (A_0)
+            if (disposing)
             {
                 Destructor();
             }
             else
             {
-                fug();
+                ReleaseResources();
             }
         }
 
