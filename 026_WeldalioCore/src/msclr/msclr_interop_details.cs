@@ -25,10 +25,10 @@ namespace msclr
         }
       }
 
-      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
       {
         // Items are released only on an explicit Dispose; on the finalizer path nothing is done.
-        if (A_0)
+        if (disposing)
           CleanUp();
       }
 
