@@ -33,15 +33,15 @@ namespace Weldalio.Sdk.Controls
                 IsEnableHoverChange = false
             }, Dock.Top);
 
-            // text1 is a field initialised at declaration, so it already exists here even though
+            // productNameText is a field initialised at declaration, so it already exists here even though
             // it is declared below the constructor.
             Label idTitle = new Label();
             // content中嵌套1个textblock
-            idTitle.Content = text1;
-            text1.Text = productName;
-            text1.FontSize = 28;
-            text1.FontWeight = FontWeights.Bold;
-            text1.SetForegroundKey(BrushKeys.DataUnchanged);
+            idTitle.Content = productNameText;
+            productNameText.Text = productName;
+            productNameText.FontSize = 28;
+            productNameText.FontWeight = FontWeights.Bold;
+            productNameText.SetForegroundKey(BrushKeys.DataUnchanged);
             idTitle.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
             idTitle.VerticalContentAlignment = System.Windows.VerticalAlignment.Center;
             aboutDock.AddChild(idTitle, Dock.Top);
@@ -72,7 +72,7 @@ namespace Weldalio.Sdk.Controls
 
         }
 
-        private TextBlock text1 = new TextBlock();
+        private TextBlock productNameText = new TextBlock();
     }
 
 }
