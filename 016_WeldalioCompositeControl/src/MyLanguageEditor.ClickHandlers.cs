@@ -495,17 +495,17 @@ namespace Weldalio.CompositeControl
                     {
                         // 1.被拖指标是自有指标
                         // 2.拖拽目标是指标或分组 自有指标
-                        bool flag = false;
+                        bool draggedIsOwn = false;
                         foreach (var item in _leftBottomRootVM.ChildItems[0].ChildItems)
                         {
                             if (item.ChildItems.Contains(_draggedItem))
                             {
-                                flag = true;
+                                draggedIsOwn = true;
                                 break;
                             }
                         }
 
-                        bool flag2 = false;
+                        bool targetIsOwn = false;
                         if (targetItem.IsGroup)
                         {
                             foreach (var item in _leftBottomRootVM.ChildItems[0].ChildItems)
@@ -513,7 +513,7 @@ namespace Weldalio.CompositeControl
                                 // 是分组
                                 if (item.NodeName == targetItem.NodeName)
                                 {
-                                    flag2 = true;
+                                    targetIsOwn = true;
                                     break;
                                 }
                             }
@@ -525,13 +525,13 @@ namespace Weldalio.CompositeControl
                                 // 目标是自己本身的自有的指标
                                 if (item.ChildItems.Contains(targetItem))
                                 {
-                                    flag2 = true;
+                                    targetIsOwn = true;
                                     break;
                                 }
                             }
                         }
 
-                        if (flag && flag2)
+                        if (draggedIsOwn && targetIsOwn)
                         {
                             _targetItem = targetItem;
                             e.Effects = DragDropEffects.Move;
