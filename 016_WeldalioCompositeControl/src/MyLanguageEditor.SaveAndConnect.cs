@@ -50,14 +50,14 @@ public partial class MyLanguageEditor : Border, IFuncEditor, IStyleConnector
 
     private async Task<bool> ConfirmDeleteIndicatorAsync(LeftTreeViewItemViewModel viewModel)
     {
-        string text = string.Concat("确认删除指标“", viewModel.NodeName, "”？");
-        string text2 = JsonHelper.SerializeObjectByModel(IndicatorParameterManager.Instance.GetIndicatorParamModels(viewModel.IndicatorId, Periods.day));
+        string message = string.Concat("确认删除指标“", viewModel.NodeName, "”？");
+        string paramsJson = JsonHelper.SerializeObjectByModel(IndicatorParameterManager.Instance.GetIndicatorParamModels(viewModel.IndicatorId, Periods.day));
         bool containsWarnFunc = false;
-        if (IndicatorHelper.IsPreParseContains(viewModel.SourceCode, text2, "IsContainsNoticeFunction", ref containsWarnFunc))
+        if (IndicatorHelper.IsPreParseContains(viewModel.SourceCode, paramsJson, "IsContainsNoticeFunction", ref containsWarnFunc))
         {
-            text = "当前指标包含监控中的预警条件，删除指标后，预警将同步删除。";
+            message = "当前指标包含监控中的预警条件，删除指标后，预警将同步删除。";
         }
-        if (DialogWindowShow.Show(text, "删除指标", "确认删除", "取消", _parentWindow, null) != StandardDialogResult.OK)
+        if (DialogWindowShow.Show(message, "删除指标", "确认删除", "取消", _parentWindow, null) != StandardDialogResult.OK)
         {
             return false;
         }
@@ -76,9 +76,9 @@ public partial class MyLanguageEditor : Border, IFuncEditor, IStyleConnector
         }
         indicatorModel = indicatorModel.ShallowCopy();
         string symbol = "ALL";
-        string text = GetParamJsonStr(out var values, out var formulaGettableParamList, out var list, out var dicList);
-        string params1 = indicatorModel.Params;
-        indicatorModel.Params = IndicatorConfig.GetParamPeriodStr(symbol, text, indicatorModel.Params);
+        string paramsText = GetParamJsonStr(out var values, out var formulaGettableParamList, out var list, out var dicList);
+        string previousParams = indicatorModel.Params;
+        indicatorModel.Params = IndicatorConfig.GetParamPeriodStr(symbol, paramsText, indicatorModel.Params);
         IndicatorParameterManager.Instance.SetParamValList(vm.IndicatorId, "ALL", values, list, dicList, formulaGettableParamList);
         if (isAfterPlot)
         {
@@ -106,7 +106,7 @@ public partial class MyLanguageEditor : Border, IFuncEditor, IStyleConnector
             indicatorModel.AttachedType = 0;
         }
         vm.SourceCodeHasChanged = false;
-        List<IndicatorLineInfoModel> list2 = new List<IndicatorLineInfoModel>();
+        List<IndicatorLineInfoModel> lineInfoModels = new List<IndicatorLineInfoModel>();
         if (_formulaGettableInterface != null && _formulaGettableInterface.IndicatorLineInfos != null)
         {
             foreach (KeyValuePair<string, LineInfo> pair in _formulaGettableInterface.IndicatorLineInfos)
@@ -121,19 +121,19 @@ public partial class MyLanguageEditor : Border, IFuncEditor, IStyleConnector
                         ColorKey = pair.Value.Color,
                         IsSelected = 1
                     };
-                    list2.Add(item);
+                    lineInfoModels.Add(item);
                 }
             }
         }
-        string text2 = string.Empty;
-        if (list2.Count > 0)
+        string lineStylesJson = string.Empty;
+        if (lineInfoModels.Count > 0)
         {
-            text2 = JsonHelper.SerializeObjectByModel(list2);
+            lineStylesJson = JsonHelper.SerializeObjectByModel(lineInfoModels);
         }
-        indicatorModel.LineStyles = IndicatorConfig.GetLineStylePeriodStr(symbol, text2, indicatorModel.LineStyles);
-        IndicatorParameterManager.Instance.SetLineInfoList(vm.IndicatorId, list2, "ALL");
+        indicatorModel.LineStyles = IndicatorConfig.GetLineStylePeriodStr(symbol, lineStylesJson, indicatorModel.LineStyles);
+        IndicatorParameterManager.Instance.SetLineInfoList(vm.IndicatorId, lineInfoModels, "ALL");
         indicatorModel.IsCloudSync = vm.IsCloudSync;
-        if (indicatorModel.IsCloudSync == 1 && isAfterPlot && !(params1.Equals(indicatorModel.Params) && indicatorModel.SourceCode.Equals(vm.SourceCode) && indicatorModel.ExtraYLines.Equals($"{vm.ExtraYAxisValue1},{vm.ExtraYAxisValue2},{vm.ExtraYAxisValue3},{vm.ExtraYAxisValue4}")))
+        if (indicatorModel.IsCloudSync == 1 && isAfterPlot && !(previousParams.Equals(indicatorModel.Params) && indicatorModel.SourceCode.Equals(vm.SourceCode) && indicatorModel.ExtraYLines.Equals($"{vm.ExtraYAxisValue1},{vm.ExtraYAxisValue2},{vm.ExtraYAxisValue3},{vm.ExtraYAxisValue4}")))
         {
             await IndicatorRequestHelper.DeleteIndicatorUGCParameterAsync(indicatorModel.IndicatorId);
         }
