@@ -89,8 +89,8 @@ namespace Weldalio.CompositeControl
 			base.BorderThickness = new Thickness(0.0);
 			// Height grows with count so the window spans this notice plus one 75-unit slot (70
 			// high plus 5 margin) per earlier notice; with count 2 the height is 225.
-			double num2 = (double)(count + 1) * (WINDOW_Height + WINDOW_MARGIN);
-			base.Height = num2;
+			double windowHeight = (double)(count + 1) * (WINDOW_Height + WINDOW_MARGIN);
+			base.Height = windowHeight;
 			base.Width = WINDOW_Width;
 			double width = SystemParameters.WorkArea.Right;
 			base.Left = width - WINDOW_Width;
