@@ -290,22 +290,22 @@ namespace Weldalio.CompositeControl
 			{
 				using (TextReader textReader = File.OpenText(Path.Combine(ApplicationHelper.CurrentPath, "res\\doc\\期货通PC用户隐私协议.txt")))
 				{
-					string text = textReader.ReadLine();
-					string text2 = textReader.ReadToEnd();
+					string titleLine = textReader.ReadLine();
+					string bodyText = textReader.ReadToEnd();
 					Paragraph paragraph = new Paragraph
 					{
 						TextAlignment = TextAlignment.Center,
 						FontSize = 16.0,
 						FontWeight = FontWeights.Bold
 					};
-					paragraph.Inlines.Add(text);
+					paragraph.Inlines.Add(titleLine);
 					doc.Blocks.Add(paragraph);
-					Paragraph paragraph2 = new Paragraph
+					Paragraph bodyParagraph = new Paragraph
 					{
 						FontSize = 15.0
 					};
-					paragraph2.Inlines.Add(text2);
-					doc.Blocks.Add(paragraph2);
+					bodyParagraph.Inlines.Add(bodyText);
+					doc.Blocks.Add(bodyParagraph);
 				}
 			}
 			catch (Exception ex)
