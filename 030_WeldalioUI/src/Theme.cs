@@ -487,13 +487,13 @@ namespace Weldalio.UI
             // This blocks the caller until the UI thread runs it.
             if (Thread.CurrentThread == owner)
             {
-                ret = (Application.Current.TryFindResource((object)resource_key) as ActualType);
+                ret = (Application.Current.TryFindResource(resource_key) as ActualType);
             }
             else
             {
                 Application.Current.Dispatcher.Invoke(() =>
                     {
-                        ret = (Application.Current.TryFindResource((object)resource_key) as ActualType);
+                        ret = (Application.Current.TryFindResource(resource_key) as ActualType);
                     }
                 );
             }
@@ -640,7 +640,7 @@ namespace Weldalio.UI
         {
             VerifyAccess();
             // Unboxing throws if the key is missing or the value is not exactly ActualType.
-            return (ActualType)Application.Current.TryFindResource((object)resource_key);
+            return (ActualType)Application.Current.TryFindResource(resource_key);
         }
 
         private static void VerifyAccess()
