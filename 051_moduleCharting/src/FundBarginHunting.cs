@@ -924,7 +924,7 @@ namespace Weldalio.Widgets
             return false;
         }
 
-        void ny(List<DateTime> list, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> dic, DateTime date)//收到数据
+        void OnDataReceived(List<DateTime> list, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> dic, DateTime date)//收到数据
         {
             ReDraw(list, dic, date);
            
