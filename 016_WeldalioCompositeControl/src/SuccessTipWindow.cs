@@ -109,15 +109,15 @@ namespace Weldalio.CompositeControl
 			try
 			{
 				SolidColorBrush solidColorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#979797"));
-				WeldalioIcon weldalioIcon = new WeldalioIcon
+				WeldalioIcon closeIcon = new WeldalioIcon
 				{
 					Width = 12.0,
 					Height = 12.0,
 					Margin = new Thickness(-5.0, 0.0, 0.0, 0.0),
 					IconFill = solidColorBrush
 				};
-				weldalioIcon.SetResourceReference(WeldalioIcon.IconGeometryProperty, "DrawingGroup.CloseBtn");
-				WeldalioIcon weldalioIcon2 = new WeldalioIcon
+				closeIcon.SetResourceReference(WeldalioIcon.IconGeometryProperty, "DrawingGroup.CloseBtn");
+				WeldalioIcon tipIcon = new WeldalioIcon
 				{
 					Width = 24.0,
 					Height = 24.0
@@ -127,16 +127,16 @@ namespace Weldalio.CompositeControl
 				switch (tipType)
 				{
 				case MessageTipType.Success:
-					weldalioIcon2.SetResourceReference(WeldalioIcon.IconGeometryProperty, "DrawingGroup.TradeSuccess");
-					weldalioIcon2.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.DataFall);
+					tipIcon.SetResourceReference(WeldalioIcon.IconGeometryProperty, "DrawingGroup.TradeSuccess");
+					tipIcon.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.DataFall);
 					break;
 				case MessageTipType.Error:
-					weldalioIcon2.SetResourceReference(WeldalioIcon.IconGeometryProperty, "DrawingGroup.TradeFail");
-					weldalioIcon2.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.DataRise);
+					tipIcon.SetResourceReference(WeldalioIcon.IconGeometryProperty, "DrawingGroup.TradeFail");
+					tipIcon.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.DataRise);
 					break;
 				default:
-					weldalioIcon2.SetResourceReference(WeldalioIcon.IconGeometryProperty, "DrawingGroup.About");
-					weldalioIcon2.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.Gold7);
+					tipIcon.SetResourceReference(WeldalioIcon.IconGeometryProperty, "DrawingGroup.About");
+					tipIcon.SetResourceReference(WeldalioIcon.IconFillProperty, BrushKeys.Gold7);
 					break;
 				}
 				BorderMain.Opacity = 0.95;
@@ -148,21 +148,21 @@ namespace Weldalio.CompositeControl
 				tipMessage.Text = message;
 				Weldalio.Sdk.GridExtension.AddColumns(_gridMain, new GridLength(50.0, GridUnitType.Pixel), new GridLength(1.0, GridUnitType.Star), new GridLength(20.0, GridUnitType.Pixel));
 				Weldalio.Sdk.GridExtension.AddRows(_gridMain, new GridLength(30.0, GridUnitType.Pixel), new GridLength(1.0, GridUnitType.Star));
-				GridExtension.AddChildFLight(_gridMain, weldalioIcon2, 0, 0, 1, 2);
-				DockPanel dockPanel = new DockPanel
+				GridExtension.AddChildFLight(_gridMain, tipIcon, 0, 0, 1, 2);
+				DockPanel closePanel = new DockPanel
 				{
 					HorizontalAlignment = HorizontalAlignment.Center,
 					LastChildFill = false
 				};
 				// The close icon calls MessageWorker.MakeFirstWindowDisappear rather than closing
 				// this window directly.
-				weldalioIcon.MouseDown += delegate
+				closeIcon.MouseDown += delegate
 				{
 					MessageWorker.MakeFirstWindowDisappear(this, null);
 				};
-				DockPanelExtension.AddChildFLight(dockPanel, weldalioIcon, Dock.Right);
-				GridExtension.AddChildFLight(_gridMain, dockPanel, 2, 0, 1, 1);
-				DockPanel dockPanel2 = new DockPanel
+				DockPanelExtension.AddChildFLight(closePanel, closeIcon, Dock.Right);
+				GridExtension.AddChildFLight(_gridMain, closePanel, 2, 0, 1, 1);
+				DockPanel titlePanel = new DockPanel
 				{
 					HorizontalAlignment = HorizontalAlignment.Left,
 					LastChildFill = false
@@ -191,11 +191,11 @@ namespace Weldalio.CompositeControl
 						CornerRadius = new CornerRadius(2.0),
 						Child = _simulatedTrade
 					};
-					DockPanelExtension.AddChildFLight(dockPanel2, element, Dock.Right);
+					DockPanelExtension.AddChildFLight(titlePanel, element, Dock.Right);
 				}
-				DockPanelExtension.AddChildFLight(dockPanel2, tipTitle, Dock.Left);
-				dockPanel2.Children.Add(accountTextBlock);
-				GridExtension.AddChildFLight(_gridMain, dockPanel2, 1, 0, 1, 1);
+				DockPanelExtension.AddChildFLight(titlePanel, tipTitle, Dock.Left);
+				titlePanel.Children.Add(accountTextBlock);
+				GridExtension.AddChildFLight(_gridMain, titlePanel, 1, 0, 1, 1);
 				GridExtension.AddChildFLight(_gridMain, tipMessage, 1, 1, 1, 1);
 				BorderMain.Child = _gridMain;
 				base.Content = BorderMain;
@@ -267,26 +267,26 @@ namespace Weldalio.CompositeControl
 				{
 					beginTime = (TimeSpan)obj;
 				}
-				DoubleAnimation doubleAnimation = new DoubleAnimation
+				DoubleAnimation fadeAnimation = new DoubleAnimation
 				{
 					From = 1.0,
 					To = 0.0,
 					Duration = new Duration(TimeSpan.FromMilliseconds(DISAPPEAR_TIMESPAN))
 				};
-				StoryDown.Children.Add(doubleAnimation);
-				Storyboard.SetTarget(doubleAnimation, this);
-				Storyboard.SetTargetProperty(doubleAnimation, new PropertyPath(UIElement.OpacityProperty));
+				StoryDown.Children.Add(fadeAnimation);
+				Storyboard.SetTarget(fadeAnimation, this);
+				Storyboard.SetTargetProperty(fadeAnimation, new PropertyPath(UIElement.OpacityProperty));
 				// Over the same 500 ms as the opacity fade, the border drops by the full window
 				// height, e.g. 225 for a third notice.
-				DoubleAnimation doubleAnimation2 = new DoubleAnimation
+				DoubleAnimation dropAnimation = new DoubleAnimation
 				{
 					From = 0.0,
 					To = base.Height,
 					Duration = new Duration(TimeSpan.FromMilliseconds(DISAPPEAR_TIMESPAN))
 				};
-				StoryDown.Children.Add(doubleAnimation2);
-				Storyboard.SetTarget(doubleAnimation2, BorderMain);
-				Storyboard.SetTargetProperty(doubleAnimation2, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.Y)"));
+				StoryDown.Children.Add(dropAnimation);
+				Storyboard.SetTarget(dropAnimation, BorderMain);
+				Storyboard.SetTargetProperty(dropAnimation, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.Y)"));
 				StoryDown.Completed += AnimationFinish;
 				StoryDown.BeginTime = beginTime;
 				StoryDown.Begin();
