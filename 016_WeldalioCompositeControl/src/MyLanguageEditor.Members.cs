@@ -20,7 +20,7 @@ using Jalsavan.Sdk;
 namespace Weldalio.CompositeControl
 {
     /// <summary>
-    /// The editor's members that its other pieces and IndicatorWindowManager call and no piece holds.
+    /// The editor's members that its other pieces and IndicatorWindowManager call.
     /// </summary>
     public partial class MyLanguageEditor
     {
