@@ -248,21 +248,21 @@ namespace Weldalio.CompositeControl
         private Grid GetIndicatorNameChangedTipStackPanel()
         {
             var stackPanel = new StackPanel { Orientation = Orientation.Horizontal };
-            var textBlock1 = new TextBlock { Text = "已将您修改过的系统指标生成为自编指标" };
-            textBlock1.SetForegroundKey(BrushKeys.Gray9);
-            textBlock1.SetFontSizeKey(FontKeys.Small);
-            var textBlock2 = new TextBlock
+            var noticeText = new TextBlock { Text = "已将您修改过的系统指标生成为自编指标" };
+            noticeText.SetForegroundKey(BrushKeys.Gray9);
+            noticeText.SetFontSizeKey(FontKeys.Small);
+            var learnMoreText = new TextBlock
             {
                 Text = "了解详情",
                 Cursor = Cursors.Hand,
                 TextDecorations = TextDecorations.Underline,
                 Margin = new Thickness(8, 0, 0, 0)
             };
-            textBlock2.SetFontSizeKey(FontKeys.Small);
-            textBlock2.SetForegroundKey(BrushKeys.Blue7);
-            textBlock2.MouseDown += TbLearnMore_MouseDown;
-            stackPanel.Children.Add(textBlock1);
-            stackPanel.Children.Add(textBlock2);
+            learnMoreText.SetFontSizeKey(FontKeys.Small);
+            learnMoreText.SetForegroundKey(BrushKeys.Blue7);
+            learnMoreText.MouseDown += TbLearnMore_MouseDown;
+            stackPanel.Children.Add(noticeText);
+            stackPanel.Children.Add(learnMoreText);
             return new HornTipContainer(stackPanel, 320, new Thickness(-6, 14, 0, 0));
         }
 
