@@ -499,13 +499,13 @@ namespace Module.TorteLio
     
                 };
 
-                WeldalioIconConst weldalioIcon2 = new WeldalioIconConst("DrawingGroup.PopIn")
+                WeldalioIconConst close = new WeldalioIconConst("DrawingGroup.PopIn")
                 {
                     Height = 6,
                     Visibility = System.Windows.Visibility.Collapsed
                 };
                 DockPanelExtension.AddChild(openpanel, open, Dock.Top); 
-                DockPanelExtension.AddChild(openpanel, weldalioIcon2, Dock.Top); 
+                DockPanelExtension.AddChild(openpanel, close, Dock.Top); 
                 // The panels' visibility is judged from tech alone, so all entries in
                 // ele_show_hidden are toggled together, and the two arrow icons swap.
                 openpanel.MouseLeftButtonDown += (sender, e) =>
@@ -523,12 +523,12 @@ namespace Module.TorteLio
                     }
                     if (open_hide == true)
                     {
-                        weldalioIcon2.Visibility = System.Windows.Visibility.Collapsed;
+                        close.Visibility = System.Windows.Visibility.Collapsed;
                         open.Visibility = System.Windows.Visibility.Visible;
                     }
                     else
                     {
-                        weldalioIcon2.Visibility = System.Windows.Visibility.Visible;
+                        close.Visibility = System.Windows.Visibility.Visible;
                         open.Visibility = System.Windows.Visibility.Collapsed;
                     }
                 };
