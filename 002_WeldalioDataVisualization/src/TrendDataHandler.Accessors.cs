@@ -18,7 +18,7 @@ namespace Weldalio.DataVisualization
         public virtual Dictionary<Weldalio.Core.Security, List<string>> GetOverlapTitleInfoDataSet(DateTime date)
         {
             Dictionary<Weldalio.Core.Security, List<string>> dictionary = new Dictionary<Weldalio.Core.Security, List<string>>();
-            foreach (Weldalio.Core.Security index in OverlapTrendPolylineDataDic.Select((Func<KeyValuePair<Weldalio.Core.Security, PolyLineDataSet>, Weldalio.Core.Security>)(f => f.Key)).Union<Weldalio.Core.Security>(OverlapMultipleTrendPolylineDataDic.Select((Func<KeyValuePair<Weldalio.Core.Security, List<PolyLineDataSet>>, Weldalio.Core.Security>)(f => f.Key))).ToList<Weldalio.Core.Security>())
+            foreach (Weldalio.Core.Security index in OverlapTrendPolylineDataDic.Select(f => f.Key).Union<Weldalio.Core.Security>(OverlapMultipleTrendPolylineDataDic.Select(f => f.Key)).ToList<Weldalio.Core.Security>())
             {
                 if (_multipleTrendCount == 1)
                 {
@@ -27,9 +27,9 @@ namespace Weldalio.DataVisualization
                     // On a single-day chart, a date with no exact point snaps to the last point of
                     // the same day, else to the last point, else to DateTime.MinValue. The changed
                     // date carries over to the securities that follow in the loop.
-                    if (polyLineDataSet.Points.FirstOrDefault<PolyLinePoint>((Func<PolyLinePoint, bool>)(f => f.DateTime == date)) == null)
+                    if (polyLineDataSet.Points.FirstOrDefault<PolyLinePoint>(f => f.DateTime == date) == null)
                     {
-                        if (polyLineDataSet.Points.LastOrDefault<PolyLinePoint>((Func<PolyLinePoint, bool>)(f => f.DateTime.Date == date.Date)) is PolyLinePoint polyLinePoint)
+                        if (polyLineDataSet.Points.LastOrDefault<PolyLinePoint>(f => f.DateTime.Date == date.Date) is PolyLinePoint polyLinePoint)
                             date = polyLinePoint.DateTime;
                         else
                             date = polyLineDataSet.Points.LastOrDefault<PolyLinePoint>() != null ? polyLineDataSet.Points.LastOrDefault<PolyLinePoint>().DateTime : DateTime.MinValue;
@@ -46,14 +46,14 @@ namespace Weldalio.DataVisualization
                 if (double.IsNaN(trendDetails.lastest_price) || trendDetails.lastest_price == 0.0)
                     str2 = " --";
                 else if (trendDetails.lastest_price - pre_close >= 0.0)
-                    str2 = string.Format("+{0:F2}%", (object)((trendDetails.lastest_price - pre_close) / pre_close * 100.0));
+                    str2 = string.Format("+{0:F2}%", (trendDetails.lastest_price - pre_close) / pre_close * 100.0);
                 else if (Math.Abs((trendDetails.lastest_price - pre_close) / pre_close) <= ChartHelpers.CompareOffset && trendDetails.lastest_price < pre_close)
                     str2 = "0.00%";
                 else
                 {
-                    str2 = string.Format(" {0:F2}%", (object)((trendDetails.lastest_price - pre_close) / pre_close * 100.0));
+                    str2 = string.Format(" {0:F2}%", (trendDetails.lastest_price - pre_close) / pre_close * 100.0);
                     if (str2.Contains(" -0.00%"))
-                        Weldalio.Core.Protocols.Logger.Info(string.Format("lastest_price:{0}    preclose:{1}", (object)trendDetails.lastest_price, (object)pre_close), true);
+                        Weldalio.Core.Protocols.Logger.Info(string.Format("lastest_price:{0}    preclose:{1}", trendDetails.lastest_price, pre_close), true);
                 }
                 // Each title is [name, "price change%"], for example a price of 10.00 against a
                 // previous close of 9.00 gives "10.00 +11.11%" at two decimals.
@@ -96,7 +96,7 @@ namespace Weldalio.DataVisualization
                 if (_multipleTrendDataCacheDic.ContainsKey(multipleTrendDate))
                     data.AddRange((IEnumerable<TrendReplyDataItem>)_multipleTrendDataCacheDic[multipleTrendDate].data);
             }
-            data = data.Distinct<TrendReplyDataItem>().OrderBy<TrendReplyDataItem, DateTime>((Func<TrendReplyDataItem, DateTime>)(f => f.date_time)).ToList<TrendReplyDataItem>();
+            data = data.Distinct<TrendReplyDataItem>().OrderBy<TrendReplyDataItem, DateTime>(f => f.date_time).ToList<TrendReplyDataItem>();
             return new TrendReplyData(data, data1);
         }
 
@@ -138,7 +138,7 @@ namespace Weldalio.DataVisualization
             {
                 _ = this.plotAreaData.GetPlotArea().TopLeft;
                 DateTime materialValue = BaseXAxisHandler.GetXAxis().PointXToDate(point.X);
-                List<DateTime> list = AuctionSeriesData.Points.Select<PolyLinePoint, DateTime>((Func<PolyLinePoint, DateTime>)(p => p.DateTime)).ToList<DateTime>();
+                List<DateTime> list = AuctionSeriesData.Points.Select<PolyLinePoint, DateTime>(p => p.DateTime).ToList<DateTime>();
                 Tuple<int, bool> tuple = TrendDiscreteDateTimeAxis.FindNearestTimeIndex(list, materialValue);
                 // A negative index from the search is clamped to the first auction point.
                 int index = tuple.Item1 < 0 ? 0 : tuple.Item1;
@@ -148,13 +148,13 @@ namespace Weldalio.DataVisualization
                     return new Tuple<System.Windows.Point, DateTime>(new System.Windows.Point(BaseXAxisHandler.GetXAxis().DateTimeToPointX(time), point.Y), list[index]);
                 }
             }
-            return (Tuple<System.Windows.Point, DateTime>)null;
+            return null;
         }
 
         public override Tuple<System.Windows.Point, DateTime> GetMoveNextPoint(int offset, DateTime date)
         {
             DateTime offsetDate = BaseXAxisHandler.GetXAxis().GetPerNextDate(date, offset);
-            PolyLinePoint polyLinePoint1 = this.trend_series_data.Points.Find((Predicate<PolyLinePoint>)(p => p.DateTime == offsetDate));
+            PolyLinePoint nextPoint = this.trend_series_data.Points.Find(p => p.DateTime == offsetDate);
             DateTime curDateTime = date;
             System.Windows.Point pixelsPoint;
             double pixelY;
@@ -170,7 +170,7 @@ namespace Weldalio.DataVisualization
                     List<DateTime> list = floatWindowDic.Keys.ToList<DateTime>();
                     if (list != null && list.Count != 0)
                     {
-                        List<DateTime> TimeList = list.Where<DateTime>((Func<DateTime, bool>)(f => f.Day == curDateTime.Day && f.Hour == curDateTime.Hour && f.Minute == curDateTime.Minute)).ToList<DateTime>();
+                        List<DateTime> TimeList = list.Where<DateTime>(f => f.Day == curDateTime.Day && f.Hour == curDateTime.Hour && f.Minute == curDateTime.Minute).ToList<DateTime>();
                         if (TimeList.Count > 0)
                         {
                             DateTime neareastTime = this.FindNeareastTime(TimeList, curDateTime);
@@ -178,73 +178,73 @@ namespace Weldalio.DataVisualization
                         }
                     }
                 }
-                bool flag = this.IsInCloseAuctionTradeTimeDuration(curDateTime);
+                bool isInCloseAuction = this.IsInCloseAuctionTradeTimeDuration(curDateTime);
                 // Stepping forward uses the last point with this time and stepping back uses the
                 // first, so points sharing one time are stepped over as a group.
-                int index = offset > 0 ? this.AuctionSeriesData.Points.FindLastIndex((Predicate<PolyLinePoint>)(p => p.DateTime == curDateTime)) : this.AuctionSeriesData.Points.FindIndex((Predicate<PolyLinePoint>)(p => p.DateTime == curDateTime));
+                int index = offset > 0 ? this.AuctionSeriesData.Points.FindLastIndex(p => p.DateTime == curDateTime) : this.AuctionSeriesData.Points.FindIndex(p => p.DateTime == curDateTime);
                 // When the time is not in the open auction series, the close auction series is
                 // searched.
                 if (index < 0)
-                    index = offset > 0 ? this.AuctionCloseSeriesData.Points.FindLastIndex((Predicate<PolyLinePoint>)(p => p.DateTime == curDateTime)) : this.AuctionCloseSeriesData.Points.FindIndex((Predicate<PolyLinePoint>)(p => p.DateTime == curDateTime));
-                int num = index + offset;
-                if (flag)
+                    index = offset > 0 ? this.AuctionCloseSeriesData.Points.FindLastIndex(p => p.DateTime == curDateTime) : this.AuctionCloseSeriesData.Points.FindIndex(p => p.DateTime == curDateTime);
+                int nextIndex = index + offset;
+                if (isInCloseAuction)
                 {
                     // Stepping back before the first close auction point returns to the trend
                     // line. The last trend point is skipped when it is the current date, so the
                     // step always moves.
-                    if (num < 0 && this.trend_series_data.Points != null && this.trend_series_data.Points.Any<PolyLinePoint>())
+                    if (nextIndex < 0 && this.trend_series_data.Points != null && this.trend_series_data.Points.Any<PolyLinePoint>())
                     {
-                        polyLinePoint1 = this.trend_series_data.Points.Last<PolyLinePoint>();
-                        if (polyLinePoint1.DateTime == date && this.trend_series_data.Points.Count >= 2)
-                            polyLinePoint1 = this.trend_series_data.Points[this.trend_series_data.Points.Count - 2];
+                        nextPoint = this.trend_series_data.Points.Last<PolyLinePoint>();
+                        if (nextPoint.DateTime == date && this.trend_series_data.Points.Count >= 2)
+                            nextPoint = this.trend_series_data.Points[this.trend_series_data.Points.Count - 2];
                     }
                     else
                     {
-                        int num1 = Math.Max(0, Math.Min(num, this.AuctionCloseSeriesData.Points.Count - 1));
+                        int closeIndex = Math.Max(0, Math.Min(nextIndex, this.AuctionCloseSeriesData.Points.Count - 1));
                         if (this.AuctionCloseSeriesData.Points.Count > 0)
-                            polyLinePoint1 = this.AuctionCloseSeriesData.Points[num1];
+                            nextPoint = this.AuctionCloseSeriesData.Points[closeIndex];
                     }
                 }
-                else if (num > this.AuctionSeriesData.Points.Count - 1)
+                else if (nextIndex > this.AuctionSeriesData.Points.Count - 1)
                 {
                     // Stepping past the last open auction point goes to the first trend point.
                     // While the open auction is still running, or when there is no trend data yet,
                     // it stays on the last auction point.
-                    polyLinePoint1 = this.IsInAuctionDuration(0) || this.trend_series_data.Points == null || !this.trend_series_data.Points.Any<PolyLinePoint>() ? this.AuctionSeriesData.Points.LastOrDefault<PolyLinePoint>() : this.trend_series_data.Points.First<PolyLinePoint>();
+                    nextPoint = this.IsInAuctionDuration(0) || this.trend_series_data.Points == null || !this.trend_series_data.Points.Any<PolyLinePoint>() ? this.AuctionSeriesData.Points.LastOrDefault<PolyLinePoint>() : this.trend_series_data.Points.First<PolyLinePoint>();
                 }
                 else
                 {
-                    int num2 = Math.Max(0, Math.Min(num, this.AuctionSeriesData.Points.Count - 1));
+                    int openIndex = Math.Max(0, Math.Min(nextIndex, this.AuctionSeriesData.Points.Count - 1));
                     if (this.AuctionSeriesData.Points.Count > 0)
-                        polyLinePoint1 = this.AuctionSeriesData.Points[num2];
+                        nextPoint = this.AuctionSeriesData.Points[openIndex];
                 }
             }
-            else if (this._isAuctionShow && this.trend_series_data.Points != null && (this.trend_series_data.Points.Any<PolyLinePoint>() && polyLinePoint1 == null && date == this.trend_series_data.Points.First<PolyLinePoint>().DateTime && (this.AuctionSeriesData.Points != null && this.AuctionSeriesData.Points.Any<PolyLinePoint>())) && offset == -1)
-                polyLinePoint1 = this.AuctionSeriesData.Points.Last<PolyLinePoint>();
+            else if (this._isAuctionShow && this.trend_series_data.Points != null && (this.trend_series_data.Points.Any<PolyLinePoint>() && nextPoint == null && date == this.trend_series_data.Points.First<PolyLinePoint>().DateTime && (this.AuctionSeriesData.Points != null && this.AuctionSeriesData.Points.Any<PolyLinePoint>())) && offset == -1)
+                nextPoint = this.AuctionSeriesData.Points.Last<PolyLinePoint>();
             // Points on earlier days of a multi-day chart are looked up only after today's series
             // gives no match.
-            if (polyLinePoint1 == null)
+            if (nextPoint == null)
             {
                 foreach (PolyLineDataSet multipleTrendSeriesDatum in MultipleTrendSeriesData)
                 {
-                    if (polyLinePoint1 == null)
-                        polyLinePoint1 = multipleTrendSeriesDatum.Points.Find(((Predicate<PolyLinePoint>)(p => p.DateTime == offsetDate)));
+                    if (nextPoint == null)
+                        nextPoint = multipleTrendSeriesDatum.Points.Find(p => p.DateTime == offsetDate);
                 }
             }
             // Offsets of 100 and -100 jump to the last or first trend point and override
             // everything found above.
             if (offset == 100 || offset == -100)
-                polyLinePoint1 = offset == 100 ? this.trend_series_data.Points.LastOrDefault<PolyLinePoint>() : this.trend_series_data.Points.FirstOrDefault<PolyLinePoint>();
-            if (polyLinePoint1 == null)
+                nextPoint = offset == 100 ? this.trend_series_data.Points.LastOrDefault<PolyLinePoint>() : this.trend_series_data.Points.FirstOrDefault<PolyLinePoint>();
+            if (nextPoint == null)
             {
                 // Stepping back with no match wraps to the last auction point when auctions are
                 // shown, otherwise to the last trend point.
                 if (offset < 0)
                 {
                     if (this._isAuctionShow && this.AuctionSeriesData.Points != null && this.AuctionSeriesData.Points.Any<PolyLinePoint>())
-                        polyLinePoint1 = this.AuctionSeriesData.Points.LastOrDefault<PolyLinePoint>();
+                        nextPoint = this.AuctionSeriesData.Points.LastOrDefault<PolyLinePoint>();
                     else
-                        polyLinePoint1 = this.trend_series_data.Points.LastOrDefault<PolyLinePoint>();
+                        nextPoint = this.trend_series_data.Points.LastOrDefault<PolyLinePoint>();
                 }
                 else
                 {
@@ -252,23 +252,23 @@ namespace Weldalio.DataVisualization
                     // with the unchanged date.
                     if (this.trend_series_data.Points.Count == 0)
                         return new Tuple<System.Windows.Point, DateTime>(new System.Windows.Point(0.0, 0.0), date);
-                    PolyLinePoint polyLinePoint2 = this.trend_series_data.Points.LastOrDefault<PolyLinePoint>();
+                    PolyLinePoint lastTrendPoint = this.trend_series_data.Points.LastOrDefault<PolyLinePoint>();
                     // Stepping forward stays on the last trend point when it is in the same minute
                     // as date. Otherwise it wraps to the first point of the last multi-day series,
                     // or of the open auction series, or of the trend series.
-                    polyLinePoint1 = !(date.Date == polyLinePoint2.DateTime.Date && date.Hour == polyLinePoint2.DateTime.Hour && date.Minute == polyLinePoint2.DateTime.Minute) ? (this.MultipleTrendSeriesData.Count <= 0 ? (!this._isAuctionShow || this.AuctionSeriesData.Points == null || !this.AuctionSeriesData.Points.Any<PolyLinePoint>() ? this.trend_series_data.Points.FirstOrDefault<PolyLinePoint>() : this.AuctionSeriesData.Points.FirstOrDefault<PolyLinePoint>()) : (this.MultipleTrendSeriesData.LastOrDefault<PolyLineDataSet>() is PolyLineDataSet lastSeries ? lastSeries.Points.FirstOrDefault<PolyLinePoint>() : this.trend_series_data.Points.FirstOrDefault<PolyLinePoint>())) : polyLinePoint2;
+                    nextPoint = !(date.Date == lastTrendPoint.DateTime.Date && date.Hour == lastTrendPoint.DateTime.Hour && date.Minute == lastTrendPoint.DateTime.Minute) ? (this.MultipleTrendSeriesData.Count <= 0 ? (!this._isAuctionShow || this.AuctionSeriesData.Points == null || !this.AuctionSeriesData.Points.Any<PolyLinePoint>() ? this.trend_series_data.Points.FirstOrDefault<PolyLinePoint>() : this.AuctionSeriesData.Points.FirstOrDefault<PolyLinePoint>()) : (this.MultipleTrendSeriesData.LastOrDefault<PolyLineDataSet>() is PolyLineDataSet lastSeries ? lastSeries.Points.FirstOrDefault<PolyLinePoint>() : this.trend_series_data.Points.FirstOrDefault<PolyLinePoint>())) : lastTrendPoint;
                 }
-                if (polyLinePoint1 == null)
+                if (nextPoint == null)
                     return new Tuple<System.Windows.Point, DateTime>(new System.Windows.Point(0.0, 0.0), date);
             }
             System.Windows.Point topLeft = this.plotAreaData.GetPlotArea().TopLeft;
-            double x = BaseXAxisHandler.GetXAxis().DateTimeToPointX(polyLinePoint1.DateTime);
+            double x = BaseXAxisHandler.GetXAxis().DateTimeToPointX(nextPoint.DateTime);
             // Y pixel is plot height times (1 - ratio) plus the top edge, because the ratio grows
             // upward and pixels grow downward. Example: height 200, ratio 0.25, top 10 gives 160.
-            double num3 = this.plotAreaData.PlotAreaHeight * (1.0 - (double)BaseYAxisHandler.GetYAxis().ConvertValueToRatio(polyLinePoint1.Value, double.NaN, false)) + topLeft.Y;
-            pixelsPoint = new System.Windows.Point(x, num3);
+            double pointY = this.plotAreaData.PlotAreaHeight * (1.0 - (double)BaseYAxisHandler.GetYAxis().ConvertValueToRatio(nextPoint.Value, double.NaN, false)) + topLeft.Y;
+            pixelsPoint = new System.Windows.Point(x, pointY);
             pixelY = pixelsPoint.Y;
-            return new Tuple<System.Windows.Point, DateTime>(new System.Windows.Point(pixelsPoint.X, pixelY), polyLinePoint1.DateTime);
+            return new Tuple<System.Windows.Point, DateTime>(new System.Windows.Point(pixelsPoint.X, pixelY), nextPoint.DateTime);
         }
 
         /// <summary>
@@ -280,7 +280,7 @@ namespace Weldalio.DataVisualization
         private DateTime FindNeareastTime(List<DateTime> TimeList, DateTime TargetTime)
         {
             // Copy taken before the insert, so the fallback never returns TargetTime itself.
-            List<DateTime> TimeList1 = TimeList.Select<DateTime, DateTime>((Func<DateTime, DateTime>)(it => it)).ToList<DateTime>();
+            List<DateTime> TimeList1 = TimeList.Select<DateTime, DateTime>(it => it).ToList<DateTime>();
             TimeList.Add(TargetTime);
             TimeList.Sort();
             // IndexOf finds the first equal entry, so a target equal to an existing time returns
@@ -295,7 +295,7 @@ namespace Weldalio.DataVisualization
         /// </summary>
         private double FindNeareast(List<double> ptsList, double TargetValue)
         {
-            List<double> ptsList1 = ptsList.Select<double, double>((Func<double, double>)(it => it)).ToList<double>();
+            List<double> ptsList1 = ptsList.Select<double, double>(it => it).ToList<double>();
             ptsList.Add(TargetValue);
             ptsList.Sort();
             double num;
@@ -321,7 +321,7 @@ namespace Weldalio.DataVisualization
         {
             if (this.GetCachedTrendRepliedData() == null)
                 return double.NaN;
-            IEnumerable<TrendReplyDataItem> dataItems = this.GetCachedTrendRepliedData().data.Where<TrendReplyDataItem>((Func<TrendReplyDataItem, bool>)(item => item.date_time == dateTime));
+            IEnumerable<TrendReplyDataItem> dataItems = this.GetCachedTrendRepliedData().data.Where<TrendReplyDataItem>(item => item.date_time == dateTime);
             return dataItems.Any<TrendReplyDataItem>() ? dataItems.First<TrendReplyDataItem>().field_values[Weldalio.Core.QuoteFields.latest].ValueAsDouble() : double.NaN;
         }
 
@@ -362,7 +362,7 @@ namespace Weldalio.DataVisualization
                 List<DateTime> scales = this.trendXAxisHandler.GetScales();
                 if (scales != null && scales.Count != 0)
                 {
-                    List<DateTime> list = scales.Where<DateTime>((Func<DateTime, bool>)(f => f.Day == datetimeByMouseX.Day && f.Hour == datetimeByMouseX.Hour && f.Minute == datetimeByMouseX.Minute)).ToList<DateTime>();
+                    List<DateTime> list = scales.Where<DateTime>(f => f.Day == datetimeByMouseX.Day && f.Hour == datetimeByMouseX.Hour && f.Minute == datetimeByMouseX.Minute).ToList<DateTime>();
                     if (list.Count > 0)
                     {
                         DateTime neareastTime = this.FindNeareastTime(list, datetimeByMouseX);
