@@ -358,7 +358,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
             // A point whose price and volume are both zero is set to NaN so it leaves a gap
             // instead of plotting at zero.
             if (dictionary.TryGetValue((Field) QuoteFields.latest, out obj) && dictionary.TryGetValue((Field) QuoteFields.latest_transaction_volume, out v) && obj.ValueAsDouble() == 0.0 && v.ValueAsDouble() == 0.0)
-              dictionary[(Field) QuoteFields.latest] = (object) double.NaN;
+              dictionary[(Field) QuoteFields.latest] = double.NaN;
           }
         }
         this.bidReplyData = data;
