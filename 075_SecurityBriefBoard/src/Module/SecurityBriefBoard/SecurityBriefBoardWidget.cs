@@ -65,12 +65,12 @@ namespace Module.SecurityBriefBoard
             get
             {
                 // When the layout does not implement i_mode_settable, reads give the enum default.
-                return ((object)this.GetDefaultLayout() as i_mode_settable)?.mode ?? default(brief_board_mode_type);
+                return (this.GetDefaultLayout() as i_mode_settable)?.mode ?? default(brief_board_mode_type);
             }
             set
             {
                 // Writes are dropped when the layout does not implement i_mode_settable.
-                i_mode_settable settable = (object)this.GetDefaultLayout() as i_mode_settable;
+                i_mode_settable settable = this.GetDefaultLayout() as i_mode_settable;
                 if (settable != null)
                 {
                     settable.mode = value;
