@@ -54,7 +54,7 @@ namespace Module.SecurityHeader
             {
                 // Non-string values become null through the as-cast, so only strings should be
                 // assigned.
-                LatestPrice.Content = (object)DecoratorLatestLabContent(value as string);
+                LatestPrice.Content = DecoratorLatestLabContent(value as string);
             }
         }
 
