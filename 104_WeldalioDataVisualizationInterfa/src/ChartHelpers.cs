@@ -467,8 +467,7 @@ namespace Weldalio.DataVisualization.Interface
                     str.Append('#');
                 }
                 str.Append("##");
-                var result = str.ToString();
-                return result;
+                return str.ToString();
             }
             else
             {
@@ -481,8 +480,7 @@ namespace Weldalio.DataVisualization.Interface
                     str.Append('#');
                 }
                 str.Append("##");
-                var result = str.ToString();
-                return result;
+                return str.ToString();
             }
         }
         #endregion
