@@ -416,35 +416,35 @@ public class TrendDetailsDataHandler : TrendDataHandler
   {
     try
     {
-      Dictionary<QuoteField, object> dictionary1 = reply[0];
-      double num = dictionary1[(QuoteField) QuoteFields.latest].ValueAsDouble();
+      Dictionary<QuoteField, object> pushedItem = reply[0];
+      double num = pushedItem[(QuoteField) QuoteFields.latest].ValueAsDouble();
       // Zero, NaN and MinValue mean no trade yet; the base line is plotted instead.
       if (double.IsNaN(num) || num == 0.0 || num == double.MinValue)
         num = this.GridBaseLineValue;
       DateTime time = new DateTime();
-      DateTime dateTime2;
-      DateTime dateTime3 = (DateTime) dictionary1[(QuoteField) QuoteFields.date_time];
+      DateTime pointTime;
+      DateTime pushTime = (DateTime) pushedItem[(QuoteField) QuoteFields.date_time];
       if (time_zone_market_info_service.instance.IsNewTime(sec))
       {
-        if (this.FilterTrendData(dateTime3, sec, ref time))
+        if (this.FilterTrendData(pushTime, sec, ref time))
         {
-          dateTime2 = time;
+          pointTime = time;
         }
         else
         {
-          DateTime dateTime4 = dateTime3.AddSeconds((double) -dateTime3.Second).AddMinutes(1.0);
-          dateTime2 = new DateTime(dateTime4.Year, dateTime4.Month, dateTime4.Day, dateTime4.Hour, dateTime4.Minute, 0);
+          DateTime minuteEnd = pushTime.AddSeconds((double) -pushTime.Second).AddMinutes(1.0);
+          pointTime = new DateTime(minuteEnd.Year, minuteEnd.Month, minuteEnd.Day, minuteEnd.Hour, minuteEnd.Minute, 0);
           // With new-time markets a tick is moved to the end of its minute; if that lands on
           // minute 1 of an hour the axis does not hold (index below zero), it is pulled back to
           // minute 0. Example: 10:00:30 becomes 10:01 and, if 10:01 is not on the axis, 10:00.
-          if (dateTime2.Minute == 1 && ((DiscreteAxis<DateTime>) this.trendXAxisHandler.GetXAxis()).value_to_index(dateTime2, false) < 0)
-            dateTime2 = dateTime2.AddMinutes(-1.0);
+          if (pointTime.Minute == 1 && ((DiscreteAxis<DateTime>) this.trendXAxisHandler.GetXAxis()).value_to_index(pointTime, false) < 0)
+            pointTime = pointTime.AddMinutes(-1.0);
         }
       }
-      else if (this.FilterTrendData(dateTime3, sec, ref time))
-        dateTime2 = time;
+      else if (this.FilterTrendData(pushTime, sec, ref time))
+        pointTime = time;
       else
-        dateTime2 = dateTime3.AddSeconds((double) -dateTime3.Second);
+        pointTime = pushTime.AddSeconds((double) -pushTime.Second);
       if (this.TempTrendReplyData == null)
         return;
       // The push handler and CalcTrendData both reach the cached list, and access to it is taken
@@ -456,12 +456,12 @@ public class TrendDetailsDataHandler : TrendDataHandler
         {
           // Pushed points earlier than the last cached point are ignored; a point in the same
           // minute replaces it, so the list stays in time order with one point per minute.
-          if (trendReplyDataItem.date_time > dateTime2)
+          if (trendReplyDataItem.date_time > pointTime)
             return;
-          if (trendReplyDataItem.date_time == dateTime2)
+          if (trendReplyDataItem.date_time == pointTime)
             this.TempTrendReplyData.data.Remove(trendReplyDataItem);
         }
-        this.TempTrendReplyData.data.Add(new TrendReplyDataItem(dateTime2, dictionary1.ToDictionary<KeyValuePair<QuoteField, object>, QuoteField, FieldValue>((Func<KeyValuePair<QuoteField, object>, QuoteField>) (p => p.Key), (Func<KeyValuePair<QuoteField, object>, FieldValue>) (p => new FieldValue(p.Value))), true));
+        this.TempTrendReplyData.data.Add(new TrendReplyDataItem(pointTime, pushedItem.ToDictionary<KeyValuePair<QuoteField, object>, QuoteField, FieldValue>(p => p.Key, p => new FieldValue(p.Value)), true));
       }
     }
     catch (Exception ex)
@@ -476,36 +476,36 @@ public class TrendDetailsDataHandler : TrendDataHandler
     {
       List<TrendReplyDataItem> list;
       lock (this._lock)
-        list = this.TempTrendReplyData.data.Where<TrendReplyDataItem>((Func<TrendReplyDataItem, bool>) (it => DateTime.Compare(it.date_time, this.DisplayTime) <= 0)).ToList<TrendReplyDataItem>();
+        list = this.TempTrendReplyData.data.Where<TrendReplyDataItem>(it => DateTime.Compare(it.date_time, this.DisplayTime) <= 0).ToList<TrendReplyDataItem>();
       List<QuoteField> requestFields = this.GetRequestFields(security).ToList<QuoteField>();
       Dictionary<Field, FieldValue> dataItem = TrendDetailsDataCache.instance.GetDataItem(security, this.TradeTime, requestFields);
       if (dataItem != null)
       {
         DateTime tradeTime = this.TradeTime;
         DateTime time = tradeTime.AddSeconds((double) -this.TradeTime.Second).AddMinutes(1.0);
-        Dictionary<QuoteField, FieldValue> dictionary = dataItem.ToDictionary<KeyValuePair<Field, FieldValue>, QuoteField, FieldValue>((Func<KeyValuePair<Field, FieldValue>, QuoteField>) (it => it.Key as QuoteField), (Func<KeyValuePair<Field, FieldValue>, FieldValue>) (it => it.Value));
+        Dictionary<QuoteField, FieldValue> dictionary = dataItem.ToDictionary<KeyValuePair<Field, FieldValue>, QuoteField, FieldValue>(it => it.Key as QuoteField, it => it.Value);
         TrendReplyDataItem trendReplyDataItem = list.LastOrDefault<TrendReplyDataItem>();
         // The synthetic current-minute point is added only after the last real point and before
         // the session close.
         if (dictionary.Any<KeyValuePair<QuoteField, FieldValue>>() && trendReplyDataItem != null && DateTime.Compare(time, trendReplyDataItem.date_time) > 0 && time < this.CloseTime)
         {
-          TrendReplyDataItem trendReplyDataItem1 = new TrendReplyDataItem(time, dictionary);
-          list.Add(trendReplyDataItem1);
+          TrendReplyDataItem currentMinuteItem = new TrendReplyDataItem(time, dictionary);
+          list.Add(currentMinuteItem);
         }
-        FieldValue fieldValue1;
-        if (dataItem.TryGetValue((Field) QuoteFields.high, out fieldValue1) && !fieldValue1.IsBad)
+        FieldValue highValue;
+        if (dataItem.TryGetValue((Field) QuoteFields.high, out highValue) && !highValue.IsBad)
         {
           double result;
-          fieldValue1.TryValueAsDouble(out result);
+          highValue.TryValueAsDouble(out result);
           // The cached high and low widen the value range so the synthetic point stays inside the
           // chart.
           this._trendMaxValue = Math.Max(result, this._trendMaxValue);
         }
-        FieldValue fieldValue2;
-        if (dataItem.TryGetValue((Field) QuoteFields.low, out fieldValue2) && !fieldValue2.IsBad)
+        FieldValue lowValue;
+        if (dataItem.TryGetValue((Field) QuoteFields.low, out lowValue) && !lowValue.IsBad)
         {
           double result;
-          fieldValue2.TryValueAsDouble(out result);
+          lowValue.TryValueAsDouble(out result);
           this._trendMinValue = Math.Min(result, this._trendMinValue);
         }
       }
@@ -527,28 +527,28 @@ public class TrendDetailsDataHandler : TrendDataHandler
     bool isPush)
   {
     base.CalAuctionReplyData(calSecurity, auctionReplyData, auctionCloseReplyData, auctionSeriesData, auctionLeadIndexData, auctionCloseSeriesData, auctionCloseLeadIndexData, isPush);
-    List<PolyLinePoint> polyLinePointList1 = new List<PolyLinePoint>();
-    foreach (PolyLinePoint point in (IEnumerable<PolyLinePoint>) auctionSeriesData.Points)
+    List<PolyLinePoint> keptAuctionPoints = new List<PolyLinePoint>();
+    foreach (PolyLinePoint point in auctionSeriesData.Points)
     {
       DateTime dateTime = point.DateTime;
       // A point is kept if it lies at or before either the trade time or the display time, that
       // is, at or before the later of the two.
       if (dateTime <= this.TradeTime || dateTime <= this.DisplayTime)
-        polyLinePointList1.Add(point);
+        keptAuctionPoints.Add(point);
     }
     auctionSeriesData.Points.Clear();
-    auctionSeriesData.Points.AddRange((IEnumerable<PolyLinePoint>) polyLinePointList1);
+    auctionSeriesData.Points.AddRange(keptAuctionPoints);
     if (auctionCloseSeriesData != null && auctionCloseSeriesData.Points.Count > 0)
     {
-      List<PolyLinePoint> polyLinePointList2 = new List<PolyLinePoint>();
-      foreach (PolyLinePoint point in (IEnumerable<PolyLinePoint>) auctionCloseSeriesData.Points)
+      List<PolyLinePoint> keptClosePoints = new List<PolyLinePoint>();
+      foreach (PolyLinePoint point in auctionCloseSeriesData.Points)
       {
         DateTime dateTime = point.DateTime;
         if (dateTime <= this.TradeTime || dateTime <= this.DisplayTime)
-          polyLinePointList2.Add(point);
+          keptClosePoints.Add(point);
       }
       auctionCloseSeriesData.Points.Clear();
-      auctionCloseSeriesData.Points.AddRange((IEnumerable<PolyLinePoint>) polyLinePointList2);
+      auctionCloseSeriesData.Points.AddRange(keptClosePoints);
     }
     if (auctionReplyData != null)
     {
