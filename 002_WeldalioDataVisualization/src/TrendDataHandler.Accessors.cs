@@ -41,18 +41,18 @@ namespace Weldalio.DataVisualization
                     pre_close = SecurityToPreCloseDic[index];
                 string format = "F" + Core.collection_profile.GetCodeDecimal(index).ToString();
                 // NaN, 0 and the double extremes all display as "--".
-                string str1 = double.IsNaN(trendDetails.lastest_price) || trendDetails.lastest_price == double.MinValue || (trendDetails.lastest_price == double.MaxValue || trendDetails.lastest_price == 0.0) ? "--" : trendDetails.lastest_price.ToString(format);
-                string str2;
+                string priceText = double.IsNaN(trendDetails.lastest_price) || trendDetails.lastest_price == double.MinValue || (trendDetails.lastest_price == double.MaxValue || trendDetails.lastest_price == 0.0) ? "--" : trendDetails.lastest_price.ToString(format);
+                string changeText;
                 if (double.IsNaN(trendDetails.lastest_price) || trendDetails.lastest_price == 0.0)
-                    str2 = " --";
+                    changeText = " --";
                 else if (trendDetails.lastest_price - pre_close >= 0.0)
-                    str2 = string.Format("+{0:F2}%", (trendDetails.lastest_price - pre_close) / pre_close * 100.0);
+                    changeText = string.Format("+{0:F2}%", (trendDetails.lastest_price - pre_close) / pre_close * 100.0);
                 else if (Math.Abs((trendDetails.lastest_price - pre_close) / pre_close) <= ChartHelpers.CompareOffset && trendDetails.lastest_price < pre_close)
-                    str2 = "0.00%";
+                    changeText = "0.00%";
                 else
                 {
-                    str2 = string.Format(" {0:F2}%", (trendDetails.lastest_price - pre_close) / pre_close * 100.0);
-                    if (str2.Contains(" -0.00%"))
+                    changeText = string.Format(" {0:F2}%", (trendDetails.lastest_price - pre_close) / pre_close * 100.0);
+                    if (changeText.Contains(" -0.00%"))
                         Weldalio.Core.Protocols.Logger.Info(string.Format("lastest_price:{0}    preclose:{1}", trendDetails.lastest_price, pre_close), true);
                 }
                 // Each title is [name, "price change%"], for example a price of 10.00 against a
@@ -60,7 +60,7 @@ namespace Weldalio.DataVisualization
                 dictionary.Add(index, new List<string>()
         {
           this.GetRealtimeFieldValue(index, Weldalio.Core.QuoteFields.security_name) ?? "",
-          str1 + " " + str2
+          priceText + " " + changeText
         });
             }
             return dictionary;
@@ -336,11 +336,10 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public virtual Dictionary<DateTime, FloatWindowDataSet> GetFloatWindowDic()
         {
-            FloatWindowDic.TryGetValue(this.security, out Dictionary<DateTime, FloatWindowDataSet> dictionary1);
-            if (dictionary1 != null)
-                return dictionary1;
-            Dictionary<DateTime, FloatWindowDataSet> dictionary2 = dictionary1;
-            return !(dictionary2 == null) ? dictionary2 : new Dictionary<DateTime, FloatWindowDataSet>();
+            FloatWindowDic.TryGetValue(this.security, out Dictionary<DateTime, FloatWindowDataSet> floatWindows);
+            if (floatWindows != null)
+                return floatWindows;
+            return !(floatWindows == null) ? floatWindows : new Dictionary<DateTime, FloatWindowDataSet>();
         }
 
         public double GetPreClose()
