@@ -81,7 +81,7 @@ namespace Weldalio.Tests.Context
         public void XmlToolWritesLoadsAndReadsNodesAndFiles()
         {
             var tool = Instance<IXmlHelper>("Weldalio.Context.Tools.XmlHelper");
-            string dir = Path.Combine(Path.GetTempPath(), "wt9-xml-" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(Path.GetTempPath(), "weldalio-xml-" + Guid.NewGuid().ToString("N"));
             try
             {
                 string text = tool.Serialize(new Sample { Name = "板块1", Count = 7 });

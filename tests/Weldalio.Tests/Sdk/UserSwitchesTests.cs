@@ -13,7 +13,7 @@ namespace Weldalio.Tests.Sdk
     /// </summary>
     public class UserSwitchesTests : IDisposable
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "w27" + Guid.NewGuid().ToString("N"));
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "weldalio-switches-" + Guid.NewGuid().ToString("N"));
 
         public UserSwitchesTests()
         {
