@@ -82,7 +82,7 @@ namespace Weldalio.DataVisualization
         public TrendReplyData GetTrendDataCacheDic()
         {
             if (trendReplyData == null || trendReplyData.data == null || trendReplyData.data_ex == null)
-                return (TrendReplyData)null;
+                return null;
             List<TrendReplyDataItem> data = new List<TrendReplyDataItem>();
             // Items are copied under the lock so that a concurrent update cannot change them
             // during the merge.
@@ -280,12 +280,12 @@ namespace Weldalio.DataVisualization
         private DateTime FindNeareastTime(List<DateTime> TimeList, DateTime TargetTime)
         {
             // Copy taken before the insert, so the fallback never returns TargetTime itself.
-            List<DateTime> TimeList1 = TimeList.Select<DateTime, DateTime>(it => it).ToList<DateTime>();
+            List<DateTime> originalTimes = TimeList.Select<DateTime, DateTime>(it => it).ToList<DateTime>();
             TimeList.Add(TargetTime);
             TimeList.Sort();
             // IndexOf finds the first equal entry, so a target equal to an existing time returns
             // that existing time.
-            return TimeList.IndexOf(TargetTime) >= TimeList.Count - 1 ? TimeList1.Last<DateTime>() : TimeList[TimeList.IndexOf(TargetTime) + 1];
+            return TimeList.IndexOf(TargetTime) >= TimeList.Count - 1 ? originalTimes.Last<DateTime>() : TimeList[TimeList.IndexOf(TargetTime) + 1];
         }
 
         /// <summary>
@@ -295,19 +295,19 @@ namespace Weldalio.DataVisualization
         /// </summary>
         private double FindNeareast(List<double> ptsList, double TargetValue)
         {
-            List<double> ptsList1 = ptsList.Select<double, double>(it => it).ToList<double>();
+            List<double> originalPoints = ptsList.Select<double, double>(it => it).ToList<double>();
             ptsList.Add(TargetValue);
             ptsList.Sort();
-            double num;
+            double nearest;
             if (ptsList.IndexOf(TargetValue) >= ptsList.Count - 1)
-                num = ptsList1.Last<double>();
+                nearest = originalPoints.Last<double>();
             else if (ptsList.IndexOf(TargetValue) > 1)
-                num = ptsList[ptsList.IndexOf(TargetValue)] - ptsList[ptsList.IndexOf(TargetValue) - 1] <= ptsList[ptsList.IndexOf(TargetValue) + 1] - ptsList[ptsList.IndexOf(TargetValue)] ? ptsList[ptsList.IndexOf(TargetValue) - 1] : ptsList[ptsList.IndexOf(TargetValue) + 1];
+                nearest = ptsList[ptsList.IndexOf(TargetValue)] - ptsList[ptsList.IndexOf(TargetValue) - 1] <= ptsList[ptsList.IndexOf(TargetValue) + 1] - ptsList[ptsList.IndexOf(TargetValue)] ? ptsList[ptsList.IndexOf(TargetValue) - 1] : ptsList[ptsList.IndexOf(TargetValue) + 1];
             else
-                num = ptsList[ptsList.IndexOf(TargetValue) + 1];
+                nearest = ptsList[ptsList.IndexOf(TargetValue) + 1];
             // Takes the inserted target back out, but the caller's list stays sorted.
             ptsList.Remove(TargetValue);
-            return num;
+            return nearest;
         }
 
         public TrendReplyData GetCachedTrendRepliedData() => GetTrendDataCacheDic();
@@ -462,19 +462,19 @@ namespace Weldalio.DataVisualization
         /// </summary>
         internal TradeTimeSpan GetAuctionTradeTimeSpan(bool setCache, int offset = 60, int startOffset = 0)
         {
-            TradeTimeSpan tradeTimeSpan1 = (TradeTimeSpan)null;
-            string[] strArray = time_zone_market_info_service.instance.GetNativeAuctiontimeSession(this.security).Split(',');
-            if (strArray.Length > 1)
+            TradeTimeSpan openTimeSpan = null;
+            string[] times = time_zone_market_info_service.instance.GetNativeAuctiontimeSession(this.security).Split(',');
+            if (times.Length > 1)
             {
-                DateTime dateTime1 = WeldalioHelper.UnixTimeStampToDateTime((long)strArray[0].ValueAsDouble() - (long)startOffset);
-                DateTime dateTime2 = WeldalioHelper.UnixTimeStampToDateTime((long)strArray[1].ValueAsDouble() - (long)offset + (long)startOffset);
-                TradeTimeSpan tradeTimeSpan2 = new TradeTimeSpan(dateTime1, dateTime2);
+                DateTime start = WeldalioHelper.UnixTimeStampToDateTime((long)times[0].ValueAsDouble() - (long)startOffset);
+                DateTime end = WeldalioHelper.UnixTimeStampToDateTime((long)times[1].ValueAsDouble() - (long)offset + (long)startOffset);
+                TradeTimeSpan timeSpan = new TradeTimeSpan(start, end);
                 // Only setCache updates OpenAuctionTimeSpan; every other call leaves it unchanged.
                 if (setCache)
-                    this.OpenAuctionTimeSpan = tradeTimeSpan2;
-                tradeTimeSpan1 = tradeTimeSpan2;
+                    this.OpenAuctionTimeSpan = timeSpan;
+                openTimeSpan = timeSpan;
             }
-            return tradeTimeSpan1;
+            return openTimeSpan;
         }
     }
 }
