@@ -60,7 +60,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
     // the display time within the same day keeps the loaded data.
     if (!(this._historyTrendDate != date))
       return;
-    this.TempTrendReplyData = (TrendReplyData) null;
+    this.TempTrendReplyData = null;
     this.AuctionTradeTimeSpan = this.GetAuctionTradeTimeSpan(true);
     this.AuctionCloseTradeTimeSpan = this.GetAuctionCloseTradeTimeSpan(true);
     if (this.AuctionTradeTimeSpan != null)
@@ -96,7 +96,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
       // with seconds cleared. Example: TradeTime 10:15:42 gives 10:16:00, which is kept even
       // though it lies after TradeTime.
       DateTime dateTime = tradeTime.AddSeconds((double) -this.TradeTime.Second).AddMinutes(1.0);
-      source = dictionary.Where<KeyValuePair<DateTime, FloatWindowDataSet>>((Func<KeyValuePair<DateTime, FloatWindowDataSet>, bool>) (it =>
+      source = dictionary.Where<KeyValuePair<DateTime, FloatWindowDataSet>>(it =>
       {
         DateTime key = it.Key;
         if (key > this.DisplayTime)
@@ -109,10 +109,10 @@ public class TrendDetailsDataHandler : TrendDataHandler
           }
         }
         return false;
-      }));
+      });
     }
     else
-      source = dictionary.Where<KeyValuePair<DateTime, FloatWindowDataSet>>((Func<KeyValuePair<DateTime, FloatWindowDataSet>, bool>) (it =>
+      source = dictionary.Where<KeyValuePair<DateTime, FloatWindowDataSet>>(it =>
       {
         DateTime key = it.Key;
         if (key > this.DisplayTime)
@@ -121,7 +121,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
           return key > this.TradeTime;
         }
         return false;
-      }));
+      });
     // The matches are copied to a list first because removing from the dictionary while
     // enumerating the Where query would throw.
     foreach (KeyValuePair<DateTime, FloatWindowDataSet> keyValuePair in source.ToList<KeyValuePair<DateTime, FloatWindowDataSet>>())
@@ -137,7 +137,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
 
   private HashSet<QuoteField> GetRequestFields(Security requestSecurity)
   {
-    HashSet<QuoteField> requestFields1 = new HashSet<QuoteField>()
+    HashSet<QuoteField> requestFields = new HashSet<QuoteField>()
     {
       QuoteFields.latest,
       (QuoteField) QuoteFields.transaction_volume,
@@ -146,35 +146,35 @@ public class TrendDetailsDataHandler : TrendDataHandler
       (QuoteField) QuoteFields.low
     };
     if (requestSecurity.Market.IsOneOf((Market) Markets.ShanghaiIndex, (Market) Markets.ShenzhenIndex))
-      requestFields1.Add((QuoteField) QuoteFields.lead_index);
+      requestFields.Add((QuoteField) QuoteFields.lead_index);
     if (this._needHlz && requestSecurity.Market.IsOneOf((Market) Markets.ShanghaiIndex, (Market) Markets.ShenzhenIndex))
-      requestFields1.Add((QuoteField) QuoteFields.rise_trend);
+      requestFields.Add((QuoteField) QuoteFields.rise_trend);
     if (requestSecurity.Market.IsOneofBonds())
-      requestFields1.Add((QuoteField) QuoteFields.index_futures_average);
+      requestFields.Add((QuoteField) QuoteFields.index_futures_average);
     if (requestSecurity.Market.IsCalRisePercentByPreSettle() || requestSecurity.Market.IsOption())
     {
-      requestFields1.Add((QuoteField) QuoteFields.position);
-      requestFields1.Add((QuoteField) QuoteFields.position_increase);
-      requestFields1.Add((QuoteField) QuoteFields.index_futures_average);
+      requestFields.Add((QuoteField) QuoteFields.position);
+      requestFields.Add((QuoteField) QuoteFields.position_increase);
+      requestFields.Add((QuoteField) QuoteFields.index_futures_average);
     }
     if (requestSecurity.Market.IsSpot())
     {
-      requestFields1.Add((QuoteField) QuoteFields.bid_count);
-      requestFields1.Add((QuoteField) QuoteFields.ask_count);
+      requestFields.Add((QuoteField) QuoteFields.bid_count);
+      requestFields.Add((QuoteField) QuoteFields.ask_count);
     }
-    return requestFields1;
+    return requestFields;
   }
 
   public override TrendReplyData GetFilterTrendCacheDic(bool GetMultipleData = true)
   {
     if (this.trendReplyData == null || this.trendReplyData.data == null || this.trendReplyData.data_ex == null)
-      return (TrendReplyData) null;
+      return null;
     DateTime time = new DateTime();
-    List<TrendReplyDataItem> list = this.trendReplyData.data.Where<TrendReplyDataItem>((Func<TrendReplyDataItem, bool>) (it => !this.FilterTrendData(it.date_time, this.security, ref time) && it.date_time <= this.DisplayTime)).ToList<TrendReplyDataItem>();
+    List<TrendReplyDataItem> list = this.trendReplyData.data.Where<TrendReplyDataItem>(it => !this.FilterTrendData(it.date_time, this.security, ref time) && it.date_time <= this.DisplayTime).ToList<TrendReplyDataItem>();
     Dictionary<Field, FieldValue> dataEx = this.trendReplyData.data_ex;
     // Distinct followed by sorting keeps the points in time order after filtering; the synthetic
     // point added below sorts last because it is keyed after TradeTime.
-    list = list.Distinct<TrendReplyDataItem>().OrderBy<TrendReplyDataItem, DateTime>((Func<TrendReplyDataItem, DateTime>) (f => f.date_time)).ToList<TrendReplyDataItem>();
+    list = list.Distinct<TrendReplyDataItem>().OrderBy<TrendReplyDataItem, DateTime>(f => f.date_time).ToList<TrendReplyDataItem>();
     List<QuoteField> requestFields = this.GetRequestFields(this.security).ToList<QuoteField>();
     Dictionary<Field, FieldValue> dataItem = TrendDetailsDataCache.instance.GetDataItem(this.security, this.TradeTime, requestFields);
     if (dataItem != null && list.Any<TrendReplyDataItem>())
@@ -183,7 +183,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
       // Appends one synthetic point for the current minute from the per-time cache, keyed at the
       // minute after TradeTime, so the last partly formed minute shows before its bar is complete.
       DateTime dateTime = tradeTime.AddSeconds((double) -this.TradeTime.Second).AddMinutes(1.0);
-      Dictionary<QuoteField, FieldValue> fieldValues = dataItem.ToDictionary<KeyValuePair<Field, FieldValue>, QuoteField, FieldValue>((Func<KeyValuePair<Field, FieldValue>, QuoteField>) (it => it.Key as QuoteField), (Func<KeyValuePair<Field, FieldValue>, FieldValue>) (it => it.Value));
+      Dictionary<QuoteField, FieldValue> fieldValues = dataItem.ToDictionary<KeyValuePair<Field, FieldValue>, QuoteField, FieldValue>(it => it.Key as QuoteField, it => it.Value);
       TrendReplyDataItem trendReplyDataItem = new TrendReplyDataItem(dateTime, fieldValues);
       if (trendReplyDataItem.field_values.Any<KeyValuePair<QuoteField, FieldValue>>())
         list.Add(trendReplyDataItem);
@@ -234,7 +234,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
       {
         if (lastReqDate != this._historyTrendDate || !lastReqSecurity.Equals(this.security))
           return;
-        this.TempTrendReplyData = (TrendReplyData) null;
+        this.TempTrendReplyData = null;
       }
       else
       {
@@ -295,7 +295,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
     }
     else
     {
-      List<DateTime> list = this.TempTrendReplyData.data.Select<TrendReplyDataItem, DateTime>((Func<TrendReplyDataItem, DateTime>) (it => it.date_time)).ToList<DateTime>();
+      List<DateTime> list = this.TempTrendReplyData.data.Select<TrendReplyDataItem, DateTime>(it => it.date_time).ToList<DateTime>();
       this.BaseXAxisHandler.SetTradeSessionCollection(list);
       trendDiscreteXaxisData.ListDateTime.Clear();
       trendDiscreteXaxisData.ListDateTime = list;
@@ -320,8 +320,8 @@ public class TrendDetailsDataHandler : TrendDataHandler
 
   internal override async Task RequestAuctionData(Security reqSecurity, bool isClose = false)
   {
-    this.bidReplyData = (ICallAuctionReplyData) null;
-    this.auctionCloseReplyData = (ICallAuctionReplyData) null;
+    this.bidReplyData = null;
+    this.auctionCloseReplyData = null;
     DateTime lastReqDate = this._historyTrendDate;
     Security lastReqSecurity = reqSecurity;
     if (!isClose)
@@ -401,7 +401,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
   internal override IPushWrapper<IRealtimeSubScribeData> GetTrendRealtimePushJob(
     Security reqSecurity)
   {
-    return (IPushWrapper<IRealtimeSubScribeData>) null;
+    return null;
   }
 
   internal override DataPushJob GetAuctionPushJob(Security sec)
@@ -596,7 +596,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
       return this.MakeMainTitleArgs("--", "--");
     // If no point has exactly this time, the last point is used, so the title shows the latest
     // value instead of dashes.
-    if (!this.trend_series_data.Points.Any<PolyLinePoint>((Func<PolyLinePoint, bool>) (it => it.DateTime == date)))
+    if (!this.trend_series_data.Points.Any<PolyLinePoint>(it => it.DateTime == date))
       date = this.trend_series_data.Points.Last<PolyLinePoint>().DateTime;
     return base.GetTitleInfoDataSet(date);
   }
