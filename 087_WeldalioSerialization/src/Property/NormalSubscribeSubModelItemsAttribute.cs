@@ -31,8 +31,8 @@ namespace Weldalio.Serialization.Property
         /// </summary>
         public bool IsIgnoreNullOrDefault(ISerializer obj, PropertyInfo info)
         {
-            object obj2 = info.GetValue(obj);
-            if (obj2 == null)
+            object value = info.GetValue(obj);
+            if (value == null)
             {
                 return true;
             }
