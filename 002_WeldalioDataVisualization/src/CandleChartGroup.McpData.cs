@@ -360,10 +360,9 @@ namespace Weldalio.DataVisualization
                                 var plotPack = iChart.bussinessPack as BasePack;
                                 if (plotPack != null)
                                 {
-                                    var jsonData2 = plotPack.GetPackJsonData();
                                     // This returns the pack's data without the 1000-item cap used
                                     // in BuildIndicatorData.
-                                    return jsonData2;
+                                    return plotPack.GetPackJsonData();
                                 }
                             }
                         }
