@@ -233,8 +233,7 @@ namespace Weldalio.DataVisualization
         {
             // Going from X to index and back snaps the crosshair onto the nearest data point.
             int index = BaseXAxisHandler.GetIndexByMouseX(MouseX);
-            var temp = BaseXAxisHandler.GetMouseXByIndex(index);
-            return temp;
+            return BaseXAxisHandler.GetMouseXByIndex(index);
         }
 
         public string ConvertXSliderFormmat(DateTime date)
