@@ -373,10 +373,10 @@ namespace Module.BidAskBoard
                             // percent by × 100; for example, 2000 / 10000 gives 20. A "--" result
                             // is passed through unchanged.
                             current_SingleLetter_Price = CalSpecificValue(bid_count_1, _lastPrice, operaType.Ride).ValueAs<string>();//委买手数*最新价
-                            FieldValue fff_ = CalSpecificValue(bid_count_1, transaction_volume, operaType.Division);
-                            SingleLetter_ClosingColume = fff_.value == "--" ? "--" : (fff_.ValueAs<double>() * 100).ToString();
-                            FieldValue eee_ = CalSpecificValue(bid_count_1, outstanding_shares, operaType.Division);
-                            SingleLetter_OutStanding_Shares = eee_.value == "--" ? eee_.ValueAs<string>() : (eee_.ValueAs<double>() * 100).ToString();
+                            FieldValue volumeRatio = CalSpecificValue(bid_count_1, transaction_volume, operaType.Division);
+                            SingleLetter_ClosingColume = volumeRatio.value == "--" ? "--" : (volumeRatio.ValueAs<double>() * 100).ToString();
+                            FieldValue outstandingRatio = CalSpecificValue(bid_count_1, outstanding_shares, operaType.Division);
+                            SingleLetter_OutStanding_Shares = outstandingRatio.value == "--" ? outstandingRatio.ValueAs<string>() : (outstandingRatio.ValueAs<double>() * 100).ToString();
                             // Layout changes are posted to the dispatcher because this method is
                             // not tied to the UI thread.
                             Dispatcher.BeginInvoke(new Action(() => { ControlPanelVisible(); }));
@@ -400,10 +400,10 @@ namespace Module.BidAskBoard
                                 is_in_Result = false;
                             }
                             current_SingleLetter_Price = CalSpecificValue(ask_count_1, _lastPrice, operaType.Ride).ValueAs<string>();
-                            FieldValue iii_ = CalSpecificValue(ask_count_1, transaction_volume, operaType.Division);
-                            SingleLetter_ClosingColume = iii_.value == "--" ? "--" : (iii_.ValueAs<double>() * 100).ToString();
-                            FieldValue jjj_ = CalSpecificValue(ask_count_1, outstanding_shares, operaType.Division);
-                            SingleLetter_OutStanding_Shares = jjj_.value == "--" ? "--" : (jjj_.ValueAs<double>() * 100).ToString();
+                            FieldValue volumeRatio = CalSpecificValue(ask_count_1, transaction_volume, operaType.Division);
+                            SingleLetter_ClosingColume = volumeRatio.value == "--" ? "--" : (volumeRatio.ValueAs<double>() * 100).ToString();
+                            FieldValue outstandingRatio = CalSpecificValue(ask_count_1, outstanding_shares, operaType.Division);
+                            SingleLetter_OutStanding_Shares = outstandingRatio.value == "--" ? "--" : (outstandingRatio.ValueAs<double>() * 100).ToString();
                             Dispatcher.BeginInvoke(new Action(() => { ControlPanelVisible(); }));
                         }
                         else
