@@ -337,9 +337,9 @@ namespace Weldalio.DataVisualization
 
             // Both caches must hold non-null data to skip the network round trip. A failed earlier
             // request stores null, so that security is fetched again.
-            if (OverlapRealtimeDataDic.TryGetValue(requestSecurity, out var overlapPreTrendReplyData1) && OverlapTrendReplyDataDic.TryGetValue(requestSecurity, out var overlapTrendReplyData1))
+            if (OverlapRealtimeDataDic.TryGetValue(requestSecurity, out var cachedPreTrendData) && OverlapTrendReplyDataDic.TryGetValue(requestSecurity, out var cachedTrendData))
             {
-                if (overlapPreTrendReplyData1 != null && overlapTrendReplyData1 != null)
+                if (cachedPreTrendData != null && cachedTrendData != null)
                 {
                     return true;
                 }
