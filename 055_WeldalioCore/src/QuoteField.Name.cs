@@ -4,7 +4,7 @@ namespace Weldalio.Core
 	{
 		/// <summary>
 		/// The field's name as the requests send it and the field lists are keyed by it: its id in
-		/// decimal (023's DataCenterExtension.11 sent Name where 121's same option request sends
+		/// decimal (023's DataCenterExtension.SecurityOrder sent Name where 121's same option request sends
 		/// FieldID.ToString(); DataCenter.Availables is keyed by it).
 		/// </summary>
 		public string Name => FieldID.ToString();

@@ -11,7 +11,7 @@ namespace Weldalio.MarketData.Utils
     {
         /// <summary>
         /// The moment the slice is taken: the local clock when read, as the V1 market request
-        /// (DataCenterExtension.12's RequestMarketDataV1Async) takes for a request without a time.
+        /// (DataCenterExtension.DataRequests's RequestMarketDataV1Async) takes for a request without a time.
         /// </summary>
         public static DateTime? SliceDateTime => DateTime.Now;
     }

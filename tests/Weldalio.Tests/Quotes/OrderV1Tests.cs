@@ -10,7 +10,7 @@ using Xunit;
 namespace Weldalio.Tests.Quotes
 {
     /// <summary>
-    /// The V1 sort and realtime requests of 023's DataCenterExtension.11/.12/.13 on the paths that send
+    /// The V1 sort and realtime requests of 023's DataCenterExtension.SecurityOrder/.DataRequests/.DataWithCache on the paths that send
     /// nothing (a V1 request's id and keys are hidden StringTable entries): the local sort
     /// and the merge of the markets' sorted rows.
     /// </summary>

@@ -10,7 +10,7 @@ using Weldalio.Core.Protocols;
 namespace Weldalio.Core
 {
     /// <summary>
-    /// What the V1 sort and realtime requests of DataCenterExtension.11/.12/.13 (and the requests of the
+    /// What the V1 sort and realtime requests of DataCenterExtension.SecurityOrder/.DataRequests/.DataWithCache (and the requests of the
     /// other 023 partials) call:
     /// the split of a sort request by market, the merge of the markets' sorted rows, the local sort
     /// of securities over the data pool, and the request text and trace forms (the last forward to

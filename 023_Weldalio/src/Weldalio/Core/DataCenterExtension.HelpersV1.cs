@@ -8,7 +8,7 @@ using Weldalio.Core.Protocols;
 namespace Weldalio.Core
 {
     /// <summary>
-    /// What DataCenterExtension.4's V1 requests call and no built file holds: the multi-market
+    /// What DataCenterExtension.RequestsV1's V1 requests call and no built file holds: the multi-market
     /// stock-name request, the V1 forms of 121's calculator-id passes, the per-market split and
     /// the key=value pair of a subscription payload.
     /// </summary>
@@ -79,7 +79,7 @@ namespace Weldalio.Core
         }
     }
 
-    /// <summary>The options of a V1 session-data request's head: those of the other V1 requests of DataCenterExtension.4.</summary>
+    /// <summary>The options of a V1 session-data request's head: those of the other V1 requests of DataCenterExtension.RequestsV1.</summary>
     internal static class F
     {
         internal const uint m = 8192U;
