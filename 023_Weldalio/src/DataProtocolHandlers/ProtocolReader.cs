@@ -302,13 +302,13 @@ namespace DataProtocolHandlers
             {
                 return string.Empty;
             }
-            int num = i;
-            while (num < length && source[num] != 0)
+            int end = i;
+            while (end < length && source[end] != 0)
             {
-                num++;
+                end++;
             }
-            int num2 = Math.Min(num, length) - i;
-            return WeldalioHelper.GbkEncoding.GetString(source + i, num2);
+            int byteCount = Math.Min(end, length) - i;
+            return WeldalioHelper.GbkEncoding.GetString(source + i, byteCount);
         }
 
         private enum RecordLayout
@@ -353,20 +353,20 @@ namespace DataProtocolHandlers
                                 foreach (HdV1BucketIndex item in BucketIndexes)
                                 {
                                     DataTable dataTable = CreateTable(item.RecordBegin, item.RecordCount);
-                                    string text = QuoteFields.full_code.ToString();
-                                    if (!dataTable.Columns.Contains(text))
+                                    string columnName = QuoteFields.full_code.ToString();
+                                    if (!dataTable.Columns.Contains(columnName))
                                     {
-                                        DataColumn dataColumn = new DataColumn(text, typeof(string))
+                                        DataColumn dataColumn = new DataColumn(columnName, typeof(string))
                                         {
                                             ReadOnly = false,
                                             ColumnMapping = MappingType.Attribute
                                         };
                                         dataTable.Columns.Add(dataColumn);
-                                        string text2 = string.Format(StringTable.Text71(), item.Market, item.Code);
+                                        string fullCode = string.Format(StringTable.Text71(), item.Market, item.Code);
                                         for (int i = 0; i < dataTable.Rows.Count; i++)
                                         {
                                             DataRow dataRow = dataTable.Rows[i];
-                                            dataRow[text] = text2;
+                                            dataRow[columnName] = fullCode;
                                             break;
                                         }
                                     }
