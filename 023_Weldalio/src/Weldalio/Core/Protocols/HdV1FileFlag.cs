@@ -120,14 +120,14 @@ namespace Weldalio.Core.Protocols
 
         public static int GetHxFileHeadSize(int nCount, byte cOptions)
         {
-            int num = sizeof(HdV1FileFlag);
-            int num2 = nCount * sizeof(HdV1FieldDescr);
-            int num3 = num + num2;
+            int flagSize = sizeof(HdV1FileFlag);
+            int descrsSize = nCount * sizeof(HdV1FieldDescr);
+            int headSize = flagSize + descrsSize;
             if ((cOptions & 1) != 0)
             {
-                num3 += nCount * 2;
+                headSize += nCount * 2;
             }
-            return num3;
+            return headSize;
         }
 
         internal int RecordCount
