@@ -208,12 +208,12 @@ namespace Weldalio.Core.Protocols.Slot.GMS
 
         private void OnConnectStatus(CSharpGMS.Business.Events.ConnectMessageEventArgs args)
         {
-            int num = (int)args.Code;
-            string text = args.Code == SessoionEvent.Success ? " success" : " failed";
+            int code = (int)args.Code;
+            string result = args.Code == SessoionEvent.Success ? " success" : " failed";
             // CurrentEndPoint is set by ConnectAsync, so this handler assumes a connect was
             // started first.
-            string text2 = CurrentEndPoint.Address.ToString();
-            Logger.ConnectInfo($"GMS connect {text2}:{CurrentEndPoint.Port}{text} Code={num}", text2, "GMS");
+            string address = CurrentEndPoint.Address.ToString();
+            Logger.ConnectInfo($"GMS connect {address}:{CurrentEndPoint.Port}{result} Code={code}", address, "GMS");
             // Timeouts and cancellations are left out of the monitoring post; only the connect log
             // line above records them.
             if (args.Code != SessoionEvent.Success && (args.ErrorType == GmsConnectErrorType.ConnectTimeout || args.ErrorType == GmsConnectErrorType.ConnectCanceled))
@@ -225,7 +225,7 @@ namespace Weldalio.Core.Protocols.Slot.GMS
             {
                 ErrorType = args.ErrorType.ToString(),
                 args.Message,
-                EndPoint = $"{text2}:{CurrentEndPoint.Port}"
+                EndPoint = $"{address}:{CurrentEndPoint.Port}"
             };
             string value = JsonSerializer.Serialize(status);
             Weldalio.Measurablity.ToolSet.Current.PerformanceMonitor?.PostLog(
