@@ -8,7 +8,7 @@ using Weldalio.Core.Protocols;
 namespace Weldalio.Core
 {
     /// <summary>
-    /// What DataCenterExtension.RequestsV1's V1 requests call and no built file holds: the multi-market
+    /// What DataCenterExtension.RequestsV1's V1 requests call: the multi-market
     /// stock-name request, the V1 forms of 121's calculator-id passes, the per-market split and
     /// the key=value pair of a subscription payload.
     /// </summary>
