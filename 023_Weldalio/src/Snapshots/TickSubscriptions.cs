@@ -33,7 +33,7 @@ namespace Snapshots {
         internal static ITickMarketReplyData ParseTickMarketReply(JsonElement element,
             Func<Security, int, ITickMarketReplyData> createReplyData) {
             var security  = JsonElementExtensions.ToSecurity(element);
-            var fields    = JsonElementExtensions.GetQuoteFields(element, (TradeClass)1).ToList();
+            var fields    = JsonElementExtensions.GetQuoteFields(element, TradeClass.Intraday).ToList();
             var valueNode = element.GetProperty(GmsJsonDefine.ValueNode);
             var replyData = createReplyData(security, valueNode.GetArrayLength());
             var timeTable = (ITimeTableReplyData)replyData;
