@@ -632,7 +632,7 @@ namespace Module.TransactionDetails
             out_put_data(false);
             out_put_trade_map();
         }
-        private void fp(object sender, RoutedEventArgs e)
+        private void right_image_click(object sender, RoutedEventArgs e)
         {
             if (br_expand.IsVisible == true)
             {

@@ -395,7 +395,7 @@ namespace Module.TransactionDetails
 			lb_right_image.Height = 60;
 			lb_right_image.Width = 12;
 			lb_right_image.ToolTip = "隐藏分布图";
-			lb_right_image.Click += fp;
+			lb_right_image.Click += right_image_click;
 
 			var sc2 = new ScrollViewer
 			{
