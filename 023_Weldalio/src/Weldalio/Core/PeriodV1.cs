@@ -24,7 +24,7 @@ namespace Weldalio.Core
 
         /// <summary>
         /// The minute count is added to 0x3000, so 3 gives 0x3003. A count of 0x1000 or more
-        /// reaches the Day range that A checks.
+        /// reaches the Day range that FormatPeriodTime checks.
         /// </summary>
         public static ushort NMinutePeriod(ushort nMinute)
         {
@@ -45,7 +45,7 @@ namespace Weldalio.Core
         /// <param name="period"></param>
         /// <param name="time"></param>
         /// <returns></returns>
-        private static string A(ushort period, long time)
+        private static string FormatPeriodTime(ushort period, long time)
         {
             // Periods below Trend are tick-style data, and the Unix timestamp is sent unchanged.
             if (period >= 0 && period < Trend) //分笔数据
@@ -77,7 +77,7 @@ namespace Weldalio.Core
         /// <param name="period"></param>
         /// <param name="time"></param>
         /// <returns></returns>
-        private static string A(ushort period, DateTime time)
+        private static string FormatPeriodTime(ushort period, DateTime time)
         {
             // Same range rules as the timestamp overload, but tick periods turn the DateTime back
             // into a Unix timestamp.
@@ -118,7 +118,7 @@ namespace Weldalio.Core
             // that many bars back from the end.
             if (lBeginTime>0)
             {
-                l = A(period, lBeginTime );
+                l = FormatPeriodTime(period, lBeginTime );
             }
             else
             {
@@ -129,7 +129,7 @@ namespace Weldalio.Core
             // times.
             if (rEndTime>1000)
             {
-                r = A(period,  rEndTime );
+                r = FormatPeriodTime(period,  rEndTime );
             }
             else
             {
@@ -151,8 +151,8 @@ namespace Weldalio.Core
         {
             if (lTime>0)
             {
-                var time=A( period,lTime);
-                // Every branch of A returns digits, so this parse only fails if the text is not a
+                var time=FormatPeriodTime( period,lTime);
+                // Every branch of FormatPeriodTime returns digits, so this parse only fails if the text is not a
                 // number; the special case returns 2999.
                 return long.Parse(time);
             }
@@ -168,7 +168,7 @@ namespace Weldalio.Core
         {
             if (lTime>1000)
             {
-                var time=A( period,lTime);
+                var time=FormatPeriodTime( period,lTime);
                 return long.Parse(time);
             }
             return lTime;
@@ -181,13 +181,13 @@ namespace Weldalio.Core
         /// <returns></returns>
         public static long GetBeginTimeByPeriod(long lTime, Period period)
         {
-            // The period id is mapped first, because the range checks in A only know V1 codes.
+            // The period id is mapped first, because the range checks in FormatPeriodTime only know V1 codes.
             ushort tmpPeriod = Period2V1Id(period);
             if (lTime > 0)
             {
                 // The timestamp goes through the DateTime overload, so a tick period re-encodes it
                 // to a Unix timestamp.
-                var time = A(tmpPeriod, Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(lTime));
+                var time = FormatPeriodTime(tmpPeriod, Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(lTime));
                 return long.Parse(time);
             }
             return lTime;
@@ -203,8 +203,8 @@ namespace Weldalio.Core
             ushort tmpPeriod = Period2V1Id(period);
             if (lTime>1000)
             {
-                // Unlike the begin overload, this one passes the timestamp straight to A.
-                var time = A(tmpPeriod, lTime);
+                // Unlike the begin overload, this one passes the timestamp straight to FormatPeriodTime.
+                var time = FormatPeriodTime(tmpPeriod, lTime);
                 return long.Parse(time);
             }
             return lTime;
