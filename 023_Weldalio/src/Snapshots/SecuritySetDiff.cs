@@ -11,20 +11,20 @@ namespace Snapshots
         /// With null streaming input, the first list is the whole snapshot set and the second is
         /// empty.
         /// </summary>
-        public static (IEnumerable<Security> list1, IEnumerable<Security> list2) SplitSecurityChanges(IEnumerable<Security> snapshotSecurities, IEnumerable<Security> streamingSecurities)
+        public static (IEnumerable<Security> added, IEnumerable<Security> removed) SplitSecurityChanges(IEnumerable<Security> snapshotSecurities, IEnumerable<Security> streamingSecurities)
         {
-            IEnumerable<Security> list1 = null;
-            IEnumerable<Security> list2 = new List<Security>();
+            IEnumerable<Security> added = null;
+            IEnumerable<Security> removed = new List<Security>();
             if (streamingSecurities != null)
             {
-                list1 = snapshotSecurities.Except(streamingSecurities);
-                list2 = streamingSecurities.Except(snapshotSecurities);
+                added = snapshotSecurities.Except(streamingSecurities);
+                removed = streamingSecurities.Except(snapshotSecurities);
             }
-            if (list1 == null)
+            if (added == null)
             {
-                list1 = snapshotSecurities;
+                added = snapshotSecurities;
             }
-            return (list1, list2);
+            return (added, removed);
         }
     }
 }
