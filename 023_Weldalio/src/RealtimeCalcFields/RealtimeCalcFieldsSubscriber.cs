@@ -231,19 +231,19 @@ namespace RealtimeCalcFields
         /// 合并两个数据，且可返回null
         /// </summary>
         /// <param name="result"></param>
-        /// <param name="result2"></param>
+        /// <param name="overrides"></param>
         /// <returns></returns>
-        private IDictionary<Security, IDictionary<QuoteField, object>> CombineData(IDictionary<Security, IDictionary<QuoteField, object>> result, IDictionary<Security, IDictionary<QuoteField, object>> result2) {
-            if (result2 == null || result2.Count == 0) {
+        private IDictionary<Security, IDictionary<QuoteField, object>> CombineData(IDictionary<Security, IDictionary<QuoteField, object>> result, IDictionary<Security, IDictionary<QuoteField, object>> overrides) {
+            if (overrides == null || overrides.Count == 0) {
                 return result;
             }
-            // Returns result2 as it is, so later changes to the returned map also change result2.
+            // Returns overrides as it is, so later changes to the returned map also change overrides.
             if (result == null) {
-                return result2;
+                return overrides;
             }
-            // Values in result2 overwrite those in result for the same security and field.
+            // Values in overrides overwrite those in result for the same security and field.
             // Security entries that result does not have are added by reference, not copied.
-            foreach (var r in result2) {
+            foreach (var r in overrides) {
                 if (!result.TryGetValue(r.Key, out IDictionary<QuoteField, object> dic)) {
                     result[r.Key] = r.Value;
                 }
