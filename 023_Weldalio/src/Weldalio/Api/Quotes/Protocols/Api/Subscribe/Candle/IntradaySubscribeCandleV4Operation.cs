@@ -114,8 +114,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Candle
         public ISubscribeDataBase ParseData(DataPushJob pushJob, ISubscribeDataBase prePaseData,
             DataResponse sourceData)
         {
-            var data = prePaseData;
-            return data;
+            return prePaseData;
         }
     }
 }
