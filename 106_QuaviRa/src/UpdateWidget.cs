@@ -95,32 +95,32 @@ namespace QuaviRa
             }
             Helps.OutPut($"args={argstr}");
 
-            var arg1 = new CommandLineArgs(args);
-            if (!arg1.ContainsKey("UserId") || !arg1.ContainsKey("BinPath")
-                || !arg1.ContainsKey("MainHandle") || !arg1.ContainsKey("UpdateValue")
-                || !arg1.ContainsKey("TradePath"))
+            var commandLine = new CommandLineArgs(args);
+            if (!commandLine.ContainsKey("UserId") || !commandLine.ContainsKey("BinPath")
+                || !commandLine.ContainsKey("MainHandle") || !commandLine.ContainsKey("UpdateValue")
+                || !commandLine.ContainsKey("TradePath"))
             {
                 Helps.OutPut("缺少必要参数");
                 Task.Run(() => SendErrorReportAsync()).Wait();
                 Environment.Exit(0);
             }
 
-            Helps.CurrentUserId = arg1["UserId"];
-            BinDir = arg1["BinPath"];
-            TradeDir = arg1["TradePath"];
+            Helps.CurrentUserId = commandLine["UserId"];
+            BinDir = commandLine["BinPath"];
+            TradeDir = commandLine["TradePath"];
 
-            if (!long.TryParse(arg1["MainHandle"], out var hand))
+            if (!long.TryParse(commandLine["MainHandle"], out var hand))
             {
                 Helps.OutPut("happ.exe 窗口句柄转换失败");
             }
             Hand = (IntPtr)hand;
-            var updatevalue = arg1["UpdateValue"];
+            var updatevalue = commandLine["UpdateValue"];
             var rawbyte = Convert.FromBase64String(updatevalue);
             ReplyXml = Encoding.UTF8.GetString(rawbyte);
 
             Info = new UpdateInfo(ReplyXml, BinDir);
 
-            Helps.OutPut("Hand=" + arg1["MainHandle"]);
+            Helps.OutPut("Hand=" + commandLine["MainHandle"]);
             Helps.OutPut("bindir=" + BinDir);
             Helps.OutPut("updatevalue=" + ReplyXml);
 
