@@ -30,13 +30,13 @@ namespace RealtimeCalcFields
 		protected override DataPushJob? CreatePushJob(DataCenter dataCenter, Security security, List<QuoteField> fields)
 		{
 			var dataModel = dataCenter.SubscribeTrendV2(StringTable.MH(), security, fields);
-			dataModel.Pushed += (arg1, arg2) =>
+			dataModel.Pushed += (pushJob, response) =>
 			{
-				var d = this.BuildSubscribeData(arg2 as DataResponseV2, security);
+				var d = this.BuildSubscribeData(response as DataResponseV2, security);
 				// The push is raised only when it holds rows for this security, so empty results
 				// from a code mismatch are dropped.
 				if (d != null && d.Data.ContainsKey(security))
-					arg1.RaisePushedEvent(d);
+					pushJob.RaisePushedEvent(d);
 			};
 			return dataModel;
 		}

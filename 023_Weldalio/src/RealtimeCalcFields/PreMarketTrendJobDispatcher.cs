@@ -28,13 +28,13 @@ namespace RealtimeCalcFields
 		{
 			var actualSec = security.GetActualSecurityV2();
 			var dataModel = dataCenter.SubscribeTrendV2(StringTable.MI(), actualSec, fields);
-			dataModel.Pushed += (arg1, arg2) =>
+			dataModel.Pushed += (pushJob, response) =>
 			{
 				// The original security is passed so the result is keyed by what the caller asked
 				// for, not by the actual security.
-				var d = this.BuildSubscribeData(arg2 as DataResponseV2, security);
+				var d = this.BuildSubscribeData(response as DataResponseV2, security);
 				if (d != null)
-					arg1.RaisePushedEvent(d);
+					pushJob.RaisePushedEvent(d);
 			};
 			return dataModel;
 		}
