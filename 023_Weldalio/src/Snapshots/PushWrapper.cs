@@ -42,9 +42,9 @@ namespace Snapshots
         /// <summary>
         /// 解析数据，然后转发给订阅者
         /// </summary>
-        /// <param name="arg1"></param>
+        /// <param name="pushJob"></param>
         /// <param name="e"></param>
-        private void OnParsePush(Weldalio.Core.Protocols.DataPushJob arg1, ISubscribeDataBase e)
+        private void OnParsePush(Weldalio.Core.Protocols.DataPushJob pushJob, ISubscribeDataBase e)
         {
             // Data that is not a T reaches subscribers as null.
             ParseDataPushed?.Invoke(this, e as T);
