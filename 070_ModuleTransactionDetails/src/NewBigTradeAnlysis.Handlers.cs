@@ -105,7 +105,7 @@ namespace Module.TransactionDetails
         /// This is attached to the help window stored in the module_window field, so the field must
         /// be set before the window loads.
         /// </summary>
-        private void help_window_Loaded(object sender2, RoutedEventArgs e2)
+        private void help_window_Loaded(object sender, RoutedEventArgs e)
         {
             module_window.SetTitleContent("远航超级资金使用说明");
             module_window.CaptionBar.Title.Margin = new Thickness(5, 0, 0, 0);
@@ -264,7 +264,7 @@ namespace Module.TransactionDetails
 
 
 
-        private void cal(object se1, RoutedEventArgs e1)
+        private void cal(object sender, RoutedEventArgs e)
         {
 
             Bratenor.Current.SendAction("", "", "超级资金.计算", Bratenor.input_mode_type.none, "");
