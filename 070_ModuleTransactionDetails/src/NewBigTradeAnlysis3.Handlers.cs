@@ -261,7 +261,7 @@ namespace Module.TransactionDetails
         /// <summary>
         /// 计算大单的金额
         /// </summary>
-        private void btn_cal_Click(object se1, RoutedEventArgs e1)
+        private void btn_cal_Click(object sender, RoutedEventArgs e)
         {
             Bratenor.Current.SendAction("", "", "超级资金.计算", Bratenor.input_mode_type.both_have, "");
             WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Unknown, BratenorUserInput.Unknown, BratenorBurying.Unknown,
