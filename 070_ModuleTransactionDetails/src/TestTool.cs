@@ -1053,7 +1053,7 @@ namespace Module.TransactionDetails
             }
         }
 
-        private void Number_box_TextChanged(object s1, TextChangedEventArgs e1)
+        private void Number_box_TextChanged(object sender, TextChangedEventArgs e)
         {
             double now;
             // Text that does not parse leaves the previous limit in place.
