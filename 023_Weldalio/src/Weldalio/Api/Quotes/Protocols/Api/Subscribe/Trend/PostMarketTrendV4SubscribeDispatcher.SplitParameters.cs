@@ -51,7 +51,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
         /// </summary>
         public IParamsTable<ITrendQuotePamameters> GetRequestModel(ITrendQuotePamameters dataModel)
         {
-            return (IParamsTable<ITrendQuotePamameters>)TrendParseHelper.SplitSubscribeTrendParametersV4<TrendPostMarketSubscribeParametersV4>(dataModel);
+            return TrendParseHelper.SplitSubscribeTrendParametersV4<TrendPostMarketSubscribeParametersV4>(dataModel);
         }
     }
 }
