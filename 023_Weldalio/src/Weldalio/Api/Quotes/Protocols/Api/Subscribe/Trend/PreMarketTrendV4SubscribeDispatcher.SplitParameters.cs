@@ -48,7 +48,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
         /// </summary>
         public IParamsTable<ITrendQuotePamameters> GetRequestModel(ITrendQuotePamameters dataModel)
         {
-            return (IParamsTable<ITrendQuotePamameters>)TrendParseHelper.SplitSubscribeTrendParametersV4<TrendPreMarketSubscribeParametersV4>(dataModel);
+            return TrendParseHelper.SplitSubscribeTrendParametersV4<TrendPreMarketSubscribeParametersV4>(dataModel);
         }
     }
 }
