@@ -104,16 +104,16 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
               // securities in the same order, only the fields are united. With the same fields in
               // the same order, only the securities are united. Anything else stays in the list
               // for its own request.
-              if (Helpers.IsSubset<Security>((IEnumerable<Security>) otherSubscription.Securities, (IEnumerable<Security>) mergedCodes) && Helpers.IsSubset<QuoteField>((IEnumerable<QuoteField>) otherSubscription.Fields, (IEnumerable<QuoteField>) mergedFields))
+              if (Helpers.IsSubset<Security>(otherSubscription.Securities, mergedCodes) && Helpers.IsSubset<QuoteField>(otherSubscription.Fields, mergedFields))
                 parameters.Remove(otherSubscription);
-              else if (otherSubscription.Securities.SequenceEqual<Security>((IEnumerable<Security>) mergedCodes))
+              else if (otherSubscription.Securities.SequenceEqual<Security>(mergedCodes))
               {
-                mergedFields = (IReadOnlyCollection<QuoteField>) mergedFields.Union<QuoteField>((IEnumerable<QuoteField>) otherSubscription.Fields).ToList<QuoteField>();
+                mergedFields = mergedFields.Union<QuoteField>(otherSubscription.Fields).ToList<QuoteField>();
                 parameters.Remove(otherSubscription);
               }
-              else if (otherSubscription.Fields.SequenceEqual<QuoteField>((IEnumerable<QuoteField>) mergedFields))
+              else if (otherSubscription.Fields.SequenceEqual<QuoteField>(mergedFields))
               {
-                mergedCodes = (IReadOnlyCollection<Security>) mergedCodes.Union<Security>((IEnumerable<Security>) otherSubscription.Securities).ToList<Security>();
+                mergedCodes = mergedCodes.Union<Security>(otherSubscription.Securities).ToList<Security>();
                 parameters.Remove(otherSubscription);
               }
             }
@@ -162,7 +162,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
       // ticks 0 and 2 only.
       if (this.requestConts % 2L != 0L)
       {
-        mergedFields = (IReadOnlyCollection<QuoteField>) mergedFields.Where<QuoteField>((Func<QuoteField, bool>) (field => !(field is DataApiField))).ToList<QuoteField>();
+        mergedFields = mergedFields.Where<QuoteField>((Func<QuoteField, bool>) (field => !(field is DataApiField))).ToList<QuoteField>();
         if (!mergedFields.Any<QuoteField>())
           return (IRealtimeReplyData) null;
       }
@@ -174,14 +174,14 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
       IReadOnlyCollection<QuoteField> fields)
     {
       List<QuoteField> quoteFields = new List<QuoteField>();
-      foreach (QuoteField quoteField in (IEnumerable<QuoteField>) fields)
+      foreach (QuoteField quoteField in fields)
       {
         if (!(quoteField is DataApiField))
           quoteFields.Add(quoteField);
       }
       // Returns null instead of making an empty request when every field is a DataApiField.
       if (!quoteFields.Any<QuoteField>())
-        return (IDictionary<Security, IDictionary<QuoteField, object>>) null;
+        return null;
       IRealtimeReplyData replyData = await DataCenter.Current.GetGroupedRealtimeAsync(ParamFactory.Realtime.Create(securities, (IReadOnlyCollection<QuoteField>) quoteFields));
       return replyData != null && replyData.Data != null && replyData.Data.Count > 0 ? replyData.Data : (IDictionary<Security, IDictionary<QuoteField, object>>) null;
     }
@@ -193,13 +193,13 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
       IReadOnlyCollection<QuoteField> fields)
     {
       List<string> indexIds = new List<string>();
-      foreach (QuoteField quoteField in (IEnumerable<QuoteField>) fields)
+      foreach (QuoteField quoteField in fields)
       {
         if (quoteField is DataApiField dataApiField)
           indexIds.Add(dataApiField.IndexId);
       }
       if (!indexIds.Any<string>())
-        return (IDictionary<Security, IDictionary<QuoteField, object>>) null;
+        return null;
       Dictionary<string, string> dictionary = new Dictionary<string, string>()
       {
         {
@@ -235,9 +235,9 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
               // Index ids with no known field, or with a field marked IsBad, are left out of the
               // result.
               if (!(dataApiFieldByIndexId == (DataApiField) null) && !((Field) dataApiFieldByIndexId).IsBad)
-                valuePairs[(QuoteField) dataApiFieldByIndexId] = (object) responseSpecificMataData.Data[index].Value;
+                valuePairs[(QuoteField) dataApiFieldByIndexId] = responseSpecificMataData.Data[index].Value;
             }
-            dic[key] = (IDictionary<QuoteField, object>) valuePairs;
+            dic[key] = valuePairs;
           }
         }
       }
@@ -256,7 +256,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         return data;
       if (data == null)
         return mergedData;
-      foreach (KeyValuePair<Security, IDictionary<QuoteField, object>> keyValuePair1 in (IEnumerable<KeyValuePair<Security, IDictionary<QuoteField, object>>>) mergedData)
+      foreach (KeyValuePair<Security, IDictionary<QuoteField, object>> keyValuePair1 in mergedData)
       {
         IDictionary<QuoteField, object> valuePairs;
         if (!data.TryGetValue(keyValuePair1.Key, out valuePairs))
@@ -265,7 +265,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         }
         else
         {
-          foreach (KeyValuePair<QuoteField, object> keyValuePair2 in (IEnumerable<KeyValuePair<QuoteField, object>>) keyValuePair1.Value)
+          foreach (KeyValuePair<QuoteField, object> keyValuePair2 in keyValuePair1.Value)
             valuePairs[keyValuePair2.Key] = keyValuePair2.Value;
         }
       }
