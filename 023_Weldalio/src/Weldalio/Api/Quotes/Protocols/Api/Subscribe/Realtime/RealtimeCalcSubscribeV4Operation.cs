@@ -66,7 +66,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
             // still receive the pushed data below.
             if (!(pushJob.Subscription.Subscribe is IRealtimeQuoteParameters subscribe))
               return;
-            securities.UnionWith((IEnumerable<Core.Security>) subscribe.Securities);
+            securities.UnionWith(subscribe.Securities);
             fields.UnionWith(subscribe.Fields);
           }));
           // The request is the full cross product. For example, {A}x{f1} plus {B}x{f2} fetches A
