@@ -81,7 +81,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
           // Largest security sets come first, so each dequeued request is the most likely to
           // absorb the smaller ones that follow. Jobs whose Subscribe is not
           // IRealtimeQuoteParameters become null here.
-          List<IRealtimeQuoteParameters> parameters = requestPushJobs.Select<DataPushJob, IRealtimeQuoteParameters>((Func<DataPushJob, IRealtimeQuoteParameters>) (pushJob => pushJob.Subscription.Subscribe as IRealtimeQuoteParameters)).OrderByDescending<IRealtimeQuoteParameters, int>((Func<IRealtimeQuoteParameters, int>) (s => s.Securities.Count)).ToList<IRealtimeQuoteParameters>();
+          List<IRealtimeQuoteParameters> parameters = requestPushJobs.Select<DataPushJob, IRealtimeQuoteParameters>(pushJob => pushJob.Subscription.Subscribe as IRealtimeQuoteParameters).OrderByDescending<IRealtimeQuoteParameters, int>(s => s.Securities.Count).ToList<IRealtimeQuoteParameters>();
           Queue queue = new Queue((ICollection) parameters);
           IRealtimeReplyData replyDate = (IRealtimeReplyData) null;
           while (queue.Count > 0)
@@ -136,7 +136,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
             realtimeSubscribeData.Data = replyDate.Data;
             RealtimeSubscribeData subscribeData = realtimeSubscribeData;
             // Every job receives the same combined data, including securities it did not ask for.
-            requestPushJobs.ForEach((Action<DataPushJob>) (pushJob => pushJob.RaisePushedEvent((ISubscribeDataBase) subscribeData)));
+            requestPushJobs.ForEach(pushJob => pushJob.RaisePushedEvent((ISubscribeDataBase) subscribeData));
           }
         }
       }
@@ -162,7 +162,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
       // ticks 0 and 2 only.
       if (this.requestConts % 2L != 0L)
       {
-        mergedFields = mergedFields.Where<QuoteField>((Func<QuoteField, bool>) (field => !(field is DataApiField))).ToList<QuoteField>();
+        mergedFields = mergedFields.Where<QuoteField>(field => !(field is DataApiField)).ToList<QuoteField>();
         if (!mergedFields.Any<QuoteField>())
           return (IRealtimeReplyData) null;
       }
@@ -208,7 +208,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         }
       };
       SpecificCodeSelectors specificCodeSelectors = this.DataAccessor.ParameterFactory.Builders.CreateSpecificCodeSelectors().IncludeCodes(securities.ToList<Security>()).Build();
-      List<SpecificIndexes> list = indexIds.Select<string, SpecificIndexes>((Func<string, SpecificIndexes>) (item => this.DataAccessor.ParameterFactory.Builders.CreateSpecificIndexes().Build(item))).ToList<SpecificIndexes>();
+      List<SpecificIndexes> list = indexIds.Select<string, SpecificIndexes>(item => this.DataAccessor.ParameterFactory.Builders.CreateSpecificIndexes().Build(item)).ToList<SpecificIndexes>();
       IQueryTelsatixSpecificParameters parameters = this.DataAccessor.ParameterFactory.TelsatixBuilders.CreateSpecificParameters(specificCodeSelectors, list, null, null, null);
       IResult<ITelsatixSpecificDataResponse> resultResult = await this.DataAccessor.QueryTelsatixSpecificDataAsync(parameters, null, (IDictionary<string, string>) dictionary);
       Dictionary<Security, IDictionary<QuoteField, object>> dic = new Dictionary<Security, IDictionary<QuoteField, object>>();
@@ -216,7 +216,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
       // an empty dictionary is returned, not null.
       if (resultResult?.Value?.Data?.Data != null && resultResult.Value.ErrorCode == BussinessResponseCode.Succeeded)
       {
-        List<string> indexes = resultResult.Value.Data.Indexes?.Select<ResponseSpecificMetaIndex, string>((Func<ResponseSpecificMetaIndex, string>) (item => item.IndexId)).ToList<string>();
+        List<string> indexes = resultResult.Value.Data.Indexes?.Select<ResponseSpecificMetaIndex, string>(item => item.IndexId).ToList<string>();
         List<ResponseSpecificMataData> data1 = resultResult.Value.Data.Data;
         foreach (ResponseSpecificMataData responseSpecificMataData in data1)
         {
