@@ -60,7 +60,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         {
           HashSet<Core.Security> securities = new HashSet<Core.Security>();
           HashSet<QuoteField> fields = new HashSet<QuoteField>();
-          requestPushJobs.ForEach((System.Action<DataPushJob>) (pushJob =>
+          requestPushJobs.ForEach(pushJob =>
           {
             // Jobs whose Subscribe is not IRealtimeQuoteParameters are skipped here, but they
             // still receive the pushed data below.
@@ -68,7 +68,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
               return;
             securities.UnionWith(subscribe.Securities);
             fields.UnionWith(subscribe.Fields);
-          }));
+          });
           // The request is the full cross product. For example, {A}x{f1} plus {B}x{f2} fetches A
           // and B with both f1 and f2.
           IRealtimeReplyData result = await DataCenter.Current.GetGroupedRealtimeAsync(ParamFactory.Realtime.Create((IReadOnlyCollection<Core.Security>) securities, (IReadOnlyCollection<QuoteField>) fields));
@@ -77,7 +77,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
             RealtimeSubscribeData realtimeSubscribeData = new RealtimeSubscribeData();
             realtimeSubscribeData.Data = result.Data;
             RealtimeSubscribeData subscribeData = realtimeSubscribeData;
-            requestPushJobs.ForEach((System.Action<DataPushJob>) (pushJob => pushJob.RaisePushedEvent((ISubscribeDataBase) subscribeData)));
+            requestPushJobs.ForEach(pushJob => pushJob.RaisePushedEvent((ISubscribeDataBase) subscribeData));
           }
         }
       }
