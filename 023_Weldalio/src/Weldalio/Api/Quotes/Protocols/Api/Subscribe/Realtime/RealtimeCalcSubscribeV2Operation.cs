@@ -164,7 +164,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
       {
         mergedFields = mergedFields.Where<QuoteField>(field => !(field is DataApiField)).ToList<QuoteField>();
         if (!mergedFields.Any<QuoteField>())
-          return (IRealtimeReplyData) null;
+          return null;
       }
       return await DataCenter.Current.GetGroupedRealtimeAsync(ParamFactory.Realtime.Create(mergedCodes, mergedFields));
     }
@@ -288,7 +288,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         this._timer.Enabled = this._pushJobs != null && this._pushJobs.Any<DataPushJob>();
       }
       await Task.CompletedTask;
-      return (DataSubscription) null;
+      return null;
     }
 
     public bool IsFilter(ISubscribe subscribe, DataPushKey key) => false;
