@@ -104,7 +104,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         this._timer.Enabled = this._pushJobs != null && this._pushJobs.Any<DataPushJob>();
       }
       await Task.CompletedTask;
-      return (DataSubscription) null;
+      return null;
     }
 
     public bool IsFilter(ISubscribe subscribe, DataPushKey key) => false;
