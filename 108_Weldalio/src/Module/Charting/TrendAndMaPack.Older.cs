@@ -14,7 +14,7 @@ namespace Module.Charting
     public sealed partial class TrendAndMaPack : TrendBasePack, IFunctionSettable
     {
         // Older copies of the methods that TrendAndMaPack_Single.cs holds in its newer form; moved here
-        // from TrendAndMaPack.2.cs, whose other methods build.
+        // from TrendAndMaPack.Request.cs, whose other methods build.
         /// <summary>
         /// 竞价回包
         /// </summary>
