@@ -5,7 +5,7 @@ using Xunit;
 namespace Weldalio.Tests.Charting
 {
     /// <summary>
-    /// The icon a K-line bar's buy/sell points get (CandlePack.2 asks TradePointManager for it): buys only,
+    /// The icon a K-line bar's buy/sell points get (CandlePack.Data asks TradePointManager for it): buys only,
     /// sells only, or both on one bar; orders that did not fill do not count.
     /// </summary>
     public class TradePointIconTests

@@ -6,7 +6,7 @@ using Weldalio.Core;
 namespace Weldalio.Sdk.Trade
 {
     /// <summary>
-    /// The tip of a K-line bar's buy/sell icon (CandlePack.2 makes it from the bar's points): the intraday
+    /// The tip of a K-line bar's buy/sell icon (CandlePack.Data makes it from the bar's points): the intraday
     /// tip of each point of the bar, earliest first, one under the other.
     /// </summary>
     public class BTSCandleTip : UserControl

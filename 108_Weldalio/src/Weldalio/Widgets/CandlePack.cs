@@ -814,7 +814,7 @@ namespace Weldalio.Widgets {
 		/// 存放信息元素，需要区分的颜色
 		/// </summary>
 		// The news-colour cache of get_kxyd_color_and_cache (another generation than the news cache
-		// kxyd_cache, which holds the top-level kxyd_time_info that CandlePack.3 and the chart mask read):
+		// kxyd_cache, which holds the top-level kxyd_time_info that CandlePack.Feed and the chart mask read):
 		// its own class and field, so both compile. The method stands in CandlePack.Older.cs, out of the build.
 		ConcurrentDictionary<System.DateTime, kxyd_color_info> kxyd_color_cache = new ConcurrentDictionary<System.DateTime, kxyd_color_info>();
 

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The chart group's answer to an overlay removed on its candle chart (CandlePack.6's delete
+    /// The chart group's answer to an overlay removed on its candle chart (CandlePack.OverLap's delete
     /// button).
     /// </summary>
     public partial class ChartGroupWidget

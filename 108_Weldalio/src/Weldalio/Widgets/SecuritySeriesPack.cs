@@ -139,7 +139,7 @@ namespace Weldalio.Widgets
         //大盘K线是否没有主动请求分时
         public bool _is_from_security_cast;
         public bool hasRequested;
-        /// <summary>The pane is shown pinned outside its chart: the main candle pack redraws it with the visible panes (CandlePack.7). No pane sets it yet, so it starts false.</summary>
+        /// <summary>The pane is shown pinned outside its chart: the main candle pack redraws it with the visible panes (CandlePack.Axis). No pane sets it yet, so it starts false.</summary>
         public bool is_show_pin_momement;
 
         public double pre_mouse_x;
