@@ -33,7 +33,7 @@ namespace Weldalio.Widgets
     /// <summary>
     /// The chart group's constructor: it builds the parts that the other partials' fields name and
     /// CreateDefaultLayout lays out (as the older chart_group_Widget's field initializers do), then hooks the group's handlers of the "token" region
-    /// (ChartGroupWidget.16) and the keyboard and wheel (ChartGroupWidget.Input).
+    /// (ChartGroupWidget.Statistic) and the keyboard and wheel (ChartGroupWidget.Input).
     /// </summary>
     public partial class ChartGroupWidget
     {

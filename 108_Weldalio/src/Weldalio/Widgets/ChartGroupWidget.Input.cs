@@ -10,7 +10,7 @@ namespace Weldalio.Widgets
     /// <summary>
     /// The chart group's keyboard, wheel, auction-area and visibility members that its partials call (as the older
     /// chart_group_Widget's): the
-    /// zoom buttons raise Up/Down key presses (ChartGroupWidget.10/.11), the group's wheel handler and the
+    /// zoom buttons raise Up/Down key presses (ChartGroupWidget.TrendPacks/.CandlePacks), the group's wheel handler and the
     /// floating box's key handler forward here, and a new security shows or hides the auction area.
     /// </summary>
     public partial class ChartGroupWidget
