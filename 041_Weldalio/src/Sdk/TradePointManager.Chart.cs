@@ -6,7 +6,7 @@ using Weldalio.Core;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// The buy/sell points as the candle and intraday charts ask for them (CandlePack.Data, TrendAndMaPack.2,
+    /// The buy/sell points as the candle and intraday charts ask for them (CandlePack.Data, TrendAndMaPack.Replies,
     /// 063's BTSpoints): today's intraday points, one bar's history points and the icon a bar's points get.
     /// </summary>
     public partial class TradePointManager

@@ -12,7 +12,7 @@ namespace Weldalio.Widgets
     {
         /// <summary>
         /// An overlaid security's range over the trend: the overlay axis' max and min, and the day's high,
-        /// low and previous close (NaN until known), as in 051's TrendAndMaPack.MulityReplies. (.8 names it linse_info)
+        /// low and previous close (NaN until known), as in 051's TrendAndMaPack.MulityReplies. (TrendAndMaPack.DataReceived names it linse_info)
         /// </summary>
         internal class lap_info
         {
@@ -23,7 +23,7 @@ namespace Weldalio.Widgets
             public double pre = double.NaN;
         }
 
-        /// <summary>Handles one push of an overlaid security on the UI thread (TrendAndMaPack.8).</summary>
+        /// <summary>Handles one push of an overlaid security on the UI thread (TrendAndMaPack.DataReceived).</summary>
         partial void data_received_cb_extend1(DataPushJob push_job, DataResponse data1, bool is_auction);
 
         /// <summary>
