@@ -688,9 +688,9 @@ namespace Weldalio.Widgets
 			{
 				return;
 			}
-			double num = base.ActualWidth;
-			double num2 = num - (_data_grid.BorderThickness.Left + _data_grid.BorderThickness.Right);
-			double num3 = 54.0;
+			double widget_width = base.ActualWidth;
+			double inner_width = widget_width - (_data_grid.BorderThickness.Left + _data_grid.BorderThickness.Right);
+			double narrow_width = 54.0;
 			if (mode == WidgetMode.Brief)
 			{
 				ResizeBriefGridColumnWidth();
@@ -702,18 +702,18 @@ namespace Weldalio.Widgets
 			{
 				// With the trade-count column, time and count get 54 px each and price and volume
 				// split the rest; e.g. 300 px leaves 96 px each.
-				double num4 = (num2 - num3 * 2.0) / 2.0;
-				_data_grid.Columns[0].Width = num3;
-				_data_grid.Columns[1].Width = num4;
-				_data_grid.Columns[2].Width = num4;
-				_data_grid.Columns[3].Width = num3;
+				double split_width = (inner_width - narrow_width * 2.0) / 2.0;
+				_data_grid.Columns[0].Width = narrow_width;
+				_data_grid.Columns[1].Width = split_width;
+				_data_grid.Columns[2].Width = split_width;
+				_data_grid.Columns[3].Width = narrow_width;
 				return;
 			}
 			if (_is_show_count)
 			{
-				double num5 = num2 - num3;
-				_data_grid.Columns[0].Width = num3;
-				_data_grid.Columns[1].Width = num5 - 5.0;
+				double rest_width = inner_width - narrow_width;
+				_data_grid.Columns[0].Width = narrow_width;
+				_data_grid.Columns[1].Width = rest_width - 5.0;
 				_data_grid.Columns[2].Width = 0.0;
 				_data_grid.Columns[3].Width = 0.0;
 				_data_grid.Columns[2].Visibility = Visibility.Collapsed;
@@ -722,12 +722,12 @@ namespace Weldalio.Widgets
 			}
 			// Without the trade-count column, time widens by 15 px to 69 and price and volume
 			// share what remains.
-			double num6 = (num2 - num3 - 15.0) / 2.0;
+			double price_volume_width = (inner_width - narrow_width - 15.0) / 2.0;
 			_data_grid.HorizontalContentAlignment = HorizontalAlignment.Stretch;
 			_data_grid.HorizontalAlignment = HorizontalAlignment.Stretch;
-			_data_grid.Columns[0].Width = num3 + 15.0;
-			_data_grid.Columns[1].Width = num6;
-			_data_grid.Columns[2].Width = num6;
+			_data_grid.Columns[0].Width = narrow_width + 15.0;
+			_data_grid.Columns[1].Width = price_volume_width;
+			_data_grid.Columns[2].Width = price_volume_width;
 			_data_grid.Columns[3].Width = 0.0;
 			_data_grid.Columns[3].Visibility = Visibility.Collapsed;
 		}
@@ -1101,31 +1101,31 @@ namespace Weldalio.Widgets
 				TradeHistroyDataItem tradeHistroyDataItem = reply.data[0];
 				FieldValue value = FieldValue.bad_value;
 				tradeHistroyDataItem.values.TryGetValue(QuoteFields.transaction_count, out value);
-				double num = value.ValueAsDouble();
-				if (!double.IsNaN(num) && (action.Equals(KeyAction.PageUp) || action.Equals(KeyAction.KeyUp)))
+				double oldest_transaction_count = value.ValueAsDouble();
+				if (!double.IsNaN(oldest_transaction_count) && (action.Equals(KeyAction.PageUp) || action.Equals(KeyAction.KeyUp)))
 				{
-					PreBidCountUp = (int)num;
+					PreBidCountUp = (int)oldest_transaction_count;
 				}
 				// A fresh load asks for RequestCount + 10 ticks; when more than RequestCount came
 				// back, the oldest item only seeds PreBidCount as the baseline for the per-trade
 				// count differences and is not displayed.
 				if (action.Equals(KeyAction.None) && count > RequestCount)
 				{
-					PreBidCount = (int)num;
+					PreBidCount = (int)oldest_transaction_count;
 					reply.data.RemoveAt(0);
 				}
 				FieldValue value2 = FieldValue.bad_value;
 				tradeHistroyDataItem.values.TryGetValue(QuoteFields.volclass, out value2);
-				int num2 = value2.ValueAsInt32();
+				int volume_class = value2.ValueAsInt32();
 				// Volume classes 16, 17 and 21 carry their own running counter in QZXCCBHL, whose
 				// first value is kept as the baseline instead of transaction_count.
 				if (count >= RequestCount)
 				{
-					if (num2 == 16 || num2 == 17 || num2 == 21)
+					if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 					{
 						tradeHistroyDataItem.values.TryGetValue(QuoteFields.QZXCCBHL, out var value3);
-						int num3 = value3.ValueAsInt32();
-						first_xsd = num3;
+						int running_count = value3.ValueAsInt32();
+						first_xsd = running_count;
 					}
 					else
 					{
@@ -1143,7 +1143,7 @@ namespace Weldalio.Widgets
 					}
 					reply.data.RemoveAt(reply.data.Count - 1);
 				}
-				else if (num2 == 16 || num2 == 17 || num2 == 21)
+				else if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 				{
 					last_xsd = first_xsd;
 				}
@@ -1243,74 +1243,74 @@ namespace Weldalio.Widgets
 					i.values.TryGetValue(QuoteFields.latest_transaction_volume, out value2);
 					i.values.TryGetValue(QuoteFields.volclass, out value3);
 					i.values.TryGetValue(QuoteFields.transaction_count, out value4);
-					double num = value.ValueAsDouble();
-					double num2 = value2.ValueAsDouble();
-					int num3 = value3.ValueAsInt32();
-					double num4 = value4.ValueAsDouble();
-					string text = string.Empty;
-					string text2 = string.Empty;
+					double price_value = value.ValueAsDouble();
+					double volume_value = value2.ValueAsDouble();
+					int volume_class = value3.ValueAsInt32();
+					double cumulative_count = value4.ValueAsDouble();
+					string price_text = string.Empty;
+					string volume_text = string.Empty;
 					// A volume of double.MinValue marks an empty tick, which is skipped.
-					if (num2 == double.MinValue)
+					if (volume_value == double.MinValue)
 					{
 						return;
 					}
-					if (!double.IsNaN(num))
+					if (!double.IsNaN(price_value))
 					{
-						text = num.ToString();
+						price_text = price_value.ToString();
 					}
-					if (!double.IsNaN(num2))
+					if (!double.IsNaN(volume_value))
 					{
-						text2 = num2.ToString();
+						volume_text = volume_value.ToString();
 					}
 					tradeHistoryTransactionList.m_bidscount = string.Empty;
 					// A push that did not update the cumulative count reuses the last one, so its
 					// row shows 0.
-					if (num4.IsPushNoUpdate())
+					if (cumulative_count.IsPushNoUpdate())
 					{
-						num4 = PreBidCount;
+						cumulative_count = PreBidCount;
 					}
-					if (!double.IsNaN(num4))
+					if (!double.IsNaN(cumulative_count))
 					{
-						int num5 = Convert.ToInt32(num4);
+						int total_count = Convert.ToInt32(cumulative_count);
 						if (action.Equals(KeyAction.PageUp) || action.Equals(KeyAction.KeyUp))
 						{
 							// Trade count for one row is the difference between consecutive
 							// cumulative transaction counts, e.g. 1530 after 1527 shows 3; the
 							// sign is dropped because paging walks from older to newer in the
 							// reply order.
-							int num6 = num5 - PreBidCountUp;
-							if (num6 == int.MinValue)
+							int up_count_diff = total_count - PreBidCountUp;
+							if (up_count_diff == int.MinValue)
 							{
 								return;
 							}
-							PreBidCountUp = num5;
-							if (num3 == 16 || num3 == 17 || num3 == 21)
+							PreBidCountUp = total_count;
+							if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 							{
 								i.values.TryGetValue(QuoteFields.QZXCCBHL, out var value5);
-								int num7 = value5.ValueAsInt32();
-								num6 = num7 - first_xsd;
-								first_xsd = num7;
+								int up_running_count = value5.ValueAsInt32();
+								up_count_diff = up_running_count - first_xsd;
+								first_xsd = up_running_count;
 							}
-							tradeHistoryTransactionList.m_bidscount = Math.Abs(num6).ToString();
-							tradeHistoryTransactionList.BidCount = num5;
+							tradeHistoryTransactionList.m_bidscount = Math.Abs(up_count_diff).ToString();
+							tradeHistoryTransactionList.BidCount = total_count;
 						}
 						else
 						{
-							int num8 = num5 - PreBidCount;
-							if (num8 == int.MinValue)
+							int count_diff = total_count - PreBidCount;
+							if (count_diff == int.MinValue)
 							{
 								return;
 							}
-							if (num3 == 16 || num3 == 17 || num3 == 21)
+							if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 							{
 								i.values.TryGetValue(QuoteFields.QZXCCBHL, out var value6);
-								int num9 = value6.ValueAsInt32();
-								num8 = num9 - last_xsd;
-								last_xsd = num9;
+								int running_count = value6.ValueAsInt32();
+								count_diff = running_count - last_xsd;
+								last_xsd = running_count;
 							}
-							PreBidCount = num5;
-							tradeHistoryTransactionList.m_bidscount = Math.Abs(num8).ToString();
-							tradeHistoryTransactionList.BidCount = num5;
+							PreBidCount = total_count;
+							tradeHistoryTransactionList.m_bidscount = Math.Abs(count_diff).ToString();
+							tradeHistoryTransactionList.BidCount = total_count;
 						}
 					}
 					// The length is never negative, so this always runs; a 1970 time marks a
@@ -1323,43 +1323,43 @@ namespace Weldalio.Widgets
 							tradeHistoryTransactionList.m_time = "";
 						}
 					}
-					tradeHistoryTransactionList.bids = num3.ToString();
+					tradeHistoryTransactionList.bids = volume_class.ToString();
 					int count;
-					if (text2 != "")
+					if (volume_text != "")
 					{
-						count = ((num2 == double.MinValue) ? 0 : ((int)num2));
+						count = ((volume_value == double.MinValue) ? 0 : ((int)volume_value));
 					}
 					else
 					{
 						count = 0;
 					}
 					tradeHistoryTransactionList.Count = count;
-					string text4 = string.Empty;
+					string count_text = string.Empty;
 					if (_security.Market == Markets.HongkongStock || _security.Market == Markets.UsaNyse || _security.Market == Markets.UsaAmes || _security.Market == Markets.UsaNasdaqQ || _security.Market == Markets.UsaNasdaqS || _security.Market == Markets.HongkongStockG || _security.Market == Markets.USKM || _security.Market == Markets.USKG || _security.Market == Markets.UZKM || _security.Market == Markets.USKT || _security.Market == Markets.UZKT)
 					{
 						// For these markets volumes of 10000 and more are shown in thousands with
 						// integer division, e.g. 12345 becomes "12K".
-						text4 = ((count >= 10000) ? (count / 1000 + "K") : count.ToString());
+						count_text = ((count >= 10000) ? (count / 1000 + "K") : count.ToString());
 					}
 					else if (_security.Market.IsCalRisePercentByPreSettle())
 					{
-						text4 = count.ToString();
+						count_text = count.ToString();
 					}
 					else
 					{
-						text4 = FieldTextConverter.get_volume(count, Security.Market.Info.ShareCountPerUnit);
+						count_text = FieldTextConverter.get_volume(count, Security.Market.Info.ShareCountPerUnit);
 					}
 					// Integer division by the share count per unit; e.g. 250 shares with 100 per
 					// unit give a Volume of 2.
 					tradeHistoryTransactionList.Volume = count / (int)Security.Market.Info.ShareCountPerUnit;
-					tradeHistoryTransactionList.m_count = text4;
+					tradeHistoryTransactionList.m_count = count_text;
 					// A trade without a price shows no volume either, so a placeholder row stays
 					// blank in both columns.
-					if (text.Length == 0)
+					if (price_text.Length == 0)
 					{
 						tradeHistoryTransactionList.m_count = string.Empty;
 					}
-					tradeHistoryTransactionList.m_price = text;
+					tradeHistoryTransactionList.m_price = price_text;
 					KeyValuePair<DateTime, TradeHistoryTransactionList> item = new KeyValuePair<DateTime, TradeHistoryTransactionList>(time, tradeHistoryTransactionList);
 					BigDataList.Add(item);
 				}
