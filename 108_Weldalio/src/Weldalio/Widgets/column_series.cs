@@ -93,21 +93,21 @@ namespace Weldalio.Widgets
 
         public Tuple<Point, Point> column_point_to_drawing_point(column_point ppt, Point offset_point, double width, double height)
         {
-            double num = Misc.fix_position_value(width * parent_canvas.axis_x.value_to_ratio(ppt.date_time, -1.0)) + offset_point.X + 0.5;
-            double num2 = Misc.fix_position_value(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.begin_value, double.NaN))) + offset_point.Y;
-            double num3 = Misc.fix_position_value(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.end_value, double.NaN))) + offset_point.Y;
-            Point item = new Point(num, num2);
-            Point item2 = new Point(num, num3);
+            double x = Misc.fix_position_value(width * parent_canvas.axis_x.value_to_ratio(ppt.date_time, -1.0)) + offset_point.X + 0.5;
+            double begin_y = Misc.fix_position_value(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.begin_value, double.NaN))) + offset_point.Y;
+            double end_y = Misc.fix_position_value(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.end_value, double.NaN))) + offset_point.Y;
+            Point item = new Point(x, begin_y);
+            Point item2 = new Point(x, end_y);
             return new Tuple<Point, Point>(item, item2);
         }
 
         public Tuple<Point, Point> column_point_to_drawing_point_candle(column_point ppt, Point offset_point, double width, double height)
         {
-            double num = Misc.fix_position_value(width * parent_canvas.axis_x.value_to_ratio(ppt.date_time, -1.0)) + offset_point.X + 0.5;
-            double num2 = Misc.fix_delta_yvalue(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.begin_value, double.NaN))) + offset_point.Y;
-            double num3 = Misc.fix_delta_yvalue(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.end_value, double.NaN))) + offset_point.Y;
-            Point item = new Point(num, num2);
-            Point item2 = new Point(num, num3);
+            double x = Misc.fix_position_value(width * parent_canvas.axis_x.value_to_ratio(ppt.date_time, -1.0)) + offset_point.X + 0.5;
+            double begin_y = Misc.fix_delta_yvalue(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.begin_value, double.NaN))) + offset_point.Y;
+            double end_y = Misc.fix_delta_yvalue(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.end_value, double.NaN))) + offset_point.Y;
+            Point item = new Point(x, begin_y);
+            Point item2 = new Point(x, end_y);
             return new Tuple<Point, Point>(item, item2);
         }
 
@@ -200,26 +200,26 @@ namespace Weldalio.Widgets
             plot_area = parent_canvas.plot_area;
             double height = plot_area.Height;
             column_series_data column_series_data = (series_data as column_series_data);
-            int num = 0;
+            int thin_stride = 0;
             int count = column_series_data.points.Count;
             // Number of column slots that fit across the plot area; the draw loop stops at this
             // index, so points beyond it are never drawn.
-            int num2 = (int)(width / (column_series_data.stick_width + column_series_data.stick_interval));
+            int slot_count = (int)(width / (column_series_data.stick_width + column_series_data.stick_interval));
             if (count > 0)
             {
                 // Thinning stride: when columns are narrower than a pixel and there are more than
-                // 100 spare slots, only every num-th point is drawn. For example, width 0.3 and
+                // 100 spare slots, only every thin_stride-th point is drawn. For example, width 0.3 and
                 // interval 0.2 give (int)(1/0.5)*2 = 4.
-                if (column_series_data.stick_width < 1.0 && num2 > count + 100)
+                if (column_series_data.stick_width < 1.0 && slot_count > count + 100)
                 {
-                    num = (int)(1.0 / (column_series_data.stick_width + column_series_data.stick_interval)) * 2;
+                    thin_stride = (int)(1.0 / (column_series_data.stick_width + column_series_data.stick_interval)) * 2;
                 }
                 else
                 {
-                    // With a single point this divides by zero and gives infinity, so num becomes
+                    // With a single point this divides by zero and gives infinity, so thin_stride becomes
                     // 0 and no thinning happens.
-                    double num3 = parent_canvas.ActualWidth / (double)(count - 1);
-                    num = (int)(1.0 / num3) * 4;
+                    double column_spacing = parent_canvas.ActualWidth / (double)(count - 1);
+                    thin_stride = (int)(1.0 / column_spacing) * 4;
                 }
             }
             DrawingContext drawingContext = RenderOpen();
@@ -234,20 +234,20 @@ namespace Weldalio.Widgets
                 parent_canvas.plot_gridlines();
                 parent_canvas.plot_axes();
             }
-            int num4 = 0;
-            double num5 = 0.0;
+            int slot_index = 0;
+            double previous_close = 0.0;
             plot_area = parent_canvas.plot_area;
             double x = plot_area.TopLeft.X;
             double highest = column_series_data.highest;
             double stick_width = column_series_data.stick_width;
             // X of the first column's centre; each column is offset from it by its slot index
             // times (stick_width + stick_interval).
-            double num6 = x + stick_width / 2.0;
+            double first_center_x = x + stick_width / 2.0;
             Pen val = RisePen.FormatPen();
             Pen val2 = FallPen.FormatPen();
             foreach (column_point point2 in column_series_data.points)
             {
-                if (num4 == num2)
+                if (slot_index == slot_count)
                 {
                     break;
                 }
@@ -255,17 +255,17 @@ namespace Weldalio.Widgets
                 // their positions.
                 if (double.IsNaN(point2.end_value))
                 {
-                    num4++;
+                    slot_index++;
                     continue;
                 }
                 // Thinned-out points still advance the counter, but the highest value is always
                 // drawn so the peak column is never dropped.
-                if (num > 0 && num4 % num != 0 && point2.end_value != highest)
+                if (thin_stride > 0 && slot_index % thin_stride != 0 && point2.end_value != highest)
                 {
-                    num4++;
+                    slot_index++;
                     continue;
                 }
-                double x2 = (double)num4 * (column_series_data.stick_width + column_series_data.stick_interval) + parent_canvas.default_margin_x + num6;
+                double x2 = (double)slot_index * (column_series_data.stick_width + column_series_data.stick_interval) + parent_canvas.default_margin_x + first_center_x;
                 Tuple<Point, Point> tuple = column_point_to_drawing_point_candle(point2, topLeft, width, height);
                 Point item = tuple.Item1;
                 Point item2 = tuple.Item2;
@@ -302,7 +302,7 @@ namespace Weldalio.Widgets
                             drawingContext.DrawLine(val2, Misc.fix_y_point(item), Misc.fix_y_point(item2));
                         }
                     }
-                    num4++;
+                    slot_index++;
                     continue;
                 }
                 if (tuple.Item1.Y < tuple.Item2.Y)
@@ -313,7 +313,7 @@ namespace Weldalio.Widgets
                 if (family != chart_family.candle)
                 {
                     drawingContext.DrawLine(val3, Misc.fix_new_point(item), Misc.fix_new_point(item2));
-                    num4++;
+                    slot_index++;
                     continue;
                 }
                 bool flag = true;
@@ -323,11 +323,11 @@ namespace Weldalio.Widgets
                 if (!double.IsNaN(point2.close_price) && !double.IsNaN(point2.open_price))
                 {
                     // A close within 1E-05 of the open counts as unchanged and is coloured against
-                    // the previous close (num5). num5 starts at 0, so the first such bar with a
+                    // previous_close, which starts at 0, so the first such bar with a
                     // positive close is treated as a rise.
                     if (point2.close_price - point2.open_price < 1E-05 && point2.close_price - point2.open_price > -1E-05)
                     {
-                        if (point2.close_price > num5)
+                        if (point2.close_price > previous_close)
                         {
                             brush3 = brush;
                         }
@@ -346,9 +346,9 @@ namespace Weldalio.Widgets
                         brush3 = brush2;
                         flag = false;
                     }
-                    // num5 is updated only for points with both prices, so the comparison uses the
+                    // previous_close is updated only for points with both prices, so the comparison uses the
                     // last priced point.
-                    num5 = point2.close_price;
+                    previous_close = point2.close_price;
                 }
                 else if (!double.IsNaN(point2.begin_value) && !double.IsNaN(point2.end_value))
                 {
@@ -371,7 +371,7 @@ namespace Weldalio.Widgets
                     item.X -= 1.0;
                     item2.X -= 1.0;
                     drawingContext.DrawLine(val3, Misc.fix_new_point(item), Misc.fix_new_point(item2));
-                    num4++;
+                    slot_index++;
                     continue;
                 }
                 item2.X -= stick_width / 2.0 + 0.5;
@@ -385,8 +385,8 @@ namespace Weldalio.Widgets
                     {
                         // Scales the partial volume by 241 over the minutes traded so far. For
                         // example, 1000 after 60 minutes gives 1000*241/60 ≈ 4017.
-                        double num7 = point2.end_value * 241.0 / Weldalio.Sdk.Misc.OS.minutes;
-                        Tuple<Point, Point> tuple2 = column_point_to_drawing_point_candle(new column_point(point2.begin_value, num7, point2.date_time, point2.open_price, point2.close_price, ""), topLeft, width, height);
+                        double scaled_end_value = point2.end_value * 241.0 / Weldalio.Sdk.Misc.OS.minutes;
+                        Tuple<Point, Point> tuple2 = column_point_to_drawing_point_candle(new column_point(point2.begin_value, scaled_end_value, point2.date_time, point2.open_price, point2.close_price, ""), topLeft, width, height);
                         Point item3 = tuple2.Item1;
                         Point item4 = tuple2.Item2;
                         item3.X = x2;
@@ -401,7 +401,7 @@ namespace Weldalio.Widgets
                         Pen val5 = Theme.Pens.MakePen(BrushKeys.SecurityName, _line_width, new DashStyle(val4, 0.0));
                         // The dashed box is skipped when the estimate equals the actual value,
                         // such as once the session is complete.
-                        if (Math.Abs(num7 - point2.end_value) > 1E-05)
+                        if (Math.Abs(scaled_end_value - point2.end_value) > 1E-05)
                         {
                             drawingContext.DrawRectangle(null, val5, new Rect(item4, item3));
                         }
@@ -447,7 +447,7 @@ namespace Weldalio.Widgets
                         drawingContext.DrawRectangle(val2.Brush, val2, new Rect(item2, item));
                     }
                 }
-                num4++;
+                slot_index++;
             }
             drawingContext.Close();
         }
@@ -515,32 +515,32 @@ namespace Weldalio.Widgets
             }
             parent_canvas.plot_gridlines();
             parent_canvas.plot_axes();
-            int num = 0;
-            int num2 = (int)(width / (column_series_data.stick_width + column_series_data.stick_interval));
+            int slot_index = 0;
+            int slot_count = (int)(width / (column_series_data.stick_width + column_series_data.stick_interval));
             double x = parent_canvas.plot_area.TopLeft.X;
             double stick_width = column_series_data.stick_width;
-            double num3 = x + stick_width / 2.0;
+            double first_center_x = x + stick_width / 2.0;
             Pen val = RisePen.FormatPen();
             Pen val2 = FallPen.FormatPen();
             foreach (column_point point in column_series_data.points)
             {
-                if (num == num2)
+                if (slot_index == slot_count)
                 {
                     break;
                 }
                 if (double.IsNaN(point.end_value))
                 {
-                    num++;
+                    slot_index++;
                     continue;
                 }
                 // A bar whose begin and end are both zero is skipped but keeps its slot, so
                 // colours stay tied to position.
                 if (point.begin_value == 0.0 && point.end_value == 0.0)
                 {
-                    num++;
+                    slot_index++;
                     continue;
                 }
-                double x2 = (double)num * (column_series_data.stick_width + column_series_data.stick_interval) + parent_canvas.default_margin_x + num3;
+                double x2 = (double)slot_index * (column_series_data.stick_width + column_series_data.stick_interval) + parent_canvas.default_margin_x + first_center_x;
                 Tuple<Point, Point> tuple = column_point_to_drawing_point(point, topLeft, width, height);
                 Point item = tuple.Item1;
                 Point item2 = tuple.Item2;
@@ -549,11 +549,11 @@ namespace Weldalio.Widgets
                 item.Y += 0.5;
                 item2.Y += 0.5;
                 Rect val3 = new Rect(item, item2);
-                if (num < 4)
+                if (slot_index < 4)
                 {
                     drawingContext.DrawRectangle(val2.Brush, val2, val3);
                 }
-                else if (num == 4)
+                else if (slot_index == 4)
                 {
                     drawingContext.DrawRectangle(Brushes.Orange, Factory.CreateFrozenPen(Brushes.Orange, 1.0, null), val3);
                 }
@@ -565,10 +565,10 @@ namespace Weldalio.Widgets
                 // Label width is estimated as 7 px per integer digit. For example, 345 gives 3*7 =
                 // 21, so the text is shifted left by about 10 px. A value of 0 or less makes Log10
                 // non-finite.
-                int num4 = ((int)Math.Log10(point.end_value) + 1) * 7;
-                Point val5 = new Point(val3.Left + val3.Width / 2.0 - num4 / 2, val3.Top - 15.0);
+                int label_shift = ((int)Math.Log10(point.end_value) + 1) * 7;
+                Point val5 = new Point(val3.Left + val3.Width / 2.0 - label_shift / 2, val3.Top - 15.0);
                 drawingContext.DrawText(val4, val5);
-                num++;
+                slot_index++;
             }
             drawingContext.Close();
         }
@@ -622,19 +622,19 @@ namespace Weldalio.Widgets
                 return;
             }
             column_series_data column_series_data = (series_data as column_series_data);
-            int num = 0;
+            int thin_stride = 0;
             if (parent_canvas.axis_x.get_count() > 0)
             {
                 // Thinning stride from pixels per axis point. It is non-zero only when points are
                 // denser than one per pixel, for example 0.25 px gives every 4th point.
-                double num2 = parent_canvas.ActualWidth / (double)(parent_canvas.axis_x.get_count() - 1);
-                num = (int)(1.0 / num2);
+                double pixels_per_point = parent_canvas.ActualWidth / (double)(parent_canvas.axis_x.get_count() - 1);
+                thin_stride = (int)(1.0 / pixels_per_point);
             }
             if (family == chart_family.time_series)
             {
-                num = 0;
+                thin_stride = 0;
             }
-            int num3 = 0;
+            int point_index = 0;
             DrawingContext drawingContext = RenderOpen();
 
             
@@ -646,12 +646,12 @@ namespace Weldalio.Widgets
             Pen val3 = UnchangedPen.FormatPen();
             foreach (column_point point2 in column_series_data.points)
             {
-                if (num > 0 && num3 % num != 0)
+                if (thin_stride > 0 && point_index % thin_stride != 0)
                 {
-                    num3++;
+                    point_index++;
                     continue;
                 }
-                num3++;
+                point_index++;
                 Tuple<Point, Point> tuple = column_point_to_drawing_point(point2, topLeft, width, height);
                 Pen val4 = val;
                 if (tuple.Item1.Y < tuple.Item2.Y)
