@@ -1185,32 +1185,32 @@ namespace Weldalio.Widgets
 				TradeHistroyDataItem tradeHistroyDataItem = reply.data[0];
 				FieldValue value = FieldValue.bad_value;
 				tradeHistroyDataItem.values.TryGetValue(QuoteFields.transaction_count, out value);
-				double num = value.ValueAsDouble();
-				if (!double.IsNaN(num) && (action.Equals(KeyAction.PageUp) || action.Equals(KeyAction.KeyUp)))
+				double oldest_transaction_count = value.ValueAsDouble();
+				if (!double.IsNaN(oldest_transaction_count) && (action.Equals(KeyAction.PageUp) || action.Equals(KeyAction.KeyUp)))
 				{
 					// On an upward fetch, the first item's cumulative count seeds PreBidCountUp
 					// for the differences that follow.
-					PreBidCountUp = (int)num;
+					PreBidCountUp = (int)oldest_transaction_count;
 				}
 				// On a full load, an extra leading item, or an item with no valid time, only seeds
 				// PreBidCount and is not shown.
 				if ((action.Equals(KeyAction.None) && count > RequestCount) || tradeHistroyDataItem.date_time.Year <= 1970)
 				{
-					PreBidCount = (int)num;
+					PreBidCount = (int)oldest_transaction_count;
 					reply.data.RemoveAt(0);
 				}
 				FieldValue value2 = FieldValue.bad_value;
 				tradeHistroyDataItem.values.TryGetValue(QuoteFields.volclass, out value2);
-				int num2 = value2.ValueAsInt32();
+				int volume_class = value2.ValueAsInt32();
 				if (count >= RequestCount)
 				{
 					// For volclass 16, 17 and 21 the count comes from QZXCCBHL rather than
 					// transaction_count, so that series keeps its own seed in first_xsd.
-					if (num2 == 16 || num2 == 17 || num2 == 21)
+					if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 					{
 						tradeHistroyDataItem.values.TryGetValue(QuoteFields.QZXCCBHL, out value2);
-						int num3 = value2.ValueAsInt32();
-						first_xsd = num3;
+						int running_count = value2.ValueAsInt32();
+						first_xsd = running_count;
 					}
 					else
 					{
@@ -1228,7 +1228,7 @@ namespace Weldalio.Widgets
 					}
 					reply.data.RemoveAt(reply.data.Count - 1);
 				}
-				else if (num2 == 16 || num2 == 17 || num2 == 21)
+				else if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 				{
 					last_xsd = first_xsd;
 				}
@@ -1329,67 +1329,67 @@ namespace Weldalio.Widgets
 					i.values.TryGetValue(QuoteFields.latest_transaction_volume, out value2);
 					i.values.TryGetValue(QuoteFields.volclass, out value3);
 					i.values.TryGetValue(QuoteFields.transaction_count, out value4);
-					double num = value.ValueAsDouble();
-					double num2 = value2.ValueAsDouble();
-					int num3 = value3.ValueAsInt32();
-					double num4 = value4.ValueAsDouble();
-					string text = string.Empty;
-					string text2 = string.Empty;
+					double price_value = value.ValueAsDouble();
+					double volume_value = value2.ValueAsDouble();
+					int volume_class = value3.ValueAsInt32();
+					double cumulative_count = value4.ValueAsDouble();
+					string price_text = string.Empty;
+					string volume_text = string.Empty;
 					// A volume equal to double.MinValue marks a record to skip, and nothing is
 					// stored for it.
-					if (num2 == double.MinValue)
+					if (volume_value == double.MinValue)
 					{
 						return;
 					}
-					if (!double.IsNaN(num))
+					if (!double.IsNaN(price_value))
 					{
-						text = num.ToString();
+						price_text = price_value.ToString();
 					}
-					if (!double.IsNaN(num2))
+					if (!double.IsNaN(volume_value))
 					{
-						text2 = num2.ToString();
+						volume_text = volume_value.ToString();
 					}
 					newTradeHistoryTransactionList.m_bidscount = string.Empty;
 					// A push that does not update the trade count reuses the last cumulative
 					// total, so the difference comes out as 0.
-					if (num4.IsPushNoUpdate())
+					if (cumulative_count.IsPushNoUpdate())
 					{
-						num4 = PreBidCount;
+						cumulative_count = PreBidCount;
 					}
-					if (!double.IsNaN(num4))
+					if (!double.IsNaN(cumulative_count))
 					{
-						int val = Convert.ToInt32(num4);
+						int val = Convert.ToInt32(cumulative_count);
 						if (action.Equals(KeyAction.PageUp) || action.Equals(KeyAction.KeyUp))
 						{
 							// Upward fetches walk from older trades to newer ones using their own
 							// running total. For example, totals 100 and then 103 give a count of
 							// 3 for the second trade.
-							int num5 = val - PreBidCountUp;
+							int up_count_diff = val - PreBidCountUp;
 							PreBidCountUp = val;
-							if (num3 == 16 || num3 == 17 || num3 == 21)
+							if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 							{
 								i.values.TryGetValue(QuoteFields.QZXCCBHL, out value3);
-								int num6 = value3.ValueAsInt32();
-								num5 = num6 - first_xsd;
-								first_xsd = num6;
+								int up_running_count = value3.ValueAsInt32();
+								up_count_diff = up_running_count - first_xsd;
+								first_xsd = up_running_count;
 							}
-							newTradeHistoryTransactionList.m_bidscount = Math.Abs(num5).ToString();
+							newTradeHistoryTransactionList.m_bidscount = Math.Abs(up_count_diff).ToString();
 							newTradeHistoryTransactionList.BidCount = val;
 						}
 						else
 						{
 							// Live and full-load data keep a separate running total, so upward
 							// paging never disturbs the difference for the next push.
-							int num7 = val - PreBidCount;
-							if (num3 == 16 || num3 == 17 || num3 == 21)
+							int count_diff = val - PreBidCount;
+							if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 							{
 								i.values.TryGetValue(QuoteFields.QZXCCBHL, out value3);
-								int num8 = value3.ValueAsInt32();
-								num7 = num8 - last_xsd;
-								last_xsd = num8;
+								int running_count = value3.ValueAsInt32();
+								count_diff = running_count - last_xsd;
+								last_xsd = running_count;
 							}
 							PreBidCount = val;
-							newTradeHistoryTransactionList.m_bidscount = Math.Abs(num7).ToString();
+							newTradeHistoryTransactionList.m_bidscount = Math.Abs(count_diff).ToString();
 							newTradeHistoryTransactionList.BidCount = val;
 						}
 					}
@@ -1401,44 +1401,44 @@ namespace Weldalio.Widgets
 						// daylight saving counted as one hour on each side. For example, a source
 						// at UTC+8 shown at UTC+9 shifts by 1 hour.
 						int second = -timeConvertArg.TimeZoneConvert / 3600 + (timeConvertArg.IsDayLightConvert ? 1 : 0) - (-timeConvertArg.TimeZone / 3600 + (timeConvertArg.IsDayLight ? 1 : 0));
-						string text3 = date_time.AddHours(second).ToString("HH:mm");
-						newTradeHistoryTransactionList.m_time = text3;
+						string time_text = date_time.AddHours(second).ToString("HH:mm");
+						newTradeHistoryTransactionList.m_time = time_text;
 						if (date_time.Year == 1970)
 						{
 							newTradeHistoryTransactionList.m_time = "";
 						}
 					}
-					newTradeHistoryTransactionList.bids = num3.ToString();
-					int num9 = 0;
-					if (text2 != "")
+					newTradeHistoryTransactionList.bids = volume_class.ToString();
+					int volume_count = 0;
+					if (volume_text != "")
 					{
-						num9 = ((!(num2 == double.MinValue)) ? ((int)num2) : 0);
+						volume_count = ((!(volume_value == double.MinValue)) ? ((int)volume_value) : 0);
 					}
 					// Trades with no volume are dropped when the TRADE_COUNT function is shielded.
-					if (num9 <= 0 && ShieldFunctionClass.IsShiledFunction(this, ShieldFunctionType.TRADE_COUNT))
+					if (volume_count <= 0 && ShieldFunctionClass.IsShiledFunction(this, ShieldFunctionType.TRADE_COUNT))
 					{
 						return;
 					}
-					newTradeHistoryTransactionList.Count = num9;
-					string text4 = string.Empty;
+					newTradeHistoryTransactionList.Count = volume_count;
+					string count_text = string.Empty;
 					// Hong Kong and US markets show raw shares, written in thousands from 10,000
 					// up (for example, 25,300 is shown as 25K). Futures and spot show the raw
 					// number, and all other markets go through get_volume with the lot size.
-					text4 = ((_security.Market == Markets.HongkongStock || _security.Market == Markets.UsaNyse || _security.Market == Markets.UsaAmes || _security.Market == Markets.UsaNasdaqQ || _security.Market == Markets.UsaNasdaqS || _security.Market == Markets.HongkongStockG || _security.Market == Markets.USKM || _security.Market == Markets.USKG || _security.Market == Markets.UZKM || _security.Market == Markets.USKT || _security.Market == Markets.UZKT) ? ((num9 < 10000) ? num9.ToString() : (num9 / 1000).ToString() + "K") : ((!Security.Market.IsFutureOrSpot()) ? FieldTextConverter.get_volume(num9, Security.Market.Info.ShareCountPerUnit) : num9.ToString()));
-					newTradeHistoryTransactionList.Volume = num9 / (int)Security.Market.Info.ShareCountPerUnit;
-					newTradeHistoryTransactionList.m_count = text4;
+					count_text = ((_security.Market == Markets.HongkongStock || _security.Market == Markets.UsaNyse || _security.Market == Markets.UsaAmes || _security.Market == Markets.UsaNasdaqQ || _security.Market == Markets.UsaNasdaqS || _security.Market == Markets.HongkongStockG || _security.Market == Markets.USKM || _security.Market == Markets.USKG || _security.Market == Markets.UZKM || _security.Market == Markets.USKT || _security.Market == Markets.UZKT) ? ((volume_count < 10000) ? volume_count.ToString() : (volume_count / 1000).ToString() + "K") : ((!Security.Market.IsFutureOrSpot()) ? FieldTextConverter.get_volume(volume_count, Security.Market.Info.ShareCountPerUnit) : volume_count.ToString()));
+					newTradeHistoryTransactionList.Volume = volume_count / (int)Security.Market.Info.ShareCountPerUnit;
+					newTradeHistoryTransactionList.m_count = count_text;
 					// A trade with no price shows blank volume cells, but m_count2 is set again
 					// below.
-					if (text.Length == 0)
+					if (price_text.Length == 0)
 					{
 						newTradeHistoryTransactionList.m_count = string.Empty;
 						newTradeHistoryTransactionList.m_count2 = string.Empty;
 					}
-					newTradeHistoryTransactionList.m_price = text;
-					double num10 = (double)num9 * Weldalio.Core.Extension.FieldValueExtension.ValueAsDouble(text);
+					newTradeHistoryTransactionList.m_price = price_text;
+					double amount = (double)volume_count * Weldalio.Core.Extension.FieldValueExtension.ValueAsDouble(price_text);
 					// Amounts under 10,000 are shown as the localized text "<1万" rather than a
 					// number.
-					newTradeHistoryTransactionList.m_count2 = ((num10 >= 10000.0) ? FieldTextConverter.Convert(FieldDataType.Decimal, num10, null) : Theme.Languages.GetCurrentLanguageText("<1万", false));
+					newTradeHistoryTransactionList.m_count2 = ((amount >= 10000.0) ? FieldTextConverter.Convert(FieldDataType.Decimal, amount, null) : Theme.Languages.GetCurrentLanguageText("<1万", false));
 					// Always appended to AllBigDataList, the master list. Its order is restored
 					// only by a later DoBigListSort.
 					AllBigDataList.Add(new KeyValuePair<DateTime, NewTradeHistoryTransactionList>(date_time, newTradeHistoryTransactionList));
