@@ -214,13 +214,13 @@ namespace Weldalio.Widgets
             bool flag = LiveShowCacheData.ListViewPointData.Count == 0;
             if (!flag)
             {
-                string text = LiveShowCacheData.view_point_url + this.Fid;
+                string url = LiveShowCacheData.view_point_url + this.Fid;
                 // The last entry is the oldest post, because new posts are inserted at index 0 and
                 // older ones are appended.
                 string pid = LiveShowCacheData.ListViewPointData[LiveShowCacheData.ListViewPointData.Count - 1].PID;
                 // "sort=up" with the oldest PID asks for posts that come before it, two at a time.
-                string text2 = await Globals.HttpGetStringAsync(text + "&pid=" + pid + "&sort=up&pagesize=" + "2", false);
-                this.AddPreviewMsgToPanel(text2);
+                string reply = await Globals.HttpGetStringAsync(url + "&pid=" + pid + "&sort=up&pagesize=" + "2", false);
+                this.AddPreviewMsgToPanel(reply);
             }
         }
 
@@ -303,12 +303,12 @@ namespace Weldalio.Widgets
                 bool flag = LiveShowCacheData.ListViewPointData.Count == 0;
                 if (!flag)
                 {
-                    string text = LiveShowCacheData.view_point_url + this.Fid;
+                    string url = LiveShowCacheData.view_point_url + this.Fid;
                     // Index 0 is the newest post. "sort=down" with pagesize 5 asks for up to five
                     // posts after it.
                     string pid = LiveShowCacheData.ListViewPointData[0].PID;
-                    string text2 = await Globals.HttpGetStringAsync(text + "&pid=" + pid + "&sort=down&pagesize=5", false);
-                    this.RefreshViewPointPanel(text2);
+                    string reply = await Globals.HttpGetStringAsync(url + "&pid=" + pid + "&sort=down&pagesize=5", false);
+                    this.RefreshViewPointPanel(reply);
                 }
             }
             catch (Exception ex)
@@ -337,10 +337,10 @@ namespace Weldalio.Widgets
                 int.TryParse(LiveShowCacheData.ListViewPointData[0].PID, out pid);
                 foreach (var item in result.EnumerateObject())
                 {
-                    int num = -1;
+                    int post_id = -1;
                     // An item is inserted only when its id parses and is greater than the PID held
                     // by the first entry, the newest post.
-                    if (int.TryParse(item.Value.GetProperty("id").ToString(), out num) && num != -1 && pid != -1 && num > pid)
+                    if (int.TryParse(item.Value.GetProperty("id").ToString(), out post_id) && post_id != -1 && pid != -1 && post_id > pid)
                     {
                         ViewpointRecord viewpointRecord = new ViewpointRecord();
                         viewpointRecord.is_MulitMode = this.isMulitMode;
@@ -393,8 +393,7 @@ namespace Weldalio.Widgets
             {
                 this._NowAnchor = value;
                 // A null topic leaves the previous topic text in place.
-                bool flag = this._NowAnchor.CircleTopic != null;
-                if (flag)
+                if (this._NowAnchor.CircleTopic != null)
                 {
                     this.TopicLabel.MaxWidth = 200.0;
                     this.TopicLabel.Cursor = Cursors.Arrow;
@@ -403,20 +402,17 @@ namespace Weldalio.Widgets
                 // Single mode is the default. Multi mode is set only for a live team with a
                 // parsed, non-zero count.
                 this.isMulitMode = false;
-                bool flag2 = this._NowAnchor.IsMutiLive == "1" && this._NowAnchor.TeamCount != null;
-                if (flag2)
+                if (this._NowAnchor.IsMutiLive == "1" && this._NowAnchor.TeamCount != null)
                 {
                     this.MultiTeamPanel.Children.Clear();
-                    int num = 0;
-                    bool flag3 = int.TryParse(this._NowAnchor.TeamCount, out num);
-                    if (flag3)
+                    int team_count = 0;
+                    if (int.TryParse(this._NowAnchor.TeamCount, out team_count))
                     {
                         // A team count of zero builds no team strip.
-                        bool flag4 = num != 0;
-                        if (flag4)
+                        if (team_count != 0)
                         {
                             this.isMulitMode = true;
-                            this.InitMultiTeamPanel(num);
+                            this.InitMultiTeamPanel(team_count);
                         }
                     }
                 }
@@ -426,8 +422,7 @@ namespace Weldalio.Widgets
                 }
                 // The "-100" stream hides the topic icon, because its label holds the i问财 summary
                 // instead.
-                bool flag5 = this._NowAnchor.Fid == "-100";
-                if (flag5)
+                if (this._NowAnchor.Fid == "-100")
                 {
                     this.LeftImagePanel.Visibility = Visibility.Collapsed;
                 }
@@ -440,11 +435,11 @@ namespace Weldalio.Widgets
 
         private async void GetViewPointByFid(string fid)
         {
-            string text = LiveShowCacheData.view_point_url + fid;
+            string url = LiveShowCacheData.view_point_url + fid;
             // The first page is requested from pid 0 with 15 posts.
             try
             {
-                string reply = await Globals.HttpGetStringAsync(text + "&pid=0&sort=up&pagesize=15", false);
+                string reply = await Globals.HttpGetStringAsync(url + "&pid=0&sort=up&pagesize=15", false);
                 this.DoGetViewPoint(reply);
             }
             catch (Exception ex)
@@ -541,8 +536,7 @@ namespace Weldalio.Widgets
             this.MultiTeamPanel.Children.Add(label);
             // The avatar list arrives as JSON-like text. Removing brackets, line breaks and quotes
             // turns ["a","b"] into a,b, which Split then breaks into URLs.
-            bool flag = _NowAnchor.TeamAvatarUrlList.ToString().Length > 0;
-            if (flag)
+            if (_NowAnchor.TeamAvatarUrlList.ToString().Length > 0)
             {
                 _NowAnchor.TeamAvatarUrlList = _NowAnchor.TeamAvatarUrlList.ToString().Replace("[", "");
                 _NowAnchor.TeamAvatarUrlList = _NowAnchor.TeamAvatarUrlList.ToString().Replace("]", "");
@@ -615,17 +609,17 @@ namespace Weldalio.Widgets
                             ViewPointData item2 = new ViewPointData();
                             LiveShowCacheData.ListViewPointData.Add(item2);
                         }
-                        int num = 0;
+                        int item_index = 0;
                         foreach (var item in result.EnumerateObject())
                         {
                             foreach (JsonProperty jp in item.Value.EnumerateObject())
                             {
-                                this.analysis_iwencai_json(num, jp);
+                                this.analysis_iwencai_json(item_index, jp);
                             }
                             // The record is linked to its data only after every field of the item
                             // has been parsed.
-                            LiveShowCacheData.ListViewPointRecord[num].CurrentPointData = LiveShowCacheData.ListViewPointData[num];
-                            num++;
+                            LiveShowCacheData.ListViewPointRecord[item_index].CurrentPointData = LiveShowCacheData.ListViewPointData[item_index];
+                            item_index++;
                         }
                         // For these three codes the list is emptied after parsing, so the counts
                         // below all come out as zero.
@@ -635,34 +629,30 @@ namespace Weldalio.Widgets
                             LiveShowCacheData.ListViewPointData.Clear();
                             this.RecordListBox.Items.Clear();
                         }
-                        int num2 = 0;
-                        int num3 = 0;
-                        int num4 = 0;
+                        int bullish_count = 0;
+                        int bearish_count = 0;
+                        int neutral_count = 0;
                         foreach (ViewPointData viewPointData in LiveShowCacheData.ListViewPointData)
                         {
                             // Entries whose pos_neg was missing or not NEU, POS or NEG have null
                             // comments and are not counted in any total.
-                            bool flag8 = viewPointData.iWenCaiComments != null;
-                            if (flag8)
+                            if (viewPointData.iWenCaiComments != null)
                             {
-                                bool flag = viewPointData.iWenCaiComments.Equals("看多");
-                                if (flag)
+                                if (viewPointData.iWenCaiComments.Equals("看多"))
                                 {
-                                    num2++;
+                                    bullish_count++;
                                 }
                                 else
                                 {
-                                    bool flag2 = viewPointData.iWenCaiComments.Equals("看空");
-                                    if (flag2)
+                                    if (viewPointData.iWenCaiComments.Equals("看空"))
                                     {
-                                        num3++;
+                                        bearish_count++;
                                     }
                                     else
                                     {
-                                        bool flag3 = viewPointData.iWenCaiComments.Equals("中性");
-                                        if (flag3)
+                                        if (viewPointData.iWenCaiComments.Equals("中性"))
                                         {
-                                            num4++;
+                                            neutral_count++;
                                         }
                                     }
                                 }
@@ -689,16 +679,16 @@ namespace Weldalio.Widgets
                         this.TopicLabel.Inlines.Add(item3);
                         // Example: 3 bullish, 1 bearish and 2 neutral give "(共6条)". The total
                         // counts only classified entries, not every result.
-                        string text = string.Format("的搜索结果,利好{0}条,利空{1}条,中性{2}条(共{3}条)", new object[]
+                        string summary_text = string.Format("的搜索结果,利好{0}条,利空{1}条,中性{2}条(共{3}条)", new object[]
                         {
-                            num2,
-                            num3,
-                            num4,
-                            num2 + num3 + num4
+                            bullish_count,
+                            bearish_count,
+                            neutral_count,
+                            bullish_count + bearish_count + neutral_count
                         });
                         Run run2 = new Run
                         {
-                            Text = text,
+                            Text = summary_text,
                             TextDecorations = TextDecorations.Underline
                         };
                         this.TopicLabel.Inlines.Add(run2);
@@ -754,15 +744,15 @@ namespace Weldalio.Widgets
 
             // The second pass fills the placeholders by the same index, so both passes must walk
             // l_result in the same order.
-            int num = 0;
+            int item_index = 0;
             foreach (var item in l_result)
             {
                 foreach (JsonProperty jp in item.EnumerateObject())
                 {
-                    this.analysis_json(num, jp);
+                    this.analysis_json(item_index, jp);
                 }
-                LiveShowCacheData.ListViewPointRecord[num].CurrentPointData = LiveShowCacheData.ListViewPointData[num];
-                num++;
+                LiveShowCacheData.ListViewPointRecord[item_index].CurrentPointData = LiveShowCacheData.ListViewPointData[item_index];
+                item_index++;
             }
             this.MainScroll.ScrollToHome();
 
@@ -812,42 +802,41 @@ namespace Weldalio.Widgets
                 {
                     if (name.Equals("summ"))
                     {
-                        string text = "";
-                        int num = 0;
+                        string summary = "";
+                        int summary_number = 0;
                         // Summaries are numbered from 1 and joined with CRLF, for example
                         // "1.a\r\n2.b". No summaries give an empty string.
                         foreach (var current in item.Value.EnumerateObject())
                         {
-                            num++;
-                            if (num != 1)
+                            summary_number++;
+                            if (summary_number != 1)
                             {
-                                text = string.Concat(new string[]
+                                summary = string.Concat(new string[]
                                 {
-                                    text,
+                                    summary,
                                     "\r\n",
-                                    num.ToString(),
+                                    summary_number.ToString(),
                                     ".",
                                     current.Value.GetProperty("content").ToString()
                                 });
                             }
                             else
                             {
-                                text = text + num.ToString() + "." + current.Value.GetProperty("content").ToString();
+                                summary = summary + summary_number.ToString() + "." + current.Value.GetProperty("content").ToString();
                             }
                         }
-                        LiveShowCacheData.ListViewPointData[index].Content = text;
+                        LiveShowCacheData.ListViewPointData[index].Content = summary;
                     }
                     else
                     {
                         if (name.Equals("publish_time"))
                         {
-                            long num2 = 0L;
+                            long publish_time = 0L;
                             // An unparsable time leaves Ftime unchanged. Only the date part is
                             // kept for display.
-                            bool flag4 = long.TryParse(item.CovertJsonToString(), out num2);
-                            if (flag4)
+                            if (long.TryParse(item.CovertJsonToString(), out publish_time))
                             {
-                                DateTime dateTime = converter.to_datetime(num2);
+                                DateTime dateTime = converter.to_datetime(publish_time);
                                 LiveShowCacheData.ListViewPointData[index].Ftime = dateTime.ToShortDateString();
                             }
                         }
