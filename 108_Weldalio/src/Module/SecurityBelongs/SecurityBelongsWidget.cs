@@ -187,7 +187,7 @@ namespace Module.SecurityBelongs{
 			string url = string.Format(urlFormat,18,_security.Code.ToString(),_security.Market.ToString());
 			List<Security> sec=await SelfStock.Query();
 			if(sec.Any(it=>it.Code.ToString().Equals(_security.Code.ToString())))
-				list_data.Insert(0, new BlockTable {name="自选股",Category=(Category)0,num=sec.Count ,increase="--"});
+				list_data.Insert(0, new BlockTable {name="自选股",Category=Category.CustomBlock,num=sec.Count ,increase="--"});
 
 			string[] array=(await Globals.HttpGetStringAsync(url)).Split(new char[]{';'});
 			_current_row = 0;
@@ -205,7 +205,7 @@ namespace Module.SecurityBelongs{
 						item.IndexCode=data[2];
 						item.num=int.Parse(data[3]);
 						if(data[4]=="0")   
-						 	item.Category=(Category)4;
+						 	item.Category=Category.其他;
 						else 
 							item.Category=(Category)System.Enum.ToObject(typeof(Category),int.Parse(data[4]));
 						datalist.Add(item);
@@ -266,7 +266,7 @@ namespace Module.SecurityBelongs{
 			bool a=sec.Any(it=>it.Code.ToString().Equals(_security.Code.ToString()));
 			bool b=list_data.Any(it=>it.name.ToString().Equals("自选股"));
 			if(a && !b)
-				list_data.Insert(0, new BlockTable {name="自选股",Category=(Category)0,num=sec.Count ,increase="--"});
+				list_data.Insert(0, new BlockTable {name="自选股",Category=Category.CustomBlock,num=sec.Count ,increase="--"});
 			else if(!a&&b){
 				var data=list_data.FirstOrDefault(it=>it.name.ToString().Equals("自选股"));
 				list_data.Remove(data);
@@ -321,9 +321,9 @@ namespace Module.SecurityBelongs{
 						item.name=data[1].Trim();
 						item.IndexCode=data[2];
 						item.num=int.Parse(data[3]);
-						// A category of "0" becomes (Category)4, which double-click ignores.
+						// A category of "0" becomes Category.其他, which double-click ignores.
 						// Values other than 0 to 3 leave Category at its default.
-						if(data[4]=="0")   item.Category=(Category)4;
+						if(data[4]=="0")   item.Category=Category.其他;
 						else if(data[4]=="1")	item.Category=Category.CSRC;
 						else if(data[4]=="2")	item.Category=Category.Regional;
 						else if(data[4]=="3")	item.Category=Category.Industry;
@@ -374,7 +374,7 @@ namespace Module.SecurityBelongs{
 			if(this_security!=_security)
 				return;
 			if(sec.Any(it=>it.Code.ToString().Equals(_security.Code.ToString())))
-				list_data.Insert(0, new BlockTable {name="自选股",Category=(Category)0,num=sec.Count ,increase="--"});
+				list_data.Insert(0, new BlockTable {name="自选股",Category=Category.CustomBlock,num=sec.Count ,increase="--"});
 			//将包含板块代码
 			var data1 = (await NewProtocol.DataCenter.RequestSecurityBlockNamesV2(_security)).AsString();
 			if(this_security!=_security)
@@ -670,7 +670,7 @@ namespace Module.SecurityBelongs{
 				if(ym!=null){
 					// The watch-list row opens the favourites page and does not use the market
 					// page.
-					if(ym.Category==(Category)0){
+					if(ym.Category==Category.CustomBlock){
 						_out_jump.target_block=new Block(-1,"自选股");
 						result.block=Blocks.my_favourite;
 						result.from_type=where_from_type.SAB;
@@ -684,8 +684,8 @@ namespace Module.SecurityBelongs{
 						ConsoleCommands.active_sub_page_tabitem.command.Execute(args,Application.Current.MainWindow);
 						return;
 					}
-					// (Category)4 rows open nothing.
-					if(ym.Category==(Category)4) return;
+					// Category.其他 rows open nothing.
+					if(ym.Category==Category.其他) return;
 					var bbb=Foreach(ym);
 					// If the block lookup fails, the market page still opens, but without a target
 					// block.
