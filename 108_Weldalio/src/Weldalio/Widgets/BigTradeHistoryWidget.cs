@@ -243,7 +243,7 @@ namespace Weldalio.Widgets
                 if (FieldValueExtension.TryValueAsDouble(RisePercentageLab.Content.ToString().TrimEnd('%'), out percentage))
                 {
                     Dictionary<Field, object> values = new Dictionary<Field, object>() { { QuoteFields.rise_percentage, percentage } };
-                    ContentControlExtension.SetForegroundKey(RisePercentageLab, FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, values, (FieldValueColor)12, (FieldColorKeyCoverter.ConvertStatus)1));
+                    ContentControlExtension.SetForegroundKey(RisePercentageLab, FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, values, FieldValueColor.rise_fall_by_zero, FieldColorKeyCoverter.ConvertStatus.Normal));
                 }
             }
         }
@@ -983,7 +983,7 @@ namespace Weldalio.Widgets
         private void OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             KeyboardElfResultCastArgs args = new KeyboardElfResultCastArgs() { new_security = _security, from_type = (where_from_type)4 };
-            BratenorData.add_cur_to_module_op("goto_page", (BratenorInputDevice)0, (BratenorUserInput)1);
+            BratenorData.add_cur_to_module_op("goto_page", BratenorInputDevice.mouse, BratenorUserInput.d_click);
             ModuleHost.Product.MainWidget.GotoPage(PageNames.QuotationPage, (KeyboardElfResultCastArgs)null);
             ((RoutedCommand)((ConsoleCommand)ConsoleCommands.keyboard_elf_result_cast).command).Execute(args, (IInputElement)ParentWindow);
         }
@@ -1103,16 +1103,16 @@ namespace Weldalio.Widgets
             }
             string latesttext = "--";
             string percentagetext = "--";
-            latesttext = FieldTextConverter.Convert(Security, QuoteFields.latest, dic, (FieldValueFormat)8);
-            percentagetext = FieldTextConverter.Convert(Security, QuoteFields.rise_percentage, dic, (FieldValueFormat)3);
+            latesttext = FieldTextConverter.Convert(Security, QuoteFields.latest, dic, FieldValueFormat.etfPrecise);
+            percentagetext = FieldTextConverter.Convert(Security, QuoteFields.rise_percentage, dic, FieldValueFormat.percentage);
             Dispatcher.Invoke(new Action(() =>
             {
                 // Quotes that arrive for a security the panel no longer shows are ignored.
                 if (_security.Equals(sec))
                 {
                     txt_title.Text = code_name + " " + _security.Code.ToString() + " 成交明细";
-                    ContentControlExtension.SetForegroundKey(LatestLab, FieldColorKeyCoverter.Convert(Security, QuoteFields.latest, dic, (FieldValueColor)9, (FieldColorKeyCoverter.ConvertStatus)1));
-                    ContentControlExtension.SetForegroundKey(RisePercentageLab, FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, dic, (FieldValueColor)12, (FieldColorKeyCoverter.ConvertStatus)1));
+                    ContentControlExtension.SetForegroundKey(LatestLab, FieldColorKeyCoverter.Convert(Security, QuoteFields.latest, dic, FieldValueColor.rise_fall_by_preclose, FieldColorKeyCoverter.ConvertStatus.Normal));
+                    ContentControlExtension.SetForegroundKey(RisePercentageLab, FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, dic, FieldValueColor.rise_fall_by_zero, FieldColorKeyCoverter.ConvertStatus.Normal));
                     LatestLab.Content = latesttext;
                     RisePercentageLab.Content = percentagetext;
                 }
