@@ -461,9 +461,9 @@ namespace Weldalio.Widgets {
             int index = 0;
             foreach (var i in ReplyDic) {
                 var item = summary_box.ItemsPanel.Children[index];
-                ((((object)item as DockPanel).Children[0]) as TextBlock).Text = Weldalio.UI.Theme.Languages.GetCurrentLanguageText(i.Key);
-                (((((object)item as DockPanel)).Children[1]) as TextBlock).Text = i.Value.string_value;
-                TextBlockExtension.SetForegroundKey((((((object)item as DockPanel)).Children[1]) as TextBlock), i.Value.foreground_resource_key);
+                (((item as DockPanel).Children[0]) as TextBlock).Text = Weldalio.UI.Theme.Languages.GetCurrentLanguageText(i.Key);
+                ((((item as DockPanel)).Children[1]) as TextBlock).Text = i.Value.string_value;
+                TextBlockExtension.SetForegroundKey(((((item as DockPanel)).Children[1]) as TextBlock), i.Value.foreground_resource_key);
                 index++;
             }
             summary_box.Focusable = false;
