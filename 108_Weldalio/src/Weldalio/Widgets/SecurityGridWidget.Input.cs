@@ -566,29 +566,29 @@ namespace Weldalio.Widgets
       {
         return;
       }
-      int num = 0;
-      double num2 = 0.0;
+      int checked_count = 0;
+      double column_left = 0.0;
       // Finds the first unfrozen column that spans the current horizontal offset by adding up the
-      // widths of the visible columns. num counts the columns checked, so FrozenColumnCount + num
+      // widths of the visible columns. checked_count counts the columns checked, so FrozenColumnCount + checked_count
       // - 1 is that column.
       for (int i = this.data_grid.FrozenColumnCount; i < this._column_disply_index.Count; i++)
       {
         DataGridColumn dataGridColumn = this._column_disply_index[i];
-        num++;
+        checked_count++;
         if (dataGridColumn == null || dataGridColumn.Visibility != Visibility.Collapsed)
         {
-          if (num2 <= value && value <= num2 + dataGridColumn.ActualWidth)
+          if (column_left <= value && value <= column_left + dataGridColumn.ActualWidth)
           {
             break;
           }
-          num2 += dataGridColumn.ActualWidth;
+          column_left += dataGridColumn.ActualWidth;
         }
       }
       try
       {
         // ScrollIntoView can throw when no row is selected or the column is not yet realised; the
         // error is reported to APM instead of being thrown.
-        this.data_grid.ScrollIntoView(this.data_grid.SelectedItem, this._column_disply_index[this.data_grid.FrozenColumnCount + num - 1]);
+        this.data_grid.ScrollIntoView(this.data_grid.SelectedItem, this._column_disply_index[this.data_grid.FrozenColumnCount + checked_count - 1]);
       }
       catch (Exception e)
       {
@@ -612,54 +612,54 @@ namespace Weldalio.Widgets
       {
         return;
       }
-      double num = 0;
+      double columns_width = 0;
       int count = 0;
-      num = 0;
-      int num4 = 0;
+      columns_width = 0;
+      int scanned_count = 0;
       //  冻结列宽度总和
       for (int j = 0; j < this.data_grid.FrozenColumnCount; j++)
       {
         DataGridColumn dataGridColumnNew = this._column_disply_index[j];
         if (dataGridColumnNew == null || dataGridColumnNew.Visibility != Visibility.Collapsed)
         {
-          num += dataGridColumnNew.ActualWidth;
+          columns_width += dataGridColumnNew.ActualWidth;
         }
       }
       //  冻结列大于当前列表宽度
-      if (num >= this.data_grid.ActualWidth)
+      if (columns_width >= this.data_grid.ActualWidth)
       {
         return;
       }
       //  获取列表右侧剩余宽度
-      double num5 = this.data_grid.ActualWidth + scrollBar.Value;
+      double right_edge = this.data_grid.ActualWidth + scrollBar.Value;
       // count is always 0 here, so the scan starts at the first unfrozen column.
       for (int k = this.data_grid.FrozenColumnCount + count; k <  _column_disply_index.Count; k++)
       {
         DataGridColumn dataGridColumn = this._column_disply_index[k];
         if (dataGridColumn != null && dataGridColumn.Visibility == Visibility.Collapsed)
         {
-          num4++;
+          scanned_count++;
         }
         else
         {
-          num += dataGridColumn.ActualWidth;
+          columns_width += dataGridColumn.ActualWidth;
           // The widths are rounded with 1px slack so sub-pixel layout errors do not stop the scan
           // one column early.
-          if (System.Math.Round(num, 0) - 1 > System.Math.Round(num5, 0))
+          if (System.Math.Round(columns_width, 0) - 1 > System.Math.Round(right_edge, 0))
           {
             break;
           }
-          num4++;
+          scanned_count++;
         }
       }
-      int num6 = this.data_grid.FrozenColumnCount + num4 + count;
+      int target_index = this.data_grid.FrozenColumnCount + scanned_count + count;
       // If the scan passes the last column, it scrolls to the last column instead, which avoids an
       // index out of range.
-      if (num6 <= this._column_disply_index.Count - 1)
+      if (target_index <= this._column_disply_index.Count - 1)
       {
         try
         {
-          this.data_grid.ScrollIntoView(this.data_grid.SelectedItem, this._column_disply_index[num6]);
+          this.data_grid.ScrollIntoView(this.data_grid.SelectedItem, this._column_disply_index[target_index]);
         }
         catch
         {
