@@ -453,26 +453,26 @@ namespace Weldalio.Widgets
 					}
 					else if (key.IndexOf("UMAIN_") == 0)
 					{
-						string text2 = key.Substring(6);
+						string user_main_indicator = key.Substring(6);
 						// A user Python indicator that cannot be found is skipped and no chart is
 						// added for it.
-						if (!this.CheckManulAddPythonIndicatorsExist(text2))
+						if (!this.CheckManulAddPythonIndicatorsExist(user_main_indicator))
 						{
 							return;
 						}
-						IconToggleButton item14 = this.add_funcpack_to_main_chart(text2, text2, false, gather, this._candle_navi, this._family, false, false, false, this.group_id, this.is_in_quotation);
+						IconToggleButton item14 = this.add_funcpack_to_main_chart(user_main_indicator, user_main_indicator, false, gather, this._candle_navi, this._family, false, false, false, this.group_id, this.is_in_quotation);
 						this.list_toggle.Add(item14);
 					}
 					else if (key.IndexOf("UFUTU_") == 0)
 					{
-						string text3 = key.Substring(6);
-						if (!this.CheckManulAddPythonIndicatorsExist(text3))
+						string user_sub_indicator = key.Substring(6);
+						if (!this.CheckManulAddPythonIndicatorsExist(user_sub_indicator))
 						{
 							return;
 						}
 						ChartWidget chartWidget14 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
 						chartWidget14.set_mask(this.grid_mask);
-						this.SetFunctionSeriesPack(chartWidget14, text3, this._family, false, false, false, this.group_id, BasicChartType.index);
+						this.SetFunctionSeriesPack(chartWidget14, user_sub_indicator, this._family, false, false, false, this.group_id, BasicChartType.index);
 						chartWidget14.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
 						// Python code is loaded only on request and only when the created pack is
 						// a formula pack.
@@ -480,7 +480,7 @@ namespace Weldalio.Widgets
 						{
 							(chartWidget14.series_pack as CandleFormulaPack).LoadPythonCode();
 						}
-						IconToggleButton item15 = this.AddFuncChart(text3, chartWidget14, gather, false, false, true, false);
+						IconToggleButton item15 = this.AddFuncChart(user_sub_indicator, chartWidget14, gather, false, false, true, false);
 						this.list_toggle.Add(item15);
 					}
 					else
