@@ -380,19 +380,19 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 				DateTime date_time = trendPushDataItemV.date_time;
 				dateTime = date_time.AddSeconds(-trendPushDataItemV.date_time.Second);
 			}
-			long num = WeldalioHelper.DateTimeToLocalUnixTimeStamp(dateTime);
+			long time_stamp = WeldalioHelper.DateTimeToLocalUnixTimeStamp(dateTime);
 			// A time that is not on the session axis is folded into the last cached point. If
 			// there is no cached data, the push is dropped.
-			if (!_chartData.XValues.Contains(num))
+			if (!_chartData.XValues.Contains(time_stamp))
 			{
 				if (_trendReplyDataCache == null || _trendReplyDataCache.data.Count == 0 || _dataSeries == null || _dataSeries.Values.Count == 0)
 				{
 					return;
 				}
 				dateTime = _trendReplyDataCache.data[_trendReplyDataCache.data.Count - 1].date_time;
-				num = WeldalioHelper.DateTimeToLocalUnixTimeStamp(dateTime);
+				time_stamp = WeldalioHelper.DateTimeToLocalUnixTimeStamp(dateTime);
 			}
-			bool flag = true;
+			bool is_new_minute = true;
 			// A push for an existing minute overwrites the fields of that minute. Otherwise a new
 			// point is appended.
 			foreach (TrendReplyDataItem datum in _trendReplyDataCache.data)
@@ -403,28 +403,28 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 					{
 						datum.field_values[field_value.Key] = field_value.Value;
 					}
-					flag = false;
+					is_new_minute = false;
 					break;
 				}
 			}
-			if (flag)
+			if (is_new_minute)
 			{
 				_trendReplyDataCache.data.Add(new TrendReplyDataItem(dateTime, trendPushDataItemV.field_values, true));
 			}
-			double num2 = ((!trendPushDataItemV.field_values.ContainsKey(QuoteFields.latest)) ? double.NaN : trendPushDataItemV.field_values[QuoteFields.latest].ValueAsDouble());
+			double latest_price = ((!trendPushDataItemV.field_values.ContainsKey(QuoteFields.latest)) ? double.NaN : trendPushDataItemV.field_values[QuoteFields.latest].ValueAsDouble());
 			// A missing or MinValue price is drawn at the baseline, so the line gets no gap or
 			// spike.
-			if (double.IsNaN(num2) || num2 == double.MinValue)
+			if (double.IsNaN(latest_price) || latest_price == double.MinValue)
 			{
-				num2 = _gridBaseline;
+				latest_price = _gridBaseline;
 			}
 			if (_dataSeries != null)
 			{
-				if (num2 > _gridBaseline)
+				if (latest_price > _gridBaseline)
 				{
 					_dataSeries.Color = BrushKeys.DataRise;
 				}
-				else if (num2 < _gridBaseline)
+				else if (latest_price < _gridBaseline)
 				{
 					_dataSeries.Color = BrushKeys.DataFall;
 				}
@@ -433,9 +433,9 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 					_dataSeries.Color = BrushKeys.C1;
 				}
 			}
-			_chartContainer.PushData(num, new Dictionary<string, double>
+			_chartContainer.PushData(time_stamp, new Dictionary<string, double>
 			{
-				{ yValueString, num2 }
+				{ yValueString, latest_price }
 			});
 		}
 	}
