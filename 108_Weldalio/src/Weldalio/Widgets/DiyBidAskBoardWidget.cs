@@ -202,9 +202,9 @@ namespace Weldalio.Widgets
                 Loaded += onLoaded;
                 return;
             }
-            if (bool.TryParse(config, out bool flag1))
+            if (bool.TryParse(config, out bool is_classic))
             {
-                IsClassicStyle = flag1;
+                IsClassicStyle = is_classic;
             }
         }
 
