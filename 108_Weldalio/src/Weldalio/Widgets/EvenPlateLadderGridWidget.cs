@@ -1185,7 +1185,7 @@ namespace Weldalio.Widgets
                                             // non-null streak count, a numeric market id, and
                                             // string code and name fields. Anything else is
                                             // skipped without notice.
-                                            if (row.TryGetProperty("continue_num", out var obj0) && obj0.ValueKind != JsonValueKind.Null)
+                                            if (row.TryGetProperty("continue_num", out var streak_value) && streak_value.ValueKind != JsonValueKind.Null)
                                             {
                                                 string MarketID = string.Empty;
                                                 string Stockp = string.Empty;
@@ -1203,7 +1203,7 @@ namespace Weldalio.Widgets
                                                             // int.Parse throws if the streak value is not an
                                                             // integer. The catch below then drops the whole
                                                             // response, not just that row.
-                                                            int continue_num = int.Parse(obj0.ToString());
+                                                            int continue_num = int.Parse(streak_value.ToString());
                                                             if (!output.ContainsKey(continue_num))
                                                             {
                                                                 output[continue_num] = new List<Security>();
