@@ -504,18 +504,18 @@ namespace Weldalio.Widgets
 			// has rows.
 			if (_key == "level2")
 			{
-				if (data.TryGetValue(QuoteFields.all_sell_count, out var obj))
+				if (data.TryGetValue(QuoteFields.all_sell_count, out var sell_count))
 				{
-					commissionSell = obj.ValueAsDouble();
+					commissionSell = sell_count.ValueAsDouble();
 
 					if (double.IsNaN(commissionSell))
 						commissionSell = 0;
 				}
 
 
-				if (data.TryGetValue(QuoteFields.all_buy_count, out var obj2))
+				if (data.TryGetValue(QuoteFields.all_buy_count, out var buy_count))
 				{
-					commissionBuy = obj2.ValueAsDouble();
+					commissionBuy = buy_count.ValueAsDouble();
 
 					if (double.IsNaN(commissionBuy))
 						commissionBuy = 0;
