@@ -243,8 +243,8 @@ namespace Weldalio.Widgets
             // X of the first column's centre; each column is offset from it by its slot index
             // times (stick_width + stick_interval).
             double first_center_x = x + stick_width / 2.0;
-            Pen val = RisePen.FormatPen();
-            Pen val2 = FallPen.FormatPen();
+            Pen rise_pen = RisePen.FormatPen();
+            Pen fall_pen = FallPen.FormatPen();
             foreach (column_point point2 in column_series_data.points)
             {
                 if (slot_index == slot_count)
@@ -271,7 +271,7 @@ namespace Weldalio.Widgets
                 Point item2 = tuple.Item2;
                 item.X = x2;
                 item2.X = x2;
-                Pen val3 = val;
+                Pen bar_pen = rise_pen;
                 // A zero-height column cannot be drawn as a rectangle, so it is drawn as a
                 // horizontal line across the stick width instead.
                 if (tuple.Item1.Y == tuple.Item2.Y)
@@ -284,22 +284,22 @@ namespace Weldalio.Widgets
                         // always draws in the rise colour. An unchanged close draws nothing.
                         if (point2.close_price > point2.open_price)
                         {
-                            drawingContext.DrawLine(val, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                            drawingContext.DrawLine(rise_pen, Misc.fix_y_point(item), Misc.fix_y_point(item2));
                         }
                         else if (point2.close_price < point2.open_price)
                         {
-                            drawingContext.DrawLine(val, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                            drawingContext.DrawLine(rise_pen, Misc.fix_y_point(item), Misc.fix_y_point(item2));
                         }
                     }
                     else if (!double.IsNaN(point2.begin_value) && !double.IsNaN(point2.end_value))
                     {
                         if (point2.end_value > 0.0)
                         {
-                            drawingContext.DrawLine(val, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                            drawingContext.DrawLine(rise_pen, Misc.fix_y_point(item), Misc.fix_y_point(item2));
                         }
                         else if (point2.end_value < 0.0)
                         {
-                            drawingContext.DrawLine(val2, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                            drawingContext.DrawLine(fall_pen, Misc.fix_y_point(item), Misc.fix_y_point(item2));
                         }
                     }
                     slot_index++;
@@ -307,18 +307,18 @@ namespace Weldalio.Widgets
                 }
                 if (tuple.Item1.Y < tuple.Item2.Y)
                 {
-                    val3 = val2;
+                    bar_pen = fall_pen;
                 }
                 // Families other than candle get a simple vertical line rather than a filled body.
                 if (family != chart_family.candle)
                 {
-                    drawingContext.DrawLine(val3, Misc.fix_new_point(item), Misc.fix_new_point(item2));
+                    drawingContext.DrawLine(bar_pen, Misc.fix_new_point(item), Misc.fix_new_point(item2));
                     slot_index++;
                     continue;
                 }
                 bool flag = true;
-                Brush brush = val.Brush;
-                Brush brush2 = val2.Brush;
+                Brush brush = rise_pen.Brush;
+                Brush brush2 = fall_pen.Brush;
                 Brush brush3 = brush;
                 if (!double.IsNaN(point2.close_price) && !double.IsNaN(point2.open_price))
                 {
@@ -364,13 +364,13 @@ namespace Weldalio.Widgets
                 }
                 if (brush3 == brush2)
                 {
-                    val3 = val2;
+                    bar_pen = fall_pen;
                 }
                 if (is_little_column)
                 {
                     item.X -= 1.0;
                     item2.X -= 1.0;
-                    drawingContext.DrawLine(val3, Misc.fix_new_point(item), Misc.fix_new_point(item2));
+                    drawingContext.DrawLine(bar_pen, Misc.fix_new_point(item), Misc.fix_new_point(item2));
                     slot_index++;
                     continue;
                 }
@@ -393,17 +393,17 @@ namespace Weldalio.Widgets
                         item4.X = x2;
                         item4.X -= stick_width / 2.0 + 0.5;
                         item3.X += stick_width / 2.0 - 1.5;
-                        DoubleCollection val4 = new DoubleCollection
+                        DoubleCollection dash_array = new DoubleCollection
                         {
                             4.0,
                             2.0
                         };
-                        Pen val5 = Theme.Pens.MakePen(BrushKeys.SecurityName, _line_width, new DashStyle(val4, 0.0));
+                        Pen dash_pen = Theme.Pens.MakePen(BrushKeys.SecurityName, _line_width, new DashStyle(dash_array, 0.0));
                         // The dashed box is skipped when the estimate equals the actual value,
                         // such as once the session is complete.
                         if (Math.Abs(scaled_end_value - point2.end_value) > 1E-05)
                         {
-                            drawingContext.DrawRectangle(null, val5, new Rect(item4, item3));
+                            drawingContext.DrawRectangle(null, dash_pen, new Rect(item4, item3));
                         }
                     }
                 }
@@ -413,13 +413,13 @@ namespace Weldalio.Widgets
                 {
                     if (point2.end_value < 50.0)
                     {
-                        brush3 = val2.Brush;
-                        val3 = val2;
+                        brush3 = fall_pen.Brush;
+                        bar_pen = fall_pen;
                     }
                     else
                     {
-                        brush3 = val.Brush;
-                        val3 = val;
+                        brush3 = rise_pen.Brush;
+                        bar_pen = rise_pen;
                         flag = false;
                     }
                     if (point2.end_value.Equals(100.0))
@@ -430,7 +430,7 @@ namespace Weldalio.Widgets
                     // the bottom edge of the plot.
                     if (!point2.end_value.Equals(0.0) && (!is_qzx_column || item.Y != item2.Y || item.Y != topLeft.Y + height))
                     {
-                        drawingContext.DrawRectangle(brush3, val3, new Rect(item2, item));
+                        drawingContext.DrawRectangle(brush3, bar_pen, new Rect(item2, item));
                     }                    
                 }
                 else if (!is_qzx_column || item.Y != item2.Y || item.Y != topLeft.Y + height)
@@ -440,11 +440,11 @@ namespace Weldalio.Widgets
                     // outlined with the fall pen.
                     if (flag)
                     {
-                        drawingContext.DrawRectangle(Theme.Brushes[RiseBrushkey], val, new Rect(item2, item));
+                        drawingContext.DrawRectangle(Theme.Brushes[RiseBrushkey], rise_pen, new Rect(item2, item));
                     }
                     else
                     {
-                        drawingContext.DrawRectangle(val2.Brush, val2, new Rect(item2, item));
+                        drawingContext.DrawRectangle(fall_pen.Brush, fall_pen, new Rect(item2, item));
                     }
                 }
                 slot_index++;
@@ -520,8 +520,8 @@ namespace Weldalio.Widgets
             double x = parent_canvas.plot_area.TopLeft.X;
             double stick_width = column_series_data.stick_width;
             double first_center_x = x + stick_width / 2.0;
-            Pen val = RisePen.FormatPen();
-            Pen val2 = FallPen.FormatPen();
+            Pen rise_pen = RisePen.FormatPen();
+            Pen fall_pen = FallPen.FormatPen();
             foreach (column_point point in column_series_data.points)
             {
                 if (slot_index == slot_count)
@@ -548,26 +548,26 @@ namespace Weldalio.Widgets
                 item2.X = Misc.fix_delta_value(x2 + column_series_data.stick_width) + 0.5;
                 item.Y += 0.5;
                 item2.Y += 0.5;
-                Rect val3 = new Rect(item, item2);
+                Rect bar_rect = new Rect(item, item2);
                 if (slot_index < 4)
                 {
-                    drawingContext.DrawRectangle(val2.Brush, val2, val3);
+                    drawingContext.DrawRectangle(fall_pen.Brush, fall_pen, bar_rect);
                 }
                 else if (slot_index == 4)
                 {
-                    drawingContext.DrawRectangle(Brushes.Orange, Factory.CreateFrozenPen(Brushes.Orange, 1.0, null), val3);
+                    drawingContext.DrawRectangle(Brushes.Orange, Factory.CreateFrozenPen(Brushes.Orange, 1.0, null), bar_rect);
                 }
                 else
                 {
-                    drawingContext.DrawRectangle(val.Brush, val, val3);
+                    drawingContext.DrawRectangle(rise_pen.Brush, rise_pen, bar_rect);
                 }
-                FormattedText val4 = Theme.Fonts.MakeFormattedText(point.end_value.ToString(), Theme.Brushes[BrushKeys.C2], Constants.LabelFontSize);
+                FormattedText label_text = Theme.Fonts.MakeFormattedText(point.end_value.ToString(), Theme.Brushes[BrushKeys.C2], Constants.LabelFontSize);
                 // Label width is estimated as 7 px per integer digit. For example, 345 gives 3*7 =
                 // 21, so the text is shifted left by about 10 px. A value of 0 or less makes Log10
                 // non-finite.
                 int label_shift = ((int)Math.Log10(point.end_value) + 1) * 7;
-                Point val5 = new Point(val3.Left + val3.Width / 2.0 - label_shift / 2, val3.Top - 15.0);
-                drawingContext.DrawText(val4, val5);
+                Point label_origin = new Point(bar_rect.Left + bar_rect.Width / 2.0 - label_shift / 2, bar_rect.Top - 15.0);
+                drawingContext.DrawText(label_text, label_origin);
                 slot_index++;
             }
             drawingContext.Close();
@@ -641,9 +641,9 @@ namespace Weldalio.Widgets
             parent_canvas.plot_gridlines();
             parent_canvas.plot_axes();
             column_point column_point2 = null;
-            Pen val = RisePen.FormatPen();
-            Pen val2 = FallPen.FormatPen();
-            Pen val3 = UnchangedPen.FormatPen();
+            Pen rise_pen = RisePen.FormatPen();
+            Pen fall_pen = FallPen.FormatPen();
+            Pen unchanged_pen = UnchangedPen.FormatPen();
             foreach (column_point point2 in column_series_data.points)
             {
                 if (thin_stride > 0 && point_index % thin_stride != 0)
@@ -653,37 +653,37 @@ namespace Weldalio.Widgets
                 }
                 point_index++;
                 Tuple<Point, Point> tuple = column_point_to_drawing_point(point2, topLeft, width, height);
-                Pen val4 = val;
+                Pen bar_pen = rise_pen;
                 if (tuple.Item1.Y < tuple.Item2.Y)
                 {
-                    val4 = val2;
+                    bar_pen = fall_pen;
                 }
                 // Only points with a close price are drawn. Their colour comes from the change in
                 // close, or in zero mode from the sign of the close; an unchanged close uses the
                 // unchanged pen.
                 if (!double.IsNaN(point2.close_price))
                 {
-                    val4 = val3;
+                    bar_pen = unchanged_pen;
                     if (column_point2 != null && ((column_point2.close_price - point2.close_price) > 1E-05 || (column_point2.close_price - point2.close_price) < -1E-05))
                     {
                         if (is_zero_mode)
                         {
                             if (point2.close_price > 0.0)
                             {
-                                val4 = val;
+                                bar_pen = rise_pen;
                             }
                             else
                             {
-                                val4 = val2;
+                                bar_pen = fall_pen;
                             }
                         }
                         else if (point2.close_price > column_point2.close_price)
                         {
-                            val4 = val;
+                            bar_pen = rise_pen;
                         }
                         else
                         {
-                            val4 = val2;
+                            bar_pen = fall_pen;
                         }
                     }
                     column_point2 = point2;
@@ -691,11 +691,11 @@ namespace Weldalio.Widgets
                     // visible.
                     if (point2.end_value > 0.0 && Math.Abs(tuple.Item2.Y - tuple.Item1.Y) < 1.0)
                     {
-                        drawingContext.DrawLine(val4, tuple.Item1, new Point(tuple.Item1.X, tuple.Item1.Y - 1.0));
+                        drawingContext.DrawLine(bar_pen, tuple.Item1, new Point(tuple.Item1.X, tuple.Item1.Y - 1.0));
                     }
                     else
                     {
-                        drawingContext.DrawLine(val4, tuple.Item1, tuple.Item2);
+                        drawingContext.DrawLine(bar_pen, tuple.Item1, tuple.Item2);
                     }
                 }
             }
@@ -718,35 +718,35 @@ namespace Weldalio.Widgets
             double height = parent_canvas.plot_area.Height;
             column_series_data column_series_data = (series_data as column_series_data);
             DrawingContext drawingContext = RenderOpen();
-            Pen val = new WeldalioPen
+            Pen rise_pen = new WeldalioPen
             {
                 Brushkey = BrushKeys.Red6
             }.FormatPen();
-            Pen val2 = new WeldalioPen
+            Pen fall_pen = new WeldalioPen
             {
                 Brushkey = BrushKeys.Green5
             }.FormatPen();
-            Pen val3 = UnchangedPen.FormatPen();
+            Pen unchanged_pen = UnchangedPen.FormatPen();
             foreach (column_point point in column_series_data.points)
             {
                 Tuple<Point, Point> tuple = column_point_to_drawing_point(point, topLeft, width, height);
-                Pen val4 = val;
+                Pen bar_pen = rise_pen;
                 if (tuple.Item1.Y < tuple.Item2.Y)
                 {
-                    val4 = val2;
+                    bar_pen = fall_pen;
                 }
                 // Colour depends only on the sign of close_price; the earlier direction-based
                 // choices are overwritten.
-                val4 = val3;
+                bar_pen = unchanged_pen;
                 if (point.close_price > 0.0)
                 {
-                    val4 = val;
+                    bar_pen = rise_pen;
                 }
                 else
                 {
-                    val4 = val2;
+                    bar_pen = fall_pen;
                 }
-                drawingContext.DrawLine(val4, tuple.Item1, tuple.Item2);
+                drawingContext.DrawLine(bar_pen, tuple.Item1, tuple.Item2);
             }
             drawingContext.Close();
         }
