@@ -107,7 +107,7 @@ namespace Weldalio.Widgets
             // Keeps the data's spacing so later coordinate lookups match this plot.
             this.stick_width = discrete_series_data.stick_width;
             this.stick_interval = discrete_series_data.stick_interval;  
-            DrawingContext val = RenderOpen();
+            DrawingContext drawing_context = RenderOpen();
             double x = parent_canvas.plot_area.TopLeft.X;
 
             foreach (discrete_point point in discrete_series_data.points)
@@ -122,33 +122,33 @@ namespace Weldalio.Widgets
                     {
                         item = Misc.fix_new_point(item);
                     }
-                    Point val2 = new Point(item.X, item.Y - drawingwidth / 2.0);
-                    Point val3 = new Point(item.X, item.Y + drawingwidth / 2.0);
-                    Point val4 = new Point(item.X - drawingwidth / 2.0, item.Y + 0.0);
-                    Point val5 = new Point(item.X + drawingwidth / 2.0, item.Y + 0.0);
-                    Point startPoint = val4;
+                    Point top_point = new Point(item.X, item.Y - drawingwidth / 2.0);
+                    Point bottom_point = new Point(item.X, item.Y + drawingwidth / 2.0);
+                    Point left_point = new Point(item.X - drawingwidth / 2.0, item.Y + 0.0);
+                    Point right_point = new Point(item.X + drawingwidth / 2.0, item.Y + 0.0);
+                    Point startPoint = left_point;
                     LineSegment[] segments = new LineSegment[3]
                     {
-                        new LineSegment(val2, true),
-                        new LineSegment(val5, true),
-                        new LineSegment(val3, true)
+                        new LineSegment(top_point, true),
+                        new LineSegment(right_point, true),
+                        new LineSegment(bottom_point, true)
                     };
                     PathFigure figure = new PathFigure(startPoint, segments, true);
-                    PathGeometry val6 = new PathGeometry(new PathFigure[1]
+                    PathGeometry diamond_geometry = new PathGeometry(new PathFigure[1]
                     {
                         figure
                     });
-                    Pen val7 = Theme.Pens[penkey];
+                    Pen edge_pen = Theme.Pens[penkey];
                     // The diamond is filled first and then outlined edge by edge with the theme
                     // pen.
-                    val.DrawGeometry(Theme.Brushes[BrushKeys.DataFieldValue], null, val6);
-                    val.DrawLine(val7, val4, val2);
-                    val.DrawLine(val7, val2, val5);
-                    val.DrawLine(val7, val4, val3);
-                    val.DrawLine(val7, val3, val5);
+                    drawing_context.DrawGeometry(Theme.Brushes[BrushKeys.DataFieldValue], null, diamond_geometry);
+                    drawing_context.DrawLine(edge_pen, left_point, top_point);
+                    drawing_context.DrawLine(edge_pen, top_point, right_point);
+                    drawing_context.DrawLine(edge_pen, left_point, bottom_point);
+                    drawing_context.DrawLine(edge_pen, bottom_point, right_point);
                 }
             }
-            val.Close();
+            drawing_context.Close();
         }
 
         public override Point get_move_next_point(int offest, DateTime date_time, ref double value)
