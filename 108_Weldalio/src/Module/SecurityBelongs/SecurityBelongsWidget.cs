@@ -463,7 +463,7 @@ namespace Module.SecurityBelongs{
 				
 
 			};
-			data_grid.MouseDoubleClick += bbb;
+			data_grid.MouseDoubleClick += OnBlockDoubleClick;
 			data_grid.Sorting+=(sender,e) => {
 				// Removes the arrow from the previously sorted column before marking the new one.
 				if (last_column!=null && last_column.Header is DataGridColumnHeader) {  
@@ -652,7 +652,7 @@ namespace Module.SecurityBelongs{
 				return value;
 			}
 		}
-		private void bba(object sender, SelectionChangedEventArgs e)
+		private void OnGridSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 				if(data_grid.SelectedIndex<0)   return;  //数据没加载出来之前选中后下面报异常！！
 
@@ -662,15 +662,15 @@ namespace Module.SecurityBelongs{
 				
 		}
 
-		private void bbb(object sender, MouseButtonEventArgs e)
+		private void OnBlockDoubleClick(object sender, MouseButtonEventArgs e)
 		{
         KeyboardElfResultCastArgs result = new KeyboardElfResultCastArgs();
 				location_security_args _out_jump=new location_security_args(_security,where_from_type.SAB);
-				var ym=data_grid.SelectedItem as BlockTable;
-				if(ym!=null){
+				var selected_row=data_grid.SelectedItem as BlockTable;
+				if(selected_row!=null){
 					// The watch-list row opens the favourites page and does not use the market
 					// page.
-					if(ym.Category==Category.CustomBlock){
+					if(selected_row.Category==Category.CustomBlock){
 						_out_jump.target_block=new Block(-1,"自选股");
 						result.block=Blocks.my_favourite;
 						result.from_type=where_from_type.SAB;
@@ -685,15 +685,15 @@ namespace Module.SecurityBelongs{
 						return;
 					}
 					// Category.其他 rows open nothing.
-					if(ym.Category==Category.其他) return;
-					var bbb=Foreach(ym);
+					if(selected_row.Category==Category.其他) return;
+					var clicked_block=Foreach(selected_row);
 					// If the block lookup fails, the market page still opens, but without a target
 					// block.
-					if(!bbb.IsBad){
-						result.block=bbb;
+					if(!clicked_block.IsBad){
+						result.block=clicked_block;
 						result.new_security=_security;
 						result.from_type=where_from_type.SAB;
-						_out_jump.target_block=bbb;
+						_out_jump.target_block=clicked_block;
 					}
 				
 					BratenorData.add_cur_to_module_op("goto_page", BratenorInputDevice.mouse, BratenorUserInput.click);
@@ -701,7 +701,7 @@ namespace Module.SecurityBelongs{
 				}
 		}
 
-		private async void bbd(object sender, EventArgs e)
+		private async void OnResetColumnWidths(object sender, EventArgs e)
 		{
 					data_grid.Columns[0].Width=87;
 					data_grid.Columns[1].Width=63;
@@ -709,12 +709,12 @@ namespace Module.SecurityBelongs{
 					data_grid.Columns[3].Width=64;
 		}
 
-		private void bbe(object s1, RoutedEventArgs e1)
+		private void OnSetCellStyle(object s1, RoutedEventArgs e1)
 		{
 					data_grid.SetResourceReference(DataGrid.CellStyleProperty,"constDataGridCellFore");
 		}
 
-		private async void bbf(object sender,DataGridRowEventArgs e)
+		private async void OnGridLoadingRow(object sender,DataGridRowEventArgs e)
 		{
 			var row=e.Row;
 			var bt=row.DataContext as BlockTable;
