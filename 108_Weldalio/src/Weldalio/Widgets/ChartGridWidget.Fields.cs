@@ -136,21 +136,21 @@ namespace Weldalio.Widgets
 
         /// <summary>
         /// The statistic windows' handlers (attached once per window): a range-statistic box removed from the
-        /// trend canvas (cfw) or the candle canvas (cfx, and cfy for the range restored from its stored start and
+        /// trend canvas (OnTrendStatisticTool) or the candle canvas (OnCandleStatisticTool, and OnStoredCandleStatisticTool for the range restored from its stored start and
         /// end) removes that chart's statistic too, as the older grid's handlers do.
         /// </summary>
-        void cfw(ToolType type, graphic_behavior behavior)
+        void OnTrendStatisticTool(ToolType type, graphic_behavior behavior)
         {
             if (type == ToolType.interval_statistics && behavior == graphic_behavior.remove)
                 (trend_list[0] as IStatisticConfigurable)?.remove_statistic();
         }
 
-        void cfx(ToolType type, graphic_behavior behavior)
+        void OnCandleStatisticTool(ToolType type, graphic_behavior behavior)
         {
             if (type == ToolType.interval_statistics && behavior == graphic_behavior.remove)
                 (candle_list[0] as IStatisticConfigurable)?.remove_statistic();
         }
 
-        void cfy(ToolType type, graphic_behavior behavior) => cfx(type, behavior);
+        void OnStoredCandleStatisticTool(ToolType type, graphic_behavior behavior) => OnCandleStatisticTool(type, behavior);
     }
 }

@@ -393,12 +393,12 @@ namespace Weldalio.Widgets
             candleDrawingCanvas.remove_statistic();
             candleDrawingCanvas.plot_series(Rect.Empty);
             // Null Content means the window was just created, so the content, the close handler
-            // and cfw are attached only once for each window.
+            // and OnTrendStatisticTool are attached only once for each window.
             if (candleDrawingCanvas.result_statistic_window.Content == null)
             {
                 candleDrawingCanvas.result_statistic_window.Content = trend_statistic;
                 this.trend_statistic.bar.close_button.Click += HanleStatisticCloseButtonClick;
-                candleDrawingCanvas.statistic_handler += cfw;
+                candleDrawingCanvas.statistic_handler += OnTrendStatisticTool;
             }
             base_statistic_data data;
             // On a resize, get_start_statistic_data is used; otherwise get_statistic_data. Both
@@ -449,7 +449,7 @@ namespace Weldalio.Widgets
             {
                 candleDrawingCanvas.result_statistic_window.Content = candle_statistic;
                 this.candle_statistic.bar.close_button.Click += HanleStatisticCloseButtonClick;
-                candleDrawingCanvas.statistic_handler += cfx;
+                candleDrawingCanvas.statistic_handler += OnCandleStatisticTool;
             }
 
             base_statistic_data data;
@@ -493,7 +493,7 @@ namespace Weldalio.Widgets
             {
                 candleDrawingCanvas.result_statistic_window.Content = candle_statistic;
                 candle_statistic.bar.close_button.Click += HanleStatisticCloseButtonClick;
-                candleDrawingCanvas.statistic_handler += cfy;
+                candleDrawingCanvas.statistic_handler += OnStoredCandleStatisticTool;
             }
 
             base_statistic_data data = (candle_list[0] as IStatisticConfigurable).get_start_statistic_data(drawline_instance.get_instance().start_time, drawline_instance.get_instance().end_time, ref this.selected_rect);
