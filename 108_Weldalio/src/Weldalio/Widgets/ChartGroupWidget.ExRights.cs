@@ -657,7 +657,7 @@ namespace Weldalio.Widgets
 
         public void addChufuquanHandle()
         {
-            this.IsVisibleChanged += chs;
+            this.IsVisibleChanged += OnVisibleResetChufuquan;
         }
         /// <summary>
         /// 为股票切换时重置权息

@@ -126,7 +126,7 @@ namespace Weldalio.Widgets
         /// Hooked by addChufuquanHandle: whenever the group is shown again its adjustment follows the saved
         /// one (reset_chufuquan), which another group may have changed meanwhile.
         /// </summary>
-        private void chs(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+        private void OnVisibleResetChufuquan(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             if (IsVisible)
                 reset_chufuquan();
