@@ -102,7 +102,7 @@ namespace Weldalio.Widgets
             _securityDateTime = _blockDateTime = DateTime.Now;
             Loaded += OnLoaded;
             IsVisibleChanged += FavoriteBlockStockGridCtrl_IsVisibleChanged;
-            IsVisibleChanged += bme;
+            IsVisibleChanged += OnVisibilityChanged;
         }
 
         public string[] GetMcpTools()
@@ -748,7 +748,7 @@ namespace Weldalio.Widgets
             BlockFloatBtnsViewModel.IsLessThanOneScreen = totalCount <= securities.Count;
         }
 
-        private void bme(object a, DependencyPropertyChangedEventArgs e)
+        private void OnVisibilityChanged(object a, DependencyPropertyChangedEventArgs e)
         {
             PipeServiceHost.OnComponentVisibilityChanged?.Invoke(this, (bool)e.NewValue);
         }
