@@ -42,7 +42,7 @@ namespace Weldalio.Widgets
         /// <summary>
         /// Not attached to any event here; the click lambda does the same forwarding.
         /// </summary>
-        void cgo(object sender, RoutedEventArgs e)
+        void OnCal5DaysClick(object sender, RoutedEventArgs e)
         {
             Cal5Days();
         }
