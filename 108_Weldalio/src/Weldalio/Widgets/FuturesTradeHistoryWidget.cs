@@ -1404,7 +1404,7 @@ namespace Weldalio.Widgets
 
 		private object _sync = new object();
 
-		private void bsn(object sender, MouseButtonEventArgs e)
+		private void OnShowNewestRows(object sender, MouseButtonEventArgs e)
 		{
 			lock (_sync)
 			{
