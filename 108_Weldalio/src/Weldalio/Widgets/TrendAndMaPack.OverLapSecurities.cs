@@ -670,7 +670,7 @@ namespace Weldalio.Widgets
         {
             hello_s h = new hello_s();
             h.push_job = push_job;
-            h.gyf = this;
+            h.owner_pack = this;
             h.data1 = data1;
             h.is_auction = false;
             if (this.is_need_bid)
@@ -678,7 +678,7 @@ namespace Weldalio.Widgets
                 // This blocks the push thread until the auction-time check completes.
                 h.is_auction = IsAuctionTime().Result;
             }
-            Application.Current.Dispatcher.Invoke(new Action(h.gyg));
+            Application.Current.Dispatcher.Invoke(new Action(h.Run));
         }
         private void handle_one_security_overlap_trend(SomeData4 user_data, ReplyData data1)
         {

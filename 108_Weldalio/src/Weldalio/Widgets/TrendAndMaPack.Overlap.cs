@@ -27,19 +27,19 @@ namespace Weldalio.Widgets
         partial void data_received_cb_extend1(DataPushJob push_job, DataResponse data1, bool is_auction);
 
         /// <summary>
-        /// An overlay push handed from the push thread to the UI thread: gyg runs the pack's handling of
+        /// An overlay push handed from the push thread to the UI thread: Run runs the pack's handling of
         /// it there, with whether it came in the auction.
         /// </summary>
         private class hello_s
         {
             public DataPushJob push_job;
-            public TrendAndMaPack gyf;
+            public TrendAndMaPack owner_pack;
             public DataResponse data1;
             public bool is_auction;
 
-            public void gyg()
+            public void Run()
             {
-                gyf.data_received_cb_extend1(push_job, data1, is_auction);
+                owner_pack.data_received_cb_extend1(push_job, data1, is_auction);
             }
         }
 
