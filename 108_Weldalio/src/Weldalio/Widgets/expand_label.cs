@@ -108,7 +108,7 @@ namespace Weldalio.Widgets
         /// <summary>
         /// Same build-and-open steps as the MouseEnter handler.
         /// </summary>
-        void byj(object sender, MouseEventArgs e)
+        void OpenListOnMouseEnter(object sender, MouseEventArgs e)
         {
             pop.IsOpen = false;
             listbox = new ListBox() { MaxHeight = 150 };
