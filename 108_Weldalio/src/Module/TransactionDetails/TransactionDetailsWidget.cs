@@ -1549,8 +1549,7 @@ namespace Module.TransactionDetails {
             }
             money = ((double)data) / 10000;
             if (money > 1) {
-                string ret = Math.Round(money, 2).ToString("F2") + "万";
-                return ret;
+                return Math.Round(money, 2).ToString("F2") + "万";
             }
             return data.ToString("F2");
         }
