@@ -189,8 +189,7 @@ namespace Weldalio.Widgets
 
             // Rounds to two decimals through text, so 3.14159 becomes 3.14. Parsing uses the
             // current culture both ways.
-            double result = double.Parse(dble.ToString("0.00"));
-            return result;
+            return double.Parse(dble.ToString("0.00"));
 
         }
         #region ImplementGetAlgorithm
