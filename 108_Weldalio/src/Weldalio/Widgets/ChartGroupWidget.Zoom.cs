@@ -509,8 +509,7 @@ namespace Weldalio.Widgets
 				// Maps the left edge to an axis index the same way as the right edge. It can pass
 				// the data count; the statistics routine then clamps the end index.
 				int mouse1Index = (int)Math.Round((r_topleft_x - trend_pack.parent_canvas.axis_y_area.Width - trend_pack.parent_canvas.jihe_area.Width) / trend_pack.parent_canvas.plot_area.Width * trend_pack.parent_canvas.axis_x.get_count(), 4);
-				var ret = get_trend_statistic_data(data, mouse1Index, mouse2Index);
-				return ret;
+				return get_trend_statistic_data(data, mouse1Index, mouse2Index);
 			}
 			else
 			{
@@ -596,8 +595,7 @@ namespace Weldalio.Widgets
 					rect.Width = Math.Max(0, r_topright_x - r_topleft_x);
 				}
 				int mouse1Index = (int)Math.Round((r_topleft_x - trend_pack.parent_canvas.axis_y_area.Width - trend_pack.parent_canvas.jihe_area.Width) / trend_pack.parent_canvas.plot_area.Width * trend_pack.parent_canvas.axis_x.get_count(), 4);
-				var ret = get_trend_statistic_data(data, mouse1Index, mouse2Index);
-				return ret;
+				return get_trend_statistic_data(data, mouse1Index, mouse2Index);
 			}
 			else
 			{
