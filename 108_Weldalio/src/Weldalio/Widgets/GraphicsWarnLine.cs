@@ -172,8 +172,7 @@ namespace Weldalio.Widgets
 
         public override Point GetHandle(int handleNumber)
         {
-            Point result = new Point();
-            return result;
+            return new Point();
         }
 
         public override Cursor GetHandleCursor(int type)
