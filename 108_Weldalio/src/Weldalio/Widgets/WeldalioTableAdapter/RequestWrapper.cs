@@ -263,8 +263,7 @@ namespace Weldalio.Widgets.WeldalioTableAdapter
         public async Task<WencaiResponseData> RequestWencaiRealtime(IEnumerable<Security> securities, IEnumerable<string> fields, IEnumerable<string> indexs, IEnumerable<string> timespan, string pageId = "", System.DateTime? businessSendTime = null)
         {
             var repSortDataRelated = new Weldalio.Core.WencaiRealtimeReplyData(await NewProtocol.DataCenter.RequestWencaiRealtime(securities, fields, indexs, timespan, pageId, businessSendTime: businessSendTime));
-            var ret = new WencaiResponseData { Securities = repSortDataRelated.securities, Data = repSortDataRelated.data, NotReplyedFields = repSortDataRelated.notReplyedFields };
-            return ret;
+            return new WencaiResponseData { Securities = repSortDataRelated.securities, Data = repSortDataRelated.data, NotReplyedFields = repSortDataRelated.notReplyedFields };
 
         }
 
