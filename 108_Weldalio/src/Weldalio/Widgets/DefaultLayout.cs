@@ -618,7 +618,7 @@ namespace Weldalio.Widgets
 						// can abort it before it applies stale data.
 						lock (_sync)
 						{
-							_ReplyUIOperation = ((DispatcherObject)this).Dispatcher.BeginInvoke((Action)delegate
+							_ReplyUIOperation = this.Dispatcher.BeginInvoke((Action)delegate
 							{
 								DoReplyDataUI(KeyAction.KeyUp);
 								CompleteReplyUIOperation();
@@ -1046,7 +1046,7 @@ namespace Weldalio.Widgets
 			DoHistoryData(data, KeyAction.None);
 			lock (_sync)
 			{
-				_ReplyUIOperation = ((DispatcherObject)this).Dispatcher.BeginInvoke((Action)delegate
+				_ReplyUIOperation = this.Dispatcher.BeginInvoke((Action)delegate
 				{
 					DoReplyDataUI(KeyAction.None);
 					CompleteReplyUIOperation();
@@ -1200,7 +1200,7 @@ namespace Weldalio.Widgets
 
 		public void done_subscribe_data(TradeHistoryReplyData pushdata, KeyAction action)
 		{
-			((DispatcherObject)this).Dispatcher.Invoke((Action)delegate
+			this.Dispatcher.Invoke((Action)delegate
 			{
 				if (!Security.IsNullOrBad(pushdata.Code) && pushdata.Code == _security)
 				{
@@ -1585,7 +1585,7 @@ namespace Weldalio.Widgets
 							}
 							ClearBigList();
 							DoHistoryData(reply, KeyAction.None);
-							_ReplyUIOperation = ((DispatcherObject)this).Dispatcher.BeginInvoke((Action)delegate
+							_ReplyUIOperation = this.Dispatcher.BeginInvoke((Action)delegate
 							{
 								UnNotifyCurTime = true;
 								DoReplyDataUI(KeyAction.None);
