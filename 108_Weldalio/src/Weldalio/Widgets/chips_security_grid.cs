@@ -50,7 +50,7 @@ namespace Weldalio.Widgets
             {
                 Cursor = Cursors.Arrow;
             };
-            ((UIElement)this).IsVisibleChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
+            this.IsVisibleChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
             {
                 // If the control is hidden in the middle of a drag, PreviewMouseUp may never
                 // arrive. Dropping the drag flag and the capture here keeps a later show from
@@ -58,15 +58,15 @@ namespace Weldalio.Widgets
                 if (!(bool)e.NewValue)
                 {
                     mouse_down = false;
-                    ((UIElement)this).ReleaseMouseCapture();
+                    this.ReleaseMouseCapture();
                 }
             };
-            ((UIElement)this).PreviewMouseDown += new MouseButtonEventHandler(on_preview_mouse_down);
-            ((UIElement)this).PreviewMouseMove += new MouseEventHandler(on_preview_mouse_move);
-            ((UIElement)this).PreviewMouseUp += delegate
+            this.PreviewMouseDown += new MouseButtonEventHandler(on_preview_mouse_down);
+            this.PreviewMouseMove += new MouseEventHandler(on_preview_mouse_move);
+            this.PreviewMouseUp += delegate
             {
                 mouse_down = false;
-                ((UIElement)this).ReleaseMouseCapture();
+                this.ReleaseMouseCapture();
             };
         }
 
@@ -161,7 +161,7 @@ namespace Weldalio.Widgets
                 Point position = e.GetPosition(parent_grid);
                 last_position = position;
                 mouse_down = true;
-                ((UIElement)this).CaptureMouse();
+                this.CaptureMouse();
             }
         }
 
