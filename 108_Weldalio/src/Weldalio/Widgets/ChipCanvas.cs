@@ -47,7 +47,7 @@ namespace Weldalio.Widgets
 
         public ChipCanvas()
         {
-            ((UIElement)this).MouseDown += delegate(object sender, MouseButtonEventArgs e)
+            this.MouseDown += delegate(object sender, MouseButtonEventArgs e)
             {
                 Point position = e.GetPosition(this);
                 // A click on the series' help area opens the help window. Otherwise, when the
