@@ -23,7 +23,7 @@ namespace Weldalio.Widgets
         {
             try
             {
-                SomeData4 udata1 = push_job.user_data as SomeData4;
+                OverlapUserData udata1 = push_job.user_data as OverlapUserData;
 
                 // Pushes that carry no overlay context are ignored.
                 if (udata1 == null)

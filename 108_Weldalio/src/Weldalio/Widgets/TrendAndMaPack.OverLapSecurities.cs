@@ -629,7 +629,7 @@ namespace Weldalio.Widgets
                 high = d_high,
                 low = d_low,
             };
-            var user_data = new SomeData4
+            var user_data = new OverlapUserData
             {
                 ctn = se,
                 date_times = all_date,
@@ -668,7 +668,7 @@ namespace Weldalio.Widgets
         }
         private void handle_one_security_overlap_trend_push(DataPushJob push_job, DataResponse data1)
         {
-            hello_s h = new hello_s();
+            OverlapPushCall h = new OverlapPushCall();
             h.push_job = push_job;
             h.owner_pack = this;
             h.data1 = data1;
@@ -680,7 +680,7 @@ namespace Weldalio.Widgets
             }
             Application.Current.Dispatcher.Invoke(new Action(h.Run));
         }
-        private void handle_one_security_overlap_trend(SomeData4 user_data, ReplyData data1)
+        private void handle_one_security_overlap_trend(OverlapUserData user_data, ReplyData data1)
         {
             if (user_data == null)
             {

@@ -30,7 +30,7 @@ namespace Weldalio.Widgets
         /// An overlay push handed from the push thread to the UI thread: Run runs the pack's handling of
         /// it there, with whether it came in the auction.
         /// </summary>
-        private class hello_s
+        private class OverlapPushCall
         {
             public DataPushJob push_job;
             public TrendAndMaPack owner_pack;
@@ -44,7 +44,7 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>What an overlay's trend reply and its pushes are handled with: the security, the chart's times, its range and its line's data.</summary>
-        private class SomeData4
+        private class OverlapUserData
         {
             public code_to_name ctn;
             public List<System.DateTime> date_times;
