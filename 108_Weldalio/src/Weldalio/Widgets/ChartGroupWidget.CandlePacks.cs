@@ -217,9 +217,9 @@ namespace Weldalio.Widgets
 					{
 						// Quotation charts start with no rights option; CandleCFQSet later assigns
 						// one to all charts.
-						foreach (ChartWidget chartWidget2 in Helpers.find_visual_children<ChartWidget>(this.chart_grid))
+						foreach (ChartWidget chart_widget in Helpers.find_visual_children<ChartWidget>(this.chart_grid))
 						{
-							chartWidget2.series_pack.right_opt = null;
+							chart_widget.series_pack.right_opt = null;
 						}
 					}
 					if (this.family == chart_family.quotation)
@@ -278,11 +278,11 @@ namespace Weldalio.Widgets
 								IsVolumeExclude = right.IsVolumeExclude,
 								Status = right.Status
 							};
-							foreach (ChartWidget chartWidget3 in this.chart_grid.Children)
+							foreach (ChartWidget chart_widget in this.chart_grid.Children)
 							{
-								if (chartWidget3 != null)
+								if (chart_widget != null)
 								{
-									chartWidget3.series_pack.right_opt = right2;
+									chart_widget.series_pack.right_opt = right2;
 								}
 							}
 						}
@@ -290,26 +290,26 @@ namespace Weldalio.Widgets
 				}
 				else if (key == indictorskeys.Candle9ZhuanPack || key == indictorskeys.CandleDkxPack || key == indictorskeys.CandleWuXianPuPack)
 				{
-					IconToggleButton item = this.add_to_main_chart(key, this._candle_navi, this._family, false, false, false, this.group_id, this.is_in_quotation);
-					this.list_toggle.Add(item);
+					IconToggleButton toggle_button = this.add_to_main_chart(key, this._candle_navi, this._family, false, false, false, this.group_id, this.is_in_quotation);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.CandleBollPack || key == indictorskeys.CandleBbiPack || key == indictorskeys.CandleExpmaPack || key == indictorskeys.CandleEnePack)
 				{
-					IconToggleButton item2 = this.add_to_main_chart(key, this._candle_navi, this._family, false, false, false, this.group_id, false);
-					this.list_toggle.Add(item2);
+					IconToggleButton toggle_button = this.add_to_main_chart(key, this._candle_navi, this._family, false, false, false, this.group_id, false);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.CandleVolumePack)
 				{
-					ChartWidget chartWidget4 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
 					if (flag)
 					{
-						chartWidget4.core_chart.canvas.axis_ya_area_type = AxisAreaLayoutType.hide_axis_y;
+						chart_widget.core_chart.canvas.axis_ya_area_type = AxisAreaLayoutType.hide_axis_y;
 					}
-					chartWidget4.set_mask(this.grid_mask);
-					chartWidget4.set_series_pack(indictorskeys.CandleVolumePack, this._family, false, this.group_id, BasicChartType.index);
-					chartWidget4.Security = this._security;
-					gather.all_other_serise.Add(chartWidget4.series_pack);
-					chartWidget4.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
+					chart_widget.set_mask(this.grid_mask);
+					chart_widget.set_series_pack(indictorskeys.CandleVolumePack, this._family, false, this.group_id, BasicChartType.index);
+					chart_widget.Security = this._security;
+					gather.all_other_serise.Add(chart_widget.series_pack);
+					chart_widget.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
 					// Multi-period groups never position the volume chart; in long-line style the
 					// InsertedPositionVolume config also turns positioning off.
 					bool need_set_position = !is_multi_period;
@@ -317,113 +317,113 @@ namespace Weldalio.Widgets
 					{
 						need_set_position = false;
 					}
-					IconToggleButton item3 = this.AddMainChart(indictorskeys.CandleVolumePack, chartWidget4, false, true, need_set_position);
-					this.list_toggle.Add(item3);
+					IconToggleButton toggle_button = this.AddMainChart(indictorskeys.CandleVolumePack, chart_widget, false, true, need_set_position);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.CandleTASVolumePack)
 				{
-					ChartWidget chartWidget5 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-					chartWidget5.set_mask(this.grid_mask);
-					chartWidget5.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
-					chartWidget5.Security = this._security;
-					gather.all_other_serise.Add(chartWidget5.series_pack);
-					chartWidget5.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
+					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+					chart_widget.set_mask(this.grid_mask);
+					chart_widget.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
+					chart_widget.Security = this._security;
+					gather.all_other_serise.Add(chart_widget.series_pack);
+					chart_widget.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
 					bool need_set_position2 = !is_multi_period;
 					if (Helpers.GetSpecialConfig(Functions.InsertedPositionVolume, false) && this._chart_style_type == ChartGroupType.CandleLongLine)
 					{
 						need_set_position2 = false;
 					}
-					IconToggleButton item4 = this.AddMainChart(key, chartWidget5, false, true, need_set_position2);
-					this.list_toggle.Add(item4);
+					IconToggleButton toggle_button = this.AddMainChart(key, chart_widget, false, true, need_set_position2);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.CandleFunctionPack)
 				{
-					ChartWidget chartWidget6 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-					chartWidget6.set_mask(this.grid_mask);
-					this.SetFunctionSeriesPack(chartWidget6, indictorskeys.CandleFunctionPack, this._family, true, false, false, this.group_id, BasicChartType.index);
-					chartWidget6.Security = this._security;
-					gather.all_other_serise.Add(chartWidget6.series_pack);
-					chartWidget6.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
-					IconToggleButton item5 = this.AddMainChart(key, chartWidget6, true, true, false);
-					this.list_toggle.Add(item5);
+					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+					chart_widget.set_mask(this.grid_mask);
+					this.SetFunctionSeriesPack(chart_widget, indictorskeys.CandleFunctionPack, this._family, true, false, false, this.group_id, BasicChartType.index);
+					chart_widget.Security = this._security;
+					gather.all_other_serise.Add(chart_widget.series_pack);
+					chart_widget.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
+					IconToggleButton toggle_button = this.AddMainChart(key, chart_widget, true, true, false);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.CandleMaPack)
 				{
-					IconToggleButton item6 = this.add_to_main_chart(key, this._candle_navi, this._family, !this.is_quotation_chart_group, !need_load_python_code, false, this.group_id, this.is_in_quotation);
-					this.list_toggle.Add(item6);
+					IconToggleButton toggle_button = this.add_to_main_chart(key, this._candle_navi, this._family, !this.is_quotation_chart_group, !need_load_python_code, false, this.group_id, this.is_in_quotation);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.USABeforeAndAfterVolumPack)
 				{
-					ChartWidget chartWidget7 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-					chartWidget7.set_mask(this.grid_mask);
-					chartWidget7.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
-					chartWidget7.core_chart.top_bar.Visibility = Visibility.Collapsed;
-					gather.all_other_serise.Add(chartWidget7.series_pack);
+					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+					chart_widget.set_mask(this.grid_mask);
+					chart_widget.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
+					chart_widget.core_chart.top_bar.Visibility = Visibility.Collapsed;
+					gather.all_other_serise.Add(chart_widget.series_pack);
 					// This volume chart gets no toggle entry, so CheckedBtn and UnCheckedBtn
 					// cannot reach it by name.
-					this.AddMainChart(key, chartWidget7, true, true, false);
-					chartWidget7.core_chart.top_panel.Visibility = Visibility.Collapsed;
+					this.AddMainChart(key, chart_widget, true, true, false);
+					chart_widget.core_chart.top_panel.Visibility = Visibility.Collapsed;
 				}
 				else if (key == indictorskeys.TradeVolumePack)
 				{
-					ChartWidget chartWidget8 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-					chartWidget8.set_mask(this.grid_mask);
-					chartWidget8.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
-					chartWidget8.core_chart.top_bar.Visibility = Visibility.Collapsed;
-					chartWidget8.core_chart.top_panel.Visibility = Visibility.Collapsed;
-					gather.all_other_serise.Add(chartWidget8.series_pack);
-					IconToggleButton item7 = this.AddMainChart(key, chartWidget8, true, true, false);
-					this.list_toggle.Add(item7);
+					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+					chart_widget.set_mask(this.grid_mask);
+					chart_widget.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
+					chart_widget.core_chart.top_bar.Visibility = Visibility.Collapsed;
+					chart_widget.core_chart.top_panel.Visibility = Visibility.Collapsed;
+					gather.all_other_serise.Add(chart_widget.series_pack);
+					IconToggleButton toggle_button = this.AddMainChart(key, chart_widget, true, true, false);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.VolumePack)
 				{
-					ChartWidget chartWidget9 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-					chartWidget9.set_mask(this.grid_mask);
-					chartWidget9.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
-					chartWidget9.core_chart.top_bar.Visibility = Visibility.Collapsed;
-					gather.all_other_serise.Add(chartWidget9.series_pack);
-					IconToggleButton item8 = this.AddMainChart(key, chartWidget9, true, true, false);
-					this.list_toggle.Add(item8);
+					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+					chart_widget.set_mask(this.grid_mask);
+					chart_widget.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
+					chart_widget.core_chart.top_bar.Visibility = Visibility.Collapsed;
+					gather.all_other_serise.Add(chart_widget.series_pack);
+					IconToggleButton toggle_button = this.AddMainChart(key, chart_widget, true, true, false);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.BigVolumePack)
 				{
-					ChartWidget chartWidget10 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-					chartWidget10.set_mask(this.grid_mask);
-					chartWidget10.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
-					gather.all_other_serise.Add(chartWidget10.series_pack);
-					IconToggleButton item9 = this.AddMainChart(key, chartWidget10, false, true, true);
-					this.list_toggle.Add(item9);
+					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+					chart_widget.set_mask(this.grid_mask);
+					chart_widget.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
+					gather.all_other_serise.Add(chart_widget.series_pack);
+					IconToggleButton toggle_button = this.AddMainChart(key, chart_widget, false, true, true);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.TASVolumePack)
 				{
-					ChartWidget chartWidget11 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-					chartWidget11.set_mask(this.grid_mask);
-					chartWidget11.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
-					gather.all_other_serise.Add(chartWidget11.series_pack);
-					IconToggleButton item10 = this.AddMainChart(key, chartWidget11, false, true, false);
-					this.list_toggle.Add(item10);
+					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+					chart_widget.set_mask(this.grid_mask);
+					chart_widget.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
+					gather.all_other_serise.Add(chart_widget.series_pack);
+					IconToggleButton toggle_button = this.AddMainChart(key, chart_widget, false, true, false);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.TickVolumePack)
 				{
-					ChartWidget chartWidget12 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-					chartWidget12.set_mask(this.grid_mask);
-					chartWidget12.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
-					chartWidget12.core_chart.top_bar.Visibility = Visibility.Collapsed;
-					chartWidget12.core_chart.top_panel.Visibility = Visibility.Collapsed;
-					chartWidget12.core_chart.canvas.axis_ya_area_type = AxisAreaLayoutType.tickIndex;
-					gather.all_other_serise.Add(chartWidget12.series_pack);
-					IconToggleButton item11 = this.AddMainChart(key, chartWidget12, true, true, false);
-					this.list_toggle.Add(item11);
+					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+					chart_widget.set_mask(this.grid_mask);
+					chart_widget.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
+					chart_widget.core_chart.top_bar.Visibility = Visibility.Collapsed;
+					chart_widget.core_chart.top_panel.Visibility = Visibility.Collapsed;
+					chart_widget.core_chart.canvas.axis_ya_area_type = AxisAreaLayoutType.tickIndex;
+					gather.all_other_serise.Add(chart_widget.series_pack);
+					IconToggleButton toggle_button = this.AddMainChart(key, chart_widget, true, true, false);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.TickPositionPack)
 				{
-					ChartWidget chartWidget13 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-					chartWidget13.set_mask(this.grid_mask);
-					chartWidget13.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
-					chartWidget13.core_chart.canvas.axis_ya_area_type = AxisAreaLayoutType.tickIndex;
-					gather.all_other_serise.Add(chartWidget13.series_pack);
-					IconToggleButton item12 = this.AddMainChart(key, chartWidget13, true, true, false);
-					this.list_toggle.Add(item12);
+					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+					chart_widget.set_mask(this.grid_mask);
+					chart_widget.set_series_pack(key, this._family, false, this.group_id, BasicChartType.index);
+					chart_widget.core_chart.canvas.axis_ya_area_type = AxisAreaLayoutType.tickIndex;
+					gather.all_other_serise.Add(chart_widget.series_pack);
+					IconToggleButton toggle_button = this.AddMainChart(key, chart_widget, true, true, false);
+					this.list_toggle.Add(toggle_button);
 				}
 				else if (!system_variable_instance.instance.list_system_packname.Contains(key))
 				{
@@ -448,8 +448,8 @@ namespace Weldalio.Widgets
 					if (key.IndexOf("MAIN_") == 0)
 					{
 						string text = key.Substring(5);
-						IconToggleButton item13 = this.add_funcpack_to_main_chart(text, text, true, gather, this._candle_navi, this._family, false, false, false, this.group_id, this.is_in_quotation);
-						this.list_toggle.Add(item13);
+						IconToggleButton toggle_button = this.add_funcpack_to_main_chart(text, text, true, gather, this._candle_navi, this._family, false, false, false, this.group_id, this.is_in_quotation);
+						this.list_toggle.Add(toggle_button);
 					}
 					else if (key.IndexOf("UMAIN_") == 0)
 					{
@@ -460,8 +460,8 @@ namespace Weldalio.Widgets
 						{
 							return;
 						}
-						IconToggleButton item14 = this.add_funcpack_to_main_chart(user_main_indicator, user_main_indicator, false, gather, this._candle_navi, this._family, false, false, false, this.group_id, this.is_in_quotation);
-						this.list_toggle.Add(item14);
+						IconToggleButton toggle_button = this.add_funcpack_to_main_chart(user_main_indicator, user_main_indicator, false, gather, this._candle_navi, this._family, false, false, false, this.group_id, this.is_in_quotation);
+						this.list_toggle.Add(toggle_button);
 					}
 					else if (key.IndexOf("UFUTU_") == 0)
 					{
@@ -470,31 +470,31 @@ namespace Weldalio.Widgets
 						{
 							return;
 						}
-						ChartWidget chartWidget14 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-						chartWidget14.set_mask(this.grid_mask);
-						this.SetFunctionSeriesPack(chartWidget14, user_sub_indicator, this._family, false, false, false, this.group_id, BasicChartType.index);
-						chartWidget14.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
+						ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+						chart_widget.set_mask(this.grid_mask);
+						this.SetFunctionSeriesPack(chart_widget, user_sub_indicator, this._family, false, false, false, this.group_id, BasicChartType.index);
+						chart_widget.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
 						// Python code is loaded only on request and only when the created pack is
 						// a formula pack.
-						if (need_load_python_code && chartWidget14.series_pack is CandleFormulaPack)
+						if (need_load_python_code && chart_widget.series_pack is CandleFormulaPack)
 						{
-							(chartWidget14.series_pack as CandleFormulaPack).LoadPythonCode();
+							(chart_widget.series_pack as CandleFormulaPack).LoadPythonCode();
 						}
-						IconToggleButton item15 = this.AddFuncChart(user_sub_indicator, chartWidget14, gather, false, false, true, false);
-						this.list_toggle.Add(item15);
+						IconToggleButton toggle_button = this.AddFuncChart(user_sub_indicator, chart_widget, gather, false, false, true, false);
+						this.list_toggle.Add(toggle_button);
 					}
 					else
 					{
-						ChartWidget chartWidget15 = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-						chartWidget15.set_mask(this.grid_mask);
-						this.SetFunctionSeriesPack(chartWidget15, key, this._family, true, false, false, this.group_id, BasicChartType.index);
-						if (need_load_python_code && chartWidget15.series_pack is CandleFormulaPack)
+						ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
+						chart_widget.set_mask(this.grid_mask);
+						this.SetFunctionSeriesPack(chart_widget, key, this._family, true, false, false, this.group_id, BasicChartType.index);
+						if (need_load_python_code && chart_widget.series_pack is CandleFormulaPack)
 						{
-							(chartWidget15.series_pack as CandleFormulaPack).LoadPythonCode();
+							(chart_widget.series_pack as CandleFormulaPack).LoadPythonCode();
 						}
-						chartWidget15.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
-						IconToggleButton item16 = this.AddFuncChart(key, chartWidget15, gather, true, false, true, false);
-						this.list_toggle.Add(item16);
+						chart_widget.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
+						IconToggleButton toggle_button = this.AddFuncChart(key, chart_widget, gather, true, false, true, false);
+						this.list_toggle.Add(toggle_button);
 					}
 				}
 				else
