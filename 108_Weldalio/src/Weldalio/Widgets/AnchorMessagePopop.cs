@@ -248,15 +248,15 @@ namespace Weldalio.Widgets
 				Margin = new Thickness(0.0, 5.0, 0.0, 0.0),
 				MinHeight = 60.0
 			};
-			DockPanel dockPanel2 = new DockPanel();
-			DockPanel.SetDock(dockPanel2, Dock.Left);
+			DockPanel avatar_panel = new DockPanel();
+			DockPanel.SetDock(avatar_panel, Dock.Left);
 			// The empty Label added after the avatar takes the remaining height, keeping the
 			// avatar pinned at the top.
 			DockPanel.SetDock(this.HeadImage1, Dock.Top);
-			dockPanel2.Children.Add(this.HeadImage1);
-			dockPanel2.Children.Add(new Label());
-			dockPanel.Children.Add(dockPanel2);
-			DockPanel dockPanel3 = new DockPanel
+			avatar_panel.Children.Add(this.HeadImage1);
+			avatar_panel.Children.Add(new Label());
+			dockPanel.Children.Add(avatar_panel);
+			DockPanel certificate_panel = new DockPanel
 			{
 				Margin = new Thickness(5.0, 0.0, 0.0, 5.0)
 			};
@@ -265,13 +265,13 @@ namespace Weldalio.Widgets
 			DockPanel.SetDock(this.brokeragenameTextBlock, Dock.Top);
 			DockPanel.SetDock(this.locationTextBlock, Dock.Top);
 			DockPanel.SetDock(this.departnameTextBlock, Dock.Top);
-			dockPanel3.Children.Add(this.CertificatedTitle);
-			dockPanel3.Children.Add(this.certNoTextBlock);
-			dockPanel3.Children.Add(this.brokeragenameTextBlock);
-			dockPanel3.Children.Add(this.locationTextBlock);
-			dockPanel3.Children.Add(this.departnameTextBlock);
-			DockPanel.SetDock(dockPanel3, Dock.Left);
-			dockPanel.Children.Add(dockPanel3);
+			certificate_panel.Children.Add(this.CertificatedTitle);
+			certificate_panel.Children.Add(this.certNoTextBlock);
+			certificate_panel.Children.Add(this.brokeragenameTextBlock);
+			certificate_panel.Children.Add(this.locationTextBlock);
+			certificate_panel.Children.Add(this.departnameTextBlock);
+			DockPanel.SetDock(certificate_panel, Dock.Left);
+			dockPanel.Children.Add(certificate_panel);
 			this.Content_Panel.Children.Add(dockPanel);
 		}
 		/// <summary>
@@ -282,7 +282,7 @@ namespace Weldalio.Widgets
 		private DockPanel Create_Info_Head_Style(string txt_key)
 		{
 			DockPanel dockPanel = new DockPanel();
-			DockPanel dockPanel2 = new DockPanel();
+			DockPanel caption_panel = new DockPanel();
 			Border border = new Border
 			{
 				Width = 3.0,
@@ -297,19 +297,19 @@ namespace Weldalio.Widgets
 			textBlock.set_ui_text(txt_key);
 			textBlock.SetForegroundKey(BrushKeys.C2);
 			DockPanel.SetDock(textBlock, Dock.Left);
-			dockPanel2.Children.Add(border);
-			dockPanel2.Children.Add(textBlock);
+			caption_panel.Children.Add(border);
+			caption_panel.Children.Add(textBlock);
 			dockPanel.Children.Add(new Label());
-			Border border2 = new Border
+			Border divider = new Border
 			{
 				Height = 1.0,
 				Width = 300.0
 			};
-			border2.SetBackgroundKey(BrushKeys.L2);
-			DockPanel.SetDock(dockPanel2, Dock.Top);
-			DockPanel.SetDock(border2, Dock.Bottom);
-			dockPanel.Children.Add(dockPanel2);
-			dockPanel.Children.Add(border2);
+			divider.SetBackgroundKey(BrushKeys.L2);
+			DockPanel.SetDock(caption_panel, Dock.Top);
+			DockPanel.SetDock(divider, Dock.Bottom);
+			dockPanel.Children.Add(caption_panel);
+			dockPanel.Children.Add(divider);
 			DockPanel.SetDock(dockPanel, Dock.Top);
 			return dockPanel;
 		}
