@@ -120,11 +120,11 @@ namespace Weldalio.Widgets
             DockPanel.SetDock(YestodaySuccessData, Dock.Right);
 
             DockPanel dockPanel = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
-            DockPanel dockPanel1 = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
-            DockPanel dockPanel2 = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
-            DockPanel dockPanel3 = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
-            DockPanel dockPanel4 = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
-            DockPanel dockPanel5 = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
+            DockPanel continuity_row = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
+            DockPanel today_percent_row = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
+            DockPanel yesterday_percent_row = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
+            DockPanel today_success_row = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
+            DockPanel yesterday_success_row = new DockPanel() { LastChildFill = false, Margin = new Thickness(3, 2, 4, 2) };
 
             dockPanel.Children.Add(CreateTextBlock("MoneyMakingEffect.MakeMoney", BrushKeys.C2, Dock.Left));
             // Starts empty; filled only once LastPrice is set.
@@ -133,34 +133,34 @@ namespace Weldalio.Widgets
 
             var lbzs = CreateTextBlock("MoneyMakingEffect.ContinuitySum", BrushKeys.C2, Dock.Left);
             lbzs.set_text_tooltip("MoneyMakingEffect.ContinuitySumTooltip");
-            dockPanel1.Children.Add(lbzs);
+            continuity_row.Children.Add(lbzs);
             ContinuitySumData = CreateTextBlock(string.Empty, BrushKeys.DataRise, Dock.Right);
-            dockPanel1.Children.Add(ContinuitySumData);
+            continuity_row.Children.Add(ContinuitySumData);
 
-            dockPanel2.Children.Add(CreateTextBlock("MoneyMakingEffect.TodayPercentCount", BrushKeys.C2, Dock.Left));
+            today_percent_row.Children.Add(CreateTextBlock("MoneyMakingEffect.TodayPercentCount", BrushKeys.C2, Dock.Left));
             // Right-docked children stack from the right edge in add order, so the fall count
             // comes first and ends up rightmost, giving "rise / fall".
-            dockPanel2.Children.Add(TodayPercentCountLowerData);
-            dockPanel2.Children.Add(TodayPercentCountGang);
-            dockPanel2.Children.Add(TodayPercentCountData);
+            today_percent_row.Children.Add(TodayPercentCountLowerData);
+            today_percent_row.Children.Add(TodayPercentCountGang);
+            today_percent_row.Children.Add(TodayPercentCountData);
 
-            dockPanel3.Children.Add(yestodayPercentCount);
-            dockPanel3.Children.Add(yestodayPercentCountLowerData);
-            dockPanel3.Children.Add(yestodayPercentCountgang);
-            dockPanel3.Children.Add(yestodayPercentCountData);
+            yesterday_percent_row.Children.Add(yestodayPercentCount);
+            yesterday_percent_row.Children.Add(yestodayPercentCountLowerData);
+            yesterday_percent_row.Children.Add(yestodayPercentCountgang);
+            yesterday_percent_row.Children.Add(yestodayPercentCountData);
 
-            dockPanel4.Children.Add(TodayUpperSuccess);
-            dockPanel4.Children.Add(TodayUpperSuccessData);
+            today_success_row.Children.Add(TodayUpperSuccess);
+            today_success_row.Children.Add(TodayUpperSuccessData);
 
-            dockPanel5.Children.Add(YestodaySuccess);
-            dockPanel5.Children.Add(YestodaySuccessData);       
+            yesterday_success_row.Children.Add(YestodaySuccess);
+            yesterday_success_row.Children.Add(YestodaySuccessData);       
 
             parentPanel.Children.Add(dockPanel);
-            parentPanel.Children.Add(dockPanel1);
-            parentPanel.Children.Add(dockPanel2);
-            parentPanel.Children.Add(dockPanel3);
-            parentPanel.Children.Add(dockPanel4);
-            parentPanel.Children.Add(dockPanel5);
+            parentPanel.Children.Add(continuity_row);
+            parentPanel.Children.Add(today_percent_row);
+            parentPanel.Children.Add(yesterday_percent_row);
+            parentPanel.Children.Add(today_success_row);
+            parentPanel.Children.Add(yesterday_success_row);
 
             border.Child = parentPanel;
         }
