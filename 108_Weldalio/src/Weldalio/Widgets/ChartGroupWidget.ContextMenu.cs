@@ -444,42 +444,39 @@ namespace Weldalio.Widgets
                 DockPanel dkp = new DockPanel();
                 dkp.Margin = new Thickness(10);
 
-                Button button3 = new Button
+                Button login_button = new Button
                 {
                     Content = "登录交易",
                     Width = 83
                 };
-                Button button2 = button3;
-                button2.Click += (sender1, e1) =>
+                login_button.Click += (sender1, e1) =>
                 {
                     trade_commands.instance.DoBSTShowXiadan(_security);
                     module_window.Close();
                 };
 
-                Button button4 = new Button
+                Button close_button = new Button
                 {
                     Content = "关闭",
                     Width = 83,
                     Margin = new Thickness(30, 0, 0, 0)
                 };
-                Button button1 = button4;
-                button1.Click += (sender1, e1) => { module_window.Close(); };
+                close_button.Click += (sender1, e1) => { module_window.Close(); };
 
                 DockPanel dkp1 = new DockPanel();
                 dkp1.LastChildFill = false;
-                dkp1.Children.Add(button1);
-                dkp1.Children.Add(button2);
+                dkp1.Children.Add(close_button);
+                dkp1.Children.Add(login_button);
                 // Both buttons dock right in the order they were added, so "关闭" ends up at the far
                 // right and "登录交易" sits to its left.
-                DockPanel.SetDock(button2, Dock.Right);
-                DockPanel.SetDock(button1, Dock.Right);
+                DockPanel.SetDock(login_button, Dock.Right);
+                DockPanel.SetDock(close_button, Dock.Right);
 
-                Label label3 = new Label {Content = Helpers.GetSpecialResourceValue("Common.BTSLoginTips") };
-                var label1 = label3;
+                Label tips_label = new Label {Content = Helpers.GetSpecialResourceValue("Common.BTSLoginTips") };
                 dkp.Children.Add(dkp1);
                 DockPanel.SetDock(dkp1, Dock.Bottom);
-                dkp.Children.Add(label1);
-                DockPanel.SetDock(label1, Dock.Top);
+                dkp.Children.Add(tips_label);
+                DockPanel.SetDock(tips_label, Dock.Top);
                 module_window.Content = dkp;
                 module_window.Owner = Application.Current.MainWindow;
                 module_window.ShowInTaskbar = false;
@@ -536,35 +533,33 @@ namespace Weldalio.Widgets
                 DockPanel dkp = new DockPanel();
                 dkp.Margin = new Thickness(10);
 
-                Button button3 = new Button
+                Button login_button = new Button
                 {
                     Content = "登录交易",
                     Width = 83
                 };
-                Button button2 = button3;
-                button2.Click += (sender1, e1) =>
+                login_button.Click += (sender1, e1) =>
                 {
                     trade_commands.instance.call_xia_dan("", "", "");
                     module_window.Close();
                 };
 
-                Button button4 = new Button
+                Button close_button = new Button
                 {
                     Content = "关闭",
                     Width = 83,
                     Margin = new Thickness(30, 0, 0, 0)
                 };
-                Button button1 = button4;
-                button1.Click += (sender1, e1) => { module_window.Close(); };
+                close_button.Click += (sender1, e1) => { module_window.Close(); };
 
                 DockPanel dkp1 = new DockPanel();
                 dkp1.LastChildFill = false;
-                dkp1.Children.Add(button1);
-                dkp1.Children.Add(button2);
-                DockPanel.SetDock(button2, Dock.Right);
-                DockPanel.SetDock(button1, Dock.Right);
+                dkp1.Children.Add(close_button);
+                dkp1.Children.Add(login_button);
+                DockPanel.SetDock(login_button, Dock.Right);
+                DockPanel.SetDock(close_button, Dock.Right);
 
-                Label label3 = new Label
+                Label tips_label = new Label
                 {
                     Content = "持仓股成本线，即将您的持仓个股成本以虚线的形式标注在\r\n" +
                               "分时图和K线图上，并随着您的持仓成本更新。若持仓成本超出\r\n" +
@@ -573,11 +568,10 @@ namespace Weldalio.Widgets
                               "数据与您的持仓数据一致，但可能由于网络等原因造成更新延迟\r\n" +
                               "若发现数据不一致现象，请以当前交易账户持仓中的数据为准。"
                 };
-                var label1 = label3;
                 dkp.Children.Add(dkp1);
                 DockPanel.SetDock(dkp1, Dock.Bottom);
-                dkp.Children.Add(label1);
-                DockPanel.SetDock(label1, Dock.Top);
+                dkp.Children.Add(tips_label);
+                DockPanel.SetDock(tips_label, Dock.Top);
                 module_window.Content = dkp;
                 module_window.Owner = Application.Current.MainWindow;
                 module_window.ShowInTaskbar = false;
