@@ -209,10 +209,9 @@ namespace Weldalio.Widgets
                     // against. The date string is passed to RequestTrendV2 unchanged.
                     try
                     {
-                        CandleReplyDataV2 rscd = new CandleReplyDataV2(
+                        CandleReplyDataV2 data = new CandleReplyDataV2(
                             await DataCenterExtension.RequestCandleV2(NewProtocol.DataCenter, widgets.main_serise.Security,
                             Periods.day, 1, "0", new List<QuoteField>() { QuoteFields.date_time,QuoteFields.open }, new RightArgs() { Status = default }), Periods.day, null);
-                        CandleReplyDataV2 data = rscd;
                         if (data.data.Count > 0)
                         {
                             string data_time = data.data[0][QuoteFields.date_time].ValueAsString();
