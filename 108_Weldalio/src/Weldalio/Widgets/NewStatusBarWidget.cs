@@ -118,9 +118,8 @@ namespace Weldalio.Widgets {
                 BorderThickness = ThickNessHelper.zero
             };
 
-            var contactLabel = searchLabel;
-            contactLabel.Background = Brushes.Transparent;
-            contactLabel.MouseLeftButtonUp += (sender, e) => {
+            searchLabel.Background = Brushes.Transparent;
+            searchLabel.MouseLeftButtonUp += (sender, e) => {
                 WeldalioWindowExtension.PopupKeyboardElf(ParentWindow);
                 WeldalioBratenor.Current.SendActionAnywhere(25036, PageNames.GlobalPage, BratenorInputDevice.MouseLeftButtonClick, BratenorUserInput.MouseLeftButtonDown, BratenorBurying.Event, new string[] { "按键", "键盘精灵" });
             };
@@ -154,7 +153,7 @@ namespace Weldalio.Widgets {
 
             operateDock.AddChild(board, Dock.Right);
             operateDock.AddChild(networkStatusIcon, Dock.Right);
-            operateDock.AddChild(contactLabel, Dock.Right);
+            operateDock.AddChild(searchLabel, Dock.Right);
             operateDock.AddChild(adsLabel, Dock.Right);
             operateDock.MinWidth = operateMaxWidth;
 
