@@ -384,12 +384,11 @@ namespace Weldalio.Widgets
                     {
                         Margin = new Thickness(0, 4, 8, 0)
                     };
-                    DockPanel f = dotkpanel;
-                    f.Children.Clear();
-                    DockPanelExtension.AddChild(f, securityTag, Dock.Left);
+                    dotkpanel.Children.Clear();
+                    DockPanelExtension.AddChild(dotkpanel, securityTag, Dock.Left);
 
-                    uniformGrid.Children.Add(f);
-                    dockpanellist.Add(f);
+                    uniformGrid.Children.Add(dotkpanel);
+                    dockpanellist.Add(dotkpanel);
                 }
             };
             grid.Children.Add(uniformGrid);
