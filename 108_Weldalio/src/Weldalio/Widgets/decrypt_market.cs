@@ -100,15 +100,13 @@ namespace Weldalio.Widgets
             m_pannel.Children.Add(sp);
             DockPanel.SetDock(sp, Dock.Top);
 
-            var ck = new CheckBox();
-            ck.Content = "弹窗提醒";
-            ck.VerticalContentAlignment = VerticalAlignment.Center;
-            ck.VerticalAlignment = VerticalAlignment.Center;
+            var check_box = new CheckBox();
+            check_box.Content = "弹窗提醒";
+            check_box.VerticalContentAlignment = VerticalAlignment.Center;
+            check_box.VerticalAlignment = VerticalAlignment.Center;
             // The checkbox starts from the stored popup-alert setting.
-            ck.IsChecked = NotificationSetManger.Current.GetValue(NotificationTypes.RealtimeAnalysis
+            check_box.IsChecked = NotificationSetManger.Current.GetValue(NotificationTypes.RealtimeAnalysis
                 , "popuWindow");
-
-            CheckBox check_box = ck;
 
             check_box.Checked += (object sender, RoutedEventArgs e) =>
             {
