@@ -122,7 +122,7 @@ namespace Weldalio.Widgets
 		{
 			// Long-line styles hide the secondary Y axis on the candle and volume charts; the flag
 			// is computed once for all branches.
-			bool flag = this.chart_style_type == ChartGroupType.CandleLongLine || this.chart_style_type == ChartGroupType.OpenLongLine || this.chart_style_type == ChartGroupType.OpenLongLineCorrectiveK;
+			bool is_long_line_style = this.chart_style_type == ChartGroupType.CandleLongLine || this.chart_style_type == ChartGroupType.OpenLongLine || this.chart_style_type == ChartGroupType.OpenLongLineCorrectiveK;
 			// Keys listed in the multi-period config set are skipped entirely by this method.
 			if (!Helpers.GetSpecialConfigSet(Functions.Can_Create_MultiPeriod).Contains(key))
 			{
@@ -148,7 +148,7 @@ namespace Weldalio.Widgets
 					// _candle_navi, so the candle key has to be added before them.
 					this._candle_navi = (ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget);
 					this._candle_navi.set_mask(this.grid_mask);
-					if (flag)
+					if (is_long_line_style)
 					{
 						this._candle_navi.core_chart.canvas.Margin = new Thickness(0.0, 7.0, 0.0, 0.0);
 						this._candle_navi.core_chart.canvas.axis_ya_area_type = AxisAreaLayoutType.hide_axis_y;
@@ -273,7 +273,7 @@ namespace Weldalio.Widgets
 							RightArgs right = RightManager.instance.GetRight(key_value);
 							// A copy holding only the volume-exclude flag and the status is handed
 							// to every chart, so no chart receives the manager's own instance.
-							RightArgs right2 = new RightArgs
+							RightArgs right_copy = new RightArgs
 							{
 								IsVolumeExclude = right.IsVolumeExclude,
 								Status = right.Status
@@ -282,7 +282,7 @@ namespace Weldalio.Widgets
 							{
 								if (chart_widget != null)
 								{
-									chart_widget.series_pack.right_opt = right2;
+									chart_widget.series_pack.right_opt = right_copy;
 								}
 							}
 						}
@@ -301,7 +301,7 @@ namespace Weldalio.Widgets
 				else if (key == indictorskeys.CandleVolumePack)
 				{
 					ChartWidget chart_widget = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
-					if (flag)
+					if (is_long_line_style)
 					{
 						chart_widget.core_chart.canvas.axis_ya_area_type = AxisAreaLayoutType.hide_axis_y;
 					}
@@ -328,12 +328,12 @@ namespace Weldalio.Widgets
 					chart_widget.Security = this._security;
 					gather.all_other_serise.Add(chart_widget.series_pack);
 					chart_widget.core_chart.top_bar.SetForegroundKey(BrushKeys.SecurityName);
-					bool need_set_position2 = !is_multi_period;
+					bool need_set_position = !is_multi_period;
 					if (Helpers.GetSpecialConfig(Functions.InsertedPositionVolume, false) && this._chart_style_type == ChartGroupType.CandleLongLine)
 					{
-						need_set_position2 = false;
+						need_set_position = false;
 					}
-					IconToggleButton toggle_button = this.AddMainChart(key, chart_widget, false, true, need_set_position2);
+					IconToggleButton toggle_button = this.AddMainChart(key, chart_widget, false, true, need_set_position);
 					this.list_toggle.Add(toggle_button);
 				}
 				else if (key == indictorskeys.CandleFunctionPack)
