@@ -13,8 +13,8 @@ namespace Module.Charting
 {
     public sealed partial class TrendAndMaPack : TrendBasePack, IFunctionSettable
     {
-        // Older copies of the methods that TrendAndMaPack_Single.cs holds in its newer form; moved here
-        // from TrendAndMaPack.Request.cs, whose other methods build.
+        // Older copies of the methods that TrendAndMaPack_Single.cs holds in its newer form; nothing
+        // calls them. TrendAndMaPack.Request.cs holds this class's other methods, which build.
         /// <summary>
         /// 竞价回包
         /// </summary>
