@@ -21,7 +21,7 @@ namespace Weldalio.Widgets
 {
     public sealed partial class CandlePack : CandleBasePack
     {
-        // Older forms of the candle pack's automatic drawings and history load, moved here from
+        // Older forms of the candle pack's automatic drawings and history load than those in
         // CandlePack.Feed.cs: they run on a drawing layer, drawing manager and HTTP request pool of
         // another generation that the program lacks. CandlePack.Feed.cs holds this generation's forms.
         private async Task ReFreshDrawingAsync(ChartGroupWidget p_chart_Widget, candle_info info, bool is_lastest_update, Security CurPacksSecurity, DateTime last_time_before, DateTime time)

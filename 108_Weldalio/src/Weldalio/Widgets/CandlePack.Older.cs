@@ -30,7 +30,7 @@ namespace Weldalio.Widgets {
 	///K线的数据在这里算，和K线走势有关的历史信息提示也在这里
 	///</summary>
 	public sealed partial class CandlePack : CandleBasePack {
-		// Three methods moved here from CandlePack.cs, out of the build: nothing calls them, and
+		// Three methods out of the build: nothing calls them, and
 		// they stand on pieces of another generation that the program lacks: the multi-pack pane CandleDDKTPack,
 		// the news-entry decoder Quick.QuickDecoder with kline_instance's base data (and the news fields
 		// GGXX, DZGG, CQCX, SSCP, GRAZJY of a candle reply), and the coordinate system
