@@ -211,8 +211,8 @@ namespace Weldalio.Widgets
         {
             // The oldest loaded post is the paging anchor, so nothing is requested while the list
             // is empty.
-            bool flag = LiveShowCacheData.ListViewPointData.Count == 0;
-            if (!flag)
+            bool is_list_empty = LiveShowCacheData.ListViewPointData.Count == 0;
+            if (!is_list_empty)
             {
                 string url = LiveShowCacheData.view_point_url + this.Fid;
                 // The last entry is the oldest post, because new posts are inserted at index 0 and
@@ -300,8 +300,8 @@ namespace Weldalio.Widgets
             try
             {
                 // Polling for newer posts needs at least one loaded post as its anchor.
-                bool flag = LiveShowCacheData.ListViewPointData.Count == 0;
-                if (!flag)
+                bool is_list_empty = LiveShowCacheData.ListViewPointData.Count == 0;
+                if (!is_list_empty)
                 {
                     string url = LiveShowCacheData.view_point_url + this.Fid;
                     // Index 0 is the newest post. "sort=down" with pagesize 5 asks for up to five
