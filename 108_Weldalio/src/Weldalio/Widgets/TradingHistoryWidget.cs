@@ -1358,14 +1358,14 @@ namespace Weldalio.Widgets
 					}
 					if (!double.IsNaN(cumulative_count))
 					{
-						int val = Convert.ToInt32(cumulative_count);
+						int total_count = Convert.ToInt32(cumulative_count);
 						if (action.Equals(KeyAction.PageUp) || action.Equals(KeyAction.KeyUp))
 						{
 							// Upward fetches walk from older trades to newer ones using their own
 							// running total. For example, totals 100 and then 103 give a count of
 							// 3 for the second trade.
-							int up_count_diff = val - PreBidCountUp;
-							PreBidCountUp = val;
+							int up_count_diff = total_count - PreBidCountUp;
+							PreBidCountUp = total_count;
 							if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 							{
 								i.values.TryGetValue(QuoteFields.QZXCCBHL, out value3);
@@ -1374,13 +1374,13 @@ namespace Weldalio.Widgets
 								first_xsd = up_running_count;
 							}
 							newTradeHistoryTransactionList.m_bidscount = Math.Abs(up_count_diff).ToString();
-							newTradeHistoryTransactionList.BidCount = val;
+							newTradeHistoryTransactionList.BidCount = total_count;
 						}
 						else
 						{
 							// Live and full-load data keep a separate running total, so upward
 							// paging never disturbs the difference for the next push.
-							int count_diff = val - PreBidCount;
+							int count_diff = total_count - PreBidCount;
 							if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 							{
 								i.values.TryGetValue(QuoteFields.QZXCCBHL, out value3);
@@ -1388,9 +1388,9 @@ namespace Weldalio.Widgets
 								count_diff = running_count - last_xsd;
 								last_xsd = running_count;
 							}
-							PreBidCount = val;
+							PreBidCount = total_count;
 							newTradeHistoryTransactionList.m_bidscount = Math.Abs(count_diff).ToString();
-							newTradeHistoryTransactionList.BidCount = val;
+							newTradeHistoryTransactionList.BidCount = total_count;
 						}
 					}
 					// Length is never negative, so this block always runs.
