@@ -5,30 +5,30 @@ using System.Windows.Threading;
 
 namespace Product.B2B
 {
-    /// <summary>
-    /// Button that, once triggered, stays disabled for 60 seconds while showing the seconds left.
-    /// </summary>
     public class VerifyCodeCountdownButton : Button
     {
-        private const double SmsSendIntervalSeconds = 60;
-        private bool disableAWhild = false;
-        private DispatcherTimer SmsTimer { get; set; } = new DispatcherTimer();
-        private double SmsLeftSeconds = SmsSendIntervalSeconds;
+        private const double SmsSendIntervalSeconds = 60; //60秒
+
+        private bool disableAWhild; //整个按钮不可用一段时间
+
         public VerifyCodeCountdownButton()
         {
-            SetResourceReference(StyleProperty, typeof(Button));
+            SetResourceReference(FrameworkElement.StyleProperty, typeof(Button));
         }
 
+        private DispatcherTimer SmsTimer { get; set; } = new DispatcherTimer();
+
+        private double SmsLeftSeconds = SmsSendIntervalSeconds; //验证码发送间隔时间倒计时
+
+        /// <summary>
+        /// 暂时禁用按钮或者启用按钮
+        /// </summary>
         public bool DisableAMoment
         {
-            get
-            {
-                return disableAWhild;
-            }
+            get { return disableAWhild; }
             set
             {
                 disableAWhild = value;
-                // Only setting true starts a countdown. Setting false changes nothing else.
                 if (disableAWhild)
                 {
                     DoDisableAndUpdateDisplay();
@@ -38,17 +38,17 @@ namespace Product.B2B
 
         private void DoDisableAndUpdateDisplay()
         {
-            // IsEnabled is toggled, not assigned, and the final tick toggles it back.
-            this.IsEnabled = !this.IsEnabled;
-            this.Content = GetLeftTimeTip();
+            IsEnabled = !IsEnabled;
+            Content = GetLeftTimeTip();
             RaiseSmsTimer();
         }
 
+        /// <summary>
+        /// 开始验证码发送间隔时间倒计时
+        /// </summary>
         private void RaiseSmsTimer()
         {
-            SmsTimer.Interval = TimeSpan.FromSeconds(1);
-            // Removing the handler first stops a repeated start from attaching it twice, which
-            // would count two seconds per tick.
+            SmsTimer.Interval = TimeSpan.FromSeconds(1); //1秒
             SmsTimer.Tick -= SmsTimer_Tick;
             SmsTimer.Tick += SmsTimer_Tick;
             SmsTimer.Start();
@@ -56,16 +56,13 @@ namespace Product.B2B
 
         private void SmsTimer_Tick(object sender, EventArgs e)
         {
-            var vcb = this;
-            // The button shows 60 on start, then 59 down to 0 one second apart. At 0 the count
-            // resets to 60 for the next use.
             SmsLeftSeconds--;
-            vcb.Content = GetLeftTimeTip();
+            Content = GetLeftTimeTip();
             if (SmsLeftSeconds == 0)
             {
                 SmsLeftSeconds = SmsSendIntervalSeconds;
-                vcb.IsEnabled = !vcb.IsEnabled;
-                vcb.Content = "获取验证码";
+                IsEnabled = !IsEnabled;
+                Content = "获取验证码";
                 SmsTimer.Tick -= SmsTimer_Tick;
                 SmsTimer.Stop();
             }
