@@ -13,13 +13,13 @@ namespace Weldalio.Tests.Trading
             new CompanyCollection();
             var companies = CompanyCollection.Companies;
 
-            Assert.Contains(companies, c => !(c is UnshippedCompany));
-            foreach (var company in companies.Where(c => !(c is UnshippedCompany)))
+            Assert.Contains(companies, c => !(c is CounterlessCompany));
+            foreach (var company in companies.Where(c => !(c is CounterlessCompany)))
             {
                 Assert.NotEmpty(company.CounterList);
                 Assert.All(company.CounterList, counter => Assert.NotEmpty(counter.ApiInfos));
             }
-            Assert.All(companies.OfType<UnshippedCompany>(), c => Assert.Empty(c.CounterList));
+            Assert.All(companies.OfType<CounterlessCompany>(), c => Assert.Empty(c.CounterList));
         }
 
         [Fact]

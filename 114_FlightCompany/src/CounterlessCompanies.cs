@@ -7,9 +7,9 @@ namespace Flight.Company
     /// presets it reads its category, ID and name from its texts (the preset texts under its class
     /// name); its counter list is empty.
     /// </summary>
-    public abstract class UnshippedCompany : ICompany
+    public abstract class CounterlessCompany : ICompany
     {
-        protected UnshippedCompany()
+        protected CounterlessCompany()
         {
             string table = GetType().Name;
             Category = PresetTexts.Get(table, nameof(Category));
@@ -31,25 +31,25 @@ namespace Flight.Company
         public CompanyType CompanyType { get; set; }
     }
 
-    public class YongAn : UnshippedCompany { }
+    public class YongAn : CounterlessCompany { }
 
-    public class FangZhengZhongQi : UnshippedCompany { }
+    public class FangZhengZhongQi : CounterlessCompany { }
 
-    public class ZhaoShang : UnshippedCompany { }
+    public class ZhaoShang : CounterlessCompany { }
 
-    public class RentaDex_Pojie : UnshippedCompany { }
+    public class RentaDex_Pojie : CounterlessCompany { }
 
-    public class ShenYinWanGuo : UnshippedCompany { }
+    public class ShenYinWanGuo : CounterlessCompany { }
 
-    public class MelleTor : UnshippedCompany { }
+    public class MelleTor : CounterlessCompany { }
 
-    public class LorveRelZhengQuan : UnshippedCompany { }
+    public class LorveRelZhengQuan : CounterlessCompany { }
 
-    public class AnLiang : UnshippedCompany { }
+    public class AnLiang : CounterlessCompany { }
 
-    public class HuaJin : UnshippedCompany { }
+    public class HuaJin : CounterlessCompany { }
 
-    public class GuoSheng : UnshippedCompany { }
+    public class GuoSheng : CounterlessCompany { }
 
-    public class GuJin : UnshippedCompany { }
+    public class GuJin : CounterlessCompany { }
 }
