@@ -96,9 +96,9 @@ namespace Weldalio.Widgets
             double x = Misc.fix_position_value(width * parent_canvas.axis_x.value_to_ratio(ppt.date_time, -1.0)) + offset_point.X + 0.5;
             double begin_y = Misc.fix_position_value(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.begin_value, double.NaN))) + offset_point.Y;
             double end_y = Misc.fix_position_value(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.end_value, double.NaN))) + offset_point.Y;
-            Point item = new Point(x, begin_y);
-            Point item2 = new Point(x, end_y);
-            return new Tuple<Point, Point>(item, item2);
+            Point begin_point = new Point(x, begin_y);
+            Point end_point = new Point(x, end_y);
+            return new Tuple<Point, Point>(begin_point, end_point);
         }
 
         public Tuple<Point, Point> column_point_to_drawing_point_candle(column_point ppt, Point offset_point, double width, double height)
@@ -106,9 +106,9 @@ namespace Weldalio.Widgets
             double x = Misc.fix_position_value(width * parent_canvas.axis_x.value_to_ratio(ppt.date_time, -1.0)) + offset_point.X + 0.5;
             double begin_y = Misc.fix_delta_yvalue(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.begin_value, double.NaN))) + offset_point.Y;
             double end_y = Misc.fix_delta_yvalue(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.end_value, double.NaN))) + offset_point.Y;
-            Point item = new Point(x, begin_y);
-            Point item2 = new Point(x, end_y);
-            return new Tuple<Point, Point>(item, item2);
+            Point begin_point = new Point(x, begin_y);
+            Point end_point = new Point(x, end_y);
+            return new Tuple<Point, Point>(begin_point, end_point);
         }
 
         public override Point get_move_next_point(int offest, DateTime date_time, ref double value)
@@ -245,7 +245,7 @@ namespace Weldalio.Widgets
             double first_center_x = x + stick_width / 2.0;
             Pen rise_pen = RisePen.FormatPen();
             Pen fall_pen = FallPen.FormatPen();
-            foreach (column_point point2 in column_series_data.points)
+            foreach (column_point bar in column_series_data.points)
             {
                 if (slot_index == slot_count)
                 {
@@ -253,53 +253,53 @@ namespace Weldalio.Widgets
                 }
                 // A NaN point still uses up a slot, so the counter moves on and later columns keep
                 // their positions.
-                if (double.IsNaN(point2.end_value))
+                if (double.IsNaN(bar.end_value))
                 {
                     slot_index++;
                     continue;
                 }
                 // Thinned-out points still advance the counter, but the highest value is always
                 // drawn so the peak column is never dropped.
-                if (thin_stride > 0 && slot_index % thin_stride != 0 && point2.end_value != highest)
+                if (thin_stride > 0 && slot_index % thin_stride != 0 && bar.end_value != highest)
                 {
                     slot_index++;
                     continue;
                 }
-                double x2 = (double)slot_index * (column_series_data.stick_width + column_series_data.stick_interval) + parent_canvas.default_margin_x + first_center_x;
-                Tuple<Point, Point> tuple = column_point_to_drawing_point_candle(point2, topLeft, width, height);
-                Point item = tuple.Item1;
-                Point item2 = tuple.Item2;
-                item.X = x2;
-                item2.X = x2;
+                double column_x = (double)slot_index * (column_series_data.stick_width + column_series_data.stick_interval) + parent_canvas.default_margin_x + first_center_x;
+                Tuple<Point, Point> tuple = column_point_to_drawing_point_candle(bar, topLeft, width, height);
+                Point begin_point = tuple.Item1;
+                Point end_point = tuple.Item2;
+                begin_point.X = column_x;
+                end_point.X = column_x;
                 Pen bar_pen = rise_pen;
                 // A zero-height column cannot be drawn as a rectangle, so it is drawn as a
                 // horizontal line across the stick width instead.
                 if (tuple.Item1.Y == tuple.Item2.Y)
                 {
-                    item2.X -= stick_width / 2.0 + 0.5;
-                    item.X += stick_width / 2.0 - 1.5;
-                    if (!double.IsNaN(point2.close_price) && !double.IsNaN(point2.open_price))
+                    end_point.X -= stick_width / 2.0 + 0.5;
+                    begin_point.X += stick_width / 2.0 - 1.5;
+                    if (!double.IsNaN(bar.close_price) && !double.IsNaN(bar.open_price))
                     {
                         // Both price branches use the rise pen, so a flat column with prices
                         // always draws in the rise colour. An unchanged close draws nothing.
-                        if (point2.close_price > point2.open_price)
+                        if (bar.close_price > bar.open_price)
                         {
-                            drawingContext.DrawLine(rise_pen, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                            drawingContext.DrawLine(rise_pen, Misc.fix_y_point(begin_point), Misc.fix_y_point(end_point));
                         }
-                        else if (point2.close_price < point2.open_price)
+                        else if (bar.close_price < bar.open_price)
                         {
-                            drawingContext.DrawLine(rise_pen, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                            drawingContext.DrawLine(rise_pen, Misc.fix_y_point(begin_point), Misc.fix_y_point(end_point));
                         }
                     }
-                    else if (!double.IsNaN(point2.begin_value) && !double.IsNaN(point2.end_value))
+                    else if (!double.IsNaN(bar.begin_value) && !double.IsNaN(bar.end_value))
                     {
-                        if (point2.end_value > 0.0)
+                        if (bar.end_value > 0.0)
                         {
-                            drawingContext.DrawLine(rise_pen, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                            drawingContext.DrawLine(rise_pen, Misc.fix_y_point(begin_point), Misc.fix_y_point(end_point));
                         }
-                        else if (point2.end_value < 0.0)
+                        else if (bar.end_value < 0.0)
                         {
-                            drawingContext.DrawLine(fall_pen, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                            drawingContext.DrawLine(fall_pen, Misc.fix_y_point(begin_point), Misc.fix_y_point(end_point));
                         }
                     }
                     slot_index++;
@@ -312,87 +312,87 @@ namespace Weldalio.Widgets
                 // Families other than candle get a simple vertical line rather than a filled body.
                 if (family != chart_family.candle)
                 {
-                    drawingContext.DrawLine(bar_pen, Misc.fix_new_point(item), Misc.fix_new_point(item2));
+                    drawingContext.DrawLine(bar_pen, Misc.fix_new_point(begin_point), Misc.fix_new_point(end_point));
                     slot_index++;
                     continue;
                 }
-                bool flag = true;
-                Brush brush = rise_pen.Brush;
-                Brush brush2 = fall_pen.Brush;
-                Brush brush3 = brush;
-                if (!double.IsNaN(point2.close_price) && !double.IsNaN(point2.open_price))
+                bool is_rise = true;
+                Brush rise_brush = rise_pen.Brush;
+                Brush fall_brush = fall_pen.Brush;
+                Brush bar_brush = rise_brush;
+                if (!double.IsNaN(bar.close_price) && !double.IsNaN(bar.open_price))
                 {
                     // A close within 1E-05 of the open counts as unchanged and is coloured against
                     // previous_close, which starts at 0, so the first such bar with a
                     // positive close is treated as a rise.
-                    if (point2.close_price - point2.open_price < 1E-05 && point2.close_price - point2.open_price > -1E-05)
+                    if (bar.close_price - bar.open_price < 1E-05 && bar.close_price - bar.open_price > -1E-05)
                     {
-                        if (point2.close_price > previous_close)
+                        if (bar.close_price > previous_close)
                         {
-                            brush3 = brush;
+                            bar_brush = rise_brush;
                         }
                         else
                         {
-                            brush3 = brush2;
-                            flag = false;
+                            bar_brush = fall_brush;
+                            is_rise = false;
                         }
                     }
-                    else if (point2.close_price > point2.open_price)
+                    else if (bar.close_price > bar.open_price)
                     {
-                        brush3 = brush;
+                        bar_brush = rise_brush;
                     }
                     else
                     {
-                        brush3 = brush2;
-                        flag = false;
+                        bar_brush = fall_brush;
+                        is_rise = false;
                     }
                     // previous_close is updated only for points with both prices, so the comparison uses the
                     // last priced point.
-                    previous_close = point2.close_price;
+                    previous_close = bar.close_price;
                 }
-                else if (!double.IsNaN(point2.begin_value) && !double.IsNaN(point2.end_value))
+                else if (!double.IsNaN(bar.begin_value) && !double.IsNaN(bar.end_value))
                 {
-                    if (point2.end_value >= 0.0)
+                    if (bar.end_value >= 0.0)
                     {
-                        brush3 = brush;
+                        bar_brush = rise_brush;
                     }
                     else
                     {
-                        brush3 = brush2;
-                        flag = false;
+                        bar_brush = fall_brush;
+                        is_rise = false;
                     }
                 }
-                if (brush3 == brush2)
+                if (bar_brush == fall_brush)
                 {
                     bar_pen = fall_pen;
                 }
                 if (is_little_column)
                 {
-                    item.X -= 1.0;
-                    item2.X -= 1.0;
-                    drawingContext.DrawLine(bar_pen, Misc.fix_new_point(item), Misc.fix_new_point(item2));
+                    begin_point.X -= 1.0;
+                    end_point.X -= 1.0;
+                    drawingContext.DrawLine(bar_pen, Misc.fix_new_point(begin_point), Misc.fix_new_point(end_point));
                     slot_index++;
                     continue;
                 }
-                item2.X -= stick_width / 2.0 + 0.5;
-                item.X += stick_width / 2.0 - 1.5;
+                end_point.X -= stick_width / 2.0 + 0.5;
+                begin_point.X += stick_width / 2.0 - 1.5;
                 // A dashed estimate of the full day's volume is drawn only on the last point, for
                 // daily periods, when that point is today and the capital-warehouse mode is off.
-                if (column_series_data.points.IndexOf(point2) == column_series_data.points.Count - 1 && is_show && _is_draw_vr_volume && volume_candle_period == Periods.day && !IsDrawCapitalWareHouseColumn)
+                if (column_series_data.points.IndexOf(bar) == column_series_data.points.Count - 1 && is_show && _is_draw_vr_volume && volume_candle_period == Periods.day && !IsDrawCapitalWareHouseColumn)
                 {
                     DateTime d = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
-                    if (point2.date_time == d)
+                    if (bar.date_time == d)
                     {
                         // Scales the partial volume by 241 over the minutes traded so far. For
                         // example, 1000 after 60 minutes gives 1000*241/60 ≈ 4017.
-                        double scaled_end_value = point2.end_value * 241.0 / Weldalio.Sdk.Misc.OS.minutes;
-                        Tuple<Point, Point> tuple2 = column_point_to_drawing_point_candle(new column_point(point2.begin_value, scaled_end_value, point2.date_time, point2.open_price, point2.close_price, ""), topLeft, width, height);
-                        Point item3 = tuple2.Item1;
-                        Point item4 = tuple2.Item2;
-                        item3.X = x2;
-                        item4.X = x2;
-                        item4.X -= stick_width / 2.0 + 0.5;
-                        item3.X += stick_width / 2.0 - 1.5;
+                        double scaled_end_value = bar.end_value * 241.0 / Weldalio.Sdk.Misc.OS.minutes;
+                        Tuple<Point, Point> estimate_tuple = column_point_to_drawing_point_candle(new column_point(bar.begin_value, scaled_end_value, bar.date_time, bar.open_price, bar.close_price, ""), topLeft, width, height);
+                        Point estimate_begin = estimate_tuple.Item1;
+                        Point estimate_end = estimate_tuple.Item2;
+                        estimate_begin.X = column_x;
+                        estimate_end.X = column_x;
+                        estimate_end.X -= stick_width / 2.0 + 0.5;
+                        estimate_begin.X += stick_width / 2.0 - 1.5;
                         DoubleCollection dash_array = new DoubleCollection
                         {
                             4.0,
@@ -401,9 +401,9 @@ namespace Weldalio.Widgets
                         Pen dash_pen = Theme.Pens.MakePen(BrushKeys.SecurityName, _line_width, new DashStyle(dash_array, 0.0));
                         // The dashed box is skipped when the estimate equals the actual value,
                         // such as once the session is complete.
-                        if (Math.Abs(scaled_end_value - point2.end_value) > 1E-05)
+                        if (Math.Abs(scaled_end_value - bar.end_value) > 1E-05)
                         {
-                            drawingContext.DrawRectangle(null, dash_pen, new Rect(item4, item3));
+                            drawingContext.DrawRectangle(null, dash_pen, new Rect(estimate_end, estimate_begin));
                         }
                     }
                 }
@@ -411,40 +411,40 @@ namespace Weldalio.Widgets
                 // fall pen, otherwise the rise pen. This overrides the price-based colour.
                 if (IsDrawCapitalWareHouseColumn)
                 {
-                    if (point2.end_value < 50.0)
+                    if (bar.end_value < 50.0)
                     {
-                        brush3 = fall_pen.Brush;
+                        bar_brush = fall_pen.Brush;
                         bar_pen = fall_pen;
                     }
                     else
                     {
-                        brush3 = rise_pen.Brush;
+                        bar_brush = rise_pen.Brush;
                         bar_pen = rise_pen;
-                        flag = false;
+                        is_rise = false;
                     }
-                    if (point2.end_value.Equals(100.0))
+                    if (bar.end_value.Equals(100.0))
                     {
-                        item2.Y += 1.0; // 加1个像素，让柱子和最下方的线重合
+                        end_point.Y += 1.0; // 加1个像素，让柱子和最下方的线重合
                     }
                     // A zero value is not drawn. A qzx column is skipped when it collapses onto
                     // the bottom edge of the plot.
-                    if (!point2.end_value.Equals(0.0) && (!is_qzx_column || item.Y != item2.Y || item.Y != topLeft.Y + height))
+                    if (!bar.end_value.Equals(0.0) && (!is_qzx_column || begin_point.Y != end_point.Y || begin_point.Y != topLeft.Y + height))
                     {
-                        drawingContext.DrawRectangle(brush3, bar_pen, new Rect(item2, item));
+                        drawingContext.DrawRectangle(bar_brush, bar_pen, new Rect(end_point, begin_point));
                     }                    
                 }
-                else if (!is_qzx_column || item.Y != item2.Y || item.Y != topLeft.Y + height)
+                else if (!is_qzx_column || begin_point.Y != end_point.Y || begin_point.Y != topLeft.Y + height)
                 {
-                    // flag is true for rising columns, which are filled with the RiseBrushkey
+                    // is_rise is true for rising columns, which are filled with the RiseBrushkey
                     // brush and outlined with the rise pen. Falling columns are filled and
                     // outlined with the fall pen.
-                    if (flag)
+                    if (is_rise)
                     {
-                        drawingContext.DrawRectangle(Theme.Brushes[RiseBrushkey], rise_pen, new Rect(item2, item));
+                        drawingContext.DrawRectangle(Theme.Brushes[RiseBrushkey], rise_pen, new Rect(end_point, begin_point));
                     }
                     else
                     {
-                        drawingContext.DrawRectangle(fall_pen.Brush, fall_pen, new Rect(item2, item));
+                        drawingContext.DrawRectangle(fall_pen.Brush, fall_pen, new Rect(end_point, begin_point));
                     }
                 }
                 slot_index++;
@@ -492,8 +492,7 @@ namespace Weldalio.Widgets
             column_series_data column_series_data = (series_data as column_series_data);
             // Bar width and gap each take 1/18 of the width less 10, so 9 bars with 9 gaps fill
             // the area. For example, width 370 gives 20 each.
-            double stick_interval2 = (width - 10.0) / 18.0;
-            column_series_data.stick_interval = stick_interval2;
+            column_series_data.stick_interval = (width - 10.0) / 18.0;
             column_series_data.stick_width = (width - 10.0) / 18.0;
             DrawingContext drawingContext = RenderOpen();
             if (parent_canvas.axis_x.is_empty())
@@ -540,15 +539,15 @@ namespace Weldalio.Widgets
                     slot_index++;
                     continue;
                 }
-                double x2 = (double)slot_index * (column_series_data.stick_width + column_series_data.stick_interval) + parent_canvas.default_margin_x + first_center_x;
+                double column_x = (double)slot_index * (column_series_data.stick_width + column_series_data.stick_interval) + parent_canvas.default_margin_x + first_center_x;
                 Tuple<Point, Point> tuple = column_point_to_drawing_point(point, topLeft, width, height);
-                Point item = tuple.Item1;
-                Point item2 = tuple.Item2;
-                item.X = Misc.fix_delta_value(x2) + 0.5;
-                item2.X = Misc.fix_delta_value(x2 + column_series_data.stick_width) + 0.5;
-                item.Y += 0.5;
-                item2.Y += 0.5;
-                Rect bar_rect = new Rect(item, item2);
+                Point begin_point = tuple.Item1;
+                Point end_point = tuple.Item2;
+                begin_point.X = Misc.fix_delta_value(column_x) + 0.5;
+                end_point.X = Misc.fix_delta_value(column_x + column_series_data.stick_width) + 0.5;
+                begin_point.Y += 0.5;
+                end_point.Y += 0.5;
+                Rect bar_rect = new Rect(begin_point, end_point);
                 if (slot_index < 4)
                 {
                     drawingContext.DrawRectangle(fall_pen.Brush, fall_pen, bar_rect);
@@ -595,10 +594,10 @@ namespace Weldalio.Widgets
                         parent_canvas.axis_x.add(point.date_time);
                     }
                 }
-                DrawingContext drawingContext2 = RenderOpen();
+                DrawingContext axes_context = RenderOpen();
                 parent_canvas.plot_gridlines();
                 parent_canvas.plot_axes();
-                drawingContext2.Close();
+                axes_context.Close();
                 return;
             }
             Point topLeft = parent_canvas.plot_area.TopLeft;
@@ -640,11 +639,11 @@ namespace Weldalio.Widgets
             
             parent_canvas.plot_gridlines();
             parent_canvas.plot_axes();
-            column_point column_point2 = null;
+            column_point previous_point = null;
             Pen rise_pen = RisePen.FormatPen();
             Pen fall_pen = FallPen.FormatPen();
             Pen unchanged_pen = UnchangedPen.FormatPen();
-            foreach (column_point point2 in column_series_data.points)
+            foreach (column_point bar in column_series_data.points)
             {
                 if (thin_stride > 0 && point_index % thin_stride != 0)
                 {
@@ -652,7 +651,7 @@ namespace Weldalio.Widgets
                     continue;
                 }
                 point_index++;
-                Tuple<Point, Point> tuple = column_point_to_drawing_point(point2, topLeft, width, height);
+                Tuple<Point, Point> tuple = column_point_to_drawing_point(bar, topLeft, width, height);
                 Pen bar_pen = rise_pen;
                 if (tuple.Item1.Y < tuple.Item2.Y)
                 {
@@ -661,14 +660,14 @@ namespace Weldalio.Widgets
                 // Only points with a close price are drawn. Their colour comes from the change in
                 // close, or in zero mode from the sign of the close; an unchanged close uses the
                 // unchanged pen.
-                if (!double.IsNaN(point2.close_price))
+                if (!double.IsNaN(bar.close_price))
                 {
                     bar_pen = unchanged_pen;
-                    if (column_point2 != null && ((column_point2.close_price - point2.close_price) > 1E-05 || (column_point2.close_price - point2.close_price) < -1E-05))
+                    if (previous_point != null && ((previous_point.close_price - bar.close_price) > 1E-05 || (previous_point.close_price - bar.close_price) < -1E-05))
                     {
                         if (is_zero_mode)
                         {
-                            if (point2.close_price > 0.0)
+                            if (bar.close_price > 0.0)
                             {
                                 bar_pen = rise_pen;
                             }
@@ -677,7 +676,7 @@ namespace Weldalio.Widgets
                                 bar_pen = fall_pen;
                             }
                         }
-                        else if (point2.close_price > column_point2.close_price)
+                        else if (bar.close_price > previous_point.close_price)
                         {
                             bar_pen = rise_pen;
                         }
@@ -686,10 +685,10 @@ namespace Weldalio.Widgets
                             bar_pen = fall_pen;
                         }
                     }
-                    column_point2 = point2;
+                    previous_point = bar;
                     // A positive value shorter than one pixel is drawn as a 1 px stub so it stays
                     // visible.
-                    if (point2.end_value > 0.0 && Math.Abs(tuple.Item2.Y - tuple.Item1.Y) < 1.0)
+                    if (bar.end_value > 0.0 && Math.Abs(tuple.Item2.Y - tuple.Item1.Y) < 1.0)
                     {
                         drawingContext.DrawLine(bar_pen, tuple.Item1, new Point(tuple.Item1.X, tuple.Item1.Y - 1.0));
                     }
