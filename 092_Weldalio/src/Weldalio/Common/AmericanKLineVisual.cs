@@ -128,15 +128,15 @@ namespace Weldalio.Common
 				{
 					foreach (LinePoint v in list_rise_rectangle)
 					{
-						System.Windows.Point point = v.Start;
-						System.Windows.Point point2 = v.End;
+						System.Windows.Point start_point = v.Start;
+						System.Windows.Point end_point = v.End;
 						// Start and End are opposite corners; the four sides form a closed, filled
 						// rectangle painted with the pen's own brush, so it shows as a solid band.
-						geoCtx.BeginFigure(new System.Windows.Point(point.X, point.Y), true, true);
-						geoCtx.LineTo(new System.Windows.Point(point2.X, point.Y), true, false);
-						geoCtx.LineTo(new System.Windows.Point(point2.X, point2.Y), true, false);
-						geoCtx.LineTo(new System.Windows.Point(point.X, point2.Y), true, false);
-						geoCtx.LineTo(new System.Windows.Point(point.X, point.Y), true, false);
+						geoCtx.BeginFigure(new System.Windows.Point(start_point.X, start_point.Y), true, true);
+						geoCtx.LineTo(new System.Windows.Point(end_point.X, start_point.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(end_point.X, end_point.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(start_point.X, end_point.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(start_point.X, start_point.Y), true, false);
 					}
 					geoCtx.Close();
 				}
@@ -147,13 +147,13 @@ namespace Weldalio.Common
 				{
 					foreach (LinePoint v in list_fall_rectangle)
 					{
-						System.Windows.Point point = v.Start;
-						System.Windows.Point point2 = v.End;
-						geoCtx.BeginFigure(new System.Windows.Point(point.X, point.Y), true, true);
-						geoCtx.LineTo(new System.Windows.Point(point2.X, point.Y), true, false);
-						geoCtx.LineTo(new System.Windows.Point(point2.X, point2.Y), true, false);
-						geoCtx.LineTo(new System.Windows.Point(point.X, point2.Y), true, false);
-						geoCtx.LineTo(new System.Windows.Point(point.X, point.Y), true, false);
+						System.Windows.Point start_point = v.Start;
+						System.Windows.Point end_point = v.End;
+						geoCtx.BeginFigure(new System.Windows.Point(start_point.X, start_point.Y), true, true);
+						geoCtx.LineTo(new System.Windows.Point(end_point.X, start_point.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(end_point.X, end_point.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(start_point.X, end_point.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(start_point.X, start_point.Y), true, false);
 
 
 					}
@@ -224,12 +224,12 @@ namespace Weldalio.Common
 			double highY = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.high, current_series_data.points[0].open, IsUsePercentage));
 			double lowX = centerX;
 			double lowY = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.low, current_series_data.points[0].open, IsUsePercentage));
-			System.Windows.Point p = new System.Windows.Point(centerX + topLeft.X, highY + topLeft.Y);
-			System.Windows.Point p2 = new System.Windows.Point(lowX + topLeft.X, lowY + topLeft.Y);
-			// The shadow runs from the high (point) down to the low (point2).
-			System.Windows.Point[] array = ChartHelpers.FixStraightLinePoints(p, p2, 1.0);
-			System.Windows.Point point = array[0];
-			System.Windows.Point point2 = array[1];
+			System.Windows.Point high_point = new System.Windows.Point(centerX + topLeft.X, highY + topLeft.Y);
+			System.Windows.Point low_point = new System.Windows.Point(lowX + topLeft.X, lowY + topLeft.Y);
+			// The shadow runs from the high (shadow_high) down to the low (shadow_low).
+			System.Windows.Point[] array = ChartHelpers.FixStraightLinePoints(high_point, low_point, 1.0);
+			System.Windows.Point shadow_high = array[0];
+			System.Windows.Point shadow_low = array[1];
 			// A one-pixel stick has no body, only the shadow line.
 			if (stickWidth == 1.0)
 			{
@@ -237,16 +237,16 @@ namespace Weldalio.Common
 				{
 					list_rise_line.Add(new LinePoint
 					{
-						Start = point,
-						End = point2
+						Start = shadow_high,
+						End = shadow_low
 					});
 				}
 				else
 				{
 					list_fall_line.Add(new LinePoint
 					{
-						Start = point,
-						End = point2
+						Start = shadow_high,
+						End = shadow_low
 					});
 				}
 			}
@@ -261,16 +261,16 @@ namespace Weldalio.Common
 					{
 						list_rise_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
-							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
+							Start = new System.Windows.Point(shadow_high.X - (stickWidth - 1.0) / 6.0, shadow_high.Y),
+							End = new System.Windows.Point(shadow_low.X + (stickWidth - 1.0) / 6.0, shadow_low.Y)
 						});
 					}
 					else
 					{
 						list_rise_line.Add(new LinePoint
 						{
-							Start = point,
-							End = point2
+							Start = shadow_high,
+							End = shadow_low
 						});
 					}
 				}
@@ -278,16 +278,16 @@ namespace Weldalio.Common
 				{
 					list_fall_rectangle.Add(new LinePoint
 					{
-						Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
-						End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
+						Start = new System.Windows.Point(shadow_high.X - (stickWidth - 1.0) / 6.0, shadow_high.Y),
+						End = new System.Windows.Point(shadow_low.X + (stickWidth - 1.0) / 6.0, shadow_low.Y)
 					});
 				}
 				else
 				{
 					list_fall_line.Add(new LinePoint
 					{
-						Start = point,
-						End = point2
+						Start = shadow_high,
+						End = shadow_low
 					});
 				}
 				// bodyTop is the top y of the body and bodyHeight its height; the higher of open and close
@@ -304,64 +304,64 @@ namespace Weldalio.Common
 					bodyTop = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, IsUsePercentage));
 					bodyHeight = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, IsUsePercentage)) - bodyTop;
 				}
-				System.Windows.Point p3 = new System.Windows.Point(slotLeft + topLeft.X, bodyTop + topLeft.Y);
-				System.Windows.Point p4 = new System.Windows.Point(slotLeft + topLeft.X + stickWidth, bodyTop + bodyHeight + topLeft.Y);
+				System.Windows.Point body_start = new System.Windows.Point(slotLeft + topLeft.X, bodyTop + topLeft.Y);
+				System.Windows.Point body_end = new System.Windows.Point(slotLeft + topLeft.X + stickWidth, bodyTop + bodyHeight + topLeft.Y);
 				// The body corners are snapped through the helpers; the right edge uses the x
 				// variant.
-				p3.X = ChartHelpers.fix_delta_value(p3.X);
-				p3.Y = ChartHelpers.fix_delta_value(p3.Y);
-				p4.X = ChartHelpers.fix_delta_x_value(p4.X);
-				p4.Y = ChartHelpers.fix_delta_value(p4.Y);
+				body_start.X = ChartHelpers.fix_delta_value(body_start.X);
+				body_start.Y = ChartHelpers.fix_delta_value(body_start.Y);
+				body_end.X = ChartHelpers.fix_delta_x_value(body_end.X);
+				body_end.Y = ChartHelpers.fix_delta_value(body_end.Y);
 				if (isRise)
 				{
 					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
 					{
 						// The body is drawn as top and bottom edges, each a band (stickWidth - 1)
-						// / 6 on either side of p3.Y or p4.Y. When the top band reaches past the
+						// / 6 on either side of body_start.Y or body_end.Y. When the top band reaches past the
 						// high end of the shadow, the band is added as two pieces split at
-						// point.Y.
-						if (p3.Y - (stickWidth - 1.0) / 6.0 < point.Y)
+						// shadow_high.Y.
+						if (body_start.Y - (stickWidth - 1.0) / 6.0 < shadow_high.Y)
 						{
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0),
-								End = new System.Windows.Point(p4.X, point.Y)
+								Start = new System.Windows.Point(shadow_high.X - (stickWidth - 1.0) / 6.0, body_start.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(body_end.X, shadow_high.Y)
 							});
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, point.Y),
-								End = new System.Windows.Point(p4.X, p3.Y + (stickWidth - 1.0) / 6.0)
+								Start = new System.Windows.Point(shadow_high.X + (stickWidth - 1.0) / 6.0, shadow_high.Y),
+								End = new System.Windows.Point(body_end.X, body_start.Y + (stickWidth - 1.0) / 6.0)
 							});
 						}
 						else
 						{
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0),
-								End = new System.Windows.Point(p4.X, p3.Y + (stickWidth - 1.0) / 6.0)
+								Start = new System.Windows.Point(shadow_high.X + (stickWidth - 1.0) / 6.0, body_start.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(body_end.X, body_start.Y + (stickWidth - 1.0) / 6.0)
 							});
 						}
 						// Same split for the bottom band when it reaches past the low end of the
-						// shadow at point2.Y.
-						if (p4.Y + (stickWidth - 1.0) / 6.0 > point2.Y)
+						// shadow at shadow_low.Y.
+						if (body_end.Y + (stickWidth - 1.0) / 6.0 > shadow_low.Y)
 						{
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(p3.X, point2.Y),
-								End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0)
+								Start = new System.Windows.Point(body_start.X, shadow_low.Y),
+								End = new System.Windows.Point(shadow_low.X + (stickWidth - 1.0) / 6.0, body_end.Y + (stickWidth - 1.0) / 6.0)
 							});
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(p3.X, p4.Y - (stickWidth - 1.0) / 6.0),
-								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, point2.Y)
+								Start = new System.Windows.Point(body_start.X, body_end.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(shadow_low.X - (stickWidth - 1.0) / 6.0, shadow_low.Y)
 							});
 						}
 						else
 						{
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(p3.X, p4.Y - (stickWidth - 1.0) / 6.0),
-								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0)
+								Start = new System.Windows.Point(body_start.X, body_end.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(shadow_low.X - (stickWidth - 1.0) / 6.0, body_end.Y + (stickWidth - 1.0) / 6.0)
 							});
 						}
 					}
@@ -372,13 +372,13 @@ namespace Weldalio.Common
 						// x.
 						list_rise_line.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(p4.X, p3.Y),
-							End = new System.Windows.Point(point.X, p3.Y)
+							Start = new System.Windows.Point(body_end.X, body_start.Y),
+							End = new System.Windows.Point(shadow_high.X, body_start.Y)
 						});
 						list_rise_line.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(p3.X, p4.Y),
-							End = new System.Windows.Point(point.X, p4.Y)
+							Start = new System.Windows.Point(body_start.X, body_end.Y),
+							End = new System.Windows.Point(shadow_high.X, body_end.Y)
 						});
 					}
 				}
@@ -386,62 +386,62 @@ namespace Weldalio.Common
 				{
 					// Falling bodies use the same band and split rule, with the pieces mirrored to
 					// the other side of the shadow.
-					if (p3.Y - (stickWidth - 1.0) / 6.0 < point.Y)
+					if (body_start.Y - (stickWidth - 1.0) / 6.0 < shadow_high.Y)
 					{
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(p3.X, p3.Y - (stickWidth - 1.0) / 6.0),
-							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point.Y)
+							Start = new System.Windows.Point(body_start.X, body_start.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(shadow_low.X + (stickWidth - 1.0) / 6.0, shadow_high.Y)
 						});
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(p3.X, point.Y),
-							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0)
+							Start = new System.Windows.Point(body_start.X, shadow_high.Y),
+							End = new System.Windows.Point(shadow_low.X - (stickWidth - 1.0) / 6.0, body_start.Y + (stickWidth - 1.0) / 6.0)
 						});
 					}
 					else
 					{
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(p3.X, p3.Y - (stickWidth - 1.0) / 6.0),
-							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0)
+							Start = new System.Windows.Point(body_start.X, body_start.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(shadow_low.X - (stickWidth - 1.0) / 6.0, body_start.Y + (stickWidth - 1.0) / 6.0)
 						});
 					}
-					if (p4.Y + (stickWidth - 1.0) / 6.0 > point2.Y)
+					if (body_end.Y + (stickWidth - 1.0) / 6.0 > shadow_low.Y)
 					{
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point2.Y),
-							End = new System.Windows.Point(p4.X, p4.Y + (stickWidth - 1.0) / 6.0)
+							Start = new System.Windows.Point(shadow_high.X - (stickWidth - 1.0) / 6.0, shadow_low.Y),
+							End = new System.Windows.Point(body_end.X, body_end.Y + (stickWidth - 1.0) / 6.0)
 						});
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0),
-							End = new System.Windows.Point(p4.X, point2.Y)
+							Start = new System.Windows.Point(shadow_high.X + (stickWidth - 1.0) / 6.0, body_end.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(body_end.X, shadow_low.Y)
 						});
 					}
 					else
 					{
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0),
-							End = new System.Windows.Point(p4.X, p4.Y + (stickWidth - 1.0) / 6.0)
+							Start = new System.Windows.Point(shadow_high.X + (stickWidth - 1.0) / 6.0, body_end.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(body_end.X, body_end.Y + (stickWidth - 1.0) / 6.0)
 						});
 					}
 				}
 				else
 				{
-					// Line-mode strokes for a falling body start at the body corners p3 and p4 and
+					// Line-mode strokes for a falling body start at the body corners body_start and body_end and
 					// run to the shadow's x.
 					list_fall_line.Add(new LinePoint
 					{
-						Start = p3,
-						End = new System.Windows.Point(point.X, p3.Y)
+						Start = body_start,
+						End = new System.Windows.Point(shadow_high.X, body_start.Y)
 					});
 					list_fall_line.Add(new LinePoint
 					{
-						Start = p4,
-						End = new System.Windows.Point(point.X, p4.Y)
+						Start = body_end,
+						End = new System.Windows.Point(shadow_high.X, body_end.Y)
 					});
 				}
 			}
@@ -493,27 +493,27 @@ namespace Weldalio.Common
 			double highY = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.high, current_series_data.points[0].open, false));
 			double lowX = centerX;
 			double lowY = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.low, current_series_data.points[0].open, false));
-			System.Windows.Point p = new System.Windows.Point(centerX + topLeft.X, highY + topLeft.Y);
-			System.Windows.Point p2 = new System.Windows.Point(lowX + topLeft.X, lowY + topLeft.Y);
-			System.Windows.Point[] array = ChartHelpers.FixStraightLinePoints(p, p2, 1.0);
-			System.Windows.Point point = array[0];
-			System.Windows.Point point2 = array[1];
+			System.Windows.Point high_point = new System.Windows.Point(centerX + topLeft.X, highY + topLeft.Y);
+			System.Windows.Point low_point = new System.Windows.Point(lowX + topLeft.X, lowY + topLeft.Y);
+			System.Windows.Point[] array = ChartHelpers.FixStraightLinePoints(high_point, low_point, 1.0);
+			System.Windows.Point shadow_high = array[0];
+			System.Windows.Point shadow_low = array[1];
 			if (stickWidth == 1.0)
 			{
 				if (isRise)
 				{
 					list_rise_line.Add(new LinePoint
 					{
-						Start = point,
-						End = point2
+						Start = shadow_high,
+						End = shadow_low
 					});
 				}
 				else
 				{
 					list_fall_line.Add(new LinePoint
 					{
-						Start = point,
-						End = point2
+						Start = shadow_high,
+						End = shadow_low
 					});
 				}
 			}
@@ -525,16 +525,16 @@ namespace Weldalio.Common
 					{
 						list_rise_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
-							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
+							Start = new System.Windows.Point(shadow_high.X - (stickWidth - 1.0) / 6.0, shadow_high.Y),
+							End = new System.Windows.Point(shadow_low.X + (stickWidth - 1.0) / 6.0, shadow_low.Y)
 						});
 					}
 					else
 					{
 						list_rise_line.Add(new LinePoint
 						{
-							Start = point,
-							End = point2
+							Start = shadow_high,
+							End = shadow_low
 						});
 					}
 				}
@@ -542,16 +542,16 @@ namespace Weldalio.Common
 				{
 					list_fall_rectangle.Add(new LinePoint
 					{
-						Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
-						End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
+						Start = new System.Windows.Point(shadow_high.X - (stickWidth - 1.0) / 6.0, shadow_high.Y),
+						End = new System.Windows.Point(shadow_low.X + (stickWidth - 1.0) / 6.0, shadow_low.Y)
 					});
 				}
 				else
 				{
 					list_fall_line.Add(new LinePoint
 					{
-						Start = point,
-						End = point2
+						Start = shadow_high,
+						End = shadow_low
 					});
 				}
 				double bodyTop = 0.0;
@@ -566,59 +566,59 @@ namespace Weldalio.Common
 					bodyTop = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, false));
 					bodyHeight = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, false)) - bodyTop;
 				}
-				System.Windows.Point p3 = new System.Windows.Point(slotLeft + topLeft.X, bodyTop + topLeft.Y);
-				System.Windows.Point p4 = new System.Windows.Point(slotLeft + topLeft.X + stickWidth, bodyTop + bodyHeight + topLeft.Y);
-				p3.X = ChartHelpers.fix_delta_value(p3.X);
-				p3.Y = ChartHelpers.fix_delta_value(p3.Y);
-				p4.X = ChartHelpers.fix_delta_x_value(p4.X);
-				p4.Y = ChartHelpers.fix_delta_value(p4.Y);
+				System.Windows.Point body_start = new System.Windows.Point(slotLeft + topLeft.X, bodyTop + topLeft.Y);
+				System.Windows.Point body_end = new System.Windows.Point(slotLeft + topLeft.X + stickWidth, bodyTop + bodyHeight + topLeft.Y);
+				body_start.X = ChartHelpers.fix_delta_value(body_start.X);
+				body_start.Y = ChartHelpers.fix_delta_value(body_start.Y);
+				body_end.X = ChartHelpers.fix_delta_x_value(body_end.X);
+				body_end.Y = ChartHelpers.fix_delta_value(body_end.Y);
 				if (isRise)
 				{
 					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
 					{
 						// On a flipped axis the body top lies below the high, so the band is
-						// tested with + against point.Y instead of -.
-						if (p3.Y + (stickWidth - 1.0) / 6.0 > point.Y)
+						// tested with + against shadow_high.Y instead of -.
+						if (body_start.Y + (stickWidth - 1.0) / 6.0 > shadow_high.Y)
 						{
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0),
-								End = new System.Windows.Point(p4.X, point.Y)
+								Start = new System.Windows.Point(shadow_high.X - (stickWidth - 1.0) / 6.0, body_start.Y + (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(body_end.X, shadow_high.Y)
 							});
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, point.Y),
-								End = new System.Windows.Point(p4.X, p3.Y - (stickWidth - 1.0) / 6.0)
+								Start = new System.Windows.Point(shadow_high.X + (stickWidth - 1.0) / 6.0, shadow_high.Y),
+								End = new System.Windows.Point(body_end.X, body_start.Y - (stickWidth - 1.0) / 6.0)
 							});
 						}
 						else
 						{
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0),
-								End = new System.Windows.Point(p4.X, p3.Y + (stickWidth - 1.0) / 6.0)
+								Start = new System.Windows.Point(shadow_high.X + (stickWidth - 1.0) / 6.0, body_start.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(body_end.X, body_start.Y + (stickWidth - 1.0) / 6.0)
 							});
 						}
-						// The bottom band is likewise tested with - against point2.Y.
-						if (p4.Y - (stickWidth - 1.0) / 6.0 < point2.Y)
+						// The bottom band is likewise tested with - against shadow_low.Y.
+						if (body_end.Y - (stickWidth - 1.0) / 6.0 < shadow_low.Y)
 						{
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(p3.X, point2.Y),
-								End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0)
+								Start = new System.Windows.Point(body_start.X, shadow_low.Y),
+								End = new System.Windows.Point(shadow_low.X + (stickWidth - 1.0) / 6.0, body_end.Y - (stickWidth - 1.0) / 6.0)
 							});
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(p3.X, p4.Y + (stickWidth - 1.0) / 6.0),
-								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, point2.Y)
+								Start = new System.Windows.Point(body_start.X, body_end.Y + (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(shadow_low.X - (stickWidth - 1.0) / 6.0, shadow_low.Y)
 							});
 						}
 						else
 						{
 							list_rise_rectangle.Add(new LinePoint
 							{
-								Start = new System.Windows.Point(p3.X, p4.Y - (stickWidth - 1.0) / 6.0),
-								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0)
+								Start = new System.Windows.Point(body_start.X, body_end.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(shadow_low.X - (stickWidth - 1.0) / 6.0, body_end.Y + (stickWidth - 1.0) / 6.0)
 							});
 						}
 					}
@@ -626,59 +626,59 @@ namespace Weldalio.Common
 					{
 						list_rise_line.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(p4.X, p3.Y),
-							End = new System.Windows.Point(point.X, p3.Y)
+							Start = new System.Windows.Point(body_end.X, body_start.Y),
+							End = new System.Windows.Point(shadow_high.X, body_start.Y)
 						});
 						list_rise_line.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(p3.X, p4.Y),
-							End = new System.Windows.Point(point.X, p4.Y)
+							Start = new System.Windows.Point(body_start.X, body_end.Y),
+							End = new System.Windows.Point(shadow_high.X, body_end.Y)
 						});
 					}
 				}
 				else if (!CandleParameter.auto_line_width && stickWidth > 5.0)
 				{
 					// Falling bodies on a flipped axis use the same reversed tests.
-					if (p3.Y + (stickWidth - 1.0) / 6.0 > point.Y)
+					if (body_start.Y + (stickWidth - 1.0) / 6.0 > shadow_high.Y)
 					{
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(p3.X, p3.Y + (stickWidth - 1.0) / 6.0),
-							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point.Y)
+							Start = new System.Windows.Point(body_start.X, body_start.Y + (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(shadow_low.X + (stickWidth - 1.0) / 6.0, shadow_high.Y)
 						});
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(p3.X, point.Y),
-							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0)
+							Start = new System.Windows.Point(body_start.X, shadow_high.Y),
+							End = new System.Windows.Point(shadow_low.X - (stickWidth - 1.0) / 6.0, body_start.Y - (stickWidth - 1.0) / 6.0)
 						});
 					}
 					else
 					{
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(p3.X, p3.Y - (stickWidth - 1.0) / 6.0),
-							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0)
+							Start = new System.Windows.Point(body_start.X, body_start.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(shadow_low.X - (stickWidth - 1.0) / 6.0, body_start.Y + (stickWidth - 1.0) / 6.0)
 						});
 					}
-					if (p4.Y - (stickWidth - 1.0) / 6.0 < point2.Y)
+					if (body_end.Y - (stickWidth - 1.0) / 6.0 < shadow_low.Y)
 					{
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point2.Y),
-							End = new System.Windows.Point(p4.X, p4.Y - (stickWidth - 1.0) / 6.0)
+							Start = new System.Windows.Point(shadow_high.X - (stickWidth - 1.0) / 6.0, shadow_low.Y),
+							End = new System.Windows.Point(body_end.X, body_end.Y - (stickWidth - 1.0) / 6.0)
 						});
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0),
-							End = new System.Windows.Point(p4.X, point2.Y)
+							Start = new System.Windows.Point(shadow_high.X + (stickWidth - 1.0) / 6.0, body_end.Y + (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(body_end.X, shadow_low.Y)
 						});
 					}
 					else
 					{
 						list_fall_rectangle.Add(new LinePoint
 						{
-							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0),
-							End = new System.Windows.Point(p4.X, p4.Y + (stickWidth - 1.0) / 6.0)
+							Start = new System.Windows.Point(shadow_high.X + (stickWidth - 1.0) / 6.0, body_end.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(body_end.X, body_end.Y + (stickWidth - 1.0) / 6.0)
 						});
 					}
 				}
@@ -686,13 +686,13 @@ namespace Weldalio.Common
 				{
 					list_fall_line.Add(new LinePoint
 					{
-						Start = p3,
-						End = new System.Windows.Point(point.X, p3.Y)
+						Start = body_start,
+						End = new System.Windows.Point(shadow_high.X, body_start.Y)
 					});
 					list_fall_line.Add(new LinePoint
 					{
-						Start = p4,
-						End = new System.Windows.Point(point.X, p4.Y)
+						Start = body_end,
+						End = new System.Windows.Point(shadow_high.X, body_end.Y)
 					});
 				}
 			}
