@@ -233,14 +233,14 @@ namespace Weldalio.DataVisualization
             // is null and no hint is shown.
             var pre_date = BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
             rsi_dic.TryGetValue(pre_date, out index_item_data data_pre);
-            string value1 = "--";
-            string value2 = "--";
-            string value3 = "--";
+            string first_line_text = "--";
+            string second_line_text = "--";
+            string third_line_text = "--";
             if (data != null)
             {
-                value1 = data.value1.ToString("F2");
-                value2 = data.value2.ToString("F2");
-                value3 = data.value3.ToString("F2");
+                first_line_text = data.value1.ToString("F2");
+                second_line_text = data.value2.ToString("F2");
+                third_line_text = data.value3.ToString("F2");
             }
             var paramterList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleRsiPack, _candleDataHandler.KlinePeriod);
             titleArgsList.Clear();
@@ -266,7 +266,7 @@ namespace Weldalio.DataVisualization
                     area_cur = null;
                 }
                 // The first line uses DefaultThickness while the others use DefaultParamThickness.
-                var mainTitle = new MainTitleArgs(string.Format("RSI{0}:{1}", paramterList[0], value1), lineInfo[0].ColorIndex, area_cur, ChartHelpers.DefaultThickness);
+                var mainTitle = new MainTitleArgs(string.Format("RSI{0}:{1}", paramterList[0], first_line_text), lineInfo[0].ColorIndex, area_cur, ChartHelpers.DefaultThickness);
                 titleArgsList.Add(mainTitle);
             }
             // 1-RSI
@@ -281,7 +281,7 @@ namespace Weldalio.DataVisualization
                 {
                     area_cur = null;
                 }
-                var mainTitle = new MainTitleArgs(string.Format("RSI{0}:{1}", paramterList[1], value2), lineInfo[1].ColorIndex, area_cur, ChartHelpers.DefaultParamThickness);
+                var mainTitle = new MainTitleArgs(string.Format("RSI{0}:{1}", paramterList[1], second_line_text), lineInfo[1].ColorIndex, area_cur, ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(mainTitle);
             }
             // 2-RSI
@@ -297,7 +297,7 @@ namespace Weldalio.DataVisualization
                     area_cur = null;
                 }
                 // The third line's title color comes from lineInfo.
-                var mainTitle = new MainTitleArgs(string.Format("RSI{0}:{1}", paramterList[2], value3), lineInfo[2].ColorIndex, area_cur, ChartHelpers.DefaultParamThickness);
+                var mainTitle = new MainTitleArgs(string.Format("RSI{0}:{1}", paramterList[2], third_line_text), lineInfo[2].ColorIndex, area_cur, ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(mainTitle);
             }
 
