@@ -65,28 +65,28 @@ namespace Module.SecurityRank
         public void init_minute_menu()
         {
             // 项1
-            MenuItem item1 = new MenuItem();
-            item1.Header = "1分钟";
-            minute_menu.Items.Add(item1);
+            MenuItem one_minute_item = new MenuItem();
+            one_minute_item.Header = "1分钟";
+            minute_menu.Items.Add(one_minute_item);
 
             // 项2
-            MenuItem item2 = new MenuItem();
-            item2.Header = "3分钟";
-            minute_menu.Items.Add(item2);
+            MenuItem three_minute_item = new MenuItem();
+            three_minute_item.Header = "3分钟";
+            minute_menu.Items.Add(three_minute_item);
 
             // 项3
-            MenuItem item3 = new MenuItem();
-            item3.Header = "5分钟";
-            minute_menu.Items.Add(item3);
+            MenuItem five_minute_item = new MenuItem();
+            five_minute_item.Header = "5分钟";
+            minute_menu.Items.Add(five_minute_item);
 
             // 项4
-            MenuItem item4 = new MenuItem();
-            item4.Header = "10分钟";
-            minute_menu.Items.Add(item4);
+            MenuItem ten_minute_item = new MenuItem();
+            ten_minute_item.Header = "10分钟";
+            minute_menu.Items.Add(ten_minute_item);
 
-            MenuItem item5 = new MenuItem();
-            item5.Header = "15分钟";
-            minute_menu.Items.Add(item5);
+            MenuItem fifteen_minute_item = new MenuItem();
+            fifteen_minute_item.Header = "15分钟";
+            minute_menu.Items.Add(fifteen_minute_item);
 
             // The menu opens on each click, anchored below the button.
             title_combox_btn.Click += (sender, e) =>
@@ -103,28 +103,28 @@ namespace Module.SecurityRank
         public void init_set_menu()
         {
             // 项1
-            MenuItem item1 = new MenuItem();
-            item1.Header = "涨幅排名";
-            set_menu.Items.Add(item1);
+            MenuItem gainers_item = new MenuItem();
+            gainers_item.Header = "涨幅排名";
+            set_menu.Items.Add(gainers_item);
 
             // 项2
-            MenuItem item2 = new MenuItem();
-            item2.Header = "跌幅排名";
-            set_menu.Items.Add(item2);
+            MenuItem losers_item = new MenuItem();
+            losers_item.Header = "跌幅排名";
+            set_menu.Items.Add(losers_item);
             // 项3
-            MenuItem item3 = new MenuItem();
-            item3.Header = "涨速排名";
-            set_menu.Items.Add(item3);
+            MenuItem risers_item = new MenuItem();
+            risers_item.Header = "涨速排名";
+            set_menu.Items.Add(risers_item);
             // 项4
-            MenuItem item4 = new MenuItem();
-            item4.Header = "跌速排名";
-            set_menu.Items.Add(item4);
-            MenuItem item5 = new MenuItem();
-            item5.Header = "成交额排名";
-            set_menu.Items.Add(item5);
-            MenuItem item6 = new MenuItem();
-            item6.Header = "量比排名";
-            set_menu.Items.Add(item6);
+            MenuItem fallers_item = new MenuItem();
+            fallers_item.Header = "跌速排名";
+            set_menu.Items.Add(fallers_item);
+            MenuItem turnover_item = new MenuItem();
+            turnover_item.Header = "成交额排名";
+            set_menu.Items.Add(turnover_item);
+            MenuItem volume_ratio_item = new MenuItem();
+            volume_ratio_item.Header = "量比排名";
+            set_menu.Items.Add(volume_ratio_item);
             // A Label has no Click event, so the menu opens on mouse-down.
             set_button.MouseLeftButtonDown += (sender, e) =>
             {
