@@ -321,20 +321,20 @@ namespace Weldalio.DataVisualization
             }
 
             var _indexline_info_list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
-            List<double> collection1 = new List<double>();
-            List<double> collection2 = new List<double>();
-            List<double> collection3 = new List<double>();
+            List<double> first_ma_values = new List<double>();
+            List<double> second_ma_values = new List<double>();
+            List<double> third_ma_values = new List<double>();
             if (_indexline_info_list[0].IsShow)
             {
-                collection1 = formulas.moving_average(unFormatHr, params_list[0]);
+                first_ma_values = formulas.moving_average(unFormatHr, params_list[0]);
             }
             if (_indexline_info_list[1].IsShow)
             {
-                collection2 = formulas.moving_average(unFormatHr, params_list[1]);
+                second_ma_values = formulas.moving_average(unFormatHr, params_list[1]);
             }
             if (_indexline_info_list[2].IsShow)
             {
-                collection3 = formulas.moving_average(unFormatHr, params_list[2]);
+                third_ma_values = formulas.moving_average(unFormatHr, params_list[2]);
             }
 
             // index walks unFormatHr and the MA lists in the same order as data. It must therefore
@@ -348,9 +348,9 @@ namespace Weldalio.DataVisualization
                 index_item_data tmp = new index_item_data()
                 {
                     value1 = unFormatHr[index],
-                    value2 = collection1.Count <= index ? double.NaN : collection1[index],
-                    value3 = collection2.Count <= index ? double.NaN : collection2[index],
-                    value4 = collection3.Count <= index ? double.NaN : collection3[index],
+                    value2 = first_ma_values.Count <= index ? double.NaN : first_ma_values[index],
+                    value3 = second_ma_values.Count <= index ? double.NaN : second_ma_values[index],
+                    value4 = third_ma_values.Count <= index ? double.NaN : third_ma_values[index],
                 };
                 kdj_dic[date] = tmp;
                 index++;
