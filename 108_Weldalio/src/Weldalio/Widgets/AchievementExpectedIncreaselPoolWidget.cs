@@ -64,23 +64,23 @@ namespace Weldalio.Widgets
         public AchievementExpectedIncreaselPoolWidget(ViewableModule parent_module) : base(parent_module)
         {
             this.RequestTimer = new DispatcherTimer();
-            Label label = new Label();
-            label.VerticalContentAlignment = VerticalAlignment.Center;
-            label.BorderThickness = new Thickness(0, 1, 0, 0);
-            this.CountLabel = label;
+            Label countValueLabel = new Label();
+            countValueLabel.VerticalContentAlignment = VerticalAlignment.Center;
+            countValueLabel.BorderThickness = new Thickness(0, 1, 0, 0);
+            this.CountLabel = countValueLabel;
             this.NoResultTipDoc = new DockPanel() { VerticalAlignment = VerticalAlignment.Center, Visibility = Visibility.Collapsed };
-            Label label4 = new Label();
-            label4.Content = "选出股票";
-            label4.VerticalContentAlignment = VerticalAlignment.Center;
-            label4.Margin = new Thickness(2, 0, 0, 0);
-            label4.Padding = new Thickness(4, 4, 2, 4);
-            label4.BorderThickness = new Thickness(1, 1, 0, 0);
-            this.CountSubLabelTitle = label4;
-            Label label6 = new Label();
-            label6.Content = "只";
-            label6.VerticalContentAlignment = VerticalAlignment.Center;
-            label6.BorderThickness = new Thickness(0, 1, 1, 0);
-            this.CountSubLabelEnd = label6;
+            Label countTitleLabel = new Label();
+            countTitleLabel.Content = "选出股票";
+            countTitleLabel.VerticalContentAlignment = VerticalAlignment.Center;
+            countTitleLabel.Margin = new Thickness(2, 0, 0, 0);
+            countTitleLabel.Padding = new Thickness(4, 4, 2, 4);
+            countTitleLabel.BorderThickness = new Thickness(1, 1, 0, 0);
+            this.CountSubLabelTitle = countTitleLabel;
+            Label countEndLabel = new Label();
+            countEndLabel.Content = "只";
+            countEndLabel.VerticalContentAlignment = VerticalAlignment.Center;
+            countEndLabel.BorderThickness = new Thickness(0, 1, 1, 0);
+            this.CountSubLabelEnd = countEndLabel;
             base.Child = this.CreateDefaultLayout();
             // Ten-minute interval. The Tick handler is empty, so periodic ticks never trigger a
             // new request.
@@ -106,16 +106,16 @@ namespace Weldalio.Widgets
             UserControl userControl = new UserControl();
             userControl.SetDefaultFontConfig();
            
-            DockPanel dockPanel = new DockPanel();
-            Label label2 = new Label()
+            DockPanel layoutPanel = new DockPanel();
+            Label tipsLabel = new Label()
             {
                 Padding = new Thickness(15, 10, 0, 10)
             };
-            label2.SetContentKey("StockPool.PreIncreaseTips");
+            tipsLabel.SetContentKey("StockPool.PreIncreaseTips");
             CountSubLabelTitle.SetBorderBrushKey(BrushKeys.L2);
             CountLabel.SetBorderBrushKey(BrushKeys.L2);
             CountSubLabelEnd.SetBorderBrushKey(BrushKeys.L2);
-            DockPanel dockPanel2 = new DockPanel
+            DockPanel countPanel = new DockPanel
             {
                 Visibility = Visibility.Collapsed
             };
@@ -127,21 +127,21 @@ namespace Weldalio.Widgets
                 Width = 150,
                 Source = new BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + "res/no_result.png"))
             };
-            Label label4 = new Label()
+            Label noResultLabel = new Label()
             {
                 HorizontalAlignment = HorizontalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center
             };
-            label4.SetContentKey("StockPool.NoResultTips");
+            noResultLabel.SetContentKey("StockPool.NoResultTips");
            
             NoResultTipDoc.AddChild(image, Dock.Top);
-            NoResultTipDoc.AddChild(label4, Dock.Top);
+            NoResultTipDoc.AddChild(noResultLabel, Dock.Top);
            
             // The count row and the no-result panel start collapsed, and this class never shows
             // either of them, so an empty result only leaves the count at 0.
-            dockPanel2.AddChild(CountSubLabelTitle, Dock.Left);
-            dockPanel2.AddChild(CountLabel, Dock.Left);
-            dockPanel2.AddChild(CountSubLabelEnd, Dock.Left);
+            countPanel.AddChild(CountSubLabelTitle, Dock.Left);
+            countPanel.AddChild(CountLabel, Dock.Left);
+            countPanel.AddChild(CountSubLabelEnd, Dock.Left);
             
             PoolWidget = ModuleHost.CreateWidget(WidgetKeys.SecurityGrid);
             ((IBlockSettable)PoolWidget).block = Blocks.AchievementStock_pool;
@@ -152,12 +152,12 @@ namespace Weldalio.Widgets
             PoolWidget.Name = "业绩预增股票池";
             PoolWidget.BorderThickness = new Thickness(1, 1, 1, 1);
            
-            dockPanel.AddChild(label2, Dock.Top);
-            dockPanel.AddChild(dockPanel2, Dock.Top);
-            dockPanel.AddChild(NoResultTipDoc, Dock.Top);
+            layoutPanel.AddChild(tipsLabel, Dock.Top);
+            layoutPanel.AddChild(countPanel, Dock.Top);
+            layoutPanel.AddChild(NoResultTipDoc, Dock.Top);
             
-            dockPanel.AddChild(PoolWidget, Dock.Top);
-            userControl.Content = dockPanel;
+            layoutPanel.AddChild(PoolWidget, Dock.Top);
+            userControl.Content = layoutPanel;
             return userControl;
         }
 
