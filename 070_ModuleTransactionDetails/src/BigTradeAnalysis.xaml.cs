@@ -217,25 +217,25 @@ namespace Module.TransactionDetails
                     // Only CRLF line breaks become '@' separators. LF-only files stay one record,
                     // and a '@' inside the data also splits a record.
                     content = content.Replace("\r\n", "@");
-                    foreach (var item1 in content.Split('@'))
+                    foreach (var record in content.Split('@'))
                     {
-                        string[] info = item1.Split('|');
+                        string[] info = record.Split('|');
                         if (info.Length >= 2)
                         {
-                            string[] s1 = info[0].Split('.');
-                            if (s1.Length >= 2)
+                            string[] code_parts = info[0].Split('.');
+                            if (code_parts.Length >= 2)
                             {
-                                if (s1[1] == "SH")
+                                if (code_parts[1] == "SH")
                                 {
                                     // The key is Security.ToString() built from the "code.SH" /
                                     // "code.XX" prefix, and it must equal the 10 characters taken
                                     // from tick file names. Any suffix other than "SH" is mapped
                                     // to USZA.
-                                    dic_stock_to_yestoday_price[new Security("USHA", s1[0]).ToString()] = Convert.ToDouble(info[1]);
+                                    dic_stock_to_yestoday_price[new Security("USHA", code_parts[0]).ToString()] = Convert.ToDouble(info[1]);
                                 }
                                 else
                                 {
-                                    dic_stock_to_yestoday_price[new Security("USZA", s1[0]).ToString()] = Convert.ToDouble(info[1]);
+                                    dic_stock_to_yestoday_price[new Security("USZA", code_parts[0]).ToString()] = Convert.ToDouble(info[1]);
                                 }
                             }
                         }
@@ -257,13 +257,13 @@ namespace Module.TransactionDetails
             {
                 string file = files[i];
 
-                int index1 = file.IndexOf(".txt");
+                int txt_index = file.IndexOf(".txt");
                 // The code is the 10 characters just before ".txt" in the full path. A file
                 // without ".txt", or a path too short, throws here.
-                string security_code = file.Substring(index1 - 10, 10);
+                string security_code = file.Substring(txt_index - 10, 10);
 
                 // Reset per file so that each file gets at most one header row.
-                bool flag = true;
+                bool need_header = true;
 
                 using (FileStream fs = new FileStream(file, FileMode.Open))
                 using (StreamReader sr = new StreamReader(fs, Encoding.Default))
@@ -276,9 +276,9 @@ namespace Module.TransactionDetails
                     }
 
                     content = content.Replace("\r\n", "@");
-                    foreach (var item1 in content.Split('@'))
+                    foreach (var record in content.Split('@'))
                     {
-                        string[] info = item1.Split('|');
+                        string[] info = record.Split('|');
                         // time, direction,volume.price
                         if (info.Length >= 4)
                         {
@@ -292,11 +292,11 @@ namespace Module.TransactionDetails
                                 //先保留1000+的
                                 if (volume > 1000)
                                 {
-                                    if (flag)
+                                    if (need_header)
                                     {
                                         // 写入股票代码作为区分
                                         list_data.Add(new BigTradeTableClass(security_code, "", "  ", "", null));
-                                        flag = false;
+                                        need_header = false;
                                     }
 
                                     double z_price;
@@ -344,15 +344,15 @@ namespace Module.TransactionDetails
             {
                 string file = files[i];
 
-                int index1 = file.IndexOf(".txt");
+                int txt_index = file.IndexOf(".txt");
                 // Unlike anylsis_1000, the code here is the 6 characters before ".txt".
-                string security_code = file.Substring(index1 - 6, 6);
+                string security_code = file.Substring(txt_index - 6, 6);
 
                 using (FileStream fs = new FileStream(file, FileMode.Open))
                 using (StreamReader sr = new StreamReader(fs, Encoding.Default))
                 {
-                    double num_1 = 0;
-                    double num_2 = 0;
+                    double buy_volume = 0;
+                    double sell_volume = 0;
 
                     string content = sr.ReadToEnd();
 
@@ -362,9 +362,9 @@ namespace Module.TransactionDetails
                     }
 
                     content = content.Replace("\r\n", "@");
-                    foreach (var item1 in content.Split('@'))
+                    foreach (var record in content.Split('@'))
                     {
-                        string[] info = item1.Split('|');
+                        string[] info = record.Split('|');
                         // time, direction,volume.price
                         if (info.Length >= 3)
                         {
@@ -375,11 +375,11 @@ namespace Module.TransactionDetails
                                 // Anything not exactly "买入" is counted on the sell side.
                                 if (info[1] == "买入")
                                 {
-                                    num_1 = num_1 + volume;
+                                    buy_volume = buy_volume + volume;
                                 }
                                 else
                                 {
-                                    num_2 = num_2 + volume;
+                                    sell_volume = sell_volume + volume;
                                 }
                             }
                         }
@@ -388,10 +388,10 @@ namespace Module.TransactionDetails
                     // Both rules must hold: at least 5000 bought above the 100 cut, and at least
                     // 4000 more bought than sold. For example, 6000 bought and 1500 sold is listed
                     // with a net of 4500.
-                    if (num_1 >= 50 * 100 && num_1 - num_2 >= 40 * 100)
+                    if (buy_volume >= 50 * 100 && buy_volume - sell_volume >= 40 * 100)
                     {
-                        double v = num_1 - num_2;
-                        list_data.Add(new BigTradeTableClass(security_code, num_1.ToString(), num_2.ToString(), v.ToString(), null));
+                        double v = buy_volume - sell_volume;
+                        list_data.Add(new BigTradeTableClass(security_code, buy_volume.ToString(), sell_volume.ToString(), v.ToString(), null));
                     }
                 }
             }
@@ -462,10 +462,10 @@ namespace Module.TransactionDetails
             // 分离每笔交易
             deal_data_to_every_trade();
 
-            double transaction_volume1 = 0;
-            foreach (var it2 in list_all_trade_data)
+            double net_trade_count = 0;
+            foreach (var trade in list_all_trade_data)
             {
-                DateTime dt = converter.to_datetime((long)it2.time, -8 * 60 * 60, false);
+                DateTime dt = converter.to_datetime((long)trade.time, -8 * 60 * 60, false);
                 // The 15:00 minute and everything before 09:30 (the auction) are left out of the
                 // count.
                 if (dt.Hour == 15 && dt.Minute == 0)
@@ -479,36 +479,36 @@ namespace Module.TransactionDetails
 
                 // volclass 1 adds the number of list_money entries and any other value subtracts
                 // it. The count of entries is used, not their amounts.
-                if (it2.volclass == 1)
+                if (trade.volclass == 1)
                 {
-                    transaction_volume1 = transaction_volume1 + it2.list_money.Count;
+                    net_trade_count = net_trade_count + trade.list_money.Count;
                 }
                 else
                 {
-                    transaction_volume1 = transaction_volume1 - it2.list_money.Count;
+                    net_trade_count = net_trade_count - trade.list_money.Count;
                 }
             }
         }
 
         // 分析数据
-        private void handle_req_all_block_real_time_sorted_related_securities(Requestor se1, ReplyData da1)
+        private void handle_req_all_block_real_time_sorted_related_securities(Requestor requestor, ReplyData reply)
         {
-            Security sec1 = (se1.request_args as SortedRelatedSecuritiesRequestArgs).security;  // 100的板块代码
+            Security block_security = (requestor.request_args as SortedRelatedSecuritiesRequestArgs).security;  // 100的板块代码
             string name;
 
             // The requestor is handed to the GC timer before the reply is used.
-            GC_Timer_Instance.GetInstance().AddNewRequest(se1);
+            GC_Timer_Instance.GetInstance().AddNewRequest(requestor);
 
             // A file is written only for blocks whose name was recorded by
             // handle_req_all_block_real_time.
-            if (dic_sec_to_name.TryGetValue(sec1, out name))
+            if (dic_sec_to_name.TryGetValue(block_security, out name))
             {
                 // FileMode.Create overwrites the block's file with the latest list, one Security
                 // per line, in the order given in the reply.
                 using (FileStream fs = new FileStream(AppDomain.CurrentDomain.BaseDirectory + "//" + name + ".txt", FileMode.Create))
                 using (StreamWriter sw = new StreamWriter(fs, Encoding.Default))
                 {
-                    var data = (da1 as SortedRelatedSecuritiesReplyData).securities;
+                    var data = (reply as SortedRelatedSecuritiesReplyData).securities;
                     foreach (var it in data)
                     {
                         sw.WriteLine(it.ToString());
@@ -604,21 +604,21 @@ namespace Module.TransactionDetails
                     }
 
                     content = content.Replace("\r\n", "@");
-                    foreach (var item1 in content.Split('@'))
+                    foreach (var record in content.Split('@'))
                     {
-                        string[] info = item1.Split('|');
+                        string[] info = record.Split('|');
                         if (info.Length >= 2)
                         {
-                            string[] s1 = info[0].Split('.');
-                            if (s1.Length >= 2)
+                            string[] code_parts = info[0].Split('.');
+                            if (code_parts.Length >= 2)
                             {
-                                if (s1[1] == "SH")
+                                if (code_parts[1] == "SH")
                                 {
-                                    dic_stock_to_yestoday_volume[new Security("USHA", s1[0]).ToString()] = Convert.ToDouble(info[1]);
+                                    dic_stock_to_yestoday_volume[new Security("USHA", code_parts[0]).ToString()] = Convert.ToDouble(info[1]);
                                 }
                                 else
                                 {
-                                    dic_stock_to_yestoday_volume[new Security("USZA", s1[0]).ToString()] = Convert.ToDouble(info[1]);
+                                    dic_stock_to_yestoday_volume[new Security("USZA", code_parts[0]).ToString()] = Convert.ToDouble(info[1]);
                                 }
                             }
                         }
@@ -639,16 +639,16 @@ namespace Module.TransactionDetails
                 {
                     string file = files[i];
 
-                    int index1 = file.IndexOf(".txt");
+                    int txt_index = file.IndexOf(".txt");
                     // The 10-character code must match the keys built from the first file and the
                     // lines of the block files.
-                    string security_code = file.Substring(index1 - 10, 10);
+                    string security_code = file.Substring(txt_index - 10, 10);
 
                     using (FileStream fs = new FileStream(file, FileMode.Open))
                     using (StreamReader sr = new StreamReader(fs, Encoding.Default))
                     {
-                        double d1 = 0;
-                        double d2 = 0;
+                        double code_buy = 0;
+                        double code_sell = 0;
 
                         string content = sr.ReadToEnd();
                         if (string.IsNullOrEmpty(content))
@@ -663,9 +663,9 @@ namespace Module.TransactionDetails
                         double yestoday_volume = 0;
                         dic_stock_to_yestoday_volume.TryGetValue(security_code, out yestoday_volume);
 
-                        foreach (string item1 in cs)
+                        foreach (string record in cs)
                         {
-                            string[] info = item1.Split('|');
+                            string[] info = record.Split('|');
 
                             //time, direction, volume.price
                             if (info.Length >= 4)
@@ -674,7 +674,7 @@ namespace Module.TransactionDetails
                                 // Every "买入" record counts as a buy.
                                 if (info[1] == "买入")
                                 {
-                                    d1 = d1 + volume;
+                                    code_buy = code_buy + volume;
                                 }
                                 else
                                 {
@@ -682,28 +682,28 @@ namespace Module.TransactionDetails
                                     // counted as a buy. With no entry, only a price of 0 matches.
                                     if (yestoday_volume == Convert.ToDouble(info[3]))
                                     {
-                                        d1 = d1 + volume;
+                                        code_buy = code_buy + volume;
                                     }
                                     else
                                     {
-                                        d2 = d2 + volume;
+                                        code_sell = code_sell + volume;
                                     }
                                 }
                             }
                         }
 
                         // 每个股票的总共的买入卖出
-                        dic_code_to_total_buy[security_code] = d1;
-                        dic_code_to_total_sell[security_code] = d2;
+                        dic_code_to_total_buy[security_code] = code_buy;
+                        dic_code_to_total_sell[security_code] = code_sell;
                     }
                 }
             }
 
             // 把板块读取一遍，然后进行计算然后 排序等
-            System.Windows.Forms.FolderBrowserDialog folder1 = new System.Windows.Forms.FolderBrowserDialog();
-            folder1.Description = "选择板块文件夹";
+            System.Windows.Forms.FolderBrowserDialog block_folder = new System.Windows.Forms.FolderBrowserDialog();
+            block_folder.Description = "选择板块文件夹";
             // Cancelling here skips the summary, but the totals stay in the dictionaries.
-            if (folder1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (block_folder.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 list_data.Clear();
                 // The summary file is recreated on each run, so the previous summary is lost.
@@ -713,17 +713,17 @@ namespace Module.TransactionDetails
                     fs, Encoding.Default))
 
                 {
-                    var files1 = Directory.GetFiles(folder1.SelectedPath);
-                    for (int i = 0; i < files1.Length; ++i)
+                    var block_files = Directory.GetFiles(block_folder.SelectedPath);
+                    for (int i = 0; i < block_files.Length; ++i)
                     {
-                        string file = files1[i];
-                        int index1 = file.IndexOf(".txt");
-                        int index2 = file.LastIndexOf("\\");
+                        string file = block_files[i];
+                        int txt_index = file.IndexOf(".txt");
+                        int slash_index = file.LastIndexOf("\\");
 
                         // The block name is the file name between the last backslash and ".txt".
-                        string block = file.Substring(index2 + 1, index1 - index2 - 1);
-                        using (FileStream fs2 = new FileStream(file, FileMode.Open))
-                        using (StreamReader sr = new StreamReader(fs2, Encoding.Default))
+                        string block = file.Substring(slash_index + 1, txt_index - slash_index - 1);
+                        using (FileStream block_stream = new FileStream(file, FileMode.Open))
+                        using (StreamReader sr = new StreamReader(block_stream, Encoding.Default))
                         {
                             string content = sr.ReadToEnd();
                             if (string.IsNullOrEmpty(content))
@@ -735,8 +735,8 @@ namespace Module.TransactionDetails
 
                             string[] cs = content.Split('@');
 
-                            double sum_1 = 0;
-                            double sum_2 = 0;
+                            double block_buy = 0;
+                            double block_sell = 0;
                             // Each line of a block file is used directly as a key. A line is
                             // counted only if it matches a code totalled above, and repeated lines
                             // are counted again.
@@ -747,20 +747,20 @@ namespace Module.TransactionDetails
 
                                 if (dic_code_to_total_buy.TryGetValue(s, out buy_volue))
                                 {
-                                    sum_1 += buy_volue;
+                                    block_buy += buy_volue;
                                 }
 
                                 if (dic_code_to_total_sell.TryGetValue(s, out sell_value))
                                 {
-                                    sum_2 += sell_value;
+                                    block_sell += sell_value;
                                 }
                             }
 
                             // Columns are padded to 8, 8 and 7 characters with no decimals. The
                             // same text goes to the table and, tab-separated, to the file.
-                            list_data.Add(new BigTradeTableClass(block, sum_1.ToString("F0").PadLeft(8), sum_2.ToString("F0").PadLeft(8), (sum_1 - sum_2).ToString("F0").PadLeft(7), null));
-                            sw.WriteLine(block + "\t" + sum_1.ToString("F0").PadLeft(8) + "\t" + sum_2.ToString("F0").PadLeft(8) + "\t" +
-(sum_1 - sum_2).ToString("F0").PadLeft(7));
+                            list_data.Add(new BigTradeTableClass(block, block_buy.ToString("F0").PadLeft(8), block_sell.ToString("F0").PadLeft(8), (block_buy - block_sell).ToString("F0").PadLeft(7), null));
+                            sw.WriteLine(block + "\t" + block_buy.ToString("F0").PadLeft(8) + "\t" + block_sell.ToString("F0").PadLeft(8) + "\t" +
+(block_buy - block_sell).ToString("F0").PadLeft(7));
                         }
                     }
                 }
@@ -884,7 +884,7 @@ namespace Module.TransactionDetails
             WeldalioBratenor.Current.SendActionInPage(default(BratenorInputDevice), default(BratenorUserInput), default(BratenorBurying), new string[] { "重置", "超级资金" });
         }
 
-        private void nd(object s1, TextChangedEventArgs e1)
+        private void nd(object sender, TextChangedEventArgs e)
         {
             list_data.Clear();
             tb_total.Text = "";
@@ -899,7 +899,7 @@ namespace Module.TransactionDetails
             }
         }
 
-        private void ne(object sender1, MouseButtonEventArgs e1)
+        private void ne(object sender, MouseButtonEventArgs e)
         {
             WarnTag tag = main_textbox.Tag as WarnTag;
             // Only a WarnTag fills the text. Other tags are ignored.
