@@ -32,7 +32,7 @@ namespace Module.WatchAssist
         protected Subscriptor subscriptor_sha;
         protected Subscriptor subscriptor_sza;
         private Requestor unusual_event_requestor;
-        private Requestor unusual_event_requestor1;
+        private Requestor shenzhen_unusual_event_requestor;
         private WeldalioWindow set_window;
 
         /// <summary>
@@ -236,17 +236,17 @@ namespace Module.WatchAssist
             Tipborder.Visibility = System.Windows.Visibility.Visible;
 
             TranslateTransform up_transform = new TranslateTransform();
-            DoubleAnimation d1 = new DoubleAnimation();
-            Duration t1 = new Duration(TimeSpan.FromSeconds(1));
+            DoubleAnimation rise_animation = new DoubleAnimation();
+            Duration one_second = new Duration(TimeSpan.FromSeconds(1));
             Tipborder.RenderTransform = up_transform;
             // The animation starts one full height down, because the border is bottom-aligned and
             // so appears to rise from the bottom edge. ActualHeight is 0 before the first layout,
             // in which case it simply appears in place.
             up_transform.Y = Tipborder.ActualHeight;
 
-            d1.To = 0;
-            d1.Duration = t1;
-            up_transform.BeginAnimation(TranslateTransform.YProperty, d1);
+            rise_animation.To = 0;
+            rise_animation.Duration = one_second;
+            up_transform.BeginAnimation(TranslateTransform.YProperty, rise_animation);
 
         }
 
@@ -875,7 +875,7 @@ namespace Module.WatchAssist
             {
                 List<item_data> temp_item_data_list = new List<item_data>();
                 //截取出启用的盯盘助手
-                orginal_ist.Sort(new Comparison<item_data>((rep1, rep2) => rep1.time > rep2.time ? 1 : rep1.time == rep2.time ? 0 : -1));
+                orginal_ist.Sort(new Comparison<item_data>((first_item, second_item) => first_item.time > second_item.time ? 1 : first_item.time == second_item.time ? 0 : -1));
 
                 foreach (item_data item in orginal_ist)
                 {
@@ -1181,7 +1181,7 @@ namespace Module.WatchAssist
                 (set_window.Content as UIElement).Focus();
             };
 
-            set_window.Loaded += (sender1, e1) =>
+            set_window.Loaded += (loaded_sender, loaded_args) =>
             {
                 set_window.SetTitleContentByKey("WatchAssist.Settings");
                 set_window.MinimizeButton.Visibility = Visibility.Collapsed;
@@ -1194,7 +1194,7 @@ namespace Module.WatchAssist
                     e.Handled = true;
                 };
 
-                set_window.CloseButton.Click += (sender2, e2) =>
+                set_window.CloseButton.Click += (sender, e) =>
                 {
                 };
             };
@@ -1427,14 +1427,14 @@ namespace Module.WatchAssist
             // checked.
             var success_str = "true";
 
-            TreeViewCheckItem root1 = new TreeViewCheckItem
+            TreeViewCheckItem trade_root = new TreeViewCheckItem
             {
                 HeaderRefKey = "WatchAssist.TradeUnusualAction",
                 IsExpanded = true,
                 IsChecked = WatchAssistManager.instance.GetValue("check_node/cjyd") == success_str ? true : false,
                 Margin = new Thickness(0)
             };
-            TreeViewCheckItem root2 = new TreeViewCheckItem
+            TreeViewCheckItem quote_root = new TreeViewCheckItem
             {
                 HeaderRefKey = "WatchAssist.QuoteUnusualAction",
                 IsExpanded = true,
@@ -1442,7 +1442,7 @@ namespace Module.WatchAssist
                 Margin = new Thickness(0, 10, 0, 0)
             };
 
-            TreeViewCheckItem root3 = new TreeViewCheckItem
+            TreeViewCheckItem bid_ask_root = new TreeViewCheckItem
             {
                 HeaderRefKey = "WatchAssist.BidAskUnusualAction",
                 IsExpanded = true,
@@ -1452,7 +1452,7 @@ namespace Module.WatchAssist
 
             // Collapsing a group hides its threshold editor. The dialog shrinks back to 340 only
             // when no editor remains visible.
-            root1.Collapsed += (sender, e) =>
+            trade_root.Collapsed += (sender, e) =>
             {
                 buypanle.Visibility = Visibility.Collapsed;
                 if (julspanle.Visibility == Visibility.Collapsed)
@@ -1460,14 +1460,14 @@ namespace Module.WatchAssist
                     set_window.Height = 340;
                 }
             };
-            root1.Click += (sender, e) =>
+            trade_root.Click += (sender, e) =>
             {
                 buypanle.Visibility = Visibility.Collapsed;
                 julspanle.Visibility = Visibility.Collapsed;
                 set_window.Height = 340;
             };
 
-            root1.ContentLab.PreviewMouseLeftButtonDown += (sender, e) =>
+            trade_root.ContentLab.PreviewMouseLeftButtonDown += (sender, e) =>
             {
                 buypanle.Visibility = Visibility.Collapsed;
                 julspanle.Visibility = Visibility.Collapsed;
@@ -1475,7 +1475,7 @@ namespace Module.WatchAssist
                 e.Handled = true;
             };
 
-            root2.Collapsed += (sender, e) =>
+            quote_root.Collapsed += (sender, e) =>
             {
                 julspanle.Visibility = Visibility.Collapsed;
                 if (buypanle.Visibility == Visibility.Collapsed)
@@ -1483,13 +1483,13 @@ namespace Module.WatchAssist
                     set_window.Height = 340;
                 }
             };
-            root2.Click += (sender, e) =>
+            quote_root.Click += (sender, e) =>
             {
                 buypanle.Visibility = Visibility.Collapsed;
                 julspanle.Visibility = Visibility.Collapsed;
                 set_window.Height = 340;
             };
-            root2.ContentLab.PreviewMouseLeftButtonDown += (sender, e) =>
+            quote_root.ContentLab.PreviewMouseLeftButtonDown += (sender, e) =>
             {
                 buypanle.Visibility = Visibility.Collapsed;
                 julspanle.Visibility = Visibility.Collapsed;
@@ -1497,8 +1497,8 @@ namespace Module.WatchAssist
                 e.Handled = true;
             };   
 
-            tree_view.Items.Add(root1);
-            tree_view.Items.Add(root2);
+            tree_view.Items.Add(trade_root);
+            tree_view.Items.Add(quote_root);
 
             TreeViewCheckItem DBMR = new TreeViewCheckItem()
             {
@@ -1545,8 +1545,8 @@ namespace Module.WatchAssist
                 e.Handled = true;
             };          
 
-            root1.Items.Add(DBMR);
-            root1.Items.Add(DBMC);
+            trade_root.Items.Add(DBMR);
+            trade_root.Items.Add(DBMC);
 
             // Level-2 only: active and passive super-big-order trades.
             if (level2_enable)
@@ -1579,10 +1579,10 @@ namespace Module.WatchAssist
                     Margin = new Thickness(0, 6, 0, 0)
                 };
 
-                root1.Items.Add(TDZDBUY);
-                root1.Items.Add(TDBDBUY);
-                root1.Items.Add(TDZDSELL);
-                root1.Items.Add(TDBDSELL);
+                trade_root.Items.Add(TDZDBUY);
+                trade_root.Items.Add(TDBDBUY);
+                trade_root.Items.Add(TDZDSELL);
+                trade_root.Items.Add(TDBDSELL);
 
                 // Items without a threshold hide both editors and restore the short dialog height.
                 TDZDBUY.ContentLab.PreviewMouseLeftButtonDown += (sender, e) =>
@@ -1721,17 +1721,17 @@ namespace Module.WatchAssist
                 e.Handled = true;
             };
 
-            root2.Items.Add(FZTB);
-            root2.Items.Add(DKZTB);
-            root2.Items.Add(FDTB);
-            root2.Items.Add(DKDTB);
-            root2.Items.Add(JSLS);
-            root2.Items.Add(MLDY);
+            quote_root.Items.Add(FZTB);
+            quote_root.Items.Add(DKZTB);
+            quote_root.Items.Add(FDTB);
+            quote_root.Items.Add(DKDTB);
+            quote_root.Items.Add(JSLS);
+            quote_root.Items.Add(MLDY);
 
             // Sets each root's check state from its children, overriding the root value just
             // loaded.
-            TreeViewCheckItem.all_items_checked(root1);
-            TreeViewCheckItem.all_items_checked(root2);
+            TreeViewCheckItem.all_items_checked(trade_root);
+            TreeViewCheckItem.all_items_checked(quote_root);
 
             // Level-2 only: the bid/ask group. Its root is added to the tree only here.
             if (level2_enable)
@@ -1774,16 +1774,16 @@ namespace Module.WatchAssist
                     IsChecked = WatchAssistManager.instance.GetValue("check_node/yjwyd") == success_str ? true : false,
                     Margin = new Thickness(0, 6, 0, 0)
                 };
-                root3.Items.Add(BIGMR);
-                root3.Items.Add(BIGMC);
-                root3.Items.Add(TRACTORMR);
-                root3.Items.Add(TRACTORMC);
-                root3.Items.Add(YJWDD);
-                root3.Items.Add(YJWYD);
+                bid_ask_root.Items.Add(BIGMR);
+                bid_ask_root.Items.Add(BIGMC);
+                bid_ask_root.Items.Add(TRACTORMR);
+                bid_ask_root.Items.Add(TRACTORMC);
+                bid_ask_root.Items.Add(YJWDD);
+                bid_ask_root.Items.Add(YJWYD);
 
-                TreeViewCheckItem.all_items_checked(root3);
+                TreeViewCheckItem.all_items_checked(bid_ask_root);
 
-                tree_view.Items.Add(root3);
+                tree_view.Items.Add(bid_ask_root);
 
                 BIGMR.ContentLab.PreviewMouseLeftButtonDown += (sender, e) =>
                 {
@@ -1829,7 +1829,7 @@ namespace Module.WatchAssist
                     e.Handled = true;
                 };
 
-                TreeItemData_list.Add(new TreeItemData(root3, "check_node/gdyd"));
+                TreeItemData_list.Add(new TreeItemData(bid_ask_root, "check_node/gdyd"));
                 TreeItemData_list.Add(new TreeItemData(BIGMR, "check_node/bigbuy"));
                 TreeItemData_list.Add(new TreeItemData(BIGMC, "check_node/bigsell"));
                 TreeItemData_list.Add(new TreeItemData(TRACTORMR, "check_node/tractorbuy"));
@@ -1840,10 +1840,10 @@ namespace Module.WatchAssist
 
             // The order here does not matter: save, select all and reset all walk the whole list
             // by key.
-            TreeItemData_list.Add(new TreeItemData(root1, "check_node/cjyd"));
+            TreeItemData_list.Add(new TreeItemData(trade_root, "check_node/cjyd"));
             TreeItemData_list.Add(new TreeItemData(DBMR, "check_node/dbmr"));
             TreeItemData_list.Add(new TreeItemData(DBMC, "check_node/dbmc"));
-            TreeItemData_list.Add(new TreeItemData(root2, "check_node/zsyd"));
+            TreeItemData_list.Add(new TreeItemData(quote_root, "check_node/zsyd"));
             TreeItemData_list.Add(new TreeItemData(FZTB, "check_node/fztb"));
             TreeItemData_list.Add(new TreeItemData(DKZTB, "check_node/dkztb"));
             TreeItemData_list.Add(new TreeItemData(FDTB, "check_node/fdtb"));
@@ -1871,8 +1871,8 @@ namespace Module.WatchAssist
             };
 
             var num_set_label = new Label { Content = "数值设置", FontWeight = FontWeights.Bold, Margin = new Thickness(5, 10, 0, 0) };
-            var num_set_label1 = new Label();
-            num_set_label1.SetContentKey("Common.Unit.BoardLot");
+            var num_unit_label = new Label();
+            num_unit_label.SetContentKey("Common.Unit.BoardLot");
 
             DockPanel.SetDock(num_set_label, Dock.Top);
             var radio = new RadioButton
@@ -1887,11 +1887,11 @@ namespace Module.WatchAssist
 
             DockPanel.SetDock(radio, Dock.Left);
             DockPanel.SetDock(small_control, Dock.Left);
-            DockPanel.SetDock(num_set_label1, Dock.Left);
+            DockPanel.SetDock(num_unit_label, Dock.Left);
 
             up_panel.Children.Add(radio);
             up_panel.Children.Add(small_control);
-            up_panel.Children.Add(num_set_label1);
+            up_panel.Children.Add(num_unit_label);
 
             DockPanel.SetDock(num_set_label, Dock.Top);
             DockPanel.SetDock(notify_txt, Dock.Top);
@@ -2014,17 +2014,17 @@ namespace Module.WatchAssist
 
             grid.Children.Add(sel_volume_box);
             // Steps of 100 lots. Pressing while the box is empty fills in 100.
-            var button1 = make_button("+", sel_volume_box, 100, true);
-            var button2 = make_button("-", sel_volume_box, 100, true);
+            var plus_button = make_button("+", sel_volume_box, 100, true);
+            var minus_button = make_button("-", sel_volume_box, 100, true);
 
 
-            Grid.SetRow(button1, 0);
-            Grid.SetColumn(button1, 1);
-            Grid.SetRow(button2, 1);
-            Grid.SetColumn(button2, 1);
+            Grid.SetRow(plus_button, 0);
+            Grid.SetColumn(plus_button, 1);
+            Grid.SetRow(minus_button, 1);
+            Grid.SetColumn(minus_button, 1);
 
-            grid.Children.Add(button1);
-            grid.Children.Add(button2);
+            grid.Children.Add(plus_button);
+            grid.Children.Add(minus_button);
 
             return grid;
         }
@@ -2089,17 +2089,17 @@ namespace Module.WatchAssist
 
             grid.Children.Add(sel_percent_box);
             // Steps of 0.1. These bypass the clamp until focus leaves the box.
-            var button1 = make_button("+", sel_percent_box, 0.1, false);
-            var button2 = make_button("-", sel_percent_box, 0.1, false);
+            var plus_button = make_button("+", sel_percent_box, 0.1, false);
+            var minus_button = make_button("-", sel_percent_box, 0.1, false);
 
 
-            Grid.SetRow(button1, 0);
-            Grid.SetColumn(button1, 1);
-            Grid.SetRow(button2, 1);
-            Grid.SetColumn(button2, 1);
+            Grid.SetRow(plus_button, 0);
+            Grid.SetColumn(plus_button, 1);
+            Grid.SetRow(minus_button, 1);
+            Grid.SetColumn(minus_button, 1);
 
-            grid.Children.Add(button1);
-            grid.Children.Add(button2);
+            grid.Children.Add(plus_button);
+            grid.Children.Add(minus_button);
 
             return grid;
         }
@@ -2346,15 +2346,15 @@ namespace Module.WatchAssist
             {
                 fav_list = temp_list.Where(item => my_favourite_list.Contains(Security.FromString(item.fullcode))).ToList();
             }
-            foreach (item_data data1 in fav_list)
+            foreach (item_data fav_data in fav_list)
             {
-                FavourteDataList.Add(data1);
+                FavourteDataList.Add(fav_data);
             }
 
             List<item_data> sig_list = temp_list.Where(item => item.fullcode == _current_security.ToString()).ToList();
-            foreach (item_data data2 in sig_list)
+            foreach (item_data single_data in sig_list)
             {
-                SingleDataList.Add(data2);
+                SingleDataList.Add(single_data);
             }
 
             // count is how many of the new rows landed in the active list.
@@ -2414,9 +2414,9 @@ namespace Module.WatchAssist
             {
                 init_data(replied);
                 GC_Timer_Instance.GetInstance().AddNewRequest(req);
-                var request_args1 = new Weldalio.Sdk.Quotes.UnusualEventRequestArgs(Markets.ShenzhenStockA, (UInt32)row_count);
-                unusual_event_requestor1 = Weldalio.Sdk.DataService.Current.Provider.SendRequest(request_args1);
-                unusual_event_requestor1.DoneUI(handle_requestor1);
+                var shenzhen_request_args = new Weldalio.Sdk.Quotes.UnusualEventRequestArgs(Markets.ShenzhenStockA, (UInt32)row_count);
+                shenzhen_unusual_event_requestor = Weldalio.Sdk.DataService.Current.Provider.SendRequest(shenzhen_request_args);
+                shenzhen_unusual_event_requestor.DoneUI(handle_shenzhen_requestor);
             }
         }
 
@@ -2424,7 +2424,7 @@ namespace Module.WatchAssist
         /// Both snapshots are in, so build the lists, then subscribe. The request is handed to the
         /// cleanup timer even when the reply has the wrong type.
         /// </summary>
-        void handle_requestor1(Requestor req, ReplyData data)
+        void handle_shenzhen_requestor(Requestor req, ReplyData data)
         {
             var replied = data as Weldalio.Sdk.Quotes.UnusualEventReplyData;
             if (replied != null)
@@ -2455,10 +2455,10 @@ namespace Module.WatchAssist
                 unusual_event_requestor.Cancel();
                 unusual_event_requestor = null;
             }
-            if (unusual_event_requestor1 != null)
+            if (shenzhen_unusual_event_requestor != null)
             {
-                unusual_event_requestor1.Cancel();
-                unusual_event_requestor1 = null;
+                shenzhen_unusual_event_requestor.Cancel();
+                shenzhen_unusual_event_requestor = null;
             }
             if (subscriptor_sha != null)
             {
