@@ -341,60 +341,60 @@ namespace Weldalio.Widgets
                 rsi_item_data have = null;
 
                 //当前bar的值
-                double current = 0, value2 = 0, value3 = 0;
+                double high_current = 0, mid_current = 0, low_current = 0;
                 // Both the selected bar and its previous bar must be in the cache, or the title
                 // bar is left unchanged. The out value is overwritten by the second lookup, so the
                 // values below are read with the indexer.
                 if (rsi_dic.TryGetValue(time, out have) && rsi_dic.TryGetValue(select_before_date, out have))
                 {
-                    current = rsi_dic[time].high_value;
-                    value2 = rsi_dic[time].mid_value;
-                    value3 = rsi_dic[time].low_value;
+                    high_current = rsi_dic[time].high_value;
+                    mid_current = rsi_dic[time].mid_value;
+                    low_current = rsi_dic[time].low_value;
 
-                    double before1 = rsi_dic[select_before_date].high_value;
+                    double high_before = rsi_dic[select_before_date].high_value;
                     // A mark is up or down only on a strict change from the previous bar. Equal
                     // values keep average.
-                    SeriesMark add1 = SeriesMark.average;
-                    if (current > before1)
+                    SeriesMark high_mark = SeriesMark.average;
+                    if (high_current > high_before)
                     {
-                        add1 = SeriesMark.up;
+                        high_mark = SeriesMark.up;
                     }
-                    else if (current < before1)
+                    else if (high_current < high_before)
                     {
-                        add1 = SeriesMark.down;
-                    }
-
-                    double before2 = rsi_dic[select_before_date].mid_value;
-                    SeriesMark add2 = SeriesMark.average;
-                    if (value2 > before2)
-                    {
-                        add2 = SeriesMark.up;
-                    }
-                    else if (value2 < before2)
-                    {
-                        add2 = SeriesMark.down;
+                        high_mark = SeriesMark.down;
                     }
 
-                    double before3 = rsi_dic[select_before_date].low_value;
-                    SeriesMark add3 = SeriesMark.average;
-                    if (value3 > before3)
+                    double mid_before = rsi_dic[select_before_date].mid_value;
+                    SeriesMark mid_mark = SeriesMark.average;
+                    if (mid_current > mid_before)
                     {
-                        add3 = SeriesMark.up;
+                        mid_mark = SeriesMark.up;
                     }
-                    else if (value3 < before3)
+                    else if (mid_current < mid_before)
                     {
-                        add3 = SeriesMark.down;
+                        mid_mark = SeriesMark.down;
+                    }
+
+                    double low_before = rsi_dic[select_before_date].low_value;
+                    SeriesMark low_mark = SeriesMark.average;
+                    if (low_current > low_before)
+                    {
+                        low_mark = SeriesMark.up;
+                    }
+                    else if (low_current < low_before)
+                    {
+                        low_mark = SeriesMark.down;
                     }
                     List<summary_value> list_summary = new List<summary_value>();
                     list_summary.Add(new summary_value("RSI(" + list_param[0] + "," + list_param[1] + "," + list_param[2] + ")", BrushKeys.Gray8));
                     // list_series[0] is shown with the low value and the first period, which
                     // matches the series that draws low_value.
                     if (list_series[0].is_show)
-                        list_summary.Add(new summary_value("RSI" + list_param[0] + " " + (double.IsNaN(value3) ? "0.00" : value3.ToString("F2")), "boll.lower", add3, rsi6_series.series_pen.Brush.ToString()));
+                        list_summary.Add(new summary_value("RSI" + list_param[0] + " " + (double.IsNaN(low_current) ? "0.00" : low_current.ToString("F2")), "boll.lower", low_mark, rsi6_series.series_pen.Brush.ToString()));
                     if (list_series[1].is_show)
-                        list_summary.Add(new summary_value("RSI" + list_param[1] + " " + (double.IsNaN(value2) ? "0.00" : value2.ToString("F2")), "boll.mid", add2, rsi12_series.series_pen.Brush.ToString()));
+                        list_summary.Add(new summary_value("RSI" + list_param[1] + " " + (double.IsNaN(mid_current) ? "0.00" : mid_current.ToString("F2")), "boll.mid", mid_mark, rsi12_series.series_pen.Brush.ToString()));
                     if (list_series[2].is_show)
-                        list_summary.Add(new summary_value("RSI" + list_param[2] + " " + (double.IsNaN(current) ? "0.00" : current.ToString("F2")), "boll.upper", add1, rsi24_series.series_pen.Brush.ToString()));
+                        list_summary.Add(new summary_value("RSI" + list_param[2] + " " + (double.IsNaN(high_current) ? "0.00" : high_current.ToString("F2")), "boll.upper", high_mark, rsi24_series.series_pen.Brush.ToString()));
 
                     parent_chart_Widget.FillTitleBarContent(list_summary, GetType());
                 }
@@ -411,58 +411,58 @@ namespace Weldalio.Widgets
 
                 List<KeyValuePair<string, summary_value>> result = new List<KeyValuePair<string, summary_value>>();
 
-                double value3 = rsi_dic[date_time].low_value;
+                double low_current = rsi_dic[date_time].low_value;
 
-                double before3 = rsi_dic[before_time].low_value;
-                SeriesMark add3 = SeriesMark.average;
-                if (value3 > before3)
+                double low_before = rsi_dic[before_time].low_value;
+                SeriesMark low_mark = SeriesMark.average;
+                if (low_current > low_before)
                 {
-                    add3 = SeriesMark.up;
+                    low_mark = SeriesMark.up;
                 }
-                else if (value3 < before3)
+                else if (low_current < low_before)
                 {
-                    add3 = SeriesMark.down;
-                }
-
-
-
-                double value2 = rsi_dic[date_time].mid_value;
-
-                double before2 = rsi_dic[before_time].mid_value;
-                SeriesMark add2 = SeriesMark.average;
-                if (value2 > before2)
-                {
-                    add2 = SeriesMark.up;
-                }
-                else if (value2 < before2)
-                {
-                    add2 = SeriesMark.down;
+                    low_mark = SeriesMark.down;
                 }
 
 
-                double current = rsi_dic[date_time].high_value;
 
-                double before1 = rsi_dic[before_time].high_value;
-                SeriesMark add1 = SeriesMark.average;
-                if (current > before1)
+                double mid_current = rsi_dic[date_time].mid_value;
+
+                double mid_before = rsi_dic[before_time].mid_value;
+                SeriesMark mid_mark = SeriesMark.average;
+                if (mid_current > mid_before)
                 {
-                    add1 = SeriesMark.up;
+                    mid_mark = SeriesMark.up;
                 }
-                else if (current < before1)
+                else if (mid_current < mid_before)
                 {
-                    add1 = SeriesMark.down;
+                    mid_mark = SeriesMark.down;
+                }
+
+
+                double high_current = rsi_dic[date_time].high_value;
+
+                double high_before = rsi_dic[before_time].high_value;
+                SeriesMark high_mark = SeriesMark.average;
+                if (high_current > high_before)
+                {
+                    high_mark = SeriesMark.up;
+                }
+                else if (high_current < high_before)
+                {
+                    high_mark = SeriesMark.down;
                 }
 
                 // The header entry carries the three periods in its key and an empty value string.
                 result.Add(new KeyValuePair<string, summary_value>("RSI(" + list_param[0] + "," + list_param[1] + "," + list_param[2] + ")", new summary_value("", BrushKeys.Gray8)));
                 if (list_series[0].is_show)
-                    result.Add(new KeyValuePair<string, summary_value>("RSI" + list_param[0] + " ", new summary_value(double.IsNaN(rsi_dic[date_time].low_value) ? "0.00" : rsi_dic[date_time].low_value.ToString("F2"), "boll.lower", add3, rsi6_series.series_pen.Brush.ToString())));
+                    result.Add(new KeyValuePair<string, summary_value>("RSI" + list_param[0] + " ", new summary_value(double.IsNaN(rsi_dic[date_time].low_value) ? "0.00" : rsi_dic[date_time].low_value.ToString("F2"), "boll.lower", low_mark, rsi6_series.series_pen.Brush.ToString())));
 
                 if (list_series[1].is_show)
-                    result.Add(new KeyValuePair<string, summary_value>("RSI" + list_param[1] + " ", new summary_value(double.IsNaN(rsi_dic[date_time].mid_value) ? "0.00" : rsi_dic[date_time].mid_value.ToString("F2"), "boll.mid", add2, rsi12_series.series_pen.Brush.ToString())));
+                    result.Add(new KeyValuePair<string, summary_value>("RSI" + list_param[1] + " ", new summary_value(double.IsNaN(rsi_dic[date_time].mid_value) ? "0.00" : rsi_dic[date_time].mid_value.ToString("F2"), "boll.mid", mid_mark, rsi12_series.series_pen.Brush.ToString())));
 
                 if (list_series[2].is_show)
-                    result.Add(new KeyValuePair<string, summary_value>("RSI" + list_param[2] + " ", new summary_value(double.IsNaN(rsi_dic[date_time].high_value) ? "0.00" : rsi_dic[date_time].high_value.ToString("F2"), "boll.upper", add1, rsi24_series.series_pen.Brush.ToString())));
+                    result.Add(new KeyValuePair<string, summary_value>("RSI" + list_param[2] + " ", new summary_value(double.IsNaN(rsi_dic[date_time].high_value) ? "0.00" : rsi_dic[date_time].high_value.ToString("F2"), "boll.upper", high_mark, rsi24_series.series_pen.Brush.ToString())));
 
 
                 return result;
