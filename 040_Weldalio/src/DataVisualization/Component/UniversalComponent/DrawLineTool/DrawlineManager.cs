@@ -483,12 +483,12 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                                 // The queued pairs are copied into a new dictionary before
                                 // sending, because sendDrawLine is replaced by a fresh instance on
                                 // the next line.
-                                var sendDrawLine2 = new Dictionary<IDrawLineChartFunction, List<GraphicsBase>>();
+                                var batchToSend = new Dictionary<IDrawLineChartFunction, List<GraphicsBase>>();
                                 foreach (var fun in sendDrawLine)
                                 {
-                                    sendDrawLine2.Add(fun.Key, fun.Value);
+                                    batchToSend.Add(fun.Key, fun.Value);
                                 }
-                                DrawlineCloudStorageManager.GetInstance().DeleteChartDrawlines(sendDrawLine2, string.Empty, String.Empty, false);
+                                DrawlineCloudStorageManager.GetInstance().DeleteChartDrawlines(batchToSend, string.Empty, String.Empty, false);
                                 sendDrawLine = new Dictionary<IDrawLineChartFunction, List<GraphicsBase>>();
                                 removeCount = funPair.Value.Count;
                                 sendDrawLine.Add(funPair.Key, funPair.Value);
