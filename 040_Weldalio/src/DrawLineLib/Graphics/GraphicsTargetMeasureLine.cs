@@ -79,33 +79,33 @@ namespace Weldalio.DrawLineLib.Graphics
             // leftX/rightX span the two points and are widened to the plot edges on the sides
             // being extended.
             GetHorizontalExtendPoint(_lineStart, _lineEnd, plotArea, out double leftX, out double rightX);
-            Point point = new Point(leftX, _lineStart.Y);
-            Point point2 = new Point(rightX, _lineStart.Y);
-            DrawTwoPointLine(drawingContext, pen, point, point2);
-            VertifyShareable(point, point2, true);
+            Point baseLeft = new Point(leftX, _lineStart.Y);
+            Point baseRight = new Point(rightX, _lineStart.Y);
+            DrawTwoPointLine(drawingContext, pen, baseLeft, baseRight);
+            VertifyShareable(baseLeft, baseRight, true);
             if (IsShowTextMark != null)
             {
                 if (IsShowTextMark.Value)
                 {
-                    FormattedText formattedText = HelperFunctions.GetFormattedText(_basePrice.ToString(priceFormatDigit) ?? "", brush, Theme.Fonts[FontKeys.Smallest]);
-                    Point pt = new Point(point.X + 2, point2.Y);
-                    drawingContext.DrawText(formattedText, pt);
+                    FormattedText basePriceText = HelperFunctions.GetFormattedText(_basePrice.ToString(priceFormatDigit) ?? "", brush, Theme.Fonts[FontKeys.Smallest]);
+                    Point baseLabelOrigin = new Point(baseLeft.X + 2, baseRight.Y);
+                    drawingContext.DrawText(basePriceText, baseLabelOrigin);
                 }
             }
-            Point point3 = new Point(leftX, _lineEnd.Y);
-            Point point4 = new Point(rightX, _lineEnd.Y);
-            DrawTwoPointLine(drawingContext, GetPen(), point3, point4);
+            Point endLeft = new Point(leftX, _lineEnd.Y);
+            Point endRight = new Point(rightX, _lineEnd.Y);
+            DrawTwoPointLine(drawingContext, GetPen(), endLeft, endRight);
             if (IsShowTextMark != null)
             {
                 if (IsShowTextMark.Value)
                 {
-                    FormattedText formattedText2 = HelperFunctions.GetFormattedText(_endPrice.ToString(priceFormatDigit) ?? "", brush, Theme.Fonts[FontKeys.Smallest]);
-                    Point pt2 = new Point(point3.X + 2, point4.Y);
-                    drawingContext.DrawText(formattedText2, pt2);
+                    FormattedText endPriceText = HelperFunctions.GetFormattedText(_endPrice.ToString(priceFormatDigit) ?? "", brush, Theme.Fonts[FontKeys.Smallest]);
+                    Point endLabelOrigin = new Point(endLeft.X + 2, endRight.Y);
+                    drawingContext.DrawText(endPriceText, endLabelOrigin);
                 }
             }
             // Light gold fill over the whole band from the base line to the end line.
-            Rect rect = new Rect(point, point4);
+            Rect rect = new Rect(baseLeft, endRight);
             drawingContext.DrawRectangle(Theme.SolidColorBrushes.MakeOpacityBrush(BrushKeys.Gold6, 0.15), null, rect);
             // Seed entry at the end point, so the first shaded band starts at the end line.
             _linePoints.Add(new LinePropertyConfig()
@@ -210,10 +210,10 @@ namespace Weldalio.DrawLineLib.Graphics
             {
                 if (lineConfig != null && lineConfig.IsChecked)
                 {
-                    Point point = new Point(leftX, lineConfig.FirstPoint.Y);
-                    Point point2 = new Point(rightX, lineConfig.FirstPoint.Y);
-                    Point pt = new Point(point.X + 2, point2.Y);
-                    drawingContext.DrawLine(dotPen, point, point2);
+                    Point lineLeft = new Point(leftX, lineConfig.FirstPoint.Y);
+                    Point lineRight = new Point(rightX, lineConfig.FirstPoint.Y);
+                    Point labelOrigin = new Point(lineLeft.X + 2, lineRight.Y);
+                    drawingContext.DrawLine(dotPen, lineLeft, lineRight);
                     if (IsShowTextMark != null)
                     {
                         if (IsShowTextMark.Value)
@@ -221,7 +221,7 @@ namespace Weldalio.DrawLineLib.Graphics
                             // Label is the scale as a percentage. Example: 0.618 shows as
                             // "61.80%".
                             FormattedText formattedText = HelperFunctions.GetFormattedText((lineConfig.Scale * 100).ToString("F2") + "%", brush, Theme.Fonts[FontKeys.Smallest]);
-                            drawingContext.DrawText(formattedText, pt);
+                            drawingContext.DrawText(formattedText, labelOrigin);
                         }
                     }
                 }
