@@ -1275,15 +1275,15 @@ namespace Weldalio.Widgets
                         if (row[col_index] is CellData && row[col_index] != null)
                         {
                             var oldValue = (row[col_index] as CellData).value;
-                            double value1 = 0.0;
-                            double value2 = 0.0;
-                            if (double.TryParse(oldValue, out value1) && double.TryParse(value, out value2))
+                            double old_number = 0.0;
+                            double new_number = 0.0;
+                            if (double.TryParse(oldValue, out old_number) && double.TryParse(value, out new_number))
                             {
-                                if (value2 < value1 + 0.00001 && value2 > value1 - 0.00001)
+                                if (new_number < old_number + 0.00001 && new_number > old_number - 0.00001)
                                 {
                                     cell.extra = null;
                                 }
-                                else if (value2 > value1)
+                                else if (new_number > old_number)
                                 {
                                     cell.extra = new CellData("background", "Rise_Brush");
                                 }
@@ -1450,15 +1450,15 @@ namespace Weldalio.Widgets
                     // 数据类型可能会变化
                     var requestFiledInfo = field as IwencaiField;
                     if (string.IsNullOrEmpty(requestFiledInfo.type)) continue;
-                    var source_field2 = FindSourceField<IwencaiField>(requestFiledInfo);
-                    if (source_field2 is not null)
+                    var wencai_source_field = FindSourceField<IwencaiField>(requestFiledInfo);
+                    if (wencai_source_field is not null)
                     {
-                        if (source_field2.type != requestFiledInfo.type)
+                        if (wencai_source_field.type != requestFiledInfo.type)
                         {
                             if (!dic_item.Value.IsBad)
                             {
                                 fieldUpdateTypes.Add(requestFiledInfo);
-                                source_field2.type = requestFiledInfo.type;
+                                wencai_source_field.type = requestFiledInfo.type;
                             }
                         }
                     }
@@ -1498,8 +1498,8 @@ namespace Weldalio.Widgets
                     //特殊列头在这里特殊处理
                     if (field.DisplayName.Contains("融资融券"))
                     {
-                        var value1 = "";
-                        dic_item.Value.TryValueAsString(out value1);
+                        var rzrq_text = "";
+                        dic_item.Value.TryValueAsString(out rzrq_text);
 
                         bool isRzrq = replied_security.IsRzrq();
                         var symbol = SecurityToBlock.instance.GetSymbol(replied_security);
