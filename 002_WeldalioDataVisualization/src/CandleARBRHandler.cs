@@ -269,8 +269,8 @@ namespace Weldalio.DataVisualization
                     isAdd = null;
                 }
 
-                var targ1 = new MainTitleArgs("AR:" + rText, lineInfoList[0].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
-                this.titleArgsList.Add(targ1);
+                var arTitle = new MainTitleArgs("AR:" + rText, lineInfoList[0].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
+                this.titleArgsList.Add(arTitle);
             }
 
             if (lineInfoList[1].IsShow)
@@ -285,8 +285,8 @@ namespace Weldalio.DataVisualization
                     isAdd = null;
                 }
 
-                var targ2 = new MainTitleArgs("BR:" + bText, lineInfoList[1].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
-                this.titleArgsList.Add(targ2);
+                var brTitle = new MainTitleArgs("BR:" + bText, lineInfoList[1].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
+                this.titleArgsList.Add(brTitle);
             }
 
             return this.titleArgsList;
