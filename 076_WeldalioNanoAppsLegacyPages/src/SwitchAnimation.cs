@@ -12,12 +12,12 @@ namespace Weldalio.NanoApps.LegacyPages
 
     /// <summary>
     /// Two-phase page switch: storyboard hides the outgoing element, then its Completed handler
-    /// swaps visibility and runs storyboard2 to reveal the incoming one.
+    /// swaps visibility and runs revealStoryboard to reveal the incoming one.
     /// </summary>
     public class SwitchAnimation
     {
         Storyboard storyboard = new Storyboard();
-        Storyboard storyboard2 = new Storyboard();
+        Storyboard revealStoryboard = new Storyboard();
         FrameworkElement Item1;
         FrameworkElement Item2;
 
@@ -33,11 +33,11 @@ namespace Weldalio.NanoApps.LegacyPages
             AnimationType = animationType;
             AnimationContainer = animationContainer;
         }
-        private void Storyboard2_Completed(object sender, EventArgs e)
+        private void RevealStoryboard_Completed(object sender, EventArgs e)
         {
             // Handlers are detached on completion and re-attached by Play, so a storyboard that
             // completes again never fires a stale callback.
-            storyboard2.Completed -= Storyboard2_Completed;
+            revealStoryboard.Completed -= RevealStoryboard_Completed;
             AfterAnimation?.Invoke();
         }
 
@@ -60,13 +60,13 @@ namespace Weldalio.NanoApps.LegacyPages
             // and the flow call also gets 500 ms and 100 ms.
             var tmpTimespan = TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 5);
             if (AnimationType.HasFlag(AnimationType.FlowInOneWay))
-                AnimationEx.AddFlowAnimation(Item2, storyboard2, new LinearGradientBrush()
+                AnimationEx.AddFlowAnimation(Item2, revealStoryboard, new LinearGradientBrush()
                 {
                     StartPoint = new System.Windows.Point(0, 0),
                     EndPoint = new System.Windows.Point(1, 1)
                 }, TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 2), TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 10), tmpTimespan, FlowType.FlowInFromStart);
             else if (AnimationType.HasFlag(AnimationType.FlowInCenter))
-                AnimationEx.AddFlowAnimation(Item2, storyboard2, new RadialGradientBrush()
+                AnimationEx.AddFlowAnimation(Item2, revealStoryboard, new RadialGradientBrush()
                 {
                     Center = new System.Windows.Point(0.5, 1),
                     GradientOrigin = new System.Windows.Point(0.5, 1),
@@ -76,9 +76,9 @@ namespace Weldalio.NanoApps.LegacyPages
             // Fade-in is checked apart from the flow branches, so it can stack on top of either
             // flow reveal.
             if (AnimationType.HasFlag(AnimationType.FadeIn))
-                AnimationEx.AddFade(Item2, storyboard2, true, tmpTimespan.TotalSeconds);
+                AnimationEx.AddFade(Item2, revealStoryboard, true, tmpTimespan.TotalSeconds);
             // Begin with isControllable true lets Play later call SkipToFill on this storyboard.
-            storyboard2.Begin(AnimationContainer, true);
+            revealStoryboard.Begin(AnimationContainer, true);
         }
 
         private AnimationType AnimationType { get; set; }
@@ -97,15 +97,15 @@ namespace Weldalio.NanoApps.LegacyPages
             storyboard.SkipToFill(AnimationContainer);
             storyboard.Children.Clear();
 
-            storyboard2.SkipToFill(AnimationContainer);
-            storyboard2.Children.Clear();
+            revealStoryboard.SkipToFill(AnimationContainer);
+            revealStoryboard.Children.Clear();
 
             // Both handlers are removed before being re-added so repeated Play calls never attach
             // them more than once.
             storyboard.Completed -= Storyboard_Completed;
 
 
-            storyboard2.Completed -= Storyboard2_Completed;
+            revealStoryboard.Completed -= RevealStoryboard_Completed;
 
             Item1 = item1;
             Item2 = item2;
@@ -121,7 +121,7 @@ namespace Weldalio.NanoApps.LegacyPages
             storyboard.Completed += Storyboard_Completed;
 
 
-            storyboard2.Completed += Storyboard2_Completed;
+            revealStoryboard.Completed += RevealStoryboard_Completed;
 
             if (item1 != null)
             {
