@@ -125,19 +125,19 @@ namespace Weldalio.DataVisualization
 
                 // First pass gives minus the volume when the close fell below the previous close,
                 // and 0 otherwise.
-                double n1 = OBV_IF_Exception(prev_close[i], close[i],
+                double fallVolume = OBV_IF_Exception(prev_close[i], close[i],
                         -vol[i], 0);
 
                 // Second pass gives plus the volume when the close rose, and otherwise keeps the
                 // first result. An unchanged close adds nothing.
-                double n2 = OBV_IF_Exception(close[i], prev_close[i],
-                        vol[i], n1);
+                double signedVolume = OBV_IF_Exception(close[i], prev_close[i],
+                        vol[i], fallVolume);
 
                 // Each step adds the signed volume divided by 10000, so the line and the title are
                 // in units of ten thousand. For example, a volume of 25000 on an up bar adds 2.5.
-                cumulative = cumulative + n2 / 10000;
+                cumulative = cumulative + signedVolume / 10000;
                 obvData.Add(cumulative);
-                obv.Add(n2);
+                obv.Add(signedVolume);
             }
 
         }
@@ -245,17 +245,17 @@ namespace Weldalio.DataVisualization
             _linePlotter.listParameter.Clear();
             // The line shares the candle stick geometry so its points line up with the candles
             // above it.
-            PolylineParameter polyLineParameter21 = new PolylineParameter() { isCandle = true };
+            PolylineParameter obvParameter = new PolylineParameter() { isCandle = true };
 
-            polyLineParameter21.series_pen = ChartHelpers.BollMidPen;
-            polyLineParameter21.plot_area = plotAreaData.GetPlotArea();
-            polyLineParameter21.series_data = _seriesData;
-            polyLineParameter21.axis_x = BaseXAxisHandler.GetXAxis();
-            polyLineParameter21.axis_y = BaseYAxisHandler.GetYAxis();
-            polyLineParameter21.stickInterval = _candleDataHandler.GetCandleSeriesData().stickInterval;
-            polyLineParameter21.stickWidth = _candleDataHandler.GetCandleSeriesData().stickWidth;
-            polyLineParameter21.leftDefaultMargin = _candleDataHandler.GetCandleSeriesData().leftDefaultMargin;
-            _linePlotter.listParameter.Add(polyLineParameter21);
+            obvParameter.series_pen = ChartHelpers.BollMidPen;
+            obvParameter.plot_area = plotAreaData.GetPlotArea();
+            obvParameter.series_data = _seriesData;
+            obvParameter.axis_x = BaseXAxisHandler.GetXAxis();
+            obvParameter.axis_y = BaseYAxisHandler.GetYAxis();
+            obvParameter.stickInterval = _candleDataHandler.GetCandleSeriesData().stickInterval;
+            obvParameter.stickWidth = _candleDataHandler.GetCandleSeriesData().stickWidth;
+            obvParameter.leftDefaultMargin = _candleDataHandler.GetCandleSeriesData().leftDefaultMargin;
+            _linePlotter.listParameter.Add(obvParameter);
 
 
         }
