@@ -276,43 +276,43 @@ namespace WelmeVan
         /// </summary>
         private void FindBtn_Click(object sender, RoutedEventArgs e)
         {
-            foreach (var item1 in (LeftPanel.Children))
+            foreach (var child in (LeftPanel.Children))
             {
-                var ctl_item1 = item1 as UserControl;
-                var tb_tooltip = (item1 as UserControl).ToolTip as TextBox;
+                var child_control = child as UserControl;
+                var tb_tooltip = (child as UserControl).ToolTip as TextBox;
                 // In the left column, a match gets the C1 background.
                 if (tb_tooltip != null && FindBox.Text.Equals(tb_tooltip.Text))
                 {
-                    ctl_item1.SetBackgroundKey(BrushKeys.C1);
+                    child_control.SetBackgroundKey(BrushKeys.C1);
                     return;
                 }
             }
 
-            foreach (var item1 in (CenterPanel.Children))
+            foreach (var child in (CenterPanel.Children))
             {
                 // Only UserControl children are examined. Other element types are passed over.
-                if (item1 is UserControl ctl_item1)
+                if (child is UserControl child_control)
                 {
-                    var tb_tooltip = (item1 as UserControl).ToolTip as TextBox;
+                    var tb_tooltip = (child as UserControl).ToolTip as TextBox;
                     if (tb_tooltip != null && FindBox.Text.Equals(tb_tooltip.Text))
                     {
                         // In the centre column, a match gets a 1 px L4 border.
-                        ctl_item1.BorderThickness = new Thickness(1);
-                        ctl_item1.SetBorderBrushKey(BrushKeys.L4);
+                        child_control.BorderThickness = new Thickness(1);
+                        child_control.SetBorderBrushKey(BrushKeys.L4);
                         return;
                     }
                 }
             }
 
-            foreach (var item1 in (RightPanel.Children))
+            foreach (var child in (RightPanel.Children))
             {
-                if (item1 is UserControl ctl_item1)
+                if (child is UserControl child_control)
                 {
-                    var tb_tooltip = (item1 as UserControl).ToolTip as TextBox;
+                    var tb_tooltip = (child as UserControl).ToolTip as TextBox;
                     if (tb_tooltip != null && FindBox.Text.Equals(tb_tooltip.Text))
                     {
                         // In the right column, a match gets a C1 border brush.
-                        ctl_item1.SetBorderBrushKey(BrushKeys.C1);
+                        child_control.SetBorderBrushKey(BrushKeys.C1);
                         return;
                     }
                 }
