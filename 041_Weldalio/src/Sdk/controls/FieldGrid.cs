@@ -125,8 +125,8 @@ namespace Weldalio.Sdk.Controls
                     VerticalAlignment = VerticalAlignment.Stretch
                 };
                 var is_show_field_header = false;
-                Thickness padding = new Thickness(1),
-                    padding2 = ThickNessHelper.zero;
+                Thickness header_padding = new Thickness(1),
+                    value_padding = ThickNessHelper.zero;
 
                 // Configs are read only while idx is below rows × columns. For example, 3 columns
                 // × 4 rows use at most 12 configs.
@@ -209,12 +209,12 @@ namespace Weldalio.Sdk.Controls
 
                     // A zero field_left_padding gives zero header padding, so the default of 1
                     // applies only when no config is read.
-                    padding = label_configs[idx].field_left_padding.Equals(ThickNessHelper.zero) ?
+                    header_padding = label_configs[idx].field_left_padding.Equals(ThickNessHelper.zero) ?
                             ThickNessHelper.zero : label_configs[idx].field_left_padding;
 
                     if (!label_configs[idx].fieldvalue_right_padding.Equals(ThickNessHelper.zero))
                     {
-                        padding2 = label_configs[idx].fieldvalue_right_padding;
+                        value_padding = label_configs[idx].fieldvalue_right_padding;
                     }
 
                     is_show_field_header = label_configs[idx].IsShowFieldName;
@@ -226,7 +226,7 @@ namespace Weldalio.Sdk.Controls
                 var header_label = new TextBlock()
                 {
                     Text = is_show_field_header ? Theme.Languages.GetCurrentLanguageText(fieldName) : "",
-                    Padding = padding,
+                    Padding = header_padding,
                     VerticalAlignment = VerticalAlignment.Center,
                 };
                 if (label_configs != null && idx < label_configs.Count)
@@ -245,7 +245,7 @@ namespace Weldalio.Sdk.Controls
                         header_label.ToolTip = label_configs[idx].tooltip;
                 }
 
-                status_label.Padding = padding2;
+                status_label.Padding = value_padding;
                 // Header colour always comes from the first config, whatever field this is.
                 if (label_configs != null && label_configs.Count > 0)
                     header_label.SetForegroundKey(FieldColorKeyCoverter.get_single_brush(label_configs[0].field_name_color));
@@ -458,7 +458,7 @@ namespace Weldalio.Sdk.Controls
         /// </summary>
         public void CalculateDataItem(Dictionary<Field, Object> field_value_dict)
         {
-            if (FieldPanelMap.TryGetValue(QuoteFields.MGXJL, out DockPanel item1) && item1 != null)
+            if (FieldPanelMap.TryGetValue(QuoteFields.MGXJL, out DockPanel mgxjl_panel) && mgxjl_panel != null)
             {
                 if (field_value_dict.TryGetValue(QuoteFields.JYJE, out Object je) &&
               field_value_dict.TryGetValue(QuoteFields.ZGB, out Object zgb))
@@ -473,10 +473,10 @@ namespace Weldalio.Sdk.Controls
                     // Only MGXJL is written back into the dictionary. The update_data loop then
                     // formats it again through the normal path. MGGJJ and MGWFPLR are only shown.
                     field_value_dict[QuoteFields.MGXJL] = new FieldValue(mgxj_str);
-                    this.update_item(QuoteFields.MGXJL, mgxj_str, ref item1);
+                    this.update_item(QuoteFields.MGXJL, mgxj_str, ref mgxjl_panel);
                 }
             }
-            if (FieldPanelMap.TryGetValue(QuoteFields.MGGJJ, out DockPanel item2) && item2 != null)
+            if (FieldPanelMap.TryGetValue(QuoteFields.MGGJJ, out DockPanel mggjj_panel) && mggjj_panel != null)
             {
                 if (field_value_dict.TryGetValue(QuoteFields.GJJ, out Object gjj) &&
                 field_value_dict.TryGetValue(QuoteFields.total_capital_stock, out Object zgb))
@@ -488,11 +488,11 @@ namespace Weldalio.Sdk.Controls
                         var mggjj = _gjj / gbzs;
                         mggjj_str = mggjj.ToString();
                     }
-                    this.update_item(QuoteFields.MGGJJ, mggjj_str, ref item2);
+                    this.update_item(QuoteFields.MGGJJ, mggjj_str, ref mggjj_panel);
                 }
             }
 
-            if (FieldPanelMap.TryGetValue(QuoteFields.MGWFPLR, out DockPanel item3) && item3 != null)
+            if (FieldPanelMap.TryGetValue(QuoteFields.MGWFPLR, out DockPanel mgwfplr_panel) && mgwfplr_panel != null)
             {
                 if (field_value_dict.TryGetValue(QuoteFields.WFPLR, out Object wfplr) &&
                field_value_dict.TryGetValue(QuoteFields.total_capital_stock, out Object zgb))
@@ -504,7 +504,7 @@ namespace Weldalio.Sdk.Controls
                         var v = _wfplr / gbzs;
                         str = v.ToString();
                     }
-                    this.update_item(QuoteFields.MGWFPLR, str, ref item3);
+                    this.update_item(QuoteFields.MGWFPLR, str, ref mgwfplr_panel);
                 }
             }
         }
