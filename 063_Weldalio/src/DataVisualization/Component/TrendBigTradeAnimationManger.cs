@@ -366,24 +366,24 @@ namespace Weldalio.DataVisualization.Component
             Weldalio.Core.Protocols.Logger.KLineLog(DateTime.Now.ToString("HH:mm:ss") + "add_one_uesr_message" + item.list_money.ToString(), true);
 
             double totalheight = iContainer.GetFloatElementMask().AsCanvas().ActualHeight;
-            // top1 is the space below the anchor and top2 the space above. The label opens on the
+            // space_below is the space below the anchor and space_above the space above. The label opens on the
             // larger side. With a canvas 300 high and a top of 100, below is 200 and above is 100,
             // so it shows below.
-            double top1 = Math.Abs(totalheight - item.top);
-            double top2 = Math.Abs(item.top);
-            ///.5.25 这里为了优化小窗口界面故事图，top1为下方高度，top2为上方高度
+            double space_below = Math.Abs(totalheight - item.top);
+            double space_above = Math.Abs(item.top);
+            ///.5.25 这里为了优化小窗口界面故事图，space_below为下方高度，space_above为上方高度
             ///.5.25 第一版本：上下取最大值来显示，调整为上下取更大值来显示！
             bool show_on_the_top = false;
             double max_show_heigh = 0;
-            if (top1 > top2)
+            if (space_below > space_above)
             {
                 show_on_the_top = false;
-                max_show_heigh = top1;
+                max_show_heigh = space_below;
             }
             else
             {
                 show_on_the_top = true;
-                max_show_heigh = top2;
+                max_show_heigh = space_above;
             }
             ///5.19.单个生成方式
             if (item.IsPushItem)
@@ -413,11 +413,11 @@ namespace Weldalio.DataVisualization.Component
 
             #region 新的列表显示方式
             ScrollViewerNonSpace scrollView = new ScrollViewerNonSpace();//新建一个滚动条，但不接受鼠标滚轮事件，防止滚出来的盒子
-            scrollView.MouseEnter += new MouseEventHandler((s1, e1) => { ishandleed = true; });//核心代码，设置能让其接受鼠标滚轮事件
-            scrollView.MouseLeave += new MouseEventHandler((s2, e2) => { ishandleed = false; });//核心代码，设置不能让其接受鼠标滚轮事件
+            scrollView.MouseEnter += new MouseEventHandler((sender, e) => { ishandleed = true; });//核心代码，设置能让其接受鼠标滚轮事件
+            scrollView.MouseLeave += new MouseEventHandler((sender, e) => { ishandleed = false; });//核心代码，设置不能让其接受鼠标滚轮事件
 
-            DockPanel dockPanel1 = new DockPanel() { Margin = new Thickness(0, 0, 6, 0), LastChildFill = false, };//盒子的位置主要是这个控件控制
-            scrollView.Content = dockPanel1;
+            DockPanel box_panel = new DockPanel() { Margin = new Thickness(0, 0, 6, 0), LastChildFill = false, };//盒子的位置主要是这个控件控制
+            scrollView.Content = box_panel;
             scrollView.MaxHeight = max_show_heigh;
             scrollView.HorizontalScrollBarVisibility = ScrollBarVisibility.Hidden;
             scrollView.VerticalScrollBarVisibility = ScrollBarVisibility.Hidden;
@@ -468,11 +468,11 @@ namespace Weldalio.DataVisualization.Component
                 txt.TextWrapping = TextWrapping.NoWrap;
                 border.Child = txt;
 
-                UserControl userControl1 = new UserControl();//每个文本盒子都要有用户控件来装着
-                userControl1.Content = border;
+                UserControl box_control = new UserControl();//每个文本盒子都要有用户控件来装着
+                box_control.Content = border;
                 border.HorizontalAlignment = HorizontalAlignment.Left;//激进
-                dockPanel1.Children.Add(userControl1);
-                DockPanel.SetDock(userControl1, Dock.Bottom);
+                box_panel.Children.Add(box_control);
+                DockPanel.SetDock(box_control, Dock.Bottom);
 
                 #region 倒拿一个用户控件的高度，计算主来计算scrollView的高度
 
@@ -517,7 +517,7 @@ namespace Weldalio.DataVisualization.Component
                 UpdateLayout();///.5.18核心代码，刷新scroll大小，立即生成大小
                 // Pins the measured height so the bottom-docked boxes keep their arrangement when
                 // the scroll viewer is capped.
-                dockPanel1.Height = dockPanel1.ActualHeight;///.5.18.核心代码，设置dockpanel用来装故事的盒子的高度
+                box_panel.Height = box_panel.ActualHeight;///.5.18.核心代码，设置dockpanel用来装故事的盒子的高度
             }
             else
             {
@@ -529,28 +529,28 @@ namespace Weldalio.DataVisualization.Component
                     ishandleed = true;//核心代码，设置能让其接受鼠标滚轮事件，主要是因为判定滚条大小有问题的初次生成
                 }
                 UpdateLayout();
-                dockPanel1.Height = dockPanel1.ActualHeight;
+                box_panel.Height = box_panel.ActualHeight;
             }
 
             //在生成动效时，对整个scrollViewer进行位移处理，调整一个动效曲线
-            DoubleAnimation animation1 = null;
+            DoubleAnimation slide_animation = null;
             if (show_on_the_top)
             {
                 // Slides 30 px into place over 1.5 s. FillBehavior.Stop hands control back to the
                 // Canvas.Top set below once it finishes.
-                animation1 = new DoubleAnimation(scroll_end + 30, scroll_end, new Duration(TimeSpan.FromSeconds(1.5)), FillBehavior.Stop);
+                slide_animation = new DoubleAnimation(scroll_end + 30, scroll_end, new Duration(TimeSpan.FromSeconds(1.5)), FillBehavior.Stop);
             }
             else
             {
                 // The list below the anchor slides down from 30 px above its resting top.
-                animation1 = new DoubleAnimation(scroll_begin - 30, scroll_begin, new Duration(TimeSpan.FromSeconds(1.5)), FillBehavior.Stop);
+                slide_animation = new DoubleAnimation(scroll_begin - 30, scroll_begin, new Duration(TimeSpan.FromSeconds(1.5)), FillBehavior.Stop);
             }
             list_click_item.Add(scrollView);
-            QuinticEase easingFunction1 = new QuinticEase { EasingMode = EasingMode.EaseOut };//缓动效果，由快及慢
-            animation1.EasingFunction = easingFunction1;
-            storyboard.Children.Add(animation1);
-            Storyboard.SetTargetProperty(animation1, new PropertyPath(Canvas.TopProperty));
-            Storyboard.SetTarget(animation1, scrollView);
+            QuinticEase ease_out = new QuinticEase { EasingMode = EasingMode.EaseOut };//缓动效果，由快及慢
+            slide_animation.EasingFunction = ease_out;
+            storyboard.Children.Add(slide_animation);
+            Storyboard.SetTargetProperty(slide_animation, new PropertyPath(Canvas.TopProperty));
+            Storyboard.SetTarget(slide_animation, scrollView);
             Storyboard.SetTargetName(scrollView, "label_rolling");
 
             #endregion
@@ -668,16 +668,16 @@ namespace Weldalio.DataVisualization.Component
 
                 // Rises or falls from the anchor to the slot over one second. FillBehavior.Stop
                 // lets the SetTop below take over once it ends.
-                DoubleAnimation animation1 = new DoubleAnimation(down_top, up_top, new Duration(TimeSpan.FromSeconds(1)), FillBehavior.Stop);
+                DoubleAnimation slide_animation = new DoubleAnimation(down_top, up_top, new Duration(TimeSpan.FromSeconds(1)), FillBehavior.Stop);
 
                 list_push_item.Add(border);
                 dic_border_to_time[border] = DateTime.Now;
 
-                QuinticEase easingFunction1 = new QuinticEase { EasingMode = EasingMode.EaseOut };
-                animation1.EasingFunction = easingFunction1;
-                storyboard.Children.Add(animation1);
-                Storyboard.SetTargetProperty(animation1, new PropertyPath(Canvas.TopProperty));
-                Storyboard.SetTarget(animation1, border);
+                QuinticEase ease_out = new QuinticEase { EasingMode = EasingMode.EaseOut };
+                slide_animation.EasingFunction = ease_out;
+                storyboard.Children.Add(slide_animation);
+                Storyboard.SetTargetProperty(slide_animation, new PropertyPath(Canvas.TopProperty));
+                Storyboard.SetTarget(slide_animation, border);
                 Storyboard.SetTargetName(border, "label_rolling");
 
                 if (item.IsPushItem)
