@@ -299,17 +299,17 @@ namespace Weldalio.CompositeControl.WatchAssist
             // Exactly the items whose Name matches end up selected across all the given lists.
             // Every other item is deselected, so at most one parameter row stays highlighted per
             // page.
-            foreach (var item in foreachList)
+            foreach (var itemList in foreachList)
             {
-                foreach (var item1 in item)
+                foreach (var itemModel in itemList)
                 {
-                    if (item1.Name == name)
+                    if (itemModel.Name == name)
                     {
-                        item1.IsSelected = true;
+                        itemModel.IsSelected = true;
                     }
                     else
                     {
-                        item1.IsSelected = false;
+                        itemModel.IsSelected = false;
                     }
                 }
             }
@@ -321,15 +321,15 @@ namespace Weldalio.CompositeControl.WatchAssist
         /// <param name="foreachList"></param>
         private void FindLastFocusColorChange(List<ObservableCollection<CheckBoxItemModel>> foreachList, WatchRange watchRange)
         {
-            foreach (var item in foreachList)
+            foreach (var itemList in foreachList)
             {
-                foreach (var item1 in item)
+                foreach (var itemModel in itemList)
                 {
                     // Every selected item switches the panel. If several are flagged, the last one
                     // in list order is the one left showing.
-                    if (item1.IsSelected)
+                    if (itemModel.IsSelected)
                     {
-                        ChangeParameterSettingControl(item1.Name, watchRange);
+                        ChangeParameterSettingControl(itemModel.Name, watchRange);
                     }
                 }
             }
@@ -507,9 +507,9 @@ namespace Weldalio.CompositeControl.WatchAssist
                 Dictionary<string, CheckBoxItemModel> checkValueDic = WatchAssistManager.Instance.GetAllCheckValue(watchRange);
 
                 // A key missing from the saved values leaves its checkbox unchecked.
-                FutureSelfCkb.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.FutureSelfSetConfig.ToString(), out CheckBoxItemModel tmpValue) ? tmpValue.IsChecked : false;
-                FutureSelfBlockCkb.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.SelfBlock.ToString(), out CheckBoxItemModel tmpValue1) ? tmpValue1.IsChecked : false;
-                FuturesWatchLink.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.WatchRangeLink.ToString(), out CheckBoxItemModel tmpValue2) ? tmpValue2.IsChecked : false;
+                FutureSelfCkb.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.FutureSelfSetConfig.ToString(), out CheckBoxItemModel selfConfigValue) ? selfConfigValue.IsChecked : false;
+                FutureSelfBlockCkb.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.SelfBlock.ToString(), out CheckBoxItemModel selfBlockValue) ? selfBlockValue.IsChecked : false;
+                FuturesWatchLink.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.WatchRangeLink.ToString(), out CheckBoxItemModel linkValue) ? linkValue.IsChecked : false;
 
                 _futuresParameterModel = WatchAssistManager.Instance.GetAllParameterValue(watchRange);
                 _futuresSelfBlockList = WatchAssistManager.Instance.GetBlockValue(watchRange);
@@ -521,9 +521,9 @@ namespace Weldalio.CompositeControl.WatchAssist
                 OptionTrendChangeCtl.InitItemsData(WatchAssistKey.TrendChange.ToString(), watchRange);
                 Dictionary<string, CheckBoxItemModel> checkValueDic = WatchAssistManager.Instance.GetAllCheckValue(watchRange);
 
-                OptionSelfCkb.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.FutureSelfSetConfig.ToString(), out CheckBoxItemModel tmpValue) ? tmpValue.IsChecked : false;
-                OptionSelfBlockCkb.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.SelfBlock.ToString(), out CheckBoxItemModel tmpValue1) ? tmpValue1.IsChecked : false;
-                OptionSelectSecurity.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.OptionSelectSecurity.ToString(), out CheckBoxItemModel tmpValue2) ? tmpValue2.IsChecked : false;
+                OptionSelfCkb.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.FutureSelfSetConfig.ToString(), out CheckBoxItemModel selfConfigValue) ? selfConfigValue.IsChecked : false;
+                OptionSelfBlockCkb.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.SelfBlock.ToString(), out CheckBoxItemModel selfBlockValue) ? selfBlockValue.IsChecked : false;
+                OptionSelectSecurity.IsChecked = checkValueDic.TryGetValue(WatchAssistKey.OptionSelectSecurity.ToString(), out CheckBoxItemModel selectSecurityValue) ? selectSecurityValue.IsChecked : false;
 
                 _optionParameterModel = WatchAssistManager.Instance.GetAllParameterValue(watchRange);
                 _optionSelfBlockList = WatchAssistManager.Instance.GetBlockValue(watchRange);
