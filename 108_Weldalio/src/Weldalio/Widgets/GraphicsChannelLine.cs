@@ -423,11 +423,11 @@ namespace Weldalio.Widgets
       Point pt_right = pt_second;
       get_segline_start_end_point(pt_first, pt_second, ref pt_left, ref pt_right);
         
-      LineGeometry line1 = new LineGeometry(pt_left, pt_right);
+      LineGeometry main_line = new LineGeometry(pt_left, pt_right);
 
       //绘制平行线
       get_second_segline_start_end_point(third_point, ref pt_first, ref pt_second);
-      LineGeometry line2 = new LineGeometry(pt_first, pt_second);
+      LineGeometry parallel_line = new LineGeometry(pt_first, pt_second);
 
       //计算出一条直线，这条直线与 first_point-second_point相垂直，并且经过third_point
       double k_f = (pt_right.Y - pt_left.Y) / (pt_right.X - pt_left.X);//当前直线斜率
@@ -440,15 +440,15 @@ namespace Weldalio.Widgets
       //绘制平行线
       get_second_segline_start_end_point(new Point(pt_new_x, k_f == 0 ? 2 * pt_left.Y - third_point.Y : third_point.Y), ref pt_first, ref pt_second);
 
-      LineGeometry line3 = new LineGeometry(pt_first, pt_second);
+      LineGeometry mirrored_line = new LineGeometry(pt_first, pt_second);
 
 
         // A hit on any of the three stretched lines, within LineHitTestWidth, counts.
-        return line1.StrokeContains(Weldalio.UI.Factory.CreateFrozenPen(Weldalio.UI.Factory.CreateFrozenSolidColorBrush(
+        return main_line.StrokeContains(Weldalio.UI.Factory.CreateFrozenPen(Weldalio.UI.Factory.CreateFrozenSolidColorBrush(
                   Colors.Black), LineHitTestWidth), point) ||
-                  line2.StrokeContains(Weldalio.UI.Factory.CreateFrozenPen(Weldalio.UI.Factory.CreateFrozenSolidColorBrush(
+                  parallel_line.StrokeContains(Weldalio.UI.Factory.CreateFrozenPen(Weldalio.UI.Factory.CreateFrozenSolidColorBrush(
                   Colors.Black), LineHitTestWidth), point) ||
-                  line3.StrokeContains(Weldalio.UI.Factory.CreateFrozenPen(Weldalio.UI.Factory.CreateFrozenSolidColorBrush(
+                  mirrored_line.StrokeContains(Weldalio.UI.Factory.CreateFrozenPen(Weldalio.UI.Factory.CreateFrozenSolidColorBrush(
                   Colors.Black), LineHitTestWidth), point);
     }
 
