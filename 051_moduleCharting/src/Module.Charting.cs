@@ -371,21 +371,21 @@ namespace Module.Charting
                 XmlElement cfg_flag = notes_xml.CreateElement("config_flag");
                 rootNode.AppendChild(cfg_flag);
 
-                XmlElement item1 = notes_xml.CreateElement("item");
-                cfg_flag.AppendChild(item1);
+                XmlElement fuquan_item = notes_xml.CreateElement("item");
+                cfg_flag.AppendChild(fuquan_item);
 
-                XmlElement item2 = notes_xml.CreateElement("item");
-                cfg_flag.AppendChild(item2);
+                XmlElement empty_item = notes_xml.CreateElement("item");
+                cfg_flag.AppendChild(empty_item);
 
-                XmlAttribute item1_attr_name = notes_xml.CreateAttribute("name");
-                item1_attr_name.Value = "fuquan_state";
+                XmlAttribute fuquan_name_attr = notes_xml.CreateAttribute("name");
+                fuquan_name_attr.Value = "fuquan_state";
 
-                item1.Attributes.Append(item1_attr_name);
+                fuquan_item.Attributes.Append(fuquan_name_attr);
 
-                XmlAttribute item1_item2_attr_value = notes_xml.CreateAttribute("value");
-                item1_item2_attr_value.Value = "1,0";
+                XmlAttribute fuquan_value_attr = notes_xml.CreateAttribute("value");
+                fuquan_value_attr.Value = "1,0";
 
-                item1.Attributes.Append(item1_item2_attr_value);
+                fuquan_item.Attributes.Append(fuquan_value_attr);
 
                 Directory.CreateDirectory(get_dic());
                 File.Create(get_user_config_path()).Close();
