@@ -68,18 +68,18 @@ namespace Weldalio.Common
 
                         Security bond = new Security(Market.Parse(bondMarket), bondCode);
                         Security stock = new Security(stockMarket, stockCode);
-                        LinkData data0 = new LinkData(bond, zgj, ziGuJiaGe);
+                        LinkData bondLink = new LinkData(bond, zgj, ziGuJiaGe);
                         // Only one bond is kept per stock: the one with the latest SSR date.
                         if (StockToBondMap.ContainsKey(stock))
                         {
                             if ( StockToBondMap[stock].SSRTime<ziGuJiaGe )
                             {
-                                StockToBondMap[stock] = data0;
+                                StockToBondMap[stock] = bondLink;
                             }
                         }
                         else
                         {
-                            StockToBondMap.Add(stock, data0);
+                            StockToBondMap.Add(stock, bondLink);
                         }
 
                     }
@@ -93,8 +93,8 @@ namespace Weldalio.Common
                 // stock appears once.
                 foreach (var item in StockToBondMap)
                 {
-                    LinkData data1 = new LinkData(item.Key, item.Value.ZGJG, item.Value.SSRTime);
-                    BondToStockMap[item.Value.security] = data1;
+                    LinkData stockLink = new LinkData(item.Key, item.Value.ZGJG, item.Value.SSRTime);
+                    BondToStockMap[item.Value.security] = stockLink;
                     // These lists are appended to, not replaced; calling again without Clear adds
                     // duplicates.
                     this.BondSecurites.Add(item.Value.security);
