@@ -194,9 +194,9 @@ namespace Weldalio.DataVisualization
             var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.BbiPack, Weldalio.Core.Periods.trend);
             if (lineInfoList[0].IsShow)
             {
-                var mainTitleArgs1 = new Interface.MainTitleArgs(
+                var bbiTitleArgs = new Interface.MainTitleArgs(
                     string.Format("{0}", main_content), lineInfoList[0].ColorIndex, main_is_up, Interface.ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(mainTitleArgs1);
+                titleArgsList.Add(bbiTitleArgs);
             }
             return titleArgsList;
         }
