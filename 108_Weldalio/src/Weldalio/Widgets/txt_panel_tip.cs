@@ -34,7 +34,7 @@ namespace Weldalio.Widgets
             // The chart is required because the blur layer samples it as its background.
             _container = container ?? throw new ArgumentNullException();
 
-            var grid1 = new Grid();
+            var layout_grid = new Grid();
 
             m_title.Text = "";
             m_title.SetFontSizeKey(FontKeys.Normal);
@@ -59,10 +59,10 @@ namespace Weldalio.Widgets
 
             border.Child = txt_panel;
             // The blur layer is added before the border so it renders underneath the text.
-            grid1.Children.Add(MakeBlurry(_container));
-            grid1.Children.Add(border);
+            layout_grid.Children.Add(MakeBlurry(_container));
+            layout_grid.Children.Add(border);
 
-            Content = grid1;
+            Content = layout_grid;
         }
 
         BlurryUserControl MakeBlurry(ArcChart _container)
