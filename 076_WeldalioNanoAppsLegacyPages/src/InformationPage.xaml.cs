@@ -270,13 +270,13 @@ namespace Weldalio.NanoApps.LegacyPages
             // information page. It selects the first tab whose header text equals primary_key.
             if (PageNames.InfoPage != args.page_name)
                 return;
-            foreach (TabItem item1 in MainTab.Items)
+            foreach (TabItem tab_item in MainTab.Items)
             {
-                string header = item1.Header as string;
+                string header = tab_item.Header as string;
                 if (header != null && header == args.primary_key)
                 {
-                    item1.IsSelected = true;
-                    MainTab.SelectedItem = item1;
+                    tab_item.IsSelected = true;
+                    MainTab.SelectedItem = tab_item;
                     return;
                 }
             }
