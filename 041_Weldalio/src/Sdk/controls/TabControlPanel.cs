@@ -62,10 +62,10 @@ namespace Weldalio.Sdk.Controls
         public DockPanel NoSelfStockPanel = new DockPanel();
 
         Label TxtMsg = new Label { Content = "还没有自选股哦,快去添加股票吧", Margin = new Thickness(0, 8, 0, 0), HorizontalContentAlignment = HorizontalAlignment.Center };
-        DockPanel dock1 = new DockPanel { Background = Brushes.Transparent, IsHitTestVisible = false };
-        DockPanel dock2 = new DockPanel { Background = Brushes.Transparent, IsHitTestVisible = false };
-        Border border1 = new Border { Width = 253, IsHitTestVisible = false };
-        Border border2 = new Border { BorderThickness = new Thickness(0), Background = Brushes.Transparent, Height = 28, IsHitTestVisible = false };
+        DockPanel overlay_header_panel = new DockPanel { Background = Brushes.Transparent, IsHitTestVisible = false };
+        DockPanel overlay_panel = new DockPanel { Background = Brushes.Transparent, IsHitTestVisible = false };
+        Border overlay_left_spacer = new Border { Width = 253, IsHitTestVisible = false };
+        Border overlay_top_strip = new Border { BorderThickness = new Thickness(0), Background = Brushes.Transparent, Height = 28, IsHitTestVisible = false };
         Grid back_grid = new Grid();
 
         public CefWinformBrowser cefWinform = new CefWinformBrowser(new DispatchType[] { DispatchType.JsObj }) { Url = "https://eq.assistant.example/ai/webapp/?source=pc_client" };
@@ -206,16 +206,16 @@ namespace Weldalio.Sdk.Controls
 
             NoSelfStockPanel.SetBackgroundKey(BrushKeys.F1);
 
-            dock1.AddChild(border1, Dock.Left);
-            dock1.AddChild(border2, Dock.Top);
+            overlay_header_panel.AddChild(overlay_left_spacer, Dock.Left);
+            overlay_header_panel.AddChild(overlay_top_strip, Dock.Top);
 
             // The overlay is transparent and not hit-testable, so it sits above the tab control in
             // back_grid while every click passes through to the tabs.
-            dock2.AddChild(dock1, Dock.Top);
-            dock2.Children.Add(new TextBlock { IsHitTestVisible = false, Background = Brushes.Transparent });
+            overlay_panel.AddChild(overlay_header_panel, Dock.Top);
+            overlay_panel.Children.Add(new TextBlock { IsHitTestVisible = false, Background = Brushes.Transparent });
 
             back_grid.Children.Add(MiniAppMainTab);
-            back_grid.Children.Add(dock2);
+            back_grid.Children.Add(overlay_panel);
 
             ContentPanel.Children.Add(back_grid);
 
