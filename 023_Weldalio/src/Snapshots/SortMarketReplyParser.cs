@@ -14,10 +14,10 @@ namespace Snapshots
     {
         /// <summary>
         /// For each security in the array, stores the value under property Key11 against a DateTime
-        /// field whose id is parsed from t, grouped by the item2 key. If t does not parse as a
+        /// field whose id is parsed from t, grouped by groupKey. If t does not parse as a
         /// uint, securities are still collected but no values are stored.
         /// </summary>
-        internal static void ParseSecurityFieldValues(JsonElement reader, JsonElement t, string item2, ISortMarketReplyData dataRecord)
+        internal static void ParseSecurityFieldValues(JsonElement reader, JsonElement t, string groupKey, ISortMarketReplyData dataRecord)
         {
             if (reader.ValueKind == JsonValueKind.Array)
             {
@@ -32,10 +32,10 @@ namespace Snapshots
                     if (uint.TryParse(t.ToString(), out var fieldId))
                     {
                         var quoteField = new QuoteField(fieldId, StringTable.Text64(), FieldDataType.DateTime, TradeClass.Current);
-                        if (!dataRecord.Data.TryGetValue(item2, out var securityData))
+                        if (!dataRecord.Data.TryGetValue(groupKey, out var securityData))
                         {
                             securityData = new SecurityDataDic(count);
-                            dataRecord.Data[item2] = securityData;
+                            dataRecord.Data[groupKey] = securityData;
                         }
                         if (!securityData.TryGetValue(security, out var fieldValue))
                         {
