@@ -259,10 +259,10 @@ namespace Weldalio.DataVisualization.DataHandler.Tick
                 return;
             }
             var tempSecurity = security;
-            var rsp_v2 = await NewProtocol.DataCenter.RequestTradeHistoryV2(security, endtime, request_count, requestlist);
+            var historyReply = await NewProtocol.DataCenter.RequestTradeHistoryV2(security, endtime, request_count, requestlist);
             var reply = await Task.Run(() =>
             {
-                return new TradeHistoryReplyData(rsp_v2);
+                return new TradeHistoryReplyData(historyReply);
             });
             if (tempSecurity != this.security || !reply.Code.Equals(security))
             {
@@ -435,8 +435,8 @@ namespace Weldalio.DataVisualization.DataHandler.Tick
         private void InsertTickItem(TradeHistroyDataItem item, Dictionary<DateTime, Dictionary<Field, FieldValue>> dic)
         {
             var time = item.date_time;
-            int time2 = dic.Count(x => x.Key.ToString("yyyyMMdd HHmmss").Equals(item.date_time.ToString("yyyyMMdd HHmmss")));
-            time = time.AddMilliseconds(time2);// 如果以相同时间开头，进行附加
+            int sameSecondCount = dic.Count(x => x.Key.ToString("yyyyMMdd HHmmss").Equals(item.date_time.ToString("yyyyMMdd HHmmss")));
+            time = time.AddMilliseconds(sameSecondCount);// 如果以相同时间开头，进行附加
             dic.Add(time, item.values);
         }
 
@@ -721,12 +721,12 @@ namespace Weldalio.DataVisualization.DataHandler.Tick
             Helpers.GetSelfStockBrushColorKey(this.security);
 
             this.titleArgsList.Clear();
-            MainTitleArgs item = new MainTitleArgs(name + "  " + code, BrushKeys.SecurityName);
-            this.titleArgsList.Add(item);
-            MainTitleArgs item2 = new MainTitleArgs("最新" + latestText, BrushKeys.SecurityName);
-            this.titleArgsList.Add(item2);
-            MainTitleArgs item3 = new MainTitleArgs("均价" + maText, BrushKeys.SecurityName);
-            this.titleArgsList.Add(item3);
+            MainTitleArgs nameTitle = new MainTitleArgs(name + "  " + code, BrushKeys.SecurityName);
+            this.titleArgsList.Add(nameTitle);
+            MainTitleArgs latestTitle = new MainTitleArgs("最新" + latestText, BrushKeys.SecurityName);
+            this.titleArgsList.Add(latestTitle);
+            MainTitleArgs averageTitle = new MainTitleArgs("均价" + maText, BrushKeys.SecurityName);
+            this.titleArgsList.Add(averageTitle);
             return this.titleArgsList;
         }
 
