@@ -112,10 +112,10 @@ namespace Weldalio.DataVisualization
                 if (candle.data.Count>0)
                 {
                     string daytime = candle.data[0][QuoteFields.date_time].ValueAsString();
-                    var rsp_v2 =
+                    var trendReply =
                         await NewProtocol.DataCenter.RequestTrendV2(sec, daytime, new QuoteField[] { QuoteFields.transaction_volume, QuoteFields.transaction_amount });
 
-                    return await Task.Run(() => new TrendReplyData(rsp_v2, null));
+                    return await Task.Run(() => new TrendReplyData(trendReply, null));
                 }
                 else
                 {
