@@ -234,7 +234,7 @@ namespace Weldalio.DataVisualization.Component
             // are allowed for it. Any other payload type is ignored.
             if (!(!_controler.ChartVisible || FutureHelper.IsForbidQuamevikOrder(security, false) ||
                   Security.IsNullOrBad(security) ||
-                  FutureHelper.IsForbidQuamevikOrder(security, out Security security1)))
+                  FutureHelper.IsForbidQuamevikOrder(security, out Security convertSecurity)))
             {
                 if (!(conditionOrders is List<FuturesConditionOrder> conditions))
                     return;
@@ -581,24 +581,24 @@ namespace Weldalio.DataVisualization.Component
                     { Status = RightStatus.BeforeRight, IsVolumeExclude = false };
                 var candlesFields = new List<Field> { QuoteFields.close };
 
-                var data2 = await NewProtocol.DataCenter
+                var dayCandleData = await NewProtocol.DataCenter
                     .RequestCandleV2(tempSecu, Periods.day, 1, "0", candlesFields.ConverListFiled(),
                         rightArgs);
-                var kRecords2 = new CandleReplyDataV2(data2, Periods.day);
+                var dayCandles = new CandleReplyDataV2(dayCandleData, Periods.day);
 
                 // The daily candle reply is discarded if it names a different security, or if the
                 // chart security changed during the await.
-                if (Security.IsNullOrBad(kRecords2.RequestSecurity) == false
-                    && kRecords2.RequestSecurity != tempSecu
+                if (Security.IsNullOrBad(dayCandles.RequestSecurity) == false
+                    && dayCandles.RequestSecurity != tempSecu
                     || tempSecu != security)
                 {
                     return;
                 }
 
-                if (kRecords2.data.Count > 0)
+                if (dayCandles.data.Count > 0)
                 {
                     // With a count of 1, the last element is the most recent daily bar.
-                    var tmpitem = kRecords2.data[kRecords2.data.Count - 1];
+                    var tmpitem = dayCandles.data[dayCandles.data.Count - 1];
                     if (tmpitem.ContainsKey(QuoteFields.close) && !tmpitem[QuoteFields.close].IsBad())
                     {
                         lastest = tmpitem[QuoteFields.close].ValueAsDouble();
@@ -651,12 +651,12 @@ namespace Weldalio.DataVisualization.Component
             push_jobs.Clear();
         }
 
-        private void SubscribtorPushed(DataPushJob push_job, DataResponse rsp_v2)
+        private void SubscribtorPushed(DataPushJob push_job, DataResponse response)
         {
             // Pushes that do not include the current security are ignored, including late pushes
             // for a previous one.
-            if (!((rsp_v2 as DataResponseV2).AsPushChanged().ContainsKey(security))) return;
-            Dictionary<Field, object> item = new GenericSubscribePushData(rsp_v2 as DataResponseV2, reqFields).find_data_by_security(security);
+            if (!((response as DataResponseV2).AsPushChanged().ContainsKey(security))) return;
+            Dictionary<Field, object> item = new GenericSubscribePushData(response as DataResponseV2, reqFields).find_data_by_security(security);
            
             if (item == null)
                 return;
