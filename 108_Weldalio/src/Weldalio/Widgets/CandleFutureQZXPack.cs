@@ -219,11 +219,11 @@ namespace Weldalio.Widgets
                     // BinarySearch only works because each list in dic_mavol_list is in ascending
                     // time order. A negative result means that date has no average, and the point
                     // is simply not added.
-                    int index1 = list.BinarySearch(cmp, new mavol_data_compare());
+                    int barIndex = list.BinarySearch(cmp, new mavol_data_compare());
 
-                    if (index1 >= 0)
+                    if (barIndex >= 0)
                     {
-                        var bar = list[index1];
+                        var bar = list[barIndex];
                         mavol_data.points.Add(new polyline_point(bar.volume, bar.time));
                         if (bar.volume > max_k_value)
                         {
@@ -540,13 +540,13 @@ namespace Weldalio.Widgets
             {
                 return result;
             }
-            var mavol2 = mavol.volume;
+            var before_volume = mavol.volume;
             SeriesMark mark = SeriesMark.None;
-            if (mavol_volumn > mavol2)
+            if (mavol_volumn > before_volume)
             {
                 mark = SeriesMark.Raise;
             }
-            else if (mavol_volumn < mavol2)
+            else if (mavol_volumn < before_volume)
             {
                 mark = SeriesMark.Drop;
             }
