@@ -232,44 +232,44 @@ namespace Weldalio.Core
                 var item_dictionary = new Dictionary<Field, FieldValue>();
                 foreach (var item_xe in codevalue.Elements())
                 {
-                    var value_0 = item_xe.Value;
-                    var type_0 = types[seq];
+                    var cell_text = item_xe.Value;
+                    var cell_type = types[seq];
 
                     if (seq == 0)
                     {
-                        var security0 = market == null ? Security.FromString(value_0) : Security.FromString($"{market.ToString()}{value_0}");
-                        securities.Add(security0);
-                        data[security0] = item_dictionary;
+                        var row_security = market == null ? Security.FromString(cell_text) : Security.FromString($"{market.ToString()}{cell_text}");
+                        securities.Add(row_security);
+                        data[row_security] = item_dictionary;
                         seq += 1;
                         continue;
                     }
 
-                    if (value_0 == "-")
+                    if (cell_text == "-")
                     {
                         item_dictionary[ifields[seq - 1]] = FieldValue.bad_value;
                     }
-                    else if (type_0 == "double" || type_0 == "DOUBLE")
+                    else if (cell_type == "double" || cell_type == "DOUBLE")
                     {
                         var double_value = 0.0;
-                        if (double.TryParse(value_0, out double_value))
+                        if (double.TryParse(cell_text, out double_value))
                         {
                             item_dictionary[ifields[seq - 1]] = new FieldValue(double_value);
                         }
                     }
-                    else if (type_0 == "long" || type_0 == "LONG")
+                    else if (cell_type == "long" || cell_type == "LONG")
                     {
                         var long_value = (long)0;
-                        if (!long.TryParse(value_0, out long_value))
+                        if (!long.TryParse(cell_text, out long_value))
                         {
                             var double_v = 0.0;
-                            double.TryParse(value_0, out double_v);
+                            double.TryParse(cell_text, out double_v);
                             long_value = (long)double_v;
                         }
                         item_dictionary[ifields[seq - 1]] = new FieldValue(long_value);
                     }
                     else
                     {
-                        item_dictionary[ifields[seq - 1]] = new FieldValue(value_0);
+                        item_dictionary[ifields[seq - 1]] = new FieldValue(cell_text);
                     }
                     seq += 1;
                 }
