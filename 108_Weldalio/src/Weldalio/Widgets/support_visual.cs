@@ -72,7 +72,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public override void plot(visual_data data)
         {
-            grid_data data1 = data as grid_data;
+            grid_data grid = data as grid_data;
             DrawingContext dc = null;
             try
             {
@@ -81,7 +81,7 @@ namespace Weldalio.Widgets
                 dc = this.RenderOpen();
                 if (data != null)
                 {
-                    this.zero_point = FindZeroPoint(data1);
+                    this.zero_point = FindZeroPoint(grid);
                 }
                 // A half width or height of zero means the origin lies on that plot edge;
                 // quadrants with no extent get no guides or arcs.
