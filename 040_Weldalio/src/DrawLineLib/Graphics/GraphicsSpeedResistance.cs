@@ -99,8 +99,8 @@ namespace Weldalio.DrawLineLib.Graphics
                     foreach (KeyValuePair<Point, string> item in _speedTaggingPoints)
                     {
                         FormattedText formattedText = HelperFunctions.GetFormattedText(item.Value, brush, Theme.Fonts[FontKeys.Smallest]);
-                        Point point2 = new Point(item.Key.X, item.Key.Y);
-                        drawingContext.DrawText(formattedText, point2);
+                        Point labelOrigin = new Point(item.Key.X, item.Key.Y);
+                        drawingContext.DrawText(formattedText, labelOrigin);
                     }
                     DrawSpeedAngleText(drawingContext);
                 }
@@ -421,8 +421,8 @@ namespace Weldalio.DrawLineLib.Graphics
                         lineConfig.FirstPoint = refLineEnd;
                         // Label position comes from GetCircleLineCrossPoint on the main ray,
                         // nudged 10 right and 12 toward the start's level.
-                        Point circleLineCrossPoint2 = DrawlineUtil.GetCircleLineCrossPoint(_lineStart, _lineEnd, refLineStart);
-                        point = (_lineEnd.Y < _lineStart.Y) ? new Point(circleLineCrossPoint2.X + 10, circleLineCrossPoint2.Y + 12) : new Point(circleLineCrossPoint2.X + 10, circleLineCrossPoint2.Y - 12);
+                        Point labelCrossPoint = DrawlineUtil.GetCircleLineCrossPoint(_lineStart, _lineEnd, refLineStart);
+                        point = (_lineEnd.Y < _lineStart.Y) ? new Point(labelCrossPoint.X + 10, labelCrossPoint.Y + 12) : new Point(labelCrossPoint.X + 10, labelCrossPoint.Y - 12);
                     }
                     // Labels are keyed by position: a second scale landing on the same point keeps
                     // the first label.
