@@ -57,18 +57,18 @@ namespace Module.TransactionDetails
         List<Security> list_Sec = new List<Security>();
         Dictionary<Security,string> dic_sec_to_name = new Dictionary<Security,string>();
 
-        private CheckBox check_zm = new CheckBox() { Content = "主买", IsChecked = true };
-        private CheckBox check_zm1 = new CheckBox() { Content = "主卖", IsChecked = true };
-        private CheckBox check_bm = new CheckBox() { Content = "被买", IsChecked = true };
-        private CheckBox check_bm1 = new CheckBox() { Content = "被卖", IsChecked = true };
+        private CheckBox check_active_buy = new CheckBox() { Content = "主买", IsChecked = true };
+        private CheckBox check_active_sell = new CheckBox() { Content = "主卖", IsChecked = true };
+        private CheckBox check_passive_buy = new CheckBox() { Content = "被买", IsChecked = true };
+        private CheckBox check_passive_sell = new CheckBox() { Content = "被卖", IsChecked = true };
         /// <summary>
         /// Mirror the four check boxes so the reply handler and the parsers can read plain fields
         /// instead of touching the controls.
         /// </summary>
-        bool zm = true;
-        bool zm1 = true;
-        bool bm = true;
-        bool bm1 = true;
+        bool show_active_buy = true;
+        bool show_active_sell = true;
+        bool show_passive_buy = true;
+        bool show_passive_sell = true;
 
         private Button btn_timer = new Button() { Content = "定时下载" };
         int timer_value = 30;
@@ -214,7 +214,7 @@ namespace Module.TransactionDetails
             picker.SelectedDate = DateTime.Today;
             dp.Children.Add(picker);
             dp.Children.Add(number_box);
-            number_box.TextChanged += (s1, e1) =>
+            number_box.TextChanged += (sender, e) =>
             {
                 string str_limit = number_box.Text;
                 double nm;
@@ -226,13 +226,13 @@ namespace Module.TransactionDetails
             number_box.Text = "3000";
             dp.LastChildFill = false;
 
-            StackPanel dp1 = new StackPanel() { Orientation = Orientation.Horizontal };
-            dp1.Children.Add(data_grid);
+            StackPanel results_panel = new StackPanel() { Orientation = Orientation.Horizontal };
+            results_panel.Children.Add(data_grid);
 
             DockPanel.SetDock(tb_box, Dock.Left);
             DockPanel.SetDock(data_grid, Dock.Right);
 
-            m_tip_rootPanel.Children.Add(dp1);
+            m_tip_rootPanel.Children.Add(results_panel);
 
             data_grid.MouseDoubleClick += (sender, e) =>
             {
@@ -240,30 +240,30 @@ namespace Module.TransactionDetails
                 if (selected == null)
                     return;
                 string tb_text = selected.code;
-                List<string> ss2 = new List<string>() { tb_text };
-                SearchLikeSecurityRequestArgs args = new SearchLikeSecurityRequestArgs(ss2);
+                List<string> codes = new List<string>() { tb_text };
+                SearchLikeSecurityRequestArgs args = new SearchLikeSecurityRequestArgs(codes);
                 // Looks the code up as a security, then switches to the quote page and casts the
                 // first match to it. A bad or empty match does nothing.
-                DataService.Current.Provider.SendRequest(args).DoneUI(delegate(Requestor x, ReplyData data1)
+                DataService.Current.Provider.SendRequest(args).DoneUI(delegate(Requestor x, ReplyData reply)
                 {
-                    SearchLikeSecurityReplyData cc = data1 as SearchLikeSecurityReplyData;
+                    SearchLikeSecurityReplyData cc = reply as SearchLikeSecurityReplyData;
                     GC_Timer_Instance.GetInstance().AddNewRequest(x);
                     if (cc.securities.Count > 0)
                     {
-                        Security s1 = cc.securities[0];
-                        if (!s1.IsBad)
+                        Security first_security = cc.securities[0];
+                        if (!first_security.IsBad)
                         {
-                            var args1 = new KeyboardElfResultCastArgs()
+                            var cast_args = new KeyboardElfResultCastArgs()
                             {
                                 block = Blocks.iWencai,
                                 securities = cc.securities,
-                                new_security = s1,
+                                new_security = first_security,
                                 from_type = where_from_type.TransactionDetails_Page
                             };
                             // The page switch must come before the cast command, so the quotation
                             // page exists when it receives the security.
                             ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.QuotationPage, (KeyboardElfResultCastArgs)null);
-                            ConsoleCommands.keyboard_elf_result_cast.command.Execute(args1,System.Windows.Application.Current.MainWindow);
+                            ConsoleCommands.keyboard_elf_result_cast.command.Execute(cast_args,System.Windows.Application.Current.MainWindow);
                         }
                     }
                 });
@@ -271,17 +271,17 @@ namespace Module.TransactionDetails
                 e.Handled = true;
             };
 
-            dp.Children.Add(check_zm);
-            dp.Children.Add(check_zm1);
-            dp.Children.Add(check_bm);
-            dp.Children.Add(check_bm1);
+            dp.Children.Add(check_active_buy);
+            dp.Children.Add(check_active_sell);
+            dp.Children.Add(check_passive_buy);
+            dp.Children.Add(check_passive_sell);
 
             tb_box.AcceptsReturn = true;
             tb_box.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
             DockPanel.SetDock(tb_box, Dock.Top);
             DockPanel.SetDock(tb, Dock.Top);
 
-            data_grid.Loaded += (s1, e1) =>
+            data_grid.Loaded += (sender, e) =>
             {
                 // The view is taken from ItemsSource, so this must run after ItemsSource is
                 // assigned. That assignment happens later in this constructor, before Loaded can
@@ -311,37 +311,37 @@ namespace Module.TransactionDetails
                 th.Start();
             };
 
-            check_zm.Checked += (sender, e) =>
+            check_active_buy.Checked += (sender, e) =>
             {
-                zm = true;
+                show_active_buy = true;
             };
-            check_zm.Unchecked += (sender, e) =>
+            check_active_buy.Unchecked += (sender, e) =>
             {
-                zm = false;
+                show_active_buy = false;
             };
-            check_zm1.Checked += (sender, e) =>
+            check_active_sell.Checked += (sender, e) =>
             {
-                zm1 = true;
+                show_active_sell = true;
             };
-            check_zm1.Unchecked += (sender, e) =>
+            check_active_sell.Unchecked += (sender, e) =>
             {
-                zm1 = false;
+                show_active_sell = false;
             };
-            check_bm.Checked += (sender, e) =>
+            check_passive_buy.Checked += (sender, e) =>
             {
-                bm = true;
+                show_passive_buy = true;
             };
-            check_bm.Unchecked += (sender, e) =>
+            check_passive_buy.Unchecked += (sender, e) =>
             {
-                bm = false;
+                show_passive_buy = false;
             };
-            check_bm1.Checked += (sender, e) =>
+            check_passive_sell.Checked += (sender, e) =>
             {
-                bm1 = true;
+                show_passive_sell = true;
             };
-            check_bm1.Unchecked += (sender, e) =>
+            check_passive_sell.Unchecked += (sender, e) =>
             {
-                bm1 = false;
+                show_passive_sell = false;
             };
             data_grid.ItemsSource = list_grid_data;
             data_grid.SelectionMode = DataGridSelectionMode.Single;
@@ -411,9 +411,9 @@ namespace Module.TransactionDetails
                                 continue;
                             DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(vm[0]), -28800);
                             string com = vm[1];
-                            string v1 = vm[2];
+                            string volume_text = vm[2];
                             double pp = Convert.ToDouble(vm[3]);
-                            double vv = Convert.ToDouble(v1);
+                            double vv = Convert.ToDouble(volume_text);
                             // Amount divided by volume gives the average price. For example,
                             // 5,000,000 / 100,000 = 50.00. A zero volume gives an infinite double,
                             // not an exception.
@@ -425,24 +425,24 @@ namespace Module.TransactionDetails
                             is_big = true;
                             // Direction codes are 1 for active buy, 2 for passive buy, -1 for
                             // active sell and -2 for passive sell. Any other code is ignored.
-                            if (com == "1" && zm)
+                            if (com == "1" && show_active_buy)
                             {
                                 Zhudong_Buy += pp;
                                 // Money is shown in units of 10,000 with no decimals. For example,
                                 // 35,200,000 becomes "3520万".
                                 list_all_value.Add(new big_trade_detail_class(dt.ToString("HH:mm:ss"), "主动买入", (pp / 10000).ToString("F0") + "万", ave_value.ToString("F2")));
                             }
-                            else if (com == "2" && bm)
+                            else if (com == "2" && show_passive_buy)
                             {
                                 BeiDong_Buy += pp;
                                 list_all_value.Add(new big_trade_detail_class(dt.ToString("HH:mm:ss"), "被动买入", (pp / 10000).ToString("F0") + "万", ave_value.ToString("F2")));
                             }
-                            else if (com == "-1" && zm1)
+                            else if (com == "-1" && show_active_sell)
                             {
                                 Zhudong_Sell += pp;
                                 list_all_value.Add(new big_trade_detail_class(dt.ToString("HH:mm:ss"), "主动卖出", (pp / 10000).ToString("F0") + "万", ave_value.ToString("F2")));
                             }
-                            else if (com == "-2" && bm1)
+                            else if (com == "-2" && show_passive_sell)
                             {
                                 BeiDong_sell += pp;
                                 list_all_value.Add(new big_trade_detail_class(dt.ToString("HH:mm:ss"), "被动卖出", (pp / 10000).ToString("F0") + "万", ave_value.ToString("F2")));
@@ -625,10 +625,10 @@ namespace Module.TransactionDetails
                             string[] items = text.Split(new char[] { ',' });
                             if (items.Length < 6)
                                 continue;
-                            string l1 = items[0];
+                            string time_text = items[0];
                             string code = items[1];
                             string ma = items[2];
-                            string vol_1 = items[4];
+                            string volume_text = items[4];
                             string value = items[5];
                             // Codes starting with 1, 5 or 01 are skipped. IndexOf(...) == 0 is a
                             // prefix test.
@@ -636,12 +636,12 @@ namespace Module.TransactionDetails
                             {
                                 continue;
                             }
-                            DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(l1), -28800);
+                            DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(time_text), -28800);
                             if (dt.Hour != 9 || dt.Minute != 25)
                             {
                                 continue;
                             }
-                            double vv = Convert.ToDouble(vol_1);
+                            double vv = Convert.ToDouble(volume_text);
                             if (vv < 300000)
                             {
                                 continue;
@@ -680,9 +680,9 @@ namespace Module.TransactionDetails
             ofd.Description = "选择文件夹";
             if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                using (FileStream fs1 = new FileStream(System.AppDomain.CurrentDomain.BaseDirectory + "//over_2000.txt", FileMode.Create))
+                using (FileStream out_stream = new FileStream(System.AppDomain.CurrentDomain.BaseDirectory + "//over_2000.txt", FileMode.Create))
                 {
-                    using (StreamWriter sw = new StreamWriter(fs1, Encoding.Default))
+                    using (StreamWriter sw = new StreamWriter(out_stream, Encoding.Default))
                     {
                         string[] file_list = Directory.GetFiles(ofd.SelectedPath); 
 
@@ -698,17 +698,17 @@ namespace Module.TransactionDetails
                                         string[] items = text.Split(new char[] { ',' });
                                         if (items.Length < 6)
                                             continue;
-                                        string l1 = items[0];
+                                        string time_text = items[0];
                                         string code = items[1];
                                         string ma = items[2];
-                                        string vol_1 = items[4];
+                                        string volume_text = items[4];
                                         string value = items[5];
                                         if (code.IndexOf("1") == 0 || code.IndexOf("5") == 0 || code.IndexOf("9") == 0 || code.IndexOf("01") == 0)
                                         {
                                             continue;
                                         }
-                                        DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(l1), -28800);
-                                        double vv = Convert.ToDouble(vol_1);
+                                        DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(time_text), -28800);
+                                        double vv = Convert.ToDouble(volume_text);
                                         if (vv < 20000000)
                                         {
                                             continue;
@@ -845,10 +845,10 @@ namespace Module.TransactionDetails
         /// </summary>
         void download_url_for_all_code(string url,bool is_first)
         {
-            DateTime dt1 = DateTime.Now;
+            DateTime download_start = DateTime.Now;
             WebClient wc = new WebClient();
             byte[] data = wc.DownloadData(url);
-            string jg = "下载完成，用时:" + (DateTime.Now - dt1).TotalSeconds + "秒";
+            string jg = "下载完成，用时:" + (DateTime.Now - download_start).TotalSeconds + "秒";
             string PageData = Encoding.Default.GetString(data);
             string out_put = jg;
             if (is_first)
@@ -899,18 +899,18 @@ namespace Module.TransactionDetails
                     string[] values = str.Split(new char[] { ',' });
                     if (values.Length < 6)
                         continue;
-                    string l1 = values[0];
+                    string time_text = values[0];
                     string code = values[1];
                     string ma = values[2];
-                    string vol_1 = values[4];
+                    string volume_text = values[4];
                     string value = values[5];
                     // Codes starting with 1, 5, 9, 01 or 20 are skipped.
                     if (code.IndexOf("1") == 0 || code.IndexOf("5") == 0 || code.IndexOf("9") == 0 || code.IndexOf("01") == 0 || code.IndexOf("20") == 0)
                     {
                         continue;
                     }
-                    DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(l1), -28800);
-                    double vv = Convert.ToDouble(vol_1);
+                    DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(time_text), -28800);
+                    double vv = Convert.ToDouble(volume_text);
                     if (vv < limit_money * 10000)
                     {
                         continue;
@@ -920,27 +920,27 @@ namespace Module.TransactionDetails
                     {
                         ll = new List<KeyValuePair<string, double>>();
                     }
-                    if (ma == "1" && zm)
+                    if (ma == "1" && show_active_buy)
                     {
-                        KeyValuePair<string, double> cc1 = new KeyValuePair<string, double>(dt.ToString("MM月dd日HH:mm") + "  " + "主动买入", vv);
-                        ll.Add(cc1);
+                        KeyValuePair<string, double> entry = new KeyValuePair<string, double>(dt.ToString("MM月dd日HH:mm") + "  " + "主动买入", vv);
+                        ll.Add(entry);
                     }
-                    else if (ma == "2" && bm)
+                    else if (ma == "2" && show_passive_buy)
                     {
-                        KeyValuePair<string, double> cc1 = new KeyValuePair<string, double>(dt.ToString("MM月dd日HH:mm") + "  " + "被动买入", vv);
-                        ll.Add(cc1);
+                        KeyValuePair<string, double> entry = new KeyValuePair<string, double>(dt.ToString("MM月dd日HH:mm") + "  " + "被动买入", vv);
+                        ll.Add(entry);
                     }
-                    else if (ma == "-1" && zm1)
+                    else if (ma == "-1" && show_active_sell)
                     {
                         // Sells are stored as negative amounts, so summing gives the net flow, and
                         // the sign marks the direction when counting.
-                        KeyValuePair<string, double> cc1 = new KeyValuePair<string, double>(dt.ToString("MM月dd日HH:mm") + "  " + "主动卖出", -vv);
-                        ll.Add(cc1);
+                        KeyValuePair<string, double> entry = new KeyValuePair<string, double>(dt.ToString("MM月dd日HH:mm") + "  " + "主动卖出", -vv);
+                        ll.Add(entry);
                     }
-                    else if (ma == "-2" && bm1)
+                    else if (ma == "-2" && show_passive_sell)
                     {
-                        KeyValuePair<string, double> cc1 = new KeyValuePair<string, double>(dt.ToString("MM月dd日HH:mm") + "  " + "被动卖出", -vv);
-                        ll.Add(cc1);
+                        KeyValuePair<string, double> entry = new KeyValuePair<string, double>(dt.ToString("MM月dd日HH:mm") + "  " + "被动卖出", -vv);
+                        ll.Add(entry);
                     }
                     // Stores the list even when the direction was filtered out, so such a code
                     // still prints, with zero counts.
