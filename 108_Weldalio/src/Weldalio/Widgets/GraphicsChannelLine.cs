@@ -28,17 +28,17 @@ namespace Weldalio.Widgets
     /// <summary>
     /// 初始化
     /// </summary>
-	public GraphicsChannelLine(Point first_point1, Point second_point1, Point third_point, double lineWidth, Color objectColor, int fuquan_state, int version, bool auto_resize = false)
+	public GraphicsChannelLine(Point firstPoint, Point secondPoint, Point third_point, double lineWidth, Color objectColor, int fuquan_state, int version, bool auto_resize = false)
 	{
       
       //换算预处理
-      first_point1.X = drawline_instance.get_instance().make_point_fix_line(first_point1.X);
-      second_point1.X = drawline_instance.get_instance().make_point_fix_line(second_point1.X);
+      firstPoint.X = drawline_instance.get_instance().make_point_fix_line(firstPoint.X);
+      secondPoint.X = drawline_instance.get_instance().make_point_fix_line(secondPoint.X);
       third_point.X = drawline_instance.get_instance().make_point_fix_line(third_point.X);
       // The X values go through make_point_fix_line before they are stored, as in MoveHandleTo.
       // The property setters store values unchanged, so points set any other way skip this step.
-      first_point = first_point1;
-      second_point = second_point1;
+      first_point = firstPoint;
+      second_point = secondPoint;
       this.third_point = third_point;
       graphicsLineWidth = lineWidth;
       graphicsObjectColor = objectColor;
