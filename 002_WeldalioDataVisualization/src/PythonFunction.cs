@@ -428,25 +428,25 @@ namespace Weldalio.DataVisualization
 
                 string strParamToAnalysic = "";
                 string strNameToAnalysic = "";
-                foreach (string str in temp)
+                foreach (string rawLine in temp)
                 {
-                    string str2 = str;
+                    string line = rawLine;
                     if (curstep != step.function)
                     {
-                        str2 = str.Replace(" ", "");
+                        line = rawLine.Replace(" ", "");
                     }
                     
-                    if (str2 == "#Param")
+                    if (line == "#Param")
                     {
                         curstep = step.param;
                         continue;
                     }
-                    if (str2 == "#Function")
+                    if (line == "#Function")
                     {
                         curstep = step.function;
                         continue;
                     }
-                    if (str2 == "#Color")
+                    if (line == "#Color")
                     {
                         curstep = step.color;
                         continue;
@@ -454,15 +454,15 @@ namespace Weldalio.DataVisualization
 
                     if (curstep == step.param)
                     {
-                        strParamToAnalysic = strParamToAnalysic + str2 + "\r\n";
+                        strParamToAnalysic = strParamToAnalysic + line + "\r\n";
                         Regex paramForJiamizhuce = new Regex("=Param\\([^)]*\\)");        //curve = MA(CLOSE,5)  =Param(10)
-                        Match match = paramForJiamizhuce.Match(str2);
+                        Match match = paramForJiamizhuce.Match(line);
                         // A line of the form name=Param(n) becomes a (name, n) pair. For example,
                         // "curve=MA(CLOSE,5)=Param(10)" gives ("curve=MA(CLOSE,5)", 10). Any other
                         // line is kept as plain text in strParam.
                         if (string.IsNullOrEmpty(match.Value))   //不是加密
                         {
-                            strParam += str2+"\r\n";
+                            strParam += line+"\r\n";
                         }
                         else
                         {
@@ -471,27 +471,27 @@ namespace Weldalio.DataVisualization
                             // FormatException if it has none.
                             int param = Convert.ToInt32(paramvalue.Match(match.Value).Value);
 
-                            string name = str2.Substring(0, str2.IndexOf("=Param"));
+                            string name = line.Substring(0, line.IndexOf("=Param"));
                             ListNameToParam.Add(new KeyValuePair<string, int>(name, param));
                         }
                     }
                     else if (curstep == step.function)          //函数
                     {
-                        strFunction += str2+"\r\n";
+                        strFunction += line+"\r\n";
                     }
                     else if (curstep == step.color)
                     {
-                        strNameToAnalysic += str2 + "\r\n";
+                        strNameToAnalysic += line + "\r\n";
                         // A color line with SetColor(...) is read as comma-separated fields after
                         // all double quotes are stripped. It is only used when it has more than
                         // five fields; other color lines stay as text.
-                        int index = str2.IndexOf("SetColor(");
-                        str2 = str2.Replace("\"", "");
+                        int index = line.IndexOf("SetColor(");
+                        line = line.Replace("\"", "");
                         if (index >= 0) //加密
                         {
                             index = index + 9;
-                            int end = str2.LastIndexOf(");");
-                            string[] color = end >= index ? str2.Substring(index, end - index).Split(',') : new string[0];
+                            int end = line.LastIndexOf(");");
+                            string[] color = end >= index ? line.Substring(index, end - index).Split(',') : new string[0];
                             //设置颜色可能有参数色、ConvertRGB色、英文色 这三种
                             if (color.Length > 5)
                             {
@@ -511,13 +511,13 @@ namespace Weldalio.DataVisualization
                         }
                         else          //色彩
                         {
-                            strColor += str2 + "\r\n";
+                            strColor += line + "\r\n";
                         }
                     }
                     else
                     {
                         // Text before any marker keeps its spaces because it uses the raw line.
-                        strBegin += str + "\r\n";
+                        strBegin += rawLine + "\r\n";
                     }
                 }
             }
@@ -538,16 +538,16 @@ namespace Weldalio.DataVisualization
                 {
                     if (string.IsNullOrEmpty(s))
                         continue;
-                    string s2 = s.Replace(" ", "");
+                    string compactLine = s.Replace(" ", "");
 
                     Regex paramForJiamizhuce = new Regex("=Param\\([^)]*\\)");        //curve = MA(CLOSE,5)  =Param(10)
-                    Match match = paramForJiamizhuce.Match(s2);
+                    Match match = paramForJiamizhuce.Match(compactLine);
                     if (!string.IsNullOrEmpty(match.Value))
                     {
                         Regex paramvalue = new Regex(@"\d+");                       //对跟的参数取值
                         int param = Convert.ToInt32(paramvalue.Match(match.Value).Value);
 
-                        string name = s2.Substring(0, s2.IndexOf("=Param"));
+                        string name = compactLine.Substring(0, compactLine.IndexOf("=Param"));
                         ListNameToParam.Add(new KeyValuePair<string, int>(name, param));
                     }
                 }
@@ -842,21 +842,21 @@ namespace Weldalio.DataVisualization
             if (titles != null)
             foreach (var t in titles)
             {
-                foreach (var t1 in t.ChildNodes)
+                foreach (var child in t.ChildNodes)
                 {
-                    if (t1.Name == "a")
+                    if (child.Name == "a")
                     {
-                        if (t1.InnerText.IndexOf("详情") >= 0)
+                        if (child.InnerText.IndexOf("详情") >= 0)
                             continue;
-                        output_string = output_string + t1.InnerText + "；";
+                        output_string = output_string + child.InnerText + "；";
                     }
                 }
             }
             output_string = output_string + "\r\n\r\n";
 
             string url = "http://basic.10jqka.com.cn/" + CurSecurity.Code + "/equity.html";
-            var docs1 = web.Load(url);
-            var node = docs1.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody");
+            var page = web.Load(url);
+            var node = page.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody");
             
             if (node != null)
             foreach (var tr in node.ChildNodes)
@@ -897,13 +897,13 @@ namespace Weldalio.DataVisualization
                 {
                     foreach (var t in titles)
                     {
-                        foreach (var t1 in t.ChildNodes)
+                        foreach (var child in t.ChildNodes)
                         {
-                            if (t1.Name == "a")
+                            if (child.Name == "a")
                             {
-                                if (t1.InnerText.IndexOf("详情") >= 0)
+                                if (child.InnerText.IndexOf("详情") >= 0)
                                     continue;
-                                output_string = output_string + t1.InnerText + "；";
+                                output_string = output_string + child.InnerText + "；";
                             }
                         }
                     }
@@ -926,13 +926,13 @@ namespace Weldalio.DataVisualization
             {
                 foreach (var t in titles)
                 {
-                    foreach (var t1 in t.ChildNodes)
+                    foreach (var child in t.ChildNodes)
                     {
-                        if (t1.Name == "a")
+                        if (child.Name == "a")
                         {
-                            if (t1.InnerText.IndexOf("详情") >= 0)
+                            if (child.InnerText.IndexOf("详情") >= 0)
                                 continue;
-                            output_string = output_string + t1.InnerText + "；";
+                            output_string = output_string + child.InnerText + "；";
                         }
                     }
                 }
@@ -953,8 +953,8 @@ namespace Weldalio.DataVisualization
             bool is_exist = false;
             string output_string = "";
             string url = "http://basic.10jqka.com.cn/" + CurSecurity.Code + "/equity.html";
-            var docs1 = web.Load(url);
-            var liftban_node = docs1.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody");
+            var page = web.Load(url);
+            var liftban_node = page.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody");
             var nodes = liftban_node != null ? liftban_node.ChildNodes : null;
             if (nodes != null)
             {
@@ -1004,8 +1004,8 @@ namespace Weldalio.DataVisualization
             string output_string = "";
             bool is_exist = false;
             string url = "http://basic.10jqka.com.cn/" + CurSecurity.Code + "/event.html";
-            var docs1 = web.Load(url);
-            var nodes = docs1.DocumentNode.SelectNodes("//*[@id=\"survey\"]/div[2]/div[1]/ul/li");
+            var page = web.Load(url);
+            var nodes = page.DocumentNode.SelectNodes("//*[@id=\"survey\"]/div[2]/div[1]/ul/li");
             if (nodes != null)
             {
                 output_string = "";
