@@ -228,16 +228,16 @@ namespace Weldalio.DataVisualization
             // the way the chart shows them.
             var prevDt = BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
             kdj_dic.TryGetValue(prevDt, out index_item_data preItem);
-            string maCalc1 = "--";
-            string maCalc2 = "--";
-            string maCalc3 = "--";
-            string maCalc4 = "--";
+            string di1Text = "--";
+            string di2Text = "--";
+            string adxText = "--";
+            string adxrText = "--";
             if (item != null)
             {
-                maCalc1 = item.value1.ToString("F2");
-                maCalc2 = item.value2.ToString("F2");
-                maCalc3 = item.value3.ToString("F2");
-                maCalc4 = item.value4.ToString("F2");
+                di1Text = item.value1.ToString("F2");
+                di2Text = item.value2.ToString("F2");
+                adxText = item.value3.ToString("F2");
+                adxrText = item.value4.ToString("F2");
             }
 
             var params_list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleDmiPack, _candleDataHandler.KlinePeriod);
@@ -251,7 +251,7 @@ namespace Weldalio.DataVisualization
                 // The arrow flag is null when there is no previous bar or the value is unchanged;
                 // otherwise true means up and false means down.
                 bool? flag = preItem != null && item.value1 != preItem.value1 ? (bool?)(item.value1 > preItem.value1) : null;
-                args = new MainTitleArgs("DI1:" + maCalc1, lineInfoList[0].ColorIndex, flag,
+                args = new MainTitleArgs("DI1:" + di1Text, lineInfoList[0].ColorIndex, flag,
                     ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(args);
             }
@@ -259,7 +259,7 @@ namespace Weldalio.DataVisualization
             if (lineInfoList[1].IsShow)
             {
                 bool? flag = preItem != null && item.value2 != preItem.value2 ? (bool?)(item.value2 > preItem.value2) : null;
-                args = new MainTitleArgs("DI2:" + maCalc2, lineInfoList[1].ColorIndex, flag,
+                args = new MainTitleArgs("DI2:" + di2Text, lineInfoList[1].ColorIndex, flag,
                     ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(args);
             }
@@ -267,14 +267,14 @@ namespace Weldalio.DataVisualization
             if (lineInfoList[2].IsShow)
             {
                 bool? flag = preItem != null && item.value3 != preItem.value3 ? (bool?)(item.value3 > preItem.value3) : null;
-                args = new MainTitleArgs("ADX:" + maCalc3, lineInfoList[2].ColorIndex, flag,
+                args = new MainTitleArgs("ADX:" + adxText, lineInfoList[2].ColorIndex, flag,
                     ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(args);
             }
             if (lineInfoList[3].IsShow)
             {
                 bool? flag = preItem != null && item.value4 != preItem.value4 ? (bool?)(item.value4 > preItem.value4) : null;
-                args = new MainTitleArgs("ADXR:" + maCalc4, lineInfoList[3].ColorIndex, flag,
+                args = new MainTitleArgs("ADXR:" + adxrText, lineInfoList[3].ColorIndex, flag,
                     ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(args);
             }
@@ -363,8 +363,8 @@ namespace Weldalio.DataVisualization
                 double temp = Math.Abs(low - pre_close);
                 // True range is the largest of high-low, |high-prevClose| and |low-prevClose|. For
                 // example H 12, L 10, prev close 9 gives max(2, 3, 1) = 3.
-                double max1 = Math.Max(Math.Max(high - low, value), temp);
-                vect_MTR.Add(max1);
+                double trueRange = Math.Max(Math.Max(high - low, value), temp);
+                vect_MTR.Add(trueRange);
 
                 double hd = high - pre_high;
                 double ld = pre_low - low;
@@ -381,13 +381,13 @@ namespace Weldalio.DataVisualization
             {
                 // Rolling N-bar sums of true range and directional moves, evaluated at each index
                 // i.
-                double sum1 = formulas.Calc_Sum(vect_MTR, long_N, i);
-                double sum2 = formulas.Calc_Sum(vect_HD, long_N, i);
-                double sum3 = formulas.Calc_Sum(vect_LD, long_N, i);
+                double trueRangeSum = formulas.Calc_Sum(vect_MTR, long_N, i);
+                double upMoveSum = formulas.Calc_Sum(vect_HD, long_N, i);
+                double downMoveSum = formulas.Calc_Sum(vect_LD, long_N, i);
                 // DI is the directional sum as a percentage of the true-range sum. For example an
                 // up sum of 6 over a range sum of 20 gives DI1 = 30.
-                result_di1.Add(sum2 * 100 / sum1);
-                result_di2.Add(sum3 * 100 / sum1);
+                result_di1.Add(upMoveSum * 100 / trueRangeSum);
+                result_di2.Add(downMoveSum * 100 / trueRangeSum);
             }
             List<double> vect_temp1 = new List<double>();
             for (int i = 0; i < result_di1.Count; i++)
