@@ -77,37 +77,37 @@ namespace Weldalio.DataVisualization
             // The three output arrays are filled in place and have one slot per close in source.
             // Index i of mid, upper and lower therefore lines up with list[i].
             formulas.get_boll_data(source.ToArray(), mid, upper, lower, paramList[0], paramList[1]);
-            int num = 0;
+            int bandIndex = 0;
             foreach (CandlePoint point in candleSeriesData.points)
             {
                 // Candles are located by date lookup until one is found past the first position;
                 // every later candle assumes the next position in the cache. This relies on the
                 // visible candles being consecutive and in the same order as the cache keys. While
-                // a date is not found, num is -1 and the next candle is looked up again.
-                if (num <= 0)
+                // a date is not found, bandIndex is -1 and the next candle is looked up again.
+                if (bandIndex <= 0)
                 {
-                    num = list.IndexOf(point.date_time);
+                    bandIndex = list.IndexOf(point.date_time);
                 }
                 else
                 {
-                    num++;
+                    bandIndex++;
                 }
                 // Candles whose position falls outside the computed band arrays are skipped. This
                 // keeps the three band series, the candle copy and kdj_dic the same length, and
                 // all keyed by the same dates.
-                if (num <= mid.Length - 1 && num >= 0)
+                if (bandIndex <= mid.Length - 1 && bandIndex >= 0)
                 {
-                    midPolyLineData.Points.Add(new PolyLinePoint(mid[num], point.date_time));
-                    upperPolyLineData.Points.Add(new PolyLinePoint(upper[num], point.date_time));
-                    lowerPolyLineData.Points.Add(new PolyLinePoint(lower[num], point.date_time));
+                    midPolyLineData.Points.Add(new PolyLinePoint(mid[bandIndex], point.date_time));
+                    upperPolyLineData.Points.Add(new PolyLinePoint(upper[bandIndex], point.date_time));
+                    lowerPolyLineData.Points.Add(new PolyLinePoint(lower[bandIndex], point.date_time));
                     // The visible candles are copied with a zero fifth value, so the candle range
                     // below is taken only from this copy's high and low.
                     CandleSeriesData.Append(new CandlePoint(point.date_time, point.high, point.low, point.open, point.close, 0.0));
                     index_item_data indexItemData = new index_item_data()
                     {
-                        value1 = num < mid.Length ? mid[num] : 0.0,
-                        value2 = num < upper.Length ? upper[num] : 0.0,
-                        value3 = num < lower.Length ? lower[num] : 0.0
+                        value1 = bandIndex < mid.Length ? mid[bandIndex] : 0.0,
+                        value2 = bandIndex < upper.Length ? upper[bandIndex] : 0.0,
+                        value3 = bandIndex < lower.Length ? lower[bandIndex] : 0.0
                     };
                     kdj_dic[point.date_time] = indexItemData;
                 }
@@ -173,25 +173,25 @@ namespace Weldalio.DataVisualization
                     return new Tuple<Point, DateTime>(new Point(0.0, 0.0), date);
                 }
             }
-            Point p2 = plotAreaData.GetPlotArea().TopLeft;
+            Point plotTopLeft = plotAreaData.GetPlotArea().TopLeft;
             int value_to_index = BaseXAxisHandler.GetXAxis().value_to_index(polyLinePoint.DateTime, false);
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             // The x position is the candle slot times the candle pitch plus the margins, centred
             // within the stick. For example, at slot 3 with width 7, interval 2, plot left 10 and
             // margin 4, x = 27 + 10 + 4 + 3 = 44.
-            double x = value_to_index * (candleSeriesData.stickWidth + candleSeriesData.stickInterval) + p2.X + candleSeriesData.leftDefaultMargin + (candleSeriesData.stickWidth - 1.0) / 2.0;
+            double x = value_to_index * (candleSeriesData.stickWidth + candleSeriesData.stickInterval) + plotTopLeft.X + candleSeriesData.leftDefaultMargin + (candleSeriesData.stickWidth - 1.0) / 2.0;
             // The value ratio is inverted because screen y grows downward while values grow
             // upward.
-            double y = plotAreaData.PlotAreaHeight * (1.0 - BaseYAxisHandler.GetYAxis().ConvertValueToRatio(polyLinePoint.Value, double.NaN, false)) + p2.Y;
+            double y = plotAreaData.PlotAreaHeight * (1.0 - BaseYAxisHandler.GetYAxis().ConvertValueToRatio(polyLinePoint.Value, double.NaN, false)) + plotTopLeft.Y;
             return new Tuple<Point, DateTime>(new Point(x, y), polyLinePoint.DateTime);
         }
 
         public override List<MainTitleArgs> GetTitleInfoDataSet(DateTime date)
         {
-            index_item_data index_item_data = null;
+            index_item_data currentItem = null;
             if (kdj_dic.ContainsKey(date))
             {
-                index_item_data = kdj_dic[date];
+                currentItem = kdj_dic[date];
             }
             else
             {
@@ -202,7 +202,7 @@ namespace Weldalio.DataVisualization
             DateTime perNextDate = BaseXAxisHandler.GetXAxis().GetPerNextDate(date, -1);
             // The previous candle's values set the rise or fall marker. If that candle has no
             // entry, or its value is NaN or equal to the current one, no marker is shown.
-            kdj_dic.TryGetValue(perNextDate, out index_item_data index_item_data2);
+            kdj_dic.TryGetValue(perNextDate, out index_item_data previousItem);
             List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
             // The same list instance is reused and returned on every call, so callers see its
             // contents replaced by the next call.
@@ -213,9 +213,9 @@ namespace Weldalio.DataVisualization
             if (indicatorLineInfo[0].IsShow)
             {
                 bool? isLarge;
-                if (index_item_data2 != null && !double.IsNaN(index_item_data2.value1) && index_item_data.value1 != index_item_data2.value1)
+                if (previousItem != null && !double.IsNaN(previousItem.value1) && currentItem.value1 != previousItem.value1)
                 {
-                    isLarge = (index_item_data.value1 > index_item_data2.value1) ? new bool?(true) : ((index_item_data.value1 < index_item_data2.value1) ? new bool?(false) : ((bool?)null));
+                    isLarge = (currentItem.value1 > previousItem.value1) ? new bool?(true) : ((currentItem.value1 < previousItem.value1) ? new bool?(false) : ((bool?)null));
                 }
                 else
                 {
@@ -223,36 +223,36 @@ namespace Weldalio.DataVisualization
                 }
                 // A NaN band value, for example before enough history exists, is shown as 0.00
                 // instead of NaN.
-                MainTitleArgs item2 = new MainTitleArgs("MID:" + (double.IsNaN(index_item_data.value1) ? "0.00" : index_item_data.value1.ToString("F2")) + " ", indicatorLineInfo[0].ColorIndex, isLarge, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(item2);
+                MainTitleArgs lineArgs = new MainTitleArgs("MID:" + (double.IsNaN(currentItem.value1) ? "0.00" : currentItem.value1.ToString("F2")) + " ", indicatorLineInfo[0].ColorIndex, isLarge, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(lineArgs);
             }
             if (indicatorLineInfo[1].IsShow)
             {
                 bool? isLarge;
-                if (index_item_data2 != null && !double.IsNaN(index_item_data2.value2) && index_item_data.value2 != index_item_data2.value2)
+                if (previousItem != null && !double.IsNaN(previousItem.value2) && currentItem.value2 != previousItem.value2)
                 {
-                    isLarge = ((index_item_data.value2 > index_item_data2.value2) ? new bool?(true) : ((index_item_data.value2 < index_item_data2.value2) ? new bool?(false) : ((bool?)null)));
+                    isLarge = ((currentItem.value2 > previousItem.value2) ? new bool?(true) : ((currentItem.value2 < previousItem.value2) ? new bool?(false) : ((bool?)null)));
                 }
                 else
                 {
                     isLarge = null;
                 }
-                MainTitleArgs item2 = new MainTitleArgs("UPPER:" + (double.IsNaN(index_item_data.value2) ? "0.00" : index_item_data.value2.ToString("F2")) + " ", indicatorLineInfo[1].ColorIndex, isLarge, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(item2);
+                MainTitleArgs lineArgs = new MainTitleArgs("UPPER:" + (double.IsNaN(currentItem.value2) ? "0.00" : currentItem.value2.ToString("F2")) + " ", indicatorLineInfo[1].ColorIndex, isLarge, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(lineArgs);
             }
             if (indicatorLineInfo[2].IsShow)
             {
                 bool? isLarge;
-                if (index_item_data2 != null && !double.IsNaN(index_item_data2.value3) && index_item_data.value3 != index_item_data2.value3)
+                if (previousItem != null && !double.IsNaN(previousItem.value3) && currentItem.value3 != previousItem.value3)
                 {
-                    isLarge = ((index_item_data.value3 > index_item_data2.value3) ? new bool?(true) : ((index_item_data.value3 < index_item_data2.value3) ? new bool?(false) : ((bool?)null)));
+                    isLarge = ((currentItem.value3 > previousItem.value3) ? new bool?(true) : ((currentItem.value3 < previousItem.value3) ? new bool?(false) : ((bool?)null)));
                 }
                 else
                 {
                     isLarge = null;
                 }
-                MainTitleArgs item2 = new MainTitleArgs("LOWER:" + (double.IsNaN(index_item_data.value3) ? "0.00" : index_item_data.value3.ToString("F2")) + " ", indicatorLineInfo[2].ColorIndex, isLarge, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(item2);
+                MainTitleArgs lineArgs = new MainTitleArgs("LOWER:" + (double.IsNaN(currentItem.value3) ? "0.00" : currentItem.value3.ToString("F2")) + " ", indicatorLineInfo[2].ColorIndex, isLarge, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(lineArgs);
             }
             return titleArgsList;
         }
