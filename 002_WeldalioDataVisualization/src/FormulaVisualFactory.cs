@@ -1313,13 +1313,13 @@ namespace Weldalio.DataVisualization
                     {
                         continue;
                     }
-                    var val2 = rightSiteData.ListData[0];
+                    var rightValue = rightSiteData.ListData[0];
                     DoubleCollection dash = new DoubleCollection { 3, 5 };
                     var color = ColorTranslator.FromHtml(lefSiteData.Color);     //16进制颜色转换
                     var pen = Factory.CreateFrozenPen(Factory.CreateFrozenSolidColorBrush(System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B))
                                                          , 1, new DashStyle(dash, 0));
 
-                    var item = new ColumnPonit(lefSiteData.time, val, val2, pen, false, -1);
+                    var item = new ColumnPonit(lefSiteData.time, val, rightValue, pen, false, -1);
                     item.isFill = false;
                     seriesData.points.Add(item);
                 }
@@ -1476,7 +1476,7 @@ namespace Weldalio.DataVisualization
             {
                 foreach (var item in line.ListData)
                 {
-                    var val2 = item.ListData[0];
+                    var itemValue = item.ListData[0];
                     ImageParameter param = new ImageParameter { ImageSource = imageSource };
                     var index = _candleDataHandler.GetIndexByDatetime(item.time);
                     var plotX = index * (stickWidth + stickInterval) + leftDefaultMargin + plotArea.Left + 0.5 * stickWidth;
@@ -1485,7 +1485,7 @@ namespace Weldalio.DataVisualization
                         plotX = plotArea.Left;
                     }
 
-                    var plotY = plotHeight * (1 - yAxis.ConvertValueToRatio(val2)) + plotArea.Top;
+                    var plotY = plotHeight * (1 - yAxis.ConvertValueToRatio(itemValue)) + plotArea.Top;
                     // Each image is centered on the bar and hangs below the value. It is kept only
                     // when both corners lie inside the plot.
                     Point p1 = new Point(plotX, plotY);
@@ -1840,7 +1840,7 @@ namespace Weldalio.DataVisualization
 
                         // Screen-space slope. A zero X span counts as 1, so the value is never
                         // divided by zero.
-                        var slope2 = ((plotX2 - plotX1) == 0 ? 1 : ((plotY2 - plotY1) / (plotX2 - plotX1)));
+                        var screenSlope = ((plotX2 - plotX1) == 0 ? 1 : ((plotY2 - plotY1) / (plotX2 - plotX1)));
                         var p1 = t1;
                         var p2 = t2;
                         var p3 = plotArea.TopLeft;
@@ -1896,7 +1896,7 @@ namespace Weldalio.DataVisualization
                                 }
                             }
                             //横着延伸到边界
-                            if (slope2 == 0)
+                            if (screenSlope == 0)
                             {
                                 t1 = new Point(plotArea.TopLeft.X, t1.Y);
                                 t2 = new Point(plotX, t1.Y);
@@ -1909,7 +1909,7 @@ namespace Weldalio.DataVisualization
                             // the price direction.
                             if ((int)ExpandLineDirection.LEFT_DIRECTION == expand)
                             {
-                                if (slope2 < 0)
+                                if (screenSlope < 0)
                                 {
                                     p3 = plotArea.BottomLeft;
                                     p4 = new Point(plotX, plotArea.BottomRight.Y);
@@ -1922,7 +1922,7 @@ namespace Weldalio.DataVisualization
                             }
                             else if ((int)ExpandLineDirection.RIGHT_DIRECTION == expand)
                             {
-                                if (slope2 < 0)
+                                if (screenSlope < 0)
                                 {
                                     p3 = plotArea.TopLeft;
                                     p4 = new Point(plotX, plotArea.TopRight.Y);
@@ -1959,7 +1959,7 @@ namespace Weldalio.DataVisualization
                             {
                                 // A flat line never meets the top or bottom edge, so it is
                                 // stretched by hand to the left edge or the last bar.
-                                if (slope2 == 0)
+                                if (screenSlope == 0)
                                 {
                                     if (expand == (int)ExpandLineDirection.LEFT_DIRECTION)
                                     {
@@ -2132,14 +2132,14 @@ namespace Weldalio.DataVisualization
                         // Extension runs only when no offset was given.
                         if (stickHorizontalOffset1 <= 0)
                         {
-                            var slope2 = ((plotX2 - plotX1) == 0 ? 1 : ((plotY2 - plotY1) / (plotX2 - plotX1)));
+                            var screenSlope = ((plotX2 - plotX1) == 0 ? 1 : ((plotY2 - plotY1) / (plotX2 - plotX1)));
                             var p1 = t1;
                             var p2 = t2;
                             // 默认情况 这里最后扩展到水平线终点， expand 等于 1时候， 左边， 等于2 是右边
                             var p3 = plotArea.TopLeft;
                             var p4 = new Point(plotX, plotArea.TopRight.Y);
                             // 删除竖线（）
-                            if (slope2 == 0)
+                            if (screenSlope == 0)
                             {
                                 p3 = plotArea.TopLeft;
                                 p4 = plotArea.BottomLeft;
@@ -2176,7 +2176,7 @@ namespace Weldalio.DataVisualization
                             p3 = plotArea.BottomLeft;
                             p4 = new Point(plotX, plotArea.BottomRight.Y);
                             // 删除竖线（）
-                            if (slope2 == 0)
+                            if (screenSlope == 0)
                             {
                                 p3 = new Point(plotX, plotArea.TopRight.Y);
                                 p4 = new Point(plotX, plotArea.BottomRight.Y);
@@ -2264,8 +2264,8 @@ namespace Weldalio.DataVisualization
             var leftDefaultMargin = _candleDataHandler.GetCandleSeriesData().leftDefaultMargin;
 
             // The first gradient color also serves as the solid color of the per-bar bands.
-            var color0 = ColorTranslator.FromHtml(gradientColor1.ToString());     //16进制颜色转换
-            var brush = Factory.CreateFrozenSolidColorBrush(Color.FromArgb(color0.A, color0.R, color0.G, color0.B));
+            var bandColor = ColorTranslator.FromHtml(gradientColor1.ToString());     //16进制颜色转换
+            var brush = Factory.CreateFrozenSolidColorBrush(Color.FromArgb(bandColor.A, bandColor.R, bandColor.G, bandColor.B));
 
             if (checkLastIndex && line.ListData.Count > 0)
             {
@@ -2274,19 +2274,19 @@ namespace Weldalio.DataVisualization
                 var p2 = plotArea.BottomRight;
                 // The full background also covers the right tag area next to the plot.
                 p2.X += _plotAreaData.RightTagWidth;
-                LinearGradientBrush brush1;
+                LinearGradientBrush gradientBrush;
                 // Direction 0 is a left-to-right gradient; any other value is top-to-bottom.
                 if (gradientDirection == 0)
                 {
-                    brush1 = new LinearGradientBrush(gradientColor1, gradientColor2, new Point(0, 0.5), new Point(1, 0.5));
+                    gradientBrush = new LinearGradientBrush(gradientColor1, gradientColor2, new Point(0, 0.5), new Point(1, 0.5));
                 }
                 else
                 {
-                    brush1 = new LinearGradientBrush(gradientColor1, gradientColor2, new Point(0.5, 0), new Point(0.5, 1));
+                    gradientBrush = new LinearGradientBrush(gradientColor1, gradientColor2, new Point(0.5, 0), new Point(0.5, 1));
                 }
                 // Drawn at 60% opacity so the candles show through.
-                brush1.Opacity = 0.6;
-                param.brush = brush1;
+                gradientBrush.Opacity = 0.6;
+                param.brush = gradientBrush;
                 param.rect = new Rect(p1, p2);
                 visual.rectParamter.Add(param);
             }
