@@ -19,8 +19,8 @@ namespace Weldalio.Widgets
         private Chart _linkChart;
 
         private StackPanel panel;
-        private Label label1;
-        private Label label2;
+        private Label detailLabel;
+        private Label profitLabel;
         private Label labelMoNi;
 
         internal PosShowBox()
@@ -31,13 +31,13 @@ namespace Weldalio.Widgets
                 VerticalAlignment = VerticalAlignment.Stretch,
                 Orientation = Orientation.Horizontal,
             };
-            label1 = new Label()
+            detailLabel = new Label()
             {
                 Padding = new Thickness(0),
                 HorizontalAlignment = HorizontalAlignment.Left,
                 VerticalAlignment = VerticalAlignment.Stretch,
             };
-            label2 = new Label()
+            profitLabel = new Label()
             {
                 Padding = new Thickness(0),
                 HorizontalAlignment = HorizontalAlignment.Left,
@@ -59,19 +59,19 @@ namespace Weldalio.Widgets
 
             Content = panel;
 
-            label1.FontSize = 10;
-            label2.FontSize = 10;
+            detailLabel.FontSize = 10;
+            profitLabel.FontSize = 10;
             labelMoNi.FontSize = 10;
 
-            ContentControlExtension.SetBackgroundKey(label1, Keys.Transparent);
-            ContentControlExtension.SetBackgroundKey(label2, Keys.Transparent);
+            ContentControlExtension.SetBackgroundKey(detailLabel, Keys.Transparent);
+            ContentControlExtension.SetBackgroundKey(profitLabel, Keys.Transparent);
             ContentControlExtension.SetBackgroundKey(labelMoNi, Keys.Transparent);
 
             labelMoNi.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#27C2EF"));
 
             panel.Children.Add(labelMoNi);
-            panel.Children.Add(label1);
-            panel.Children.Add(label2);
+            panel.Children.Add(detailLabel);
+            panel.Children.Add(profitLabel);
 
             Visibility = Visibility.Hidden;
             Focusable = false;
@@ -86,10 +86,10 @@ namespace Weldalio.Widgets
             // side; a collapsed simulated-trading tag adds nothing.
             SizeChangedEventHandler fitWidth = (sender, e) =>
             {
-                Width = label1.ActualWidth + label2.ActualWidth + (labelMoNi.Visibility == Visibility.Visible ? labelMoNi.ActualWidth : 0) + 2;
+                Width = detailLabel.ActualWidth + profitLabel.ActualWidth + (labelMoNi.Visibility == Visibility.Visible ? labelMoNi.ActualWidth : 0) + 2;
             };
-            label1.SizeChanged += fitWidth;
-            label2.SizeChanged += fitWidth;
+            detailLabel.SizeChanged += fitWidth;
+            profitLabel.SizeChanged += fitWidth;
             labelMoNi.SizeChanged += fitWidth;
 
         }
@@ -104,7 +104,7 @@ namespace Weldalio.Widgets
 
             // Any side other than "L" is shown as short. Cost is rounded to 3 decimals, e.g.
             // 3512.34567 shows as 3512.346.
-            label1.Content = string.Format("{0}手{1}单  {2}", position.Volumn, position.PosSide.Equals("L") ? "多" : "空", Math.Round(position.Cost, 3));
+            detailLabel.Content = string.Format("{0}手{1}单  {2}", position.Volumn, position.PosSide.Equals("L") ? "多" : "空", Math.Round(position.Cost, 3));
 
             string type = string.Empty;
             // Profit sign selects the colour key: below zero uses the fall brush, zero the neutral
@@ -122,8 +122,8 @@ namespace Weldalio.Widgets
                 type = Weldalio.UI.BrushKeys.DataRise;
             }
 
-            ContentControlExtension.SetForegroundKey(label2, type);
-            label2.Content = " " + Math.Round(position.ProfitFloat, 3).ToString();
+            ContentControlExtension.SetForegroundKey(profitLabel, type);
+            profitLabel.Content = " " + Math.Round(position.ProfitFloat, 3).ToString();
         }
 
         public void InitResting(FutureRestingOrder resting, ChartGroupWidget chartGroup)
@@ -144,7 +144,7 @@ namespace Weldalio.Widgets
                 posSide = resting.PosSide.Equals("B") ? "空" : "多";
             }
 
-            label1.Content = string.Format("{0}手{1}{2}  {3}", resting.Volumn, resting.Direction.Equals("K") ? "开" : "平", posSide, resting.Price);
+            detailLabel.Content = string.Format("{0}手{1}{2}  {3}", resting.Volumn, resting.Direction.Equals("K") ? "开" : "平", posSide, resting.Price);
         }
 
         public void InitStop(FutureStopOrder stop, ChartGroupWidget chartGroup)
@@ -154,7 +154,7 @@ namespace Weldalio.Widgets
             labelMoNi.Visibility = stop.IsMoNi ? Visibility.Visible : Visibility.Collapsed;
 
             // Any stop type other than "P" is labelled as a stop loss.
-            label1.Content = string.Format("{0}手{1}  {2}", stop.Volumn, stop.StopType.Equals("P") ? "止盈" : "止损", stop.Price);
+            detailLabel.Content = string.Format("{0}手{1}  {2}", stop.Volumn, stop.StopType.Equals("P") ? "止盈" : "止损", stop.Price);
         }
 
         // 设置提示框的坐标
@@ -167,10 +167,10 @@ namespace Weldalio.Widgets
 
                 // Converts the time of day as today's date, so both bounds are compared with the
                 // current time on the same day.
-                DateTime t1 = Convert.ToDateTime("11:30");
-                DateTime t2 = Convert.ToDateTime("15:00");
+                DateTime middayBreak = Convert.ToDateTime("11:30");
+                DateTime marketClose = Convert.ToDateTime("15:00");
                 // 11:30 - 15:00 显示在左侧, 其余时间显示在右侧
-                left = t1.CompareTo(DateTime.Now) < 0 && !(t2.CompareTo(DateTime.Now) < 0);
+                left = middayBreak.CompareTo(DateTime.Now) < 0 && !(marketClose.CompareTo(DateTime.Now) < 0);
             }
             SetLeftMargin(left, parentWidth);
         }
