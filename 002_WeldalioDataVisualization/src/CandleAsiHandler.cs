@@ -231,8 +231,8 @@ namespace Weldalio.DataVisualization
                     isAdd = null;
                 }
 
-                var targ1 = new MainTitleArgs("ASI:" + rText, lineInfoList[0].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
-                this.titleArgsList.Add(targ1);
+                var asiArgs = new MainTitleArgs("ASI:" + rText, lineInfoList[0].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
+                this.titleArgsList.Add(asiArgs);
             }
 
             if (lineInfoList[1].IsShow)
@@ -247,8 +247,8 @@ namespace Weldalio.DataVisualization
                     isAdd = null;
                 }
 
-                var targ2 = new MainTitleArgs("ASIT:" + bText, lineInfoList[1].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
-                this.titleArgsList.Add(targ2);
+                var asitArgs = new MainTitleArgs("ASIT:" + bText, lineInfoList[1].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
+                this.titleArgsList.Add(asitArgs);
             }
 
             return this.titleArgsList;
