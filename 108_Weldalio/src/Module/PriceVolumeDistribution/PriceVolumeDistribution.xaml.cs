@@ -179,38 +179,38 @@ namespace Module.PriceVolumeDistribution
             background_border_convert.max_panel_width = max_panel_width;
             binding_background_border.Converter = background_border_convert;
             backgroud_border.SetBinding(FrameworkElement.WidthProperty, binding_background_border);
-            FrameworkElementFactory dockpanle1 = new FrameworkElementFactory(typeof(DockPanel));
-            dockpanle1.SetValue(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Left);
-            dockpanle1.SetValue(FrameworkElement.HeightProperty, 15d);
-            System.Windows.Data.Binding binding_dockpanle1 = new System.Windows.Data.Binding(e.PropertyName);
-            width_Convert dockpanle1_convert = new width_Convert();
-            dockpanle1_convert.m_width_id = 0;
-            dockpanle1_convert.max_panel_width = max_panel_width;
-            binding_dockpanle1.Converter = dockpanle1_convert;
-            dockpanle1.SetBinding(FrameworkElement.WidthProperty, binding_dockpanle1);
-            FrameworkElementFactory rect2 = new FrameworkElementFactory(typeof(Rectangle));
-            // Both rectangles dock left inside a panel sized to the full bar width. rect2 is
-            // appended first, so its remainder segment sits left of rect1's ratio segment, and
+            FrameworkElementFactory bar_panel = new FrameworkElementFactory(typeof(DockPanel));
+            bar_panel.SetValue(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Left);
+            bar_panel.SetValue(FrameworkElement.HeightProperty, 15d);
+            System.Windows.Data.Binding binding_bar_panel = new System.Windows.Data.Binding(e.PropertyName);
+            width_Convert bar_panel_convert = new width_Convert();
+            bar_panel_convert.m_width_id = 0;
+            bar_panel_convert.max_panel_width = max_panel_width;
+            binding_bar_panel.Converter = bar_panel_convert;
+            bar_panel.SetBinding(FrameworkElement.WidthProperty, binding_bar_panel);
+            FrameworkElementFactory outer_rect = new FrameworkElementFactory(typeof(Rectangle));
+            // Both rectangles dock left inside a panel sized to the full bar width. outer_rect is
+            // appended first, so its remainder segment sits left of inner_rect's ratio segment, and
             // together they fill the bar.
-            FrameworkElementFactory rect1 = new FrameworkElementFactory(typeof(Rectangle));
-            rect2.SetValue(FrameworkElement.HeightProperty, 15d);
-            rect2.SetValue(DockPanel.DockProperty, Dock.Left);
-            rect2.SetValue(Shape.FillProperty, QuickBrushes.DataFall);//设置外盘柱状颜色
-            System.Windows.Data.Binding binding2 = new System.Windows.Data.Binding(e.PropertyName);//外盘柱状宽度binding
-            width_Convert rect2_convert = new width_Convert();
-            rect2_convert.m_width_id = 1;
-            rect2_convert.max_panel_width = max_panel_width;
-            binding2.Converter = rect2_convert;
-            rect2.SetBinding(FrameworkElement.WidthProperty, binding2);
-            rect1.SetValue(FrameworkElement.HeightProperty, 15d);
-            rect1.SetValue(DockPanel.DockProperty, Dock.Left);
-            rect1.SetValue(Shape.FillProperty, QuickBrushes.DataRise);//设置以成交量和柱状颜色
-            System.Windows.Data.Binding binding1 = new System.Windows.Data.Binding(e.PropertyName);//内盘柱状宽度binding
-            width_Convert rect1_convert = new width_Convert();
-            rect1_convert.m_width_id = 2;
-            rect1_convert.max_panel_width = max_panel_width;
-            binding1.Converter = rect1_convert;
-            rect1.SetBinding(FrameworkElement.WidthProperty, binding1);
+            FrameworkElementFactory inner_rect = new FrameworkElementFactory(typeof(Rectangle));
+            outer_rect.SetValue(FrameworkElement.HeightProperty, 15d);
+            outer_rect.SetValue(DockPanel.DockProperty, Dock.Left);
+            outer_rect.SetValue(Shape.FillProperty, QuickBrushes.DataFall);//设置外盘柱状颜色
+            System.Windows.Data.Binding binding_outer_rect = new System.Windows.Data.Binding(e.PropertyName);//外盘柱状宽度binding
+            width_Convert outer_rect_convert = new width_Convert();
+            outer_rect_convert.m_width_id = 1;
+            outer_rect_convert.max_panel_width = max_panel_width;
+            binding_outer_rect.Converter = outer_rect_convert;
+            outer_rect.SetBinding(FrameworkElement.WidthProperty, binding_outer_rect);
+            inner_rect.SetValue(FrameworkElement.HeightProperty, 15d);
+            inner_rect.SetValue(DockPanel.DockProperty, Dock.Left);
+            inner_rect.SetValue(Shape.FillProperty, QuickBrushes.DataRise);//设置以成交量和柱状颜色
+            System.Windows.Data.Binding binding_inner_rect = new System.Windows.Data.Binding(e.PropertyName);//内盘柱状宽度binding
+            width_Convert inner_rect_convert = new width_Convert();
+            inner_rect_convert.m_width_id = 2;
+            inner_rect_convert.max_panel_width = max_panel_width;
+            binding_inner_rect.Converter = inner_rect_convert;
+            inner_rect.SetBinding(FrameworkElement.WidthProperty, binding_inner_rect);
             FrameworkElementFactory text = new FrameworkElementFactory(typeof(TextBlock));
             text.SetValue(FrameworkElement.HeightProperty, 17d);
             text.SetValue(Control.ForegroundProperty, QuickBrushes.DataMacro);
@@ -223,9 +223,9 @@ namespace Module.PriceVolumeDistribution
             text.SetBinding(TextBlock.TextProperty, binding);
             text.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
             text.SetValue(FrameworkElement.MarginProperty, new Thickness(6, 0, 0, 0));
-            dockpanle1.AppendChild(rect2);
-            dockpanle1.AppendChild(rect1);
-            backgroud_border.AppendChild(dockpanle1);
+            bar_panel.AppendChild(outer_rect);
+            bar_panel.AppendChild(inner_rect);
+            backgroud_border.AppendChild(bar_panel);
             dockpanel.AppendChild(backgroud_border);
             dockpanel.AppendChild(text);
             System.Windows.Controls.Primitives.DataGridColumnHeader dg_header = new System.Windows.Controls.Primitives.DataGridColumnHeader() { Content = e.PropertyName };
@@ -408,10 +408,10 @@ namespace Module.PriceVolumeDistribution
                 // Volume is non-zero here, so the bidding ratio text always parses to a finite
                 // number.
                 dr[RATIO] = new ratio_value_data(data_item[RATIO], Convert.ToDouble(data_item[BIDDING_RATIO]), max_transaction, null, total_transaction);
-                double value1 = 0;
-                if (double.TryParse(data_item[BIDDING_RATIO], out value1))
+                double bidding_ratio = 0;
+                if (double.TryParse(data_item[BIDDING_RATIO], out bidding_ratio))
                 {
-                    dr[BIDDING_RATIO] = value1;
+                    dr[BIDDING_RATIO] = bidding_ratio;
                 }
             }
             _is_first_init = false;
@@ -443,12 +443,12 @@ namespace Module.PriceVolumeDistribution
         }
         private void init_page()
         {
-            RowDefinition rd = new RowDefinition();//一共分两行 ，第一行为标题栏，第二行为表
-            page_grid.RowDefinitions.Add(rd);
+            RowDefinition title_row = new RowDefinition();//一共分两行 ，第一行为标题栏，第二行为表
+            page_grid.RowDefinitions.Add(title_row);
             // The title row is fixed at 30 pixels; the table row takes the remaining height.
             page_grid.RowDefinitions[0].Height = new GridLength(30, GridUnitType.Pixel);
-            RowDefinition rd2 = new RowDefinition();
-            page_grid.RowDefinitions.Add(rd2);
+            RowDefinition table_row = new RowDefinition();
+            page_grid.RowDefinitions.Add(table_row);
             Grid.SetRow(dockpanel_title, 0);
             Grid.SetRow(data_grid, 1);
             page_grid.Children.Add(dockpanel_title);
