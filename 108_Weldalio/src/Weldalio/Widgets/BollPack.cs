@@ -240,25 +240,25 @@ namespace Weldalio.Widgets
                         // hold the begin and end in yyyyMMddHHmm form.
                         if (times.Length >= 6)
                         {
-                            string str1 = times[4];
-                            string str2 = times[5];
+                            string beginText = times[4];
+                            string endText = times[5];
 
                             try
                             {
-                                DateTime dt1;
+                                DateTime beginTime;
                                 // If parsing fails, TryParseExact leaves the default DateTime. Two
                                 // failures give a span of 0 seconds, and the Year 1 check will try
                                 // again on the next reply.
-                                DateTime.TryParseExact(str1, "yyyyMMddHHmm", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt1);
+                                DateTime.TryParseExact(beginText, "yyyyMMddHHmm", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out beginTime);
 
-                                DateTime dt2;
-                                DateTime.TryParseExact(str2, "yyyyMMddHHmm", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt2);
+                                DateTime endTime;
+                                DateTime.TryParseExact(endText, "yyyyMMddHHmm", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out endTime);
 
-                                TimeSpan t1 = new TimeSpan(dt1.Ticks);
-                                TimeSpan t2 = new TimeSpan(dt2.Ticks);
-                                this.kcb_series.total_seconds = t2.Subtract(t1).TotalSeconds;
-                                this.kcb_series.begin_time = dt1;
-                                this.kcb_series.end_time = dt2;
+                                TimeSpan beginSpan = new TimeSpan(beginTime.Ticks);
+                                TimeSpan endSpan = new TimeSpan(endTime.Ticks);
+                                this.kcb_series.total_seconds = endSpan.Subtract(beginSpan).TotalSeconds;
+                                this.kcb_series.begin_time = beginTime;
+                                this.kcb_series.end_time = endTime;
                             }
                             catch (Exception)
                             {
@@ -346,7 +346,7 @@ namespace Weldalio.Widgets
                     upr_dt.points[i].value = UprValue[i];
                     dwn_dt.points[i].value = DwnValue[i];
 
-                    kdj_item_data data1 = new kdj_item_data
+                    kdj_item_data bandItem = new kdj_item_data
                     {
                         k_value = MidValue[i],
                         d_value = UprValue[i],
@@ -355,7 +355,7 @@ namespace Weldalio.Widgets
                     // The cache maps time to (k = middle, d = upper, j = lower). The title bar and
                     // tooltip read only this cache, not the series. If two items share a time, the
                     // later one wins.
-                    this.kdj_dic[dt.points[i].date_time] = data1;
+                    this.kdj_dic[dt.points[i].date_time] = bandItem;
                 }
 
                 List<double> values = new List<double>();
@@ -389,28 +389,28 @@ namespace Weldalio.Widgets
                     return;
                 }
 
-                var list1 = from it in MidValue
+                var midValues = from it in MidValue
                             where !double.IsNaN(it)
                             select it;
-                var list2 = from it in UprValue
+                var upperValues = from it in UprValue
                             where !double.IsNaN(it)
                             select it;
-                var list3 = from it in DwnValue
+                var lowerValues = from it in DwnValue
                             where !double.IsNaN(it)
                             select it;
 
                 // The range is taken from non-NaN values only. A NaN would otherwise spread into
                 // the axis bounds.
-                double max = list1.Max();
-                double min = list1.Min();
+                double max = midValues.Max();
+                double min = midValues.Min();
 
                 // The upper band widens max and the lower band widens min, so all three lines fit
                 // in the range.
-                if (list3.Any())
-                    max = Math.Max(max, list2.Max());
+                if (lowerValues.Any())
+                    max = Math.Max(max, upperValues.Max());
 
-                if (list3.Any())
-                    min = Math.Min(min, list3.Min());
+                if (lowerValues.Any())
+                    min = Math.Min(min, lowerValues.Min());
 
                 // The y range has to be set before the new data is attached, so the plot inside
                 // the edit block uses the final scale.
