@@ -191,12 +191,12 @@ namespace Weldalio.DataVisualization
             // arrow is shown.
             DateTime preDate = BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
             DataDic.TryGetValue(preDate, out index_item_data preItem);
-            string value1Str = "--";
-            string value2Str = "--";
+            string psyText = "--";
+            string psyMaText = "--";
             if (item != null)
             {
-                value1Str = item.value1.ToString("F3");
-                value2Str = item.value2.ToString("F3");
+                psyText = item.value1.ToString("F3");
+                psyMaText = item.value2.ToString("F3");
             }
             List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandlePSYPack, _candleDataHandler.KlinePeriod);
             titleArgsList.Clear();
@@ -207,16 +207,16 @@ namespace Weldalio.DataVisualization
             List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandlePSYPack, _candleDataHandler.KlinePeriod);
             if (lineInfoList[0].IsShow)
             {
-                var upOrDown1 = preItem != null && item.value1 != preItem.value1 ? item.value1 > preItem.value1 : null as bool?;
-                MainTitleArgs arg1 = new MainTitleArgs($"PSY:{value1Str}", lineInfoList[0].ColorIndex, upOrDown1, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(arg1);
+                var psyUpOrDown = preItem != null && item.value1 != preItem.value1 ? item.value1 > preItem.value1 : null as bool?;
+                MainTitleArgs psyArgs = new MainTitleArgs($"PSY:{psyText}", lineInfoList[0].ColorIndex, psyUpOrDown, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(psyArgs);
             }
 
             if (lineInfoList[1].IsShow)
             {
-                var upOrDown2 = preItem != null && item.value2 != preItem.value2 ? item.value2 > preItem.value2 : null as bool?;
-                MainTitleArgs arg2 = new MainTitleArgs($"PSYMA:{value2Str}", lineInfoList[1].ColorIndex, upOrDown2, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(arg2);
+                var psyMaUpOrDown = preItem != null && item.value2 != preItem.value2 ? item.value2 > preItem.value2 : null as bool?;
+                MainTitleArgs psyMaArgs = new MainTitleArgs($"PSYMA:{psyMaText}", lineInfoList[1].ColorIndex, psyMaUpOrDown, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(psyMaArgs);
             }
 
             return titleArgsList;
