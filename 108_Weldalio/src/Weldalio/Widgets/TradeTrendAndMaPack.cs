@@ -1016,19 +1016,19 @@ namespace Weldalio.Widgets
 
                 this.trend_series_data.points.Add(new polyline_point(lastest_price_m1, item.date_time));
                 double vol = 0.0;
-                item.values.TryGetValue(QuoteFields.transaction_volume, out FieldValue value6);
-                vol = value6.ValueAsDouble();
+                item.values.TryGetValue(QuoteFields.transaction_volume, out FieldValue volume_value);
+                vol = volume_value.ValueAsDouble();
                 sum_transaction_volume += vol / _security.Market.Info.ShareCountPerUnit;
 
                 double amm = 0.0;
-                item.values.TryGetValue(QuoteFields.transaction_amount, out FieldValue value7);
-                amm = value7.ValueAsDouble();
+                item.values.TryGetValue(QuoteFields.transaction_amount, out FieldValue amount_value);
+                amm = amount_value.ValueAsDouble();
                 sum_transaction_amount += amm;
 
                 double average_price = 0.0;
 
-                item.values.TryGetValue(QuoteFields.average_price, out FieldValue value8);
-                if (value8.IsBad)
+                item.values.TryGetValue(QuoteFields.average_price, out FieldValue average_price_value);
+                if (average_price_value.IsBad)
                 {
                     // Fallback average = total amount / total lots / shares per lot. Example: 100
                     // shares per lot, 1000 shares (10 lots) and amount 10000 give 10000/10/100 =
@@ -1038,7 +1038,7 @@ namespace Weldalio.Widgets
                 }
                 else
                 {
-                    average_price = value8.ValueAsDouble();
+                    average_price = average_price_value.ValueAsDouble();
                 }
 
                 // The average also widens the price extremes, so both lines fit the shared axis.
@@ -2235,18 +2235,18 @@ namespace Weldalio.Widgets
                     }
 
                     double vol = 0.0;
-                    item.values.TryGetValue(QuoteFields.transaction_volume, out FieldValue value6);
-                    vol = value6.ValueAsDouble();
+                    item.values.TryGetValue(QuoteFields.transaction_volume, out FieldValue volume_value);
+                    vol = volume_value.ValueAsDouble();
                     sum_transaction_volume += vol / count_per_unit;
 
                     double amm = 0;
 
-                    item.values.TryGetValue(QuoteFields.transaction_amount, out FieldValue value7);
-                    amm = value7.ValueAsDouble();
+                    item.values.TryGetValue(QuoteFields.transaction_amount, out FieldValue amount_value);
+                    amm = amount_value.ValueAsDouble();
                     sum_transaction_amount += amm;
 
                     double average_price = 0;
-                    item.values.TryGetValue(QuoteFields.average_price, out FieldValue value8);
+                    item.values.TryGetValue(QuoteFields.average_price, out FieldValue average_price_value);
                     // A pushed item's average is its own amount divided by its own volume, not a
                     // running average.
                     if (is_push)
@@ -2255,13 +2255,13 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        if (value8.IsBad)
+                        if (average_price_value.IsBad)
                         {
                             average_price = sum_transaction_amount / sum_transaction_volume / _security.Market.Info.ShareCountPerUnit;
                         }
                         else
                         {
-                            average_price = value8.ValueAsDouble();
+                            average_price = average_price_value.ValueAsDouble();
 
                             // A minute with no price takes that day's previous close as its
                             // average.
