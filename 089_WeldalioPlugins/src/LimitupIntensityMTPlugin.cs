@@ -94,11 +94,11 @@ namespace Weldalio.Plugins
 
         public override void InitMTPluginContextMenu(ContextMenu contextMenu)
         {
-            MenuItem item1 = new MenuItem();
+            MenuItem gemFilterItem = new MenuItem();
             // The initial check mark mirrors the saved setting.
-            item1.IsChecked = StatisticsGme2Str;
-            item1.Header = Director.Environment["FilterGem2Star"];
-            item1.Click += new RoutedEventHandler((sender, e) =>
+            gemFilterItem.IsChecked = StatisticsGme2Str;
+            gemFilterItem.Header = Director.Environment["FilterGem2Star"];
+            gemFilterItem.Click += new RoutedEventHandler((sender, e) =>
             {
                 MenuItem selectMenuItem = sender as MenuItem;
                 if (selectMenuItem == null)
@@ -116,12 +116,12 @@ namespace Weldalio.Plugins
                     _limitupIntensityViewModel.RequestLimitUpperAsync();
                 }), DispatcherPriority.Background, new Object[] { });
             });
-            MTPluginContextMenu.Items.Add(item1);
+            MTPluginContextMenu.Items.Add(gemFilterItem);
 
-            MenuItem item2 = new MenuItem();
-            item2.IsChecked = StatisticsST;
-            item2.Header = Director.Environment["FilterST"];
-            item2.Click += new RoutedEventHandler((sender, e) =>
+            MenuItem stFilterItem = new MenuItem();
+            stFilterItem.IsChecked = StatisticsST;
+            stFilterItem.Header = Director.Environment["FilterST"];
+            stFilterItem.Click += new RoutedEventHandler((sender, e) =>
             {
                 MenuItem selectMenuItem = sender as MenuItem;
                 if (selectMenuItem == null)
@@ -137,7 +137,7 @@ namespace Weldalio.Plugins
                     _limitupIntensityViewModel.RequestLimitUpperAsync();
                 }), DispatcherPriority.Background, new Object[] { });
             });
-            MTPluginContextMenu.Items.Add(item2);
+            MTPluginContextMenu.Items.Add(stFilterItem);
         }
     }
 }
