@@ -407,7 +407,7 @@ namespace Weldalio.DataVisualization.Component
         /// The first parameter is the display name and the second is the pack key. An empty display
         /// name falls back to the key.
         /// </summary>
-        public ExpanderItem(string pack_name, string PackName, bool IsSystem, bool is_main, ExpanderType type, RoutedEventHandler click_item_handler, RoutedEventHandler click_image_handler, RoutedEventHandler delete_handler, ListBoxItem item1,bool isfrommarket=false)
+        public ExpanderItem(string pack_name, string PackName, bool IsSystem, bool is_main, ExpanderType type, RoutedEventHandler click_item_handler, RoutedEventHandler click_image_handler, RoutedEventHandler delete_handler, ListBoxItem rowItem,bool isfrommarket=false)
         {
 
             IsFromIndexMarket = isfrommarket; //这个是从指标门户下载的
@@ -455,36 +455,36 @@ namespace Weldalio.DataVisualization.Component
             if (IsSystem == false)
             {
                 DelLab.Visibility = Visibility.Collapsed;
-                if (item1 != null)
+                if (rowItem != null)
                 {
-                    item1.MouseEnter += Item1_MouseEnter;
-                    item1.MouseLeave += Item1_MouseLeave;
+                    rowItem.MouseEnter += RowItem_MouseEnter;
+                    rowItem.MouseLeave += RowItem_MouseLeave;
                 }
             }
             // Store rows undo the hover wiring, so their icon stays collapsed for good.
             if (IsFromIndexMarket)
             {
                 DelLab.Visibility = Visibility.Collapsed; //指标门户下载的,右边不显示删除按键  
-                if (item1 != null)
+                if (rowItem != null)
                 {
-                    item1.MouseEnter -= Item1_MouseEnter;
-                    item1.MouseLeave -= Item1_MouseLeave;
+                    rowItem.MouseEnter -= RowItem_MouseEnter;
+                    rowItem.MouseLeave -= RowItem_MouseLeave;
                 }
             }
             // The icon's handler marks the event handled so the click does not go further as a row
             // click.
             DelLab.PreviewMouseLeftButtonDown += OnImageClick;
  
-            if (item1 != null)
+            if (rowItem != null)
             {
                 // The row's preview handler tunnels before the icon's, so it runs first. The
                 // IsMouseOver check keeps an icon click from also selecting the row.
-                item1.PreviewMouseLeftButtonDown += delegate (object s1, MouseButtonEventArgs e1)
+                rowItem.PreviewMouseLeftButtonDown += delegate (object sender, MouseButtonEventArgs e)
                     {
                         if ((DelLab.IsMouseOver == false)
                             && click_item_handler != null)
                         {
-                            click_item_handler(this, e1);
+                            click_item_handler(this, e);
                         }
                     };
             }
@@ -495,12 +495,12 @@ namespace Weldalio.DataVisualization.Component
 
             Content = border_doc;
         }
-        private void Item1_MouseLeave(object sender, MouseEventArgs e)
+        private void RowItem_MouseLeave(object sender, MouseEventArgs e)
         {
             DelLab.Visibility = Visibility.Collapsed;
         }
 
-        private void Item1_MouseEnter(object sender, MouseEventArgs e)
+        private void RowItem_MouseEnter(object sender, MouseEventArgs e)
         {
             DelLab.Visibility = Visibility.Visible;
         }
