@@ -494,21 +494,21 @@ namespace Weldalio.DataVisualization
 
         private void SetTitleNoData()
         {
-            MainTitleArgs item1 = new MainTitleArgs("AI主力意图：--", BrushKeys.Red6, null, ChartHelpers.DefaultZeroThickness);
-            _titleArgsList.Add(item1);
-            MainTitleArgs item2 = new MainTitleArgs("主力多空力量：--", BrushKeys.Yellow6, null, ChartHelpers.DefaultParamThickness);
-            _titleArgsList.Add(item2);
+            MainTitleArgs intentionArgs = new MainTitleArgs("AI主力意图：--", BrushKeys.Red6, null, ChartHelpers.DefaultZeroThickness);
+            _titleArgsList.Add(intentionArgs);
+            MainTitleArgs strengthArgs = new MainTitleArgs("主力多空力量：--", BrushKeys.Yellow6, null, ChartHelpers.DefaultParamThickness);
+            _titleArgsList.Add(strengthArgs);
         }
 
         private void SetTitleWithData(MainCapitalDataInDay mainCapitalDataInDay)
         {
             GetMainIntention(mainCapitalDataInDay, out string intention, out string colorKey);
-            MainTitleArgs item1 = new MainTitleArgs("AI主力意图：" + intention, colorKey, null, ChartHelpers.DefaultZeroThickness);
-            _titleArgsList.Add(item1);
+            MainTitleArgs intentionArgs = new MainTitleArgs("AI主力意图：" + intention, colorKey, null, ChartHelpers.DefaultZeroThickness);
+            _titleArgsList.Add(intentionArgs);
 
             GetDuoKongLiLiang(mainCapitalDataInDay, out string duoKong);
-            MainTitleArgs item2 = new MainTitleArgs("主力多空力量：" + duoKong, BrushKeys.Yellow6, null, ChartHelpers.DefaultParamThickness);
-            _titleArgsList.Add(item2);
+            MainTitleArgs strengthArgs = new MainTitleArgs("主力多空力量：" + duoKong, BrushKeys.Yellow6, null, ChartHelpers.DefaultParamThickness);
+            _titleArgsList.Add(strengthArgs);
         }
 
         private void GetMainIntention(MainCapitalDataInDay mainCapitalDataInDay, out string intention, out string colorKey)
