@@ -170,8 +170,8 @@ namespace Weldalio.Plugins
 
             if (ShowCount == ShowCountMode.Full)
             {
-                var field500 = new List<QuoteField> { QuoteFields.latest, QuoteFields.full_code, QuoteFields.volclass, QuoteFields.transaction_volume, QuoteFields.NOrderHeader_item, QuoteFields.index_futures_average };
-                var pushJob = NewProtocol.DataCenter.SubscribeBidAsk500Rank(Security, field500);
+                var rankFields = new List<QuoteField> { QuoteFields.latest, QuoteFields.full_code, QuoteFields.volclass, QuoteFields.transaction_volume, QuoteFields.NOrderHeader_item, QuoteFields.index_futures_average };
+                var pushJob = NewProtocol.DataCenter.SubscribeBidAsk500Rank(Security, rankFields);
 
                 pushJob.Pushed += FivePushJob_Pushed;
                 FivePushJob = pushJob;
@@ -183,9 +183,9 @@ namespace Weldalio.Plugins
             {
                 // The Select projection passes a fresh sequence, not the list itself, so later
                 // additions to list_current_fields do not change what this job was built with.
-                var job2 = NewProtocol.DataCenter.SubscribeRealtimeV2(_security, list_current_fields.Select(field => field));
-                job2.Pushed += DoSubScribeReply;
-                this.push_jobs.Add(job2);
+                var realtimeJob = NewProtocol.DataCenter.SubscribeRealtimeV2(_security, list_current_fields.Select(field => field));
+                realtimeJob.Pushed += DoSubScribeReply;
+                this.push_jobs.Add(realtimeJob);
             }
         }
 
@@ -405,9 +405,9 @@ namespace Weldalio.Plugins
         {
             if (this.map_id_to_label_struct.TryGetValue(id, out var struct_))
             {
-                var value1 = struct_.value;
-                if (!double.IsNaN(value1))
-                    return value1;
+                var fieldValue = struct_.value;
+                if (!double.IsNaN(fieldValue))
+                    return fieldValue;
                 else
                     return -1;
             }
@@ -605,7 +605,7 @@ namespace Weldalio.Plugins
                         var visibility = Visibility.Hidden;
                         var priceTemp = double.NaN;
                         string tooltip = null;
-                        TradeHandicapData data2 = null;
+                        TradeHandicapData matchedHandicap = null;
                         var tempWTSL = string.Empty;
                         if (data.TryGetValue(bid_ask_price_filed[ix], out var value) && !value.IsBad())
                         {
@@ -618,14 +618,14 @@ namespace Weldalio.Plugins
                             {
                                 visibility = Visibility.Visible;
                                 tooltip = handicapData.tooltip;
-                                data2 = handicapData;
+                                matchedHandicap = handicapData;
                                 tempWTSL = handicapData.wtsl.ToString();
                             }
                         }
                         resFiveBidAskSignPanel.Visibility = visibility;
                         resFiveBidAskSignPanel.Price = priceTemp;
                         resFiveBidAskSignPanel.ToolTip = tooltip;
-                        resFiveBidAskSignPanel.HandicapData = data2;
+                        resFiveBidAskSignPanel.HandicapData = matchedHandicap;
                         var firstVisualChild = resFiveBidAskSignPanel.GetFirstVisualChild<Label>();
                         // The order quantity is shown in lots by dividing shares by the market's
                         // shares per unit; for example 500 shares with 100 per unit shows 5. The
