@@ -74,22 +74,22 @@ namespace Module.LimitupGene.GridEx
                 Grid RowGrid = new Grid() {
                     Height = this.GridAttribute.RowHeight
                 };
-                foreach (var item2 in Columns)
+                foreach (var columnInfo in Columns)
                 {        
                     ColumnDefinition cd = new ColumnDefinition();
                     RowGrid.ColumnDefinitions.Add(cd);
-                    System.Reflection.PropertyInfo info = item.GetType().GetProperty(item2.PropertyName);
+                    System.Reflection.PropertyInfo info = item.GetType().GetProperty(columnInfo.PropertyName);
                     var value = info.GetValue(item, null);
                     // The value is formatted and coloured through the column's field ID, not by
                     // its .NET type.
-                    GeneField s = GeneField.FromID(item2.ColumnAttribute.BingdingFieldID);
+                    GeneField s = GeneField.FromID(columnInfo.ColumnAttribute.BingdingFieldID);
                     Dictionary<Field, FieldValue> tmp = new Dictionary<Field, FieldValue>() {
                         [s]= new FieldValue( value )
                     };
                     string nname = string.Empty;
                     if (value != null)
                     {
-                     nname = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security.BadSecurity, s , value.ToString(),item2.ColumnAttribute.Format, tmp.ConvertToObjectDic());
+                     nname = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security.BadSecurity, s , value.ToString(),columnInfo.ColumnAttribute.Format, tmp.ConvertToObjectDic());
                     }
                     else
                     {
@@ -105,10 +105,10 @@ namespace Module.LimitupGene.GridEx
                         TextTrimming = TextTrimming.WordEllipsis,
                         TextWrapping = TextWrapping.NoWrap,
                     };
-                    txt.HorizontalAlignment = item2.ColumnAttribute.HorizontalAlignment;
-                    txt.SetFontSizeKey(item2.GridAttribute.FontSize);
+                    txt.HorizontalAlignment = columnInfo.ColumnAttribute.HorizontalAlignment;
+                    txt.SetFontSizeKey(columnInfo.GridAttribute.FontSize);
                     b.Child = txt;
-                   string colorKey = FieldColorKeyCoverter.Convert(Security.BadSecurity, s, tmp.ConvertToObjectDic(), item2.ColumnAttribute.Color);
+                   string colorKey = FieldColorKeyCoverter.Convert(Security.BadSecurity, s, tmp.ConvertToObjectDic(), columnInfo.ColumnAttribute.Color);
                     txt.SetForegroundKey(colorKey);
                     RowGrid.AddElement(b, col, 0);
                     col++;
