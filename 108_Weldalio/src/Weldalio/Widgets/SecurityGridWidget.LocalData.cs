@@ -52,15 +52,15 @@ namespace Weldalio.Widgets
         {
             // When the limit-up sort yields nothing, the rows come from the caller's order. Both
             // branches size the scrollbar and clamp the page by the input list's count, not by
-            // securities1.Count.
-            var securities1 = await GetFullLimitUpSortSecurity(securities);
-            if (securities1.Count != 0)
+            // limitUpSorted.Count.
+            var limitUpSorted = await GetFullLimitUpSortSecurity(securities);
+            if (limitUpSorted.Count != 0)
             {
                 SetScrollbarMaxvalue(securities.Count);
                 // GetRange needs visible_begin within the list. For example, with 30 securities,
                 // visible_begin 25 and 10 visible rows, it takes Math.Min(5, 10) = 5 rows from
                 // index 25. A visible_begin past the end makes the count negative and throws.
-                done_realy_data(securities1.GetRange(visible_begin, Math.Min(securities.Count - visible_begin, visible_row_count)));
+                done_realy_data(limitUpSorted.GetRange(visible_begin, Math.Min(securities.Count - visible_begin, visible_row_count)));
             }
             else
             {
@@ -402,7 +402,7 @@ namespace Weldalio.Widgets
 
                 Newtonsoft.Json.Linq.JToken jlToken = result["data"];
 
-                List<Security> securities1 = new List<Security>();
+                List<Security> parsedSecurities = new List<Security>();
                 foreach (var code in jlToken.Children())
                 {
                     // Each item is expected as "code.market". Items without a dot are skipped.
@@ -412,10 +412,10 @@ namespace Weldalio.Widgets
                         continue;
                     }
                     var market = Core.Market.ParseFromOldID(arr[1]);
-                    Core.Security security1 = new Security(market.ToString(), arr[0]);
-                    securities1.Add(security1);
+                    Core.Security parsedSecurity = new Security(market.ToString(), arr[0]);
+                    parsedSecurities.Add(parsedSecurity);
                 }
-                return securities1.Count == 0 ? new List<Security>() : securities1;
+                return parsedSecurities.Count == 0 ? new List<Security>() : parsedSecurities;
             }
             catch (Exception ex)
             {
@@ -431,22 +431,22 @@ namespace Weldalio.Widgets
         /// </summary>
         async private void DealNewThree(string sign)// 0 - 发行  1 -做市  3-协退
         {
-            SortArgs args1 = new SortArgs(0, 100, SortOrder.Increasing, QuoteFields.ZRZT, ExcludeOption.None, null);
-            var req = await NewProtocol.DataCenter.RequestSortedCollectionV2(this._block.id, args1, "");
-            var reply_data1 = new SortedCollectionReplyData(req, args1);
+            SortArgs increasing_args = new SortArgs(0, 100, SortOrder.Increasing, QuoteFields.ZRZT, ExcludeOption.None, null);
+            var increasing_req = await NewProtocol.DataCenter.RequestSortedCollectionV2(this._block.id, increasing_args, "");
+            var increasing_reply = new SortedCollectionReplyData(increasing_req, increasing_args);
             // If either sorted request comes back empty, nothing is shown.
-            if (reply_data1.securities.Count == 0) return;
+            if (increasing_reply.securities.Count == 0) return;
 
-            SortArgs args = new SortArgs(0, 100, SortOrder.Decreasing, QuoteFields.ZRZT, ExcludeOption.None, null);
-            var req2 = await NewProtocol.DataCenter.RequestSortedCollectionV2(this._block.id, args, "");
-            var reply_data2 = new SortedCollectionReplyData(req2, args);
-            if (reply_data2.securities.Count == 0) return;
+            SortArgs decreasing_args = new SortArgs(0, 100, SortOrder.Decreasing, QuoteFields.ZRZT, ExcludeOption.None, null);
+            var decreasing_req = await NewProtocol.DataCenter.RequestSortedCollectionV2(this._block.id, decreasing_args, "");
+            var decreasing_reply = new SortedCollectionReplyData(decreasing_req, decreasing_args);
+            if (decreasing_reply.securities.Count == 0) return;
 
-            reply_data1.securities.AddRange(reply_data2.securities);
+            increasing_reply.securities.AddRange(decreasing_reply.securities);
             
-            var req_1 = await NewProtocol.DataCenter.RequestRealtimeV2(reply_data1.securities, new List<QuoteField>() { QuoteFields.ZRZT }, "");
-            var replay = new RealtimeReplyData(req_1, new List<QuoteField>() { QuoteFields.ZRZT });
-            DataResponseExtension.Reset(req_1);
+            var realtime_req = await NewProtocol.DataCenter.RequestRealtimeV2(increasing_reply.securities, new List<QuoteField>() { QuoteFields.ZRZT }, "");
+            var replay = new RealtimeReplyData(realtime_req, new List<QuoteField>() { QuoteFields.ZRZT });
+            DataResponseExtension.Reset(realtime_req);
             List<Security> securities = new List<Security>();
             foreach (var security_field_pair in (Dictionary<Security, Dictionary<Field, object>>)replay.data)
             {

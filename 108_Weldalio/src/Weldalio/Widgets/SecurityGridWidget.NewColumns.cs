@@ -150,12 +150,12 @@ namespace Weldalio.Widgets
 				}
 				else
 				{
-					List<Security> list2 =
+					List<Security> sortedSelfSecurities =
 						(await SortHelper.SecuriteisSortedAsync(list,
 							new SortArgs(0, 0, this.sort_order_type, this.sort_field), false)).Securities as List<Security>;
-					if (list2 != null)
+					if (sortedSelfSecurities != null)
 					{
-						this.locate_by_sercurities(list2, keyboard_elf_args, true);
+						this.locate_by_sercurities(sortedSelfSecurities, keyboard_elf_args, true);
 						this.data_grid.SelectedIndex = this.find_security_index(this.followcode);
 					}
 				}
@@ -342,7 +342,7 @@ namespace Weldalio.Widgets
 			};
 			module_window.HideMaxAndMinBtn();
 			module_window.Focus();
-			module_window.Loaded += delegate(object sender1, RoutedEventArgs e1)
+			module_window.Loaded += delegate(object sender, RoutedEventArgs e)
 			{
 				module_window.SetTitleContent("提示");
 				module_window.CaptionBar.Title.Margin = new Thickness(5.0, 0.0, 0.0, 0.0);
@@ -472,19 +472,19 @@ namespace Weldalio.Widgets
 			QuoteField quoteField = new QuoteField((uint)item.RealID, "", FieldDataType.String, TradeClass.A);
 			m_conrol_columns_defs[quoteField] = item.Copy();
 			DataTemplate dataTemplate = new DataTemplate();
-			FrameworkElementFactory frameworkElementFactory = new FrameworkElementFactory(typeof(CheckBox));
-			frameworkElementFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
-			frameworkElementFactory.SetValue(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center);
+			FrameworkElementFactory checkBoxFactory = new FrameworkElementFactory(typeof(CheckBox));
+			checkBoxFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+			checkBoxFactory.SetValue(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center);
 			// The checkbox starts collapsed and stays hidden until something makes it visible.
-			frameworkElementFactory.SetValue(UIElement.VisibilityProperty, Visibility.Collapsed);
+			checkBoxFactory.SetValue(UIElement.VisibilityProperty, Visibility.Collapsed);
 			DataGridTemplateColumn dataGridTemplateColumn = new DataGridTemplateColumn();
 			dataGridTemplateColumn.Width = width;
 			DataGridColumnHeader dataGridColumnHeader = add_header(quoteField, item.Alignment);
 			dataGridTemplateColumn.Header = dataGridColumnHeader;
-			FrameworkElementFactory frameworkElementFactory2 = new FrameworkElementFactory(typeof(DockPanel));
-			frameworkElementFactory2.SetValue(DockPanel.LastChildFillProperty, true);
-			frameworkElementFactory2.AppendChild(frameworkElementFactory);
-			dataTemplate.VisualTree = frameworkElementFactory2;
+			FrameworkElementFactory cellPanelFactory = new FrameworkElementFactory(typeof(DockPanel));
+			cellPanelFactory.SetValue(DockPanel.LastChildFillProperty, true);
+			cellPanelFactory.AppendChild(checkBoxFactory);
+			dataTemplate.VisualTree = cellPanelFactory;
 			dataGridTemplateColumn.CellTemplate = dataTemplate;
 			return dataGridTemplateColumn;
 		}

@@ -243,8 +243,8 @@ namespace Weldalio.Widgets
                 }
                 // Both zeros are passed as offset and size, and the reply total is carried into
                 // the result.
-                var result0 = await NewProtocol.DataCenter.RequestRelatedSecuritiesV2(_security, 0, 0, sort_field as QuoteField, sort_order: sort_order_type);
-                var replyData = new SortedCollectionReplyData(result0);
+                var related_reply = await NewProtocol.DataCenter.RequestRelatedSecuritiesV2(_security, 0, 0, sort_field as QuoteField, sort_order: sort_order_type);
+                var replyData = new SortedCollectionReplyData(related_reply);
                 handle_multistock_request(new SortedResult()
                 {
                     Securities = replyData.securities.ToList(),
@@ -256,10 +256,10 @@ namespace Weldalio.Widgets
             {
                 // Same 200-above, 400-row window as args, but fetched by market. A second market
                 // request follows after the detail page is handed the first result.
-                var result0 = await GetReqeustSecurityByMarket(this._block, Math.Max(0, visible_begin - 200), (short)(Math.Max(0, visible_begin - 200) + 400));
-                var request_data0 = new Weldalio.Core.SortedCollectionReplyData(result0.securities, result0.total_count);
+                var market_reply = await GetReqeustSecurityByMarket(this._block, Math.Max(0, visible_begin - 200), (short)(Math.Max(0, visible_begin - 200) + 400));
+                var request_data = new Weldalio.Core.SortedCollectionReplyData(market_reply.securities, market_reply.total_count);
                 handle_multistock_request(
-                    new SortedResult { Securities = request_data0.securities, TotalCount = request_data0.total });
+                    new SortedResult { Securities = request_data.securities, TotalCount = request_data.total });
                 ResquestSecurityByMarket(this._block);
                 return;
             }
@@ -275,14 +275,14 @@ namespace Weldalio.Widgets
                 {
                     return;
                 }
-                var result0 = await NewProtocol.DataCenter.RequestMarketSecurityListV2(
+                var market_list_reply = await NewProtocol.DataCenter.RequestMarketSecurityListV2(
                     old_market,
                     0, 0,
                     sort_field, sort_order: sort_order_type);
-                var request_data0 = new Weldalio.Core.MarketListReplyData(result0);
+                var request_data = new Weldalio.Core.MarketListReplyData(market_list_reply);
 
                 // The reply list is raised even when it may be null.
-                WeldalioRiseSecuritiesEvent(_block, request_data0?.securities, followcode);
+                WeldalioRiseSecuritiesEvent(_block, request_data?.securities, followcode);
                 return;
             }
             else if (sort_field.FieldID == Weldalio.Core.QuoteFields.LocalSecurities.FieldID)
