@@ -559,11 +559,11 @@ namespace Module.BigTradeHistory {
 
 		private void InitPageGrid()
         {
-            RowDefinition rowitem1=new RowDefinition();
-            page_grid.RowDefinitions.Add(rowitem1);
+            RowDefinition title_row=new RowDefinition();
+            page_grid.RowDefinitions.Add(title_row);
             page_grid.RowDefinitions[0].Height=new GridLength(30, GridUnitType.Pixel);
-            RowDefinition rowitem2=new RowDefinition();
-            page_grid.RowDefinitions.Add(rowitem2);
+            RowDefinition table_row=new RowDefinition();
+            page_grid.RowDefinitions.Add(table_row);
 
             Grid.SetRow(dockpanel_title, 0);
             page_grid.Children.Add(dockpanel_title); // 添加标题bar设置
@@ -606,8 +606,8 @@ namespace Module.BigTradeHistory {
 			CheckBigBox=new CheckBox{Margin=new Thickness(5,0,5,0),VerticalAlignment=VerticalAlignment.Center,
 				VerticalContentAlignment=VerticalAlignment.Center,IsTabStop=false};
 			CheckBigBox.SetContentKey("BigTradeHistory.Filter");
-			var label1=new TextBlock{Margin=new Thickness(10,0,5,0)};
-			label1.SetResourceReference(TextBlock.TextProperty,"BigTradeHistory.DDXX");
+			var down_label=new TextBlock{Margin=new Thickness(10,0,5,0)};
+			down_label.SetResourceReference(TextBlock.TextProperty,"BigTradeHistory.DDXX");
 
 			DownTexbox=MakeTexBox();
 			DownTexbox.TextChanged+=(object sender, TextChangedEventArgs e)=>
@@ -616,8 +616,8 @@ namespace Module.BigTradeHistory {
 				int.TryParse(DownTexbox.Text,out id);
 				DownVolumeCount =id;
 			};
-			var label2=new TextBlock(){Margin=new Thickness(10,0,5,0)};
-			label2.SetResourceReference(TextBlock.TextProperty,"BigTradeHistory.DDSX");
+			var up_label=new TextBlock(){Margin=new Thickness(10,0,5,0)};
+			up_label.SetResourceReference(TextBlock.TextProperty,"BigTradeHistory.DDSX");
 
 			UpTexbox=MakeTexBox();
 			UpTexbox.TextChanged+=(object sender, TextChangedEventArgs e)=>
@@ -656,9 +656,9 @@ namespace Module.BigTradeHistory {
 			};
 			
 			second_panel.Children.Add(CheckBigBox);
-			second_panel.Children.Add(label1);
+			second_panel.Children.Add(down_label);
 			second_panel.Children.Add(DownTexbox);
-			second_panel.Children.Add(label2);
+			second_panel.Children.Add(up_label);
 			second_panel.Children.Add(UpTexbox);
 
 			DockPanel.SetDock(first_panel,Dock.Left);
@@ -692,12 +692,12 @@ namespace Module.BigTradeHistory {
 			}
 			column.Header=c_haeder;
 			
-            var bd1=new Binding(e.PropertyName);
+            var foreground_binding=new Binding(e.PropertyName);
             var converter = new color_convert();
-            bd1.Converter=converter;
+            foreground_binding.Converter=converter;
             converter.type_id=0;
             if(e.PropertyName != DEAL_TIME) {
-				column_style.Setters.Add(new Setter(Control.ForegroundProperty,bd1));
+				column_style.Setters.Add(new Setter(Control.ForegroundProperty,foreground_binding));
             }	
 			column.CellStyle=column_style;
             column.ElementStyle=element_style;
@@ -716,20 +716,20 @@ namespace Module.BigTradeHistory {
             var image=new FrameworkElementFactory(typeof (Image));
 			textblock.SetValue(DockPanel.DockProperty,Dock.Right);
             image.SetValue(DockPanel.DockProperty,Dock.Right);
-            var converter2=new SpecialConvert();
-            var bd3=new Binding(e.PropertyName){Converter = converter2};
-            converter2._id=3;
-            textblock.SetValue(TextBlock.ForegroundProperty,bd3);
+            var foreground_converter=new SpecialConvert();
+            var foreground_binding=new Binding(e.PropertyName){Converter = foreground_converter};
+            foreground_converter._id=3;
+            textblock.SetValue(TextBlock.ForegroundProperty,foreground_binding);
             
-            var converter1=new SpecialConvert();
-            var bd=new Binding(e.PropertyName){Converter = converter1};
-            converter1._id=1;
-            textblock.SetValue(TextBlock.TextProperty,bd);
+            var text_converter=new SpecialConvert();
+            var text_binding=new Binding(e.PropertyName){Converter = text_converter};
+            text_converter._id=1;
+            textblock.SetValue(TextBlock.TextProperty,text_binding);
             
-            var converter =new SpecialConvert();
-            var bd1=new Binding(e.PropertyName){Converter = converter};
-            converter._id=2;
-            image.SetValue(Image.SourceProperty,bd1);
+            var image_converter =new SpecialConvert();
+            var image_binding=new Binding(e.PropertyName){Converter = image_converter};
+            image_converter._id=2;
+            image.SetValue(Image.SourceProperty,image_binding);
             image.SetValue(FrameworkElement.HeightProperty,12.0);
             image.SetValue(FrameworkElement.MarginProperty,new Thickness(2,2,2,1));
             image.SetValue(FrameworkElement.VerticalAlignmentProperty,VerticalAlignment.Center);
