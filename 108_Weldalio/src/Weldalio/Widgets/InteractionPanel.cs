@@ -196,12 +196,12 @@ namespace Weldalio.Widgets
                 }
                 
             };
-            MainScroll.ScrollChanged += delegate (object sender1, ScrollChangedEventArgs e1)
+            MainScroll.ScrollChanged += delegate (object sender, ScrollChangedEventArgs e)
             {
                 // Viewport plus offset reaching the extent means the view is at the bottom.
                 // RefreshInteractionPanel reads this flag to choose between auto-scrolling and
                 // showing the new-message button.
-                if (MainScroll.ViewportHeight + e1.VerticalOffset >= MainScroll.ExtentHeight)
+                if (MainScroll.ViewportHeight + e.VerticalOffset >= MainScroll.ExtentHeight)
                 {
                     is_ScrollViewEnd = true;
                 }
@@ -911,15 +911,15 @@ namespace Weldalio.Widgets
                         var record = new InteractionRecord();
                         LiveShowCacheData.ListInteractionRecord.Add(record);
                         RecordListBox.Items.Add(record);
-                        var data1 = new InteractionData();
-                        LiveShowCacheData.ListInteractiontData.Add(data1);
+                        var interactionData = new InteractionData();
+                        LiveShowCacheData.ListInteractiontData.Add(interactionData);
                         LiveShowCacheData.ListInteractiontData[LiveShowCacheData.ListInteractiontData.Count - 1].Pid = name;
 
                         foreach (var comm in item.Value.EnumerateObject())
                         {
                             analysis_json(LiveShowCacheData.ListInteractiontData.Count - 1, comm);
                         }
-                        record.CurrentData = data1;
+                        record.CurrentData = interactionData;
                         // A reader scrolled up is not pulled down; the new-message button is
                         // raised above MainScroll instead.
                         if (is_ScrollViewEnd == false)
@@ -985,8 +985,8 @@ namespace Weldalio.Widgets
                             // reply order at the top of both the cache and the list.
                             LiveShowCacheData.ListInteractionRecord.Insert(i, record);
                             RecordListBox.Items.Insert(i, record);
-                            var data1 = new InteractionData();
-                            LiveShowCacheData.ListInteractiontData.Insert(i, data1);
+                            var interactionData = new InteractionData();
+                            LiveShowCacheData.ListInteractiontData.Insert(i, interactionData);
                             LiveShowCacheData.ListInteractiontData[0].Pid = name;
                             i++;
                             foreach (var comm in item.Value.EnumerateObject())
@@ -995,7 +995,7 @@ namespace Weldalio.Widgets
                             }
 
 
-                            record.CurrentData = data1;
+                            record.CurrentData = interactionData;
                         }
                     }
 
@@ -1403,8 +1403,8 @@ namespace Weldalio.Widgets
                             return;
                         }
                         //添加表情
-                        TextPointer insertPointer1 = TalkRichTextBox.Selection.End;
-                        var r1 = new Run(emoji.keyword.ToString(), insertPointer1);
+                        TextPointer selectionEnd = TalkRichTextBox.Selection.End;
+                        var emojiRun = new Run(emoji.keyword.ToString(), selectionEnd);
                         // 图像有显示就不将光标放回去
                         if (imgBorder.IsVisible == false)
                         {
@@ -1429,16 +1429,16 @@ namespace Weldalio.Widgets
                 Emoji emoji = new Emoji { path = fullPath, keyword = i.Key };
                 LiveShowCacheData.panda_emojis.Add(emoji);
             }
-            int count1 = 0;
+            int pandaCount = 0;
             for (int row = 0; row < 6; row++)
             {
                 for (int column = 0; column < 10; column++)
                 {
-                    if (count1 >= LiveShowCacheData.panda_emojis.Count)
+                    if (pandaCount >= LiveShowCacheData.panda_emojis.Count)
                     {
                         break;
                     }
-                    Emoji emoji = LiveShowCacheData.panda_emojis[count1];
+                    Emoji emoji = LiveShowCacheData.panda_emojis[pandaCount];
                     var expressGif = new GifImage(emoji.path) { Margin = new Thickness(1), };
                     expressGif.Tag = emoji.keyword;
                     expressGif.MouseDown += (sender, e) =>
@@ -1464,8 +1464,8 @@ namespace Weldalio.Widgets
                         }
                         
                         //添加表情图片（gif动画）
-                        TextPointer insertPointer1 = TalkRichTextBox.Selection.End;
-                        var r1 = new Run(emoji.keyword.ToString(), insertPointer1);
+                        TextPointer selectionEnd = TalkRichTextBox.Selection.End;
+                        var emojiRun = new Run(emoji.keyword.ToString(), selectionEnd);
                         // 图像有显示就不将光标放回去
                         if (imgBorder.IsVisible == false)
                         {
@@ -1474,7 +1474,7 @@ namespace Weldalio.Widgets
 
                     };
                     PandaExpressionGrid.AddElement(expressGif, column, row);
-                    count1++;
+                    pandaCount++;
                 }
             }
 
