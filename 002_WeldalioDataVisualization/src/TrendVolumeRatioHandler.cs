@@ -62,8 +62,8 @@ namespace Weldalio.DataVisualization
 
             // A missing or non-positive five-day volume would divide by zero or flip the sign, so
             // the line is emptied and both axes collapse to zero instead.
-            if (tradeMinutes <= 0 || !trend_replied.data_ex.TryGetValue(QuoteFields.transaction_volume_in_5_days, out var se)
-                || se.ValueAsDouble() <= 0)
+            if (tradeMinutes <= 0 || !trend_replied.data_ex.TryGetValue(QuoteFields.transaction_volume_in_5_days, out var fiveDayVolume)
+                || fiveDayVolume.ValueAsDouble() <= 0)
             {
                 volumn_series.Points.Clear();
                 BaseYAxisHandler.SetYSingleRange(0, 0);
@@ -78,26 +78,26 @@ namespace Weldalio.DataVisualization
             int dataCount = 1;
             foreach (var item in trend_replied.data)
             {
-                if (!TryGetFieldValueAsDouble(item.field_values, QuoteFields.transaction_volume, out double se2))
+                if (!TryGetFieldValueAsDouble(item.field_values, QuoteFields.transaction_volume, out double minuteVolume))
                 {
                     dataCount++;
                     continue;
                 }
                 // A push that carries no update reuses the previous row's raw volume.
-                if (se2.IsPushNoUpdate()) se2 = preVolume;
+                if (minuteVolume.IsPushNoUpdate()) minuteVolume = preVolume;
                 // Caps the elapsed-minute count at the day's minutes so extra rows past the
                 // session never shrink the ratio below full-day scale.
                 if (dataCount >= tradeMinutes) dataCount = tradeMinutes - 1;
                 // Volume ratio is today's volume per elapsed minute over the five-day volume per
-                // trading minute: se2 / dataCount divided by se / (5 * (tradeMinutes - 1)).
+                // trading minute: minuteVolume / dataCount divided by fiveDayVolume / (5 * (tradeMinutes - 1)).
                 // Example: 240 trading minutes gives tradeMinutes 242; at the 60th point with
                 // 60,000 shares against 2,400,000 over five days, 60000 * 241 * 5 / 60 / 2400000 ≈
                 // 0.50.
-                var currentValue = se2 * (tradeMinutes - 1) * 5 / dataCount / se.ValueAsDouble();
+                var currentValue = minuteVolume * (tradeMinutes - 1) * 5 / dataCount / fiveDayVolume.ValueAsDouble();
                 volumn_series.Points.Add(new PolyLinePoint(currentValue, item.date_time));
                 timeList.Add(item.date_time);
                 valList.Add(currentValue);
-                preVolume = se2;
+                preVolume = minuteVolume;
                 data_dic[item.date_time] = new index_item_data { value1 = currentValue };
                 dataCount++;
             }
