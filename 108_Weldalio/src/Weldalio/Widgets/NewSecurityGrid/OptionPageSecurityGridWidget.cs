@@ -393,10 +393,10 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     // other entry is skipped.
                     foreach (string codeAndId in security.Code.ToString().Split(','))
                     {
-                        string[] data1 = codeAndId.Split(':');
-                        if (data1.Length == 3)
+                        string[] codeParts = codeAndId.Split(':');
+                        if (codeParts.Length == 3)
                         {
-                            clearCodeList.Add(data1[2]);
+                            clearCodeList.Add(codeParts[2]);
                         }
                     }
                     OptionStrategySecurityHelper.CaculateListGroupSecurityData(SecurityGroupDic[security], clearCodeList, fields, data, ref fieldDic);
@@ -550,8 +550,8 @@ namespace Weldalio.Widgets.NewSecurityGrid
                         // skip the checks below.
                         if (security_settable is Weldalio.DataVisualization.Interface.IRefactoryChartGroup)
                         {
-                            Security security1 = await OptionCommon.ConvertToNormalSecurity(security, true);
-                            security_settable.Security = security1;
+                            Security normalSecurity = await OptionCommon.ConvertToNormalSecurity(security, true);
+                            security_settable.Security = normalSecurity;
                             continue;
                         }
                         else
