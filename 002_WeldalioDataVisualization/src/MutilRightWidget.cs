@@ -77,15 +77,15 @@ namespace Weldalio.DataVisualization
         {
             UserControl control = new UserControl();
             control.SetDefaultFontConfig();
-            DockPanel panel1 = new DockPanel()
+            DockPanel headerStrip = new DockPanel()
             {
                 Height = 20
             };
-            panel1.SetBackgroundKey(BrushKeys.F1);
+            headerStrip.SetBackgroundKey(BrushKeys.F1);
             // The DockPanel stacks its children top to bottom in the order they are added. The
             // boards are therefore kept in this order, with the trades list below them.
-            DockPanel.SetDock(panel1, Dock.Top);
-            rightpanel.Children.Add(panel1);
+            DockPanel.SetDock(headerStrip, Dock.Top);
+            rightpanel.Children.Add(headerStrip);
             bidAskWidget = ModuleHost.CreateWidget(WidgetKeys.BidAskBoard, null);
             (bidAskWidget as ISetFields).SetFields("brief");
             DockPanel.SetDock(bidAskWidget, Dock.Top);
