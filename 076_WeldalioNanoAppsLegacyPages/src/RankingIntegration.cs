@@ -199,7 +199,7 @@ namespace Weldalio.NanoApps.LegacyPages
             SummaryRankWindow.CaptionBar.dock_panel.LastChildFill = true;
             SummaryRankWindow.BorderThickness = new System.Windows.Thickness(1);
 
-            SummaryRankWindow.StateChanged += delegate (object sender2, EventArgs e2)
+            SummaryRankWindow.StateChanged += delegate (object stateSender, EventArgs stateArgs)
             {
                 // Maximized turns compact mode off and Normal turns it on. Minimized matches
                 // neither branch, so the panels keep their current mode.
@@ -214,7 +214,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 }
             };
 
-            SummaryRankWindow.Closed += delegate (object sender1, EventArgs e1)
+            SummaryRankWindow.Closed += delegate (object closedSender, EventArgs closedArgs)
             {
                 SummaryRankWindow.Tag = "closed";
             };
@@ -278,13 +278,13 @@ namespace Weldalio.NanoApps.LegacyPages
                 }
 
                 //埋点
-                var item2 = main.SelectedItem as System.Windows.Controls.TabItem;
+                var selectedTab = main.SelectedItem as System.Windows.Controls.TabItem;
                 // SelectionChanged bubbles up from inner selectors. Checking e.Source keeps only
                 // the tab control's own changes. IsMouseOver limits the logging to tab switches
                 // made with the mouse.
-                if (item2 != null && item2.IsMouseOver && e.Source is WeldalioTabControl)
+                if (selectedTab != null && selectedTab.IsMouseOver && e.Source is WeldalioTabControl)
                 {
-                    WeldalioBratenor.Current.SendActionInPage(25097, BratenorInputDevice.COMPUTER_MOUSE, BratenorUserInput.SYSTEM_TURN, BratenorBurying.PARAM_HANDS_OUT, item2.Header + "", "综合排名");
+                    WeldalioBratenor.Current.SendActionInPage(25097, BratenorInputDevice.COMPUTER_MOUSE, BratenorUserInput.SYSTEM_TURN, BratenorBurying.PARAM_HANDS_OUT, selectedTab.Header + "", "综合排名");
                 }
             }
         }
