@@ -170,10 +170,10 @@ namespace Weldalio.CompositeControl.WebIntegration
 
                         if (dict.ContainsKey("error"))
                         {
-                            var callback2 = dict["error"] as IJavascriptCallback;
-                            if (callback2 != null && !callback2.IsDisposed)
+                            var errorCallback = dict["error"] as IJavascriptCallback;
+                            if (errorCallback != null && !errorCallback.IsDisposed)
                             {
-                                callback2.ExecuteAsync(ex.Message);
+                                errorCallback.ExecuteAsync(ex.Message);
                             }
                         }
 
@@ -290,10 +290,10 @@ namespace Weldalio.CompositeControl.WebIntegration
 
                         if (dict.ContainsKey("error"))
                         {
-                            var callback2 = dict["error"] as IJavascriptCallback;
-                            if (callback2 != null && !callback2.IsDisposed)
+                            var errorCallback = dict["error"] as IJavascriptCallback;
+                            if (errorCallback != null && !errorCallback.IsDisposed)
                             {
-                                callback2.ExecuteAsync(ex.Message);
+                                errorCallback.ExecuteAsync(ex.Message);
                             }
                         }
 
@@ -339,18 +339,18 @@ namespace Weldalio.CompositeControl.WebIntegration
                 }
                 else if (dic is System.Collections.Generic.IDictionary<string, dynamic>)
                 {
-                    var dict2 = dic as System.Collections.Generic.IDictionary<string, dynamic>;
-                    if (dict2.ContainsKey("id"))
+                    var pageArgs = dic as System.Collections.Generic.IDictionary<string, dynamic>;
+                    if (pageArgs.ContainsKey("id"))
                     {
-                        strId = dict2["id"].ToString();
+                        strId = pageArgs["id"].ToString();
                     }
-                    if (dict2.ContainsKey("code"))
+                    if (pageArgs.ContainsKey("code"))
                     {
-                        strCode = dict2["code"].ToString();
+                        strCode = pageArgs["code"].ToString();
                     }
-                    if (dict2.ContainsKey("period"))
+                    if (pageArgs.ContainsKey("period"))
                     {
-                        strPeriod = dict2["period"].ToString();
+                        strPeriod = pageArgs["period"].ToString();
                     }
                 }
                 // Resolves the code through fuzzy search. The id decides which page
@@ -1890,14 +1890,14 @@ namespace Weldalio.CompositeControl.WebIntegration
                 }
                 catch (System.Exception ex)
                 {
-                    var dict2 = dic as System.Collections.Generic.IDictionary<string, dynamic>;
+                    var callArgs = dic as System.Collections.Generic.IDictionary<string, dynamic>;
 
-                    if (dict2 != null && dict2.ContainsKey("error"))
+                    if (callArgs != null && callArgs.ContainsKey("error"))
                     {
-                        var callback2 = dict2["error"] as IJavascriptCallback;
-                        if (callback2 != null && !callback2.IsDisposed)
+                        var errorCallback = callArgs["error"] as IJavascriptCallback;
+                        if (errorCallback != null && !errorCallback.IsDisposed)
                         {
-                            callback2.ExecuteAsync(ex.Message);
+                            errorCallback.ExecuteAsync(ex.Message);
                         }
                     }
                 }
