@@ -119,9 +119,9 @@ namespace Weldalio.Sdk.Cache
                         {
                             // Existing entries are merged field by field, so fields cached by
                             // other requests survive.
-                            foreach (var item1 in data.data[item].Keys)
+                            foreach (var fieldKey in data.data[item].Keys)
                             {
-                                dicField[item1] = data.data[item][item1];
+                                dicField[fieldKey] = data.data[item][fieldKey];
                             }
                         }
                         // 如果之前没有缓存值，则直接刷新
