@@ -35,8 +35,8 @@ namespace Weldalio.DataVisualization.Component
                 {
                     // The cursor position is in screen pixels, so it is mapped into adorner space
                     // before drawing. The copy's top-left corner sits at the cursor.
-                    Point point1 = base.PointFromScreen(new Point(point.x, point.y));
-                    Rect _DraggedElementBounds = new Rect(point1.X, point1.Y, this.mDraggedElement.ActualWidth, this.mDraggedElement.ActualHeight);
+                    Point cursorInAdorner = base.PointFromScreen(new Point(point.x, point.y));
+                    Rect _DraggedElementBounds = new Rect(cursorInAdorner.X, cursorInAdorner.Y, this.mDraggedElement.ActualWidth, this.mDraggedElement.ActualHeight);
                     drawingContext.PushOpacity(1d);
                     Brush brush = this.mDraggedElement.TryFindResource(SystemColors.HighlightBrushKey) as Brush;
                     if (brush != null)
