@@ -82,8 +82,8 @@ namespace Weldalio.DrawLineLib.Graphics
             #region 画线
             if (BackgroundVisible && !string.IsNullOrEmpty(BackgroundBrushKey))
             {
-                Brush brush1 = Weldalio.UI.Theme.SolidColorBrushes.MakeOpacityBrush(BackgroundBrushKey, BackgroundOpacity);
-                drawingContext.DrawRectangle(brush1, null, new Rect(new Point(_lineStart.X, top), new Point(_lineEnd.X, bottom)));
+                Brush backgroundBrush = Weldalio.UI.Theme.SolidColorBrushes.MakeOpacityBrush(BackgroundBrushKey, BackgroundOpacity);
+                drawingContext.DrawRectangle(backgroundBrush, null, new Rect(new Point(_lineStart.X, top), new Point(_lineEnd.X, bottom)));
             }
 
             var pointF1 = new Point(_lineStart.X, top);
@@ -296,19 +296,19 @@ namespace Weldalio.DrawLineLib.Graphics
 
             // Hit testing repeats the clipping and bounds from Draw, so a hit matches what is
             // shown: left bound, right bound, then the midline.
-            var start1 = new Point(_lineStart.X, top);
-            var end1 = new Point(_lineStart.X, bottom);
-            _lineGeometry.StartPoint = start1;
-            _lineGeometry.EndPoint = end1;
+            var segmentStart = new Point(_lineStart.X, top);
+            var segmentEnd = new Point(_lineStart.X, bottom);
+            _lineGeometry.StartPoint = segmentStart;
+            _lineGeometry.EndPoint = segmentEnd;
             if (_lineGeometry.StrokeContains(_hitTestPen, point))
             {
                 return true;
             }
 
-            start1 = new Point(_lineEnd.X, top);
-            end1 = new Point(_lineEnd.X, bottom);
-            _lineGeometry.StartPoint = start1;
-            _lineGeometry.EndPoint = end1;
+            segmentStart = new Point(_lineEnd.X, top);
+            segmentEnd = new Point(_lineEnd.X, bottom);
+            _lineGeometry.StartPoint = segmentStart;
+            _lineGeometry.EndPoint = segmentEnd;
             if (_lineGeometry.StrokeContains(_hitTestPen, point))
             {
                 return true;
