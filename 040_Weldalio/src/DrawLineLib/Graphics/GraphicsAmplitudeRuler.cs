@@ -97,8 +97,8 @@ namespace Weldalio.DrawLineLib.Graphics
 
             var ptMid1 = new Point((_lineStart.X + _lineEnd.X) / 2, _lineStart.Y);
             var ptMid2 = new Point((_lineStart.X + _lineEnd.X) / 2, _lineEnd.Y);
-            var pen2 = GetPen();
-            DrawTwoPointLine(drawingContext, pen2, ptMid1, ptMid2);
+            var midLinePen = GetPen();
+            DrawTwoPointLine(drawingContext, midLinePen, ptMid1, ptMid2);
 
             pt1 = new Point(xMin, _lineEnd.Y);
             pt2 = new Point(xMax, _lineEnd.Y);
