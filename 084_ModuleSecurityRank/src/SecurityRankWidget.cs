@@ -841,9 +841,9 @@ namespace Module.SecurityRank
                 }
                 real_time_data_requestor = DataService.Current.Provider.SendRequest(args_sub);
 
-                real_time_data_requestor.DoneUI((s, data1) =>
+                real_time_data_requestor.DoneUI((s, realtimeData) =>
                 {
-                    RealtimeReplyData qs_reply_ = data1 as RealtimeReplyData;
+                    RealtimeReplyData qs_reply_ = realtimeData as RealtimeReplyData;
 
                     GC_Timer_Instance.GetInstance().AddNewRequest(s);
                         
@@ -1238,16 +1238,16 @@ namespace Module.SecurityRank
         private void init_data_table()
         {
             //显示股票代码的列
-            DataColumn column1 = new DataColumn(SECURITY_CODE, typeof(item_data_value));//item_data_value数据类型
-            this.data_table.Columns.Add(column1);
+            DataColumn codeColumn = new DataColumn(SECURITY_CODE, typeof(item_data_value));//item_data_value数据类型
+            this.data_table.Columns.Add(codeColumn);
 
             //显示证券名称的列
-            DataColumn column2 = new DataColumn(SECURITY_NAME, typeof(item_data_value));//item_data_value数据类型
-            this.data_table.Columns.Add(column2);
+            DataColumn nameColumn = new DataColumn(SECURITY_NAME, typeof(item_data_value));//item_data_value数据类型
+            this.data_table.Columns.Add(nameColumn);
 
             //显示最新价格的列
-            DataColumn column3 = new DataColumn(LASTEST_PRICE, typeof(item_data_value));//item_data_value数据类型
-            this.data_table.Columns.Add(column3);
+            DataColumn priceColumn = new DataColumn(LASTEST_PRICE, typeof(item_data_value));//item_data_value数据类型
+            this.data_table.Columns.Add(priceColumn);
 
             // Rows are added later by the SizeChanged handler to match the visible height.
             this.data_table.Rows.Clear();
