@@ -684,13 +684,13 @@ namespace Weldalio.Widgets
         //创建图形
         public override GraphicsBase CreateGraphics()
         {
-            var point1 = new Point(-1, -1);
-            var point2 = new Point(-1, -1);
-            var point3 = new Point(-1, -1);
-            var point4 = new Point(-1, -1);
-            var point5 = new Point(-1, -1);
-            var point6 = new Point(-1, -1);
-            var point7 = new Point(-1, -1);
+            var point_base = new Point(-1, -1);
+            var point_1 = new Point(-1, -1);
+            var point_0809 = new Point(-1, -1);
+            var point_0618 = new Point(-1, -1);
+            var point_0500 = new Point(-1, -1);
+            var point_0382 = new Point(-1, -1);
+            var point_0191 = new Point(-1, -1);
             GraphicsBase g = null;
 
             int index = 0;
@@ -705,7 +705,7 @@ namespace Weldalio.Widgets
                 if (index == 0)
                 {
                     double y = drawline_instance.get_instance()._Widget.get_point_y_from_price(time_with_price.price);
-                    point1 = new Point(x_center_y, y);
+                    point_base = new Point(x_center_y, y);
                     // The first stored anchor is price_2, the base, and the second is price_1. The
                     // naming is swapped relative to the list order.
                     price_2 = time_with_price.price;
@@ -713,7 +713,7 @@ namespace Weldalio.Widgets
                 else if (index == 1)
                 {
                     double y = drawline_instance.get_instance()._Widget.get_point_y_from_price(time_with_price.price);
-                    point2 = new Point(x_center_y, y);
+                    point_1 = new Point(x_center_y, y);
                     price_1 = time_with_price.price;
                 }
                 index++;
@@ -723,31 +723,31 @@ namespace Weldalio.Widgets
             // 21.91 to 28.09, not levels between the two.
             double price_difference = Math.Abs(price_1 - price_2);
 
-            double price_tens_1 = price_2 + price_difference * 0.809;
+            double price_tens_809 = price_2 + price_difference * 0.809;
             double price_tens_618 = price_2 + price_difference * 0.618;
             double price_tens_500 = price_2 + price_difference * 0.5;
             double price_tens_382 = price_2 + price_difference * 0.382;
             double price_tens_191 = price_2 + price_difference * 0.191;
             
-            double y_price_tens1 = drawline_instance.get_instance()._Widget.get_point_y_from_price(price_tens_1);
+            double y_price_tens_809 = drawline_instance.get_instance()._Widget.get_point_y_from_price(price_tens_809);
             double y_price_tens_618 = drawline_instance.get_instance()._Widget.get_point_y_from_price(price_tens_618);
             double y_price_tens_500 = drawline_instance.get_instance()._Widget.get_point_y_from_price(price_tens_500);
             double y_price_tens_382 = drawline_instance.get_instance()._Widget.get_point_y_from_price(price_tens_382);
             double y_price_tens_191 = drawline_instance.get_instance()._Widget.get_point_y_from_price(price_tens_191);
 
 
-            point3 = new Point(x_center_y, y_price_tens1);
-            point4 = new Point(x_center_y, y_price_tens_618);
-            point5 = new Point(x_center_y, y_price_tens_500);
-            point6 = new Point(x_center_y, y_price_tens_382);
-            point7 = new Point(x_center_y, y_price_tens_191);
+            point_0809 = new Point(x_center_y, y_price_tens_809);
+            point_0618 = new Point(x_center_y, y_price_tens_618);
+            point_0500 = new Point(x_center_y, y_price_tens_500);
+            point_0382 = new Point(x_center_y, y_price_tens_382);
+            point_0191 = new Point(x_center_y, y_price_tens_191);
 
 
-            g = new GraphicsGoldenAnalysis(point1, point2, point3, point4, point5, point6, point7, lineWidth, objectColor, fuquan_state, version, false, false);
+            g = new GraphicsGoldenAnalysis(point_base, point_1, point_0809, point_0618, point_0500, point_0382, point_0191, lineWidth, objectColor, fuquan_state, version, false, false);
             
             (g as GraphicsGoldenAnalysis).d_1 = price_1;
             (g as GraphicsGoldenAnalysis).d_base = price_2;
-            (g as GraphicsGoldenAnalysis).d_0809 = price_tens_1;
+            (g as GraphicsGoldenAnalysis).d_0809 = price_tens_809;
             (g as GraphicsGoldenAnalysis).d_618 = price_tens_618;
             (g as GraphicsGoldenAnalysis).d_500 = price_tens_500;
             (g as GraphicsGoldenAnalysis).d_382 = price_tens_382;
