@@ -14,34 +14,34 @@ using Weldalio.Util;
 namespace Weldalio.DataVisualization
 {
     /// <summary>
-    /// Despite the ma5/ma10/kdj names, these fields hold the ASI and ASIT lines.
+    /// Holds the ASI and ASIT lines.
     /// </summary>
     public class CandleAsiHandler : CandleIndicatorsBaseDataHandler
     {
-        private PolyLineDataSet ma5_series_data = new PolyLineDataSet();
-        private PolyLineDataSet ma10_series_data = new PolyLineDataSet();
+        private PolyLineDataSet asi_series_data = new PolyLineDataSet();
+        private PolyLineDataSet asit_series_data = new PolyLineDataSet();
 
-        private IPolyLineVisual ma5poLyLinePlotter = new PolyLineVisual();
-        private IPolyLineVisual ma10poLyLinePlotter = new PolyLineVisual();
+        private IPolyLineVisual asiPolyLinePlotter = new PolyLineVisual();
+        private IPolyLineVisual asitPolyLinePlotter = new PolyLineVisual();
         private readonly List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
-        private SortedDictionary<DateTime, index_item_data> kdj_dic = new SortedDictionary<DateTime, index_item_data>();
+        private SortedDictionary<DateTime, index_item_data> asi_dic = new SortedDictionary<DateTime, index_item_data>();
 
         public CandleAsiHandler(ICandleInnerDataProvider candleDataHandler) : base(candleDataHandler)
         {
-            this.visualList.Add(this.ma5poLyLinePlotter);
-            this.visualList.Add(this.ma10poLyLinePlotter);
+            this.visualList.Add(this.asiPolyLinePlotter);
+            this.visualList.Add(this.asitPolyLinePlotter);
         }
 
         public override void CalcPlotData(Security calSecurity, bool isPush = false)
         {
-            this.ma5_series_data.Points.Clear();
-            this.ma10_series_data.Points.Clear();
-            this.kdj_dic.Clear();
+            this.asi_series_data.Points.Clear();
+            this.asit_series_data.Points.Clear();
+            this.asi_dic.Clear();
 
             var plotData = this._candleDataHandler.GetCandleSeriesData();
             if (plotData == null || plotData.points == null || plotData.points.Count == 0) return;
 
-            // This must run first: the loop below reads kdj_dic by every plotted date and throws
+            // This must run first: the loop below reads asi_dic by every plotted date and throws
             // KeyNotFoundException if a date is missing.
             this.InitPreData();
 
@@ -52,9 +52,9 @@ namespace Weldalio.DataVisualization
             foreach (var item in plotData.points)
             {
                 var date = item.date_time;
-                var data = this.kdj_dic[date];
-                this.ma5_series_data.Points.Add(new PolyLinePoint(data.value1, date));
-                this.ma10_series_data.Points.Add(new PolyLinePoint(data.value2, date));
+                var data = this.asi_dic[date];
+                this.asi_series_data.Points.Add(new PolyLinePoint(data.value1, date));
+                this.asit_series_data.Points.Add(new PolyLinePoint(data.value2, date));
 
                 // NaN values are left out of the bounds because Math.Max and Math.Min return NaN
                 // when either argument is NaN.
@@ -132,15 +132,15 @@ namespace Weldalio.DataVisualization
                 }
 
                 var data = new index_item_data {value1 = nGET[i], value2 = nCAL[i]};
-                this.kdj_dic[date_time] = data;
+                this.asi_dic[date_time] = data;
                 i = i + 1;
             }
         }
 
         public override void ClearData()
         {
-            this.ma5poLyLinePlotter.listParameter.Clear();
-            this.ma10poLyLinePlotter.listParameter.Clear();
+            this.asiPolyLinePlotter.listParameter.Clear();
+            this.asitPolyLinePlotter.listParameter.Clear();
         }
 
         /// <summary>
@@ -150,19 +150,19 @@ namespace Weldalio.DataVisualization
         public override Tuple<Point, DateTime> GetMoveNextPoint(int offest, DateTime date)
         {
             var offestDate = this.BaseXAxisHandler.GetXAxis().GetPerNextDate(date, offest);
-            var viewPoint = this.ma5_series_data.Points.Find(p => p.DateTime == offestDate);
+            var viewPoint = this.asi_series_data.Points.Find(p => p.DateTime == offestDate);
 
             if (offest == CandleConfig.KeyLeftEnd || offest == CandleConfig.KeyRightEnd)
             {
                 viewPoint = offest == CandleConfig.KeyRightEnd
-                  ? this.ma5_series_data.Points.LastOrDefault()
-                  : this.ma5_series_data.Points.FirstOrDefault();
+                  ? this.asi_series_data.Points.LastOrDefault()
+                  : this.asi_series_data.Points.FirstOrDefault();
             }
 
             // 如果拿不到点,切换坐标类型会拿不到当前偏移的点,需要获取最后一个点
             if (viewPoint == null)
             {
-                viewPoint = offest > 0 ? this.ma5_series_data.Points.LastOrDefault() : this.ma5_series_data.Points.FirstOrDefault();
+                viewPoint = offest > 0 ? this.asi_series_data.Points.LastOrDefault() : this.asi_series_data.Points.FirstOrDefault();
                 if (viewPoint == null)
                     return new Tuple<Point, DateTime>(new Point(0, 0), date);
             }
@@ -188,9 +188,9 @@ namespace Weldalio.DataVisualization
             this.titleArgsList.Clear();
 
             index_item_data current_item_data = null;
-            if (this.kdj_dic.ContainsKey(dateTime))
+            if (this.asi_dic.ContainsKey(dateTime))
             {
-                current_item_data = this.kdj_dic[dateTime];
+                current_item_data = this.asi_dic[dateTime];
             }
             else
             {
@@ -198,7 +198,7 @@ namespace Weldalio.DataVisualization
             }
 
             var preDate = this.BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
-            this.kdj_dic.TryGetValue(preDate, out index_item_data pre_item_data);
+            this.asi_dic.TryGetValue(preDate, out index_item_data pre_item_data);
             var rText = "--";
             var bText = "--";
             if (current_item_data != null)
@@ -256,16 +256,16 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(this.ma5poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
-            chart.AdjustVisuals(this.ma10poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(this.asiPolyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(this.asitPolyLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
         {
-            this.ma5poLyLinePlotter.listParameter.Clear();
-            this.ma10poLyLinePlotter.listParameter.Clear();
-            this.CreatePolyLineParameter(0, this.ma5_series_data, this.ma5poLyLinePlotter.listParameter);
-            this.CreatePolyLineParameter(1, this.ma10_series_data, this.ma10poLyLinePlotter.listParameter);
+            this.asiPolyLinePlotter.listParameter.Clear();
+            this.asitPolyLinePlotter.listParameter.Clear();
+            this.CreatePolyLineParameter(0, this.asi_series_data, this.asiPolyLinePlotter.listParameter);
+            this.CreatePolyLineParameter(1, this.asit_series_data, this.asitPolyLinePlotter.listParameter);
         }
 
         private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
