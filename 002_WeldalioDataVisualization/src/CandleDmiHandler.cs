@@ -22,29 +22,29 @@ namespace Weldalio.DataVisualization
         /// The four series hold DI1, DI2, ADX and ADXR in that order, matching line-info indexes 0
         /// to 3 and value1 to value4.
         /// </summary>
-        private PolyLineDataSet ma1_series_data = new PolyLineDataSet();
-        private PolyLineDataSet ma2_series_data = new PolyLineDataSet();
-        private PolyLineDataSet ma3_series_data = new PolyLineDataSet();
-        private PolyLineDataSet ma4_series_data = new PolyLineDataSet();
-        private IPolyLineVisual ma1poLyLinePlotter = new PolyLineVisual();
-        private IPolyLineVisual ma2poLyLinePlotter = new PolyLineVisual();
-        private IPolyLineVisual ma3poLyLinePlotter = new PolyLineVisual();
-        private IPolyLineVisual ma4poLyLinePlotter = new PolyLineVisual();
+        private PolyLineDataSet di1_series_data = new PolyLineDataSet();
+        private PolyLineDataSet di2_series_data = new PolyLineDataSet();
+        private PolyLineDataSet adx_series_data = new PolyLineDataSet();
+        private PolyLineDataSet adxr_series_data = new PolyLineDataSet();
+        private IPolyLineVisual di1PolyLinePlotter = new PolyLineVisual();
+        private IPolyLineVisual di2PolyLinePlotter = new PolyLineVisual();
+        private IPolyLineVisual adxPolyLinePlotter = new PolyLineVisual();
+        private IPolyLineVisual adxrPolyLinePlotter = new PolyLineVisual();
         
         /// <summary>
         /// DMI values keyed by bar time, filled only for bars from the first displayed bar onward;
         /// the lookups in CalcPlotData and the title row depend on it.
         /// </summary>
-        private SortedDictionary<DateTime, index_item_data> kdj_dic = new SortedDictionary<DateTime, index_item_data>();
+        private SortedDictionary<DateTime, index_item_data> dmi_dic = new SortedDictionary<DateTime, index_item_data>();
         private readonly List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
 
         protected YAxisHandler deputyChartNormalYAxisHandler = new DeputyChartNormalYAxisHandler();
         public CandleDmiHandler(ICandleInnerDataProvider candleDataHandler) : base(candleDataHandler)
         {
-            visualList.Add(ma1poLyLinePlotter);
-            visualList.Add(ma2poLyLinePlotter);
-            visualList.Add(ma3poLyLinePlotter);
-            visualList.Add(ma4poLyLinePlotter);
+            visualList.Add(di1PolyLinePlotter);
+            visualList.Add(di2PolyLinePlotter);
+            visualList.Add(adxPolyLinePlotter);
+            visualList.Add(adxrPolyLinePlotter);
         }
 
         public override YAxisHandler BaseYAxisHandler => deputyChartNormalYAxisHandler;
@@ -52,11 +52,11 @@ namespace Weldalio.DataVisualization
         public override void CalcPlotData(Core.Security calSecurity, bool isPush = false)
         {
             // Cleared before the empty-data return so a chart with no bars plots no stale lines.
-            ma1_series_data.Points.Clear();
-            ma2_series_data.Points.Clear();
-            ma3_series_data.Points.Clear();
-            ma4_series_data.Points.Clear();
-            kdj_dic.Clear();
+            di1_series_data.Points.Clear();
+            di2_series_data.Points.Clear();
+            adx_series_data.Points.Clear();
+            adxr_series_data.Points.Clear();
+            dmi_dic.Clear();
             var series_data = _candleDataHandler.GetCandleSeriesData();
             if (series_data == null || series_data.points == null || series_data.points.Count == 0)
                 return;
@@ -71,12 +71,12 @@ namespace Weldalio.DataVisualization
                 DateTime dtCurDate = point.date_time;
                 // The indexer throws if a displayed bar has no entry, so InitPreData must cover
                 // every date in series_data.points.
-                index_item_data item = kdj_dic[dtCurDate];
+                index_item_data item = dmi_dic[dtCurDate];
 
-                ma1_series_data.Points.Add(new PolyLinePoint(item.value1, dtCurDate));
-                ma2_series_data.Points.Add(new PolyLinePoint(item.value2, dtCurDate));
-                ma3_series_data.Points.Add(new PolyLinePoint(item.value3, dtCurDate));
-                ma4_series_data.Points.Add(new PolyLinePoint(item.value4, dtCurDate));
+                di1_series_data.Points.Add(new PolyLinePoint(item.value1, dtCurDate));
+                di2_series_data.Points.Add(new PolyLinePoint(item.value2, dtCurDate));
+                adx_series_data.Points.Add(new PolyLinePoint(item.value3, dtCurDate));
+                adxr_series_data.Points.Add(new PolyLinePoint(item.value4, dtCurDate));
                 // NaN values are still added as points but are kept out of the range calculation.
                 if (!double.IsNaN(item.value1))
                 {
@@ -162,36 +162,36 @@ namespace Weldalio.DataVisualization
                     value3 = result_adx.Count <= i ? 0 : result_adx[i],
                     value4 = result_adxr.Count <= i ? 0 : result_adxr[i]
                 };
-                kdj_dic[dt_key] = item;
+                dmi_dic[dt_key] = item;
                 i++;
             }
         }
 
         public override void ClearData()
         {
-            ma1poLyLinePlotter.listParameter.Clear();
-            ma2poLyLinePlotter.listParameter.Clear();
-            ma3poLyLinePlotter.listParameter.Clear();
-            ma4poLyLinePlotter.listParameter.Clear();
+            di1PolyLinePlotter.listParameter.Clear();
+            di2PolyLinePlotter.listParameter.Clear();
+            adxPolyLinePlotter.listParameter.Clear();
+            adxrPolyLinePlotter.listParameter.Clear();
         }
 
         public override Tuple<Point, DateTime> GetMoveNextPoint(int offest, DateTime date)
         {
             DateTime offestDate = BaseXAxisHandler.GetXAxis().GetPerNextDate(date, offest);
             // Only the DI1 series is used to locate the cursor point.
-            PolyLinePoint point = this.ma1_series_data.Points.Find(p => p.DateTime == offestDate);
+            PolyLinePoint point = this.di1_series_data.Points.Find(p => p.DateTime == offestDate);
             // The end keys jump straight to the first or last point, whatever the date lookup
             // found.
             if (offest == CandleConfig.KeyLeftEnd
                 || offest == CandleConfig.KeyRightEnd)
             {
-                point = offest == CandleConfig.KeyRightEnd ? this.ma1_series_data.Points.LastOrDefault() : this.ma1_series_data.Points.FirstOrDefault();
+                point = offest == CandleConfig.KeyRightEnd ? this.di1_series_data.Points.LastOrDefault() : this.di1_series_data.Points.FirstOrDefault();
             }
             if (point == null)
             {
                 // When the stepped date has no point, moving forward clamps to the last point and
                 // moving back to the first.
-                point = offest > 0 ? this.ma1_series_data.Points.LastOrDefault() : this.ma1_series_data.Points.FirstOrDefault();
+                point = offest > 0 ? this.di1_series_data.Points.LastOrDefault() : this.di1_series_data.Points.FirstOrDefault();
                 if (point == null)
                 {
                     // With no points at all, the origin and the unchanged date are returned.
@@ -215,9 +215,9 @@ namespace Weldalio.DataVisualization
         public override List<MainTitleArgs> GetTitleInfoDataSet(DateTime dateTime)
         {
             index_item_data item = null;
-            if (kdj_dic.ContainsKey(dateTime))
+            if (dmi_dic.ContainsKey(dateTime))
             {
-                item = kdj_dic[dateTime];
+                item = dmi_dic[dateTime];
             }
             else
             {
@@ -227,7 +227,7 @@ namespace Weldalio.DataVisualization
             // The previous bar comes from the x-axis, so gaps in trading dates are stepped over
             // the way the chart shows them.
             var prevDt = BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
-            kdj_dic.TryGetValue(prevDt, out index_item_data preItem);
+            dmi_dic.TryGetValue(prevDt, out index_item_data preItem);
             string di1Text = "--";
             string di2Text = "--";
             string adxText = "--";
@@ -283,22 +283,22 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(ma1poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
-            chart.AdjustVisuals(ma2poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
-            chart.AdjustVisuals(ma3poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
-            chart.AdjustVisuals(ma4poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(di1PolyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(di2PolyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(adxPolyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(adxrPolyLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
         {
-            ma1poLyLinePlotter.listParameter.Clear();
-            ma2poLyLinePlotter.listParameter.Clear();
-            ma3poLyLinePlotter.listParameter.Clear();
-            ma4poLyLinePlotter.listParameter.Clear();
-            CreatePolyLineParameter(0, ma1_series_data, ma1poLyLinePlotter.listParameter);
-            CreatePolyLineParameter(1, ma2_series_data, ma2poLyLinePlotter.listParameter);
-            CreatePolyLineParameter(2, ma3_series_data, ma3poLyLinePlotter.listParameter);
-            CreatePolyLineParameter(3, ma4_series_data, ma4poLyLinePlotter.listParameter);
+            di1PolyLinePlotter.listParameter.Clear();
+            di2PolyLinePlotter.listParameter.Clear();
+            adxPolyLinePlotter.listParameter.Clear();
+            adxrPolyLinePlotter.listParameter.Clear();
+            CreatePolyLineParameter(0, di1_series_data, di1PolyLinePlotter.listParameter);
+            CreatePolyLineParameter(1, di2_series_data, di2PolyLinePlotter.listParameter);
+            CreatePolyLineParameter(2, adx_series_data, adxPolyLinePlotter.listParameter);
+            CreatePolyLineParameter(3, adxr_series_data, adxrPolyLinePlotter.listParameter);
 
         }
 
