@@ -20,30 +20,30 @@ namespace Weldalio.DataVisualization.DataHandler
     /// </summary>
     public class CandleDkxHandler : CandleIndicatorsBaseDataHandler
     {
-        private PolyLineDataSet ma1PolyLineData = new PolyLineDataSet();
-        private PolyLineDataSet ma2PolyLineData = new PolyLineDataSet();
+        private PolyLineDataSet dkxPolyLineData = new PolyLineDataSet();
+        private PolyLineDataSet madkxPolyLineData = new PolyLineDataSet();
 
-        private IPolyLineVisual m1PolyLineVisual = new PolyLineVisual();
-        private IPolyLineVisual m2PolyLineVisual = new PolyLineVisual();
+        private IPolyLineVisual dkxPolyLineVisual = new PolyLineVisual();
+        private IPolyLineVisual madkxPolyLineVisual = new PolyLineVisual();
         /// <summary>
         /// Per-bar DKX and MADKX values keyed by bar time, holding only bars at or after the first
         /// visible bar; rebuilt on every CalcPlotData.
         /// </summary>
-        Dictionary<DateTime,index_item_data> kdj_dic = new Dictionary<DateTime, index_item_data>();
+        Dictionary<DateTime,index_item_data> dkx_dic = new Dictionary<DateTime, index_item_data>();
 
         private readonly List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
         private readonly MainTitleArgs titleArgs = new MainTitleArgs("多空线", BrushKeys.Gray8);
         public CandleDkxHandler(ICandleInnerDataProvider candleDataHandler) : base(candleDataHandler)
         {
-            this.visualList.Add(m1PolyLineVisual);
-            this.visualList.Add(m2PolyLineVisual);
+            this.visualList.Add(dkxPolyLineVisual);
+            this.visualList.Add(madkxPolyLineVisual);
         }
 
         public override void CalcPlotData(Security calSecurity, bool isPush = false)
         {
-            ma1PolyLineData.Points.Clear();
-            ma2PolyLineData.Points.Clear();
-            kdj_dic.Clear();
+            dkxPolyLineData.Points.Clear();
+            madkxPolyLineData.Points.Clear();
+            dkx_dic.Clear();
 
             // An empty or missing series leaves both point lists empty and the shared price range
             // untouched.
@@ -51,14 +51,14 @@ namespace Weldalio.DataVisualization.DataHandler
             if (klindData == null || klindData.points == null || klindData.points.Count == 0)
                 return;
 
-            // Must run before the loop below, which indexes kdj_dic directly and throws if a
+            // Must run before the loop below, which indexes dkx_dic directly and throws if a
             // visible bar's time is missing from the cache data.
             InitPreData();
             foreach (var item in klindData.points)
             {
                 var key = item.date_time;
-                ma1PolyLineData.Points.Add(new PolyLinePoint(kdj_dic[key].value1, key));
-                ma2PolyLineData.Points.Add(new PolyLinePoint(kdj_dic[key].value2, key));
+                dkxPolyLineData.Points.Add(new PolyLinePoint(dkx_dic[key].value1, key));
+                madkxPolyLineData.Points.Add(new PolyLinePoint(dkx_dic[key].value2, key));
             }
 
             // Start from the extreme values so any shown line narrows them; if neither line is
@@ -69,13 +69,13 @@ namespace Weldalio.DataVisualization.DataHandler
             var list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleDkxPack, _candleDataHandler.KlinePeriod);
             if (list[0].IsShow)
             {
-                minPrice = Math.Min(ma1PolyLineData.Lowest, minPrice);
-                maxPrice = Math.Max(ma1PolyLineData.Highest, maxPrice);
+                minPrice = Math.Min(dkxPolyLineData.Lowest, minPrice);
+                maxPrice = Math.Max(dkxPolyLineData.Highest, maxPrice);
             }
             if (list[1].IsShow)
             {
-                minPrice = Math.Min(ma2PolyLineData.Lowest, minPrice);
-                maxPrice = Math.Max(ma2PolyLineData.Highest, maxPrice);
+                minPrice = Math.Min(madkxPolyLineData.Lowest, minPrice);
+                maxPrice = Math.Max(madkxPolyLineData.Highest, maxPrice);
             }
 
             // A zero extreme is treated as "no data" and leaves the chart range as it was;
@@ -135,7 +135,7 @@ namespace Weldalio.DataVisualization.DataHandler
                 else 
                 {
                     index_item_data data = new index_item_data() { value1 = result_kdx[index ], value2 = result_makdx[index] };
-                    kdj_dic[key] = data;
+                    dkx_dic[key] = data;
                     index++;
                 }
             }
@@ -143,8 +143,8 @@ namespace Weldalio.DataVisualization.DataHandler
 
         public override void ClearData()
         {
-            m1PolyLineVisual.listParameter.Clear();
-            m2PolyLineVisual.listParameter.Clear();
+            dkxPolyLineVisual.listParameter.Clear();
+            madkxPolyLineVisual.listParameter.Clear();
         }
 
         /// <summary>
@@ -154,13 +154,13 @@ namespace Weldalio.DataVisualization.DataHandler
         public override List<MainTitleArgs> GetTitleInfoDataSet(DateTime dateTime)
         {
             index_item_data cur = null;
-            if (kdj_dic.ContainsKey(dateTime))
+            if (dkx_dic.ContainsKey(dateTime))
             {
-                cur = kdj_dic[dateTime];
+                cur = dkx_dic[dateTime];
             }
             else
             {
-                // A time outside kdj_dic yields an empty list, so no title is shown for that bar.
+                // A time outside dkx_dic yields an empty list, so no title is shown for that bar.
                 return new List<MainTitleArgs>();
             }
 
@@ -168,7 +168,7 @@ namespace Weldalio.DataVisualization.DataHandler
             index_item_data pre = null;
             // pre stays null when the previous bar was not stored, which leaves trend as null (no
             // arrow).
-            kdj_dic.TryGetValue(preTime,out pre);
+            dkx_dic.TryGetValue(preTime,out pre);
 
             titleArgsList.Clear();
             titleArgsList.Add(titleArgs);
@@ -197,18 +197,18 @@ namespace Weldalio.DataVisualization.DataHandler
 
         public override void InitVisual(IGetContainer chart)
         {
-            CanvasLayered.SetZIndex(m1PolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorsLine);
-            CanvasLayered.SetZIndex(m2PolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorsLine);
-            chart.AdjustVisuals(m1PolyLineVisual);
-            chart.AdjustVisuals(m2PolyLineVisual);
+            CanvasLayered.SetZIndex(dkxPolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorsLine);
+            CanvasLayered.SetZIndex(madkxPolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorsLine);
+            chart.AdjustVisuals(dkxPolyLineVisual);
+            chart.AdjustVisuals(madkxPolyLineVisual);
         }
 
         public override void InitVisualParameter()
         {
-            m1PolyLineVisual.listParameter.Clear();
-            m2PolyLineVisual.listParameter.Clear();
-            GreatePolyLineParameter(0, m1PolyLineVisual.listParameter, ma1PolyLineData);
-            GreatePolyLineParameter(1, m2PolyLineVisual.listParameter, ma2PolyLineData);
+            dkxPolyLineVisual.listParameter.Clear();
+            madkxPolyLineVisual.listParameter.Clear();
+            GreatePolyLineParameter(0, dkxPolyLineVisual.listParameter, dkxPolyLineData);
+            GreatePolyLineParameter(1, madkxPolyLineVisual.listParameter, madkxPolyLineData);
         }
 
         /// <summary>
