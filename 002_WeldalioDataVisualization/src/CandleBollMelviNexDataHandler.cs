@@ -17,7 +17,7 @@ namespace Weldalio.DataVisualization
     using LimitState = Weldalio.Context.LimitState;
     public class CandleBollMelviNexDataHandler : CandleIndicatorsBaseDataHandler, ICandlePriceLimitsOperation
     {
-        private Dictionary<DateTime, index_item_data> kdj_dic = new Dictionary<DateTime, index_item_data>();
+        private Dictionary<DateTime, index_item_data> band_dic = new Dictionary<DateTime, index_item_data>();
         private PolyLineDataSet midPolyLineData = new PolyLineDataSet();
         private PolyLineDataSet upperPolyLineData = new PolyLineDataSet();
         private PolyLineDataSet lowerPolyLineData = new PolyLineDataSet();
@@ -51,7 +51,7 @@ namespace Weldalio.DataVisualization
 
         public override void CalcPlotData(Core.Security calSecurity, bool isPush = false)
         {
-            kdj_dic.Clear();
+            band_dic.Clear();
             List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
             List<double> source = new List<double>();
             // The cache is asked for the largest parameter's worth of extra history, so the band
@@ -93,7 +93,7 @@ namespace Weldalio.DataVisualization
                     bandIndex++;
                 }
                 // Candles whose position falls outside the computed band arrays are skipped. This
-                // keeps the three band series, the candle copy and kdj_dic the same length, and
+                // keeps the three band series, the candle copy and band_dic the same length, and
                 // all keyed by the same dates.
                 if (bandIndex <= mid.Length - 1 && bandIndex >= 0)
                 {
@@ -109,7 +109,7 @@ namespace Weldalio.DataVisualization
                         value2 = bandIndex < upper.Length ? upper[bandIndex] : 0.0,
                         value3 = bandIndex < lower.Length ? lower[bandIndex] : 0.0
                     };
-                    kdj_dic[point.date_time] = indexItemData;
+                    band_dic[point.date_time] = indexItemData;
                 }
             }
             // These start at the opposite extremes so that the first shown series sets the range.
@@ -189,9 +189,9 @@ namespace Weldalio.DataVisualization
         public override List<MainTitleArgs> GetTitleInfoDataSet(DateTime date)
         {
             index_item_data currentItem = null;
-            if (kdj_dic.ContainsKey(date))
+            if (band_dic.ContainsKey(date))
             {
-                currentItem = kdj_dic[date];
+                currentItem = band_dic[date];
             }
             else
             {
@@ -202,7 +202,7 @@ namespace Weldalio.DataVisualization
             DateTime perNextDate = BaseXAxisHandler.GetXAxis().GetPerNextDate(date, -1);
             // The previous candle's values set the rise or fall marker. If that candle has no
             // entry, or its value is NaN or equal to the current one, no marker is shown.
-            kdj_dic.TryGetValue(perNextDate, out index_item_data previousItem);
+            band_dic.TryGetValue(perNextDate, out index_item_data previousItem);
             List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
             // The same list instance is reused and returned on every call, so callers see its
             // contents replaced by the next call.
