@@ -14,7 +14,7 @@ using Weldalio.Util;
 namespace Weldalio.DataVisualization.DataHandler
 {
     /// <summary>
-    /// Draws up to eight EXPMA lines over the candles; slot i of dataList, kdj_dic and visualList
+    /// Draws up to eight EXPMA lines over the candles; slot i of dataList, expma_dic and visualList
     /// always belong to the same line.
     /// </summary>
     public class CandleExpmaHandler : CandleIndicatorsBaseDataHandler
@@ -28,7 +28,7 @@ namespace Weldalio.DataVisualization.DataHandler
         /// Per line, the EXPMA value keyed by bar date, covering only dates from the first visible
         /// candle onward.
         /// </summary>
-        private List<Dictionary<DateTime, index_item_data>> kdj_dic = new List<Dictionary<DateTime, index_item_data>>();
+        private List<Dictionary<DateTime, index_item_data>> expma_dic = new List<Dictionary<DateTime, index_item_data>>();
 
         private readonly List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
         private readonly MainTitleArgs titleArgs = new MainTitleArgs("EXPMA", BrushKeys.Gray8, null, ChartHelpers.DefaultThickness);
@@ -42,7 +42,7 @@ namespace Weldalio.DataVisualization.DataHandler
             {
                 dataList.Add(new PolyLineDataSet());
                 visualList.Add(new PolyLineVisual());
-                kdj_dic.Add(new Dictionary<DateTime, index_item_data>());
+                expma_dic.Add(new Dictionary<DateTime, index_item_data>());
             }
         }
 
@@ -53,12 +53,12 @@ namespace Weldalio.DataVisualization.DataHandler
             for (int i = 0; i < 8; i++)
             {
                 dataList[i].Points.Clear();
-                kdj_dic[i].Clear();
+                expma_dic[i].Clear();
             }
             CandleLineDataSet set = _candleDataHandler.GetCandleSeriesData();
             if (set == null || set.points == null || set.points.Count == 0)
                 return;
-            // Fills kdj_dic first; the lookup below throws if a visible candle date has no cached
+            // Fills expma_dic first; the lookup below throws if a visible candle date has no cached
             // value.
             InitPreData();
             var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
@@ -75,7 +75,7 @@ namespace Weldalio.DataVisualization.DataHandler
                     foreach (var item in set.points)
                     {
                         DateTime date = item.date_time;
-                        dataList[i].Points.Add(new PolyLinePoint(kdj_dic[i][date].value1, date));
+                        dataList[i].Points.Add(new PolyLinePoint(expma_dic[i][date].value1, date));
                     }
 
                     // Widens the price range so a line lying outside the candles' highs and lows
@@ -138,7 +138,7 @@ namespace Weldalio.DataVisualization.DataHandler
                     {
                         value1 = resultList[i][dateIndex]
                     };
-                    kdj_dic[i][dateTime] = kdj_data;
+                    expma_dic[i][dateTime] = kdj_data;
                 }
                 dateIndex++;
             }
