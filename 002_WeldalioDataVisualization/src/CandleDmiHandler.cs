@@ -250,31 +250,31 @@ namespace Weldalio.DataVisualization
             {
                 // The arrow flag is null when there is no previous bar or the value is unchanged;
                 // otherwise true means up and false means down.
-                bool? flag = preItem != null && item.value1 != preItem.value1 ? (bool?)(item.value1 > preItem.value1) : null;
-                args = new MainTitleArgs("DI1:" + di1Text, lineInfoList[0].ColorIndex, flag,
+                bool? isUp = preItem != null && item.value1 != preItem.value1 ? (bool?)(item.value1 > preItem.value1) : null;
+                args = new MainTitleArgs("DI1:" + di1Text, lineInfoList[0].ColorIndex, isUp,
                     ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(args);
             }
 
             if (lineInfoList[1].IsShow)
             {
-                bool? flag = preItem != null && item.value2 != preItem.value2 ? (bool?)(item.value2 > preItem.value2) : null;
-                args = new MainTitleArgs("DI2:" + di2Text, lineInfoList[1].ColorIndex, flag,
+                bool? isUp = preItem != null && item.value2 != preItem.value2 ? (bool?)(item.value2 > preItem.value2) : null;
+                args = new MainTitleArgs("DI2:" + di2Text, lineInfoList[1].ColorIndex, isUp,
                     ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(args);
             }
 
             if (lineInfoList[2].IsShow)
             {
-                bool? flag = preItem != null && item.value3 != preItem.value3 ? (bool?)(item.value3 > preItem.value3) : null;
-                args = new MainTitleArgs("ADX:" + adxText, lineInfoList[2].ColorIndex, flag,
+                bool? isUp = preItem != null && item.value3 != preItem.value3 ? (bool?)(item.value3 > preItem.value3) : null;
+                args = new MainTitleArgs("ADX:" + adxText, lineInfoList[2].ColorIndex, isUp,
                     ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(args);
             }
             if (lineInfoList[3].IsShow)
             {
-                bool? flag = preItem != null && item.value4 != preItem.value4 ? (bool?)(item.value4 > preItem.value4) : null;
-                args = new MainTitleArgs("ADXR:" + adxrText, lineInfoList[3].ColorIndex, flag,
+                bool? isUp = preItem != null && item.value4 != preItem.value4 ? (bool?)(item.value4 > preItem.value4) : null;
+                args = new MainTitleArgs("ADXR:" + adxrText, lineInfoList[3].ColorIndex, isUp,
                     ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(args);
             }
