@@ -211,23 +211,23 @@ namespace Module.PriceVolumeDistribution
             inner_rect_convert.max_panel_width = max_panel_width;
             binding_inner_rect.Converter = inner_rect_convert;
             inner_rect.SetBinding(FrameworkElement.WidthProperty, binding_inner_rect);
-            FrameworkElementFactory text = new FrameworkElementFactory(typeof(TextBlock));
-            text.SetValue(FrameworkElement.HeightProperty, 17d);
-            text.SetValue(Control.ForegroundProperty, QuickBrushes.DataMacro);
+            FrameworkElementFactory percent_text = new FrameworkElementFactory(typeof(TextBlock));
+            percent_text.SetValue(FrameworkElement.HeightProperty, 17d);
+            percent_text.SetValue(Control.ForegroundProperty, QuickBrushes.DataMacro);
             System.Windows.Data.Binding binding = new System.Windows.Data.Binding(e.PropertyName);   // 输出成交量百分比 
-            width_Convert text_convert = new width_Convert();
+            width_Convert percent_text_convert = new width_Convert();
             // Id 4 falls through to the percentage text branch, so max_panel_width is not needed
             // here.
-            text_convert.m_width_id = 4;
-            binding.Converter = text_convert;
-            text.SetBinding(TextBlock.TextProperty, binding);
-            text.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
-            text.SetValue(FrameworkElement.MarginProperty, new Thickness(6, 0, 0, 0));
+            percent_text_convert.m_width_id = 4;
+            binding.Converter = percent_text_convert;
+            percent_text.SetBinding(TextBlock.TextProperty, binding);
+            percent_text.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+            percent_text.SetValue(FrameworkElement.MarginProperty, new Thickness(6, 0, 0, 0));
             bar_panel.AppendChild(outer_rect);
             bar_panel.AppendChild(inner_rect);
             backgroud_border.AppendChild(bar_panel);
             dockpanel.AppendChild(backgroud_border);
-            dockpanel.AppendChild(text);
+            dockpanel.AppendChild(percent_text);
             System.Windows.Controls.Primitives.DataGridColumnHeader dg_header = new System.Windows.Controls.Primitives.DataGridColumnHeader() { Content = e.PropertyName };
             dg_header.SetValue(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Left);
             dg_header.SetValue(Control.ForegroundProperty, QuickBrushes.DataWhite);
