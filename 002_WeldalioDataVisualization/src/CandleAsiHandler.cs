@@ -199,12 +199,12 @@ namespace Weldalio.DataVisualization
 
             var preDate = this.BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
             this.asi_dic.TryGetValue(preDate, out index_item_data pre_item_data);
-            var rText = "--";
-            var bText = "--";
+            var asiText = "--";
+            var asitText = "--";
             if (current_item_data != null)
             {
-                rText = current_item_data.value1.ToString("F2");
-                bText = current_item_data.value2.ToString("F2");
+                asiText = current_item_data.value1.ToString("F2");
+                asitText = current_item_data.value2.ToString("F2");
             }
 
             var parameter = Singleton<IndicatorParamterManager>.GetInstance()
@@ -212,8 +212,8 @@ namespace Weldalio.DataVisualization
 
             this.titleArgsList.Clear();
 
-            var targ = new MainTitleArgs(string.Format("({0},{1})", parameter[0], parameter[1]), BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
-            this.titleArgsList.Add(targ);
+            var paramArgs = new MainTitleArgs(string.Format("({0},{1})", parameter[0], parameter[1]), BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
+            this.titleArgsList.Add(paramArgs);
 
             var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance()
               .GetLineInfoList(IndicatorKeys.CandleAsiPack, this._candleDataHandler.KlinePeriod);
@@ -231,7 +231,7 @@ namespace Weldalio.DataVisualization
                     isAdd = null;
                 }
 
-                var asiArgs = new MainTitleArgs("ASI:" + rText, lineInfoList[0].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
+                var asiArgs = new MainTitleArgs("ASI:" + asiText, lineInfoList[0].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
                 this.titleArgsList.Add(asiArgs);
             }
 
@@ -247,7 +247,7 @@ namespace Weldalio.DataVisualization
                     isAdd = null;
                 }
 
-                var asitArgs = new MainTitleArgs("ASIT:" + bText, lineInfoList[1].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
+                var asitArgs = new MainTitleArgs("ASIT:" + asitText, lineInfoList[1].ColorIndex, isAdd, ChartHelpers.DefaultParamThickness);
                 this.titleArgsList.Add(asitArgs);
             }
 
