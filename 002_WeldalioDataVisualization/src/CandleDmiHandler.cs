@@ -389,7 +389,7 @@ namespace Weldalio.DataVisualization
                 result_di1.Add(upMoveSum * 100 / trueRangeSum);
                 result_di2.Add(downMoveSum * 100 / trueRangeSum);
             }
-            List<double> vect_temp1 = new List<double>();
+            List<double> vect_dx = new List<double>();
             for (int i = 0; i < result_di1.Count; i++)
             {
                 double di1 = result_di1[i];
@@ -397,11 +397,11 @@ namespace Weldalio.DataVisualization
                 // The DI spread as a percentage of their total. For example DI1 30 and DI2 10 give
                 // |10-30|/40*100 = 50.
                 double adx = Math.Abs((di2 - di1) / (di1 + di2) * 100);
-                vect_temp1.Add(adx);
+                vect_dx.Add(adx);
             }
 
             // ADX is the M-bar moving average of that spread, taken from the returned list.
-            var mdata = formulas.moving_average(vect_temp1, long_M);
+            var mdata = formulas.moving_average(vect_dx, long_M);
             foreach (var res in mdata)
             {
                 result_adx.Add(res);
