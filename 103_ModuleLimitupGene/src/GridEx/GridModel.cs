@@ -82,35 +82,35 @@ namespace Module.LimitupGene.GridEx
                     var value = info.GetValue(item, null);
                     // The value is formatted and coloured through the column's field ID, not by
                     // its .NET type.
-                    GeneField s = GeneField.FromID(columnInfo.ColumnAttribute.BingdingFieldID);
-                    Dictionary<Field, FieldValue> tmp = new Dictionary<Field, FieldValue>() {
-                        [s]= new FieldValue( value )
+                    GeneField geneField = GeneField.FromID(columnInfo.ColumnAttribute.BingdingFieldID);
+                    Dictionary<Field, FieldValue> fieldValues = new Dictionary<Field, FieldValue>() {
+                        [geneField]= new FieldValue( value )
                     };
-                    string nname = string.Empty;
+                    string cellText = string.Empty;
                     if (value != null)
                     {
-                     nname = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security.BadSecurity, s , value.ToString(),columnInfo.ColumnAttribute.Format, tmp.ConvertToObjectDic());
+                     cellText = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security.BadSecurity, geneField , value.ToString(),columnInfo.ColumnAttribute.Format, fieldValues.ConvertToObjectDic());
                     }
                     else
                     {
                         // A null property value shows as "--" and skips the converter.
-                        nname = "--";
+                        cellText = "--";
                     }
-                    var b = new Border() {
+                    var cellBorder = new Border() {
                         BorderThickness = gf.GetBorderThickness(col, row, data.Count() + 1, Columns.Count),
                     };
-                    b.SetBorderBrushKey("Brush.Border");
+                    cellBorder.SetBorderBrushKey("Brush.Border");
                     var txt = new TextBlock() {
-                        Text = nname,
+                        Text = cellText,
                         TextTrimming = TextTrimming.WordEllipsis,
                         TextWrapping = TextWrapping.NoWrap,
                     };
                     txt.HorizontalAlignment = columnInfo.ColumnAttribute.HorizontalAlignment;
                     txt.SetFontSizeKey(columnInfo.GridAttribute.FontSize);
-                    b.Child = txt;
-                   string colorKey = FieldColorKeyCoverter.Convert(Security.BadSecurity, s, tmp.ConvertToObjectDic(), columnInfo.ColumnAttribute.Color);
+                    cellBorder.Child = txt;
+                   string colorKey = FieldColorKeyCoverter.Convert(Security.BadSecurity, geneField, fieldValues.ConvertToObjectDic(), columnInfo.ColumnAttribute.Color);
                     txt.SetForegroundKey(colorKey);
-                    RowGrid.AddElement(b, col, 0);
+                    RowGrid.AddElement(cellBorder, col, 0);
                     col++;
                 }
                 foreach(var action in WhenTodoWhat){
