@@ -59,20 +59,20 @@ namespace Weldalio.DataVisualization
 			double a2 = line2End.Y - line2Start.Y;
 			double b2 = line2Start.X - line2End.X;
 			double c2 = a2 * line2Start.X + b2 * line2Start.Y;
-			// tmp is the determinant of the two line equations; it is zero only when the lines are
+			// The determinant of the two line equations is zero only when the lines are
 			// parallel or a point pair is identical, so the exact comparison guards the divisions
 			// below.
-			double tmp = a1 * b2 - a2 * b1;
-			if (tmp == 0)
+			double determinant = a1 * b2 - a2 * b1;
+			if (determinant == 0)
 			{
 				return false;
 			}
 			else
 			{
-				// Cramer's rule: with lines through (0,0)-(2,2) and (0,2)-(2,0), tmp is 8 and the
+				// Cramer's rule: with lines through (0,0)-(2,2) and (0,2)-(2,0), determinant is 8 and the
 				// intersection is (1,1).
-				interaction.X = (b2 * c1 - b1 * c2) / tmp;
-				interaction.Y = (a1 * c2 - a2 * c1) / tmp;
+				interaction.X = (b2 * c1 - b1 * c2) / determinant;
+				interaction.Y = (a1 * c2 - a2 * c1) / determinant;
 				return true;
 			}
 		}
