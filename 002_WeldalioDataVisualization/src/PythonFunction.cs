@@ -1072,16 +1072,16 @@ namespace Weldalio.DataVisualization
         //内部设置的变量的取值0,string formula_name,string param_name,int index
         public double InternalGetValue(string formula_name, string param_name, int index)
         {
-            Dictionary<string, Dictionary<int, double>> last_temp_dic = null;
-            if (DicFuncNameToNameToIndexToValue.TryGetValue(formula_name, out last_temp_dic))
+            Dictionary<string, Dictionary<int, double>> name_to_index_value = null;
+            if (DicFuncNameToNameToIndexToValue.TryGetValue(formula_name, out name_to_index_value))
             {
-                Dictionary<int, double> last_temp_dic2 = null;
-                if (last_temp_dic.TryGetValue(param_name, out last_temp_dic2))
+                Dictionary<int, double> index_to_value = null;
+                if (name_to_index_value.TryGetValue(param_name, out index_to_value))
                 {
-                    double last_temp;
-                    if (last_temp_dic2.TryGetValue(index, out last_temp))
+                    double stored_value;
+                    if (index_to_value.TryGetValue(index, out stored_value))
                     {
-                        return last_temp;
+                        return stored_value;
                     }
                     return 0;
                 }
@@ -1093,17 +1093,17 @@ namespace Weldalio.DataVisualization
         //内部设置的变量的取值0,string formula_name,string param_name,int index
         public void InternalSetValue(string formula_name, string param_name, int index, double value)
         {
-            Dictionary<string, Dictionary<int, double>> last_temp_dic = null;
-            DicFuncNameToNameToIndexToValue.TryGetValue(formula_name, out last_temp_dic);
-            if (last_temp_dic == null)
-                last_temp_dic = new Dictionary<string, Dictionary<int, double>>();
-            Dictionary<int, double> last_temp_dic2 = null;
-            last_temp_dic.TryGetValue(param_name, out last_temp_dic2);
-            if (last_temp_dic2 == null)
-                last_temp_dic2 = new Dictionary<int, double>();
-            last_temp_dic2[index] = value;
-            last_temp_dic[param_name] = last_temp_dic2;
-            DicFuncNameToNameToIndexToValue[formula_name] = last_temp_dic;
+            Dictionary<string, Dictionary<int, double>> name_to_index_value = null;
+            DicFuncNameToNameToIndexToValue.TryGetValue(formula_name, out name_to_index_value);
+            if (name_to_index_value == null)
+                name_to_index_value = new Dictionary<string, Dictionary<int, double>>();
+            Dictionary<int, double> index_to_value = null;
+            name_to_index_value.TryGetValue(param_name, out index_to_value);
+            if (index_to_value == null)
+                index_to_value = new Dictionary<int, double>();
+            index_to_value[index] = value;
+            name_to_index_value[param_name] = index_to_value;
+            DicFuncNameToNameToIndexToValue[formula_name] = name_to_index_value;
         }
 
         /// <summary>
