@@ -1197,8 +1197,8 @@ namespace Weldalio.CompositeControl.WebIntegration
                     {
                         // Without any market, each code is resolved by fuzzy search. Only exact
                         // code matches are kept, and codes that are not found are dropped.
-                        var rsp2 = await DataCenterWrap.RequestFuzzySecurityV2(code_list);
-                        var replyData = new SearchLikeSecurityReplyData(rsp2);
+                        var fuzzy_rsp = await DataCenterWrap.RequestFuzzySecurityV2(code_list);
+                        var replyData = new SearchLikeSecurityReplyData(fuzzy_rsp);
                         foreach (var code in code_list)
                         {
                             var security = replyData.securities.FirstOrDefault(rb => rb.Code.ToString() == code);
@@ -1770,7 +1770,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                     return;
                 }
 
-                var result2 = string.Empty;
+                var json_result = string.Empty;
                 LogHelper.Quote.LogInfo("getData2: START RETRUN ");
                 if (code_dic.Count == 0)
                 {
@@ -1778,10 +1778,10 @@ namespace Weldalio.CompositeControl.WebIntegration
                 }
                 if (code_dic.Count != 0)
                 {
-                    result2 = JsonParser.Instanse.Serialize(code_dic);
+                    json_result = JsonParser.Instanse.Serialize(code_dic);
                 }
                 LogHelper.Quote.LogInfo("getData2: START CALL SUCCESS ");
-                successcallback?.ExecuteAsync(result2);
+                successcallback?.ExecuteAsync(json_result);
                 LogHelper.Quote.LogInfo("getData2: FINISH CALL SUCCESS ");
 
             }
@@ -1913,19 +1913,19 @@ namespace Weldalio.CompositeControl.WebIntegration
         /// </summary>
         async internal Task<TrendReplyData> BatchRequestTrend(Security security, string date, IEnumerable<QuoteField> fields)
         {
-            var rsp_v2 = await DataCenterWrap.RequestTrendV2(security, date, fields);
+            var trend_rsp = await DataCenterWrap.RequestTrendV2(security, date, fields);
 
             // Parsing runs on the thread pool so the awaiting caller is not held by it.
             var reply_data = await Task.Run(() =>
             {
-                return new TrendReplyData(rsp_v2);
+                return new TrendReplyData(trend_rsp);
             });
 
             if (string.IsNullOrEmpty(date) || date == "0")
             {
-                var rsp_v3 = await DataCenterWrap.RequestRealtimeV2(security, new QuoteField[] { QuoteFields.prev_close, QuoteFields.pre_settlement });
-                var realtime_data = new RealtimeReplyData(rsp_v3);
-                rsp_v3.Reset();
+                var realtime_rsp = await DataCenterWrap.RequestRealtimeV2(security, new QuoteField[] { QuoteFields.prev_close, QuoteFields.pre_settlement });
+                var realtime_data = new RealtimeReplyData(realtime_rsp);
+                realtime_rsp.Reset();
                 if (realtime_data.data != null && realtime_data.data.ContainsKey(security))
                 {
                     reply_data.data_ex = realtime_data.data[security].ConvertToFieldValueDic();
