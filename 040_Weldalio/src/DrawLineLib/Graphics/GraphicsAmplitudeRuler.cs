@@ -128,12 +128,12 @@ namespace Weldalio.DrawLineLib.Graphics
                 // The percentage is measured against the start price. For example, start 10 and
                 // end 12 give "2.00(20.00%)". A start price of 0 gives an infinite or NaN
                 // percentage.
-                var value2 = (valueEnd - valueStart).ToString(digit) + "(" + ((valueEnd / valueStart - 1) * 100).ToString("F2") + "%)";
-                var formattedText2 = HelperFunctions.GetFormattedText(value2, Theme.Brushes[BrushKeys.F1], Theme.Fonts[FontKeys.Smallest]);
-                var needPoint2 = new Point(ptMid2.X - formattedText2.Width / 2, ptMid2.Y + 8);
-                var surroundingRect2 = new Rect(new Point(needPoint2.X - 3, needPoint2.Y - 1), new Point(needPoint2.X + formattedText2.Width + 3, needPoint2.Y + formattedText2.Height + 3));
-                drawingContext.DrawRoundedRectangle(brush, null, surroundingRect2, 2, 2);
-                drawingContext.DrawText(formattedText2, needPoint2);
+                var amplitudeText = (valueEnd - valueStart).ToString(digit) + "(" + ((valueEnd / valueStart - 1) * 100).ToString("F2") + "%)";
+                var amplitudeFormattedText = HelperFunctions.GetFormattedText(amplitudeText, Theme.Brushes[BrushKeys.F1], Theme.Fonts[FontKeys.Smallest]);
+                var amplitudeTextOrigin = new Point(ptMid2.X - amplitudeFormattedText.Width / 2, ptMid2.Y + 8);
+                var amplitudeTextBox = new Rect(new Point(amplitudeTextOrigin.X - 3, amplitudeTextOrigin.Y - 1), new Point(amplitudeTextOrigin.X + amplitudeFormattedText.Width + 3, amplitudeTextOrigin.Y + amplitudeFormattedText.Height + 3));
+                drawingContext.DrawRoundedRectangle(brush, null, amplitudeTextBox, 2, 2);
+                drawingContext.DrawText(amplitudeFormattedText, amplitudeTextOrigin);
             }
             else
             {
@@ -148,12 +148,12 @@ namespace Weldalio.DrawLineLib.Graphics
                 }
                 drawingContext.DrawGeometry(brush, pen, geometry);
 
-                var value2 = (valueEnd - valueStart).ToString(digit) + "(" + ((valueEnd / valueStart - 1) * 100).ToString("F2") + "%)";
-                var formattedText2 = HelperFunctions.GetFormattedText(value2, Theme.Brushes[BrushKeys.F1], Theme.Fonts[FontKeys.Smallest]);
-                var needPoint2 = new Point(ptMid2.X - formattedText2.Width / 2, ptMid2.Y - formattedText2.Height - 10);
-                var surroundingRect2 = new Rect(new Point(needPoint2.X - 3, needPoint2.Y - 1), new Point(needPoint2.X + formattedText2.Width + 3, needPoint2.Y + formattedText2.Height + 1));
-                drawingContext.DrawRoundedRectangle(brush, null, surroundingRect2, 2, 2);
-                drawingContext.DrawText(formattedText2, needPoint2);
+                var amplitudeText = (valueEnd - valueStart).ToString(digit) + "(" + ((valueEnd / valueStart - 1) * 100).ToString("F2") + "%)";
+                var amplitudeFormattedText = HelperFunctions.GetFormattedText(amplitudeText, Theme.Brushes[BrushKeys.F1], Theme.Fonts[FontKeys.Smallest]);
+                var amplitudeTextOrigin = new Point(ptMid2.X - amplitudeFormattedText.Width / 2, ptMid2.Y - amplitudeFormattedText.Height - 10);
+                var amplitudeTextBox = new Rect(new Point(amplitudeTextOrigin.X - 3, amplitudeTextOrigin.Y - 1), new Point(amplitudeTextOrigin.X + amplitudeFormattedText.Width + 3, amplitudeTextOrigin.Y + amplitudeFormattedText.Height + 1));
+                drawingContext.DrawRoundedRectangle(brush, null, amplitudeTextBox, 2, 2);
+                drawingContext.DrawText(amplitudeFormattedText, amplitudeTextOrigin);
             }
 
             if (SettingKeyPoints)
