@@ -169,26 +169,26 @@ namespace Weldalio.DrawLineLib.Graphics
         {
             //相对当前绘图区域的值
             var plotArea = ChartFunction.GetPlotArea();
-            Point left1 = new Point(plotArea.Left, lineStart.Y);
-            Point right1 = new Point(plotArea.Right, lineStart.Y);
-            Point left2 = new Point(plotArea.Left, lineEnd.Y);
-            Point right2 = new Point(plotArea.Right, lineEnd.Y);
+            Point supportLeft = new Point(plotArea.Left, lineStart.Y);
+            Point supportRight = new Point(plotArea.Right, lineStart.Y);
+            Point resistanceLeft = new Point(plotArea.Left, lineEnd.Y);
+            Point resistanceRight = new Point(plotArea.Right, lineEnd.Y);
 
-            LineGeometry lineGeometry1 = new LineGeometry(left1, right1);
-            LineGeometry lineGeometry2 = new LineGeometry(left2, right2);
+            LineGeometry supportLine = new LineGeometry(supportLeft, supportRight);
+            LineGeometry resistanceLine = new LineGeometry(resistanceLeft, resistanceRight);
 
             // A new frozen pen of hit-test width is made on each call. Only the stroke's width
             // matters here; its colour does not.
-            bool ret1 = lineGeometry1.StrokeContains(Factory.CreateFrozenPen(Brushes.Black,LineHitTestWidth), point);
-            bool ret2 = lineGeometry2.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point);
+            bool onSupport = supportLine.StrokeContains(Factory.CreateFrozenPen(Brushes.Black,LineHitTestWidth), point);
+            bool onResistance = resistanceLine.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point);
 
             // The support line wins when the pointer is within reach of both lines. Setting
             // SelectIndex redraws the chart.
-            if (ret1)
+            if (onSupport)
             {
                 SelectIndex = 1;
             }
-            else if (ret2)
+            else if (onResistance)
             {
                 SelectIndex = 2;
             }
@@ -264,7 +264,7 @@ namespace Weldalio.DrawLineLib.Graphics
 
             // A label hover opens the popup but does not count as a hit. Only the two lines report
             // true.
-            return ret1 || ret2;
+            return onSupport || onResistance;
         }
 
         public override int HandleCount => 2;
@@ -305,22 +305,22 @@ namespace Weldalio.DrawLineLib.Graphics
                 int ret = -1;
                 //相对当前绘图区域的值
                 var plotArea = ChartFunction.GetPlotArea();
-                Point left1 = new Point(plotArea.Left, lineStart.Y);
-                Point right1 = new Point(plotArea.Right, lineStart.Y);
-                Point left2 = new Point(plotArea.Left, lineEnd.Y);
-                Point right2 = new Point(plotArea.Right, lineEnd.Y);
+                Point supportLeft = new Point(plotArea.Left, lineStart.Y);
+                Point supportRight = new Point(plotArea.Right, lineStart.Y);
+                Point resistanceLeft = new Point(plotArea.Left, lineEnd.Y);
+                Point resistanceRight = new Point(plotArea.Right, lineEnd.Y);
 
-                LineGeometry lineGeometry1 = new LineGeometry(left1, right1);
-                LineGeometry lineGeometry2 = new LineGeometry(left2, right2);
+                LineGeometry supportLine = new LineGeometry(supportLeft, supportRight);
+                LineGeometry resistanceLine = new LineGeometry(resistanceLeft, resistanceRight);
 
-                bool ret1 = lineGeometry1.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point);
-                bool ret2 = lineGeometry2.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point);
+                bool onSupport = supportLine.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point);
+                bool onResistance = resistanceLine.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point);
 
-                if (ret1)
+                if (onSupport)
                 {
                     ret = 1;
                 }
-                else if (ret2)
+                else if (onResistance)
                 {
                     ret = 2;
                 }
