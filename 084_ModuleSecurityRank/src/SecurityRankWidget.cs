@@ -938,9 +938,9 @@ namespace Module.SecurityRank
                 data_subscriptor.Cancel();
             }
 
-            GenericSubscriptionArgs args_sub1 = new GenericSubscriptionArgs("summary_rank_module.sub", securities, fields);
+            GenericSubscriptionArgs subscribe_args = new GenericSubscriptionArgs("summary_rank_module.sub", securities, fields);
 
-            data_subscriptor = DataService.Current.Provider.SendSubscription(args_sub1) as GenericSubscriptor;
+            data_subscriptor = DataService.Current.Provider.SendSubscription(subscribe_args) as GenericSubscriptor;
 
             data_subscriptor.SetPushHandlerByUiThread((sender, data) =>
             {
