@@ -192,11 +192,11 @@ namespace Weldalio.Widgets
                 // An empty pool opens nothing.
                 if (limitupPoolSecuritites.Count > 0)
                 {
-                    var sorted_result_1 = new SortedResult()
+                    var pool_result = new SortedResult()
                     {
                         Securities = limitupPoolSecuritites,
                     };
-                    handle_multistock_request(sorted_result_1);
+                    handle_multistock_request(pool_result);
                 }
                 return;
             }
@@ -304,8 +304,8 @@ namespace Weldalio.Widgets
                 if (args.IsBad) {
                     return;
                 }
-                var sorted_result2 = await SortHelper.BlockSortedAsync(this._block.id, args);
-                handle_multistock_request(sorted_result2);
+                var block_result = await SortHelper.BlockSortedAsync(this._block.id, args);
+                handle_multistock_request(block_result);
                 return;
             }
         }
