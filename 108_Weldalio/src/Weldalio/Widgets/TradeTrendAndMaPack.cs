@@ -800,9 +800,9 @@ namespace Weldalio.Widgets
 
             double open_value = parent_canvas.axis_y.base_value;
 
-            double diff_m1 = Math.Abs(open_value - Math.Min(this.ma_min, this.trend_min));
-            double diff_m2 = Math.Abs(open_value - Math.Max(this.ma_max, this.trend_max));
-            double max_diff = Math.Max(diff_m1, diff_m2);
+            double diff_to_low = Math.Abs(open_value - Math.Min(this.ma_min, this.trend_min));
+            double diff_to_high = Math.Abs(open_value - Math.Max(this.ma_max, this.trend_max));
+            double max_diff = Math.Max(diff_to_low, diff_to_high);
 
             double multiply = 0.0;
 
