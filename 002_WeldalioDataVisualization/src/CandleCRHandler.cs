@@ -165,15 +165,15 @@ namespace Weldalio.DataVisualization
                     CalLow.Add(double.NaN);
                 }
             }
-            var calDataValue1 = new double[calClose.Count];
-            var calDataValue2 = new double[calClose.Count];
-            var calDataValue3 = new double[calClose.Count];
-            var calDataValue4 = new double[calClose.Count];
-            var calDataValue5 = new double[calClose.Count];
+            var crValues = new double[calClose.Count];
+            var crMa1Values = new double[calClose.Count];
+            var crMa2Values = new double[calClose.Count];
+            var crMa3Values = new double[calClose.Count];
+            var crMa4Values = new double[calClose.Count];
             // The results are written into the five arrays: the CR line first, then its four
             // moving averages, with the five period parameters passed in order.
-            formulas.CR(calClose.ToArray(), calHigh.ToArray(), CalLow.ToArray(), calDataValue1, calDataValue2,
-                calDataValue3, calDataValue4, calDataValue5, paramList[0], paramList[1], paramList[2], paramList[3], paramList[4]);
+            formulas.CR(calClose.ToArray(), calHigh.ToArray(), CalLow.ToArray(), crValues, crMa1Values,
+                crMa2Values, crMa3Values, crMa4Values, paramList[0], paramList[1], paramList[2], paramList[3], paramList[4]);
 
             var datetimeList = calData.Keys.ToList();
             int i = 0;
@@ -196,15 +196,15 @@ namespace Weldalio.DataVisualization
                 // A first date missing from the calculation keys gives -1 and no points are added;
                 // indexes past the end of the results are skipped, so the five series can be
                 // shorter than the visible candle list.
-                if (calInIndex < calDataValue1.Length && calInIndex != -1)
+                if (calInIndex < crValues.Length && calInIndex != -1)
                 {
                     var index_item_data = new index_item_data
                     {
-                        value1 = calDataValue1[calInIndex],
-                        value2 = calDataValue2[calInIndex],
-                        value3 = calDataValue3[calInIndex],
-                        value4 = calDataValue4[calInIndex],
-                        value5 = calDataValue5[calInIndex],
+                        value1 = crValues[calInIndex],
+                        value2 = crMa1Values[calInIndex],
+                        value3 = crMa2Values[calInIndex],
+                        value4 = crMa3Values[calInIndex],
+                        value5 = crMa4Values[calInIndex],
                     };
 
                     this._crSeriesData.Points.Add(new PolyLinePoint(index_item_data.value1, tempTime));
@@ -226,31 +226,31 @@ namespace Weldalio.DataVisualization
                 // range and takes one value per visible candle, so the axis fits only what is
                 // drawn; if that date is absent IndexOf gives -1, and Skip(-1) skips nothing, so
                 // the window then starts at the first calculated value.
-                midData = calDataValue1.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                calMa1 = calDataValue2.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                calMa2 = calDataValue3.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                calMa3 = calDataValue4.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                calMa4 = calDataValue5.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                midData = crValues.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                calMa1 = crMa1Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                calMa2 = crMa2Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                calMa3 = crMa3Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                calMa4 = crMa4Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
             }
             catch (Exception e)
             {
-                midData = calDataValue1;
-                calMa1 = calDataValue2;
-                calMa2 = calDataValue3;
-                calMa3 = calDataValue4;
-                calMa4 = calDataValue5;
+                midData = crValues;
+                calMa1 = crMa1Values;
+                calMa2 = crMa2Values;
+                calMa3 = crMa3Values;
+                calMa4 = crMa4Values;
                 StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo() { WidgetName = nameof(CandleCRHandler), Business = nameof(CalcCRData) }, e);
 
             }
             // The minimum and maximum are taken across all five lines together, so every line fits
             // the shared y range.
-            double min1 = GetMinValueFromIndicatorResult(new double[][] { midData, calMa1, calMa2, calMa4, calMa3 });
-            double max1 = GetMaxValueFromIndicatorResult(new double[][] { midData, calMa1, calMa2, calMa4, calMa3 });
+            double lowest = GetMinValueFromIndicatorResult(new double[][] { midData, calMa1, calMa2, calMa4, calMa3 });
+            double highest = GetMaxValueFromIndicatorResult(new double[][] { midData, calMa1, calMa2, calMa4, calMa3 });
 
             // Three decimals match the F3 formatting used for the title values.
             this.BaseYAxisHandler.SetDigit("F3");
-            this.BaseYAxisHandler.SetYSingleRange(min1, max1);
-            this.BaseYAxisHandler.SetYaSingleRange(min1, max1);
+            this.BaseYAxisHandler.SetYSingleRange(lowest, highest);
+            this.BaseYAxisHandler.SetYaSingleRange(lowest, highest);
 
             this.BaseYAxisHandler.YRightAxisType = YAxisValueType.Normal;
         }
@@ -337,19 +337,19 @@ namespace Weldalio.DataVisualization
             var pre_date_time = this.BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
             this.DataDic.TryGetValue(pre_date_time, out var pre_item_data);
 
-            var value1 = "--";
-            var value2 = "--";
-            var value3 = "--";
-            var value4 = "--";
-            var value5 = "--";
+            var crText = "--";
+            var crMa1Text = "--";
+            var crMa2Text = "--";
+            var crMa3Text = "--";
+            var crMa4Text = "--";
 
             if (tag_data != null)
             {
-                value1 = tag_data.value1.ToString("F3");
-                value2 = tag_data.value2.ToString("F3");
-                value3 = tag_data.value3.ToString("F3");
-                value4 = tag_data.value4.ToString("F3");
-                value5 = tag_data.value5.ToString("F3");
+                crText = tag_data.value1.ToString("F3");
+                crMa1Text = tag_data.value2.ToString("F3");
+                crMa2Text = tag_data.value3.ToString("F3");
+                crMa3Text = tag_data.value4.ToString("F3");
+                crMa4Text = tag_data.value5.ToString("F3");
             }
             var paramlist = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleCRPack,
                 this._candleDataHandler.KlinePeriod);
@@ -364,47 +364,47 @@ namespace Weldalio.DataVisualization
             {
                 // Null means no mark: no previous value or an unchanged value; true means the
                 // value rose.
-                var boolTemp1 = tag_data != null && pre_item_data != null && tag_data.value1 != pre_item_data.value1
+                var crRose = tag_data != null && pre_item_data != null && tag_data.value1 != pre_item_data.value1
                     ? tag_data.value1 > pre_item_data.value1
                     : (bool?)null;
-                var mainTitleArgs1 = new MainTitleArgs("CR:" + value1, lineInfoList[0].ColorIndex, boolTemp1, ChartHelpers.DefaultParamThickness);
-                this.titleArgsList.Add(mainTitleArgs1);
+                var crTitleArgs = new MainTitleArgs("CR:" + crText, lineInfoList[0].ColorIndex, crRose, ChartHelpers.DefaultParamThickness);
+                this.titleArgsList.Add(crTitleArgs);
             }
 
             if (lineInfoList[1].IsShow)
             {
-                var boolTemp2 = tag_data != null && pre_item_data != null && tag_data.value2 != pre_item_data.value2
+                var crMa1Rose = tag_data != null && pre_item_data != null && tag_data.value2 != pre_item_data.value2
                     ? tag_data.value2 > pre_item_data.value2
                     : (bool?)null;
-                var mainTitleArgs2 = new MainTitleArgs("CRMA1:" + value2, lineInfoList[1].ColorIndex, boolTemp2, ChartHelpers.DefaultParamThickness);
-                this.titleArgsList.Add(mainTitleArgs2);
+                var crMa1TitleArgs = new MainTitleArgs("CRMA1:" + crMa1Text, lineInfoList[1].ColorIndex, crMa1Rose, ChartHelpers.DefaultParamThickness);
+                this.titleArgsList.Add(crMa1TitleArgs);
             }
 
             if (lineInfoList[2].IsShow)
             {
-                var boolTemp3 = tag_data != null && pre_item_data != null && tag_data.value3 != pre_item_data.value3
+                var crMa2Rose = tag_data != null && pre_item_data != null && tag_data.value3 != pre_item_data.value3
                     ? tag_data.value3 > pre_item_data.value3
                     : (bool?)null;
-                var mainTitleArgs3 = new MainTitleArgs("CRMA2:" + value3, lineInfoList[2].ColorIndex, boolTemp3, ChartHelpers.DefaultParamThickness);
-                this.titleArgsList.Add(mainTitleArgs3);
+                var crMa2TitleArgs = new MainTitleArgs("CRMA2:" + crMa2Text, lineInfoList[2].ColorIndex, crMa2Rose, ChartHelpers.DefaultParamThickness);
+                this.titleArgsList.Add(crMa2TitleArgs);
             }
 
             if (lineInfoList[3].IsShow)
             {
-                var boolTemp4 = tag_data != null && pre_item_data != null && tag_data.value4 != pre_item_data.value4
+                var crMa3Rose = tag_data != null && pre_item_data != null && tag_data.value4 != pre_item_data.value4
                     ? tag_data.value4 > pre_item_data.value4
                     : (bool?)null;
-                var mainTitleArgs4 = new MainTitleArgs("CRMA3:" + value4, lineInfoList[3].ColorIndex, boolTemp4, ChartHelpers.DefaultParamThickness);
-                this.titleArgsList.Add(mainTitleArgs4);
+                var crMa3TitleArgs = new MainTitleArgs("CRMA3:" + crMa3Text, lineInfoList[3].ColorIndex, crMa3Rose, ChartHelpers.DefaultParamThickness);
+                this.titleArgsList.Add(crMa3TitleArgs);
             }
 
             if (lineInfoList[4].IsShow)
             {
-                var boolTemp5 = tag_data != null && pre_item_data != null && tag_data.value5 != pre_item_data.value5
+                var crMa4Rose = tag_data != null && pre_item_data != null && tag_data.value5 != pre_item_data.value5
                     ? tag_data.value5 > pre_item_data.value5
                     : (bool?)null;
-                var mainTitleArgs5 = new MainTitleArgs("CRMA4:" + value5, lineInfoList[4].ColorIndex, boolTemp5, ChartHelpers.DefaultParamThickness);
-                this.titleArgsList.Add(mainTitleArgs5);
+                var crMa4TitleArgs = new MainTitleArgs("CRMA4:" + crMa4Text, lineInfoList[4].ColorIndex, crMa4Rose, ChartHelpers.DefaultParamThickness);
+                this.titleArgsList.Add(crMa4TitleArgs);
             }
             return this.titleArgsList;
         }
