@@ -19,14 +19,14 @@ namespace Weldalio.DataVisualization.DataHandler
     /// </summary>
     public class CandleEneHandler : CandleIndicatorsBaseDataHandler
     {
-        private PolyLineDataSet ma1PolyLineData = new PolyLineDataSet();
-        private PolyLineDataSet ma2PolyLineData = new PolyLineDataSet();
+        private PolyLineDataSet midPolyLineData = new PolyLineDataSet();
+        private PolyLineDataSet upperPolyLineData = new PolyLineDataSet();
 
-        private PolyLineDataSet ma3PolyLineData = new PolyLineDataSet();
+        private PolyLineDataSet lowerPolyLineData = new PolyLineDataSet();
 
-        private IPolyLineVisual m1PolyLineVisual = new PolyLineVisual();
-        private IPolyLineVisual m2PolyLineVisual = new PolyLineVisual();
-        private IPolyLineVisual m3PolyLineVisual = new PolyLineVisual();
+        private IPolyLineVisual midPolyLineVisual = new PolyLineVisual();
+        private IPolyLineVisual upperPolyLineVisual = new PolyLineVisual();
+        private IPolyLineVisual lowerPolyLineVisual = new PolyLineVisual();
         /// <summary>
         /// Per-bar envelope values keyed by bar time, holding only bars on or after the first
         /// visible bar's date; rebuilt on every CalcPlotData.
@@ -37,16 +37,16 @@ namespace Weldalio.DataVisualization.DataHandler
         private readonly MainTitleArgs titleArgs = new MainTitleArgs("ENE", BrushKeys.Gray8);
         public CandleEneHandler(ICandleInnerDataProvider candleDataHandler) : base(candleDataHandler)
         {
-            this.visualList.Add(m1PolyLineVisual);
-            this.visualList.Add(m2PolyLineVisual);
-            this.visualList.Add(m3PolyLineVisual);
+            this.visualList.Add(midPolyLineVisual);
+            this.visualList.Add(upperPolyLineVisual);
+            this.visualList.Add(lowerPolyLineVisual);
         }
 
         public override void CalcPlotData(Security calSecurity, bool isPush = false)
         {
-            ma1PolyLineData.Points.Clear();
-            ma2PolyLineData.Points.Clear();
-            ma3PolyLineData.Points.Clear();
+            midPolyLineData.Points.Clear();
+            upperPolyLineData.Points.Clear();
+            lowerPolyLineData.Points.Clear();
             kdj_dic.Clear();
 
             var klindData = _candleDataHandler.GetCandleSeriesData();
@@ -59,9 +59,9 @@ namespace Weldalio.DataVisualization.DataHandler
             foreach (var item in klindData.points)
             {
                 var key = item.date_time;
-                ma1PolyLineData.Points.Add(new PolyLinePoint(kdj_dic[key].value1, key));
-                ma2PolyLineData.Points.Add(new PolyLinePoint(kdj_dic[key].value2, key));
-                ma3PolyLineData.Points.Add(new PolyLinePoint(kdj_dic[key].value3, key));
+                midPolyLineData.Points.Add(new PolyLinePoint(kdj_dic[key].value1, key));
+                upperPolyLineData.Points.Add(new PolyLinePoint(kdj_dic[key].value2, key));
+                lowerPolyLineData.Points.Add(new PolyLinePoint(kdj_dic[key].value3, key));
             }
 
             // If no line is shown these stay at MaxValue/MinValue.
@@ -71,18 +71,18 @@ namespace Weldalio.DataVisualization.DataHandler
             var list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleEnePack, _candleDataHandler.KlinePeriod);
             if (list[0].IsShow)
             {
-                minPrice = Math.Min(ma1PolyLineData.Lowest, minPrice);
-                maxPrice = Math.Max(ma1PolyLineData.Highest, maxPrice);
+                minPrice = Math.Min(midPolyLineData.Lowest, minPrice);
+                maxPrice = Math.Max(midPolyLineData.Highest, maxPrice);
             }
             if (list[1].IsShow)
             {
-                minPrice = Math.Min(ma2PolyLineData.Lowest, minPrice);
-                maxPrice = Math.Max(ma2PolyLineData.Highest, maxPrice);
+                minPrice = Math.Min(upperPolyLineData.Lowest, minPrice);
+                maxPrice = Math.Max(upperPolyLineData.Highest, maxPrice);
             }
             if (list[2].IsShow)
             {
-                minPrice = Math.Min(ma3PolyLineData.Lowest, minPrice);
-                maxPrice = Math.Max(ma3PolyLineData.Highest, maxPrice);
+                minPrice = Math.Min(lowerPolyLineData.Lowest, minPrice);
+                maxPrice = Math.Max(lowerPolyLineData.Highest, maxPrice);
             }
 
             // A zero extreme leaves the chart range as it was; otherwise the range only widens to
@@ -141,9 +141,9 @@ namespace Weldalio.DataVisualization.DataHandler
 
         public override void ClearData()
         {
-            m1PolyLineVisual.listParameter.Clear();
-            m2PolyLineVisual.listParameter.Clear();
-            m3PolyLineVisual.listParameter.Clear();
+            midPolyLineVisual.listParameter.Clear();
+            upperPolyLineVisual.listParameter.Clear();
+            lowerPolyLineVisual.listParameter.Clear();
         }
 
         /// <summary>
@@ -203,22 +203,22 @@ namespace Weldalio.DataVisualization.DataHandler
 
         public override void InitVisual(IGetContainer chart)
         {
-            CanvasLayered.SetZIndex(m1PolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorsLine);
-            CanvasLayered.SetZIndex(m2PolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorsLine);
-            CanvasLayered.SetZIndex(m3PolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorsLine);
-            chart.AdjustVisuals(m1PolyLineVisual);
-            chart.AdjustVisuals(m2PolyLineVisual);
-            chart.AdjustVisuals(m3PolyLineVisual);
+            CanvasLayered.SetZIndex(midPolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorsLine);
+            CanvasLayered.SetZIndex(upperPolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorsLine);
+            CanvasLayered.SetZIndex(lowerPolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorsLine);
+            chart.AdjustVisuals(midPolyLineVisual);
+            chart.AdjustVisuals(upperPolyLineVisual);
+            chart.AdjustVisuals(lowerPolyLineVisual);
         }
 
         public override void InitVisualParameter()
         {
-            m1PolyLineVisual.listParameter.Clear();
-            m2PolyLineVisual.listParameter.Clear();
-            m3PolyLineVisual.listParameter.Clear();
-            GreatePolyLineParameter(0, m1PolyLineVisual.listParameter, ma1PolyLineData);
-            GreatePolyLineParameter(1, m2PolyLineVisual.listParameter, ma2PolyLineData);
-            GreatePolyLineParameter(2, m3PolyLineVisual.listParameter, ma3PolyLineData);
+            midPolyLineVisual.listParameter.Clear();
+            upperPolyLineVisual.listParameter.Clear();
+            lowerPolyLineVisual.listParameter.Clear();
+            GreatePolyLineParameter(0, midPolyLineVisual.listParameter, midPolyLineData);
+            GreatePolyLineParameter(1, upperPolyLineVisual.listParameter, upperPolyLineData);
+            GreatePolyLineParameter(2, lowerPolyLineVisual.listParameter, lowerPolyLineData);
         }
 
         /// <summary>
