@@ -188,28 +188,28 @@ using Weldalio.Util;
 			DateTime preDateTime = this.BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
 			index_item_data macd_item_data_pre; //昨天
 			macd_dic.TryGetValue(preDateTime, out macd_item_data_pre);
-			string d1=  "--";
-			string d2 = "--";
-			string d3 = "--";
+			string macdText=  "--";
+			string diffText = "--";
+			string deaText = "--";
 			// Foreign markets show four decimals, others three, to match their smaller price
 			// steps.
 			if (macd_item_data != null) {
 				// 境外市场MACD指标值保留4位小数
 				if (_trendDataHandler.security.Market.IsOneOfForeign()) {
-					d1 = MakeFormatData(macd_item_data.value1, "F4");
-					d2 = MakeFormatData(macd_item_data.value2, "F4");
-					d3 = MakeFormatData(macd_item_data.value3, "F4");
+					macdText = MakeFormatData(macd_item_data.value1, "F4");
+					diffText = MakeFormatData(macd_item_data.value2, "F4");
+					deaText = MakeFormatData(macd_item_data.value3, "F4");
 				}
 				else {
-					d1 = MakeFormatData(macd_item_data.value1, "F3");
-					d2 = MakeFormatData(macd_item_data.value2, "F3");
-					d3 = MakeFormatData(macd_item_data.value3, "F3");
+					macdText = MakeFormatData(macd_item_data.value1, "F3");
+					diffText = MakeFormatData(macd_item_data.value2, "F3");
+					deaText = MakeFormatData(macd_item_data.value3, "F3");
 				}
 			}
-			List<int> list1 = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.MacdPack, Periods.trend);
+			List<int> paramList = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.MacdPack, Periods.trend);
 			titleArgsList.Clear();
-			MainTitleArgs arg1 = new MainTitleArgs(string.Format("({0},{1},{2})", list1[0], list1[1], list1[2]), Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
-			titleArgsList.Add(arg1);
+			MainTitleArgs paramTitleArgs = new MainTitleArgs(string.Format("({0},{1},{2})", paramList[0], paramList[1], paramList[2]), Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
+			titleArgsList.Add(paramTitleArgs);
 
 			bool? IsRise;
 			string kDataRise =Weldalio.UI.BrushKeys.DataRise;
@@ -227,8 +227,8 @@ using Weldalio.Util;
 			} else {
 				IsRise = null;
 			}
-			MainTitleArgs arg4 = new MainTitleArgs("MACD:" + d1, kDataRise, IsRise, ChartHelpers.DefaultParamThickness);
-			titleArgsList.Add(arg4);
+			MainTitleArgs macdTitleArgs = new MainTitleArgs("MACD:" + macdText, kDataRise, IsRise, ChartHelpers.DefaultParamThickness);
+			titleArgsList.Add(macdTitleArgs);
 
 			List<IndicatorLineInfo> ilineinfo = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.MacdPack, Periods.trend);
 			// Line info index 0 is DIFF and 1 is DEA, the same order used when creating the line
@@ -239,8 +239,8 @@ using Weldalio.Util;
 				} else {
 					IsRise = null;
 				}
-				MainTitleArgs arg2 = new MainTitleArgs("DIFF:" + d2, ilineinfo[0].ColorIndex, IsRise, ChartHelpers.DefaultParamThickness);
-				titleArgsList.Add(arg2);
+				MainTitleArgs diffTitleArgs = new MainTitleArgs("DIFF:" + diffText, ilineinfo[0].ColorIndex, IsRise, ChartHelpers.DefaultParamThickness);
+				titleArgsList.Add(diffTitleArgs);
 			}
 
 			if(ilineinfo[1].IsShow) {
@@ -249,8 +249,8 @@ using Weldalio.Util;
 				} else {
 					IsRise = null;
 				}
-				MainTitleArgs arg3 = new MainTitleArgs("DEA:" + d3, ilineinfo[1].ColorIndex, IsRise, ChartHelpers.DefaultParamThickness);
-				titleArgsList.Add(arg3);
+				MainTitleArgs deaTitleArgs = new MainTitleArgs("DEA:" + deaText, ilineinfo[1].ColorIndex, IsRise, ChartHelpers.DefaultParamThickness);
+				titleArgsList.Add(deaTitleArgs);
 			}
 
 			return titleArgsList;
