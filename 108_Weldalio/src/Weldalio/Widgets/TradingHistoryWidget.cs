@@ -459,9 +459,9 @@ namespace Weldalio.Widgets
 				int timestamp = (int)converter.to_timestamp(key);
 				if (FriendWidget != null)
 				{
-					double.TryParse(curIndexInfo.Value.m_price, out double result);
-					int.TryParse(curIndexInfo.Value.m_bidscount, out int result2);
-					(FriendWidget as ITradeTimeSettable)?.SetCurTime(timestamp, result, curIndexInfo.Value.Count, result2);
+					double.TryParse(curIndexInfo.Value.m_price, out double tradePrice);
+					int.TryParse(curIndexInfo.Value.m_bidscount, out int bidsCount);
+					(FriendWidget as ITradeTimeSettable)?.SetCurTime(timestamp, tradePrice, curIndexInfo.Value.Count, bidsCount);
 				}
 				// In replay mode the selected time is passed to sibling trade widgets.
 				// UnNotifyCurTime is set while this widget applies a time it received, which stops
@@ -923,7 +923,7 @@ namespace Weldalio.Widgets
 				};
 				textBlock.PreviewMouseDown += delegate(object sender, MouseButtonEventArgs e)
 				{
-					TextBlock textBlock2 = sender as TextBlock;
+					TextBlock clickedBlock = sender as TextBlock;
 					if (Helpers.GetSpecialConfig(Functions.GuestMessage, true) && NewProtocol.CurrentToken.IsGuest)
 					{
 						Helpers.ShowGuestUserMessageBox(new List<string>
@@ -938,23 +938,23 @@ namespace Weldalio.Widgets
 						}, 518.0, 516.0);
 						return;
 					}
-					if (textBlock2.Tag.Equals("use"))
+					if (clickedBlock.Tag.Equals("use"))
 					{
 						Action<UserAppAccess> action = delegate(UserAppAccess app)
 						{
 							if (app == null)
 							{
-								textBlock2.set_ui_text("Trading.Open");
+								clickedBlock.set_ui_text("Trading.Open");
 							}
 							else
 							{
 								switch (app.AppAccessType)
 								{
 								case AppAccessType.LimitedTimeFree:
-									textBlock2.set_ui_text("Trading.Free");
+									clickedBlock.set_ui_text("Trading.Free");
 									break;
 								default:
-									textBlock2.set_ui_text("Trading.Open");
+									clickedBlock.set_ui_text("Trading.Open");
 									break;
 								}
 							}
@@ -967,7 +967,7 @@ namespace Weldalio.Widgets
 						superTrans.Build();
 						Weldalio.Sdk.WeldalioBratenor.Current.SendActionInPage(24838, BratenorInputDevice.Mouse, BratenorUserInput.None, BratenorBurying.None, "超级资金运营");
 					}
-					else if (textBlock2.Tag.Equals("l2"))
+					else if (clickedBlock.Tag.Equals("l2"))
 					{
 						ExplorerHelper.OpenHttp(Singleton<AdRequester>.GetInstance().get_l2_url());
 						Weldalio.Sdk.WeldalioBratenor.Current.SendActionInPage(24868, BratenorInputDevice.Mouse, BratenorUserInput.None, BratenorBurying.None, "level2介绍", "超级资金运营");
@@ -1199,17 +1199,17 @@ namespace Weldalio.Widgets
 					PreBidCount = (int)oldest_transaction_count;
 					reply.data.RemoveAt(0);
 				}
-				FieldValue value2 = FieldValue.bad_value;
-				tradeHistroyDataItem.values.TryGetValue(QuoteFields.volclass, out value2);
-				int volume_class = value2.ValueAsInt32();
+				FieldValue fieldValue = FieldValue.bad_value;
+				tradeHistroyDataItem.values.TryGetValue(QuoteFields.volclass, out fieldValue);
+				int volume_class = fieldValue.ValueAsInt32();
 				if (count >= RequestCount)
 				{
 					// For volclass 16, 17 and 21 the count comes from QZXCCBHL rather than
 					// transaction_count, so that series keeps its own seed in first_xsd.
 					if (volume_class == 16 || volume_class == 17 || volume_class == 21)
 					{
-						tradeHistroyDataItem.values.TryGetValue(QuoteFields.QZXCCBHL, out value2);
-						int running_count = value2.ValueAsInt32();
+						tradeHistroyDataItem.values.TryGetValue(QuoteFields.QZXCCBHL, out fieldValue);
+						int running_count = fieldValue.ValueAsInt32();
 						first_xsd = running_count;
 					}
 					else
