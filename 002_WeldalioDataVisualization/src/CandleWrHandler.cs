@@ -153,10 +153,10 @@ namespace Weldalio.DataVisualization
             }
             #endregion
 
-            double[] res1 = new double[close.Count];
-            double[] res2 = new double[close.Count];
+            double[] wr1Values = new double[close.Count];
+            double[] wr2Values = new double[close.Count];
 
-            Weldalio.Sdk.Misc.formulas.wr(close.ToArray(), high.ToArray(), low.ToArray(), res1, res2, params_list[0], params_list[1]);
+            Weldalio.Sdk.Misc.formulas.wr(close.ToArray(), high.ToArray(), low.ToArray(), wr1Values, wr2Values, params_list[0], params_list[1]);
 
             // The result arrays line up with the enumeration order of the cache data, so the index
             // has to advance for every entry, including the skipped pre-window ones.
@@ -169,7 +169,7 @@ namespace Weldalio.DataVisualization
                     index++;
                     continue;
                 }
-                var current_k_data = new index_item_data() { value1 = res1[index], value2 = res2[index], };
+                var current_k_data = new index_item_data() { value1 = wr1Values[index], value2 = wr2Values[index], };
                 kdj_dic[currendtime] = current_k_data;
                 index++;
             }
@@ -260,12 +260,12 @@ namespace Weldalio.DataVisualization
             index_item_data preData;
             kdj_dic.TryGetValue(previousTime, out preData);
 
-            string k = "--";
-            string d = "--";
+            string wr1Text = "--";
+            string wr2Text = "--";
             if (current_k_data != null)
             {
-                k = current_k_data.value1.ToString("F2");
-                d = current_k_data.value2.ToString("F2");
+                wr1Text = current_k_data.value1.ToString("F2");
+                wr2Text = current_k_data.value2.ToString("F2");
             }
             this.titleArgsList.Clear();
 
@@ -292,8 +292,8 @@ namespace Weldalio.DataVisualization
                 {
                     riseOrFall = null;
                 }
-                MainTitleArgs arg1 = new MainTitleArgs($"WR{params_list[0]}:{k}", lineInfos[0].ColorIndex, riseOrFall, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(arg1);
+                MainTitleArgs wr1TitleArgs = new MainTitleArgs($"WR{params_list[0]}:{wr1Text}", lineInfos[0].ColorIndex, riseOrFall, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(wr1TitleArgs);
             }
 
             if (lineInfos[1].IsShow)
@@ -306,8 +306,8 @@ namespace Weldalio.DataVisualization
                 {
                     riseOrFall = null;
                 }
-                MainTitleArgs arg2 = new MainTitleArgs($"WR{params_list[1]}:{d}", lineInfos[1].ColorIndex, riseOrFall, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(arg2);
+                MainTitleArgs wr2TitleArgs = new MainTitleArgs($"WR{params_list[1]}:{wr2Text}", lineInfos[1].ColorIndex, riseOrFall, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(wr2TitleArgs);
             }
             return titleArgsList;
         }
@@ -334,7 +334,7 @@ namespace Weldalio.DataVisualization
         void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
 
-            PolylineParameter param1 = new PolylineParameter() { isCandle = true };
+            PolylineParameter polylineParameter = new PolylineParameter() { isCandle = true };
 
             List<IndicatorLineInfo> lineInfos = Singleton<IndicatorParamterManager>.GetInstance()
                 .GetLineInfoList(IndicatorKeys.CandleWrPack, _candleDataHandler.KlinePeriod);
@@ -343,17 +343,17 @@ namespace Weldalio.DataVisualization
             {
                 return;
             }
-            param1.series_pen = lineInfos[index].pen;
+            polylineParameter.series_pen = lineInfos[index].pen;
 
-            param1.plot_area = this.plotAreaData.GetPlotArea();
-            param1.series_data = series_data;
-            param1.axis_x = BaseXAxisHandler.GetXAxis();
-            param1.axis_y = BaseYAxisHandler.GetYAxis();
+            polylineParameter.plot_area = this.plotAreaData.GetPlotArea();
+            polylineParameter.series_data = series_data;
+            polylineParameter.axis_x = BaseXAxisHandler.GetXAxis();
+            polylineParameter.axis_y = BaseYAxisHandler.GetYAxis();
 
-            param1.stickInterval = _candleDataHandler.GetCandleSeriesData().stickInterval;
-            param1.stickWidth = _candleDataHandler.GetCandleSeriesData().stickWidth;
-            param1.leftDefaultMargin = _candleDataHandler.GetCandleSeriesData().leftDefaultMargin;
-            visualParamList.Add(param1);
+            polylineParameter.stickInterval = _candleDataHandler.GetCandleSeriesData().stickInterval;
+            polylineParameter.stickWidth = _candleDataHandler.GetCandleSeriesData().stickWidth;
+            polylineParameter.leftDefaultMargin = _candleDataHandler.GetCandleSeriesData().leftDefaultMargin;
+            visualParamList.Add(polylineParameter);
         }
         #endregion //公有函数
     }
