@@ -146,25 +146,25 @@ namespace Weldalio.DataVisualization
                 this._adtmSeriesData.Points.Add(new PolyLinePoint(index_item_data.value1, date_time));
                 this._adtmMaSeriesData.Points.Add(new PolyLinePoint(index_item_data.value2, date_time));
             }
-            double[] data_1;
-            double[] data_2;
+            double[] adtmWindow;
+            double[] adtmMaWindow;
 
             try
             {
                 // Takes the slice of results that matches the visible candles, so the axis range
                 // fits only what is on screen. If the first candle's date is missing, IndexOf
                 // gives -1, which Skip treats as 0.
-                data_1 = adtmRes.Skip(quote_list.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                data_2 = adtmMaRes.Skip(quote_list.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                adtmWindow = adtmRes.Skip(quote_list.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                adtmMaWindow = adtmMaRes.Skip(quote_list.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
             }
             catch (Exception ex)
             {
-                data_1 = adtmRes;
-                data_2 = adtmMaRes;
+                adtmWindow = adtmRes;
+                adtmMaWindow = adtmMaRes;
                 StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo() { WidgetName = "CandleADTMHandler", Business = "CalcADTMData" }, ex);
             }
 
-            double[][] combine_values = { data_1, data_2 };
+            double[][] combine_values = { adtmWindow, adtmMaWindow };
 
             // Min and max are taken over both lines together so the indicator and its average
             // share one value axis.
@@ -232,12 +232,12 @@ namespace Weldalio.DataVisualization
             var preDate = this.BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
             index_item_data preDataSet;
             this.DataDic.TryGetValue(preDate, out preDataSet);
-            string value1 = "--";
-            string value2 = "--";
+            string adtmText = "--";
+            string adtmMaText = "--";
             if (data_set != null)
             {
-                value1 = data_set.value1.ToString("F3");
-                value2 = data_set.value2.ToString("F3");
+                adtmText = data_set.value1.ToString("F3");
+                adtmMaText = data_set.value2.ToString("F3");
             }
 
             // The same list instance is cleared and reused on every call, so callers should not
@@ -256,7 +256,7 @@ namespace Weldalio.DataVisualization
                 // isUp stays null when the value did not change, so no arrow is shown.
                 if (preDataSet != null && data_set.value1 != preDataSet.value1)
                     isUp = data_set.value1 > preDataSet.value1;
-                MainTitleArgs title_ADTM_Args = new MainTitleArgs("ADTM:" + value1, lineInfoList[0].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
+                MainTitleArgs title_ADTM_Args = new MainTitleArgs("ADTM:" + adtmText, lineInfoList[0].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
                 this.titleArgsList.Add(title_ADTM_Args);
             }
             if (lineInfoList[1].IsShow)
@@ -264,7 +264,7 @@ namespace Weldalio.DataVisualization
                 bool? isUp = null;
                 if (preDataSet != null && data_set.value2 != preDataSet.value2)
                     isUp = data_set.value2 > preDataSet.value2;
-                MainTitleArgs title_ADTMMA_Args = new MainTitleArgs("ADTMMA:" + value2, lineInfoList[1].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
+                MainTitleArgs title_ADTMMA_Args = new MainTitleArgs("ADTMMA:" + adtmMaText, lineInfoList[1].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
                 this.titleArgsList.Add(title_ADTMMA_Args);
             }
             return this.titleArgsList;
