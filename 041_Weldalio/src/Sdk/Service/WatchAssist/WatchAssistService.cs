@@ -205,21 +205,21 @@ namespace Weldalio.Sdk.Service.WatchAssist
                 {
                     if (_configManager.IsOptionsOpen("Index"))
                     {
-                        var pushJobs = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.JalsavanIndex, "add");
-                        pushJobs.Pushed += OnIndexDataPushed;
-                        _pushJobs.Add(pushJobs);
+                        var indexPushJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.JalsavanIndex, "add");
+                        indexPushJob.Pushed += OnIndexDataPushed;
+                        _pushJobs.Add(indexPushJob);
                     }
                     
-                    var pushJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.ShanghaiIndex, "add");// 订阅事件
-                    pushJob.Pushed += OnDataPushed;
-                    _pushJobs.Add(pushJob);
-                    var pushJob2 = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.ShenzhenIndex, "add");// 订阅事件
-                    pushJob2.Pushed += OnDataPushed;
-                    _pushJobs.Add(pushJob2);
+                    var shanghaiPushJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.ShanghaiIndex, "add");// 订阅事件
+                    shanghaiPushJob.Pushed += OnDataPushed;
+                    _pushJobs.Add(shanghaiPushJob);
+                    var shenzhenPushJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.ShenzhenIndex, "add");// 订阅事件
+                    shenzhenPushJob.Pushed += OnDataPushed;
+                    _pushJobs.Add(shenzhenPushJob);
 
-                    var pushJob3 = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.NewThreeBoardIndex, "add");//3板块
-                    pushJob3.Pushed += OnDataPushed;
-                    _pushJobs.Add(pushJob3);
+                    var newThreeBoardPushJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.NewThreeBoardIndex, "add");//3板块
+                    newThreeBoardPushJob.Pushed += OnDataPushed;
+                    _pushJobs.Add(newThreeBoardPushJob);
                     Logger.Info("语音服务监控已启动。");
                  }
                 catch (Exception) { 
@@ -769,10 +769,10 @@ namespace Weldalio.Sdk.Service.WatchAssist
                     case 1074269395:
                         // Uses the first special control as a gains range. Number must reach value
                         // and Gains must lie within [StartValue, EndValue], both ends included.
-                        var kcbRange1 = watchAssistItemConfig.ControlsTitle[0].WatchAssistSpecialControls?[0];
-                        var isStep1 = kcbRange1 != null && item.Number >= value;
-                        var isUpDown1 = isStep1 && kcbRange1.StartValue <= item.Gains && item.Gains <= kcbRange1.EndValue;
-                        if (isUpDown1)
+                        var kcbRange = watchAssistItemConfig.ControlsTitle[0].WatchAssistSpecialControls?[0];
+                        var isStep = kcbRange != null && item.Number >= value;
+                        var isUpDown = isStep && kcbRange.StartValue <= item.Gains && item.Gains <= kcbRange.EndValue;
+                        if (isUpDown)
                         {
                             list.Add(item);
                         }
@@ -824,8 +824,8 @@ namespace Weldalio.Sdk.Service.WatchAssist
             }
             else if (watchAssistItemConfig.ControlsTitle?.Count > 0 && watchAssistItemConfig.ControlsTitle[0].WatchAssistControls?.Count == 2)
             {
-                var value1 = watchAssistItemConfig.ControlsTitle[0].WatchAssistControls[0].Value;
-                var value2 = watchAssistItemConfig.ControlsTitle[0].WatchAssistControls[1].Value;
+                var firstValue = watchAssistItemConfig.ControlsTitle[0].WatchAssistControls[0].Value;
+                var secondValue = watchAssistItemConfig.ControlsTitle[0].WatchAssistControls[1].Value;
 
                 // 创业板或科创板
                 if (SecurityToBlock.instance.IsKCBSecurity(item.Security) || SecurityToBlock.instance.IsCYBSecurity(item.Security))
@@ -835,46 +835,46 @@ namespace Weldalio.Sdk.Service.WatchAssist
                     // values.
                     if (watchAssistItemConfig.ControlsTitle.Count > 1 && (configId != 1074269398 && configId != 1074269399))
                     {
-                        value1 = watchAssistItemConfig.ControlsTitle[1].WatchAssistControls[0]?.Value ?? value1;
-                        value2 = watchAssistItemConfig.ControlsTitle[1].WatchAssistControls[1]?.Value ?? value2;
+                        firstValue = watchAssistItemConfig.ControlsTitle[1].WatchAssistControls[0]?.Value ?? firstValue;
+                        secondValue = watchAssistItemConfig.ControlsTitle[1].WatchAssistControls[1]?.Value ?? secondValue;
                     }
                 }
 
                 switch (configId)
                 {
                     case 1074269393://涨幅
-                        if (item.Number >= value1 && item.Gains >= value2)
+                        if (item.Number >= firstValue && item.Gains >= secondValue)
                         {
                             list.Add(item);
                         }
                         break;
                     case 1074269394://跌幅
-                        if (item.Number >= value1 && item.Gains <= -value2)
+                        if (item.Number >= firstValue && item.Gains <= -secondValue)
                         {
                             list.Add(item);
                         }
                         break;
                     case 133999:
-                        // Number is divided by 100 before comparing with value1. Example: Number
-                        // 550 becomes 5.5, which passes when value1 is 5. Price is compared
-                        // against value2 scaled by 1e4.
+                        // Number is divided by 100 before comparing with firstValue. Example: Number
+                        // 550 becomes 5.5, which passes when firstValue is 5. Price is compared
+                        // against secondValue scaled by 1e4.
                         var zhenFu = item.Number / 100.0;
-                        if (zhenFu >= value1 || item.Price >= value2 * 10000)
+                        if (zhenFu >= firstValue || item.Price >= secondValue * 10000)
                             list.Add(item);
                         break;
                     case 1074269410:
                     case 1074269411:
                     case 1074269412:
                     case 1074269422:
-                        // Here Price is scaled down by 100 and Number is compared against value2
+                        // Here Price is scaled down by 100 and Number is compared against secondValue
                         // times 1e4. The roles are swapped relative to the default case. Either
                         // condition alone is enough.
                         var amount = item.Price / 100.0;
-                        if (amount >= value1 || item.Number >= value2 * 10000)
+                        if (amount >= firstValue || item.Number >= secondValue * 10000)
                             list.Add(item);
                         break;
                     default:
-                        if (item.Number >= value1 || item.Price >= value2 * 10000)
+                        if (item.Number >= firstValue || item.Price >= secondValue * 10000)
                             list.Add(item);
                         break;
                 }
