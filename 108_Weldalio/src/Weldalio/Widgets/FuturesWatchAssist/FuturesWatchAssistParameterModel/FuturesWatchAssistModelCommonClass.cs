@@ -249,12 +249,12 @@ namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
             };
             TextBlockExtension.SetForegroundKey(textBlockPathName, BrushKeys.C2);
 
-            StackPanel stackPanel1 = new StackPanel()
+            StackPanel stackPanelParameter = new StackPanel()
             {
                 Orientation = Orientation.Horizontal,
             };
 
-            TextBlock textBlock1 = new TextBlock()
+            TextBlock textBlockParameterName = new TextBlock()
             {
                 HorizontalAlignment = HorizontalAlignment.Left,
                 VerticalAlignment = VerticalAlignment.Center,
@@ -262,13 +262,13 @@ namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
                 FontSize = 13,
                 Text = parameterName,
             };
-            TextBlockExtension.SetForegroundKey(textBlock1, BrushKeys.C2);
-            stackPanel1.Children.Add(textBlock1);
+            TextBlockExtension.SetForegroundKey(textBlockParameterName, BrushKeys.C2);
+            stackPanelParameter.Children.Add(textBlockParameterName);
 
             // Slider limits come from the caller: leftLimit is Minimum and rightLimit is Maximum.
             // The two thumbs are bound to LeftChangeValue and RightChangeValue. The "P1" format
             // shows values as percentages with one decimal, so 0.015 is labelled 1.5 %.
-            DoubleThumbSlider doubleThumbSlider1 = new DoubleThumbSlider
+            DoubleThumbSlider doubleThumbSliderRange = new DoubleThumbSlider
             {
                 Maximum = rightLimit,
                 Minimum = leftLimit,
@@ -278,7 +278,7 @@ namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
                 Margin = new Thickness(0, 15, 0, 0),
             };
             // The right thumb writes RightChangeValue back on every change while it is dragged.
-            doubleThumbSlider1.SetBinding(DoubleThumbSlider.MaxValueDependencyProperty, new Binding
+            doubleThumbSliderRange.SetBinding(DoubleThumbSlider.MaxValueDependencyProperty, new Binding
             {
                 Source = source,
                 Path = new PropertyPath("RightChangeValue"),
@@ -286,19 +286,19 @@ namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });
             // The left thumb writes LeftChangeValue back on every change while it is dragged.
-            doubleThumbSlider1.SetBinding(DoubleThumbSlider.MinValueDependencyProperty, new Binding
+            doubleThumbSliderRange.SetBinding(DoubleThumbSlider.MinValueDependencyProperty, new Binding
             {
                 Source = source,
                 Path = new PropertyPath("LeftChangeValue"),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });
-            stackPanel1.Children.Add(doubleThumbSlider1);
+            stackPanelParameter.Children.Add(doubleThumbSliderRange);
 
             stackPanel.Children.Add(textBlockTitle);
             stackPanel.Children.Add(textBlockExplain);
             stackPanel.Children.Add(textBlockPathName);
-            stackPanel.Children.Add(stackPanel1);
+            stackPanel.Children.Add(stackPanelParameter);
             return stackPanel;
         }
         /// <summary>
@@ -341,13 +341,13 @@ namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
             };
             TextBlockExtension.SetForegroundKey(textBlockPathName, BrushKeys.C2);
 
-            StackPanel stackPanel1 = new StackPanel()
+            StackPanel stackPanelParameter = new StackPanel()
             {
                 Margin = new Thickness(0, 18, 0, 0),
                 Orientation = Orientation.Horizontal,
             };
 
-            TextBlock textBlock1 = new TextBlock()
+            TextBlock textBlockParameterName = new TextBlock()
             {
                 HorizontalAlignment = HorizontalAlignment.Left,
                 VerticalAlignment = VerticalAlignment.Center,
@@ -355,26 +355,26 @@ namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
                 FontSize = 13,
                 Text = parameterName,
             };
-            TextBlockExtension.SetForegroundKey(textBlock1, BrushKeys.C2);
-            stackPanel1.Children.Add(textBlock1);
+            TextBlockExtension.SetForegroundKey(textBlockParameterName, BrushKeys.C2);
+            stackPanelParameter.Children.Add(textBlockParameterName);
 
-            ChangeFoucusTextBox changeFoucusTextBox1 = new ChangeFoucusTextBox()
+            ChangeFoucusTextBox changeFoucusTextBoxPercent = new ChangeFoucusTextBox()
             {
                 Width = 70,
                 Margin = new Thickness(5, 0, 0, 0),
             };
             // This box has no lost-focus check, so what is typed goes to ChangePercent as it
             // stands.
-            changeFoucusTextBox1.SetBinding(TextBox.TextProperty, new Binding
+            changeFoucusTextBoxPercent.SetBinding(TextBox.TextProperty, new Binding
             {
                 Source = source,
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
                 Mode = BindingMode.TwoWay,
                 Path = new PropertyPath("ChangePercent"),
             });
-            stackPanel1.Children.Add(changeFoucusTextBox1);
+            stackPanelParameter.Children.Add(changeFoucusTextBoxPercent);
 
-            TextBlock textBlock2 = new TextBlock()
+            TextBlock textBlockPercentSign = new TextBlock()
             {
                 HorizontalAlignment = HorizontalAlignment.Left,
                 VerticalAlignment = VerticalAlignment.Center,
@@ -382,13 +382,13 @@ namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
                 FontSize = 13,
                 Text = "%",
             };
-            TextBlockExtension.SetForegroundKey(textBlock2, BrushKeys.C2);
-            stackPanel1.Children.Add(textBlock2);
+            TextBlockExtension.SetForegroundKey(textBlockPercentSign, BrushKeys.C2);
+            stackPanelParameter.Children.Add(textBlockPercentSign);
 
             stackPanel.Children.Add(textBlockTitle);
             stackPanel.Children.Add(textBlockExplain);
             stackPanel.Children.Add(textBlockPathName);
-            stackPanel.Children.Add(stackPanel1);
+            stackPanel.Children.Add(stackPanelParameter);
             return stackPanel;
         }
         /// <summary>
@@ -825,7 +825,7 @@ namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
 
             // The range is fixed at ±0.01, which shows as -1.0 % to 1.0 % in the "P1" format.
             // RightOverLimitUseInfinity is not set here, so the right end stays a finite limit.
-            DoubleThumbSlider doubleThumbSlider1 = new DoubleThumbSlider
+            DoubleThumbSlider doubleThumbSliderTwoRadio = new DoubleThumbSlider
             {
                 Maximum = 0.01,
                 Minimum = -0.01,
@@ -833,21 +833,21 @@ namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
                 LabelStringFormat = "P1",
                 Margin = new Thickness(0, 15, 0, 0),
             };
-            doubleThumbSlider1.SetBinding(DoubleThumbSlider.MaxValueDependencyProperty, new Binding
+            doubleThumbSliderTwoRadio.SetBinding(DoubleThumbSlider.MaxValueDependencyProperty, new Binding
             {
                 Source = source,
                 Path = new PropertyPath("RightChangeValue"),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });
-            doubleThumbSlider1.SetBinding(DoubleThumbSlider.MinValueDependencyProperty, new Binding
+            doubleThumbSliderTwoRadio.SetBinding(DoubleThumbSlider.MinValueDependencyProperty, new Binding
             {
                 Source = source,
                 Path = new PropertyPath("LeftChangeValue"),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
             });
-            stackPanelTwoRadio.Children.Add(doubleThumbSlider1);
+            stackPanelTwoRadio.Children.Add(doubleThumbSliderTwoRadio);
 
             stackPanel.Children.Add(textBlockTitle);
             stackPanel.Children.Add(textBlockExplain);
