@@ -128,13 +128,13 @@ namespace Weldalio.Widgets
 
             // Walks only the visible window starting at m_plot_start_index, and stops at the end
             // of sorted_time. A negative start draws nothing.
-            for (int index1 = candle.m_plot_start_index; index1 < candle.m_plot_start_index + pcount; ++index1)
+            for (int plot_index = candle.m_plot_start_index; plot_index < candle.m_plot_start_index + pcount; ++plot_index)
             {
-                if (index1 > sorted_time.Count - 1 || index1 < 0)
+                if (plot_index > sorted_time.Count - 1 || plot_index < 0)
                     break;
-                if (index1 >= 0)
+                if (plot_index >= 0)
                 {
-                    var date_time = sorted_time[index1];
+                    var date_time = sorted_time[plot_index];
                     cur_select_time = date_time;
 
                     if (kdj_dic.ContainsKey(date_time))
@@ -142,7 +142,7 @@ namespace Weldalio.Widgets
                         // The bar before the first visible bar that has data, clamped to index 0.
                         // It is overwritten for each bar with data, so it ends up as the one
                         // before the last such bar.
-                        last_time_before = sorted_time[index1 - 1 >= 0 ? index1 - 1 : 0];
+                        last_time_before = sorted_time[plot_index - 1 >= 0 ? plot_index - 1 : 0];
 
                         var txt = kdj_dic[date_time];
 
@@ -274,13 +274,13 @@ namespace Weldalio.Widgets
                     var pcount = visible_count(true);
 
                     var ret_pointlist = new main_column_series_data();
-                    for (int index1 = candle.m_plot_start_index; index1 < candle.m_plot_start_index + pcount; ++index1)
+                    for (int plot_index = candle.m_plot_start_index; plot_index < candle.m_plot_start_index + pcount; ++plot_index)
                     {
-                        if (index1 > sorted_time.Count - 1 || index1 < 0)
+                        if (plot_index > sorted_time.Count - 1 || plot_index < 0)
                             break;
-                        if (index1 >= 0)
+                        if (plot_index >= 0)
                         {
-                            var date_time = sorted_time[index1];
+                            var date_time = sorted_time[plot_index];
                             plot_select_time = date_time;
 
                             ret_pointlist.points.Add(new main_column_point(0,0,0, 0.0, date_time));
@@ -361,8 +361,8 @@ namespace Weldalio.Widgets
             if (Security.IsNullOrBad(_security))
                 return;
             var currentTime = DateTime.Now;
-            var yearAgo12 = currentTime.AddMonths(-12);
-            var zdmr_str = await Globals.HttpGetStringAsync($"http://zx.10jqka.com.cn/hsgt/shareinfo/getdata/?stockcode={_security.Code}&id=3&startdate={yearAgo12.ToString("yyyyMMdd")}&enddate={currentTime.ToString("yyyyMMdd")}", false);
+            var yearAgo = currentTime.AddMonths(-12);
+            var zdmr_str = await Globals.HttpGetStringAsync($"http://zx.10jqka.com.cn/hsgt/shareinfo/getdata/?stockcode={_security.Code}&id=3&startdate={yearAgo.ToString("yyyyMMdd")}&enddate={currentTime.ToString("yyyyMMdd")}", false);
 
 
             handle_iwencai_inquery(zdmr_str);
@@ -397,12 +397,12 @@ namespace Weldalio.Widgets
                         foreach (JsonProperty jsonOhclKeyValue in jsonOhcl.Value.EnumerateObject())
                         {
                             var key = jsonOhclKeyValue.Value.ToString();
-                            double kdj1 = double.NaN;
+                            double flow_value = double.NaN;
                             if (!string.IsNullOrEmpty(key))
                             {
-                                kdj1 = Convert.ToDouble(key, CultureInfo.InvariantCulture);
-                                if (!double.IsNaN(kdj1))
-                                    kdj_dic[date_time] = kdj1;
+                                flow_value = Convert.ToDouble(key, CultureInfo.InvariantCulture);
+                                if (!double.IsNaN(flow_value))
+                                    kdj_dic[date_time] = flow_value;
 
                             }
 
@@ -512,11 +512,11 @@ namespace Weldalio.Widgets
                 double kdj = 0;
                 if (kdj_dic.TryGetValue(cur_time, out kdj))
                 {
-                    var string1 = "净"+(kdj >= 0 ? "买入" : "卖出") + get_number(kdj);
+                    var net_text = "净"+(kdj >= 0 ? "买入" : "卖出") + get_number(kdj);
                     this.parent_chart_Widget.FillTitleBarContent(null, this.GetType(), null);
                     var list_summary = new List<summary_value>();
                     list_summary.Add(new summary_value("陆股通资金  ", BrushKeys.Gray8, SeriesMark.Mark_None, "", "", false));
-                    list_summary.Add(new summary_value(string1, kdj >= 0? BrushKeys.DataRise : BrushKeys.DataFall, SeriesMark.Mark_None, "", "", false));
+                    list_summary.Add(new summary_value(net_text, kdj >= 0? BrushKeys.DataRise : BrushKeys.DataFall, SeriesMark.Mark_None, "", "", false));
                     this.parent_chart_Widget.FillTitleBarContent(list_summary, this.GetType(), null);
                 }
                 else
@@ -532,10 +532,10 @@ namespace Weldalio.Widgets
                             var keys = main_serise_gather.main_serise.group_main_series_cache_dic.Last().Key;
                             if (keys.CompareTo(cur_time) == 0)
                             {
-                                var curms1 = new List<summary_value>();
-                                curms1.Add(new summary_value("陆股通资金  ", BrushKeys.Gray8, SeriesMark.Mark_None, "", "", false));
-                                curms1.Add(new summary_value("当日最新持仓数据，次日8:00更新", BrushKeys.C1, SeriesMark.Mark_None, "", "", false));
-                                this.parent_chart_Widget.FillTitleBarContent(curms1, this.GetType(), null);
+                                var latest_note = new List<summary_value>();
+                                latest_note.Add(new summary_value("陆股通资金  ", BrushKeys.Gray8, SeriesMark.Mark_None, "", "", false));
+                                latest_note.Add(new summary_value("当日最新持仓数据，次日8:00更新", BrushKeys.C1, SeriesMark.Mark_None, "", "", false));
+                                this.parent_chart_Widget.FillTitleBarContent(latest_note, this.GetType(), null);
                                 return;
                             }
                         }
@@ -599,12 +599,12 @@ namespace Weldalio.Widgets
             if (kdj_dic.ContainsKey(cur_mouse_x_date_time))
             {
                 
-                var t1 = kdj_dic[cur_mouse_x_date_time];
-                var string1 = "净" + (t1 >= 0 ? "买入" : "卖出") + get_number(t1);
+                var net_flow = kdj_dic[cur_mouse_x_date_time];
+                var net_text = "净" + (net_flow >= 0 ? "买入" : "卖出") + get_number(net_flow);
                 return new List<KeyValuePair<string, summary_value>>
                 {
                     new KeyValuePair<string, summary_value>("陆股通资金  ",new summary_value(" ",BrushKeys.Gray8, SeriesMark.Mark_None, "", "",false)),
-                    new KeyValuePair<string, summary_value>(string1,new summary_value(" ",t1 >= 0? BrushKeys.DataRise : BrushKeys.DataFall, SeriesMark.Mark_None, "", "",false)),
+                    new KeyValuePair<string, summary_value>(net_text,new summary_value(" ",net_flow >= 0? BrushKeys.DataRise : BrushKeys.DataFall, SeriesMark.Mark_None, "", "",false)),
                 };
             }
             else
