@@ -77,12 +77,12 @@ namespace Weldalio.DataVisualization
 
 			}
 			
-			var a = new double[close.Count];
-			var b = new double[close.Count];
-			var c = new double[close.Count];
+			var kValues = new double[close.Count];
+			var dValues = new double[close.Count];
+			var jValues = new double[close.Count];
 			// paramList must hold at least three values; they are passed in order as the three
 			// periods. The result arrays are sized by the close count.
-			formulas.kdj(high.ToArray(),low.ToArray(),close.ToArray(),paramList[0], paramList[1], paramList[2],a,b,c);
+			formulas.kdj(high.ToArray(),low.ToArray(),close.ToArray(),paramList[0], paramList[1], paramList[2],kValues,dValues,jValues);
 			var dt_spans = calData.Keys.ToList();
 			int now_pos = 0;
 			int cal_pos = 0;
@@ -102,31 +102,31 @@ namespace Weldalio.DataVisualization
 				// IndexOf gives -1 when the first candle is not in calData, and then every later
 				// index stays negative or lands off-base. Indices past the end of the results are
 				// skipped as well.
-				if (cal_pos >= a.Length||cal_pos==-1)
+				if (cal_pos >= kValues.Length||cal_pos==-1)
 					continue;
-				var dtdata = new index_item_data { value1 = a[cal_pos], value2 = b[cal_pos] };
+				var dtdata = new index_item_data { value1 = kValues[cal_pos], value2 = dValues[cal_pos] };
 				DataDic[dt] = dtdata;
 				_kSeriesData.Points.Add(new PolyLinePoint(dtdata.value1, dt));
 				_dSeriesData.Points.Add(new PolyLinePoint(dtdata.value2, dt));
 			}
-			double[] valueArray; double[] valueArray2;
+			double[] kWindow; double[] dWindow;
 			try
 			{
 				// The axis range uses only the visible part of the results. For example, with the
-				// first candle at index 40 and 60 candles shown, the range covers a[40..99].
-				valueArray =  a.Skip(dt_spans.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-				valueArray2 =  b.Skip(dt_spans.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+				// first candle at index 40 and 60 candles shown, the range covers kValues[40..99].
+				kWindow =  kValues.Skip(dt_spans.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+				dWindow =  dValues.Skip(dt_spans.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
 			}
 			catch (Exception ex)
 			{
-				valueArray = a;
-				valueArray2 = b;
+				kWindow = kValues;
+				dWindow = dValues;
 				// Skip/Take raises only if the source is null, and indexing plotData[0] raises on
 				// an empty list; in either case the whole series is used and the error is logged.
 				StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo { WidgetName = nameof(CandleKDHandler), Business = nameof(CalcKDData) }, ex);
 			}
-			var min_value = GetMinValueFromIndicatorResult(valueArray, valueArray2);
-			var max_value = GetMaxValueFromIndicatorResult(valueArray, valueArray2);
+			var min_value = GetMinValueFromIndicatorResult(kWindow, dWindow);
+			var max_value = GetMaxValueFromIndicatorResult(kWindow, dWindow);
 			BaseYAxisHandler.SetYSingleRange(min_value, max_value);
 			BaseYAxisHandler.SetYaSingleRange(min_value, max_value);
 			BaseYAxisHandler.YRightAxisType = YAxisValueType.None;
