@@ -89,7 +89,7 @@ namespace Weldalio.DataVisualization
             lock (_lock)
                 data = trendReplyData.data.ToList<TrendReplyDataItem>();
             // Extra fields always come from the main reply, never from the cached days.
-            Dictionary<Field, FieldValue> data1 = trendReplyData.data_ex;
+            Dictionary<Field, FieldValue> extraData = trendReplyData.data_ex;
             for (int multipleTrendCount = 2; multipleTrendCount <= _multipleTrendCount; ++multipleTrendCount)
             {
                 string multipleTrendDate = GetMultipleTrendDate(multipleTrendCount);
@@ -97,7 +97,7 @@ namespace Weldalio.DataVisualization
                     data.AddRange((IEnumerable<TrendReplyDataItem>)_multipleTrendDataCacheDic[multipleTrendDate].data);
             }
             data = data.Distinct<TrendReplyDataItem>().OrderBy<TrendReplyDataItem, DateTime>(f => f.date_time).ToList<TrendReplyDataItem>();
-            return new TrendReplyData(data, data1);
+            return new TrendReplyData(data, extraData);
         }
 
         public DateTimeDiscreteAxis GetXAxis() => BaseXAxisHandler.GetXAxis();

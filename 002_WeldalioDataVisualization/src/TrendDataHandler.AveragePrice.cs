@@ -44,15 +44,15 @@ namespace Weldalio.DataVisualization
                 // history data leave the extremes unchanged.
                 if (!isOverlap && !_isHistoryTrend)
                 {
-                    object value1;
-                    object value2;
-                    object value3;
-                    object value4;
+                    object highValue;
+                    object lowValue;
+                    object upperLimitValue;
+                    object lowerLimitValue;
 
-                    if (dicValues.TryGetValue(QuoteFields.high, out value1))
+                    if (dicValues.TryGetValue(QuoteFields.high, out highValue))
                     {
                         double upDouble;
-                        upDouble = FieldValueExtension.ValueAsDouble(value1);
+                        upDouble = FieldValueExtension.ValueAsDouble(highValue);
                         // High and low only ever widen the cached extremes. NaN readings are
                         // ignored.
                         if (!double.IsNaN(upDouble) && upDouble > _trendMaxValue)
@@ -60,26 +60,26 @@ namespace Weldalio.DataVisualization
                             _trendMaxValue = upDouble;
                         }
                     }
-                    if (dicValues.TryGetValue(QuoteFields.low, out value2))
+                    if (dicValues.TryGetValue(QuoteFields.low, out lowValue))
                     {
                         double upDouble;
-                        upDouble = FieldValueExtension.ValueAsDouble(value2);
+                        upDouble = FieldValueExtension.ValueAsDouble(lowValue);
                         if (!double.IsNaN(upDouble) && upDouble < _trendMinValue)
                         {
                             _trendMinValue = upDouble;
                         }
                     }
-                    if (dicValues.TryGetValue(QuoteFields.upperlim, out value3))
+                    if (dicValues.TryGetValue(QuoteFields.upperlim, out upperLimitValue))
                     {
-                        _trendLimitUpValue = FieldValueExtension.ValueAsDouble(value3);
+                        _trendLimitUpValue = FieldValueExtension.ValueAsDouble(upperLimitValue);
                         // A limit that is not positive is taken as absent, and the cached high
                         // rounded to 2 places is used instead. That high may not yet be updated if
                         // the low or limit arrive before it.
                         _trendLimitUpValue = _trendLimitUpValue > 0 ? _trendLimitUpValue : Math.Round(_trendMaxValue, 2);
                     }
-                    if (dicValues.TryGetValue(QuoteFields.lowerlim, out value4))
+                    if (dicValues.TryGetValue(QuoteFields.lowerlim, out lowerLimitValue))
                     {
-                        _trendLimitDownValue = FieldValueExtension.ValueAsDouble(value4);
+                        _trendLimitDownValue = FieldValueExtension.ValueAsDouble(lowerLimitValue);
                         _trendLimitDownValue = _trendLimitDownValue > 0 ? _trendLimitDownValue : Math.Round(_trendMinValue, 2);
                     }
                 }
