@@ -257,7 +257,7 @@ namespace Weldalio.Widgets
             double accumulate = 0;
             double current = 0;
             int temp_count = 0;
-            int temp_count1 = 0;
+            int range_index = 0;
             foreach (var range in fixed_ranges)
             {
                 // 计算这个区间动态点的比例
@@ -272,11 +272,11 @@ namespace Weldalio.Widgets
                         // 除去当前区间前所有区间的大小
                         temp_ratio -= fixed_ranges[temp_count];
                     }
-                    return ranges[temp_count1].min + temp_ratio;
+                    return ranges[range_index].min + temp_ratio;
                 }
                 accumulate += scale;
                 ++temp_count;
-                ++temp_count1;
+                ++range_index;
             }
             // A ratio that falls in no range, such as a negative one, returns 0.
             return no_touch;
@@ -445,27 +445,27 @@ namespace Weldalio.Widgets
                             formatted_text = Theme.Fonts.MakeFormattedText(text, Theme.Brushes[BrushKeys.Gray9], ChartFontSize);
 
                     }
-                    Point point1 = new Point();
+                    Point text_point = new Point();
 
                     if (position == axis_position.left)
                     {
                         if (!IsMiniApp)
                         {
-                            point1 = new Point(point.X - formatted_text.Width, point.Y - formatted_text.Height / 2);
+                            text_point = new Point(point.X - formatted_text.Width, point.Y - formatted_text.Height / 2);
                         }
                         else
                         {
                             // In the mini layout, the top label hangs below its line, the bottom
                             // label sits above it, and the others are centred.
                             double text_y = yi == ratios.Count ? point.Y : yi == 1 ? point.Y - formatted_text.Height : point.Y - formatted_text.Height / 2;
-                            point1 = new Point(relative_rect.Left + 2, text_y);
+                            text_point = new Point(relative_rect.Left + 2, text_y);
                         }
                     }
                     else
                     {
                         if (!IsMiniApp)
                         {
-                            point1 = new Point(point.X, point.Y - formatted_text.Height / 2);
+                            text_point = new Point(point.X, point.Y - formatted_text.Height / 2);
                         }
                         else
                         {
@@ -475,28 +475,28 @@ namespace Weldalio.Widgets
                                 continue;
                             }
                             double text_y = yi == ratios.Count ? point.Y : point.Y - formatted_text.Height;
-                            point1 = new Point(relative_rect.Right - formatted_text.Width - 1, text_y);
+                            text_point = new Point(relative_rect.Right - formatted_text.Width - 1, text_y);
                         }
                     }
                     if (set_lable_mode == LabelMode.auto)
                     {
                         // Auto mode keeps labels inside the rect by clamping to the bottom edge or
                         // to 0. It compares against Height, not Bottom, so it assumes Top is 0.
-                        if (System.Math.Abs(relative_rect.Height - point1.Y) < formatted_text.Height)
+                        if (System.Math.Abs(relative_rect.Height - text_point.Y) < formatted_text.Height)
                         {
                             dc.DrawText(formatted_text,
-                                new Point(point1.X, relative_rect.Height - formatted_text.Height));
+                                new Point(text_point.X, relative_rect.Height - formatted_text.Height));
                         }
-                        else if (point1.Y < 0)
+                        else if (text_point.Y < 0)
                         {
                             dc.DrawText(formatted_text,
-                                new Point(point1.X, 0));
+                                new Point(text_point.X, 0));
                         }
                         else
-                            dc.DrawText(formatted_text, point1);
+                            dc.DrawText(formatted_text, text_point);
                     }
                     else
-                        dc.DrawText(formatted_text, point1);
+                        dc.DrawText(formatted_text, text_point);
                 }
             }
         }
