@@ -150,7 +150,7 @@ namespace Weldalio.Widgets
             else if (pack is Candle9ZhuanPack)
             {
                 var instruction = new TextBlock { TextDecorations = TextDecorations.Underline }.SetForegroundKey(BrushKeys.C4).SetTextKey("SettingDialog.UsageDetail");
-                instruction.MouseLeftButtonDown += (s1, e1) => { ExplorerHelper.OpenHttp("http://community.example/pid_81117356.shtml"); };
+                instruction.MouseLeftButtonDown += (sender, e) => { ExplorerHelper.OpenHttp("http://community.example/pid_81117356.shtml"); };
                 btn_panel.Children.Add(instruction);
                 DockPanel.SetDock(instruction, Dock.Left);
                 layout.Height = 143;
@@ -164,7 +164,7 @@ namespace Weldalio.Widgets
             else if (pack is CandleWuXianPuPack)
             {
                 var instruction = new TextBlock { TextDecorations = TextDecorations.Underline }.SetForegroundKey(BrushKeys.C4).SetTextKey("SettingDialog.UsageDetail");
-                instruction.MouseLeftButtonDown += (s1, e1) => { ExplorerHelper.OpenHttp("http://community.example/pid_116109934.shtml"); };
+                instruction.MouseLeftButtonDown += (sender, e) => { ExplorerHelper.OpenHttp("http://community.example/pid_116109934.shtml"); };
                 btn_panel.Children.Add(instruction);
                 DockPanel.SetDock(instruction, Dock.Left);
                 layout.Height = 143;
@@ -465,19 +465,19 @@ namespace Weldalio.Widgets
                 grid.RowDefinitions[i].Height = new GridLength(row, GridUnitType.Pixel);
             }
 
-            Label label2 = new Label();
-            label2.SetContentKey("SettingDialog.ParameterName");
+            Label name_header = new Label();
+            name_header.SetContentKey("SettingDialog.ParameterName");
 
-            grid.Children.Add(label2);
-            Grid.SetRow(label2, 0);
-            Grid.SetColumn(label2, 0);
+            grid.Children.Add(name_header);
+            Grid.SetRow(name_header, 0);
+            Grid.SetColumn(name_header, 0);
 
-            Label label3 = new Label();
-            label3.SetContentKey("SettingDialog.ParameterValue");
+            Label value_header = new Label();
+            value_header.SetContentKey("SettingDialog.ParameterValue");
 
-            grid.Children.Add(label3);
-            Grid.SetRow(label3, 0);
-            Grid.SetColumn(label3, 1);
+            grid.Children.Add(value_header);
+            Grid.SetRow(value_header, 0);
+            Grid.SetColumn(value_header, 1);
 
             if (_pack is YestodayVolumePack)
             {
@@ -524,14 +524,14 @@ namespace Weldalio.Widgets
 
             br_left.Child = grid;
 
-            int i1 = row_index;
+            int param_row = row_index;
             list_left_box.Clear();
             foreach (var Element in name_to_param)
             {
                 var lb = new Label { Content = Languages.GetCurrentLanguageText(Element.Key) };
 
                 grid.Children.Add(lb);
-                Grid.SetRow(lb, i1);
+                Grid.SetRow(lb, param_row);
                 Grid.SetColumn(lb, 0);
 
                 var param = Element.Value;
@@ -570,10 +570,10 @@ namespace Weldalio.Widgets
                 grid.Children.Add(numberTextBoxSpin);
                 list_left_box.Add(numberTextBoxSpin);
 
-                Grid.SetRow(numberTextBoxSpin, i1);
+                Grid.SetRow(numberTextBoxSpin, param_row);
                 Grid.SetColumn(numberTextBoxSpin, 1);
 
-                ++i1;
+                ++param_row;
             }
         }
 
@@ -590,17 +590,17 @@ namespace Weldalio.Widgets
             {
                 var c = new ColumnDefinition(); grid.ColumnDefinitions.Add(c);
 
-                int width1 = 65;
-                int width2 = 53;
-                int width3 = 63;
+                int line_column_width = 65;
+                int width_column_width = 53;
+                int color_column_width = 63;
                 if (_pack is CandleDkxPack || _pack is CandleCRPack || _pack is CandlePSYPack || _pack is CandleQHLSRPack || _pack is CandleROCPack || _pack is CandleSRDMPack)
                 {
-                    width1 = 73;
+                    line_column_width = 73;
                 }
                 else
                     if (_pack is CandleADTMPack || _pack is CandleMTMPack)
                 {
-                    width1 = 80;
+                    line_column_width = 80;
                 }
 
                 if (_pack is CandleCRPack)
@@ -610,15 +610,15 @@ namespace Weldalio.Widgets
 
                 if (i == 0)
                 {
-                    grid.ColumnDefinitions[i].Width = new GridLength(width1, GridUnitType.Pixel);
+                    grid.ColumnDefinitions[i].Width = new GridLength(line_column_width, GridUnitType.Pixel);
                 }
                 else if (i == 1)
                 {
-                    grid.ColumnDefinitions[i].Width = new GridLength(width2, GridUnitType.Pixel);
+                    grid.ColumnDefinitions[i].Width = new GridLength(width_column_width, GridUnitType.Pixel);
                 }
                 else
                 {
-                    grid.ColumnDefinitions[i].Width = new GridLength(width3, GridUnitType.Pixel);
+                    grid.ColumnDefinitions[i].Width = new GridLength(color_column_width, GridUnitType.Pixel);
                 }
             }
 
@@ -633,29 +633,29 @@ namespace Weldalio.Widgets
             list_right_color.Clear();
             list_check_box.Clear();
 
-            Label lable1 = new Label();
-            lable1.set_ui_text("SettingDialog.IndexLine");
+            Label line_header = new Label();
+            line_header.set_ui_text("SettingDialog.IndexLine");
 
-            grid.Children.Add(lable1);
-            Grid.SetRow(lable1, 0);
-            Grid.SetColumn(lable1, 0);
+            grid.Children.Add(line_header);
+            Grid.SetRow(line_header, 0);
+            Grid.SetColumn(line_header, 0);
 
-            Label lable2 = new Label();
-            lable2.set_ui_text("SettingDialog.LineWidth");
+            Label width_header = new Label();
+            width_header.set_ui_text("SettingDialog.LineWidth");
 
-            grid.Children.Add(lable2);
-            Grid.SetRow(lable2, 0);
-            Grid.SetColumn(lable2, 1);
+            grid.Children.Add(width_header);
+            Grid.SetRow(width_header, 0);
+            Grid.SetColumn(width_header, 1);
 
-            Label lable3 = new Label();
-            lable3.set_ui_text("SettingDialog.Color");
-            grid.Children.Add(lable3);
-            Grid.SetRow(lable3, 0);
-            Grid.SetColumn(lable3, 2);
+            Label color_header = new Label();
+            color_header.set_ui_text("SettingDialog.Color");
+            grid.Children.Add(color_header);
+            Grid.SetRow(color_header, 0);
+            Grid.SetColumn(color_header, 2);
 
             br_right.Child = grid;
 
-            int i2 = 1;
+            int series_row = 1;
             foreach (var series in list_series)
             {
                 var panel = new DockPanel() { Width = 74 };
@@ -685,7 +685,7 @@ namespace Weldalio.Widgets
                 lb.VerticalAlignment = VerticalAlignment.Center;
 
                 grid.Children.Add(panel);
-                Grid.SetRow(panel, i2);
+                Grid.SetRow(panel, series_row);
                 Grid.SetColumn(panel, 0);
 
                 // These two series get only a visibility checkbox and label. Skipping the width
@@ -693,7 +693,7 @@ namespace Weldalio.Widgets
                 // so those lists can hold fewer entries than list_series.
                 if (series.name == "顶背离" || series.name == "解读")
                 {
-                    ++i2;
+                    ++series_row;
                     continue;
                 }
                 else if (series.name == "MADKX")
@@ -712,7 +712,7 @@ namespace Weldalio.Widgets
                         panel.Visibility = Visibility.Hidden;
                     Grid.SetColumnSpan(panel, 2);
                     panel.Width = 150;
-                    ++i2;
+                    ++series_row;
                     continue;
                 }
                 else if (series.name == "虚拟成交额")//只有个股才显示虚拟成交额 虚拟成交额来自成交金额
@@ -725,7 +725,7 @@ namespace Weldalio.Widgets
                         panel.Visibility = Visibility.Hidden;
                     Grid.SetColumnSpan(panel, 2);
                     panel.Width = 150;
-                    ++i2;
+                    ++series_row;
                     continue;
                 }
 
@@ -757,7 +757,7 @@ namespace Weldalio.Widgets
                 upper_bound.text_box.Text = series._line_width.ToString();
 
                 grid.Children.Add(upper_bound);
-                Grid.SetRow(upper_bound, i2);
+                Grid.SetRow(upper_bound, series_row);
                 Grid.SetColumn(upper_bound, 1);
 
                 list_right_box.Add(upper_bound);
@@ -775,7 +775,7 @@ namespace Weldalio.Widgets
                 color.SetBackgroundKey(IndexedPalette.IndexToBrushKey(series.ColorIndex));
 
                 grid.Children.Add(br);
-                Grid.SetRow(br, i2);
+                Grid.SetRow(br, series_row);
                 Grid.SetColumn(br, 2);
 
                 list_right_color.Add(color);
@@ -791,7 +791,7 @@ namespace Weldalio.Widgets
                     this.ColorPalette.MakeFocus(id);
                     ColorPup.IsOpen = true;
                 };
-                ++i2;
+                ++series_row;
             }
         }
 
@@ -806,24 +806,24 @@ namespace Weldalio.Widgets
             {
                 var c = new ColumnDefinition(); grid.ColumnDefinitions.Add(c);
 
-                int width1 = 65;
-                int width2 = 53;
-                int width3 = 63;
+                int line_column_width = 65;
+                int width_column_width = 53;
+                int color_column_width = 63;
                 if (_pack is CandleDkxPack)
                 {
-                    width1 = 73;
+                    line_column_width = 73;
                 }
                 if (i == 0)
                 {
-                    grid.ColumnDefinitions[i].Width = new GridLength(width1, GridUnitType.Pixel);
+                    grid.ColumnDefinitions[i].Width = new GridLength(line_column_width, GridUnitType.Pixel);
                 }
                 else if (i == 1)
                 {
-                    grid.ColumnDefinitions[i].Width = new GridLength(width2, GridUnitType.Pixel);
+                    grid.ColumnDefinitions[i].Width = new GridLength(width_column_width, GridUnitType.Pixel);
                 }
                 else
                 {
-                    grid.ColumnDefinitions[i].Width = new GridLength(width3, GridUnitType.Pixel);
+                    grid.ColumnDefinitions[i].Width = new GridLength(color_column_width, GridUnitType.Pixel);
                 }
             }
 
@@ -837,29 +837,29 @@ namespace Weldalio.Widgets
             list_right_color.Clear();
             list_check_box.Clear();
 
-            Label lable1 = new Label();
-            lable1.set_ui_text("SettingDialog.IndexLine");
+            Label line_header = new Label();
+            line_header.set_ui_text("SettingDialog.IndexLine");
 
-            grid.Children.Add(lable1);
-            Grid.SetRow(lable1, 0);
-            Grid.SetColumn(lable1, 0);
+            grid.Children.Add(line_header);
+            Grid.SetRow(line_header, 0);
+            Grid.SetColumn(line_header, 0);
 
-            Label lable2 = new Label();
-            lable2.set_ui_text("SettingDialog.LineWidth");
+            Label width_header = new Label();
+            width_header.set_ui_text("SettingDialog.LineWidth");
 
-            grid.Children.Add(lable2);
-            Grid.SetRow(lable2, 0);
-            Grid.SetColumn(lable2, 1);
+            grid.Children.Add(width_header);
+            Grid.SetRow(width_header, 0);
+            Grid.SetColumn(width_header, 1);
 
-            Label lable3 = new Label();
-            lable3.set_ui_text("SettingDialog.Color");
-            grid.Children.Add(lable3);
-            Grid.SetRow(lable3, 0);
-            Grid.SetColumn(lable3, 2);
+            Label color_header = new Label();
+            color_header.set_ui_text("SettingDialog.Color");
+            grid.Children.Add(color_header);
+            Grid.SetRow(color_header, 0);
+            Grid.SetColumn(color_header, 2);
 
             br_right.Child = grid;
 
-            int i2 = 1;
+            int series_row = 1;
             foreach (var item in ListLineInfo)
             {
                 var check = new CheckBox { VerticalAlignment = VerticalAlignment.Center };
@@ -894,7 +894,7 @@ namespace Weldalio.Widgets
                 // so check_list_param still validates a width box that is never on screen.
                 if (item.Type != "MACD_Dbl")
                     grid.Children.Add(_panel);
-                Grid.SetRow(_panel, i2);
+                Grid.SetRow(_panel, series_row);
                 Grid.SetColumn(_panel, 0);
 
                 var upper_bound = new NumberTextBoxSpin(9, 1) { LabelName = item.LineName };
@@ -923,7 +923,7 @@ namespace Weldalio.Widgets
                 upper_bound.text_box.Text = item.Width.ToString();
                 if (item.Type != "MACD_Dbl")
                     grid.Children.Add(upper_bound);
-                Grid.SetRow(upper_bound, i2);
+                Grid.SetRow(upper_bound, series_row);
                 Grid.SetColumn(upper_bound, 1);
 
                 list_right_box.Add(upper_bound);
@@ -952,7 +952,7 @@ namespace Weldalio.Widgets
 
                 if (item.Type != "MACD_Dbl")
                     grid.Children.Add(br);
-                Grid.SetRow(br, i2);
+                Grid.SetRow(br, series_row);
                 Grid.SetColumn(br, 2);
 
                 list_right_color.Add(color);
@@ -975,7 +975,7 @@ namespace Weldalio.Widgets
                     this.ColorPalette.MakeFocus(_id);
                     ColorPup.IsOpen = true;
                 };
-                ++i2;
+                ++series_row;
             }
         }
 
