@@ -146,10 +146,10 @@ namespace Module.BlockStockSetPanel
             rightModule.Margin = new Thickness(0, 3, 7, 3);
 
 
-            OkButton button = new OkButton() { Margin = new Thickness(150, 0, 32, 0) };
+            OkButton okButton = new OkButton() { Margin = new Thickness(150, 0, 32, 0) };
             // This runs on PreviewMouseDown, before Click, so that any group name still being
             // edited is committed before update() saves the items.
-            button.PreviewMouseDown += (sender, e) =>
+            okButton.PreviewMouseDown += (sender, e) =>
             {
                 foreach (BlockStockLeftModuleItem item in leftModule.Items)
                 {
@@ -159,7 +159,7 @@ namespace Module.BlockStockSetPanel
                     }
                 }
             };
-            button.Click += (sender, e) =>
+            okButton.Click += (sender, e) =>
             {
                 foreach (BlockStockLeftModuleItem item in leftModule.Items)
                 {
@@ -218,32 +218,32 @@ namespace Module.BlockStockSetPanel
                 }
                 // The dialog is closed through the hosting WeldalioWindow. If the widget is not
                 // hosted in one, the click saves but the window stays open.
-                WeldalioWindow parent = grid.get_nearest_parent_with_type<WeldalioWindow>() as WeldalioWindow;
+                WeldalioWindow parent = grid.get_nearest_parent_with_type<WeldalioWindow>();
                 if (parent != null)
                 {
                     parent.DialogResult = true;
                 }
             };
-            button.VerticalAlignment = VerticalAlignment.Center;
-            button.HorizontalAlignment = HorizontalAlignment.Left;
-            grid.Children.Add(button);
-            Grid.SetRow(button, 2);
-            Grid.SetColumn(button, 1);
-            DialogButton button1 = new DialogButton("Common.DialogCancel") { Margin = new Thickness(12, 0, 12, 0) };
-            button1.Click += (sender, e) =>
+            okButton.VerticalAlignment = VerticalAlignment.Center;
+            okButton.HorizontalAlignment = HorizontalAlignment.Left;
+            grid.Children.Add(okButton);
+            Grid.SetRow(okButton, 2);
+            Grid.SetColumn(okButton, 1);
+            DialogButton cancelButton = new DialogButton("Common.DialogCancel") { Margin = new Thickness(12, 0, 12, 0) };
+            cancelButton.Click += (sender, e) =>
                 {
                     StopDataFeed();
-                    WeldalioWindow parent = grid.get_nearest_parent_with_type<WeldalioWindow>() as WeldalioWindow;
+                    WeldalioWindow parent = grid.get_nearest_parent_with_type<WeldalioWindow>();
                     if (parent != null)
                     {
                         parent.DialogResult = false;
                     }
                 };
-            button1.VerticalAlignment = VerticalAlignment.Center;
-            button1.HorizontalAlignment = HorizontalAlignment.Right;
-            grid.Children.Add(button1);
-            Grid.SetRow(button1, 2);
-            Grid.SetColumn(button1, 1);
+            cancelButton.VerticalAlignment = VerticalAlignment.Center;
+            cancelButton.HorizontalAlignment = HorizontalAlignment.Right;
+            grid.Children.Add(cancelButton);
+            Grid.SetRow(cancelButton, 2);
+            Grid.SetColumn(cancelButton, 1);
 
             // With no groups, the selection handler and the SecuritiesChanged hooks are never
             // attached, so the right panel stays unbound.
