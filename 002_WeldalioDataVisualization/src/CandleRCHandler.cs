@@ -101,11 +101,11 @@ namespace Weldalio.DataVisualization
 				StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo { WidgetName = "CandleRCHandler", Business = "CalcRCData" }, ex);
 			}
 
-			double minimal1 = GetMinValueFromIndicatorResult(new double[][] { new_outReal });
-			double maximum1 = GetMaxValueFromIndicatorResult(new double[][] { new_outReal });
+			double minimal = GetMinValueFromIndicatorResult(new double[][] { new_outReal });
+			double maximum = GetMaxValueFromIndicatorResult(new double[][] { new_outReal });
 			// Both vertical axes get the same range.
-			BaseYAxisHandler.SetYSingleRange(minimal1, maximum1);
-			BaseYAxisHandler.SetYaSingleRange(minimal1, maximum1);
+			BaseYAxisHandler.SetYSingleRange(minimal, maximum);
+			BaseYAxisHandler.SetYaSingleRange(minimal, maximum);
 
 			BaseYAxisHandler.SetDigit("F3");
 			BaseYAxisHandler.YRightAxisType = YAxisValueType.Float;
@@ -167,8 +167,8 @@ namespace Weldalio.DataVisualization
 
 			var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleRCPack, this._candleDataHandler.KlinePeriod);
 			titleArgsList.Clear();
-			var param0 = new MainTitleArgs($@"({paramList[0]})", Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
-			titleArgsList.Add(param0);
+			var paramTitleArgs = new MainTitleArgs($@"({paramList[0]})", Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
+			titleArgsList.Add(paramTitleArgs);
 
 			// Line visibility and color here come from the CandleQHLSRPack entry, not CandleRCPack
 			// as used when plotting.
@@ -181,8 +181,8 @@ namespace Weldalio.DataVisualization
 				{
 					isDown = data.value1 > preData.value1;
 				}
-				var param1 = new MainTitleArgs($@"{"ARC"}:{value}", lineinfo[0].ColorIndex, isDown, ChartHelpers.DefaultParamThickness);
-				titleArgsList.Add(param1);
+				var arcTitleArgs = new MainTitleArgs($@"{"ARC"}:{value}", lineinfo[0].ColorIndex, isDown, ChartHelpers.DefaultParamThickness);
+				titleArgsList.Add(arcTitleArgs);
 			}
 
 			return titleArgsList;
