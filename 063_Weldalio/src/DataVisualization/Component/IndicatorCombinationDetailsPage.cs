@@ -502,20 +502,20 @@ namespace Weldalio.DataVisualization.Component
             MainTbk.set_ui_text("IndicatorCombination.MainIndicator");
             DeputyTbk.set_ui_text("IndicatorCombination.DeputyIndicator");
 
-            DockPanel panel1 = new DockPanel {LastChildFill=false, Margin = new Thickness(0, 10, 0, 0), MinHeight = 21 };
-            DockPanel panel2 = new DockPanel {LastChildFill=false, Margin = new Thickness(0, 10, 0, 0), MinHeight = 21 };
-            panel1.AddChild(MainTbk, Dock.Left);
-            panel1.AddChild(MainCountTbk, Dock.Left);
-            panel2.AddChild(DeputyTbk, Dock.Left);
-            panel2.AddChild(DeputyCountTbk, Dock.Left);
+            DockPanel mainPanel = new DockPanel {LastChildFill=false, Margin = new Thickness(0, 10, 0, 0), MinHeight = 21 };
+            DockPanel deputyPanel = new DockPanel {LastChildFill=false, Margin = new Thickness(0, 10, 0, 0), MinHeight = 21 };
+            mainPanel.AddChild(MainTbk, Dock.Left);
+            mainPanel.AddChild(MainCountTbk, Dock.Left);
+            deputyPanel.AddChild(DeputyTbk, Dock.Left);
+            deputyPanel.AddChild(DeputyCountTbk, Dock.Left);
 
             MainTbk.SetForegroundKey(Weldalio.UI.BrushKeys.C2);
             MainCountTbk.SetForegroundKey(Weldalio.UI.BrushKeys.C2);
             DeputyTbk.SetForegroundKey(Weldalio.UI.BrushKeys.C2);
             DeputyCountTbk.SetForegroundKey(Weldalio.UI.BrushKeys.C2);
 
-            SelecetdGrid.AddChild(panel1, 0, 0);
-            SelecetdGrid.AddChild(panel2, 0, 1);
+            SelecetdGrid.AddChild(mainPanel, 0, 0);
+            SelecetdGrid.AddChild(deputyPanel, 0, 1);
 
             WrapBehaviors mainBehaviors = new WrapBehaviors();
             WrapBehaviors deputyBehaviors = new WrapBehaviors();
