@@ -256,11 +256,11 @@ public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInt
                 label_option.label.Content = "";
             }
         }
-        foreach (var filed_id2 in BidAskConstDefine.ask_diff_filed_id)
+        foreach (var ask_field_id in BidAskConstDefine.ask_diff_filed_id)
         {
-            if (map_id_to_label_struct.TryGetValue(filed_id2, out var label_option2))
+            if (map_id_to_label_struct.TryGetValue(ask_field_id, out var ask_label_option))
             {
-                label_option2.label.Content = "";
+                ask_label_option.label.Content = "";
             }
         }
     }
@@ -484,35 +484,35 @@ public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInt
             }
             for (var j = 0; j < itemCount; j++)
             {
-                if (map_id_to_label_struct.TryGetValue(BidAskConstDefine.ask_diff_filed_id[j], out var label_option2) && label_option2.label is Label item2)
+                if (map_id_to_label_struct.TryGetValue(BidAskConstDefine.ask_diff_filed_id[j], out var ask_label_option) && ask_label_option.label is Label ask_label)
                 {
-                    if (map_sell_index_to_diff.TryGetValue(j, out var diff_value2))
+                    if (map_sell_index_to_diff.TryGetValue(j, out var ask_diff_value))
                     {
-                        var config2 = label_option2.config;
-                        if (config2 == null)
+                        var ask_config = ask_label_option.config;
+                        if (ask_config == null)
                         {
                             continue;
                         }
-                        if (double.IsNaN(diff_value2))
+                        if (double.IsNaN(ask_diff_value))
                         {
-                            item2.Content = string.Empty;
+                            ask_label.Content = string.Empty;
                             continue;
                         }
-                        var format_text2 = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security, BidAskConstDefine.ask_diff_filed_id[j], diff_value2.ToString(), config2.ValueFormat, data);
+                        var ask_format_text = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security, BidAskConstDefine.ask_diff_filed_id[j], ask_diff_value.ToString(), ask_config.ValueFormat, data);
                         if (bid_count_show_type == Weldalio.Sdk.bid_count_show_type.jine)
                         {
-                            format_text2 = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(FieldDataType.MoneyValue, diff_value2 * get_field_value(BidAskConstDefine.ask_price_filed_id[j]), null);
+                            ask_format_text = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(FieldDataType.MoneyValue, ask_diff_value * get_field_value(BidAskConstDefine.ask_price_filed_id[j]), null);
                         }
-                        if (diff_value2 > 0)
+                        if (ask_diff_value > 0)
                         {
-                            format_text2 = $"+{format_text2}";
+                            ask_format_text = $"+{ask_format_text}";
                         }
-                        item2.Content = format_text2;
-                        item2.SetForegroundKey((diff_value2 > 0.0) ? BrushKeys.DataRise : BrushKeys.DataFall);
+                        ask_label.Content = ask_format_text;
+                        ask_label.SetForegroundKey((ask_diff_value > 0.0) ? BrushKeys.DataRise : BrushKeys.DataFall);
                     }
                     else
                     {
-                        item2.Content = "";
+                        ask_label.Content = "";
                     }
                 }
             }
@@ -563,13 +563,13 @@ public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInt
                     price = price_value.ValueAsDouble();
                     // A marker appears only where one of the user's own orders sits at this exact
                     // price and side.
-                    var handicapData2 = TradePointManager.instance.GetHandicapData(Security, price, direct);
-                    if (handicapData2 != null && !double.IsNaN(price))
+                    var price_handicap = TradePointManager.instance.GetHandicapData(Security, price, direct);
+                    if (price_handicap != null && !double.IsNaN(price))
                     {
                         visibility = Visibility.Visible;
-                        tooltip = handicapData2.tooltip;
-                        handicapData = handicapData2;
-                        wtsl = handicapData2.wtsl.ToString();
+                        tooltip = price_handicap.tooltip;
+                        handicapData = price_handicap;
+                        wtsl = price_handicap.wtsl.ToString();
                     }
                 }
                 sign_panel.Visibility = visibility;

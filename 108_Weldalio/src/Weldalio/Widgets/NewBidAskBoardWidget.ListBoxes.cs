@@ -110,7 +110,7 @@ namespace Weldalio.Widgets
                 new_grid.SizeChanged += OnItemSizeChanged;
                 new_grid.HorizontalAlignment = HorizontalAlignment.Stretch;
 
-                Label col1 = new Label() { 
+                Label col1_number_label = new Label() { 
                     Content = sorting == Index_sorting.from_top_to_bottom ? number_counter++ : number_counter--, 
                     Margin = new Thickness(4,0,0,0)
                 };
@@ -138,9 +138,9 @@ namespace Weldalio.Widgets
                 col7_price_label.SetFontSizeKey(FontKeys.Smaller);
 
 
-                Grid.SetColumn(col1, index++);
-                Grid.SetRow(col1, 0);
-                new_grid.Children.Add(col1);
+                Grid.SetColumn(col1_number_label, index++);
+                Grid.SetRow(col1_number_label, 0);
+                new_grid.Children.Add(col1_number_label);
 
 
                 Grid.SetColumn(col2_price_label, index++);
@@ -215,12 +215,12 @@ namespace Weldalio.Widgets
                 new_grid.Children.Add(col3_panel);
 
                 // list box item
-                ListBoxItem item1 = new ListBoxItem() { 
+                ListBoxItem list_item = new ListBoxItem() { 
                     HorizontalContentAlignment = HorizontalAlignment.Stretch
                 };
     
-                item1.SetResourceReference(ListBoxItem.TemplateProperty, "SpListBoxItemTemplate");
-                item1.MouseEnter += Item_MouseEnter;
+                list_item.SetResourceReference(ListBoxItem.TemplateProperty, "SpListBoxItemTemplate");
+                list_item.MouseEnter += Item_MouseEnter;
                 new_label_with_layout col2_price_label_with_layout = new new_label_with_layout(col2_price_label, price_label_config);
                 new_label_with_layout col3_count_label_with_layout = new new_label_with_layout(col3_count_label, number_label_config) 
                 { 
@@ -291,7 +291,7 @@ namespace Weldalio.Widgets
                     map_id_to_label_struct[BidAskConstDefine.bid_diff_filed_id[field_counter - 1]] = col3_units_label_with_layout;
                     // The item's Tag holds the price field id; HandlePriceClicked reads it back as
                     // a QuoteField to report which level was picked.
-                    item1.Tag = BidAskConstDefine.bid_price_filed_id[field_counter - 1];
+                    list_item.Tag = BidAskConstDefine.bid_price_filed_id[field_counter - 1];
                     field_counter++;
                 }
                 else
@@ -339,7 +339,7 @@ namespace Weldalio.Widgets
                         circle_flag_dockpanel.AddChild(loaded_label, Dock.Left);
                     }
 
-                    item1.Tag = BidAskConstDefine.ask_price_filed_id[field_counter - 1];
+                    list_item.Tag = BidAskConstDefine.ask_price_filed_id[field_counter - 1];
                     field_counter--;
                 }
 
@@ -362,9 +362,9 @@ namespace Weldalio.Widgets
                 new_grid.Children.Add(col7_price_label);
 
 
-                item1.Content = new_grid;
-                item1.Padding = ThickNessHelper.zero;
-                listbox.Items.Add(item1);
+                list_item.Content = new_grid;
+                list_item.Padding = ThickNessHelper.zero;
+                listbox.Items.Add(list_item);
                 // The bottom border is set again on every pass; it ends the same whatever the
                 // number of levels, and stays unset when the list is empty.
                 listbox.BorderThickness = new Thickness(0, 0, 0, 1);
