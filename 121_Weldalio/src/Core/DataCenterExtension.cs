@@ -58,11 +58,11 @@ namespace Weldalio.Core
 						this.securities.Add(item);
 					}
 				}
-				foreach (QuoteField item2 in info.request_ids)
+				foreach (QuoteField quoteField in info.request_ids)
 				{
-					if (this.request_ids.IndexOf(item2) < 0)
+					if (this.request_ids.IndexOf(quoteField) < 0)
 					{
-						this.request_ids.Add(item2);
+						this.request_ids.Add(quoteField);
 					}
 				}
 			}
@@ -1231,7 +1231,7 @@ namespace Weldalio.Core
 			string method = "method=calcprice";
 			string subtype = "subtype=calcprice";
 			string rightstype = "rightstype=forward";
-			string market2 = "market=" + market.OldIdOrNewMarket;
+			string marketParam = "market=" + market.OldIdOrNewMarket;
 			string codeinfoStr = "codeinfo=";
 			foreach (string codeInfoComma in codeInfoList)
 			{
@@ -1246,7 +1246,7 @@ namespace Weldalio.Core
 				method,
 				subtype,
 				rightstype,
-				market2,
+				marketParam,
 				codeinfoStr,
 				rettype
 			});
@@ -1516,8 +1516,8 @@ namespace Weldalio.Core
 				Newcode,
 				Newdataype
 			});
-			HqStatisticTraceInfo staticInfo2 = DataCenterExtension.AddRequestLog(request, pageId, businessSendTime, "");
-			return await data_center.RequestDataV2Async(request, staticInfo2);
+			HqStatisticTraceInfo traceInfo = DataCenterExtension.AddRequestLog(request, pageId, businessSendTime, "");
+			return await data_center.RequestDataV2Async(request, traceInfo);
 		}
 
 		/// <summary>
@@ -1775,9 +1775,9 @@ namespace Weldalio.Core
 			if (ids.Any<QuoteField>())
 			{
 				List<QuoteField> baseids = new List<QuoteField>();
-				foreach (QuoteField id2 in ids)
+				foreach (QuoteField calcId in ids)
 				{
-					foreach (QuoteField nid in CalculatorCenter.GetCalcBaseRelatedIds(id2))
+					foreach (QuoteField nid in CalculatorCenter.GetCalcBaseRelatedIds(calcId))
 					{
 						if (baseids.IndexOf(nid) < 0)
 						{
@@ -1843,19 +1843,19 @@ namespace Weldalio.Core
 			List<QuoteField> ids = fields.Where((QuoteField id) => CalculatorCenter.IsCalclatorId(id)).ToList<QuoteField>();
 			if (ids.Any<QuoteField>())
 			{
-				foreach (QuoteField id2 in ids)
+				foreach (QuoteField calcId in ids)
 				{
 					// Removing while looping is allowed because the loop walks `ids`, a separate
 					// list built before any change.
-					fields.Remove(id2);
-					foreach (QuoteField nid in CalculatorCenter.GetCalcBaseIds(id2))
+					fields.Remove(calcId);
+					foreach (QuoteField nid in CalculatorCenter.GetCalcBaseIds(calcId))
 					{
 						if (fields.IndexOf(nid) < 0)
 						{
 							fields.Add(nid);
 						}
 					}
-					foreach (CalculatorReleatedCodeInfo codeInfo in CalculatorCenter.GetCalcReleatedCodeInfos(id2))
+					foreach (CalculatorReleatedCodeInfo codeInfo in CalculatorCenter.GetCalcReleatedCodeInfos(calcId))
 					{
 						if (isPush)
 						{
@@ -1948,17 +1948,17 @@ namespace Weldalio.Core
 			List<Task<IEnumerable<DataResponseV2>>> tasks = new List<Task<IEnumerable<DataResponseV2>>>();
 			// Infos that came from calculator expansion carry their own securities. The rest fall
 			// back to the caller's securities.
-			foreach (var info2 in from info in infos
+			foreach (var entry in from info in infos
 			let request_id = info.request_id
-			let securities2 = (info.securities != null) ? info.securities : securities
+			let target_securities = (info.securities != null) ? info.securities : securities
 			select new
 			{
 				request_id,
-				securities2,
+				target_securities,
 				info
 			})
 			{
-				tasks.Add(data_center.RequestRealtimeV2(info2.request_id, info2.securities2, info2.info.request_ids, pageId, businessSendTime, traceId));
+				tasks.Add(data_center.RequestRealtimeV2(entry.request_id, entry.target_securities, entry.info.request_ids, pageId, businessSendTime, traceId));
 			}
 			// WhenAll keeps task order, so the flattened result follows the order in which the
 			// infos were built.
@@ -2656,8 +2656,7 @@ namespace Weldalio.Core
 			}
 			// The summary argument is always overwritten: it is 1 for the three reading info types
 			// and 0 for everything else.
-			int summary2 = (info_field == InfoType.jalsavan_tape_reading || info_field == InfoType.market_trend_reading || info_field == InfoType.into_kxyd) ? 1 : 0;
-			summary = summary2;
+			summary = (info_field == InfoType.jalsavan_tape_reading || info_field == InfoType.market_trend_reading || info_field == InfoType.into_kxyd) ? 1 : 0;
 			string Newrid = "id=1001";
 			string Newmarket = $"market={security.Market}";
 			string Newcode = $"code={security.Code}";
@@ -2904,12 +2903,12 @@ namespace Weldalio.Core
 				{
 					info.request_ids.Add(QuoteFields.full_code);
 				}
-				foreach (KeyValuePair<Market, List<Security>> kv2 in DataCenterExtension.CategorizeCodesByMarket(info.securities))
+				foreach (KeyValuePair<Market, List<Security>> infoMarket in DataCenterExtension.CategorizeCodesByMarket(info.securities))
 				{
-					IEnumerable<Code> lstCodes2 = from s in kv2.Value
+					IEnumerable<Code> infoCodes = from s in infoMarket.Value
 					                              select s.Code;
-					DataPushJob job2 = data_center.SubscribeRealtimeV2(kv2.Key, lstCodes2, info.request_ids);
-					joblist.Add(job2);
+					DataPushJob infoJob = data_center.SubscribeRealtimeV2(infoMarket.Key, infoCodes, info.request_ids);
+					joblist.Add(infoJob);
 				}
 			}
 			return joblist;
@@ -3300,9 +3299,9 @@ namespace Weldalio.Core
 					DataCenterExtension.BratenorTemporaryStore.Add(key, value);
 					return;
 				}
-				foreach (KeyValuePair<int, string> item2 in DataCenterExtension.BratenorTemporaryStore)
+				foreach (KeyValuePair<int, string> entry in DataCenterExtension.BratenorTemporaryStore)
 				{
-					DataCenterExtension.BratenorBuffer.Append(item2.Value + "\r\n");
+					DataCenterExtension.BratenorBuffer.Append(entry.Value + "\r\n");
 				}
 				DataCenterExtension.BratenorTemporaryStore.Clear();
 				DataCenterExtension.BratenorBuffer.Append(value);
@@ -3368,9 +3367,9 @@ namespace Weldalio.Core
 					DataCenterExtension.BratenorHardwareTemporaryStore.Add(value);
 					return;
 				}
-				foreach (string item2 in DataCenterExtension.BratenorHardwareTemporaryStore)
+				foreach (string entry in DataCenterExtension.BratenorHardwareTemporaryStore)
 				{
-					DataCenterExtension.BratenorHardwareBuffer.Append(item2 + "\r\n");
+					DataCenterExtension.BratenorHardwareBuffer.Append(entry + "\r\n");
 				}
 				DataCenterExtension.BratenorHardwareTemporaryStore.Clear();
 				DataCenterExtension.BratenorHardwareBuffer.Append(value);
