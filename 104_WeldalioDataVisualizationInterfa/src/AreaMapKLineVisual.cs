@@ -105,25 +105,25 @@ namespace Weldalio.DataVisualization.Interface
                 sgc.Close();
             }
 
-            LinearGradientBrush brush2 = new LinearGradientBrush();
-            brush2.StartPoint = new Point(0.5, 0);
-            brush2.EndPoint = new Point(0.5, 1);
+            LinearGradientBrush fillGradient = new LinearGradientBrush();
+            fillGradient.StartPoint = new Point(0.5, 0);
+            fillGradient.EndPoint = new Point(0.5, 1);
 
             // Color is a struct copy, so setting alpha does not alter
             // CandleParameter.area_fill_color. The fill fades from alpha 70 at the top to 0 at the
             // bottom.
             fillBrush.A = 70;
-            GradientStop gs2 = new GradientStop();
-            gs2.Offset = 0;
-            gs2.Color = fillBrush;
-            brush2.GradientStops.Add(gs2);
+            GradientStop topStop = new GradientStop();
+            topStop.Offset = 0;
+            topStop.Color = fillBrush;
+            fillGradient.GradientStops.Add(topStop);
             fillBrush.A = 0;
-            GradientStop gs3 = new GradientStop();
-            gs3.Offset = 1;
-            gs3.Color = fillBrush;
-            brush2.GradientStops.Add(gs3);
+            GradientStop bottomStop = new GradientStop();
+            bottomStop.Offset = 1;
+            bottomStop.Color = fillBrush;
+            fillGradient.GradientStops.Add(bottomStop);
 
-            dc.DrawGeometry(brush2, null, streamGeoBackground);
+            dc.DrawGeometry(fillGradient, null, streamGeoBackground);
             // Cleared after drawing so the lists do not keep points between plots.
             list_point.Clear();
             list_background_point.Clear();
