@@ -219,7 +219,7 @@ namespace Weldalio.Widgets
                 column.Width = e.PropertyName == SSHY ? 75 : 60;
                 if (e.PropertyName == CJL)
                 {
-                    head.Click += (sender2, e2) =>
+                    head.Click += (clicked, clickArgs) =>
                 {
                     // Removes the arrow from the header that was sorted before, then makes this
                     // header the sorted one. column_sort_head_text is first set when the change
@@ -266,7 +266,7 @@ namespace Weldalio.Widgets
                     // initial sort_order.
                     head_txt.Text = e.PropertyName + (sort_order == "D" ? "↓" : "↑");
                     column_sort_head_text = head_txt;
-                    head.Click += (sender2, e2) =>
+                    head.Click += (clicked, clickArgs) =>
                 {
                     string head_text = column_sort_head_text.Text.Replace("↓","");
                     head_text = head_text.Replace("↑","");
@@ -285,7 +285,7 @@ namespace Weldalio.Widgets
                 }
                 if (e.PropertyName == GXD)
                 {
-                    head.Click += (sender2, e2) =>
+                    head.Click += (clicked, clickArgs) =>
                 {
                     var sort_filed = QuoteFields.contribution;
                     string head_text = column_sort_head_text.Text.Replace("↓", "");
@@ -317,18 +317,18 @@ namespace Weldalio.Widgets
                 element_style.Setters.Add(new Setter(TextBlock.FontSizeProperty, Theme.Fonts.Smaller));
                 head_txt.SetValue(TextBlock.MarginProperty, new Thickness(0, 0, 0, 0));
                 element_style.Setters.Add(new Setter(TextBlock.MarginProperty, new Thickness(0, 0, 8, 0)));
-                Binding binding1 = new Binding(e.PropertyName);
+                Binding colorBinding = new Binding(e.PropertyName);
                 cell_color_converter converter = new cell_color_converter();
-                binding1.Converter = converter;
-                Setter setter = new Setter(TextBlock.ForegroundProperty, binding1);
+                colorBinding.Converter = converter;
+                Setter setter = new Setter(TextBlock.ForegroundProperty, colorBinding);
                 element_style.Setters.Add(setter);
             }
             column.Header = head;
             // Keeps a header double-click from reaching the grid's handler, which would otherwise
             // open a quote page.
-            head.PreviewMouseDoubleClick += (sender1, e1) =>
+            head.PreviewMouseDoubleClick += (clicked, clickArgs) =>
             {
-                e1.Handled = true;
+                clickArgs.Handled = true;
             };
             column.CellStyle = cell_style;
             column.ElementStyle = element_style;
@@ -441,14 +441,14 @@ namespace Weldalio.Widgets
 
             if(securities.Count > 0)
             {
-                var result1 = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(securities, new List<QuoteField>
+                var nameReply = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(securities, new List<QuoteField>
                 {
                     QuoteFields.security_name,
                 });
                 if (seq != request_seq)
                     return;
-                var data1 = new RealtimeReplyDataWithCache(result1);
-                foreach (var item in data1.Data)
+                var nameData = new RealtimeReplyDataWithCache(nameReply);
+                foreach (var item in nameData.Data)
                 {
                     // Names are matched back by position in securities, so the reply may arrive in
                     // any order.
@@ -460,13 +460,13 @@ namespace Weldalio.Widgets
                         row[0] = name;
                     }
                 }
-                var result2 = await NewProtocol.DataCenter.RequestIndustryNameV2(securities);
+                var industryReply = await NewProtocol.DataCenter.RequestIndustryNameV2(securities);
                 if (seq != request_seq)
                     return;
                 // Each reply line is split on commas as code, industry, and so on. Lines with two
                 // or fewer fields are ignored, so a line with exactly code and industry is
                 // dropped.
-                string[] lines = result2.AsString().Split('\n');
+                string[] lines = industryReply.AsString().Split('\n');
                 foreach (string line in lines)
                 {
                     string[] datas = line.Split(',');

@@ -209,7 +209,7 @@ namespace Weldalio.Widgets
 
             // Marks header double-clicks as handled, so clicking quickly on a header to sort does
             // not also open the quote page.
-            columnHeader.PreviewMouseDoubleClick += (sender1, e1) => { e1.Handled = true; };
+            columnHeader.PreviewMouseDoubleClick += (clicked, clickArgs) => { clickArgs.Handled = true; };
             #endregion
 
             #region listview交叉数据填充
@@ -233,7 +233,7 @@ namespace Weldalio.Widgets
                 column_sort_head_text = head_txt;
             }
 
-            columnHeader.Click += (sender2, e2) =>
+            columnHeader.Click += (clicked, clickArgs) =>
             {
                 // If NoSort is null, no header responds to clicks.
                 if (NoSort != null && !NoSort.Contains(enS.Field))
@@ -300,9 +300,9 @@ namespace Weldalio.Widgets
                 var row = data_table.Rows[i];
                 Dictionary<Field, object> row_datas;
                 _widgetDatas.TryGetValue(item, out row_datas);
-                foreach (var item2 in row_datas)
+                foreach (var field_entry in row_datas)
                 {
-                    var field_data = item2.Key;
+                    var field_data = field_entry.Key;
                     CellData cell_data = null;
                     int data_index;
                     // A field missing from FieldIndex gets index 0 and writes to the first column.
@@ -312,7 +312,7 @@ namespace Weldalio.Widgets
                     if (((object)field_data).Equals(QuoteFields.security_name))
                     {
                         // Security names are shown translated and always in gold.
-                        cell_data = new CellData(Theme.Languages.GetCurrentLanguageText(item2.Value.ToString(), false, false), BrushKeys.Gold8);
+                        cell_data = new CellData(Theme.Languages.GetCurrentLanguageText(field_entry.Value.ToString(), false, false), BrushKeys.Gold8);
                     }
                     else
                     #endregion
