@@ -129,12 +129,12 @@ namespace Weldalio.Widgets
         public Point polyline_point_to_drawing_point(polyline_point ppt)
         {
             Point begin_point = parent_canvas.KCB_jihe_area.TopLeft;
-            double _width1 = parent_canvas.KCB_jihe_area.Width;
-            double _height1 = parent_canvas.KCB_jihe_area.Height;
+            double area_width = parent_canvas.KCB_jihe_area.Width;
+            double area_height = parent_canvas.KCB_jihe_area.Height;
             // x is the time's fraction of total_seconds after begin_time. Both coordinates are
             // rounded and then shifted by 0.5 so 1-unit lines stay sharp.
-            double x = Math.Round(_width1 * value_to_ratio(ppt.date_time), 0) + begin_point.X + 0.5;
-            double y = Math.Round(_height1 * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.value)), 0) + begin_point.Y + 0.5;
+            double x = Math.Round(area_width * value_to_ratio(ppt.date_time), 0) + begin_point.X + 0.5;
+            double y = Math.Round(area_height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.value)), 0) + begin_point.Y + 0.5;
             // Points above the auction area are clamped to its top edge. Nothing clamps the bottom
             // edge.
             return new Point(x, y < begin_point.Y ? begin_point.Y : y);
@@ -143,9 +143,9 @@ namespace Weldalio.Widgets
         public Point polyline_point_to_x_point(polyline_point ppt)
         {
             Point begin_point = parent_canvas.KCB_jihe_area.TopLeft;
-            double _width1 = parent_canvas.KCB_jihe_area.Width;
-            double _height1 = parent_canvas.KCB_jihe_area.Height;
-            double x = Math.Round(_width1 * value_to_ratio(ppt.date_time), 0) + begin_point.X + 0.5;
+            double area_width = parent_canvas.KCB_jihe_area.Width;
+            double area_height = parent_canvas.KCB_jihe_area.Height;
+            double x = Math.Round(area_width * value_to_ratio(ppt.date_time), 0) + begin_point.X + 0.5;
             double y = Math.Round(parent_canvas.KCB_jihe_area.Bottom, 0);
             return new Point(x, y < begin_point.Y ? begin_point.Y : y);
         }
@@ -157,12 +157,12 @@ namespace Weldalio.Widgets
 
         private double value_to_ratio(DateTime dt)
         {
-            DateTime begin_day_60 = begin_time;
+            DateTime area_begin = begin_time;
             // Times at or before begin_time, or a total_seconds of zero, map to 0. Later times are
             // not capped, so a ratio above 1 can land past the right edge.
-            if (dt > begin_day_60 && total_seconds != 0)
+            if (dt > area_begin && total_seconds != 0)
             {
-                double ratio = (dt - begin_day_60).TotalSeconds / total_seconds;
+                double ratio = (dt - area_begin).TotalSeconds / total_seconds;
                 return ratio;
             }
             return 0;
@@ -205,19 +205,19 @@ namespace Weldalio.Widgets
                     double width = _width;
                     if (y > -0.0000001 && y < 0.0000001) y = 0.5;
                     double y_r = y;
-                    Point start_point1 = new Point(x, y);
-                    Point end_point1 = new Point(width, y_r);
-                    Point start_point2 = Misc.fix_gridline_point(to_KCB_jihe_area_point(start_point1));
-                    Point end_point2 = Misc.fix_gridline_point(to_KCB_jihe_area_point(end_point1));
+                    Point grid_start = new Point(x, y);
+                    Point grid_end = new Point(width, y_r);
+                    Point fixed_start = Misc.fix_gridline_point(to_KCB_jihe_area_point(grid_start));
+                    Point fixed_end = Misc.fix_gridline_point(to_KCB_jihe_area_point(grid_end));
                     // Unlike the main grid, the value is compared exactly, with no rounding, and
                     // the zero line is never made thick.
                     if (parent_canvas.axis_y.if_need_thick_grid_line && parent_canvas.axis_y.ratio_to_value(percentage) == parent_canvas.axis_y.base_value && percentage != 0)
                     {
-                        dc.DrawLine(Thick3Pen.FormatPen(), start_point2, end_point2);
+                        dc.DrawLine(Thick3Pen.FormatPen(), fixed_start, fixed_end);
                     }
                     else
                     {
-                        dc.DrawLine(NormalPen.FormatPen(), start_point2, end_point2);
+                        dc.DrawLine(NormalPen.FormatPen(), fixed_start, fixed_end);
                     }
                 }
                 else if (orientation == gridline_orientation.vertical)
@@ -226,9 +226,9 @@ namespace Weldalio.Widgets
                     double y = 0.0;
                     double width = x;
                     double y_r = _height;
-                    Point start_point1 = new Point(x, y);
-                    Point end_point1 = new Point(width, y_r);
-                    dc.DrawLine(NormalPen.FormatPen(), Misc.fix_gridline_point(to_KCB_jihe_area_point(start_point1)), Misc.fix_gridline_point(to_KCB_jihe_area_point(end_point1)));
+                    Point grid_start = new Point(x, y);
+                    Point grid_end = new Point(width, y_r);
+                    dc.DrawLine(NormalPen.FormatPen(), Misc.fix_gridline_point(to_KCB_jihe_area_point(grid_start)), Misc.fix_gridline_point(to_KCB_jihe_area_point(grid_end)));
                 }
                 else
                 {
@@ -254,9 +254,9 @@ namespace Weldalio.Widgets
             // only when there is enough vertical margin for it, more than 8 units.
             if (end_time.Year > 1900 && parent_canvas.plot_margin_y > 8)
             {
-                FormattedText ft1 = Theme.Fonts.MakeFormattedText(end_time.ToString("HH:mm"), Theme.Brushes[BrushKeys.DataUnchanged], Constants.LabelFontSize);
-                Point offset_point1 = parent_canvas.KCB_jihe_area.BottomRight;
-                dc.DrawText(ft1, new Point(offset_point1.X - ft1.Width, offset_point1.Y + 4));
+                FormattedText end_time_text = Theme.Fonts.MakeFormattedText(end_time.ToString("HH:mm"), Theme.Brushes[BrushKeys.DataUnchanged], Constants.LabelFontSize);
+                Point area_bottom_right = parent_canvas.KCB_jihe_area.BottomRight;
+                dc.DrawText(end_time_text, new Point(area_bottom_right.X - end_time_text.Width, area_bottom_right.Y + 4));
             }
             double _width = parent_canvas.KCB_jihe_area.Width;
             double _height = parent_canvas.KCB_jihe_area.Height;
@@ -293,31 +293,31 @@ namespace Weldalio.Widgets
             {
                 kcb_auction_series_data _series_data = series_data as kcb_auction_series_data;
                 this.series_count = _series_data.points.Count;
-                polyline_point _point0 = null;
+                polyline_point prev_point = null;
                 Pen pen = Theme.Pens[PenKeys.DataUnchanged];
                 foreach (var ppt in _series_data.points)
                 {
-                    if (_point0 == null)
+                    if (prev_point == null)
                     {
-                        _point0 = ppt;
+                        prev_point = ppt;
                         // For the first point, a line is drawn first from begin_time at the same
                         // price, so the curve starts at the left edge.
-                        Point start_point2 = polyline_point_to_drawing_point(new polyline_point(ppt.value, begin_time));
-                        Point point1 = polyline_point_to_drawing_point(ppt);
-                        dc.DrawLine(pen, start_point2, point1);
+                        Point left_edge_point = polyline_point_to_drawing_point(new polyline_point(ppt.value, begin_time));
+                        Point first_point = polyline_point_to_drawing_point(ppt);
+                        dc.DrawLine(pen, left_edge_point, first_point);
                     }
                     if (double.IsNaN(ppt.value))
                     {
-                        _point0 = ppt;
+                        prev_point = ppt;
                         continue;
                     }
                     // After a NaN gap the segment starts again at the current point, so a single
                     // dot is drawn there instead of bridging the gap.
-                    if (double.IsNaN(_point0.value))
+                    if (double.IsNaN(prev_point.value))
                     {
-                        _point0 = ppt;
+                        prev_point = ppt;
                     }
-                    Point start_point = polyline_point_to_drawing_point(_point0);
+                    Point start_point = polyline_point_to_drawing_point(prev_point);
                     Point end_point = polyline_point_to_drawing_point(ppt);
                     if (_series_data.points.Count == 1)
                     {
@@ -326,39 +326,39 @@ namespace Weldalio.Widgets
                         end_point.X += 1;
                     }
                     dc.DrawLine(pen, start_point, end_point);
-                    _point0 = ppt;
+                    prev_point = ppt;
                 }
                 // After the end the last price is extended to end_time. While the auction runs, it
                 // is extended to the server's current time.
                 if (is_last && !is_trading)
                 {
-                    Point start_point1 = polyline_point_to_drawing_point(_point0);
-                    Point end_point3 = polyline_point_to_drawing_point(new polyline_point(_point0.value, end_time));
-                    dc.DrawLine(pen, start_point1, end_point3);
+                    Point last_point = polyline_point_to_drawing_point(prev_point);
+                    Point extended_end = polyline_point_to_drawing_point(new polyline_point(prev_point.value, end_time));
+                    dc.DrawLine(pen, last_point, extended_end);
                 }
                 else if (is_active)
                 {
-                    Point start_point1 = polyline_point_to_drawing_point(_point0);
-                    Point end_point3 = polyline_point_to_drawing_point(new polyline_point(_point0.value, now));
-                    dc.DrawLine(pen, start_point1, end_point3);
+                    Point last_point = polyline_point_to_drawing_point(prev_point);
+                    Point extended_end = polyline_point_to_drawing_point(new polyline_point(prev_point.value, now));
+                    dc.DrawLine(pen, last_point, extended_end);
                 }
             }
             else if (this.type == 1)
             {
-                kcb_auction_series_data _series_data1 = series_data as kcb_auction_series_data;
-                this.series_count = _series_data1.points.Count;
-                Pen pen1 = Theme.Pens[PenKeys.DataUnchanged];
-                foreach (var ppt in _series_data1.points)
+                kcb_auction_series_data column_data = series_data as kcb_auction_series_data;
+                this.series_count = column_data.points.Count;
+                Pen column_pen = Theme.Pens[PenKeys.DataUnchanged];
+                foreach (var ppt in column_data.points)
                 {
-                    Point start_point2 = polyline_point_to_x_point(ppt);
-                    Point point1 = polyline_point_to_drawing_point(ppt);
+                    Point bottom_point = polyline_point_to_x_point(ppt);
+                    Point top_point = polyline_point_to_drawing_point(ppt);
                     // A bar of zero length above the bottom edge is raised by 1 unit so it still
                     // shows.
-                    if (start_point2.Y == point1.Y && start_point2.Y != parent_canvas.KCB_jihe_area.Bottom)
+                    if (bottom_point.Y == top_point.Y && bottom_point.Y != parent_canvas.KCB_jihe_area.Bottom)
                     {
-                        point1.Y -= 1;
+                        top_point.Y -= 1;
                     }
-                    dc.DrawLine(pen1, start_point2, point1);
+                    dc.DrawLine(column_pen, bottom_point, top_point);
                 }
             }
             dc.Close();
@@ -367,10 +367,10 @@ namespace Weldalio.Widgets
         public Tuple<Point, Point> column_point_to_drawing_point(column_point ppt, Point offset_point, double width, double height)
         {
             double x = width * value_to_ratio(ppt.date_time) + offset_point.X;
-            double y1 = height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.begin_value)) + offset_point.Y;
-            double y2 = height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.end_value)) + offset_point.Y;
-            Point begin_point = new Point(x, y1);
-            Point end_point = new Point(x, y2);
+            double begin_y = height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.begin_value)) + offset_point.Y;
+            double end_y = height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.end_value)) + offset_point.Y;
+            Point begin_point = new Point(x, begin_y);
+            Point end_point = new Point(x, end_y);
             return Tuple.Create(begin_point, end_point);
         }
 
@@ -378,10 +378,10 @@ namespace Weldalio.Widgets
         {
             double x = width * value_to_ratio(ppt.date_time) + offset_point.X;
             // Scales against max instead of the y axis. A max of zero gives infinite coordinates.
-            double y1 = height * (1.0 - ppt.begin_value / max) + offset_point.Y;
-            double y2 = height * (1.0 - ppt.end_value / max) + offset_point.Y;
-            Point begin_point = new Point(x, y1);
-            Point end_point = new Point(x, y2);
+            double begin_y = height * (1.0 - ppt.begin_value / max) + offset_point.Y;
+            double end_y = height * (1.0 - ppt.end_value / max) + offset_point.Y;
+            Point begin_point = new Point(x, begin_y);
+            Point end_point = new Point(x, end_y);
             return Tuple.Create(begin_point, end_point);
         }
 
