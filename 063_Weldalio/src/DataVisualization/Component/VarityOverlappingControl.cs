@@ -207,7 +207,7 @@ namespace Weldalio.DataVisualization.Component
 
             // The popup opens with StaysOpen true, and this one-second timer turns that off. After
             // it fires, a click outside the popup closes it.
-            m_tip_timer.Tick += new EventHandler((sender1, e1) =>
+            m_tip_timer.Tick += new EventHandler((tickSender, tickArgs) =>
             {
                 pop_up.StaysOpen = false;
                 m_tip_timer.Stop();
@@ -645,16 +645,16 @@ namespace Weldalio.DataVisualization.Component
             // The saved state must match the list before the host is told, because the saved list
             // is what the panel images show as overlaid.
             SaveCurSecurityOverlap(CurSecurity);
-            OverlappedControl.ResultListBoxItem item1 = item;
+            OverlappedControl.ResultListBoxItem addedItem = item;
             NotifyHostEvent?.Invoke(
             EventType.OverlappingRequestDataUpdate,
             this,
             new VarityOverlappingEventArgs(IsTrend, secs, det, Security.BadSecurity, true)
             );
 
-            item1.btn_delete.MouseLeftButtonDown += (sender1, e1) =>
+            addedItem.btn_delete.MouseLeftButtonDown += (sender, e) =>
             {
-                resultListbox.Items.Remove(item1);
+                resultListbox.Items.Remove(addedItem);
                 UpdateOverlapCount();
                 var rIndex = 0;
                 foreach (var r in resultListbox.Items)
@@ -667,14 +667,14 @@ namespace Weldalio.DataVisualization.Component
                 NotifyHostEvent?.Invoke(
                     EventType.OverlappingRequestDataDelete,
                     this,
-                    new VarityOverlappingEventArgs(IsTrend, new List<Security> { item1.security }, null, CurSecurity, true)
+                    new VarityOverlappingEventArgs(IsTrend, new List<Security> { addedItem.security }, null, CurSecurity, true)
                     );
                 pop_up.IsOpen = false;
                 SetDefaultInputBox();
             };
             // The row's flag chooses where the overlay is stored: true gives OverlapKind.Common
             // and false gives OverlapKind.Global.
-            item1.IsCurrentStockChanged += (sender, e) => {
+            addedItem.IsCurrentStockChanged += (sender, e) => {
                 var operateKind = e ? OverlapKind.Common : OverlapKind.Global;
                 UpdateXmlDocument(OverlapOperation.TitleChange, item.security, item._name, operateKind);
             };
@@ -856,10 +856,10 @@ namespace Weldalio.DataVisualization.Component
                 br_tb.Visibility = Visibility.Collapsed;
             }
             _overlappingCount.Inlines.Clear();
-            Run run1 = new Run($"{resultListbox.Items.Count}");
+            Run countRun = new Run($"{resultListbox.Items.Count}");
             if (resultListbox.Items.Count == OverlapHandler.MaxCount)
-                run1.SetForegroundKey(BrushKeys.Red6);
-            _overlappingCount.Inlines.Add(run1);
+                countRun.SetForegroundKey(BrushKeys.Red6);
+            _overlappingCount.Inlines.Add(countRun);
             _overlappingCount.Inlines.Add(new Run($@"/{OverlapHandler.MaxCount}"));
         }
 
