@@ -108,7 +108,7 @@ namespace Weldalio.Core
                         }
                     }
 
-                    InfoReplyDataItem item1 = new InfoReplyDataItem()
+                    InfoReplyDataItem infoItem = new InfoReplyDataItem()
                     {
                         id = id,
                         time = time,
@@ -122,12 +122,12 @@ namespace Weldalio.Core
                     };
                     // ctime replaces the publish time only when a real value came through; a ctime
                     // of 0 would give the 1970 epoch and is ignored.
-                    if (item1.ctime.Year >= 1970 && ctime_num >= 1000)
+                    if (infoItem.ctime.Year >= 1970 && ctime_num >= 1000)
                     {
-                        item1.time = item1.ctime;
+                        infoItem.time = infoItem.ctime;
                     }
 
-                    this.data.Add(item1);
+                    this.data.Add(infoItem);
                 }
 
             }
