@@ -82,18 +82,18 @@ namespace Weldalio.CompositeControl
                     add_button.Padding = new Thickness(2, 3, 2, 1);
                     add_button.BorderThickness = ThickNessHelper.zero;
                     add_button.Background = Brushes.Transparent;
-                    DrawingImage image1 = Theme.MakeDrawingImageFromDrawing("DrawingGroup.KeyBoardAdd");
-                    Image image1show = new Image() { Source = image1 };
-                    DrawingImage image2 = Theme.MakeDrawingImageFromDrawing("DrawingGroup.WhiteCircleSuccess");
-                    Image image2show = new Image() { Source = image2 };
-                    add_button.Content = image1show;
+                    DrawingImage add_drawing = Theme.MakeDrawingImageFromDrawing("DrawingGroup.KeyBoardAdd");
+                    Image add_image = new Image() { Source = add_drawing };
+                    DrawingImage already_drawing = Theme.MakeDrawingImageFromDrawing("DrawingGroup.WhiteCircleSuccess");
+                    Image already_image = new Image() { Source = already_drawing };
+                    add_button.Content = add_image;
                     add_button.Height = 18;
                     add_button.ToolTip = "点击添加自选";
 
                     already_button.Padding = new Thickness(2, 3, 2, 1);
                     already_button.BorderThickness = ThickNessHelper.zero;
                     already_button.Background = Brushes.Transparent;
-                    already_button.Content = image2show;
+                    already_button.Content = already_image;
                     already_button.Height = 18;
                     already_button.ToolTip = "已添加自选";
                     // Both labels share the grid's single cell and only one is visible at a time.
