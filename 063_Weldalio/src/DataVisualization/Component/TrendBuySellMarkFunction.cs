@@ -354,7 +354,7 @@ namespace Weldalio.DataVisualization.Component
                 };
                 BorderExtension.SetBackgroundKey(border, BrushKeys.F1);
 
-                var border1 = new Border
+                var markBorder = new Border
                 {
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
@@ -371,10 +371,10 @@ namespace Weldalio.DataVisualization.Component
                 tbMarkContent.Text = $"{price} {GetDetailShowText(transaction.Offset, transaction.OrderSide)}{totalVolume}手";
                 tbMarkContent.Foreground = GetForegroudBrush(markType);
 
-                border1.Background = GetBackgroundBrush(markType);
-                border1.Child = tbMarkContent;
+                markBorder.Background = GetBackgroundBrush(markType);
+                markBorder.Child = tbMarkContent;
                 border.BorderBrush = GetBorderThinessBrush(markType);
-                border.Child = border1;
+                border.Child = markBorder;
                 _stackTradeDetails.Children.Add(border);
             }
             _stackTradeDetails.DataContext = bsMark;
@@ -463,9 +463,9 @@ namespace Weldalio.DataVisualization.Component
         /// Only trades on the main account trigger a reload. The reload is marshalled to the UI
         /// thread because it touches the canvas.
         /// </summary>
-        private void OnTransactionChanged(BrokerAccount arg1, TransactionInfo arg2)
+        private void OnTransactionChanged(BrokerAccount brokerAccount, TransactionInfo transactionInfo)
         {
-            if(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()==arg1)
+            if(AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()==brokerAccount)
             {
                 Application.Current.Dispatcher.InvokeAsync(() => ReloadBSMarks());
             }
