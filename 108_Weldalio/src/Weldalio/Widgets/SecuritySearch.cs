@@ -418,16 +418,16 @@ namespace Weldalio.Widgets
         private Dictionary<StockWithName, double> deal_name_pinyin(string value, List<StockWithName> source)
         {
             Dictionary<StockWithName, double> data = new Dictionary<StockWithName, double>();
-            List<StockWithName> source2 = new List<StockWithName>();
+            List<StockWithName> pinyin_matches = new List<StockWithName>();
             foreach (var item in source)
             {
                 if (Helpers.SearchBlockNameByPinyin(value, item.name))
                 {
-                    source2.Add(item);
+                    pinyin_matches.Add(item);
                 }
             }
             int index = 0;
-            foreach (var item in source2.OrderBy(it => it.name.Length))
+            foreach (var item in pinyin_matches.OrderBy(it => it.name.Length))
             {
                 // Pinyin matches are ranked only by name length, shortest first, with weights 0,
                 // 2, 4 and so on. The weight does not depend on where in the name the initials
@@ -459,7 +459,7 @@ namespace Weldalio.Widgets
             foreach (var item in data)
             {
                 double weight = 100;
-                var value1 = item.security.Code.ToString();
+                var code_text = item.security.Code.ToString();
                 // Integer division: 8 / value.Length and 15 / value.Length are truncated before
                 // being stored as double. For a query of length 3 starting with "88" the weight is
                 // 2, and it is 5 otherwise. Lower weights rank first, so longer queries and
