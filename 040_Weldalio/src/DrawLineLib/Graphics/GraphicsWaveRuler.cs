@@ -19,8 +19,8 @@ namespace Weldalio.DrawLineLib.Graphics
 
         public override string Name { get; } = "波浪尺";
 
-        public GraphicsWaveRuler(Point first_point1, Point second_point1, Point third_point)
-            : base(first_point1, second_point1, third_point)
+        public GraphicsWaveRuler(Point first_point, Point second_point, Point third_point)
+            : base(first_point, second_point, third_point)
         {
             LineBrushKey = NewLinePropertyManger.NewDrawlineDefaultProperty.WaveRuler.LineBrushKey;
             LineOpacity = NewLinePropertyManger.NewDrawlineDefaultProperty.WaveRuler.LineOpacity;
@@ -70,20 +70,20 @@ namespace Weldalio.DrawLineLib.Graphics
             DrawTwoPointLine(drawingContext, pen, _firstPoint, _secondPoint);
             VertifyShareable(_firstPoint, _secondPoint, false);
             #region drawFirstMark
-            var v1 = ChartFunction.GetYValueByMouseY(_firstPoint.Y);
+            var firstValue = ChartFunction.GetYValueByMouseY(_firstPoint.Y);
             if (IsShowTextMark == true)
             {
-                var text = HelperFunctions.GetFormattedText(v1.ToString(format), brush, Weldalio.UI.Theme.Fonts[FontKeys.Smallest]);
+                var text = HelperFunctions.GetFormattedText(firstValue.ToString(format), brush, Weldalio.UI.Theme.Fonts[FontKeys.Smallest]);
                 var textPoint = new Point(_firstPoint.X + 5, _firstPoint.Y - 3);
                 drawingContext.DrawText(text, textPoint);
             }
             #endregion
 
-            var v2 = ChartFunction.GetYValueByMouseY(_secondPoint.Y);
+            var secondValue = ChartFunction.GetYValueByMouseY(_secondPoint.Y);
             if (IsShowTextMark == true)
             {
                 #region drawSecondMark
-                var text = HelperFunctions.GetFormattedText(v2.ToString(format), brush, Weldalio.UI.Theme.Fonts[FontKeys.Smallest]);
+                var text = HelperFunctions.GetFormattedText(secondValue.ToString(format), brush, Weldalio.UI.Theme.Fonts[FontKeys.Smallest]);
                 var textPoint = new Point(_secondPoint.X + 5, _secondPoint.Y - 3);
                 drawingContext.DrawText(text, textPoint);
                 #endregion
@@ -100,28 +100,28 @@ namespace Weldalio.DrawLineLib.Graphics
             DrawTwoPointLine(drawingContext, pen, _secondPoint, _thirdPoint);
             VertifyShareable(_secondPoint, _thirdPoint, true);
             #region drawThirdMark
-            var v3 = ChartFunction.GetYValueByMouseY(_thirdPoint.Y);
-            if (IsShowTextMark == true && v2 != v1)
+            var thirdValue = ChartFunction.GetYValueByMouseY(_thirdPoint.Y);
+            if (IsShowTextMark == true && secondValue != firstValue)
             {
-                // Shows the 2→3 move as a percentage of the 1→2 move; e.g. v1=10, v2=20, v3=15
-                // gives -50.00%. Equal v1 and v2 leave the ratio undefined, so no label is drawn.
-                var text0 = HelperFunctions.GetFormattedText(((v3 - v2) / (v2 - v1) * 100).ToString("F2") + "%", brush, Weldalio.UI.Theme.Fonts[FontKeys.Smallest]);
-                var textPoint0 = new Point(_thirdPoint.X - text0.Width - 3, _thirdPoint.Y);
-                drawingContext.DrawText(text0, textPoint0);
+                // Shows the 2→3 move as a percentage of the 1→2 move; e.g. firstValue=10, secondValue=20, thirdValue=15
+                // gives -50.00%. Equal firstValue and secondValue leave the ratio undefined, so no label is drawn.
+                var ratioText = HelperFunctions.GetFormattedText(((thirdValue - secondValue) / (secondValue - firstValue) * 100).ToString("F2") + "%", brush, Weldalio.UI.Theme.Fonts[FontKeys.Smallest]);
+                var ratioTextPoint = new Point(_thirdPoint.X - ratioText.Width - 3, _thirdPoint.Y);
+                drawingContext.DrawText(ratioText, ratioTextPoint);
             }
             #endregion
 
-            var valueDiff = v2 - v1;
+            var valueDiff = secondValue - firstValue;
             // Starts at point 3's screen Y; each checked level moves it outward, and the vertical
             // connector from point 3 is drawn to it.
             var baseLineYValue = _thirdPoint.Y;
             var lineWidth = 10d;
             // 画基准线
-            DrawLine(drawingContext, pen, brush, 0, v3, 0, lineWidth, format, true, plotArea, ref baseLineYValue);
+            DrawLine(drawingContext, pen, brush, 0, thirdValue, 0, lineWidth, format, true, plotArea, ref baseLineYValue);
             // 画内部线
             foreach (var line in LineConfigs)
             {
-                DrawLine(drawingContext, pen, brush, valueDiff, v3, line.Scale, lineWidth, format, line.IsChecked, plotArea, ref baseLineYValue);
+                DrawLine(drawingContext, pen, brush, valueDiff, thirdValue, line.Scale, lineWidth, format, line.IsChecked, plotArea, ref baseLineYValue);
             }
 
             DrawTwoPointLine(drawingContext, pen, new Point(_thirdPoint.X, _thirdPoint.Y),
