@@ -30,14 +30,14 @@ namespace Product.Voyager
             if (item.Tag == null)
             {
                 MethodInfo method = typeof(WidgetContainer).GetMethod("GetTemplateChild", BindingFlags.NonPublic | BindingFlags.Instance);
-                Border border = method.Invoke(sender, new object[] { "mainBorder" }) as Border;
-                Border border2 = method.Invoke(sender, new object[] { "innerBorder" }) as Border;
-                if ((border != null) && (border2 != null))
+                Border mainBorder = method.Invoke(sender, new object[] { "mainBorder" }) as Border;
+                Border innerBorder = method.Invoke(sender, new object[] { "innerBorder" }) as Border;
+                if ((mainBorder != null) && (innerBorder != null))
                 {
-                    border.CornerRadius = new CornerRadius(5.0);
-                    border.Margin = new Thickness(12.0, 3.0, 12.0, 3.0);
-                    border.SetBackgroundKey("LiveShowTabItem.Static.Background");
-                    border2.CornerRadius = new CornerRadius(5.0);
+                    mainBorder.CornerRadius = new CornerRadius(5.0);
+                    mainBorder.Margin = new Thickness(12.0, 3.0, 12.0, 3.0);
+                    mainBorder.SetBackgroundKey("LiveShowTabItem.Static.Background");
+                    innerBorder.CornerRadius = new CornerRadius(5.0);
                     item.Tag = true;
                     item.Loaded -= new RoutedEventHandler(Extensions.loadedChaned);
                 }
