@@ -257,10 +257,10 @@ namespace Weldalio.Common
             {
                 // Items linked to an edited key copy its text first, so each link is written with
                 // the same value as its target.
-                foreach (var item1 in ListToolItems.Where(i => i.LinkBrushKey == item.BrushKey))
+                foreach (var linkedItem in ListToolItems.Where(i => i.LinkBrushKey == item.BrushKey))
                 {
-                    item1.BrushValueBox.Text = item.BrushValueBox.Text;
-                    ModifyResource(item1, optemp);
+                    linkedItem.BrushValueBox.Text = item.BrushValueBox.Text;
+                    ModifyResource(linkedItem, optemp);
                 }
                 ModifyResource(item, optemp);
             }
