@@ -820,10 +820,10 @@ public partial class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockS
 	private void DiyClidrenItemClick(object sender, RoutedEventArgs e)
 	{
 		object parentHeader = (sender as MenuItem).Header;
-		string strBlock2 = (parentHeader as Label)?.Content?.ToString();
+		string strBlockName = (parentHeader as Label)?.Content?.ToString();
 		string strParent = (((sender as MenuItem).Parent as MenuItem).Header).ToString();
 		Block block = (Block)(sender as MenuItem).Tag;
-		DiyChildrenHandle(strBlock2, strParent, block);
+		DiyChildrenHandle(strBlockName, strParent, block);
 	}
 
 	/// <summary>
@@ -1112,9 +1112,9 @@ public partial class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockS
 				Logger.Info($"请求问财数据{this.Securities.Count}条：{(p as IwencaiField)?.ui_text}");
 			});
 			WencaiRealtimeReplyData wencaiData = new WencaiRealtimeReplyData(await NewProtocol.DataCenter.RequestWencaiRealtime(this.Securities, iwencai_field.Select((Field item) => (item as IwencaiField)?.ui_text), iwencai_field.Select((Field item) => (item as IwencaiField)?.index.ToString()), iwencai_field.Select((Field item) => (item as IwencaiField)?.timestamp)));
-			foreach (KeyValuePair<Security, Dictionary<Field, FieldValue>> item2 in wencaiData.data)
+			foreach (KeyValuePair<Security, Dictionary<Field, FieldValue>> securityData in wencaiData.data)
 			{
-				this.update_iwencai_single_security_data(item2.Key, item2.Value, Listsecurity_data);
+				this.update_iwencai_single_security_data(securityData.Key, securityData.Value, Listsecurity_data);
 			}
 		}
 		this.SetColorAndSizeValue(Listsecurity_data);
