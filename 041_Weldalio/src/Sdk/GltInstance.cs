@@ -125,16 +125,16 @@ namespace Weldalio.Sdk
         public void show_glt_client(string str_code)
         {
             XmlDocument document = new XmlDocument();
-            XmlElement newChild = document.CreateElement("msg_notify");
-            document.AppendChild(newChild);
-            XmlElement element2 = document.CreateElement("msg_node");
-            // 0x7b2 is 1970, so num is whole seconds since the Unix epoch; for example,
+            XmlElement notifyNode = document.CreateElement("msg_notify");
+            document.AppendChild(notifyNode);
+            XmlElement msgNode = document.CreateElement("msg_node");
+            // 0x7b2 is 1970, so unixSeconds is whole seconds since the Unix epoch; for example,
             // 1,000,000,000 seconds after 1970 gives time=1000000000.
             DateTime time = new DateTime(0x7b2, 1, 1);
-            long num = (DateTime.UtcNow.Ticks - time.Ticks) / 10000000L;
-            string str = string.Format("http://t.stocktalk.example/group/theory/stock/?code={0}&time={1}&ts=1&size=780*640", str_code, num);
-            element2.SetAttribute("val", str);
-            newChild.AppendChild(element2);
+            long unixSeconds = (DateTime.UtcNow.Ticks - time.Ticks) / 10000000L;
+            string url = string.Format("http://t.stocktalk.example/group/theory/stock/?code={0}&time={1}&ts=1&size=780*640", str_code, unixSeconds);
+            msgNode.SetAttribute("val", url);
+            notifyNode.AppendChild(msgNode);
             string innerXml = document.InnerXml;
             CopyData.COPYDATASTRUCT_C_SHARP copydatastruct_c_sharp = new CopyData.COPYDATASTRUCT_C_SHARP {
                 dwData = 65744,
@@ -145,11 +145,11 @@ namespace Weldalio.Sdk
             // only after the synchronous send returns.
             IntPtr ptr = Marshal.AllocCoTaskMem(Marshal.SizeOf(copydatastruct_c_sharp));
             Marshal.StructureToPtr(copydatastruct_c_sharp, ptr, false);
-            IntPtr ptr2 = new WindowInteropHelper(Application.Current.MainWindow).Handle;
+            IntPtr mainWindowHandle = new WindowInteropHelper(Application.Current.MainWindow).Handle;
             int lpdwResult = 0;
             // Flag 2 is SMTO_ABORTIFHUNG and the timeout is 100 ms, so a hung target cannot block
             // the UI thread for long.
-            SendMessageTimeoutA(this.m_hGltWnd, 0x4a, ptr2.ToInt32(), ptr.ToInt32(), 2, 100, ref lpdwResult);
+            SendMessageTimeoutA(this.m_hGltWnd, 0x4a, mainWindowHandle.ToInt32(), ptr.ToInt32(), 2, 100, ref lpdwResult);
             Marshal.DestroyStructure(ptr, typeof(CopyData.COPYDATASTRUCT_C_SHARP));
             Marshal.FreeCoTaskMem(ptr);
         }
