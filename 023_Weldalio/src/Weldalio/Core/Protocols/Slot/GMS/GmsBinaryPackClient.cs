@@ -262,9 +262,9 @@ namespace Weldalio.Core.Protocols.Slot.GMS
             // A push whose service type has a registered handler goes to that handler first and
             // reaches the session only when it has sub-share keys; unregistered types always reach
             // the session.
-            if (PushTypes.TryGetValue(pack.Head.ServiceType, out var value) && EventHandlers.TryGetValue(value, out var value2))
+            if (PushTypes.TryGetValue(pack.Head.ServiceType, out var pushType) && EventHandlers.TryGetValue(pushType, out var pushHandler))
             {
-                value2?.Invoke(dataResponseSlot);
+                pushHandler?.Invoke(dataResponseSlot);
                 if (dataResponseSlot.PushKey.SubShareKey.Count > 0)
                 {
                     Sesseion.NotifyPush(dataResponseSlot);
