@@ -159,10 +159,10 @@ namespace Weldalio.DataVisualization.Component
                         IsDraged = false;
                         break;
                     }
-                    Point point1 = GetMousePoint(e);
+                    Point releasePoint = GetMousePoint(e);
                     // The order is sent from the release position, so a drag ends exactly where
                     // the button is let go.
-                    UpdateTrendOrderPrice(point1);
+                    UpdateTrendOrderPrice(releasePoint);
                     IsDraged = false;
                     break;
                 case EventType.ChartRefreshBegin:
