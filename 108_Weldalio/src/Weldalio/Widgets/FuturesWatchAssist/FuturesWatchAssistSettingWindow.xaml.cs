@@ -290,7 +290,7 @@ namespace Weldalio.Widgets.FuturesWatchAssist
             notifyBox.ImageLabel.HorizontalContentAlignment = HorizontalAlignment.Left;
 
             WeldalioWindow moduleWindow = notifyBox.MakeNotifyWindow(notifyBox, 320, 140, WindowStartupLocation.CenterOwner, this, "提示");
-            moduleWindow.Loaded += (sender3, e3) =>
+            moduleWindow.Loaded += (loadedSender, loadedArgs) =>
             {
                 moduleWindow.CaptionBar.logo_image_box.Visibility = Visibility.Collapsed;
             };
@@ -334,18 +334,18 @@ namespace Weldalio.Widgets.FuturesWatchAssist
         #region 加载上一次焦点
         private void ShowLastFocus()
         {
-            List<ObservableCollection<CheckBoxItemModel>> foreachList1 = new List<ObservableCollection<CheckBoxItemModel>>()
+            List<ObservableCollection<CheckBoxItemModel>> futuresItemLists = new List<ObservableCollection<CheckBoxItemModel>>()
             {
                 this.TransactionChangeCtl.HomeFuturesItems,
                 this.TrendChangeCtl.HomeFuturesItems
             };
-            FindLastFocusColorChange(foreachList1,true);
+            FindLastFocusColorChange(futuresItemLists,true);
 
-            List<ObservableCollection<CheckBoxItemModel>> foreachList2 = new List<ObservableCollection<CheckBoxItemModel>>()
+            List<ObservableCollection<CheckBoxItemModel>> scopeItemLists = new List<ObservableCollection<CheckBoxItemModel>>()
             {
                 this.OtherSpyParameterCtl.OtherScopeRangeItems
             };
-            FindLastFocusColorChange(foreachList2);
+            FindLastFocusColorChange(scopeItemLists);
         }
         #endregion
 
@@ -395,8 +395,8 @@ namespace Weldalio.Widgets.FuturesWatchAssist
             var dicCheckValue = FuturesWatchAssistManager.Instance.GetAllCheckValue();
 
             // Keys missing from the saved values leave the check box unchecked.
-            FutureSelfSetConfig.IsChecked = dicCheckValue.TryGetValue(FutureWatchAssistKey.FutureSelfSetConfig.ToString(), out var value) ? value.IsChecked : false;
-            SelfBlock.IsChecked = dicCheckValue.TryGetValue(FutureWatchAssistKey.SelfBlock.ToString(), out var value2) ? value2.IsChecked : false;
+            FutureSelfSetConfig.IsChecked = dicCheckValue.TryGetValue(FutureWatchAssistKey.FutureSelfSetConfig.ToString(), out var selfSetConfigValue) ? selfSetConfigValue.IsChecked : false;
+            SelfBlock.IsChecked = dicCheckValue.TryGetValue(FutureWatchAssistKey.SelfBlock.ToString(), out var selfBlockValue) ? selfBlockValue.IsChecked : false;
 
             // The model and block list are reloaded from the manager, discarding unsaved edits.
             _parameterModel = FuturesWatchAssistManager.Instance.GetAllParameterValue();
