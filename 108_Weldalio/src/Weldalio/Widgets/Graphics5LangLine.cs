@@ -331,29 +331,29 @@ namespace Weldalio.Widgets
             // which discards the user's edits to them.
             if (handleNumber == 2 && drawline_instance.get_instance().get_cur_page_DrawingCanvas().Tool == ToolType.Lang5Line)
             {
-                double y1 = this.point2.X - this.point1.X;
+                double x_step = this.point2.X - this.point1.X;
 
                 //点3
-                double x3 = drawline_instance.get_instance().make_point_fix_line(point2.X + y1);
+                double x3 = drawline_instance.get_instance().make_point_fix_line(point2.X + x_step);
                 double y3 = this.point2.Y - (this.point2.Y - this.point1.Y) * 0.618;
                 this.point3 = new Point(x3, y3);
 
                 //点4
-                double x4 = drawline_instance.get_instance().make_point_fix_line(x3 + y1);
+                double x4 = drawline_instance.get_instance().make_point_fix_line(x3 + x_step);
                 // Adds to point3.Y, unlike the constructor. With Y values 100 and 200, y3=138.2
                 // and y4=300.
                 double y4 = (this.point2.Y - this.point1.Y) * 1.618 + this.point3.Y;
                 this.point4 = new Point(x4, y4);
 
                 //点5
-                double x5 = drawline_instance.get_instance().make_point_fix_line(x4 + y1);
+                double x5 = drawline_instance.get_instance().make_point_fix_line(x4 + x_step);
                 // As in the constructor, point 5 steps back from y4. With the numbers above, y5 =
                 // 300 - 38.18 = 261.82.
                 double y5 = y4 - (y4 - y3) * 0.236;
                 this.point5 = new Point(x5, y5);
 
                 //点6
-                double x6 = drawline_instance.get_instance().make_point_fix_line(x5 + y1);
+                double x6 = drawline_instance.get_instance().make_point_fix_line(x5 + x_step);
                 // Builds on y5, not y4 as in the constructor: y6 = 261.82 + 100 ≈ 361.8.
                 double y6 = (y4 - y3) * 0.618 + y5;
                 this.point6 = new Point(x6, y6);
