@@ -1161,13 +1161,13 @@ namespace Weldalio.Widgets
 			{
 				// Sorted by time, oldest first, so index 0 is the oldest trade and the end of the
 				// list is the newest.
-				BigDataList.Sort(delegate(KeyValuePair<DateTime, NewTradeHistoryTransactionList> rep1, KeyValuePair<DateTime, NewTradeHistoryTransactionList> rep2)
+				BigDataList.Sort(delegate(KeyValuePair<DateTime, NewTradeHistoryTransactionList> left, KeyValuePair<DateTime, NewTradeHistoryTransactionList> right)
 				{
-					if (rep1.Key > rep2.Key)
+					if (left.Key > right.Key)
 					{
 						return 1;
 					}
-					return (!(rep1.Key == rep2.Key)) ? (-1) : 0;
+					return (!(left.Key == right.Key)) ? (-1) : 0;
 				});
 			}
 		}
