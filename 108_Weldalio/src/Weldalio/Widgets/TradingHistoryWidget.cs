@@ -445,8 +445,7 @@ namespace Weldalio.Widgets
 			int selectedIndex = _data_grid.SelectedIndex;
 			if (selectedIndex >= 0)
 			{
-				int num = selectedIndex + FirstIndex;
-				KeyValuePair<DateTime, NewTradeHistoryTransactionList> curIndexInfo = GetCurIndexInfo(num);
+				KeyValuePair<DateTime, NewTradeHistoryTransactionList> curIndexInfo = GetCurIndexInfo(selectedIndex + FirstIndex);
 				// A placeholder or a year-1970 entry has no real time, so neither the friend
 				// widget nor the sibling widgets are notified.
 				if (curIndexInfo.Key.Year < 1970)
