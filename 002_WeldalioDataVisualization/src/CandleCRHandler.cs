@@ -219,33 +219,33 @@ namespace Weldalio.DataVisualization
 
             //获得plotdata时间段对应的数值计算y轴坐标
 
-            double[] midData, calMa1, calMa2, calMa3, calMa4;
+            double[] crWindow, crMa1Window, crMa2Window, crMa3Window, crMa4Window;
             try
             {
                 // The window starts at the first visible candle's position in the full calculation
                 // range and takes one value per visible candle, so the axis fits only what is
                 // drawn; if that date is absent IndexOf gives -1, and Skip(-1) skips nothing, so
                 // the window then starts at the first calculated value.
-                midData = crValues.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                calMa1 = crMa1Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                calMa2 = crMa2Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                calMa3 = crMa3Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                calMa4 = crMa4Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                crWindow = crValues.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                crMa1Window = crMa1Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                crMa2Window = crMa2Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                crMa3Window = crMa3Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                crMa4Window = crMa4Values.Skip(datetimeList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
             }
             catch (Exception e)
             {
-                midData = crValues;
-                calMa1 = crMa1Values;
-                calMa2 = crMa2Values;
-                calMa3 = crMa3Values;
-                calMa4 = crMa4Values;
+                crWindow = crValues;
+                crMa1Window = crMa1Values;
+                crMa2Window = crMa2Values;
+                crMa3Window = crMa3Values;
+                crMa4Window = crMa4Values;
                 StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo() { WidgetName = nameof(CandleCRHandler), Business = nameof(CalcCRData) }, e);
 
             }
             // The minimum and maximum are taken across all five lines together, so every line fits
             // the shared y range.
-            double lowest = GetMinValueFromIndicatorResult(new double[][] { midData, calMa1, calMa2, calMa4, calMa3 });
-            double highest = GetMaxValueFromIndicatorResult(new double[][] { midData, calMa1, calMa2, calMa4, calMa3 });
+            double lowest = GetMinValueFromIndicatorResult(new double[][] { crWindow, crMa1Window, crMa2Window, crMa4Window, crMa3Window });
+            double highest = GetMaxValueFromIndicatorResult(new double[][] { crWindow, crMa1Window, crMa2Window, crMa4Window, crMa3Window });
 
             // Three decimals match the F3 formatting used for the title values.
             this.BaseYAxisHandler.SetDigit("F3");
