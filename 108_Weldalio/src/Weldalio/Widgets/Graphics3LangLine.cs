@@ -58,19 +58,19 @@ namespace Weldalio.Widgets
             pt2.X = drawline_instance.get_instance().make_point_fix_line(pt2.X);
             point2 = pt2;
 
-            // Despite its name, y1 holds the horizontal step between the first two points. That
-            // step is reused to place points 3 and 4.
-            double y1 = pt2.X - pt1.X;
+            // xStep holds the horizontal step between the first two points. That step is reused
+            // to place points 3 and 4.
+            double xStep = pt2.X - pt1.X;
             
             //点3
-            double x3 = drawline_instance.get_instance().make_point_fix_line(pt2.X + y1);
+            double x3 = drawline_instance.get_instance().make_point_fix_line(pt2.X + xStep);
             // Point 3 retraces from point 2, against the first leg, by 0.618 of that leg. With
             // pt1.Y=100 and pt2.Y=200, y3 = 200 - 61.8 = 138.2.
             double y3 = pt2.Y - (pt2.Y - pt1.Y) * 0.618;
             point3 = new Point(x3, y3);
 
             //点4
-            double x4 = drawline_instance.get_instance().make_point_fix_line(x3 + y1);
+            double x4 = drawline_instance.get_instance().make_point_fix_line(x3 + xStep);
             // Point 4 extends from point 2 by 1.618 of the first leg. With the same numbers, y4 =
             // 161.8 + 200 = 361.8. This differs from the resize path in MoveHandleTo, which adds
             // to point3.Y instead.
@@ -292,15 +292,15 @@ namespace Weldalio.Widgets
             // dragged. In that case the points 3 and 4 set by the user are overwritten.
             if (handleNumber == 2 && drawline_instance.get_instance().get_cur_page_DrawingCanvas().Tool == ToolType.Lang3Line)
             {
-                double y1 = this.point2.X - this.point1.X;
+                double xStep = this.point2.X - this.point1.X;
 
                 //点3
-                double x3 = drawline_instance.get_instance().make_point_fix_line(this.point2.X + y1);
+                double x3 = drawline_instance.get_instance().make_point_fix_line(this.point2.X + xStep);
                 double y3 = this.point2.Y - (this.point2.Y - this.point1.Y) * 0.618;
                 this.point3 = new Point(x3, y3);
 
                 //点4
-                double x4 = drawline_instance.get_instance().make_point_fix_line(x3 + y1);
+                double x4 = drawline_instance.get_instance().make_point_fix_line(x3 + xStep);
                 // Unlike the constructor, this adds to point3.Y rather than point2.Y, so a drag
                 // can give a different point 4 than the initial draw. With Y values 100 and 200,
                 // y3=138.2 and y4=300.
