@@ -183,28 +183,28 @@ namespace Weldalio.DrawLineLib.Graphics
 
             // GetPoint1 sets angle by reference and GetPoint2 reads it, so this pair must run in
             // this order; GetPoint4 then overwrites angle for GetPoint3.
-            Point temp1 = GetPoint1(bigL, ref angle);
+            Point leftHeadPoint = GetPoint1(bigL, ref angle);
             // Each corner is cut back by _radius along both edges, and an arc joins the cut
             // points, which rounds every vertex of the outline.
-            GetAngleRoundPoints(_lineEnd, temp1, out Point round1, out Point round2);
+            GetAngleRoundPoints(_lineEnd, leftHeadPoint, out Point round1, out Point round2);
             path.StartPoint = round1;
             path.Segments.Add(new LineSegment(round2, true));
 
-            Point temp2 = GetPoint2(temp1, smallL, angle);
-            GetAngleRoundPoints(temp1, temp2, out Point round3, out Point round4);
+            Point leftShaftPoint = GetPoint2(leftHeadPoint, smallL, angle);
+            GetAngleRoundPoints(leftHeadPoint, leftShaftPoint, out Point round3, out Point round4);
             path.Segments.Add(new ArcSegment(round3, new Size(_radius, _radius), 0, false, SweepDirection.Clockwise, true));
-            path.Segments.Add(new LineSegment(temp2, true));
-            GetAngleRoundPoints(temp2, _lineStart, out Point round5, out Point round6);
+            path.Segments.Add(new LineSegment(leftShaftPoint, true));
+            GetAngleRoundPoints(leftShaftPoint, _lineStart, out Point round5, out Point round6);
             path.Segments.Add(new LineSegment(round6, true));
 
-            Point temp4 = GetPoint4(bigL, ref angle);
-            Point temp3 = GetPoint3(temp4, smallL, angle);
-            GetAngleRoundPoints(_lineStart, temp3, out Point round7, out Point round8);
+            Point rightHeadPoint = GetPoint4(bigL, ref angle);
+            Point rightShaftPoint = GetPoint3(rightHeadPoint, smallL, angle);
+            GetAngleRoundPoints(_lineStart, rightShaftPoint, out Point round7, out Point round8);
             path.Segments.Add(new ArcSegment(round7, new Size(_radius, _radius), 0, false, SweepDirection.Clockwise, true));
-            path.Segments.Add(new LineSegment(temp3, true));
-            GetAngleRoundPoints(temp3, temp4, out Point round9, out Point round10);
+            path.Segments.Add(new LineSegment(rightShaftPoint, true));
+            GetAngleRoundPoints(rightShaftPoint, rightHeadPoint, out Point round9, out Point round10);
             path.Segments.Add(new LineSegment(round10, true));
-            GetAngleRoundPoints(temp4, _lineEnd, out Point round11, out Point round12);
+            GetAngleRoundPoints(rightHeadPoint, _lineEnd, out Point round11, out Point round12);
             path.Segments.Add(new ArcSegment(round11, new Size(_radius, _radius), 0, false, SweepDirection.Clockwise, true));
             path.Segments.Add(new LineSegment(round12, true));
             // The final arc returns to round1, closing the outline at the tip.
