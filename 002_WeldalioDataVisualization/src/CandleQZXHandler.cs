@@ -268,8 +268,8 @@ namespace Weldalio.DataVisualization
             titleArgsList.Clear();
             titleArgsList.Add(titleArgs);
 
-            MainTitleArgs ff = new MainTitleArgs("总量:" + MakeVolumeUnit(itemData.value1), BrushKeys.Gray8, null, ChartHelpers.DefaultParamThickness);           
-            titleArgsList.Add(ff);
+            MainTitleArgs totalArgs = new MainTitleArgs("总量:" + MakeVolumeUnit(itemData.value1), BrushKeys.Gray8, null, ChartHelpers.DefaultParamThickness);           
+            titleArgsList.Add(totalArgs);
 
             List<IndicatorLineInfo> lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleFutureQZXPack, _candleDataHandler.KlinePeriod);
             
@@ -277,30 +277,30 @@ namespace Weldalio.DataVisualization
             {
                 // A null status means the value is unchanged. true means it rose and false means
                 // it fell.
-                bool? status1 = idnex_item_data_pre != null ? (itemData.value2 == idnex_item_data_pre.value2 ? null : (itemData.value2 > idnex_item_data_pre.value2 ? new bool?(true) : new bool?(false))) : null; ;
+                bool? firstMaTrend = idnex_item_data_pre != null ? (itemData.value2 == idnex_item_data_pre.value2 ? null : (itemData.value2 > idnex_item_data_pre.value2 ? new bool?(true) : new bool?(false))) : null; ;
 
-                MainTitleArgs ff1 = new MainTitleArgs($"MA{paramList[0]}:{MakeVolumeUnit(itemData.value2)}", lineInfoList[0].ColorIndex, status1, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(ff1);
+                MainTitleArgs firstMaArgs = new MainTitleArgs($"MA{paramList[0]}:{MakeVolumeUnit(itemData.value2)}", lineInfoList[0].ColorIndex, firstMaTrend, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(firstMaArgs);
             }
 
             if (lineInfoList[1].IsShow)
             {
-                bool? status2 = idnex_item_data_pre != null ? (itemData.value3 == idnex_item_data_pre.value3 ? null : (itemData.value3 > idnex_item_data_pre.value3 ? new bool?(true) : new bool?(false))) : null; ;
-                MainTitleArgs ff2 = new MainTitleArgs($"MA{paramList[1]}:{MakeVolumeUnit(itemData.value3)}", lineInfoList[1].ColorIndex, status2, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(ff2);
+                bool? secondMaTrend = idnex_item_data_pre != null ? (itemData.value3 == idnex_item_data_pre.value3 ? null : (itemData.value3 > idnex_item_data_pre.value3 ? new bool?(true) : new bool?(false))) : null; ;
+                MainTitleArgs secondMaArgs = new MainTitleArgs($"MA{paramList[1]}:{MakeVolumeUnit(itemData.value3)}", lineInfoList[1].ColorIndex, secondMaTrend, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(secondMaArgs);
             }
             if (lineInfoList[2].IsShow)
             {
-                bool? status3 = idnex_item_data_pre != null ? (itemData.value4 == idnex_item_data_pre.value4 ? null : (itemData.value4 > idnex_item_data_pre.value4 ? new bool?(true) : new bool?(false))) : null;
-                MainTitleArgs ff3 = new MainTitleArgs($"MA{paramList[2]}:{MakeVolumeUnit(itemData.value4)}", lineInfoList[2].ColorIndex, status3, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(ff3);
+                bool? thirdMaTrend = idnex_item_data_pre != null ? (itemData.value4 == idnex_item_data_pre.value4 ? null : (itemData.value4 > idnex_item_data_pre.value4 ? new bool?(true) : new bool?(false))) : null;
+                MainTitleArgs thirdMaArgs = new MainTitleArgs($"MA{paramList[2]}:{MakeVolumeUnit(itemData.value4)}", lineInfoList[2].ColorIndex, thirdMaTrend, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(thirdMaArgs);
             }
 
             // This note appears only when volume adjustment is on and the prices are adjusted.
             if (_candleDataHandler.RightOpt.IsVolumeExclude && _candleDataHandler.RightOpt.Status != RightStatus.不复权)
             {
-                MainTitleArgs ff4 = new MainTitleArgs("成交量已复权", BrushKeys.Gray8, null, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(ff4);
+                MainTitleArgs adjustedNoteArgs = new MainTitleArgs("成交量已复权", BrushKeys.Gray8, null, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(adjustedNoteArgs);
             }
 
             return titleArgsList;
