@@ -163,10 +163,10 @@ namespace Weldalio.DataVisualization {
 					if (kdj_dic.ContainsKey(dateTime)) {
 						kdj_item_data = kdj_dic[dateTime];
 					} else {
-						List<int> list =IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.KdjPack ,Periods.trend);
+						List<int> noDataParams =IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.KdjPack ,Periods.trend);
 						titleArgsList.Clear();
-						MainTitleArgs arg = new MainTitleArgs(string.Format("({0},{1},{2})", list[0], list[1],list[2]), Weldalio.UI.BrushKeys.Gray8,null, ChartHelpers.DefaultZeroThickness);
-						titleArgsList.Add(arg);
+						MainTitleArgs noDataTitleArgs = new MainTitleArgs(string.Format("({0},{1},{2})", noDataParams[0], noDataParams[1],noDataParams[2]), Weldalio.UI.BrushKeys.Gray8,null, ChartHelpers.DefaultZeroThickness);
+						titleArgsList.Add(noDataTitleArgs);
 						return titleArgsList;
 					}
 
@@ -175,19 +175,19 @@ namespace Weldalio.DataVisualization {
 					DateTime preDateTime = this.BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
 					index_item_data kdj_item_data_pre; //昨天
 					kdj_dic.TryGetValue(preDateTime, out kdj_item_data_pre);
-					string d1 = "--";
-					string d2 = "--";
-					string d3 = "--";
+					string kText = "--";
+					string dText = "--";
+					string jText = "--";
 					if (kdj_item_data != null) {
-						d1 = kdj_item_data.value1.ToString("F2");
-						d2 = kdj_item_data.value2.ToString("F2");
-						d3 = kdj_item_data.value3.ToString("F2");
+						kText = kdj_item_data.value1.ToString("F2");
+						dText = kdj_item_data.value2.ToString("F2");
+						jText = kdj_item_data.value3.ToString("F2");
 					}
 
-					List<int> list1 =IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.KdjPack ,Periods.trend);
+					List<int> kdjParams =IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.KdjPack ,Periods.trend);
 					titleArgsList.Clear();
-					MainTitleArgs arg1 = new MainTitleArgs(string.Format("({0},{1},{2})", list1[0], list1[1],list1[2]), Weldalio.UI.BrushKeys.Gray8,null, ChartHelpers.DefaultZeroThickness);
-					titleArgsList.Add(arg1);
+					MainTitleArgs paramsTitleArgs = new MainTitleArgs(string.Format("({0},{1},{2})", kdjParams[0], kdjParams[1],kdjParams[2]), Weldalio.UI.BrushKeys.Gray8,null, ChartHelpers.DefaultZeroThickness);
+					titleArgsList.Add(paramsTitleArgs);
 
 					List<IndicatorLineInfo> ilineinfo = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.KdjPack ,Periods.trend);
 					if(ilineinfo[0].IsShow) {
@@ -198,8 +198,8 @@ namespace Weldalio.DataVisualization {
 						} else {
 							IsRise = null;
 						}
-						MainTitleArgs arg3 = new MainTitleArgs("K:" + d1, ilineinfo[0].ColorIndex, IsRise, ChartHelpers.DefaultParamThickness);
-						titleArgsList.Add(arg3);
+						MainTitleArgs kTitleArgs = new MainTitleArgs("K:" + kText, ilineinfo[0].ColorIndex, IsRise, ChartHelpers.DefaultParamThickness);
+						titleArgsList.Add(kTitleArgs);
 					}
 					if(ilineinfo[1].IsShow) {
 						bool? IsRise;
@@ -208,8 +208,8 @@ namespace Weldalio.DataVisualization {
 						} else {
 							IsRise = null;
 						}
-						MainTitleArgs arg2 = new MainTitleArgs("D:" + d2, ilineinfo[1].ColorIndex, IsRise, ChartHelpers.DefaultParamThickness);
-						titleArgsList.Add(arg2);
+						MainTitleArgs dTitleArgs = new MainTitleArgs("D:" + dText, ilineinfo[1].ColorIndex, IsRise, ChartHelpers.DefaultParamThickness);
+						titleArgsList.Add(dTitleArgs);
 					}
 					if(ilineinfo[2].IsShow) {
 						bool? IsRise;
@@ -218,8 +218,8 @@ namespace Weldalio.DataVisualization {
 						} else {
 							IsRise = null;
 						}
-						MainTitleArgs arg4 = new MainTitleArgs("J:" + d3, ilineinfo[2].ColorIndex, IsRise, ChartHelpers.DefaultParamThickness);
-						titleArgsList.Add(arg4);
+						MainTitleArgs jTitleArgs = new MainTitleArgs("J:" + jText, ilineinfo[2].ColorIndex, IsRise, ChartHelpers.DefaultParamThickness);
+						titleArgsList.Add(jTitleArgs);
 					}
 					return titleArgsList;
 
