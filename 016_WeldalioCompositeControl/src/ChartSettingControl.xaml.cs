@@ -72,7 +72,7 @@ namespace Weldalio.CompositeControl
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             string strAccount = NewProtocol.CurrentToken.Info.Account;
-            string str3 = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users\\" + strAccount + "\\personal_center\\personal_config.json");
+            string personalConfigPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users\\" + strAccount + "\\personal_center\\personal_config.json");
             // Order matters here. The config is reset first, controls are reloaded from it, then
             // trade-option enablement is recomputed, and only then are listeners told about the
             // reset.
