@@ -499,7 +499,7 @@ namespace Weldalio.Sdk.StockWarn
                 // message. Each security adds Count+1 items.
                 for (int showIndex = -1; showIndex <= itemData.StockWarnMessageDataList.Count - 1; showIndex++)
                 {
-                    int index1 = showIndex;
+                    int rowIndex = showIndex;
                     var dispatchPriority = dispatchPriorityNormal;
                     // The first 15 rows are queued at Send priority so the top of the list appears
                     // at once. The rest use Background priority so the UI stays responsive.
@@ -517,13 +517,13 @@ namespace Weldalio.Sdk.StockWarn
                             return;
                         }
 
-                        var temp = this.MakeListBoxItem(itemData, index1, data);
+                        var rowItem = this.MakeListBoxItem(itemData, rowIndex, data);
                         if (!this.IsVisible || tokenSource is { IsCancellationRequested: true })
                         {
                             return;
                         }
 
-                        this.BigListBox.Items.Add(temp);
+                        this.BigListBox.Items.Add(rowItem);
                     }));
                     index++;
                 }
@@ -534,19 +534,19 @@ namespace Weldalio.Sdk.StockWarn
 
         private ListBoxItem MakeListBoxItem(StockWarnMessageSecurityListData itemData, int index, Dictionary<Weldalio.Core.Security, Dictionary<Field, object>> data)
         {
-            ListBoxItem temp1 = new ListBoxItem();
+            ListBoxItem listBoxItem = new ListBoxItem();
             StockWarnMessageSecurityListItem listItem = new StockWarnMessageSecurityListItem(itemData, index);
             if (index == -1)
             {
-                temp1.BorderThickness = new Thickness(0, 1, 0, 0);
-                temp1.Margin = new Thickness(10, 1, 10, 2);
-                temp1.Content = listItem;
-                temp1.IsHitTestVisible = false;
+                listBoxItem.BorderThickness = new Thickness(0, 1, 0, 0);
+                listBoxItem.Margin = new Thickness(10, 1, 10, 2);
+                listBoxItem.Content = listItem;
+                listBoxItem.IsHitTestVisible = false;
                 // If the quote reply has no entry for this security, the header is filled from an
                 // empty field set instead.
-                if (data.TryGetValue(listItem.StockWarnMessageSecurityListItemHeaderLab?.Security, out var temp))
+                if (data.TryGetValue(listItem.StockWarnMessageSecurityListItemHeaderLab?.Security, out var quoteFields))
                 {
-                    listItem.StockWarnMessageSecurityListItemHeaderLab?.UpdateData(temp);
+                    listItem.StockWarnMessageSecurityListItemHeaderLab?.UpdateData(quoteFields);
                 }
                 else
                 {
@@ -556,14 +556,14 @@ namespace Weldalio.Sdk.StockWarn
             }
             else
             {
-                temp1.Content = listItem;
-                temp1.BorderThickness = new Thickness(0, 0, 0, 0);
-                temp1.Margin = new Thickness(10, 1, 10, 1);
+                listBoxItem.Content = listItem;
+                listBoxItem.BorderThickness = new Thickness(0, 0, 0, 0);
+                listBoxItem.Margin = new Thickness(10, 1, 10, 1);
             }
 
-            temp1.SetBorderBrushKey(BrushKeys.L2);
+            listBoxItem.SetBorderBrushKey(BrushKeys.L2);
 
-            return temp1;
+            return listBoxItem;
         }
 
         /// <summary>
