@@ -255,12 +255,12 @@ namespace Weldalio.Widgets
                     JsonElement root = document.RootElement;
                     JsonElement result_element = root.GetProperty("hgt");
                     JsonElement data_element = result_element.GetProperty("data");
-                    foreach (var item1 in data_element.EnumerateObject())
+                    foreach (var timePoint in data_element.EnumerateObject())
                     {
                         var time_value = new time_value_struct();
-                        result_element = item1.Value;
+                        result_element = timePoint.Value;
                         JsonElement time_element = result_element.GetProperty("time");
-                        result_element = item1.Value;
+                        result_element = timePoint.Value;
                         JsonElement value_element = result_element.GetProperty("value");
 
                         string str_date_temp = time_element.ToString();
@@ -275,12 +275,12 @@ namespace Weldalio.Widgets
                     }
                     result_element = root.GetProperty("sgt");
                     data_element = result_element.GetProperty("data");
-                    foreach (var item1 in data_element.EnumerateObject())
+                    foreach (var timePoint in data_element.EnumerateObject())
                     {
                         var time_value = new time_value_struct();
-                        result_element = item1.Value;
+                        result_element = timePoint.Value;
                         JsonElement time_element = result_element.GetProperty("time");
-                        result_element = item1.Value;
+                        result_element = timePoint.Value;
                         JsonElement value_element = result_element.GetProperty("value");
 
                         string str_date_temp = time_element.ToString();
