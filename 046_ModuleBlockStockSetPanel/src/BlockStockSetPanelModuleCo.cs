@@ -431,9 +431,9 @@ namespace Module.BlockStockSetPanel
                     stockItem.isIn = BlockManager.IsInBlock(CurrentBlock, new Security((Market)item.market, new Code(item.code)));
                 }
 
-                var item2 = new ListBoxItem() { Padding = new Thickness(3) };
-                item2.Content = stockItem;
-                option_listbox.Items.Add(item2);
+                var optionItem = new ListBoxItem() { Padding = new Thickness(3) };
+                optionItem.Content = stockItem;
+                option_listbox.Items.Add(optionItem);
             }
 
             // Every refill moves the selection back to the first row.
