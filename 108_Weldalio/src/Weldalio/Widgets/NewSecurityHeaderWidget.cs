@@ -160,8 +160,8 @@ namespace Weldalio.Widgets
 
             NameLab.SetFontSizeKey(FontKeys.Bigger);
 
-            System.Windows.Media.SolidColorBrush brush1 = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)(System.Windows.Media.ColorConverter.ConvertFromString("#FF7777")));
-            delayedBorder.Background = brush1;
+            System.Windows.Media.SolidColorBrush delayedBrush = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)(System.Windows.Media.ColorConverter.ConvertFromString("#FF7777")));
+            delayedBorder.Background = delayedBrush;
             delayedLab.SetForegroundKey(BrushKeys.C1);
             delayedBorder.Child = delayedLab;
 
