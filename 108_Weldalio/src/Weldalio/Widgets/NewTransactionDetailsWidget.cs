@@ -235,13 +235,13 @@ namespace Weldalio.Widgets
                     {
                         module_window.Width = 567;
                     }
-                    module_window.SizeChanged += (s1, e1) =>
+                    module_window.SizeChanged += (s1, sizeArgs) =>
                     {
-                        if (e1.NewSize.Width < 600)
+                        if (sizeArgs.NewSize.Width < 600)
                         {
                             module_window.Width = 600;
                         }
-                        if (e1.NewSize.Height < 560)
+                        if (sizeArgs.NewSize.Height < 560)
                         {
                             module_window.Height = 560;
                         }
@@ -825,13 +825,13 @@ namespace Weldalio.Widgets
 
                         int start =PreSelectdata.valuelist.IndexOf(data.valuelist[data.Start]);
                         int end = PreSelectdata.valuelist.IndexOf(data.valuelist[data.End]);
-                        var item2 = PreSelectdata.valuelist[start];
-                        var Item2 = data.valuelist[data.Start];
+                        var shownRow = PreSelectdata.valuelist[start];
+                        var matchedRow = data.valuelist[data.Start];
 
-                        var res1 = item2.Item2[QuoteFields.latest].Equals(Item2.Item2[QuoteFields.latest]);
-                        var res2 = item2.Item2[QuoteFields.transaction_volume].Equals(Item2.Item2[QuoteFields.transaction_volume]);
-                        var res3 = item2.Item2[QuoteFields.volclass].Equals(Item2.Item2[QuoteFields.volclass]);
-                        if (start > j || i > end || (res1 && res2 && res3))
+                        var samePrice = shownRow.Item2[QuoteFields.latest].Equals(matchedRow.Item2[QuoteFields.latest]);
+                        var sameVolume = shownRow.Item2[QuoteFields.transaction_volume].Equals(matchedRow.Item2[QuoteFields.transaction_volume]);
+                        var sameVolclass = shownRow.Item2[QuoteFields.volclass].Equals(matchedRow.Item2[QuoteFields.volclass]);
+                        if (start > j || i > end || (samePrice && sameVolume && sameVolclass))
                         {
                             PreSelectdata.Start = start;
                             PreSelectdata.End = end;
