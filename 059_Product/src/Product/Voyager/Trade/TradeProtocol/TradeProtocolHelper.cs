@@ -182,17 +182,17 @@ namespace Product.Voyager.Trade.TradeProtocol
               
                 var nodeDatacol = xmlDoc.CreateElement("datacol");
                 nodeIdx.AppendChild(nodeDatacol);
-                foreach (var item2 in item.Value)
+                foreach (var fieldEntry in item.Value)
                 {
                     // This field ID is left out of the output entirely.
-                    if (item2.Key.FieldID == 0x00005) //Field.LastFiledID.
+                    if (fieldEntry.Key.FieldID == 0x00005) //Field.LastFiledID.
                         continue;
                     // The short name is written as a "name" attribute on codeindex, not as an
                     // item.
-                    if (item2.Key.FieldID == QuoteFields.security_name.FieldID)
+                    if (fieldEntry.Key.FieldID == QuoteFields.security_name.FieldID)
                     {
                         attr = xmlDoc.CreateAttribute("name");
-                        string name = item2.Value.ValueAsString();
+                        string name = fieldEntry.Value.ValueAsString();
                         attr.Value = name;
                         nodeIdx.Attributes.Append(attr);
                         continue;
@@ -202,11 +202,11 @@ namespace Product.Voyager.Trade.TradeProtocol
                     // Fields missing from ids_map fall back to the 0x5000 prefix. The exported id
                     // is the field ID OR'd with that prefix, so field 0x10 with no mapping becomes
                     // 0x5010.
-                    if (!FieldTree.ids_map.TryGetValue(item2.Key, out def))
+                    if (!FieldTree.ids_map.TryGetValue(fieldEntry.Key, out def))
                     {
                         def = 0x5000;
                     }
-                    garvitiaFieldID = (uint)item2.Key.FieldID | def;
+                    garvitiaFieldID = (uint)fieldEntry.Key.FieldID | def;
                     var nodeItem = xmlDoc.CreateElement("item");
                     attr = xmlDoc.CreateAttribute("id");
                     attr.Value = garvitiaFieldID.ToString();
@@ -215,11 +215,11 @@ namespace Product.Voyager.Trade.TradeProtocol
                     // A lone tab is the empty-value marker. Numeric values are written with four
                     // decimals followed by a tab, for example 12.3 becomes "12.3000\t".
                     string fieldValue = "\t";
-                    if (item2.Value.IsBad())
+                    if (fieldEntry.Value.IsBad())
                     {
                         // With period "0", a missing latest price is filled with the previous
                         // close.
-                        if (item2.Key.Equals(QuoteFields.snew) && period == "0")  //最新价格为空的时候，就使用昨收来补位
+                        if (fieldEntry.Key.Equals(QuoteFields.snew) && period == "0")  //最新价格为空的时候，就使用昨收来补位
                         {
                             object prev_close_obj;
                             item.Value.TryGetValue(QuoteFields.prev_close, out prev_close_obj);
@@ -233,12 +233,12 @@ namespace Product.Voyager.Trade.TradeProtocol
                         }
 
                     }
-                    else if (item2.Value.TryValueAsDouble(out dblValue))
+                    else if (fieldEntry.Value.TryValueAsDouble(out dblValue))
                     {
                         fieldValue = dblValue.ToString("F4");
                         fieldValue += "\t";
                     }
-                    if (item2.Key.FieldID == (int)CoreQuoteFields.snum)
+                    if (fieldEntry.Key.FieldID == (int)CoreQuoteFields.snum)
                     {
                         // Outside period "8192", snum is always sent as "0\t". For 8192 it becomes
                         // a tab-separated list of the trend point times, or "0\t" if no trend was
@@ -272,7 +272,7 @@ namespace Product.Voyager.Trade.TradeProtocol
                     else
                     {
 
-                        if (item2.Key.FieldID == QuoteFields.latest.FieldID)
+                        if (fieldEntry.Key.FieldID == QuoteFields.latest.FieldID)
                         {
                             // For period "8192", the latest price is replaced by the whole
                             // tab-separated trend series. A missing value or "--" becomes an empty
@@ -385,8 +385,8 @@ namespace Product.Voyager.Trade.TradeProtocol
                 return;
             }
 
-            var rsp_v2 = await trendTask.ConfigureAwait(false);
-            var trendReply = await System.Threading.Tasks.Task.Run(() => new TrendReplyData(rsp_v2)).ConfigureAwait(false);
+            var trendResponse = await trendTask.ConfigureAwait(false);
+            var trendReply = await System.Threading.Tasks.Task.Run(() => new TrendReplyData(trendResponse)).ConfigureAwait(false);
             // Only replies with extended data are cached, so an empty trend also falls back to
             // "0\t".
             if (trendReply != null && trendReply.data_ex != null && trendReply.data_ex.Count > 0)
