@@ -80,10 +80,10 @@ public partial class BondsPage : UserControl, IClawBasePage
         {
             // A user-action record is pushed only on a real switch while visible. The first switch
             // has no previous header, so it sends an empty string.
-            if (MainTab.SelectedItem is SaveableDragTabItem saveableDragTabItem2 && saveableDragTabItem2 != _selectedDragTab)
+            if (MainTab.SelectedItem is SaveableDragTabItem selectedTab && selectedTab != _selectedDragTab)
             {
-                string content = ((_selectedDragTab?.Header == null) ? "" : $"债券 Tab 切换：{_selectedDragTab.Header} -> {saveableDragTabItem2.Header}");
-                _selectedDragTab = saveableDragTabItem2;
+                string content = ((_selectedDragTab?.Header == null) ? "" : $"债券 Tab 切换：{_selectedDragTab.Header} -> {selectedTab.Header}");
+                _selectedDragTab = selectedTab;
                 WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(content, null);
             }
         }
@@ -118,19 +118,19 @@ public partial class BondsPage : UserControl, IClawBasePage
     /// </summary>
     private RecursiveLayouter make_layouter(UIElement wid, Widget chart1, Widget chart2)
     {
-        WidgetContainer widgetContainer = new();
-        widgetContainer.HideHeader(false);
-        widgetContainer.SetSingleWidget(chart1, "", "", Visibility.Visible);
-        WidgetContainer widgetContainer2 = new WidgetContainer();
-        widgetContainer2.HideHeader(false);
-        widgetContainer2.SetSingleWidget(chart2, "", "", Visibility.Visible);
+        WidgetContainer upperContainer = new();
+        upperContainer.HideHeader(false);
+        upperContainer.SetSingleWidget(chart1, "", "", Visibility.Visible);
+        WidgetContainer lowerContainer = new WidgetContainer();
+        lowerContainer.HideHeader(false);
+        lowerContainer.SetSingleWidget(chart2, "", "", Visibility.Visible);
         RecursiveLayouter recursiveLayouter = new RecursiveLayouter();
-        List<RecursiveLayouter> list = recursiveLayouter.DivideToChilds(Dock.Left, new GridLength(100.0, GridUnitType.Star), right_column_length);
-        RecursiveLayouter orgnize_center = list[0];
-        RecursiveLayouter right = list[1];
-        List<RecursiveLayouter> list3 = right.DivideToChildsAverage(Dock.Top);
-        RecursiveLayouter orgnize_up = list3[0];
-        RecursiveLayouter orgnize_down = list3[1];
+        List<RecursiveLayouter> columns = recursiveLayouter.DivideToChilds(Dock.Left, new GridLength(100.0, GridUnitType.Star), right_column_length);
+        RecursiveLayouter orgnize_center = columns[0];
+        RecursiveLayouter right = columns[1];
+        List<RecursiveLayouter> rightRows = right.DivideToChildsAverage(Dock.Top);
+        RecursiveLayouter orgnize_up = rightRows[0];
+        RecursiveLayouter orgnize_down = rightRows[1];
         // Assumes DivideToChilds produces a grid whose column index 2 is the right column, with a
         // splitter between the two content columns.
         recursiveLayouter.ActualGrid.ColumnDefinitions[2].MinWidth = 500;
@@ -145,8 +145,8 @@ public partial class BondsPage : UserControl, IClawBasePage
         };
 
         orgnize_center.SetContent(wid);
-        orgnize_up.SetContent(widgetContainer);
-        orgnize_down.SetContent(widgetContainer2);
+        orgnize_up.SetContent(upperContainer);
+        orgnize_down.SetContent(lowerContainer);
         return recursiveLayouter;
     }
 
