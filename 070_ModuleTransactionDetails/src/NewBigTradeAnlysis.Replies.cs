@@ -320,14 +320,14 @@ namespace Module.TransactionDetails
                         {
                             if ((item as Border).Child is DockPanel)
                             {
-                                foreach (var item2 in ((item as Border).Child as DockPanel).Children)
+                                foreach (var barElement in ((item as Border).Child as DockPanel).Children)
                                 {
-                                    if (item2 is Rectangle)
+                                    if (barElement is Rectangle)
                                     {
-                                        var tmp = item2 as Rectangle;
+                                        var tmp = barElement as Rectangle;
                                         tmp.ToolTip = "主买" + (list_every_trade[i].buy_money / 10000).ToString("F0") + "万元,主卖" + (list_every_trade[i].sell_money / 10000).ToString("F0") + "万元";
-                                        ToolTipService.SetShowDuration(item2 as Rectangle, 15000);
-                                        ToolTipService.SetInitialShowDelay(item2 as Rectangle, 100);
+                                        ToolTipService.SetShowDuration(barElement as Rectangle, 15000);
+                                        ToolTipService.SetInitialShowDelay(barElement as Rectangle, 100);
                                         if ((tmp).Tag.ToString() == "主买")
                                         {
                                             // Bar width is the share of the largest total times

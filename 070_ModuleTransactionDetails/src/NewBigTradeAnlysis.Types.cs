@@ -921,11 +921,11 @@ namespace Module.TransactionDetails
                         /****只在行情交易日不为空的情况下刷新数据****/
 
                         RealtimeRequestArgs args = new RealtimeRequestArgs(new List<Security> { _security }, list_fields);
-                        DataService.Current.Provider.SendRequest(args).DoneUI(new RequestRepliedEventHandler((sender1, arg1) =>
+                        DataService.Current.Provider.SendRequest(args).DoneUI(new RequestRepliedEventHandler((realtimeRequest, realtimeReply) =>
                         {
-                            RealtimeReplyData data1 = arg1 as RealtimeReplyData;
-                            InitAddDialogData(data1, _security);
-                            GC_Timer_Instance.GetInstance().AddNewRequest(sender1);
+                            RealtimeReplyData realtimeData = realtimeReply as RealtimeReplyData;
+                            InitAddDialogData(realtimeData, _security);
+                            GC_Timer_Instance.GetInstance().AddNewRequest(realtimeRequest);
                         }));
                         if (break_stocks != null)
                             break_stocks.RequestData();
@@ -941,11 +941,11 @@ namespace Module.TransactionDetails
                     }
                     catch (Exception e) { }
                     RealtimeRequestArgs args = new RealtimeRequestArgs(new List<Security> { _security }, list_fields);
-                    DataService.Current.Provider.SendRequest(args).DoneUI(new RequestRepliedEventHandler((sender1, arg1) =>
+                    DataService.Current.Provider.SendRequest(args).DoneUI(new RequestRepliedEventHandler((realtimeRequest, realtimeReply) =>
                     {
-                        RealtimeReplyData data1 = arg1 as RealtimeReplyData;
-                        InitAddDialogData(data1, _security);
-                        GC_Timer_Instance.GetInstance().AddNewRequest(sender1);
+                        RealtimeReplyData realtimeData = realtimeReply as RealtimeReplyData;
+                        InitAddDialogData(realtimeData, _security);
+                        GC_Timer_Instance.GetInstance().AddNewRequest(realtimeRequest);
                         
                     }));
                     if (break_stocks != null)
