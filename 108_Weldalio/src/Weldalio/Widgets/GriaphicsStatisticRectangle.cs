@@ -71,16 +71,16 @@ namespace Weldalio.Widgets
         {
             var ranc = drawline_instance.get_instance().get_cur_main_chart().canvas.plot_area;
             
-            DashStyle dashStyle2 = new DashStyle();
-            dashStyle2.Dashes.Add(2.5);
-            var pen2 = Weldalio.UI.Theme.Pens.MakePen(BrushKeys.DataFieldValue, 1, dashStyle2);
+            DashStyle dashStyle = new DashStyle();
+            dashStyle.Dashes.Add(2.5);
+            var dashedPen = Weldalio.UI.Theme.Pens.MakePen(BrushKeys.DataFieldValue, 1, dashStyle);
             // Negative coordinates mark a line that is not placed yet; it is neither drawn nor
             // hit-tested.
             if (lineStart.X >= 0 && lineStart.Y >= 0)
             {
                 Point p1 = new Point(lineStart.X, ranc.Top);
                 Point p2 = new Point(lineStart.X, ranc.Bottom);
-                drawingContext.DrawLine(pen2, p1, p2);
+                drawingContext.DrawLine(dashedPen, p1, p2);
                 drawingContext.DrawImage(UI.Theme.Drawings[gmt_rightImagekey],
                      new Rect(new Point(lineStart.X + arrow_offset, ranc.Bottom - arrow_y_offset), new Size(arrow_length, arrow_length)));
                 drawingContext.DrawImage(UI.Theme.Drawings[gmt_leftImagekey],
@@ -91,7 +91,7 @@ namespace Weldalio.Widgets
             {
                 Point p1 = new Point(lineEnd.X, ranc.Top);
                 Point p2 = new Point(lineEnd.X, ranc.Bottom);
-                drawingContext.DrawLine(pen2, p1, p2);
+                drawingContext.DrawLine(dashedPen, p1, p2);
                 drawingContext.DrawImage(UI.Theme.Drawings[gmt_rightImagekey],
                      new Rect(new Point(lineEnd.X + arrow_offset, ranc.Bottom - arrow_y_offset), new Size(arrow_length, arrow_length)));
                 drawingContext.DrawImage(UI.Theme.Drawings[gmt_leftImagekey],
@@ -176,21 +176,21 @@ namespace Weldalio.Widgets
                 var ranc = drawline_instance.get_instance().get_cur_main_chart().canvas.plot_area;
                 var left = System.Math.Min(lineStart.X, lineEnd.X);
                 var right = System.Math.Max(lineEnd.X, lineStart.X);
-                var p1 = new Point(left, ranc.Top);
-                var p2 = new Size(right - left, ranc.Height);
-                return new Rect(p1, p2);
+                var topLeft = new Point(left, ranc.Top);
+                var areaSize = new Size(right - left, ranc.Height);
+                return new Rect(topLeft, areaSize);
             }
         }
         public override bool Contains(Point point, bool show_tip = false)
         {
             var ranc = drawline_instance.get_instance().get_cur_main_chart().canvas.plot_area;
-            Point p1 = new Point(lineStart.X, ranc.Top);
-            Point p4 = new Point(lineEnd.X, ranc.Bottom);
+            Point startTop = new Point(lineStart.X, ranc.Top);
+            Point endBottom = new Point(lineEnd.X, ranc.Bottom);
             
             // Rect built from two corners normalises itself, so the test holds whichever line lies
             // to the left.
-            var ranc2 = new Rect(p1, p4);
-            return ranc2.Contains(point);
+            var spanRect = new Rect(startTop, endBottom);
+            return spanRect.Contains(point);
         }
         public bool start_line_contains(Point point)
         {
@@ -201,8 +201,8 @@ namespace Weldalio.Widgets
             var ranc = drawline_instance.get_instance().get_cur_main_chart().canvas.plot_area;
             Point p1 = new Point(lineStart.X, ranc.Top);
             Point p2 = new Point(lineStart.X, ranc.Bottom);
-            var pathGeometry1 = new LineGeometry(p1, p2);
-            return pathGeometry1.StrokeContains(UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point);
+            var startLine = new LineGeometry(p1, p2);
+            return startLine.StrokeContains(UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), point);
         }
         public bool end_line_contains(Point point)
         {
@@ -273,20 +273,20 @@ namespace Weldalio.Widgets
             var ranc = drawline_instance.get_instance().get_cur_main_chart().canvas.plot_area;
             Point p1 = new Point(lineStart.X, ranc.Top);
             Point p2 = new Point(lineStart.X, ranc.Bottom);  
-            var pathGeometry1 = new LineGeometry(p1, p2);
-            PathGeometry line1 = pathGeometry1.GetWidenedPathGeometry(
+            var startLine = new LineGeometry(p1, p2);
+            PathGeometry startBand = startLine.GetWidenedPathGeometry(
                 UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth));
-            PathGeometry combinedGeometry1 = Geometry.Combine(rg, line1, GeometryCombineMode.Intersect, null);
+            PathGeometry startHit = Geometry.Combine(rg, startBand, GeometryCombineMode.Intersect, null);
 
 
             Point p3 = new Point(lineEnd.X, ranc.Top);
             Point p4 = new Point(lineEnd.X, ranc.Bottom);
-            var pathGeometry2 = new LineGeometry(p3, p4);
-            PathGeometry line2 = pathGeometry2.GetWidenedPathGeometry(
+            var endLine = new LineGeometry(p3, p4);
+            PathGeometry endBand = endLine.GetWidenedPathGeometry(
                 UI.Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth));
-            PathGeometry combinedGeometry2 = Geometry.Combine(rg, line2, GeometryCombineMode.Intersect, null);
+            PathGeometry endHit = Geometry.Combine(rg, endBand, GeometryCombineMode.Intersect, null);
 
-            return (!combinedGeometry1.IsEmpty()) || (!combinedGeometry2.IsEmpty());
+            return (!startHit.IsEmpty()) || (!endHit.IsEmpty());
 
 		}
 		//鼠标状态
