@@ -127,21 +127,21 @@ namespace Weldalio.Widgets
             FifteenMinuteRadio.SetBackgroundKey(BrushKeys.F3);
 
             MinuteDock.Children.Add(OneMinuteRadio);
-            var line00 = new Border() { Width = 1, Height = 10, BorderThickness = new Thickness(1), Margin = new Thickness(3, 0, 3, 0) };
-            line00.SetBorderBrushKey(BrushKeys.F4);
-            MinuteDock.Children.Add(line00);
+            var separatorAfterOne = new Border() { Width = 1, Height = 10, BorderThickness = new Thickness(1), Margin = new Thickness(3, 0, 3, 0) };
+            separatorAfterOne.SetBorderBrushKey(BrushKeys.F4);
+            MinuteDock.Children.Add(separatorAfterOne);
             MinuteDock.Children.Add(ThreeMinuteRadio);
-            var line01 = new Border() { Width = 1, Height = 10, BorderThickness = new Thickness(1), Margin = new Thickness(3, 0, 3, 0) };
-            line01.SetBorderBrushKey(BrushKeys.F4);
-            MinuteDock.Children.Add(line01);
+            var separatorAfterThree = new Border() { Width = 1, Height = 10, BorderThickness = new Thickness(1), Margin = new Thickness(3, 0, 3, 0) };
+            separatorAfterThree.SetBorderBrushKey(BrushKeys.F4);
+            MinuteDock.Children.Add(separatorAfterThree);
             MinuteDock.Children.Add(FiveMinuteRadio);
-            var line02 = new Border() { Width = 1, Height = 10, BorderThickness = new Thickness(1), Margin = new Thickness(3, 0, 3, 0) };
-            line02.SetBorderBrushKey(BrushKeys.F4);
-            MinuteDock.Children.Add(line02);
+            var separatorAfterFive = new Border() { Width = 1, Height = 10, BorderThickness = new Thickness(1), Margin = new Thickness(3, 0, 3, 0) };
+            separatorAfterFive.SetBorderBrushKey(BrushKeys.F4);
+            MinuteDock.Children.Add(separatorAfterFive);
             MinuteDock.Children.Add(TenMinuteRadio);
-            var line03 = new Border() { Width = 1, Height = 10, BorderThickness = new Thickness(1), Margin = new Thickness(3, 0, 3, 0) };
-            line03.SetBorderBrushKey(BrushKeys.F4);
-            MinuteDock.Children.Add(line03);
+            var separatorAfterTen = new Border() { Width = 1, Height = 10, BorderThickness = new Thickness(1), Margin = new Thickness(3, 0, 3, 0) };
+            separatorAfterTen.SetBorderBrushKey(BrushKeys.F4);
+            MinuteDock.Children.Add(separatorAfterTen);
             MinuteDock.Children.Add(FifteenMinuteRadio);
 
             // Added last so the unit label sits after the 15 radio inside the non-filling dock.
