@@ -107,7 +107,7 @@ namespace Weldalio.Widgets
 
 
             int i = 0;
-            double stick_width2 = stick_width / 2;
+            double half_stick_width = stick_width / 2;
             foreach (candle_point pt in current_series_data.points)
             {
                 if (i == adjusted_count)
@@ -156,7 +156,7 @@ namespace Weldalio.Widgets
                 }
 
                 //画一根 左右一样的竖线
-                double point_x = x + stick_width2;//柱子中心点
+                double point_x = x + half_stick_width;//柱子中心点
 
                 double y_h = dy * (1 - parent_canvas.axis_y.value_to_ratio(pt.high));
                 double point_x_high = point_x;
@@ -1181,26 +1181,26 @@ namespace Weldalio.Widgets
                     CreateFrozenSolidColorBrush(color), 1);
                 for (int i = 0; i + 1 < list.Count; i++)
                 {
-                    List<double> listdata1 = list[i].ListData;
-                    List<double> listdata2 = list[i + 1].ListData;
-                    if (listdata1.Count >= 2 && listdata2.Count >= 2)
+                    List<double> start_data = list[i].ListData;
+                    List<double> end_data = list[i + 1].ListData;
+                    if (start_data.Count >= 2 && end_data.Count >= 2)
                     {
-                        double d1 = listdata1[0];
-                        double d2 = listdata1[1];
-                        double d3 = listdata2[0];
-                        double d4 = listdata2[1];
-                        int index1 = parent_canvas.axis_x.value_to_index(list[i].time); //转变为坐标值
-                        int index2 = parent_canvas.axis_x.value_to_index(list[i + 1].time); //转变为坐标值
-                        if (index1 >= 0 && index2 >= 0 && (index2 - index1) == 1)
+                        double d1 = start_data[0];
+                        double d2 = start_data[1];
+                        double d3 = end_data[0];
+                        double d4 = end_data[1];
+                        int start_index = parent_canvas.axis_x.value_to_index(list[i].time); //转变为坐标值
+                        int end_index = parent_canvas.axis_x.value_to_index(list[i + 1].time); //转变为坐标值
+                        if (start_index >= 0 && end_index >= 0 && (end_index - start_index) == 1)
                         {
 
-                            double x1_start = index1 * (stick_width + stick_interval) + parent_canvas.default_margin_x + offset_point.X + stick_width / 2;
+                            double x1_start = start_index * (stick_width + stick_interval) + parent_canvas.default_margin_x + offset_point.X + stick_width / 2;
 
                             double y1_start = dy * (1 - parent_canvas.axis_y.value_to_ratio(d1)) + offset_point.Y;
                             double y2_start = dy * (1 - parent_canvas.axis_y.value_to_ratio(d2)) + offset_point.Y;
 
 
-                            double x1_end = index2 * (stick_width + stick_interval) + parent_canvas.default_margin_x + offset_point.X + stick_width / 2;
+                            double x1_end = end_index * (stick_width + stick_interval) + parent_canvas.default_margin_x + offset_point.X + stick_width / 2;
 
                             double y1_end = dy * (1 - parent_canvas.axis_y.value_to_ratio(d3)) + offset_point.Y;
                             double y2_end = dy * (1 - parent_canvas.axis_y.value_to_ratio(d4)) + offset_point.Y;
@@ -1428,7 +1428,7 @@ namespace Weldalio.Widgets
 
 
 
-                    Pen pen1 = null;
+                    Pen outline_pen = null;
                     try
                     {
                         // A "Palette" name picks a palette index. Indexes outside 0 to 19 fall
@@ -1443,20 +1443,20 @@ namespace Weldalio.Widgets
                             }
 
                             _fill = Theme.Brushes[IndexedPalette.IndexToBrushKey(_val)];
-                            pen1 = Factory.CreateFrozenPen(_fill, 1);
+                            outline_pen = Factory.CreateFrozenPen(_fill, 1);
                         }
                         else
                         {
                             System.Drawing.Color _stringcolor = System.Drawing.ColorTranslator.FromHtml(start.Color);
                             _fill = Factory.CreateFrozenSolidColorBrush(System.Windows.Media.Color.FromArgb(_stringcolor.A, _stringcolor.R, _stringcolor.G, _stringcolor.B));
-                            pen1 = Factory.CreateFrozenPen(_fill, 1);
+                            outline_pen = Factory.CreateFrozenPen(_fill, 1);
 
                         }
                     }
                     catch (Exception ex)
                     {
                         _fill = Theme.Brushes[IndexedPalette.IndexToBrushKey(1)];
-                        pen1 = Factory.CreateFrozenPen(_fill, 1);
+                        outline_pen = Factory.CreateFrozenPen(_fill, 1);
                     }
 
                     // When the text is "2", the bar is drawn as an outline only.
@@ -1465,7 +1465,7 @@ namespace Weldalio.Widgets
                         _fill = null;
                     }
 
-                    dc.DrawRectangle(_fill, pen1, new Rect(new Point(x_start - start.width / 2, y1_start), new Point(x_start + start.width / 2, y2_start)));
+                    dc.DrawRectangle(_fill, outline_pen, new Rect(new Point(x_start - start.width / 2, y1_start), new Point(x_start + start.width / 2, y2_start)));
 
 
 
