@@ -88,15 +88,15 @@ namespace Weldalio.CompositeControl
                             _mouse_down = true;
 
 
-                            FrameworkElement target_item1 = moveable_item as FrameworkElement;
+                            FrameworkElement dragged_element = moveable_item as FrameworkElement;
                             // Hidden keeps the tile's cell space so the Grid does not relayout
                             // during the drag.
-                            target_item1.Visibility = Visibility.Hidden;
+                            dragged_element.Visibility = Visibility.Hidden;
 
                             // Cell the dragged tile currently sits in; updated after each swap so
                             // the next swap gives the hovered tile the right cell.
-                            RowIndex = Grid.GetRow(target_item1);
-                            ColumnIndex = Grid.GetColumn(target_item1);
+                            RowIndex = Grid.GetRow(dragged_element);
+                            ColumnIndex = Grid.GetColumn(dragged_element);
 
                             if (!popup.IsOpen)
                             {
@@ -162,20 +162,20 @@ namespace Weldalio.CompositeControl
                         // Excluding the dragged tile stops it swapping with its own cell.
                         if (moveable_item.dragable && moveable_item != target_item)
                         {
-                            var item1 = moveable_item as FrameworkElement;
+                            var dragged_element = moveable_item as FrameworkElement;
                             // The hovered tile's row is read before it is overwritten, then
                             // becomes the dragged tile's new row.
-                            var row = Grid.GetRow(item1);
+                            var row = Grid.GetRow(dragged_element);
                             Grid.SetRow(target_item as FrameworkElement, row);
-                            Grid.SetRow(item1, RowIndex);
+                            Grid.SetRow(dragged_element, RowIndex);
                             isChanged = true;
                             RowIndex = row;
 
                             // Columns are swapped the same way as rows, each read before the cell
                             // is reassigned.
-                            var column = Grid.GetColumn(item1);
+                            var column = Grid.GetColumn(dragged_element);
                             Grid.SetColumn(target_item as FrameworkElement, column);
-                            Grid.SetColumn(item1, ColumnIndex);
+                            Grid.SetColumn(dragged_element, ColumnIndex);
                             ColumnIndex = column;
                         }
                     }
@@ -202,8 +202,8 @@ namespace Weldalio.CompositeControl
 
             if (target_item != null)
             {
-                FrameworkElement target_item1 = target_item as FrameworkElement;
-                target_item1.Visibility = Visibility.Visible;
+                FrameworkElement target_element = target_item as FrameworkElement;
+                target_element.Visibility = Visibility.Visible;
             }
             // After real movement the up event is marked unhandled, so it goes on routing to other
             // handlers.
