@@ -64,12 +64,12 @@ namespace Weldalio.DataVisualization
 			}
 
 			// Both output arrays match the number of closes.
-			double[] outReal = new double[closeData.Count];
-			double[] outReal2 = new double[closeData.Count];
+			double[] rccdValues = new double[closeData.Count];
+			double[] difValues = new double[closeData.Count];
 
 			// The three settings are passed in list order; a list with fewer than three entries
 			// throws here.
-			formulas.RCCD(closeData.ToArray(), outReal, outReal2, paramList[0], paramList[1], paramList[2]);
+			formulas.RCCD(closeData.ToArray(), rccdValues, difValues, paramList[0], paramList[1], paramList[2]);
 			int start = 0;
 			int index = 0;
 			foreach (CandlePoint cp in plotData)
@@ -87,38 +87,38 @@ namespace Weldalio.DataVisualization
 				}
 				// Candles whose date is absent from cur_keys get index -1 and are skipped, so they
 				// have no line point and no title entry.
-				if (index < outReal.Length && index != -1)
+				if (index < rccdValues.Length && index != -1)
 				{
-					index_item_data item = new index_item_data { value1 = outReal[index], value2 = outReal2[index] };
+					index_item_data item = new index_item_data { value1 = rccdValues[index], value2 = difValues[index] };
 					DataDic[dt] = item;
 					_rccdSeriesData.Points.Add(new PolyLinePoint(item.value1, dt));
 					_difSeriesData.Points.Add(new PolyLinePoint(item.value2, dt));
 				}
 			}
-			double[] new_outReal;
-			double[] new_outReal2;
+			double[] visibleRccd;
+			double[] visibleDif;
 			try
 			{
 				// Limits the range calculation to the visible candles: the slice starts at the
 				// first visible date's position and takes one value per visible candle. For 500
 				// closes with the first visible candle at key 440 and 60 candles shown, it uses
-				// outReal[440..499].
-				new_outReal = outReal.Skip(cur_keys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-				new_outReal2 = outReal2.Skip(cur_keys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+				// rccdValues[440..499].
+				visibleRccd = rccdValues.Skip(cur_keys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+				visibleDif = difValues.Skip(cur_keys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
 			}
 			catch (Exception ex)
 			{
-				new_outReal = outReal;
-				new_outReal2 = outReal2;
+				visibleRccd = rccdValues;
+				visibleDif = difValues;
 				StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo { WidgetName = "CandleRCCDHandler", Business = "CalcRCCDData" }, ex);
 			}
 
-			double minimal1 = GetMinValueFromIndicatorResult(new double[][] { new_outReal, new_outReal2 });
-			double maximum1 = GetMaxValueFromIndicatorResult(new double[][] { new_outReal, new_outReal2 });
+			double minimum = GetMinValueFromIndicatorResult(new double[][] { visibleRccd, visibleDif });
+			double maximum = GetMaxValueFromIndicatorResult(new double[][] { visibleRccd, visibleDif });
 
 			// The same min and max go to both vertical axes so the two lines share one scale.
-			BaseYAxisHandler.SetYSingleRange(minimal1, maximum1);
-			BaseYAxisHandler.SetYaSingleRange(minimal1, maximum1);
+			BaseYAxisHandler.SetYSingleRange(minimum, maximum);
+			BaseYAxisHandler.SetYaSingleRange(minimum, maximum);
 
 			// Axis labels use three decimals to match the title values.
 			BaseYAxisHandler.SetDigit("F3");
@@ -179,42 +179,42 @@ namespace Weldalio.DataVisualization
 			// subtracting time, so gaps between trading sessions are skipped.
 			var offsetDate = this.BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
 			DataDic.TryGetValue(offsetDate, out var preData);
-			string value = "--";
-			string value2 = "--";
+			string rccdText = "--";
+			string difText = "--";
 			if (data != null)
 			{
-				value = data.value1.ToString("F3");
-				value2 = data.value2.ToString("F3");
+				rccdText = data.value1.ToString("F3");
+				difText = data.value2.ToString("F3");
 			}
 
 			var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleRCCDPack, this._candleDataHandler.KlinePeriod);
 			titleArgsList.Clear();
-			var param0 = new MainTitleArgs($"({paramList[0]},{paramList[1]},{paramList[2]})", Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
-			titleArgsList.Add(param0);
+			var paramsTitleArgs = new MainTitleArgs($"({paramList[0]},{paramList[1]},{paramList[2]})", Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
+			titleArgsList.Add(paramsTitleArgs);
 			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleRCCDPack, this._candleDataHandler.KlinePeriod);
 
 			if (lineinfo[0].IsShow)
 			{
-				bool? isDown = null;
+				bool? rccdRising = null;
 				// The mark stays null when there is no previous value or the value is unchanged.
-				// Despite the name, true here means the value rose.
+				// true here means the value rose.
 				if (preData != null && data.value1 != preData.value1)
 				{
-					isDown = data.value1 > preData.value1;
+					rccdRising = data.value1 > preData.value1;
 				}
-				var param1 = new MainTitleArgs($@"{"RCCD"}:{value}", lineinfo[0].ColorIndex, isDown, ChartHelpers.DefaultParamThickness);
-				titleArgsList.Add(param1);
+				var rccdTitleArgs = new MainTitleArgs($@"{"RCCD"}:{rccdText}", lineinfo[0].ColorIndex, rccdRising, ChartHelpers.DefaultParamThickness);
+				titleArgsList.Add(rccdTitleArgs);
 			}
 
 			if (lineinfo[1].IsShow)
 			{
-				bool? isDown2 = null;
+				bool? difRising = null;
 				if (preData != null && data.value2 != preData.value2)
 				{
-					isDown2 = data.value2 > preData.value2;
+					difRising = data.value2 > preData.value2;
 				}
-				var param2 = new MainTitleArgs($@"{"DIF"}:{value2}", lineinfo[1].ColorIndex, isDown2, ChartHelpers.DefaultParamThickness);
-				titleArgsList.Add(param2);
+				var difTitleArgs = new MainTitleArgs($@"{"DIF"}:{difText}", lineinfo[1].ColorIndex, difRising, ChartHelpers.DefaultParamThickness);
+				titleArgsList.Add(difTitleArgs);
 			}
 
 			return titleArgsList;
