@@ -94,9 +94,9 @@ namespace Weldalio.DataVisualization
             }
             // Both outputs are sized from the high count. A row missing a high or low holds NaN in
             // that list, so the two line up index for index.
-            double[] output1 = new double[highList.Count];
-            double[] output2 = new double[highList.Count];
-            formulas.SRDM(highList.ToArray(), lowList.ToArray(), output1, output2, paramList[0]);
+            double[] srdmValues = new double[highList.Count];
+            double[] asrdmValues = new double[highList.Count];
+            formulas.SRDM(highList.ToArray(), lowList.ToArray(), srdmValues, asrdmValues, paramList[0]);
          
             List<DateTime> dateList = calData.Keys.ToList();
             int index = 0;
@@ -121,22 +121,22 @@ namespace Weldalio.DataVisualization
                 // runs past the end of the outputs. Because index is only incremented, a -1 start
                 // becomes 0 on the next candle, and later candles are then read from the start of
                 // the output.
-                if (index >= output1.Length || index == -1)
+                if (index >= srdmValues.Length || index == -1)
                 {
                     continue;
                 }
 
                 index_item_data item = new index_item_data();
-                item.value1 = output1[index];
-                item.value2 = output2[index];
+                item.value1 = srdmValues[index];
+                item.value2 = asrdmValues[index];
           
                 DataDic[date] = item;
                 _srdmSeriesData.Points.Add(new PolyLinePoint(item.value1, date));
                 _asrdmSeriesData.Points.Add(new PolyLinePoint(item.value2, date));
             }
 
-            double[] dataList;
-            double[] dataList2;
+            double[] visibleSrdm;
+            double[] visibleAsrdm;
 
             // 获取展示部分的值
             try
@@ -144,15 +144,15 @@ namespace Weldalio.DataVisualization
                 // Skip starts the visible slice at the first plotted date's position in the full
                 // data, so the axis range covers only visible values. If that date is not found,
                 // IndexOf gives -1, and Skip treats a negative count as zero.
-                dataList = output1.Skip(dateList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                dataList2 = output2.Skip(dateList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                visibleSrdm = srdmValues.Skip(dateList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                visibleAsrdm = asrdmValues.Skip(dateList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
             }
             catch (Exception e)
             {
                 // If plotData is empty, plotData[0] throws. The axis then falls back to the whole
                 // output and the failure is only logged.
-                dataList = output1;
-                dataList2 = output2;
+                visibleSrdm = srdmValues;
+                visibleAsrdm = asrdmValues;
                 StatisticApmCenter.Instance.GenerateWidgetApmInfo(new Weldalio.Sdk.Apm.WidgetStatisticInfo()
                 {
                     WidgetName = "CandleSRDMHandler",
@@ -161,8 +161,8 @@ namespace Weldalio.DataVisualization
             }
 
             // 根据值设置坐标
-            var min = GetMinValueFromIndicatorResult(new[] { dataList, dataList2 });
-            var max = GetMaxValueFromIndicatorResult(new[] { dataList, dataList2 });
+            var min = GetMinValueFromIndicatorResult(new[] { visibleSrdm, visibleAsrdm });
+            var max = GetMaxValueFromIndicatorResult(new[] { visibleSrdm, visibleAsrdm });
             // The left and right axes share the same range.
             BaseYAxisHandler.SetYSingleRange(min, max);
             BaseYAxisHandler.SetYaSingleRange(min, max);
