@@ -135,10 +135,10 @@ namespace Weldalio.DataVisualization
             // add no bar; the unset ones still advance traversalCount.
             var allDictionary = replyData.ListDictionary.ToList();
             var latestTemp = 0.0;
-            var normalPen = CandleConfig.NormalCandleLineBorderRisePen;
-            var normalPen1 = CandleConfig.NormalCandleLineBorderFallPen;
+            var risePen = CandleConfig.NormalCandleLineBorderRisePen;
+            var fallPen = CandleConfig.NormalCandleLineBorderFallPen;
 
-            var normalPen0 = ChartHelpers.DataWhitePen;
+            var flatPen = ChartHelpers.DataWhitePen;
             var traversalCount = 0;
             foreach (var item in allDictionary)
             {
@@ -159,7 +159,7 @@ namespace Weldalio.DataVisualization
                     }
                     else
                     {
-                        var pen = normalPen0;
+                        var pen = flatPen;
                         var bidVolume = 0.0;
                         var askVolume = 0.0;
                         var isoffValue = false;
@@ -209,11 +209,11 @@ namespace Weldalio.DataVisualization
                             askVolume = Math.Abs(offValue);
                             if (offValue > 0)
                             {
-                                pen = normalPen;
+                                pen = risePen;
                             }
                             else if (offValue < 0)
                             {
-                                pen = normalPen1;
+                                pen = fallPen;
 
                             }
                             isNormal = true;
@@ -230,11 +230,11 @@ namespace Weldalio.DataVisualization
                                 var shoutv = offv >= 0 ? -bidVolume : askVolume;
                                 if (offv < 0)
                                 {
-                                    pen = normalPen;
+                                    pen = risePen;
                                 }
                                 else if (offv > 0)
                                 {
-                                    pen = normalPen1;
+                                    pen = fallPen;
                                 }
                                 askVolume = Math.Abs(offv);
                                 if (shoutv != 0)
@@ -250,11 +250,11 @@ namespace Weldalio.DataVisualization
                                 {
                                     if (traversalCount != 0 && latestTemp > firstValue)
                                     {
-                                        pen = normalPen1;
+                                        pen = fallPen;
                                     }
                                     else if (traversalCount != 0 && latestTemp < firstValue)
                                     {
-                                        pen = normalPen;
+                                        pen = risePen;
                                     }
                                     latestTemp = firstValue;
                                 }
@@ -357,9 +357,9 @@ namespace Weldalio.DataVisualization
                     volume_item.values[QuoteFields.latest]
                         .ValueAsDouble();
                         var latestVolume = double.NaN;
-                        if (volume_item.values.TryGetValue(QuoteFields.latest_transaction_volume, out var v2))
+                        if (volume_item.values.TryGetValue(QuoteFields.latest_transaction_volume, out var latestVolumeValue))
                         {
-                            latestVolume = v2.ValueAsDouble();
+                            latestVolume = latestVolumeValue.ValueAsDouble();
                         }
                         var volumetemp = latestVolume;
                         if (!double.IsNaN(latestVolume) && double.IsNaN(volumetemp))
