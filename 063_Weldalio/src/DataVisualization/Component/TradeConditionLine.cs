@@ -845,75 +845,75 @@ namespace Weldalio.DataVisualization.Component
                                 // The amount shown is price times order quantity; 10.5 × 200 gives
                                 // 2100.
                                 var volume = (item.Data as EndalriVo).xiaDanTradeData.price * (item.Data as EndalriVo).xiaDanTradeData.wtsl;
-                                var formattedText1 = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("撤单", false, false) ?? "", (item.Data as EndalriVo).isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                                var cancelText = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("撤单", false, false) ?? "", (item.Data as EndalriVo).isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                                 // UintTenThousand selects the quantity label; when it is off, the
                                 // amount label is used.
-                                var formattedText2 = Fonts.MakeFormattedText(TradeConfing.TrendEndalriVo.UintTenThousand ? $"{text}{Languages.GetCurrentLanguageText("数量", false, false)}:{(item.Data as EndalriVo).xiaDanTradeData.wtsl}" : (text + Languages.GetCurrentLanguageText("金额", false, false) + ":" + Helpers.ConverVolumeToString(volume, 1, 1, "F2")),
+                                var orderText = Fonts.MakeFormattedText(TradeConfing.TrendEndalriVo.UintTenThousand ? $"{text}{Languages.GetCurrentLanguageText("数量", false, false)}:{(item.Data as EndalriVo).xiaDanTradeData.wtsl}" : (text + Languages.GetCurrentLanguageText("金额", false, false) + ":" + Helpers.ConverVolumeToString(volume, 1, 1, "F2")),
                                     (item.Data as EndalriVo).isMouseEnterMessage ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                                 var isLock = TradeConfing.TrendEndalriVo.IsLock ? Languages.GetCurrentLanguageText("单击后解锁，可拖动", false, false) : Languages.GetCurrentLanguageText("单击后锁定，不可拖动", false, false);
-                                var formattedText3 = Fonts.MakeFormattedText(isLock ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                                var lockTipText = Fonts.MakeFormattedText(isLock ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                                 var doubleClick = (item.Data as EndalriVo).isMouseEnter ? "双击委托线可快速撤单" : "单击切换数量/金额";
-                                var formattedText4 = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText(doubleClick, false, false) ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                                var clickTipText = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText(doubleClick, false, false) ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                                 //绘制按钮
-                                var start1 = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText2.Width + 18 + 10 + 14 : plotArea.Right - formattedText2.Width - formattedText1.Width - 18 - 14 - 10 - 18, y);
-                                var end1 = new Point(start1.X + 18, start1.Y + 18);
-                                var rect1 = new Rect(start1, end1);
-                                _positionRectVisual.rectParamter.Add(new RectParameter { rect = rect1, pen = new Pen(Weldalio.UI.Theme.Brushes[BrushKeys.F1], 0.0), brush = (item.Data as EndalriVo).isMouseEnterLock ? Brushes[BrushKeys.F4] : Brushes[BrushKeys.F3] });
-                                _svgVisual.svgParameters.Add(new SvgParameter { rect = rect1, imageSource = TradeConfing.TrendEndalriVo.IsLock ? ((item.Data as EndalriVo).isMouseEnterLock ? Drawings["DrawingGroup.EnterLockLine"] : Drawings["DrawingGroup.LockLine"]) : ((item.Data as EndalriVo).isMouseEnterLock ? Drawings["DrawingGroup.EnterUnLockLine"] : Drawings["DrawingGroup.UnLockLine"]) });
+                                var lockButtonStart = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 18 + 10 + 14 : plotArea.Right - orderText.Width - cancelText.Width - 18 - 14 - 10 - 18, y);
+                                var lockButtonEnd = new Point(lockButtonStart.X + 18, lockButtonStart.Y + 18);
+                                var lockButtonRect = new Rect(lockButtonStart, lockButtonEnd);
+                                _positionRectVisual.rectParamter.Add(new RectParameter { rect = lockButtonRect, pen = new Pen(Weldalio.UI.Theme.Brushes[BrushKeys.F1], 0.0), brush = (item.Data as EndalriVo).isMouseEnterLock ? Brushes[BrushKeys.F4] : Brushes[BrushKeys.F3] });
+                                _svgVisual.svgParameters.Add(new SvgParameter { rect = lockButtonRect, imageSource = TradeConfing.TrendEndalriVo.IsLock ? ((item.Data as EndalriVo).isMouseEnterLock ? Drawings["DrawingGroup.EnterLockLine"] : Drawings["DrawingGroup.LockLine"]) : ((item.Data as EndalriVo).isMouseEnterLock ? Drawings["DrawingGroup.EnterUnLockLine"] : Drawings["DrawingGroup.UnLockLine"]) });
                                 //绘制锁按钮说明
-                                double yOfSlogan = y + formattedText3.Height + 40;
+                                double yOfSlogan = y + lockTipText.Height + 40;
                                 double yZero = y + 30;
                                 double yOfZero = y + 34;
                                 // The tip box flips above the line when it would run past the plot
                                 // bottom.
                                 if (yOfSlogan > plotArea.Bottom)
                                 {
-                                    yOfSlogan = y - formattedText3.Height - 40;
+                                    yOfSlogan = y - lockTipText.Height - 40;
                                     yZero = y - 30;
-                                    yOfZero = y - formattedText3.Height - 36;
+                                    yOfZero = y - lockTipText.Height - 36;
                                 }
                                 double thickness = 1;
-                                start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText2.Width + formattedText1.Width + 18 + 10 + 14 + 10 : plotArea.Right - formattedText3.Width - 14 - 12, yZero, thickness);
-                                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText2.Width + formattedText1.Width + formattedText3.Width + 18 + 10 + 28 + 10 : plotArea.Right - 12, yOfSlogan, thickness);
+                                start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + orderText.Width + cancelText.Width + 18 + 10 + 14 + 10 : plotArea.Right - lockTipText.Width - 14 - 12, yZero, thickness);
+                                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + orderText.Width + cancelText.Width + lockTipText.Width + 18 + 10 + 28 + 10 : plotArea.Right - 12, yOfSlogan, thickness);
                                 if ((item.Data as EndalriVo).isMouseEnterLock)
                                 {
                                     _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter { rect = new Rect(start, end), pen = new Pen(Brushes[BrushKeys.F4], thickness), brush = Brushes[BrushKeys.F1] },
-                                        new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + formattedText2.Width + formattedText1.Width + 18 + 10 + 21 + 10 : plotArea.Right - formattedText3.Width - 7 - 12, yOfZero), formattedText3));
+                                        new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + orderText.Width + cancelText.Width + 18 + 10 + 21 + 10 : plotArea.Right - lockTipText.Width - 7 - 12, yOfZero), lockTipText));
                                 }
 
                                 thickness = 1;
-                                start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText1.Width + 12 + 14 : plotArea.Right - formattedText2.Width - formattedText1.Width - 12 - 14 - 10, y, thickness);
-                                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText2.Width + 12 + 10 + 14 : plotArea.Right - formattedText1.Width - 12 - 14, y + formattedText2.Height + 2, thickness);
+                                start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + cancelText.Width + 12 + 14 : plotArea.Right - orderText.Width - cancelText.Width - 12 - 14 - 10, y, thickness);
+                                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 12 + 10 + 14 : plotArea.Right - cancelText.Width - 12 - 14, y + orderText.Height + 2, thickness);
                                 _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter { rect = new Rect(start, end), pen = (item.Data as EndalriVo).isMouseEnterMessage ? new Pen(Brushes[BrushKeys.F4], thickness) : new Pen(Brushes[BrushKeys.F3], thickness), brush = Brushes[BrushKeys.F1] },
-                                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + 12 + 14 + 5 : plotArea.Right - formattedText2.Width - formattedText1.Width - 12 - 14 - 5, y + 1), formattedText2));
+                                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + cancelText.Width + 12 + 14 + 5 : plotArea.Right - orderText.Width - cancelText.Width - 12 - 14 - 5, y + 1), orderText));
                                 //绘制文本。
-                                double yOfSloganEntrust = y + formattedText4.Height + 40;
+                                double yOfSloganEntrust = y + clickTipText.Height + 40;
                                 double yZeroEntrust = y + 30;
                                 double yOfZeroEntrust = y + 34;
                                 if (yOfSloganEntrust > plotArea.Bottom)
                                 {
-                                    yOfSloganEntrust = y - formattedText4.Height - 40;
+                                    yOfSloganEntrust = y - clickTipText.Height - 40;
                                     yZeroEntrust = y - 30;
-                                    yOfZeroEntrust = y - formattedText4.Height - 36;
+                                    yOfZeroEntrust = y - clickTipText.Height - 36;
                                 }
                                 double thicknessEntrust = 1;
-                                Point start3 = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText1.Width + 12 + 10 + 14 + 10 : plotArea.Right - formattedText4.Width - 14, yZeroEntrust, thicknessEntrust);
-                                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText4.Width + 12 + 10 + 28 + 10 : plotArea.Right, yOfSloganEntrust, thicknessEntrust);
+                                Point tipStart = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + cancelText.Width + 12 + 10 + 14 + 10 : plotArea.Right - clickTipText.Width - 14, yZeroEntrust, thicknessEntrust);
+                                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + cancelText.Width + clickTipText.Width + 12 + 10 + 28 + 10 : plotArea.Right, yOfSloganEntrust, thicknessEntrust);
                                 if ((item.Data as EndalriVo).isMouseEnterMessage)
                                 {
                                     _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter
                                     {
-                                        rect = new Rect(start3, end),
+                                        rect = new Rect(tipStart, end),
                                         pen = new Pen(Brushes[BrushKeys.F4], thicknessEntrust),
                                         brush = Brushes[BrushKeys.F1]
                                     },
                                         new FormattedTextPoint(
                                             new Point(
                                                 _isShowLeft ?
-                                                plotArea.Left + formattedText1.Width + 12 + 10 + 21 + 10 :
-                                                plotArea.Right - formattedText4.Width - 7,
+                                                plotArea.Left + cancelText.Width + 12 + 10 + 21 + 10 :
+                                                plotArea.Right - clickTipText.Width - 7,
                                                 yOfZeroEntrust),
-                                formattedText4));
+                                clickTipText));
                                 }
 
                                 if ((item.Data as EndalriVo).isMouseEnter)
@@ -922,39 +922,39 @@ namespace Weldalio.DataVisualization.Component
                                     {
                                         // On the left side, the double-click tip box is pulled 40
                                         // left to sit under the cancel button.
-                                        start3.X -= 40;
+                                        tipStart.X -= 40;
                                         end.X -= 40;
                                     }
                                     _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter
                                     {
-                                        rect = new Rect(start3, end),
+                                        rect = new Rect(tipStart, end),
                                         pen = new Pen(Brushes[BrushKeys.F4], thicknessEntrust),
                                         brush = Brushes[BrushKeys.F1]
                                     },
                                         new FormattedTextPoint(
                                             new Point(
-                                                _isShowLeft ? plotArea.Left + formattedText1.Width + 12 + 10 + 21 - 30 : plotArea.Right - formattedText4.Width - 7,
+                                                _isShowLeft ? plotArea.Left + cancelText.Width + 12 + 10 + 21 - 30 : plotArea.Right - clickTipText.Width - 7,
                                                 yOfZeroEntrust),
-                                formattedText4));
+                                clickTipText));
                                 }
-                                start3 = new Point(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - formattedText1.Width - 6 - 14, y);
-                                end = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + 6 + 14 : plotArea.Right - 6, y + formattedText1.Height + 2);
+                                tipStart = new Point(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - cancelText.Width - 6 - 14, y);
+                                end = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + 6 + 14 : plotArea.Right - 6, y + cancelText.Height + 2);
                                 _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter
                                 {
-                                    rect = new Rect(start3, end),
+                                    rect = new Rect(tipStart, end),
                                     pen = new Pen(Brushes[BrushKeys.F1], 0),
                                     brush = (item.Data as EndalriVo).isMouseEnter ? Brushes[BrushKeys.F4] : Brushes[BrushKeys.F3]
                                 },
-                                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + 6 + 7 : plotArea.Right - formattedText1.Width - 6 - 7, y + 1), formattedText1));
+                                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + 6 + 7 : plotArea.Right - cancelText.Width - 6 - 7, y + 1), cancelText));
                             }
                             else
                             {
-                                FormattedText formattedText1 = Fonts.MakeFormattedText(text ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                                FormattedText directionText = Fonts.MakeFormattedText(text ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                                 double thickness = 1;
-                                start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - formattedText1.Width - 6 - 14, y, thickness);
-                                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText1.Width + 6 + 14 : plotArea.Right - 6, y + formattedText1.Height + 2, thickness);
+                                start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - directionText.Width - 6 - 14, y, thickness);
+                                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + directionText.Width + 6 + 14 : plotArea.Right - 6, y + directionText.Height + 2, thickness);
                                 _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter { rect = new Rect(start, end), pen = new Pen(Brushes[BrushKeys.F3], thickness), brush = Brushes[BrushKeys.F1] },
-                                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + 6 + 7 : plotArea.Right - formattedText1.Width - 6 - 7, y + 1), formattedText1));
+                                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + 6 + 7 : plotArea.Right - directionText.Width - 6 - 7, y + 1), directionText));
                             }
                         }
                         break;
@@ -1010,82 +1010,82 @@ namespace Weldalio.DataVisualization.Component
             if (_isShowMessage && item.isFullLine)
             {
 
-                var formattedText1 = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("取消", false, false) ?? "", 
+                var cancelText = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("取消", false, false) ?? "", 
                     lineData.isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
-                var formattedText2 = Fonts.MakeFormattedText(price + " " + text + ":" + GetAmountInfo(lineData),
+                var orderText = Fonts.MakeFormattedText(price + " " + text + ":" + GetAmountInfo(lineData),
                     lineData.isMouseEnterMessage ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                 var isLock = TradeConfing.TrendEndalriVo.IsLock ? Languages.GetCurrentLanguageText("单击后解锁，可拖动", false, false) : Languages.GetCurrentLanguageText("单击后锁定，不可拖动", false, false);
-                var formattedText3 = Fonts.MakeFormattedText(isLock ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
-                var formattedText4 = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("双击条件单可快速取消", false, false) ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                var lockTipText = Fonts.MakeFormattedText(isLock ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                var clickTipText = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("双击条件单可快速取消", false, false) ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
 
                 //绘制锁按钮
-                var start1 = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText2.Width + 18 + 10 + 14 : plotArea.Right - formattedText2.Width - formattedText1.Width - 18 - 14 - 10 - 18, y);
-                start1.X = Math.Round(start1.X);
-                start1.Y = Math.Round(start1.Y);
-                var end1 = new Point(start1.X + 18, start1.Y + 18);
-                var rect1 = new Rect(start1, end1);
-                _positionRectVisual.rectParamter.Add(new RectParameter { rect = rect1, pen = new Pen(Brushes[BrushKeys.F1], 0.0), brush = lineData.isMouseEnterLock ? Brushes[BrushKeys.F4] : Brushes[BrushKeys.F3] });
-                _svgVisual.svgParameters.Add(new SvgParameter { rect = rect1, imageSource = TradeConfing.TrendEndalriVo.IsLock ? (lineData.isMouseEnterLock ? Drawings["DrawingGroup.EnterLockLine"] : Drawings["DrawingGroup.LockLine"]) : (lineData.isMouseEnterLock ? Drawings["DrawingGroup.EnterUnLockLine"] : Drawings["DrawingGroup.UnLockLine"]) });
+                var lockButtonStart = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 18 + 10 + 14 : plotArea.Right - orderText.Width - cancelText.Width - 18 - 14 - 10 - 18, y);
+                lockButtonStart.X = Math.Round(lockButtonStart.X);
+                lockButtonStart.Y = Math.Round(lockButtonStart.Y);
+                var lockButtonEnd = new Point(lockButtonStart.X + 18, lockButtonStart.Y + 18);
+                var lockButtonRect = new Rect(lockButtonStart, lockButtonEnd);
+                _positionRectVisual.rectParamter.Add(new RectParameter { rect = lockButtonRect, pen = new Pen(Brushes[BrushKeys.F1], 0.0), brush = lineData.isMouseEnterLock ? Brushes[BrushKeys.F4] : Brushes[BrushKeys.F3] });
+                _svgVisual.svgParameters.Add(new SvgParameter { rect = lockButtonRect, imageSource = TradeConfing.TrendEndalriVo.IsLock ? (lineData.isMouseEnterLock ? Drawings["DrawingGroup.EnterLockLine"] : Drawings["DrawingGroup.LockLine"]) : (lineData.isMouseEnterLock ? Drawings["DrawingGroup.EnterUnLockLine"] : Drawings["DrawingGroup.UnLockLine"]) });
                 //绘制锁按钮说明
 
-                double yOfSlogan = y + formattedText3.Height + 40;
+                double yOfSlogan = y + lockTipText.Height + 40;
                 double yZero = y + 30;
                 double yOfZero = y + 34;
                 if (yOfSlogan > plotArea.Bottom)
                 {
-                    yOfSlogan = y - formattedText3.Height - 40;
+                    yOfSlogan = y - lockTipText.Height - 40;
                     yZero = y - 30;
-                    yOfZero = y - formattedText3.Height - 36;
+                    yOfZero = y - lockTipText.Height - 36;
                 }
 
                 double thickness = 1;
-                var start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText2.Width + formattedText1.Width + 18 + 10 + 14 + 10 : plotArea.Right - formattedText3.Width - 14 - 12, yZero, thickness);
-                var end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText2.Width + formattedText1.Width + formattedText3.Width + 18 + 10 + 28 + 10 : plotArea.Right - 12, yOfSlogan, thickness);
+                var start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + orderText.Width + cancelText.Width + 18 + 10 + 14 + 10 : plotArea.Right - lockTipText.Width - 14 - 12, yZero, thickness);
+                var end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + orderText.Width + cancelText.Width + lockTipText.Width + 18 + 10 + 28 + 10 : plotArea.Right - 12, yOfSlogan, thickness);
                 if (lineData.isMouseEnterLock)
                 {
                     _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter { rect = new Rect(start, end), pen = new Pen(Brushes[BrushKeys.F4], thickness), brush = Brushes[BrushKeys.F1] },
-                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + formattedText2.Width + formattedText1.Width + 18 + 10 + 21 + 10 : plotArea.Right - formattedText3.Width - 7 - 12, yOfZero), formattedText3));
+                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + orderText.Width + cancelText.Width + 18 + 10 + 21 + 10 : plotArea.Right - lockTipText.Width - 7 - 12, yOfZero), lockTipText));
                 }
                 thickness = 1;
-                start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText1.Width + 12 + 14 : plotArea.Right - formattedText2.Width - formattedText1.Width - 12 - 14 - 10, y, thickness);
-                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText2.Width + 12 + 10 + 14 : plotArea.Right - formattedText1.Width - 12 - 14, y + formattedText2.Height + 2, thickness);
+                start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + cancelText.Width + 12 + 14 : plotArea.Right - orderText.Width - cancelText.Width - 12 - 14 - 10, y, thickness);
+                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 12 + 10 + 14 : plotArea.Right - cancelText.Width - 12 - 14, y + orderText.Height + 2, thickness);
                 _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter { rect = new Rect(start, end), pen = lineData.isMouseEnterMessage ? new Pen(Brushes[BrushKeys.F4], thickness) : new Pen(Brushes[BrushKeys.F3], thickness), brush = Brushes[BrushKeys.F1] },
-                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + 12 + 14 + 5 : plotArea.Right - formattedText2.Width - formattedText1.Width - 12 - 14 - 5, y + 1), formattedText2));
+                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + cancelText.Width + 12 + 14 + 5 : plotArea.Right - orderText.Width - cancelText.Width - 12 - 14 - 5, y + 1), orderText));
 
                 //绘制文本。
 
-                double yOfSloganDouble = y + formattedText4.Height + 40;
+                double yOfSloganDouble = y + clickTipText.Height + 40;
                 double yZeroDouble = y + 30;
                 double yOfZeroDouble = y + 34;
                 if (yOfSloganDouble > plotArea.Bottom)
                 {
-                    yOfSloganDouble = y - formattedText4.Height - 40;
+                    yOfSloganDouble = y - clickTipText.Height - 40;
                     yZeroDouble = y - 30;
-                    yOfZeroDouble = y - formattedText4.Height - 36;
+                    yOfZeroDouble = y - clickTipText.Height - 36;
                 }
                 double thicknessDouble = 1;
-                start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + 10 + 14 + 10 : plotArea.Right - formattedText4.Width - 14, yZeroDouble, thicknessDouble);
-                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText4.Width + 10 + 14 : plotArea.Right, yOfSloganDouble, thicknessDouble);
+                start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + 10 + 14 + 10 : plotArea.Right - clickTipText.Width - 14, yZeroDouble, thicknessDouble);
+                end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + cancelText.Width + clickTipText.Width + 10 + 14 : plotArea.Right, yOfSloganDouble, thicknessDouble);
                 if (lineData.isMouseEnter)
                 {
                     _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter { rect = new Rect(start, end), pen = new Pen(Brushes[BrushKeys.F4], thicknessDouble), brush = Brushes[BrushKeys.F1] },
-                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + 10 + 21 + 10 : plotArea.Right - formattedText4.Width - 7, yOfZeroDouble), formattedText4));
+                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + 10 + 21 + 10 : plotArea.Right - clickTipText.Width - 7, yOfZeroDouble), clickTipText));
                 }
 
-                start = new Point(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - formattedText1.Width - 6 - 14, y);
-                end = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + 6 + 14 : plotArea.Right - 6, y + formattedText1.Height + 2);
+                start = new Point(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - cancelText.Width - 6 - 14, y);
+                end = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + 6 + 14 : plotArea.Right - 6, y + cancelText.Height + 2);
                 _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter { rect = new Rect(start, end), pen = new Pen(Brushes[BrushKeys.F1], 0), brush = lineData.isMouseEnter ? Brushes[BrushKeys.F4] : Brushes[BrushKeys.F3] },
-                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + 6 + 7 : plotArea.Right - formattedText1.Width - 6 - 7, y + 1), formattedText1));
+                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + 6 + 7 : plotArea.Right - cancelText.Width - 6 - 7, y + 1), cancelText));
             }
             else
             {
-                FormattedText formattedText1 = Fonts.MakeFormattedText(text ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                FormattedText directionText = Fonts.MakeFormattedText(text ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
 
                 double thickness = 1;
-                var start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - formattedText1.Width - 6 - 14, y, thickness);
-                var end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + formattedText1.Width + 6 + 14 : plotArea.Right - 6, y + formattedText1.Height + 2, thickness);
+                var start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - directionText.Width - 6 - 14, y, thickness);
+                var end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + directionText.Width + 6 + 14 : plotArea.Right - 6, y + directionText.Height + 2, thickness);
                 _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter { rect = new Rect(start, end), pen = new Pen(Brushes[BrushKeys.F3], thickness), brush = Brushes[BrushKeys.F1] },
-                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + 6 + 7 : plotArea.Right - formattedText1.Width - 6 - 7, y + 1), formattedText1));
+                    new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left + 6 + 7 : plotArea.Right - directionText.Width - 6 - 7, y + 1), directionText));
             }
         }
         public void SetCursor(Cursor cursor)
@@ -1218,11 +1218,11 @@ namespace Weldalio.DataVisualization.Component
                     }
                     var text = (itemdata as EndalriVo).xiaDanTradeData.order_direct == "B" ? Languages.GetCurrentLanguageText("买入", false, false) : Languages.GetCurrentLanguageText("卖出", false, false);
                     var volume = (itemdata as EndalriVo).xiaDanTradeData.price * (itemdata as EndalriVo).xiaDanTradeData.wtsl;
-                    var formattedText1 = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("撤单", false, false) ?? "", (itemdata as EndalriVo).isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
-                    var formattedText2 = Fonts.MakeFormattedText(TradeConfing.TrendEndalriVo.UintTenThousand ? $"{text}{Languages.GetCurrentLanguageText("数量", false, false)}:{(itemdata as EndalriVo).xiaDanTradeData.wtsl}" : (text + Languages.GetCurrentLanguageText("金额", false, false) + ":" + Helpers.ConverVolumeToString(volume, 1, 1, "F2")),
+                    var cancelText = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("撤单", false, false) ?? "", (itemdata as EndalriVo).isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                    var orderText = Fonts.MakeFormattedText(TradeConfing.TrendEndalriVo.UintTenThousand ? $"{text}{Languages.GetCurrentLanguageText("数量", false, false)}:{(itemdata as EndalriVo).xiaDanTradeData.wtsl}" : (text + Languages.GetCurrentLanguageText("金额", false, false) + ":" + Helpers.ConverVolumeToString(volume, 1, 1, "F2")),
                         (itemdata as EndalriVo).isMouseEnterMessage ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
-                    Point start = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + 12 + 14 : plotArea.Right - formattedText2.Width - formattedText1.Width - 12 - 14 - 10, y);
-                    Point end = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText2.Width + 12 + 10 + 14 : plotArea.Right - formattedText1.Width - 12 - 14, y + formattedText2.Height + 2);
+                    Point start = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + 12 + 14 : plotArea.Right - orderText.Width - cancelText.Width - 12 - 14 - 10, y);
+                    Point end = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 12 + 10 + 14 : plotArea.Right - cancelText.Width - 12 - 14, y + orderText.Height + 2);
                     Rect rect = new Rect(start, end);
 
 
@@ -1248,8 +1248,8 @@ namespace Weldalio.DataVisualization.Component
                         }
                         return true;
                     }
-                    start = new Point(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - formattedText1.Width - 6 - 14, y);
-                    end = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + 6 + 14 : plotArea.Right - 6, y + formattedText1.Height + 2);
+                    start = new Point(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - cancelText.Width - 6 - 14, y);
+                    end = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + 6 + 14 : plotArea.Right - 6, y + cancelText.Height + 2);
                     rect = new Rect(start, end);
                     if (rect.Contains(point))
                     {
@@ -1269,8 +1269,8 @@ namespace Weldalio.DataVisualization.Component
                         return true;
                     }
                     //绘制取消锁按钮
-                    start = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText2.Width + 18 + 10 + 14 : plotArea.Right - formattedText2.Width - formattedText1.Width - 18 - 14 - 10 - 20, y - 1);
-                    end = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText2.Width + 18 + 10 + 14 + 20 : plotArea.Right - formattedText2.Width - formattedText1.Width - 18 - 14 - 10, y + 18);
+                    start = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 18 + 10 + 14 : plotArea.Right - orderText.Width - cancelText.Width - 18 - 14 - 10 - 20, y - 1);
+                    end = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 18 + 10 + 14 + 20 : plotArea.Right - orderText.Width - cancelText.Width - 18 - 14 - 10, y + 18);
                     rect = new Rect(start, end);
                     if (rect.Contains(point))
                     {
@@ -1307,14 +1307,14 @@ namespace Weldalio.DataVisualization.Component
                     // reports a miss for all remaining lines.
                     if (data == null) return false;
                     var text = data.ConditionOrderData.Operation == "B" ? Languages.GetCurrentLanguageText("条件买入", false, false) : Languages.GetCurrentLanguageText("条件卖出", false, false);
-                    var formattedText1 = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("取消", false, false) ?? "", data.isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
-                    var formattedText2 = Fonts.MakeFormattedText(priceString + " " + text + ":" + GetAmountInfo(data),
+                    var cancelText = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("取消", false, false) ?? "", data.isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                    var orderText = Fonts.MakeFormattedText(priceString + " " + text + ":" + GetAmountInfo(data),
                         data.isMouseEnterMessage ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
 
                     // Condition labels span the plot area plus the right tag area. This matches
                     // DrawConditionLine, which widens plotArea by TagWidth.
-                    Point start = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + 12 + 14 : plotArea.Right + TagWidth - formattedText2.Width - formattedText1.Width - 12 - 14 - 10, y);
-                    Point end = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText2.Width + 12 + 10 + 14 : plotArea.Right + TagWidth - formattedText1.Width - 12 - 14, y + formattedText2.Height + 2);
+                    Point start = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + 12 + 14 : plotArea.Right + TagWidth - orderText.Width - cancelText.Width - 12 - 14 - 10, y);
+                    Point end = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 12 + 10 + 14 : plotArea.Right + TagWidth - cancelText.Width - 12 - 14, y + orderText.Height + 2);
                     Rect rect = new Rect(start, end);
                     if (rect.Contains(point))
                     {
@@ -1350,8 +1350,8 @@ namespace Weldalio.DataVisualization.Component
                         return true;
                     }
                     //绘制取消锁按钮
-                    start = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText2.Width + 18 + 10 + 14 : plotArea.Right + TagWidth - formattedText2.Width - formattedText1.Width - 18 - 14 - 10 - 20, y - 1);
-                    end = new Point(_isShowLeft ? plotArea.Left + formattedText1.Width + formattedText2.Width + 18 + 10 + 14 + 20 : plotArea.Right + TagWidth - formattedText2.Width - formattedText1.Width - 18 - 14 - 10, y + 18);
+                    start = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 18 + 10 + 14 : plotArea.Right + TagWidth - orderText.Width - cancelText.Width - 18 - 14 - 10 - 20, y - 1);
+                    end = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 18 + 10 + 14 + 20 : plotArea.Right + TagWidth - orderText.Width - cancelText.Width - 18 - 14 - 10, y + 18);
                     rect = new Rect(start, end);
                     if (rect.Contains(point))
                     {
