@@ -90,11 +90,11 @@ namespace Weldalio.DataVisualization
             }
 
 
-            var grsValue1 = new double[recentClose.Count];
-            var grsValue2 = new double[recentClose.Count];
+            var b36Values = new double[recentClose.Count];
+            var b612Values = new double[recentClose.Count];
             // Both output arrays have one slot per close value and are filled in place in calData
             // order.
-            formulas.B3612(recentClose.ToArray(), grsValue1, grsValue2);
+            formulas.B3612(recentClose.ToArray(), b36Values, b612Values);
             var dataDate = calData.Keys.ToList();
             int timeBefindex = 0;
             int index = 0;
@@ -115,11 +115,11 @@ namespace Weldalio.DataVisualization
 
                 // Skips plot dates not found in calData (-1) or past the end of the computed
                 // arrays, so those dates have no line point and no title.
-                if (index >= grsValue1.Length || index == -1) continue;
+                if (index >= b36Values.Length || index == -1) continue;
                 index_item_data indexData = new index_item_data()
                 {
-                    value1 = grsValue1[index],
-                    value2 = grsValue2[index]
+                    value1 = b36Values[index],
+                    value2 = b612Values[index]
                 };
                 DataDic[dateTime] = indexData;
 
@@ -131,27 +131,27 @@ namespace Weldalio.DataVisualization
             }
 
             // 计算Y轴
-            double[] y1;
-            double[] y2;
+            double[] visibleB36;
+            double[] visibleB612;
 
             // Y range uses only the visible window: values from the first plot date's position, as
             // many as there are plot points. If plotData is empty, indexing it throws and the
             // whole arrays are used instead.
             try
             {
-                y1 = grsValue1.Skip(dataDate.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                y2 = grsValue2.Skip(dataDate.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                visibleB36 = b36Values.Skip(dataDate.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                visibleB612 = b612Values.Skip(dataDate.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
             }
             catch (Exception ex)
             {
-                y1 = grsValue1;
-                y2 = grsValue2;
+                visibleB36 = b36Values;
+                visibleB612 = b612Values;
                 //APMInfo错误信息+崩溃
                 Weldalio.Sdk.Apm.StatisticApmCenter.Instance.GenerateWidgetApmInfo(new Weldalio.Sdk.Apm.WidgetStatisticInfo() { WidgetName = nameof(CandleB3612Handler), Business = nameof(CalcB3612Data) }, ex);
             };
             // Min and max are taken across both lines together so they share one Y scale.
-            var min = GetMinValueFromIndicatorResult(new double[][] { y1, y2 });
-            var max = GetMaxValueFromIndicatorResult(new double[][] { y1, y2 });
+            var min = GetMinValueFromIndicatorResult(new double[][] { visibleB36, visibleB612 });
+            var max = GetMaxValueFromIndicatorResult(new double[][] { visibleB36, visibleB612 });
             BaseYAxisHandler.SetYSingleRange(min, max);
             // The same range is set for both axis setters so the two sides stay in step.
             BaseYAxisHandler.SetYaSingleRange(min, max);
@@ -207,11 +207,11 @@ namespace Weldalio.DataVisualization
 
         public override List<MainTitleArgs> GetTitleInfoDataSet(DateTime dateTime)
         {
-            index_item_data value1_2;
+            index_item_data currentValues;
             // Dates without a computed value return an empty list, not the "B3612" heading alone.
             if (DataDic.ContainsKey(dateTime))
             {
-                value1_2 = DataDic[dateTime];
+                currentValues = DataDic[dateTime];
             }
             else
             {
@@ -219,16 +219,16 @@ namespace Weldalio.DataVisualization
             }
 
             DateTime prev_date = BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
-            // The previous date comes from the X axis; if it has no entry, prev_value1_2 stays
+            // The previous date comes from the X axis; if it has no entry, prevValues stays
             // null and both rise flags stay null.
-            DataDic.TryGetValue(prev_date, out var prev_value1_2);
+            DataDic.TryGetValue(prev_date, out var prevValues);
 
-            string value1 = "--";
-            string value2 = "--";
-            if (value1_2 != null)
+            string b36Text = "--";
+            string b612Text = "--";
+            if (currentValues != null)
             {
-                value1 = value1_2.value1.ToString("F3");
-                value2 = value1_2.value2.ToString("F3");
+                b36Text = currentValues.value1.ToString("F3");
+                b612Text = currentValues.value2.ToString("F3");
             }
 
             titleArgsList.Clear();
@@ -238,26 +238,26 @@ namespace Weldalio.DataVisualization
             {
 
 
-                bool? isRiseOrFall1 = null;
+                bool? b36Rising = null;
                 // Equal values also give null, so no up/down colouring when the line is flat.
-                if (prev_value1_2 != null && value1_2.value1 != prev_value1_2.value1)
+                if (prevValues != null && currentValues.value1 != prevValues.value1)
                 {
-                    isRiseOrFall1 = value1_2.value1 > prev_value1_2.value1;
+                    b36Rising = currentValues.value1 > prevValues.value1;
                 }
-                MainTitleArgs valueTitleArgs1 = new MainTitleArgs("B36:" + value1, indicatorLines[0].ColorIndex, isRiseOrFall1, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(valueTitleArgs1);
+                MainTitleArgs b36TitleArgs = new MainTitleArgs("B36:" + b36Text, indicatorLines[0].ColorIndex, b36Rising, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(b36TitleArgs);
 
 
             }
             if (indicatorLines[1].IsShow)
             {
-                bool? isRiseOrFall2 = null;
-                if (prev_value1_2 != null && value1_2.value2 != prev_value1_2.value2)
+                bool? b612Rising = null;
+                if (prevValues != null && currentValues.value2 != prevValues.value2)
                 {
-                    isRiseOrFall2 = value1_2.value2 > prev_value1_2.value2;
+                    b612Rising = currentValues.value2 > prevValues.value2;
                 }
-                MainTitleArgs valueTitleArgs2 = new MainTitleArgs("B612:" + value2, indicatorLines[1].ColorIndex, isRiseOrFall2, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(valueTitleArgs2);
+                MainTitleArgs b612TitleArgs = new MainTitleArgs("B612:" + b612Text, indicatorLines[1].ColorIndex, b612Rising, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(b612TitleArgs);
 
             }
             return titleArgsList;
