@@ -275,8 +275,8 @@ namespace Weldalio.DataVisualization
                 {
                     isUp = null;
                 }
-                MainTitleArgs subtitleArgs1 = new MainTitleArgs(string.Format($"BIAS{parmlist[0]}:{value1String}"), lineList[0].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(subtitleArgs1);
+                MainTitleArgs firstBiasArgs = new MainTitleArgs(string.Format($"BIAS{parmlist[0]}:{value1String}"), lineList[0].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(firstBiasArgs);
             }
 
             if (lineList[1].IsShow)
@@ -290,8 +290,8 @@ namespace Weldalio.DataVisualization
                 {
                     isUp = null;
                 }
-                MainTitleArgs subtitleArgs2 = new MainTitleArgs(string.Format($"BIAS{parmlist[1]}:{value2String}"), lineList[1].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(subtitleArgs2);
+                MainTitleArgs secondBiasArgs = new MainTitleArgs(string.Format($"BIAS{parmlist[1]}:{value2String}"), lineList[1].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(secondBiasArgs);
             }
 
             if (lineList[2].IsShow)
@@ -305,8 +305,8 @@ namespace Weldalio.DataVisualization
                 {
                     isUp = null;
                 }
-                MainTitleArgs subtitleArgs3 = new MainTitleArgs(string.Format($"BIAS{parmlist[2]}:{value3String}"), lineList[2].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(subtitleArgs3);
+                MainTitleArgs thirdBiasArgs = new MainTitleArgs(string.Format($"BIAS{parmlist[2]}:{value3String}"), lineList[2].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(thirdBiasArgs);
             }
             return titleArgsList;
         }
