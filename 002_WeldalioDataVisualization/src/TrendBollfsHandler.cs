@@ -232,12 +232,12 @@ namespace Weldalio.DataVisualization
             var lastDate = BaseXAxisHandler.GetXAxis().GetPerNextDate(date, -1);
             index_item_data lastBaseData;
             this.data_dic.TryGetValue(lastDate, out lastBaseData);
-            bool? isRiseY1 = null, isRiseY2 = null, isRiseY3 = null;
+            bool? bbibollRising = null, uprRising = null, dwnRising = null;
             if (lastBaseData != null)
             {
-                isRiseY1 = IsRise(item.value1, lastBaseData.value1);
-                isRiseY2 = IsRise(item.value2, lastBaseData.value2);
-                isRiseY3 = IsRise(item.value3, lastBaseData.value3);
+                bbibollRising = IsRise(item.value1, lastBaseData.value1);
+                uprRising = IsRise(item.value2, lastBaseData.value2);
+                dwnRising = IsRise(item.value3, lastBaseData.value3);
             }
 
             string value1_des = get_boll_value(item.value1);
@@ -246,20 +246,20 @@ namespace Weldalio.DataVisualization
 
             if (lineInfos[0].IsShow && !string.IsNullOrEmpty(value1_des))
             {
-                MainTitleArgs titleArg_1 = new MainTitleArgs($"BBIBOLL:{value1_des}", lineInfos[0].ColorIndex, isRiseY1, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(titleArg_1);
+                MainTitleArgs bbibollTitleArgs = new MainTitleArgs($"BBIBOLL:{value1_des}", lineInfos[0].ColorIndex, bbibollRising, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(bbibollTitleArgs);
             }
 
             if (lineInfos[1].IsShow && !string.IsNullOrEmpty(value2_des))
             {
-                MainTitleArgs titleArg_2 = new MainTitleArgs($"UPR:{value2_des}", lineInfos[1].ColorIndex, isRiseY2, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(titleArg_2);
+                MainTitleArgs uprTitleArgs = new MainTitleArgs($"UPR:{value2_des}", lineInfos[1].ColorIndex, uprRising, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(uprTitleArgs);
             }
 
             if (lineInfos[2].IsShow && !string.IsNullOrEmpty(value3_des))
             {
-                MainTitleArgs titleArg_3 = new MainTitleArgs($"DWN:{value3_des}", lineInfos[2].ColorIndex, isRiseY3, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(titleArg_3);
+                MainTitleArgs dwnTitleArgs = new MainTitleArgs($"DWN:{value3_des}", lineInfos[2].ColorIndex, dwnRising, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(dwnTitleArgs);
             }
 
             return titleArgsList;
