@@ -1179,8 +1179,8 @@ namespace Weldalio.DrawLineLib.Graphics
 					// bar. Example: screen X 40, 10 bars later, 8 px bars gives 120.
 					var leftEndX = screenFirstMouseX + (singleSpace * xn);
 
-					var startOpenY2 = ChartFunction.getYOpenPriceFromPoint(allDateTimes[firstScreenPointIndex]);
-					XmlBasePoint = new KeyPointData(0, allDateTimes[firstScreenPointIndex], -1, startOpenY2);
+					var baseOpenY = ChartFunction.getYOpenPriceFromPoint(allDateTimes[firstScreenPointIndex]);
+					XmlBasePoint = new KeyPointData(0, allDateTimes[firstScreenPointIndex], -1, baseOpenY);
 					if (keyPointIndex == -1)
 					{
 						XmlPointData.Clear();
