@@ -73,12 +73,12 @@ namespace Weldalio.UI.Controls
             }
             set {
                 //save opacity
-                var value2 = Math.Ceiling(Math.Round(value * 100, 6)) / 100;
+                var roundedOpacity = Math.Ceiling(Math.Round(value * 100, 6)) / 100;
                 // Raised before the value is stored and on every set, even when the value is
                 // unchanged.
-                OpacityChangedEvent?.Invoke(this, value2);
+                OpacityChangedEvent?.Invoke(this, roundedOpacity);
 
-                _opacity = value2;
+                _opacity = roundedOpacity;
                 BoderOut.Opacity = _opacity;
 
                 if (_palettePop != null)
