@@ -303,10 +303,10 @@ namespace Weldalio.Plugins
                        )
                     {
                         //解析显示的价格
-                        if (double.TryParse(item.value, out double value1))
+                        if (double.TryParse(item.value, out double shownPrice))
                         {
 
-                            if (Helpers.IsLimitUpOrLimitDown(value1, upperLimitPrice, lowerLimitPrice))
+                            if (Helpers.IsLimitUpOrLimitDown(shownPrice, upperLimitPrice, lowerLimitPrice))
                             {
                                 //涨跌停时下划虚线
                                 item.isUnderline = true;
