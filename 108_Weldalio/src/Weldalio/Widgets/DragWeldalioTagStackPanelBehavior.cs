@@ -115,12 +115,12 @@ namespace Weldalio.Widgets
             // and its right margin; the Y coordinate stays 0.
             popup.PlacementRectangle = new System.Windows.Rect(point.X >= this.AssociatedObject.MaxWidth - target_item.ActualWidth ? this.AssociatedObject.MaxWidth - target_item.ActualWidth - this.target_item.BlockButton.Margin.Right : point.X - offPoint.X, 0,
                 popupSize.Width, popupSize.Height);
-            var point2 = e.GetPosition(this.AssociatedObject);
+            var hitPoint = e.GetPosition(this.AssociatedObject);
 
             // The hit test uses the grab's Y and the current X, so vertical movement does not
             // change which tab is under the drag.
-            point2.Y = offPoint.Y;
-            var inputElement = this.AssociatedObject.InputHitTest(point2);
+            hitPoint.Y = offPoint.Y;
+            var inputElement = this.AssociatedObject.InputHitTest(hitPoint);
             if (inputElement != null)
             {
                 if (inputElement is DependencyObject dependencyObject)
