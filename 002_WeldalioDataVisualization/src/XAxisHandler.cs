@@ -90,15 +90,14 @@ namespace Weldalio.DataVisualization
             // the left edge and the last index on the right edge. Example: width 600 with 5 scales
             // puts index 2 at x = 300. A single scale divides by 1 so the divisor is never zero.
             var increament = GetScalesCount() == 1 ? width * index / 1 : width * index / (GetScalesCount() - 1);
-            var point1X = 0d;
-            // The axis roles are swapped here: the "Y" names hold horizontal values and the "X"
-            // names hold vertical values. Point is built as (point1Y, point1X), so the line runs
-            // from the top to the bottom of the plot area at x = increament.
-            var point1Y = increament;
-            var point2X = height;
-            var point2Y = increament;
-            var point1 = OffestPoint(new Point(point1Y, point1X), PlotAreaData.GetPlotArea());
-            var point2 = OffestPoint(new Point(point2Y, point2X), PlotAreaData.GetPlotArea());
+            var topY = 0d;
+            // Point is built as (topX, topY), so the line runs from the top to the bottom of the
+            // plot area at x = increament.
+            var topX = increament;
+            var bottomY = height;
+            var bottomX = increament;
+            var point1 = OffestPoint(new Point(topX, topY), PlotAreaData.GetPlotArea());
+            var point2 = OffestPoint(new Point(bottomX, bottomY), PlotAreaData.GetPlotArea());
             return new Tuple<System.Windows.Point, System.Windows.Point>(point1, point2);
         }
 
@@ -109,12 +108,12 @@ namespace Weldalio.DataVisualization
             // This line sits RightTagWidth beyond the plot width, so it can fall outside the plot
             // area rectangle.
             var increament = width + PlotAreaData.RightTagWidth;
-            var point1X = 0d;
-            var point1Y = increament;
-            var point2X = height;
-            var point2Y = increament;
-            var point1 = OffestPoint(new Point(point1Y, point1X), PlotAreaData.GetPlotArea());
-            var point2 = OffestPoint(new Point(point2Y, point2X), PlotAreaData.GetPlotArea());
+            var topY = 0d;
+            var topX = increament;
+            var bottomY = height;
+            var bottomX = increament;
+            var point1 = OffestPoint(new Point(topX, topY), PlotAreaData.GetPlotArea());
+            var point2 = OffestPoint(new Point(bottomX, bottomY), PlotAreaData.GetPlotArea());
             return new Tuple<Point, Point>(point1, point2);
         }
 
