@@ -158,18 +158,18 @@ namespace Weldalio.Widgets
                 return false;
             }
             
-            LineGeometry lineGeometry1 = new LineGeometry(this.point1, this.point2);
+            LineGeometry firstLegGeometry = new LineGeometry(this.point1, this.point2);
             
-            LineGeometry lineGeometry2 = new LineGeometry(this.point2, this.point3);
+            LineGeometry secondLegGeometry = new LineGeometry(this.point2, this.point3);
             
-            LineGeometry lineGeometry3 = new LineGeometry(this.point3, this.point4);
+            LineGeometry thirdLegGeometry = new LineGeometry(this.point3, this.point4);
 
             // Hit testing uses a pen of LineHitTestWidth, which can be wider than the drawn line,
             // so clicks near a segment still register. Short-circuit OR stops at the first segment
             // hit.
-            return lineGeometry1.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point) ||
-                lineGeometry2.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point) ||
-                lineGeometry3.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point);
+            return firstLegGeometry.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point) ||
+                secondLegGeometry.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point) ||
+                thirdLegGeometry.StrokeContains(Factory.CreateFrozenPen(Brushes.Black, this.LineHitTestWidth), point);
         }
         
         public override PropertiesGraphicsBase CreateSerializedObject()
