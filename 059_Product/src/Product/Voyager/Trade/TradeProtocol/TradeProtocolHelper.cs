@@ -145,11 +145,11 @@ namespace Product.Voyager.Trade.TradeProtocol
             var securities = await Singleton<SecurityService>.GetInstance().GetSecuritiesAsync(lstCode, lstMarket);
             return securities;
         }
-        internal static void handle_request_HQ_securities_realtime(XmlDocument user_data, RealtimeReplyData data2,
+        internal static void handle_request_HQ_securities_realtime(XmlDocument user_data, RealtimeReplyData realtimeReply,
             string period, bool is_push)
         {
             double dblValue = 0;
-            var data = data2 as Weldalio.Core.RealtimeReplyData;
+            var data = realtimeReply as Weldalio.Core.RealtimeReplyData;
             var xmlDoc = user_data;
             //<reply status="success"
             //  hqsvrtime = "1467353753492" > 
