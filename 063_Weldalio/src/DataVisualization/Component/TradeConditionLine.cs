@@ -839,7 +839,7 @@ namespace Weldalio.DataVisualization.Component
                             _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter { rect = rect, pen = new Pen(Brushes[BrushKeys.T2], 0.1), brush = Brushes[BrushKeys.T2] },
                                 new FormattedTextPoint(new Point(_isShowLeft ? plotArea.Left - formattedText.Width - leftRightPadding_two : plotArea.Right + leftRightPadding_two, y + 1), formattedText));
                             _positionVisual.ListLineParameter.Add(new LineParameter(Pens.MakePen(TradeConfing.TrendEndalriVo.BrushKey, TradeConfing.TrendEndalriVo.LineThickness, TradeConfing.TrendEndalriVo.Opacity, item.isFullLine ? DashStyles.Solid : new DashStyle(new List<double> { 3, 6 }, 2)), new Point(plotArea.Left, mouseY), new Point(plotArea.Right, mouseY), false));
-                            var text = (item.Data as EndalriVo).xiaDanTradeData.order_direct == "B" ? Languages.GetCurrentLanguageText("买入", false, false) : Languages.GetCurrentLanguageText("卖出", false, false);
+                            var directionLabel = (item.Data as EndalriVo).xiaDanTradeData.order_direct == "B" ? Languages.GetCurrentLanguageText("买入", false, false) : Languages.GetCurrentLanguageText("卖出", false, false);
                             if (_isShowMessage && item.isFullLine)
                             {
                                 // The amount shown is price times order quantity; 10.5 × 200 gives
@@ -848,7 +848,7 @@ namespace Weldalio.DataVisualization.Component
                                 var cancelText = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("撤单", false, false) ?? "", (item.Data as EndalriVo).isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                                 // UintTenThousand selects the quantity label; when it is off, the
                                 // amount label is used.
-                                var orderText = Fonts.MakeFormattedText(TradeConfing.TrendEndalriVo.UintTenThousand ? $"{text}{Languages.GetCurrentLanguageText("数量", false, false)}:{(item.Data as EndalriVo).xiaDanTradeData.wtsl}" : (text + Languages.GetCurrentLanguageText("金额", false, false) + ":" + Helpers.ConverVolumeToString(volume, 1, 1, "F2")),
+                                var orderText = Fonts.MakeFormattedText(TradeConfing.TrendEndalriVo.UintTenThousand ? $"{directionLabel}{Languages.GetCurrentLanguageText("数量", false, false)}:{(item.Data as EndalriVo).xiaDanTradeData.wtsl}" : (directionLabel + Languages.GetCurrentLanguageText("金额", false, false) + ":" + Helpers.ConverVolumeToString(volume, 1, 1, "F2")),
                                     (item.Data as EndalriVo).isMouseEnterMessage ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                                 var isLock = TradeConfing.TrendEndalriVo.IsLock ? Languages.GetCurrentLanguageText("单击后解锁，可拖动", false, false) : Languages.GetCurrentLanguageText("单击后锁定，不可拖动", false, false);
                                 var lockTipText = Fonts.MakeFormattedText(isLock ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
@@ -949,7 +949,7 @@ namespace Weldalio.DataVisualization.Component
                             }
                             else
                             {
-                                FormattedText directionText = Fonts.MakeFormattedText(text ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                                FormattedText directionText = Fonts.MakeFormattedText(directionLabel ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                                 double thickness = 1;
                                 start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - directionText.Width - 6 - 14, y, thickness);
                                 end = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + directionText.Width + 6 + 14 : plotArea.Right - 6, y + directionText.Height + 2, thickness);
@@ -1002,7 +1002,7 @@ namespace Weldalio.DataVisualization.Component
             DrawPriceBlock(price, y);
             DrawPriceLine(item.isFullLine, mouseY);
             EndalriVo lineData = (item.Data as EndalriVo); 
-            var text = lineData.ConditionOrderData.Operation == "B" ? Languages.GetCurrentLanguageText("条件买入", false, false) : Languages.GetCurrentLanguageText("条件卖出", false, false);
+            var directionLabel = lineData.ConditionOrderData.Operation == "B" ? Languages.GetCurrentLanguageText("条件买入", false, false) : Languages.GetCurrentLanguageText("条件卖出", false, false);
             var plotArea = Containers.GetPlotAreaData().GetPlotArea();
             // Widening by TagWidth makes right-side condition labels extend over the tag area,
             // which MakeHitTest matches.
@@ -1012,7 +1012,7 @@ namespace Weldalio.DataVisualization.Component
 
                 var cancelText = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("取消", false, false) ?? "", 
                     lineData.isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
-                var orderText = Fonts.MakeFormattedText(price + " " + text + ":" + GetAmountInfo(lineData),
+                var orderText = Fonts.MakeFormattedText(price + " " + directionLabel + ":" + GetAmountInfo(lineData),
                     lineData.isMouseEnterMessage ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                 var isLock = TradeConfing.TrendEndalriVo.IsLock ? Languages.GetCurrentLanguageText("单击后解锁，可拖动", false, false) : Languages.GetCurrentLanguageText("单击后锁定，不可拖动", false, false);
                 var lockTipText = Fonts.MakeFormattedText(isLock ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
@@ -1079,7 +1079,7 @@ namespace Weldalio.DataVisualization.Component
             }
             else
             {
-                FormattedText directionText = Fonts.MakeFormattedText(text ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
+                FormattedText directionText = Fonts.MakeFormattedText(directionLabel ?? "", SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
 
                 double thickness = 1;
                 var start = ChartHelpers.FixLinePointsByBorderThickness(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - directionText.Width - 6 - 14, y, thickness);
@@ -1216,10 +1216,10 @@ namespace Weldalio.DataVisualization.Component
                     {
                         y = Containers.GetPlotAreaData().GetPlotArea().Bottom - 16;
                     }
-                    var text = (itemdata as EndalriVo).xiaDanTradeData.order_direct == "B" ? Languages.GetCurrentLanguageText("买入", false, false) : Languages.GetCurrentLanguageText("卖出", false, false);
+                    var directionLabel = (itemdata as EndalriVo).xiaDanTradeData.order_direct == "B" ? Languages.GetCurrentLanguageText("买入", false, false) : Languages.GetCurrentLanguageText("卖出", false, false);
                     var volume = (itemdata as EndalriVo).xiaDanTradeData.price * (itemdata as EndalriVo).xiaDanTradeData.wtsl;
                     var cancelText = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("撤单", false, false) ?? "", (itemdata as EndalriVo).isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
-                    var orderText = Fonts.MakeFormattedText(TradeConfing.TrendEndalriVo.UintTenThousand ? $"{text}{Languages.GetCurrentLanguageText("数量", false, false)}:{(itemdata as EndalriVo).xiaDanTradeData.wtsl}" : (text + Languages.GetCurrentLanguageText("金额", false, false) + ":" + Helpers.ConverVolumeToString(volume, 1, 1, "F2")),
+                    var orderText = Fonts.MakeFormattedText(TradeConfing.TrendEndalriVo.UintTenThousand ? $"{directionLabel}{Languages.GetCurrentLanguageText("数量", false, false)}:{(itemdata as EndalriVo).xiaDanTradeData.wtsl}" : (directionLabel + Languages.GetCurrentLanguageText("金额", false, false) + ":" + Helpers.ConverVolumeToString(volume, 1, 1, "F2")),
                         (itemdata as EndalriVo).isMouseEnterMessage ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
                     Point start = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + 12 + 14 : plotArea.Right - orderText.Width - cancelText.Width - 12 - 14 - 10, y);
                     Point end = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + orderText.Width + 12 + 10 + 14 : plotArea.Right - cancelText.Width - 12 - 14, y + orderText.Height + 2);
@@ -1306,9 +1306,9 @@ namespace Weldalio.DataVisualization.Component
                     // If a condition line has no entrust data, the whole hit test stops and
                     // reports a miss for all remaining lines.
                     if (data == null) return false;
-                    var text = data.ConditionOrderData.Operation == "B" ? Languages.GetCurrentLanguageText("条件买入", false, false) : Languages.GetCurrentLanguageText("条件卖出", false, false);
+                    var directionLabel = data.ConditionOrderData.Operation == "B" ? Languages.GetCurrentLanguageText("条件买入", false, false) : Languages.GetCurrentLanguageText("条件卖出", false, false);
                     var cancelText = Fonts.MakeFormattedText(Languages.GetCurrentLanguageText("取消", false, false) ?? "", data.isMouseEnter ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
-                    var orderText = Fonts.MakeFormattedText(priceString + " " + text + ":" + GetAmountInfo(data),
+                    var orderText = Fonts.MakeFormattedText(priceString + " " + directionLabel + ":" + GetAmountInfo(data),
                         data.isMouseEnterMessage ? SolidColorBrushes[BrushKeys.C1] : SolidColorBrushes[BrushKeys.C2], Fonts.Smaller);
 
                     // Condition labels span the plot area plus the right tag area. This matches
