@@ -140,24 +140,24 @@ namespace Battlefield.Standard.Widgets
             ContextMenu menu = new ContextMenu();
 
 
-            MenuItem item1 = new MenuItem();
+            MenuItem quickBidItem = new MenuItem();
             // Headers are resource references, so they follow the active language and skin
             // resources without rebuilding the menu.
-            item1.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.QuickBid");
+            quickBidItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.QuickBid");
             
-            item1.Click += new RoutedEventHandler((sender, e) =>
+            quickBidItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_MAIRU");
                     });
-            menu.Items.Add(item1);
+            menu.Items.Add(quickBidItem);
 
-            MenuItem item2 = new MenuItem();
-            item2.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.QuickAsk");
-            item2.Click += new RoutedEventHandler((sender, e) =>
+            MenuItem quickAskItem = new MenuItem();
+            quickAskItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.QuickAsk");
+            quickAskItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_MAICHU");
                     });
-            menu.Items.Add(item2);
+            menu.Items.Add(quickAskItem);
             #region 市价买入卖出
             // Only the quick bid and quick ask items exist without this config flag. The market,
             // bulk, margin/credit and cancel groups all sit inside it, so each inner capability
@@ -165,27 +165,27 @@ namespace Battlefield.Standard.Widgets
             if (Weldalio.Sdk.Helpers.GetSpecialConfig(Functions.ShiJiaWeiTuoOutside))
             {
                 #region 市价买入
-                Separator separator1 = new Separator();
-                SeparatorExtension.SetBackgroundKey(separator1, BrushKeys.Border);
-                menu.Items.Add(separator1);
-                MenuItem item3 = new MenuItem();
-                item3.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.ShijiaBid");
-                item3.Click += new RoutedEventHandler((sender, e) =>
+                Separator marketSeparator = new Separator();
+                SeparatorExtension.SetBackgroundKey(marketSeparator, BrushKeys.Border);
+                menu.Items.Add(marketSeparator);
+                MenuItem marketBidItem = new MenuItem();
+                marketBidItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.ShijiaBid");
+                marketBidItem.Click += new RoutedEventHandler((sender, e) =>
                 {
                     QuickXiaDan("XD_SJMAIRU");
                 });
-                menu.Items.Add(item3);
+                menu.Items.Add(marketBidItem);
                 #endregion
 
                 #region 市价卖出
-                MenuItem item4 = new MenuItem();
-                item4.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.ShijiaAsk");
+                MenuItem marketAskItem = new MenuItem();
+                marketAskItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.ShijiaAsk");
 
-                item4.Click += new RoutedEventHandler((sender, e) =>
+                marketAskItem.Click += new RoutedEventHandler((sender, e) =>
                 {
                     QuickXiaDan("XD_SJMAICHU");
                 });
-                menu.Items.Add(item4);
+                menu.Items.Add(marketAskItem);
                 #endregion
 
                 
@@ -194,137 +194,137 @@ namespace Battlefield.Standard.Widgets
                 if (Weldalio.Sdk.trade_commands.instance.IsSupportBulkTrade)
                 {
                     #region 批量买入
-                    Separator separator2 = new Separator();
-                    SeparatorExtension.SetBackgroundKey(separator2, BrushKeys.Border);
-                    menu.Items.Add(separator2);
+                    Separator bulkSeparator = new Separator();
+                    SeparatorExtension.SetBackgroundKey(bulkSeparator, BrushKeys.Border);
+                    menu.Items.Add(bulkSeparator);
 
-                    MenuItem item11 = new MenuItem();
-                    item11.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.PiLiangBid");
+                    MenuItem bulkBidItem = new MenuItem();
+                    bulkBidItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.PiLiangBid");
 
-                    item11.Click += new RoutedEventHandler((sender, e) =>
+                    bulkBidItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_PLMAIRU");
                     });
-                    menu.Items.Add(item11);
+                    menu.Items.Add(bulkBidItem);
                     #endregion
 
                     #region 批量卖出
-                    MenuItem item12 = new MenuItem();
-                    item12.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.PiLiangAsk");
+                    MenuItem bulkAskItem = new MenuItem();
+                    bulkAskItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.PiLiangAsk");
 
-                    item12.Click += new RoutedEventHandler((sender, e) =>
+                    bulkAskItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_PLMAICHU");
                     });
-                    menu.Items.Add(item12);
+                    menu.Items.Add(bulkAskItem);
                     #endregion
                 }
                 if (Weldalio.Sdk.trade_commands.instance.IsSupportRZRQ)
                 {
                     #region 融资融券买入卖出
                     #region 融资买入
-                    Separator separator13 = new Separator();
-                    SeparatorExtension.SetBackgroundKey(separator13, BrushKeys.Border);
-                    menu.Items.Add(separator13);
+                    Separator financingSeparator = new Separator();
+                    SeparatorExtension.SetBackgroundKey(financingSeparator, BrushKeys.Border);
+                    menu.Items.Add(financingSeparator);
 
-                    MenuItem item13 = new MenuItem();
-                    item13.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.RongZiBid");
+                    MenuItem financingBidItem = new MenuItem();
+                    financingBidItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.RongZiBid");
 
-                    item13.Click += new RoutedEventHandler((sender, e) =>
+                    financingBidItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_RZMAIRU");
                     });
-                    menu.Items.Add(item13);
+                    menu.Items.Add(financingBidItem);
                     #endregion
 
                     #region 融券卖出
-                    MenuItem item14 = new MenuItem();
-                    item14.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.RongQuanAsk");
+                    MenuItem shortSellAskItem = new MenuItem();
+                    shortSellAskItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.RongQuanAsk");
 
-                    item14.Click += new RoutedEventHandler((sender, e) =>
+                    shortSellAskItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_RQMAICHU");
                     });
-                    menu.Items.Add(item14);
+                    menu.Items.Add(shortSellAskItem);
                     #endregion
 
                     #region 信用买入
-                    Separator separator15 = new Separator();
-                    SeparatorExtension.SetBackgroundKey(separator15, BrushKeys.Border);
-                    menu.Items.Add(separator15);
+                    Separator creditSeparator = new Separator();
+                    SeparatorExtension.SetBackgroundKey(creditSeparator, BrushKeys.Border);
+                    menu.Items.Add(creditSeparator);
 
-                    MenuItem item15 = new MenuItem();
-                    item15.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.XingYongBid");
+                    MenuItem creditBidItem = new MenuItem();
+                    creditBidItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.XingYongBid");
 
-                    item15.Click += new RoutedEventHandler((sender, e) =>
+                    creditBidItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_XYMAIRU");
                     });
-                    menu.Items.Add(item15);
+                    menu.Items.Add(creditBidItem);
                     #endregion
 
                     #region 信用卖出
-                    MenuItem item16 = new MenuItem();
-                    item16.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.XingYongAsk");
-                    item16.Click += new RoutedEventHandler((sender, e) =>
+                    MenuItem creditAskItem = new MenuItem();
+                    creditAskItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.XingYongAsk");
+                    creditAskItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_XYMAICHU");
                     });
-                    menu.Items.Add(item16);
+                    menu.Items.Add(creditAskItem);
                     #endregion
                     #endregion
 
                     #region 卖券买券还款
-                    Separator separator17 = new Separator();
-                    SeparatorExtension.SetBackgroundKey(separator17, BrushKeys.Border);
-                    menu.Items.Add(separator17);
+                    Separator repaySeparator = new Separator();
+                    SeparatorExtension.SetBackgroundKey(repaySeparator, BrushKeys.Border);
+                    menu.Items.Add(repaySeparator);
                     #region 卖券还款
-                    MenuItem item17 = new MenuItem();
-                    item17.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.MaiQuanHK");
+                    MenuItem sellToRepayItem = new MenuItem();
+                    sellToRepayItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.MaiQuanHK");
 
-                    item17.Click += new RoutedEventHandler((sender, e) =>
+                    sellToRepayItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_MQHK");
                     });
-                    menu.Items.Add(item17);
+                    menu.Items.Add(sellToRepayItem);
                     #endregion
 
                     #region 买券还券
-                    MenuItem item18 = new MenuItem();
-                    item18.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.MaiQuanHQ");
+                    MenuItem buyToReturnItem = new MenuItem();
+                    buyToReturnItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.MaiQuanHQ");
 
-                    item18.Click += new RoutedEventHandler((sender, e) =>
+                    buyToReturnItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_MQHQ");
                     });
-                    menu.Items.Add(item18);
+                    menu.Items.Add(buyToReturnItem);
                     #endregion
                     #endregion
 
                     #region 普通买入卖出
-                    Separator separator19 = new Separator();
-                    SeparatorExtension.SetBackgroundKey(separator19, BrushKeys.Border);
-                    menu.Items.Add(separator19);
+                    Separator plainSeparator = new Separator();
+                    SeparatorExtension.SetBackgroundKey(plainSeparator, BrushKeys.Border);
+                    menu.Items.Add(plainSeparator);
                     #region 普通买入
-                    MenuItem item19 = new MenuItem();
-                    item19.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.PuTongBid");
+                    MenuItem plainBidItem = new MenuItem();
+                    plainBidItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.PuTongBid");
 
-                    item19.Click += new RoutedEventHandler((sender, e) =>
+                    plainBidItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_PTMAIRU");
                     });
-                    menu.Items.Add(item19);
+                    menu.Items.Add(plainBidItem);
                     #endregion
 
                     #region 普通卖出
-                    MenuItem item20 = new MenuItem();
-                    item20.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.PuTongAsk");
+                    MenuItem plainAskItem = new MenuItem();
+                    plainAskItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.PuTongAsk");
 
-                    item20.Click += new RoutedEventHandler((sender, e) =>
+                    plainAskItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_PTMAICHU");
                     });
-                    menu.Items.Add(item20);
+                    menu.Items.Add(plainAskItem);
                     #endregion
                     #endregion
                 }
@@ -332,16 +332,16 @@ namespace Battlefield.Standard.Widgets
                 if (Weldalio.Sdk.trade_commands.instance.IsSupportOrderCancel)
                 {
                     #region 撤单
-                    Separator separator5 = new Separator();
-                    SeparatorExtension.SetBackgroundKey(separator5, BrushKeys.Border);
-                    menu.Items.Add(separator5);
-                    MenuItem item5 = new MenuItem();
-                    item5.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.CheDan");
-                    item5.Click += new RoutedEventHandler((sender, e) =>
+                    Separator cancelSeparator = new Separator();
+                    SeparatorExtension.SetBackgroundKey(cancelSeparator, BrushKeys.Border);
+                    menu.Items.Add(cancelSeparator);
+                    MenuItem cancelOrderItem = new MenuItem();
+                    cancelOrderItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.CheDan");
+                    cancelOrderItem.Click += new RoutedEventHandler((sender, e) =>
                     {
                         QuickXiaDan("XD_CHEDAN");
                     });
-                    menu.Items.Add(item5);
+                    menu.Items.Add(cancelOrderItem);
                     #endregion
                 }
             }
