@@ -274,10 +274,10 @@ namespace Weldalio.DataVisualization
                 {
                     // The popup first tries the right edge of the item, overlapping it by 2 px. If
                     // that does not fit, it falls back to the left side.
-                    var p1 = new CustomPopupPlacement(new Point(targetSize.Width - 2, 0), PopupPrimaryAxis.Horizontal);
-                    var p2 = new CustomPopupPlacement(new Point(-size.Width + 2, 0), PopupPrimaryAxis.Horizontal);
+                    var rightPlacement = new CustomPopupPlacement(new Point(targetSize.Width - 2, 0), PopupPrimaryAxis.Horizontal);
+                    var leftPlacement = new CustomPopupPlacement(new Point(-size.Width + 2, 0), PopupPrimaryAxis.Horizontal);
 
-                    return new CustomPopupPlacement[] { p1, p2 };
+                    return new CustomPopupPlacement[] { rightPlacement, leftPlacement };
                 };
             }
             popups[index - 1].StaysOpen = true;
@@ -442,18 +442,18 @@ namespace Weldalio.DataVisualization
                     break;
                 case LayoutType.ColFixed:
                     //最小公倍数
-                    var row2 = CommonHelpers.GetLeastCommonMultiple(layout.Row, layout.Col);
-                    gird.set_grid_column_row(2, row2);
+                    var gridRowCount = CommonHelpers.GetLeastCommonMultiple(layout.Row, layout.Col);
+                    gird.set_grid_column_row(2, gridRowCount);
                     gird.ColumnDefinitions[0].Width = new GridLength(50, GridUnitType.Star);
                     gird.ColumnDefinitions[1].Width = new GridLength(50, GridUnitType.Star);
-                    for (int i = 0; i < row2; i++)
+                    for (int i = 0; i < gridRowCount; i++)
                     {
                         gird.RowDefinitions[i].Height = new GridLength(50, GridUnitType.Star);
                     }
 
-                    int index1 = 0;
-                    int r11 = row2 / layout.Row;
-                    int r12 = row2 / layout.Col;
+                    int colFixedIndex = 0;
+                    int leftRowSpan = gridRowCount / layout.Row;
+                    int rightRowSpan = gridRowCount / layout.Col;
                     // Charts are placed alternately into the left and right columns, so
                     // listAllWidget order is left0, right0, left1, right1 and so on until the
                     // longer column runs out. Save and the INI keys rely on this same index order.
@@ -461,52 +461,52 @@ namespace Weldalio.DataVisualization
                     {
                         if (i < layout.Row)
                         {
-                            Grid.SetRow(listAllWidget[index1].Parent as Border, i * r11);
-                            Grid.SetColumn(listAllWidget[index1].Parent as Border, 0);
-                            Grid.SetRowSpan(listAllWidget[index1].Parent as Border, r11);
-                            Grid.SetColumnSpan(listAllWidget[index1].Parent as Border, 1);
-                            index1++;
+                            Grid.SetRow(listAllWidget[colFixedIndex].Parent as Border, i * leftRowSpan);
+                            Grid.SetColumn(listAllWidget[colFixedIndex].Parent as Border, 0);
+                            Grid.SetRowSpan(listAllWidget[colFixedIndex].Parent as Border, leftRowSpan);
+                            Grid.SetColumnSpan(listAllWidget[colFixedIndex].Parent as Border, 1);
+                            colFixedIndex++;
                         }
                         if (i < layout.Col)
                         {
-                            Grid.SetRow(listAllWidget[index1].Parent as Border, i * r12);
-                            Grid.SetColumn(listAllWidget[index1].Parent as Border, 1);
-                            Grid.SetRowSpan(listAllWidget[index1].Parent as Border, r12);
-                            Grid.SetColumnSpan(listAllWidget[index1].Parent as Border, 1);
-                            index1++;
+                            Grid.SetRow(listAllWidget[colFixedIndex].Parent as Border, i * rightRowSpan);
+                            Grid.SetColumn(listAllWidget[colFixedIndex].Parent as Border, 1);
+                            Grid.SetRowSpan(listAllWidget[colFixedIndex].Parent as Border, rightRowSpan);
+                            Grid.SetColumnSpan(listAllWidget[colFixedIndex].Parent as Border, 1);
+                            colFixedIndex++;
                         }
                     }
                     break;
                 case LayoutType.RowFixed:
                     //最小公倍数
-                    var col2 = CommonHelpers.GetLeastCommonMultiple(layout.Row, layout.Col);
-                    gird.set_grid_column_row(col2, 2);
+                    var gridColumnCount = CommonHelpers.GetLeastCommonMultiple(layout.Row, layout.Col);
+                    gird.set_grid_column_row(gridColumnCount, 2);
                     gird.RowDefinitions[0].Height = new GridLength(50, GridUnitType.Star);
                     gird.RowDefinitions[1].Height = new GridLength(50, GridUnitType.Star);
-                    for (int i = 0; i < col2; i++)
+                    for (int i = 0; i < gridColumnCount; i++)
                     {
                         gird.ColumnDefinitions[i].Width = new GridLength(50, GridUnitType.Star);
                     }
-                    int index2 = 0;
-                    var r2 = col2 / layout.Row;
+                    int rowFixedIndex = 0;
+                    var topColumnSpan = gridColumnCount / layout.Row;
                    
 
                     for (int i = 0; i < layout.Row; i++)
                     {
-                        Grid.SetRow(listAllWidget[index2].Parent as Border, 0);
-                        Grid.SetColumn(listAllWidget[index2].Parent as Border, i * r2);
-                        Grid.SetColumnSpan(listAllWidget[index2].Parent as Border, r2);
-                        Grid.SetRowSpan(listAllWidget[index2].Parent as Border, 1);
-                        index2++;
+                        Grid.SetRow(listAllWidget[rowFixedIndex].Parent as Border, 0);
+                        Grid.SetColumn(listAllWidget[rowFixedIndex].Parent as Border, i * topColumnSpan);
+                        Grid.SetColumnSpan(listAllWidget[rowFixedIndex].Parent as Border, topColumnSpan);
+                        Grid.SetRowSpan(listAllWidget[rowFixedIndex].Parent as Border, 1);
+                        rowFixedIndex++;
                     }
-                    var r22 = col2 / layout.Col;
+                    var bottomColumnSpan = gridColumnCount / layout.Col;
                     for (int i = 0; i < layout.Col; i++)
                     {
-                        Grid.SetRow(listAllWidget[index2].Parent as Border, 1);
-                        Grid.SetColumn(listAllWidget[index2].Parent as Border, i * r22);
-                        Grid.SetColumnSpan(listAllWidget[index2].Parent as Border, r22);
-                        Grid.SetRowSpan(listAllWidget[index2].Parent as Border, 1);
-                        index2++;
+                        Grid.SetRow(listAllWidget[rowFixedIndex].Parent as Border, 1);
+                        Grid.SetColumn(listAllWidget[rowFixedIndex].Parent as Border, i * bottomColumnSpan);
+                        Grid.SetColumnSpan(listAllWidget[rowFixedIndex].Parent as Border, bottomColumnSpan);
+                        Grid.SetRowSpan(listAllWidget[rowFixedIndex].Parent as Border, 1);
+                        rowFixedIndex++;
                     }
                     break;
                 case LayoutType.BigSmall:
@@ -522,42 +522,42 @@ namespace Weldalio.DataVisualization
                     gird.RowDefinitions[0].Height = new GridLength(50, GridUnitType.Star);
                     gird.RowDefinitions[1].Height = new GridLength(50, GridUnitType.Star);
                     gird.RowDefinitions[2].Height = new GridLength(50, GridUnitType.Star);
-                    int index3 = 0;
+                    int bigSmallIndex = 0;
 
-                    Grid.SetRow(listAllWidget[index3].Parent as Border, 0);
-                    Grid.SetColumn(listAllWidget[index3].Parent as Border, 0);
-                    Grid.SetColumnSpan(listAllWidget[index3].Parent as Border, 2);
-                    Grid.SetRowSpan(listAllWidget[index3].Parent as Border, 2);
-                    index3++;
+                    Grid.SetRow(listAllWidget[bigSmallIndex].Parent as Border, 0);
+                    Grid.SetColumn(listAllWidget[bigSmallIndex].Parent as Border, 0);
+                    Grid.SetColumnSpan(listAllWidget[bigSmallIndex].Parent as Border, 2);
+                    Grid.SetRowSpan(listAllWidget[bigSmallIndex].Parent as Border, 2);
+                    bigSmallIndex++;
 
-                    Grid.SetRow(listAllWidget[index3].Parent as Border, 0);
-                    Grid.SetColumn(listAllWidget[index3].Parent as Border, 2);
-                    Grid.SetColumnSpan(listAllWidget[index3].Parent as Border, 1);
-                    Grid.SetRowSpan(listAllWidget[index3].Parent as Border, 1);
-                    index3++;
+                    Grid.SetRow(listAllWidget[bigSmallIndex].Parent as Border, 0);
+                    Grid.SetColumn(listAllWidget[bigSmallIndex].Parent as Border, 2);
+                    Grid.SetColumnSpan(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    Grid.SetRowSpan(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    bigSmallIndex++;
 
-                    Grid.SetRow(listAllWidget[index3].Parent as Border, 1);
-                    Grid.SetColumn(listAllWidget[index3].Parent as Border, 2);
-                    Grid.SetColumnSpan(listAllWidget[index3].Parent as Border, 1);
-                    Grid.SetRowSpan(listAllWidget[index3].Parent as Border, 1);
-                    index3++;
+                    Grid.SetRow(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    Grid.SetColumn(listAllWidget[bigSmallIndex].Parent as Border, 2);
+                    Grid.SetColumnSpan(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    Grid.SetRowSpan(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    bigSmallIndex++;
 
-                    Grid.SetRow(listAllWidget[index3].Parent as Border, 2);
-                    Grid.SetColumn(listAllWidget[index3].Parent as Border, 0);
-                    Grid.SetColumnSpan(listAllWidget[index3].Parent as Border, 1);
-                    Grid.SetRowSpan(listAllWidget[index3].Parent as Border, 1);
-                    index3++;
+                    Grid.SetRow(listAllWidget[bigSmallIndex].Parent as Border, 2);
+                    Grid.SetColumn(listAllWidget[bigSmallIndex].Parent as Border, 0);
+                    Grid.SetColumnSpan(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    Grid.SetRowSpan(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    bigSmallIndex++;
 
-                    Grid.SetRow(listAllWidget[index3].Parent as Border, 2);
-                    Grid.SetColumn(listAllWidget[index3].Parent as Border, 1);
-                    Grid.SetColumnSpan(listAllWidget[index3].Parent as Border, 1);
-                    Grid.SetRowSpan(listAllWidget[index3].Parent as Border, 1);
-                    index3++;
+                    Grid.SetRow(listAllWidget[bigSmallIndex].Parent as Border, 2);
+                    Grid.SetColumn(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    Grid.SetColumnSpan(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    Grid.SetRowSpan(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    bigSmallIndex++;
 
-                    Grid.SetRow(listAllWidget[index3].Parent as Border, 2);
-                    Grid.SetColumn(listAllWidget[index3].Parent as Border, 2);
-                    Grid.SetColumnSpan(listAllWidget[index3].Parent as Border, 1);
-                    Grid.SetRowSpan(listAllWidget[index3].Parent as Border, 1);
+                    Grid.SetRow(listAllWidget[bigSmallIndex].Parent as Border, 2);
+                    Grid.SetColumn(listAllWidget[bigSmallIndex].Parent as Border, 2);
+                    Grid.SetColumnSpan(listAllWidget[bigSmallIndex].Parent as Border, 1);
+                    Grid.SetRowSpan(listAllWidget[bigSmallIndex].Parent as Border, 1);
 
                     break;
                 default:
