@@ -141,12 +141,10 @@ namespace Weldalio.Widgets
 
                 // Numerator and denominator are both the negated usual forms (n times the
                 // covariance and variance terms), so the signs cancel.
-                Double result1 = (sumx * sumy / time_list.Length - sumxy) / (sumx * sumx / time_list.Length - sumxx);
-                Double result2 = (sumy - result1 * sumx) / time_list.Length;
+                Double slope = (sumx * sumy / time_list.Length - sumxy) / (sumx * sumx / time_list.Length - sumxx);
+                Double intercept = (sumy - slope * sumx) / time_list.Length;
 
-                Tuple<double, double> tupleResult = Tuple.Create(result1, result2);
-
-                return tupleResult;
+                return Tuple.Create(slope, intercept);
 
             }
 
