@@ -248,23 +248,23 @@ namespace Weldalio.DataVisualization.DataHandler
                     continue;
 
                 }
-                var value1 = 0;
-                double value2 = 0.0;
+                var turnCount = 0;
+                double turnPrice = 0.0;
                 // An up count wins over a down count on the same bar; bars with neither still get
                 // an entry with value1 of 0.
                 if (intValue_up[i] > 0)
                 {
-                    value1 = intValue_up[i];
-                    value2 = highList[i];
+                    turnCount = intValue_up[i];
+                    turnPrice = highList[i];
                 }
                 else if (intValue_down[i] > 0)
                 {
-                    value1 = -intValue_down[i];
-                    value2 = lowList[i];
+                    turnCount = -intValue_down[i];
+                    turnPrice = lowList[i];
                 }
                 index_item_data model = new index_item_data();
-                model.value1 = value1;
-                model.value2 = value2;
+                model.value1 = turnCount;
+                model.value2 = turnPrice;
                 kdj_dic[tmpDt] = model;
                 i++;
 
@@ -430,14 +430,14 @@ namespace Weldalio.DataVisualization.DataHandler
             contextMenu = new ContextMenu();
             contextMenu.StaysOpen = true;
 
-            MenuItem item2 = new MenuItem();
-            item2.Header = "九转选股";
-            contextMenu.Items.Add(item2);
-            item2.Click += Item2_Click;
+            MenuItem stockScreenItem = new MenuItem();
+            stockScreenItem.Header = "九转选股";
+            contextMenu.Items.Add(stockScreenItem);
+            stockScreenItem.Click += StockScreenItem_Click;
             return contextMenu;
         }
 
-        private void Item2_Click(object sender, RoutedEventArgs e)
+        private void StockScreenItem_Click(object sender, RoutedEventArgs e)
         {
             KeyboardElfResultCastArgs param = new KeyboardElfResultCastArgs();
             // Opens the stock screen page for the special-market code "102".
