@@ -280,11 +280,11 @@ namespace Module.NewsBox
             {
                 datagrid.SetResourceReference(DataGrid.CellStyleProperty, "constDataGridCellFore");
             };
-            datagrid.Loaded += (s3, e3) =>
+            datagrid.Loaded += (s, e) =>
             {
                 resizeForRR();
             };
-            datagrid.SizeChanged += (s1, e1) =>
+            datagrid.SizeChanged += (s, e) =>
             {
                 resizeForRR();
             };
@@ -417,9 +417,9 @@ namespace Module.NewsBox
             }
             result_request = DataService.Current.Provider.SendRequest(researchreport_info_request);
             // The DoneUI callback runs the parsing and the grid updates on the UI thread.
-            result_request.DoneUI((_, data1) =>
+            result_request.DoneUI((_, reply) =>
             {
-                var data = (data1 as InfoReplyData).data;
+                var data = (reply as InfoReplyData).data;
 
                 var Listdata = new List<InfoReplyDataItem>();
                 this.Listdata = Listdata;
@@ -539,14 +539,14 @@ namespace Module.NewsBox
                     case "org_info":
                         // The width of five wide glyphs at the largest font size sets the cap for
                         // the institution column. The res_info case below uses four glyphs.
-                        var formattedText = OS.make_formatted_text(@"国国国国国", Brushes.White, Weldalio.UI.Theme.GetFontSize("FontSize.Biggest"));
+                        var orgWidthSample = OS.make_formatted_text(@"国国国国国", Brushes.White, Weldalio.UI.Theme.GetFontSize("FontSize.Biggest"));
                         addres = TransClomunLayout("org_info.org_name", "80", i.name,
-                            maxLength: formattedText.Width);
+                            maxLength: orgWidthSample.Width);
                         break;
                     case "res_info":
-                        var formattedText2 = OS.make_formatted_text(@"国国国国", Brushes.White, Weldalio.UI.Theme.GetFontSize("FontSize.Biggest"));
+                        var resWidthSample = OS.make_formatted_text(@"国国国国", Brushes.White, Weldalio.UI.Theme.GetFontSize("FontSize.Biggest"));
                         addres = TransClomunLayout("res_info.res_name", "80", i.name, tI, "res_info.isVislbityV",
-                            maxLength: formattedText2.Width);
+                            maxLength: resWidthSample.Width);
                         break;
                     case "grade_info":
                         addres = TransClomunLayout("grade_info.grade_name", "60", i.name, tI, "grade_info.isVislbityV");
@@ -613,7 +613,7 @@ namespace Module.NewsBox
                 _browser_control = new WebControl(ParentModule);
 
                 web_window.Content = _browser_control;
-                _browser_control.Loaded += (sender1, e1) =>
+                _browser_control.Loaded += (sender, e) =>
                 {
                     // Navigation waits for Loaded because the browser control cannot navigate
                     // before it is in the visual tree.
@@ -624,7 +624,7 @@ namespace Module.NewsBox
                 web_window.Height = 700;
                 web_window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 web_window.Owner = Window.GetWindow(this) as WeldalioWindow;
-                web_window.Loaded += (sender2, e2) =>
+                web_window.Loaded += (sender, e) =>
                 {
                     if (!string.IsNullOrEmpty(name))
                     {
@@ -633,7 +633,7 @@ namespace Module.NewsBox
                         web_window.Title = title;
                     }
                 };
-                web_window.Closed += (sender3, e3) =>
+                web_window.Closed += (sender, e) =>
                 {
                     // On close, the browser is disposed and the field is cleared, so the next
                     // click creates a new window.
