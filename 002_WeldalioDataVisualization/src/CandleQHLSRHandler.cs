@@ -206,17 +206,17 @@ namespace Weldalio.DataVisualization
             DateTime last_time = BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
             DataDic.TryGetValue(last_time, out var lastitem);
 
-            string value1;
-            string value2;
+            string qhl5Text;
+            string qhl10Text;
             if (cur_item != null)
             {
-                value1 = cur_item.value1.ToString("F3");
-                value2 = cur_item.value2.ToString("F3");
+                qhl5Text = cur_item.value1.ToString("F3");
+                qhl10Text = cur_item.value2.ToString("F3");
             }
             else
             {
-                value1 = "--";
-                value2 = "--";
+                qhl5Text = "--";
+                qhl10Text = "--";
             }
 
 
@@ -235,7 +235,7 @@ namespace Weldalio.DataVisualization
                 {
                     changed = cur_item.value1 > lastitem.value1;
                 }
-                MainTitleArgs title = new MainTitleArgs("QHL5:" + value1, lineInfoList[0].ColorIndex, changed, ChartHelpers.DefaultParamThickness);
+                MainTitleArgs title = new MainTitleArgs("QHL5:" + qhl5Text, lineInfoList[0].ColorIndex, changed, ChartHelpers.DefaultParamThickness);
 
                 titleArgsList.Add(title);
             }
@@ -246,7 +246,7 @@ namespace Weldalio.DataVisualization
                 {
                     changed = cur_item.value2 > lastitem.value2;
                 }
-                MainTitleArgs title = new MainTitleArgs("QHL10:" + value2, lineInfoList[1].ColorIndex, changed, ChartHelpers.DefaultParamThickness);
+                MainTitleArgs title = new MainTitleArgs("QHL10:" + qhl10Text, lineInfoList[1].ColorIndex, changed, ChartHelpers.DefaultParamThickness);
 
                 titleArgsList.Add(title);
             }
