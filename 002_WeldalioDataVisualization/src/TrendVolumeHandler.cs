@@ -24,15 +24,15 @@ namespace Weldalio.DataVisualization
         private PolyLineDataSet _volumeSeriesData = new PolyLineDataSet();
         private SortedDictionary<DateTime, index_item_data> _sortedDic = new SortedDictionary<DateTime, index_item_data>();
         private List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
-        private MainTitleArgs titleArgs1 = new MainTitleArgs("成交量", BrushKeys.Gray8, null, ChartHelpers.DefaultThickness);
-        private MainTitleArgs titleArgs2 = new MainTitleArgs("成交量：", BrushKeys.Yellow6, null, ChartHelpers.DefaultParamThickness);
+        private MainTitleArgs nameTitleArgs = new MainTitleArgs("成交量", BrushKeys.Gray8, null, ChartHelpers.DefaultThickness);
+        private MainTitleArgs volumeTitleArgs = new MainTitleArgs("成交量：", BrushKeys.Yellow6, null, ChartHelpers.DefaultParamThickness);
         private List<PointInfo> _listVolumePointsInfo = new List<PointInfo>();
         private List<PointInfo> _listBidPointsInfo = new List<PointInfo>();
 
         public TrendVolumeHandler(ITrendInnerDataProvider trendDataHandler) : base(trendDataHandler)
         {
-            titleArgsList.Add(titleArgs1);
-            titleArgsList.Add(titleArgs2);
+            titleArgsList.Add(nameTitleArgs);
+            titleArgsList.Add(volumeTitleArgs);
             var yAxisHandler = new TrendVolumeYAxisHandler();
             SetYAxisHandler(yAxisHandler);
         }
@@ -154,7 +154,7 @@ namespace Weldalio.DataVisualization
                     {
                         hasAuctionData = true;
                     }
-                    else if (infoDic.TryGetValue(QuoteFields.UsaAfterPrice, out var tempObj12) && BaseDataHandler.TryGetDoubleValue(tempObj12, out zpwppl))
+                    else if (infoDic.TryGetValue(QuoteFields.UsaAfterPrice, out var usaAfterPriceValue) && BaseDataHandler.TryGetDoubleValue(usaAfterPriceValue, out zpwppl))
                     {
                         hasAuctionData = true;
                     }
@@ -531,8 +531,8 @@ namespace Weldalio.DataVisualization
                 colorZone = index.value1 > prevIndex.value1;
             }
 
-            titleArgs2.TitleMsg = "成交量：" + volumetext;
-            titleArgs2.IsRise = colorZone;
+            volumeTitleArgs.TitleMsg = "成交量：" + volumetext;
+            volumeTitleArgs.IsRise = colorZone;
             return titleArgsList;
         }
 
