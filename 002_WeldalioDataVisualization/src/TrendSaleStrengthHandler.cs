@@ -85,9 +85,9 @@ namespace Weldalio.DataVisualization
             {
                 // An item missing either field is skipped for both sides, which keeps the bid and
                 // ask lists aligned.
-                bool r1 = TryGetFieldValueAsDouble(data.field_values, QuoteFields.bid_count, out double bid_count);
-                bool r2 = TryGetFieldValueAsDouble(data.field_values, QuoteFields.ask_count, out double ask_count);
-                if (r1 == false || r2 == false)
+                bool hasBidCount = TryGetFieldValueAsDouble(data.field_values, QuoteFields.bid_count, out double bid_count);
+                bool hasAskCount = TryGetFieldValueAsDouble(data.field_values, QuoteFields.ask_count, out double ask_count);
+                if (hasBidCount == false || hasAskCount == false)
                 {
                     continue;
                 }
@@ -280,11 +280,11 @@ namespace Weldalio.DataVisualization
             // The difference and the long/short ratio both take their colour from the sign of the
             // difference.
             var colorIndex = ConvertWhenByZero(item.value3);
-            var demoTitle2 = new MainTitleArgs($"委差{":"}{cnciIndexValue}", colorIndex, is_cncha_count_rise, ChartHelpers.DefaultParamThickness);
-            titleArgsList.Add(demoTitle2);
+            var diffTitle = new MainTitleArgs($"委差{":"}{cnciIndexValue}", colorIndex, is_cncha_count_rise, ChartHelpers.DefaultParamThickness);
+            titleArgsList.Add(diffTitle);
 
-            var demoTitle3 = new MainTitleArgs($"多空比{":"}{dkIndexValue}", colorIndex, is_dk_count_rise, ChartHelpers.DefaultParamThickness);
-            titleArgsList.Add(demoTitle3);
+            var ratioTitle = new MainTitleArgs($"多空比{":"}{dkIndexValue}", colorIndex, is_dk_count_rise, ChartHelpers.DefaultParamThickness);
+            titleArgsList.Add(ratioTitle);
 
             return titleArgsList;
         }
