@@ -95,9 +95,9 @@ namespace Weldalio.DataVisualization
             }
             #endregion
 
-            double[] res1 = new double[current_close.Count];
-            double[] res2 = new double[current_close.Count];
-            Weldalio.Sdk.Misc.formulas.ZDZB(current_close.ToArray(), res1, res2, paramList[0], paramList[1], paramList[2]);
+            double[] bValues = new double[current_close.Count];
+            double[] dValues = new double[current_close.Count];
+            Weldalio.Sdk.Misc.formulas.ZDZB(current_close.ToArray(), bValues, dValues, paramList[0], paramList[1], paramList[2]);
 
             int i = 0;
             int realStart = 0;
@@ -119,13 +119,13 @@ namespace Weldalio.DataVisualization
 
                 // Candles without a computed value are skipped, so the series and the cache can
                 // hold fewer entries than the visible candles.
-                if (realStart >= res1.Length || realStart == -1)
+                if (realStart >= bValues.Length || realStart == -1)
                 {
                     continue;
                 }
 
 
-                var current_k_data = new index_item_data() { value1 = res1[realStart], value2 = res2[realStart], };
+                var current_k_data = new index_item_data() { value1 = bValues[realStart], value2 = dValues[realStart], };
                 DataDic[CurrentDateTime] = current_k_data;
 
                 _bSeriesData.Points.Add(new PolyLinePoint(current_k_data.value1, CurrentDateTime));
@@ -133,28 +133,28 @@ namespace Weldalio.DataVisualization
             }
 
 
-            double[] res1_toUse;
-            double[] res2_toUse;
+            double[] bValuesShown;
+            double[] dValuesShown;
             try
             {
                 // The Y range uses only the visible slice of results. If IndexOf returns -1, Skip
                 // treats it as zero. Any exception falls back to the full arrays and is reported
                 // to the APM center.
-                res1_toUse = res1.Skip(totalKeys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                res2_toUse = res2.Skip(totalKeys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                bValuesShown = bValues.Skip(totalKeys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                dValuesShown = dValues.Skip(totalKeys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
             }
             catch (Exception ex)
             {
-                res1_toUse = res1;
-                res2_toUse = res2;
+                bValuesShown = bValues;
+                dValuesShown = dValues;
                 StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo()
                 {
                     WidgetName =nameof(CandleZDZBHandler),
                     Business =nameof(CalcZDZBData)
                 },ex);
             }
-            double minValue = GetMinValueFromIndicatorResult(new double[][] { res1_toUse, res2_toUse });
-            double maxValue = GetMaxValueFromIndicatorResult(new double[][] { res1_toUse, res2_toUse });
+            double minValue = GetMinValueFromIndicatorResult(new double[][] { bValuesShown, dValuesShown });
+            double maxValue = GetMaxValueFromIndicatorResult(new double[][] { bValuesShown, dValuesShown });
 
             BaseYAxisHandler.SetYSingleRange(minValue, maxValue);
             BaseYAxisHandler.SetYaSingleRange(minValue, maxValue);
@@ -170,13 +170,13 @@ namespace Weldalio.DataVisualization
             {
                 var time = param.Key;
                 var value = param.Value;
-                var obj = new Newtonsoft.Json.Linq.JObject()
+                var pointJson = new Newtonsoft.Json.Linq.JObject()
                 {
                     ["time"] = time.ToString(),
                     ["B"] = value.value1,
                     ["D"] = value.value2,
                 };
-                jArray.Add(obj);
+                jArray.Add(pointJson);
             }
             return jArray;
         }
@@ -199,7 +199,7 @@ namespace Weldalio.DataVisualization
         void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
 
-            PolylineParameter param1 = new PolylineParameter() { isCandle = true };
+            PolylineParameter lineParameter = new PolylineParameter() { isCandle = true };
 
             List<IndicatorLineInfo> lineInfos = Singleton<IndicatorParamterManager>.GetInstance()
                 .GetLineInfoList(IndicatorKeys.CandleZDZBPack, _candleDataHandler.KlinePeriod);
@@ -209,17 +209,17 @@ namespace Weldalio.DataVisualization
                 return;
             }
 
-            param1.series_pen = lineInfos[index].pen;
+            lineParameter.series_pen = lineInfos[index].pen;
 
-            param1.plot_area = this.plotAreaData.GetPlotArea();
-            param1.series_data = series_data;
-            param1.axis_x = BaseXAxisHandler.GetXAxis();
-            param1.axis_y = BaseYAxisHandler.GetYAxis();
+            lineParameter.plot_area = this.plotAreaData.GetPlotArea();
+            lineParameter.series_data = series_data;
+            lineParameter.axis_x = BaseXAxisHandler.GetXAxis();
+            lineParameter.axis_y = BaseYAxisHandler.GetYAxis();
 
-            param1.stickInterval = _candleDataHandler.GetCandleSeriesData().stickInterval;
-            param1.stickWidth = _candleDataHandler.GetCandleSeriesData().stickWidth;
-            param1.leftDefaultMargin = _candleDataHandler.GetCandleSeriesData().leftDefaultMargin;
-            visualParamList.Add(param1);
+            lineParameter.stickInterval = _candleDataHandler.GetCandleSeriesData().stickInterval;
+            lineParameter.stickWidth = _candleDataHandler.GetCandleSeriesData().stickWidth;
+            lineParameter.leftDefaultMargin = _candleDataHandler.GetCandleSeriesData().leftDefaultMargin;
+            visualParamList.Add(lineParameter);
         }
 
         /// <summary>
@@ -267,8 +267,8 @@ namespace Weldalio.DataVisualization
                 {
                     riseOrFall = null;
                 }
-                MainTitleArgs arg2 = new MainTitleArgs($"B:{k}", lineInfos[0].ColorIndex, riseOrFall, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(arg2);
+                MainTitleArgs bTitle = new MainTitleArgs($"B:{k}", lineInfos[0].ColorIndex, riseOrFall, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(bTitle);
             }
 
             if (lineInfos[1].IsShow)
@@ -281,8 +281,8 @@ namespace Weldalio.DataVisualization
                 {
                     riseOrFall = null;
                 }
-                MainTitleArgs arg3 = new MainTitleArgs($"D:{d}", lineInfos[1].ColorIndex, riseOrFall, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(arg3);
+                MainTitleArgs dTitle = new MainTitleArgs($"D:{d}", lineInfos[1].ColorIndex, riseOrFall, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(dTitle);
             }
 
             return titleArgsList;
