@@ -276,7 +276,7 @@ namespace Weldalio.Sdk
                             module_window.Height = 236;
                             module_window.Owner = Application.Current.MainWindow;
                             module_window.HideMaxBtn();
-                            module_window.Loaded += (sender1, e1) =>
+                            module_window.Loaded += (sender, e) =>
                             {
                                 module_window.SetResourceReference(Window.TitleProperty, "Charting.FullMarketPush");
                                 module_window.SetTitleContentByKey("Charting.FullMarketPush");
@@ -284,7 +284,7 @@ namespace Weldalio.Sdk
                             };
                             // Clearing Content lets main_panel be placed in a new window later; a
                             // WPF element can have only one parent.
-                            module_window.Unloaded += (s1, e1) =>
+                            module_window.Unloaded += (s, e) =>
                             {
                                 module_window.Content = null;
                                 showwindow = null;
@@ -292,7 +292,7 @@ namespace Weldalio.Sdk
                             // Closing the window ends the push: both subscriptions are cancelled,
                             // the open flag on the shared instance is cleared and the rows are
                             // emptied, so nothing arrives until DoSubScibe is called again.
-                            module_window.Closed += (s1, e1) =>
+                            module_window.Closed += (s, e) =>
                             {
                                 WriteLog("SetDataAsync begin  BeginInvokeShowDataAsync 10");
                                 this.CancelSubScibe();
@@ -426,7 +426,7 @@ namespace Weldalio.Sdk
                 column.Binding = bind;
                 column.Width = 80;
 
-                var bind1 = new System.Windows.Data.Binding(e.PropertyName);
+                var colorBinding = new System.Windows.Data.Binding(e.PropertyName);
                 var convert = new mini_color_convert();
                 if (e.PropertyName == "time")
                 {
@@ -468,8 +468,8 @@ namespace Weldalio.Sdk
                     }
                 }
                 column.ElementStyle = TextStyle;
-                bind1.Converter = convert;
-                style.Setters.Add(new Setter(TextBlock.ForegroundProperty, bind1));
+                colorBinding.Converter = convert;
+                style.Setters.Add(new Setter(TextBlock.ForegroundProperty, colorBinding));
                 column.CellStyle = style;
                 e.Column = column;
             };
@@ -583,12 +583,12 @@ namespace Weldalio.Sdk
                     try
                     {
                         string str_code = item.Key;
-                        foreach (var item2 in item.Value)
+                        foreach (var tradeFields in item.Value)
                         {
-                            string str_Date_Time = item2[QuoteFields.date_time.FieldID];
-                            string str_volclass = item2[QuoteFields.volclass.FieldID];
-                            string str_transaction_volume = item2[QuoteFields.transaction_volume.FieldID];
-                            string str_transaction_amount = item2[QuoteFields.transaction_amount.FieldID];
+                            string str_Date_Time = tradeFields[QuoteFields.date_time.FieldID];
+                            string str_volclass = tradeFields[QuoteFields.volclass.FieldID];
+                            string str_transaction_volume = tradeFields[QuoteFields.transaction_volume.FieldID];
+                            string str_transaction_amount = tradeFields[QuoteFields.transaction_amount.FieldID];
                             // The -28800 offset equals eight hours in seconds.
                             var date_t = converter.to_datetime(Convert.ToInt64(str_Date_Time), -28800, false);
                             double amount = Convert.ToDouble(str_transaction_amount);
@@ -632,12 +632,12 @@ namespace Weldalio.Sdk
                     try
                     {
                         string str_code = item.Key;
-                        foreach (var item2 in item.Value)
+                        foreach (var tradeFields in item.Value)
                         {
-                            string str_Date_Time = item2[QuoteFields.date_time.FieldID];
-                            string str_volclass = item2[QuoteFields.volclass.FieldID];
-                            string str_transaction_volume = item2[QuoteFields.transaction_volume.FieldID];
-                            string str_transaction_amount = item2[QuoteFields.transaction_amount.FieldID];
+                            string str_Date_Time = tradeFields[QuoteFields.date_time.FieldID];
+                            string str_volclass = tradeFields[QuoteFields.volclass.FieldID];
+                            string str_transaction_volume = tradeFields[QuoteFields.transaction_volume.FieldID];
+                            string str_transaction_amount = tradeFields[QuoteFields.transaction_amount.FieldID];
                             var date_t = converter.to_datetime(Convert.ToInt64(str_Date_Time), -28800, false);
                             double amount = Convert.ToDouble(str_transaction_amount);
 
@@ -687,13 +687,13 @@ namespace Weldalio.Sdk
             WriteLog("Refresh_DataAsync begin  requset sh  1");
             DataResponseV3 responeSH = await NewProtocol.DataCenter.RequestSuperCashV3(Market.Parse("USHA"), list_code, 10000000);
             WriteLog("Refresh_DataAsync begin  requset sh  2");
-            SuperCashReplyData reply = new SuperCashReplyData(responeSH, 1000);
+            SuperCashReplyData shReply = new SuperCashReplyData(responeSH, 1000);
             WriteLog("Refresh_DataAsync begin  parse sh  2");
             // 深市
             WriteLog("Refresh_DataAsync begin  requset sz  1");
             DataResponseV3 responeSZ = await NewProtocol.DataCenter.RequestSuperCashV3(Market.Parse("USZA"), list_code, 10000000);
             WriteLog("Refresh_DataAsync begin  requset sz  2");
-            SuperCashReplyData reply1 = new SuperCashReplyData(responeSZ, 1000);
+            SuperCashReplyData szReply = new SuperCashReplyData(responeSZ, 1000);
             WriteLog("Refresh_DataAsync begin  parse sz  2");
 
             
@@ -702,7 +702,7 @@ namespace Weldalio.Sdk
             // Union on key/value pairs followed by ToDictionary throws if both markets return the
             // same code with different lists; market_cash_replyAsync catches nothing here because
             // the exception comes before that call.
-            var data = reply.Dic_Code_To_List_Data.Union(reply1.Dic_Code_To_List_Data).ToDictionary(kv => kv.Key, kv => kv.Value);
+            var data = shReply.Dic_Code_To_List_Data.Union(szReply.Dic_Code_To_List_Data).ToDictionary(kv => kv.Key, kv => kv.Value);
             WriteLog("Refresh_DataAsync begin  Refresh_DataAsync Union  end");
 
             WriteLog("Refresh_DataAsync begin  market_cash_replyAsync  begin");
@@ -727,22 +727,22 @@ namespace Weldalio.Sdk
                     {
                         sec = new Security(Market.Parse("USHA"), new Code(str_code));
                     }
-                    var item2 = item.Value;
+                    var tradeRows = item.Value;
 
                     List<big_trade_detail_class> list_detail = new List<big_trade_detail_class>();
 
-                    foreach (var item1 in item2)
+                    foreach (var tradeFields in tradeRows)
                     {
                         try
                         {
                         // Rows with fewer than four fields are skipped; this count alone does not
                         // guarantee the four looked-up fields are present.
-                        if (item1.Count >= 4)
+                        if (tradeFields.Count >= 4)
                         {
-                            string str_Date_Time = item1[QuoteFields.date_time.FieldID];
-                            string str_volclass = item1[QuoteFields.volclass.FieldID];
-                            string str_transaction_volume = item1[QuoteFields.transaction_volume.FieldID];
-                            string str_transaction_amount = item1[QuoteFields.transaction_amount.FieldID];
+                            string str_Date_Time = tradeFields[QuoteFields.date_time.FieldID];
+                            string str_volclass = tradeFields[QuoteFields.volclass.FieldID];
+                            string str_transaction_volume = tradeFields[QuoteFields.transaction_volume.FieldID];
+                            string str_transaction_amount = tradeFields[QuoteFields.transaction_amount.FieldID];
                             DateTime date_t = converter.to_datetime(Convert.ToInt64(str_Date_Time), -28800, false);
                             double amount = Convert.ToDouble(str_transaction_amount);
                             double volume = Convert.ToDouble(str_transaction_volume);
@@ -786,13 +786,13 @@ namespace Weldalio.Sdk
             /// </summary>
             public int Compare(table_class x, table_class y)
             {
-                var ticks1 = x.datetime.Ticks;
-                var ticks2 = y.datetime.Ticks;
-                if (ticks1 > ticks2)
+                var xTicks = x.datetime.Ticks;
+                var yTicks = y.datetime.Ticks;
+                if (xTicks > yTicks)
                 {
                     return 1;
                 }
-                else if (ticks1 < ticks2)
+                else if (xTicks < yTicks)
                 {
                     return -1;
                 }
