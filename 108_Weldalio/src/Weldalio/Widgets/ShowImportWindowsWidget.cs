@@ -50,8 +50,8 @@ namespace Weldalio.Widgets
         Task? searchPathTask;
 
 
-        TextBlock label1;
-        TextBlock label2;
+        TextBlock manualImportLabel;
+        TextBlock tutorialsLink;
         List<Security> ToImportSecurities = new List<Security>();
         List<string> LocalCodeList = new List<string>();
 
@@ -115,7 +115,7 @@ namespace Weldalio.Widgets
         }
         void labelMouseEnter()
         {
-            label2.Cursor = System.Windows.Input.Cursors.Hand;
+            tutorialsLink.Cursor = System.Windows.Input.Cursors.Hand;
         }
 
         #endregion
@@ -134,14 +134,14 @@ namespace Weldalio.Widgets
             down.RowDefinitions.Add(new RowDefinition());
 
 
-            label1.SetForegroundKey(BrushKeys.C2);
-            label2.SetForegroundKey(BrushKeys.C4);
+            manualImportLabel.SetForegroundKey(BrushKeys.C2);
+            tutorialsLink.SetForegroundKey(BrushKeys.C4);
 
-            label2.MouseDown += (s, e) =>
+            tutorialsLink.MouseDown += (s, e) =>
             {
                 useWeb();
             };
-            label2.MouseEnter += (s1, e1) =>
+            tutorialsLink.MouseEnter += (s, e) =>
             {
                 labelMouseEnter();
             };
@@ -157,8 +157,8 @@ namespace Weldalio.Widgets
 
             down.Children.Add(downDock);
 
-            downDock.AddChild(label1, Dock.Left);
-            downDock.AddChild(label2, Dock.Right);
+            downDock.AddChild(manualImportLabel, Dock.Left);
+            downDock.AddChild(tutorialsLink, Dock.Right);
 
 
             down.AddElement(chooseDate, 3, 1);
@@ -233,14 +233,14 @@ namespace Weldalio.Widgets
             concel = new WeldalioSecondaryButton() { ContentKey = "Common.DialogCancel" };
             txt = new TextBox() { Margin = new Thickness(0, 0, 4, 0), IsReadOnly = true, VerticalContentAlignment = VerticalAlignment.Center };
 
-            label1 = new TextBlock();
-            label2 = new TextBlock() { TextDecorations = System.Windows.TextDecorations.Underline, TextAlignment = TextAlignment.Left, };
+            manualImportLabel = new TextBlock();
+            tutorialsLink = new TextBlock() { TextDecorations = System.Windows.TextDecorations.Underline, TextAlignment = TextAlignment.Left, };
 
             this.Child = CreateDefaultLayout();
             this.WidgetKey = WidgetKeys.ShowImporWindows;
 
-            label1.SetResourceReference(TextBlock.TextProperty, "ShowImportWindows.manualImport");
-            label2.SetResourceReference(TextBlock.TextProperty, "ShowImportWindows.manualImportTutorials");
+            manualImportLabel.SetResourceReference(TextBlock.TextProperty, "ShowImportWindows.manualImport");
+            tutorialsLink.SetResourceReference(TextBlock.TextProperty, "ShowImportWindows.manualImportTutorials");
 
 
             // The installed-product scan runs on a worker thread each time the dialog becomes
@@ -409,13 +409,13 @@ namespace Weldalio.Widgets
         /// <summary>
         /// Local mode
         /// </summary>
-        async void localImport(List<string> codelist1)//传入List类型code集合
+        async void localImport(List<string> codes)//传入List类型code集合
         {
-            if (codelist1 != null)
+            if (codes != null)
             {
                 // The reply is wrapped and only its matched securities are imported; if nothing is
                 // found, nothing is added.
-                SearchLikeSecurityReplyData data = new(await NewProtocol.DataCenter.RequestFuzzySecurityV2(codelist1, ""));
+                SearchLikeSecurityReplyData data = new(await NewProtocol.DataCenter.RequestFuzzySecurityV2(codes, ""));
 
 
                 if (data.securities.Count.Equals(0))
@@ -490,35 +490,35 @@ namespace Weldalio.Widgets
             TextBlock securitiesCount_textblock = MakeLanguageChangedText("ShowImportWindows.securitiesCount");
 
 
-            dategrid.AutoGeneratingColumn += (s3, e3) =>
+            dategrid.AutoGeneratingColumn += (s, e) =>
             {
-                if (e3.PropertyName == "choose")
+                if (e.PropertyName == "choose")
 
                 {
                     // The "choose" property gets a two-way checkbox column so ticking a row writes
                     // back to ProductsDate.choose, which Confirm reads.
-                    e3.Column = getCheckBoxColumn("choose");
+                    e.Column = getCheckBoxColumn("choose");
                 }
 
-                else if (!e3.PropertyName.Equals("choose"))
+                else if (!e.PropertyName.Equals("choose"))
                 {
-                    e3.Column.IsReadOnly = true;
+                    e.Column.IsReadOnly = true;
                 }
 
-                if (e3.PropertyName == "productname")
+                if (e.PropertyName == "productname")
                 {
-                    e3.Column.Header = productName_textblock;
+                    e.Column.Header = productName_textblock;
                 }
-                if (e3.PropertyName == "choose") { e3.Column.Header = choose_textblock; }
-                if (e3.PropertyName == "username") { e3.Column.Header = userName_textblock; }
-                if (e3.PropertyName == "securitiescount") { e3.Column.Header = securitiesCount_textblock; }
+                if (e.PropertyName == "choose") { e.Column.Header = choose_textblock; }
+                if (e.PropertyName == "username") { e.Column.Header = userName_textblock; }
+                if (e.PropertyName == "securitiescount") { e.Column.Header = securitiesCount_textblock; }
             };
 
 
 
             // This handler runs once for every generated column; each run sets the same grid-wide
             // cell style again.
-            dategrid.AutoGeneratingColumn += (s4, e4) =>
+            dategrid.AutoGeneratingColumn += (s, e) =>
             {
                 dategrid.SetResourceReference(DataGrid.CellStyleProperty, "constDataGridCellFore");
             };
@@ -597,9 +597,9 @@ namespace Weldalio.Widgets
                             {//目标用户信息:  keyvaluepair.Key
                              //目标用户股票池: keyvaluepair.Value
 
-                                foreach (var item1 in this.ImportSecurityBlock.matchFileAndAdToSecurityList(keyvaluepair.Value))
+                                foreach (var matchedSecurity in this.ImportSecurityBlock.matchFileAndAdToSecurityList(keyvaluepair.Value))
                                 {
-                                    sellist.Add(item1);
+                                    sellist.Add(matchedSecurity);
 
                                 }
                                 // Only the first entry for a matching user name is used.
@@ -761,9 +761,9 @@ namespace Weldalio.Widgets
             dategrid.ItemsSource = null;
             // This handler is added on every call, so handlers pile up if the placeholder UI is
             // shown more than once.
-            dategrid.AutoGeneratingColumn += (s1, e1) =>
+            dategrid.AutoGeneratingColumn += (s, e) =>
             {
-                if (e1.PropertyType == typeof(string))
+                if (e.PropertyType == typeof(string))
                 {
                     dategrid.IsReadOnly = true;
                 }
@@ -916,7 +916,7 @@ namespace Weldalio.Widgets
                 ResizeMode = ResizeMode.NoResize
             };
             tip_dialog.HideMaxAndMinBtn();
-            tip_dialog.Loaded += (s1, e1) =>
+            tip_dialog.Loaded += (s, e) =>
             {
                 tip_dialog.SetTitleContent("提示");
 
@@ -948,7 +948,7 @@ namespace Weldalio.Widgets
             DockPanel dp = new DockPanel() { LastChildFill = false, Margin = new Thickness(0, 0, 2, 0) };
             dp.AddChild(confirm_btn, Dock.Right);
 
-            confirm_btn.Click += (s2, e2) =>
+            confirm_btn.Click += (s, e) =>
             {
                 tip_dialog.Close();
             };
