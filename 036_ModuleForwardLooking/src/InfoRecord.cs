@@ -189,14 +189,14 @@ namespace Module.ForwardLooking
                     content_panel.Children.Add(title);
                     if (item.block.Count >= 1)
                     {
-                        WrapPanel grid1 = new WrapPanel() { Orientation = Orientation.Horizontal };
+                        WrapPanel blockPanel = new WrapPanel() { Orientation = Orientation.Horizontal };
 
-                        var label1= new TextBlock
+                        var blockCaption= new TextBlock
                         {
                             Text = "受益板块：",
                         };
-                        label1.SetForegroundKey("Brush.SecurityName");
-                        grid1.Children.Add(label1);
+                        blockCaption.SetForegroundKey("Brush.SecurityName");
+                        blockPanel.Children.Add(blockCaption);
                         foreach (var info in item.block)
                         {
                             string context = info.name;
@@ -219,9 +219,9 @@ namespace Module.ForwardLooking
                             };
                             textblock.Tag = info.code;
                             textblock.MouseLeftButtonDown += this.deal_sybk;
-                            grid1.Children.Add(textblock);
+                            blockPanel.Children.Add(textblock);
                         }
-                        content_panel.Children.Add(grid1);
+                        content_panel.Children.Add(blockPanel);
                         // The bottom margin set here for every item but the last is always
                         // replaced further down by the fixed margin of 5, 10, 5, 10.
                         if (index < value.Value.Count - 1)
@@ -231,13 +231,13 @@ namespace Module.ForwardLooking
                     }
                     if (item.stock.Count >= 1)
                     {
-                        WrapPanel grid2 = new WrapPanel() { Orientation = Orientation.Horizontal };
-                        var label2 = new TextBlock
+                        WrapPanel stockPanel = new WrapPanel() { Orientation = Orientation.Horizontal };
+                        var stockCaption = new TextBlock
                         {
                             Text = "个股推荐：",
                         };
-                        label2.SetForegroundKey("Brush.SecurityName");
-                        grid2.Children.Add(label2);
+                        stockCaption.SetForegroundKey("Brush.SecurityName");
+                        stockPanel.Children.Add(stockCaption);
                         foreach (var info in item.stock)
                         {
                             string context = info.name;
@@ -260,9 +260,9 @@ namespace Module.ForwardLooking
                             };
                             textblock.Tag = info.code;
                             textblock.MouseLeftButtonDown += this.deal_ggtj;
-                            grid2.Children.Add(textblock);
+                            stockPanel.Children.Add(textblock);
                         }
-                        content_panel.Children.Add(grid2);
+                        content_panel.Children.Add(stockPanel);
                     }
                     content_panel.Margin = new Thickness(5, 10, 5, 10);
                     border.CornerRadius = new CornerRadius(5, 5, 5, 5);
@@ -299,7 +299,7 @@ namespace Module.ForwardLooking
                 web_window.Content = this.browser_control;
                 // Navigation waits for Loaded so the browser control is in the visual tree before
                 // the first page is requested.
-                this.browser_control.Loaded += (sender1, e1) =>
+                this.browser_control.Loaded += (s, e) =>
                 {
                     this.browser_control.navigate(url);
                 };
@@ -318,12 +318,12 @@ namespace Module.ForwardLooking
                 web_window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 web_window.Owner = Window.GetWindow(this) as WeldalioWindow;
 
-                web_window.Loaded += (sender2, e2) =>
+                web_window.Loaded += (s, e) =>
                 {
                     web_window.SetTitleContent(word);
                 };
 
-                web_window.Closed += (sender3, e3) =>
+                web_window.Closed += (s, e) =>
                 {
                     // Dropping the reference when the window closes lets the next click build a
                     // fresh window instead of navigating a control whose window is gone.
