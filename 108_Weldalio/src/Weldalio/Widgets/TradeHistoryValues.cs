@@ -40,9 +40,9 @@ namespace Weldalio.Widgets
         {
             // Anything that is not a TradeHistoryItemDataValue, null included, gets a transparent
             // brush instead of a theme lookup.
-            TradeHistoryItemDataValue value1 = value as TradeHistoryItemDataValue;
-            if(value1 != null)
-                return Theme.Brushes[value1.foreground_key];
+            TradeHistoryItemDataValue itemValue = value as TradeHistoryItemDataValue;
+            if(itemValue != null)
+                return Theme.Brushes[itemValue.foreground_key];
             return System.Windows.Media.Brushes.Transparent;
         }
 
@@ -87,31 +87,31 @@ namespace Weldalio.Widgets
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            TradeHistoryRowValue value1 = value as TradeHistoryRowValue;
+            TradeHistoryRowValue rowValue = value as TradeHistoryRowValue;
             // A missing row binds as an empty string, whatever the _id.
-            if (value1 == null)
+            if (rowValue == null)
                 return "";
             // _id selects what the binding returns: 1 the value text, 2 the arrow drawing, 3 the
             // arrow brush, 4 the time, 5 or any other number the thickness.
             if (_id == 1)
-                return value1.m_value;
+                return rowValue.m_value;
             else if (_id == 2)
-                return Weldalio.UI.Theme.Drawings[value1.ArrowResourceKey];
+                return Weldalio.UI.Theme.Drawings[rowValue.ArrowResourceKey];
             else if (_id == 3)
             {
-                // value1 is already known to be non-null here, so this branch always returns the
+                // rowValue is already known to be non-null here, so this branch always returns the
                 // arrow brush.
-                if (value1 == null)
+                if (rowValue == null)
                     return System.Windows.Media.Brushes.Transparent;
                 else
-                    return Theme.Brushes[value1.ArrowBrushKey];
+                    return Theme.Brushes[rowValue.ArrowBrushKey];
             }
             else if (_id == 4)
-                return value1.time;
+                return rowValue.time;
             else if (_id == 5)
-                return value1.thickness;
+                return rowValue.thickness;
             // Any _id outside 1 to 5, including the default 0, falls through to the thickness.
-            return value1.thickness;
+            return rowValue.thickness;
         }
     }
 
