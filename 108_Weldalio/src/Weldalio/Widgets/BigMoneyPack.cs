@@ -692,18 +692,18 @@ namespace Weldalio.Widgets
 
                 if (this.kdj_dic.ContainsKey(current))
                 {
-                    string value1 = get_kdj_value(this.kdj_dic[current].k_value);
-                    string value2 = get_kdj_value(this.kdj_dic[current].d_value);
+                    string todayText = get_kdj_value(this.kdj_dic[current].k_value);
+                    string yesterdayText = get_kdj_value(this.kdj_dic[current].d_value);
                     summary_value bhl = get_bhl(this.kdj_dic[current].k_value, this.kdj_dic[current].d_value);
                     
                     if (this.list_series[0].is_show)
                     {
-                        all_summary_value.Add(new summary_value("今日金额: " + value1, BrushKeys.DataUnchanged, SeriesMark.None, this.buy_series.series_pen.Brush.ToString()));
+                        all_summary_value.Add(new summary_value("今日金额: " + todayText, BrushKeys.DataUnchanged, SeriesMark.None, this.buy_series.series_pen.Brush.ToString()));
                     }
                     
                     if (this.list_series[1].is_show)
                     {
-                        all_summary_value.Add(new summary_value("昨日金额: " + value2, IndexedPalette.IndexToBrushKey(7), SeriesMark.None, this.sell_series.series_pen.Brush.ToString()));
+                        all_summary_value.Add(new summary_value("昨日金额: " + yesterdayText, IndexedPalette.IndexToBrushKey(7), SeriesMark.None, this.sell_series.series_pen.Brush.ToString()));
                     }
                     
 
@@ -731,18 +731,18 @@ namespace Weldalio.Widgets
                         DateTime lastest_date_time = points[points.Count - 1].date_time;
                         double lastest_k_value = this.kdj_dic.TryGetValue(lastest_date_time, out kdj_item_data lastest_item) ? lastest_item.k_value : today_value;
 
-                        string value1 = get_kdj_value(lastest_k_value);
-                        string value2 = get_kdj_value(this.kdj_dic[last_key].d_value);
+                        string todayText = get_kdj_value(lastest_k_value);
+                        string yesterdayText = get_kdj_value(this.kdj_dic[last_key].d_value);
 
                         summary_value bhl = get_bhl(lastest_k_value, this.kdj_dic[last_key].d_value);
 
                         if (this.list_series[0].is_show)
                         {
-                            all_summary_value.Add(new summary_value("今日总量: " + value1, BrushKeys.DataUnchanged, SeriesMark.None, this.buy_series.series_pen.Brush.ToString()));
+                            all_summary_value.Add(new summary_value("今日总量: " + todayText, BrushKeys.DataUnchanged, SeriesMark.None, this.buy_series.series_pen.Brush.ToString()));
                         }
                         if (this.list_series[1].is_show)
                         {
-                            all_summary_value.Add(new summary_value("昨日总量: " + value2, IndexedPalette.IndexToBrushKey(7), SeriesMark.None, this.sell_series.series_pen.Brush.ToString()));
+                            all_summary_value.Add(new summary_value("昨日总量: " + yesterdayText, IndexedPalette.IndexToBrushKey(7), SeriesMark.None, this.sell_series.series_pen.Brush.ToString()));
                         }
                         if (RuntimeMonitor.Current.IsSuperUsers()) 
                         {
@@ -808,18 +808,18 @@ namespace Weldalio.Widgets
             if (this.kdj_dic.ContainsKey(date_time))
             {
 
-                string value1 = get_kdj_value(this.kdj_dic[date_time].k_value);
-                string value2 = get_kdj_value(this.kdj_dic[date_time].d_value);
+                string todayText = get_kdj_value(this.kdj_dic[date_time].k_value);
+                string yesterdayText = get_kdj_value(this.kdj_dic[date_time].d_value);
                 summary_value bhl = get_bhl(this.kdj_dic[date_time].k_value, this.kdj_dic[date_time].d_value);
                 list_summary.Add(new KeyValuePair<string, summary_value>("大单对比  ", new summary_value("", BrushKeys.Gray8, SeriesMark.None, "", "", false)));
 
                 if (this.list_series[0].is_show)
                 {
-                    list_summary.Add(new KeyValuePair<string, summary_value>("今日金额: ", new summary_value(value1, BrushKeys.DataUnchanged, SeriesMark.None, "", "", false)));
+                    list_summary.Add(new KeyValuePair<string, summary_value>("今日金额: ", new summary_value(todayText, BrushKeys.DataUnchanged, SeriesMark.None, "", "", false)));
                 }
                 if (this.list_series[1].is_show)
                 {
-                    list_summary.Add(new KeyValuePair<string, summary_value>("昨日金额: ", new summary_value(value2, IndexedPalette.IndexToBrushKey(7), SeriesMark.None, "", "", false)));
+                    list_summary.Add(new KeyValuePair<string, summary_value>("昨日金额: ", new summary_value(yesterdayText, IndexedPalette.IndexToBrushKey(7), SeriesMark.None, "", "", false)));
                 }
                 list_summary.Add(new KeyValuePair<string, summary_value>("", bhl));
                 if (RuntimeMonitor.Current.IsSuperUsers())
