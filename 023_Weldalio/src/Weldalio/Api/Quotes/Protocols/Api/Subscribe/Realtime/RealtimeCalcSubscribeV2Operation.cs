@@ -217,8 +217,8 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
       if (resultResult?.Value?.Data?.Data != null && resultResult.Value.ErrorCode == BussinessResponseCode.Succeeded)
       {
         List<string> indexes = resultResult.Value.Data.Indexes?.Select<ResponseSpecificMetaIndex, string>(item => item.IndexId).ToList<string>();
-        List<ResponseSpecificMataData> data1 = resultResult.Value.Data.Data;
-        foreach (ResponseSpecificMataData responseSpecificMataData in data1)
+        List<ResponseSpecificMataData> replyItems = resultResult.Value.Data.Data;
+        foreach (ResponseSpecificMataData responseSpecificMataData in replyItems)
         {
           // Codes are expected as "a:b" and split into the two Security parts. Codes that do not
           // split into exactly two parts are skipped.
@@ -256,17 +256,17 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         return data;
       if (data == null)
         return mergedData;
-      foreach (KeyValuePair<Security, IDictionary<QuoteField, object>> keyValuePair1 in mergedData)
+      foreach (KeyValuePair<Security, IDictionary<QuoteField, object>> securityEntry in mergedData)
       {
         IDictionary<QuoteField, object> valuePairs;
-        if (!data.TryGetValue(keyValuePair1.Key, out valuePairs))
+        if (!data.TryGetValue(securityEntry.Key, out valuePairs))
         {
-          data[keyValuePair1.Key] = keyValuePair1.Value;
+          data[securityEntry.Key] = securityEntry.Value;
         }
         else
         {
-          foreach (KeyValuePair<QuoteField, object> keyValuePair2 in keyValuePair1.Value)
-            valuePairs[keyValuePair2.Key] = keyValuePair2.Value;
+          foreach (KeyValuePair<QuoteField, object> fieldEntry in securityEntry.Value)
+            valuePairs[fieldEntry.Key] = fieldEntry.Value;
         }
       }
       return data;
