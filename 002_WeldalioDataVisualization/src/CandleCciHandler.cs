@@ -236,8 +236,8 @@ namespace Weldalio.DataVisualization
                 {
                     isUp = cci1_data.value1 > preData.value1;
                 }
-                MainTitleArgs cci1 = new MainTitleArgs($"{"CCI"}:{cci1_value}", lineInfoList[0].ColorIndex, isUp, thickness: ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(cci1);
+                MainTitleArgs cciTitle = new MainTitleArgs($"{"CCI"}:{cci1_value}", lineInfoList[0].ColorIndex, isUp, thickness: ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(cciTitle);
             }
             return titleArgsList;
         }
