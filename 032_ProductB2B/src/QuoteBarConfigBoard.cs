@@ -169,9 +169,9 @@ namespace Product.B2B
                 this.InputBox.PreviewMouseDoubleClick += InputBox_PreviewMouseDoubleClick;
                 this.InputBox.PreviewMouseDown += OnPreviewInputMouseDown;
       
-                FlowDocument f1 = new FlowDocument();
-                f1.Blocks.Add(pa);
-                InputBox.Document = f1;
+                FlowDocument inputDocument = new FlowDocument();
+                inputDocument.Blocks.Add(pa);
+                InputBox.Document = inputDocument;
     
                 // This `KeyDown` handler does nothing; key filtering happens in `EditGrid`'s
                 // `PreviewKeyDown`.
@@ -250,24 +250,24 @@ namespace Product.B2B
                 TextBlockExtension.SetFontSizeKey(item_combox_HK, "FontSize.Normal");
                 TextBlock item_combox_USA = new TextBlock() { Text = "自定义", HorizontalAlignment = System.Windows.HorizontalAlignment.Center };
                 TextBlockExtension.SetFontSizeKey(item_combox_USA, "FontSize.Normal");
-                ComboBoxItem item1 = new ComboBoxItem() { Content = item_combox_A };
-                ComboBoxItem item2 = new ComboBoxItem() { Content = label };
-                item1.IsSelected = true;
-                ComboBoxItem item3 = new ComboBoxItem() { Content = item_combox_HK};
+                ComboBoxItem aShareItem = new ComboBoxItem() { Content = item_combox_A };
+                ComboBoxItem hongKongItem = new ComboBoxItem() { Content = label };
+                aShareItem.IsSelected = true;
+                ComboBoxItem usItem = new ComboBoxItem() { Content = item_combox_HK};
 
 
 
 
 
-                ComboBoxItem item4 = new ComboBoxItem() { Content= item_combox_USA};
+                ComboBoxItem customItem = new ComboBoxItem() { Content= item_combox_USA};
 
                 // The list is cleared before the four items are added, so calling this method
                 // again does not duplicate them. The first item is preselected.
                 combox.Items.Clear();
-                combox.Items.Add(item1);
-                combox.Items.Add(item2);
-                combox.Items.Add(item3);
-                combox.Items.Add(item4);
+                combox.Items.Add(aShareItem);
+                combox.Items.Add(hongKongItem);
+                combox.Items.Add(usItem);
+                combox.Items.Add(customItem);
                 combox.Width = 80;
                
                 combox.Margin=new Thickness(1,4,1,4);
@@ -360,26 +360,26 @@ namespace Product.B2B
                         {
                             var curSecurty = ap.security;
 
-                            var x1 = listControl_two.Where((ite) => { return ite.Sec.Equals(curSecurty); }).ToList();
+                            var matches = listControl_two.Where((ite) => { return ite.Sec.Equals(curSecurty); }).ToList();
                             // Only an exact single match is removed. Zero matches moves the search
                             // on to the next list, and more than one match removes nothing.
-                            if (x1.Count == 1)
+                            if (matches.Count == 1)
                             #region 二线列表
                             {
-                                this.listControl_two.Remove(x1[0]);
+                                this.listControl_two.Remove(matches[0]);
                             }
                             #endregion
                             else
                             {
                                 #region 三线列表
-                                if (x1.Count == 0)
+                                if (matches.Count == 0)
                                 {
-                                    x1 = this.listControl_three.Where((ite) => { return ite.Sec.Equals(curSecurty); }).ToList();
-                                    if (x1.Count == 1)
+                                    matches = this.listControl_three.Where((ite) => { return ite.Sec.Equals(curSecurty); }).ToList();
+                                    if (matches.Count == 1)
                                     {
 
                                   
-                                        this.listControl_three.Remove(x1[0]);
+                                        this.listControl_three.Remove(matches[0]);
                                         // After a hit in list three, `continue` skips the search
                                         // of list one for that index.
                                         continue;
@@ -388,13 +388,13 @@ namespace Product.B2B
                                 #endregion
 
                                 #region 一线列表
-                                if (x1.Count == 0)
+                                if (matches.Count == 0)
                                 {
-                                    x1 = this.listControl_one.Where((ite) => { return ite.Sec.Equals(curSecurty); }).ToList();
-                                    if (x1.Count == 1)
+                                    matches = this.listControl_one.Where((ite) => { return ite.Sec.Equals(curSecurty); }).ToList();
+                                    if (matches.Count == 1)
                                     {
                                        
-                                        this.listControl_one.Remove(x1[0]);
+                                        this.listControl_one.Remove(matches[0]);
                                     }
                                 
                                 }
