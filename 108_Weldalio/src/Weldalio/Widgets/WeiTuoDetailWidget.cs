@@ -383,15 +383,15 @@ namespace Weldalio.Widgets
         private void WeiTuoDetailWidget_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // On becoming visible, any row focus left from before is cleared in both lists.
-            List<OrderPanel> parnelList = GetPanleList(WrapModes.Order);
-            int index = GetIndex(parnelList);
-            if (index >= 0 && ((bool)e.NewValue) == true)
-                parnelList[index].UnFocus();
+            List<OrderPanel> orderPanels = GetPanleList(WrapModes.Order);
+            int orderIndex = GetIndex(orderPanels);
+            if (orderIndex >= 0 && ((bool)e.NewValue) == true)
+                orderPanels[orderIndex].UnFocus();
 
-            List<OrderPanel> parnelList2 = GetPanleList(WrapModes.CheDan);
-            int index2 = GetIndex(parnelList2);
-            if (index2 >= 0 && ((bool)e.NewValue) == true)
-                parnelList2[index2].UnFocus();
+            List<OrderPanel> cancelPanels = GetPanleList(WrapModes.CheDan);
+            int cancelIndex = GetIndex(cancelPanels);
+            if (cancelIndex >= 0 && ((bool)e.NewValue) == true)
+                cancelPanels[cancelIndex].UnFocus();
         }
 
         #region 委买委卖标题栏
@@ -429,12 +429,12 @@ namespace Weldalio.Widgets
             FilterCheckgBox = new CheckBox() { Margin = new Thickness(5, 0, 12, 0), VerticalAlignment = VerticalAlignment.Center, VerticalContentAlignment = VerticalAlignment.Center, IsTabStop = false };
             FilterCheckgBox.set_ui_text("WeiTuoDetailWidget.FilterLargeOrders");
 
-            ComboBoxItem item1 = new ComboBoxItem();
-            ComboBoxItem item2 = new ComboBoxItem();
-            item1.set_ui_text("WeiTuoDetailWidget.HandNum");
-            item2.set_ui_text("WeiTuoDetailWidget.Money");
-            Combox.Items.Add(item1);
-            Combox.Items.Add(item2);
+            ComboBoxItem handCountItem = new ComboBoxItem();
+            ComboBoxItem moneyItem = new ComboBoxItem();
+            handCountItem.set_ui_text("WeiTuoDetailWidget.HandNum");
+            moneyItem.set_ui_text("WeiTuoDetailWidget.Money");
+            Combox.Items.Add(handCountItem);
+            Combox.Items.Add(moneyItem);
 
             Label ZhiyuanLab = new Label() { Margin = new Thickness(12, 0, 12, 0), VerticalAlignment = VerticalAlignment.Center };
             ZhiyuanLab.set_ui_text("WeiTuoDetailWidget.MoreThan");
@@ -471,7 +471,7 @@ namespace Weldalio.Widgets
                 ImputCount = ImputCount;
             };
             Combox.SelectedIndex = 0;
-            FilterCheckgBox.Unchecked += (sender, e1) =>
+            FilterCheckgBox.Unchecked += (sender, e) =>
             {
                 CurrentMode = BidMode.Common;
                 ImputTextbox.IsEnabled = false;
@@ -515,11 +515,11 @@ namespace Weldalio.Widgets
                 this.isCheckNew = true;
                 dataModeCheckBox.IsChecked = true;
 
-                dataModeCheckBox.Checked += (sender1, e1) =>
+                dataModeCheckBox.Checked += (sender, e) =>
                 {
                     isCheckNew = true;
                 };
-                dataModeCheckBox.Unchecked += (sender1, e1) =>
+                dataModeCheckBox.Unchecked += (sender, e) =>
                 {
                     isCheckNew = false;
                 };
