@@ -603,17 +603,17 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 
 					if (requestNode != null)
 					{
-						var att2 = node.CreateAttribute("uid");
-						att2.Value = uid;
-						requestNode.Attributes.Append(att2);
+						var uidAttribute = node.CreateAttribute("uid");
+						uidAttribute.Value = uid;
+						requestNode.Attributes.Append(uidAttribute);
 
 						var request_icon_logo = requestNode.SelectSingleNode("market_stock_info");
 
 						if (request_icon_logo != null)
 						{
-							var att3 = node.CreateAttribute("markets");
-							att3.Value = info;
-							request_icon_logo.Attributes.Append(att3);
+							var marketsAttribute = node.CreateAttribute("markets");
+							marketsAttribute.Value = info;
+							request_icon_logo.Attributes.Append(marketsAttribute);
 						}
 					}
 				}
@@ -672,10 +672,10 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 
 	private void HandleXiadanKeyboardBlockRequest(string blockID, string market, string uid)
 	{
-		int result16;
+		int blockNumber;
 		// The block ID is parsed as hexadecimal, so "1A" means 26. An unparsable ID produces no
 		// reply.
-		if (int.TryParse(blockID, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out result16))
+		if (int.TryParse(blockID, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out blockNumber))
 		{
 			var u_hwnd = XiaDanHelper.GetFirstHandle("Xiadan");
 			var hwnd = TradeCopyDataReceiver.Current.MainWindowHandle;
@@ -684,7 +684,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 				async () =>
 				{
                         var sortArgs = new SortArgs(0, 0, SortOrder.Ascending, QuoteFields.security_name);
-                        var result = await DataCenter.Current.RequestSortedCollectionV2(result16, sortArgs);
+                        var result = await DataCenter.Current.RequestSortedCollectionV2(blockNumber, sortArgs);
 						// On timeout or error only a log entry is written, and the requesting
 						// window gets no reply.
 						if (result.IsTimeOutResponse || result.IsBad)
@@ -708,16 +708,16 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 							//构造block和market属性
 							if (requestNode != null)
 							{
-								var att2 = node.CreateAttribute("uid");
-								att2.Value = uid;
-								requestNode.Attributes.Append(att2);
+								var uidAttribute = node.CreateAttribute("uid");
+								uidAttribute.Value = uid;
+								requestNode.Attributes.Append(uidAttribute);
 
 								var request_icon_logo = requestNode.SelectSingleNode("market_stock_info");
 								if (request_icon_logo != null)
 								{
-									var att3 = node.CreateAttribute("markets");
-									att3.Value = market;
-									request_icon_logo.Attributes.Append(att3);
+									var marketsAttribute = node.CreateAttribute("markets");
+									marketsAttribute.Value = market;
+									request_icon_logo.Attributes.Append(marketsAttribute);
 								}
 							}
 
@@ -814,7 +814,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
                 var datatypeNode = replyDoc.SelectSingleNode("reply/request/datatype");
                 var translateTableNode = replyDoc.SelectSingleNode("reply/translatetable");
                 var arrEx = new List<QuoteField>();
-                var arrEx2 = new List<QuoteField>();
+                var extraFields = new List<QuoteField>();
                 foreach (XmlNode datatypeItem in datatype_list)
                 {
                     // Each datatype item must carry a name attribute, or this throws. Names
@@ -843,27 +843,27 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
                         // the header.
                         if (fieldName == "snew")
                         {
-                            arrEx2.Add(QuoteFields.latest);
+                            extraFields.Add(QuoteFields.latest);
                             arrEx.Add(new QuoteField(
                                 field.FieldID & 0xFFFF8FFF, "", FieldDataType.FLOAT64, TradeClass.Simple));
                             //增加处理新开的
                             XmlNode newnode = replyDoc.CreateElement("item");
-                            XmlAttribute att12 = replyDoc.CreateAttribute("name");
-                            att12.Value = "new";
-                            newnode.Attributes.Append(att12);
-                            att12 = replyDoc.CreateAttribute("id");
-                            att12.Value = "20490";
-                            newnode.Attributes.Append(att12);
+                            XmlAttribute itemAttribute = replyDoc.CreateAttribute("name");
+                            itemAttribute.Value = "new";
+                            newnode.Attributes.Append(itemAttribute);
+                            itemAttribute = replyDoc.CreateAttribute("id");
+                            itemAttribute.Value = "20490";
+                            newnode.Attributes.Append(itemAttribute);
 
                             translateTableNode.AppendChild(newnode);
 
                             newnode = replyDoc.CreateElement("item");
-                            att12 = replyDoc.CreateAttribute("name");
-                            att12.Value = "DATETIME";
-                            newnode.Attributes.Append(att12);
-                            att12 = replyDoc.CreateAttribute("id");
-                            att12.Value = "12289";
-                            newnode.Attributes.Append(att12);
+                            itemAttribute = replyDoc.CreateAttribute("name");
+                            itemAttribute.Value = "DATETIME";
+                            newnode.Attributes.Append(itemAttribute);
+                            itemAttribute = replyDoc.CreateAttribute("id");
+                            itemAttribute.Value = "12289";
+                            newnode.Attributes.Append(itemAttribute);
 
                             translateTableNode.AppendChild(newnode);
                         }
@@ -882,7 +882,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
                             fieldId = field.FieldID & 0xFFFF8FFF;
                             arrEx.Add(new QuoteField(
                                 fieldId, "", FieldDataType.FLOAT64, TradeClass.Simple));
-                            arrEx2.Add(
+                            extraFields.Add(
                                 new QuoteField(fieldId, "", FieldDataType.FLOAT64, TradeClass.Simple));
                         }
                     }
@@ -894,7 +894,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
                 // field list used by request_data_next.
                 if (period == "8192")
                 {
-                    arrEx2.Add(
+                    extraFields.Add(
                         QuoteFields.date_time);
                 }
 
@@ -906,7 +906,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
                     fields = arrEx,
                     xml_doc = replyDoc,
                     period_str = period,
-                    ex_fields = arrEx2
+                    ex_fields = extraFields
                 };
                 var replyData = new SearchLikeSecurityReplyData(sec_list);
 
@@ -937,7 +937,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 		{
 			foreach (var e in tmp_sec)
 			{
-				var flag = false;
+				var removed = false;
 				// A security is removed at most once. Each successful removal stops and clears all
 				// push jobs, then resubscribes only while some registered codes remain.
 				lock (trade_registor_lock)
@@ -945,12 +945,12 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 					if (trade_registor_securities.Contains(e))
 					{
 						trade_registor_securities.Remove(e);
-						flag = true;
+						removed = true;
 
 					}
 				}
 
-				if (flag)
+				if (removed)
 				{
 					if (push_jobs == null)
 					{
@@ -992,17 +992,17 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 
 			var realtimeResponses = await NewProtocol.DataCenter.RequestRealtimeV2(
 				securities, user_data.fields);
-			var data1 = new RealtimeReplyData(
+			var realtimeData = new RealtimeReplyData(
 				realtimeResponses, user_data.fields);
 			// The response is reset only after RealtimeReplyData has been built from it.
 			realtimeResponses.Reset();
-			handl_realtime_data_from_xml(user_data.xml_doc, data1, user_data.period_str);
+			handl_realtime_data_from_xml(user_data.xml_doc, realtimeData, user_data.period_str);
 		}
 	}
 
-	private void handl_realtime_data_from_xml(XmlDocument xm, RealtimeReplyData data1, string period)
+	private void handl_realtime_data_from_xml(XmlDocument xm, RealtimeReplyData realtimeData, string period)
 	{
-		TradeProtocolHelper.handle_request_HQ_securities_realtime(xm, data1, period, false);
+		TradeProtocolHelper.handle_request_HQ_securities_realtime(xm, realtimeData, period, false);
 	}
 
 	void handle_registor_code(SearchLikeSecurityReplyData reply_data)
