@@ -215,8 +215,8 @@ namespace Weldalio.DataVisualization
                     fgColor = BrushKeys.DataFall;
                 }
             }
-            var argTitle2 = new MainTitleArgs(value ?? "", fgColor, isRise, ChartHelpers.DefaultParamThickness);
-            titleArgsList.Add(argTitle2);
+            var ratioTitle = new MainTitleArgs(value ?? "", fgColor, isRise, ChartHelpers.DefaultParamThickness);
+            titleArgsList.Add(ratioTitle);
             return titleArgsList;
         }
 
@@ -240,11 +240,11 @@ namespace Weldalio.DataVisualization
                     return new System.Tuple<Point, DateTime>(new Point(0, 0), date);
                 }
             }
-            Point p3 = plotAreaData.GetPlotArea().TopLeft;
+            Point plotTopLeft = plotAreaData.GetPlotArea().TopLeft;
             double pointX = BaseXAxisHandler.GetXAxis().DateTimeToPointX(item.DateTime);
             // Ratio 0 is the bottom and 1 the top of the plot area; the y axis is flipped against
             // screen coordinates.
-            double pointY = plotAreaData.PlotAreaHeight * (1 - BaseYAxisHandler.GetYAxis().ConvertValueToRatio(item.Value)) + p3.Y;//准星的y值
+            double pointY = plotAreaData.PlotAreaHeight * (1 - BaseYAxisHandler.GetYAxis().ConvertValueToRatio(item.Value)) + plotTopLeft.Y;//准星的y值
             return new Tuple<Point, DateTime>(new Point(pointX, pointY), item.DateTime);
         }
     }
