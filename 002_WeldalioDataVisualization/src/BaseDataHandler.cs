@@ -148,15 +148,15 @@ namespace Weldalio.DataVisualization
                     min = Math.Min(min, 0);
                     continue;
                 }
-                var list1 = re.Where(it => !double.IsNaN(it)).ToList();
-                if (list1.Count == 0)
+                var validValues = re.Where(it => !double.IsNaN(it)).ToList();
+                if (validValues.Count == 0)
                 {
                     min = Math.Min(min, 0);
                     continue;
                 }
-                var min1 = list1.Min();
-                if (min1 < min)
-                    min = min1;
+                var seriesMin = validValues.Min();
+                if (seriesMin < min)
+                    min = seriesMin;
             }
 
             return min;
@@ -185,15 +185,15 @@ namespace Weldalio.DataVisualization
                     max = Math.Max(max, 0);
                     continue;
                 }
-                var list1 = re.Where(it => !double.IsNaN(it)).ToList();
-                if (list1.Count == 0)
+                var validValues = re.Where(it => !double.IsNaN(it)).ToList();
+                if (validValues.Count == 0)
                 {
                     max = Math.Max(max, 0);
                     continue;
                 }
-                var max1 = list1.Max();
-                if (max1 > max)
-                    max = max1;
+                var seriesMax = validValues.Max();
+                if (seriesMax > max)
+                    max = seriesMax;
             }
             return max;
         }
@@ -275,16 +275,16 @@ namespace Weldalio.DataVisualization
             // Fewer than four entries means the session is not used.
             if (sessionDetials.Length >= 4)
             {
-                string Date1 = sessionDetials[0];
+                string auctionStartText = sessionDetials[0];
                 try
                 {
                     //集合竞价开始时间
-                    DateTime.TryParseExact(Date1, "yyyyMMddHHmm", CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime date1);
+                    DateTime.TryParseExact(auctionStartText, "yyyyMMddHHmm", CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime auctionStart);
                     // Only the time of day is compared, so the date parts of dateKey and the
                     // session entry do not matter.
-                    if (dateKey.TimeOfDay.Ticks < date1.TimeOfDay.Ticks)
+                    if (dateKey.TimeOfDay.Ticks < auctionStart.TimeOfDay.Ticks)
                     {
-                        StartTime = date1;
+                        StartTime = auctionStart;
                         return true;
                     }
                 }
