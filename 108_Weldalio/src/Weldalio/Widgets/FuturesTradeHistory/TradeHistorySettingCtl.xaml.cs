@@ -190,13 +190,13 @@ namespace Weldalio.Widgets.FuturesTradeHistory
                 var model = GetMouseOverItem(p);
                 if (_selectedField != null)
                 {
-                    var index1 = TradeHistoryHeadConfigList.IndexOf(_selectedField);
-                    var index2 = TradeHistoryHeadConfigList.IndexOf(model);
-                    if (index1 != index2)
+                    var fromIndex = TradeHistoryHeadConfigList.IndexOf(_selectedField);
+                    var toIndex = TradeHistoryHeadConfigList.IndexOf(model);
+                    if (fromIndex != toIndex)
                     {
                         // The item is moved live while dragging, so at release its position
                         // already is the drop position and only Index values are left to renumber.
-                        this.TradeHistoryHeadConfigList.Move(index1, index2);
+                        this.TradeHistoryHeadConfigList.Move(fromIndex, toIndex);
                     }
                 }
             }
