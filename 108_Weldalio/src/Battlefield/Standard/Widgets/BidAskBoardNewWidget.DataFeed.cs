@@ -207,13 +207,13 @@ namespace Battlefield.Standard.Widgets
                                                 // A new maximum fills its own bar and rescales the
                                                 // others against it. Bars with width 0 are skipped
                                                 // and stay empty.
-                                                foreach (KeyValuePair<Field, Rectangle> item2 in _bidAskProgressBar)
+                                                foreach (KeyValuePair<Field, Rectangle> otherBar in _bidAskProgressBar)
                                                 {
-                                                    if (item2.Value != null && item2.Value != value)
+                                                    if (otherBar.Value != null && otherBar.Value != value)
                                                     {
-                                                        if (item2.Value.Width != 0)
+                                                        if (otherBar.Value.Width != 0)
                                                         {
-                                                            item2.Value.Width = (int)item2.Value.Tag / maxVolume * item2.Value.MaxWidth;
+                                                            otherBar.Value.Width = (int)otherBar.Value.Tag / maxVolume * otherBar.Value.MaxWidth;
                                                         }
                                                     }
                                                 }
