@@ -17,7 +17,7 @@ namespace Weldalio.Table
             Field sortField = TableFieldHelper.GetRealField(sortArgs.Field);
             int visibleBegin = sortArgs.Begin;
             int sortCount = sortArgs.Count;
-            Field field1 = sortArgs.Field;
+            Field requestField = sortArgs.Field;
             // A zero count widens the window only for these columns: 100 rows back from the start,
             // clamped at 0, and 200 rows in all, so begin 30 asks from 0.
             if (sortArgs.Count == 0)
@@ -30,8 +30,8 @@ namespace Weldalio.Table
             }
             // The request goes out with the resolved column rather than the one the table passed
             // in.
-            field1 = sortField;
-            var replyData = await requestService.RequestInterface.BlockSortedAsync(block.id, new SortArgs(visibleBegin, sortCount, sortArgs.Order, field1) { ExcludeBlock = sortArgs.ExcludeBlock, ExcludeCodes = sortArgs.ExcludeCodes });
+            requestField = sortField;
+            var replyData = await requestService.RequestInterface.BlockSortedAsync(block.id, new SortArgs(visibleBegin, sortCount, sortArgs.Order, requestField) { ExcludeBlock = sortArgs.ExcludeBlock, ExcludeCodes = sortArgs.ExcludeCodes });
             securities.ListSecurities = replyData.Securities.ToList();
             securities.TotalCount = replyData.TotalCount;
 
@@ -44,8 +44,8 @@ namespace Weldalio.Table
                 // then leaves rspTotal at 0, so the fallback request runs.
                 if (rspTotal <= 0 || !_blockId2SecsMapCache.Value.TryGetValue(block.id, out rspTotal))
                 {
-                    field1 = QuoteFields.rise_percentage;
-                    TableSortedResult tableSortedResult = await requestService.RequestInterface.BlockSortedAsync(block.id, new SortArgs(visibleBegin, sortCount, SortOrder.Descending, field1) { ExcludeBlock = sortArgs.ExcludeBlock, ExcludeCodes = sortArgs.ExcludeCodes });
+                    requestField = QuoteFields.rise_percentage;
+                    TableSortedResult tableSortedResult = await requestService.RequestInterface.BlockSortedAsync(block.id, new SortArgs(visibleBegin, sortCount, SortOrder.Descending, requestField) { ExcludeBlock = sortArgs.ExcludeBlock, ExcludeCodes = sortArgs.ExcludeCodes });
                     // When the first reply has rows, they are kept and only the total is borrowed.
                     // When it has none, the whole rise-percentage reply takes its place.
                     rspTotal = tableSortedResult.TotalCount;
