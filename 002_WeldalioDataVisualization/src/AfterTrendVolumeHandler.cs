@@ -71,8 +71,8 @@ namespace Weldalio.DataVisualization
 
         private void CalcVolumeData(TradeHistoryReplyData trend_replied, Security sec)
         {
-            double range2 = double.MinValue;
-            double range1 = double.MaxValue;
+            double maxVolume = double.MinValue;
+            double minVolume = double.MaxValue;
             foreach (TradeHistroyDataItem data in trend_replied.data)
             {
                 if (data.values.ContainsKey(QuoteFields.latest_transaction_volume))
@@ -84,10 +84,10 @@ namespace Weldalio.DataVisualization
                     {
                         continue;
                     }
-                    if (range2 < v)
-                        range2 = v;
-                    if (range1 > v)
-                        range1 = v;
+                    if (maxVolume < v)
+                        maxVolume = v;
+                    if (minVolume > v)
+                        minVolume = v;
 
                     // Volume is shown in market units, not shares. For example, 1500 shares with
                     // 100 shares per unit plots as 15.
