@@ -372,11 +372,11 @@ namespace module {
                 if(IsGotPrevClose)return;
                 var request_PrevClose=new RealtimeRequestArgs(security,new Field[]{QuoteField.prev_close});
                 DataService.Current.Provider.SendRequest(request_PrevClose).RequestReplied((_,data)=>{
-                        var data1=(data as RealtimeReplyData).data;
+                        var replyValues=(data as RealtimeReplyData).data;
                         Dictionary<Field,FieldValue> dic=new Dictionary<Field, FieldValue>();
                         // A reply without this security leaves PrevClose and the flag unchanged,
                         // so the next visibility change or security change asks again.
-                        if(data1.TryGetValue(security,out dic))
+                        if(replyValues.TryGetValue(security,out dic))
                         {
                             PrevClose=dic[QuoteField.prev_close].ToString();
                             if(!string.IsNullOrEmpty (PrevClose)) IsGotPrevClose=true;
@@ -457,11 +457,11 @@ namespace module {
                 
             }); 
             DataService.Current.Provider.SendRequest(req).RequestReplied((requestor,data) => {
-                var data1=(data as RealtimeReplyData).data;
+                var replyValues=(data as RealtimeReplyData).data;
                Dictionary<Field,FieldValue> dic=new Dictionary<Field,FieldValue>();
                 // IsRequested is set only when the reply holds this security. Until then the
                 // setters never arm the push flags.
-                if(data1.TryGetValue(security,out dic)){
+                if(replyValues.TryGetValue(security,out dic)){
                     IsRequested=true;
                     // The lists must be filled before the helpers run, because the presenters read
                     // them when the setters fire.
