@@ -171,13 +171,13 @@ namespace Module.TransactionDetails
 
                     // Enforces a minimum of 600 wide and 560 high, so the 567 width and 530 height
                     // set above are raised to these on the first size change.
-                    module_window.SizeChanged += delegate (object s1, SizeChangedEventArgs e1)
+                    module_window.SizeChanged += delegate (object s, SizeChangedEventArgs args)
                     {
-                        if (e1.NewSize.Width < 600)
+                        if (args.NewSize.Width < 600)
                         {
                             module_window.Width = 600;
                         }
-                        if (e1.NewSize.Height < 560)
+                        if (args.NewSize.Height < 560)
                         {
                             module_window.Height = 560;
                         }
@@ -186,7 +186,7 @@ namespace Module.TransactionDetails
                     // minimizes it along with it.
                     module_window.Owner = Application.Current.MainWindow;
                     module_window.EnableEscapeQuit();
-                    module_window.Loaded += delegate (object sender1, RoutedEventArgs e1)
+                    module_window.Loaded += delegate (object s, RoutedEventArgs args)
                     {
                         module_window.Title = "远航超级资金";
                         module_window.SetTitleContent("远航超级资金");
@@ -194,7 +194,7 @@ namespace Module.TransactionDetails
                         module_window.MaximizeButton.Visibility = Visibility.Collapsed;
                     };
                     // Clearing Content on unload marks the window as closed for the check above.
-                    module_window.Unloaded += delegate (object s1, RoutedEventArgs e1)
+                    module_window.Unloaded += delegate (object s, RoutedEventArgs args)
                     {
 
                         module_window.Content = null;
@@ -222,24 +222,24 @@ namespace Module.TransactionDetails
             //超级用户增加委托按钮
             if (RuntimeMonitor.Current.IsSuperUsers() )
             {
-                Button button1 = new Button()
+                Button orderButton = new Button()
                 {
                     Content="委托"
                 };
                 
-                DockPanel.SetDock(button1, Dock.Right);
-                all_panle.Children.Add(button1);
+                DockPanel.SetDock(orderButton, Dock.Right);
+                all_panle.Children.Add(orderButton);
 
-                button1.Click += delegate(object sender, RoutedEventArgs e)
+                orderButton.Click += delegate(object sender, RoutedEventArgs e)
                 {
-                    WeldalioWindow module_window1 = new WeldalioWindow(true, false);
+                    WeldalioWindow orderWindow = new WeldalioWindow(true, false);
                     WeiTuoTools controls = new WeiTuoTools();
-                    module_window1.Content = controls;
-                    module_window1.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                    orderWindow.Content = controls;
+                    orderWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
-                    module_window1.Focus();
-                    module_window1.Width = 910;
-                    module_window1.Show(); //显示窗体   
+                    orderWindow.Focus();
+                    orderWindow.Width = 910;
+                    orderWindow.Show(); //显示窗体   
                 };
 
             }
