@@ -252,14 +252,14 @@ namespace Weldalio.Sdk
                 MainIndicatorList = new System.Collections.Generic.List<string>() { indictorskeys.CandleMaPack },
             };
 
-            var item1 = new IndicatorCombinationDataItem
+            var mainForceItem = new IndicatorCombinationDataItem
             {
                 Name = "主力操盘",
                 DeputyIndicatorList = new System.Collections.Generic.List<string>() { indictorskeys.candle_volume_pack, indictorskeys.CandleMainCapitalPack, indictorskeys.CandleMainPack, },
                 MainIndicatorList = new System.Collections.Generic.List<string>() { indictorskeys.CandleMaPack},
             };
 
-            var item2 = new IndicatorCombinationDataItem
+            var volumePriceItem = new IndicatorCombinationDataItem
             {
                 Name = "量价寻龙",
                 DeputyIndicatorList = new System.Collections.Generic.List<string>() {indictorskeys.candle_volume_pack, indictorskeys.CandleDmiPack, indictorskeys.CandleCciPack },
@@ -267,8 +267,8 @@ namespace Weldalio.Sdk
             };
 
             data.AddCombinationData(item);
-            data.AddCombinationData(item1);
-            data.AddCombinationData(item2);
+            data.AddCombinationData(mainForceItem);
+            data.AddCombinationData(volumePriceItem);
             data.SelectedItemId = item.ID;
 
             return data;
