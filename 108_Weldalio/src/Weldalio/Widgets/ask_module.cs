@@ -66,9 +66,9 @@ namespace Weldalio.Widgets
                     input_module.ClearValue(Control.ForegroundProperty);
                 }
             };
-            DockPanel dockPanel2 = create_control_bar();
-            dockPanel.Children.Add(dockPanel2);
-            DockPanel.SetDock(dockPanel2, Dock.Top);
+            DockPanel controlBar = create_control_bar();
+            dockPanel.Children.Add(controlBar);
+            DockPanel.SetDock(controlBar, Dock.Top);
             base.Content = dockPanel;
         }
 
