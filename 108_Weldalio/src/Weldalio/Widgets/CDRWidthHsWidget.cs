@@ -365,7 +365,7 @@ namespace Weldalio.Widgets
             // Both securities are read by indexer from the reply. A missing entry throws, and the
             // exception is caught in SZHandleReplied.
             var v3_data = (data.Data)[LinkedSec];
-            var data1 = (data.Data)[Security];
+            var securityValues = (data.Data)[Security];
 
             // 保存关联证券的拉数据
             AhMember.linkedPreClose = (v3_data[QuoteFields.prev_close]).ValueAsDouble();
@@ -373,8 +373,8 @@ namespace Weldalio.Widgets
             AhMember.link_rise_percentage = (v3_data[QuoteFields.rise_percentage]).ValueAsDouble();
             AhMember.SecurityName = (v3_data[QuoteFields.security_name]).ValueAsString();
 
-            AhMember.LastestPrice = (data1[QuoteFields.latest]).ValueAsDouble();
-            AhMember.PreClose = (data1[QuoteFields.prev_close]).ValueAsDouble();
+            AhMember.LastestPrice = (securityValues[QuoteFields.latest]).ValueAsDouble();
+            AhMember.PreClose = (securityValues[QuoteFields.prev_close]).ValueAsDouble();
             AhMember.LinkedSec = LinkedSec;
             AhMember.HeaderSec = Security;
             
