@@ -137,16 +137,16 @@ namespace Weldalio.Widgets
             {
                 // Any parse failure below is swallowed, so a bad reply leaves the circles already
                 // added in place.
-                var json1 = LiveShowCacheData.IsHttpRequestSucessfull(reply_string);
-                var jsonresult = json1.GetProperty("result");
+                var replyJson = LiveShowCacheData.IsHttpRequestSucessfull(reply_string);
+                var jsonresult = replyJson.GetProperty("result");
                 foreach (var item in jsonresult.EnumerateObject())//遍历每一个圈子
                 {
                     // A circle that is already listed, such as a pinned one, is skipped so it does
                     // not appear twice.
                     bool is_exist = false;
-                    foreach (var iten1 in LiveShowCacheData.ListHotAnchor)
+                    foreach (var listedAnchor in LiveShowCacheData.ListHotAnchor)
                     {
-                        if (iten1.Fid.Equals(item.Value.GetProperty("fid").ToString()))
+                        if (listedAnchor.Fid.Equals(item.Value.GetProperty("fid").ToString()))
                         {
                             is_exist = true;
                         }
@@ -162,9 +162,9 @@ namespace Weldalio.Widgets
                         LiveShowCacheData.ListHotAnchor.Add(anchor);//加入列表
                        
                         var temp = item.Value;
-                        foreach (var item1 in temp.EnumerateObject())//改变锚点属性
+                        foreach (var anchorProperty in temp.EnumerateObject())//改变锚点属性
                         {
-                            analysis_json(anchor, item1);
+                            analysis_json(anchor, anchorProperty);
                         }
                         do_get_anchor_message_request(anchor);//获消息
                     }
@@ -235,8 +235,8 @@ namespace Weldalio.Widgets
                 // The index is read after the await, so it reflects any removals that happened
                 // while the request was in flight.
                 int index = LiveShowCacheData.ListHotAnchor.IndexOf(chor);
-                var json1 = LiveShowCacheData.IsHttpRequestSucessfull(reply_string);
-                var jsonresult = json1.GetProperty("result");
+                var replyJson = LiveShowCacheData.IsHttpRequestSucessfull(reply_string);
+                var jsonresult = replyJson.GetProperty("result");
                 try
                 {
                     // "topic" may be an object holding "title" or a plain value. If the title
@@ -303,13 +303,13 @@ namespace Weldalio.Widgets
                 string url = LiveShowCacheData.anchor_msg_url+fid+"&cookie="+CookieManager.GetOfficialSiteCookie();
                 var reply_string = await Globals.HttpGetStringAsync(url);
                 int index = LiveShowCacheData.ListHotAnchor.IndexOf(chor);
-                var json1 = LiveShowCacheData.IsHttpRequestSucessfull(reply_string);
+                var replyJson = LiveShowCacheData.IsHttpRequestSucessfull(reply_string);
                 // A reply object with no properties means the pinned circle has no data, so its
                 // card, Anchor and list item are removed at the shared index. The topic is
                 // requested only for circles that are kept.
-                if (Enumerable.Count(json1.EnumerateObject()) > 0)
+                if (Enumerable.Count(replyJson.EnumerateObject()) > 0)
                 {
-                    var jsonresult = json1.GetProperty("result");
+                    var jsonresult = replyJson.GetProperty("result");
                     foreach (var item in jsonresult.EnumerateObject())
                     {
                         LiveShowCacheData.analysis_anchor_json(chor, item, LiveShowCacheData.ListHotAnchor);
@@ -354,10 +354,10 @@ namespace Weldalio.Widgets
                 // The index is taken after the reply has arrived, for the same alignment reason as
                 // in the topic request.
                 int index = LiveShowCacheData.ListHotAnchor.IndexOf(anchor);
-                var json1 = LiveShowCacheData.IsHttpRequestSucessfull(str_reply);
+                var replyJson = LiveShowCacheData.IsHttpRequestSucessfull(str_reply);
                 // A failed reply or one without "result" still reassigns the card, so it shows
                 // whatever fields were set before.
-                if (json1.ValueKind == JsonValueKind.Object && json1.TryGetProperty("result", out JsonElement result))
+                if (replyJson.ValueKind == JsonValueKind.Object && replyJson.TryGetProperty("result", out JsonElement result))
                 {
                     foreach (var item in result.EnumerateObject())
                     {
