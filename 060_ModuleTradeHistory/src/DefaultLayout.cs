@@ -799,14 +799,14 @@ namespace Module.TradeHistory
             textElement.SetValue(TextBlock.ForegroundProperty, binding);
             textElement.SetValue(TextBlock.VerticalAlignmentProperty, VerticalAlignment.Center);
 
-            Count_Convert count_convert2 = new Count_Convert();
-            var binding2 = new Binding(e.PropertyName) { Converter = count_convert2 };
-            count_convert2._id = 1;
-            textElement.SetValue(TextBlock.TextProperty, binding2);
-            Count_Convert count_convert3 = new Count_Convert();
-            var binding3 = new Binding(e.PropertyName) { Converter = count_convert3 };
-            count_convert3._id = 2;
-            element.SetValue(Image.SourceProperty, binding3);
+            Count_Convert valueTextConvert = new Count_Convert();
+            var valueTextBinding = new Binding(e.PropertyName) { Converter = valueTextConvert };
+            valueTextConvert._id = 1;
+            textElement.SetValue(TextBlock.TextProperty, valueTextBinding);
+            Count_Convert arrowConvert = new Count_Convert();
+            var arrowBinding = new Binding(e.PropertyName) { Converter = arrowConvert };
+            arrowConvert._id = 2;
+            element.SetValue(Image.SourceProperty, arrowBinding);
             if (mode == WidgetMode.Brief)
             {
                 element.SetValue(FrameworkElement.WidthProperty, 10.0);
@@ -842,11 +842,11 @@ namespace Module.TradeHistory
             FrameworkElementFactory textElement = new FrameworkElementFactory(typeof(TextBlock));
             textElement.SetValue(TextBlock.VerticalAlignmentProperty, VerticalAlignment.Center);
             textElement.SetValue(TextBlock.PaddingProperty, new Thickness(0));
-            var binding2 = new Binding(e.PropertyName);
-            Count_Convert count_convert2 = new Count_Convert();
-            binding2.Converter = count_convert2;
-            count_convert2._id = 4;
-            textElement.SetValue(TextBlock.TextProperty, binding2);
+            var timeBinding = new Binding(e.PropertyName);
+            Count_Convert timeConvert = new Count_Convert();
+            timeBinding.Converter = timeConvert;
+            timeConvert._id = 4;
+            textElement.SetValue(TextBlock.TextProperty, timeBinding);
             textElement.SetValue(TextBlock.PaddingProperty, new Thickness(0));
             textElement.SetValue(TextBlock.TextAlignmentProperty, TextAlignment.Left);
 
@@ -885,10 +885,10 @@ namespace Module.TradeHistory
                 var reply_data = data as RealtimeReplyData;
                 if (!reply_data.data.ContainsKey(_security)) return;
                 var value = reply_data.data[_security][QuoteField.prev_close].ValueAs<double>();
-                var value1 = reply_data.data[_security][QuoteField.pre_settlement].ValueAs<double>();
-                if (security.Market.IsFutureOrSpot() && !double.IsNaN(value1))
+                var preSettlement = reply_data.data[_security][QuoteField.pre_settlement].ValueAs<double>();
+                if (security.Market.IsFutureOrSpot() && !double.IsNaN(preSettlement))
                 {
-                    pre_close = value1;
+                    pre_close = preSettlement;
                 }
                 else
                 {
