@@ -340,7 +340,7 @@ namespace Module.HkNewSharePage
                 var errorcode = jarray["errorcode"];
                 string code = errorcode.ToString();
                 //针对新数据格式解析
-                var result1 = jarray["result"];
+                var resultItems = jarray["result"];
 
 
 
@@ -348,7 +348,7 @@ namespace Module.HkNewSharePage
                 // an empty map.
                 if (code == "0")
                 {
-                    foreach (var item in result1)
+                    foreach (var item in resultItems)
                     {
                         string QuoteCode = item["stock_code"].ToString();
                         string face_all_issue = item["market"].ToString();
