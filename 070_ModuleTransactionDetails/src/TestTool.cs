@@ -965,18 +965,18 @@ namespace Module.TransactionDetails
             dlg.EnableEscapeQuit();
 
 
-            dlg.Loaded += (sender1, e1) =>
+            dlg.Loaded += (dialog, args) =>
             {
-                (sender1 as WeldalioWindow).SetTitleContent("花口令");
-                WeldalioWindow window = sender1 as WeldalioWindow;
+                (dialog as WeldalioWindow).SetTitleContent("花口令");
+                WeldalioWindow window = dialog as WeldalioWindow;
                 window.MaximizeButton.Visibility = Visibility.Collapsed;
                 window.MinimizeButton.Visibility = Visibility.Collapsed;
                 window.ResizeMode = ResizeMode.NoResize;
             };
 
-            dlg.Closing += (sender1, e1) =>
+            dlg.Closing += (dialog, args) =>
             {
-                WeldalioWindow win = (sender1 as WeldalioWindow).Owner as WeldalioWindow;
+                WeldalioWindow win = (dialog as WeldalioWindow).Owner as WeldalioWindow;
                 if (win != null)
                 {
                     win.Activate();
@@ -990,10 +990,10 @@ namespace Module.TransactionDetails
         {
             BlockServerRequestReleatedBlockIdArgs args = new BlockServerRequestReleatedBlockIdArgs("E", BlockServerFuncType.Get_Current_Block_Hender);
             DataService.Current.Provider.SendRequest(args).DoneUI(
-                (sender1, e1) =>
+                (blockRequestor, blockReply) =>
                 {
-                    string str = (e1 as dynamic)._data;
-                    GC_Timer_Instance.GetInstance().AddNewRequest(sender1);
+                    string str = (blockReply as dynamic)._data;
+                    GC_Timer_Instance.GetInstance().AddNewRequest(blockRequestor);
                     // The reply is flattened into one comma list by removing the market wrappers.
                     string[] arr = str.Replace(");USZA(", "").Replace("USHA(", "").Replace(",);", "").Split(',');
                     for (int i = 0; i < arr.Length; i++)
@@ -1011,13 +1011,13 @@ namespace Module.TransactionDetails
                             weldalio_market = "USZA";
                         }
                         Security security = new Security(weldalio_market, code);
-                        RealtimeRequestArgs args1 = new RealtimeRequestArgs(security, ReqFileds);
+                        RealtimeRequestArgs quoteArgs = new RealtimeRequestArgs(security, ReqFileds);
                         // A 5 ms pause is taken between the per-code quote requests.
                         System.Threading.Thread.Sleep(5);
-                        DataService.Current.Provider.SendRequest(args1).RequestReplied(delegate (Requestor sender11, ReplyData e11)
+                        DataService.Current.Provider.SendRequest(quoteArgs).RequestReplied(delegate (Requestor quoteRequestor, ReplyData quoteReply)
                         {
-                            RealtimeReplyData reply = e11 as RealtimeReplyData;
-                            GC_Timer_Instance.GetInstance().AddNewRequest(sender11);
+                            RealtimeReplyData reply = quoteReply as RealtimeReplyData;
+                            GC_Timer_Instance.GetInstance().AddNewRequest(quoteRequestor);
                             if (reply.data.Count <= 0)
                             {
                                 return;
@@ -1074,9 +1074,9 @@ namespace Module.TransactionDetails
             // The table only holds the code, so the security is looked up by code before
             // navigating to it.
             SearchLikeSecurityRequestArgs args = new SearchLikeSecurityRequestArgs(new string[1] { code });
-            DataService.Current.Provider.SendRequest(args).DoneUI(delegate (Requestor requestor, ReplyData data1)
+            DataService.Current.Provider.SendRequest(args).DoneUI(delegate (Requestor requestor, ReplyData replyData)
             {
-                SearchLikeSecurityReplyData reply = data1 as SearchLikeSecurityReplyData;
+                SearchLikeSecurityReplyData reply = replyData as SearchLikeSecurityReplyData;
                 GC_Timer_Instance.GetInstance().AddNewRequest(requestor);
                 // No match, or a first match flagged bad, means no navigation happens.
                 if (reply.securities.Count <= 0)
