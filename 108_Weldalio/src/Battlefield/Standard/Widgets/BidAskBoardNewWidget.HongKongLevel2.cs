@@ -304,7 +304,7 @@ namespace Battlefield.Standard.Widgets
             {
                 // The X offset animates from the ask panel width minus the icon width down to 0
                 // over 500 ms. For example, 300 − 20 starts the panel 280 px to the right.
-                var animPanel1 =
+                var slideInAnimation =
                     AnimationCacheHelper.GetDoubleAnimation(
                                     ask_panel.ActualWidth - bid_LeftImage.ActualWidth, 0, 500, false);
                 // The panel is sized 2 px shorter than the ask list before it is shown.
@@ -315,7 +315,7 @@ namespace Battlefield.Standard.Widgets
                 // The open state is saved as "TRUE", so the panel's state can be restored next
                 // time.
                 personal_center.instance.SetValue("function_set/LimitAnalysis/BidShinkPanel_HideKey", "TRUE", true);
-                transformBidImage.BeginAnimation(TranslateTransform.XProperty, animPanel1);
+                transformBidImage.BeginAnimation(TranslateTransform.XProperty, slideInAnimation);
             };
             // Each time the panel becomes visible, its height is taken again from the ask list,
             // which may have been resized while it was hidden.
