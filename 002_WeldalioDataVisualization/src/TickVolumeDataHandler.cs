@@ -112,25 +112,25 @@ namespace Weldalio.DataVisualization
             }
 
         }
-        private Point[] GetLinePoint(DateTime date, double value1, double value2)
+        private Point[] GetLinePoint(DateTime date, double baseValue, double topValue)
         {
             Point TopLeft = plotAreaData.GetPlotArea().TopLeft;
-            Point show_point, show_point2;
-            show_point = new Point();
+            Point basePoint, topPoint;
+            basePoint = new Point();
             int index = (BaseXAxisHandler.GetXAxis() as DiscreteAxis<DateTime>).value_to_index(date);
 
             // Pixel x grows linearly with axis index: with width 600 and 101 scales, index 50
             // lands at 300 plus the left edge; with one scale the bar sits at the left edge.
             int count = BaseXAxisHandler.GetXAxis().get_count();
-            show_point.X = (count > 1 ? plotAreaData.PlotAreaWidth * index / (count - 1) : 0) + TopLeft.X;
-            // Ratio is inverted because screen y grows downward; value1 is 0 here, the bar base.
-            show_point.Y = plotAreaData.PlotAreaHeight * (1 - (BaseYAxisHandler.GetYAxis() as ContinousAxis<double>).ConvertValueToRatio(value1, double.NaN, false)) + TopLeft.Y;
+            basePoint.X = (count > 1 ? plotAreaData.PlotAreaWidth * index / (count - 1) : 0) + TopLeft.X;
+            // Ratio is inverted because screen y grows downward; baseValue is 0 here, the bar base.
+            basePoint.Y = plotAreaData.PlotAreaHeight * (1 - (BaseYAxisHandler.GetYAxis() as ContinousAxis<double>).ConvertValueToRatio(baseValue, double.NaN, false)) + TopLeft.Y;
 
-            show_point2 = new Point();
-            show_point2.X = show_point.X;
-            show_point2.Y = plotAreaData.PlotAreaHeight * (1 - (BaseYAxisHandler.GetYAxis() as ContinousAxis<double>).ConvertValueToRatio(value2, double.NaN, false)) + TopLeft.Y;
+            topPoint = new Point();
+            topPoint.X = basePoint.X;
+            topPoint.Y = plotAreaData.PlotAreaHeight * (1 - (BaseYAxisHandler.GetYAxis() as ContinousAxis<double>).ConvertValueToRatio(topValue, double.NaN, false)) + TopLeft.Y;
 
-            return new Point[] { show_point, show_point2 };
+            return new Point[] { basePoint, topPoint };
         }
         public override void ClearData()
         {
