@@ -159,7 +159,7 @@ namespace Battlefield.Standard.Widgets
                 // each value reads to the right of its label.
                 AskStackPanelAnalyseTitle.Children.Add(this.lbl_First_Three_Tip);
                 this.lbl_First_Three_Tip.SetForegroundKey(Weldalio.UI.BrushKeys.DataMacro);
-                StackPanel stackPanel1 = new StackPanel() { Orientation = Orientation.Horizontal };
+                StackPanel askSealAmountRow = new StackPanel() { Orientation = Orientation.Horizontal };
                 var lbl_Point1 = new Label
                 {
                     Content = "·",
@@ -180,12 +180,12 @@ namespace Battlefield.Standard.Widgets
                 third_lbl.SetFontSizeKey(FontKeys.Smaller);
 
                 
-                stackPanel1.Children.Add(lbl_Point1);
-                stackPanel1.Children.Add(third_lbl);
-                stackPanel1.Children.Add(this.lbl_second_Three_Tip);
-                AskStackPanel1.Children.Add(stackPanel1);
+                askSealAmountRow.Children.Add(lbl_Point1);
+                askSealAmountRow.Children.Add(third_lbl);
+                askSealAmountRow.Children.Add(this.lbl_second_Three_Tip);
+                AskStackPanel1.Children.Add(askSealAmountRow);
 
-                StackPanel stackPanel2 = new StackPanel() { Orientation = Orientation.Horizontal };
+                StackPanel askSealToVolumeRow = new StackPanel() { Orientation = Orientation.Horizontal };
                 var lbl_Point2 = new Label
                 {
                     Content = "·",
@@ -203,12 +203,12 @@ namespace Battlefield.Standard.Widgets
                     Padding = new Thickness(0, 1, 0, 0),
                 };
                 forth_lbl.SetFontSizeKey(FontKeys.Smaller);
-                stackPanel2.Children.Add(lbl_Point2);
-                stackPanel2.Children.Add(forth_lbl);
-                stackPanel2.Children.Add(this.lbl_third_Three_Tip);
-                AskStackPanel2.Children.Add(stackPanel2);
+                askSealToVolumeRow.Children.Add(lbl_Point2);
+                askSealToVolumeRow.Children.Add(forth_lbl);
+                askSealToVolumeRow.Children.Add(this.lbl_third_Three_Tip);
+                AskStackPanel2.Children.Add(askSealToVolumeRow);
 
-                StackPanel stackPanel3 = new StackPanel() { Orientation = Orientation.Horizontal };
+                StackPanel askSealToFloatRow = new StackPanel() { Orientation = Orientation.Horizontal };
                 var lbl_Point3 = new Label
                 {
                     Content = "·",
@@ -229,15 +229,15 @@ namespace Battlefield.Standard.Widgets
                 fifth_lbl.SetFontSizeKey(FontKeys.Smaller);
 
 
-                stackPanel3.Children.Add(lbl_Point3);
-                stackPanel3.Children.Add(fifth_lbl);
-                stackPanel3.Children.Add(this.lbl_Forth_Three_Tip);
-                AskStackPanel3.Children.Add(stackPanel3);
+                askSealToFloatRow.Children.Add(lbl_Point3);
+                askSealToFloatRow.Children.Add(fifth_lbl);
+                askSealToFloatRow.Children.Add(this.lbl_Forth_Three_Tip);
+                AskStackPanel3.Children.Add(askSealToFloatRow);
 
                 // This row is a DockPanel, unlike the three StackPanel rows above it: the point is
                 // docked left and, since LastChildFill defaults to true, lbl_Fifth_Three_Tip takes
                 // the remaining width.
-                DockPanel stackPanel4 = new DockPanel();
+                DockPanel askLimitTurnoverRow = new DockPanel();
 
                 var lbl_Point4 = new Label
                 {
@@ -259,10 +259,10 @@ namespace Battlefield.Standard.Widgets
                 };
                 third_lbl1.SetFontSizeKey(FontKeys.Smaller);
 
-                stackPanel4.Children.Add(lbl_Point4);
-                stackPanel4.Children.Add(third_lbl1);
-                stackPanel4.Children.Add(this.lbl_Fifth_Three_Tip);
-                AskStackPanel4.Children.Add(stackPanel4);
+                askLimitTurnoverRow.Children.Add(lbl_Point4);
+                askLimitTurnoverRow.Children.Add(third_lbl1);
+                askLimitTurnoverRow.Children.Add(this.lbl_Fifth_Three_Tip);
+                AskStackPanel4.Children.Add(askLimitTurnoverRow);
 
             WeldalioIcon L2AskImage = InitRightImage(ImageType.UpperLeft);
             ask_LeftImage.Content = L2AskImage;
@@ -489,7 +489,7 @@ namespace Battlefield.Standard.Widgets
                 bid_title_lbl.SetBorderBrushKey(Weldalio.UI.BrushKeys.InnerLight);
 
                 BidStackPanelAnalyseTitle.Children.Add(bidstack_3);
-                StackPanel bidstack1 = new StackPanel() { Orientation = Orientation.Horizontal };
+                StackPanel bidSealAmountRow = new StackPanel() { Orientation = Orientation.Horizontal };
                 Label Bidlbl_Dot1 = new Label()
                 {
                     Padding = new Thickness(1),
@@ -504,12 +504,12 @@ namespace Battlefield.Standard.Widgets
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Right,
                 };
                 Bidthird_lbl.SetFontSizeKey(FontKeys.Smaller);
-                bidstack1.Children.Add(Bidlbl_Dot1);
-                bidstack1.Children.Add(Bidthird_lbl);
-                bidstack1.Children.Add(this.Bidlbl_second_Three_Tip);
-                BidStackPanel1.Children.Add(bidstack1);
+                bidSealAmountRow.Children.Add(Bidlbl_Dot1);
+                bidSealAmountRow.Children.Add(Bidthird_lbl);
+                bidSealAmountRow.Children.Add(this.Bidlbl_second_Three_Tip);
+                BidStackPanel1.Children.Add(bidSealAmountRow);
 
-                StackPanel bidstack2 = new StackPanel() { Orientation = Orientation.Horizontal };
+                StackPanel bidSealToVolumeRow = new StackPanel() { Orientation = Orientation.Horizontal };
 
                 Label Bidlbl_Dot2 = new Label()
                 {
@@ -526,12 +526,12 @@ namespace Battlefield.Standard.Widgets
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Right,
                 };
                 Bidforth_lbl.SetFontSizeKey(FontKeys.Smaller);
-                bidstack2.Children.Add(Bidlbl_Dot2);
-                bidstack2.Children.Add(Bidforth_lbl);
-                bidstack2.Children.Add(this.Bidlbl_third_Three_Tip);
-                BidStackPanel2.Children.Add(bidstack2);
+                bidSealToVolumeRow.Children.Add(Bidlbl_Dot2);
+                bidSealToVolumeRow.Children.Add(Bidforth_lbl);
+                bidSealToVolumeRow.Children.Add(this.Bidlbl_third_Three_Tip);
+                BidStackPanel2.Children.Add(bidSealToVolumeRow);
 
-                StackPanel bidstack3 = new StackPanel() { Orientation = Orientation.Horizontal };
+                StackPanel bidSealToFloatRow = new StackPanel() { Orientation = Orientation.Horizontal };
                 Label Bidlbl_Dot3 = new Label()
                 {
                     Padding = new Thickness(1),
@@ -547,13 +547,13 @@ namespace Battlefield.Standard.Widgets
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Right,
                 };
                 Bidfifth_lbl.SetFontSizeKey(FontKeys.Smaller);
-                bidstack3.Children.Add(Bidlbl_Dot3);
-                bidstack3.Children.Add(Bidfifth_lbl);
-                bidstack3.Children.Add(this.Bidlbl_Forth_Three_Tip);
-                BidStackPanel3.Children.Add(bidstack3);
+                bidSealToFloatRow.Children.Add(Bidlbl_Dot3);
+                bidSealToFloatRow.Children.Add(Bidfifth_lbl);
+                bidSealToFloatRow.Children.Add(this.Bidlbl_Forth_Three_Tip);
+                BidStackPanel3.Children.Add(bidSealToFloatRow);
 
 
-                StackPanel bidstack4 = new StackPanel() { Orientation = Orientation.Horizontal };
+                StackPanel bidLimitTurnoverRow = new StackPanel() { Orientation = Orientation.Horizontal };
                 Label Bidlbl_Dot4 = new Label()
                 {
                     Padding = new Thickness(1),
@@ -569,10 +569,10 @@ namespace Battlefield.Standard.Widgets
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Right,
                 };
                 Bidfourth1_lbl.SetFontSizeKey(FontKeys.Smaller);
-                bidstack4.Children.Add(Bidlbl_Dot4);
-                bidstack4.Children.Add(Bidfourth1_lbl);
-                bidstack4.Children.Add(this.Bidlbl_Fifth_Three_Tip);
-                BidStackPanel4.Children.Add(bidstack4);
+                bidLimitTurnoverRow.Children.Add(Bidlbl_Dot4);
+                bidLimitTurnoverRow.Children.Add(Bidfourth1_lbl);
+                bidLimitTurnoverRow.Children.Add(this.Bidlbl_Fifth_Three_Tip);
+                BidStackPanel4.Children.Add(bidLimitTurnoverRow);
 
             WeldalioIcon L2bidImage = InitRightImage(ImageType.LowerLeft);
             bid_LeftImage.Content = L2bidImage;
