@@ -190,12 +190,12 @@ namespace Weldalio.Widgets
             }
             Point pt_left = lineStart;
             Point pt_tight = lineEnd;
-            Point point1 = lineStart;
-            Point point2 = lineEnd;
+            Point stretchedStart = lineStart;
+            Point stretchedEnd = lineEnd;
             // Hit testing uses the same stretched line as Draw, so a click anywhere on the visible
             // line counts.
-            get_segline_start_end_point(pt_left, pt_tight, ref point1, ref point2); 
-            LineGeometry lg = new LineGeometry(point1, point2);
+            get_segline_start_end_point(pt_left, pt_tight, ref stretchedStart, ref stretchedEnd); 
+            LineGeometry lg = new LineGeometry(stretchedStart, stretchedEnd);
             return lg.StrokeContains(new Pen(Brushes.Black, LineHitTestWidth), point);
         }
 
