@@ -112,30 +112,30 @@ namespace Module.TransactionDetails
                             // ticks changes for anyone who reads them later. The largest amounts
                             // come first, and list_moneys_to_class is built in that order.
                             item.list_money.Sort(new double_max_to_min_comparer());
-                            foreach (data_struct item2 in item.list_money)
+                            foreach (data_struct tick in item.list_money)
                             {
                                 // This checks each tick's own amount, not the amount of the whole
                                 // group. A group can pass the threshold while none of its ticks
                                 // adds anything here. Example: with a limit of 30, ticks of 200000
                                 // and 150000 make a 350000 trade but an empty
                                 // list_moneys_to_class.
-                                if (item2.vol * item2.price >= limit * 10000)
+                                if (tick.vol * tick.price >= limit * 10000)
                                 {
                                     // The class stored with each amount comes from the group, not
                                     // from the tick, so every entry of one trade carries the same
                                     // class.
-                                    list_moneys_to_class.Add(new KeyValuePair<double, int>(item2.vol * item2.price, (int)item.volclass));
+                                    list_moneys_to_class.Add(new KeyValuePair<double, int>(tick.vol * tick.price, (int)item.volclass));
                                     if (_uplimit_price > 0 && item.price == _uplimit_price)
                                     {
                                         // This estimate counts only ticks that pass the amount
                                         // threshold on their own, and only when the group price
                                         // equals the limit-up price exactly. A price of 0 means no
                                         // limit-up price is set, and it is never matched.
-                                        big_trade_on_upper_limit += item2.vol * item2.price;
+                                        big_trade_on_upper_limit += tick.vol * tick.price;
                                     }
                                     else if (_lowerlimit_price > 0 && item.price == _lowerlimit_price)
                                     {
-                                        big_trade_on_lowwer_limit += item2.vol * item2.price;
+                                        big_trade_on_lowwer_limit += tick.vol * tick.price;
                                     }
                                 }
                                 // The limit flags test the group price, so they come out the same
@@ -151,7 +151,7 @@ namespace Module.TransactionDetails
                                 }
                                 // This flag is overwritten for each tick, so it ends up holding
                                 // the class of the last tick after the sort.
-                                if (item2.volclass == 1)
+                                if (tick.volclass == 1)
                                 {
                                     my_expand_info.is_sell = true;
                                 }
@@ -200,17 +200,17 @@ namespace Module.TransactionDetails
                             // Every tick of a qualifying group goes into a band, including ticks
                             // below the threshold. Bands are chosen by each tick's own price, not
                             // by the group's average.
-                            foreach (data_struct item4 in item.list_money)
+                            foreach (data_struct tick in item.list_money)
                             {
-                                double price = item4.price;
-                                double vol = item4.vol;
+                                double price = tick.price;
+                                double vol = tick.vol;
                                 // The tests run from highest to lowest and each lower edge is
                                 // exclusive, so a price equal to an edge falls into the band below
                                 // it. Example: with a close of 10.00, a price of 10.10 goes to
                                 // index 11 and a price of 10.00 goes to index 10.
                                 if (price > price_1_109)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[20].sell_vol += vol;
                                         list_every_trade[20].sell_money += vol * price;
@@ -223,7 +223,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_108)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[19].sell_vol += vol;
                                         list_every_trade[19].sell_money += vol * price;
@@ -236,7 +236,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_107)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[18].sell_vol += vol;
                                         list_every_trade[18].sell_money += vol * price;
@@ -249,7 +249,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_106)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[17].sell_vol += vol;
                                         list_every_trade[17].sell_money += vol * price;
@@ -262,7 +262,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_105)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[16].sell_vol += vol;
                                         list_every_trade[16].sell_money += vol * price;
@@ -275,7 +275,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_104)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[15].sell_vol += vol;
                                         list_every_trade[15].sell_money += vol * price;
@@ -288,7 +288,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_103)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[14].sell_vol += vol;
                                         list_every_trade[14].sell_money += vol * price;
@@ -301,7 +301,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_102)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[13].sell_vol += vol;
                                         list_every_trade[13].sell_money += vol * price;
@@ -314,7 +314,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_101)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[12].sell_vol += vol;
                                         list_every_trade[12].sell_money += vol * price;
@@ -327,7 +327,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > _prev_close_price)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[11].sell_vol += vol;
                                         list_every_trade[11].sell_money += vol * price;
@@ -340,7 +340,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_099)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[10].sell_vol += vol;
                                         list_every_trade[10].sell_money += vol * price;
@@ -353,7 +353,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_098)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[9].sell_vol += vol;
                                         list_every_trade[9].sell_money += vol * price;
@@ -366,7 +366,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_097)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[8].sell_vol += vol;
                                         list_every_trade[8].sell_money += vol * price;
@@ -379,7 +379,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_096)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[7].sell_vol += vol;
                                         list_every_trade[7].sell_money += vol * price;
@@ -392,7 +392,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_095)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[6].sell_vol += vol;
                                         list_every_trade[6].sell_money += vol * price;
@@ -405,7 +405,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_094)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[5].sell_vol += vol;
                                         list_every_trade[5].sell_money += vol * price;
@@ -418,7 +418,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_093)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[4].sell_vol += vol;
                                         list_every_trade[4].sell_money += vol * price;
@@ -431,7 +431,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_092)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[3].sell_vol += vol;
                                         list_every_trade[3].sell_money += vol * price;
@@ -444,7 +444,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_091)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[2].sell_vol += vol;
                                         list_every_trade[2].sell_money += vol * price;
@@ -457,7 +457,7 @@ namespace Module.TransactionDetails
                                 }
                                 else
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[1].sell_vol += vol;
                                         list_every_trade[1].sell_money += vol * price;
@@ -490,7 +490,7 @@ namespace Module.TransactionDetails
                 // they are.
                 if (!isHuaCode)
                 {
-                    ((UIElement)tb1).IsEnabled = true;
+                    tb1.IsEnabled = true;
                     this.main_textbox.IsEnabled = true;
                     picker.IsEnabled = true;
                 }
@@ -538,7 +538,7 @@ namespace Module.TransactionDetails
             // being null, not on the isHuaCode argument.
             if (HuaCodeTipLabel == null)
             {
-                ((UIElement)tb1).IsEnabled = true;
+                tb1.IsEnabled = true;
                 this.main_textbox.IsEnabled = true;
             }
             ((UIElement)slider).IsEnabled = true;
@@ -667,7 +667,7 @@ namespace Module.TransactionDetails
             // its previous value, because the exception is swallowed.
             try
             {
-                limit = Convert.ToDouble(((TextBox)tb1).Text);
+                limit = Convert.ToDouble(tb1.Text);
                 if (limit < 0 || limit > 9999)
                 {
                     limit = 30;
@@ -695,11 +695,11 @@ namespace Module.TransactionDetails
                             List<KeyValuePair<double, int>> list_moneys_to_class = new List<KeyValuePair<double, int>>();
                             // This sorts the stored ticks in place, largest amount first.
                             item.list_money.Sort(new double_max_to_min_comparer());
-                            foreach (data_struct item2 in item.list_money)
+                            foreach (data_struct tick in item.list_money)
                             {
-                                if (item2.vol * item2.price >= limit * 10000)
+                                if (tick.vol * tick.price >= limit * 10000)
                                 {
-                                    list_moneys_to_class.Add(new KeyValuePair<double, int>(item2.vol * item2.price, (int)item.volclass));
+                                    list_moneys_to_class.Add(new KeyValuePair<double, int>(tick.vol * tick.price, (int)item.volclass));
                                 }
                                 if (_uplimit_price > 0 && item.price == _uplimit_price)
                                 {
@@ -728,15 +728,15 @@ namespace Module.TransactionDetails
 
                             // The ticks are added to the band slots that out_put_data created, so
                             // those slots must already exist before a push arrives.
-                            foreach (data_struct item4 in item.list_money)
+                            foreach (data_struct tick in item.list_money)
                             {
-                                double price = item4.price;
-                                double vol = item4.vol;
+                                double price = tick.price;
+                                double vol = tick.vol;
                                 // The band edges are the ones last computed in out_put_data. A
                                 // price equal to an edge falls into the lower band.
                                 if (price > price_1_109)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[20].sell_vol += vol;
                                         list_every_trade[20].sell_money += vol * price;
@@ -749,7 +749,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_108)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[19].sell_vol += vol;
                                         list_every_trade[19].sell_money += vol * price;
@@ -762,7 +762,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_107)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[18].sell_vol += vol;
                                         list_every_trade[18].sell_money += vol * price;
@@ -775,7 +775,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_106)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[17].sell_vol += vol;
                                         list_every_trade[17].sell_money += vol * price;
@@ -788,7 +788,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_105)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[16].sell_vol += vol;
                                         list_every_trade[16].sell_money += vol * price;
@@ -801,7 +801,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_104)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[15].sell_vol += vol;
                                         list_every_trade[15].sell_money += vol * price;
@@ -815,7 +815,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_103)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[14].sell_vol += vol;
                                         list_every_trade[14].sell_money += vol * price;
@@ -828,7 +828,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_102)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[13].sell_vol += vol;
                                         list_every_trade[13].sell_money += vol * price;
@@ -841,7 +841,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_101)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[12].sell_vol += vol;
                                         list_every_trade[12].sell_money += vol * price;
@@ -854,7 +854,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > _prev_close_price)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[11].sell_vol += vol;
                                         list_every_trade[11].sell_money += vol * price;
@@ -867,7 +867,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_099)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[10].sell_vol += vol;
                                         list_every_trade[10].sell_money += vol * price;
@@ -880,7 +880,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_098)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[9].sell_vol += vol;
                                         list_every_trade[9].sell_money += vol * price;
@@ -893,7 +893,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_097)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[8].sell_vol += vol;
                                         list_every_trade[8].sell_money += vol * price;
@@ -906,7 +906,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_096)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[7].sell_vol += vol;
                                         list_every_trade[7].sell_money += vol * price;
@@ -919,7 +919,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_095)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[6].sell_vol += vol;
                                         list_every_trade[6].sell_money += vol * price;
@@ -932,7 +932,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_094)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[5].sell_vol += vol;
                                         list_every_trade[5].sell_money += vol * price;
@@ -945,7 +945,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_093)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[4].sell_vol += vol;
                                         list_every_trade[4].sell_money += vol * price;
@@ -958,7 +958,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_092)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[3].sell_vol += vol;
                                         list_every_trade[3].sell_money += vol * price;
@@ -971,7 +971,7 @@ namespace Module.TransactionDetails
                                 }
                                 else if (price > price_1_091)
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[2].sell_vol += vol;
                                         list_every_trade[2].sell_money += vol * price;
@@ -984,7 +984,7 @@ namespace Module.TransactionDetails
                                 }
                                 else
                                 {
-                                    if (item4.volclass == 1)
+                                    if (tick.volclass == 1)
                                     {
                                         list_every_trade[1].sell_vol += vol;
                                         list_every_trade[1].sell_money += vol * price;
