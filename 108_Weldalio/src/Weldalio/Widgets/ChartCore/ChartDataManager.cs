@@ -280,27 +280,27 @@ namespace Weldalio.Widgets.ChartCore
         {
             double oldMinX = _data.XValues.Count > 0 ? _data.XValues[0] : double.MaxValue;
 
-            var list1 = new List<MergePoint>(_data.XValues.Count);
+            var currentPoints = new List<MergePoint>(_data.XValues.Count);
             for (int i = 0; i < _data.XValues.Count; i++)
-                list1.Add(new MergePoint { X = _data.XValues[i], Source = 1, Index = i, FallbackIndex = -1 });
+                currentPoints.Add(new MergePoint { X = _data.XValues[i], Source = 1, Index = i, FallbackIndex = -1 });
 
-            var list2 = new List<MergePoint>(newData.XValues.Count);
+            var newPoints = new List<MergePoint>(newData.XValues.Count);
             for (int i = 0; i < newData.XValues.Count; i++)
-                list2.Add(new MergePoint { X = newData.XValues[i], Source = 0, Index = i, FallbackIndex = -1 });
+                newPoints.Add(new MergePoint { X = newData.XValues[i], Source = 0, Index = i, FallbackIndex = -1 });
 
             List<MergePoint> combinedRaw;
 
             // When both inputs are ascending, a linear merge is O(n+m); otherwise the code
             // concatenates and sorts.
-            if (IsSorted(list1) && IsSorted(list2))
+            if (IsSorted(currentPoints) && IsSorted(newPoints))
             {
-                combinedRaw = LinearMergePoints(list1, list2);
+                combinedRaw = LinearMergePoints(currentPoints, newPoints);
             }
             else
             {
-                combinedRaw = new List<MergePoint>(list1.Count + list2.Count);
-                combinedRaw.AddRange(list1);
-                combinedRaw.AddRange(list2);
+                combinedRaw = new List<MergePoint>(currentPoints.Count + newPoints.Count);
+                combinedRaw.AddRange(currentPoints);
+                combinedRaw.AddRange(newPoints);
                 combinedRaw.Sort((a, b) => a.X.CompareTo(b.X));
             }
 
