@@ -419,25 +419,25 @@ namespace Weldalio.DataVisualization
             // even before data arrives. The result is sorted and free of duplicates.
             List<DateTime> retlist = tsc.ToList();
             var timeToData = retlist.LastOrDefault();
-            foreach (var timeSpan1 in trade_time_spans)
+            foreach (var tradeSpan in trade_time_spans)
             {
-                if (timeToData < timeSpan1.stop)
+                if (timeToData < tradeSpan.stop)
                 {
-                    var seconds = (timeSpan1.stop - timeSpan1.start).TotalSeconds;
+                    var seconds = (tradeSpan.stop - tradeSpan.start).TotalSeconds;
                     for (int i = 0; i <= seconds; i += 10)
                     {
-                        DateTime time = timeSpan1.start.AddSeconds(i);
+                        DateTime time = tradeSpan.start.AddSeconds(i);
                         if (time > timeToData)
                             retlist.Add(time);
                     }
                 }
             }
-            foreach (var timeSpan2 in trade_time_spans)
+            foreach (var tradeSpan in trade_time_spans)
             {
-                double secondsGrid = (timeSpan2.stop - timeSpan2.start).TotalSeconds;
+                double secondsGrid = (tradeSpan.stop - tradeSpan.start).TotalSeconds;
                 for (int i = 0; i <= secondsGrid; i += 1800)
                 {
-                    DateTime time = timeSpan2.start.AddSeconds(i);
+                    DateTime time = tradeSpan.start.AddSeconds(i);
                     retlist.Add(time);
                 }
             }
