@@ -75,15 +75,15 @@ namespace Weldalio.Widgets
             Grid.SetColumn(t2_grid, 0);
             set_grid_column_row(t2_grid, 1, 3);
 
-            Border border2 = new Border();
-            border2.Child = title_panel;
+            Border titleBorder = new Border();
+            titleBorder.Child = title_panel;
             title_panel.Margin = new Thickness(0, 0, 3, 0);
-            border2.BorderThickness = new Thickness(0, 0, 0, 1);
-            border2.SetBorderBrushKey(BrushKeys.L2);
-            t2_grid.Children.Add(border2);
+            titleBorder.BorderThickness = new Thickness(0, 0, 0, 1);
+            titleBorder.SetBorderBrushKey(BrushKeys.L2);
+            t2_grid.Children.Add(titleBorder);
             t2_grid.Children.Add(m_chart);
             t2_grid.Children.Add(m_help_text);
-            Grid.SetRow(border2, 0);
+            Grid.SetRow(titleBorder, 0);
             Grid.SetRow(m_chart, 1);
             // Row 0 holds the 22-pixel title bar, and row 1 keeps the default star height for the
             // chart.
