@@ -433,8 +433,8 @@ namespace Weldalio.Widgets
                                 Dictionary<Field, FieldValue> fieldValues = allData[lastday];
                                 double position = item.Value.ContainsKey(QuoteFields.position) ? item.Value[QuoteFields.position].ValueAsDouble() : 0;
                                 double yesterdayposition = fieldValues.ContainsKey(QuoteFields.position) ? fieldValues[QuoteFields.position].ValueAsDouble() : 0;
-                                var keyValuePair4 = displayItem.FirstOrDefault(v => v.Key.FieldID == QuoteFields.position_increase_daily.FieldID);
-                                displayItem.Remove(keyValuePair4);
+                                var positionIncreaseItem = displayItem.FirstOrDefault(v => v.Key.FieldID == QuoteFields.position_increase_daily.FieldID);
+                                displayItem.Remove(positionIncreaseItem);
                                 displayItem.Add(new KeyValuePair<Field, FieldValue>(QuoteFields.position_increase_daily, new FieldValue(FieldDataType.Double, position - yesterdayposition)));
                             }
                         }
