@@ -279,13 +279,13 @@ namespace Weldalio.Widgets
                         // added.
                         LiveShowCacheData.ListViewPointRecord.Add(viewpointRecord);
                         this.RecordListBox.Items.Add(viewpointRecord);
-                        ViewPointData item2 = new ViewPointData();
-                        LiveShowCacheData.ListViewPointData.Add(item2);
+                        ViewPointData pointData = new ViewPointData();
+                        LiveShowCacheData.ListViewPointData.Add(pointData);
                         foreach (var d in item.Value.EnumerateObject())
                         {
                             this.analysis_json(LiveShowCacheData.ListViewPointData.Count - 1, d);
                         }
-                        viewpointRecord.CurrentPointData = item2;
+                        viewpointRecord.CurrentPointData = pointData;
                     }
                 }
             }
@@ -606,8 +606,8 @@ namespace Weldalio.Widgets
                             };
                             LiveShowCacheData.ListViewPointRecord.Add(viewpointRecord);
                             this.RecordListBox.Items.Add(viewpointRecord);
-                            ViewPointData item2 = new ViewPointData();
-                            LiveShowCacheData.ListViewPointData.Add(item2);
+                            ViewPointData pointData = new ViewPointData();
+                            LiveShowCacheData.ListViewPointData.Add(pointData);
                         }
                         int item_index = 0;
                         foreach (var item in result.EnumerateObject())
