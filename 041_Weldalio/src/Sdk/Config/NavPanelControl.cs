@@ -122,15 +122,15 @@ namespace Weldalio.Sdk.Config
             };
             groupBorder.SetBorderBrushKey(BrushKeys.L2);
 
-            var grid1 = new Grid();
-            grid1.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-            grid1.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            var listGrid = new Grid();
+            listGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            listGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
             Grid.SetColumn(groupBorder, 0);
             Grid.SetColumn(scrollBar, 1);
 
-            grid1.Children.Add(groupBorder);
-            grid1.Children.Add(scrollBar);
+            listGrid.Children.Add(groupBorder);
+            listGrid.Children.Add(scrollBar);
 
             // 删除拦截遮罩
             _deleteOverlay = BuildDeleteOverlay();
@@ -140,7 +140,7 @@ namespace Weldalio.Sdk.Config
             // clicks on the list while it is visible.
             _root = new Grid() { Margin = new Thickness(0, 0, 0, 12) };
             _root.SetBackgroundKey(BrushKeys.F1);
-            _root.Children.Add(grid1);
+            _root.Children.Add(listGrid);
             _root.Children.Add(_deleteOverlay);
             dockPanel.AddChild(_root, Dock.Bottom);
             this.Content = dockPanel;
