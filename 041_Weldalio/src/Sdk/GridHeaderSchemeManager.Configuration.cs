@@ -600,30 +600,30 @@ namespace Weldalio.Sdk
             {
                 if (Enum.TryParse(itemGroup.Attributes[ListHeadConstStrings.name].Value, out board_type boardType)) {
                     var groupItems = new List<RelatedQuotationDefinition>();
-                    foreach (XmlNode item1 in itemGroup.ChildNodes)
+                    foreach (XmlNode itemNode in itemGroup.ChildNodes)
                     {
-                        string name = item1.Attributes[ListHeadConstStrings.name].Value;
+                        string name = itemNode.Attributes[ListHeadConstStrings.name].Value;
                         int itemID = 0;
-                        FieldValueColor colorType = (FieldValueColor)Enum.Parse(typeof(FieldValueColor), item1.Attributes[ListHeadConstStrings.color].Value);
-                        FieldValueFormat formatType = (FieldValueFormat)Enum.Parse(typeof(FieldValueFormat), item1.Attributes[ListHeadConstStrings.format].Value);
+                        FieldValueColor colorType = (FieldValueColor)Enum.Parse(typeof(FieldValueColor), itemNode.Attributes[ListHeadConstStrings.color].Value);
+                        FieldValueFormat formatType = (FieldValueFormat)Enum.Parse(typeof(FieldValueFormat), itemNode.Attributes[ListHeadConstStrings.format].Value);
                         int width = 0;
 
-                        int.TryParse(item1.Attributes[ListHeadConstStrings.ID].Value, out itemID);
-                        int.TryParse(item1.Attributes[ListHeadConstStrings.width].Value, out width);
+                        int.TryParse(itemNode.Attributes[ListHeadConstStrings.ID].Value, out itemID);
+                        int.TryParse(itemNode.Attributes[ListHeadConstStrings.width].Value, out width);
                         RelatedQuotationDefinition newItem = new RelatedQuotationDefinition(name, itemID, colorType, formatType, width);
-                        if (item1.Attributes["fontsize"] != null)
-                            newItem.fontsize = item1.Attributes["fontsize"].Value;
-                        var alignment = item1.Attributes[ListHeadConstStrings.Alignment];
+                        if (itemNode.Attributes["fontsize"] != null)
+                            newItem.fontsize = itemNode.Attributes["fontsize"].Value;
+                        var alignment = itemNode.Attributes[ListHeadConstStrings.Alignment];
                         if (alignment != null)
                         {
                             ColumnAlignment columnAlignment = (ColumnAlignment)Enum.Parse(typeof(ColumnAlignment), alignment.Value);
                             newItem.alignment = columnAlignment;
                         }
 
-                        var itext = item1.Attributes["itext"];
+                        var itext = itemNode.Attributes["itext"];
                         if (itext != null)
                         {
-                            var iwencaiField = LoadIwencaiField(item1, name, itext.Value);
+                            var iwencaiField = LoadIwencaiField(itemNode, name, itext.Value);
 
                             // Keeps the first system field whose itext matches this text.
                             if (_rzrqFieldID == null && itext.Value == "融资融券")
