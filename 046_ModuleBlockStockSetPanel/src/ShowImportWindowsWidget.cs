@@ -283,10 +283,10 @@ namespace Module.BlockStockSetPanel
                             // fragments. Every kept token has at least 4 characters, so the
                             // Substring calls below cannot throw. A 4-character token becomes an
                             // empty string.
-                            foreach (Match item1 in Regex.Matches(result, @"\w+")) {
-                                if (item1.Value.Length > 3)
+                            foreach (Match codeMatch in Regex.Matches(result, @"\w+")) {
+                                if (codeMatch.Value.Length > 3)
                                 {
-                                    LocalCodeList.Add(item1.Value);
+                                    LocalCodeList.Add(codeMatch.Value);
                                 }
                             }
                            // The first token loses its first 2 characters and every later token
@@ -503,9 +503,9 @@ namespace Module.BlockStockSetPanel
 
                 // Each ticked row is matched to its user's security string by username. Only the
                 // first matching entry is used.
-                foreach (var item1 in productCollection)//先分离出来用户名
+                foreach (var product in productCollection)//先分离出来用户名
                 {
-                    string cellStr = item1.username;
+                    string cellStr = product.username;
 
 
                     
@@ -513,7 +513,7 @@ namespace Module.BlockStockSetPanel
                     dategrid.ItemsSource = null;
                     dategrid.ItemsSource = productCollection;
 
-                    if (item1.choose)
+                    if (product.choose)
                     {
                         foreach (KeyValuePair<string, string> item in findPro.DFCF_UserAndSecurityList)//将键值对返回的证券字符串信息附带列表转化
                         {
