@@ -124,8 +124,8 @@ namespace Weldalio.Widgets
                   layout = new layoutSelector(false,2);
                   layout.layoutchanged += (o2, e3) =>
                   {
-                      var item1 = layout.layout.col;
-                      var item2 = layout.layout.row;
+                      var columnCount = layout.layout.col;
+                      var rowCount = layout.layout.row;
 
                       var account = NewProtocol.CurrentToken.Info.Account;
 
@@ -138,7 +138,7 @@ namespace Weldalio.Widgets
 
                       // Only col/row pairs 2x1 and 1x2 are treated specially. Every other choice
                       // falls through to the full 2x2 layout.
-                      if (item1 == 2 && item2 == 1)//2
+                      if (columnCount == 2 && rowCount == 1)//2
                       {
                           ini_file.WritePrivateProfileString("Config", "MutilCount", "2", path);
 
@@ -149,7 +149,7 @@ namespace Weldalio.Widgets
                           gird.ColumnDefinitions[1].Width = new GridLength(50, GridUnitType.Star);
                           WeldalioBratenor.Current.SendActionInPage(28911, BratenorInputDevice.Keyboard, BratenorUserInput.click, BratenorBurying.Default, "2", "多周期图");
                       }
-                      else if (item1 == 1 && item2 == 2)//3
+                      else if (columnCount == 1 && rowCount == 2)//3
                       {
                           ini_file.WritePrivateProfileString("Config", "MutilCount", "1_2", path);
                           gird.RowDefinitions[0].Height = new GridLength(50, GridUnitType.Star);
@@ -878,10 +878,10 @@ namespace Weldalio.Widgets
                         {
                             var border = child as Border;
 
-                            int index1 = -1;
-                            this._dic_chart_group_to_index.TryGetValue(border.Child as Widget, out index1);
+                            int groupIndex = -1;
+                            this._dic_chart_group_to_index.TryGetValue(border.Child as Widget, out groupIndex);
 
-                            if (index1 == index)
+                            if (groupIndex == index)
                             {
                                 border.SetBorderBrushKey("PalleteBrush.9");
                             }
