@@ -52,7 +52,7 @@ namespace Weldalio.Widgets
         void FuturesPositionSettingWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // Opens on the options tab only for a valid option security; anything else, including
-            // BadSecurity, opens on futures. Index 1 is item1 (options) and index 0 is item0
+            // BadSecurity, opens on futures. Index 1 is optionItem (options) and index 0 is futureItem
             // (futures).
             if (_security != Security.BadSecurity && _security.Market.IsOption())
             {
@@ -104,8 +104,8 @@ namespace Weldalio.Widgets
             _gridMain.AddRow(new GridLength(480, GridUnitType.Pixel));
             this._listMenu = new ListBox();
             this._listMenu.SelectionChanged += ListBox_SelectionChanged;
-            ListBoxItem item0 = new ListBoxItem() { Tag=_future};
-            item0.Content = new TextBlock()
+            ListBoxItem futureItem = new ListBoxItem() { Tag=_future};
+            futureItem.Content = new TextBlock()
             {
                 Text = _future,
                 Height = 20,
@@ -113,8 +113,8 @@ namespace Weldalio.Widgets
                 VerticalAlignment = VerticalAlignment.Center,
                 Margin = new Thickness(19, 6, 0, 0),
             };
-            ListBoxItem item1 = new ListBoxItem() { Tag = _option };
-            item1.Content = new TextBlock()
+            ListBoxItem optionItem = new ListBoxItem() { Tag = _option };
+            optionItem.Content = new TextBlock()
             {
                 Text = _option,
                 Height = 20,
@@ -122,8 +122,8 @@ namespace Weldalio.Widgets
                 VerticalAlignment = VerticalAlignment.Center,
                 Margin = new Thickness(19, 6, 0, 0),
             };
-            this._listMenu.Items.Add(item0);
-            this._listMenu.Items.Add(item1);
+            this._listMenu.Items.Add(futureItem);
+            this._listMenu.Items.Add(optionItem);
             this._listMenu.SetBackgroundKey(BrushKeys.Transparent);
             var listBoxBoder = new Border() { BorderThickness = new Thickness(0, 0, 1, 0) };
             listBoxBoder.SetBackgroundKey(BrushKeys.F2);
