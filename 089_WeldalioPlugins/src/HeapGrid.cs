@@ -279,10 +279,10 @@ namespace Weldalio.Plugins
             Security reqSecurity = Security;
             if (Security.IsNullOrBad(reqSecurity)) return;
 
-            var task1 = RequestRealTimeV2(reqSecurity, quoteFields);
-            var task2 = DoRequestDataApiFields(reqSecurity, telsatixFields, isPushed);
+            var realtimeTask = RequestRealTimeV2(reqSecurity, quoteFields);
+            var dataApiTask = DoRequestDataApiFields(reqSecurity, telsatixFields, isPushed);
 
-            Dictionary<Field, object>[] dicResults = await Task.WhenAll(new List<Task<Dictionary<Field, object>>> { task1, task2 });
+            Dictionary<Field, object>[] dicResults = await Task.WhenAll(new List<Task<Dictionary<Field, object>>> { realtimeTask, dataApiTask });
             // If the security changed while awaiting, the reply belongs to the old security and is
             // dropped.
             var isChanged = reqSecurity != this.Security;
