@@ -620,8 +620,8 @@ namespace QuaviRa
                     var box = new WeldalioMessageBox();
                     box.InitOtherLayout(message, directory.Parent.FullName);
                     DoOtherTimer.Stop();
-                    var result1 = box.ShowDialog();
-                    if (!(bool)result1)
+                    var dialogResult = box.ShowDialog();
+                    if (!(bool)dialogResult)
                     {
                         Helps.OutPut($"用户未关闭应用程序{runfilepath},退出本次更新");
                         return false;
