@@ -410,11 +410,11 @@ namespace Module.TransactionDetails
                    BlockServerRequestReleatedBlockIdArgs ar = new BlockServerRequestReleatedBlockIdArgs(secc, BlockServerFuncType.BLOCK_TIME_INFO);
                     DataService.Current.Provider.SendRequest(ar).DoneUI((sender, e10) =>
                     {
-                        BlockServerIndustyReplyData data5 = e10 as BlockServerIndustyReplyData;
+                        BlockServerIndustyReplyData blockReply = e10 as BlockServerIndustyReplyData;
                             GC_Timer_Instance.GetInstance().AddNewRequest(sender);
 
                             Security m_sec = ((sender.request_args as BlockServerRequestReleatedBlockIdArgs).security);
-                            time_zone_market_info_service.instance.SaveData(m_sec, data5._data);
+                            time_zone_market_info_service.instance.SaveData(m_sec, blockReply._data);
                             // The trade date must come back as yyyyMMdd; any other format makes
                             // ParseExact throw inside the UI callback.
                             DateTime m_dt = DateTime.ParseExact(time_zone_market_info_service.instance.GetTradeDate(secc), "yyyyMMdd", CultureInfo.CurrentCulture); 
@@ -423,8 +423,8 @@ namespace Module.TransactionDetails
                             RealtimeRequestArgs request_args = new RealtimeRequestArgs(new List<Security> { _security }, list_fields);
                             Requestor cf = DataService.Current.Provider.SendRequest(request_args).DoneUI((@as, data) =>
                             {
-                                RealtimeReplyData value8 = data as RealtimeReplyData;
-                                InitAddDialogData(value8, _security);
+                                RealtimeReplyData realtimeReply = data as RealtimeReplyData;
+                                InitAddDialogData(realtimeReply, _security);
                                 GC_Timer_Instance.GetInstance().AddNewRequest(@as);
                             });
 
@@ -439,11 +439,11 @@ namespace Module.TransactionDetails
                 }
                 DateTime time = DateTime.ParseExact(time_zone_market_info_service.instance.GetTradeDate(secc), "yyyyMMdd", CultureInfo.CurrentCulture); this.picker.SelectedDate = time;
 
-                RealtimeRequestArgs args1 = new RealtimeRequestArgs(new List<Security> { _security }, list_fields);
-                Requestor r = DataService.Current.Provider.SendRequest(args1).DoneUI((e, data) =>
+                RealtimeRequestArgs realtimeArgs = new RealtimeRequestArgs(new List<Security> { _security }, list_fields);
+                Requestor r = DataService.Current.Provider.SendRequest(realtimeArgs).DoneUI((e, data) =>
                 {
-                    RealtimeReplyData value8 = data as RealtimeReplyData;
-                    InitAddDialogData(value8, _security);
+                    RealtimeReplyData realtimeReply = data as RealtimeReplyData;
+                    InitAddDialogData(realtimeReply, _security);
                     GC_Timer_Instance.GetInstance().AddNewRequest(e);
                 });
 
