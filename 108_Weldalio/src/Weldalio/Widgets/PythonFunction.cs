@@ -928,7 +928,7 @@ namespace Weldalio.Widgets
             web2.OverrideEncoding = Encoding.GetEncoding("gb2312");
             web3.OverrideEncoding = Encoding.GetEncoding("gb2312");
 
-            System.Threading.Tasks.Task task1 = System.Threading.Tasks.Task.Run(async() =>
+            System.Threading.Tasks.Task fetchTask = System.Threading.Tasks.Task.Run(async() =>
             {
                 string sUrl = "http://basic.10jqka.com.cn/" + this.CurSecurity.Code + "/";
                 var htmldoc = web1.Load(sUrl);
@@ -950,7 +950,7 @@ namespace Weldalio.Widgets
                 }
             },cts.Token);
 
-            System.Threading.Tasks.Task.WaitAll(new System.Threading.Tasks.Task[] { task1 }, 5000);
+            System.Threading.Tasks.Task.WaitAll(new System.Threading.Tasks.Task[] { fetchTask }, 5000);
             
             logger(output_string1 + "\r\n" + output_string2 + "\r\n" + output_string3);
         }
@@ -1925,9 +1925,9 @@ namespace Weldalio.Widgets
                 {
                     type = (SarType)val;
                 }
-                if (DicStepToValue.TryGetValue(sSarCalcStepKey, out double val2))
+                if (DicStepToValue.TryGetValue(sSarCalcStepKey, out double savedStep))
                 {
-                    accelerateFactor = val2;
+                    accelerateFactor = savedStep;
                 }
             }
 
