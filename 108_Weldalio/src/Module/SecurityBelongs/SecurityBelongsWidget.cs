@@ -230,17 +230,17 @@ namespace Module.SecurityBelongs{
 				var data=new RealtimeReplyData(new Weldalio.Core.RealtimeReplyData(replies,req_field));
 				replies.Reset();
 				foreach (var item in data.data){
-					var data1=list_data.FirstOrDefault(it=>it.IndexCode==item.Key.ToString());
-					if(data1!=null){
+					var blockRow=list_data.FirstOrDefault(it=>it.IndexCode==item.Key.ToString());
+					if(blockRow!=null){
 						var _v=item.Value[QuoteFields.rise_percentage];
 						if(!_v.IsBad){
-							data1.increase_value = double.Parse(item.Value[QuoteFields.rise_percentage].ToString());
-							data1.increase=FieldTextConverter.Convert(item.Key, QuoteFields.security_name,item.Value[QuoteFields.rise_percentage].ToString(),FieldValueFormat.precise,null);
+							blockRow.increase_value = double.Parse(item.Value[QuoteFields.rise_percentage].ToString());
+							blockRow.increase=FieldTextConverter.Convert(item.Key, QuoteFields.security_name,item.Value[QuoteFields.rise_percentage].ToString(),FieldValueFormat.precise,null);
 							if(string.IsNullOrEmpty(_v.ToString()))
-								data1.increase="--";
+								blockRow.increase="--";
 						}
 						else {
-							data1.increase="--";
+							blockRow.increase="--";
 						}
 					}
 				}
@@ -283,17 +283,17 @@ namespace Module.SecurityBelongs{
 		void handle_realtime_request(ReplyData data2,List<BlockTable> datalist){
 			var data = data2 as RealtimeReplyData;
 			foreach (var item in data.data){
-				var data1=datalist.FirstOrDefault(it=>it.IndexCode==item.Key.ToString());
-				if(data1!=null){
+				var blockRow=datalist.FirstOrDefault(it=>it.IndexCode==item.Key.ToString());
+				if(blockRow!=null){
 					var _v=item.Value[QuoteFields.rise_percentage];
 					if(!_v.IsBad){
-						data1.increase_value = double.Parse(item.Value[QuoteFields.rise_percentage].ToString());
-						data1.increase=FieldTextConverter.Convert(item.Key, QuoteFields.security_name,item.Value[QuoteFields.rise_percentage].ToString(),FieldValueFormat.precise,null);
+						blockRow.increase_value = double.Parse(item.Value[QuoteFields.rise_percentage].ToString());
+						blockRow.increase=FieldTextConverter.Convert(item.Key, QuoteFields.security_name,item.Value[QuoteFields.rise_percentage].ToString(),FieldValueFormat.precise,null);
 						if(string.IsNullOrEmpty(_v.ToString()))
-							data1.increase="--";
+							blockRow.increase="--";
 					}
 					else {
-						data1.increase="--";
+						blockRow.increase="--";
 					}
 				}
 			}
@@ -376,10 +376,10 @@ namespace Module.SecurityBelongs{
 			if(sec.Any(it=>it.Code.ToString().Equals(_security.Code.ToString())))
 				list_data.Insert(0, new BlockTable {name="自选股",Category=Category.CustomBlock,num=sec.Count ,increase="--"});
 			//将包含板块代码
-			var data1 = (await NewProtocol.DataCenter.RequestSecurityBlockNamesV2(_security)).AsString();
+			var blockNames = (await NewProtocol.DataCenter.RequestSecurityBlockNamesV2(_security)).AsString();
 			if(this_security!=_security)
 				return;
-			await handle_block_request(data1);
+			await handle_block_request(blockNames);
 		}
 		private void InitGrid() {
 			data_grid.Height=381;
@@ -422,7 +422,7 @@ namespace Module.SecurityBelongs{
 							// The change column is swapped for a template column. Its text is
 							// coloured by cell_color_converter, and it sorts on the hidden numeric
 							// increase_value instead of the formatted text.
-							DataGridTemplateColumn column1 = new DataGridTemplateColumn();
+							DataGridTemplateColumn increaseColumn = new DataGridTemplateColumn();
 							DataTemplate cellTemplate = new DataTemplate();
 							FrameworkElementFactory infoTextFactory = new FrameworkElementFactory(typeof(TextBlock));
 							Binding colorBinding = new Binding(e.PropertyName) {
@@ -435,10 +435,10 @@ namespace Module.SecurityBelongs{
 							infoTextFactory.SetValue(TextBlock.ForegroundProperty, colorBinding);
 							infoTextFactory.SetValue(TextBlock.TextAlignmentProperty, TextAlignment.Right);
 							cellTemplate.VisualTree = infoTextFactory;
-							column1.CellTemplate=cellTemplate;
-							column1.CanUserSort=true;
-							column1.SortMemberPath="increase_value";
-							e.Column=column1;
+							increaseColumn.CellTemplate=cellTemplate;
+							increaseColumn.CanUserSort=true;
+							increaseColumn.SortMemberPath="increase_value";
+							e.Column=increaseColumn;
 
 						}
 
@@ -467,23 +467,23 @@ namespace Module.SecurityBelongs{
 			data_grid.Sorting+=(sender,e) => {
 				// Removes the arrow from the previously sorted column before marking the new one.
 				if (last_column!=null && last_column.Header is DataGridColumnHeader) {  
-					var head1 = last_column.Header as DataGridColumnHeader;
-				    string value = head1.Content.ToString();  
+					var oldHeader = last_column.Header as DataGridColumnHeader;
+				    string value = oldHeader.Content.ToString();  
 					value = value.Replace("↑", "");  
 					value = value.Replace("↓", "");  
-					head1.Content = value; 
+					oldHeader.Content = value; 
 				} 
 				last_column=e.Column;
 				if(last_column.Header is DataGridColumnHeader){
-					var head2=last_column.Header as DataGridColumnHeader;
-					var content=head2.Content;
+					var newHeader=last_column.Header as DataGridColumnHeader;
+					var content=newHeader.Content;
 					// When Sorting fires, SortDirection still holds the old direction. Ascending
 					// therefore shows "↓", and null or descending shows "↑".
 					string direction = "↑";
 					if (last_column.SortDirection == ListSortDirection.Ascending){
 						direction = "↓";
 					}
-					head2.Content = $"{content}{direction}";
+					newHeader.Content = $"{content}{direction}";
 					// Only the column whose header contains "涨幅" is sorted by CustomSorting. Any
 					// other column uses the grid's default sort.
 					if(content.ToString().Contains("涨幅")){
@@ -558,14 +558,14 @@ namespace Module.SecurityBelongs{
 
 				List<BlockTable> orderList=null;
 				if(direction == ListSortDirection.Ascending){
-					var data1=good.OrderBy(it => it.increase_value).ToList();
-					var data2=bad.OrderBy(it=>it.Category).ThenBy(it=>it.name).ToList();
-					orderList=new List<BlockTable>(data1.Concat(data2)); 
+					var sortedGood=good.OrderBy(it => it.increase_value).ToList();
+					var sortedBad=bad.OrderBy(it=>it.Category).ThenBy(it=>it.name).ToList();
+					orderList=new List<BlockTable>(sortedGood.Concat(sortedBad)); 
 				}
 				else{
-					var data1=good.OrderByDescending(it => it.increase_value).ToList();
-					var data2=bad.OrderBy(it=>it.Category).ThenBy(it=>it.name).ToList();
-					orderList=new List<BlockTable>(data1.Concat(data2));
+					var sortedGood=good.OrderByDescending(it => it.increase_value).ToList();
+					var sortedBad=bad.OrderBy(it=>it.Category).ThenBy(it=>it.name).ToList();
+					orderList=new List<BlockTable>(sortedGood.Concat(sortedBad));
 				}
                     
 				list_data.Clear();
