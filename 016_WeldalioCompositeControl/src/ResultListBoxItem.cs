@@ -33,9 +33,9 @@ namespace Weldalio.CompositeControl
             index = ind;
             _name = name;
             tb.SetForegroundKey(BrushKeys.C2);
-            DockPanel dockPanel1 = new DockPanel();
-            dockPanel1.Children.Add(tb);
-            dockPanel1.ToolTip = tb.Text;
+            DockPanel rowPanel = new DockPanel();
+            rowPanel.Children.Add(tb);
+            rowPanel.ToolTip = tb.Text;
             // MaxWidth 180 plus the 16-pixel icon fits in the fixed 195-pixel row.
             tb.MaxWidth = 180;
 
@@ -43,17 +43,17 @@ namespace Weldalio.CompositeControl
             btn_delete.Height = 16;
             btn_delete.Width = 16;
 
-            dockPanel1.Children.Add(btn_delete);
+            rowPanel.Children.Add(btn_delete);
 
             DockPanel.SetDock(tb, Dock.Left);
             DockPanel.SetDock(btn_delete, Dock.Right);
 
-            dockPanel1.Width = 195;
-            dockPanel1.Height = 22;
-            dockPanel1.LastChildFill = false;
+            rowPanel.Width = 195;
+            rowPanel.Height = 22;
+            rowPanel.LastChildFill = false;
 
             // Content 設定 
-            this.Content = dockPanel1;
+            this.Content = rowPanel;
         }
     }
 }
