@@ -22,14 +22,14 @@ namespace Weldalio.CompositeControl
             this.SetFontSizeKey(FontKeys.Normal);
             this.Content = stackPanel;
             //提示
-            StackPanel stackPanel1 = new StackPanel() { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 8) };
+            StackPanel tipRow = new StackPanel() { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 8) };
             TextBlock tipBlock = new TextBlock()
             {
                 Text = "确定要发出",
                 Margin = new Thickness(0, 0, 6, 0),
                 VerticalAlignment = VerticalAlignment.Center
             };
-            stackPanel1.Children.Add(tipBlock);
+            tipRow.Children.Add(tipBlock);
             tipBlock = new TextBlock()
             {
                 Text = action,
@@ -38,7 +38,7 @@ namespace Weldalio.CompositeControl
                 VerticalAlignment = VerticalAlignment.Center
             };
             tipBlock.SetForegroundKey(BrushKeys.C1);
-            stackPanel1.Children.Add(tipBlock);
+            tipRow.Children.Add(tipBlock);
 
             tipBlock = new TextBlock()
             {
@@ -46,8 +46,8 @@ namespace Weldalio.CompositeControl
                 Margin = new Thickness(6, 0, 0, 0),
                 VerticalAlignment = VerticalAlignment.Center
             };
-            stackPanel1.Children.Add(tipBlock);
-            stackPanel.Children.Add(stackPanel1);
+            tipRow.Children.Add(tipBlock);
+            stackPanel.Children.Add(tipRow);
 
             // The negative side margins let the message chips run 16 wider on each side than the
             // panel's content area.
