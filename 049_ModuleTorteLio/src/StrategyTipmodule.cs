@@ -32,8 +32,8 @@ namespace Module.TorteLio
         /// </summary>
         private const string recommend = "物联网,10日的均线大于60日的均线";
         Label tip = new Label { HorizontalContentAlignment = HorizontalAlignment.Center };
-        Label tip2 = new Label { HorizontalContentAlignment = HorizontalAlignment.Center };
-        Label tip3 = new Label { HorizontalContentAlignment = HorizontalAlignment.Center };
+        Label hintTip = new Label { HorizontalContentAlignment = HorizontalAlignment.Center };
+        Label askTip = new Label { HorizontalContentAlignment = HorizontalAlignment.Center };
         Image image = new Image();
         public StrategyTipmodule()
         {
@@ -43,15 +43,15 @@ namespace Module.TorteLio
             {
                 BorderThickness = new Thickness(1, 1, 1, 1)
             };
-            DockPanel panel2 = new DockPanel();
-            Label lab4 = new Label()
+            DockPanel outerPanel = new DockPanel();
+            Label cardLabel = new Label()
             {
                 VerticalContentAlignment = VerticalAlignment.Center,
                 HorizontalContentAlignment = HorizontalAlignment.Center,
                 HorizontalAlignment = HorizontalAlignment.Stretch,
             };
-            lab4.SetBackgroundKey("Brush.Module");
-            DockPanel dock2 = new DockPanel();
+            cardLabel.SetBackgroundKey("Brush.Module");
+            DockPanel cardDock = new DockPanel();
 
             string baseDir = System.AppDomain.CurrentDomain.BaseDirectory;
             string selected_home = baseDir + "res/selected_home.png";
@@ -70,24 +70,24 @@ namespace Module.TorteLio
             var bit = new BitmapImage(new Uri(ask));
             image.Source = bit;
             image.Stretch = System.Windows.Media.Stretch.UniformToFill;
-            Label lab3 = new Label() { Content = image,Width=120,Height=120 };
-            dock2.Children.Add(lab3);
-            DockPanel.SetDock(lab3, Dock.Top);
-            lab4.Content = dock2;
+            Label imageLabel = new Label() { Content = image,Width=120,Height=120 };
+            cardDock.Children.Add(imageLabel);
+            DockPanel.SetDock(imageLabel, Dock.Top);
+            cardLabel.Content = cardDock;
 
-            panel2.Children.Add(lab4);
+            outerPanel.Children.Add(cardLabel);
             tip.Content = "正努力加载中,请稍等片刻...";
-            dock2.Children.Add(tip);
+            cardDock.Children.Add(tip);
             DockPanel.SetDock(tip, Dock.Top);
-            dock2.Children.Add(tip2);
-            DockPanel.SetDock(tip2, Dock.Top);
-            tip2.Visibility = System.Windows.Visibility.Hidden;
-            dock2.Children.Add(tip3);
-            // tip3 shows ask_tip_panel itself, so suggestions added later by AddRecommend appear
+            cardDock.Children.Add(hintTip);
+            DockPanel.SetDock(hintTip, Dock.Top);
+            hintTip.Visibility = System.Windows.Visibility.Hidden;
+            cardDock.Children.Add(askTip);
+            // askTip shows ask_tip_panel itself, so suggestions added later by AddRecommend appear
             // in it without resetting the content.
-            tip3.Content = create_ask_tip();
-            DockPanel.SetDock(tip3, Dock.Top);
-            tip3.Visibility = System.Windows.Visibility.Hidden;
+            askTip.Content = create_ask_tip();
+            DockPanel.SetDock(askTip, Dock.Top);
+            askTip.Visibility = System.Windows.Visibility.Hidden;
             // Suggestions are fetched the first time the control becomes visible and only while
             // the panel is still empty and no fetch is waiting for its reply; hiding and showing
             // again does not refetch.
@@ -101,7 +101,7 @@ namespace Module.TorteLio
                     }
                 }
             };
-            border.Child = panel2;
+            border.Child = outerPanel;
             border.SetBorderBrushKey("Brush.ContainerBorder");
             border.Margin = new Thickness(2, 0, 0, 0);
             // 内容
@@ -206,9 +206,9 @@ namespace Module.TorteLio
             Visibility = System.Windows.Visibility.Visible;
             image.Source = no_result;
             tip.Content = "没有符合该条件的股票！";
-            tip2.Content = "你可以试着删除几个已选指标，或者替换已选指标。";
-            tip2.Visibility = System.Windows.Visibility.Visible;
-            tip3.Visibility = System.Windows.Visibility.Hidden;
+            hintTip.Content = "你可以试着删除几个已选指标，或者替换已选指标。";
+            hintTip.Visibility = System.Windows.Visibility.Visible;
+            askTip.Visibility = System.Windows.Visibility.Hidden;
         }
         /// <summary>
         /// Loading state: both secondary lines are hidden and only the waiting text is shown.
@@ -218,8 +218,8 @@ namespace Module.TorteLio
             Visibility = System.Windows.Visibility.Visible;
             image.Source = no_result;
             tip.Content = "正努力加载中,请稍等片刻...";
-            tip2.Visibility = System.Windows.Visibility.Hidden;
-            tip3.Visibility = System.Windows.Visibility.Hidden;
+            hintTip.Visibility = System.Windows.Visibility.Hidden;
+            askTip.Visibility = System.Windows.Visibility.Hidden;
         }
 
         /// <summary>
@@ -230,8 +230,8 @@ namespace Module.TorteLio
             Visibility = System.Windows.Visibility.Visible;
             image.Source = no_result;
             tip.Content = "暂无相关选股结果，试试以下条件!";
-            tip2.Visibility = System.Windows.Visibility.Hidden;
-            tip3.Visibility = System.Windows.Visibility.Visible;
+            hintTip.Visibility = System.Windows.Visibility.Hidden;
+            askTip.Visibility = System.Windows.Visibility.Visible;
         }
 
         public void show_quertion_start_edit_mode_result()
@@ -239,8 +239,8 @@ namespace Module.TorteLio
             Visibility = System.Windows.Visibility.Visible;
             image.Source = no_result;
             tip.Content = "暂无相关选股结果!";
-            tip2.Visibility = System.Windows.Visibility.Hidden;
-            tip3.Visibility = System.Windows.Visibility.Hidden;
+            hintTip.Visibility = System.Windows.Visibility.Hidden;
+            askTip.Visibility = System.Windows.Visibility.Hidden;
         }
         private BitmapImage home;
         private BitmapImage no_result;
@@ -252,8 +252,8 @@ namespace Module.TorteLio
             Visibility = System.Windows.Visibility.Visible;
             image.Source = home;
             tip.Content = "请从左侧新建策略板块!";
-            tip2.Visibility = System.Windows.Visibility.Hidden;
-            tip3.Visibility = System.Windows.Visibility.Hidden;
+            hintTip.Visibility = System.Windows.Visibility.Hidden;
+            askTip.Visibility = System.Windows.Visibility.Hidden;
         }
 
 
