@@ -109,11 +109,10 @@ namespace Weldalio.Sdk
                     });
                 }
             }
-            var data1 = new TradeHistoryReplyData(historyItem)
+            return new TradeHistoryReplyData(historyItem)
             {
                 Code = security,
             };
-            return data1;
         }
         public static TrendDetailsDataCache instance
         {
@@ -560,9 +559,9 @@ namespace Weldalio.Sdk
                 // The realtime job asks for the extra fields plus the same quote fields. Its
                 // values fill gaps in trade pushes through SubDataCache.
                 extraFields.AddRange(queryFields);
-                var pushJob2 = NewProtocol.DataCenter.SubscribeRealtimeV2(code, extraFields);
-                pushJob2.Pushed += DoSubScribeRealtimeData;
-                jobs.Add(pushJob2);
+                var realtimeJob = NewProtocol.DataCenter.SubscribeRealtimeV2(code, extraFields);
+                realtimeJob.Pushed += DoSubScribeRealtimeData;
+                jobs.Add(realtimeJob);
             }
         }
         private void StopSubScribeDetail(Security code)
@@ -623,13 +622,13 @@ namespace Weldalio.Sdk
                 var calc = new TrendDetailsCalcItem(code, date);
                 calc.PreClose = GetExtraDataAsDouble(code, date, QuoteFields.prev_close);
                 calc.Open = GetExtraDataAsDouble(code, date, QuoteFields.open);
-                if (lastItem.values.TryGetValue(QuoteFields.high, out FieldValue v))
+                if (lastItem.values.TryGetValue(QuoteFields.high, out FieldValue highValue))
                 {
-                    calc.Highest = v.ValueAsDouble();
+                    calc.Highest = highValue.ValueAsDouble();
                 }
-                if (lastItem.values.TryGetValue(QuoteFields.low, out FieldValue v2))
+                if (lastItem.values.TryGetValue(QuoteFields.low, out FieldValue lowValue))
                 {
-                    calc.Lowest = v2.ValueAsDouble();
+                    calc.Lowest = lowValue.ValueAsDouble();
                 }
                 SubDataCache.TryGetValue(code, out Dictionary<Field, FieldValue> extraDataDict);
                 foreach (var item in replyData.data)
@@ -748,13 +747,13 @@ namespace Weldalio.Sdk
                     // percent. Both are skipped when preClose is NaN or not positive.
                     values[QuoteFields.rise_percentage] = new FieldValue(FieldDataType.Double, (latest - preClose) / preClose * 100);
                 }
-                if (values.TryGetValue(QuoteFields.buy_in, out FieldValue v))
+                if (values.TryGetValue(QuoteFields.buy_in, out FieldValue buyInValue))
                 {
-                    values[QuoteFields.bid_price_1] = v;
+                    values[QuoteFields.bid_price_1] = buyInValue;
                 }
-                if (values.TryGetValue(QuoteFields.buy_out, out FieldValue v2))
+                if (values.TryGetValue(QuoteFields.buy_out, out FieldValue buyOutValue))
                 {
-                    values[QuoteFields.ask_price_1] = v2;
+                    values[QuoteFields.ask_price_1] = buyOutValue;
                 }
                 if (values.TryGetValue(QuoteFields.transaction_volume, out FieldValue transaction_volumeValue) && !transaction_volumeValue.IsBad
                      && values.TryGetValue(QuoteFields.transaction_amount, out FieldValue transaction_amountValue) && !transaction_amountValue.IsBad)
@@ -849,20 +848,20 @@ namespace Weldalio.Sdk
                         }
                     }
                 }
-                var difference2 = buyValue - salesValue;
-                var sum2 = buyValue + salesValue;
-                values[QuoteFields.commission_difference] = new FieldValue(FieldDataType.Double, difference2);
-                if (sum2 > 0)
+                var level1Difference = buyValue - salesValue;
+                var level1Sum = buyValue + salesValue;
+                values[QuoteFields.commission_difference] = new FieldValue(FieldDataType.Double, level1Difference);
+                if (level1Sum > 0)
                 {
-                    values[QuoteFields.commission_ratio] = new FieldValue(FieldDataType.Double, difference2 / sum2 * 100);
+                    values[QuoteFields.commission_ratio] = new FieldValue(FieldDataType.Double, level1Difference / level1Sum * 100);
                 }
                 if (values.TryGetValue(QuoteFields.out_volume, out FieldValue out_volumeValue)
                     && !out_volumeValue.IsBad
-                    && values.TryGetValue(QuoteFields.transaction_volume, out FieldValue transaction_volumeValue2)
-                    && !transaction_volumeValue2.IsBad)
+                    && values.TryGetValue(QuoteFields.transaction_volume, out FieldValue totalVolumeValue)
+                    && !totalVolumeValue.IsBad)
                 {
                     out_volumeValue.TryValueAsDouble(out var out_volume);
-                    transaction_volumeValue2.TryValueAsDouble(out var transaction_volume);
+                    totalVolumeValue.TryValueAsDouble(out var transaction_volume);
                     // Inner volume is whatever part of the total volume is not outer volume.
                     var in_volumeValue = transaction_volume - out_volume;
                     values[QuoteFields.in_volume] = new FieldValue(FieldDataType.Double, in_volumeValue);
@@ -874,11 +873,11 @@ namespace Weldalio.Sdk
                 {
                     if (extraDataDict.TryGetValue(QuoteFields.outstanding_shares, out FieldValue outstanding_sharesFieldValue)
                         && !outstanding_sharesFieldValue.IsBad
-                        && values.TryGetValue(QuoteFields.transaction_volume, out FieldValue transaction_volumeValue3)
-                        && !transaction_volumeValue3.IsBad
+                        && values.TryGetValue(QuoteFields.transaction_volume, out FieldValue turnoverVolumeValue)
+                        && !turnoverVolumeValue.IsBad
                         )
                     {
-                        transaction_volumeValue3.TryValueAsDouble(out var transaction_volume);
+                        turnoverVolumeValue.TryValueAsDouble(out var transaction_volume);
                         outstanding_sharesFieldValue.TryValueAsDouble(out var outstanding_shares);
                         // For example, volume 5,000,000 over 1,000,000,000 shares gives a turnover
                         // of 0.5 percent.
