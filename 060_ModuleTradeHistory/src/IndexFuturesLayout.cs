@@ -492,13 +492,13 @@ namespace Module.TradeHistory
             // NaN, the old value stays.
             _pre_close_requestor.RequestReplied((_, data) =>
             {
-                var data1 = data as RealtimeReplyData;
+                var realtimeReply = data as RealtimeReplyData;
                 
-                if (!data1.data.ContainsKey(_security))
+                if (!realtimeReply.data.ContainsKey(_security))
                     return;
                 
-                double prev_close = data1.data[_security][QuoteField.prev_close].ValueAs<double>();
-                double prev_settlement = data1.data[_security][QuoteField.pre_settlement].ValueAs<double>();
+                double prev_close = realtimeReply.data[_security][QuoteField.prev_close].ValueAs<double>();
+                double prev_settlement = realtimeReply.data[_security][QuoteField.pre_settlement].ValueAs<double>();
                 if (_security.Market.IsFutureOrSpot() && !double.IsNaN(prev_settlement) )
                 {
                     _pre_settlement = prev_settlement;
@@ -606,9 +606,9 @@ namespace Module.TradeHistory
 
         public void done_subscribe_data(PushData data, KeyAction action)
         {
-            var dat1 = data as TransactionHistoryPushData;
+            var pushData = data as TransactionHistoryPushData;
             //保存返回来的数据
-            if (SaveaDataToDir(dat1.data[0],action))
+            if (SaveaDataToDir(pushData.data[0],action))
             {
                 ShowPushData();
             }
@@ -1006,9 +1006,9 @@ namespace Module.TradeHistory
             textblock.SetValue(TextBlock.ForegroundProperty, forecolor_binding);
 
             var binding = new Binding(e.PropertyName);
-            var conv_2 = new Count_Convert();
-            binding.Converter = conv_2;
-            conv_2._id = 1;
+            var countConvert = new Count_Convert();
+            binding.Converter = countConvert;
+            countConvert._id = 1;
 
 
             textblock.SetValue(TextBlock.TextProperty, binding);
@@ -1053,9 +1053,9 @@ namespace Module.TradeHistory
             textblock.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
 
             var binding = new Binding(e.PropertyName);
-            var conv_2 = new Count_Convert();
-            binding.Converter = conv_2;
-            conv_2._id = 4;
+            var countConvert = new Count_Convert();
+            binding.Converter = countConvert;
+            countConvert._id = 4;
 
             textblock.SetValue(ContentControl.ContentProperty, binding);
             textblock.SetValue(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Left);
