@@ -153,8 +153,8 @@ namespace Weldalio.Widgets
             {
                 var listPairs = new List<Dictionary<string, string>>();
 
-                using var dom1 = JsonDocument.Parse(strReply);
-                JsonElement root = dom1.RootElement;
+                using var document = JsonDocument.Parse(strReply);
+                JsonElement root = document.RootElement;
                 // Any errorcode other than "0" leaves ad_top_circle_fid null, so the next
                 // first-show load requests again.
                 JsonElement errorcode = (JsonElement)root.GetProperty("errorcode");
@@ -166,13 +166,13 @@ namespace Weldalio.Widgets
                     JsonElement Data = (JsonElement)_data.GetProperty("data");
                     JsonElement Ad = (JsonElement)Data.GetProperty("ad");
 
-                    foreach (JsonProperty element1 in Ad.EnumerateObject())
+                    foreach (JsonProperty adProperty in Ad.EnumerateObject())
                     {
 
 
-                        var dic1 = new Dictionary<string, string>();
+                        var adPairs = new Dictionary<string, string>();
 
-                        JsonElement element = element1.Value;
+                        JsonElement element = adProperty.Value;
                         // Each ad entry overwrites the array, so only the last entry's "text" is
                         // kept. It is split on '/'. For example, "-100/12" gives { "-100", "12" }.
                         LiveShowCacheData.ad_top_circle_fid = element.GetProperty("text").ToString().Split('/');
@@ -559,7 +559,7 @@ namespace Weldalio.Widgets
         private void Init_ValidPanel()
         {
             NowFollowedButton.Foreground = LiveShowCacheData.blue_brush;
-            Label label1 = new Label
+            Label emptyLabel = new Label
             {
                 Content = "您尚未关注任何播主",
                 HorizontalContentAlignment = HorizontalAlignment.Center,
@@ -575,11 +575,11 @@ namespace Weldalio.Widgets
             // the remaining space.
             DockPanel.SetDock(fillLabel, Dock.Top);
             DockPanel.SetDock(noreslabel, Dock.Top);
-            DockPanel.SetDock(label1, Dock.Top);
+            DockPanel.SetDock(emptyLabel, Dock.Top);
             DockPanel.SetDock(NowFollowedButton, Dock.Top);
             ValidPanel.Children.Add(fillLabel);
             ValidPanel.Children.Add(noreslabel);
-            ValidPanel.Children.Add(label1);
+            ValidPanel.Children.Add(emptyLabel);
             ValidPanel.Children.Add(NowFollowedButton);
             ValidPanel.Children.Add(new Label());
             NowFollowedButton.Click += (sender, e) =>
