@@ -179,8 +179,8 @@ public static partial class APMImport
                           { "productVersion",  ApplicationHelper.GetExeVersion() },
                           { "userAccount", userAccount == null ? "" : userAccount }
                      };
-          var data2     = data.ToJsonString();
-          var utf8Array = Encoding.UTF8.GetBytes(data2 + "\0");
+          var json     = data.ToJsonString();
+          var utf8Array = Encoding.UTF8.GetBytes(json + "\0");
           // The buffer is pinned only for the duration of the call. The native side must not keep
           // the pointer, because it is freed right after.
           var pDynamic  = GCHandle.Alloc(utf8Array, GCHandleType.Pinned);
