@@ -251,25 +251,25 @@ namespace Weldalio.DataVisualization.DataHandler.Candle
             var lineInfos = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleTASVolumePack, _candleDataHandler.KlinePeriod);
             if (lineInfos[0].IsShow)
             {
-                MainTitleArgs valueStr1 = new MainTitleArgs(string.Format("MA{0}:{1}", param[0], MakeVolumeUnit(realItem.value2)), lineInfos[0].ColorIndex, preItem != null && realItem.value2 != preItem.value2 ? realItem.value2 > preItem.value2 : (bool?)null, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(valueStr1);
+                MainTitleArgs firstMaTitle = new MainTitleArgs(string.Format("MA{0}:{1}", param[0], MakeVolumeUnit(realItem.value2)), lineInfos[0].ColorIndex, preItem != null && realItem.value2 != preItem.value2 ? realItem.value2 > preItem.value2 : (bool?)null, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(firstMaTitle);
             }
             if (lineInfos[1].IsShow)
             {
-                MainTitleArgs valueStr2 = new MainTitleArgs(string.Format("MA{0}:{1}", param[1], MakeVolumeUnit(realItem.value3)), lineInfos[1].ColorIndex, preItem != null && realItem.value3 != preItem.value3 ? realItem.value3 > preItem.value3 : (bool?)null, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(valueStr2);
+                MainTitleArgs secondMaTitle = new MainTitleArgs(string.Format("MA{0}:{1}", param[1], MakeVolumeUnit(realItem.value3)), lineInfos[1].ColorIndex, preItem != null && realItem.value3 != preItem.value3 ? realItem.value3 > preItem.value3 : (bool?)null, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(secondMaTitle);
             }
             if (lineInfos[2].IsShow)
             {
-                MainTitleArgs valueStr3 = new MainTitleArgs(string.Format("MA{0}:{1}", param[2], MakeVolumeUnit(realItem.value4)), lineInfos[2].ColorIndex, preItem != null && realItem.value4 != preItem.value4 ? realItem.value4 > preItem.value4 : (bool?)null, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(valueStr3);
+                MainTitleArgs thirdMaTitle = new MainTitleArgs(string.Format("MA{0}:{1}", param[2], MakeVolumeUnit(realItem.value4)), lineInfos[2].ColorIndex, preItem != null && realItem.value4 != preItem.value4 ? realItem.value4 > preItem.value4 : (bool?)null, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(thirdMaTitle);
             }
             // The note appears only when volume is adjusted and a non-default adjustment mode is
             // active.
             if (_candleDataHandler.RightOpt.IsVolumeExclude && _candleDataHandler.RightOpt.Status != RightStatus.RightDefault)
             {
-                MainTitleArgs valueStr4 = new MainTitleArgs("TAS成交量已复权", BrushKeys.Gray8, null, ChartHelpers.DefaultParamThickness);
-                titleArgsList.Add(valueStr4);
+                MainTitleArgs adjustedTitle = new MainTitleArgs("TAS成交量已复权", BrushKeys.Gray8, null, ChartHelpers.DefaultParamThickness);
+                titleArgsList.Add(adjustedTitle);
             }
             return titleArgsList;
         }
