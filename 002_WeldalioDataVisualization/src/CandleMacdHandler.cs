@@ -398,32 +398,32 @@ namespace Weldalio.DataVisualization
                 // This must run after CalcMacdData has set the Y range, or the value-to-pixel
                 // mapping uses the old scale.
                 BaseYAxisHandler.GetMouseYbyYValue(item.BeginValue, out double y1);
-                Point p1 = new Point(x1, y1);
+                Point beginPoint = new Point(x1, y1);
 
                 double x2 = plotAreaData.GetPlotArea().Left + leftMargin + candleWidth / 2 + item.EndIndex * (candleWidth + candleInterval);
                 BaseYAxisHandler.GetMouseYbyYValue(item.Endvalue, out double y2);
-                Point p2 = new Point(x2, y2);
+                Point endPoint = new Point(x2, y2);
                 // The corner point has the end's X and the start's Y. The marker is drawn as a
                 // horizontal segment and then a vertical one, and the label is placed at this
                 // corner.
-                Point p3 = new Point(x2, y1);//横线的 
+                Point cornerPoint = new Point(x2, y1);//横线的 
 
 
                 if (item.IsDingBeili)
                 {
-                    straightLineVisual.ListLineParameter.Add(new LineParameter(ChartHelpers.FallPen, p1, p3, false));
-                    straightLineVisual.ListLineParameter.Add(new LineParameter(ChartHelpers.FallPen, p3, p2, false));
+                    straightLineVisual.ListLineParameter.Add(new LineParameter(ChartHelpers.FallPen, beginPoint, cornerPoint, false));
+                    straightLineVisual.ListLineParameter.Add(new LineParameter(ChartHelpers.FallPen, cornerPoint, endPoint, false));
 
                     FormattedText formattedText = ChartHelpers.GetFormattedText("顶背离", Theme.Brushes[BrushKeys.DataFall], Theme.Fonts.Smallest);
-                    textVisual.DataParameter.points.Add(new FormattedTextPoint(p3, formattedText));
+                    textVisual.DataParameter.points.Add(new FormattedTextPoint(cornerPoint, formattedText));
                 }
                 else
                 {
-                    straightLineVisual.ListLineParameter.Add(new LineParameter(ChartHelpers.RisePen, p1, p3, false));
-                    straightLineVisual.ListLineParameter.Add(new LineParameter(ChartHelpers.RisePen, p3, p2, false));
+                    straightLineVisual.ListLineParameter.Add(new LineParameter(ChartHelpers.RisePen, beginPoint, cornerPoint, false));
+                    straightLineVisual.ListLineParameter.Add(new LineParameter(ChartHelpers.RisePen, cornerPoint, endPoint, false));
 
                     FormattedText formattedText = ChartHelpers.GetFormattedText("底背离", Theme.Brushes[BrushKeys.DataRise], Theme.Fonts.Smallest);
-                    textVisual.DataParameter.points.Add(new FormattedTextPoint(p3, formattedText));
+                    textVisual.DataParameter.points.Add(new FormattedTextPoint(cornerPoint, formattedText));
                 }
             }
         }
