@@ -491,10 +491,10 @@ namespace Weldalio.Widgets
                                 }
                                 else
                                 {
-                                    Regex r2 = new Regex(@"\d+");
+                                    Regex digitRegex = new Regex(@"\d+");
                                     // The first run of digits inside Param(...) is the default
                                     // value, so "a=Param(5)" gives a and 5.
-                                    int nNum = Convert.ToInt32(r2.Match(m.Value).Value);
+                                    int nNum = Convert.ToInt32(digitRegex.Match(m.Value).Value);
                                     string strName = strTrim.Substring(0, strTrim.IndexOf("=Param"));
                                     ListNameToParam.Add(new KeyValuePair<string, int>(strName, nNum));
                                 }
@@ -565,8 +565,8 @@ namespace Weldalio.Widgets
                             Match m = r.Match(str_trim);
                             if (!string.IsNullOrEmpty(m.Value))
                             {
-                                Regex r2 = new Regex(@"\d+");
-                                int nNum = Convert.ToInt32(r2.Match(m.Value).Value);
+                                Regex digitRegex = new Regex(@"\d+");
+                                int nNum = Convert.ToInt32(digitRegex.Match(m.Value).Value);
                                 string strName = str_trim.Substring(0,str_trim.IndexOf("=Param"));
                                 ListNameToParam.Add(new KeyValuePair<string, int>(strName, nNum));
                             }
@@ -892,14 +892,14 @@ namespace Weldalio.Widgets
                 }
             }
 
-            var htmldoc2 = web.Load(sUrl + "equity.html");
+            var equityDoc = web.Load(sUrl + "equity.html");
 
-            HtmlAgilityPack.HtmlNodeCollection collection2 = htmldoc2.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody")?.ChildNodes;
+            HtmlAgilityPack.HtmlNodeCollection liftBanRows = equityDoc.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody")?.ChildNodes;
             //解禁：
             strResult += "\r\n\r\n";
 
-            if (collection2 != null)
-            foreach (HtmlAgilityPack.HtmlNode node in collection2)
+            if (liftBanRows != null)
+            foreach (HtmlAgilityPack.HtmlNode node in liftBanRows)
             {
                 string strRealInnerText = node.InnerText;
                 string[] sInnerElement = strRealInnerText.Split(new char[] { '\r', '\n', '\t',' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -2009,13 +2009,13 @@ namespace Weldalio.Widgets
 
             //获取计算后的值
 
-            double ret1 = Double.NaN; 
+            double sarResult = Double.NaN; 
 
             // On the first bar of a trend the SAR is the extreme itself, and the factor is not
             // advanced or stored.
             if (isFirstInStatus)
             {
-                 ret1 = tempReturn ;
+                 sarResult = tempReturn ;
 
             }
             else
@@ -2027,7 +2027,7 @@ namespace Weldalio.Widgets
                 {
                     accelerateFactor = M;
                 }
-                ret1 = pPreReturn + (tempReturn - Convert.ToDouble(pPreReturn)) * accelerateFactor / 100.0;
+                sarResult = pPreReturn + (tempReturn - Convert.ToDouble(pPreReturn)) * accelerateFactor / 100.0;
                 
                 accelerateFactor += S;
                 //声明一个变量把后面的加速因子S带到下一根能拿到！
@@ -2036,7 +2036,7 @@ namespace Weldalio.Widgets
                 //存储最新的加速因子
                 DicStepToValue[sCalcStepKey] = accelerateFactor;
             }
-            return ret1;
+            return sarResult;
 
         }
 
