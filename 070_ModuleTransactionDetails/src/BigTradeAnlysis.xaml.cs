@@ -95,10 +95,10 @@ namespace Module.TransactionDetails
                 // reported as a timeout.
                 m_timer_time_out.Stop();
                 GC_Timer_Instance.GetInstance().AddNewRequest(requestor);
-                transaction_detail_ReplyData data1 = data as transaction_detail_ReplyData;
+                transaction_detail_ReplyData detailReply = data as transaction_detail_ReplyData;
                 // A reply for another security, no request args, or no rows all end the same way:
                 // the controls are re-enabled and a "no data for this date" message is shown.
-                if (data1.code != _security)
+                if (detailReply.code != _security)
                 {
                     // UI controls may only be touched on the dispatcher thread, so results are
                     // marshalled there with a blocking Invoke.
@@ -117,7 +117,7 @@ namespace Module.TransactionDetails
                     }));
                     return;
                 }
-                if (data1.data.Count <= 0)
+                if (detailReply.data.Count <= 0)
                 {
                     this.Dispatcher.Invoke(new Action(() =>
                     {
@@ -127,7 +127,7 @@ namespace Module.TransactionDetails
                 }
                 lock (lock_obj)
                 {
-                    foreach (var item in data1.data)
+                    foreach (var item in detailReply.data)
                     {
                         double time = item.Item2[QuoteField.date_time].ValueAs<double>();
                         double price = item.Item2[QuoteField.latest].ValueAs<double>();
@@ -177,15 +177,15 @@ namespace Module.TransactionDetails
             if (newest_datetime > 0)
             {
                 // The -28800 offset is passed to the converter along with the raw tick time.
-                DateTime time2 = converter.to_datetime(newest_datetime, -28800, false);
+                DateTime newestTime = converter.to_datetime(newest_datetime, -28800, false);
                 // A last tick at 14:59 is moved on one minute so the slider's right edge reaches
                 // 15:00, the close also used as the default maximum.
-                if (time2.Hour == 14 && time2.Minute == 59)
+                if (newestTime.Hour == 14 && newestTime.Minute == 59)
                 {
-                    time2 = time2.AddMinutes(1);
+                    newestTime = newestTime.AddMinutes(1);
                 }
-                slider.right_value = time2;
-                slider.right_value_max = time2;
+                slider.right_value = newestTime;
+                slider.right_value_max = newestTime;
             }
             else
             {
@@ -204,10 +204,10 @@ namespace Module.TransactionDetails
                 data_subscriptor = DataService.Current.Provider.SendSubscription(args);
                 data_subscriptor.SetPushHandlerByUiThread((sender, data) =>
                 {
-                    TraderDetailPushdata data2 = data as TraderDetailPushdata;
+                    TraderDetailPushdata detailPush = data as TraderDetailPushdata;
                     // Pushes for a different security are ignored because the subscriptor can
                     // outlive a change of _security.
-                    if (data2.code != _security)
+                    if (detailPush.code != _security)
                     {
                         return;
                     }
@@ -216,7 +216,7 @@ namespace Module.TransactionDetails
                     SortedList<double, data_struct> temp_dic = new SortedList<double, data_struct>();
                     lock (lock_obj)
                     {
-                        foreach (var item in data2.data)
+                        foreach (var item in detailPush.data)
                         {
                             double time = item.Item2[QuoteField.date_time].ValueAs<double>();
                             double price = item.Item2[QuoteField.latest].ValueAs<double>();
