@@ -631,23 +631,23 @@ namespace Weldalio.Widgets
                     if ((w as IChartFamilySettable).family == chart_family.trend)
                     {
                        
-                        var sb111 = new StringBuilder(1024);
-                        ini_file.GetPrivateProfileString(section, "TrendSelectIndex", "", sb111, 1024, path);
+                        var trendBuffer = new StringBuilder(1024);
+                        ini_file.GetPrivateProfileString(section, "TrendSelectIndex", "", trendBuffer, 1024, path);
 
                         // An empty saved indicator name keeps the chart's current indicator
                         // instead of clearing it.
-                        if (!string.IsNullOrEmpty(sb111.ToString()))
+                        if (!string.IsNullOrEmpty(trendBuffer.ToString()))
                         {
-                            (w as IChartGroupConfigurable).select_index_name = sb111.ToString();
+                            (w as IChartGroupConfigurable).select_index_name = trendBuffer.ToString();
 
                             
                         }
 
-                        sb111 = new StringBuilder(1024);
-                        ini_file.GetPrivateProfileString(section, "IsShowTrend", "", sb111, 1024, path);
+                        trendBuffer = new StringBuilder(1024);
+                        ini_file.GetPrivateProfileString(section, "IsShowTrend", "", trendBuffer, 1024, path);
                         // Only the exact text "True" shows the trend. An empty or missing value
                         // hides it, and the paired candle then shows.
-                        if (sb111.ToString() == "True")
+                        if (trendBuffer.ToString() == "True")
                         {
                             w.Visibility = Visibility.Visible;
 
@@ -663,25 +663,25 @@ namespace Weldalio.Widgets
                     else if ((w as IChartFamilySettable).family == chart_family.candle)
                     {
                        
-                        var sb1 = new StringBuilder(1024);
-                        ini_file.GetPrivateProfileString(section, "CandleSelectIndex", "", sb1, 1024, path);
+                        var candleBuffer = new StringBuilder(1024);
+                        ini_file.GetPrivateProfileString(section, "CandleSelectIndex", "", candleBuffer, 1024, path);
 
-                        if (!string.IsNullOrEmpty(sb1.ToString()))
+                        if (!string.IsNullOrEmpty(candleBuffer.ToString()))
                         {
-                            (w as IChartGroupConfigurable).select_index_name = sb1.ToString();
+                            (w as IChartGroupConfigurable).select_index_name = candleBuffer.ToString();
 
                         }
 
 
                        
                       
-                        sb1 = new StringBuilder(1024);
-                        ini_file.GetPrivateProfileString(section, "CandlePeriod", "", sb1, 1024, path);
+                        candleBuffer = new StringBuilder(1024);
+                        ini_file.GetPrivateProfileString(section, "CandlePeriod", "", candleBuffer, 1024, path);
 
-                        if (!string.IsNullOrEmpty(sb1.ToString()))
+                        if (!string.IsNullOrEmpty(candleBuffer.ToString()))
                         {
                           
-                            var name = sb1.ToString();
+                            var name = candleBuffer.ToString();
                             // The saved period is matched by name against perod_list. An unknown
                             // name leaves the candle on its current period.
                             foreach (var v in perod_list)
@@ -695,12 +695,12 @@ namespace Weldalio.Widgets
 
                         }
 
-                        sb1 = new StringBuilder(1024);
-                        ini_file.GetPrivateProfileString(section, "IsShowTrend", "", sb1, 1024, path);
+                        candleBuffer = new StringBuilder(1024);
+                        ini_file.GetPrivateProfileString(section, "IsShowTrend", "", candleBuffer, 1024, path);
                         // The candle reads the same IsShowTrend key its paired trend chart wrote,
                         // with the meaning inverted. This keeps exactly one chart of the cell
                         // visible. A missing key shows the candle.
-                        if (sb1.ToString() == "True")
+                        if (candleBuffer.ToString() == "True")
                         {
                             w.Visibility = Visibility.Hidden;
                             
