@@ -397,9 +397,9 @@ namespace Weldalio.Widgets
                                 displayItem.Insert(index, new KeyValuePair<Field, FieldValue>(QuoteFields.date_time, new FieldValue(FieldDataType.DateTime, dateTime.ToString("yyyy-MM-dd"))));
 
                                 var keyValueDate = displayItem.FirstOrDefault(v => v.Key.FieldID == CandleDataConverter.WeekField.FieldID);
-                                var index1 = displayItem.IndexOf(keyValueDate);
+                                var weekIndex = displayItem.IndexOf(keyValueDate);
                                 displayItem.Remove(keyValueDate);
-                                displayItem.Insert(index1, new KeyValuePair<Field, FieldValue>(CandleDataConverter.WeekField, new FieldValue(FieldDataType.DateTime, week.Last())));
+                                displayItem.Insert(weekIndex, new KeyValuePair<Field, FieldValue>(CandleDataConverter.WeekField, new FieldValue(FieldDataType.DateTime, week.Last())));
                             }
                         }
                         else
