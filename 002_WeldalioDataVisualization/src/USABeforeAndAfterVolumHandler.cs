@@ -26,13 +26,13 @@ namespace Weldalio.DataVisualization
         private SortedDictionary<DateTime, index_item_data> _sortedDic = new SortedDictionary<DateTime, index_item_data>();
 
         private readonly List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
-        private readonly MainTitleArgs titleArgs1 = new MainTitleArgs("成交量",BrushKeys.Gray8, null, ChartHelpers.DefaultThickness);
-        private readonly MainTitleArgs titleArgs2 = new MainTitleArgs("成交量：", BrushKeys.Yellow6, null, ChartHelpers.DefaultParamThickness);
+        private readonly MainTitleArgs nameTitleArgs = new MainTitleArgs("成交量",BrushKeys.Gray8, null, ChartHelpers.DefaultThickness);
+        private readonly MainTitleArgs volumeTitleArgs = new MainTitleArgs("成交量：", BrushKeys.Yellow6, null, ChartHelpers.DefaultParamThickness);
 
         public USABeforeAndAfterVolumHandler(ITrendInnerDataProvider trendDataHandler) : base(trendDataHandler)
         {
-            titleArgsList.Add(titleArgs1);
-            titleArgsList.Add(titleArgs2);
+            titleArgsList.Add(nameTitleArgs);
+            titleArgsList.Add(volumeTitleArgs);
 
             TrendVolumeYAxisHandler ySandVolumeYAxisHandler=new TrendVolumeYAxisHandler();
 
@@ -300,8 +300,8 @@ namespace Weldalio.DataVisualization
                 isRise = tempData.value1 > preTime.value1;
             }
 
-            titleArgs2.TitleMsg = "成交量：" + price;
-            titleArgs2.IsRise = isRise;
+            volumeTitleArgs.TitleMsg = "成交量：" + price;
+            volumeTitleArgs.IsRise = isRise;
             // The same list and title objects are reused on every call, so callers see later
             // updates to them.
             return titleArgsList;
