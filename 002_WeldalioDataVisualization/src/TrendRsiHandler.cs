@@ -177,9 +177,9 @@ namespace Weldalio.DataVisualization
                 ite_val_data = index_dic[dateTime];
             else
             {
-                var arg2 = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.RsiPack, Periods.trend);
+                var rsiParams = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.RsiPack, Periods.trend);
                 titleArgsList.Clear();
-                var title_args = new MainTitleArgs($"({arg2[0]},{arg2[1]},{arg2[2]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
+                var title_args = new MainTitleArgs($"({rsiParams[0]},{rsiParams[1]},{rsiParams[2]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
                 titleArgsList.Add(title_args);
                 return titleArgsList;
             }
