@@ -116,17 +116,17 @@ namespace Weldalio.DataVisualization
 
         protected Point[] GetLinePoint(DateTime date, double value1, double value2)
         {
-            Point p3 = plotAreaData.GetPlotArea().TopLeft;
+            Point plotTopLeft = plotAreaData.GetPlotArea().TopLeft;
 
             var topPoint = new Point();
             topPoint.X = BaseXAxisHandler.GetXAxis().DateTimeToPointX(date);
             // Screen y is plot height times one minus the axis ratio plus the top offset, e.g.
             // height 100, top 10, ratio 0.25 gives y 85.
-            topPoint.Y = plotAreaData.PlotAreaHeight * (1 - BaseYAxisHandler.GetYAxis().ConvertValueToRatio(value1)) + p3.Y;
+            topPoint.Y = plotAreaData.PlotAreaHeight * (1 - BaseYAxisHandler.GetYAxis().ConvertValueToRatio(value1)) + plotTopLeft.Y;
 
             var bottomPoint = new Point();
             bottomPoint.X = topPoint.X;
-            bottomPoint.Y = plotAreaData.PlotAreaHeight * (1 - BaseYAxisHandler.GetYAxis().ConvertValueToRatio(value2)) + p3.Y;
+            bottomPoint.Y = plotAreaData.PlotAreaHeight * (1 - BaseYAxisHandler.GetYAxis().ConvertValueToRatio(value2)) + plotTopLeft.Y;
 
             return new Point[] { topPoint, bottomPoint };
         }
@@ -147,18 +147,18 @@ namespace Weldalio.DataVisualization
                     return new Tuple<System.Windows.Point, DateTime>(new System.Windows.Point(0, 0), date);
                 }
             }
-            Point p3 = plotAreaData.GetPlotArea().TopLeft;
+            Point plotTopLeft = plotAreaData.GetPlotArea().TopLeft;
             double pointX = BaseXAxisHandler.GetXAxis().DateTimeToPointX(item.DateTime);
             double pointY = 0;
             // While the auction view is active the crosshair uses the auction y axis (GetYaAxis)
             // so it matches points scaled on that axis.
             if (_trendDataHandler.GetAuctionCacheData() != null && _trendDataHandler.GetAuctionState())
             {
-                pointY = plotAreaData.PlotAreaHeight * (1 - BaseYAxisHandler.GetYaAxis().ConvertValueToRatio(item.Value)) + p3.Y;//准星的y值
+                pointY = plotAreaData.PlotAreaHeight * (1 - BaseYAxisHandler.GetYaAxis().ConvertValueToRatio(item.Value)) + plotTopLeft.Y;//准星的y值
             }
             else
             {
-                pointY = plotAreaData.PlotAreaHeight * (1 - BaseYAxisHandler.GetYAxis().ConvertValueToRatio(item.Value)) + p3.Y;//准星的y值
+                pointY = plotAreaData.PlotAreaHeight * (1 - BaseYAxisHandler.GetYAxis().ConvertValueToRatio(item.Value)) + plotTopLeft.Y;//准星的y值
             }
             return new Tuple<System.Windows.Point, DateTime>(new System.Windows.Point(pointX, pointY), item.DateTime);
         }
