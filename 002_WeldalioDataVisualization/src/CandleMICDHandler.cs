@@ -113,27 +113,27 @@ namespace Weldalio.DataVisualization
                 }
             }
             //设置Y数据范围  
-            double[] arr_singleData1;
-            double[] arr_singleData2;
+            double[] plotDif;
+            double[] plotDem;
             try
             {
                 // Keeps the range to the visible window: with plotData starting at key index 40
                 // and 60 bars, values 40 to 99 are used.
-                arr_singleData1 = dif.Skip(c_keys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                arr_singleData2 = dem.Skip(c_keys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                plotDif = dif.Skip(c_keys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                plotDem = dem.Skip(c_keys.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
 
             }
             catch (Exception ex)
             {
                 // If slicing fails, for example on an empty window, the full series sets the range
                 // so the axis still gets bounds.
-                arr_singleData1 = dif;
-                arr_singleData2 = dem;
+                plotDif = dif;
+                plotDem = dem;
                 StatisticApmCenter.Instance.GenerateWidgetApmInfo(
                     new WidgetStatisticInfo { WidgetName = "CandleMICDHandler", Business = "CalcMICDData" }, ex);
             }
-            double arr_min = GetMinValueFromIndicatorResult(arr_singleData1, arr_singleData2);
-            double arr_max = GetMaxValueFromIndicatorResult(arr_singleData1, arr_singleData2);
+            double arr_min = GetMinValueFromIndicatorResult(plotDif, plotDem);
+            double arr_max = GetMaxValueFromIndicatorResult(plotDif, plotDem);
             // Both lines share one value axis, so min and max are taken over both arrays together.
             BaseYAxisHandler.SetYSingleRange(arr_min, arr_max);
             BaseYAxisHandler.SetYaSingleRange(arr_min, arr_max);
