@@ -255,8 +255,8 @@ namespace Weldalio.Widgets
                     {
                         for (int j = 0; j < 2; j++)
                         {
-                            Widget ww1 = null;
-                            Widget ww2 = null;
+                            Widget trendWidget = null;
+                            Widget candleWidget = null;
                             for (int k = 0; k < 2; k++)
                             {
 
@@ -296,7 +296,7 @@ namespace Weldalio.Widgets
                                     {
                                         ww.Visibility = Visibility.Hidden;
                                     }
-                                    ww1 = ww;
+                                    trendWidget = ww;
                                 }
                                 else
                                 {
@@ -347,7 +347,7 @@ namespace Weldalio.Widgets
                                     }
 
                                     (ww as IChartGroupConfigurable).is_quotation_chart_group = false;
-                                    ww2 = ww;
+                                    candleWidget = ww;
                                 }
 
                                 this.list_all_widget.Add(ww);
@@ -417,8 +417,8 @@ namespace Weldalio.Widgets
                             }
                             // The pair is stored in both directions so change_trend_candle_on can
                             // swap from either side, trend to candle or candle to trend.
-                            this._dic_chart_group_to_group.Add(ww1, ww2);
-                            this._dic_chart_group_to_group.Add(ww2, ww1);
+                            this._dic_chart_group_to_group.Add(trendWidget, candleWidget);
+                            this._dic_chart_group_to_group.Add(candleWidget, trendWidget);
                         }
                     }
 
