@@ -82,10 +82,10 @@ namespace Weldalio.DataVisualization
             }
 
             double[] outArray = new double[priceList.Count];
-            double[] outArray2 = new double[priceList.Count];
+            double[] rocMa = new double[priceList.Count];
             // paramList[0] and paramList[1] are read without a length check; the parameter list
             // must hold at least two entries.
-            formulas.ROC(priceList.ToArray(), outArray, outArray2, paramList[0], paramList[1]);
+            formulas.ROC(priceList.ToArray(), outArray, rocMa, paramList[0], paramList[1]);
             var dataList = calData.Keys.ToList();
             int index = 0;
             int lastIndex = 0;
@@ -110,7 +110,7 @@ namespace Weldalio.DataVisualization
                 var values = new index_item_data
                 {
                     value1 = outArray[lastIndex],
-                    value2 = outArray2[lastIndex],
+                    value2 = rocMa[lastIndex],
                 };
                 this.DataDic[time] = values;
 
@@ -120,22 +120,22 @@ namespace Weldalio.DataVisualization
 
             // Y值算法
             double[] plotArrayAll;
-            double[] plotArrayAll2;
+            double[] plotRocMa;
             // An empty plotData throws on plotData[0]; the range then falls back to the full
             // arrays and the failure is logged.
             try
             {
                 plotArrayAll = outArray.Skip(dataList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
-                plotArrayAll2 = outArray2.Skip(dataList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
+                plotRocMa = rocMa.Skip(dataList.IndexOf(plotData[0].date_time)).Take(plotData.Count).ToArray();
             }
             catch (Exception ex)
             {
                 plotArrayAll = outArray;
-                plotArrayAll2 = outArray2;
+                plotRocMa = rocMa;
                 StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo { WidgetName = nameof(CandleROCHandler), Business = nameof(CalcROCData) }, ex);
             }
-            var min = GetMinValueFromIndicatorResult(plotArrayAll, plotArrayAll2);
-            var max = GetMaxValueFromIndicatorResult(plotArrayAll, plotArrayAll2);
+            var min = GetMinValueFromIndicatorResult(plotArrayAll, plotRocMa);
+            var max = GetMaxValueFromIndicatorResult(plotArrayAll, plotRocMa);
             BaseYAxisHandler.SetYSingleRange(min, max);
             BaseYAxisHandler.SetYaSingleRange(min, max);
             BaseYAxisHandler.YRightAxisType = YAxisValueType.Normal;
