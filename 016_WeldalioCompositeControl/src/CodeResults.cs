@@ -95,36 +95,36 @@ namespace Weldalio.CompositeControl
             {
                 index = codeStr.IndexOf(key.ToUpper());
             }
-            string str1 = string.Empty;
-            string str2 = string.Empty;
-            string str3 = string.Empty;
+            string textBeforeKey = string.Empty;
+            string matchedText = string.Empty;
+            string textAfterKey = string.Empty;
             if (index > 0)
             {
-                str1 = codeStr.Substring(0, index);
+                textBeforeKey = codeStr.Substring(0, index);
             }
             if (index >= 0)
             {
                 // The match length equals the key length because only the case of the key changes.
-                str2 = codeStr.Substring(index, key.Length);
+                matchedText = codeStr.Substring(index, key.Length);
                 if (index + key.Length < codeStr.Length)
                 {
                     int startIndex = index + key.Length;
-                    str3 = codeStr.Substring(startIndex, codeStr.Length - startIndex);
+                    textAfterKey = codeStr.Substring(startIndex, codeStr.Length - startIndex);
                 }
-                if (!string.IsNullOrEmpty(str1))
+                if (!string.IsNullOrEmpty(textBeforeKey))
                 {
-                    Run run = new Run { Text = str1 };
+                    Run run = new Run { Text = textBeforeKey };
                     text.Inlines.Add(run);
                 }
-                if (!string.IsNullOrEmpty(str2))
+                if (!string.IsNullOrEmpty(matchedText))
                 {
-                    Run run = new Run { Text = str2 };
+                    Run run = new Run { Text = matchedText };
                     run.SetResourceReference(Control.ForegroundProperty, UI.BrushKeys.Blue6);
                     text.Inlines.Add(run);
                 }
-                if (!string.IsNullOrEmpty(str3))
+                if (!string.IsNullOrEmpty(textAfterKey))
                 {
-                    Run run = new Run { Text = str3 };
+                    Run run = new Run { Text = textAfterKey };
                     text.Inlines.Add(run);
                 }
             }
