@@ -336,13 +336,13 @@ namespace Weldalio.Widgets
             item_volume_chu_quan.Click += async (sender, e) =>
             {
                 item_volume_chu_quan.IsChecked = !item_volume_chu_quan.IsChecked;
-                var str7 = RightManager.instance.get_key_value("fuquan_state");
-                var right7 = RightManager.instance.GetRight(str7);
-                string k = (right7.Status == RightStatus.NONE ? "不复权" : (right7.Status == RightStatus.PRE ? "前复权" : "后复权"));
+                var storedFuquanState = RightManager.instance.get_key_value("fuquan_state");
+                var storedRight = RightManager.instance.GetRight(storedFuquanState);
+                string k = (storedRight.Status == RightStatus.NONE ? "不复权" : (storedRight.Status == RightStatus.PRE ? "前复权" : "后复权"));
 
                 // Casting Status to int relies on NONE, PRE and BACK mapping to 0, 1 and 2, the
                 // same indexes change_chu_quan_state expects.
-                await change_chu_quan_state((int)right7.Status, item_volume_chu_quan.IsChecked);
+                await change_chu_quan_state((int)storedRight.Status, item_volume_chu_quan.IsChecked);
                 WeldalioBratenor.Current.SendActionExactPage(24998, PageNames.QuotationPage, Sdk.BratenorInputDevice.Nonsense, Sdk.BratenorUserInput.Nonsense, Sdk.BratenorBurying.Click, k);
 
             };
@@ -664,9 +664,9 @@ namespace Weldalio.Widgets
         /// </summary>
         public void reset_chufuquan()
         {
-            var str7 = RightManager.instance.get_key_value("fuquan_state");
-            var right7 = RightManager.instance.GetRight(str7);
-            change_chu_quan_state_ex(right7);
+            var storedFuquanState = RightManager.instance.get_key_value("fuquan_state");
+            var storedRight = RightManager.instance.GetRight(storedFuquanState);
+            change_chu_quan_state_ex(storedRight);
         }
 
         /// <summary>
