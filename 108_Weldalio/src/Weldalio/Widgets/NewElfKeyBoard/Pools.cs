@@ -647,12 +647,12 @@ namespace Weldalio.Widgets.NewElfKeyBoard
 
         public async Task<RealtimeReplyData> RequestName(Security security, List<QuoteField> fields)
         {
-            List<QuoteField> list22 = new List<QuoteField>()
+            List<QuoteField> nameFields = new List<QuoteField>()
             {
 
                QuoteFields.security_name
             };
-            var reply = new RealtimeReplyData((await Sdk.NewProtocol.DataCenter.RequestRealtimeV2(security, list22)).FirstOrDefault(), security, list22);
+            var reply = new RealtimeReplyData((await Sdk.NewProtocol.DataCenter.RequestRealtimeV2(security, nameFields)).FirstOrDefault(), security, nameFields);
             return reply;
         }
 
