@@ -315,31 +315,31 @@ namespace Weldalio.Widgets
                 // or empty are skipped, and so are entries whose name field is empty.
                 if (array[i] != "0,,,0" && !string.IsNullOrEmpty(array[i]))
                 {
-                    string[] array2 = array[i].Split(',');
+                    string[] blockFields = array[i].Split(',');
                     BlockTable blockinfo = new BlockTable();
-                    if (!string.IsNullOrEmpty(array2[1]))
+                    if (!string.IsNullOrEmpty(blockFields[1]))
                     {
-                        blockinfo.BlockId = array2[0];
-                        blockinfo.name = array2[1].Trim();
-                        blockinfo.IndexCode = array2[2];
+                        blockinfo.BlockId = blockFields[0];
+                        blockinfo.name = blockFields[1].Trim();
+                        blockinfo.IndexCode = blockFields[2];
                         // int.Parse throws on a non-numeric count; that exception reaches
                         // StartDataFeed's catch and stops the rest of the list from being filled.
-                        blockinfo.num = int.Parse(array2[3]);
+                        blockinfo.num = int.Parse(blockFields[3]);
                         // The type codes map as 0 = exchange, 1 = industry, 2 = region, 3 =
                         // concept. Any other code leaves Category at its default value.
-                        if (array2[4] == "0")
+                        if (blockFields[4] == "0")
                         {
                             blockinfo.Category = Category.StockExchange;
                         }
-                        else if (array2[4] == "1")
+                        else if (blockFields[4] == "1")
                         {
                             blockinfo.Category = Category.industry;
                         }
-                        else if (array2[4] == "2")
+                        else if (blockFields[4] == "2")
                         {
                             blockinfo.Category = Category.region;
                         }
-                        else if (array2[4] == "3")
+                        else if (blockFields[4] == "3")
                         {
                             blockinfo.Category = Category.idea;
                         }
