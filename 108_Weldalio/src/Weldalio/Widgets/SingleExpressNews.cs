@@ -36,13 +36,13 @@ namespace Weldalio.Widgets
         }
         private UIElement ExpressNewToPanel(ExpressNew express)
         {
-            Grid grid1 = new Grid() { Margin = new Thickness(0, 4, 8, 4) };
-            grid1.AddColumns(new GridLength(13, GridUnitType.Pixel), new GridLength(1, GridUnitType.Star));
+            Grid newsGrid = new Grid() { Margin = new Thickness(0, 4, 8, 4) };
+            newsGrid.AddColumns(new GridLength(13, GridUnitType.Pixel), new GridLength(1, GridUnitType.Star));
             // The binding holds the item as Source, so later IsVisible changes collapse the whole
             // grid, including the dot.
             Binding binding = new Binding() { Source = express, Path = new PropertyPath(nameof(express.IsVisible)), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged };
             binding.Converter = new ExpressNewsVisibleConverter();
-            grid1.SetBinding(VisibilityProperty, binding);
+            newsGrid.SetBinding(VisibilityProperty, binding);
             TextBlock timeblock = new TextBlock { Text = express.CreateTime, HorizontalAlignment = HorizontalAlignment.Left };
             timeblock.SetFontSizeKey(FontKeys.Small);
             timeblock.SetForegroundKey(BrushKeys.C2);
@@ -91,12 +91,12 @@ namespace Weldalio.Widgets
             Line line = new Line() { StrokeThickness = 1, StrokeDashArray = new DoubleCollection { 3 }, Y2 = 50, HorizontalAlignment = HorizontalAlignment.Center };
             line.SetResourceReference(Line.StrokeProperty, BrushKeys.L4);
 
-            grid1.AddChild(timepath, 0, 0);
+            newsGrid.AddChild(timepath, 0, 0);
             // Added after the path in the same cell, so the dot is drawn on top of it.
-            grid1.AddChild(ellipse, 0, 0);
-            grid1.AddChild(dpExpressNew, 1, 0);
+            newsGrid.AddChild(ellipse, 0, 0);
+            newsGrid.AddChild(dpExpressNew, 1, 0);
 
-            return grid1;
+            return newsGrid;
         }
         private void BindEvent(Action<string> action)
         {
