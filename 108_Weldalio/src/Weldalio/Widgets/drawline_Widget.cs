@@ -2383,10 +2383,10 @@ namespace Weldalio.Widgets
                         module_window.MaximizeButton.Visibility = Visibility.Collapsed;
                     }
                 );
-                var text1 = new TextBlock() { Text = "您想吐槽的原因是:", Height = 25 };
-                msg_dep.Children.Add(text1);
+                var reasonLabel = new TextBlock() { Text = "您想吐槽的原因是:", Height = 25 };
+                msg_dep.Children.Add(reasonLabel);
                 msg_dep.LastChildFill = false;
-                DockPanel.SetDock(text1, Dock.Top);
+                DockPanel.SetDock(reasonLabel, Dock.Top);
 
                 DockPanel dockPanel_bt1 = new DockPanel();
                 DockPanel.SetDock(dockPanel_bt1, Dock.Top);
@@ -2428,9 +2428,9 @@ namespace Weldalio.Widgets
                 dockPanel_bt2.LastChildFill = false;
                 msg_dep.Children.Add(dockPanel_bt2);
 
-                var text2 = new TextBlock() { Text = "再说点什么:", Height = 25 };
-                msg_dep.Children.Add(text2);
-                DockPanel.SetDock(text2, Dock.Top);
+                var remarkLabel = new TextBlock() { Text = "再说点什么:", Height = 25 };
+                msg_dep.Children.Add(remarkLabel);
+                DockPanel.SetDock(remarkLabel, Dock.Top);
 
                 input_box.Height = 90;
                 input_box.CharacterCasing = CharacterCasing.Normal;
@@ -2546,17 +2546,17 @@ namespace Weldalio.Widgets
             var dc = new DockPanel();
             dc.Children.Add(tip_txt);
             DockPanel.SetDock(tip_txt, Dock.Top);
-            Border border1 = new Border();
+            Border buttonBorder = new Border();
             TextBlock tb_button = new TextBlock();
-            border1.Child = tb_button;
-            border1.SetBorderBrushKey(BrushKeys.L2);
-            border1.BorderThickness = new Thickness(1);
+            buttonBorder.Child = tb_button;
+            buttonBorder.SetBorderBrushKey(BrushKeys.L2);
+            buttonBorder.BorderThickness = new Thickness(1);
             tb_button.set_ui_text("drawline_Widget.IKnow");
             tb_button.Background = System.Windows.Media.Brushes.White;
             tb_button.Foreground = System.Windows.Media.Brushes.Black;
-            border1.Width = 62;
-            border1.Margin = new System.Windows.Thickness(8, 2, 8, 4);
-            border1.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+            buttonBorder.Width = 62;
+            buttonBorder.Margin = new System.Windows.Thickness(8, 2, 8, 4);
+            buttonBorder.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
             tb_button.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
 
             tb_button.MouseLeftButtonDown += (object sender, MouseButtonEventArgs e) =>
@@ -2564,9 +2564,9 @@ namespace Weldalio.Widgets
                 tip.IsOpen = false;
             };
 
-            dc.Children.Add(border1);
+            dc.Children.Add(buttonBorder);
             w.Children.Add(dc);
-            DockPanel.SetDock(border1, Dock.Bottom);
+            DockPanel.SetDock(buttonBorder, Dock.Bottom);
             tip.PlacementTarget = panel1;
             tip.IsOpen = true;
 
