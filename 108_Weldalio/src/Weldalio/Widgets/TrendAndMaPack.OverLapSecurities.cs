@@ -964,18 +964,18 @@ namespace Weldalio.Widgets
         /// <summary>
         /// 每次叠加同行都会通知顶栏更新后，然后接着向外抛出更新
         /// </summary>
-        /// <param name="str1"> 名字</param>
-        /// <param name="str2">值</param>
-        /// <param name="str3">涨跌幅</param>
+        /// <param name="nameText"> 名字</param>
+        /// <param name="latestText">值</param>
+        /// <param name="risePercentageText">涨跌幅</param>
         /// <param name="index">品种id，0，1，2 格式化抛出名字</param>
-        private void OverLapRiseInvoke(string str1,string str2,string str3, int index, Security sec)
+        private void OverLapRiseInvoke(string nameText,string latestText,string risePercentageText, int index, Security sec)
         {
             if (p_chart_Widget != null)
             {
                 TitleBarDataNotifyEventArgs e1 = new TitleBarDataNotifyEventArgs();
-                e1.IndexListDataDic.Add(new KeyValuePair<string, FieldValue>("name" + index, new FieldValue(str1)));
-                e1.IndexListDataDic.Add(new KeyValuePair<string, FieldValue>("latest" + index, new FieldValue(str2)));
-                e1.IndexListDataDic.Add(new KeyValuePair<string, FieldValue>("rise_percentage" + index, new FieldValue(str3)));
+                e1.IndexListDataDic.Add(new KeyValuePair<string, FieldValue>("name" + index, new FieldValue(nameText)));
+                e1.IndexListDataDic.Add(new KeyValuePair<string, FieldValue>("latest" + index, new FieldValue(latestText)));
+                e1.IndexListDataDic.Add(new KeyValuePair<string, FieldValue>("rise_percentage" + index, new FieldValue(risePercentageText)));
                 p_chart_Widget.FillOverLapTitleBarContent(null, e1,index, sec);
             }
         }
