@@ -339,7 +339,7 @@ namespace Weldalio.DataVisualization
             FloatWindowDic.TryGetValue(this.security, out Dictionary<DateTime, FloatWindowDataSet> floatWindows);
             if (floatWindows != null)
                 return floatWindows;
-            return !(floatWindows == null) ? floatWindows : new Dictionary<DateTime, FloatWindowDataSet>();
+            return new Dictionary<DateTime, FloatWindowDataSet>();
         }
 
         public double GetPreClose()
