@@ -170,9 +170,7 @@ namespace Weldalio.DataVisualization
 			var paramTitleArgs = new MainTitleArgs($@"({paramList[0]})", Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
 			titleArgsList.Add(paramTitleArgs);
 
-			// Line visibility and color here come from the CandleQHLSRPack entry, not CandleRCPack
-			// as used when plotting.
-			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleQHLSRPack, this._candleDataHandler.KlinePeriod);
+			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleRCPack, this._candleDataHandler.KlinePeriod);
 			if (lineinfo[0].IsShow)
 			{
 				bool? isDown = null;
