@@ -42,8 +42,8 @@ namespace Weldalio.DataVisualization
                 // bid-ask board.
                 if (_security.Market.IsFutureOrSpot() || _security.Market.IsOption())
                 {
-                    // Neither futures board is made visible here, so they stay as Hidden as they
-                    // were created.
+                    // Each futures board shows or collapses itself when it gets the security:
+                    // the one-level board where five-level quotes are hidden, the other elsewhere.
                     bidAskWidget.Visibility = System.Windows.Visibility.Hidden;
                     (_futuresBidAskBoardWidget as ISecuritySettable).Security = value;
                     (_futuresOneBidAskBoardWidget as ISecuritySettable).Security = value;
