@@ -37,6 +37,7 @@ namespace Weldalio.DataVisualization
 
             if (result == null || result.Count <= 0) return;
             lineParameters.Clear();
+            keyDownSeriesData.Clear();
             double lastclseY = 0;
             double maxValue = 0;
             var dates = result.Keys.ToList();
@@ -106,8 +107,6 @@ namespace Weldalio.DataVisualization
                 var plotPoints = GetLinePoint(date, 0, volumeVal);
                 lineParameters.Add(new LineParameter(drawSolidPen, plotPoints[0],
                     plotPoints[1], false));
-                // keyDownSeriesData is only added to here, never cleared, so recalculating appends
-                // the same dates again; Find in GetMoveNextPoint returns the first match.
                 keyDownSeriesData.Points.Add(new PolyLinePoint(volumeVal, date));
             }
 
@@ -135,6 +134,7 @@ namespace Weldalio.DataVisualization
         public override void ClearData()
         {
             volumePlotter.ListLineParameter.Clear();
+            keyDownSeriesData.Clear();
         }
 
         public override Tuple<Point, DateTime> GetMoveNextPoint(int offest, DateTime date)
