@@ -491,8 +491,9 @@ namespace Weldalio.CompositeControl
             {
                 return;
             }
-            // A repeated non-null group id stops here even when the account differs.
-            if (tradeGroupID != null && tradeGroupID == SelectedTradeGroup)
+            // A null account that is already null, with the same non-null group id, stops here
+            // too; a new account under the same group id goes on.
+            if (tradeGroupID != null && tradeGroupID == SelectedTradeGroup && account == SelectedTradeAccount)
             {
                 return;
             }
