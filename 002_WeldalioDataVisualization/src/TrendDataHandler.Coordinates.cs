@@ -30,9 +30,9 @@ namespace Weldalio.DataVisualization
             // leaves CloseAuctionTimeSpan as it was.
             if (times.Length > 3)
             {
-                // times[2] and times[3] are Unix seconds. startOffset moves both ends earlier and
-                // offset pulls the end in further. For example, start 1000, end 1300, offset 60
-                // and startOffset 30 give 970 to 1270.
+                // times[2] and times[3] are Unix seconds. startOffset widens the span at both ends
+                // and offset pulls the end in, as for the open auction. For example, start 1000,
+                // end 1300, offset 60 and startOffset 30 give 970 to 1270.
                 var start = WeldalioHelper.UnixTimeStampToDateTime((long)times[2].ValueAsDouble() - startOffset);
                 var end = WeldalioHelper.UnixTimeStampToDateTime((long)times[3].ValueAsDouble() - offset + startOffset);
 
