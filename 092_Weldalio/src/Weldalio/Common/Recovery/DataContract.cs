@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 using Weldalio.Util;
 
@@ -40,9 +41,10 @@ namespace Weldalio.Common.Recovery
             
             var json = JsonHelper.SerializeObjectByModel(data);
 
-            var bytes = Encoding.UTF8.GetBytes(json);
+            var bytes = ProtectedData.Protect(Encoding.UTF8.GetBytes(json), null, DataProtectionScope.CurrentUser);
 
-            // FileMode.Create overwrites any earlier record with the UTF-8 JSON text.
+            // FileMode.Create overwrites any earlier record with the UTF-8 JSON text, sealed by
+            // ProtectedData for the current user.
             using (var stream = new FileStream(Contract.FilePath, FileMode.Create, FileAccess.Write))
             {
                 stream.Write(bytes, 0, bytes.Length);
@@ -54,7 +56,7 @@ namespace Weldalio.Common.Recovery
             // A missing file returns BadValue rather than null, so callers check IsBad.
             if (!File.Exists(Contract.FilePath)) return DataContract.BadValue;
             var file1 = new FileStream(Contract.FilePath, FileMode.Open, FileAccess.Read, FileShare.None);
-            var file2 = new StreamReader(file1, Encoding.UTF8);
+            var file2 = new StreamReader(new MemoryStream(ProtectedData.Unprotect(new BinaryReader(file1).ReadBytes((int)file1.Length), null, DataProtectionScope.CurrentUser)), Encoding.UTF8);
             var dataContract = JsonHelper.DeserializeObjectByString<DataContract>(file2.ReadToEnd(), false);
             file2.Dispose();
             file1.Dispose();
