@@ -390,7 +390,7 @@ namespace Product.Voyager
         /// <param name="name">组件名称</param>
         /// <param name="configFiles">
         /// 配置文件列表，每个元素都是一个配置对象，必须包含以下字段：
-        /// - filePath: 配置文件路径
+        /// - filePath: 配置文件路径，须在当前用户目录内，否则不写入并计为失败
         /// - content: 配置文件内容
         /// </param>
         /// <returns>写入结果</returns>
@@ -421,6 +421,7 @@ namespace Product.Voyager
             {
                 int successCount = 0;
                 var failedFiles = new List<string>();
+                string userFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", Helpers.GetCurUserName());
                 foreach (var item in configFiles)
                 {
                     if (!(item is JObject configObj))
@@ -443,6 +444,12 @@ namespace Product.Voyager
                     }
                     try
                     {
+                        if (!Path.GetFullPath(filePath).StartsWith(userFolder + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                        {
+                            LoggerAi.Error($"ImportComponentConfigAsync 跳过文件: {filePath}，不在当前用户目录内");
+                            failedFiles.Add(filePath);
+                            continue;
+                        }
                         string directory = Path.GetDirectoryName(filePath);
                         if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                         {
