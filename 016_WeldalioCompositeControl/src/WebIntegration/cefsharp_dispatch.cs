@@ -180,17 +180,26 @@ namespace Weldalio.CompositeControl.WebIntegration
         /// </summary>
         /// <sample lang="js">
         /// //javascript demo
-        /// super_obj.open({'cefparams':'c:/data/demo.txt'});
+        /// super_obj.open({'cefparams':'demo.txt'});
         /// </sample>
         /// <param name="success">打开结果回调</param>
-        /// <param name="cefparams">文件全路径</param>
+        /// <param name="cefparams">临时文件夹内的文件，如文件名 'demo.txt'；文件夹外的路径回调 0</param>
         public async void open(dynamic dic = null)
         {
             IJavascriptCallback callback = cefWebCenter.instance.GetCallbackProperty(dic, "success");
             dynamic cefparams = cefWebCenter.instance.getStringProperty(dic, "cefparams");
             if (!string.IsNullOrEmpty(cefparams))
             {
-                if (File.Exists(cefparams))
+                string folder = Path.GetTempPath();
+                try
+                {
+                    cefparams = Path.GetFullPath(Path.Combine(folder, cefparams));
+                }
+                catch (Exception ex) when (ex is ArgumentException || ex is NotSupportedException || ex is IOException)
+                {
+                    cefparams = string.Empty;
+                }
+                if (cefparams.StartsWith(folder, StringComparison.OrdinalIgnoreCase) && File.Exists(cefparams))
                 {
                     StreamReader reader;
                     try

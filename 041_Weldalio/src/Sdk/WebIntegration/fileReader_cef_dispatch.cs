@@ -29,7 +29,16 @@ namespace Weldalio.Sdk.WebIntegration
 			{
 				return;
 			}
-			if (!File.Exists(path))
+			var folder = Path.GetTempPath();
+			try
+			{
+				path = Path.GetFullPath(Path.Combine(folder, path));
+			}
+			catch (Exception ex) when (ex is ArgumentException || ex is NotSupportedException || ex is IOException)
+			{
+				path = string.Empty;
+			}
+			if (!path.StartsWith(folder, StringComparison.OrdinalIgnoreCase) || !File.Exists(path))
 			{
 				if (async_callback != null && !async_callback.IsDisposed)
 				{
