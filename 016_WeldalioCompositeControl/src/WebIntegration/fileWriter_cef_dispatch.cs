@@ -29,6 +29,13 @@ namespace Weldalio.CompositeControl.WebIntegration
             {
                 try
                 {
+                    string folder = Path.GetTempPath();
+                    cefparams = Path.GetFullPath(Path.Combine(folder, cefparams));
+                    if (!cefparams.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+                    {
+                        if (callback != null && !callback.IsDisposed) await callback.ExecuteAsync(0);
+                        return;
+                    }
 
                     string outputdir = Path.GetDirectoryName(cefparams);
                     if (!string.IsNullOrEmpty(outputdir) && Directory.Exists(outputdir) == false)

@@ -32,6 +32,17 @@ namespace Weldalio.Sdk.WebIntegration
 
             try
             {
+                var folder = Path.GetTempPath();
+                path = Path.GetFullPath(Path.Combine(folder, path));
+                if (!path.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+                {
+                    if (callback != null && !callback.IsDisposed)
+                    {
+                        await callback.ExecuteAsync(0);
+                    }
+                    return;
+                }
+
                 var dir = Path.GetDirectoryName(path);
                 if (!Directory.Exists(dir))
                 {
