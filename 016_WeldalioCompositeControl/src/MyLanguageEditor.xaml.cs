@@ -172,8 +172,8 @@ namespace Weldalio.CompositeControl
         {
             OperationConfig operationConfig = OperationManager.Getinstance().GetOperationConfigSync(FutureOperationType.IndicatorSquarePublish);
             // The publish button flag is cleared only when the operation config exists and reports
-            // available as 1; otherwise it keeps its default of true.
-            if ((operationConfig != null) && (operationConfig.IsAvailable == 1))
+            // available as 0; otherwise it keeps its default of true.
+            if ((operationConfig != null) && (operationConfig.IsAvailable == 0))
             {
                 _isEnableIndicatorPublishBtn = false;
             }
