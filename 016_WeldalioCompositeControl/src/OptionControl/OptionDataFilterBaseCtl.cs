@@ -1434,14 +1434,14 @@ namespace Weldalio.CompositeControl.OptionControl
             {
                 //虚值
                 case OptionType.outMoney:
-                    // Out of the money: calls strike below last price and puts above. Other rows
+                    // Out of the money: calls strike above last price and puts below. Other rows
                     // are replaced by placeholders so the row count is unchanged.
                     foreach (var item in _callExercisePriceDic[key])
                     {
                         // A trailing 'A' is stripped before parsing. Example: "2.95A" parses as
                         // 2.95.
                         double exercisePrice = item.Value.EndsWith("A") ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
-                        if (exercisePrice < lastPrice)
+                        if (exercisePrice > lastPrice)
                             callExercisePriceDic.Add(item.Key, item.Value);
                         else //虚补，虚拟合约元素，方便无虚值合约场景展示
                             callExercisePriceDic[new Security(Markets.BasicForeignExchange, item.Value.ToString()) { isUnsurpport = true }] = item.Value;
@@ -1449,7 +1449,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     foreach (var item in _putExercisePriceDic[key])
                     {
                         double exercisePrice = item.Value.EndsWith("A") ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
-                        if (exercisePrice > lastPrice)
+                        if (exercisePrice < lastPrice)
                             putExercisePriceDic.Add(item.Key, item.Value);
                         else//虚补，虚拟合约元素，方便无虚值合约场景展示
                             putExercisePriceDic[new Security(Markets.BasicForeignExchange, item.Value.ToString()) { isUnsurpport = true }] = item.Value;
@@ -1462,7 +1462,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     foreach (var item in _callExercisePriceDic[key])
                     {
                         double exercisePrice = item.Value.EndsWith("A") ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
-                        if (exercisePrice > lastPrice)
+                        if (exercisePrice < lastPrice)
                             callExercisePriceDic.Add(item.Key, item.Value);
                         else//虚补，虚拟合约元素，方便无虚值合约场景展示
                             callExercisePriceDic[new Security(Markets.BasicForeignExchange, item.Value.ToString()) { isUnsurpport = true }] = item.Value;
@@ -1470,7 +1470,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     foreach (var item in _putExercisePriceDic[key])
                     {
                         double exercisePrice = item.Value.EndsWith("A") ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
-                        if (exercisePrice < lastPrice)
+                        if (exercisePrice > lastPrice)
                             putExercisePriceDic.Add(item.Key, item.Value);
                         else//虚补，虚拟合约元素，方便无虚值合约场景展示
                             putExercisePriceDic[new Security(Markets.BasicForeignExchange, item.Value.ToString()) { isUnsurpport = true }] = item.Value;
