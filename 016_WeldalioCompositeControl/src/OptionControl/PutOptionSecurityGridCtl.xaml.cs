@@ -553,11 +553,11 @@ namespace Weldalio.CompositeControl.OptionControl
                     // 3000, strike 3100 is PutInside and strike 2900 is PutOut.
                     if (LastPrice < exercisePrice)
                     {
-                        this._securityTypeDic.Add(kv.Key, OptionType.PutOut);
+                        this._securityTypeDic.Add(kv.Key, OptionType.PutInside);
                     }
                     else if (LastPrice > exercisePrice)
                     {
-                        this._securityTypeDic.Add(kv.Key, OptionType.PutInside);
+                        this._securityTypeDic.Add(kv.Key, OptionType.PutOut);
                     }
                     else
                     {
