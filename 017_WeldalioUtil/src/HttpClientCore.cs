@@ -12,24 +12,10 @@ namespace Weldalio.Util
         {
             lock (Obj)
             {
-                // Once five clients are cached, every one is disposed and the cache is emptied
-                // before the next is added, so clients handed out earlier become unusable.
+                // Once five clients are cached, the cache is emptied before the next is added.
+                // Clients handed out earlier are not disposed, so their users can go on with them.
                 if (client.Count >= 5)
                 {
-                    foreach (var item in client)
-                    {
-                        // A failing Dispose is swallowed so the remaining clients are still
-                        // disposed and the cache still cleared.
-                        try
-                        {
-                            item.Value.Dispose();
-                        }
-                        catch
-                        {
-                            // Ignored
-                        }
-                    }
-
                     client.Clear();
                 }
             }

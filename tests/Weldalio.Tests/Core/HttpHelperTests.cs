@@ -110,5 +110,16 @@ namespace Weldalio.Tests.Core
                 await serve;
             }
         }
+
+        [Fact]
+        public void ACachedClientStaysUsableAfterFiveOtherAddressesAreAsked()
+        {
+            var core = new HttpClientCore();
+            var first = core.MakeClient(new System.Uri("http://localhost/first/"));
+            for (int i = 0; i < 5; i++)
+                core.MakeClient(new System.Uri($"http://localhost/other{i}/"));
+
+            Assert.Null(Record.Exception(() => first.CancelPendingRequests()));
+        }
     }
 }
