@@ -331,9 +331,9 @@ internal partial class Module1
               }
               catch (OutOfMemoryException)
               {
-                // If the larger growth fails, it falls back to 8 more bytes (two entries); the
+                // If the larger growth fails, it falls back to 16 more bytes (four entries); the
                 // growth only needs one free slot.
-                IntPtr block = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int) (*__pexit_list_size * 4 + 8)));
+                IntPtr block = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int) (*__pexit_list_size * 4 + 16)));
                 end = (delegate*<void>*) ((byte*) block.ToPointer() + ((byte*) end - (byte*) begin));
                 begin = (delegate*<void>*) block.ToPointer();
                 *__pexit_list_size = *__pexit_list_size + 4;
