@@ -335,10 +335,11 @@ namespace Module.SHGoldNewsBox
 
         private DateTime FormatDateTime(string strtime)
         {
-            // "12-05 09:30" becomes "12050930" to match "MMddHHmm". A date of another shape
-            // throws, and that exception falls through to the reply handler's catch, abandoning
-            // the rest of the refresh.
-            return DateTime.ParseExact(strtime.Replace(" ", "").Replace(":", "").Replace("-", ""), "MMddHHmm", CultureInfo.CurrentCulture);
+            // "12-05 09:30" becomes "12050930" to match "MMddHHmm". A date of another shape, or
+            // one that does not exist this year, gives DateTime.MinValue (1 January), so the item
+            // shows its date part on any other day.
+            DateTime.TryParseExact(strtime.Replace(" ", "").Replace(":", "").Replace("-", ""), "MMddHHmm", CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime time);
+            return time;
         }
         #endregion
 
