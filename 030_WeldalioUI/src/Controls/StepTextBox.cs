@@ -8,7 +8,8 @@ namespace Weldalio.UI.Controls
     /// <summary>
     /// A TextBox for numbers: typed input is limited to digits and one '.', with at most Decimal
     /// fraction digits. The MinusIcon and AddIcon template parts step the value by StepNumber, and
-    /// every parsable text is clamped to [MinValue, MaxValue] when it changes.
+    /// every parsable text is clamped to [MinValue, MaxValue] when it changes, except that a
+    /// typed value below MinValue is raised when the box loses focus.
     /// </summary>
     public class StepTextBox : TextBox
     {
@@ -181,7 +182,7 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// Writing tb.Text here raises TextChanged again. On that pass the value is already in
         /// range, so nothing more changes. For example, MaxValue 100, Decimal 2 and typed "150"
-        /// give "100.00".
+        /// give "100.00"; MinValue 10 and typed "1" stay "1" until the box loses focus.
         /// </summary>
         private void StepTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -199,8 +200,11 @@ namespace Weldalio.UI.Controls
                     tb.Text = result_value.ToString(format);
                     this.SetSelectionToEnd();
                 }
-                // This test uses the parsed value, not the value after the MaxValue clamp.
-                if (result < MinValue)
+                // This test uses the parsed value, not the value after the MaxValue clamp. While
+                // the box has keyboard focus a typed value below MinValue is left for LostFocus to
+                // raise, since digits typed one by one pass through smaller values; a negative
+                // value, which only stepping or code gives, is raised at once.
+                if (result < MinValue && (result < 0 || !IsKeyboardFocused))
                 {
                     result_value = MinValue;
                     tb.Text = result_value.ToString(format);
