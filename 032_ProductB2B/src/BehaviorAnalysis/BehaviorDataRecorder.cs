@@ -159,7 +159,7 @@ namespace Product.B2B.BehaviorAnalysis
 
         private void LoadFileCache()
         {
-            // Events older than DataExpire days are dropped on load. The file is deleted
+            // Events older than DataExpire hours are dropped on load. The file is deleted
             // afterwards and a failed delete is ignored, because the next save rewrites it anyway.
             var savedBehaviors = Utility.Instance.DeserializeWithXML(typeof(BaseBehavior[]), UserBehaviorCacheFile) as BaseBehavior[];
             if (savedBehaviors !=null&& savedBehaviors.Any())
@@ -170,7 +170,7 @@ namespace Product.B2B.BehaviorAnalysis
                 }
                 else
                 {
-                    Func<BaseBehavior, bool> filter = e => Math.Abs((DateTime.Now - e.StartTime).TotalDays) < BehaviorDynamicConfig.CurrentConfig.DataExpire;
+                    Func<BaseBehavior, bool> filter = e => Math.Abs((DateTime.Now - e.StartTime).TotalHours) < BehaviorDynamicConfig.CurrentConfig.DataExpire;
                     Producer.InitProducts(savedBehaviors.Where(filter));
                 }
 
