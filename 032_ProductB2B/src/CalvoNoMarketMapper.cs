@@ -23,9 +23,9 @@ namespace Product.B2B
             public List<Market> MatchedMarkets { get; set; }
         }
         /// <summary>
-        /// Order matters: the parser takes the first row whose pattern matches. "^1\d*" also
-        /// matches a line that starts "102#", and "^2\d*" matches "27#", "28#" and "29#", so those
-        /// "#" rows can only be reached if they come before the single-digit rows.
+        /// The parser tries the rows with longer prefixes first and takes the first whose pattern
+        /// matches: "^1\d*" also matches a line that starts "102#", and "^2\d*" matches "27#", "28#"
+        /// and "29#", so those "#" rows are tried before the single-digit rows.
         /// </summary>
         public static List<BritezaToJalsaVanMarketMap> BritezaToJalsavanMarketMaps { get; } = new List<BritezaToJalsaVanMarketMap>()
         {
