@@ -85,21 +85,24 @@ namespace Weldalio.Api.Quotes.Cache
         /// <returns></returns>
         public bool SetHashFieldCache<Tkey, T>(string key, Tkey fieldKey, T fieldValue, DateTime? expireTime = null)
         {
-            // This is the cached dictionary object itself when the key exists. The edits below
-            // change the live entry before SetCache re-stores it.
-            var dicval = GetHashCache<Tkey, T>(key);
-            if (dicval.Any(x => x.Key.Equals(fieldKey)))
+            lock(_objLock)
             {
-                dicval[fieldKey] = fieldValue;
-            }
-            else
-            {
-                dicval.Add(fieldKey, fieldValue);
-            }
+                // This is the cached dictionary object itself when the key exists. The edits below
+                // change the live entry before SetCache re-stores it.
+                var dicval = GetHashCache<Tkey, T>(key);
+                if (dicval.Any(x => x.Key.Equals(fieldKey)))
+                {
+                    dicval[fieldKey] = fieldValue;
+                }
+                else
+                {
+                    dicval.Add(fieldKey, fieldValue);
+                }
 
-            // Each field write resets the expiry of the whole dictionary. Passing null makes the
-            // whole key non-expiring.
-            return SetCache(key, dicval, expireTime);
+                // Each field write resets the expiry of the whole dictionary. Passing null makes the
+                // whole key non-expiring.
+                return SetCache(key, dicval, expireTime);
+            }
         }
 
         /// <summary>
@@ -107,12 +110,15 @@ namespace Weldalio.Api.Quotes.Cache
         /// </summary>
         public bool SetHashFieldsCache<Tkey, T>(string key, Dictionary<Tkey, T> fieldList, DateTime? expireTime = null)
         {
-            var dicval = GetHashCache<Tkey, T>(key);
-            foreach (var field in fieldList)
+            lock(_objLock)
             {
-                dicval[field.Key] = field.Value;
+                var dicval = GetHashCache<Tkey, T>(key);
+                foreach (var field in fieldList)
+                {
+                    dicval[field.Key] = field.Value;
+                }
+                return SetCache(key, dicval, expireTime);
             }
-            return SetCache(key, dicval, expireTime);
         }
 
 
@@ -187,17 +193,20 @@ namespace Weldalio.Api.Quotes.Cache
         /// <returns></returns>
         public List<T> GetHashToListCache<Tkey, T>(string key)
         {
-            var resList = new List<T>();
-            var dic = _cache.Get<Dictionary<Tkey, T>>(key);
-            if (dic == null)
+            lock(_objLock)
             {
+                var resList = new List<T>();
+                var dic = _cache.Get<Dictionary<Tkey, T>>(key);
+                if (dic == null)
+                {
+                    return resList;
+                }
+                foreach (var s in dic.Keys)
+                {
+                    resList.Add(dic[s]);
+                }
                 return resList;
             }
-            foreach (var s in dic.Keys)
-            {
-                resList.Add(dic[s]);
-            }
-            return resList;
         }
 
         /// <summary>
@@ -226,20 +235,23 @@ namespace Weldalio.Api.Quotes.Cache
         /// <returns></returns>
         public Dictionary<Tkey, bool> RemoveHashFieldCache<Tkey, T>(string key, List<Tkey> fieldKeyList)
         {
-            var res = new Dictionary<Tkey, bool>();
-            var list = _cache.Get<Dictionary<Tkey, T>>(key);
-            if(list!=null)
+            lock(_objLock)
             {
-                foreach(var s in fieldKeyList)
+                var res = new Dictionary<Tkey, bool>();
+                var list = _cache.Get<Dictionary<Tkey, T>>(key);
+                if(list!=null)
                 {
-                    // Fields are removed from the cached dictionary in place. Nothing is
-                    // re-stored, so the entry's expiry stays as it was. A repeated field key in
-                    // the list makes Add throw.
-                    res.Add(s,list.Remove(s));
+                    foreach(var s in fieldKeyList)
+                    {
+                        // Fields are removed from the cached dictionary in place. Nothing is
+                        // re-stored, so the entry's expiry stays as it was. A repeated field key in
+                        // the list makes Add throw.
+                        res.Add(s,list.Remove(s));
+                    }
                 }
-            }
 
-            return res;
+                return res;
+            }
         }
     }
 }
