@@ -36,7 +36,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.CodeStatus
 
         public bool IsEnable { get; set; } = true;
         public ICodeStatusParser ParserOperation { get; set; } = new CodeStatusV4ParserOperation();
-        public Guid OwenerUId { get; set; } = ApiUidDefine.IntradayCandle;
+        public Guid OwenerUId { get; set; } = ApiUidDefine.CodeStatus;
         public string Name { get; set; } = DistractorDefine.MarketV4;
     }
 }
