@@ -54,10 +54,10 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime
         public async Task<IList<IResponseMessage>> GetDataAsync(IDataCenter dataCenter, IList<IRealtimeQuoteParameters> dataModelList)
         {
             var result = new List<IResponseMessage>();
-            var message = new ResponseMessage();
 
             foreach (var item in dataModelList)
             {
+                var message = new ResponseMessage();
                 var responses = await (dataCenter as DataCenter).RequestStatscalcRealtimeV3(item.Securities, item.Fields);
                 message.AddResponses(responses);
                 result.Add(message);
