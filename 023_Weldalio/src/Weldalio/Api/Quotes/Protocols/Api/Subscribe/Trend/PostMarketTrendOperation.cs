@@ -89,30 +89,32 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
             ISubscribe subscribe = pushJob.Subscription.Subscribe;
             if (subscribe is Core.Interfaces.Model.ITrendQuotePamameters pamameters)
             {
-                // Only the first security is polled; an empty collection passes null on to the
-                // request.
-                var security = pamameters.Securities.FirstOrDefault();
-                var fields = pamameters.Fields;
-
-                // The time range runs from offset 1 up to the latest point.
-                IBaseTimeRange timeRange = ParamFactory.Builders.CreateTimeRange().FromOffSet(1).ToLatest().Build();
-
-                var result = await DataCenterService.Current.DataAccessor.RequestPostMarketTrendDataAsync(ParamFactory.Trend.Create(security, fields, timeRange));
-                // Empty or missing results raise no event, so subscribers keep their previous
-                // data.
-                if (result != null && result.Data != null && result.Data.Count > 0)
+                // Each security of the job is polled in turn and pushed on its own; an empty
+                // collection polls nothing.
+                foreach (var security in pamameters.Securities)
                 {
-                    var reply = new TrendSubScribeData();
-                    reply.Data = new Dictionary<Security, Core.Interfaces.Interface.Models.QuoteSecuritySubscribeData>();
-                    var data = new Core.Interfaces.Interface.Models.QuoteSecuritySubscribeData(result.Data.Count);
-                    foreach (var item in result.Data)
+                    var fields = pamameters.Fields;
+
+                    // The time range runs from offset 1 up to the latest point.
+                    IBaseTimeRange timeRange = ParamFactory.Builders.CreateTimeRange().FromOffSet(1).ToLatest().Build();
+
+                    var result = await DataCenterService.Current.DataAccessor.RequestPostMarketTrendDataAsync(ParamFactory.Trend.Create(security, fields, timeRange));
+                    // Empty or missing results raise no event, so subscribers keep their previous
+                    // data.
+                    if (result != null && result.Data != null && result.Data.Count > 0)
                     {
-                        // Each row is copied into a new dictionary, so the pushed data does not
-                        // share row objects with the response.
-                        data.Add(new Dictionary<QuoteField, object>(item));
+                        var reply = new TrendSubScribeData();
+                        reply.Data = new Dictionary<Security, Core.Interfaces.Interface.Models.QuoteSecuritySubscribeData>();
+                        var data = new Core.Interfaces.Interface.Models.QuoteSecuritySubscribeData(result.Data.Count);
+                        foreach (var item in result.Data)
+                        {
+                            // Each row is copied into a new dictionary, so the pushed data does not
+                            // share row objects with the response.
+                            data.Add(new Dictionary<QuoteField, object>(item));
+                        }
+                        reply.Data[security] = data;
+                        pushJob.RaisePushedEvent(reply);
                     }
-                    reply.Data[security] = data;
-                    pushJob.RaisePushedEvent(reply);
                 }
             }
         }
