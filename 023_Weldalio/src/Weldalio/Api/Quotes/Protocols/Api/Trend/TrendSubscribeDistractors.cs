@@ -115,7 +115,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Trend
             {
                 foreach (var security in dataModel.Securities)
                 {
-                    jobList.Add(dataCenter.SubscribeTradeHistoryV2(security, dataModel.Fields));
+                    jobList.Add(dataCenter.SubscribeTrendV2("trend_push", security, dataModel.Fields.ToList()));
                 }
             }
             return jobList;
