@@ -21,7 +21,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
                 // each give six jobs.
                 foreach (var security in model.Securities)
                 {
-                    result.Add(dataCenter.SubscribeTradeHistoryV2(security, model.Fields));
+                    result.Add(dataCenter.SubscribeTrendV2("trend_push", security, new List<QuoteField>(model.Fields)));
                 }
             }
             return result;

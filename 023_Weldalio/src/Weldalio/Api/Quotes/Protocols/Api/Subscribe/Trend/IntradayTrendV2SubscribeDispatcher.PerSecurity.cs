@@ -14,7 +14,7 @@ using Weldalio.Core.Interfaces.Model;
 namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
 {
     /// <summary>
-    /// Intraday trends over V2, subscribed one security at a time through trade history.
+    /// Intraday trends over V2, subscribed one security at a time through the trend push.
     /// </summary>
     public class IntradayTrendV2SubscribeDispatcher : ITrendSubscribeDispatcher
     {
@@ -32,7 +32,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
                 // Each security gets its own job with the request's complete field list.
                 foreach (var secuirty in subscribeData.Securities)
                 {
-                    jobList.Add(dataCenter.SubscribeTradeHistoryV2(secuirty, subscribeData.Fields));
+                    jobList.Add(dataCenter.SubscribeTrendV2("trend_push", secuirty, new List<QuoteField>(subscribeData.Fields)));
                 }
             }
             return jobList;

@@ -30,11 +30,11 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
 			var jobList = new List<DataPushJob>();
 			foreach (var dataModel in dataModelList)
 			{
-				// A model listing three securities yields three separate trade-history jobs, each
+				// A model listing three securities yields three separate trend jobs, each
 				// with the same field list.
 				foreach (var security in dataModel.Securities)
 				{
-					jobList.Add(dataCenter.SubscribeTradeHistoryV2(security, dataModel.Fields));
+					jobList.Add(dataCenter.SubscribeTrendV2("trend_push", security, new List<QuoteField>(dataModel.Fields)));
 				}
 			}
 			return jobList;
