@@ -28,7 +28,7 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.Request.Trend.PreMarket
 
         public int ServiceType => 10;
 
-        public ISubscribeOperation SubscribeOperation => new PostMarketSubscribeTrendV4Operation();
+        public ISubscribeOperation SubscribeOperation => new PreMarketSubscribeTrendV4Operation();
 
         #endregion
     }
