@@ -429,18 +429,17 @@ namespace Weldalio.Api.Quotes.Protocols.Dto
                     foreach (var valueData in values.EnumerateArray())
                     {
                         var fieldKey = fields[index++];
-                        // An asks column takes its keys from the bids key node and a bids column
-                        // from the asks key node; both rely on that node holding the ids for the
-                        // column.
+                        // An asks column takes its keys from the asks key node and a bids column
+                        // from the bids key node.
                         if (fieldKey == GmsJsonDefine.AsksFieldKey)
                         {
-                            var keyEle = securityElement.GetProperty(GmsJsonDefine.BidsFieldNode);
+                            var keyEle = securityElement.GetProperty(GmsJsonDefine.AsksFieldNode);
                             JsonParserExtention.ParseBidAskData(fieldDataModel, keyEle, valueData);
                             continue;
                         }
                         else if (fieldKey == GmsJsonDefine.BidsFieldKey)
                         {
-                            var keyEle = securityElement.GetProperty(GmsJsonDefine.AsksFieldNode);
+                            var keyEle = securityElement.GetProperty(GmsJsonDefine.BidsFieldNode);
                             JsonParserExtention.ParseBidAskData(fieldDataModel, keyEle, valueData);
                             continue;
                         }
