@@ -106,11 +106,10 @@ namespace Snapshots
         ICallAuctionReplyData AsListDictionary(string data)
         {
             ICallAuctionReplyData ReplyData = null;
-            // Parse runs outside the try, so malformed JSON throws to the caller rather than being
-            // logged here.
-            using (var jsonObj = JsonDocument.Parse(data))
+            // Malformed JSON is logged here and yields no reply, like a body without either key.
+            try
             {
-                try
+                using (var jsonObj = JsonDocument.Parse(data))
                 {
                     if (jsonObj.RootElement.TryGetProperty(StringTable.Text125(), out var jsonElement) ||
                         jsonObj.RootElement.TryGetProperty(StringTable.Text126(), out jsonElement))
@@ -133,11 +132,11 @@ namespace Snapshots
                         }
                     }
                 }
-                catch (Exception e)
-                {
-                    Logger.Error(StringTable.Text132() + e.Message, true);
-                    return ReplyData;
-                }
+            }
+            catch (Exception e)
+            {
+                Logger.Error(StringTable.Text132() + e.Message, true);
+                return ReplyData;
             }
 
             return ReplyData;

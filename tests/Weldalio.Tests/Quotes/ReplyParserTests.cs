@@ -131,5 +131,16 @@ namespace Weldalio.Tests.Quotes
 
             Assert.Equal(1234.0, Assert.Single(data.Data[security])[QuoteFields.latest]);
         }
+
+        [Fact]
+        public void ACallAuctionStringReplyThatIsNotJsonGivesNoReplyDataRatherThanAnException()
+        {
+            // The parser turns a missing reply into the format-error reply data.
+            var parser = Create<ICallAuctionParser>("Weldalio.Api.Quotes.Protocols.Dto.Trend.CallAuctionOperation");
+            var convert = parser.GetType().GetMethod("ConvertJsonResponseToReplyData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+            Assert.Null(convert.Invoke(parser, new object[] { "no auction data" }));
+            Assert.Null(convert.Invoke(parser, new object[] { "" }));
+        }
     }
 }

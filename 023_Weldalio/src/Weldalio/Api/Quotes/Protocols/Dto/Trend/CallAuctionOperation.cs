@@ -96,10 +96,10 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Trend
         private ICallAuctionReplyData ConvertJsonResponseToReplyData(string response)
         {
             ICallAuctionReplyData data = null;
-            using JsonDocument doc = JsonDocument.Parse(response);
 
             try
             {
+                using JsonDocument doc = JsonDocument.Parse(response);
                 // Opening and closing auction arrays share one layout; when both are present, the
                 // opening one wins.
                 if (doc.RootElement.TryGetProperty("Auction", out JsonElement AuctionElement) || doc.RootElement.TryGetProperty("CloseAuction", out AuctionElement))
