@@ -48,5 +48,32 @@ namespace Weldalio.Tests.Core
             fired.Reset();
             Assert.False(fired.Wait(2500));
         }
+
+        [Fact]
+        public void Callbacks_registered_from_many_threads_at_once_all_fire()
+        {
+            var timers = new GlobalTimers();
+            const int count = 20000;
+            var fired = new CountdownEvent(count);
+            var callbacks = new Counted[count];
+            System.Threading.Tasks.Parallel.For(0, count, i =>
+            {
+                callbacks[i] = new Counted(fired, i);
+                timers.Registry(callbacks[i], 1);
+            });
+
+            Assert.True(fired.Wait(30000));
+            System.Threading.Tasks.Parallel.ForEach(callbacks, c => timers.UnRegistry(c));
+        }
+
+        private sealed class Counted : ITimerCallBackSettable
+        {
+            private readonly CountdownEvent fired;
+            private readonly int id;
+            private int once;
+            public Counted(CountdownEvent fired, int id) { this.fired = fired; this.id = id; }
+            public override int GetHashCode() => id;   // the timer keys its entries by hash code
+            public void TimerElapedCallBack() { if (Interlocked.Exchange(ref once, 1) == 0) fired.Signal(); }
+        }
     }
 }

@@ -62,6 +62,7 @@ namespace Weldalio.Core
         /// 归档队列
         /// </summary>
         private Dictionary<Int32, OperationStruct> keyValuePairsCache = new Dictionary<Int32, OperationStruct>();
+        private object _lock = new object();
 
         /// <summary>
         /// 构造方法
@@ -73,23 +74,26 @@ namespace Weldalio.Core
             timer.Elapsed += (object sender, ElapsedEventArgs e) =>
             {
                 // Paused registrations sit in keyValuePairsCache and are never fired.
-                foreach (KeyValuePair<Int32, OperationStruct> item in keyValuePairs)
+                lock (_lock)
                 {
-                    // 跳过归档队列中的
-                    if (keyValuePairsCache.ContainsKey(item.Key))
+                    foreach (KeyValuePair<Int32, OperationStruct> item in keyValuePairs)
                     {
-                        continue;
-                    }
-                    // These are whole seconds since registration, truncated. A callback fires when
-                    // this is a positive multiple of timeSpan. With interval 5 it fires at diff 5,
-                    // 10, 15 and so on. With 2.5 it fires only at 5, 10 and so on. With 0 the
-                    // remainder is NaN, so it never fires.
-                    var diff = (Int32)(CurrentTime - item.Value.RegistryTime).TotalSeconds;
-                    if (diff > 0 && diff % item.Value.timeSpan == 0)
-                    {
-                        // Callbacks run on the thread pool. A slow one does not hold up the scan,
-                        // but it can overlap its own next run.
-                        Task.Run(item.Value.CallableObject);
+                        // 跳过归档队列中的
+                        if (keyValuePairsCache.ContainsKey(item.Key))
+                        {
+                            continue;
+                        }
+                        // These are whole seconds since registration, truncated. A callback fires when
+                        // this is a positive multiple of timeSpan. With interval 5 it fires at diff 5,
+                        // 10, 15 and so on. With 2.5 it fires only at 5, 10 and so on. With 0 the
+                        // remainder is NaN, so it never fires.
+                        var diff = (Int32)(CurrentTime - item.Value.RegistryTime).TotalSeconds;
+                        if (diff > 0 && diff % item.Value.timeSpan == 0)
+                        {
+                            // Callbacks run on the thread pool. A slow one does not hold up the scan,
+                            // but it can overlap its own next run.
+                            Task.Run(item.Value.CallableObject);
+                        }
                     }
                 }
             };
@@ -105,13 +109,16 @@ namespace Weldalio.Core
             // Entries are keyed by GetHashCode, so two objects with equal hash codes share one
             // slot.
             Int32 key = obj.GetHashCode();
-            if (keyValuePairs.ContainsKey(key))
+            lock (_lock)
             {
-                keyValuePairs.Remove(key);
-            }
-            if (keyValuePairsCache.ContainsKey(key))
-            {
-                keyValuePairsCache.Remove(key);
+                if (keyValuePairs.ContainsKey(key))
+                {
+                    keyValuePairs.Remove(key);
+                }
+                if (keyValuePairsCache.ContainsKey(key))
+                {
+                    keyValuePairsCache.Remove(key);
+                }
             }
             return key;
         }
@@ -126,10 +133,13 @@ namespace Weldalio.Core
             Int32 key = obj.GetHashCode();
             // A repeat registration for a key that is active or paused is ignored and keeps the
             // first interval and registration time.
-            if (!(keyValuePairs.ContainsKey(key) || keyValuePairsCache.ContainsKey(key)))
+            lock (_lock)
             {
-                OperationStruct valuePair = new OperationStruct() { RegistryTime = CurrentTime, CallableObject = obj.TimerElapedCallBack, InstanceID = key, timeSpan = Interval };
-                keyValuePairs.Add(valuePair.InstanceID, valuePair);
+                if (!(keyValuePairs.ContainsKey(key) || keyValuePairsCache.ContainsKey(key)))
+                {
+                    OperationStruct valuePair = new OperationStruct() { RegistryTime = CurrentTime, CallableObject = obj.TimerElapedCallBack, InstanceID = key, timeSpan = Interval };
+                    keyValuePairs.Add(valuePair.InstanceID, valuePair);
+                }
             }
             return key;
 
@@ -161,13 +171,16 @@ namespace Weldalio.Core
         public void PauseTimer(ITimerCallBackSettable obj)
         {
             Int32 key = obj.GetHashCode();
-            if (keyValuePairs.ContainsKey(key))
+            lock (_lock)
             {
-                // The entry moves with its original RegistryTime. After ContinueTimer, firing
-                // stays aligned to the first registration, not to the resume time.
-                var temp = keyValuePairs[key];
-                keyValuePairs.Remove(key);
-                keyValuePairsCache.Add(key, temp);
+                if (keyValuePairs.ContainsKey(key))
+                {
+                    // The entry moves with its original RegistryTime. After ContinueTimer, firing
+                    // stays aligned to the first registration, not to the resume time.
+                    var temp = keyValuePairs[key];
+                    keyValuePairs.Remove(key);
+                    keyValuePairsCache.Add(key, temp);
+                }
             }
         }
 
@@ -178,11 +191,14 @@ namespace Weldalio.Core
         public void ContinueTimer(ITimerCallBackSettable obj)
         {
             Int32 key = obj.GetHashCode();
-            if (keyValuePairsCache.ContainsKey(key))
+            lock (_lock)
             {
-                var temp = keyValuePairsCache[key];
-                keyValuePairsCache.Remove(key);
-                keyValuePairs.Add(key, temp);
+                if (keyValuePairsCache.ContainsKey(key))
+                {
+                    var temp = keyValuePairsCache[key];
+                    keyValuePairsCache.Remove(key);
+                    keyValuePairs.Add(key, temp);
+                }
             }
 
         }
