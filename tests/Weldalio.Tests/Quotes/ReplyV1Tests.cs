@@ -132,5 +132,18 @@ namespace Weldalio.Tests.Quotes
             Assert.Equal(40u, data.Total);
             Assert.Empty(empty.securities);
         }
+
+        [Fact]
+        public void APushWhoseBlockHoldsNoFileGivesAZeroHeadKey()
+        {
+            var pack = new BinaryPack();
+            pack.FillBody(Block(0x00010FFF, 3, "", new byte[0]));
+            var reply = new DataResponseV1();
+            reply.FromBinaryPack(pack);
+
+            var key = Call(reply, "BuildHeadKey");
+
+            Assert.Equal(Activator.CreateInstance(key.GetType()), key);
+        }
     }
 }

@@ -224,10 +224,10 @@ public partial class DataResponseV1 : DataResponse
             return default(PackCounters);
         }
 
-        // For a push packet with no parsed messages firstK is null, so this dereference assumes at
-        // least one message exists.
+        // A push packet with no parsed messages has no firstK and takes the part-initialised path
+        // below with empty source text, so its key comes back as zeros.
         var firstK = GetResponses().FirstOrDefault();
-        if (firstK.Header.nSubType == 3)
+        if (firstK?.Header.nSubType == 3)
         {
             GetGroupIDTime(firstK.SourceName, out var nGroupID, out var nTime);
             return new PackCounters { ShortValue = nGroupID, LongValue = nTime };
@@ -235,7 +235,7 @@ public partial class DataResponseV1 : DataResponse
 
         // For part-initialised pushes the group and time follow the first ';' in the source text;
         // with no ';' an empty string is parsed and the key comes back as zeros.
-        var strdata = firstK.SourceName ?? string.Empty;
+        var strdata = firstK?.SourceName ?? string.Empty;
         var index   = strdata.IndexOf(';');
         strdata = index != -1 ? strdata.Substring(index + 1) : string.Empty;
 
