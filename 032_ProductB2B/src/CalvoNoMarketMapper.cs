@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 
@@ -23,9 +24,9 @@ namespace Product.B2B
             public List<Market> MatchedMarkets { get; set; }
         }
         /// <summary>
-        /// The parser tries the rows with longer prefixes first and takes the first whose pattern
+        /// The rows are kept longest prefix first and the parser takes the first whose pattern
         /// matches: "^1\d*" also matches a line that starts "102#", and "^2\d*" matches "27#", "28#"
-        /// and "29#", so those "#" rows are tried before the single-digit rows.
+        /// and "29#", so those "#" rows come before the single-digit rows.
         /// </summary>
         public static List<BritezaToJalsaVanMarketMap> BritezaToJalsavanMarketMaps { get; } = new List<BritezaToJalsaVanMarketMap>()
         {
@@ -61,7 +62,7 @@ namespace Product.B2B
             new BritezaToJalsaVanMarketMap { MarketTxtInBRITEZA = "8#", MarketRegexPartern = "^8#\\d*", MatchedMarkets = new List<Market>{  Markets.SHANGFOption } },
             // 微小盘
             new BritezaToJalsaVanMarketMap { MarketTxtInBRITEZA = "102#", MarketRegexPartern = "^102#\\d*", MatchedMarkets = new List<Market>{  Markets.USZI } },
-        };
+        }.OrderByDescending(m => m.MarketTxtInBRITEZA.Length).ToList();
     }
 
 }

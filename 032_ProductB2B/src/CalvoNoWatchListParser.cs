@@ -44,7 +44,7 @@ namespace Product.B2B
                         {
                             if (string.IsNullOrWhiteSpace(line) == false)
                             {
-                                var maps = CalvoNoMarketMapper.BritezaToJalsavanMarketMaps.OrderByDescending(m => m.MarketTxtInBRITEZA.Length).ToList();
+                                var maps = CalvoNoMarketMapper.BritezaToJalsavanMarketMaps.ToList();
                                 for (var index = 0; index < maps.Count; index++)
                                 {
                                     var map = maps[index];
