@@ -55,11 +55,14 @@ namespace Weldalio.Common.Recovery
         {
             // A missing file returns BadValue rather than null, so callers check IsBad.
             if (!File.Exists(Contract.FilePath)) return DataContract.BadValue;
-            var file1 = new FileStream(Contract.FilePath, FileMode.Open, FileAccess.Read, FileShare.None);
-            var file2 = new StreamReader(new MemoryStream(ProtectedData.Unprotect(new BinaryReader(file1).ReadBytes((int)file1.Length), null, DataProtectionScope.CurrentUser)), Encoding.UTF8);
+            byte[] sealedRecord;
+            using (var file1 = new FileStream(Contract.FilePath, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                sealedRecord = new BinaryReader(file1).ReadBytes((int)file1.Length);
+            }
+            var file2 = new StreamReader(new MemoryStream(ProtectedData.Unprotect(sealedRecord, null, DataProtectionScope.CurrentUser)), Encoding.UTF8);
             var dataContract = JsonHelper.DeserializeObjectByString<DataContract>(file2.ReadToEnd(), false);
             file2.Dispose();
-            file1.Dispose();
             return dataContract;
         }
     }
