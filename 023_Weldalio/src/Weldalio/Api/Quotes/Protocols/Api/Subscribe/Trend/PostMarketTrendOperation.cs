@@ -89,15 +89,15 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
             ISubscribe subscribe = pushJob.Subscription.Subscribe;
             if (subscribe is Core.Interfaces.Model.ITrendQuotePamameters pamameters)
             {
+                var fields = pamameters.Fields;
+
+                // The time range runs from offset 1 up to the latest point.
+                IBaseTimeRange timeRange = ParamFactory.Builders.CreateTimeRange().FromOffSet(1).ToLatest().Build();
+
                 // Each security of the job is polled in turn and pushed on its own; an empty
                 // collection polls nothing.
                 foreach (var security in pamameters.Securities)
                 {
-                    var fields = pamameters.Fields;
-
-                    // The time range runs from offset 1 up to the latest point.
-                    IBaseTimeRange timeRange = ParamFactory.Builders.CreateTimeRange().FromOffSet(1).ToLatest().Build();
-
                     var result = await DataCenterService.Current.DataAccessor.RequestPostMarketTrendDataAsync(ParamFactory.Trend.Create(security, fields, timeRange));
                     // Empty or missing results raise no event, so subscribers keep their previous
                     // data.
