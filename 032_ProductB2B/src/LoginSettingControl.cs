@@ -26,13 +26,14 @@ namespace Product.B2B
     public class LoginSettingControl : UserControl
     {
         /// <summary>
-        /// Server groups on port 443 are left out; each read builds a new list.
+        /// The quote server groups of DataCenter; those on port 443 are left out. Each read builds
+        /// a new list.
         /// </summary>
         public List<DataServerGroup> list
         {
             get
             {
-                return new List<DataServerGroup>().Where(it => it.Port != 443).ToList();
+                return DataCenter.Current.ServerGroupsV2.Where(it => it.Port != 443).ToList();
             }
         }
 
