@@ -604,7 +604,7 @@ namespace Product.B2B
         private void PingCompletedCallback(object sender, PingCompletedEventArgs e)
         {
             PingReply reply = e.Reply;
-            string ip = reply != null && reply.Address != null ? reply.Address.ToString() : null;
+            string ip = (sender as PingEx).ip;
             string time = reply != null ? reply.RoundtripTime.ToString() : null;
             // FastTime keeps the smallest successful round-trip time; long.MaxValue means no ping
             // has succeeded yet.
@@ -628,8 +628,7 @@ namespace Product.B2B
                 {
                     foreach (var i in PingListLabel)
                     {
-                        // On failure the label is matched by the pinged host; on success it is
-                        // matched by the reply address.
+                        // On failure, as on success, the label is matched by the pinged host.
                         if (i.Tag is DataServerGroup && (i.Tag as DataServerGroup).HostOrIp.Equals((sender as PingEx).ip))
                         {
                             i.Content = "未响应";
