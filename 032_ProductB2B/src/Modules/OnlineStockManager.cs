@@ -40,7 +40,7 @@ namespace Product.B2B.Modules
             this.BaseUrl = _baseUrl;
             this.UserInfo = userInfo;
         }
-        private static string lastVersion { get; set; }
+        private static string lastVersion { get; set; } = "-1";
 
         /// <summary>
         /// Keys and values are joined in the dictionary's enumeration order, then hashed with MD5
@@ -144,7 +144,7 @@ namespace Product.B2B.Modules
 
                 // Kept across instances and sent back on Upload so the service can tell whether
                 // the list changed since the last pull. It is "-1" when the response has no
-                // hashcode.
+                // hashcode, and before any pull.
                 lastVersion = d["hashcode"]?.ToString() ?? "-1";
 
                 return stamp;
