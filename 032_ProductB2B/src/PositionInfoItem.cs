@@ -49,8 +49,8 @@ public class PositionInfoItem : IntradeResponseItem<PositionInfoReplyData>
         {
             return;
         }
-        // Total takes the returned row count ("count"), not the server's "total".
-        if (int.TryParse(Data?.Count, out int count))
+        // Total takes the server's "total"; a count reply, which carries only "count", gives that.
+        if (int.TryParse(Data?.Total ?? Data?.Count, out int count))
         {
             Total = count;
         }
@@ -70,7 +70,7 @@ public class PositionInfoItem : IntradeResponseItem<PositionInfoReplyData>
         // Reset first so a repeated load does not append duplicates.
         SecurityFieldsList.Clear();
         Total = 0;
-        if (int.TryParse(Data?.Count, out int count))
+        if (int.TryParse(Data?.Total ?? Data?.Count, out int count))
         {
             Total = count;
         }

@@ -31,6 +31,15 @@ namespace Weldalio.Tests.Products
         }
 
         [Fact]
+        public void APageReplyTakesTheServersTotal()
+        {
+            var item = Read("{\"reply\":{\"requestid\":\"9\",\"retcode\":\"0\",\"total\":\"25\",\"count\":\"2\"}}");
+            Assert.Equal(25, item.Total);
+            item.LoadPositionInfoData(new List<IntradeField> { IntradeFields.SecurityName }).Wait();
+            Assert.Equal(25, item.Total);
+        }
+
+        [Fact]
         public void ACalculatedColumnIsRequestedThroughItsInputsAndComputed()
         {
             var fields = new List<IntradeField> { IntradeFields.SecurityName, IntradeFields.CalcProfitLoss };
