@@ -139,12 +139,13 @@ namespace Module.BlockStockSetPanel
             return StrSet;
         }
         /// <summary>
-        /// Only Products.Self assigns MatchFile. For other values, MatchFile keeps its previous
-        /// value, null at first, and NowMatchFile then fails.
+        /// Only Products.Self gets a matcher that reads codes. For other values MatchFile matches
+        /// nothing, so NowMatchFile leaves Codelist empty.
         /// </summary>
         public void ToProductsGetCodeList()
         {
             Codelist = new List<string>();
+            this.MatchFile = (str) => Codelist;
 
             if (Pro == Products.Self)
             {

@@ -29,6 +29,17 @@ namespace Weldalio.Tests.ModuleModel
         }
 
         [Fact]
+        public void A_product_without_a_matcher_gives_no_codes()
+        {
+            var importer = Activator.CreateInstance(ImporterType, true);
+            ImporterType.GetProperty("typeProducts").SetValue(importer, "ebk");
+            Call(importer, "getProducts");
+            Call(importer, "ToProductsGetCodeList");
+            Call(importer, "NowMatchFile", "1600000\r\n");
+            Assert.Empty((List<string>)ImporterType.GetProperty("Codelist").GetValue(importer));
+        }
+
+        [Fact]
         public void The_other_products_files_are_read_by_their_own_rules()
         {
             var importer = Activator.CreateInstance(ImporterType, true);

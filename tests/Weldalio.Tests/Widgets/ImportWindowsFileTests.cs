@@ -28,5 +28,16 @@ namespace Weldalio.Tests.Widgets
             // .ini: only the codes a comma closes.
             Assert.Equal(new List<string> { "300715" }, Read("matchFileAndAdToSecurityList", "自选股=300715,300189"));
         }
+
+        [Fact]
+        public void A_product_without_a_matcher_gives_no_codes()
+        {
+            var reader = Activator.CreateInstance(ReaderType, true);
+            ReaderType.GetProperty("typeProducts").SetValue(reader, "ini");
+            ReaderType.GetMethod("getProducts").Invoke(reader, null);
+            ReaderType.GetMethod("ToProductsGetCodeList").Invoke(reader, null);
+            ReaderType.GetMethod("NowMatchFile").Invoke(reader, new object[] { "自选股=300715,300189" });
+            Assert.Empty((List<string>)ReaderType.GetProperty("Codelist").GetValue(reader));
+        }
     }
 }

@@ -158,12 +158,13 @@ namespace Weldalio.Widgets
             // The list is recreated on every call, and the delegate below appends to whichever
             // list is current when it runs.
             Codelist = new List<string>();
+            MatchFile = delegate (string str) { return Codelist; };
             switch (Pro)
             {
                 case Products.Self:
 
-                    // Only Self gets a matcher; for other products MatchFile keeps any earlier
-                    // delegate or stays null, and NowMatchFile then throws.
+                    // Only Self gets a matcher that reads codes; for other products MatchFile
+                    // matches nothing and Codelist stays empty.
                     MatchFile = delegate (string str)
                     {
                         string pattern = @"\w+";
