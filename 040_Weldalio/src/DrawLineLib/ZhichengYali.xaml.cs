@@ -59,19 +59,19 @@ namespace Weldalio.DrawLineLib
         }
 
         /// <summary>
-        /// The first two branches check zhicheng against nowPrice and yaLi against nowPrice, and
+        /// The first two branches check yaLi against nowPrice and zhicheng against nowPrice, and
         /// the first wins if both hold; the percentage split runs only when nowPrice lies between
         /// them.
         /// </summary>
         public void ModifyFenXi(double nowPrice, double zhicheng, double yaLi)
         {         
-            if (zhicheng > nowPrice)
+            if (yaLi < nowPrice)
             {
-                this.Fenxi.Text = "该股目前压力位在（" + zhicheng.ToString("F2") + "元）附近，近期股价整体在压力位上方运行，意味着该股突破压制，当前正处于较为强势的格局，短期建议可持乐观态度。\r\n";
+                this.Fenxi.Text = "该股目前压力位在（" + yaLi.ToString("F2") + "元）附近，近期股价整体在压力位上方运行，意味着该股突破压制，当前正处于较为强势的格局，短期建议可持乐观态度。\r\n";
             }
-            else if (yaLi < nowPrice)
+            else if (zhicheng > nowPrice)
             {
-                this.Fenxi.Text = "该股目前支撑位在（" + yaLi.ToString("F2") + "元）附近，但近期股价跌破支撑位，意味着短期进入弱势格局，支撑位（" + yaLi.ToString("F2") + "元）附近将逐步转变为压力，如不能有效站回此价位，后期应当持谨慎态度对待。\r\n";
+                this.Fenxi.Text = "该股目前支撑位在（" + zhicheng.ToString("F2") + "元）附近，但近期股价跌破支撑位，意味着短期进入弱势格局，支撑位（" + zhicheng.ToString("F2") + "元）附近将逐步转变为压力，如不能有效站回此价位，后期应当持谨慎态度对待。\r\n";
             }
             else
             {

@@ -57,21 +57,21 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         }
 
         /// <summary>
-        /// The support value above the price is checked before pressure below it, and the first
+        /// The pressure value below the price is checked before support above it, and the first
         /// match returns, so the percentages below are computed only when neither holds.
         /// </summary>
         public void ModifyFenXi(double nowPrice, double zhicheng, double yaLi)
         {
             //先判断当前位置是否突破压力位
-            if (zhicheng > nowPrice)//突破
+            if (yaLi < nowPrice)//突破
             {
-                Fenxi.Text = "该股目前压力位在（" + zhicheng.ToString("F2") + "元）附近，近期股价整体在压力位上方运行，意味着该股突破压制，当前正处于较为强势的格局，短期建议可持乐观态度。\r\n";
+                Fenxi.Text = "该股目前压力位在（" + yaLi.ToString("F2") + "元）附近，近期股价整体在压力位上方运行，意味着该股突破压制，当前正处于较为强势的格局，短期建议可持乐观态度。\r\n";
                 return;
             }
             //再判断是否凡破支撑
-            if (yaLi < nowPrice)//凡破支撑
+            if (zhicheng > nowPrice)//凡破支撑
             {
-                Fenxi.Text = "该股目前支撑位在（" + yaLi.ToString("F2") + "元）附近，但近期股价跌破支撑位，意味着短期进入弱势格局，支撑位（" + yaLi.ToString("F2") + "元）附近将逐步转变为压力，如不能有效站回此价位，后期应当持谨慎态度对待。\r\n";
+                Fenxi.Text = "该股目前支撑位在（" + zhicheng.ToString("F2") + "元）附近，但近期股价跌破支撑位，意味着短期进入弱势格局，支撑位（" + zhicheng.ToString("F2") + "元）附近将逐步转变为压力，如不能有效站回此价位，后期应当持谨慎态度对待。\r\n";
                 return;
             }
             //都没破
