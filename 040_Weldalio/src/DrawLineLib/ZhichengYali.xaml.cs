@@ -38,14 +38,14 @@ namespace Weldalio.DrawLineLib
                 {
                     this.YaliBorder.BorderThickness = new Thickness(0);
                     this.ZhichengBorder.BorderThickness = new Thickness(2);
-                    this.Shuoming.Text = "根据股价历史走势，对前期峰点的判断结合筹码和波浪理论研发而成。 近期股价上升时可能遇到前期走势的压力，易引起反转下跌。";
+                    this.Shuoming.Text = "根据股价历史走势，对前期谷点的判断结合筹码和波浪理论研发而成。 近期股价下跌可能达到前期反弹的起点支撑，易形成止跌回稳。";
 
                 }
                 else if (value == 2)
                 {
                     this.YaliBorder.BorderThickness = new Thickness(2);
                     this.ZhichengBorder.BorderThickness = new Thickness(0);
-                    this.Shuoming.Text = "根据股价历史走势，对前期谷点的判断结合筹码和波浪理论研发而成。 近期股价下跌可能达到前期反弹的起点支撑，易形成止跌回稳。";
+                    this.Shuoming.Text = "根据股价历史走势，对前期峰点的判断结合筹码和波浪理论研发而成。 近期股价上升时可能遇到前期走势的压力，易引起反转下跌。";
 
                 }
                 else

@@ -40,12 +40,12 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     case 1:
                         YaliBorder.BorderThickness = new Thickness(0);
                         ZhichengBorder.BorderThickness = new Thickness(2);
-                        Shuoming.Text = "根据股价历史走势，对前期峰点的判断结合筹码和波浪理论研发而成。 近期股价上升时可能遇到前期走势的压力，易引起反转下跌。";
+                        Shuoming.Text = "根据股价历史走势，对前期谷点的判断结合筹码和波浪理论研发而成。 近期股价下跌可能达到前期反弹的起点支撑，易形成止跌回稳。";
                         break;
                     case 2:
                         YaliBorder.BorderThickness = new Thickness(2);
                         ZhichengBorder.BorderThickness = new Thickness(0);
-                        Shuoming.Text = "根据股价历史走势，对前期谷点的判断结合筹码和波浪理论研发而成。 近期股价下跌可能达到前期反弹的起点支撑，易形成止跌回稳。";
+                        Shuoming.Text = "根据股价历史走势，对前期峰点的判断结合筹码和波浪理论研发而成。 近期股价上升时可能遇到前期走势的压力，易引起反转下跌。";
                         break;
                     default:
                         YaliBorder.BorderThickness = new Thickness(0);
