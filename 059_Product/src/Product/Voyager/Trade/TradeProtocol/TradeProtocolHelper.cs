@@ -251,7 +251,7 @@ namespace Product.Voyager.Trade.TradeProtocol
                         {
                             TrendReplyData trend_data = null;
                             fieldValue = "";
-                            if (dic_sec_to_data.TryGetValue(security, out trend_data))
+                            if (dic_sec_to_data.Value.TryGetValue(security, out trend_data))
                             {
                                 foreach (var trend_item in trend_data.data)
                                 {
@@ -281,7 +281,7 @@ namespace Product.Voyager.Trade.TradeProtocol
                             {
                                 TrendReplyData trend_data = null;
 
-                                if (dic_sec_to_data.TryGetValue(security, out trend_data))
+                                if (dic_sec_to_data.Value.TryGetValue(security, out trend_data))
                                 {
                                     fieldValue = "";
                                     foreach (var _item in trend_data.data)
@@ -364,9 +364,9 @@ namespace Product.Voyager.Trade.TradeProtocol
             }
             if (cur_index == 0)
             {
-                // The shared trend cache is cleared only when a batch starts. Batches running at
-                // the same time would share this static dictionary.
-                dic_sec_to_data.Clear();
+                // Each batch starts its own trend cache, which follows the batch through its
+                // awaits, so batches running at the same time do not share one dictionary.
+                dic_sec_to_data.Value = new System.Collections.Generic.Dictionary<Security, TrendReplyData>();
                 BsPointTraceLogHelper.Log("bs_request_trend_batch_start", BsPointTraceLogHelper.BuildFields(
                     ("period", period),
                     ("security_count", list_security.Count.ToString())));
@@ -391,12 +391,12 @@ namespace Product.Voyager.Trade.TradeProtocol
             // "0\t".
             if (trendReply != null && trendReply.data_ex != null && trendReply.data_ex.Count > 0)
             {
-                dic_sec_to_data[currentSecurity] = trendReply;
+                dic_sec_to_data.Value[currentSecurity] = trendReply;
             }
             trendReply = null;
             await request_data_next(list_security, cur_index + 1, extra_fields, user_data, request_params, period, is_push).ConfigureAwait(false);
         }
-        static System.Collections.Generic.Dictionary<Security, TrendReplyData> dic_sec_to_data = new System.Collections.Generic.Dictionary<Security, TrendReplyData>();
+        static readonly System.Threading.AsyncLocal<System.Collections.Generic.Dictionary<Security, TrendReplyData>> dic_sec_to_data = new System.Threading.AsyncLocal<System.Collections.Generic.Dictionary<Security, TrendReplyData>>();
         /// <summary>
         /// The same one-minute limit applies to each trend request and to the final realtime batch.
         /// The worst case is therefore (n + 1) minutes.
