@@ -109,10 +109,9 @@ internal class ClawEntry : Singleton<ClawEntry>, IClawEntry, IWeldalioInterface
         _customEntryDirectory = GetCustomEntryDirectory();
         if (_customEntryDirectory?.Any() != true) // 空
         {
-            // This assigns the default list itself rather than a copy, so later add, remove and
-            // clear calls on the custom directory also change the default list that
-            // GetDefaultEntries returns.
-            _customEntryDirectory = _defaultEntryDirectory;
+            // A copy of the default list, so later add, remove and clear calls on the custom
+            // directory leave the list that GetDefaultEntries returns unchanged.
+            _customEntryDirectory = new List<EntryNode>(_defaultEntryDirectory);
         }
     }
 
@@ -335,10 +334,10 @@ internal class ClawEntry : Singleton<ClawEntry>, IClawEntry, IWeldalioInterface
     /// </summary>
     public void RestoreDefault()
     {
-        // Shares the default list instance again, so later edits to the custom directory go into
-        // the defaults as well; cached tab collections are dropped and reload from disk or
+        // Takes a fresh copy of the default list, so later edits to the custom directory leave
+        // the defaults unchanged; cached tab collections are dropped and reload from disk or
         // defaults on next access.
-        _customEntryDirectory = _defaultEntryDirectory;
+        _customEntryDirectory = new List<EntryNode>(_defaultEntryDirectory);
         _currentEntryCollection.Clear();
     }
 
