@@ -81,8 +81,10 @@ namespace Module.TradeHistory
         }
         private void OnCacheRequestReplyData(Security code, string date, TradeHistoryReplyData data)
         {
-            // Replies may arrive for a security that has since been replaced. The UI step checks
-            // the security again on the dispatcher before showing anything.
+            // Replies may arrive for a security that has since been replaced. Such a reply leaves
+            // the list alone, and the UI step checks the security again on the dispatcher before
+            // showing anything.
+            if (!code.Equals(security)) return;
             ClearBigList();
             DoHistoryData(data, KeyAction.None);
             Dispatcher.BeginInvoke(new Action(() =>

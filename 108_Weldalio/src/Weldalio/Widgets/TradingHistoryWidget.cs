@@ -1698,13 +1698,14 @@ namespace Weldalio.Widgets
 						SuperTradeCache.instance.RequestDetailTrade(_security, list_field, date, delegate(Weldalio.Core.Security code, string d, TradeHistoryReplyData dat)
 						{
 							// The master list is cleared inside the callback, so the old day stays
-							// on screen until the new data arrives.
+							// on screen until the new data arrives. A reply for a security that is
+							// no longer shown is neither stored nor drawn.
+							if (!code.Equals(Security)) return;
 							ClearAllBigList();
 							DoHistoryData(dat, KeyAction.Filter);
 							Dispatcher.BeginInvoke(new Action(delegate
 							{
-								// A reply for a security that is no longer shown is stored but not
-								// drawn.
+								// The security may have changed again while the reply was stored.
 								if (code.Equals(Security))
 								{
 									UnNotifyCurTime = true;
