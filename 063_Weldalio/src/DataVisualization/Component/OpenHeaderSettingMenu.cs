@@ -25,9 +25,9 @@ namespace Weldalio.DataVisualization.Component
         {
             get
             {
-                // This value is the same as RemoveFavouriteMenu's, so both items report the same
-                // component type.
-                return PaintGridComponentType.RemoveFromMyFavourite;
+                // A kind of its own, so the grid registers it beside RemoveFavouriteMenu and the
+                // header-setting icon (ColumnHeaderSetting).
+                return PaintGridComponentType.MenuItem;
             }
         }
 
