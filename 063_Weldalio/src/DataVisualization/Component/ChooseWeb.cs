@@ -42,6 +42,9 @@ namespace Weldalio.DataVisualization.Component
             list_box_item.Margin = default_item_margin;
             list_box_item.BorderThickness = default_border_thickness;
             list_box_item.Width = 251;
+            // The row joins the list before it can be selected: SelectedItem ignores an item the
+            // list does not hold.
+            list_box.Items.Add(list_box_item);
             // Both time and title must match, so two items at the same time with different titles
             // stay apart.
             if (label.timeText == point.date_time && point.titile == label.titleString)
@@ -74,8 +77,6 @@ namespace Weldalio.DataVisualization.Component
                 list_box_item.SetResourceReference(ContentControl.BackgroundProperty, BrushKeys.F3);
                 list_box_item.SetResourceReference(ContentControl.BorderBrushProperty, BrushKeys.L2);
             }
-            
-            list_box.Items.Add(list_box_item);
         }
         System.Windows.Controls.ListBox list_box; 
        public Weldalio.Core.Security code;

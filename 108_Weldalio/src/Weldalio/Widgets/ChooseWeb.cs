@@ -31,6 +31,9 @@ namespace Weldalio.Widgets
             {
                 ChooseWebItem chooseWebItem = new ChooseWebItem(info.time, item_info.titile, item_info.url, item_info.Summary) { Height = 60, Width = 249 };
                 ListBoxItem listBoxItem = new ListBoxItem() { Content = chooseWebItem, Margin = default_item_margin, BorderThickness = default_border_thickness, Width = 251 };
+                // The entry joins the list before it can be selected: SelectedItem ignores an item
+                // the list does not hold.
+                list_box.Items.Add(listBoxItem);
                 // If no item matches the clicked point, nothing is selected and neither viewer is
                 // made visible here.
                 if (info.time == point.date_time && item_info.titile == point.titile)
@@ -60,7 +63,6 @@ namespace Weldalio.Widgets
                     listBoxItem.SetResourceReference(Control.BackgroundProperty, BrushKeys.F3);
                     listBoxItem.SetResourceReference(Control.BorderBrushProperty, BrushKeys.L2);
                 }
-                list_box.Items.Add(listBoxItem);
             }
         }
 
