@@ -101,6 +101,7 @@ namespace Weldalio.DataVisualization.Component
             _ctlManager = ctlManager;
             NeededEvents = new List<PaintGridEventType>();
             NeededEvents.Add(PaintGridEventType.MouseMove);
+            NeededEvents.Add(PaintGridEventType.RowMouseMoved);
             NeededEvents.Add(PaintGridEventType.GridCellRangeUpdate);
             NeededEvents.Add(PaintGridEventType.RowDeleted);
             NeededEvents.Add(PaintGridEventType.SecurityUpdate);
@@ -133,6 +134,9 @@ namespace Weldalio.DataVisualization.Component
                         break;
                     case PaintGridEventType.MouseMove:
                         DecorateLine(e);
+                        break;
+                    case PaintGridEventType.RowMouseMoved:
+                        // A click on a row: the clicked bid or ask cell picks the contract.
                         await HandleOptionStrategyAsync(e);
                         break;
                 }
@@ -236,12 +240,12 @@ namespace Weldalio.DataVisualization.Component
                 var tempCellModel = mouseMoveArgs.CurrentSecCellModelDic[hoverCellKey];
                 var securityGrid = SecurityGrid as IBoardTypeSettable;
                 var so = securityGrid.GetBordType() == board_type.boardtype_option;
-                // Every supported column except bid_price_1 counts as a buy. For example, hovering
-                // the ask column gives isBuy = true and hovering bid_price_1 gives false.
+                // Every supported column except bid_price_1 counts as a buy. For example, clicking
+                // the ask column gives isBuy = true and clicking bid_price_1 gives false.
                 var isBuy = hoverCellKey != QuoteFields.bid_price_1.FieldID;
                 var args = new TradeSecuritySelectedArgs(sec, isBuy, so, tempCellModel);
                 // For strategy securities, the direction comes from the strategy instead of the
-                // hovered column.
+                // clicked column.
                 if (mouseMoveArgs.SelectedSecurity.Market == Markets.OptionStrategy)
                 {
                     args.IsBuy = _ctlManager.curOptionStrategy.GroupSecurityIsBuy;

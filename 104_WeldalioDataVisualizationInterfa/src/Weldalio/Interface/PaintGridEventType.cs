@@ -96,7 +96,7 @@ namespace Weldalio.Interface
         PaintGridEvent_IsVisibleChanged = PaintGridLoaded,
         /// <summary>
         /// The mouse over a row as 108's grid hands it on: to the tool tip (MouseMoveType, MouseLeaveType) and to the
-        /// option grids' bid/ask click (MouseMove).
+        /// option grids' bid/ask hover (MouseMove); a click on a row goes on as RowMouseMoved.
         /// </summary>
         PaintGridEvent_ShowToolTip = MouseMoveType,
         PaintGridEvent_HideToolTip = MouseLeaveType,

@@ -378,7 +378,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
         }
 
         /// <summary>
-        /// Hands the functions the row under the mouse with its cells (the tool tip, the option grids' bid/ask click);
+        /// Hands the functions the row under the mouse with its cells (the tool tip, the option grids' bid/ask hover);
         /// off the rows, the tool tip is hidden.
         /// </summary>
         private void NotifyRowMouseMove(int row, Point point)
@@ -472,6 +472,11 @@ namespace Weldalio.Widgets.NewSecurityGrid
             {
                 _selectionAnchor = row;
                 SelectRows(row, row);
+            }
+            // the clicked row with its cells and the point goes to the functions (the option grids' bid/ask click)
+            if (row < _dataProvider.DisplayedDataOrder.Count && _dataProvider.AllDisplayedData.TryGetValue(_dataProvider.DisplayedDataOrder[row], out var cells))
+            {
+                Notify(PaintGridEventType.RowMouseMoved, new MouseMoveArgs(_dataProvider.DisplayedDataOrder[row], cells.ToDictionary(it => it.Key, it => (IPaintGridCellModel)it.Value), point));
             }
             ReplotBackgroundVisual();
         }

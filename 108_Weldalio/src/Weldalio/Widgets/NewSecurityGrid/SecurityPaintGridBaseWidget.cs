@@ -526,6 +526,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
         private event GridNotifyEventHandler ReplotDataCompleteEventHandler;
         private event GridNotifyEventHandler HoverTextLineEventHandler;
         private event GridNotifyEventHandler TradeSecurityManagerEventHandler;
+        private event GridNotifyEventHandler RowClickEventHandler;
         private event GridNotifyEventHandler ColumnSortPressedEventHandler;
         public void RegisterFunction(IPaintGridFunction value)
         {
@@ -587,6 +588,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
             EventGridNotifyEventHandlerDic.Add(PaintGridEventType.PaintGridEvent_RequestDataCacheCompleted, this.RequestDataCacheedCompleteEventHandler);
             EventGridNotifyEventHandlerDic.Add(PaintGridEventType.PaintGridEvent_ReplotDataComplete, this.ReplotDataCompleteEventHandler);
             EventGridNotifyEventHandlerDic.Add(PaintGridEventType.PaintGridEvent_TradeManager, this.TradeSecurityManagerEventHandler);
+            EventGridNotifyEventHandlerDic.Add(PaintGridEventType.RowMouseMoved, this.RowClickEventHandler);
             EventGridNotifyEventHandlerDic.Add(PaintGridEventType.ColumnSortTextPressedNotify, this.ColumnSortPressedEventHandler);
 
         }
