@@ -69,7 +69,7 @@ namespace Weldalio.DataVisualization
             await CommodityDataManager.InitCurrentSecurityCommodityDataAsync(CandleDataHandler.curSecurity, commodityKLinePeriod);
             // Replaces the map reference rather than merging into it, so prices left over from a
             // previous security or period are dropped.
-            _commodityPriceMap = CommodityDataManager.GetSpotPlotData(CandleDataHandler.curSecurity);
+            _commodityPriceMap = CommodityDataManager.GetSpotPlotData(CandleDataHandler.curSecurity, commodityKLinePeriod);
         }
 
         

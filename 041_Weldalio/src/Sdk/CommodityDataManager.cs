@@ -44,7 +44,7 @@ namespace Weldalio.Sdk
         public string convertPrice { get; set; }
     }
     /// <summary>
-    /// Static caches are shared by every chart. Price data is keyed "code_spotId". Basic info is
+    /// Static caches are shared by every chart. Price data is keyed "code_spotId_periodType". Basic info is
     /// keyed by home variety code, and the user's chosen spotId by full contract code.
     /// </summary>
     public static class CommodityDataManager
@@ -129,7 +129,7 @@ namespace Weldalio.Sdk
             }
             return commodityPriceItemDic;
         }
-        private static SpotPriceListResp GetCachedCommodityData(Security security)
+        private static SpotPriceListResp GetCachedCommodityData(Security security, int periodType)
         {
             if (!Security.IsGood(security))
             {
@@ -142,7 +142,7 @@ namespace Weldalio.Sdk
             }
             // Must match the key format used in RequestCommodityDataAsync, or cached data is never
             // found.
-            var key = security.Code + "_" + spotId;
+            var key = security.Code + "_" + spotId + "_" + periodType;
             if (_spotPriceMap.TryGetValue(key, out var value)) 
             {
                 return value;
@@ -166,8 +166,8 @@ namespace Weldalio.Sdk
             {
                 return;
             }
-            var key = security.Code + "_" + spotId;
-            // A cached entry for this contract and spotId means the request is skipped, so each
+            var key = security.Code + "_" + spotId + "_" + periodType;
+            // A cached entry for this contract, spotId and period means the request is skipped, so each
             // key is fetched at most once per process.
             if (_spotPriceMap.TryGetValue(key, out var value) && value != null)
             {
@@ -318,11 +318,11 @@ namespace Weldalio.Sdk
         /// <summary>
         /// Never returns null. On a miss or an error it returns an empty dictionary.
         /// </summary>
-        public static ConcurrentDictionary<DateTime, PriceItemPlotData> GetSpotPlotData(Security security)
+        public static ConcurrentDictionary<DateTime, PriceItemPlotData> GetSpotPlotData(Security security, int periodType)
         {
             try
             {
-                var response = GetCachedCommodityData(security);
+                var response = GetCachedCommodityData(security, periodType);
                 if (response == null)
                 {
                     return new ConcurrentDictionary<DateTime, PriceItemPlotData>();
