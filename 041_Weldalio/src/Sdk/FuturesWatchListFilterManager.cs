@@ -243,9 +243,9 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
-        /// Removing an index also strips markets shared with indices that stay selected. For
-        /// example, removing 5 when 0 and 5 are both selected drops UCTF even though 0 still covers
-        /// it.
+        /// Removing an index strips its markets, then the markets of the indices that stay selected
+        /// are added back. For example, removing 0 when 0 and 2 are both selected leaves index 2's
+        /// markets.
         /// </summary>
         public void RemoveFilterMarketSets(LayoutWindow ownerWindow, int menuItemIndex, bool isDiyWidget, string securityGridHashCode)
         {
@@ -269,6 +269,10 @@ namespace Weldalio.Sdk
                     return;
                 }
                 categoryIndexSet.Remove(menuItemIndex);
+                foreach (var index in categoryIndexSet)
+                {
+                    marketSet.UnionWith(this.FilterIndexToMarketSetDic[index]);
+                }
                 return;
             }
             if (ownerWindow == null)
@@ -291,6 +295,10 @@ namespace Weldalio.Sdk
                 return;
             }
             categoryIndexSet2.Remove(menuItemIndex);
+            foreach (var index in categoryIndexSet2)
+            {
+                marketSet2.UnionWith(this.FilterIndexToMarketSetDic[index]);
+            }
             // A window's selection is saved on every remove, unlike add, which saves only when
             // isNeedSave is set.
             ownerWindow.QuotationPageConfig.SetValue("FuturesWatchListFilterSelectTagList", String.Join(",", categoryIndexSet2));
