@@ -10,19 +10,25 @@ namespace Weldalio.Sdk
         private static readonly HttpClient _httpclient;
 
         /// <summary>
-        /// The static constructor blocks on a HEAD request and throws on a non-success status, so
-        /// any failure here makes the whole type unusable for the rest of the process.
+        /// The static constructor blocks on a HEAD request. A request that fails or is refused is
+        /// passed over, so the client stays usable for Get, Post and Patch.
         /// </summary>
         static HttpClientHelper()
         {
             _httpclient = Singleton<System.Net.Http.HttpClient>.getInstance();
-            _httpclient
-                .SendAsync(new HttpRequestMessage
-                {
-                    Method = new HttpMethod("HEAD"),
-                    RequestUri = new Uri("about:blank")
-                })
-                .Result.EnsureSuccessStatusCode();
+            try
+            {
+                _httpclient
+                    .SendAsync(new HttpRequestMessage
+                    {
+                        Method = new HttpMethod("HEAD"),
+                        RequestUri = new Uri("about:blank")
+                    })
+                    .Result.EnsureSuccessStatusCode();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         public static async Task<HttpResponseMessage> Get(string url)

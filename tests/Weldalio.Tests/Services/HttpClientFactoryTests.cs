@@ -36,6 +36,17 @@ namespace Weldalio.Tests.Services
         }
 
         [Fact]
+        public async Task TheSdkHelperSendsTheFirstRequestItIsGiven()
+        {
+            using var server = new LocalHttpServer();
+
+            var reply = await Weldalio.Sdk.HttpClientHelper.Get(server.Url + "first");
+
+            Assert.Equal(System.Net.HttpStatusCode.OK, reply.StatusCode);
+            Assert.Equal("/first", server.Last.Path);
+        }
+
+        [Fact]
         public async Task ResolverSwapsTheHostForItsAddressAndKeepsTheHostHeader()
         {
             async Task<HttpRequestMessage> Send(Func<string, string> resolve)
