@@ -60,8 +60,8 @@ namespace Weldalio.Sdk
         /// <returns></returns>
         public static string GetUserCustomIndicatorPath(uint flag)
         {
-            // Returns the base directory plus a per-user folder for candle or custom-indicator
-            // scripts; any other flag yields just the base directory.
+            // Returns the base directory plus a per-user folder for candle, custom-indicator or
+            // PineScript scripts; any other flag yields just the base directory.
             string curUserName = Helpers.GetCurUserName();
             string userPath = string.Empty;
             if (flag == (uint)IndicatorContextType.CandleIndicatorType)
@@ -71,6 +71,10 @@ namespace Weldalio.Sdk
             else if (flag == (uint)IndicatorContextType.MyLangaugeType)
             {
                 userPath = "users\\" + curUserName + "\\function\\CustomIndicator\\";
+            }
+            else if (flag == (uint)IndicatorContextType.PineScriptType)
+            {
+                userPath = "users\\" + curUserName + "\\function\\PineScript\\";
             }
             else
             {

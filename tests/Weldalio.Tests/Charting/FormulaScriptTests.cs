@@ -28,6 +28,15 @@ namespace Weldalio.Tests.Charting
         }
 
         [Fact]
+        public void AUserPineScriptIndicatorLiesInTheUsersPineScriptFolder()
+        {
+            string path = IndicatorFileHelper.GetUserCustomIndicatorPath((uint)IndicatorContextType.PineScriptType);
+
+            Assert.StartsWith(AppDomain.CurrentDomain.BaseDirectory + "users\\", path);
+            Assert.EndsWith("\\function\\PineScript\\", path);
+        }
+
+        [Fact]
         public void TheSetHelperNamesAndShapesTheLinesOfItsRun()
         {
             var lines = new Dictionary<string, LineInfo> { ["MA5"] = new LineInfo { LineName = "MA5" } };
