@@ -102,13 +102,16 @@ namespace Weldalio.Sdk.ModuleModel
             if (string.IsNullOrEmpty(cookie))
                 return new { success = false, error = "no_cookie" };
             var container = new System.Net.CookieContainer();
+            // The cookies are held for the host of the TelsaTix service (a bare host is taken as it is).
+            var telsatixUrl = Weldalio.Api.Quotes.Protocols.Api.DataCenterService.Current.GetBusinessUrl(Weldalio.Api.Quotes.Protocols.Api.Request.ApiBusinessType.Telsatix);
+            var host = Uri.TryCreate(telsatixUrl, UriKind.Absolute, out var telsatixUri) ? telsatixUri.Host : telsatixUrl;
             // The cookie is treated as a header-style list: pairs are separated by ';', and each
             // pair is split only at its first '=' so values containing '=' stay whole. A pair with
             // no '=' is skipped. For example, "a=1; b=x=y; c" yields a=1 and b=x=y.
             foreach (var pair in cookie.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var kv = pair.Split(new[] { '=' }, 2);
-                if (kv.Length >= 2) container.Add(new System.Net.Cookie(kv[0].Trim(), kv[1].Trim()));
+                if (kv.Length >= 2) container.Add(new System.Net.Cookie(kv[0].Trim(), kv[1].Trim(), "/", host));
             }
             var result = await Weldalio.Api.Quotes.Protocols.Telsatix.TelsatixExtention.RequestTelsatixDataWithCookie(Weldalio.Core.DataCenter.Current, requestModel, container);
             if (result == null) return new { success = false, error = "telsatix_result_null" };
