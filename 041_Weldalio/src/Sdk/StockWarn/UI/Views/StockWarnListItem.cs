@@ -201,6 +201,11 @@ public class StockWarnListItem : DockPanel
     {
         _warnConditionText.Text = GetWarnConditionText(_rule);
         _warnTriggerModeText.Text = GetTriggerModeText(_rule.TriggerMode);
+        // With frequency None the frequency text stays empty, and the row shows no frequency.
+        if (_rule.Frequency != WarnPushFrequency.None)
+        {
+            _warnFrequencyText.Text = GetFrequencyText(_rule.Frequency);
+        }
     }
 
     /// <summary>
