@@ -439,9 +439,9 @@ namespace Weldalio.Sdk.WebIntegration
 				}
 				else
 				{
-					// The lookup can return null, and no null check follows before the Type
-					// assignment after this branch.
-					dto = dtos?.FirstOrDefault(d => d.ID == telsatixId && d.Type == IDDtosTypes.telsatix);
+					// An id that is not among the existing columns (or no columns at all) gives a new
+					// column with that id.
+					dto = dtos?.FirstOrDefault(d => d.ID == telsatixId && d.Type == IDDtosTypes.telsatix) ?? new IDDtos { ID = telsatixId };
 
 					// 通过callback接口的方式获取表头
 					// targetDetail未展示的数据，在web上动态修改时，callback接口传回的displayName是修改后的
