@@ -383,15 +383,27 @@ namespace Weldalio.Widgets.NewSecurityGrid
         /// </summary>
         private void NotifyRowMouseMove(int row, Point point)
         {
-            if (row < 0 || OptionUnusualDataProvider != null || row >= _dataProvider.DisplayedDataOrder.Count
-                || !_dataProvider.AllDisplayedData.TryGetValue(_dataProvider.DisplayedDataOrder[row], out var cells))
+            var args = OptionUnusualDataProvider == null ? RowArgs(row, point) : null;
+            if (args == null)
             {
                 Notify(PaintGridEventType.PaintGridEvent_HideToolTip, null);
                 return;
             }
-            var args = new MouseMoveArgs(_dataProvider.DisplayedDataOrder[row], cells.ToDictionary(it => it.Key, it => (IPaintGridCellModel)it.Value), point);
             Notify(PaintGridEventType.PaintGridEvent_ShowToolTip, args);
             Notify(PaintGridEventType.PaintGridEvent_TradeManager, args);
+        }
+
+        /// <summary>
+        /// The row's security with its cells and the point; null off the rows or for a row with no data.
+        /// </summary>
+        private MouseMoveArgs RowArgs(int row, Point point)
+        {
+            if (row < 0 || row >= _dataProvider.DisplayedDataOrder.Count
+                || !_dataProvider.AllDisplayedData.TryGetValue(_dataProvider.DisplayedDataOrder[row], out var cells))
+            {
+                return null;
+            }
+            return new MouseMoveArgs(_dataProvider.DisplayedDataOrder[row], cells.ToDictionary(it => it.Key, it => (IPaintGridCellModel)it.Value), point);
         }
 
         private int RowAt(Point point)
@@ -474,9 +486,10 @@ namespace Weldalio.Widgets.NewSecurityGrid
                 SelectRows(row, row);
             }
             // the clicked row with its cells and the point goes to the functions (the option grids' bid/ask click)
-            if (row < _dataProvider.DisplayedDataOrder.Count && _dataProvider.AllDisplayedData.TryGetValue(_dataProvider.DisplayedDataOrder[row], out var cells))
+            var args = RowArgs(row, point);
+            if (args != null)
             {
-                Notify(PaintGridEventType.RowMouseMoved, new MouseMoveArgs(_dataProvider.DisplayedDataOrder[row], cells.ToDictionary(it => it.Key, it => (IPaintGridCellModel)it.Value), point));
+                Notify(PaintGridEventType.RowMouseMoved, args);
             }
             ReplotBackgroundVisual();
         }
