@@ -444,7 +444,7 @@ namespace Product.Voyager
                     }
                     try
                     {
-                        if (!Path.GetFullPath(filePath).StartsWith(userFolder + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                        if (!VoyagerMainWidget.IsPathInsideFolder(userFolder, filePath))
                         {
                             LoggerAi.Error($"ImportComponentConfigAsync 跳过文件: {filePath}，不在当前用户目录内");
                             failedFiles.Add(filePath);

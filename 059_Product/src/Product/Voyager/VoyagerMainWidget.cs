@@ -1974,7 +1974,7 @@ namespace Product.Voyager
             }
         }
 
-        private static bool IsPathInsideFolder(string folder, string path)
+        internal static bool IsPathInsideFolder(string folder, string path)
         {
             try
             {
