@@ -162,20 +162,20 @@ namespace Weldalio.CompositeControl
                         // Excluding the dragged tile stops it swapping with its own cell.
                         if (moveable_item.dragable && moveable_item != target_item)
                         {
-                            var dragged_element = moveable_item as FrameworkElement;
+                            var hovered_element = moveable_item as FrameworkElement;
                             // The hovered tile's row is read before it is overwritten, then
                             // becomes the dragged tile's new row.
-                            var row = Grid.GetRow(dragged_element);
+                            var row = Grid.GetRow(hovered_element);
                             Grid.SetRow(target_item as FrameworkElement, row);
-                            Grid.SetRow(dragged_element, RowIndex);
+                            Grid.SetRow(hovered_element, RowIndex);
                             isChanged = true;
                             RowIndex = row;
 
                             // Columns are swapped the same way as rows, each read before the cell
                             // is reassigned.
-                            var column = Grid.GetColumn(dragged_element);
+                            var column = Grid.GetColumn(hovered_element);
                             Grid.SetColumn(target_item as FrameworkElement, column);
-                            Grid.SetColumn(dragged_element, ColumnIndex);
+                            Grid.SetColumn(hovered_element, ColumnIndex);
                             ColumnIndex = column;
                         }
                     }
