@@ -937,11 +937,11 @@ namespace Weldalio.DataVisualization.Component
                                                 yOfZeroEntrust),
                                 clickTipText));
                                 }
-                                tipStart = new Point(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - cancelText.Width - 6 - 14, y);
+                                start = new Point(_isShowLeft ? plotArea.Left + 6 : plotArea.Right - cancelText.Width - 6 - 14, y);
                                 end = new Point(_isShowLeft ? plotArea.Left + cancelText.Width + 6 + 14 : plotArea.Right - 6, y + cancelText.Height + 2);
                                 _rectFormattedTextVisual.RectFormattedTextParameter.Add(new RectParameter
                                 {
-                                    rect = new Rect(tipStart, end),
+                                    rect = new Rect(start, end),
                                     pen = new Pen(Brushes[BrushKeys.F1], 0),
                                     brush = (item.Data as EndalriVo).isMouseEnter ? Brushes[BrushKeys.F4] : Brushes[BrushKeys.F3]
                                 },
