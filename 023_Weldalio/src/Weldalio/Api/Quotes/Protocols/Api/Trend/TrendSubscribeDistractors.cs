@@ -113,9 +113,10 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Trend
 
             foreach (var dataModel in dataModelList)
             {
+                var fields = dataModel.Fields.ToList();
                 foreach (var security in dataModel.Securities)
                 {
-                    jobList.Add(dataCenter.SubscribeTrendV2("trend_push", security, dataModel.Fields.ToList()));
+                    jobList.Add(dataCenter.SubscribeTrendV2("trend_push", security, fields));
                 }
             }
             return jobList;

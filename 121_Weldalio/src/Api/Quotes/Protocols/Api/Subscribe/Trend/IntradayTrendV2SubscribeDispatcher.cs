@@ -19,9 +19,10 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
             {
                 // One subscription job per security per model, e.g. two models of three securities
                 // each give six jobs.
+                var fields = new List<QuoteField>(model.Fields);
                 foreach (var security in model.Securities)
                 {
-                    result.Add(dataCenter.SubscribeTrendV2("trend_push", security, new List<QuoteField>(model.Fields)));
+                    result.Add(dataCenter.SubscribeTrendV2("trend_push", security, fields));
                 }
             }
             return result;

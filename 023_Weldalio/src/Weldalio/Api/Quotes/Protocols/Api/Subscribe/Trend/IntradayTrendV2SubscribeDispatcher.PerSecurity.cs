@@ -30,9 +30,10 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
             foreach (var subscribeData in dataModelList)
             {
                 // Each security gets its own job with the request's complete field list.
+                var fields = new List<QuoteField>(subscribeData.Fields);
                 foreach (var secuirty in subscribeData.Securities)
                 {
-                    jobList.Add(dataCenter.SubscribeTrendV2("trend_push", secuirty, new List<QuoteField>(subscribeData.Fields)));
+                    jobList.Add(dataCenter.SubscribeTrendV2("trend_push", secuirty, fields));
                 }
             }
             return jobList;

@@ -32,9 +32,10 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
 			{
 				// A model listing three securities yields three separate trend jobs, each
 				// with the same field list.
+				var fields = new List<QuoteField>(dataModel.Fields);
 				foreach (var security in dataModel.Securities)
 				{
-					jobList.Add(dataCenter.SubscribeTrendV2("trend_push", security, new List<QuoteField>(dataModel.Fields)));
+					jobList.Add(dataCenter.SubscribeTrendV2("trend_push", security, fields));
 				}
 			}
 			return jobList;
