@@ -60,9 +60,8 @@ namespace Weldalio.Common.Recovery
             {
                 sealedRecord = new BinaryReader(file1).ReadBytes((int)file1.Length);
             }
-            var file2 = new StreamReader(new MemoryStream(ProtectedData.Unprotect(sealedRecord, null, DataProtectionScope.CurrentUser)), Encoding.UTF8);
-            var dataContract = JsonHelper.DeserializeObjectByString<DataContract>(file2.ReadToEnd(), false);
-            file2.Dispose();
+            var json = Encoding.UTF8.GetString(ProtectedData.Unprotect(sealedRecord, null, DataProtectionScope.CurrentUser));
+            var dataContract = JsonHelper.DeserializeObjectByString<DataContract>(json, false);
             return dataContract;
         }
     }
