@@ -28,11 +28,9 @@ namespace Weldalio.Table
                     await GetReqeustSecurityByMarket(block,
                         sortArgs, requestService);
                 var list = marketListReplyData.ListSecurities;
-                // The count is clamped to what remains after Begin, never negative, so a Begin
-                // past the end gives an empty page.
-                securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(
-                    list.ToList(), sortArgs.Begin,
-                    Math.Max(0, Math.Min(list.Count - sortArgs.Begin, sortArgs.Count)));
+                // The list is already the page from Begin (paged on the server, or here for the
+                // energy board), so it is taken as it comes.
+                securities.ListSecurities = list.ToList();
                 securities.TotalCount = marketListReplyData.TotalCount;
                 // The results of these further requests are not copied into the returned
                 // securities.
