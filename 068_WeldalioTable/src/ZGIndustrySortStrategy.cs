@@ -57,10 +57,9 @@ namespace Weldalio.Table
                     }
                 }
 
-                // The page is taken from sortedlist again with Begin applied, and Count is clamped
-                // to the remainder, never negative.
-                securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(sortedlist,
-                    sortArgs.Begin, Math.Max(0, Math.Min(sortedlist.Count - sortArgs.Begin, sortArgs.Count)));
+                // The server already paged the linked stocks from Begin, so sortedlist is the page
+                // as it comes.
+                securities.ListSecurities = sortedlist;
                 // The total counts linked stocks, not convertibles, so it can differ from
                 // sortedlist.Count.
                 securities.TotalCount = convertsec.Count();

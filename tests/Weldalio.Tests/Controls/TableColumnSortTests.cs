@@ -15,7 +15,8 @@ namespace Weldalio.Tests.Controls
 {
     /// <summary>
     /// A quote table sorted by a column (068): the header column's field (TableFieldHelper), the
-    /// block sort of the default strategy and the futures boards' market lists.
+    /// block sort of the default strategy, the futures boards' market lists and the convertibles'
+    /// linked-stock industry column.
     /// </summary>
     public class TableColumnSortTests
     {
@@ -152,5 +153,35 @@ namespace Weldalio.Tests.Controls
             Assert.Equal(12, result.TotalCount);
         }
 
+        [Fact]
+        public async Task ALaterPageOfTheConvertiblesByIndustryIsTheServersPageOfTheirStocks()
+        {
+            var bonds = Securities("110001", "110002", "110003", "110004");
+            var stocks = Securities("600001", "600002", "600003", "600004");
+            ISecuritySortArg asked = null;
+            ISortMarketReplyData Reply(List<Security> securities) => new Answering<ISortMarketReplyData>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_securities"] = _ => securities,
+            }).Object;
+            var requests = Requests.Of(new Answering<IRequestInterface>(new Dictionary<string, Func<object[], object>>
+                {
+                    ["RequestSortDataAsync"] = _ => Task.FromResult(Reply(bonds)),
+                    ["QueryStockLinkCodes"] = _ => stocks,
+                    ["RequestIndustrySortedSecurities"] = args =>
+                    {
+                        asked = (ISecuritySortArg)args[1];
+                        // the server's page from 2: the last two stocks by industry
+                        return Task.FromResult(Reply(new List<Security> { stocks[3], stocks[2] }));
+                    },
+                    ["QueryStockLinkCode"] = args => new List<Security> { bonds[stocks.IndexOf((Security)args[0])] },
+                }).Object);
+
+            var result = await Strategy("ZGIndustrySortStrategy").GetSecuritiesAsync(Blocks.kezhuan_bonds,
+                new SortArgs(2, 2, SortOrder.Ascending, QuoteFields.ZGIndustry), null, null, null, requests);
+
+            Assert.Equal((2, 2), (asked.Begin, asked.Count));
+            Assert.Equal(new List<Security> { bonds[3], bonds[2] }, result.ListSecurities);
+            Assert.Equal(4, result.TotalCount);
+        }
     }
 }
