@@ -58,15 +58,15 @@ namespace Weldalio.Table.InternalModule
                 if (this._value != value)
                 {
                     var backUp = this._value;
+                    // The field is written before the bars are set, so re-entrant calls from their
+                    // ValueChanged events see the new value and stop at the check above.
+                    this._value = value;
                     // In mirror mode the main bar runs backwards, e.g. Maximum 500 and value 120
                     // put the thumb at 380; Math.Max keeps it from going negative when value is
                     // above Maximum.
                     MainScrollBar.Value = _isMirror ? Math.Max(Maximum - value, 0) : value;
                     // The second bar is never mirrored and always shows the logical value.
                     SecondScrollBar.Value = value;
-                    // The field is written after both bars are set, so re-entrant calls from their
-                    // ValueChanged events still see the old value and pass the check above.
-                    this._value = value;
                     ValueChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<double>(backUp, this._value));
                 }
             }
