@@ -838,8 +838,9 @@ namespace Weldalio.DrawLineTool.UIControl
         }
 
         /// <summary>
-        /// The flag is cleared before anything else. A call that re-enters through HideToolBar, or
-        /// a second call, does nothing until MarkGraphicsChanged sets the flag again. Only the
+        /// The flag is cleared before anything else. A second call does nothing until
+        /// MarkGraphicsChanged sets the flag again. The selection is saved as it is, without the
+        /// chart check, so a hide that has already cleared _chartFunction still saves. Only the
         /// first graphic's ChartFunction is used to save the whole selection.
         /// </summary>
         private void SaveGraphicsXmlAndProperty()
@@ -847,7 +848,7 @@ namespace Weldalio.DrawLineTool.UIControl
             if (this._needSaveToFile)
             {
                 this._needSaveToFile = false;
-                if (this.EnsureCurrentGraphicsValid() && this._curGraphics.Count > 0)
+                if (this._curGraphics != null && this._curGraphics.Count > 0)
                 {
                     foreach (var item in this._curGraphics)
                     {
@@ -1010,8 +1011,8 @@ namespace Weldalio.DrawLineTool.UIControl
         }
 
         /// <summary>
-        /// _chartFunction is cleared first. Any EnsureCurrentGraphicsValid reached from the save
-        /// below then fails, and the save flag is already cleared by then.
+        /// _chartFunction is cleared first, so no edit handler acts on the chart any more. The
+        /// save below does not check the chart, so pending edits are still saved.
         /// </summary>
         public void HideToolBar()
         {
