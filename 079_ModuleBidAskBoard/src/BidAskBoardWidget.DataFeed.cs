@@ -374,7 +374,7 @@ namespace Module.BidAskBoard
                 int count_find_failed = 0;
 
                 // 重新计算大于2w之后的差
-                calc_bid_sak_diff(data, count_find_failed);
+                calc_bid_sak_diff(data, ref count_find_failed);
 
                 // 更新视图
                 update_bid_ask_diff(data, count_find_failed);
@@ -650,7 +650,7 @@ namespace Module.BidAskBoard
             }
         }
 
-        public void calc_bid_sak_diff(Dictionary<Field, FieldValue> data, int count_find_failed)
+        public void calc_bid_sak_diff(Dictionary<Field, FieldValue> data, ref int count_find_failed)
         {
             int list_count = ask_list_box.Items.Count;
             for (int i = 0; i < list_count; i++)

@@ -275,8 +275,9 @@ namespace Battlefield.Standard.Widgets
                 }
             }
             int count_find_failed = 0;
-            // count_find_failed is passed by value, so both calls receive 0 from here.
-            calc_bid_sak_diff(data, count_find_failed);
+            // calc_bid_sak_diff counts the levels that found no volume change; update_bid_ask_diff
+            // takes that count to tell when all of them failed.
+            calc_bid_sak_diff(data, ref count_find_failed);
             update_bid_ask_diff(data, count_find_failed);
 
             // The last data set is kept so that a change of display type can redraw without a new
@@ -636,7 +637,7 @@ namespace Battlefield.Standard.Widgets
         /// not seen before, or an unchanged volume, gets no entry. A count or price of 0 or less
         /// gets NaN, which is shown blank.
         /// </summary>
-        public void calc_bid_sak_diff(Dictionary<Field, object> data, int count_find_failed)
+        public void calc_bid_sak_diff(Dictionary<Field, object> data, ref int count_find_failed)
         {
             var cout = ask_list_box.Items.Count;
             for (int i = 0; i < cout; i++)
