@@ -269,6 +269,10 @@ namespace Weldalio.Plugins
             {
                 blocks.Add(Blocks.KCB);
             }
+            if (filterBlock.HasFlag(FilterBlock.MiddleAndSmallBlock))
+            {
+                blocks.Add(Blocks.zxb);
+            }
             if (filterBlock.HasFlag(FilterBlock.StBlock))
             {
                 blocks.Add(Blocks.st_block);
