@@ -160,7 +160,7 @@ namespace Weldalio.Plugins
             {
                 // Setting the same security, or a null or bad one, is ignored. The current binding
                 // and data stay in place, and no refetch is started.
-                if (value.Equals(this._security) || Weldalio.Core.Security.IsNullOrBad(value))
+                if (Weldalio.Core.Security.IsNullOrBad(value) || value.Equals(this._security))
                 {
                     return;
                 }
