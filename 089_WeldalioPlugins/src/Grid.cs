@@ -19,9 +19,8 @@ namespace Weldalio.Plugins
     public static class GridExtension
     {
         /// <summary>
-        /// Builds a grid model from the attributes on T. Every public property of T becomes a
-        /// column. A property without GridColumnAttribute makes columnAttribute null, so reading
-        /// its Order throws.
+        /// Builds a grid model from the attributes on T. Every public property of T that carries
+        /// GridColumnAttribute becomes a column; a property without it is skipped.
         /// </summary>
         public static IGridModel GridForEx<T>(this GridFactory factory)
            where T : class
@@ -43,6 +42,8 @@ namespace Weldalio.Plugins
             {
                 //获取 ColumnAttribute (列特性)
                 var columnAttribute = propertyInfo.GetCustomAttributes(false).FirstOrDefault(it => it is GridColumnAttribute) as GridColumnAttribute;
+                if (columnAttribute == null)
+                    continue;
 
                 //对于属性和Column特性一一对应
                 gridModel.Columns.Add(

@@ -32,9 +32,10 @@ namespace Module.LimitupGene.GridEx
                 gm.Width = ga.Width;
             }
             foreach (var item in typeof(T).GetProperties()) {
-                // Every public property is taken; one without GridColumnAttribute makes the cast
-                // give null and the Order read below throw.
+                // Only public properties that carry GridColumnAttribute become columns.
                 var cloumns = item.GetCustomAttributes(false).FirstOrDefault(it => it is GridColumnAttribute);
+                if (cloumns == null)
+                    continue;
                 gm.Columns.Add(new GridColumn() {
                     ColumnAttribute = (GridColumnAttribute)cloumns,
                     Order = ((GridColumnAttribute)cloumns).Order,
