@@ -504,9 +504,9 @@ public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptio
         if (retry_cout < time_try_count) return;
         if (time_try_count > 1 && retry_cout % time_try_count != 0) return;
 
-        var wencaiRealtimeReplyV2s = await NewProtocol.DataCenter.RequestWencaiRealtime(new List<Security> { _security }, new List<IwencaiField>() { retry_iwencai_field as IwencaiField });
         try
         {
+            var wencaiRealtimeReplyV2s = await NewProtocol.DataCenter.RequestWencaiRealtime(new List<Security> { _security }, new List<IwencaiField>() { retry_iwencai_field as IwencaiField });
             var wencai_data = new WencaiRealtimeReplyData(wencaiRealtimeReplyV2s, null);
             var wencai_data_in_trade = wencai_data.data.FirstOrDefault();
 
