@@ -34,8 +34,8 @@ namespace Weldalio.Common
         CefWinformBrowser _cefWinform;
         public string NavigateUrl
         {
-            // Only the URL is set here. A browser created on this path is never added to the
-            // border and has no load handler attached.
+            // Opens the given address directly; a browser created here is added to the border
+            // with its load handler, as in SetCefWinformUrl.
             set
             {
                 if (_cefWinform == null)
@@ -45,6 +45,8 @@ namespace Weldalio.Common
                         Background = Theme.Brushes[BrushKeys.Gray1],
                         Url = url
                     };
+                    boder.Child = _cefWinform;
+                    _cefWinform.webBrowser.FrameLoadEnd += WebBrowser_FrameLoadEnd;
                 }
                 _cefWinform.Url = value;
             }
@@ -87,8 +89,8 @@ namespace Weldalio.Common
         {
             if (_cefWinform == null)
             {
-                // Created lazily on first use. The FrameLoadEnd handler is attached only on this
-                // path, so the JavaScript that hides the page's search box runs only here.
+                // Created lazily on first use. The FrameLoadEnd handler runs the JavaScript that
+                // hides the page's search box.
                 _cefWinform = new CefWinformBrowser(DispatchType.CefExternal)       
                 {
                     Background = Theme.Brushes[BrushKeys.Gray1],
