@@ -265,13 +265,21 @@ namespace ZenveFen.NET.SDK
                 waitEvent.Set(true);
             };
 
+            // The callback is kept in AsyncRequestCallbacks until the reply has run it, so the
+            // delegate is not collected while native code still holds its pointer.
+            lock (_instanceLock)
+            {
+                this.AsyncRequestCallbacks.Add(requestCallBack);
+            }
+
             BlazerApi.cef_request(data, (UInt32)data.Length, requestCallBack);
 
-            // The continuation references requestCallBack so that the delegate is not collected
-            // while native code still holds its pointer.
             waitEvent.Get(0).ContinueWith((t) =>
             {
-                GC.KeepAlive(requestCallBack);
+                lock (_instanceLock)
+                {
+                    this.AsyncRequestCallbacks.Remove(requestCallBack);
+                }
             });
         }
 
