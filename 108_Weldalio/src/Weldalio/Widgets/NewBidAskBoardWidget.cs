@@ -158,9 +158,9 @@ namespace Weldalio.Widgets
 
             // The query covers only the current security and the single retry field; the empty
             // string is passed through as the last argument.
-            var result = await NewProtocol.DataCenter.RequestWencaiRealtime(new List<Security> { _security }, new List<IwencaiField> { retry_iwencai_field as IwencaiField }, string.Empty);
             try
             {
+                var result = await NewProtocol.DataCenter.RequestWencaiRealtime(new List<Security> { _security }, new List<IwencaiField> { retry_iwencai_field as IwencaiField }, string.Empty);
                 var t = new WencaiRealtimeReplyData(result, null);
                 var way = t.data.FirstOrDefault();
                 // An empty reply shows "--" on the ask-side tip so an old reason is not left on

@@ -323,15 +323,14 @@ namespace Battlefield.Standard.Widgets
             {
                 return;
             }
+			// Any failure of the request, of parsing the reply or of updating the UI is swallowed.
+			// The timer keeps firing, so the next eligible tick tries again.
+			try
+			{
             // The request asks for one security and one field. The continuation after await is not
             // assumed to be on the UI thread, so UI writes are still marshalled.
             var reply_result = await
                 NewProtocol.DataCenter.RequestWencaiRealtime(new List<Security>{_security}, new List<IwencaiField>{retry_iwencai_field as Weldalio.Core.IwencaiField});
-
-			// Any failure while parsing the reply or updating the UI is swallowed. The timer keeps
-			// firing, so the next eligible tick tries again.
-			try
-			{
 			
 			var reply = new WencaiRealtimeReplyData(reply_result);
             var result = reply.data.FirstOrDefault();
