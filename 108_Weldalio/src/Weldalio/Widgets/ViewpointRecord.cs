@@ -329,8 +329,8 @@ namespace Weldalio.Widgets
 
             iWenCaiRightText.SetForegroundKey("TabItem.Selected.Foreground");
 
-            // Five auto rows and two auto columns are created, though elements are placed at
-            // columns up to 4 and with a span of 5; Grid clamps these to the last column.
+            // Five auto rows and two auto columns: the avatar/line panel spans the rows of column 0,
+            // and nickname/time, text, picture, quoted reply and source stack down column 1.
             Helpers.LoopAction(5, () => LayoutGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto }));
             Helpers.LoopAction(2, () => LayoutGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto }));
             // Column 0 takes a star share, so it absorbs spare width while the other columns stay
@@ -349,11 +349,11 @@ namespace Weldalio.Widgets
             // The sentiment badge starts collapsed and only becomes visible in the rated layout.
             NickAndTimePanel.Children.Add(iWenCaiRightBorder);
             iWenCaiRightBorder.Child = iWenCaiRightText;
-            LayoutGrid.AddElement(left_panel, row: 0, column: 0, row_span: 1, column_span: 5);
-            LayoutGrid.AddElement(NickAndTimePanel, row: 1, column: 0, row_span: 1, column_span: 1);
-            LayoutGrid.AddElement(TextContent, row: 1, column: 1, row_span: 1, column_span: 1);
-            LayoutGrid.AddElement(ImageLabel, row: 1, column: 2, row_span: 1, column_span: 1);
-            LayoutGrid.AddElement(iWenCaiSourcePanel, row: 1, column: 4, row_span: 1, column_span: 1);
+            LayoutGrid.AddElement(left_panel, column: 0, row: 0, column_span: 1, row_span: 5);
+            LayoutGrid.AddElement(NickAndTimePanel, column: 1, row: 0, column_span: 1, row_span: 1);
+            LayoutGrid.AddElement(TextContent, column: 1, row: 1, column_span: 1, row_span: 1);
+            LayoutGrid.AddElement(ImageLabel, column: 1, row: 2, column_span: 1, row_span: 1);
+            LayoutGrid.AddElement(iWenCaiSourcePanel, column: 1, row: 4, column_span: 1, row_span: 1);
 
             iWenCaiSourcePanel.Children.Add(iWenCaiSourceText);
             // Filler element so the source text, docked right, is pushed to the right edge.
