@@ -59,9 +59,8 @@ namespace Battlefield.Standard.Widgets
 
             foreach (var kv in DisableColums)
             {
-                // This compares the collection to one of its own elements, so it returns early
-                // only when DisableColums contains itself.
-                if (ReferenceEquals(DisableColums, kv))     // 禁用股票列表中的某列
+                // A column parked for a disabled field is not added again.
+                if (kv.Value == column)     // 禁用股票列表中的某列
                 {
                     return;
                 }
