@@ -70,9 +70,9 @@ namespace Module.SecurityGrid
             {
                 block = new Block(_block.id, this.Name);
             }
-            // An empty reply falls back to the locally held securities. A null reply skips this
-            // check and reaches the final broadcast.
-            if (reply != null && (reply.securities == null || reply.securities.Count == 0))
+            // An empty reply, or data that is not a sorted collection reply, falls back to the
+            // locally held securities.
+            if (reply == null || reply.securities == null || reply.securities.Count == 0)
             {
                 WeldalioRiseSecuritiesEvent(block, _local_securities, followcode);
                 return;
