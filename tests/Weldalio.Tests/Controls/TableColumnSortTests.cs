@@ -100,7 +100,7 @@ namespace Weldalio.Tests.Controls
         }
 
         [Fact]
-        public async Task AFuturesBoardIsTheFirstPageOfItsMarketList()
+        public async Task AFuturesBoardPageIsThePageOfItsMarketList()
         {
             var marketPages = new List<(Market, int, int)>();
             var page = Securities("600001", "600002");
@@ -124,30 +124,11 @@ namespace Weldalio.Tests.Controls
             Assert.Equal(page, result.ListSecurities);
             Assert.Equal(12, result.TotalCount);
             Assert.Equal((Markets.DaLianFutures, 0, 2), marketPages[0]);
-        }
 
-        [Fact]
-        public async Task ALaterPageOfAFuturesBoardIsTheServersPageAsItComes()
-        {
-            var marketPages = new List<(Market, int, int)>();
-            var page = Securities("600003", "600004");
-            var reply = new Answering<ISortMarketReplyData>(new Dictionary<string, Func<object[], object>>
-            {
-                ["get_securities"] = _ => page,
-                ["get_Total"] = _ => 12u,
-            }).Object;
-            var requests = Requests.Of(new Answering<IRequestInterface>(new Dictionary<string, Func<object[], object>>
-                {
-                    ["RequestMarketSecurityListAsync"] = args =>
-                    {
-                        marketPages.Add(((Market)args[0], (int)args[1], (int)args[2]));
-                        return Task.FromResult(reply);
-                    },
-                }).Object);
-
-            var result = await Strategy("SecurityByMarketSortStrategy").GetSecuritiesAsync(Blocks.da_shang_futures,
+            // a later page is the page the server returns, as it comes
+            marketPages.Clear();
+            result = await Strategy("SecurityByMarketSortStrategy").GetSecuritiesAsync(Blocks.da_shang_futures,
                 new SortArgs(2, 2, SortOrder.Descending, QuoteFields.latest), null, null, null, requests);
-
             Assert.Equal((Markets.DaLianFutures, 2, 2), marketPages[0]);
             Assert.Equal(page, result.ListSecurities);
             Assert.Equal(12, result.TotalCount);
